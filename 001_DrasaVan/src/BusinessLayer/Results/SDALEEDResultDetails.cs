@@ -1,0 +1,30 @@
+using DrasaVan.BusinessLayer.Settings;
+using DrasaVan.BusinessLayer.Translations;
+using DrasaVan.DataAccessLayer.Framework;
+using BridaNex;
+using BridaNex.Helper;
+using DrasaVan.BusinessLayer.AssessmentsCriterion;
+
+namespace DrasaVan.BusinessLayer.Results
+{
+    /// <summary>
+    /// Represents a SDA_LEED specific result details class.
+    /// </summary>
+    public class SDALEEDResultDetails : SDAResultDetails
+    {
+        public double AreaToComply2;
+
+        public override string AchievedCreditText
+        {
+            get
+            {
+                // A negative credit value means no credit, and it is shown as N/A.
+                if (AchievedCredit >= 0)
+                {
+                    return AchievedCredit.ToString("F0");
+                }
+                return "N/A";
+            }
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace DrasaVan.DataAccessLayer
+{
+    /// <summary>
+    /// Current selection filter state.
+    /// </summary>
+    public interface ISelectionFilterDal
+    {
+        int ObjectMode { get; }
+
+        FilterType FilterMode { get; }
+    }
+}

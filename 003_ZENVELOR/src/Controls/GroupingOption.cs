@@ -1,0 +1,15 @@
+namespace ZENVELOR.Controls
+{
+    /// <summary>
+    /// Options to control the behavior of the grouper
+    /// </summary>
+    public enum GroupingOption
+    {
+        StartCollapsed,
+        GroupSortOrder,
+        AlwaysGroupOnText,
+        ShowCount,
+        ShowGroupName,
+        SelectRowsOnDoubleClick
+    }
+}

@@ -1,0 +1,47 @@
+using Newtonsoft.Json;
+using System;
+using System.IO;
+
+namespace SerializationHelper
+{
+    public static class JSONSerializeHelper
+    {
+        public static void Serialize(object obj, string filePath)
+        {
+            try
+            {
+                using (StreamWriter sw = File.CreateText(filePath))
+                {
+                    JsonSerializer serializer = new JsonSerializer();
+                    serializer.Serialize(sw, obj);
+                }
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+
+        public static T Deserialize<T>(string filePath)
+        {
+            try
+            {
+                if (!System.IO.File.Exists(filePath))
+                {
+                    T t = default;
+                    return t;
+                }
+                using (StreamReader sr = File.OpenText(filePath))
+                {
+                    JsonSerializer serializer = new JsonSerializer();
+                    var retVal = (T)serializer.Deserialize(sr, typeof(T));
+                    return retVal;
+                }
+            }
+            catch (Exception)
+            {
+                throw;
+            }
+        }
+    }
+}

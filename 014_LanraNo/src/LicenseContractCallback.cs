@@ -1,0 +1,11 @@
+public class LicenseContractCallback : ILicenseContractCallback
+{
+	public string onValidationFailed()
+	{
+		return "Error Message";
+	}
+	public string onActivationSucceeded()
+	{
+		return "License File Binary";
+	}
+}
