@@ -11,7 +11,9 @@ namespace BridaNex
     {
         Any = 0,
         Error = 1,
-        Warning = 2
+        Warning = 2,
+        Info = 3,
+        General = 4
     }
 
     public enum VerticalAlignStyle

@@ -4,6 +4,12 @@ namespace BridaNex
     using System.Diagnostics;
 
     /// <summary>
+    /// Holds the logger, reached as Helper.Logger.
+    /// </summary>
+    public abstract partial class Helper
+    {
+
+    /// <summary>
     /// The logger.
     /// </summary>
     public class Logger
@@ -25,7 +31,7 @@ namespace BridaNex
         /// <summary>
         /// Adds the console listener.
         /// </summary>
-        public void AddConsoleListener()
+        public static void AddConsoleListener()
         {
             // check if already to avoid duplicate
             foreach (var item in Trace.Listeners)
@@ -51,7 +57,7 @@ namespace BridaNex
         /// adds a log file listener.
         /// </summary>
         /// <param name="path">The path to the log file.</param>
-        public void AddListener(string path)
+        public static void AddListener(string path)
         {
             // check if already to avoid duplicate
             try
@@ -85,7 +91,7 @@ namespace BridaNex
         /// adds a listener.
         /// </summary>
         /// <param name="listener">The listener to be added.</param>
-        public void AddListener(TraceListener listener)
+        public static void AddListener(TraceListener listener)
         {
             // check if already to avoid duplicate
             try
@@ -119,7 +125,7 @@ namespace BridaNex
         /// remove a log file listener.
         /// </summary>
         /// <param name="listener">The listener to be removed.</param>
-        public void RemoveListener(TraceListener listener)
+        public static void RemoveListener(TraceListener listener)
         {
             if (listener == null)
             {
@@ -151,7 +157,7 @@ namespace BridaNex
         /// </summary>
         /// <param name="format">The message format.</param>
         /// <param name="args">the argument to the format.</param>
-        public void Log(string format, params object[] args)
+        public static void Log(string format, params object[] args)
         {
             try
             {
@@ -174,7 +180,7 @@ namespace BridaNex
         /// log a message. Simple overload for the application.
         /// </summary>
         /// <param name="msg">The message.</param>
-        public void Log(string msg)
+        public static void Log(string msg)
         {
             try
             {
@@ -193,7 +199,7 @@ namespace BridaNex
         /// </summary>
         /// <param name="msg">The message.</param>
         /// <param name="category">The category.</param>
-        public void Log(string msg, LogCategory category)
+        public static void Log(string msg, LogCategory category)
         {
             try
             {
@@ -215,7 +221,7 @@ namespace BridaNex
         /// <param name="ex">The exception.</param>
         /// <param name="msg">The message.</param>
         /// <param name="category">The category.</param>
-        public void Log(Exception ex, string msg = "", LogCategory category = LogCategory.Any)
+        public static void Log(Exception ex, string msg = "", LogCategory category = LogCategory.Any)
         {
             try
             {
@@ -235,4 +241,5 @@ namespace BridaNex
             }
         }
     }
+}
 }

@@ -145,11 +145,11 @@ namespace TelbeVia
         {
             try
             {
-                // Results go to brirezo.txt in the helper's temp folder unless message boxes are
+                // Results go to telbeviar.txt in the helper's temp folder unless message boxes are
                 // turned on.
                 if (!showErrorsOnMessageBox)
                 {
-                    string txtFile = Path.Combine(updateHelper.TempDllDir, "brirezo.txt");
+                    string txtFile = Path.Combine(updateHelper.TempDllDir, "telbeviar.txt");
                     File.WriteAllText(txtFile, msg);
                 }
                 else

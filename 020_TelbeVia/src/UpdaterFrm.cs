@@ -194,7 +194,7 @@ namespace TelbeVia
                     // The updater itself is handled before the other files. If it is newer, only
                     // it is replaced, and the new copy is started with the current product,
                     // version and company code. The finally block still runs after this return.
-                    var updater = dllDetails.FirstOrDefault(dll => dll.Name == "BrireZo.exe");
+                    var updater = dllDetails.FirstOrDefault(dll => dll.Name == "TelbeVia.exe");
                     if (updater != null && updateHelper.IsNewUpdaterAvailable(updater))
                     {
                         MessageBox.Show(this, "A new version of the Updater is available.\n" + 
@@ -263,7 +263,7 @@ namespace TelbeVia
                                 // re-run current updater
                                 Assembly asm = Assembly.GetExecutingAssembly();
                                 string updaterFolder = Path.GetDirectoryName(asm.Location);
-                                string updaterPath = Path.Combine(updaterFolder, "BrireZo.exe");
+                                string updaterPath = Path.Combine(updaterFolder, "TelbeVia.exe");
                                 string arguments = $"\"updater\" \"{appName}\" \"{productVersion}\" \"{companyCode}\"";
 
                                 // must be task/thread so that the exit will get executed later

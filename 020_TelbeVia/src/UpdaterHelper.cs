@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using System.IO.Compression;
 using Microsoft.Win32;
+using BridaNex;
 
 namespace TelbeVia
 {
@@ -16,7 +17,7 @@ namespace TelbeVia
         public delegate void NotifiedHandler(object sender, EventArgsString args);
         public event NotifiedHandler Notify;
 
-        private static readonly string DownloadWebsiteUrl = "https://downloads.updates.example/";
+        private static readonly string DownloadWebsiteUrl = System.Configuration.ConfigurationManager.AppSettings["DownloadWebsiteUrl"] ?? "https://downloads.updates.example/";
         private string sellarioSoftwareFolder = "SELLARIO Software";
         private string AppName = string.Empty;
         private string FtpProductFolderUri = string.Empty;
@@ -243,13 +244,14 @@ namespace TelbeVia
 
                             path = ReplaceWildCardOnPath(path, false, productVersion);
                             var dll = new DLLDetails(name, path, uniqueFolderPath, downloadOnlyIfMissing,forceCheckVersion);
+                            if (values.Length > 5) dll.Version = values[5];
                             if (File.Exists(dll.FullPath))
                             {
                                 if (dll.DownloadOnlyIfMissing)
                                 {
                                     continue;
                                 }
-                                else if (dll.Name.StartsWith("SELLARIO") && !string.IsNullOrWhiteSpace(dll.Version))
+                                else if ((dll.Name.StartsWith("SELLARIO") || dll.ForceCheckVersion) && !string.IsNullOrWhiteSpace(dll.Version))
                                 {
                                     //check for latest version
                                     try
@@ -899,7 +901,7 @@ namespace TelbeVia
                 {
                     try
                     {
-                        var telbeViaDll = dllsToUpdate.FirstOrDefault(dll => dll.Name == "BrireZo.exe");
+                        var telbeViaDll = dllsToUpdate.FirstOrDefault(dll => dll.Name == "TelbeVia.exe");
                         if (IsNewUpdaterAvailable(telbeViaDll))
                         {
                             Update(telbeViaDll, productVersion, companyCode, retryNotRequired);
@@ -951,20 +953,6 @@ namespace TelbeVia
                 ea.Message = "Error occurred when updating the latest files." + ex.Message;
                 if (Notify != null) { Notify(this, ea); }
             }
-        }
-    }
-
-    public class MyWebClient : WebClient
-    {
-        public MyWebClient()
-        {
-            this.CachePolicy = new System.Net.Cache.RequestCachePolicy(System.Net.Cache.RequestCacheLevel.NoCacheNoStore);
-        }
-        protected override WebRequest GetWebRequest(Uri uri)
-        {
-            var w = (HttpWebRequest)base.GetWebRequest(uri);
-            w.ProtocolVersion = Version.Parse("1.0");
-            return w;
         }
     }
 
