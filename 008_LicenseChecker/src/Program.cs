@@ -126,7 +126,7 @@ namespace LicenseChecker
                     string message;
                     // The third argument is not used here; the stored key is deactivated.
                     var licenseDetail = LicenseValidationHelper.DeactivateLicenseOnServer(LicenseSettings.Instance);
-                    if (licenseDetail.LicenseExpiryType == LicenseType.Trial || licenseDetail.LicenseExpiryType == LicenseType.Commercial)
+                    if (licenseDetail.LicenseExpiryType == LicenseType.Trial || licenseDetail.LicenseExpiryType == LicenseType.Full)
                     {
                         returnValue = 0;
                         message = "The records have been updated to unlink the license key from this machine. The license key can now be used on another machine.";

@@ -230,7 +230,7 @@ namespace LicenseChecker
                 var licenseDetail = LicenseValidationHelper.DeactivateLicenseOnServer(LicenseSettings.Instance);
                 // Deactivation succeeds only when the server returns a Trial or Commercial type.
                 // Any other type is treated as failure.
-                if (licenseDetail.LicenseExpiryType == LicenseType.Trial || licenseDetail.LicenseExpiryType == LicenseType.Commercial)
+                if (licenseDetail.LicenseExpiryType == LicenseType.Trial || licenseDetail.LicenseExpiryType == LicenseType.Full)
                 {
                     LoadLicenseInfo(licenseDetail);
                     string message = "The records have been updated to unlink the license key from this machine.\n";

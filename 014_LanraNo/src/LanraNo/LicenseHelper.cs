@@ -298,43 +298,43 @@ namespace LanraNo
 			string licenseMessage = string.Empty;
 			switch (validationCode)
 			{
-				case (int)LicenseResponse.Code.Valid:
+				case (int)LicenseCode.Valid:
 					licenseMessage = "License Validated Successfully";
 					break;
-				case (int)LicenseResponse.Code.NoLicenseFile:
+				case (int)LicenseCode.NoLicenseFile:
 					licenseMessage = "License file doesn't exist";
 					break;
-				case (int)LicenseResponse.Code.NoPublicKey:
+				case (int)LicenseCode.NoPublicKey:
 					licenseMessage = "License file public key doesn't exist";
 					break;
-				case (int)LicenseResponse.Code.CorruptedLicenseFile:
+				case (int)LicenseCode.CorruptedLicenseFile:
 					licenseMessage = "License file is corrupted";
 					break;
-				case (int)LicenseResponse.Code.FileInvalidForComputer:
+				case (int)LicenseCode.FileInvalidForComputer:
 					licenseMessage = "License file is not valid for this computer";
 					break;
-				case (int)LicenseResponse.Code.KeyNotMatchingToFile:
+				case (int)LicenseCode.KeyNotMatchingToFile:
 					licenseMessage = "License Key doesn't match with the license file";
 					break;
-				case (int)LicenseResponse.Code.Deactivated:
+				case (int)LicenseCode.Deactivated:
 					licenseMessage = "The license has been deactivated";
 					break;
-				case (int)LicenseResponse.Code.Expired:
+				case (int)LicenseCode.Expired:
 					licenseMessage = "The license has now expired";
 					break;
-				case (int)LicenseResponse.Code.ValidDue:
+				case (int)LicenseCode.ValidDue:
 					licenseMessage = "The license needs online checking on next use";
 					break;
-				case (int)LicenseResponse.Code.ValidOverDue:
+				case (int)LicenseCode.ValidOverDue:
 					licenseMessage = "The license hasn't been checked online";
 					break;
-				case (int)LicenseResponse.Code.FailedToConnect:
+				case (int)LicenseCode.FailedToConnect:
 					licenseMessage = "Failed to contact SELLARIO license server";
 					break;
-				case (int)LicenseResponse.Code.Invalid:
+				case (int)LicenseCode.Invalid:
 					licenseMessage = "Invalid license file";
 					break;
-				case (int)LicenseResponse.Code.InvalidHardwareId:
+				case (int)LicenseCode.InvalidHardwareId:
 					licenseMessage = "Invalid Hardware Id";
 					break;
 				default:

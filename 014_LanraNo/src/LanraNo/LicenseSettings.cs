@@ -151,7 +151,7 @@ namespace LanraNo
 				LicenseKey = LicenseHelper.GetLicenseKey(false),
 				MachineName = LicenseHelper.GetMachineName(),
 
-				ServerAddress = "licensing.vendor.example",
+				ServerAddress = System.Configuration.ConfigurationManager.AppSettings["LicenseServerAddress"] ?? "licensing.vendor.example",
 				ServerPort = 443
 			};
 		}
