@@ -13,7 +13,7 @@ using BridaNex;
 
 using DrasaVan.DataAccessLayer.Framework;
 using static BridaNex.Helper;
-using DrasaVan.Notification.Events;
+using static DrasaVan.Notification.Events;
 using DrasaVan.BusinessLayer;
 using System.Runtime.InteropServices.ComTypes;
 
@@ -161,7 +161,7 @@ namespace DrasaVan.BusinessLayer
         {
             // A null list returns null, while an empty list is passed on to the data layer.
             if(amnts == null) { return null; }
-            List<Amenity> updatedAmenities = this.amenityDal.Reload(amnts);
+            List<Amenity> updatedAmenities = this.amenityDal.Reload(amnts, true);
             return updatedAmenities;
         }        
         public Amenity GetById (String buildingId, String floorId, String amenityId)
@@ -698,7 +698,7 @@ namespace DrasaVan.BusinessLayer
         /// </summary>
         public override double GetCalculationFactor (CalculationType calcType)
         {
-            return Math.Max(0, ((AMENITYBRECriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.AmenityTALDETEC, Regulations.AmenityTALDETEC_Pass)).PassFactor);
+            return Math.Max(0, ((AMENITYBRECriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.AMENITY, Regulations.BRE)).PassFactor);
         }
 
         public override double[] GetCalculationFactorRange(CalculationType calcType)

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 
 using DrasaVan.Notification;
-using DrasaVan.Publishers;
 using BridaNex;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.Calculation;

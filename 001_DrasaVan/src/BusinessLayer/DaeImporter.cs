@@ -339,7 +339,7 @@ namespace DrasaVan.BusinessLayer
                                 rgbValue = build_color_effects.ElementAt(0).Value;
                                 if (!string.IsNullOrWhiteSpace(rgbValue))
                                 {
-                                    md.Type = Helper.Material_Types.DIFFUSE;
+                                    md.Type = Helper.Material_Types.Diffuse;
                                     md.Name = "Diffuse";
                                     md.MaterialString = rgbValue;
 
@@ -365,7 +365,7 @@ namespace DrasaVan.BusinessLayer
                                 {
                                     string init_from_texture_value = init_from_texture_elements.ElementAt(0).Value;
 
-                                    md.Type = Helper.Material_Types.DIFFUSE;
+                                    md.Type = Helper.Material_Types.Diffuse;
                                     md.Name = "DiffuseTexture";
                                     // The image path is resolved relative to the .dae folder, with
                                     // "%20" turned back into spaces. A texture whose init_from
@@ -1607,7 +1607,7 @@ namespace DrasaVan.BusinessLayer
                         {
                             LightVector lightVector = vertex.ToLightVector();
 
-                            polygon.Add(new Vertex(double.Parse($"{lightVector.X}"), double.Parse($"{lightVector.Y}")));
+                            polygon.Add(new TriangleNet.Geometry.Vertex(double.Parse($"{lightVector.X}"), double.Parse($"{lightVector.Y}")));
                         }
 
                         try

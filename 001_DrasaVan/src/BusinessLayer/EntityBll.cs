@@ -4,7 +4,7 @@ using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Cameras;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using DrasaVan.Notification.Events;
+using static DrasaVan.Notification.Events;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -502,7 +502,7 @@ namespace DrasaVan.BusinessLayer
             return EntityDal.UpdateFace(id, vertecies, normal, elevation, layername, c, closed, conn);
         }
 
-        public void InsertTriangles(LightTriangle[] tris, string layername, ID materialID, Point3D shiftCoord = null)
+        public void InsertTriangles(LightTriangle[] tris, string layername, ID materialID = null, Point3D shiftCoord = null)
         {
             // The target layer is created before inserting, and the layer colour is only a default
             // for it.
@@ -711,7 +711,7 @@ namespace DrasaVan.BusinessLayer
             EntityDal.SetLayerCurrent(layerName, conn);
         }
 
-        public bool CreateLayer(string name, Color color, bool frozen, bool hidden, bool locked, IConnectionDal conn = null, bool updateIfExists = false, int transparency = 0)
+        public bool CreateLayer(string name, Color color, bool frozen = false, bool hidden = false, bool locked = false, IConnectionDal conn = null, bool updateIfExists = false, int transparency = 0)
         {
             // Blank names and names with invalid characters raise the error event and then throw.
             // Callers get both the notification and an exception.

@@ -665,7 +665,7 @@ namespace DrasaVan.BusinessLayer
             return legend;
         }
 
-        public Bitmap DrawHorizontalLegend(LegendColor legendColor, string headerInfo, string footerInfo, int width, int height, int topMargin, int leftMargin, bool fillWidth)
+        public Bitmap DrawHorizontalLegend(LegendColor legendColor, string headerInfo, string footerInfo, int width, int height, int topMargin, int leftMargin, bool fillWidth = false)
         {
             bool showHeader = !string.IsNullOrWhiteSpace(headerInfo);
             bool showFooter = !string.IsNullOrWhiteSpace(footerInfo);
@@ -812,7 +812,7 @@ namespace DrasaVan.BusinessLayer
                 double fix = 0;
                 // The vertical alignment nudges the label down: a third of the padding for Middle
                 // and all of it for Bottom.
-                if (legendColor.LegendKeyVerticalAlign == VerticalAlignStyle.Middle)
+                if (legendColor.LegendKeyVerticalAlign == VerticalAlignStyle.Center)
                 {
                     fix = tpad * .33;
                 }

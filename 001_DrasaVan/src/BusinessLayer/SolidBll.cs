@@ -4,7 +4,7 @@ using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using System.Drawing;
 using System.IO;
 using System.Collections.Generic;
@@ -155,7 +155,7 @@ namespace DrasaVan.BusinessLayer
 					LegendSettings.Instance.LegendKeyTextColor);
 				return;
 			}
-			var legendColor = new LegendColor(LegendSettings.Instance.LegendKeyTextColor) { LegendFilePath = imgFile, LegendTitle = legendTitle };
+			var legendColor = new LegendColor(LegendSettings.Instance.LegendKeyTextColor, VerticalAlignStyle.None) { LegendFilePath = imgFile, LegendTitle = legendTitle };
 			var passKey = LegendSettings.Instance.PassFailSourceColors.PassColor.Key;
 			legendColor.AddEntry(passKey, LegendSettings.Instance.PassFailSourceColors.PassColor.ArgbColor);
             if (group == GROUPS.BOTH)
@@ -539,7 +539,7 @@ namespace DrasaVan.BusinessLayer
                         legendMode = LegendMode.Cluster;
                         if (calcType == CalculationType.DAVC)
                         {
-                            legendInfo.Values = calcTypeResults.GetPassFailColors(LegendSettings.Instance.PassFailSourceColors);
+                            legendInfo.Values = calcTypeResults.GetPassFailLegend(LegendSettings.Instance.PassFailSourceColors).Values;
                         }
                     }
                 }
@@ -602,7 +602,7 @@ namespace DrasaVan.BusinessLayer
                         legendMode = LegendMode.Cluster;
                         if (calcType == CalculationType.DAVC)
                         {
-                            legendInfo.Values = calcTypeResults.GetPassFailColors(LegendSettings.Instance.PassFailSourceColors);
+                            legendInfo.Values = calcTypeResults.GetPassFailLegend(LegendSettings.Instance.PassFailSourceColors).Values;
                         }
                     }
                 }

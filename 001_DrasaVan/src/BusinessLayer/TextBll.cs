@@ -4,7 +4,7 @@ using System.Drawing;
 using System.IO;
 using System.Linq;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
@@ -192,7 +192,7 @@ namespace DrasaVan.BusinessLayer
                 List<string> toDelete = new List<string>();
                 Text refText = this.CreateWindowRefText(win, ld, conn);
 
-                this.CreateResultLabels(win, Regulations.None, refText, ld, EntityType.Window, refRowsHeight, this.SupportedWindowLabelCalcTypes, conn);
+                this.CreateResultLabels(win, Regulations.NONE, refText, ld, EntityType.Window, refRowsHeight, this.SupportedWindowLabelCalcTypes, conn);
 
                 // Texts cannot be removed while the dictionary is being enumerated, so the keys
                 // are gathered in toDelete and removed afterwards.
@@ -558,7 +558,7 @@ namespace DrasaVan.BusinessLayer
                         ID textId = room.TextsId[labelKey];
                         // Dummy Ids have no drawing text behind them, so only real Ids are
                         // deleted.
-                        if ((textId != null)&&(!(textId.IsDummyId())))
+                        if ((textId != null)&&(!(ID.IsDummyId(textId))))
                         {                      
                           
                             this.DeleteEntity(textId, conn);
@@ -709,7 +709,7 @@ namespace DrasaVan.BusinessLayer
                     {
                         // Keys come from Texts, so a key with no TextsId entry would throw here.
                         ID textId = room.TextsId[labelKey];
-                        if ((textId != null) && (!(textId.IsDummyId())))
+                        if ((textId != null) && (!(ID.IsDummyId(textId))))
                         {
                            
                             this.DeleteEntity(textId, conn);
@@ -806,7 +806,7 @@ namespace DrasaVan.BusinessLayer
             Text refText = this.CreateAmenityRefText(amenity, ld, conn);
 
             // Amenity labels support only the AMA calc type.
-            this.CreateResultLabels(amenity, Regulations.None, refText, ld, EntityType.Amenity, refRowsHeight, new List<CalculationType> { CalculationType.AMA }, conn);
+            this.CreateResultLabels(amenity, Regulations.NONE, refText, ld, EntityType.Amenity, refRowsHeight, new List<CalculationType> { CalculationType.AMA }, conn);
 
             foreach (var item in amenity.Texts)
             {

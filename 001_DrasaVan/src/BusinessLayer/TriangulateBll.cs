@@ -1,21 +1,15 @@
 using BridaNex;
-using BridaNex.Balloon;
-using DrasaVan.BusinessLayer.Balloon;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Triangle;
-using Triangle.Geometry;
-using DrasaVan.Framework;
+using TriangleNet.Geometry;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
 using Entity = DrasaVan.DataAccessLayer.Framework.Entity;
-using ConstEntities = DrasaVan.BusinessLayer.Balloon.ConstEntities;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using DrasaVan.BusinessLayer.Services;
 
 namespace DrasaVan.BusinessLayer
 {

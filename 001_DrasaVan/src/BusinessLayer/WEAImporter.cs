@@ -39,7 +39,7 @@ namespace DrasaVan.BusinessLayer
                 }
                 else
                 {
-                    Helper.RunCommands(String.Format("epw2wea \"{0}\" \"{1}\"", epwfilepath, weafilepath), Helper.GetConfigGlobalSettingsFolder(), dontShowWindow: true, waitForExit: true);
+                    Helper.RunCommands(String.Format("epw2wea \"{0}\" \"{1}\"", epwfilepath, weafilepath), Helper.GetConfigGlobalSettingsFolder(), waitForExit: true);
                 }
             }
 

@@ -5,12 +5,9 @@ using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;
 using BridaNex;
-using MathNet.Numerics;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using DrasaVan.Notification.Events;
-using DrasaVan.MicroclimateServiceReference;
-using DrasaVan.DataAccessLayer.Framework.Daylight;
+using static DrasaVan.Notification.Events;
 using System.IO;
 
 
@@ -449,7 +446,7 @@ namespace DrasaVan.BusinessLayer
                         w.SkyComponents[2] = -1d;
                     }
 
-                    if (calcType == Helper.CalculationType.SUNLIGHT || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.Sunlight || calcType == Helper.CalculationType.UNKNOWN)
                     {
                         w.SunlightSummerExisting = w.SunlightWinterExisting = -1f;
                     }
@@ -459,7 +456,7 @@ namespace DrasaVan.BusinessLayer
                         w.SkyComponents[4] = w.SkyComponents[6] = -1d;
                     }
 
-                    if (calcType == Helper.CalculationType.SUNLIGHT_EXPOSURE || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.SunlightExposure || calcType == Helper.CalculationType.UNKNOWN)
                     {
                         // SunlightExposure can be null, so it is skipped rather than dereferenced.
                         if (w.SunlightExposure != null)
@@ -485,7 +482,7 @@ namespace DrasaVan.BusinessLayer
                         w.SkyComponents[3] = -1d;
                     }
 
-                    if (calcType == Helper.CalculationType.SUNLIGHT || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.Sunlight || calcType == Helper.CalculationType.UNKNOWN)
                     {
                         w.SunlightSummerProposed = w.SunlightWinterProposed = -1f;
                     }
@@ -495,7 +492,7 @@ namespace DrasaVan.BusinessLayer
                        w.SkyComponents[5] = w.SkyComponents[7] = -1d;
                     }
 
-                    if (calcType == Helper.CalculationType.SUNLIGHT_EXPOSURE || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.SunlightExposure || calcType == Helper.CalculationType.UNKNOWN)
                     {
                         if (w.SunlightExposure != null)
                         {
@@ -623,7 +620,7 @@ namespace DrasaVan.BusinessLayer
         /// </summary>
         public double GetBelowArea(Window win, Room room, Point3D samplePoint)
         {
-            room.CalculationType = Helper.CalculationType.DAYLIGHT_DISTRIBUTION;
+            room.CalculationType = Helper.CalculationType.DaylightDistribution;
             double areaHeight = room.CalculationHeight; 
 
         // we consider high walls i.e. wall height greater than area height. and all windows are easy to handle prefect rectangle for now.

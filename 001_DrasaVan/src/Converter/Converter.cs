@@ -266,7 +266,7 @@ namespace DrasaVan.Converter
                         // built.
                         if (convertToGpu && currentModelDetail.GroupName == GROUPS.OSR && lightConvertedEntities != null)
                         {
-                            var slcr = acceleratorCreators.Where(ac => ac.AggregateType == AggregateMethod.Bvh).FirstOrDefault();
+                            var slcr = acceleratorCreators.Where(ac => ac.AggregateType == AggregateMethod.BVH).FirstOrDefault();
                             if (slcr != null && modelDetails.ContainsKey(GROUPS.PHN))
                             {
                                 var bottomLeft = modelDetails[GROUPS.PHN].BoundingBox.BottomLeft.ToLightVector();

@@ -49,7 +49,7 @@ namespace DrasaVan.Converter
             return CreateGrid(shapes, ModelDetails.DetectCubeSize ? 0 : ModelDetails.CellDimension, false, bbox, ModelDetails.AssetDir, ModelDetails.AggregateName, ModelDetails.OctreeDepth);
         }
         
-        public Grid CreateGrid(List<LEntity> shapes, double cellDimensionMin, bool isChildgrid, LBBox bbox, string documentAssetsFolder, string gridFileName, int depth)
+        public Grid CreateGrid(List<LEntity> shapes, double cellDimensionMin, bool isChildgrid, LBBox bbox, string documentAssetsFolder = "", string gridFileName = "", int depth = 0)
         {
             Grid grid = null;
 
@@ -70,7 +70,7 @@ namespace DrasaVan.Converter
                     if (modelExtent.X > 10000 || modelExtent.Y > 10000 || modelExtent.Z > 10000)
                     {
                         warning = "Warning: The extent of the model is more than 10km.\nHigh discrepancy between entities can result in exceeding the memory limit or a very slow calculaiton.\nCheck the model. Even a single object far way from model can cause this.";
-                        Logger.Log(warning, LogCategory.WARNING);
+                        Logger.Log(warning, LogCategory.Warning);
                         MessageBox.Show(warning, "Conversion Warning", MessageBoxButtons.OK, MessageBoxIcon.Warning, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);
                     }
                 }
@@ -139,7 +139,7 @@ namespace DrasaVan.Converter
                         }
                         catch (Exception ex)
                         {
-                            Logger.Log(ex, i.ToString(), LogCategory.ERROR);
+                            Logger.Log(ex, i.ToString(), LogCategory.Error);
                             // Rethrowing with "throw ex" resets the stack trace; the triangle
                             // index was logged just above for this reason.
                             throw ex;
@@ -184,7 +184,7 @@ namespace DrasaVan.Converter
                             // /!\ assert nested Grid Resolution
                             if (childgrid.ResolutionX != 4 || childgrid.ResolutionY != 4 || childgrid.ResolutionZ != 4)
                             {
-                                Logger.Log("resolution not equal 4 on nested grid.", LogCategory.ERROR);
+                                Logger.Log("resolution not equal 4 on nested grid.", LogCategory.Error);
                                 throw new Exception("resolution not equal 4 on nested grid.");
                             }
 
@@ -253,7 +253,7 @@ namespace DrasaVan.Converter
             {
                 // Every failure, cancellation included, is logged and turned into a null result,
                 // so callers must check for null.
-                Logger.Log(ex, "", LogCategory.ERROR);
+                Logger.Log(ex, "", LogCategory.Error);
                 return null;
             }
 

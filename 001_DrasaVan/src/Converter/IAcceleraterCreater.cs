@@ -3,7 +3,7 @@ using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using System.Collections.Generic;
 using static BridaNex.Helper;
-using static DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
+using DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
 
 namespace DrasaVan.Converter
 {

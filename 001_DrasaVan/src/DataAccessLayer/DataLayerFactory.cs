@@ -24,14 +24,18 @@ namespace DrasaVan.DataAccessLayer
             }
         }
 
+        /// <summary>Namespace root and assembly name prefix of the provider's data access: BrameRo for AutoCAD, ZallaRia for Revit.</summary>
+        private static string ProviderAssembly => ProviderName == "Revit" ? "ZallaRia" : "BrameRo";
+
         private static object _taskMng = null; // this is not a thread-safe, since the task manager and DAL are intended to be used in single-thread 3D app
 
         public static object CreateDalInstance(string dalType)
         {
-            // With provider "X" and type "Room" this resolves "SELLARIOX.DataAccessLayer.XRoomDal,
-            // SELLARIOXDataAccess"; if the type cannot be found the result is null and no
-            // exception is raised.
-            Type t = Type.GetType("SELLARIO" + ProviderName + ".DataAccessLayer." + ProviderName + dalType + "Dal, SELLARIO" + ProviderName + "DataAccess");
+            // With provider "Acad" and type "Room" this resolves "BrameRo.DataAccessLayer.AcadRoomDal,
+            // BrameRoDataAccess" (Revit: ZallaRia...RevitRoomDal, ZallaRiaDataAccess); the task
+            // manager class has no "Dal" suffix. If the type cannot be found the result is null
+            // and no exception is raised.
+            Type t = Type.GetType(ProviderAssembly + ".DataAccessLayer." + ProviderName + dalType + (dalType == "TaskManager" ? "" : "Dal") + ", " + ProviderAssembly + "DataAccess");
 
             if (t != null)
             {
@@ -60,7 +64,7 @@ namespace DrasaVan.DataAccessLayer
 
             // The wrapper type is the name of T prefixed with "Wrap" in the provider assembly;
             // generic arguments play no part, because only the simple type name is used.
-            Type t = Type.GetType("SELLARIO" + ProviderName + ".DataAccessLayer.Wrap" + typeName + ", SELLARIO" + ProviderName + "DataAccess");
+            Type t = Type.GetType(ProviderAssembly + ".DataAccessLayer." + (ProviderName == "Acad" ? "AcadWrapper" : "Wrapper") + ".Wrap" + typeName + ", " + ProviderAssembly + "DataAccess");
 
             if (t != null)
             {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.Drawing;
 using MathNet.Numerics.Distributions;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Cameras;

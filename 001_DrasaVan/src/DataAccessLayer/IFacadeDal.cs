@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
 namespace DrasaVan.DataAccessLayer
 {

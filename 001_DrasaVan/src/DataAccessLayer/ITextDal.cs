@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer.Framework;
 
 namespace DrasaVan.DataAccessLayer

@@ -3,7 +3,7 @@ using System.IO;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
 using Settings = DrasaVan.BusinessLayer.Settings;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using System;
 
 namespace DrasaVan.DataAccessLayer

@@ -1,4 +1,4 @@
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using System.Collections.Generic;
 using System.Xml;
 

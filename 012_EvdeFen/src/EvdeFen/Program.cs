@@ -1,4 +1,5 @@
 using BridaNex;
+using DrasaVan.BusinessLayer.Calculation;
 using IxmeRa;
 using System;
 using System.Threading;

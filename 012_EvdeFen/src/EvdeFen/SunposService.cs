@@ -1,4 +1,4 @@
-using IxmeRa;
+using DrasaVan.BusinessLayer.Calculation;
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;

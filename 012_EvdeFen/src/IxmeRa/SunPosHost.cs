@@ -71,7 +71,7 @@ namespace IxmeRa
         {
             try
             {
-                ServiceHost service = new ServiceHost(serviceImplementedType, serviceUri);
+                ServiceHost service = sunPosHost = new ServiceHost(serviceImplementedType, serviceUri);
                 service.AddServiceEndpoint(serviceInterfaceType, new NetNamedPipeBinding(), endpointAddress);
                 service.Open();
                 return true;

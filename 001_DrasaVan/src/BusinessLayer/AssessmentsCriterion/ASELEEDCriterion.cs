@@ -21,10 +21,10 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
         public override void SetRoomCriterion(DrasaVan.DataAccessLayer.Framework.Room room)
         {
             //Set ASE calculation on the room
-            room.ClimateCalcFactors[Regulations.LEED_Illuminance][CalculationType.ASE] = new DoubleArrayWrapper(new double[] { TargetLux, TargetHours, room.Face.Area });
+            room.ClimateCalcFactors[Regulations.LEED][CalculationType.ASE] = new DoubleArrayWrapper(new double[] { TargetLux, TargetHours, room.Face.Area });
             // The same factors are written under both regulations, so both report the same ASE
             // inputs.
-            room.ClimateCalcFactors[Regulations.ASSESSMENTS][CalculationType.ASE] = new DoubleArrayWrapper(new double[] { TargetLux, TargetHours, room.Face.Area });
+            room.ClimateCalcFactors[Regulations.BREEAM][CalculationType.ASE] = new DoubleArrayWrapper(new double[] { TargetLux, TargetHours, room.Face.Area });
         }
 
     }

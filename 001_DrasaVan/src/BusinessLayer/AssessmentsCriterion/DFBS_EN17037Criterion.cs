@@ -21,7 +21,7 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
             var target = GetCriterion(new ClimateCriterion() { SpaceType = room.RoomType });
             // Array is lux, area, then -1, shorter than the parent's three-value layout with
             // hours.
-            room.ClimateCalcFactors[Regulations.AS][CalculationType.DF] =
+            room.ClimateCalcFactors[Regulations.BS_EN17037][CalculationType.DF] =
                 new DoubleArrayWrapper(new double[] { target.TargetLux, room.Face.Area, -1 });
         }
     }

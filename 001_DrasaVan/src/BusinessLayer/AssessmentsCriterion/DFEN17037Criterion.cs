@@ -22,7 +22,7 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
             var target = (SDAEN17037Criterion)GetCriterion(new SDAEN17037Criterion() { SpaceType = "Lit With Windows", IsSelected = true, Level = 0 });
             // Array is lux, minimum lux, level, area, then -1 in the last slot; the hours fraction
             // used by the parent is left out.
-            room.ClimateCalcFactors[Regulations.BREEAM][CalculationType.DF] = new DoubleArrayWrapper(new double[] { target.TargetLux, target.TargetLuxMin, target.Level, room.Face.Area, -1 });
+            room.ClimateCalcFactors[Regulations.EN17037][CalculationType.DF] = new DoubleArrayWrapper(new double[] { target.TargetLux, target.TargetLuxMin, target.Level, room.Face.Area, -1 });
         }
     }
 }

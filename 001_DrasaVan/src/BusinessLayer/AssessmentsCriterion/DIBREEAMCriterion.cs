@@ -4,7 +4,6 @@ using System.Collections.Generic;
 
 using BridaNex;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.BriroliaFileIO;
 using ProtoBuf;
 
 namespace DrasaVan.BusinessLayer.AssessmentsCriterion
@@ -220,7 +219,7 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
                 TargetHours = 0
             });
 
-            room.ClimateCalcFactors[Helper.Regulations.BREEAM][Helper.CalculationType.DailyIlluminance] = new DoubleArrayWrapper(new []{ gtr.TargetLux, gtr.TargetLuxMin, gtr.TargetHours, room.Face.Area});
+            room.ClimateCalcFactors[Helper.Regulations.BREEAM][Helper.CalculationType.DI] = new DoubleArrayWrapper(new []{ gtr.TargetLux, gtr.TargetLuxMin, gtr.TargetHours, room.Face.Area});
 
         }
     }

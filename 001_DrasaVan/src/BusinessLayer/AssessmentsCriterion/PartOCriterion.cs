@@ -1,5 +1,4 @@
 using BridaNex;
-using DrasaVan.DataAccessLayer.AttachedData;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;

@@ -84,7 +84,7 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
         {
             var target = GetCriterion(new ClimateCriterion() { SpaceType = room.RoomType });
             // Stored under the AS regulation key; the array is lux, hours fraction, area.
-            room.ClimateCalcFactors[Regulations.AS][CalculationType.EN17037] =
+            room.ClimateCalcFactors[Regulations.BS_EN17037][CalculationType.SDA] =
                 new DoubleArrayWrapper(new double[] { target.TargetLux, target.TargetHours, room.Face.Area });
         }
     }

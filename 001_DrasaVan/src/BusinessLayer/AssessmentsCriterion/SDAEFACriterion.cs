@@ -54,7 +54,7 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
         public override void SetRoomCriterion(Room room)
         {
             var criterion = GetCriterion(new ClimateCriterion() { PropertyType = room.PropertyType });
-            room.ClimateCalcFactors[Regulations.EFA][CalculationType.EN17037] =
+            room.ClimateCalcFactors[Regulations.EFA][CalculationType.SDA] =
                 new DoubleArrayWrapper(new double[] { criterion.TargetLux, criterion.TargetHours, room.Face.Area });
         }
     }

@@ -107,9 +107,9 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
             var target = (SDAEN17037Criterion)GetCriterion(new SDAEN17037Criterion() { SpaceType = "Lit With Windows", IsSelected = true });
             // Array order is lux, minimum lux, hours fraction, level, area; the reader must use
             // the same positions.
-            room.ClimateCalcFactors[Regulations.BREEAM][CalculationType.EN17037] = new DoubleArrayWrapper(new double[] { target.TargetLux, target.TargetLuxMin, target.TargetHours, target.Level, room.Face.Area });
-            // The same values are written for Part L so both regulations share one target.
-            room.ClimateCalcFactors[Regulations.Part_L][CalculationType.EN17037] = new DoubleArrayWrapper(new double[] { target.TargetLux, target.TargetLuxMin, target.TargetHours, target.Level, room.Face.Area });
+            room.ClimateCalcFactors[Regulations.BREEAM][CalculationType.SDA] = new DoubleArrayWrapper(new double[] { target.TargetLux, target.TargetLuxMin, target.TargetHours, target.Level, room.Face.Area });
+            // The same values are written for EN 17037 so both regulations share one target.
+            room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SDA] = new DoubleArrayWrapper(new double[] { target.TargetLux, target.TargetLuxMin, target.TargetHours, target.Level, room.Face.Area });
         }
     }
 }

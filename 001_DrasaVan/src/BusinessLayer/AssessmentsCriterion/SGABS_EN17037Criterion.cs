@@ -1,5 +1,4 @@
 using BridaNex;
-using DrasaVan.DataAccessLayer.AttachedData;
 using DrasaVan.DataAccessLayer.Framework;
 using System.Collections.Generic;
 using System.Linq;
@@ -86,7 +85,7 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
             // used, not a level taken from the room.
             var crit = GetCriterion(new ClimateCriterion { IsSelected = true }) as SGABS_EN17037Criterion;
             //Set SGA calculation on the room
-            room.ClimateCalcFactors[Regulations.SINGAPORE][CalculationType.SGA_BSEN_17037] = new DoubleArrayWrapper(new double[] { crit.PassTarget, crit.TargetHours, room.Face.Area });
+            room.ClimateCalcFactors[Regulations.BS_EN17037][CalculationType.SGA] = new DoubleArrayWrapper(new double[] { crit.PassTarget, crit.TargetHours, room.Face.Area });
         }
     }
 }

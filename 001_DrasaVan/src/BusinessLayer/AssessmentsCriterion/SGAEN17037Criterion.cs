@@ -77,9 +77,9 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
             // the level branch would cast it and fail.
             var target = GetCriterion(new ClimateCriterion() { IsSelected = true });
             // Array is pass target, hours fraction, area, written for both BREEAM and Part L.
-            room.ClimateCalcFactors[Regulations.BREEAM][CalculationType.Sunlight_Gardens] =
+            room.ClimateCalcFactors[Regulations.BREEAM][CalculationType.SGA] =
                 new DoubleArrayWrapper(new double[] { target.PassTarget, target.TargetHours, room.Face.Area });
-            room.ClimateCalcFactors[Regulations.Part_L][CalculationType.Sunlight_Gardens] =
+            room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SGA] =
                  new DoubleArrayWrapper(new double[] { target.PassTarget, target.TargetHours, room.Face.Area });
         }
     }

@@ -63,7 +63,7 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
             // The factors are written in the order min lux, max lux, target hours, area.
             var crit = GetCriterion(new ClimateCriterion { PropertyType = room.PropertyType, SpaceType = room.RoomType }) as UDIEFACriterion;
             //Set UDI calculation on the room
-            room.ClimateCalcFactors[Regulations.UDI][CalculationType.UDIFA] = new DoubleArrayWrapper(new double[] { crit.TargetLuxMin, crit.TargetLux, crit.TargetHours, room.Face.Area });
+            room.ClimateCalcFactors[Regulations.EFA][CalculationType.UDI] = new DoubleArrayWrapper(new double[] { crit.TargetLuxMin, crit.TargetLux, crit.TargetHours, room.Face.Area });
         }
     }
 }

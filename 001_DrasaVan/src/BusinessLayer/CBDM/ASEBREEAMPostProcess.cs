@@ -15,7 +15,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Helper.Regulations.BREEAM_2016_Part1;
+                return Helper.Regulations.BREEAM;
             }
         }
 

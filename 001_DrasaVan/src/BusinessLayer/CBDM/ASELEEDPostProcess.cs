@@ -1,7 +1,6 @@
 using BridaNex;
 using DrasaVan.BusinessLayer.DiagramType;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.Settings.Calculations.CIE;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
@@ -17,7 +16,7 @@ namespace DrasaVan.BusinessLayer.CBDM
     {
         public override Regulations Regulation
         {
-            get { return Regulations.LEED_v4_1_BD_C_Daylight; }
+            get { return Regulations.LEED; }
         }
         protected override CalculationType CalcType
         {
@@ -91,7 +90,7 @@ namespace DrasaVan.BusinessLayer.CBDM
                     pixAchievedTarget += point.Area;
                 totalTopLevelArea += point.Area;
             }
-            int grpIndx = group == GROUPS.Group1 ? 0 : 1;
+            int grpIndx = group == GROUPS.GROUP1 ? 0 : 1;
             room.LitAreas[CalcType].Result[grpIndx] = pixAchievedTarget;
             // Total grid area is written to Result[2] for later percentage calculations.
             room.ClimateCalcFactors[Regulation][CalcType].Result[2] = totalTopLevelArea;

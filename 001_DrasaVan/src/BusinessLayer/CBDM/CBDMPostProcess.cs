@@ -38,6 +38,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         }
         protected double invTotalTimeIntervals;
         protected double[] Targets;
+        protected const int targetLuxIndex = 0, targetMinLuxIndex = 1, udi = 2;
 
         public double[,] SkyVectors;
         public double[,] skyVectorsDirect;
@@ -50,7 +51,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         public abstract void SetAchievedTargets(Dictionary<CBDMIndex, double> results, ref double[] achievedTargets);
         public abstract void UpdateAchievedTargets(double lux, ref double[] achievedTargets);
         public abstract void ProcessResults(Room r, Helper.GROUPS group, object options);
-        public virtual WeatherData CreateSkyDistributions(ClimateHour climatehours, string weatherFilepath, int tregenzaSkySubDivision, ClimateFileDateFilter dateFilter, bool directOnly, bool ddsVersion, bool reLoad = false)
+        public virtual WeatherData CreateSkyDistributions(ClimateHour climatehours, string weatherFilepath, int tregenzaSkySubDivision, Helper.ClimateFileDateFilter dateFilter, bool directOnly, bool ddsVersion, bool reLoad = false)
         {            
             // Example: a 30-minute step gives 0.5, so each qualifying step counts as half an hour.
             HourFraction = climatehours.MinutesStep / 60.0;

@@ -1,6 +1,5 @@
 using BridaNex;
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.BusinessLayer.Settings.Calculations.CIE;
 using DrasaVan.DataAccessLayer.Framework;
 using MathNet.Numerics.Statistics;
 using System;
@@ -22,8 +21,8 @@ namespace DrasaVan.BusinessLayer.CBDM
         public override void ProcessResult(Room room, GROUPS gr, object options)
         {
             int medianIndex = 2;
-            int grIndex = gr == GROUPS.Group1 ? 0 : 1;
-            double[] result = room.ClimateCalcFactors[Regulations.BS_EN17037_A][(CalculationType)DaylightFactor.DType.DF_EDS].Result;
+            int grIndex = gr == GROUPS.GROUP1 ? 0 : 1;
+            double[] result = room.ClimateCalcFactors[Regulations.BS_EN17037_A][CalculationType.DF].Result;
             // Target is result[0] divided by result[2], rounded to 3 places.
             double targetMedian = Ratio(result[0], result[2], 3);
 
@@ -78,8 +77,8 @@ namespace DrasaVan.BusinessLayer.CBDM
                 = BridaNex.Helper.Round(median, 3); //Median is calculated now.
             // Slots grIndex+4 hold the EN 17037 lit area, kept apart from the BREEAM (0–1) and EN
             // 15193 (2–3, 6–7) slots.
-            room.LitAreas[(CalculationType)DaylightFactor.DType.DF_EDS].Result[grIndex + 4] = pixAchievedTarget;
-            room.ClimateCalcFactors[Regulations.BS_EN17037_A][(CalculationType)DaylightFactor.DType.DF_EDS].Result[1] = totalArea;
+            room.LitAreas[CalculationType.DF].Result[grIndex + 4] = pixAchievedTarget;
+            room.ClimateCalcFactors[Regulations.BS_EN17037_A][CalculationType.DF].Result[1] = totalArea;
         }
     }
     internal class DFBREEAMPostProcess : DFPostProcess
@@ -91,9 +90,9 @@ namespace DrasaVan.BusinessLayer.CBDM
 
         public override void ProcessResult(Room room, GROUPS gr, object options)
         {
-            int grIndex = gr == GROUPS.Group1 ? 0 : 1;
+            int grIndex = gr == GROUPS.GROUP1 ? 0 : 1;
             //bugfix:2816
-            double median = 0.01 * room.LitAreas[(CalculationType)DaylightFactor.DType.DF_EDS].Result[9];
+            double median = 0.01 * room.LitAreas[CalculationType.DF].Result[9];
             double sdMax = SkyIlluminance.SkyDistribution.Max;
             if (!Entity.IsEqual(sdMax, 100d))
                 throw new Exception("Max hr irrad is not 100.");
@@ -148,8 +147,8 @@ namespace DrasaVan.BusinessLayer.CBDM
             room.AverageDaylightFactor[Regulations.BREEAM_2016_Part1].Result[grIndex] = totalTopLevelArea / totalArea;
             room.MinDaylightFactor[Regulations.BREEAM_2016_Part1].Result[grIndex] = min;
             room.MaxDaylightFactor[Regulations.BREEAM_2016_Part1].Result[grIndex] = max;
-            room.LitAreas[(CalculationType)DaylightFactor.DType.DF_EDS].Result[grIndex] = pixAchievedTarget;
-            room.LitAreas[(CalculationType)DaylightFactor.DType.DF_EDS].Result[8] = totalArea;
+            room.LitAreas[CalculationType.DF].Result[grIndex] = pixAchievedTarget;
+            room.LitAreas[CalculationType.DF].Result[8] = totalArea;
         }
     }
     internal class DFENPostProcess : DFPostProcess
@@ -163,8 +162,8 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             int minIndex = 4;
             int medianIndex = 2;
-            int grIndex = gr == GROUPS.Group1 ? 0 : 1;
-            double[] result = room.ClimateCalcFactors[Regulations.EN_15193_A_1][(CalculationType)DaylightFactor.DType.DF_EDS].Result;
+            int grIndex = gr == GROUPS.GROUP1 ? 0 : 1;
+            double[] result = room.ClimateCalcFactors[Regulations.EN_15193_A_1][CalculationType.DF].Result;
             double targetMedian = Ratio(result[0], result[minIndex], 3);
             // Bug 1232
             double targetMin = (result[1] < 0d || result[minIndex] < 0d) ? -1d : Ratio(result[1], result[minIndex], 3);
@@ -214,9 +213,9 @@ namespace DrasaVan.BusinessLayer.CBDM
             var median = hourlyLit.Median();
             room.AverageDaylightFactor[Regulations.EN_15193_A_1].Result[medianIndex]
                 = BridaNex.Helper.Round(median, 3); //Median is calculated now.
-            room.LitAreas[(CalculationType)DaylightFactor.DType.DF_EDS].Result[grIndex + 2] = pixAchievedTarget;
-            room.LitAreas[(CalculationType)DaylightFactor.DType.DF_EDS].Result[grIndex + 6] = pixAchievedTargetMin;
-            room.ClimateCalcFactors[Regulations.EN_15193_A_1][(CalculationType)DaylightFactor.DType.DF_EDS].Result[3] = totalArea;
+            room.LitAreas[CalculationType.DF].Result[grIndex + 2] = pixAchievedTarget;
+            room.LitAreas[CalculationType.DF].Result[grIndex + 6] = pixAchievedTargetMin;
+            room.ClimateCalcFactors[Regulations.EN_15193_A_1][CalculationType.DF].Result[3] = totalArea;
         }
     }
     internal class DFROLPostProcess : DFPostProcess
@@ -228,12 +227,12 @@ namespace DrasaVan.BusinessLayer.CBDM
 
         public override void ProcessResult(Room room, GROUPS gr, object options)
         {
-            int grIndex = gr == GROUPS.Group1 ? 0 : 1;
+            int grIndex = gr == GROUPS.GROUP1 ? 0 : 1;
             //bugfix:2816
             double sdMax = SkyIlluminance.SkyDistribution.Max;
             // Read only after the check below, but taken from the rights-of-light slot 2 as a
             // percentage.
-            double median = 0.01 * room.LitAreas[(CalculationType)DaylightFactor.DType.DF_ROL_EDS].Result[2];
+            double median = 0.01 * room.LitAreas[CalculationType.ROLDF].Result[2];
             if (!Entity.IsEqual(sdMax, 100d))
                 throw new Exception("Max hr irrad is not 100.");
             double pixAchievedTarget = 0d;
@@ -250,7 +249,7 @@ namespace DrasaVan.BusinessLayer.CBDM
                 if (rAvgLux > max)
                     max = rAvgLux;
             }
-            room.LitAreas[(CalculationType)DaylightFactor.DType.DF_ROL_EDS].Result[grIndex] = pixAchievedTarget;
+            room.LitAreas[CalculationType.ROLDF].Result[grIndex] = pixAchievedTarget;
         }
     }
 }

@@ -2,7 +2,6 @@ using BridaNex;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.BusinessLayer.Settings.Calculations.CIE;
 using MathNet.Numerics.Statistics;
 
 namespace DrasaVan.BusinessLayer.CBDM

@@ -51,7 +51,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Helper.CalculationType.DIBREEAMDaylightAutonomy;
+                return Helper.CalculationType.DI;
             }
         }
 

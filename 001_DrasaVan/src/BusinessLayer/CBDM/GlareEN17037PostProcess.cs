@@ -1,6 +1,5 @@
 using BridaNex;
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.BusinessLayer.Settings.Calculations.CIE;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using static BridaNex.Helper;
@@ -17,7 +16,7 @@ namespace DrasaVan.BusinessLayer.CBDM
             get
             {
                 // Returns the EN 15193 key because no separate glare regulation is defined here.
-                return Regulations.EN_15193_A_1;
+                return Regulations.EN17037;
             }
         }
 

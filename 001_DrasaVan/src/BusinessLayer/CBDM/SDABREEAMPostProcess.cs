@@ -35,7 +35,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Helper.Regulations.SDA_EN17037;
+                return Helper.Regulations.BREEAM;
             }
         }
 
@@ -43,7 +43,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Helper.CalculationType.Sunlight_BS_EN17037;
+                return Helper.CalculationType.SDA;
             }
         }
 
@@ -165,7 +165,7 @@ namespace DrasaVan.BusinessLayer.CBDM
             double labelledArea = 0d;
             double labelledArea_W50 = 0d;
             double lowestAreaValue = double.MaxValue;
-            // The area is written under BREEAM, not under this class's Regulation.
+            // The area is written under BREEAM.
             Helper.Regulations baseRegulation = Helper.Regulations.BREEAM;
             // The same udi ratio target applies to both hour counts.
             double targetLux = room.ClimateCalcFactors[Regulation][CalcType].Result[udi]; //Target W50 point percentage

@@ -36,7 +36,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Helper.Regulations.SDA_BS_EN17037;
+                return Helper.Regulations.BS_EN17037;
             }
         }
 
@@ -44,7 +44,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Helper.CalculationType.Sunlight_BS_EN17037;
+                return Helper.CalculationType.SDA;
             }
         }
 

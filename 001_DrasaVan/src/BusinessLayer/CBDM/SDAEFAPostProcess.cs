@@ -27,7 +27,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Helper.Regulations.SDA_EFA;
+                return Helper.Regulations.EFA;
             }
         }
 
@@ -35,7 +35,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Helper.CalculationType.Sunlight_BS_EN17037;
+                return Helper.CalculationType.SDA;
             }
         }
 

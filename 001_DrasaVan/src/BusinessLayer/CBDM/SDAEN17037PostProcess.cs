@@ -33,7 +33,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Helper.Regulations.SDA_EN17037;
+                return Helper.Regulations.EN17037;
             }
         }
 
@@ -41,7 +41,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Helper.CalculationType.Sunlight_BS_EN17037;
+                return Helper.CalculationType.SDA;
             }
         }
 

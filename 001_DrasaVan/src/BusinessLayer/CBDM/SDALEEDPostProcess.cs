@@ -1,4 +1,4 @@
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.CBDM;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
@@ -28,7 +28,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return CalculationType.LEED;
+                return CalculationType.SDA;
             }
         }
 

@@ -1,4 +1,4 @@
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.CBDM;
 using DrasaVan.DataAccessLayer.Framework;
 
@@ -22,7 +22,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return CalculationType.SDA_BREEAM;
+                return CalculationType.SGA;
             }
         }
 

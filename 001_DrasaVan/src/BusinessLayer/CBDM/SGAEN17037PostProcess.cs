@@ -1,4 +1,4 @@
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.CBDM;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
@@ -17,7 +17,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return Regulations.BREEAM;
+                return Regulations.EN17037;
             }
         }
 
@@ -25,7 +25,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             get
             {
-                return CalculationType.SDA_BREEAM;
+                return CalculationType.SGA;
             }
         }
 

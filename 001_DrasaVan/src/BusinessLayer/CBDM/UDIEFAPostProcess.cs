@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using DrasaVan.BusinessLayer.CBDM;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer.Framework;
 
 namespace DrasaVan.BusinessLayer.CBDM
@@ -23,7 +23,7 @@ namespace DrasaVan.BusinessLayer.CBDM
 
         protected override CalculationType CalcType
         {
-            get { return CalculationType.UDI_BREEAM; }
+            get { return CalculationType.UDI; }
         }
 
         public override int GetResultIndex(CBDMIndex field)

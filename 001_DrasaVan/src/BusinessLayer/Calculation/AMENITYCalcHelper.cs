@@ -6,7 +6,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 	using DiagramType;
 
 	using BridaNex;
-	using BridaNex.Helper;
+	using static BridaNex.Helper;
 
 	using DrasaVan.BusinessLayer.AssessmentsCriterion;
 	using DrasaVan.DataAccessLayer.Framework;
@@ -39,7 +39,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 		{
 			base.Init(renderGroups);
 			this.sunlowestAltitude = ProjectDetails.Instance.AmenityIgnoreSunPosBelow;
-			AMENITYBRECriterion amenityCrit = (AMENITYBRECriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SUNLIGHT, Regulations.TALDETEC209);
+			AMENITYBRECriterion amenityCrit = (AMENITYBRECriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.AMENITY, Regulations.BRE);
 			// Sun dots persist across Init calls, so the period and location are fixed by the
 			// first successful load.
 			if (this.sundots.HasNoElement())

@@ -1,5 +1,7 @@
-using BridaNex.Helper;
+using BridaNex;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.DiagramType;
+using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using System.IO;
 
 using DrasaVan.BusinessLayer.Settings;
@@ -123,11 +123,11 @@ namespace DrasaVan.BusinessLayer.Calculation
             }
 
             // assigning to calculation objects
-            if (gr == GROUPS.Existing)
+            if (gr == GROUPS.EXISTING)
             {
                 CalculationBll.ExistingScene = scene;
             }
-            else if (gr == GROUPS.Proposed)
+            else if (gr == GROUPS.PROPOSED)
             {
                 CalculationBll.ProposedScene = scene;
             }
@@ -146,7 +146,7 @@ namespace DrasaVan.BusinessLayer.Calculation
         {
             // recreating the model.
             AccelarateIntersect scene = null;
-            if (md.GroupName != GROUPS.None)
+            if (md.GroupName != GROUPS.NONE)
             {
                 var fullname = Path.Combine(md.AggregateFolder, string.Format("{0}.{1}", md.AggregateName, md.AggregateExtension));
 
@@ -175,11 +175,11 @@ namespace DrasaVan.BusinessLayer.Calculation
                     if (assignToCalculationObject)
                     {
                         // assigning to calculation objects.
-                        if (md.GroupName == GROUPS.Existing)
+                        if (md.GroupName == GROUPS.EXISTING)
                         {
                             CalculationBll.ExistingScene = scene;
                         }
-                        else if (md.GroupName == GROUPS.Proposed)
+                        else if (md.GroupName == GROUPS.PROPOSED)
                         {
                             CalculationBll.ProposedScene = scene;
                         }

@@ -8,10 +8,9 @@ namespace DrasaVan.BusinessLayer.Calculation
 
 	using DiagramType;
 
-	using BridaNex.Helper;
+	using static BridaNex.Helper;
 
 	using DrasaVan.DataAccessLayer.Framework;
-	using DrasaVan.DataAccessLayer.Framework.SpecializedRenderer;
 	using DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
 
 	using Settings;

@@ -2,7 +2,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 {
 	using System.Collections.Generic;
 
-	using BridaNex.Helper;
+	using static BridaNex.Helper;
 
 	using DrasaVan.DataAccessLayer.Framework;
 	using DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;

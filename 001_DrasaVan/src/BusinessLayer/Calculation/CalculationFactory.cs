@@ -4,7 +4,8 @@ namespace DrasaVan.BusinessLayer.Calculation
 	using System.Reflection;
 	using System.IO;
 
-	using BridaNex.Helper;
+	using BridaNex;
+	using static BridaNex.Helper;
 
 	using DrasaVan.DataAccessLayer.Framework;
 
@@ -45,7 +46,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					// and types, or Activator.CreateInstance throws.
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height, newShadow }) as CalculationBll;
 					break;
-				case CalculationType.POINTINTIME:
+				case CalculationType.PointInTime:
 					calcType2 = dllRaytrace.GetType("DravoVan.BusinessLayer.Calculation.PointInTimeCalc", true);
 					calc = Activator.CreateInstance(calcType2, new object[] { raytracingMethod, locationInfo, localTime }) as CalculationBll;
 					break;
@@ -57,13 +58,13 @@ namespace DrasaVan.BusinessLayer.Calculation
 					calcType2 = dllRaytrace.GetType("DravoVan.BusinessLayer.Calculation.RayViewCalc", true);
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height, viewFalsecolor }) as CalculationBll;
 					break;
-				case CalculationType.SOLARRADIATION:
+				case CalculationType.SolarRadiation:
 					calcType2 = dllRaytrace.GetType("DravoVan.BusinessLayer.Calculation.SolarRadiationCalc", true);
 					// Solar radiation always uses path tracing, ignoring the raytracingMethod
 					// argument.
 					calc = Activator.CreateInstance(calcType2, new object[] { RaytracingMethod.PathTracing }) as CalculationBll;
 					break;
-				case CalculationType.SUNLIGHT:
+				case CalculationType.Sunlight:
 					if (useMBSGPUNative)
                     {
 						// GPU GetType calls pass no throwOnError flag, so a missing type returns
@@ -76,7 +77,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					}
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height }) as CalculationBll;
 					break;
-				case CalculationType.DAYLIGHT:
+				case CalculationType.Daylight:
 				case CalculationType.SKYVISIBILITY:
 					if (useMBSGPUNative)
 					{
@@ -125,7 +126,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					}
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height }) as CalculationBll;
 					break;
-				case CalculationType.DAYLIGHTFACTOR:
+				case CalculationType.DaylightFactor:
 				case CalculationType.DF_FACADE:
 					if (useMBSGPUNative)
 					{

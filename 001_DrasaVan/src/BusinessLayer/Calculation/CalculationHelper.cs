@@ -1,4 +1,5 @@
-using BridaNex.Helper;
+using BridaNex;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.DiagramType;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;

@@ -301,7 +301,7 @@ namespace DrasaVan.BusinessLayer.Calculation
         public void InitializeGlareResults(int width, int height)
         {
             legendMode = LegendSettings.Instance.LegendMode;
-            LegendSettings.Instance.GetCalcTypeLegend(Helper.CalculationType.COMPONENT_GLARE).LegendValues.SetMode(legendMode);
+            LegendSettings.Instance.GetCalcTypeLegend(Helper.CalculationType.COMPONENT_GLARE).LegendValues.SetMode(legendMode, -1);
             GlareCieLegendInfo = LegendSettings.Instance.GetCalcTypeActiveLegendInfo(Helper.CalculationType.COMPONENT_GLARE, ref legendMode);
 
             GlareCieLegendInfo.InitializeLegendResults(legendMode, Helper.GROUPS.NORESULTS);
@@ -712,7 +712,7 @@ namespace DrasaVan.BusinessLayer.Calculation
         {
             if (SunpathHourBitmap != null)
             {
-                var colorKeyHour = new LegendColor(LegendSettings.Instance.LegendKeyTextColor, VerticalAlignStyle.MIDDLE);
+                var colorKeyHour = new LegendColor(LegendSettings.Instance.LegendKeyTextColor, VerticalAlignStyle.Center);
                 var hourColors = SunpathHourColors;
                 // Hours 3 to 21 are listed, which needs at least 22 hour colours.
                 for (int i = 3; i <= 21; i++)
@@ -750,7 +750,7 @@ namespace DrasaVan.BusinessLayer.Calculation
                     }
                     else
                     {
-                        colorKeyVeiling = GlareCieLegendInfo.GetLegendColor("", "", LegendSettings.Instance.LegendKeyTextColor);
+                        colorKeyVeiling = GlareCieLegendInfo.GetLegendColor("", "", LegendSettings.Instance.LegendKeyTextColor, legendMode);
                     }
 
 
@@ -772,7 +772,7 @@ namespace DrasaVan.BusinessLayer.Calculation
                 var monthpath = Path.Combine(imageDetails.Folder, $"{imageDetails.Name}-Month{imageDetails.Extension}") ?? "";
                 if (imageDetails.AddHeader)
                 {
-                    var colorKeyMonth = new LegendColor(LegendSettings.Instance.LegendKeyTextColor, VerticalAlignStyle.MIDDLE);
+                    var colorKeyMonth = new LegendColor(LegendSettings.Instance.LegendKeyTextColor, VerticalAlignStyle.Center);
                     var monthText = SunpathMonths;
                     var monthColors = SunpathMonthColors;
                     // This needs at least as many month colours as there are month labels, which

@@ -6,7 +6,8 @@ namespace DrasaVan.BusinessLayer.Calculation
 
 	using DiagramType;
 
-	using BridaNex.Helper;
+	using BridaNex;
+	using static BridaNex.Helper;
 
 	using DrasaVan.DataAccessLayer.Framework;
 

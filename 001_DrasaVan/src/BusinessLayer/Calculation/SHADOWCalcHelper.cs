@@ -6,7 +6,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 	using DiagramType;
 
 	using BridaNex;
-	using BridaNex.Helper;
+	using static BridaNex.Helper;
 
 	using DrasaVan.BusinessLayer.AssessmentsCriterion;
 	using DrasaVan.DataAccessLayer.Framework;
@@ -34,7 +34,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 				int toHour = -1;
 				try
 				{
-					SHADOWBRECriterion shadowCrit = (SHADOWBRECriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SHADOW, Regulations.TALDETEC209);
+					SHADOWBRECriterion shadowCrit = (SHADOWBRECriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SHADOW, Regulations.BRE);
 					calcDateMin = shadowCrit.CalcDateMin;
 					calcDateMax = shadowCrit.CalcDateMax;
 					// The hour parts of the period bounds act as a daily hour filter.

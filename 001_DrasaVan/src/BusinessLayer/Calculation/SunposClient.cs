@@ -1,4 +1,5 @@
-using BridaNex.Helper;
+using BridaNex;
+using static BridaNex.Helper;
 using System;
 using System.Diagnostics;
 using System.IO;

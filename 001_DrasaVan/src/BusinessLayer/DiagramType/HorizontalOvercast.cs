@@ -1,10 +1,8 @@
 using BridaNex;
-using DrasaVan.BusinessLayer.Diagram;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.CodeDom;
 using System.Runtime.Serialization;
-using DiagramClass = DrasaVan.BusinessLayer.Diagram.Diagram;
 
 namespace DrasaVan.BusinessLayer.DiagramType
 {

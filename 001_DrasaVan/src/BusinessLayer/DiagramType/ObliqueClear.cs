@@ -4,7 +4,7 @@ using System;
 
 namespace DrasaVan.BusinessLayer.DiagramType
 {
-    internal class ObliqueClear : BusinessLayer.SkyIlluminance
+    internal class ObliqueClear : ObliqueUniform
     {
         /// <summary>
         /// Negative means not yet computed; Max fills it once and later reads return the cached
@@ -46,7 +46,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
                         var ray = LightRay.CreateRay(LightVector.Zero, haForThisRow, vaForThisRow);
                         var elementDir = ray.Dir;
                         var luminance = CalcLuminance(elementDir).Y;
-                        var irrhorizontal = BusinessLayer.SkyIlluminance.CalcIlluminance(luminance, elementDir, sd, va, dha, dva);
+                        var irrhorizontal = SkyIlluminance.CalcIlluminance(luminance, elementDir, sd, va, dha, dva);
                         lock (objlock)
                         {
                             irradiancehorizontal += irrhorizontal;

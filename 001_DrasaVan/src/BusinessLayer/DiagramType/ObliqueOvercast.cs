@@ -4,7 +4,7 @@ using System;
 
 namespace DrasaVan.BusinessLayer.DiagramType
 {
-    internal class ObliqueOvercast : BusinessLayer.SkyIlluminance
+    internal class ObliqueOvercast : ObliqueUniform
     {
         /// <summary>
         /// Plot scale factor for this sky, shared with the uniform sky.
@@ -17,7 +17,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
 
         public ObliqueOvercast(int width, int height) : base(width, height)
         {
-            DiagramType = Helper.Diagram_Type.ObliqueOvercast;
+            DiagramType = Helper.Diagram_Type.OBLIQUE_OVERCAST;
         }
 
         public override double Max

@@ -8,7 +8,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
 {
 
     [Serializable()]
-    internal class ObliqueUniform : BusinessLayer.SkyIlluminance, ISerializable
+    internal class ObliqueUniform : SkyIlluminance, ISerializable
     {
         /// <summary>
         /// Working elevation read by TargetFunctionA; CalcSkyComponent sets it before each
@@ -23,7 +23,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
 
         public ObliqueUniform(int width, int height) : base(width, height)
         {
-            DiagramType = Helper.Diagram_Type.ObliqueUniform;
+            DiagramType = Helper.Diagram_Type.OBLIQUE_UNIFORM;
         }
 
         public override double CalcBriroliaX(double sigma)

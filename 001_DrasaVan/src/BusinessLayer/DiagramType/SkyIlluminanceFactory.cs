@@ -1,6 +1,5 @@
 using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.DataAccessLayer.BusinessEntity;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 
@@ -87,14 +86,14 @@ namespace DrasaVan.BusinessLayer.DiagramType
                     // horizontal diagrams.
                     if (orientation.IsVertical())
                     {
-                        if (sky == SkyType.OVERCAST)
+                        if (sky == SkyType.Overcast)
                             return Diagram_Type.VERTICAL_OVERCAST;
                         else if (sky == SkyType.UNIFORM)
                             return Diagram_Type.VERTICAL_UNIFORM;
                     }
                     else
                     {
-                        if (sky == SkyType.OVERCAST)
+                        if (sky == SkyType.Overcast)
                             return Diagram_Type.HORIZONTAL_OVERCAST;
                         else if (sky == SkyType.UNIFORM)
                             return Diagram_Type.HORIZONTAL_UNIFORM;
@@ -113,11 +112,11 @@ namespace DrasaVan.BusinessLayer.DiagramType
                 case CalculationType.UVa_XT2:
                 case CalculationType.VRE_XT2:
 
-                    if (sky == SkyType.OVERCAST)
+                    if (sky == SkyType.Overcast)
                         return Diagram_Type.HORIZONTAL_OVERCAST;
                     else if (sky == SkyType.UNIFORM)
                         return Diagram_Type.HORIZONTAL_UNIFORM;
-                    else if (sky == SkyType.CLEAR)
+                    else if (sky == SkyType.Clear)
                         return Diagram_Type.CLEAR_SKYMAP;
                     break;
             }
@@ -143,11 +142,11 @@ namespace DrasaVan.BusinessLayer.DiagramType
 
             // The overcast and uniform models are built at zero size because they are used here as
             // sky distributions, not as pixel diagrams.
-            if (sky == SkyType.OVERCAST)
+            if (sky == SkyType.Overcast)
                 result = new HorizontalOvercast(0, 0);
             else if (sky == SkyType.UNIFORM)
                 result = new HorizontalUniform(0, 0);
-            else if (sky == SkyType.CLEAR || sky == SkyType.PROGRAMMED)
+            else if (sky == SkyType.Clear || sky == SkyType.PROGRAMMED)
                 result = new ObliqueClear(sunlocation.SunNormalIrradiance, sunlocation.SolarAltitude, sunlocation.SolarPosition, localDateTime);
             else if (sky == SkyType.TREGENZA)
                 result = new TregenzaSky();

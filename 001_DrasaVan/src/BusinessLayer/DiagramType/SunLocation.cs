@@ -678,7 +678,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
                 }
                 else
                 {
-                    CalcSolarPositionAndIrradiance(Longitude, Latitude, Timezone, time, Helper.SkyType.Uniform);
+                    CalcSolarPositionAndIrradiance(Longitude, Latitude, Timezone, time, Helper.SkyType.UNIFORM);
                     // This shifts the fallback azimuth into the range 0 to 2π so both paths give
                     // comparable angles.
                     while (SolarAzimuth < 0)
@@ -731,7 +731,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
                     {
                         if (wd.DirectNormalRadiation > directIrradFactor)
                         {
-                            CalcSolarPositionAndIrradiance(weatherData.LocationInfo.Longitude, weatherData.LocationInfo.Latitude, weatherData.LocationInfo.Timezone, wd.Time, Helper.SkyType.Uniform);
+                            CalcSolarPositionAndIrradiance(weatherData.LocationInfo.Longitude, weatherData.LocationInfo.Latitude, weatherData.LocationInfo.Timezone, wd.Time, Helper.SkyType.UNIFORM);
 
                             // A record after 21 Mar 23:59:59 and before 21 Sep 00:00 of its own
                             // year becomes a SummerDot. Every other record becomes a WinterDot.

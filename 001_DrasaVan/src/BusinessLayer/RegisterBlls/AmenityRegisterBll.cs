@@ -1,7 +1,6 @@
 using BridaNex;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.RegisterDal;
 using DrasaVan.Notification;
 using System;
 using System.Collections.Generic;
@@ -26,8 +25,8 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
             Helper.Product product = Helper.GetProductName();
             string productName = product.ToString();
 
-            string innerLibrary = "SELLARIO" + productName + "UI";
-            string outterlibrary = "SELLARIO" + productName + "UI";
+            string innerLibrary = product == Helper.Product.Revit ? "SelreVel" : "BraneNo";
+            string outterlibrary = innerLibrary;
             Type type = Type.GetType(string.Format("{0}.BusinessLayer.RegisterBlls.{1}AmenityRegisterBll, {2}", outterlibrary, productName, innerLibrary));
             if (type == null)
             {
@@ -50,7 +49,7 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
         {
             if (a.Face.Curves.HasElement())
             {
-                string msg = string.Format(" Handle Id: {0}", a.Face.Id.IsNull() ? "Unknown" : a.Face.Id.HandleId);
+                string msg = string.Format(" Handle Id: {0}", ID.IsNull(a.Face.Id) ? "Unknown" : a.Face.Id.HandleId);
                 throw new Exception("Curves are not allowed for Amenity. " + msg);
             }
 
@@ -68,7 +67,7 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
 
             if (newMode && !amenityDal.Insert(a, conn))
             {
-                throw new RegisteredEntityException(Helper.EntityType.AMENITY, a.UniqueId);
+                throw new RegisteredEntityException(Helper.EntityType.Amenity, a.UniqueId);
             }
         }
 

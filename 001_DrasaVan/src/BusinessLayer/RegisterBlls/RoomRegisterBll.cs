@@ -3,15 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using BridaNex;
 using DrasaVan.DataAccessLayer;
-using DrasaVan.BusinessLayer.Calculations.CIE;
-using DrasaVan.DataAccessLayer.DAL;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.BusinessLayer.BLL;
 using System.ServiceModel.Channels;
 using System.IO;
 using System.Drawing;
-using DrasaVan.BusinessLayer.LayerStyles;
 using SerializationHelper;
 
 namespace DrasaVan.BusinessLayer.RegisterBlls
@@ -36,16 +32,16 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
 
         #region GetInstance
         /// <summary>
-        /// Builds "MBS{product}UI.BusinessLayer.RegisterBlls.{product}RoomRegisterBll,
-        /// MBS{product}UI"; returns null rather than throwing when that assembly or class is not
+        /// Builds "{ui}.BusinessLayer.RegisterBlls.{product}RoomRegisterBll, {ui}" (ui: BraneNo for
+        /// AutoCAD, SelreVel for Revit); returns null rather than throwing when that assembly or class is not
         /// loadable, so callers must null-check.
         /// </summary>
         public static RoomRegisterBll GetInstance()
         {
             Helper.Product product = BridaNex.Helper.GetProductName();
             string productString = product.ToString();
-            string dllName = "MBS" + productString + "UI";
-            string classNamePrefix = "MBS" + productString + "UI";
+            string dllName = product == Helper.Product.Revit ? "SelreVel" : "BraneNo";
+            string classNamePrefix = dllName;
             Type t = Type.GetType(string.Format("{0}.BusinessLayer.RegisterBlls.{1}RoomRegisterBll, {2}",
                 classNamePrefix, product, dllName));
             if (t == null)

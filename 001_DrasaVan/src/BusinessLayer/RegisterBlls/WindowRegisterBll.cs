@@ -3,11 +3,7 @@ using DrasaVan.DataAccessLayer.Framework;
 using System.Collections.Generic;
 using System;
 using DrasaVan.DataAccessLayer;
-using DrasaVan.BusinessLayer.BLL;
-using DrasaVan.BusinessLayer.Calculations.CIE;
-using DrasaVan.DataAccessLayer.DAL;
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.BusinessLayer.LayerStyles;
 using System.Drawing;
 
 namespace DrasaVan.BusinessLayer.RegisterBlls
@@ -23,15 +19,15 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
         public abstract bool Delete(Window w, bool keeppropertiesOnLayer, IConnectionDal conn = null);
         #region GetInstance
         /// <summary>
-        /// Returns null when "MBS{product}UI.BusinessLayer.RegisterBlls.{product}WindowRegisterBll"
+        /// Returns null when "{BraneNo|SelreVel}.BusinessLayer.RegisterBlls.{product}WindowRegisterBll"
         /// cannot be loaded.
         /// </summary>
         public static WindowRegisterBll GetInstance()
         {
             Helper.Product product = BridaNex.Helper.GetProductName();
             string productString = product.ToString();
-            string dllName = "MBS" + productString + "UI";
-            string classNamePrefix = "MBS" + productString + "UI";
+            string dllName = product == Helper.Product.Revit ? "SelreVel" : "BraneNo";
+            string classNamePrefix = dllName;
             Type t = Type.GetType(string.Format("{0}.BusinessLayer.RegisterBlls.{1}WindowRegisterBll, {2}",
                 classNamePrefix, product, dllName));
             if (t == null)

@@ -8,6 +8,8 @@ namespace DrasaVan.BusinessLayer.Results
     using Settings;
     using DiagramType;
     using DrasaVan.BusinessLayer.AssessmentsCriterion;
+    using Settings = DrasaVan.BusinessLayer.Settings;
+    using Materials = DrasaVan.DataAccessLayer.Framework.Materials;
 
     /// <summary>
     /// Performs the ADF calculations according to the TALDETEC formula
@@ -33,7 +35,7 @@ namespace DrasaVan.BusinessLayer.Results
         {
             get
             {
-                return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.ADF, Helper.Regulations.UKBRE);
+                return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.ADF, Helper.Regulations.BRE);
             }
         }
         public override int[] LabelRows
@@ -126,7 +128,7 @@ namespace DrasaVan.BusinessLayer.Results
                 isFailure = showFailures && RoomADFProposed < requiredADF;
             }
 
-            if (isFailure) displayText = TextDal.ColourText(displayText, Helper.GroupType.Failure);
+            if (isFailure) displayText = TextDal.ColourText(displayText, (int)Helper.GroupType.Failure);
 
             return displayText;
         }
@@ -666,12 +668,12 @@ namespace DrasaVan.BusinessLayer.Results
             
             bool passFail = false;
             bool isPale = false;
-            if (group == Helper.GROUPS.Proposed)
+            if (group == Helper.GROUPS.PROPOSED)
             {
                 passFail = sumpr >= ADF_Req;
                 isPale = sumpr >= paler;
             }
-            else if (group == Helper.GROUPS.Existing)
+            else if (group == Helper.GROUPS.EXISTING)
             {
                 passFail = sumex >= ADF_Req;
                 isPale = sumex >= paler;

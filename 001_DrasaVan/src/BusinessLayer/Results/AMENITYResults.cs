@@ -1,12 +1,12 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using Helper = BridaNex.Helper.Helper;
+using Helper = BridaNex.Helper;
 
 namespace DrasaVan.BusinessLayer.Results
 {
@@ -21,7 +21,7 @@ namespace DrasaVan.BusinessLayer.Results
 		private AMENITYBRECriterion criterion;
 
 		public override Regulations Regulation => Regulations.AMENITY;
-		public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY, Regulations.AMENITY);
+		public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.AMENITY, Regulations.BRE);
 		public override int[] LabelRows => new int[] { 1, 1, 2 };
 
 		public AMENITYResults()
@@ -31,8 +31,8 @@ namespace DrasaVan.BusinessLayer.Results
 			this.criterion = this.Criterion as AMENITYBRECriterion;
 			// Targets are rounded to the same precision as the computed ratios so an exact hit on
 			// the target compares as a pass.
-			this.passTarget = Helper.Round(this.criterion.PassTarget, CalculationResults.RoundingPrecision);
-			this.ratioTarget = Helper.Round(this.criterion.RatioTarget, CalculationResults.RoundingPrecision);
+			this.passTarget = Helper.Round(this.criterion.PassTarget, RoundingPrecision);
+			this.ratioTarget = Helper.Round(this.criterion.RatioTarget, RoundingPrecision);
 		}
 
 		public override string GetResultLabel(ComputableEntity ent, LabelDetails ld)
@@ -161,12 +161,12 @@ namespace DrasaVan.BusinessLayer.Results
 			return -1;
 		}
 
-		public override CalculationResults.ResultDetails GetResults(ComputableEntity ent)
+		public override ResultDetails GetResults(ComputableEntity ent)
 		{
 			return GetResults((Amenity)ent);
 		}
 
-		public override CalculationResults.ResultDetails GetSelftestResults(ComputableEntity ent)
+		public override ResultDetails GetSelftestResults(ComputableEntity ent)
 		{
 			return GetSelfTestResults((Amenity)ent);
 		}
@@ -183,10 +183,10 @@ namespace DrasaVan.BusinessLayer.Results
 					results.amenityArea = amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result[2];
 				}
 				results.Proposed = amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result[1];
-				results.litAreaPrPercent = Helper.Ratio(results.Proposed, results.amenityArea, AMENITYResults.RoundingPrecision);
+				results.litAreaPrPercent = Helper.Ratio(results.Proposed, results.amenityArea, RoundingPrecision);
 				// The self test has no existing value, so its ratio is the proposed lit share of
 				// the area, the same as the percentage.
-				results.Ratio = Helper.Ratio(results.Proposed, results.amenityArea, AMENITYResults.RoundingPrecision);
+				results.Ratio = Helper.Ratio(results.Proposed, results.amenityArea, RoundingPrecision);
 				results.PassOrFail = results.Proposed < 0 ? -1 : results.Ratio >= this.passTarget ? 1 : 0;
 				results.WrapCalcInfo(amenity, BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY);
 			}
@@ -210,10 +210,10 @@ namespace DrasaVan.BusinessLayer.Results
 				}
 				results.Existing = amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result[0];
 				results.Proposed = amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result[1];
-				results.litAreaExPercent = Helper.Ratio(results.Existing, results.amenityArea, AMENITYResults.RoundingPrecision);
-				results.litAreaPrPercent = Helper.Ratio(results.Proposed, results.amenityArea, AMENITYResults.RoundingPrecision);
+				results.litAreaExPercent = Helper.Ratio(results.Existing, results.amenityArea, RoundingPrecision);
+				results.litAreaPrPercent = Helper.Ratio(results.Proposed, results.amenityArea, RoundingPrecision);
 				// Ratio is proposed over existing lit area. For example, 40 over 50 gives 0.8.
-				results.Ratio = Helper.Ratio(results.Proposed, results.Existing, AMENITYResults.RoundingPrecision);
+				results.Ratio = Helper.Ratio(results.Proposed, results.Existing, RoundingPrecision);
 				// A negative lit area marks the result as not rated (-1). Otherwise the space
 				// passes if the proposed percentage meets the pass target or the ratio meets the
 				// ratio target.
@@ -266,12 +266,12 @@ namespace DrasaVan.BusinessLayer.Results
 				pass = results.PassOrFail == 1;
 				warn = results.litAreaPrPercent >= warningMargin || results.Ratio >= ratioWarningMargin;
 			}
-			else if (group == GROUPS.Existing)
+			else if (group == GROUPS.EXISTING)
 			{
 				pass = results.litAreaExPercent >= this.passTarget;
 				warn = results.litAreaExPercent >= warningMargin;
 			}
-			else if (group == GROUPS.Proposed)
+			else if (group == GROUPS.PROPOSED)
 			{
 				pass = results.litAreaPrPercent >= this.passTarget;
 				warn = results.litAreaPrPercent >= warningMargin;

@@ -7,7 +7,6 @@ using System.Drawing;
 using BridaNex;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.BLInterface;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 using static BridaNex.Helper;
 
@@ -83,7 +82,7 @@ namespace DrasaVan.BusinessLayer.Results
             // Failures are drawn in the band colour of their value when the legend is not in
             // pass/fail mode. Passes, and every result in pass/fail mode, use the pass/fail
             // colours.
-            if (legendMode != LegendMode.Pass_Fail && !passOrFail)
+            if (legendMode != LegendMode.PassFail && !passOrFail)
             {
                 int index = GetBandResultLegendIndex(calcTypeLegendInfo, solidValue, group);
                 return new SolidColour(calcTypeLegendInfo.LegendResults[index].Key, true, calcTypeLegendInfo.LegendResults[index].Color);
@@ -94,7 +93,7 @@ namespace DrasaVan.BusinessLayer.Results
         #endregion ISolidResults
 
         public override Regulations Regulation => Regulations.TALDETEC;
-        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.APSH, Regulations.TALDETEC);
+        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.APSH, Regulations.BRE);
         public override int[] LabelRows => new int[] { 1, 1, 1 };
 
         private double passTarget;

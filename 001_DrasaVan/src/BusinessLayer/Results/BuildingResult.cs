@@ -1,4 +1,5 @@
 using BridaNex;
+using static BridaNex.Helper;
 using System.Collections.Generic;
 
 namespace DrasaVan.BusinessLayer.Results

@@ -15,6 +15,10 @@ namespace DrasaVan.BusinessLayer.Results
         protected CalculationType calcType;
         public int RoundingPrecision = Settings.Settings.Instance.ConfigSection.Calculation.RoundingPrecision;
         protected string unit = "meter";
+        protected const string NORESULT = "N/R"; // label of a result that was not run
+
+        /// <summary>PassOrFail values of a result detail.</summary>
+        protected static class Constants { public const int DEFAULT_FAIL_INDEX = 0, DEFAULT_PASS_INDEX = 1; }
 
         private SolidColour passSolidColor;
         private SolidColour nearPassSolidColor;
@@ -25,17 +29,17 @@ namespace DrasaVan.BusinessLayer.Results
 
         protected CalculationResults() { }
 
-        public abstract Regulations Regulation { get; } // Multiple regulations in calculation types
+        public virtual Regulations Regulation => Regulations.NONE; // Multiple regulations in calculation types
 
-        public abstract AssessmentsCriterion.AssessmentCriterion Criterion { get; }  // assessment criterion can vary according to settings (baseline & selected regulation)
+        public virtual AssessmentsCriterion.AssessmentCriterion Criterion => null;  // assessment criterion can vary according to settings (baseline & selected regulation)
 
-        public abstract ResultDetails GetResults(ComputableEntity ent);
+        public virtual ResultDetails GetResults(ComputableEntity ent) => new ResultDetails();
 
-        public abstract ResultDetails GetSelftestResults(ComputableEntity ent);
+        public virtual ResultDetails GetSelftestResults(ComputableEntity ent) => GetResults(ent);
 
-        public abstract int[] LabelRows { get; } // Number of lines needed for each result (e.g. Dir, BDir, Ref)
+        public virtual int[] LabelRows => new int[] { 0, 0, 0 }; // Number of lines needed for each result (e.g. Dir, BDir, Ref)
 
-        public abstract string GetResultLabel(ComputableEntity ent, LabelDetails labelDetail);
+        public virtual string GetResultLabel(ComputableEntity ent, LabelDetails labelDetail) => string.Empty;
 
         public abstract CalculationTypeLegend GetDefaultLegend();
 
@@ -300,7 +304,7 @@ namespace DrasaVan.BusinessLayer.Results
             return FailSolidColor;
         }
 
-        protected string CreateLabel(double value, double threshold, string format, string belowThresholdText = "N/R")
+        protected string CreateLabel(double value, double threshold = 0, string format = "P0", string belowThresholdText = NORESULT)
         {
             // Values below the threshold show as "N/R" instead of a number, so a negative "not
             // run" result never prints.
@@ -330,43 +334,43 @@ namespace DrasaVan.BusinessLayer.Results
             // handle various possible calcType/regulation pair
             switch (calcType)
             {
-                case CalculationType.Daylight4f:
-                case CalculationType.Daylight4hXS:
-                case CalculationType.Daylight3:
                 case CalculationType.DF:
-                case CalculationType.ADR:
+                case CalculationType.SDA:
+                case CalculationType.SGA:
+                case CalculationType.UDI:
+                case CalculationType.DI:
                     // The regulation is forced or limited per calculation type before the type
                     // name is built, so a caller's regulation only survives when it is in the
                     // allowed set.
-                    if (calcType == CalculationType.Daylight3)
+                    if (calcType == CalculationType.SGA)
                     {
-                        regulation = Regulations.BS8206;
-                    }
-                    else if (calcType == CalculationType.Daylight4f)
-                    {
-                        if (!new HashSet<Regulations> { Regulations.BREEAM, Regulations.BS8206, Regulations.BR209 }.Contains(regulation))
-                        {
-                            regulation = Regulations.BR209;
-                        }
-                    }
-                    else if (calcType == CalculationType.Daylight4hXS)
-                    {
-                        if (!new HashSet<Regulations> { Regulations.BS8206, Regulations.BR209, Regulations.F, Regulations.Z, Regulations.BREEAM }.Contains(regulation))
-                        {
-                            regulation = Regulations.BR209;
-                        }
+                        regulation = Regulations.EN17037;
                     }
                     else if (calcType == CalculationType.DF)
                     {
-                        regulation = Regulations.Z;
+                        if (!new HashSet<Regulations> { Regulations.BREEAM, Regulations.EN17037, Regulations.BS_EN17037 }.Contains(regulation))
+                        {
+                            regulation = Regulations.BS_EN17037;
+                        }
                     }
-                    else if (calcType == CalculationType.ADR)
+                    else if (calcType == CalculationType.SDA)
+                    {
+                        if (!new HashSet<Regulations> { Regulations.EN17037, Regulations.BS_EN17037, Regulations.LEED, Regulations.EFA, Regulations.BREEAM }.Contains(regulation))
+                        {
+                            regulation = Regulations.BS_EN17037;
+                        }
+                    }
+                    else if (calcType == CalculationType.UDI)
+                    {
+                        regulation = Regulations.EFA;
+                    }
+                    else if (calcType == CalculationType.DI)
                     {
                         regulation = Regulations.BREEAM;
                     }
 
                     // The results class is found by name: calcType and regulation are joined with
-                    // "Results", for example Daylight3 with BS8206 gives Daylight3BS8206Results.
+                    // "Results", for example SGA with EN17037 gives SGAEN17037Results.
                     // Renaming an enum member or a results class breaks this lookup at runtime,
                     // not at compile time.
                     Type t = Type.GetType(string.Format("DrasaVan.BusinessLayer.Results.{0}{1}Results", calcType, regulation));

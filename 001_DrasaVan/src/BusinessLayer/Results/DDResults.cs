@@ -34,7 +34,7 @@ namespace DrasaVan.BusinessLayer.Results
 
         public override Regulations Regulation => Regulations.Wtag;
 
-        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DD, Regulation);
+        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DD, Regulations.BRE);
 
         public override int[] LabelRows => new int[] { 1, 1, 1 }; // Ex, Pr, P/E
 

@@ -3,10 +3,9 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.Translations;
 using DrasaVan.DataAccessLayer.Framework;
 
 namespace DrasaVan.BusinessLayer.Results
@@ -20,7 +19,7 @@ namespace DrasaVan.BusinessLayer.Results
             get { return Regulations.BREEAM2011; }
         }
 
-        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ADFBREEAM2, Regulation);
+        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DF, Regulations.BREEAM);
 
         public override string ResultType => "ADF";
 
@@ -349,9 +348,9 @@ namespace DrasaVan.BusinessLayer.Results
             // ADF values are stored as fractions, while RequiredADF and the tolerance are compared
             // as percentages, so the ADF is multiplied by 100 first.
             var coefficient = 100.0;
-            // The tolerance comes from the ADFJudgement BREEAM2018 criterion, not from this
+            // The tolerance comes from the ADF BRE criterion, not from this
             // class's criterion.
-            var passTolerance = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ADFJudgement, Regulations.BREEAM2018).PassTolerance;
+            var passTolerance = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ADF, Regulations.BRE).PassTolerance;
             var reqADF = room.RequiredADF;
             var minDFPassValaue = reqADF - passTolerance;
             calcType = CalculationType.ADFBREEAM2;
@@ -372,7 +371,7 @@ namespace DrasaVan.BusinessLayer.Results
 
             double value;
             bool canPass, canPassWithTol;
-            if (group == GROUPS.GROUP3)
+            if (group == GROUPS.Group3)
             {
                 // GROUP3 shows the proposed scheme and then takes the GROUP2 legend band.
                 group = GROUPS.GROUP2;

@@ -13,14 +13,14 @@ namespace DrasaVan.BusinessLayer.Results
     {
         private AssessmentsCriterion.SDABS_EN17037Criterion criterion;
 
-        public override Helper.Regulations Regulation => Helper.Regulations.BS_EN17037_UK;
+        public override Helper.Regulations Regulation => Helper.Regulations.BS_EN17037;
 
         /// <summary>
         /// Fetched from ProjectDetails on every access, so it reflects the current project's
         /// criteria.
         /// </summary>
         public override AssessmentsCriterion.AssessmentCriterion Criterion =>
-            ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.DF, Helper.Regulations.BS_EN17037_UK);
+            ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.DF, Helper.Regulations.BS_EN17037);
 
         public DFBS_EN17037Results()
         {
@@ -188,7 +188,7 @@ namespace DrasaVan.BusinessLayer.Results
             double RatioTo100 = 100;
             // Uses the ADF tolerance from TALDETEC_2011 criteria, not from this regulation. "passed"
             // relaxes the area target by that tolerance.
-            double PassTolerance = ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.ADF, Helper.Regulations.TALDETEC_2011).PassTolerance;
+            double PassTolerance = ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.ADF, Helper.Regulations.BRE).PassTolerance;
 
             bool passes = results.PassOrFail == 1;
             bool passed = results.PercentOfAreaPr >= results.AreaToComply - PassTolerance;

@@ -13,10 +13,10 @@ namespace DrasaVan.BusinessLayer.Results
     {
         private AssessmentsCriterion.DFEN17037Criterion criterion;
 
-        public override Helper.Regulations Regulation => Helper.Regulations.EN17037_UK;
+        public override Helper.Regulations Regulation => Helper.Regulations.EN17037;
 
         public override AssessmentsCriterion.AssessmentCriterion Criterion =>
-            ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.DF, Helper.Regulations.EN17037_UK);
+            ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.DF, Helper.Regulations.EN17037);
 
         public DFEN17037Results()
         {
@@ -214,7 +214,7 @@ namespace DrasaVan.BusinessLayer.Results
             if (results.LitAreaPr <= 0.0) return SolidColour.Transparent;
 
             double RatioTo100 = 100;
-            double PassTolerance = ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.ADF, Helper.Regulations.TALDETEC_2011).PassTolerance;
+            double PassTolerance = ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.ADF, Helper.Regulations.BRE).PassTolerance;
 
             bool passes = results.PassOrFail == 1;
             // Both thresholds are relaxed by the TALDETEC_2011 ADF tolerance, even for rooflit rooms,

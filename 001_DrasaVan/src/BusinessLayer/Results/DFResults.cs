@@ -49,8 +49,8 @@ namespace DrasaVan.BusinessLayer.Results
             else
                 resPr = GetResults(room) as DFResultDetails;
 
-            string txtEx = GetResultToShow(resPr, GROUPS.Existing);
-            string txtPr = GetResultToShow(resPr, GROUPS.Proposed);
+            string txtEx = GetResultToShow(resPr, GROUPS.EXISTING);
+            string txtPr = GetResultToShow(resPr, GROUPS.PROPOSED);
             bool formatTextRed = false;
             string nl = TextDal.NewLine;
 

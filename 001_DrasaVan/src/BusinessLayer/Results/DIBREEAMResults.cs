@@ -4,8 +4,6 @@ using DrasaVan.DataAccessLayer.Framework;
 using BridaNex;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
-using BridaNex.Extensions;
-using DrasaVan.BusinessLayer.CalculationResultsDetails;
 
 namespace DrasaVan.BusinessLayer.Results
 {
@@ -16,6 +14,8 @@ namespace DrasaVan.BusinessLayer.Results
     class DIBREEAMResults : CalculationResults
     {
         DIBREEAMCriterion criterion;
+        /// <summary>Legend mode numbers of the DI legend; they index the units and ranges lists.</summary>
+        static class LegendMode { public const int Band = 0, Gradient = 1, LumenAUF = 2, LumenMLI = 3; }
         /// <summary>
         /// Two label rows, matching the required-lux and WLP lines.
         /// </summary>
@@ -25,7 +25,7 @@ namespace DrasaVan.BusinessLayer.Results
         {
             get
             {
-                return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.DIBREEAM, Helper.Regulations.BREEAM);
+                return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.DI, Helper.Regulations.BREEAM);
             }
         }
 
@@ -120,7 +120,7 @@ namespace DrasaVan.BusinessLayer.Results
             {
                 // Layout of this array: 0 required lux, 1 WLP required lux, 2 target hours per
                 // year, 3 calculation area.
-                double[] data = room.ClimateCalcFactors[Helper.Regulations.BREEAM][Helper.CalculationType.DIBREEAM].Result;
+                double[] data = room.ClimateCalcFactors[Helper.Regulations.BREEAM][Helper.CalculationType.DI].Result;
                 ad.RoomArea = room.Face.Area;
                 ad.CalculationArea = data[3];
                 ad.ReqLuxBREEAM = data[0];
@@ -166,7 +166,7 @@ namespace DrasaVan.BusinessLayer.Results
                 // than -1.
                 ad.PassOrFail = ad.AchievedCredit == 0 ? 0 : 1;
 
-                ad.WrapCalcInfo(room, Helper.CalculationType.DIBREEAM);
+                ad.WrapCalcInfo(room, Helper.CalculationType.DI_BREEAM);
             }
             catch (Exception e)
             {

@@ -20,7 +20,7 @@ namespace DrasaVan.BusinessLayer.Results
     class PointInTimeResults : CalculationResults
     {
         public override Regulations Regulation => Regulations.Undefined;
-        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTime, Regulations.Undefined);
+        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTime, Regulations.BREEAM);
         public override int[] LabelRows
         {
             get

@@ -2,7 +2,7 @@ using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using Color = System.Drawing.Color;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 
@@ -59,7 +59,7 @@ namespace DrasaVan.BusinessLayer.Results
             get { return Regulations.BREEAM2018; }
         }
 
-        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ROLBRE, Regulation);
+        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ROL, Regulations.BRE);
 
         public override int[] LabelRows
         {

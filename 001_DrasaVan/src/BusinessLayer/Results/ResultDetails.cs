@@ -1,4 +1,5 @@
 using BridaNex;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer.Framework;
 
 namespace DrasaVan.BusinessLayer.Results

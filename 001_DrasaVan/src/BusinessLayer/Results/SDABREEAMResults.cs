@@ -44,7 +44,7 @@ namespace DrasaVan.BusinessLayer.Results
         private SDAEN17037Criterion criterion;
 
         public override Regulations Regulation => Regulations.Undefined;
-        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.Undefined);
+        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.EN17037);
         public override int[] LabelRows
         {
             get
@@ -135,7 +135,7 @@ namespace DrasaVan.BusinessLayer.Results
             {
                 // Target slots: 0 target lux, 1 minimum lux, 2 hours per year, 3 level, 4
                 // calculation area.
-                double[] targets = room.ClimateCalcFactors[Regulations.Undefined][calcType].Result;
+                double[] targets = room.ClimateCalcFactors[Regulations.BREEAM][calcType].Result;
 
                 data.RoomArea = room.Face.Area;
                 data.CalculationArea = targets[4];
@@ -152,8 +152,8 @@ namespace DrasaVan.BusinessLayer.Results
                 data.TargetMinLux = targets[1];
                 data.HrPerYr = targets[2];
                 data.Level = targets[3];
-                data.AvgLux = room.DaylightAutonomyResults[(int)LitRecord.AverageIlluminanceHourly300_18];
-                data.OccupiedHours = room.DaylightAutonomyResults[(int)LitRecord.HoursOccupied_19];
+                data.AvgLux = room.DaylightAutonomyResults[(int)Helper.Results.BREEAM_Median_lux];
+                data.OccupiedHours = room.DaylightAutonomyResults[(int)Helper.Results.BREEAM_Total_annual_hours];
 
                 // A negative level is raised to 0 before the criterion lookup.
                 if (data.Level < 0)
@@ -182,7 +182,7 @@ namespace DrasaVan.BusinessLayer.Results
                 data.WrapCalcInfo(room, calcType);
 
                 if (Helper.CompareVer(data.Version, "6.0.0.8") >= 0)
-                    data.MedianLux = room.DaylightAutonomyResults[(int)LitRecord.AverageIlluminanceHourly300_18];
+                    data.MedianLux = room.DaylightAutonomyResults[(int)Helper.Results.BREEAM_Median_lux];
                 else
                     data.MedianLux = -1;
             }
@@ -211,7 +211,7 @@ namespace DrasaVan.BusinessLayer.Results
                 return SolidColour.Transparent;
 
             // Colouring always uses proposed values, whatever group is passed in.
-            group = GROUPS.Proposed; //Group Proposed (needed to evaluate proposed values)
+            group = GROUPS.PROPOSED; //Group Proposed (needed to evaluate proposed values)
 
             SDAResultDetails res = GetResults(room) as SDAResultDetails;
             if (res == null || res.PassOrFail < 0)

@@ -21,7 +21,7 @@ namespace DrasaVan.BusinessLayer.Results
         {
             get
             {
-                return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SDAES, Helper.Regulations.BS_EN17037);
+                return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SDA, Helper.Regulations.BS_EN17037);
             }
         }
 
@@ -85,7 +85,7 @@ namespace DrasaVan.BusinessLayer.Results
             SDABS_EN17037ResultsDetails ad = new SDABS_EN17037ResultsDetails();
             try
             {
-                double[] data = room.ClimateCalcFactors[Helper.Regulations.BS_EN17037][Helper.CalculationType.SDAES].Result;
+                double[] data = room.ClimateCalcFactors[Helper.Regulations.BS_EN17037][Helper.CalculationType.SDA].Result;
                 ad.RoomArea = room.Face.Area;
                 // Data layout: 0 target lux, 1 target hours per year, 2 calculation area.
                 ad.CalculationArea = data[2];
@@ -153,11 +153,11 @@ namespace DrasaVan.BusinessLayer.Results
 
             // A failing room is coloured by legend value only in gradient mode or in a band legend
             // with more than two entries; otherwise pass or fail colours are used.
-            if (!pass && ((legendMode == Helper.LegendMode.BAND && calcTypeLegendInfo != null && calcTypeLegendInfo.Values.Count > 2) || legendMode == Helper.LegendMode.GRADIENT))
+            if (!pass && ((legendMode == Helper.LegendMode.Band && calcTypeLegendInfo != null && calcTypeLegendInfo.Values.Count > 2) || legendMode == Helper.LegendMode.Gradient))
             {
                 double value = ds.MedianLux;
                 double multy = 100;
-                if (calcTypeLegendInfo != null && calcTypeLegendInfo.Values.HasElement() && calcTypeLegendInfo.Values[0].Mode == Helper.LegendMode.BAND)
+                if (calcTypeLegendInfo != null && calcTypeLegendInfo.Values.HasElement() && calcTypeLegendInfo.Values[0].Mode == (int)Helper.LegendMode.Band)
                 {
                     // A band legend is keyed by area percent, so a ratio of 0.42 becomes 42;
                     // gradient mode uses the median lux instead.

@@ -21,7 +21,7 @@ namespace DrasaVan.BusinessLayer.Results
         {
             get
             {
-                return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SDAES, Helper.Regulations.EFA);
+                return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SDA, Helper.Regulations.EFA);
             }
         }
 
@@ -41,7 +41,7 @@ namespace DrasaVan.BusinessLayer.Results
             SDAEFAResultDetails ad = new SDAEFAResultDetails();
             try
             {
-                double[] data = room.ClimateCalcFactors[Helper.Regulations.EFA][Helper.CalculationType.SDAES].Result;
+                double[] data = room.ClimateCalcFactors[Helper.Regulations.EFA][Helper.CalculationType.SDA].Result;
                 ad.RoomArea = room.Face.Area;
                 ad.CalculationArea = data[2];
                 // Index 4 of the SDAES lit area holds the EFA area.
@@ -94,13 +94,13 @@ namespace DrasaVan.BusinessLayer.Results
 
             bool pass = ds.PassOrFail == 1;
 
-            if (!pass && ((legendMode == Helper.LegendMode.BAND && calcTypeLegendInfo != null && calcTypeLegendInfo.Values.Count > 2) || legendMode == Helper.LegendMode.GRADIENT))
+            if (!pass && ((legendMode == Helper.LegendMode.Band && calcTypeLegendInfo != null && calcTypeLegendInfo.Values.Count > 2) || legendMode == Helper.LegendMode.Gradient))
             {
                 // Gradient mode colours a failing room by average lux; band mode uses the area
                 // percent times 100.
                 double value = ds.AvgLux;
                 double multy = 100;
-                if (calcTypeLegendInfo != null && calcTypeLegendInfo.Values.HasElement() && calcTypeLegendInfo.Values[0].Mode == Helper.LegendMode.BAND)
+                if (calcTypeLegendInfo != null && calcTypeLegendInfo.Values.HasElement() && calcTypeLegendInfo.Values[0].Mode == (int)Helper.LegendMode.Band)
                 {
                     value = ds.PercentOfAreaPr * multy;
                 }

@@ -16,7 +16,7 @@ namespace DrasaVan.BusinessLayer.Results
 
 		public override Helper.Regulations Regulation => Helper.Regulations.EN17037UK;
 
-		public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.sda300l100p50, Helper.Regulations.EN17037UK);
+		public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SDA, Helper.Regulations.EN17037);
 
 		/// <summary>
 		/// Label row counts per group; only the proposed row carries lines here (area and
@@ -94,7 +94,7 @@ namespace DrasaVan.BusinessLayer.Results
 			SDAEN17037ResultDetails rd = new SDAEN17037ResultDetails();
 			try
 			{
-				double[] cc = r.ClimateCalcFactors[Helper.Regulations.EN17037UK][Helper.CalculationType.sda300l100p50].Result;
+				double[] cc = r.ClimateCalcFactors[Helper.Regulations.EN17037][Helper.CalculationType.SDA].Result;
 				rd.RoomArea = r.Face.Area;
 				// Percentages use the calculation area from the climate factors, not the room face
 				// area.

@@ -1,8 +1,7 @@
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.Translations;
 using DrasaVan.DataAccessLayer.Framework;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 
 namespace DrasaVan.BusinessLayer.Results

@@ -17,7 +17,7 @@ namespace DrasaVan.BusinessLayer.Results
 
         public override Helper.Regulations Regulation => Helper.Regulations.SDALEED;
 
-        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SDALEED, Helper.Regulations.SDALEED);
+        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SDA, Helper.Regulations.LEED);
 
         public override int[] LabelRows => new int[3] { 0, 1, 0 };
 
@@ -36,7 +36,7 @@ namespace DrasaVan.BusinessLayer.Results
             {
                 // Slot 0 holds the target lux, slot 1 the hours per year and slot 2 the
                 // calculation area, as read below.
-                double[] targetValues = room.ClimateCalcFactors[Helper.Regulations.SDALEED][Helper.CalculationType.SDALEED].Result;
+                double[] targetValues = room.ClimateCalcFactors[Helper.Regulations.LEED][Helper.CalculationType.SDA].Result;
                 resultDetails.RoomArea = room.Face.Area;
                 resultDetails.CalculationArea = targetValues[2];
                 resultDetails.Proposed = room.LitAreas[Helper.CalculationType.SDALEED].Result[3]; // [3]

@@ -23,7 +23,7 @@ namespace DrasaVan.BusinessLayer.Results
 
 		public override Helper.Regulations Regulation => Helper.Regulations.EN17037UK;
 
-		public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.se, Helper.Regulations.EN17037UK);
+		public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SE, Helper.Regulations.EN17037);
 
 		/// <summary>
 		/// One label line for each of existing, proposed and the third group.
@@ -112,7 +112,7 @@ namespace DrasaVan.BusinessLayer.Results
 		{
 			return new LegendInfo
 			{
-				Key = Helper.CalculationType.se,
+				Key = Helper.CalculationType.SE,
 				Values = GetPassFailColors(legendPassFailColors, 1.5, 1.4, 0.0)
 			};
 		}
@@ -178,16 +178,16 @@ namespace DrasaVan.BusinessLayer.Results
 		private ResultDetails GetResults(Room r)
 		{
 			SEResultDetails rd = new SEResultDetails();
-			if (r == null || !r.LitAreas.ContainsKey(Helper.CalculationType.se))
+			if (r == null || !r.LitAreas.ContainsKey(Helper.CalculationType.SE))
 			{
 				return rd;
 			}
-			double[] rs = r.LitAreas[Helper.CalculationType.se].Result;
+			double[] rs = r.LitAreas[Helper.CalculationType.SE].Result;
 			rd.ExistingHours = ((rs[0] < 0.0) ? (-1.0) : Helper.Round(rs[0] / 60.0, 1));
 			rd.ProposedHours = ((rs[1] < 0.0) ? (-1.0) : Helper.Round(rs[1] / 60.0, 1));
 			rd.ExistingRating = GetRating(rd.ExistingHours);
 			rd.ProposedRating = GetRating(rd.ProposedHours);
-			rd.WrapCalcInfo(r, Helper.CalculationType.se);
+			rd.WrapCalcInfo(r, Helper.CalculationType.SE);
 			return rd;
 		}
 

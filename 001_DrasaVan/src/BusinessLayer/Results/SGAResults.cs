@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using BridaNex;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.Settings;
-using BridaNex.Extensions;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 
 namespace DrasaVan.BusinessLayer.Results
@@ -85,9 +84,9 @@ namespace DrasaVan.BusinessLayer.Results
         {
             get
             {
-                // The criterion is looked up under Regulations.ALL, so every glare regulation
+                // The criterion is looked up under Regulations.EN17037, so every glare regulation
                 // subclass shares it.
-                return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SGA, Helper.Regulations.ALL);
+                return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SGA, Helper.Regulations.EN17037);
             }
         }
 

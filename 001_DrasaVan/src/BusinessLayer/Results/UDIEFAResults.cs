@@ -39,7 +39,7 @@ namespace DrasaVan.BusinessLayer.Results
 
 		public override Helper.Regulations Regulation => Helper.Regulations.ISO17037;
 
-		public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.udi300l100p95, Helper.Regulations.ISO17037);
+		public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.UDI, Helper.Regulations.EFA);
 
 		/// <summary>
 		/// Only the proposed group shows a label line.
@@ -124,7 +124,7 @@ namespace DrasaVan.BusinessLayer.Results
 			UDIEFAResultDetails rd = new UDIEFAResultDetails();
 			try
 			{
-				double[] cc = r.ClimateCalcFactors[Helper.Regulations.ISO17037][Helper.CalculationType.udi300l100p95].Result;
+				double[] cc = r.ClimateCalcFactors[Helper.Regulations.EFA][Helper.CalculationType.UDI].Result;
 				rd.RoomArea = r.Face.Area;
 				// Calculation area is read from factor index 3 here, unlike the sDA results which
 				// use index 4.

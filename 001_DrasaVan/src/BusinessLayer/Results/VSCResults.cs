@@ -27,7 +27,7 @@ namespace DrasaVan.BusinessLayer.Results
         private VSCBRECriterion criterion;
 
         public override Helper.Regulations Regulation { get { return Helper.Regulations.TALDETEC209; } }
-        public override AssessmentCriterion Criterion { get { return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.VSC, Helper.Regulations.TALDETEC209); } }
+        public override AssessmentCriterion Criterion { get { return ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.VSC, Helper.Regulations.BRE); } }
         public override int[] LabelRows
         {
             get { return new [] { 1, 1, 1 }; }

@@ -27,7 +27,7 @@ namespace DrasaVan.BusinessLayer.Results
 
         public override Helper.Regulations Regulation => Helper.Regulations.View_EN17037;
 
-        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.View_EN17037, Helper.Regulations.View_EN17037);
+        public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.View, Helper.Regulations.EN17037);
 
         /// <summary>
         /// The label rows used by this result type.

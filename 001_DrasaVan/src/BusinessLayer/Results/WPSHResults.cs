@@ -9,6 +9,7 @@ namespace DrasaVan.BusinessLayer.Results {
     using System.Linq;
 
     using static BridaNex.Helper;
+    using Settings = DrasaVan.BusinessLayer.Settings;
 
     /// <summary>
     /// WPSH Results based on WPSH TALDETEC <see cref="WPSHBRECriterion"/>.
@@ -52,7 +53,7 @@ namespace DrasaVan.BusinessLayer.Results {
         /// <value>
         /// The criterion.
         /// </value>
-        public override DrasaVan.BusinessLayer.AssessmentsCriterion.AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.WPSH, Regulations.TALDETEC);
+        public override DrasaVan.BusinessLayer.AssessmentsCriterion.AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.WPSH, Regulations.BRE);
 
         /// <summary>
         /// Gets the row distribution for results, credits, legends labels and legend values respectively.
@@ -70,8 +71,8 @@ namespace DrasaVan.BusinessLayer.Results {
         /// </value>
         public override System.Collections.Generic.Dictionary<GROUPS, int> FacadeResultIndicesByGroup => new Dictionary<GROUPS, int>
         {
-             { GROUPS.Group1, 3 },
-            {GROUPS.Group2, 4 },
+             { GROUPS.GROUP1, 3 },
+            {GROUPS.GROUP2, 4 },
             {GROUPS.Group3, 5 },
         };
 
@@ -161,7 +162,7 @@ namespace DrasaVan.BusinessLayer.Results {
         {
             // The ratio is read from the slot mapped to Group2, index 4. Slots 0 and 1 hold
             // proposed and existing winter sunlight.
-            var ratio = results[FacadeResultIndicesByGroup[GROUPS.Group2]];
+            var ratio = results[FacadeResultIndicesByGroup[GROUPS.GROUP2]];
 
             var pr = results[0];
             var ex = results[1];
@@ -684,14 +685,14 @@ namespace DrasaVan.BusinessLayer.Results {
                 if (isTolerance && res.Ratio > 1) //show in green when greater than 1
                     return GainSolidColor;
             }
-            else if (group == GROUPS.Group1)
+            else if (group == GROUPS.GROUP1)
             {
                 //existing winter sun
                 result = exResult;
                 isPass = exResult >= this.passTarget;
                 isTolerance = exResult >= tolerancePassResult;
             }
-            else if (group == GROUPS.Group2)
+            else if (group == GROUPS.GROUP2)
             {
                 //proposed winter sun
                 result = prResult;

@@ -1,10 +1,7 @@
 using System;
 using System.Text;
-using DrasaVan.DataAccessLayer.BaseData.ProjectBase;
 using System.IO;
 using BridaNex;
-using SELLARIOServiceObject;
-using DrasaVan.DataAccessLayer.BaseData.Project;
 
 namespace DrasaVan.BusinessLayer.SELLARIOLock
 {

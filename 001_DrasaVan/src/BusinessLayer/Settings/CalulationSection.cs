@@ -210,17 +210,17 @@ namespace DrasaVan.BusinessLayer.Settings
                 return new AcadCalculationSection();
             }
 
-            if (prod == Helper.Product.GH)
+            if (prod == Helper.Product.Grasshopper)
             {
                 return new GHCalculationSection();
             }
 
-            if (prod == Helper.Product.Rvt)
+            if (prod == Helper.Product.Revit)
             {
                 return new RevitCalculationSection();
             }
 
-            if (prod == Helper.Product.SU)
+            if (prod == Helper.Product.Sketchup)
             {
                 return new SketchupCalculationSection();
             }
@@ -305,7 +305,7 @@ namespace DrasaVan.BusinessLayer.Settings
     {
         [ProtoMember(1)] public bool ResultInDuplicateView;
 
-        public override Helper.Product ProductName => Helper.Product.Rvt;
+        public override Helper.Product ProductName => Helper.Product.Revit;
 
         protected override void SetFixedValuesForApp(string currentReportProvider)
         {
@@ -351,7 +351,7 @@ namespace DrasaVan.BusinessLayer.Settings
         [ProtoMember(2)] public double TextHeight = 0.2;
         [ProtoMember(3, IsRequired = true)] public bool AutoExportDAE;//Use DAE file on the current operation
 
-        public override Helper.Product ProductName => Helper.Product.SU;
+        public override Helper.Product ProductName => Helper.Product.Sketchup;
 
         protected override void SetFixedValuesForApp(string currentReportProvider)
         {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ProtoBuf;
 using DrasaVan.BusinessLayer.Settings;
 
@@ -218,12 +218,12 @@ namespace DrasaVan.BusinessLayer.Settings
 		/// legends are kept as they are, apart from the ViewOutMapRatio upgrade below. Returns true
 		/// if anything was added or changed, so the caller knows the settings need saving.
 		/// </summary>
-		public bool DefaultLegends (CalculationType calcType = CalculationType.All)
+		public bool DefaultLegends (CalculationType calcType = CalculationType.ALL)
 		{
 			bool ret = false;
 
 			HashSet<CalculationType> supportedCalcTypes;
-			if (calcType == CalculationType.All) {
+			if (calcType == CalculationType.ALL) {
 				// With All, the set of types comes from the global configuration. Any other value
 				// restricts the work to that single type.
 				supportedCalcTypes = Settings.Instance.ConfigSection.Calculation.SupportedLegendCalcTypes;

@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ProtoBuf;
 using System.Collections.Generic;
 
@@ -19,7 +19,7 @@ namespace DrasaVan.BusinessLayer.Settings
 
         public override Product ProductName
         {
-            get { return Product.GH; }
+            get { return Product.Grasshopper; }
         }
 
         #endregion

@@ -50,7 +50,7 @@ namespace DrasaVan.BusinessLayer.Settings
                 new LayerDetails(Helper.EntityType.Room, "label", Helper.CalculationType.SDA.ToString(), "_SDA_Label"),
                 new LayerDetails(Helper.EntityType.Room, "label", Helper.CalculationType.UDI.ToString(), "_UDI_Label"),
                 new LayerDetails(Helper.EntityType.Room, "label", Helper.CalculationType.ASE.ToString(), "_ASE_Label"),
-                new LayerDetails(Helper.EntityType.Room, "label", Helper.CalculationType.VIEW.ToString(), "_View_Label"),
+                new LayerDetails(Helper.EntityType.Room, "label", Helper.CalculationType.View.ToString(), "_View_Label"),
 
                 new LayerDetails(Helper.EntityType.Room, "contour", Helper.CalculationType.ROL.ToString(), "LossGainLitArea"),
                 new LayerDetails(Helper.EntityType.Room, "contour", Helper.CalculationType.DD.ToString(), "LossGainNoSkyArea"),
@@ -62,13 +62,13 @@ namespace DrasaVan.BusinessLayer.Settings
                 new LayerDetails(Helper.EntityType.Room, "contour", Helper.CalculationType.SDA.ToString(), "SDAArea"),
                 new LayerDetails(Helper.EntityType.Room, "contour", Helper.CalculationType.UDI.ToString(), "UDIArea"),
                 new LayerDetails(Helper.EntityType.Room, "contour", Helper.CalculationType.ASE.ToString(), "ASEArea"),
-                new LayerDetails(Helper.EntityType.Room, "contour", Helper.CalculationType.VIEW.ToString(), "ViewArea"),
+                new LayerDetails(Helper.EntityType.Room, "contour", Helper.CalculationType.View.ToString(), "ViewArea"),
 
                 new LayerDetails(Helper.EntityType.Room, "text", Helper.CalculationType.DF.ToString(), "DFAreaText"),
                 new LayerDetails(Helper.EntityType.Room, "text", Helper.CalculationType.SDA.ToString(), "SDAAreaText"),
                 new LayerDetails(Helper.EntityType.Room, "text", Helper.CalculationType.UDI.ToString(), "UDIAreaText"),
                 new LayerDetails(Helper.EntityType.Room, "text", Helper.CalculationType.ASE.ToString(), "ASEAreaText"),
-                new LayerDetails(Helper.EntityType.Room, "text", Helper.CalculationType.VIEW.ToString(), "ViewAreaText"),
+                new LayerDetails(Helper.EntityType.Room, "text", Helper.CalculationType.View.ToString(), "ViewAreaText"),
 
                 new LayerDetails(Helper.EntityType.Room, "solid", "", "Room Solids"),
                 #region window

@@ -573,6 +573,9 @@ namespace DrasaVan.BusinessLayer.Settings
     [ProtoContract]
     public class LegendInfo
     {
+        /// <summary>Indices of the fail, near-pass and pass entries of a pass/fail legend.</summary>
+        public const int DEFAULT_FAIL_INDEX = 0, DEFAULT_TOLERANCE_INDEX = 1, DEFAULT_PASS_INDEX = 2;
+
         #region Instance Fields / Properties
 
         [ProtoMember(1)] public CalculationType Key;

@@ -1,4 +1,3 @@
-using MathNet.Iridium.Core;
 using System;
 using System.Linq;
 using System.Collections.Generic;
@@ -361,7 +360,7 @@ namespace DrasaVan.BusinessLayer.Settings
                 if (dateTag != null) dateTag.Value = string.Empty;
 
                 var titleTag = ProjectDetailTags.Where(t => t.Key.Equals("project name", StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
-                EntityBll entityBll = new EntityBll(readOnly: true);
+                EntityBll entityBll = new EntityBll(true);
                 if (titleTag != null) titleTag.Value = entityBll.ModelName;
                 update = true;
             }
@@ -386,7 +385,7 @@ namespace DrasaVan.BusinessLayer.Settings
             {
                 try
                 {
-                    EntityBll entityBll = new EntityBll(readOnly: true);
+                    EntityBll entityBll = new EntityBll(true);
                     var rolPassValues = entityBll.GetParameterMap(ParameterMapName.RolPassValues);
                     foreach (var rolpass in rolPassValues)
                     {
@@ -451,15 +450,15 @@ namespace DrasaVan.BusinessLayer.Settings
                 }
             }
 
-            // Older files stored the ALDifferent criterion under Ornament. It is moved to
-            // AllOrnament, the only regulation kept for ALDifferent below, and the move forces a
+            // Older files stored the PartO criterion under Ornament. It is moved to
+            // PartO, the only regulation kept for PartO below, and the move forces a
             // save.
-            if (AssessmentCriteria.ContainsKey(CalculationType.ALDifferent)
-                && AssessmentCriteria[CalculationType.ALDifferent].ContainsKey(Regulations.Ornament))
+            if (AssessmentCriteria.ContainsKey(CalculationType.PartO)
+                && AssessmentCriteria[CalculationType.PartO].ContainsKey(Regulations.Ornament))
             {
                 update = true;
-                AssessmentCriteria[CalculationType.ALDifferent][Regulations.AllOrnament] = AssessmentCriteria[CalculationType.ALDifferent][Regulations.Ornament];
-                AssessmentCriteria[CalculationType.ALDifferent].Remove(Regulations.Ornament);
+                AssessmentCriteria[CalculationType.PartO][Regulations.PartO] = AssessmentCriteria[CalculationType.PartO][Regulations.Ornament];
+                AssessmentCriteria[CalculationType.PartO].Remove(Regulations.Ornament);
             }
 
             // DaylightViewBalCon values are copied onto PointInTime, but the old key is kept and
@@ -491,7 +490,7 @@ namespace DrasaVan.BusinessLayer.Settings
             // case a fresh default replaces them.
             foreach (CalculationType calcType in calcTypesForCriteria)
             {
-                if (calcType != CalculationType.NONE)
+                if (calcType != CalculationType.None)
                 {
                     var regulCriteria = new Dictionary<Regulations, AssessmentCriterion>();
                     foreach (Regulations regulation in RegulationsForCriteria)
@@ -525,15 +524,15 @@ namespace DrasaVan.BusinessLayer.Settings
                                 continue;
                         }
 
-                        // AL with Ornament has no regular assessment criteria
-                        if (calcType == CalculationType.ALDifferent && regulation != Regulations.AllOrnament)
+                        // Part O has no regular assessment criteria: one criterion, kept under Regulations.PartO
+                        if (calcType == CalculationType.PartO && regulation != Regulations.PartO)
                             continue;
 
                         // The criterion class is found by name: "<CalcType><Regulation>Criterion",
-                        // or "ALDifferentCriterion" with no regulation part. Renaming an enum
+                        // or "PartOCriterion" with no regulation part. Renaming an enum
                         // member or a criterion class silently stops defaults for that pair,
                         // because a null type is skipped.
-                        var padding = calcType == CalculationType.ALDifferent ? "" : regulation.ToString();
+                        var padding = calcType == CalculationType.PartO ? "" : regulation.ToString();
                         var type = Type.GetType(string.Format("DrasaVan.BusinessLayer.AssessmentsCriterion.{0}{1}Criterion", calcType, padding));
                         if (type == null)
                         {
@@ -675,7 +674,7 @@ namespace DrasaVan.BusinessLayer.Settings
             get  {
                 var filePath = string.Empty;
 
-                EntityBll entityBll = new EntityBll(readOnly: true);
+                EntityBll entityBll = new EntityBll(true);
 
                 if (!string.IsNullOrWhiteSpace(entityBll.DocumentFilePath))
                 {
@@ -837,7 +836,7 @@ namespace DrasaVan.BusinessLayer.Settings
         public static ProjectDetails GetInstance()
         {
             Helper.Product product = Helper.GetProductName();
-            if (product == Helper.Product.AutoCAD)
+            if (product == Helper.Product.Acad)
             {
                 return new AcadProjectDetails();
             }
@@ -845,7 +844,7 @@ namespace DrasaVan.BusinessLayer.Settings
             {
                 return new RevitProjectDetails();
             }
-            else if (product == Helper.Product.SketchUp || product == Helper.Product.SketchUp21)
+            else if (product == Helper.Product.Sketchup || product == Helper.Product.SketchUp21)
             {
                 return new SketchupProjectDetails();
             }

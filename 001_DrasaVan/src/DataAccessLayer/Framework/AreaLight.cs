@@ -2,7 +2,7 @@ using System;
 using ProtoBuf;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using DrasaVan.BusinessLayer.DiagramType.SkyIlluminance;
+using static DrasaVan.BusinessLayer.DiagramType.SkyIlluminance;
 
 namespace DrasaVan.DataAccessLayer.Framework
 {

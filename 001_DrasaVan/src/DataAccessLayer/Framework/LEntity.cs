@@ -9,6 +9,15 @@ namespace DrasaVan.DataAccessLayer.Framework
     [ProtoInclude(130, typeof(DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure.AccelarateIntersect))]
     public class LEntity
     {
+        /// <summary>
+        /// Kinds of entity by their EntityType code: Invalid is skipped by tracing, WindowWall is
+        /// a window frame, and VirtualSurface and above are openings (window glass).
+        /// </summary>
+        public enum ECategory { Grid = -9, Invalid = -7, WindowWall = -4, VirtualSurface = -1 }
+
+        /// <summary>EntityType codes of imported geometry.</summary>
+        public enum EntityClass { EC_SKYPATCH = -12, EC_EXTERN = -2, EC_WINDOW = -1 }
+
         [ProtoMember(3)]
         public LBBox BoundingBox;
         [ProtoMember(4)]

@@ -1,5 +1,4 @@
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.DataAccessLayer.Model;
 using BridaNex;
 using ProtoBuf;
 using System;
@@ -7,7 +6,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.Serialization;
-using DrasaVan.Helpers.Extension;
 using static BridaNex.Helper;
 
 namespace DrasaVan.DataAccessLayer.Framework
@@ -690,7 +688,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         /// </summary>
         public static int[] GetContourArrayIndex(CalculationType calcType, GROUPS group)
         {
-            var colorOffset = group == GROUPS.Existing ? 0 : 1;
+            var colorOffset = group == GROUPS.EXISTING ? 0 : 1;
 
             //Sunpath Diagrams aren't shown
             var rValue = new int[] {colorOffset, colorOffset, 4, 0, colorOffset};
@@ -722,7 +720,7 @@ namespace DrasaVan.DataAccessLayer.Framework
                 case CalculationType.RetailStore:
                     rValue[1] = colorOffset + 14;
                     break;
-                case CalculationType.DaylightAutonomy:
+                case CalculationType.DAYLIGHT_AUTONOMY:
                     rValue[1] = colorOffset + 12;
                     break;
                 case CalculationType.DALux:

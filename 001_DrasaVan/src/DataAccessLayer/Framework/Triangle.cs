@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using DrasaVan.DataAccessLayer.Collections;
 using BridaNex;
 
 namespace DrasaVan.DataAccessLayer.Framework
@@ -59,7 +58,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         {
             EntityType = EntityTypes.lEntityTriangle;
         }
-        public LightTriangle(int p0, int p1, int p2, LightMesh Mesh, int materialIndx)
+        public LightTriangle(int p0, int p1, int p2, LightMesh Mesh, int materialIndx = 0)
         {
             p0index = p0;
             p1index = p1;
@@ -464,7 +463,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         LightTriangleUV()
         {
         }
-        public LightTriangleUV(int p0, int p1, int p2, int uv0, int uv1, int uv2, LightMesh Mesh, int materialIndex)
+        public LightTriangleUV(int p0, int p1, int p2, int uv0, int uv1, int uv2, LightMesh Mesh, int materialIndex = 0)
             : base(p0, p1, p2, Mesh, materialIndex)
         {
             uv0index = uv0;

@@ -4,8 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using BridaNex;
-using DrasaVan.DataAccessLayer.Framework.Samples;
-using DrasaVan.BusinessLayer.MaterialManager;
 using ProtoBuf;
 using static BridaNex.Helper;
 

@@ -56,7 +56,7 @@ namespace DrasaVan.DataAccessLayer.Framework.Materials
                 try
                 {
                     if (!string.IsNullOrEmpty(Name) && Name.Equals("diffusetexture", StringComparison.OrdinalIgnoreCase))
-                        return Helper.Material_Types.DIFFUSE;
+                        return Helper.Material_Types.Diffuse;
                     else
                         return (Helper.Material_Types)Enum.Parse(typeof(Helper.Material_Types), Name);
                 }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Xml.Serialization;
 using BridaNex;
-using DrasaVan.DataAccessLayer.Framework.Materials.Surfaces;
 using ProtoBuf;
 
 namespace DrasaVan.DataAccessLayer.Framework.Materials

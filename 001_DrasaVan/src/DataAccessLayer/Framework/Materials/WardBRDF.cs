@@ -3,7 +3,6 @@ using System.Linq;
 using System.Xml.Serialization;
 using MathNet.Numerics;
 using BridaNex;
-using DrasaVan.DataAccessLayer.Framework.Materials.Surfaces;
 using ProtoBuf;
 
 namespace DrasaVan.DataAccessLayer.Framework.Materials

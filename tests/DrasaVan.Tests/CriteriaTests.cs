@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using DrasaVan.BusinessLayer.AssessmentsCriterion;
+using DrasaVan.BusinessLayer.Results;
+using DrasaVan.BusinessLayer.Settings;
+using DrasaVan.DataAccessLayer.Framework;
+using Xunit;
+using static BridaNex.Helper;
+
+namespace DrasaVan.Tests
+{
+    // Assessment criteria as the project settings load them, and the pass/fail the results draw from them.
+    public class CriteriaTests
+    {
+        static readonly ProjectDetails Project;
+
+        static CriteriaTests()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "DrasaVanTests-" + Guid.NewGuid());
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", root);
+            Environment.SetEnvironmentVariable("ProgramData", root);
+            // ProjectDetails.Load reads its file through the host's data layer; the criteria step it runs is the same.
+            Project = new AcadProjectDetails();
+            ProjectDetails.Instance = Project;
+            typeof(ProjectDetails).GetMethod("LoadAssessmentCriteria", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Project, null);
+        }
+
+        static T Crit<T>(CalculationType c, Regulations r) where T : AssessmentCriterion => Assert.IsType<T>(Project.GetAssessmentCriteria(c, r));
+
+        static Room NewRoom(string type = "Bedroom", string property = "Residential", string desc = null, string building = "B1", double size = 4)
+        {
+            var room = new Room { RoomType = type, PropertyType = property, Description = desc, BuildingName = building, DaylightAutonomyResults = new double[20] };
+            room.Face = new Face(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(size, 0, 0), new Point3D(size, size, 0), new Point3D(0, size, 0) });
+            room.Face.CalculateArea();
+            foreach (Regulations r in new[] { Regulations.BREEAM, Regulations.EN17037, Regulations.LEED, Regulations.EFA }) // as the data layer lays them
+                room.ClimateCalcFactors[r] = new Dictionary<CalculationType, DoubleArrayWrapper>();
+            return room;
+        }
+
+        static Window Win(double ex, double pr) => new Window { SkyComponents = new[] { ex, pr, -1, -1, -1, -1, -1, -1 } };
+
+        [Fact]
+        public void DefaultsAreMadeForEachCriterionClassUnderItsPair()
+        {
+            // With no host loaded the AutoCAD flavour of the settings is used.
+            Assert.IsType<AcadProjectDetails>(ProjectDetails.GetInstance());
+            Assert.IsType<AcadCalculationSection>(Settings.Instance.ConfigSection.Calculation);
+            Assert.Equal(27, Crit<VSCBRECriterion>(CalculationType.VSC, Regulations.BRE).PassTarget);
+            Crit<DIBREEAMCriterion>(CalculationType.DI, Regulations.BREEAM);
+            Crit<SDAEN17037Criterion>(CalculationType.SDA, Regulations.EN17037);
+            Crit<SDALEEDCriterion>(CalculationType.SDA, Regulations.LEED);
+            Crit<SDAEFACriterion>(CalculationType.SDA, Regulations.EFA);
+            Crit<ASELEEDCriterion>(CalculationType.ASE, Regulations.LEED);
+            Assert.Equal(16, Crit<PartOCriterion>(CalculationType.PartO, Regulations.PartO).Criteria.Count);
+            Assert.Null(Project.GetAssessmentCriteria(CalculationType.PartO, Regulations.BREEAM));
+        }
+
+        [Fact]
+        public void BreVsc_PassesOnTargetOrRatio_AndCountsRoll()
+        {
+            var vsc = CalculationResults.GetInstance(CalculationType.VSC);
+            var wins = new List<ComputableEntity> { Win(30, 28), Win(30, 25), Win(30, 20), Win(-1, 20) };
+            Assert.Equal(new[] { 1, 1, 0, -1 }, wins.Select(w => vsc.GetResults(w).PassOrFail));
+            Assert.Equal("NO", vsc.GetResults(wins[2]).YesOrNoText);
+            Assert.Equal(2, vsc.GetResultCounts(wins, 1, false));
+            // Self test: the proposed value alone against 27.
+            Assert.Equal(1, vsc.GetResultCounts(wins, 1, true));
+        }
+
+        [Fact]
+        public void Breeam_DailyIlluminanceRowAndCredit()
+        {
+            var di = Crit<DIBREEAMCriterion>(CalculationType.DI, Regulations.BREEAM);
+            var rows = new ClimateCriterion { PropertyType = "healthcare", SpaceType = "Staff Area" };
+            rows.IsSelected = true; Assert.Equal(2000, di.GetCriterion(rows).TargetHours);
+            rows.IsSelected = false; rows.TargetHours = 2650; Assert.Equal(2, di.GetCriterion(rows).CreditForAreaToComply);
+            Assert.Equal(DIBREEAMCriterion.DefaultPropertyType, di.GetCriterion(new ClimateCriterion { PropertyType = "Unknown", SpaceType = "x", IsSelected = true }).PropertyType);
+
+            var room = NewRoom("Kitchen");
+            di.SetRoomCriterion(room);
+            room.DaylightAutonomyResults[0] = 3500; room.DaylightAutonomyResults[2] = 3500;
+            var res = CalculationResults.GetInstance(CalculationType.DI, Regulations.BREEAM);
+            Assert.Equal(1, res.GetResults(room).PassOrFail);
+            room.DaylightAutonomyResults[2] = 3000; // WLP hours short of 3450
+            Assert.Equal(0, res.GetResults(room).PassOrFail);
+        }
+
+        [Fact]
+        public void En17037_LevelsAndUnknownSpace()
+        {
+            var sda = Crit<SDAEN17037Criterion>(CalculationType.SDA, Regulations.EN17037);
+            var level2 = (SDAEN17037Criterion)sda.GetCriterion(new SDAEN17037Criterion { SpaceType = "lit with windows", Level = 2 });
+            Assert.Equal(750, level2.TargetLux);
+            Assert.Equal(500, level2.TargetLuxMin);
+            Assert.Equal(300, sda.GetCriterion(new SDAEN17037Criterion { SpaceType = "Lit With Windows", IsSelected = true, Level = 2 }).TargetLux);
+            Assert.Throws<Exception>(() => sda.GetCriterion(new SDAEN17037Criterion { SpaceType = "Cellar", Level = 0 }));
+
+            var room = NewRoom();
+            sda.SetRoomCriterion(room);
+            Assert.Equal(new[] { 300, 100, 0.5, 0, 16 }, room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SDA].Result);
+        }
+
+        [Fact]
+        public void LeedAse_LitShareAtMostTenPercentPasses()
+        {
+            var ase = CalculationResults.GetInstance(CalculationType.ASE, Regulations.LEED);
+            var room = NewRoom(size: 10);
+            Crit<ASELEEDCriterion>(CalculationType.ASE, Regulations.LEED).SetRoomCriterion(room);
+            room.LitAreas[CalculationType.ASE] = new DoubleArrayWrapper(new double[] { 20, 10 });
+            Assert.Equal(1, ase.GetResults(room).PassOrFail);
+            room.LitAreas[CalculationType.ASE] = new DoubleArrayWrapper(new double[] { 5, 11 });
+            Assert.Equal(0, ase.GetResults(room).PassOrFail);
+            room.LitAreas[CalculationType.ASE] = new DoubleArrayWrapper(new double[] { 5, -1 });
+            Assert.Equal(-1, ase.GetResults(room).PassOrFail);
+        }
+
+        [Fact]
+        public void EfaSda_HalfTheAreaPasses()
+        {
+            var efa = CalculationResults.GetInstance(CalculationType.SDA, Regulations.EFA);
+            var room = NewRoom();
+            Crit<SDAEFACriterion>(CalculationType.SDA, Regulations.EFA).SetRoomCriterion(room);
+            room.LitAreas[CalculationType.SDAES] = new DoubleArrayWrapper(new double[] { 0, 0, 0, 0, 8, 0 });
+            Assert.Equal(1, efa.GetResults(room).PassOrFail);
+            room.LitAreas[CalculationType.SDAES].Result[4] = 7.9;
+            Assert.Equal(0, efa.GetResults(room).PassOrFail);
+        }
+
+        [Fact]
+        public void PartO_UnitsGroupByFlatElseByBuilding()
+        {
+            var partO = Crit<PartOCriterion>(CalculationType.PartO, Regulations.PartO);
+            Assert.Equal(11, partO.Criteria.Single(c => c.FacadeOrientation == "South" && c.RiskLocation == "High" && !c.WithCrossVentilation).TargetPercentMaxAreaOfGlazing);
+
+            partO.LoadDefaultUnitInfo(new List<Room> { NewRoom(desc: "Flat 1"), NewRoom(desc: "flat 1", size: 3), NewRoom(desc: "Flat 2") });
+            Assert.Equal(new[] { "Flat 1:25", "Flat 2:16" }, partO.UnitInfo.Select(u => u.UnitName + ":" + u.UnitArea));
+            partO.LoadDefaultUnitInfo(new List<Room> { NewRoom(desc: "Flat 1"), NewRoom(building: "B2") });
+            Assert.Equal(new[] { "B1", "B2" }, partO.UnitInfo.Select(u => u.UnitName));
+        }
+    }
+}

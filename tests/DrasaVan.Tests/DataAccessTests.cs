@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Reflection.Emit;
+using DrasaVan.DataAccessLayer;
+using DrasaVan.DataAccessLayer.Framework;
+using DrasaVan.DataAccessLayer.Framework.Materials;
+using SerializationHelper;
+using Xunit;
+
+namespace DrasaVan.Tests
+{
+    public class DataAccessTests
+    {
+        [Fact]
+        public void FacadeMesh_SurvivesTheMshFileFormat()
+        {
+            var m = new Mesh { Name = "F1", SurfaceArea = 4, SubFaceIdExist = true, QuadLength = 2, Id = new ID("2A") };
+            m.Vertices.Add(new Vertex(new Point3D(0, 0, 0), new LightVector(0, 0, 1)) { Results = new[] { 0.5 } });
+            m.Quads.Add(new Quad(new[] { 0 }) { Results = new[] { 7.0 } });
+            var back = ProtoBufHelper.DeSerialize<List<Mesh>>(ProtoBufHelper.Serialize(new List<Mesh> { m }))[0];
+            Assert.Equal("F1", back.Name);
+            Assert.Equal("2A", back.Id.HandleId);
+            Assert.True(back.SubFaceIdExist);
+            Assert.Equal(0.5, back.Vertices[0].Results[0]);
+            Assert.Equal(1, back.Vertices[0].Normal.Z);
+            Assert.Equal(7.0, back.Quads[0].Results[0]);
+        }
+
+        [Fact]
+        public void MaterialStrings_ParseBackToTheirMaterials()
+        {
+            int i = 0;
+            var metal = MaterialHelper.Parse(new Metal(new LightVector(0.5), 0.1, 0.2).ToString().Split(' '), ref i);
+            Assert.IsType<Metal>(metal);
+            Assert.Equal(0.5, metal.Reflectivity.X, 6);
+            i = 0;
+            var p = MaterialHelper.ParseParams(new Dielectric(new LightVector(0.9), LightVector.One, 1.5, 0).ToString(), ref i);
+            Assert.Equal(1.5, p.RefractiveIndex, 6);
+            var glass = MaterialHelper.CreateMaterial(new MaterialParameters { Name = "GLASS", Transmittance = new LightVector(0.8) });
+            Assert.IsType<ThinGlass>(glass);
+            Assert.Throws<ArgumentException>(() => { int j = 0; MaterialHelper.Parse(new[] { "Unknown" }, ref j); });
+        }
+
+        [Fact]
+        public void DataLayerFactory_FindsTheHostDataAccessClasses()
+        {
+            // A stand-in BrameRoDataAccess assembly declaring the names the AutoCAD DAL declares,
+            // used where the real one is not beside the tests.
+            var asm = AppDomain.CurrentDomain.DefineDynamicAssembly(new AssemblyName("BrameRoDataAccess"), AssemblyBuilderAccess.Run);
+            var mod = asm.DefineDynamicModule("BrameRoDataAccess");
+            foreach (var name in new[] { "AcadRoomDal", "AcadTaskManager" })
+                mod.DefineType("BrameRo.DataAccessLayer." + name, TypeAttributes.Public).CreateType();
+            ResolveEventHandler resolve = (s, e) => e.Name.StartsWith("BrameRoDataAccess") ? asm : null;
+            AppDomain.CurrentDomain.AssemblyResolve += resolve;
+            try
+            {
+                Assert.Equal("Acad", DataLayerFactory.ProviderName);
+                Assert.Equal("BrameRo.DataAccessLayer.AcadTaskManager", DataLayerFactory.CreateDalInstance("TaskManager").GetType().FullName);
+                // Found, whether the stand-in type or the real AcadRoomDal (whose constructor needs an open drawing).
+                object room;
+                try { room = DataLayerFactory.CreateDalInstance("Room"); }
+                catch (TargetInvocationException e) { room = e.InnerException; }
+                Assert.NotNull(room);
+                Assert.Null(DataLayerFactory.CreateDalInstance("Nothing"));
+            }
+            finally { AppDomain.CurrentDomain.AssemblyResolve -= resolve; }
+        }
+    }
+}

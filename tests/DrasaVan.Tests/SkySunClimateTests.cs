@@ -1,0 +1,114 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using BridaNex;
+using DrasaVan.BusinessLayer;
+using DrasaVan.BusinessLayer.CBDM;
+using DrasaVan.BusinessLayer.DiagramType;
+using DrasaVan.DataAccessLayer.Framework;
+using Xunit;
+using static BridaNex.Helper;
+
+namespace DrasaVan.Tests
+{
+    public class SkySunClimateTests
+    {
+        [Fact]
+        public void SkyDiagrams_OvercastLawAndSkyComponents()
+        {
+            var horizontal = SkyIlluminanceFactory.CreateByDiagramType(Diagram_Type.HORIZONTAL_OVERCAST, 91, 91);
+            // CIE overcast: the zenith is three times as bright as the horizon.
+            Assert.Equal(3, horizontal.CalcLuminance(0, Math.PI / 2) / horizontal.CalcLuminance(0, 0), 6);
+            // The unobstructed half sky above a horizontal plane carries the full factor.
+            Assert.Equal(50, horizontal.CalcSkyComponent(Math.PI / 2, -Math.PI / 2, Math.PI / 2, 0), 2);
+
+            var vertical = SkyIlluminanceFactory.CreateByDiagramType(Diagram_Type.VERTICAL_OVERCAST, 91, 91);
+            Assert.Equal(39.62, vertical.CalcSkyComponent(Math.PI / 2, -Math.PI / 2, Math.PI / 2, 0), 1);
+            // An obstruction at 25 degrees leaves about 27 % vertical sky component.
+            Assert.InRange(vertical.CalcSkyComponent(Math.PI / 2, -Math.PI / 2, Math.PI / 2, 25.0.ToRadian()), 26, 28.5);
+
+            var oblique = SkyIlluminanceFactory.CreateByDiagramType(Diagram_Type.OBLIQUE_OVERCAST, 91, 91);
+            Assert.Equal(3, oblique.CalcLuminance(0, Math.PI / 2) / oblique.CalcLuminance(0, 0), 6);
+        }
+
+        [Fact]
+        public void SunPosition_NoonAltitudeSymmetryAndNight()
+        {
+            var sun = new SunLocation("London", 0, 51.5, 0);
+            // Midsummer solar noon: 90 - 51.5 + 23.45 degrees.
+            sun.CalcSolarPositionAndIrradiance(0, 51.5, 0, new DateTime(2021, 6, 21, 12, 1, 27), SkyType.Clear);
+            Assert.Equal(61.95, sun.SolarAltitude.ToDegree(), 0.05);
+            Assert.Equal(Math.Sin(sun.SolarAltitude), sun.SolarPosition.Z, 6);
+            Assert.True(sun.SunNormalIrradiance > 500);
+
+            sun.CalcSolarPositionAndIrradiance(0, 51.5, 0, new DateTime(2021, 6, 21, 10, 1, 27), SkyType.Clear);
+            double morningAlt = sun.SolarAltitude, morningAz = sun.SolarAzimuth;
+            sun.CalcSolarPositionAndIrradiance(0, 51.5, 0, new DateTime(2021, 6, 21, 14, 1, 27), SkyType.Clear);
+            Assert.Equal(morningAlt, sun.SolarAltitude, 3);
+            Assert.Equal(-morningAz, sun.SolarAzimuth, 3);
+
+            sun.CalcSolarPositionAndIrradiance(0, 51.5, 0, new DateTime(2021, 12, 21, 0, 0, 0), SkyType.Clear);
+            Assert.True(sun.SolarAltitude < 0);
+            Assert.Equal(0.05, sun.SunNormalIrradiance);
+        }
+
+        [Fact]
+        public void EpwImport_HeaderAndHourlyRecords()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "drasavan_test.epw");
+            var lines = new List<string> { "LOCATION,Testville,-,GBR,SRC,037760,51.15,-0.18,1.0,62.0" };
+            for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
+            lines.Add("2021,6,21,13,60,?,15,10,1000,0,1300,1400,350,700,500,150,75000,50000,18000,9000,1,2");
+            lines.Add("2021,6,21,24,60,?,15,10,1000,0,0,0,300,0,0,0,0,0,0,0,1,2");
+            File.WriteAllLines(path, lines);
+
+            var data = new EpwImporter().Import(path);
+            Assert.Equal("Testville", data.LocationInfo.Location);
+            Assert.Equal(51.15, data.LocationInfo.Latitude);
+            Assert.Equal(-0.18, data.LocationInfo.Longitude);
+            Assert.Equal(1.0, data.LocationInfo.Timezone);
+            Assert.Equal(2, data.Records.Count);
+            // Hour 13 of the file is 12:00; minute 60 becomes 0; hour 24 is 23:00.
+            Assert.Equal(new DateTime(2021, 6, 21, 12, 0, 0), data.Records[0].Time);
+            Assert.Equal(new DateTime(2021, 6, 21, 23, 0, 0), data.Records[1].Time);
+            Assert.Equal(500, data.Records[0].DirectNormalRadiation);
+            Assert.Equal(18000, data.Records[0].DiffuseHorizontalIlluminance);
+            Assert.Empty(new EpwImporter().GetSiteInfo(path).Records);
+        }
+
+        [Fact]
+        public void CbdmPostProcess_SdaLeed_HoursTargetAndLitArea()
+        {
+            var face = new Face(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(2, 0, 0), new Point3D(2, 2, 0), new Point3D(0, 2, 0) });
+            face.CalculateArea();
+            var room = new Room { Face = face, DaylightAutonomyResults = new double[8] };
+            room.AreaGridPoints = new List<GridPoint>
+            {
+                new GridPoint(new LightVector(0.5, 1, 0), new LightVector(0, 0, 1), null) { Area = 2 },
+                new GridPoint(new LightVector(1.5, 1, 0), new LightVector(0, 0, 1), null) { Area = 2 },
+            };
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[4]);
+            // Targets: 300 lux for at least half of the occupied hours.
+            room.ClimateCalcFactors[Regulations.LEED] = new Dictionary<CalculationType, DoubleArrayWrapper>
+            {
+                { CalculationType.SDA, new DoubleArrayWrapper(new double[] { 300, 0.5, 0 }) }
+            };
+
+            var post = CBDMPostProcess.GetInstance(CalculationType.SDA, Regulations.LEED);
+            post.SetTragetsBy(room, 4);
+            var hourly = new[] { new double[] { 400, 400, 400, 100 }, new double[] { 100, 100, 400, 100 } };
+            for (int g = 0; g < 2; g++)
+            {
+                double[] achieved = null;
+                foreach (var lux in hourly[g]) post.UpdateAchievedTargets(lux, ref achieved);
+                room.AreaGridPoints[g].Results = achieved;
+            }
+            post.ProcessResults(room, GROUPS.PROPOSED, null);
+
+            // Only the first point reaches 300 lux for 3 of 4 hours.
+            Assert.Equal(2, room.LitAreas[CalculationType.SDA].Result[3], 6);
+            Assert.Equal(250, room.DaylightAutonomyResults[6], 6);
+            Assert.Equal(4, room.ClimateCalcFactors[Regulations.LEED][CalculationType.SDA].Result[2], 6);
+        }
+    }
+}
