@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using BridaNex;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.CBDM;
@@ -109,6 +110,23 @@ namespace DrasaVan.Tests
             Assert.Equal(2, room.LitAreas[CalculationType.SDA].Result[3], 6);
             Assert.Equal(250, room.DaylightAutonomyResults[6], 6);
             Assert.Equal(4, room.ClimateCalcFactors[Regulations.LEED][CalculationType.SDA].Result[2], 6);
+        }
+
+        [Fact]
+        public void RoomContour_HalfLitRoomGivesHalfTheArea()
+        {
+            var face = new Face(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(4, 0, 0), new Point3D(4, 4, 0), new Point3D(0, 4, 0) }) { Normal = new Vector(0, 0, 1) };
+            var room = new Room { Face = face, GridSpacing = 0.5 };
+            var bll = new RoomBll(false);
+            face.CreatePrimeterValues(0.5);
+            face.CreateGridPoints(0.5, 0.25);
+            // Points west of x = 2 see the sky (1), the rest do not (0); the 0.5 contour runs at x = 2.
+            foreach (var gp in room.PerimeterGridPoints.Concat(room.AreaGridPoints)) gp.Results = new double[] { gp.Point.X < 2 ? 1 : 0, 0 };
+            room.LitAreas[CalculationType.Workplane] = new DoubleArrayWrapper(new double[4]);
+            room.ContourFaces = Enumerable.Range(0, 20).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray();
+            bll.CalculateContour(room, 0.5, CalculationType.Workplane, GROUPS.EXISTING);
+            Assert.Equal(8, room.LitAreas[CalculationType.Workplane].Result[0], 0.1);
+            Assert.Single(room.ContourFaces[0].Faces);
         }
     }
 }
