@@ -572,7 +572,7 @@ namespace BrameRo.DataAccessLayer
                         var xData = xdataBuffer.AsArray();
                         var entType = xData[1].Value.ToString();
 
-                        if (entType != EntityType.Amenity.ToString())
+                        if (!string.Equals(entType, EntityType.Amenity.ToString(), StringComparison.OrdinalIgnoreCase))
                         {
                             xData = null;
                             return;
@@ -682,7 +682,7 @@ namespace BrameRo.DataAccessLayer
         {
             extDict.Clear();
 
-            foreach (var id in SelectEntitiesBy(ACADENTITY.Polyline, acTrans))
+            foreach (var id in SelectEntitiesBy(ACADENTITY.LWPOLYLINE, acTrans))
             {
                 if (id.IsNull || id.IsErased || !id.IsValid)
                 {
@@ -706,7 +706,7 @@ namespace BrameRo.DataAccessLayer
                     var xData = xdataBuffer.AsArray();
                     var entType = xData[1].Value.ToString();
 
-                    if (entType != EntityType.Amenity.ToString())
+                    if (!string.Equals(entType, EntityType.Amenity.ToString(), StringComparison.OrdinalIgnoreCase))
                     {
                         xData = null;
                         continue;
@@ -780,7 +780,7 @@ namespace BrameRo.DataAccessLayer
                 var xData = xdataBuffer.AsArray();
                 var entType = xData[1].Value.ToString();
 
-                if (entType != EntityType.Amenity.ToString())
+                if (!string.Equals(entType, EntityType.Amenity.ToString(), StringComparison.OrdinalIgnoreCase))
                 {
                     xData = null;
                     return;
@@ -1179,7 +1179,7 @@ namespace BrameRo.DataAccessLayer
                 // the result writers.
                 values.Add(new TypedValue((int)DxfCode.ExtendedDataRegAppName, "BRIROLIA"));
                 // Update and the result writers compare entry [1] with
-                // EntityType.Amenity.ToString(), so this literal must match that enum name as a
+                // EntityType.Amenity.ToString() ignoring case, so this literal must match that enum name as a
                 // string; a mismatch makes those methods skip the polyline.
                 values.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, "AMENITY"));
                 values.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, amnt.BuildingName));
@@ -1198,6 +1198,16 @@ namespace BrameRo.DataAccessLayer
         public void SendCommand(string cmd)
         {
             SendCommand(new[] { cmd });
+        }
+    
+        public ID[] GetPreSelected()
+        {
+            return GetPreSelectedEntity(FilterType.Amenity);
+        }
+
+        public DrasaVan.DataAccessLayer.Framework.Face GetAmenityFace(Amenity amenity)
+        {
+            return amenity.Face;
         }
     }
 }

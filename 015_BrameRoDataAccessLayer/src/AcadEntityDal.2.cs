@@ -430,7 +430,7 @@ namespace BrameRo.DataAccessLayer
                     || acCurDoc.LockMode() == DocumentLockMode.None)
                 && ActiveCommand().Length == 0
                 && Application.DocumentManager != null
-                && !GetInputState())
+                && !InputPending())
             {
                 return true;
             }
@@ -497,7 +497,7 @@ namespace BrameRo.DataAccessLayer
             {
                 using (acCurDoc.LockDocument())
                 {
-                    newConn = AcadBaseDal.StartNewConnection(ref conn);
+                    newConn = base.StartNewConnection(ref conn);
                     var trans = conn.CurrentTransaction as Transaction;
                     Entity ent = (trans.GetObject((ObjectId)entid.SessionId, OpenMode.ForRead)) as Entity;
                     if (ent != null)
@@ -514,7 +514,7 @@ namespace BrameRo.DataAccessLayer
             finally
             {
                 if (newConn)
-                    AcadBaseDal.EndNewConnection(conn);
+                    base.EndNewConnection(conn);
             }
 
             return String.Empty;
@@ -530,7 +530,7 @@ namespace BrameRo.DataAccessLayer
             {
                 using (acCurDoc.LockDocument())
                 {
-                    newConn = AcadBaseDal.StartNewConnection(ref conn);
+                    newConn = base.StartNewConnection(ref conn);
                     var trans = conn.CurrentTransaction as Transaction;
                     Polyline poly = (trans.GetObject((ObjectId)id.SessionId, OpenMode.ForRead)) as Polyline;
                     if (poly != null)
@@ -546,7 +546,7 @@ namespace BrameRo.DataAccessLayer
             finally
             {
                 if (newConn)
-                    AcadBaseDal.EndNewConnection(conn);
+                    base.EndNewConnection(conn);
             }
             return null;
         }
@@ -562,7 +562,7 @@ namespace BrameRo.DataAccessLayer
             {
                 using (acCurDoc.LockDocument())
                 {
-                    newConn = AcadBaseDal.StartNewConnection(ref conn);
+                    newConn = base.StartNewConnection(ref conn);
                     var trans = conn.CurrentTransaction as Transaction;
                     List<Framework.Face> faces = new List<Framework.Face>();
                     foreach (var id in ids)
@@ -590,7 +590,7 @@ namespace BrameRo.DataAccessLayer
             finally
             {
                 if (newConn)
-                    AcadBaseDal.EndNewConnection(conn);
+                    base.EndNewConnection(conn);
             }
             return null;
         }

@@ -7,11 +7,8 @@ using Autodesk.AutoCAD.Colors;
 using acApp = Autodesk.AutoCAD.ApplicationServices.Application;
 using acDb = Autodesk.AutoCAD.DatabaseServices;
 using acGeo = Autodesk.AutoCAD.Geometry;
-using BrameRo.UI;
 using BridaNex;
 
-using SELLARIO.GlobalVariable;
-using BrameRo.Notification;
 
 namespace BrameRo.DataAccessLayer
 {
@@ -134,7 +131,7 @@ namespace BrameRo.DataAccessLayer
 					// itself. Only that case is closed in the finally block, and a connection
 					// passed in by the caller stays open.
 					isNewConnection = this.StartNewConnection(ref conn);
-					DBObject dbObj = conn.CurrentTransaction.GetObject((ObjectId)id.SessionId, OpenMode.ForRead);
+					DBObject dbObj = ((Transaction)conn.CurrentTransaction).GetObject((ObjectId)id.SessionId, OpenMode.ForRead);
 					if (dbObj != null)
 					{
 						// This only checks whether any "BRIROLIA" xdata exists; its content is
@@ -164,7 +161,7 @@ namespace BrameRo.DataAccessLayer
 				{
 					bnewConnection = this.StartNewConnection(ref conn);
 
-					DBObject dbObj = conn.CurrentTransaction.GetObject((ObjectId)id.SessionId, OpenMode.ForRead);
+					DBObject dbObj = ((Transaction)conn.CurrentTransaction).GetObject((ObjectId)id.SessionId, OpenMode.ForRead);
 
 					if (dbObj != null)
 					{
@@ -203,7 +200,7 @@ namespace BrameRo.DataAccessLayer
 					newConnection = this.StartNewConnection(ref conn);
 
 					Autodesk.AutoCAD.DatabaseServices.Entity _ent =
-						conn.CurrentTransaction.GetObject((ObjectId)id.SessionId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Entity;
+						((Transaction)conn.CurrentTransaction).GetObject((ObjectId)id.SessionId, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Entity;
 
 					// A non-entity object casts to null here and throws on the next call; that
 					// exception reaches the caller.
@@ -283,7 +280,7 @@ namespace BrameRo.DataAccessLayer
 					isNewConnection = this.StartNewConnection(ref conn);
 
 					Entity _ent =
-						conn.CurrentTransaction.GetObject((ObjectId)id.SessionId, OpenMode.ForWrite, false, true) as Entity;
+						((Transaction)conn.CurrentTransaction).GetObject((ObjectId)id.SessionId, OpenMode.ForWrite, false, true) as Entity;
 
 					if (_ent == null) return;
 					_ent.Erase();

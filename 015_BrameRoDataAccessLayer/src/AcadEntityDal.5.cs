@@ -15,6 +15,8 @@ namespace BrameRo.DataAccessLayer
     using Color = System.Drawing.Color;
     using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
     using Face = DrasaVan.DataAccessLayer.Framework.Face;
+    using Region = Autodesk.AutoCAD.DatabaseServices.Region;
+    using Cell = DrasaVan.DataAccessLayer.Framework.Cell;
 
     internal partial class AcadEntityDal : AcadBaseDal, IEntityDal, IDALBase
     {
@@ -128,7 +130,7 @@ namespace BrameRo.DataAccessLayer
                     // Opened for write and allowed to open erased objects and objects on locked
                     // layers; an id that does not refer to a Polyline gives false and nothing is
                     // changed.
-                    var poly = trans.GetObject(Id.SessionId, OpenMode.ForWrite, true, true) as Polyline;
+                    var poly = trans.GetObject((ObjectId)Id.SessionId, OpenMode.ForWrite, true, true) as Polyline;
                     if (poly == null)
                     {
                         return false;
@@ -400,7 +402,7 @@ namespace BrameRo.DataAccessLayer
                     mustCloseNewConnection = StartNewConnection(ref conn);
                     var trans = (Transaction)conn.CurrentTransaction;
                     // An id that is not an entity is ignored without an error.
-                    var x = trans.GetObject(id.SessionId, OpenMode.ForWrite) as Entity;
+                    var x = trans.GetObject((ObjectId)id.SessionId, OpenMode.ForWrite) as Entity;
 
                     if (x != null)
                     {

@@ -17,6 +17,7 @@ using BridaNex;
 using Color = System.Drawing.Color;
 using Exception = System.Exception;
 using Face = DrasaVan.DataAccessLayer.Framework.Face;
+using Curve = Autodesk.AutoCAD.DatabaseServices.Curve;
 
 namespace BrameRo.DataAccessLayer
 {

@@ -5,8 +5,8 @@ using Autodesk.AutoCAD.Geometry;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Cameras;
-using DrasaVan.DataAccessLayer.Framework.Entities;
 using DrasaVan.DataAccessLayer.Framework.Materials;
+using BridaNex;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -136,7 +136,7 @@ namespace BrameRo.DataAccessLayer
         public int IsModified()
         {
             // Returns the raw DBMOD bit flags; zero means the drawing has no unsaved changes.
-            return Convert.ToInt32(Application.GetSystemVariable("DBMOD"));
+            return System.Convert.ToInt32(Application.GetSystemVariable("DBMOD"));
         }
 
         public void RefreshScreen()

@@ -10,7 +10,7 @@ using ACCOL = Autodesk.AutoCAD.Colors;
 using ACW = Autodesk.AutoCAD.Windows;
 
 using DrasaVan.DataAccessLayer;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer;
 using BrameRo.DataAccessLayer.AcadOverruleDraw;
@@ -25,6 +25,8 @@ namespace BrameRo.DataAccessLayer
         HighlightDrawableOverrule highlightOverrule;
         public bool IsPromptedForSelection { get; private set; } = true;
         [DllImport("user32.dll")] private static extern bool GetInputState();
+        // Where user32 has no GetInputState (Mono), no pending input is reported.
+        private static bool InputPending() { try { return GetInputState(); } catch (EntryPointNotFoundException) { return false; } catch (DllNotFoundException) { return false; } }
 
         #region Constructor/Distructor
 
@@ -474,7 +476,7 @@ namespace BrameRo.DataAccessLayer
         /// returned.
         /// </summary>
         protected Dictionary<ACE.Polyline, Dictionary<string, object>> GetPolylinesExtDictionary(
-            EntityType entityType, List<string> extDictKeys, bool selectAll = true, 
+            EntityType entityType, List<string> extDictKeys = null, bool selectAll = true, 
             string groupName = "", ACE.ObjectId[] objIds = null)
         {
             Dictionary<ACE.Polyline, Dictionary<string, object>> result = new Dictionary<ACE.Polyline, Dictionary<string, object>>();
@@ -487,7 +489,7 @@ namespace BrameRo.DataAccessLayer
                     {
                         if (objIds == null)
                         {
-                            objIdCollection = SelectEntitiesBy(ACADENTITY.POLYLINE, tr);
+                            objIdCollection = SelectEntitiesBy(ACADENTITY.LWPOLYLINE, tr);
                         }
                         else
                         {
@@ -524,7 +526,7 @@ namespace BrameRo.DataAccessLayer
                                     if (rb == null)
                                         continue;
                                     ACE.TypedValue[] tVal = rb.AsArray();
-                                    if (tVal[1].Value.ToString() != entityType.ToString())
+                                    if (!string.Equals(tVal[1].Value.ToString(), entityType.ToString(), StringComparison.OrdinalIgnoreCase))
                                     {
                                         tVal = null;
                                         continue;

@@ -3,9 +3,7 @@ using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
-using Autodesk.AutoCAD.Internal;
-using BridaNex.Helper;
-using BridaNex.Serialization;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
@@ -459,5 +457,34 @@ namespace BrameRo.DataAccessLayer
         }
 
         
+    
+        /// <summary>
+        /// Erases the result meshes with these ids; the layer they were put on is not needed to
+        /// find them in a drawing.
+        /// </summary>
+        public void DeleteMeshes(ID[] ids, string layer)
+        {
+            try
+            {
+                using (acCurDoc.LockDocument())
+                {
+                    using (Transaction acTrans = acCurDb.TransactionManager.StartTransaction())
+                    {
+                        foreach (ID id in ids)
+                        {
+                            if (id?.SessionId == null) continue;
+                            (acTrans.GetObject((ObjectId)id.SessionId, OpenMode.ForWrite) as Entity)?.Erase();
+                        }
+                        acTrans.Commit();
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                OnErrorOccured(e);
+            }
+        }
+
+        public void InsertLegend(LegendInfo legendInfo, LegendMode legendMode, string analysisDisplayName, string unit, bool showLegendBar, int legendTransparency, List<string> floors = null) => throw new NotSupportedException();
     }
 }

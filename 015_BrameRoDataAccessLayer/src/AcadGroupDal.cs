@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using BridaNex.DataAccess;
 
 namespace BrameRo.DataAccessLayer
 {
@@ -29,12 +28,12 @@ namespace BrameRo.DataAccessLayer
                 using (Transaction trans = acCurDb.TransactionManager.StartTransaction())
                 {
                     DBDictionary groupDict = trans.GetObject(acCurDb.NamedObjectsDictionaryId, OpenMode.ForRead) as DBDictionary;
-                    groupDict = trans.GetObject(groupDict[Helper.ACADNAMEDDICTIONARY.GROUP.ToString()], OpenMode.ForRead) as DBDictionary;
+                    groupDict = trans.GetObject(groupDict[Helper.ACADNAMEDDICTIONARY.ACAD_GROUP.ToString()], OpenMode.ForRead) as DBDictionary;
                     group = trans.GetObject(groupDict[name], OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Group;
                 }
             }
             catch (Exception) { }
-            return group.WrapGroup();
+            return Wrapper.WrapGroup(group);
         }
 
         /// <summary>
@@ -45,7 +44,7 @@ namespace BrameRo.DataAccessLayer
             Autodesk.AutoCAD.DatabaseServices.Group group = SelectGroupByName(name);
             if (group == null)
                 return new DrasaVan.DataAccessLayer.Framework.ID[0];
-            return group.GetAllEntityIds().WrapId();
+            return Wrapper.WrapId(group.GetAllEntityIds());
         }
        
         /// <summary>
@@ -72,14 +71,14 @@ namespace BrameRo.DataAccessLayer
                 using (Transaction trans = acCurDb.TransactionManager.StartTransaction())
                 {
                     DBDictionary groupDict = trans.GetObject(acCurDb.NamedObjectsDictionaryId, OpenMode.ForRead) as DBDictionary;
-                    groupDict = trans.GetObject(groupDict[Helper.ACADNAMEDDICTIONARY.GROUP.ToString()], OpenMode.ForRead) as DBDictionary;
+                    groupDict = trans.GetObject(groupDict[Helper.ACADNAMEDDICTIONARY.ACAD_GROUP.ToString()], OpenMode.ForRead) as DBDictionary;
                     foreach (DBDictionaryEntry entry in groupDict)
                     {
                         group = trans.GetObject(entry.Value, OpenMode.ForRead) as Autodesk.AutoCAD.DatabaseServices.Group;
                         // Substring(0, 1) throws on an empty name, and the outer catch then ends
                         // the whole listing early.
                         if(group.Name.Substring(0, 1) != "*")
-                            list.Add(group.WrapGroup());
+                            list.Add(Wrapper.WrapGroup(group));
                     }
                 }
             }
@@ -100,7 +99,7 @@ namespace BrameRo.DataAccessLayer
                     using (Transaction trans = acCurDb.TransactionManager.StartTransaction())
                     {
                         DBDictionary groupDict = trans.GetObject(acCurDb.NamedObjectsDictionaryId, OpenMode.ForWrite) as DBDictionary;
-                        groupDict = trans.GetObject(groupDict[Helper.ACADNAMEDDICTIONARY.GROUP.ToString()], OpenMode.ForWrite) as DBDictionary;
+                        groupDict = trans.GetObject(groupDict[Helper.ACADNAMEDDICTIONARY.ACAD_GROUP.ToString()], OpenMode.ForWrite) as DBDictionary;
                         // The indexer throws for an unknown name; the error goes to OnErrorOccured
                         // and nothing is committed.
                         Autodesk.AutoCAD.DatabaseServices.Group group = trans.GetObject(groupDict[name], OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Group;
@@ -148,7 +147,7 @@ namespace BrameRo.DataAccessLayer
                 using (Transaction trans = acCurDb.TransactionManager.StartTransaction())
                 {
                    DBDictionary groupDict =  trans.GetObject(acCurDb.NamedObjectsDictionaryId, OpenMode.ForRead) as DBDictionary;
-                   groupDict = trans.GetObject(groupDict[Helper.ACADNAMEDDICTIONARY.GROUP.ToString()], OpenMode.ForRead) as  DBDictionary;
+                   groupDict = trans.GetObject(groupDict[Helper.ACADNAMEDDICTIONARY.ACAD_GROUP.ToString()], OpenMode.ForRead) as  DBDictionary;
 
                     using (DbDictionaryEnumerator entries = groupDict.GetEnumerator())
                     {
@@ -180,7 +179,7 @@ namespace BrameRo.DataAccessLayer
                 using (Transaction trans = acCurDb.TransactionManager.StartTransaction())
                 {
                     DBDictionary groupDict = trans.GetObject(acCurDb.NamedObjectsDictionaryId, OpenMode.ForRead) as DBDictionary;
-                    groupDict = trans.GetObject(groupDict[Helper.ACADNAMEDDICTIONARY.GROUP.ToString()], OpenMode.ForRead) as DBDictionary;
+                    groupDict = trans.GetObject(groupDict[Helper.ACADNAMEDDICTIONARY.ACAD_GROUP.ToString()], OpenMode.ForRead) as DBDictionary;
                     using (DbDictionaryEnumerator entries = groupDict.GetEnumerator())
                     {
                         while (entries.MoveNext())
@@ -282,7 +281,7 @@ namespace BrameRo.DataAccessLayer
                     using (Transaction trans = acCurDb.TransactionManager.StartTransaction())
                     {
                         DBDictionary acGrpDict = trans.GetObject(acCurDb.NamedObjectsDictionaryId, OpenMode.ForRead) as DBDictionary;
-                        acGrpDict = trans.GetObject(acGrpDict[Helper.ACADNAMEDDICTIONARY.GROUP.ToString()], OpenMode.ForRead) as DBDictionary;
+                        acGrpDict = trans.GetObject(acGrpDict[Helper.ACADNAMEDDICTIONARY.ACAD_GROUP.ToString()], OpenMode.ForRead) as DBDictionary;
                         Autodesk.AutoCAD.DatabaseServices.Group group = null;
                         if (acGrpDict.Contains(name))
                         {
@@ -368,5 +367,26 @@ namespace BrameRo.DataAccessLayer
             return _missingIds;
         }
         #endregion
+    
+        public void Rename(string oldName, string newName)
+        {
+            try
+            {
+                using (DocumentLock documentLocker = acCurDoc.LockDocument())
+                {
+                    using (Transaction trans = acCurDb.TransactionManager.StartTransaction())
+                    {
+                        DBDictionary acGrpDict = trans.GetObject(acCurDb.GroupDictionaryId, OpenMode.ForWrite) as DBDictionary;
+                        if (!acGrpDict.Contains(oldName))
+                            return;
+                        SymbolUtilityServices.ValidateSymbolName(newName, false);
+                        Autodesk.AutoCAD.DatabaseServices.Group group = trans.GetObject(acGrpDict.GetAt(oldName), OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Group;
+                        group.Name = newName;
+                        trans.Commit();
+                    }
+                }
+            }
+            catch (Exception ex) { throw ex; }
+        }
     }
 }

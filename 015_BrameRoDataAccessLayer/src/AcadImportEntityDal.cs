@@ -4,6 +4,7 @@ using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
 using DrasaVan.DataAccessLayer;
+using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
 
 namespace BrameRo.DataAccessLayer
 {

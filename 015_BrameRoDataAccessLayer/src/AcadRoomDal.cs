@@ -5,7 +5,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using BrameRo.DataAccessLayer.AcadWrapper;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;
@@ -187,7 +187,7 @@ namespace BrameRo.DataAccessLayer
 			// The true flag asks for all room outlines, and the empty group id applies no group
 			// filter. Wrap failures are reported for each room and skipped, so one bad outline
 			// does not stop the rest.
-			foreach (var pair in GetPolylinesExtDictionary(EntityType.ROOM, RoomDictionaryKeys.AllRoomKeys, true, "", null))
+			foreach (var pair in GetPolylinesExtDictionary(EntityType.Room, RoomDictionaryKeys.AllRoomKeys, true, "", null))
 			{
 				try
 				{
@@ -198,7 +198,7 @@ namespace BrameRo.DataAccessLayer
 					rooms.Add(room);
 
 					EntityArgs.Id = room.Name;
-					EntityArgs.Type = EntityType.ROOM.ToString();
+					EntityArgs.Type = EntityType.Room.ToString();
 					OnEntityAdded(this, EntityArgs);
 					// The dictionary is cleared after wrapping so the possibly large result arrays
 					// are not held for the whole loop.
@@ -220,7 +220,7 @@ namespace BrameRo.DataAccessLayer
 		public Room SelectLucky()
 		{
 			Room room = null;
-			foreach (var pair in GetPolylinesExtDictionary(EntityType.ROOM, RoomDictionaryKeys.AllRoomKeys, false, "", null))
+			foreach (var pair in GetPolylinesExtDictionary(EntityType.Room, RoomDictionaryKeys.AllRoomKeys, false, "", null))
 			{
 				try
 				{
@@ -335,7 +335,7 @@ namespace BrameRo.DataAccessLayer
 		{
 			List<string> rooms = new List<string>();
 
-			foreach (var pair in GetPolylinesExtDictionary(EntityType.ROOM, RoomDictionaryKeys.LightWeightKeys, true, groupId, null))
+			foreach (var pair in GetPolylinesExtDictionary(EntityType.Room, RoomDictionaryKeys.LightWeightKeys, true, groupId, null))
 			{
 				try
 				{
@@ -346,7 +346,7 @@ namespace BrameRo.DataAccessLayer
 					rooms.Add(room.UniqueId);
 
 					EntityArgs.Id = room.Name;
-					EntityArgs.Type = EntityType.ROOM.ToString();
+					EntityArgs.Type = EntityType.Room.ToString();
 					OnEntityAdded(this, EntityArgs);
 					extDict.Clear();
 				}
@@ -370,7 +370,7 @@ namespace BrameRo.DataAccessLayer
 			floorId = floorId.ToLower();
 			roomId = roomId.ToLower();
 
-			foreach (var pair in GetPolylinesExtDictionary(EntityType.ROOM, null, true, "", null))
+			foreach (var pair in GetPolylinesExtDictionary(EntityType.Room, null, true, "", null))
 			{
 				try
 				{
@@ -406,7 +406,7 @@ namespace BrameRo.DataAccessLayer
 
 			List<string> keys = loadAttachedData ? RoomDictionaryKeys.AllRoomKeys : RoomDictionaryKeys.LightWeightKeys;
 
-			foreach (var pair in GetPolylinesExtDictionary(EntityType.ROOM, keys, true, groupId, null))
+			foreach (var pair in GetPolylinesExtDictionary(EntityType.Room, keys, true, groupId, null))
 			{
 				try
 				{
@@ -417,7 +417,7 @@ namespace BrameRo.DataAccessLayer
 					rooms.Add(room);
 
 					EntityArgs.Id = room.Name;
-					EntityArgs.Type = EntityType.ROOM.ToString();
+					EntityArgs.Type = EntityType.Room.ToString();
 					OnEntityAdded(this, EntityArgs);
 					extDict.Clear();
 				}
@@ -446,7 +446,7 @@ namespace BrameRo.DataAccessLayer
 			windowId = windowId.ToLower();
 			Window win;
 
-			foreach (var pair in GetPolylinesExtDictionary(EntityType.ROOM, keys, true, "", null))
+			foreach (var pair in GetPolylinesExtDictionary(EntityType.Room, keys, true, "", null))
 			{
 				try
 				{
@@ -590,7 +590,7 @@ namespace BrameRo.DataAccessLayer
 
 						// The room is attached only when the outline's XData marks it as a ROOM.
 						// Otherwise win.Room stays null.
-						if (tva[1].Value.ToString() == EntityType.ROOM.ToString())
+						if (string.Equals(tva[1].Value.ToString(), EntityType.Room.ToString(), StringComparison.OrdinalIgnoreCase))
 						{
 							keyValues.Add("Area", poly.Area);
 							keyValues.Add(AcadEntityDataKeys.XData, tva);
@@ -618,7 +618,7 @@ namespace BrameRo.DataAccessLayer
 			floorId = floorId.ToLower();
 			roomId = roomId.ToLower();
 
-			foreach (var pair in GetPolylinesExtDictionary(EntityType.ROOM, null, true, "", null))
+			foreach (var pair in GetPolylinesExtDictionary(EntityType.Room, null, true, "", null))
 			{
 				try
 				{
@@ -661,7 +661,7 @@ namespace BrameRo.DataAccessLayer
 			floorId = floorId.ToLower();
 			roomId = roomId.ToLower();
 
-			var polyExDicts = GetPolylinesExtDictionary(EntityType.ROOM, null, true, "", null);
+			var polyExDicts = GetPolylinesExtDictionary(EntityType.Room, null, true, "", null);
 
 			using (var tran = acCurDb.TransactionManager.StartTransaction())
 			{
@@ -740,7 +740,7 @@ namespace BrameRo.DataAccessLayer
 				{
 					SelectWindow(r, win_Dal, conn);
 					EntityArgs.Id = r.Name;
-					EntityArgs.Type = EntityType.ROOM.ToString();
+					EntityArgs.Type = EntityType.Room.ToString();
 					OnEntityAdded(this, EntityArgs);
 				}
 			}
@@ -943,7 +943,7 @@ namespace BrameRo.DataAccessLayer
 					Update(r, acTrans);
 				}
 
-				EntityArgs.Type = EntityType.ROOM.ToString();
+				EntityArgs.Type = EntityType.Room.ToString();
 				// The update event carries the calculation type of the first room only.
 				EntityArgs.Method = rooms.Count > 0 && rooms[0] != null ? rooms[0].CalculationType.ToString() : "";
 				OnEntityUpdated(rooms, EntityArgs);
@@ -1026,7 +1026,7 @@ namespace BrameRo.DataAccessLayer
 
 						TypedValue[] tva = dataRb.AsArray();
 
-						if (tva[1].Value.ToString() != EntityType.ROOM.ToString())
+						if (!string.Equals(tva[1].Value.ToString(), EntityType.Room.ToString(), StringComparison.OrdinalIgnoreCase))
 						{
 							tva = null;
 							return;
@@ -1101,7 +1101,7 @@ namespace BrameRo.DataAccessLayer
 
 							TypedValue[] tva = dataRb.AsArray();
 
-							if (tva[1].Value.ToString() != EntityType.ROOM.ToString())
+							if (!string.Equals(tva[1].Value.ToString(), EntityType.Room.ToString(), StringComparison.OrdinalIgnoreCase))
 								return;
 
 							GetExtensionDictionary(poly, RoomDictionaryKeys.AttachedWindowKeys, acTrans, keyValues, OpenMode.ForWrite);
@@ -1173,7 +1173,7 @@ namespace BrameRo.DataAccessLayer
 
 							TypedValue[] tva = dataRb.AsArray();
 
-							if (tva[1].Value.ToString() != EntityType.ROOM.ToString())
+							if (!string.Equals(tva[1].Value.ToString(), EntityType.Room.ToString(), StringComparison.OrdinalIgnoreCase))
 								return;
 
 							GetExtensionDictionary(poly, RoomDictionaryKeys.AttachedWindowKeys, acTrans, keyValues, OpenMode.ForWrite);
@@ -1255,7 +1255,7 @@ namespace BrameRo.DataAccessLayer
 						}
 
 						acTrans.Commit();
-						EntityArgs.Type = EntityType.ROOM.ToString();
+						EntityArgs.Type = EntityType.Room.ToString();
 						EntityArgs.Method = calcType.ToString();
 						OnEntityUpdated(rooms, EntityArgs);
 					}
@@ -1318,7 +1318,7 @@ namespace BrameRo.DataAccessLayer
 		/// </summary>
 		private void WriteResultsByRef(Room room, CalculationType calcType, Regulations regulation, Dictionary<string, object> extDict, Transaction acTrans)
 		{
-			var keys = SelectEntitiesBy(ACADENTITY.Polyline, acTrans);
+			var keys = SelectEntitiesBy(ACADENTITY.LWPOLYLINE, acTrans);
 
 			extDict.Clear();
 			bool found = false;
@@ -1339,7 +1339,7 @@ namespace BrameRo.DataAccessLayer
 
 						TypedValue[] tva = dataRb.AsArray();
 
-						if (tva[1].Value.ToString() != EntityType.ROOM.ToString())
+						if (!string.Equals(tva[1].Value.ToString(), EntityType.Room.ToString(), StringComparison.OrdinalIgnoreCase))
 						{
 							tva = null;
 							continue;
@@ -1415,7 +1415,7 @@ namespace BrameRo.DataAccessLayer
 
 				TypedValue[] tva = dataRb.AsArray();
 
-				if (tva[1].Value.ToString() != EntityType.ROOM.ToString())
+				if (!string.Equals(tva[1].Value.ToString(), EntityType.Room.ToString(), StringComparison.OrdinalIgnoreCase))
 				{
 					tva = null;
 					return;
@@ -1481,7 +1481,7 @@ namespace BrameRo.DataAccessLayer
 			{
 				using (this.acCurDoc.LockDocument())
 				{
-					Polyline polyline = conn.GetObject(room.Face.Id, OpenState.ForRead) as Polyline;
+					Polyline polyline = conn.GetObject(room.Face.Id, OpenState.Read) as Polyline;
 					// A clone is transformed so the outline in the drawing is never moved.
 					using (Polyline polyClone = (Polyline)polyline.Clone())
 					{
@@ -1542,7 +1542,7 @@ namespace BrameRo.DataAccessLayer
 										}
 										else
 										{
-											ms = GetMeshForObject(obj, length, vector, loadheavydata, tran: tran, matrixRef: new MatrixRef(reAlignMat));
+											ms = GetMeshForObject(obj, length, vector, loadheavydata, excludedOrientations: null, acTrans: tran, matrix: new MatrixRef(reAlignMat));
 
 										}
 										if (ms != null)
@@ -1588,7 +1588,7 @@ namespace BrameRo.DataAccessLayer
 						}
 						else
 						{
-							mesh = GetMeshForObject(polyClone, length, vector, loadheavydata, tran: tran, matrixRef: new MatrixRef(reAlignMat));
+							mesh = GetMeshForObject(polyClone, length, vector, loadheavydata, excludedOrientations: null, acTrans: tran, matrix: new MatrixRef(reAlignMat));
 						}
 
 						// This line reads mesh.Boundary before the null check below, so a null
@@ -1731,7 +1731,7 @@ namespace BrameRo.DataAccessLayer
 							{
 								height += room.WorkingPlaneHeights[CalculationType.VSC];
 							}
-							else if (room.CalculationType != CalculationType.NONE)
+							else if (room.CalculationType != CalculationType.None)
 							{
 								height += room.WorkingPlaneHeights[CalculationType.SKYLIGHT];
 							}
@@ -1978,7 +1978,7 @@ namespace BrameRo.DataAccessLayer
 		/// </summary>
 		private Polyline SelectPolyBy(Transaction acTrans, string buildingId, string floorId, string roomId)
 		{
-			var ids = SelectEntitiesBy(ACADENTITY.Polyline, acTrans);
+			var ids = SelectEntitiesBy(ACADENTITY.LWPOLYLINE, acTrans);
 
 			foreach (var id in ids)
 			{
@@ -2003,7 +2003,7 @@ namespace BrameRo.DataAccessLayer
 
 						TypedValue[] tva = dataRb.AsArray();
 
-						if (tva[1].Value.ToString() == EntityType.ROOM.ToString() && tva[2].Value.ToString() == buildingId
+						if (string.Equals(tva[1].Value.ToString(), EntityType.Room.ToString(), StringComparison.OrdinalIgnoreCase) && tva[2].Value.ToString() == buildingId
 							&& tva[3].Value.ToString() == floorId && tva[4].Value.ToString() == roomId)
 						{
 							tva = null;
@@ -2028,7 +2028,7 @@ namespace BrameRo.DataAccessLayer
 
 			var keys = loadAttachedData ? RoomDictionaryKeys.AllRoomKeys : RoomDictionaryKeys.LightWeightKeys;
 
-			foreach (var pair in GetPolylinesExtDictionary(EntityType.ROOM, keys, true, "", ids))
+			foreach (var pair in GetPolylinesExtDictionary(EntityType.Room, keys, true, "", ids))
 			{
 				try
 				{
@@ -2059,7 +2059,7 @@ namespace BrameRo.DataAccessLayer
 			var textDAL = new AcadTextDal();
 
 			var keys = loadAttachedData ? RoomDictionaryKeys.AllRoomKeys : RoomDictionaryKeys.LightWeightKeys;
-			var polys = GetPolylinesExtDictionary(EntityType.ROOM, keys, false, "", new[] { id });
+			var polys = GetPolylinesExtDictionary(EntityType.Room, keys, false, "", new[] { id });
 
 			if (polys.HasNoElement())
 				return null;
@@ -2213,7 +2213,7 @@ namespace BrameRo.DataAccessLayer
 								{ CalculationType.VSC, RoomResultSizeKey.GetDefaultArray(2) },
 								{ CalculationType.SKYLIGHT, RoomResultSizeKey.GetDefaultArray(2) },
 								{ CalculationType.TWO_POINT, RoomResultSizeKey.GetDefaultArray(21) },
-								{ CalculationType.DAYLIGHT, RoomResultSizeKey.GetDefaultArray(2) },
+								{ CalculationType.Daylight, RoomResultSizeKey.GetDefaultArray(2) },
 								{ CalculationType.DAYLIGHT_AUTONOMY, RoomResultSizeKey.GetDefaultArray(10) },
 								{ CalculationType.LIGHTING, RoomResultSizeKey.GetDefaultArray(8) },
 								{ CalculationType.GLARE, RoomResultSizeKey.GetDefaultArray(2) },
@@ -2276,8 +2276,8 @@ namespace BrameRo.DataAccessLayer
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT].Result[0]));//DAYLIGHT
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.Daylight].Result[0]));//DAYLIGHT
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.Daylight].Result[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.LIGHTING].Result[4]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[8]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[9]));
@@ -2468,7 +2468,7 @@ namespace BrameRo.DataAccessLayer
 		/// <summary>
 		/// The order sets the slot indexes that readers use. Slot 1 is the type and slots 2 to 4
 		/// are building, floor and room name, so new fields must only be added at the end. The
-		/// WorkingPlaneHeights entries for VSC, SKYLIGHT and TWO_POINT must exist, or the lookup
+		/// WorkingPlaneHeights entries for ROL, DD and Views (slots 15, 17, 26, as WrapRoom reads them) must exist, or the lookup
 		/// throws.
 		/// </summary>
 		private void InsertXData(Room r, Polyline poly)
@@ -2490,9 +2490,9 @@ namespace BrameRo.DataAccessLayer
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.VSCUsed));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.BelowWPFactor));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.SplitWindowCalc));
-				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WorkingPlaneHeights[CalculationType.VSC]));
+				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WorkingPlaneHeights[CalculationType.ROL]));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, r.PropertyType));
-				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WorkingPlaneHeights[CalculationType.SKYLIGHT]));
+				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WorkingPlaneHeights[CalculationType.DD]));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, Helper.GetFileVersion()));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, r.Description));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.RetainContours));
@@ -2501,7 +2501,7 @@ namespace BrameRo.DataAccessLayer
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WallReflectance));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.FloorReflectance));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AreaWeightedAvgReflectance));
-				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WorkingPlaneHeights[CalculationType.TWO_POINT]));
+				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WorkingPlaneHeights[CalculationType.Views]));
 
 				poly.XData = resBuff;
 			}
@@ -2537,5 +2537,12 @@ namespace BrameRo.DataAccessLayer
 			SendCommand(new[] { cmd });
 		}
 		#endregion
+	
+		public ID[] GetPreSelected()
+		{
+			return GetPreSelectedEntity(FilterType.Room);
+		}
+
+		public ID InsertResultImage(Face offsetFace, CoordinateSystem originalCS, string resultImagePath, IConnectionDal conn) => throw new NotSupportedException();
 	}
 }

@@ -23,8 +23,8 @@ namespace BrameRo.DataAccessLayer
         List<CalculationType> supportedWinSolidCalcTypes = new List<CalculationType>()
         {
             CalculationType.Equal,
-            CalculationType.ZPlus,
-            CalculationType.ZMinus,
+            CalculationType.Zplus,
+            CalculationType.Zminus,
             CalculationType.CalcAway,
             CalculationType.Right,
             CalculationType.Left,

@@ -10,6 +10,7 @@ using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.GraphicsInterface;
+using Cell = Autodesk.AutoCAD.DatabaseServices.Cell;
 
 namespace BrameRo.DataAccessLayer
 {

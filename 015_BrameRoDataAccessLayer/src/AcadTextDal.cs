@@ -13,6 +13,7 @@ using Teigha.GraphicsInterface;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.GraphicsInterface;
+using AnnotativeStates = Autodesk.AutoCAD.DatabaseServices.AnnotativeStates;
 #endif
 
 using System;
@@ -107,7 +108,7 @@ namespace BrameRo.DataAccessLayer
                 using (acCurDoc.LockDocument())
                 {
                     newConnect = StartNewConnection(ref conn);
-                    object acDbObj = conn.GetObject(id, OpenState.ForRead);
+                    object acDbObj = conn.GetObject(id, OpenState.Read);
                     if (acDbObj is MText)
                     {
                         rs = Wrapper.Wrap(null, acDbObj as MText) as Text;
@@ -150,7 +151,7 @@ namespace BrameRo.DataAccessLayer
                         acTxt.TextHeight = txt.Height;
                         acTxt.BackgroundFill = txt.IsTransparent;
 
-                        acTxt.Annotative = txt.Annotative;
+                        acTxt.Annotative = (AnnotativeStates)txt.Annotative;
                         acTxt.SetPaperOrientation(acTxt.Annotative == AnnotativeStates.False);
                         acTxt.Normal = new Vector3d(txt.Normal.X, txt.Normal.Y, txt.Normal.Z);
                         acTxt.Rotation = txt.Rotation;
@@ -191,7 +192,7 @@ namespace BrameRo.DataAccessLayer
                 try
                 {
                     newConnect = StartNewConnection(ref conn);
-                    MText mText = conn.GetObject(txt.Id, OpenState.ForWrite) as MText;
+                    MText mText = conn.GetObject(txt.Id, OpenState.Write) as MText;
                     if ((object)mText == null)
                         return false;
 
@@ -202,7 +203,7 @@ namespace BrameRo.DataAccessLayer
                     mText.TextHeight = txt.Height;
                     mText.BackgroundFill = txt.IsTransparent;
 
-                    mText.Annotative = txt.Annotative;
+                    mText.Annotative = (AnnotativeStates)txt.Annotative;
                     mText.SetPaperOrientation(mText.Annotative == AnnotativeStates.False);
                     mText.Normal = new Vector3d(txt.Normal.X, txt.Normal.Y, txt.Normal.Z);
                     mText.Rotation = txt.Rotation;
@@ -265,7 +266,7 @@ namespace BrameRo.DataAccessLayer
                                 acTxt.TextHeight = txt.Height;
                                 acTxt.BackgroundFill = txt.IsTransparent;
 
-                                acTxt.Annotative = txt.Annotative;
+                                acTxt.Annotative = (AnnotativeStates)txt.Annotative;
                                 acTxt.Normal = new Vector3d(txt.Normal.X, txt.Normal.Y, txt.Normal.Z);
                                 acTxt.Rotation = txt.Rotation;
                                 acTxt.Color = txt.Color == System.Drawing.Color.Empty ? Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByLayer, 256) : Autodesk.AutoCAD.Colors.Color.FromRgb(txt.Color.R, txt.Color.G, txt.Color.B);

@@ -79,13 +79,13 @@ namespace BrameRo.DataAccessLayer
         public object GetObject(ID id, OpenState openMode)
         {
             if (acTrans == null || acTrans.IsDisposed || id == null || id.SessionId == null) return null;
-            return acTrans.GetObject((ObjectId)id.SessionId, openMode);
+            return acTrans.GetObject((ObjectId)id.SessionId, (OpenMode)openMode);
         }
         /// <inheritdoc/>
         public object GetObject(ID id, OpenState openMode, bool openErased, bool openOnLockedLayer)
         {
             if (acTrans == null || acTrans.IsDisposed || id == null || id.SessionId == null) return null;
-            return acTrans.GetObject((ObjectId)id.SessionId, openMode, openErased, openOnLockedLayer);
+            return acTrans.GetObject((ObjectId)id.SessionId, (OpenMode)openMode, openErased, openOnLockedLayer);
         }
         /// <inheritdoc/>
         public void InsertObject(object ent)

@@ -6,7 +6,7 @@ using Autodesk.AutoCAD.Runtime;
 using BrameRo.DataAccessLayer;
 using BrameRo.DataAccessLayer.AcadOverruleDraw;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
@@ -18,6 +18,9 @@ using System.Linq;
 using System.Threading;
 using Exception = System.Exception;
 using Face = DrasaVan.DataAccessLayer.Framework.Face;
+using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
+using Group = Autodesk.AutoCAD.DatabaseServices.Group;
+using Curve = Autodesk.AutoCAD.DatabaseServices.Curve;
 using Material = DrasaVan.DataAccessLayer.Framework.Materials.Material;
 using Polyline = Autodesk.AutoCAD.DatabaseServices.Polyline;
 using Region = Autodesk.AutoCAD.DatabaseServices.Region;
@@ -173,7 +176,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     if (this.writer == null)
       this.tris = new List<LEntity>();
     this.uniqueWindowIdsInGroup = new Dictionary<string, string>();
-    if (groupName == GROUPS.Surrounding.ToString())
+    if (groupName == GROUPS.SURROUNDING.ToString())
       this.uniqueWindowIdsInSurroundingGroup = new Dictionary<string, string>();
     try
     {
@@ -194,10 +197,10 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
             throw new OperationCanceledException("Conversion cancellation requested by the user");
           // The entity type encodes the group: -3 for Proposed, -8 for Existing and -2 for the
           // others. IsWindow may then override it with 1, -5 or -4.
-          if (groupName == GROUPS.Proposed.ToString())
+          if (groupName == GROUPS.PROPOSED.ToString())
             this.entityType = -3;
           else
-            this.entityType = groupName == GROUPS.Existing.ToString() ? -8 : -2;
+            this.entityType = groupName == GROUPS.EXISTING.ToString() ? -8 : -2;
           this.Triangulate(transaction, allEntityIds[index], false, groupName);
           ++this.entCount;
         }
@@ -216,7 +219,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
         Logger.Log("Error: " + failedIdsByErrorMessage.Key + ".");
       }
     }
-    if (groupName == GROUPS.Surrounding.ToString())
+    if (groupName == GROUPS.SURROUNDING.ToString())
       this.uniqueWindowIdsInSurroundingGroup = new Dictionary<string, string>((IDictionary<string, string>) this.uniqueWindowIdsInGroup);
     return this.tris;
   }
@@ -475,7 +478,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
               throw new Exception("Duplicate windows with same Unique Id " + this.tag + " found.\nOnly one Window can exist with this Unique Id.\nPlease fix the issue and Convert again.");
             // A tag already used in the Surrounding group may not appear again in the Proposed
             // group. This only works if Surrounding was triangulated first.
-            if (groupName == GROUPS.Proposed.ToString() && this.uniqueWindowIdsInSurroundingGroup.HasElement<string, string>() && this.uniqueWindowIdsInSurroundingGroup.ContainsKey(this.tag))
+            if (groupName == GROUPS.PROPOSED.ToString() && this.uniqueWindowIdsInSurroundingGroup.HasElement<string, string>() && this.uniqueWindowIdsInSurroundingGroup.ContainsKey(this.tag))
               throw new Exception("The window was found in both Surrounding and Proposed group.\nThe window should be added to either Surrounding or Proposed group only and not to both.\nPlease fix the issue and Convert again.");
             this.uniqueWindowIdsInGroup.Add(this.tag, newValue);
           }
@@ -922,7 +925,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
           materialDetails.Material = material = MaterialHelper.Parse(materialDetails.MaterialString.Split(' '), ref index);
           // A BSDF material takes its normal from the first triangle that uses it, and its string
           // is rebuilt so that it carries that normal.
-          if (materialDetails.Type == Material_Types.BSDF_Radiance)
+          if (materialDetails.Type == Material_Types.BSDFRadiance)
           {
             ((BSDFRadiance) material).Normal = ((LEntity) triangle).NormalAt(triangle.P0);
             materialDetails.MaterialString = ((object) material).ToString();

@@ -6,10 +6,12 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
+using Plane = Autodesk.AutoCAD.Geometry.Plane;
+using Curve = Autodesk.AutoCAD.DatabaseServices.Curve;
+using Line = Autodesk.AutoCAD.DatabaseServices.Line;
 using Face = DrasaVan.DataAccessLayer.Framework.Face;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.Sunlight;
 using BrameRo.DataAccessLayer.AcadWrapper;
 using BridaNex;
 using Autodesk.AutoCAD.EditorInput;
@@ -146,7 +148,7 @@ namespace BrameRo.DataAccessLayer
         {
             AcadTextDal textDal = new AcadTextDal();
 
-            var ss = GetPolylinesExtDictionary(Helper.EntityType.Window, WindowDictionaryKeys.AllWindowKeys, false, "", id);
+            var ss = GetPolylinesExtDictionary(Helper.EntityType.Window, WindowDictionaryKeys.AllWindowKeys, false, "", new[] { id });
             if (ss.HasNoElement())
                 return null;
 
@@ -367,7 +369,7 @@ namespace BrameRo.DataAccessLayer
                         {
                             TypedValue[] tvArray = rb.AsArray();
 
-                            if (tvArray[1].Value.ToString() == Helper.EntityType.Window.ToString())
+                            if (string.Equals(tvArray[1].Value.ToString(), Helper.EntityType.Window.ToString(), StringComparison.OrdinalIgnoreCase))
                             {
                                 extDict.Add("Area", pol.Area);
                                 extDict.Add(AcadEntityDataKeys.XData, tvArray);
@@ -657,7 +659,7 @@ namespace BrameRo.DataAccessLayer
 
                             // Only objects tagged as windows are updated. Other tagged types under
                             // the same application return quietly.
-                            if (tvArray[1].Value.ToString() != Helper.EntityType.Window.ToString())
+                            if (!string.Equals(tvArray[1].Value.ToString(), Helper.EntityType.Window.ToString(), StringComparison.OrdinalIgnoreCase))
                             {
                                 tvArray = null;
                                 return;
@@ -848,7 +850,7 @@ namespace BrameRo.DataAccessLayer
                     // The entity is written only when its stored building, floor and name still
                     // match the window, so a reused id cannot take another window's results. The
                     // comparison is case-sensitive.
-                    if (tvArray[1].Value.ToString() == Helper.EntityType.Window.ToString()
+                    if (string.Equals(tvArray[1].Value.ToString(), Helper.EntityType.Window.ToString(), StringComparison.OrdinalIgnoreCase)
                         && tvArray[2].Value.ToString() == w.BuildingName && tvArray[3].Value.ToString() == w.FloorName
                         && tvArray[4].Value.ToString() == w.Name)
                     {
@@ -898,7 +900,7 @@ namespace BrameRo.DataAccessLayer
 
                         TypedValue[] tvArray = rb.AsArray();
 
-                        if (tvArray[1].Value.ToString() == Helper.EntityType.Window.ToString()
+                        if (string.Equals(tvArray[1].Value.ToString(), Helper.EntityType.Window.ToString(), StringComparison.OrdinalIgnoreCase)
                             && tvArray[2].Value.ToString() == w.BuildingName && tvArray[3].Value.ToString() == w.FloorName
                             && tvArray[4].Value.ToString() == w.Name)
                         {
@@ -1674,6 +1676,13 @@ namespace BrameRo.DataAccessLayer
             }
             return false;
         }
+    
+        public ID[] GetPreSelected()
+        {
+            return GetPreSelectedEntity(FilterType.Window);
+        }
+
+        public List<ID> InsertWindowGlazingFaces(Window w, double wph) => throw new NotSupportedException();
     }
 
 }

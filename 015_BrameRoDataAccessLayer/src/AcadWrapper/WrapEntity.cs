@@ -305,7 +305,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
             var val = $"{al}#{np}#{geb}";
 
-            if (calcType == Helper.CalculationType.All)
+            if (calcType == Helper.CalculationType.ALL)
             {
                 for (var i = 0; i < CalcTypes.Count; i++)
                 {

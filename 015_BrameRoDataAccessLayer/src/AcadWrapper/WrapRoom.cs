@@ -8,7 +8,7 @@ using System.Collections.Generic;
 using System.Linq;
 using static BridaNex.Helper;
 
-using RoomDictionaryKeys = BrameRo.DataAccessLayer.AcadWrapper.AcadEntityDataKeys.RoomKeys;
+using RoomDictionaryKeys = BrameRo.DataAccessLayer.RoomDictionaryKeys;
 using AutodeskPolyline = Autodesk.AutoCAD.DatabaseServices.Polyline;
 using AcadEntity = Autodesk.AutoCAD.DatabaseServices.Entity;
 using Entity = DrasaVan.DataAccessLayer.Framework.Entity;

@@ -1,10 +1,9 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.AutoCAD.DatabaseServices;
-using BrameRo.DataAccessLayer.AcadEntities.XDataHelpers;
 using BridaNex;
 using DrasaVan.DataAccessLayer;
-using DrasaVan.DataAccessLayer.AcadEntities;
+using Framework = DrasaVan.DataAccessLayer.Framework;
 
 namespace BrameRo.DataAccessLayer.AcadWrapper
 {
@@ -55,7 +54,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 Allignment = AcadHelper.GetContentAlignment(txt.Attachment),
                 Height = txt.TextHeight,
                 IsTransparent = txt.BackgroundFill,
-                Annotative = txt.Annotative,
+                Annotative = (Helper.AnnotativeStates)txt.Annotative,
                 Rotation = txt.Rotation
             };
             wrapped.Id = WrapId(txt.ObjectId);
@@ -76,7 +75,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 Allignment = AcadHelper.GetContentAlignment(txt.Justify),
                 Height = txt.Height,
                 IsTransparent = false,
-                Annotative = txt.Annotative,
+                Annotative = (Helper.AnnotativeStates)txt.Annotative,
                 Rotation = txt.Rotation
             };
             wrapped.Id = WrapId(txt.ObjectId);

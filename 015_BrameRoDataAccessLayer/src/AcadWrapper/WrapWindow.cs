@@ -350,31 +350,31 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
                 // Write chooses which result groups to store from the window's own
                 // CalculationType. WriteResults uses the calcType argument instead.
-                if (window.CalculationType == Helper.CalculationType.VSC || window.CalculationType == Helper.CalculationType.All)
+                if (window.CalculationType == Helper.CalculationType.VSC || window.CalculationType == Helper.CalculationType.ALL)
                 {
                     value[WindowResultKey.VSCEx] = new TypedValue(1040, window.SkyComponents[0]);
                     value[WindowResultKey.VSCPr] = new TypedValue(1040, window.SkyComponents[1]);
                 }
-                if (window.CalculationType == Helper.CalculationType.Sunlight || window.CalculationType == Helper.CalculationType.All)
+                if (window.CalculationType == Helper.CalculationType.Sunlight || window.CalculationType == Helper.CalculationType.ALL)
                 {
                     value[WindowResultKey.SunlightSummerExisting] = new TypedValue(1040, window.SunlightSummerExisting);
                     value[WindowResultKey.SunlightWinterExisting] = new TypedValue(1040, window.SunlightWinterExisting);
                     value[WindowResultKey.SunlightSummerProposed] = new TypedValue(1040, window.SunlightSummerProposed);
                     value[WindowResultKey.SunlightWinterProposed] = new TypedValue(1040, window.SunlightWinterProposed);
                 }
-                if (window.CalculationType == Helper.CalculationType.HSC || window.CalculationType == Helper.CalculationType.All)
+                if (window.CalculationType == Helper.CalculationType.HSC || window.CalculationType == Helper.CalculationType.ALL)
                 {
                     value[WindowResultKey.HSCEx] = new TypedValue(1040, window.SkyComponents[2]);
                     value[WindowResultKey.HSCPr] = new TypedValue(1040, window.SkyComponents[3]);
                 }
-                if (window.CalculationType == Helper.CalculationType.ADF || window.CalculationType == Helper.CalculationType.All)
+                if (window.CalculationType == Helper.CalculationType.ADF || window.CalculationType == Helper.CalculationType.ALL)
                 {
                     value[WindowResultKey.ADFUpperEx] = new TypedValue(1040, window.SkyComponents[6]);
                     value[WindowResultKey.ADFUpperPr] = new TypedValue(1040, window.SkyComponents[7]);
                     value[WindowResultKey.ADFBelowEx] = new TypedValue(1040, window.SkyComponents[4]);
                     value[WindowResultKey.ADFBelowPr] = new TypedValue(1040, window.SkyComponents[5]);
                 }
-                if (window.CalculationType == Helper.CalculationType.APSH || window.CalculationType == Helper.CalculationType.All)
+                if (window.CalculationType == Helper.CalculationType.APSH || window.CalculationType == Helper.CalculationType.ALL)
                 {
                     value[WindowResultKey.SunlightExposureEx] = new TypedValue(1040, window.SunlightExposure[0]);
                     value[WindowResultKey.SunlightExposurePr] = new TypedValue(1040, window.SunlightExposure[1]);
@@ -506,31 +506,31 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             }
 
 
-            if (calcType == Helper.CalculationType.VSC || calcType == Helper.CalculationType.All)
+            if (calcType == Helper.CalculationType.VSC || calcType == Helper.CalculationType.ALL)
             {
                 value[WindowResultKey.VSCEx] = new TypedValue(1040, window.SkyComponents[0]);
                 value[WindowResultKey.VSCPr] = new TypedValue(1040, window.SkyComponents[1]);
             }
-            if (calcType == Helper.CalculationType.Sunlight || calcType == Helper.CalculationType.All)
+            if (calcType == Helper.CalculationType.Sunlight || calcType == Helper.CalculationType.ALL)
             {
                 value[WindowResultKey.SunlightSummerExisting] = new TypedValue(1040, window.SunlightSummerExisting);
                 value[WindowResultKey.SunlightWinterExisting] = new TypedValue(1040, window.SunlightWinterExisting);
                 value[WindowResultKey.SunlightSummerProposed] = new TypedValue(1040, window.SunlightSummerProposed);
                 value[WindowResultKey.SunlightWinterProposed] = new TypedValue(1040, window.SunlightWinterProposed);
             }
-            if (calcType == Helper.CalculationType.HSC || calcType == Helper.CalculationType.All)
+            if (calcType == Helper.CalculationType.HSC || calcType == Helper.CalculationType.ALL)
             {
                 value[WindowResultKey.HSCEx] = new TypedValue(1040, window.SkyComponents[2]);
                 value[WindowResultKey.HSCPr] = new TypedValue(1040, window.SkyComponents[3]);
             }
-            if (calcType == Helper.CalculationType.ADF || calcType == Helper.CalculationType.All)
+            if (calcType == Helper.CalculationType.ADF || calcType == Helper.CalculationType.ALL)
             {
                 value[WindowResultKey.ADFUpperEx] = new TypedValue(1040, window.SkyComponents[6]);
                 value[WindowResultKey.ADFUpperPr] = new TypedValue(1040, window.SkyComponents[7]);
                 value[WindowResultKey.ADFBelowEx] = new TypedValue(1040, window.SkyComponents[4]);
                 value[WindowResultKey.ADFBelowPr] = new TypedValue(1040, window.SkyComponents[5]);
             }
-            if (calcType == Helper.CalculationType.APSH || calcType == Helper.CalculationType.All)
+            if (calcType == Helper.CalculationType.APSH || calcType == Helper.CalculationType.ALL)
             {
                 value[WindowResultKey.SunlightExposureEx] = new TypedValue(1040, window.SunlightExposure[0]);
                 value[WindowResultKey.SunlightExposurePr] = new TypedValue(1040, window.SunlightExposure[1]);

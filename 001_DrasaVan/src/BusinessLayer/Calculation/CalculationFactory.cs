@@ -65,6 +65,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					calc = Activator.CreateInstance(calcType2, new object[] { RaytracingMethod.PathTracing }) as CalculationBll;
 					break;
 				case CalculationType.Sunlight:
+				case CalculationType.AMENITY:
 					if (useMBSGPUNative)
                     {
 						// GPU GetType calls pass no throwOnError flag, so a missing type returns
@@ -154,6 +155,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height, regulation, calcType }) as CalculationBll;
 					break;
 				case CalculationType.DAYLIGHT_BREEAM:
+				case CalculationType.DI:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.DIBREEAMCalculation");
@@ -179,6 +181,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height, regulation, calcType }) as CalculationBll;
 					break;
 				case CalculationType.SE:
+				case CalculationType.ASE:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.ASECalculation");
@@ -191,6 +194,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height, regulation, calcType }) as CalculationBll;
 					break;
 				case CalculationType.DF_SG_AMENITY:
+				case CalculationType.SGA:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.SGACalculation");

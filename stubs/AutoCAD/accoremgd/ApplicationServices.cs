@@ -1,0 +1,220 @@
+// Stand-in for the AutoCAD host's application services (Autodesk.AutoCAD.ApplicationServices and
+// .Core in accoremgd): the application with its system variables, the document manager that opens
+// stand-in drawing files, and documents with their database, editor and lock.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.EditorInput;
+
+namespace Autodesk.AutoCAD.ApplicationServices
+{
+    public enum DocumentLockMode { None = 0, NotLocked = 0, AutoWrite = 1, NotLockedAutoWrite = 2, ProtectedAutoWrite = 4, Read = 8, Write = 16, ExclusiveWrite = 32 }
+
+    public sealed class DocumentLock : IDisposable
+    {
+        private readonly Document doc;
+        internal DocumentLock(Document doc) { this.doc = doc; doc.Locks++; }
+        public void Dispose() { if (doc.Locks > 0) doc.Locks--; }
+    }
+
+    public class Document
+    {
+        internal int Locks;
+        public Database Database { get; }
+        public Editor Editor { get; }
+        public string Name { get; }
+        public bool IsReadOnly { get; }
+        public bool IsActive => Application.DocumentManager.MdiActiveDocument == this;
+        public Hashtable UserData { get; } = new Hashtable();
+        public Autodesk.AutoCAD.DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;
+
+        /// <summary>Command strings sent with SendStringToExecute, for the host to run after the current command.</summary>
+        public Queue<string> SentCommands { get; } = new Queue<string>();
+
+        internal Document(Database db, string name, bool readOnly)
+        {
+            Database = db; Name = name; IsReadOnly = readOnly;
+            Editor = new Editor(this);
+        }
+
+        public DocumentLock LockDocument() => new DocumentLock(this);
+        public DocumentLock LockDocument(DocumentLockMode lockMode, string globalCommandName, string localCommandName, bool promptIfFails) => new DocumentLock(this);
+        public DocumentLockMode LockMode() => Locks > 0 ? DocumentLockMode.Write : DocumentLockMode.NotLocked;
+        public DocumentLockMode LockMode(bool includeMyLocks) => LockMode();
+
+        public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
+        {
+            if (echoCommand) Console.WriteLine(command.TrimEnd());
+            SentCommands.Enqueue(command);
+        }
+
+        public void CloseAndDiscard() => Application.DocumentManager.Close(this);
+        public void CloseAndSave(string fileName) { Database.SaveAs(fileName, DwgVersion.Current); Application.DocumentManager.Close(this); }
+    }
+
+    public class DocumentCollectionEventArgs : EventArgs
+    {
+        public Document Document { get; }
+        public DocumentCollectionEventArgs(Document doc) { Document = doc; }
+    }
+
+    public class DocumentDestroyedEventArgs : EventArgs
+    {
+        public string FileName { get; }
+        public DocumentDestroyedEventArgs(string fileName) { FileName = fileName; }
+    }
+
+    public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
+    public delegate void DocumentDestroyedEventHandler(object sender, DocumentDestroyedEventArgs e);
+
+    public class DocumentCollection : IEnumerable
+    {
+        private readonly List<Document> docs = new List<Document>();
+        private Document active;
+
+        public event DocumentCollectionEventHandler DocumentActivated;
+        public event DocumentCollectionEventHandler DocumentCreated;
+        public event DocumentCollectionEventHandler DocumentToBeDestroyed;
+        public event DocumentDestroyedEventHandler DocumentDestroyed;
+
+        public int Count => docs.Count;
+        public Document CurrentDocument => active;
+        public bool IsApplicationContext => false;
+
+        public Document MdiActiveDocument
+        {
+            get => active;
+            set
+            {
+                active = value;
+                HostApplicationServices.WorkingDatabase = value?.Database;
+                if (value != null) DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(value));
+            }
+        }
+
+        /// <summary>Opens a drawing in the stand-in's text format and makes it the active document.</summary>
+        public Document Open(string fileName) => Open(fileName, false);
+
+        public Document Open(string fileName, bool forReadOnly)
+        {
+            var db = new Database(true, false);
+            db.ReadDwgFile(fileName, FileShare.Read, true, string.Empty);
+            return Add(new Document(db, Path.GetFullPath(fileName), forReadOnly));
+        }
+
+        public Document Open(string fileName, bool forReadOnly, string password) => Open(fileName, forReadOnly);
+
+        /// <summary>A new empty drawing (the template is not read).</summary>
+        public Document Add(string templateFileName) => Add(new Document(new Database(true, false), "Drawing" + (docs.Count + 1) + ".dwg", false));
+
+        private Document Add(Document d)
+        {
+            docs.Add(d);
+            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(d));
+            MdiActiveDocument = d;
+            return d;
+        }
+
+        internal void Close(Document d)
+        {
+            DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(d));
+            docs.Remove(d);
+            if (active == d) MdiActiveDocument = docs.LastOrDefault();
+            DocumentDestroyed?.Invoke(this, new DocumentDestroyedEventArgs(d.Name));
+        }
+
+        public void CloseAll() { foreach (var d in docs.ToList()) Close(d); }
+
+        public Document GetDocument(Database db) => docs.FirstOrDefault(d => d.Database == db);
+        public IEnumerator GetEnumerator() => docs.GetEnumerator();
+    }
+
+    public class SystemVariableChangedEventArgs : EventArgs
+    {
+        public string Name { get; }
+        public bool Changed { get; }
+        public SystemVariableChangedEventArgs(string name, bool changed) { Name = name; Changed = changed; }
+    }
+
+    public delegate void SystemVariableChangedEventHandler(object sender, SystemVariableChangedEventArgs e);
+
+    public class MainWindowInfo
+    {
+        public IntPtr Handle => IntPtr.Zero;
+        public string Text { get; set; } = "AutoCAD";
+    }
+
+    /// <summary>The host application: documents, system variables, dialogs shown the Windows Forms way.</summary>
+    public static class Application
+    {
+        private static readonly Dictionary<string, object> sysvars = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase)
+        {
+            { "CMDECHO", (short)1 }, { "MENUNAME", "acad" }, { "FILEDIA", (short)1 }, { "OSMODE", (short)0 }, { "TILEMODE", (short)1 },
+            { "CLAYER", "0" }, { "INSUNITS", (short)6 }, { "LUNITS", (short)2 }, { "PICKFIRST", (short)1 }, { "DWGNAME", "Drawing1.dwg" },
+            { "DWGPREFIX", "" }, { "ACADVER", "24.3s (stand-in)" }, { "UCSORG", new Geometry.Point3d(0, 0, 0) }, { "CVPORT", (short)2 },
+            { "CMDNAMES", "" }, { "LWDISPLAY", (short)0 }, { "PDMODE", (short)0 }, { "PDSIZE", 0.0 }, { "SELECTIONPREVIEW", (short)3 }, { "NOMUTT", (short)0 },
+        };
+
+        public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
+        public static MainWindowInfo MainWindow { get; } = new MainWindowInfo();
+        public static string Version => "24.3";
+        public static event SystemVariableChangedEventHandler SystemVariableChanged;
+        public static event EventHandler Idle;
+        public static event EventHandler QuitWillStart;
+
+        /// <summary>TILEMODE and DBMOD follow the active drawing (setting it switches between Model and the layout); the rest are kept here.</summary>
+        public static object GetSystemVariable(string name)
+        {
+            if (string.Equals(name, "TILEMODE", StringComparison.OrdinalIgnoreCase) && DocumentManager.MdiActiveDocument != null)
+                return (short)(DocumentManager.MdiActiveDocument.Database.TileMode ? 1 : 0);
+            if (string.Equals(name, "DBMOD", StringComparison.OrdinalIgnoreCase))
+                return (short)(DocumentManager.MdiActiveDocument?.Database.Modified == true ? 1 : 0);
+            if (sysvars.TryGetValue(name, out var v)) return v;
+            throw new Runtime.Exception(Runtime.ErrorStatus.InvalidInput, "Unknown system variable: " + name);
+        }
+
+        public static void SetSystemVariable(string name, object value)
+        {
+            if (string.Equals(name, "TILEMODE", StringComparison.OrdinalIgnoreCase))
+                LayoutManager.Current.CurrentLayout = Convert.ToInt32(value) == 1 ? LayoutManager.ModelName : LayoutManager.LayoutName;
+            var old = sysvars.TryGetValue(name, out var o) ? o : null;
+            sysvars[name] = value is int i && old is short ? (short)i : value;
+            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name, true));
+        }
+
+        public static void UpdateScreen() { }
+        public static void DoEvents() => System.Windows.Forms.Application.DoEvents();
+
+        public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.Form formToShow) => formToShow.ShowDialog();
+        public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.IWin32Window owner, System.Windows.Forms.Form formToShow) => formToShow.ShowDialog(owner);
+        public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.IWin32Window owner, System.Windows.Forms.Form formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog(owner);
+        public static void ShowModelessDialog(System.Windows.Forms.Form formToShow) => formToShow.Show();
+        public static void ShowModelessDialog(System.Windows.Forms.IWin32Window owner, System.Windows.Forms.Form formToShow) => formToShow.Show(owner);
+        public static void ShowModelessDialog(System.Windows.Forms.IWin32Window owner, System.Windows.Forms.Form formToShow, bool persistSizeAndPosition) => formToShow.Show(owner);
+        public static void ShowModelessWindow(System.Windows.Window window) => window.Show();
+        public static void ShowAlertDialog(string message) => Console.WriteLine(message);
+    }
+}
+
+namespace Autodesk.AutoCAD.ApplicationServices.Core
+{
+    /// <summary>The core face of the same application.</summary>
+    public static class Application
+    {
+        public static DocumentCollection DocumentManager => ApplicationServices.Application.DocumentManager;
+        public static MainWindowInfo MainWindow => ApplicationServices.Application.MainWindow;
+        public static object GetSystemVariable(string name) => ApplicationServices.Application.GetSystemVariable(name);
+        public static void SetSystemVariable(string name, object value) => ApplicationServices.Application.SetSystemVariable(name, value);
+        public static void UpdateScreen() => ApplicationServices.Application.UpdateScreen();
+        public static void ShowAlertDialog(string message) => ApplicationServices.Application.ShowAlertDialog(message);
+        public static void ShowModelessWindow(System.Windows.Window window) => ApplicationServices.Application.ShowModelessWindow(window);
+        public static event SystemVariableChangedEventHandler SystemVariableChanged
+        {
+            add => ApplicationServices.Application.SystemVariableChanged += value;
+            remove => ApplicationServices.Application.SystemVariableChanged -= value;
+        }
+    }
+}
