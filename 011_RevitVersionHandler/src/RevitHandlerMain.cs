@@ -153,5 +153,23 @@ namespace RevitVersionHandler
 			string idMapName,
 			object schemaEntity,
 			Dictionary<string, object> idMap);
+
+		/// <summary>
+		///     Gets the built-in parameter by its name, as the release declares it.
+		/// </summary>
+		/// <param name="parameterName">The name, e.g. "TEXT_SIZE".</param>
+		public virtual object GetBuiltInParameter(string parameterName)
+		{
+			return System.Enum.Parse(typeof(BuiltInParameter), parameterName);
+		}
+
+		/// <summary>
+		///     Gets the application that holds the document.
+		/// </summary>
+		/// <param name="document">The document.</param>
+		public virtual Autodesk.Revit.ApplicationServices.Application GetApplicationFromDocument(object document)
+		{
+			return (document as Document)?.Application;
+		}
 	}
 }

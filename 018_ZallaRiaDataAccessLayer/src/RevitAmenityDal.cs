@@ -10,6 +10,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Face = DrasaVan.DataAccessLayer.Framework.Face;
+using Entity = Autodesk.Revit.DB.ExtensibleStorage.Entity;
 
 
 namespace ZallaRia.DataAccessLayer
@@ -712,6 +714,11 @@ namespace ZallaRia.DataAccessLayer
         /// Results are written per amenity; host ones onto their element, linked ones into the
         /// host's link map.
         /// </summary>
+        public ID[] GetPreSelected()
+        {
+            return GetPreSelectedEntities(FilterType.Amenity);
+        }
+
         public void WriteResult(List<Amenity> amenities, Regulations regulation)
         {
             foreach (var amenity in amenities)

@@ -2,10 +2,10 @@ using Autodesk.Revit.DB;
 
 namespace ZallaRia.DataAccessLayer
 {
-    internal class RevitAmenityHelper
+    internal static class RevitAmenityHelper
     {
         // Returns the name of the level that the given amenity belongs to.
-        public static string GetAmenityLevelName(Element element)
+        public static string GetAmenityLevelName(this Element element)
         {
             // An element with no assigned level carries InvalidElementId; looking it up would
             // yield null anyway, so the check just skips the document lookup.

@@ -14,9 +14,11 @@ using DrasaVan.BusinessLayer;
 using DrasaVan.DataAccessLayer;
 using DrasaVan;
 using ZallaRia.DataAccessLayer.Wrapper;
-using ZallaRia.PresentationLayer;
 using Autodesk.Revit.DB.Architecture;
 using RevitVersionHandler;
+using Entity = Autodesk.Revit.DB.ExtensibleStorage.Entity;
+using Group = Autodesk.Revit.DB.Group;
+using Face = Autodesk.Revit.DB.Face;
 
 namespace ZallaRia.DataAccessLayer
 {
@@ -319,11 +321,11 @@ namespace ZallaRia.DataAccessLayer
             if (applicationVersionNumber.StartsWith("2020"))
                 RevitVersionHandler = new RevitHandlerV20(applicationVersionNumber, applicationSubVersionNumber);
             else if (applicationVersionNumber.StartsWith("2021"))
-                RevitVersionHandler = new RevitHandlerV21(applicationVersionNumber, applicationSubVersionNumber);
+                RevitVersionHandler = new RevitHandlerV20(applicationVersionNumber, applicationSubVersionNumber);
             else if (applicationVersionNumber.StartsWith("2022") || applicationVersionNumber.StartsWith("2023") || applicationVersionNumber.StartsWith("2024"))
             {
                 is2024 = applicationVersionNumber.StartsWith("2024");
-                RevitVersionHandler = new RevitHandlerV22(applicationVersionNumber, applicationSubVersionNumber);
+                RevitVersionHandler = new global::RevitVersionHandler.RevitHandlerV22(applicationVersionNumber, applicationSubVersionNumber);
             }
             else
                 throw new Exception("Revit " + applicationVersionNumber + " version is not supported!");
@@ -456,7 +458,7 @@ namespace ZallaRia.DataAccessLayer
                 return new RoomSelectionFilter();
             if (filterType == FilterType.Amenity)
                 return new AmenitySelectionFilter(document);
-            if (filterType == FilterType.Load || filterType == FilterType.Base)
+            if (filterType == FilterType.Face || filterType == FilterType.SolidFace)
                 return new FaceSelectionFilter(document);
             return null;
         }
@@ -615,6 +617,18 @@ namespace ZallaRia.DataAccessLayer
             return face;
         }
         /// <summary>
+        /// The calculation face of an entity: the Revit face its id refers to, in host
+        /// coordinates when the entity is in a linked model. Null when the face is not found.
+        /// </summary>
+        protected DrasaVan.DataAccessLayer.Framework.Face GetEntityFace(ID id, Element element, long linkedModelElementId, Helper.EntityType entityType)
+        {
+            var face = GetFaceFromElement(id, element);
+            if (face == null)
+                return null;
+            var transform = GetLinkedModelTransform(element, linkedModelElementId, entityType) ?? Transform.Identity;
+            return WrapEntity.WrapFace(face, element.Id, transform);
+        }
+        /// <summary>
         /// Resets the linked-model fields first, then marks the entity as linked only when its id
         /// is registered under the given link. Otherwise the host title is used as the model name.
         /// For example, a linked file "B.rvt" with mark "T1" gives the name "B_T1".
@@ -672,7 +686,7 @@ namespace ZallaRia.DataAccessLayer
         /// Returns the link instance transform only for entities registered under the given link;
         /// host entities and unknown types get null.
         /// </summary>
-        public static Transform GetLinkedModelTransform(Element element, long linkedModelElementId, Helper.EntityType entityType)
+        public static Transform GetLinkedModelTransform(Element element, long linkedModelElementId, Helper.EntityType entityType = Helper.EntityType.Window)
         {
             Transform linkedModelTransform = null;
             if (element == null || element.Id == ElementId.InvalidElementId)

@@ -1,12 +1,13 @@
 using Autodesk.Revit.DB;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
 using System;
 
 using Face = Autodesk.Revit.DB.Face;
 using Material = Autodesk.Revit.DB.Material;
+using Mesh = Autodesk.Revit.DB.Mesh;
 
 
 

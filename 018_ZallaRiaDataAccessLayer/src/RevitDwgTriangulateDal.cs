@@ -1,13 +1,14 @@
 using Autodesk.Revit.DB;
 using DrasaVan.DataAccessLayer.Framework.Materials;
 using DrasaVan.DataAccessLayer.Framework;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using BridaNex;
 using System;
 using System.Linq;
 
 using Face = Autodesk.Revit.DB.Face;
 using Material = Autodesk.Revit.DB.Material;
+using Mesh = Autodesk.Revit.DB.Mesh;
 
 namespace ZallaRia.DataAccessLayer
 {

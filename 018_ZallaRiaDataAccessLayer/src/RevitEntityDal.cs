@@ -2,9 +2,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using BridaNex;
-using ZallaRia.DataAccessLayer.Extension;
-using Autodesk.Revit.DB.Structure;
-using ZallaRia.DataAccessLayer.Exporter;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
@@ -14,12 +11,10 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using ZallaRiaHandler;
 using System.Linq;
 using Autodesk.Revit.UI.Events;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
-using ZallaRia.CloudSupport;
 using System.Drawing;
 using ZallaRia.DataAccessLayer.Wrapper;
 using Line = DrasaVan.DataAccessLayer.Framework.Line;
@@ -29,7 +24,6 @@ using Plane = Autodesk.Revit.DB.Plane;
 using Color = System.Drawing.Color;
 using Entity = Autodesk.Revit.DB.ExtensibleStorage.Entity;
 using Material = Autodesk.Revit.DB.Material;
-using DrasaVan.BusinessLayer.CustomExceptions;
 
 namespace ZallaRia.DataAccessLayer
 {
@@ -217,7 +211,7 @@ namespace ZallaRia.DataAccessLayer
                 LightVector upDir = new LightVector(0, 1, 0);
                 // upDir is passed as the ref lookAt argument, so it is overwritten with the
                 // computed look-at point, not used as an up vector.
-                var cam = CreateCameraFromView(view, Helper.CameraType.PINHOLE, null, width, height, aHorizontalFoV, modelOffset, 0, ref upDir);
+                var cam = CreateCameraFromView(view, Helper.CameraType.Pinhole, null, width, height, aHorizontalFoV, modelOffset, 0, ref upDir);
                 if (cam != null)
                     result.Add(cam);
             }
@@ -382,7 +376,7 @@ namespace ZallaRia.DataAccessLayer
             var result = false;
             // Every flag starts as true; only locked is then set from the matching category.
             frozen = hidden = locked = off = true;
-            var categories = this.document.Settings.Categories;
+            var categories = document.Settings.Categories;
             // Both sides are lower-cased, so the comparison ignores case.
             layerName = layerName.ToLower();
             foreach (Category category in categories)
@@ -787,13 +781,13 @@ namespace ZallaRia.DataAccessLayer
             Entity ent = null;
 
             // check for all schemas, return true if found
-            if (HasSchema(element, winSchemaGuid, out ent))
+            if (HasSchema(element, winSchemaGuid, ref ent))
                 return true;
 
-            if (HasSchema(element, roomSchemaGuid, out ent))
+            if (HasSchema(element, roomSchemaGuid, ref ent))
                 return true;
 
-            if (HasSchema(element, amnSchemaGuid, out ent))
+            if (HasSchema(element, amnSchemaGuid, ref ent))
                 return true;
 
             return false;
@@ -810,11 +804,11 @@ namespace ZallaRia.DataAccessLayer
             if (name == "element")
                 return element != null;
             if (name == "window")
-                return HasSchema(element, winSchemaGuid, out ent);
+                return HasSchema(element, winSchemaGuid, ref ent);
             if (name == "room")
-                return HasSchema(element, roomSchemaGuid, out ent);
+                return HasSchema(element, roomSchemaGuid, ref ent);
             if (name == "amenity")
-                return HasSchema(element, amnSchemaGuid, out ent);
+                return HasSchema(element, amnSchemaGuid, ref ent);
 
             return false;
         }
@@ -1322,6 +1316,11 @@ namespace ZallaRia.DataAccessLayer
             return points;
         }
 
+        public Face SelectFaceBy(ID id, IConnectionDal conn)
+        {
+            throw new NotImplementedException();
+        }
+
         public Face SelectSolidBy(ID id)
         {
             throw new NotImplementedException();
@@ -1773,10 +1772,10 @@ namespace ZallaRia.DataAccessLayer
             }
         }
 
-        public SELLARIOView GetViewForEntity(ComputableEntity entity)
+        public MBSView GetViewForEntity(ComputableEntity entity)
         {
             View view = null;
-            SELLARIOView sellarioView = null;
+            MBSView sellarioView = null;
             Autodesk.Revit.DB.Architecture.Room room = null;
             XYZ pivot = null;
             if (entity is Amenity)
@@ -1932,7 +1931,7 @@ namespace ZallaRia.DataAccessLayer
 
             if (view != null)
             {
-                sellarioView = new SELLARIOView()
+                sellarioView = new MBSView()
                 {
                     Id = view.Id.WrapId(),
                     Name = view.GenLevel.Name,
@@ -1942,7 +1941,7 @@ namespace ZallaRia.DataAccessLayer
             return sellarioView;
         }
 
-        public void SetActivePlanView(SELLARIOView sellarioView)
+        public void SetActivePlanView(MBSView sellarioView)
         {
             if (sellarioView != null)
             {
@@ -2313,7 +2312,7 @@ namespace ZallaRia.DataAccessLayer
             {
                 // Parameter maps are stored as DataStorage keyed by the map name. An existing
                 // entry is overwritten in place, or new storage is created.
-                var ds = SelectDSByName(dsName, parameterName.ToString(), parameterListSchemaGuid, out schema);
+                var ds = SelectDSByName(dsName, parameterName.ToString(), parameterListSchemaGuid, ref schema);
                 var result = false;
                 if (ds != null)
                 {
@@ -2350,7 +2349,7 @@ namespace ZallaRia.DataAccessLayer
             Schema schema = null;
             try
             {
-                var ds = SelectDSByName(dsName, parameterName.ToString(), parameterListSchemaGuid, out schema);
+                var ds = SelectDSByName(dsName, parameterName.ToString(), parameterListSchemaGuid, ref schema);
                 if (ds != null)
                 {
                     document.Delete(ds.Id);
@@ -2369,7 +2368,7 @@ namespace ZallaRia.DataAccessLayer
             Schema schema = null;
             try
             {
-                var ds = SelectDSByName(dsName, parameterName.ToString(), parameterListSchemaGuid, out schema);
+                var ds = SelectDSByName(dsName, parameterName.ToString(), parameterListSchemaGuid, ref schema);
                 if (ds != null)
                 {
                     var ent = ds.GetEntity(schema);

@@ -7,6 +7,7 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using BridaNex;
 using DrasaVan.DataAccessLayer;
 using Autodesk.Revit.DB.Architecture;
+using Face = Autodesk.Revit.DB.Face;
 
 namespace ZallaRia.DataAccessLayer
 {
@@ -100,7 +101,7 @@ namespace ZallaRia.DataAccessLayer
             document = _document;
         }
 
-        public FilterType FilterMode => FilterType.LinkedModelWindow;
+        public FilterType FilterMode => FilterType.Window;
 
         public int ObjectMode => (int)ObjectType.Element;
 
@@ -312,7 +313,7 @@ namespace ZallaRia.DataAccessLayer
 
         }
 
-        public FilterType FilterMode => FilterType.RevitLink;
+        public FilterType FilterMode => FilterType.Links;
 
         public int ObjectMode => (int)ObjectType.Element;
 

@@ -4,18 +4,20 @@ namespace ZallaRia.DataAccessLayer
     using System.Collections.Generic;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Analysis;
-    using BridaNex.Helper;
+    using static BridaNex.Helper;
     using DrasaVan.BusinessLayer.Settings;
     using DrasaVan.DataAccessLayer;
     using DrasaVan.DataAccessLayer.Framework;
     using DrasaVan.DataAccessLayer.Framework.Materials;
     using System.Drawing;
     using System.Linq;
-    using ZallaRia.IFCDataAccess;
     using BridaNex;
     using Color = System.Drawing.Color;
     using Mesh = DrasaVan.DataAccessLayer.Framework.Mesh;
     using Material = Autodesk.Revit.DB.Material;
+    using Face = Autodesk.Revit.DB.Face;
+    using View = Autodesk.Revit.DB.View;
+    using Settings = DrasaVan.BusinessLayer.Settings.Settings;
 
     internal class SFMResult
     {
@@ -223,6 +225,116 @@ namespace ZallaRia.DataAccessLayer
                     }
                 }
             }
+		}
+
+		/// <summary>
+		/// The calculation mesh of a facade face: grid points at cell centres, quadLength apart
+		/// (internal units), with their normals, in world metres. Faces of an excluded
+		/// orientation give no mesh. With a facade material the face is painted with it.
+		/// </summary>
+		private Mesh CreateMeshInternal(ID id, double quadLength, Color highlightColor, List<FaceType> excludedOrientations, IConnectionDal conn, Material facadeMaterial)
+		{
+			var element = RevitHelper.GetElementFromId(document, id);
+			var face = GetFaceFromElement(id, element);
+			if (face == null)
+				return null;
+
+			var wrappedFace = Wrapper.WrapEntity.WrapFace(face, element.Id, Transform.Identity);
+			if (excludedOrientations.HasElement() && excludedOrientations.Contains(GetFaceType(face.ComputeNormal(UV.Zero))))
+				return null;
+
+			var gridPoints = CreateGridPoints(face, quadLength, out var gridNormals, null, false);
+			if (gridPoints.HasNoElement())
+				return null;
+
+			if (facadeMaterial != null)
+				document.Paint(element.Id, face, facadeMaterial.Id);
+
+			var mesh = new Mesh
+			{
+				Id = id,
+				Boundary = wrappedFace,
+				SurfaceArea = face.Area * toMeter * toMeter,
+				Name = element.Name,
+				VertexBased = true,
+			};
+			for (int i = 0; i < gridPoints.Count; i++)
+			{
+				var normal = gridNormals[i].ToWorldVector();
+				mesh.Vertices.Add(new Vertex(gridPoints[i].ToWorldPoint(), new LightVector(normal.X, normal.Y, normal.Z)));
+			}
+			return mesh;
+		}
+
+		/// <summary>
+		/// The orientation class of a face normal: top or bottom when (almost) horizontal, vertical
+		/// when (almost) level, otherwise an upper or lower slope.
+		/// </summary>
+		private static FaceType GetFaceType(XYZ normal)
+		{
+			if (normal.Z >= 0.999) return FaceType.Top;
+			if (normal.Z <= -0.999) return FaceType.Bottom;
+			if (Math.Abs(normal.Z) <= 0.001) return FaceType.Vertical;
+			return normal.Z > 0 ? FaceType.Upper : FaceType.Lower;
+		}
+
+		/// <summary>
+		/// Shows the results of the meshes on their faces: each face becomes a primitive of the
+		/// view's spatial field manager holding the vertex result at resultIndex, under the
+		/// layer's result schema. The primitives are remembered per element and layer, so
+		/// DeleteMeshes can take them off again.
+		/// </summary>
+		public List<ID> InsertMeshes(List<Mesh> meshes, string layer, IConnectionDal conn, int resultIndex, double offset = 0.001)
+		{
+			var ids = new List<ID>();
+			if (meshes.HasNoElement())
+				return ids;
+			try
+			{
+				bool useActiveview = false;
+				var sfms = GetSFMs(meshes, layer, ref useActiveview);
+				foreach (var mesh in meshes)
+				{
+					var element = RevitHelper.GetElementFromId(document, mesh.Id);
+					var face = GetFaceFromElement(mesh.Id, element);
+					if (face == null || mesh.Vertices.HasNoElement())
+						continue;
+
+					List<SFMResult> sfmResults;
+					if (useActiveview)
+						sfmResults = sfms.ElementAt(0).Value;
+					else if (!sfms.TryGetValue((string)((object[])mesh.Tag)[0], out sfmResults))
+						continue;
+
+					var uvPoints = new List<UV>();
+					var values = new List<ValueAtPoint>();
+					foreach (var vertex in mesh.Vertices)
+					{
+						uvPoints.Add(face.Project(vertex.Point.ToLocal()).UVPoint);
+						double value = vertex.Results != null && vertex.Results.Length > resultIndex ? vertex.Results[resultIndex] : 0;
+						values.Add(new ValueAtPoint(new List<double> { value }));
+					}
+
+					var hash = GetHashCode(element.Id, layer);
+					if (!_sfp_indices.ContainsKey(hash))
+						_sfp_indices[hash] = new List<Tuple<SFMResult, int>>();
+					foreach (var sfmResult in sfmResults)
+					{
+						if (sfmResult.schemaId == -1)
+							continue;
+						int index = sfmResult.sfm.AddSpatialFieldPrimitive(face.Reference);
+						sfmResult.sfm.UpdateSpatialFieldPrimitive(index, new FieldDomainPointsByUV(uvPoints), new FieldValues(values), sfmResult.schemaId);
+						_sfp_indices[hash].Add(new Tuple<SFMResult, int>(sfmResult, index));
+					}
+					meshIds.Add(mesh.Id);
+					ids.Add(mesh.Id);
+				}
+			}
+			catch (Exception ex)
+			{
+				HandleException(ex);
+			}
+			return ids;
 		}
 
         public int GetCount(List<Mesh> meshes)
@@ -676,8 +788,8 @@ namespace ZallaRia.DataAccessLayer
         {
             this.exclusionTypes = _exclusionTypes;
         }
-        public FilterType FilterMode => FilterType.e_Element;
-        public int ObjectMode => (int)ObjectType_e.e_Reference;
+        public FilterType FilterMode => FilterType.Group;
+        public int ObjectMode => (int)Autodesk.Revit.UI.Selection.ObjectType.Element;
 
         public bool AllowElement(Element element)
         {
@@ -707,8 +819,8 @@ namespace ZallaRia.DataAccessLayer
 			this.document = _document;
         }
 
-		public FilterType FilterMode => FilterType.e_Window;
-		public int ObjectMode => (int)ObjectType_e.e_Reference;
+		public FilterType FilterMode => FilterType.Window;
+		public int ObjectMode => (int)Autodesk.Revit.UI.Selection.ObjectType.Element;
 
 		public bool AllowElement(Element element)
 		{

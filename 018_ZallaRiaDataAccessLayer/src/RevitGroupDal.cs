@@ -7,6 +7,8 @@ using System.Linq;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer;
 using BridaNex;
+using Group = DrasaVan.DataAccessLayer.Framework.Group;
+using Entity = Autodesk.Revit.DB.ExtensibleStorage.Entity;
 
 namespace ZallaRia.DataAccessLayer
 {

@@ -1,25 +1,25 @@
 using Autodesk.Revit.DB.ExtensibleStorage;
 using BridaNex;
-using BridaNex.ExtensionMethods;
-using ZallaRia.DataAccessLayer.EntityWrappers;
 using ZallaRia.DataAccessLayer.Wrapper;
 using DrasaVan;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using DrasaVan.DataAccessLayer.Solvers;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
-using RevitBaseDal;
-using RevitBaseDal.DataAccessLayer.Revit;
+using Material = Autodesk.Revit.DB.Material;
+using Plane = Autodesk.Revit.DB.Plane;
+using Line = Autodesk.Revit.DB.Line;
+using Curve = Autodesk.Revit.DB.Curve;
 
 namespace ZallaRia.DataAccessLayer
 {
-  public class RevitHelper
+  public static class RevitHelper
   {
+    static global::RevitVersionHandler.RevitHandlerMain RevitVersionHandler => RevitBaseDal.RevitVersionHandler;
     public static Dictionary<string, List<Level>> cachedAllLevels;
     private static List<Level> allLevels = null;
     private static View3D default3dView = null;
@@ -724,7 +724,7 @@ namespace ZallaRia.DataAccessLayer
     #endregion 
 
     #region Creation Helpers
-    public static List<XYZ> GetFaceVertices(Autodesk.Revit.DB.Face face, Transform transform)
+    public static List<XYZ> GetFaceVertices(this Autodesk.Revit.DB.Face face, Transform transform)
     {
       return GetAllFaceVertices(face, transform).SelectMany(v => v).ToList();
     }
@@ -733,7 +733,7 @@ namespace ZallaRia.DataAccessLayer
     /// point, since the next curve supplies its end. Any other curve is sampled at 20 parameters:
     /// normalized 0..1 when bound, or 0..2π when unbound.
     /// </summary>
-    public static List<List<XYZ>> GetAllFaceVertices(Autodesk.Revit.DB.Face face, Transform transform)
+    public static List<List<XYZ>> GetAllFaceVertices(this Autodesk.Revit.DB.Face face, Transform transform)
     {
       var loops = new List<List<XYZ>>();
       foreach (var edgeArray in face.GetEdgesAsCurveLoops())
@@ -863,7 +863,7 @@ namespace ZallaRia.DataAccessLayer
 
       return isGlazingPresent;
     }
-    public static List<Tuple<Autodesk.Revit.DB.Face, Transform, bool>> GetElementGlazingFaces(Document document, Element winElement, XYZ filterByGlazingNormal, bool filterHoles)
+    public static List<Tuple<Autodesk.Revit.DB.Face, Transform, bool>> GetElementGlazingFaces(Document document, Element winElement, XYZ filterByGlazingNormal, bool filterHoles = false)
     {
       List<Tuple<Autodesk.Revit.DB.Face, Transform, bool>> facesByTransform = new List<Tuple<Autodesk.Revit.DB.Face, Transform, bool>>();
 
@@ -957,7 +957,7 @@ namespace ZallaRia.DataAccessLayer
     #endregion
 
     #region GeometryHelpers
-    public static XYZ GetElementCentreLight(Element element)
+    public static XYZ GetElementCentreLight(this Element element)
     {
       BoundingBoxXYZ bb = element.get_BoundingBox(null);
       if (bb != null)
@@ -969,7 +969,7 @@ namespace ZallaRia.DataAccessLayer
       return null;
     }
 
-    public static BoundingBoxXYZ GetBoundingBox(List<XYZ> pnts)
+    public static BoundingBoxXYZ GetBoundingBox(this List<XYZ> pnts)
     {
       // The bounds start at the extreme doubles so the first point sets them. With an empty list,
       // the returned box stays inverted.
@@ -998,7 +998,7 @@ namespace ZallaRia.DataAccessLayer
     /// from vertex 0 to vertex 1. It returns the four corners of their bounding rectangle at the
     /// minimum depth, mapped back to world coordinates. This needs at least two distinct vertices.
     /// </summary>
-    public static List<XYZ> GetBoundingBoxFront(List<XYZ> panelVertices, XYZ direction)
+    public static List<XYZ> GetBoundingBoxFront(this List<XYZ> panelVertices, XYZ direction)
     {
       var vertPnts = panelVertices[0].ToPoint3D();
       var horizPnts = panelVertices[1].ToPoint3D();
@@ -1216,7 +1216,7 @@ namespace ZallaRia.DataAccessLayer
     /// Returns the same list instance, not a copy, when it is null or empty or when the transform
     /// is null.
     /// </summary>
-    public static List<XYZ> GetTransformedPoints(List<XYZ> points, Transform transform)
+    public static List<XYZ> GetTransformedPoints(this List<XYZ> points, Transform transform)
     {
       if (points.HasNoElement() || transform == null)
       {

@@ -1,5 +1,5 @@
 using Autodesk.Revit.DB;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using BridaNex;
 using System;
 using System.Collections.Generic;

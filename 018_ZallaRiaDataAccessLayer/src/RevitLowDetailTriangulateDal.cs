@@ -6,7 +6,8 @@ using System;
 using Material = Autodesk.Revit.DB.Material;
 using Face = Autodesk.Revit.DB.Face;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
+using Mesh = Autodesk.Revit.DB.Mesh;
 
 namespace ZallaRia.DataAccessLayer
 {

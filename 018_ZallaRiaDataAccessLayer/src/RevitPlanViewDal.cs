@@ -6,7 +6,7 @@ using System.Linq;
 
 using DrasaVan.DataAccessLayer;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
 namespace ZallaRia.DataAccessLayer
 {

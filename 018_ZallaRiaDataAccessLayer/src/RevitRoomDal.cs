@@ -6,17 +6,11 @@ using BridaNex;
 using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.Rooms;
-using DrasaVan.Framework.Elements.Base;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using BridaNex.ExtensionMethods;
-using DrasaVan.Lightscape;
-using DrasaVan.Framework.Elements;
-using BridaNex.Exceptions;
 using System.Diagnostics.CodeAnalysis;
 using ExtensibleStorage = Autodesk.Revit.DB.ExtensibleStorage;
 using Room = DrasaVan.DataAccessLayer.Framework.Room;
@@ -896,6 +890,48 @@ namespace ZallaRia.DataAccessLayer
 
         }
 
+        public ID[] GetPreSelected()
+        {
+            return GetPreSelectedEntities(FilterType.Room);
+        }
+
+        public void Update(List<Room> rooms, IConnectionDal conn = null)
+        {
+            foreach (var r in rooms)
+                Update(r, conn);
+        }
+
+        /// <summary>
+        /// The room of the window registered under these ids, or null.
+        /// </summary>
+        public Room SelectByWindowID(string buildingId, string floorId, string windowId)
+        {
+            var winDal = DataLayerFactory.CreateDalInstance("Window") as IWindowDal;
+            return winDal?.SelectBy(buildingId, floorId, windowId)?.Room;
+        }
+
+        /// <summary>
+        /// Drops the window from the room's attached windows and stores the room again.
+        /// </summary>
+        public void RemoveWindowsRef(Room room, ID window_Id)
+        {
+            if (room == null || window_Id == null)
+                return;
+            room.Windows.RemoveAll(w => w.Face != null && w.Face.Id != null && w.Face.Id.SerializableId == window_Id.SerializableId);
+            room.WinIds?.RemoveAll(id => id.SerializableId == window_Id.SerializableId);
+            Update(room);
+        }
+
+        public void UpdateWindowsRef(Room room)
+        {
+            Update(room);
+        }
+
+        public void Drag(out List<Room> rooms, out Point3D from, out Point3D to)
+        {
+            throw new NotImplementedException();
+        }
+
         public void WriteResults(List<Room> rooms, CalculationType calcType, Regulations regulation)
         {
             // One room's failure is recorded and handled, and the remaining rooms are still
@@ -1235,7 +1271,7 @@ namespace ZallaRia.DataAccessLayer
                 // offsetFromWall is in metres and Revit geometry is in feet. For example, 0.5 m
                 // times toFoot gives roughly 1.64 ft.
                 double offset = offsetFromWall * toFoot;
-                var roomRevitFace = RevitRoomHelper.GetRoomFace(elem);
+                var roomRevitFace = RevitRoomHelper.GetRoomFace(elem as Autodesk.Revit.DB.Architecture.Room);
                 List< XYZ > outerFaceVertices = null;
                 Dictionary<string, List<XYZ>> faceCoordinates = null;
                 // A zero offset skips the offset step entirely and uses the raw room boundary. A
@@ -1250,7 +1286,7 @@ namespace ZallaRia.DataAccessLayer
                 }
 
                 if (faceCoordinates == null || faceCoordinates.ContainsKey("Outer") == false)
-                    faceCoordinates = RevitRoomHelper.GetRoomFaceVertices(elem);
+                    faceCoordinates = RevitRoomHelper.GetRoomFaceVertices(elem as Autodesk.Revit.DB.Architecture.Room);
                 
                 outerFaceVertices = faceCoordinates.ContainsKey("Outer") ? faceCoordinates["Outer"] : null;
 
@@ -1371,7 +1407,7 @@ namespace ZallaRia.DataAccessLayer
                         // height as well.
                         faceAtWPH.InnerFaces.ForEach(f => f.Transfer(0, 0, wph));
                     }
-                    Autodesk.Revit.DB.Material material = RevitBaseDal.document.GetElement(maskFace.MaterialID.SessionId) as Autodesk.Revit.DB.Material;
+                    Autodesk.Revit.DB.Material material = RevitBaseDal.document.GetElement((ElementId)maskFace.MaterialID.SessionId) as Autodesk.Revit.DB.Material;
                     maskFace.MaterialID.NativeObject = material;
                     // The ID returned is that of the new DirectShape. On a later call MaterialID
                     // is no longer null, so the else branch runs and updates its texture.
@@ -1389,7 +1425,7 @@ namespace ZallaRia.DataAccessLayer
                 {
                     ID id = maskFace.Id;
                     Autodesk.Revit.DB.Material material = maskFace.MaterialID.NativeObject as Autodesk.Revit.DB.Material;
-                    DirectShape direct = RevitBaseDal.document.GetElement(id.SessionId) as DirectShape;
+                    DirectShape direct = RevitBaseDal.document.GetElement((ElementId)id.SessionId) as DirectShape;
                     // The Revit material is read into a local first, and only then are Tag and the
                     // NativeObject reference cleared before the face is cloned. Once this branch
                     // has run, MaterialID.NativeObject is null.
@@ -1529,7 +1565,7 @@ namespace ZallaRia.DataAccessLayer
                 {
                     ID id = resultFace.Id;
                     Autodesk.Revit.DB.Material material = resultFace.MaterialID.NativeObject as Autodesk.Revit.DB.Material;
-                    DirectShape direct = RevitBaseDal.document.GetElement(id.SessionId) as DirectShape;
+                    DirectShape direct = RevitBaseDal.document.GetElement((ElementId)id.SessionId) as DirectShape;
                     resultFace.Tag = null;
                     // The material is held in a local before NativeObject is cleared and the face
                     // is cloned. After this branch, MaterialID.NativeObject stays null.
@@ -1804,7 +1840,7 @@ namespace ZallaRia.DataAccessLayer
         {
             HashSet<string> layerNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
-            var rmWrapper = new ZallaRia.DataAccessLayer.Wrapper.WrapRoom(document: RevitBaseDal.document, RevitBaseDal.roomSchemaGuid);
+            var rmWrapper = new ZallaRia.DataAccessLayer.Wrapper.WrapRoom(doc: RevitBaseDal.document, RevitBaseDal.roomSchemaGuid);
             Dictionary<long, List<Autodesk.Revit.DB.Architecture.Room>> allRooms = GetAllRevitRooms(RevitBaseDal.IncludeRegisteredEntitiesOnLinkedModels);
 
             // An empty set still goes through the sort so the return type stays the same.

@@ -10,13 +10,15 @@ using DrasaVan.DataAccessLayer.Framework;
 using ZallaRia.DataAccessLayer.Wrapper;
 
 using Face = Autodesk.Revit.DB.Face;
+using Room = Autodesk.Revit.DB.Architecture.Room;
+using Curve = Autodesk.Revit.DB.Curve;
 
 namespace ZallaRia.DataAccessLayer
 {
     /// <summary>
     /// Static helpers that read room geometry from the model and relate rooms to windows.
     /// </summary>
-    class RevitRoomHelper
+    static class RevitRoomHelper
     {
         /// <summary>
         /// Casts a ray up from the room's location point and returns the distance to the first face
@@ -333,7 +335,7 @@ namespace ZallaRia.DataAccessLayer
         /// Falls back to the level found at the location point when the room has no level. Returns
         /// "NotPlaced" when neither is available.
         /// </summary>
-        public static string GetRoomLevelName(Room revitRoom)
+        public static string GetRoomLevelName(this Room revitRoom)
         {
             if (revitRoom != null)
             {
@@ -355,7 +357,7 @@ namespace ZallaRia.DataAccessLayer
         /// Looks for the room on the side opposite the window orientation, first in the window's
         /// created phase and then in every other phase.
         /// </summary>
-        public static Room GetRoomFromPoint(Document document, Element winElement, XYZ centre, XYZ windowOrientation)
+        public static Room GetRoomFromPoint(this Document document, Element winElement, XYZ centre, XYZ windowOrientation)
         {
             Phase ph = document.GetElement(winElement.CreatedPhaseId) as Phase;
             XYZ locPt = centre + windowOrientation * -RevitHelper.WindowDetectTolerance;

@@ -3,10 +3,11 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using Autodesk.Revit.DB;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZallaRia.DataAccessLayer.Wrapper;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
+using BridaNex;
 
 namespace ZallaRia.DataAccessLayer
 {
@@ -17,7 +18,7 @@ namespace ZallaRia.DataAccessLayer
         /// subset below.
         /// </summary>
         private List<CalculationType> supportedWinSolidCalcTypes = new List<CalculationType>
-        { CalculationType.Size, CalculationType.Override, CalculationType.Average, CalculationType.Amenity, CalculationType.Height, CalculationType.Perimeter, CalculationType.Area, CalculationType.Volume };
+        { CalculationType.Size, CalculationType.Override, CalculationType.Average, CalculationType.AMENITY, CalculationType.Height, CalculationType.Perimeter, CalculationType.Area, CalculationType.Volume };
         private List<CalculationType> supportedRoomSolidCalcTypes = new List<CalculationType>
         { CalculationType.Height, CalculationType.Perimeter, CalculationType.Area, CalculationType.Volume };
 

@@ -2,7 +2,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZallaRia.DataAccessLayer.Wrapper;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
@@ -128,7 +128,7 @@ namespace ZallaRia.DataAccessLayer
         /// <summary>
         /// Same routing as the list overload, but exceptions are swallowed without being reported.
         /// </summary>
-        public bool Insert(Text txt, IConnectionDal conn)
+        public bool Insert(Text txt, IConnectionDal conn = null)
         {
             try
             {
@@ -492,7 +492,7 @@ namespace ZallaRia.DataAccessLayer
                 {
                     Element amenityElement = this.GetComputableEntityElement(amenityId, amenity.LinkedModelId, linkedModelAmenitiesById);
                     overridePoint = RevitHelper.GetElementCentreLight(amenityElement);
-                    SELLARIOView sellarioView = GetViewForEntity(amenity);
+                    MBSView sellarioView = GetViewForEntity(amenity);
                     // Linked elements use a stored view if there is one. Otherwise the element
                     // centre is moved into host coordinates with the link transform, and the floor
                     // plan of the level at that point is used.
@@ -526,7 +526,7 @@ namespace ZallaRia.DataAccessLayer
                 {
                     Element windowElement = this.GetComputableEntityElement(windowId, window.LinkedModelId, linkedModelWindowsById);
                     overridePoint = RevitHelper.GetElementCentreLight(windowElement);
-                    SELLARIOView sellarioView = GetViewForEntity(window);
+                    MBSView sellarioView = GetViewForEntity(window);
                     if (window.IsFromLinkedModel)
                     {
                         if (sellarioView != null)
@@ -558,7 +558,7 @@ namespace ZallaRia.DataAccessLayer
                     if (room != null && room.LevelId != null)
                     {
                         string levelName = RevitRoomHelper.GetRoomLevelName(room);
-                        SELLARIOView sellarioView = GetViewForEntity(entity);
+                        MBSView sellarioView = GetViewForEntity(entity);
                         if (entity.IsFromLinkedModel)
                         {
                             if (sellarioView != null)
@@ -711,6 +711,17 @@ namespace ZallaRia.DataAccessLayer
             }
 
             return objectList;
+        }
+
+        /// <summary>
+        /// The views of a host entity: the plan view stored for it, or else every floor plan of
+        /// its level.
+        /// </summary>
+        private List<View> GetViewFromHostModel(Document doc, MBSView sellarioView, string floorName)
+        {
+            if (sellarioView?.NativeObject is View view)
+                return new List<View> { view };
+            return RevitHelper.GetAllFloorPlanViewFromLevelName(doc, floorName) ?? new List<View>();
         }
 
         public List<Text> SelectAll()

@@ -7,7 +7,8 @@ using System.Collections.Generic;
 
 using Material = Autodesk.Revit.DB.Material;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
+using Mesh = Autodesk.Revit.DB.Mesh;
 
 namespace ZallaRia.DataAccessLayer
 {

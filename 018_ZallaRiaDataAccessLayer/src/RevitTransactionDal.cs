@@ -1,6 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using MBSIdentifiable = DrasaVan.DataAccessLayer.Framework.ID;

@@ -1,6 +1,7 @@
 using Autodesk.Revit.DB;
 using DrasaVan.DataAccessLayer.Framework.Materials;
 using System;
+using Material = Autodesk.Revit.DB.Material;
 
 namespace ZallaRia.DataAccessLayer
 {

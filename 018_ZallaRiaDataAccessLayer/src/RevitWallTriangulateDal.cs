@@ -1,12 +1,14 @@
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using BridaNex;
-using BridaNex.Extensions;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.Caching;
 using DrasaVan.DataAccessLayer.Framework.Materials;
 using System;
 using System.Linq;
+using Face = Autodesk.Revit.DB.Face;
+using Material = Autodesk.Revit.DB.Material;
+using Mesh = Autodesk.Revit.DB.Mesh;
+using Room = Autodesk.Revit.DB.Architecture.Room;
 
 namespace ZallaRia.DataAccessLayer
 {

@@ -16,6 +16,7 @@ using Line = DrasaVan.DataAccessLayer.Framework.Line;
 using Plane = DrasaVan.DataAccessLayer.Framework.Plane;
 using Entity = Autodesk.Revit.DB.ExtensibleStorage.Entity;
 using Helper = BridaNex.Helper;
+using Curve = Autodesk.Revit.DB.Curve;
 
 namespace ZallaRia.DataAccessLayer
 {
@@ -317,7 +318,7 @@ namespace ZallaRia.DataAccessLayer
                         // crossing point goes to both.
                         foreach (var line in windowFace.Edges)
                         {
-                            if (horizontalPlane.Intersect(line, ref xyzIntersect))
+                            if (horizontalPlane.Intersect(line, out xyzIntersect))
                             {
                                 if (xyzIntersect.Z > line.StartPoint.Z)
                                 {
@@ -537,7 +538,7 @@ namespace ZallaRia.DataAccessLayer
                         List<Point3D> aboveFacePoints = new List<Point3D>();
                         foreach (var line in windowFace.Edges)
                         {
-                            if (horizontalPlane.Intersect(line, ref xyzIntersect))
+                            if (horizontalPlane.Intersect(line, out xyzIntersect))
                             {
                                 if (xyzIntersect.Z > line.StartPoint.Z)
                                 {
@@ -637,7 +638,7 @@ namespace ZallaRia.DataAccessLayer
 
                 line = new Line(start, end);
                 LightVector temp = new LightVector();
-                if (horizontalPlane.Intersect(line, ref temp))
+                if (horizontalPlane.Intersect(line, out temp))
                 {
                     intersections.Add(new Point3D(temp.X, temp.Y, temp.Z));
                 }
@@ -1287,6 +1288,21 @@ namespace ZallaRia.DataAccessLayer
 
             EntityArgs.Type = "LABEL";
             OnEntityUpdated(w, EntityArgs);
+        }
+
+        public ID[] GetPreSelected()
+        {
+            return GetPreSelectedEntities(FilterType.Window);
+        }
+
+        public void WriteResult(Window win, Helper.CalculationType calcType, Helper.Regulations regulation)
+        {
+            WriteResults(new List<Window> { win }, calcType, regulation, false);
+        }
+
+        public bool SpinWindows(List<Window> wins)
+        {
+            throw new NotImplementedException();
         }
 
         public void WriteResults(List<Window> wins, Helper.CalculationType calcType, Helper.Regulations regulation, bool notifyEntityUpdated)

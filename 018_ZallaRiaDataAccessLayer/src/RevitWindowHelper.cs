@@ -2,16 +2,15 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.IFC;
 using BridaNex;
-using ZallaRiaHelper;
 using DrasaVan.BusinessLayer.Settings;
 using Framework = DrasaVan.DataAccessLayer.Framework;
 using Helper = BridaNex.Helper;
+using Autodesk.Revit.DB.IFC;
 
 namespace ZallaRia.DataAccessLayer
 {
-    class RevitWindowHelper
+    static class RevitWindowHelper
     {
         public static Dictionary<long, Dictionary<ElementId, List<ElementId>>> WindowsWithRoomLink;
         public static Dictionary<long, Dictionary<string, List<ElementDetails>>> BuildingWindowsWithoutRoomLink;
@@ -120,7 +119,7 @@ namespace ZallaRia.DataAccessLayer
             return prefix;
         }
 
-        public static string GetWindowLevelName(Element winElement)
+        public static string GetWindowLevelName(this Element winElement)
         {
             string levelName;
             var windowCenter = winElement.GetElementCentreLight();
@@ -513,7 +512,7 @@ namespace ZallaRia.DataAccessLayer
             var faces = new List<Face>();
             var solids = new List<Solid>();
 
-            var revitVersionHandler = RevitVersionFuncHandler.Instance.RevitApi;
+            var revitVersionHandler = RevitBaseDal.RevitVersionHandler;
 
             Options op = revitVersionHandler.GetApplicationFromDocument(host.Document).Create.NewGeometryOptions();
 

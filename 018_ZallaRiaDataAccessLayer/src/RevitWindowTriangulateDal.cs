@@ -5,7 +5,8 @@ using DrasaVan.DataAccessLayer.Framework.Materials;
 using ZallaRia.DataAccessLayer.Wrapper;
 using System;
 using System.Collections.Generic;
-using BridaNex.Extensions;
+using Material = Autodesk.Revit.DB.Material;
+using static BridaNex.Helper;
 
 namespace ZallaRia.DataAccessLayer
 {
@@ -118,7 +119,7 @@ namespace ZallaRia.DataAccessLayer
                 MaterialDetails materialDetails = new MaterialDetails()
                 {
                     Material = new ThinGlass(lightVector.X, 1.52),
-                    Type = Helper.Material_Types.Glass,
+                    Type = Helper.Material_Types.GLASS,
                     IsWindow = true,
                 };
                 // The " window" suffix keeps the glass string apart from a plain material with the

@@ -4,7 +4,6 @@ using BridaNex;
 using ZallaRia.DataAccessLayer;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using Revit.DataAccessLayer;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using BridaNex;
 using DrasaVan.DataAccessLayer.Framework;
-using RevitBaseDal;
 using Entity = Autodesk.Revit.DB.ExtensibleStorage.Entity;
 using Face = DrasaVan.DataAccessLayer.Framework.Face;
 using Group = DrasaVan.DataAccessLayer.Framework.Group;
@@ -17,6 +16,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 {
 	internal abstract class WrapEntity
 	{
+		static global::RevitVersionHandler.RevitHandlerMain RevitVersionHandler => RevitBaseDal.RevitVersionHandler;
 		public string SchemaName;
 		public Schema Schema
 		{

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
 using BridaNex;
 using DrasaVan.DataAccessLayer;
-using DrasaVan.DataAccessLayer.Calculation;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;
 using System;
@@ -39,7 +38,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
             WriteDetails(window, schemaEntity);
             // Undefined is passed so that all result groups are written, not just one
             // calculation's.
-            WriteResults(window, schemaEntity, CalculationType.Undefined, Regulations.None);
+            WriteResults(window, schemaEntity, CalculationType.Undefined, Regulations.NONE);
             WritePaneDetails(window, element);
         }
 
@@ -63,17 +62,17 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 
             // Undefined writes every result group. Any other calculation type updates only its own
             // keys and leaves the other stored results as they are.
-            if (calcType == CalculationType.Vsc || calcType == CalculationType.Undefined)
+            if (calcType == CalculationType.VSC || calcType == CalculationType.Undefined)
             {
                 doubleResultMap[WindowResultKey.VSCEx] = window.SkyComponents[0];
                 doubleResultMap[WindowResultKey.VSCPr] = window.SkyComponents[1];
             }
-            if (calcType == CalculationType.Hsc || calcType == CalculationType.Undefined)
+            if (calcType == CalculationType.HSC || calcType == CalculationType.Undefined)
             {
                 doubleResultMap[WindowResultKey.HSCEx] = window.SkyComponents[2];
                 doubleResultMap[WindowResultKey.HSCPr] = window.SkyComponents[3];
             }
-            if (calcType == CalculationType.Adf || calcType == CalculationType.Undefined)
+            if (calcType == CalculationType.ADF || calcType == CalculationType.Undefined)
             {
                 doubleResultMap[WindowResultKey.ADFBelowEx] = window.SkyComponents[4];
                 doubleResultMap[WindowResultKey.ADFBelowPr] = window.SkyComponents[5];

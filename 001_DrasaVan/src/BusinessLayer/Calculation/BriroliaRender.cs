@@ -49,6 +49,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 		public abstract void RenderBriroliaParallel(LightVector viewpoint, double viewdirAngle, string currentWinId);
 		public abstract void RenderBriroliaSpot(LightVector viewpoint, double viewdirAngle, double[] havaBB, string winId, HashSet<string> winIds);
 		public abstract double GetResult(int[] data, int backgroundColor, bool withTransparency = false);
+		public double GetResult(int[] data) { return GetResult(data, Backcolor); }
 		public abstract LightRay CreateRay(LightVector vp, double viewdirAngle, int pixelX, int pixelY);
 
 		public void SetFixRenderingColorFor(GROUPS gr)

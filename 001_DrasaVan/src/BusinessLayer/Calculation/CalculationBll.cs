@@ -78,6 +78,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 		public virtual double CalcPoint(Point3D position, LightVector direction, GROUPS gr, System.Random rand = null, BriroliaRender raycaster = null) { return -1; }
 		public virtual void ProcessResult(Room room, GROUPS gr, object options) { }
 		public virtual void CalcFacade(List<Mesh> meshes, List<GROUPS> gr, bool vertexCalculation, double skySubdivAng = 5) { }
+		public virtual void Dispose() { }
 
 		/// <summary>
 		/// When a surface lies closer than dist along the normal, the view point is moved just past

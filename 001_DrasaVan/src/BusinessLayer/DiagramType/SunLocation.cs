@@ -63,7 +63,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
         {
             return new SunLocation(locationInfo.Location, locationInfo.Longitude, locationInfo.Latitude, locationInfo.Timezone);
         }
-        public void InitSunpathMonthsAndLegendColors(int sunPathYear, bool halfYear)
+        public void InitSunpathMonthsAndLegendColors(int sunPathYear, bool halfYear = false)
         {
             // The first rainbow colour is dropped. The palette must hold at least seven colours,
             // because GetSunpathColor indexes SunpathColors[0] to [5].

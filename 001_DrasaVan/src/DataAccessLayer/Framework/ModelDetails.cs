@@ -526,7 +526,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         /// <param name="briroliaDir"> the base directory of the model </param>
         /// <param name="gr"> The type of groupname to use for the file path </param>
         ///  <param name="aggregate"> type of the aggregate method whether instance, object or fbx </param>
-        public ModelDetails(string briroliaDir, Helper.GROUPS gr, Helper.AggregateMethod aggregate)
+        public ModelDetails(string briroliaDir, Helper.GROUPS gr, Helper.AggregateMethod aggregate = Helper.AggregateMethod.Object)
         {
             // A bare drive such as "C:" becomes "C:\". Otherwise Path.Combine("C:", "Assets")
             // gives the drive-relative "C:Assets".

@@ -1,0 +1,30 @@
+// Stand-in for the Revit host's ControlledApplication and document events (Autodesk.Revit.ApplicationServices, Autodesk.Revit.DB.Events).
+using System;
+
+namespace Autodesk.Revit.DB.Events
+{
+    public class RevitAPIEventArgs : EventArgs { }
+    public class DocumentClosingEventArgs : RevitAPIEventArgs
+    {
+        public DocumentClosingEventArgs(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+}
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    using Autodesk.Revit.DB;
+    using Autodesk.Revit.DB.Events;
+
+    /// <summary>The host session as an add-in sees it at start-up.</summary>
+    public class ControlledApplication
+    {
+        readonly Application app;
+        public ControlledApplication(Application application) { app = application; }
+        public string VersionNumber => app.VersionNumber;
+        public string SubVersionNumber => app.SubVersionNumber;
+        public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
+        /// <summary>Stand-in host hook: tells the add-ins a document is closing.</summary>
+        public void RaiseDocumentClosing(Document document) => DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(document));
+    }
+}

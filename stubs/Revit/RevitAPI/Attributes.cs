@@ -1,0 +1,28 @@
+// Stand-in for the Revit host's Autodesk.Revit.Attributes (command attributes read by the host).
+using System;
+
+namespace Autodesk.Revit.Attributes
+{
+    public enum TransactionMode { Automatic, Manual, ReadOnly }
+    public enum RegenerationOption { Automatic, Manual }
+    public enum JournalingMode { UsingCommandData, NoCommandData }
+
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public class TransactionAttribute : Attribute
+    {
+        public TransactionAttribute(TransactionMode mode) { Mode = mode; }
+        public TransactionMode Mode { get; }
+    }
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public class RegenerationAttribute : Attribute
+    {
+        public RegenerationAttribute(RegenerationOption option) { Option = option; }
+        public RegenerationOption Option { get; }
+    }
+    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
+    public class JournalingAttribute : Attribute
+    {
+        public JournalingAttribute(JournalingMode mode) { Mode = mode; }
+        public JournalingMode Mode { get; }
+    }
+}

@@ -1,0 +1,105 @@
+// Stand-in for the Revit host's rooms and spatial elements (Autodesk.Revit.DB.SpatialElement, Autodesk.Revit.DB.Architecture).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public enum SpatialElementBoundaryLocation { Finish, Center, CoreBoundary, CoreCenter }
+    public class SpatialElementBoundaryOptions
+    {
+        public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; }
+        public bool StoreFreeBoundaryFaces { get; set; }
+    }
+
+    public class BoundarySegment
+    {
+        readonly Curve curve;
+        internal BoundarySegment(Curve c, ElementId id) { curve = c; ElementId = id; }
+        public Curve GetCurve() => curve;
+        public ElementId ElementId { get; }
+        public ElementId LinkElementId => ElementId.InvalidElementId;
+    }
+
+    /// <summary>A room-like element: a floor polygon at its level, extruded to its height.</summary>
+    public class SpatialElement : Element
+    {
+        internal List<XYZ> polygon = new List<XYZ>();
+        internal List<ElementId> boundaryIds = new List<ElementId>();
+        internal double height = 8;
+        internal ElementId phaseId = ElementId.InvalidElementId;
+
+        public string Number
+        {
+            get => get_Parameter(BuiltInParameter.ROOM_NUMBER).AsString();
+            set => get_Parameter(BuiltInParameter.ROOM_NUMBER).Set(value);
+        }
+        public override string Name
+        {
+            get => get_Parameter(BuiltInParameter.ROOM_NAME)?.AsString() ?? "";
+            set => get_Parameter(BuiltInParameter.ROOM_NAME).Set(value);
+        }
+        public Level Level => Document.GetElement(LevelId) as Level;
+        public double Area => polygon.Count < 3 ? 0 : Polygon.Area(polygon);
+        public double Perimeter => Enumerable.Range(0, polygon.Count).Sum(i => polygon[i].DistanceTo(polygon[(i + 1) % polygon.Count]));
+        public double BaseOffset { get; internal set; }
+        public double LimitOffset => BaseOffset + height;
+        public double UnboundedHeight => height;
+        public double Volume => Area * height;
+        internal double BaseZ => (Level?.Elevation ?? 0) + BaseOffset;
+
+        public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
+        {
+            var loop = new List<BoundarySegment>();
+            for (int i = 0; i < polygon.Count; i++)
+                loop.Add(new BoundarySegment(Line.CreateBound(At(polygon[i]), At(polygon[(i + 1) % polygon.Count])), i < boundaryIds.Count ? boundaryIds[i] : ElementId.InvalidElementId));
+            return new List<IList<BoundarySegment>> { loop };
+        }
+        XYZ At(XYZ p) => new XYZ(p.X, p.Y, BaseZ);
+
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var g = new GeometryElement();
+            if (polygon.Count >= 3) g.objects.Add(Solid.Extrude(polygon.Select(At).ToList(), XYZ.BasisZ, height, this, null));
+            return g;
+        }
+    }
+
+    public class SpatialElementTag : Element
+    {
+        public XYZ TagHeadPosition { get; set; } = XYZ.Zero;
+    }
+}
+
+namespace Autodesk.Revit.DB.Architecture
+{
+    public class Room : SpatialElement
+    {
+        public bool IsPointInRoom(XYZ point)
+        {
+            if (polygon.Count < 3 || point.Z < BaseZ - 1e-9 || point.Z > BaseZ + height + 1e-9) return false;
+            return Polygon.Contains(polygon.Select(p => new UV(p.X, p.Y)).ToList(), new UV(point.X, point.Y));
+        }
+        public Phase Phase => Document.GetElement(phaseId) as Phase;
+    }
+
+    public class RoomTag : SpatialElementTag
+    {
+        internal ElementId roomId = ElementId.InvalidElementId;
+        public Room Room => Document.GetElement(roomId) as Room;
+        public LinkElementId TaggedRoomId => new LinkElementId(roomId);
+        public ElementId TaggedLocalRoomId => roomId;
+        public bool IsInRoom => Room != null;
+    }
+
+    public class TopographySurface : Element
+    {
+        internal Mesh mesh = new Mesh();
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var g = new GeometryElement();
+            g.objects.Add(mesh);
+            return g;
+        }
+    }
+}

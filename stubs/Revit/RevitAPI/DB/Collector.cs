@@ -1,0 +1,133 @@
+// Stand-in for the Revit host's FilteredElementCollector and element filters, run over the stand-in document's elements.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public class FilteredElementCollector : IEnumerable<Element>, IDisposable
+    {
+        IEnumerable<Element> query;
+        readonly Document doc;
+        public FilteredElementCollector(Document document)
+        {
+            doc = document;
+            query = document.LiveElements.ToList();
+        }
+        public FilteredElementCollector(Document document, ElementId viewId) : this(document)
+        {
+            var view = document.GetElement(viewId) as View;
+            // Elements seen in a view: model elements (not view specific, not types) and the view's own annotations,
+            // minus hidden categories and elements; a plan shows its own level's elements.
+            query = query.Where(e => !(e is ElementType) && !(e is View) && (e.OwnerViewId == ElementId.InvalidElementId || e.OwnerViewId == viewId)
+                && (view == null || ((e.Category == null || !view.hiddenCategories.Contains(e.Category.Id.Value)) && !view.hiddenElements.Contains(e.Id.Value)))).ToList();
+        }
+        public FilteredElementCollector(Document document, ICollection<ElementId> ids) : this(document)
+        {
+            var set = new HashSet<long>(ids.Select(i => i.Value));
+            query = query.Where(e => set.Contains(e.Id.Value)).ToList();
+        }
+
+        public FilteredElementCollector OfClass(Type type) { query = query.Where(e => type.IsInstanceOfType(e)).ToList(); return this; }
+        public FilteredElementCollector OfCategory(BuiltInCategory category) { query = query.Where(e => e.Category?.BuiltInCategory == category).ToList(); return this; }
+        public FilteredElementCollector OfCategoryId(ElementId categoryId) { query = query.Where(e => e.Category?.Id == categoryId).ToList(); return this; }
+        public FilteredElementCollector WhereElementIsNotElementType() { query = query.Where(e => !(e is ElementType)).ToList(); return this; }
+        public FilteredElementCollector WhereElementIsElementType() { query = query.Where(e => e is ElementType).ToList(); return this; }
+        public FilteredElementCollector WherePasses(ElementFilter filter) { query = query.Where(filter.PassesFilter).ToList(); return this; }
+        public FilteredElementCollector Excluding(ICollection<ElementId> ids) { query = query.Where(e => !ids.Contains(e.Id)).ToList(); return this; }
+        public FilteredElementCollector IntersectWith(FilteredElementCollector other) { var o = new HashSet<Element>(other.query); query = query.Where(o.Contains).ToList(); return this; }
+        public FilteredElementCollector UnionWith(FilteredElementCollector other) { query = query.Union(other.query).OrderBy(e => e.Id.Value).ToList(); return this; }
+        public IList<Element> ToElements() => query.ToList();
+        public ICollection<ElementId> ToElementIds() => query.Select(e => e.Id).ToList();
+        public Element FirstElement() => query.FirstOrDefault();
+        public ElementId FirstElementId() => query.FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
+        public int GetElementCount() => query.Count();
+        public void Dispose() { }
+        public IEnumerator<Element> GetEnumerator() => query.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public abstract class ElementFilter
+    {
+        public bool Inverted { get; protected set; }
+        internal abstract bool Test(Element e);
+        public bool PassesFilter(Element e) => Test(e) != Inverted;
+        public bool PassesFilter(Document document, ElementId id) => PassesFilter(document.GetElement(id));
+    }
+    public class ElementClassFilter : ElementFilter
+    {
+        readonly Type type;
+        public ElementClassFilter(Type type) { this.type = type; }
+        public ElementClassFilter(Type type, bool inverted) { this.type = type; Inverted = inverted; }
+        internal override bool Test(Element e) => type.IsInstanceOfType(e);
+    }
+    public class ElementCategoryFilter : ElementFilter
+    {
+        readonly BuiltInCategory cat;
+        public ElementCategoryFilter(BuiltInCategory category) { cat = category; }
+        public ElementCategoryFilter(BuiltInCategory category, bool inverted) { cat = category; Inverted = inverted; }
+        public ElementCategoryFilter(ElementId categoryId) { cat = (BuiltInCategory)categoryId.IntegerValue; }
+        internal override bool Test(Element e) => e.Category?.BuiltInCategory == cat;
+    }
+    public class ElementMulticategoryFilter : ElementFilter
+    {
+        readonly HashSet<BuiltInCategory> cats;
+        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories) { cats = new HashSet<BuiltInCategory>(categories); }
+        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted) : this(categories) { Inverted = inverted; }
+        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds) { cats = new HashSet<BuiltInCategory>(categoryIds.Select(i => (BuiltInCategory)i.IntegerValue)); }
+        internal override bool Test(Element e) => e.Category != null && cats.Contains(e.Category.BuiltInCategory);
+    }
+    public class ElementDesignOptionFilter : ElementFilter
+    {
+        readonly ElementId option;
+        public ElementDesignOptionFilter(ElementId designOptionId) { option = designOptionId; }
+        public ElementDesignOptionFilter(ElementId designOptionId, bool inverted) { option = designOptionId; Inverted = inverted; }
+        internal override bool Test(Element e) => e.DesignOptionId == option;
+    }
+    public class LogicalOrFilter : ElementFilter
+    {
+        readonly ElementFilter a, b;
+        public LogicalOrFilter(ElementFilter a, ElementFilter b) { this.a = a; this.b = b; }
+        internal override bool Test(Element e) => a.PassesFilter(e) || b.PassesFilter(e);
+    }
+    public class LogicalAndFilter : ElementFilter
+    {
+        readonly ElementFilter a, b;
+        public LogicalAndFilter(ElementFilter a, ElementFilter b) { this.a = a; this.b = b; }
+        internal override bool Test(Element e) => a.PassesFilter(e) && b.PassesFilter(e);
+    }
+
+    public class ElementParameterFilter : ElementFilter
+    {
+        readonly FilterRule rule;
+        public ElementParameterFilter(FilterRule rule) { this.rule = rule; }
+        public ElementParameterFilter(FilterRule rule, bool inverted) { this.rule = rule; Inverted = inverted; }
+        internal override bool Test(Element e) => rule.Passes(e);
+    }
+
+    public abstract class FilterRule { internal abstract bool Passes(Element e); }
+    public class ParameterValueProvider
+    {
+        public ParameterValueProvider(ElementId parameterId) { Parameter = parameterId; }
+        public ElementId Parameter { get; }
+        internal Parameter Of(Element e) => e.get_Parameter((BuiltInParameter)Parameter.IntegerValue) ?? e.Parameters.FirstOrDefault(p => p.Id == Parameter);
+    }
+    public abstract class FilterStringRuleEvaluator { internal abstract bool Eval(string value, string rule, bool caseSensitive); }
+    public class FilterStringEquals : FilterStringRuleEvaluator
+    {
+        internal override bool Eval(string v, string r, bool cs) => string.Equals(v, r, cs ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
+    }
+    public class FilterStringContains : FilterStringRuleEvaluator
+    {
+        internal override bool Eval(string v, string r, bool cs) => v != null && v.IndexOf(r, cs ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) >= 0;
+    }
+    public class FilterStringRule : FilterRule
+    {
+        readonly ParameterValueProvider provider; readonly FilterStringRuleEvaluator eval; readonly string value; readonly bool caseSensitive;
+        public FilterStringRule(ParameterValueProvider valueProvider, FilterStringRuleEvaluator evaluator, string ruleString) : this(valueProvider, evaluator, ruleString, true) { }
+        public FilterStringRule(ParameterValueProvider valueProvider, FilterStringRuleEvaluator evaluator, string ruleString, bool caseSensitive)
+        { provider = valueProvider; eval = evaluator; value = ruleString; this.caseSensitive = caseSensitive; }
+        internal override bool Passes(Element e) { var p = provider.Of(e); return p != null && eval.Eval(p.AsString() ?? p.AsValueString(), value, caseSensitive); }
+    }
+}

@@ -1,0 +1,219 @@
+// Stand-in for the Revit host's UI application objects (UIApplication, UIControlledApplication, UIDocument, ExternalCommandData, external commands, events).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI.Events;
+
+namespace Autodesk.Revit.UI
+{
+    public enum Result { Failed = -1, Succeeded = 0, Cancelled = 1 }
+
+    public interface IExternalCommand
+    {
+        Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements);
+    }
+    public interface IExternalApplication
+    {
+        Result OnStartup(UIControlledApplication application);
+        Result OnShutdown(UIControlledApplication application);
+    }
+    public interface IExternalCommandAvailability
+    {
+        bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories);
+    }
+    public class CategorySet { }
+
+    public class ExternalCommandData
+    {
+        /// <summary>Made by the host for each command run.</summary>
+        public ExternalCommandData(UIApplication application) { Application = application; }
+        public UIApplication Application { get; }
+        public View View => Application.ActiveUIDocument?.ActiveView;
+        public IDictionary<string, string> JournalData { get; set; } = new Dictionary<string, string>();
+    }
+
+    /// <summary>The running host: the open documents, the ribbon and the idle loop.</summary>
+    public class UIApplication
+    {
+        internal static UIApplication current;
+        internal readonly Dictionary<string, List<RibbonPanel>> tabs = new Dictionary<string, List<RibbonPanel>>();
+        internal readonly Dictionary<Guid, DockablePane> panes = new Dictionary<Guid, DockablePane>();
+        internal readonly Queue<ExternalEvent> pendingEvents = new Queue<ExternalEvent>();
+        UIDocument active;
+
+        public UIApplication(Autodesk.Revit.ApplicationServices.Application application)
+        {
+            Application = application;
+            ControlledApplication = new ControlledApplication(application);
+            current = this;
+        }
+        public Autodesk.Revit.ApplicationServices.Application Application { get; }
+        internal ControlledApplication ControlledApplication { get; }
+        public UIDocument ActiveUIDocument => active;
+        public IntPtr MainWindowHandle => IntPtr.Zero;
+
+        public event EventHandler<IdlingEventArgs> Idling;
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated;
+        public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged;
+
+        public UIDocument OpenAndActivateDocument(string path)
+        {
+            var doc = Application.OpenDocumentFile(path);
+            var previous = active?.ActiveView;
+            active = new UIDocument(doc, this);
+            ViewActivated?.Invoke(this, new ViewActivatedEventArgs(doc, doc.ActiveView, previous));
+            return active;
+        }
+
+        public void CreateRibbonTab(string tabName)
+        {
+            if (tabs.ContainsKey(tabName)) throw new Exceptions.ArgumentException("A tab with this name already exists.");
+            tabs[tabName] = new List<RibbonPanel>();
+        }
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
+        {
+            if (!tabs.TryGetValue(tabName, out var panels)) throw new Exceptions.ArgumentException("No tab named " + tabName + ".");
+            var p = new RibbonPanel(panelName);
+            panels.Add(p);
+            return p;
+        }
+        public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel("Add-Ins", panelName);
+        public List<RibbonPanel> GetRibbonPanels(string tabName) => tabs.TryGetValue(tabName, out var p) ? p.ToList() : new List<RibbonPanel>();
+        public List<RibbonPanel> GetRibbonPanels() => tabs.Values.SelectMany(p => p).ToList();
+
+        public DockablePane GetDockablePane(DockablePaneId id) =>
+            panes.TryGetValue(id.Guid, out var p) ? p : throw new Exceptions.InvalidOperationException("The pane is not registered.");
+
+        /// <summary>Stand-in host hook: one turn of the host's idle loop (Idling handlers, then the raised external events).</summary>
+        public void RaiseIdling()
+        {
+            Idling?.Invoke(this, new IdlingEventArgs());
+            while (pendingEvents.Count > 0)
+            {
+                var ev = pendingEvents.Dequeue();
+                ev.pending = false;
+                ev.handler.Execute(this);
+            }
+        }
+        internal void OnFrameVisibility(DockablePane pane, bool shown) =>
+            DockableFrameVisibilityChanged?.Invoke(this, new DockableFrameVisibilityChangedEventArgs(pane.Id, shown));
+        internal void OnViewActivated(UIDocument doc, View previous) =>
+            ViewActivated?.Invoke(this, new ViewActivatedEventArgs(doc.Document, doc.ActiveView, previous));
+    }
+
+    /// <summary>The host as an add-in sees it in OnStartup.</summary>
+    public class UIControlledApplication
+    {
+        readonly UIApplication app;
+        public UIControlledApplication(UIApplication application) { app = application; }
+        public ControlledApplication ControlledApplication => app.ControlledApplication;
+        public IntPtr MainWindowHandle => app.MainWindowHandle;
+        public event EventHandler<IdlingEventArgs> Idling { add => app.Idling += value; remove => app.Idling -= value; }
+        public event EventHandler<ViewActivatedEventArgs> ViewActivated { add => app.ViewActivated += value; remove => app.ViewActivated -= value; }
+        public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => app.DockableFrameVisibilityChanged += value; remove => app.DockableFrameVisibilityChanged -= value; }
+        public void CreateRibbonTab(string tabName) => app.CreateRibbonTab(tabName);
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => app.CreateRibbonPanel(tabName, panelName);
+        public List<RibbonPanel> GetRibbonPanels(string tabName) => app.GetRibbonPanels(tabName);
+        public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
+        {
+            if (DockablePane.PaneIsRegistered(id)) throw new Exceptions.InvalidOperationException("A pane with this id is already registered.");
+            var data = new DockablePaneProviderData();
+            provider.SetupDockablePane(data);
+            var pane = new DockablePane(id, title, data, app);
+            app.panes[id.Guid] = pane;
+            DockablePane.registered.Add(id.Guid);
+        }
+        public DockablePane GetDockablePane(DockablePaneId id) => app.GetDockablePane(id);
+    }
+
+    public class UIDocument
+    {
+        readonly UIApplication app;
+        View activeView;
+        internal UIDocument(Document document, UIApplication application)
+        {
+            Document = document; app = application; Selection = new Selection.Selection(this);
+            activeView = document.ActiveView;
+        }
+        public UIDocument(Document document) : this(document, UIApplication.current) { }
+        public Document Document { get; }
+        public UIApplication Application => app;
+        public Selection.Selection Selection { get; }
+        public View ActiveView
+        {
+            get => activeView;
+            set
+            {
+                var previous = activeView;
+                activeView = value;
+                Document.ActiveView = value;
+                app?.OnViewActivated(this, previous);
+            }
+        }
+        public View ActiveGraphicalView => activeView;
+        public void RequestViewChange(View view) => ActiveView = view;
+        public void RefreshActiveView() { }
+        public bool SaveAndClose() { if (!string.IsNullOrEmpty(Document.PathName)) Document.SaveAs(Document.PathName); return true; }
+        public void ShowElements(ICollection<ElementId> ids) { }
+        public void ShowElements(ElementId id) { }
+        public void ShowElements(Element e) { }
+        public IList<UIView> GetOpenUIViews() => new List<UIView> { new UIView(activeView) };
+    }
+    public class UIView
+    {
+        internal UIView(View v) { ViewId = v.Id; }
+        public ElementId ViewId { get; }
+        public void ZoomToFit() { }
+        public void ZoomAndCenterRectangle(XYZ a, XYZ b) { }
+    }
+
+    public class ExternalEvent : IDisposable
+    {
+        internal readonly IExternalEventHandler handler;
+        internal bool pending;
+        ExternalEvent(IExternalEventHandler h) { handler = h; }
+        public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler);
+        public bool IsPending => pending;
+        /// <summary>Queues the handler; the host runs it on its next idle turn (UIApplication.RaiseIdling).</summary>
+        public ExternalEventRequest Raise()
+        {
+            var app = UIApplication.current;
+            if (app == null) return ExternalEventRequest.Denied;
+            if (pending) return ExternalEventRequest.Pending;
+            pending = true;
+            app.pendingEvents.Enqueue(this);
+            return ExternalEventRequest.Accepted;
+        }
+        public void Dispose() { }
+    }
+    public enum ExternalEventRequest { Accepted, Pending, Denied, TimedOut }
+    public interface IExternalEventHandler
+    {
+        void Execute(UIApplication app);
+        string GetName();
+    }
+}
+
+namespace Autodesk.Revit.UI.Events
+{
+    using Autodesk.Revit.DB;
+    public class IdlingEventArgs : EventArgs
+    {
+        public void SetRaiseWithoutDelay() { }
+    }
+    public class ViewActivatedEventArgs : EventArgs
+    {
+        public ViewActivatedEventArgs(Document document, View current, View previous) { Document = document; CurrentActiveView = current; PreviousActiveView = previous; }
+        public Document Document { get; }
+        public View CurrentActiveView { get; }
+        public View PreviousActiveView { get; }
+    }
+    public class DockableFrameVisibilityChangedEventArgs : EventArgs
+    {
+        public DockableFrameVisibilityChangedEventArgs(DockablePaneId id, bool shown) { PaneId = id; DockableFrameShown = shown; }
+        public DockablePaneId PaneId { get; }
+        public bool DockableFrameShown { get; }
+    }
+}

@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.UI;
+using DrasaVan.DataAccessLayer;
+using DrasaVan.DataAccessLayer.Framework;
+using RevitVersionHandler;
+using Xunit;
+using static BridaNex.Helper;
+using Entity = Autodesk.Revit.DB.ExtensibleStorage.Entity;
+
+namespace ZallaRiaDataAccess.Tests
+{
+    /// <summary>The Revit data access as DataLayerFactory hands it out, on the stand-in's sample house.</summary>
+    public class ZallaRiaDataAccessTests
+    {
+        readonly Document doc;
+        readonly IConnectionDal conn;
+
+        public ZallaRiaDataAccessTests()
+        {
+            // As the plug-in does when another document's view is activated.
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            var uiApp = new UIApplication(new Application());
+            doc = uiApp.OpenAndActivateDocument(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt")).Document;
+            (DataLayerFactory.CreateDalInstance("Entity") as IDALBase).SetApplicationObject(new ExternalCommandData(uiApp));
+            conn = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+        }
+
+        static T Dal<T>(string type) where T : class => DataLayerFactory.CreateDalInstance(type) as T;
+
+        List<Window> RegisterWindows(IWindowDal winDal)
+        {
+            conn.StartTransaction();
+            foreach (var id in new[] { 40, 41 })
+                Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(id)) }, conn));
+            conn.CommitTransaction();
+            return winDal.SelectAll();
+        }
+
+        [Fact]
+        public void RegisteredWindowsAreStoredOnTheirElementsAndReadBack()
+        {
+            var windows = RegisterWindows(Dal<IWindowDal>("Window")).OrderBy(w => w.Name).ToList();
+
+            Assert.Equal(new[] { "W1", "W2" }, windows.Select(w => w.Name));
+            // 4 ft x 4 ft of glazing, in square metres.
+            Assert.Equal(4 * 4 * 0.3048 * 0.3048, windows[0].Face.Area, 6);
+            Assert.NotEmpty(doc.GetElement(new ElementId(40)).GetEntitySchemaGuids());
+            Assert.Empty(doc.GetElement(new ElementId(30)).GetEntitySchemaGuids());
+        }
+
+        [Fact]
+        public void WindowResultsWrittenBackAreReadAgain()
+        {
+            var winDal = Dal<IWindowDal>("Window");
+            var w1 = RegisterWindows(winDal).Single(w => w.Name == "W1");
+            w1.SkyComponents[0] = 12.5;
+            w1.SkyComponents[1] = 20.25;
+
+            conn.StartTransaction();
+            winDal.WriteResults(new List<Window> { w1 }, CalculationType.VSC, Regulations.NONE, false);
+            conn.CommitTransaction();
+
+            var read = winDal.SelectAll().Single(w => w.Name == "W1");
+            Assert.Equal(new[] { 12.5, 20.25 }, read.SkyComponents.Take(2));
+        }
+
+        [Fact]
+        public void ATransactionLeftUncommittedTakesItsRegistrationsBack()
+        {
+            var winDal = Dal<IWindowDal>("Window");
+            conn.StartTransaction();
+            Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(40)) }, conn));
+            conn.Dispose(true);
+
+            Assert.Empty(winDal.SelectAll());
+            Assert.Empty(doc.GetElement(new ElementId(40)).GetEntitySchemaGuids());
+        }
+
+        [Fact]
+        public void TriangulationGivesTheFacesOfWallsAndFloors()
+        {
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
+            var ids = new[] { 10, 20 }.Select(i => new ID(new ElementId(i))).ToArray();
+
+            var tris = triDal.Triangulate(ids, false).Cast<LightTriangle>().ToList();
+
+            // A box wall and a rectangular floor slab: 6 faces of 2 triangles each.
+            Assert.Equal(24, tris.Count);
+            double m2 = 0.3048 * 0.3048;
+            double wall = 2 * (20 * 0.5 + 20 * 10 + 0.5 * 10), floor = 2 * (20 * 15 + 20 * 1 + 15 * 1);
+            Assert.Equal((wall + floor) * m2, tris.Sum(t => t.Area()), 4);
+        }
+
+        [Theory]
+        [InlineData("2020")]
+        [InlineData("2024")]
+        public void EachReleaseHandlerMapsEntityDataAsItsCallersExpect(string release)
+        {
+            RevitHandlerMain handler = release == "2020" ? (RevitHandlerMain)new RevitHandlerV20(release, "") : new global::RevitVersionHandler.RevitHandlerV22(release, "");
+            var builder = new SchemaBuilder(Guid.NewGuid());
+            builder.SetSchemaName("T" + release);
+            handler.SetFieldBuilderAsCustomType(builder.AddMapField("DoubleMap", typeof(string), typeof(double)));
+            builder.AddMapField("IntMap", typeof(string), typeof(int));
+            var entity = new Entity(builder.Finish());
+
+            handler.SetEntityDoubleMap(entity, new Dictionary<string, double> { { "a", 1.5 } });
+            handler.SetIdMap("IntMap", entity, new Dictionary<string, object> { { "int", 7 }, { "long", 8L } });
+
+            Assert.Equal(1.5, handler.GetEntityDoubleMap(entity)["a"]);
+            Assert.Equal(new[] { "int" }, handler.GetIdMap("IntMap", entity).Keys);
+            Assert.Null(handler.GetIdMap("Missing", entity));
+            Assert.Equal(ElementId.InvalidElementId, handler.CreateElementId("12"));
+            Assert.Equal(12, handler.GetElementIdAsLongValue(handler.CreateElementId(12L)));
+        }
+    }
+}
