@@ -1,5 +1,6 @@
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using std;
 
 internal partial class Module1
 {
@@ -1351,17 +1352,17 @@ internal partial class Module1
     /// produce an instance. Photorealistic and any unlisted value both return null, so callers must
     /// handle a null operator.
     /// </summary>
-    internal static CLI.TonemapOperators hxc(BridaNex.Helper.TonemapperOperator type)
+    internal static DrasaVan.DataAccessLayer.Framework.TonemapOperators hxc(BridaNex.Helper.TonemapperOperator type)
     {
-        CLI.TonemapOperators ret;
+        DrasaVan.DataAccessLayer.Framework.TonemapOperators ret;
         if (type == BridaNex.Helper.TonemapperOperator.Ward)
         {
-            CLI.TonemapWard ward = new CLI.TonemapWard();
+            DrasaVan.DataAccessLayer.Framework.TonemapWard ward = new DrasaVan.DataAccessLayer.Framework.TonemapWard();
             ret = ward;
         }
         else if (type == BridaNex.Helper.TonemapperOperator.Reinhard)
         {
-            CLI.TonemapReinhard reinhard = new CLI.TonemapReinhard();
+            DrasaVan.DataAccessLayer.Framework.TonemapReinhard reinhard = new DrasaVan.DataAccessLayer.Framework.TonemapReinhard();
             ret = reinhard;
         }
         else if (type == BridaNex.Helper.TonemapperOperator.Photorealistic)

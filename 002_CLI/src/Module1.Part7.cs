@@ -1,4 +1,5 @@
 using System;
+using SELLARIOCuda;
 
 internal unsafe partial class Module1
 {

@@ -12,9 +12,6 @@ using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.Settings;
 using System.Drawing;
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.DataAccessLayer.GraphicsEngine;
-using DrasaVan.Common;
-using DrasaVan.BusinessLayer.Calculation.Ratio;
 using static BridaNex.Helper;
 using PixelFormat = System.Drawing.Imaging.PixelFormat;
 

@@ -7,7 +7,6 @@ using BridaNex;
 
 using System.Runtime;
 using DrasaVan.BusinessLayer.CBDM;
-using DrasaVan.Common;
 
 namespace CLI
 {
@@ -40,6 +39,12 @@ namespace CLI
                 if (!constructed)
                     base.Dispose(true);
             }
+        }
+
+        protected override void Initialize(int iterations, int minbounces, int maxbounces)
+        {
+            // The path tracer's iterations and bounces are set in the native ASE application.
+            throw new System.NotSupportedException(CalculationBase.NativeCalculationMissing);
         }
     }
 }

@@ -9,7 +9,6 @@ using BridaNex;
 
 using System.Runtime;
 using DrasaVan.BusinessLayer.CBDM;
-using DrasaVan.Common;
 using static BridaNex.Helper;
 
 namespace CLI

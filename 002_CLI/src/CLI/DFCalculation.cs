@@ -10,7 +10,6 @@ using BridaNex;
 
 using System.Runtime;
 using DrasaVan.BusinessLayer.CBDM;
-using DrasaVan.Common;
 using static BridaNex.Helper;
 
 namespace CLI
@@ -67,8 +66,8 @@ namespace CLI
                 DrasaVan.DataAccessLayer.Framework.LocationDetails ld = default(DrasaVan.DataAccessLayer.Framework.LocationDetails);
                 System.DateTime dt = new DateTime();
                 this.cpuRayBll = DrasaVan.BusinessLayer.Calculation.CalculationFactory.CreateCalculation(
-                    BridaNex.Helper.RenderingMethod.cpu, BridaNex.Helper.CalculationType.daylightFactorGlareB, regulation, this.Width, this.Height, BridaNex.Helper.RaytracingMethod.none,
-                    false, false, ld, dt, BridaNex.Helper.RoomType.Office);
+                    BridaNex.Helper.RenderingMethod.CPU, BridaNex.Helper.CalculationType.DaylightFactor, regulation, this.Width, this.Height, BridaNex.Helper.RaytracingMethod.None,
+                    false, false, ld, dt, (int)BridaNex.Helper.RoomType.Office);
                 System.Console.WriteLine(string.Format("Regulation: {0}", regulation));
                 constructed = true;
             }

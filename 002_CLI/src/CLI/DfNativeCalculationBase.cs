@@ -1,7 +1,6 @@
 using BridaNex;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.CBDM;
-using DrasaVan.Common;
 using System;
 using System.Runtime.InteropServices;
 using static BridaNex.Helper;

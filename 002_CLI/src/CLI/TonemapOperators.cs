@@ -7,8 +7,6 @@ using System.Runtime;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.DataAccessLayer.GraphicsEngine;
-using DrasaVan.Common;
 
 namespace CLI
 {

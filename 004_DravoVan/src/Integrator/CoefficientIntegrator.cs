@@ -3,11 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using DrasaVan.BusinessLayer.CBDM;
-using DrasaVan.CHAcad.Imaging;
 using BridaNex;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using DrasaVan.HelperLayer;
+using BSDFTypes = BridaNex.Helper.BSDFTypes;
 
 namespace DravoVan.Integrator
 {
@@ -261,7 +260,7 @@ namespace DravoVan.Integrator
             int subPixelSamples = PixelSamples;
             for (int i = 0; i < subPixelSamples; i++)
             {
-                ISect isectTest = new ISect(surface, new LightRay(sensorPos, -sensorNormal, 0));
+                ISect isectTest = new ISect(surface, new LightRay(sensorPos, -sensorNormal, 0), 0);
                 ComputeRadiance(isectTest, rand, 0);
             }            
             return ComputeCumulativeIrradiance(subPixelSamples);
@@ -353,7 +352,7 @@ namespace DravoVan.Integrator
             Random numberGenerator = seed == -1 ? rand : new Random(seed);
             for (int j = 0; j < subPixelSamples; j++)
             {
-                ISect isectTest = new ISect(tri, new LightRay(gp.Point, -tri.Normal, 0));
+                ISect isectTest = new ISect(tri, new LightRay(gp.Point, -tri.Normal, 0), 0);
                 ComputeRadiance(isectTest, numberGenerator, 0);
             }
 

@@ -22,6 +22,7 @@ namespace DravoVan.Integrator
                     integrator = new CoefficientIntegrator(skysubdiv);
                     break;
                 case BridaNex.Helper.RaytracingMethod.Path:
+                case BridaNex.Helper.RaytracingMethod.PathTracing:
                     integrator = new PathIntegrator();
                     break;
                 case BridaNex.Helper.RaytracingMethod.Light:
@@ -31,9 +32,10 @@ namespace DravoVan.Integrator
                     integrator = new BidirectionalIntegrator();
                     break;
                 case BridaNex.Helper.RaytracingMethod.Radiance:
+                case BridaNex.Helper.RaytracingMethod.Brirolia:
                     // For the Radiance method, the image mode picks the class. Any other mode uses
                     // the plain Radiance integrator.
-                    if (imagemode == BridaNex.Helper.ImageMode.Radiance)
+                    if (imagemode == BridaNex.Helper.ImageMode.RADIANCE)
                     {
                         integrator = new RadianceInterface.RadianceImage();
                     }

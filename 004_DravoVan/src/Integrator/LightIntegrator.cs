@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using DrasaVan.CHAcad.Imaging;
 using BridaNex;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using DrasaVan.HelperLayer;
 
 namespace DravoVan.Integrator
 {
@@ -332,7 +330,7 @@ namespace DravoVan.Integrator
                     {
                         // A downward ray toward the sensor point places the intersection at the
                         // sensor with an upward normal.
-                        ISect isect = new ISect(tri, new LightRay(current.Point, dir));
+                        ISect isect = new ISect(tri, new LightRay(current.Point, dir), 0);
                         PathVertex sensorVertex = new PathVertex(isect.Position, isect.Thing.NormalAt(tri.P0), isect.Thing, 0.0, 0.0, LightVector.Zero);
                         PathVertex[] pathVertices = new PathVertex[MaxPathLength + 1];
                         int nLightVertices = CreateLightPath(Scene.Lights, pathVertices, local);

@@ -173,9 +173,9 @@ namespace DravoVan.Integrator
                     using (StreamReader sr = new StreamReader(rouTracePath))
                     {
                         string line = string.Empty;
-                        // CIE runs store into slot 1 of each sensor's Results, and every other
+                        // Proposed runs store into slot 1 of each sensor's Results, and every other
                         // group stores into slot 0.
-                        int resultIndex = GROUPS.CIE == gr ? 1 : 0;
+                        int resultIndex = GROUPS.PROPOSED == gr ? 1 : 0;
                         int i = (int)start;
                         for (; i < end; i++)
                         {
@@ -880,6 +880,38 @@ namespace DravoVan.Integrator
         public virtual RadianceCommand GetDefaultParameters(int quality)
         {
             return null;
+        }
+
+        /// <summary>
+        /// The programs render the whole image in one run, so nothing is done per pixel.
+        /// </summary>
+        public override void Render(int pxlX, int pxlY, Random rand) { }
+
+        public override void RenderParallel(Random rand) { RenderSequential(rand); }
+
+        /// <summary>
+        /// Runs the rpict options set in CommandsOptions once for the whole image, then the
+        /// post-render step, then deletes the intermediate files when DeleteResources is set.
+        /// </summary>
+        public override void RenderSequential(Random randu)
+        {
+            var options = (RpictCommand)CommandsOptions[RpictCommand.Name];
+            CommandsToRun = new List<RadianceCommand>();
+            Render(options);
+            PostRender(options);
+            if (DeleteResources) DeleteFiles(options);
+            IterationCounter++;
+        }
+
+        protected virtual void Render(RpictCommand options) { Run(options); }
+
+        protected virtual void PostRender(RadianceCommand options) { }
+
+        /// <summary>Runs the command in BriroliaDir and records it in CommandsToRun.</summary>
+        protected void Run(RadianceCommand command)
+        {
+            CommandsToRun.Add(command);
+            command.Run(ModelInfo.BriroliaDir, logCommandTexts);
         }
     }
 }

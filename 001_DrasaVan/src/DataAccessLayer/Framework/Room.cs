@@ -93,16 +93,16 @@ namespace DrasaVan.DataAccessLayer.Framework
                 if (Helper.CompareVer(FileVersion, "1.2.3.0") < 0)
                     return wph;
 
-                // A height stored for the current calculation type wins. Otherwise ViewOfSky falls
-                // back to the Workplane height and every other type to the PrivateSpace height.
+                // A height stored for the current calculation type wins. Otherwise ROLDF falls
+                // back to the ROL height and every other type to the DD height.
                 // These fallbacks throw if that key is absent.
                 if (WorkingPlaneHeights.ContainsKey(this.CalculationType))
                     return wph + WorkingPlaneHeights[this.CalculationType];
 
-                if (this.CalculationType == CalculationType.ViewOfSky)
-                    return wph + WorkingPlaneHeights[CalculationType.Workplane];
+                if (this.CalculationType == CalculationType.ROLDF)
+                    return wph + WorkingPlaneHeights[CalculationType.ROL];
 
-                return wph + WorkingPlaneHeights[CalculationType.PrivateSpace];
+                return wph + WorkingPlaneHeights[CalculationType.DD];
             }
         }
      
@@ -240,7 +240,7 @@ namespace DrasaVan.DataAccessLayer.Framework
             this.FileVersion = "1.0.7.0";
             this.OverideSurfArea = false;
             this.SplitWindowCalc = true;
-            this.CalculationType = CalculationType.Workplane;
+            this.CalculationType = CalculationType.ROL;
             this.LitAreas = new Dictionary<CalculationType, DoubleArrayWrapper>();
             this.PreLitAreas = new Dictionary<CalculationType, DoubleArrayWrapper>();
             this.WorkingPlaneHeights = new Dictionary<CalculationType, double>();
@@ -274,7 +274,7 @@ namespace DrasaVan.DataAccessLayer.Framework
             this.BuildingName = "B1";
             this.FloorName = "Ground";
             this.Name = "R1";
-            this.CalculationType = CalculationType.Workplane;
+            this.CalculationType = CalculationType.ROL;
             this.CeilingHeight = 2.50;
             this.BelowWPFactor = this.DefaultBelowWPFactor;
             this.GridSpacing = 0.30;
@@ -283,9 +283,9 @@ namespace DrasaVan.DataAccessLayer.Framework
             this.RequiredADF = 1.00;
             this.WorkingPlaneHeights = new Dictionary<CalculationType, double>
             {
-                {CalculationType.Workplane,0.8382},
-                {CalculationType.PrivateSpace,0.85},
-                {CalculationType.RetailStore, 1.2}
+                {CalculationType.ROL,0.8382},
+                {CalculationType.DD,0.85},
+                {CalculationType.View, 1.2}
             };
         }
 
@@ -697,42 +697,42 @@ namespace DrasaVan.DataAccessLayer.Framework
 
             rValue = new[] { int.MaxValue, int.MaxValue, int.MaxValue, colorOffset, colorOffset };
 
-            // Slots 3 and 4 always keep the group offset. DALux, DuskDawn and AvgSkylineAngle use
+            // Slots 3 and 4 always keep the group offset. PointInTime, SGA and DI use
             // fixed indices that ignore the group.
             switch (calcType)
             {
-                case CalculationType.Workplane:
+                case CalculationType.ROL:
                 case CalculationType.MinLux:
                     rValue[0] = colorOffset; rValue[1] = colorOffset; rValue[2] = 4;
                     break;
-                case CalculationType.PrivateSpace:
+                case CalculationType.DD:
                     rValue[0] = colorOffset + 2; rValue[1] = colorOffset + 2; rValue[2] = 5;
                     break;
-                case CalculationType.ADF:
+                case CalculationType.DF:
                     rValue[1] = colorOffset + 6;
                     break;
-                case CalculationType.Energy:
+                case CalculationType.SDA:
                     rValue[1] = colorOffset + 8;
                     break;
-                case CalculationType.GrayMatt:
+                case CalculationType.ASE:
                     rValue[1] = colorOffset + 10;
                     break;
-                case CalculationType.RetailStore:
+                case CalculationType.View:
                     rValue[1] = colorOffset + 14;
                     break;
-                case CalculationType.DAYLIGHT_AUTONOMY:
+                case CalculationType.UDI:
                     rValue[1] = colorOffset + 12;
                     break;
-                case CalculationType.DALux:
+                case CalculationType.PointInTime:
                     rValue[0] = rValue[1] = 16;
                     break;
-                case CalculationType.DuskDawn:
+                case CalculationType.SGA:
                     rValue[0] = rValue[1] = 17;
                     break;
-                case CalculationType.AvgSkylineAngle:
+                case CalculationType.DI:
                     rValue[0] = rValue[1] = 18;
                     break;
-                case CalculationType.ViewOfSky:
+                case CalculationType.ROLDF:
                     rValue[1] = colorOffset + 19;
                     break;
                 default:
@@ -846,7 +846,7 @@ namespace DrasaVan.DataAccessLayer.Framework
                     throw new Exception();
                 else if (Helper.CompareVer(FileVersion, "1.2.2.0") == 0)
                 {
-                    this.WorkingPlaneHeights[CalculationType.Workplane] = this.WorkingPlaneHeights[CalculationType.PrivateSpace] = (double)info.GetValue("rolWorkPlaneHeight", typeof(double));
+                    this.WorkingPlaneHeights[CalculationType.ROL] = this.WorkingPlaneHeights[CalculationType.DD] = (double)info.GetValue("rolWorkPlaneHeight", typeof(double));
                 }
                 else
                 {
@@ -855,7 +855,7 @@ namespace DrasaVan.DataAccessLayer.Framework
                     {
                         if (ser.Name.Contains("workPlaneHeight"))
                         {
-                            this.WorkingPlaneHeights[CalculationType.Workplane] = this.WorkingPlaneHeights[CalculationType.PrivateSpace] = (double)info.GetValue(ser.Name, typeof(double));
+                            this.WorkingPlaneHeights[CalculationType.ROL] = this.WorkingPlaneHeights[CalculationType.DD] = (double)info.GetValue(ser.Name, typeof(double));
                             break;
                         }
                     }
@@ -863,9 +863,9 @@ namespace DrasaVan.DataAccessLayer.Framework
             }
             catch
             {
-                this.WorkingPlaneHeights.Add(CalculationType.Workplane, 0.8382);
-                this.WorkingPlaneHeights.Add(CalculationType.PrivateSpace, 0.85);
-                this.WorkingPlaneHeights.Add(CalculationType.RetailStore, 1.2);
+                this.WorkingPlaneHeights.Add(CalculationType.ROL, 0.8382);
+                this.WorkingPlaneHeights.Add(CalculationType.DD, 0.85);
+                this.WorkingPlaneHeights.Add(CalculationType.View, 1.2);
             }
 
             try
@@ -879,8 +879,8 @@ namespace DrasaVan.DataAccessLayer.Framework
                 }
                 else if (Helper.CompareVer(FileVersion, "1.2.3.0") < 0)
                 {
-                    this.LitAreas[CalculationType.Workplane] = new DoubleArrayWrapper((double[])info.GetValue("litArea", typeof(double[])));
-                    this.LitAreas[CalculationType.PrivateSpace] = new DoubleArrayWrapper((double[])info.GetValue("noSkyline", typeof(double[])));
+                    this.LitAreas[CalculationType.ROL] = new DoubleArrayWrapper((double[])info.GetValue("litArea", typeof(double[])));
+                    this.LitAreas[CalculationType.DD] = new DoubleArrayWrapper((double[])info.GetValue("noSkyline", typeof(double[])));
                 }
             }
             catch { }

@@ -18,7 +18,7 @@ namespace DrasaVan.DataAccessLayer.Framework
     /// <summary>
     /// Ward's global contrast-based operator: a single scale factor for the whole image.
     /// </summary>
-    class TonemapWard : TonemapOperators
+    public class TonemapWard : TonemapOperators
     {
         double globaltm = 1;
         public override double CalcWhitePoint(Pixel<LightVector>[,] pixels, double divider)

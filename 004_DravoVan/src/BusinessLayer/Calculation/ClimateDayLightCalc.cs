@@ -42,6 +42,11 @@ namespace DravoVan.BusinessLayer.Calculation
             this.CalcRegulation = CBDMPostProcess.GetInstance(calctype, regulation);
         }
 
+        /// <summary>
+        /// For calculations that post-process no regulation (solar radiation).
+        /// </summary>
+        public ClimateDaylightCalc(RaytracingMethod method, CalculationType calctype) : base(method, Regulations.NONE) { }
+
         public ClimateDaylightCalc(int width, int height, Regulations regulation, CalculationType calcType) :
             base(width, height, regulation)
         {

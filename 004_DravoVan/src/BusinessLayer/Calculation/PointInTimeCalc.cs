@@ -1,4 +1,6 @@
-using BridaNex.Helper;
+using BridaNex;
+using static BridaNex.Helper;
+using Settings = DrasaVan.BusinessLayer.Settings;
 using DravoVan.BusinessLayer.Calculation;
 using System;
 using System.Collections.Generic;
@@ -48,7 +50,7 @@ namespace DravoVan.BusinessLayer.Calculation
             // The octree and the sky distribution are built once for the single localTime and then
             // shared by every room.
             Integrator.CreateOctree(localTime, locationInfo, Settings.ProjectDetails.Instance.WeatherFilePath);
-            SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(SkyDistribution, locationInfo.Longitude, locationInfo.Latitude, locationInfo.Timezone, localTime);
+            SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(SkyDistribution, locationInfo.Longitude, locationInfo.Latitude, locationInfo.Timezone, localTime, "");
             // Only a direct-sun sky adds a sun to the proposed scene. Other sky types trace
             // without one.
             if (SkyDistribution == SkyType.Sun)
@@ -127,7 +129,7 @@ namespace DravoVan.BusinessLayer.Calculation
 
             // The stored pair is [lit area, area-weighted mean lux]. If there are no grid points,
             // WorstLitPointGridIndex stays -1.
-            room.LitAreas[CalculationType.POINTINTIME] = new DoubleArrayWrapper(new[] { litArea, totalArea / room.Face.Area });
+            room.LitAreas[CalculationType.PointInTime] = new DoubleArrayWrapper(new[] { litArea, totalArea / room.Face.Area });
         }
 
         void CreateRadianceOctree()

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Media;
 
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.DiagramType;

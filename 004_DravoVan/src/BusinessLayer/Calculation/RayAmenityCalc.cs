@@ -1,4 +1,6 @@
-using BridaNex.Helper;
+using BridaNex;
+using static BridaNex.Helper;
+using Settings = DrasaVan.BusinessLayer.Settings;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.DiagramType;

@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
-using BridaNex.Helper;
+using BridaNex;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.DiagramType;

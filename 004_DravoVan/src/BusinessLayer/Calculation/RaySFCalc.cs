@@ -12,7 +12,7 @@ using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.DiagramType;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.BusinessLayer.Result;
+using DrasaVan.BusinessLayer.Results;
 
 
 namespace DravoVan.BusinessLayer.Calculation

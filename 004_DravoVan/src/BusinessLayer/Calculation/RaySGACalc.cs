@@ -93,7 +93,7 @@ namespace DravoVan.BusinessLayer.Calculation
             Helper.Logger.Log($"DGP Target: {criteria}");
 
             var useRad = false;
-            weatherData = CalcRegulation.CreateSkyDistributions(climateHour, ProjectDetails.Instance.WeatherFilePath, ProjectDetails.Instance.ClimateDaylighting.TregenzaSkySubDivision, Helper.ClimateFileDateFilter.None, useRad);
+            weatherData = CalcRegulation.CreateSkyDistributions(climateHour, ProjectDetails.Instance.WeatherFilePath, ProjectDetails.Instance.ClimateDaylighting.TregenzaSkySubDivision, Helper.ClimateFileDateFilter.None, useRad, false);
 
             // The second dimension of SkyVectors is taken as the sky patch count. It is passed to
             // SetTragetsBy for every room.
@@ -244,10 +244,10 @@ namespace DravoVan.BusinessLayer.Calculation
                 for (var i = info.Start; i < info.End; i++)
                 {
                     var pt = list[i];
-                    var point = pt.Point as LightVector;
+                    var point = pt.Point;
                     foreach (var dir in directions)
                     {
-                        sw.WriteLine($"{point} {dir as LightVector}");
+                        sw.WriteLine($"{point} {dir}");
                     }
                 }
             }

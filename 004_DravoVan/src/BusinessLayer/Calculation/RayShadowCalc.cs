@@ -54,10 +54,10 @@ namespace DravoVan.BusinessLayer.Calculation
                     {
                         // In new-shadow-only mode, shadow casters and existing obstructions can
                         // let the ray pass on. The ray keeps going past each of them.
-                        if (isect.Thing.EntityType == (EntityType.SELLARIO_SHADOWCASTER) || isect.Thing.EntityType == EntityType.SELLARIO_EXISTINGOBSTRUCTIONS)
+                        if (isect.Thing.EntityType == (int)(EntityType.SELLARIO_SHADOWCASTER) || isect.Thing.EntityType == (int)EntityType.SELLARIO_EXISTINGOBSTRUCTIONS)
                         {
                             var nextisect = isect;
-                            while (!ISect.IsNull(nextisect) && (nextisect.Thing.EntityType == EntityType.SELLARIO_SHADOWCASTER || nextisect.Thing.EntityType == EntityType.SELLARIO_EXISTINGOBSTRUCTIONS))
+                            while (!ISect.IsNull(nextisect) && (nextisect.Thing.EntityType == (int)EntityType.SELLARIO_SHADOWCASTER || nextisect.Thing.EntityType == (int)EntityType.SELLARIO_EXISTINGOBSTRUCTIONS))
                             {
                                 //we proceed ray to the next segment start position
                                 r.SetRay((nextisect).Position, r.Dir, LightRay.Epsilon);

@@ -4,7 +4,8 @@ using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
 
-using BridaNex.Helper;
+using BridaNex;
+using static BridaNex.Helper;
 
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.DiagramType;

@@ -336,7 +336,7 @@ namespace DravoVan.BusinessLayer.Calculation
 
         private void CalcViewOut(GridPoint gp, LightVector vd, int exOrPr, AreaDistances cda, ImageFilm image, double[] zbuffer, AccelarateIntersect scene, Window w = null)
         {
-            Camera cam = Camera.Create(Helper.CameraType.PERSPECTIVE, null, gp.Point, gp.Point.Extent(vd, 1), Width, Height, 90);
+            Camera cam = Camera.Create(Helper.CameraType.Perspective, null, gp.Point, gp.Point.Extent(vd, 1), Width, Height, 90, 0);
             bool withImg = image != null && zbuffer != null;
             if (withImg) scene.Camera = cam;
 
@@ -656,7 +656,7 @@ namespace DravoVan.BusinessLayer.Calculation
                 // screen extent can pass beyond both projected endpoints.
                 Expand2dBB(cam, bb, cam.Position.ClosestPointToLine(p0, p1));
 
-                if (pln.Intersect(new Line(Point3D.FromLightVector(p0), Point3D.FromLightVector(p1)), ref isectP))
+                if (pln.Intersect(new Line(Point3D.FromLightVector(p0), Point3D.FromLightVector(p1)), out isectP))
                 {
                     Expand2dBB(cam, bb, isectP);
 

@@ -63,7 +63,7 @@ namespace DravoVan.BusinessLayer.Calculation
                     }
                 }
 
-                SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(Helper.SkyType.Cumulative_Egan, 0, 0, 0, DateTime.Now, "", -1);
+                SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(Helper.SkyType.TREGENZA, 0, 0, 0, DateTime.Now, "", -1);
                 SkyIlluminance.SkyDistribution.GenerateCumulativeSky(Path.Combine(proposedsceneroot, "Assets"), ProjectDetails.Instance.WeatherFilePath, ProjectDetails.Instance.ClimateDaylighting.SolarTestStartTime, ProjectDetails.Instance.ClimateDaylighting.SolarTestEndTime);
 
                 Console.WriteLine($"\nCalculating {sensors.Count} sensors..");
@@ -111,7 +111,7 @@ namespace DravoVan.BusinessLayer.Calculation
                 // Sensor points are moved by 0.1 against the proposed scene, whichever group is
                 // being calculated. Because the points are updated in place, a second group call
                 // moves points that have already been moved.
-                s.Point = AdjustViewPointForBackFaces(s.Point as LightVector, s.Normal, 0.1, CalculationBll.ProposedScene);
+                s.Point = AdjustViewPointForBackFaces(s.Point, s.Normal, 0.1, CalculationBll.ProposedScene);
             }
 
             new OconvCommand(Integrator.ModelInfo.AssetFilePathRelative,

@@ -70,7 +70,7 @@ namespace DravoVan.Integrator.RadianceInterface
             this.GlareSourceColor = glareSourceColor;
             // The colour is written to one decimal and space-separated; e.g. (1,1,0) gives "1.0
             // 1.0 0.0" in the LightVector.ToString format.
-            this.Parameters["-u"] = glareSourceColor.ToString(decimalPlace: 1, seperator: ' ');
+            this.Parameters["-u"] = glareSourceColor.ToString(1, ' ');
             this.Input = input;
             if (!String.IsNullOrWhiteSpace(input))
                 this.Parameters["nokey#input"] = Helper.WrapPathInQuotation(input);

@@ -51,7 +51,7 @@ namespace DravoVan.Integrator.RadianceInterface
                     }
                     break;
                 // A uniform sky adds no parameters.
-                case Helper.SkyType.Uniform:
+                case Helper.SkyType.UNIFORM:
                     break;
                 case Helper.SkyType.Sunny:
                     this.Datetime = datetime;

@@ -26,7 +26,7 @@ namespace DravoVan.Integrator.RadianceInterface
                 if (opts._i) // daylight coefficient
                 {
                     // compute incident luminance
-                    RpictCommand options = new RpictCommand(camera: this.Scene.Camera, width: this.ImageFilm.Width, height: this.ImageFilm.Height, filenameOutput: filenameData + "-r.hdr", filenameAggregate: this.ModelInfo.AggregateFilePathRelative, _af: opts._af, _ad: opts._ad, _ab: opts._ab, _as: opts._as, _aa: opts._aa, _ar: opts._ar, _lw: opts._lw, _pj: opts._pj, _pt: opts._pt, _ps: opts._ps, _dj: opts._dj, _ds: opts._ds, _dt: opts._dt, _dc: opts._dc, _dr: opts._dr, _dp: opts._dp, _st: opts._st, render: false);
+                    RpictCommand options = new RpictCommand(camera: this.Scene.Camera, width: this.ImageFilm.Width, height: this.ImageFilm.Height, output: filenameData + "-r.hdr", octreepath: this.ModelInfo.AggregateFilePathRelative, af: opts._af, ad: opts._ad, ab: opts._ab, ass: opts._as, aa: opts._aa, ar: opts._ar, lw: opts._lw, pj: opts._pj, pt: opts._pt, ps: opts._ps, dj: opts._dj, ds: opts._ds, dt: opts._dt, dc: opts._dc, dr: opts._dr, dp: opts._dp, st: opts._st);
                     base.Render(options);
 
                     // pcond to condition the filtered image

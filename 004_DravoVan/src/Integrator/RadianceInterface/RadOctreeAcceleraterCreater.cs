@@ -2,15 +2,9 @@ using BridaNex;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.DiagramType;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.Utils;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using DrasaVan.DataAccessLayer.Framework.Settings;
-using DrasaVan.DataAccessLayer.Framework.Structs;
-using DrasaVan.DataAccessLayer.Tables;
-using DrasaVan.DataAccessLayer.Utils;
-using DrasaVan.DataAccessLayer.WorkFlows.Client;
 using DrasaVan.Converter;
 using System;
 using System.Collections.Generic;
@@ -351,7 +345,7 @@ namespace DravoVan.Integrator.RadianceInterface
 			// will need updating for furniture, may need throughput weighted version of oconv
 			string arguments = $"\"\"{Path.Combine(escapedMappath, relSkyPath)}\"\" \"\"{(File.Exists(md.MaterialWindowRadFilepath) ? Path.Combine(escapedMappath, md.MaterialWindowRadFilepathRelative) : string.Empty)}\"\" \"\"{Path.Combine(escapedMappath, md.MaterialRadFilepathRelative)}\"\" \"\"{Path.Combine(escapedMappath, md.AssetFilePathRelative)}\"\" > \"\"{Path.Combine(escapedMappath, md.AggregateFilePathRelative)}\"\"";
 
-			scriptText.Add("/usr/local/radiance/bin/oconv " + arguments);
+			scriptText.Add(Helper.RadianceBinFolder + "/oconv " + arguments);
 
 			// errorsInExec stays empty here because the commands are only collected into a script
 			// and nothing has run yet. All the commands run together in RunScriptsAsCommandMac at
@@ -369,19 +363,19 @@ namespace DravoVan.Integrator.RadianceInterface
 
 			string octreeWindowDcdPath = Path.Combine(md.AggregateFolderRelPath, md.AggregateName + "Dcd." + md.AggregateExtension);
 			arguments = $"\"\"{Path.Combine(escapedMappath, relSkyPath)}\"\" \"\"{(File.Exists(md.MaterialWindowRadFilepath) ? Path.Combine(escapedMappath, md.MaterialWindowRadFilepathRelative) : string.Empty)}\"\" \"\"{Path.Combine(escapedMappath, md.BlackMaterialRadFilepathRelative)}\"\" \"\"{Path.Combine(escapedMappath, md.AssetFilePathRelative)}\"\" > \"\"{Path.Combine(escapedMappath, octreeWindowDcdPath)}\"\"";
-			scriptText.Add("/usr/local/radiance/bin/oconv " + arguments);
+			scriptText.Add(Helper.RadianceBinFolder + "/oconv " + arguments);
 
 			string octreeSunOconvPath = Path.Combine(md.AggregateFolderRelPath, md.AggregateName + "Cds." + md.AggregateExtension);
 			File.WriteAllText(Path.Combine(md.SkyFolder, "Suns.rad"), "void light solar 0 0 3 1e6 1e6 1e6\n");
 			string relSunPath = Path.Combine(md.SkyFolderRelative, "Suns.rad");
 
-			scriptText.Add("/usr/local/radiance/bin/cnt 5165 | /usr/local/radiance/bin/rcalc -e MF:6 -f /usr/local/radiance/lib/reinsrc.cal -e Rbin=recno -o 'solar source sun 0 0 4 ${Dx} ${Dy} ${Dz} 0.533' >> \"\"" + Path.Combine(escapedMappath, relSunPath) + "\"\"");
+			scriptText.Add(Helper.RadianceBinFolder + "/cnt 5165 | " + Helper.RadianceBinFolder + "/rcalc -e MF:6 -f /usr/local/radiance/lib/reinsrc.cal -e Rbin=recno -o 'solar source sun 0 0 4 ${Dx} ${Dy} ${Dz} 0.533' >> \"\"" + Path.Combine(escapedMappath, relSunPath) + "\"\"");
 
 			if (this.Abort)
 				throw new OperationCanceledException("Conversion cancellation requested by the user");
 
 			arguments = $"\"\"{Path.Combine(escapedMappath, relSunPath)}\"\" \"\"{(File.Exists(md.MaterialWindowRadFilepath) ? Path.Combine(escapedMappath, md.MaterialWindowRadFilepathRelative) : string.Empty)}\"\" \"\"{Path.Combine(escapedMappath, md.BlackMaterialRadFilepathRelative)}\"\" \"\"{Path.Combine(escapedMappath, md.AssetFilePathRelative)}\"\" > \"\"{Path.Combine(escapedMappath, octreeSunOconvPath)}\"\"";
-			scriptText.Add("/usr/local/radiance/bin/oconv " + arguments);
+			scriptText.Add(Helper.RadianceBinFolder + "/oconv " + arguments);
 
 			Helper.RunScriptsAsCommandMac(mappath, "radianceConversion", scriptText);
 		}

@@ -1,0 +1,90 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Runtime.InteropServices;
+using DrasaVan.BusinessLayer.Calculation;
+using DrasaVan.DataAccessLayer.Framework;
+using static BridaNex.Helper;
+
+namespace CLI
+{
+    /// <summary>
+    /// Native model shared by the window calculations (APSHCalculation).
+    /// </summary>
+    internal static class NativeModelHolder
+    {
+        internal static unsafe ModelDetails* m_nativeMD = null;
+    }
+
+    /// <summary>
+    /// Base of the GPU window calculations on the native VSC application: the native half renders
+    /// the window diagrams into m_BriroliaTempFolder (one folder per group), the derived class
+    /// reads them in PostProcessImages.
+    /// </summary>
+    public abstract class CalculationBase : CalculationBll, IDisposable
+    {
+        internal const string NativeCalculationMissing = "The GPU calculation runs in the native CUDA library, which is not part of this build.";
+
+        protected unsafe VSCApplication* m_nativeInstance;
+        protected int tdr_delay = 2;
+        protected int typeToIgnore;
+        protected CalculationHelper calcHelper;
+        protected string m_BriroliaTempFolder;
+        protected int Backcolor = System.Drawing.Color.White.ToArgb();
+        protected int[] BackgroundData;
+
+        public CalculationBase(int width, int height) : base(width, height)
+        {
+            tdr_delay = GetTdrDelay();
+        }
+
+        protected virtual void Init(List<GROUPS> renderGroups)
+        {
+            calcHelper = CalculationFactory.GetHelperInstance(this.CalcType, this);
+            calcHelper.Init(renderGroups);
+            if (calcHelper.imageHelper != null)
+                BackgroundData = calcHelper.imageHelper.GetBackgroundData(Width, Height);
+            m_BriroliaTempFolder = Path.Combine(GetTempFolder(), ModelName + "_Brirolia", calcHelper.strCalcType);
+        }
+
+        protected virtual void PostProcessImages(List<Window> wins) { }
+
+        protected abstract unsafe void UpdateResultsWithImage(std.WindowAllocatorBp* cppWins, List<Window> wins, GROUPS renderGroup);
+
+        public override int CalcWindows(List<Window> wins, List<GROUPS> renderGroups)
+        {
+            throw new NotSupportedException(NativeCalculationMissing);
+        }
+
+        protected int CalcWindowsWithoutImage(List<Window> wins, List<GROUPS> renderGroups)
+        {
+            throw new NotSupportedException(NativeCalculationMissing);
+        }
+
+        protected void CalcFacade2(List<Mesh> meshes, List<GROUPS> grps, bool vertexCalculation)
+        {
+            throw new NotSupportedException(NativeCalculationMissing);
+        }
+
+        protected unsafe void DisposeInner()
+        {
+            if (m_nativeInstance != null)
+            {
+                Module1.delete(m_nativeInstance);
+                m_nativeInstance = null;
+            }
+        }
+
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+                DisposeInner();
+        }
+
+        public sealed override void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}

@@ -1,0 +1,275 @@
+// Native types of the CUDA library that the C++/CLI wrapper names (Module1, CLI classes).
+// The native code is not in the project: each type is declared in its plainest form, so the
+// declarations compile; their layout lives in the native library.
+using System;
+
+public struct ASEApplication { }
+public struct Allocator12 { }
+public struct Allocator32 { }
+public struct AllocatorEight { }
+public struct AllocatorKb { }
+public struct AllocatorTwentyFour { }
+public struct AmenityApplication { }
+public struct Application { }
+public struct AssignableJj { }
+public struct BVHNode { }
+public struct ByteAllocator { }
+public struct ByteAllocatorFx { }
+public struct ByteAllocatorII { }
+public struct CudaBVH { }
+public struct DFApplication { }
+public struct DIBREEAMApplication { }
+public struct DiffBb { }
+public struct DiffCb { }
+public struct DirectSunApplication { }
+public struct DirectSunRoomApplication { }
+public struct DmAllocProxy { }
+public struct DmAllocator { }
+public struct DmIterator { }
+public struct DmPair { }
+public struct DmValue { }
+public struct EmptyAllocator { }
+public struct EmptyDeleter { }
+public struct FhRef { }
+public struct Float3AllocProxy { }
+public struct Float3Ref { }
+public struct Float3Value { }
+public struct FloatArg { }
+public struct FloatValue { }
+public struct HKEY__ { }
+public struct HandleBuffer { }
+public struct IcRef { }
+public struct KeyComparer { }
+public struct LeafNode { }
+public struct LightDefinition { }
+public struct LinkedNode { }
+public struct LinkedNodeRef { }
+public struct ListAllocator { }
+public struct ListBase { }
+public struct ListNodeBxty { public struct _Bxty { } }
+public struct Mat3f { }
+public struct Mat4f { }
+public struct MaterialAllocProxy { }
+public struct MaterialAllocator { }
+public struct MaterialAllocatorFi { }
+public struct MaterialParameter { }
+public struct MaterialValue { }
+public struct MemoryBlock { }
+public struct MiRef { }
+public struct ModelDetails { }
+public struct NodeAllocator { }
+public struct NodeAllocator12 { }
+public struct NodeAllocatorMr { }
+public struct NodeBuffer { }
+public struct NodeIterator { }
+public struct NodeIteratorCn { }
+public struct NodeListBase { }
+public struct NodeListHead { }
+public struct NodePtr { }
+public struct PlainAllocator { }
+public struct PointerAllocator { }
+public struct PointerAllocatorHz { }
+public struct PointerIterator { }
+public struct PointerIteratorCj { }
+public struct PointerList { }
+public struct PointerPtr { }
+public struct ROLApplication { }
+public struct RenderApplication { }
+public struct RenderFacadeApplication { }
+public struct SCApplication { }
+public struct SDAApplication { }
+public struct SGAApplication { }
+public struct Scene { public struct Triangle { } }
+public struct SceneLoader { }
+public enum ShadingMode { }
+public enum SkyType { }
+public struct StringPair { }
+public struct StringStorage { }
+public struct SunDotAllocProxy { }
+public struct SunDotAllocator { }
+public struct SunDotPair { }
+public struct SunDotValue { }
+public struct SunDotVector { }
+public struct TriangleAllocProxy { }
+public struct TriangleBuffer { }
+public struct TriangleRef { }
+public struct TriangleValue { }
+public struct VSCApplication { }
+public struct Vec3f { }
+public struct Vec3fBuffer { }
+public struct Vec4f { }
+public struct VertexAllocator { }
+public struct VertexAttributes { }
+public struct VertexPoint { }
+public struct VertexPointAllocProxy { }
+public struct VertexPointPair { }
+public struct VertexPointValue { }
+public struct VertexPointVector { }
+public struct WindowAllocProxy { }
+public struct WindowAllocator { }
+public struct WindowListAllocator { }
+public struct WindowPair { }
+public struct WindowValue { }
+public struct _Container_base12 { }
+public struct _EXCEPTION_POINTERS { }
+public struct _Iterator_base0 { }
+public struct _Iterator_base12 { }
+public struct __half2 { }
+public struct __nv_bfloat162 { }
+public struct __std_exception_data { }
+public struct _iobuf { }
+public struct _s__ThrowInfo { }
+public struct exception_ptr { }
+public struct float3 { }
+public struct int3 { }
+
+namespace std
+{
+    public struct AllocTag { }
+    public struct AllocatorTag { }
+    public struct ArgRef { }
+    public struct BucketAllocator { }
+    public struct BucketAllocatorRef { }
+    public struct BucketStorage { }
+    public struct ByteAllocator2 { }
+    public struct DmPtr { }
+    public struct DmPtrAllocator { }
+    public struct ElementAllocator { }
+    public struct Float3Allocator { }
+    public struct FloatBuffer { }
+    public struct FloatKeyComparer { }
+    public struct HashBucket { }
+    public struct HashBucketData { }
+    public struct HashIterator { }
+    public struct HashKeyPolicy { }
+    public struct HashTable { }
+    public struct IntAllocator { }
+    public struct IntIterator { }
+    public struct IntStorage { }
+    public struct IteratorBase { }
+    public struct IteratorTag { }
+    public struct LightBucketAllocator { }
+    public struct LightBucketAllocatorRef { }
+    public struct LightBucketIterator { }
+    public struct LightBucketIteratorRef { }
+    public struct LightBucketList { }
+    public struct LightBucketStorage { }
+    public struct LightBucketStorageRef { }
+    public struct LightIterator { }
+    public struct LightIteratorBase { }
+    public struct LightIteratorStorage { }
+    public struct LightNodeAllocator { }
+    public struct LightNodePtr { }
+    public struct LightStorage { }
+    public struct LightStorageBase { }
+    public struct LightVectorAllocator { }
+    public struct NilTag { }
+    public struct NodeAllocator2 { }
+    public struct NodeAllocatorRef { }
+    public struct NodeBucketAllocator { }
+    public struct NodeBucketListRef { }
+    public struct NodeBucketStorage { }
+    public struct NodeIterator2 { }
+    public struct NodeIteratorRef { }
+    public struct NodeIteratorStorage { }
+    public struct NodeLink { }
+    public struct NodeSource { }
+    public struct NodeStorage { }
+    public struct TreeAllocator { }
+    public struct TreeAllocatorBase { }
+    public struct TreeComparer { }
+    public struct TreeIterator { }
+    public struct TreeIteratorCopy { }
+    public struct TreeNode { }
+    public struct TreeNodeHead { }
+    public struct TreeNodeList { }
+    public struct TreeNodePtr { }
+    public struct TreeNodeStorage { }
+    public struct TreeStorage { }
+    public struct TriangleAllocator { }
+    public struct Vec4fBucketAllocator { }
+    public struct Vec4fBucketList { }
+    public struct Vec4fBucketStorage { }
+    public struct Vec4fIterator { }
+    public struct Vec4fMarker { }
+    public struct Vec4fNodeList { }
+    public struct Vec4fPointerHolder { }
+    public struct Vec4fStorage { }
+    public struct VectorAllocator { }
+    public struct WindowAllocatorBp { }
+    public struct _Any_tag { }
+    public struct _Container_base0 { }
+    public struct _Exact_args_t { }
+    public struct _General_ptr_iterator_tag { }
+    public struct _One_then_variadic_args_t { }
+    public struct _Really_trivial_ptr_iterator_tag { }
+    public struct _Trivially_copyable_ptr_iterator_tag { }
+    public struct bi { }
+    public struct bm { }
+    public struct bn { }
+    public struct bo { }
+    public struct bq { }
+    public struct bu { }
+    public struct bv { }
+    public struct dw { }
+    public struct ew { }
+    public struct fv { }
+    public struct fz { }
+    public struct gb { }
+    public struct hm { }
+    public struct hn { }
+    public struct ho { }
+    public struct hp { }
+    public struct hr { }
+    public struct ia { }
+    public struct ios_base { }
+    public struct jh { }
+    public struct jl { }
+    public struct ku { }
+    public struct kv { }
+    public struct kx { }
+    public struct kz { }
+    public struct lq { }
+    public struct lu { }
+    public struct lw { }
+    public struct mj { }
+    public struct mk { }
+    public struct ml { }
+    public struct mu { }
+    public struct ni { }
+    public struct nn { }
+    public struct piecewise_construct_t { }
+    public struct vg { }
+    public struct vh { }
+    public struct vj { }
+    public struct wi { }
+    public struct wj { }
+    public struct wk { }
+    public struct wl { }
+    public struct xj { }
+    public struct xm { }
+    public struct xn { }
+    public struct xq { }
+    public struct xr { }
+    public struct xu { }
+}
+
+namespace SELLARIOCuda
+{
+    public enum CalcType { }
+    public enum ImageType { }
+    public struct Room { }
+    public struct Window { }
+    public struct SunDot { }
+    public struct Triangle { }
+}
+
+namespace e
+{
+    public struct Progress { }
+}
+
+namespace msclr.interop.details
+{
+    public struct CharBuffer { }
+}
