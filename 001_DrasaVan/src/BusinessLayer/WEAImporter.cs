@@ -30,7 +30,7 @@ namespace DrasaVan.BusinessLayer
                 if (Helper.PlatFormID == PlatformID.MacOSX)
                 {
                     //https://www.shadebot.com/radiance-commands/
-                    string command = "/usr/local/radiance/bin/epw2wea";
+                    string command = Helper.RadianceBinFolder + "/epw2wea";
                     var commands = new List<string>();
                     // Both paths are single-quoted for the shell so spaces and quotes in paths are
                     // passed through intact.

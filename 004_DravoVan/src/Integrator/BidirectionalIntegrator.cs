@@ -757,8 +757,8 @@ namespace DravoVan.Integrator
 
         public override void ComputeIlluminance(List<GridPoint> sensors, Random randu, GROUPS gr)
         {
-            // Group 1 writes to result slot 0. Every other group writes to slot 1.
-            int resIndx = (int)gr == 1 ? 0 : 1;
+            // The existing group writes to result slot 0. Every other group writes to slot 1.
+            int resIndx = gr == GROUPS.EXISTING ? 0 : 1;
             LightMesh mesh = new LightMesh();
 
             int NofSensors = sensors.Count;

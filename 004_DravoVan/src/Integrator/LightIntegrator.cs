@@ -296,8 +296,8 @@ namespace DravoVan.Integrator
         /// <param name="gr">Enum Helper.GROUP</param>
         public override void ComputeIlluminance(List<GridPoint> sensors, Random randu, Helper.GROUPS gr)
         {
-            // Results slot 0 holds luminance groups and slot 1 holds all other groups.
-            int resIndx = gr == Helper.GROUPS.LUMINANCE ? 0 : 1;
+            // Results slot 0 holds the existing group and slot 1 all other groups.
+            int resIndx = gr == Helper.GROUPS.EXISTING ? 0 : 1;
             int nSensors = sensors.Count;
             // Seeds are drawn before the parallel loop so that each sensor's random sequence does
             // not depend on thread scheduling.

@@ -242,8 +242,8 @@ namespace DravoVan.Integrator
 
         public override void ComputeIlluminance(List<GridPoint> sensors, Random randu, Helper.GROUPS gr)
         {
-            // The BLACK group writes to slot 0 of Results; every other group writes to slot 1.
-            int resIndx = gr != Helper.GROUPS.BLACK ? 1 : 0;
+            // The EXISTING group writes to slot 0 of Results; every other group writes to slot 1.
+            int resIndx = gr != Helper.GROUPS.EXISTING ? 1 : 0;
             LightMesh wmesh = new LightMesh();
             wmesh.Materials.Add(0, new Diffuse(LightVector.One));
             int ucount = sensors.Count;

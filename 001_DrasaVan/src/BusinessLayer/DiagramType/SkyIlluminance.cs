@@ -555,7 +555,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
                 // it must be on the command path.
                 if (Helper.PlatFormID == PlatformID.MacOSX)
                 {
-                    argument = string.Format("/usr/local/radiance/bin/gendaymtx {0} -m {1} \"{2}\" > \"{3}\"", searchSolarDiscSize, skySubDiv, weatherfilepath, smxfilepath);
+                    argument = string.Format(Helper.RadianceBinFolder + "/gendaymtx {0} -m {1} \"{2}\" > \"{3}\"", searchSolarDiscSize, skySubDiv, weatherfilepath, smxfilepath);
 
                     List<string> scripts = new List<string> { argument };
 

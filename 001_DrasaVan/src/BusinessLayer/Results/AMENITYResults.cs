@@ -128,7 +128,7 @@ namespace DrasaVan.BusinessLayer.Results
 			double passFactor = criterion.PassFactor;
 			return new LegendInfo
 			{
-				Key = BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY,
+				Key = BridaNex.Helper.CalculationType.AMENITY,
 				Values = GetPassFailColors(legendPassFailColors, passFactor, ratioTarget, criterion.PassTolerance * 100)
 			};
 		}
@@ -178,17 +178,17 @@ namespace DrasaVan.BusinessLayer.Results
 			{
 				results.amenityArea = amenity.Face.Area;
 				// A third result entry, when present, replaces the face area as the amenity area.
-				if (amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result.Length >= 3)
+				if (amenity.LitAreas[BridaNex.Helper.CalculationType.AMENITY].Result.Length >= 3)
 				{
-					results.amenityArea = amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result[2];
+					results.amenityArea = amenity.LitAreas[BridaNex.Helper.CalculationType.AMENITY].Result[2];
 				}
-				results.Proposed = amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result[1];
+				results.Proposed = amenity.LitAreas[BridaNex.Helper.CalculationType.AMENITY].Result[1];
 				results.litAreaPrPercent = Helper.Ratio(results.Proposed, results.amenityArea, RoundingPrecision);
 				// The self test has no existing value, so its ratio is the proposed lit share of
 				// the area, the same as the percentage.
 				results.Ratio = Helper.Ratio(results.Proposed, results.amenityArea, RoundingPrecision);
 				results.PassOrFail = results.Proposed < 0 ? -1 : results.Ratio >= this.passTarget ? 1 : 0;
-				results.WrapCalcInfo(amenity, BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY);
+				results.WrapCalcInfo(amenity, BridaNex.Helper.CalculationType.AMENITY);
 			}
 			catch (Exception ex)
 			{
@@ -204,12 +204,12 @@ namespace DrasaVan.BusinessLayer.Results
 			try
 			{
 				results.amenityArea = amenity.Face.Area;
-				if (amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result.Length >= 3)
+				if (amenity.LitAreas[BridaNex.Helper.CalculationType.AMENITY].Result.Length >= 3)
 				{
-					results.amenityArea = amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result[2];
+					results.amenityArea = amenity.LitAreas[BridaNex.Helper.CalculationType.AMENITY].Result[2];
 				}
-				results.Existing = amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result[0];
-				results.Proposed = amenity.LitAreas[BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY].Result[1];
+				results.Existing = amenity.LitAreas[BridaNex.Helper.CalculationType.AMENITY].Result[0];
+				results.Proposed = amenity.LitAreas[BridaNex.Helper.CalculationType.AMENITY].Result[1];
 				results.litAreaExPercent = Helper.Ratio(results.Existing, results.amenityArea, RoundingPrecision);
 				results.litAreaPrPercent = Helper.Ratio(results.Proposed, results.amenityArea, RoundingPrecision);
 				// Ratio is proposed over existing lit area. For example, 40 over 50 gives 0.8.
@@ -218,7 +218,7 @@ namespace DrasaVan.BusinessLayer.Results
 				// passes if the proposed percentage meets the pass target or the ratio meets the
 				// ratio target.
 				results.PassOrFail = results.Proposed < 0 || results.Existing < 0 ? -1 : results.litAreaPrPercent >= this.passTarget || results.Ratio >= this.ratioTarget ? 1 : 0;
-				results.WrapCalcInfo(amenity, BridaNex.Helper.CalculationType.Summer_6am_Midnight_AMENITY);
+				results.WrapCalcInfo(amenity, BridaNex.Helper.CalculationType.AMENITY);
 			}
 			catch (Exception ex)
 			{

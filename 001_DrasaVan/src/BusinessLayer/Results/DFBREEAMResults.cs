@@ -70,10 +70,10 @@ namespace DrasaVan.BusinessLayer.Results
                 // Result slot 8 holds the calculation area and slot 9 the required ADF as a
                 // percentage; the factor 0.01 turns that percentage into the same fraction scale
                 // as ADFEx and ADFPr.
-                DFRD.CalculationArea = r.LitAreas[CalculationType.ADFBREEAM2].Result[8];
-                DFRD.LitAreaEx = r.LitAreas[CalculationType.ADFBREEAM2].Result[0];
-                DFRD.LitAreaPr = r.LitAreas[CalculationType.ADFBREEAM2].Result[1];
-                DFRD.ReqADF = r.LitAreas[CalculationType.ADFBREEAM2].Result[9]*0.01;
+                DFRD.CalculationArea = r.LitAreas[CalculationType.DF].Result[8];
+                DFRD.LitAreaEx = r.LitAreas[CalculationType.DF].Result[0];
+                DFRD.LitAreaPr = r.LitAreas[CalculationType.DF].Result[1];
+                DFRD.ReqADF = r.LitAreas[CalculationType.DF].Result[9]*0.01;
                 // A negative lit area marks a room that was not computed, so the percentage is set
                 // to -1 and is not divided.
                 DFRD.PercentOfAreaEx = DFRD.LitAreaEx < 0 ? -1 : Helper.Ratio(DFRD.LitAreaEx, DFRD.CalculationArea, RoundingPrecision);
@@ -240,7 +240,7 @@ namespace DrasaVan.BusinessLayer.Results
                     DFRD.MaxRoomDepthComment = "No Window";
                 }
 
-                DFRD.WrapCalcInfo(r, CalculationType.ADFBREEAM2);
+                DFRD.WrapCalcInfo(r, CalculationType.DF);
                 DFRD.AreaToComply = climateResults.AreaToComply;
                 var passedADF = DFRD.ADFPr >= DFRD.ReqADF;
                 var passesUniformity = DFRD.UniPr >= DFRD.UniformityFactor;
@@ -353,7 +353,7 @@ namespace DrasaVan.BusinessLayer.Results
             var passTolerance = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ADF, Regulations.BRE).PassTolerance;
             var reqADF = room.RequiredADF;
             var minDFPassValaue = reqADF - passTolerance;
-            calcType = CalculationType.ADFBREEAM2;
+            calcType = CalculationType.DF;
 
             var isGroup2 = group == GROUPS.GROUP2;
             // GROUP2 asks for self-test results. GROUP1 and GROUP3 ask for normal results.

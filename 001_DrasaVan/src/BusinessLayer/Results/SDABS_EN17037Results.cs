@@ -91,7 +91,7 @@ namespace DrasaVan.BusinessLayer.Results
                 ad.CalculationArea = data[2];
                 // Index 5 of the SDAES lit area is the BS EN 17037 area; EFA reads index 4 of the
                 // same array.
-                ad.Proposed = room.LitAreas[Helper.CalculationType.SDAES].Result[5];
+                ad.Proposed = room.LitAreas[Helper.CalculationType.SDA].Result[5];
                 // A negative lit area stays -1 so the room reports as not run rather than as 0
                 // percent.
                 ad.PercentOfAreaPr = ad.Proposed < 0 ? -1 : Helper.Ratio(ad.Proposed, ad.CalculationArea, RoundingPrecision);
@@ -104,7 +104,7 @@ namespace DrasaVan.BusinessLayer.Results
                 // A not-run room gets AchievedCredit 0 here, but PassOrFail below keeps it at -1.
                 ad.AchievedCredit = ad.PercentOfAreaPr >= ad.AreaToComply ? 1 : 0;
                 ad.PassOrFail = ad.PercentOfAreaPr < 0 ? -1 : (ad.AchievedCredit == 0 ? 0 : 1);
-                ad.WrapCalcInfo(room, Helper.CalculationType.SDAES);
+                ad.WrapCalcInfo(room, Helper.CalculationType.SDA);
 
                 // Median added in v6.0.0.8
                 if (Helper.CompareVer(ad.Version, "6.0.0.8") >=0)

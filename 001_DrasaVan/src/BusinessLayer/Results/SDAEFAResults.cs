@@ -45,7 +45,7 @@ namespace DrasaVan.BusinessLayer.Results
                 ad.RoomArea = room.Face.Area;
                 ad.CalculationArea = data[2];
                 // Index 4 of the SDAES lit area holds the EFA area.
-                ad.Proposed = room.LitAreas[Helper.CalculationType.SDAES].Result[4];
+                ad.Proposed = room.LitAreas[Helper.CalculationType.SDA].Result[4];
                 ad.PercentOfAreaPr = ad.Proposed < 0 ? -1 : Helper.Ratio(ad.Proposed, ad.CalculationArea, RoundingPrecision);
                 ad.TargetLux = data[0];
                 ad.HrPerYr = data[1];
@@ -58,7 +58,7 @@ namespace DrasaVan.BusinessLayer.Results
 
                 // Meeting the area exactly passes: 0.5 against a required 0.5 gives 1.
                 ad.PassOrFail = ad.PercentOfAreaPr < 0 ? -1 : (ad.PercentOfAreaPr < ad.AreaToComply ? 0 : 1);
-                ad.WrapCalcInfo(room, Helper.CalculationType.SDAES);
+                ad.WrapCalcInfo(room, Helper.CalculationType.SDA);
             }
             catch (Exception e)
             {

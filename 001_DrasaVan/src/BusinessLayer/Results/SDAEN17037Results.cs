@@ -99,11 +99,11 @@ namespace DrasaVan.BusinessLayer.Results
 				// Percentages use the calculation area from the climate factors, not the room face
 				// area.
 				rd.CalculationArea = cc[4];
-				rd.Proposed = r.LitAreas[Helper.CalculationType.sda300l100p50].Result[1];
+				rd.Proposed = r.LitAreas[Helper.CalculationType.SDA].Result[1];
 				// A negative lit area means not calculated and is carried through as -1 so labels
 				// show N/R. Example: 12 m² lit of 20 m² calculated gives 0.6.
 				rd.PercentOfAreaPr = ((rd.Proposed < 0.0) ? (-1.0) : Helper.Ratio(rd.Proposed, rd.CalculationArea, RoundingPrecision));
-				rd.ProposedMin = r.LitAreas[Helper.CalculationType.sda300l100p50].Result[2];
+				rd.ProposedMin = r.LitAreas[Helper.CalculationType.SDA].Result[2];
 				rd.PercentOfMinAreaPr = ((rd.ProposedMin < 0.0) ? (-1.0) : Helper.Ratio(rd.ProposedMin, rd.CalculationArea, RoundingPrecision));
 				rd.TargetLux = cc[0];
 				rd.TargetMinLux = cc[1];
@@ -143,7 +143,7 @@ namespace DrasaVan.BusinessLayer.Results
 				// -1 not calculated, 1 pass, 0 fail; the negative check comes first because -1
 				// would otherwise just fail.
 				rd.PassOrFail = ((rd.PercentOfAreaPr < 0.0) ? (-1) : ((rd.AchievedCredit != 0) ? 1 : 0));
-				rd.WrapCalcInfo(r, Helper.CalculationType.sda300l100p50);
+				rd.WrapCalcInfo(r, Helper.CalculationType.SDA);
 				// Median lux is only filled for results at or above this version; older ones get
 				// -1, shown as N/R.
 				if (Helper.CompareVer(rd.Version, "6.0.0.8") >= 0)

@@ -39,7 +39,7 @@ namespace DrasaVan.BusinessLayer.Results
                 double[] targetValues = room.ClimateCalcFactors[Helper.Regulations.LEED][Helper.CalculationType.SDA].Result;
                 resultDetails.RoomArea = room.Face.Area;
                 resultDetails.CalculationArea = targetValues[2];
-                resultDetails.Proposed = room.LitAreas[Helper.CalculationType.SDALEED].Result[3]; // [3]
+                resultDetails.Proposed = room.LitAreas[Helper.CalculationType.SDA].Result[3]; // [3]
                 // A negative proposed area marks the room as not calculated and is carried through
                 // as -1, so it cannot be mistaken for a real zero ratio.
                 resultDetails.PercentOfAreaPr = resultDetails.Proposed < 0.0 ? -1 : Helper.Ratio(resultDetails.Proposed, resultDetails.CalculationArea, RoundingPrecision);
@@ -61,7 +61,7 @@ namespace DrasaVan.BusinessLayer.Results
                 // -1 means not calculated, 0 means no credit and 1 means at least the lower
                 // credit.
                 resultDetails.PassOrFail = resultDetails.PercentOfAreaPr < 0 ? -1 : (resultDetails.AchievedCredit == 0 ? 0 : 1);
-                resultDetails.WrapCalcInfo(room, Helper.CalculationType.SDALEED);
+                resultDetails.WrapCalcInfo(room, Helper.CalculationType.SDA);
             }
             catch (Exception ex)
             {

@@ -129,7 +129,7 @@ namespace DrasaVan.BusinessLayer.Results
 				// Calculation area is read from factor index 3 here, unlike the sDA results which
 				// use index 4.
 				rd.CalculationArea = cc[3];
-				double[] rs = r.LitAreas[Helper.CalculationType.udi300l100p95].Result;
+				double[] rs = r.LitAreas[Helper.CalculationType.UDI].Result;
 				// Lit-area results: [0] UDI, [1] minimum UDI, [2] occupied hours, [3] percent of
 				// space below target.
 				rd.UDIaEFA = Helper.Round(rs[0], RoundingPrecision);
@@ -149,7 +149,7 @@ namespace DrasaVan.BusinessLayer.Results
 				// A negative UDI marks not calculated (-1); otherwise the rounded UDI must reach
 				// the rounded target to pass.
 				rd.PassOrFail = ((rd.UDIaEFA < 0.0) ? (-1) : ((rd.UDIaEFA >= rd.TargetAvgUDIaEFA) ? 1 : 0));
-				rd.WrapCalcInfo(r, Helper.CalculationType.udi300l100p95);
+				rd.WrapCalcInfo(r, Helper.CalculationType.UDI);
 			}
 			catch (Exception ex)
 			{

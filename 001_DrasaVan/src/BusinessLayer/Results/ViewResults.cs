@@ -194,33 +194,33 @@ namespace DrasaVan.BusinessLayer.Results
             try
             {
                 rd.RoomArea = r.Face.Area;
-                rd.EffectiveArea = r.LitAreas[Helper.CalculationType.View_EN17037].Result[20];
+                rd.EffectiveArea = r.LitAreas[Helper.CalculationType.View].Result[20];
 
                 // HzAngle
-                rd.HzAnglePercentMin = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[0], RoundingPrecision);
-                rd.HzAnglePercentMid = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[1], RoundingPrecision);
-                rd.HzAnglePercentMax = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[2], RoundingPrecision);
+                rd.HzAnglePercentMin = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[0], RoundingPrecision);
+                rd.HzAnglePercentMid = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[1], RoundingPrecision);
+                rd.HzAnglePercentMax = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[2], RoundingPrecision);
 
                 // Layers
-                rd.SkyLayerPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[4], RoundingPrecision);
-                rd.LandscapeLayerPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[6], RoundingPrecision);
-                rd.GroundLayerPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[8], RoundingPrecision);
+                rd.SkyLayerPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[4], RoundingPrecision);
+                rd.LandscapeLayerPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[6], RoundingPrecision);
+                rd.GroundLayerPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[8], RoundingPrecision);
 
                 // Distance
-                rd.MinDistPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[10], RoundingPrecision);
-                rd.MidDistPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[12], RoundingPrecision);
-                rd.MaxDistPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[14], RoundingPrecision);
+                rd.MinDistPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[10], RoundingPrecision);
+                rd.MidDistPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[12], RoundingPrecision);
+                rd.MaxDistPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[14], RoundingPrecision);
 
                 // At the minimum level the layers-seen share is taken to be the landscape-layer
                 // share.
                 rd.PercentOfLayersSeenMin = rd.LandscapeLayerPrPercent;
-                rd.PercentOfLayersSeenMid = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[18], RoundingPrecision);
-                rd.PercentOfLayersSeenMax = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[19], RoundingPrecision);
+                rd.PercentOfLayersSeenMid = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[18], RoundingPrecision);
+                rd.PercentOfLayersSeenMax = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[19], RoundingPrecision);
 
                 // percent of area which meets the criteria
-                rd.PercentOfAreaMinCriteria = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[15], RoundingPrecision);
-                rd.PercentOfAreaMidCriteria = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[16], RoundingPrecision);
-                rd.PercentOfAreaMaxCriteria = Helper.Round(r.LitAreas[Helper.CalculationType.View_EN17037].Result[17], RoundingPrecision);
+                rd.PercentOfAreaMinCriteria = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[15], RoundingPrecision);
+                rd.PercentOfAreaMidCriteria = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[16], RoundingPrecision);
+                rd.PercentOfAreaMaxCriteria = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[17], RoundingPrecision);
                 
                 // A negative mid-criteria share marks the room as not calculated.
                 if (rd.PercentOfAreaMidCriteria < 0)
@@ -247,7 +247,7 @@ namespace DrasaVan.BusinessLayer.Results
                 // Runs after the pass/fail decision, so if the depth calculation throws, the
                 // result already set is kept.
                 GetRoomDepth(r, rd);
-                rd.WrapCalcInfo(r, Helper.CalculationType.View_EN17037);
+                rd.WrapCalcInfo(r, Helper.CalculationType.View);
             }
             catch(Exception ex)
             {

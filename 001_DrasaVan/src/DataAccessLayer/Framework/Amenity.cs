@@ -33,7 +33,7 @@ namespace DrasaVan.DataAccessLayer.Framework
 
         public Amenity()
         {
-            CalculationType = Helper.CalculationType.illuminanceLevel;
+            CalculationType = Helper.CalculationType.AMENITY;
             GridSpacing = 0.30;
         }
 
@@ -87,7 +87,7 @@ namespace DrasaVan.DataAccessLayer.Framework
             {
                 if (Helper.CompareVer(FileVersion, "1.2.3.0") < 0)
                 {
-                    LitAreas[Helper.CalculationType.illuminanceLevel] =
+                    LitAreas[Helper.CalculationType.AMENITY] =
                         new DoubleArrayWrapper((double[])info.GetValue("litArea", typeof(double[])));
                 }
                 else if (Helper.CompareVer(FileVersion, "1.4.0.2") >= 0)

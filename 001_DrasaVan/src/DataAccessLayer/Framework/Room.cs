@@ -702,7 +702,7 @@ namespace DrasaVan.DataAccessLayer.Framework
             switch (calcType)
             {
                 case CalculationType.ROL:
-                case CalculationType.MinLux:
+                case CalculationType.AMENITY:
                     rValue[0] = colorOffset; rValue[1] = colorOffset; rValue[2] = 4;
                     break;
                 case CalculationType.DD:

@@ -24,7 +24,7 @@ namespace DravoVan.BusinessLayer.Calculation
 
         #region Constructors
 
-        public RaySGACalc(Helper.RaytracingMethod method, Helper.Regulations regulation, int viewsPerPoint) : base(method, Helper.CalculationType.ClimateBased_DaylightGlare, regulation)
+        public RaySGACalc(Helper.RaytracingMethod method, Helper.Regulations regulation, int viewsPerPoint) : base(method, Helper.CalculationType.SGA, regulation)
         {
             views_perPoint = viewsPerPoint;
         }
@@ -87,7 +87,7 @@ namespace DravoVan.BusinessLayer.Calculation
             }
             // The glare target is read from the first room only and is used for logging. CalcRoom
             // reads each room's own threshold.
-            var criteria = rooms[0].ClimateCalcFactors[CalcRegulation.Regulation][Helper.CalculationType.ClimateBased_DaylightGlare].Result[0];
+            var criteria = rooms[0].ClimateCalcFactors[CalcRegulation.Regulation][Helper.CalculationType.SGA].Result[0];
             Helper.Logger.Log("Regulation: " + CalcRegulation.Regulation.ToString());
             Helper.Logger.Log("Location: " + Path.GetFileNameWithoutExtension(ProjectDetails.Instance.WeatherFilePath));
             Helper.Logger.Log($"DGP Target: {criteria}");
@@ -161,7 +161,7 @@ namespace DravoVan.BusinessLayer.Calculation
         {
             InitializeIntegrator(gr);
 
-            var threshold = r.ClimateCalcFactors[CalcRegulation.Regulation][Helper.CalculationType.ClimateBased_DaylightGlare].Result[0];
+            var threshold = r.ClimateCalcFactors[CalcRegulation.Regulation][Helper.CalculationType.SGA].Result[0];
             var skyFileName = Path.Combine(radiance.ModelInfo.SkyFolderRelative, "SkyDC.rad");
             var infops = radiance.GetIterationInfos(r.AreaGridPoints, r.AreaGridPoints.Count, WritePoint);
             // When the default is used, the limit weight is the reciprocal of the sample count.

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Generic;
+using DrasaVan.BusinessLayer.Calculation;
+using DrasaVan.DataAccessLayer.Framework;
+using Xunit;
+using static BridaNex.Helper;
+
+namespace DravoVan.Tests
+{
+    /// <summary>Each engine created through CalculationFactory, as the plug-ins call it, on the Scene model.</summary>
+    public class CalculationTests
+    {
+        static readonly List<GROUPS> Both = new List<GROUPS> { GROUPS.EXISTING, GROUPS.PROPOSED };
+
+        static CalculationBll Create(CalculationType type, Regulations reg = Regulations.BRE)
+        {
+            _ = Scene.Job;
+            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, type, reg, 90, 90, RaytracingMethod.Radiance);
+            calc.JobFolder = Scene.Job;
+            return calc;
+        }
+
+        [Fact]
+        public void Factory_CreatesEveryCpuEngineFromDravoVanExe()
+        {
+            // The climate engines take the regulation whose post-process class exists.
+            foreach (var (t, reg) in new[] { (CalculationType.SHADOW, Regulations.BRE), (CalculationType.PointInTime, Regulations.BRE),
+                (CalculationType.SUNPATH, Regulations.BRE), (CalculationType.VIEWCONTRIBUTION, Regulations.BRE), (CalculationType.SolarRadiation, Regulations.BRE),
+                (CalculationType.AMENITY, Regulations.BRE), (CalculationType.Daylight, Regulations.BRE), (CalculationType.SUNATPOINT, Regulations.BRE),
+                (CalculationType.DEWPOINT, Regulations.BRE), (CalculationType.APSH, Regulations.BRE), (CalculationType.DaylightFactor, Regulations.BRE),
+                (CalculationType.SDA, Regulations.LEED), (CalculationType.DI, Regulations.BREEAM), (CalculationType.UDI, Regulations.EFA),
+                (CalculationType.ASE, Regulations.LEED), (CalculationType.SGA, Regulations.EN17037) })
+            {
+                var calc = Create(t, reg);
+                Assert.Equal("DravoVan", calc.GetType().Assembly.GetName().Name);
+                Assert.Equal(t, calc.CalcType);
+            }
+        }
+
+        [Fact(Skip = "CalculationHelper.CacheSkyIllums caches diagram types CreateByDiagramType does not build (UkSummer...): DrasaVan, see notes/drasavan_requests.txt [C]")]
+        public void SkyComponent_FallsWhenTheObstructionRises()
+        {
+            Scene.Load(2, 12);
+            var w = Scene.Window();
+            Create(CalculationType.SUNATPOINT).CalcWindows(new List<Window> { w }, Both);
+            Assert.InRange(w.SkyComponents[2], 30, 40);
+            Assert.InRange(w.SkyComponents[3], 1, w.SkyComponents[2] - 10);
+        }
+
+        [Fact]
+        public void DaylightFactor_ReadsTheRadianceResultsBackOntoTheSensors()
+        {
+            Scene.Load(2, 12);
+            var room = Scene.Room(Scene.Window());
+            var calc = Create(CalculationType.DaylightFactor);
+            Assert.Equal(-1, calc.CalcRooms(new List<Room> { room }, Both));
+            Assert.Empty(calc.EntityErrorList);
+            // The stand-in rtrace gives an unobstructed uniform sky: 100 on a horizontal sensor.
+            Assert.All(room.AreaGridPoints, gp => Assert.Equal(new[] { 100.0, 100.0 }, gp.Results));
+        }
+    
+        [Fact]
+        public void PointInTime_TracesTheProposedRoomUnderTheSkyOfThatHour()
+        {
+            Scene.Load(2, 12);
+            var room = Scene.Room(Scene.Window());
+            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.PointInTime, Regulations.BRE, 90, 90, RaytracingMethod.Radiance,
+                false, false, new LocationDetails { Latitude = 51.5, Timezone = 0 }, new DateTime(2021, 6, 21, 12, 0, 0));
+            calc.JobFolder = Scene.Job;
+            Assert.Equal(-1, calc.CalcRooms(new List<Room> { room }, Both));
+            Assert.All(room.AreaGridPoints, gp => Assert.Equal(100, gp.Results[1]));
+        }
+
+        [Fact]
+        public void SolarRadiation_FallsOnAFacadeWhenTheObstructionRises()
+        {
+            Scene.Load(2, 12);
+            Scene.Weather();
+            var m = new Mesh();
+            m.Vertices.Add(new Vertex(new Point3D(0, 0, 1), new LightVector(0, 1, 0)));
+            var calc = Create(CalculationType.SolarRadiation);
+            calc.CalcFacade(new List<Mesh> { m }, Both, true, 5);
+            Assert.Empty(calc.EntityErrorList);
+            var r = m.Vertices[0].Results;
+            Assert.InRange(r[1], 0.01, r[0] * 0.8);
+        }
+    }
+}

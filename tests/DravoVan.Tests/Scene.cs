@@ -1,0 +1,102 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using DrasaVan.BusinessLayer.Calculation;
+using DrasaVan.DataAccessLayer.Framework;
+using DrasaVan.DataAccessLayer.Framework.Materials;
+using DravoVan.Integrator.RadianceInterface;
+using static BridaNex.Helper;
+
+namespace DravoVan.Tests
+{
+    /// <summary>
+    /// The host's part: the installation folder CalculationFactory loads DravoVan.exe from, the
+    /// Radiance stand-in on PATH, and a small model as the plug-ins convert it (a window at the
+    /// origin facing +Y, an obstruction block 10 m away, 100 m long).
+    /// </summary>
+    public static class Scene
+    {
+        public static readonly string Job = Path.Combine(Path.GetTempPath(), "dravovan-tests");
+
+        static Scene()
+        {
+            // For AutoCAD the installation folder is $ProgramFiles/Autodesk/ApplicationPlugins/
+            // Brirolia.bundle/Contents: a link there to the test output (where DravoVan.exe is).
+            var bundle = Path.Combine(Job, "ProgramFiles", "Autodesk", "ApplicationPlugins", "Brirolia.bundle");
+            Directory.CreateDirectory(bundle);
+            Process.Start("ln", $"-sfn \"{AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')}\" \"{Path.Combine(bundle, "Contents")}\"").WaitForExit();
+            Environment.SetEnvironmentVariable("ProgramFiles", Path.Combine(Job, "ProgramFiles"));
+            var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
+            Environment.SetEnvironmentVariable("PATH", radiance + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
+            // GenCumulativeSky is looked for in the product's temp folder.
+            Directory.CreateDirectory(GetTempFolder());
+            Process.Start("ln", $"-sf \"{Path.Combine(radiance, "GenCumulativeSky")}\" \"{Path.Combine(GetTempFolder(), "GenCumulativeSky")}\"").WaitForExit();
+        }
+
+        /// <summary>Loads a model with an obstruction block of the given height for each group.</summary>
+        public static void Load(double existingHeight, double proposedHeight)
+        {
+            foreach (var (gr, h) in new[] { (GROUPS.EXISTING, existingHeight), (GROUPS.PROPOSED, proposedHeight) })
+            {
+                var mesh = new LightMesh();
+                mesh.Materials.Add(0, new Diffuse(new LightVector(0.2)));
+                for (int i = 0; i < 8; i++)
+                    mesh.Vertices.Add(new LightVector(i % 4 == 0 || i % 4 == 3 ? -50 : 50, i % 4 < 2 ? 10 : 11, i < 4 ? 0 : h));
+                var tris = new List<LEntity>();
+                var f = new[] { 0, 2, 1, 0, 3, 2, 4, 5, 6, 4, 6, 7, 0, 1, 5, 0, 5, 4, 2, 3, 7, 2, 7, 6, 0, 4, 7, 0, 7, 3, 1, 2, 6, 1, 6, 5 };
+                for (int i = 0; i < f.Length; i += 3)
+                    tris.Add(new LightTriangle(f[i], f[i + 1], f[i + 2], mesh));
+                var grid = AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { gr.ToString().ToLower(), tris } }, gr, null);
+                // The Radiance model (the accelerator creator CreateModelGrid runs in the plug-in).
+                new RadOctreeAcceleraterCreater().Create(tris, grid.BoundingBox, new ModelDetails(Job, gr), -1);
+                AccelerateBll.AssignSceneToCalculationObj(grid, gr, 0.2);
+            }
+        }
+
+        /// <summary>A window 1 m wide, 1.5 m high, on a vertical wall, facing the direction (x, y).</summary>
+        public static Window Window(double x = 0, double y = 1, double width = 1)
+        {
+            var n = new Vector(x, y, 0);
+            var side = new Vector(y, -x, 0);
+            var pts = new List<Point3D>();
+            foreach (var (s, z) in new[] { (-0.5, 1.0), (0.5, 1.0), (0.5, 2.5), (-0.5, 2.5) })
+                pts.Add(new Point3D(side.X * s * width, side.Y * s * width, z));
+            var w = new Window { Face = new Face(pts) };
+            w.LoadDefaultValues();
+            w.Face.Normal = n;
+            w.Area = width * 1.5;
+            w.SkyComponents = new double[8];
+            w.CalcCalculationPoint();
+            return w;
+        }
+    
+        /// <summary>A 3 x 4 m room behind the window (y &lt; 0), with sensors 0.85 m above its floor.</summary>
+        public static Room Room(Window w)
+        {
+            var r = new Room { Face = new Face(new List<Point3D> { new Point3D(-1.5, -4, 0), new Point3D(1.5, -4, 0), new Point3D(1.5, 0, 0), new Point3D(-1.5, 0, 0) }) };
+            r.LoadDefaultValues();
+            r.Windows.Add(w);
+            w.Room = r;
+            r.AreaGridPoints = new List<GridPoint>();
+            for (double y = -3.5; y < 0; y += 1)
+                r.AreaGridPoints.Add(new GridPoint(new LightVector(0, y, 0.85), new LightVector(0, 0, 1), new double[2]));
+            return r;
+        }
+    
+        /// <summary>A two-day weather file at 51.5 N, set as the project's climate file.</summary>
+        public static void Weather()
+        {
+            var path = Path.Combine(Job, "Testville.epw");
+            var lines = new List<string> { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" };
+            for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
+            for (int d = 21; d < 23; d++)
+                for (int h = 1; h <= 24; h++)
+                    lines.Add($"2021,6,{d},{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,0,0,1,2");
+            File.WriteAllLines(path, lines);
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.WeatherFilePath = path;
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(path);
+        }
+    }
+}
