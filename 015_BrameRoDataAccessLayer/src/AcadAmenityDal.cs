@@ -725,7 +725,7 @@ namespace BrameRo.DataAccessLayer
                         GetExtensionDictionary(poly, AmenityDictionaryKeys.ResultKeys, acTrans, extDict, OpenMode.ForWrite);
                         // The results are written under ByHandRegardsDefaults and NKB2012 whatever
                         // regulation the caller passed to WriteResult.
-                        Wrapper.WriteResults(amnt, poly, ref extDict, CalculationType.ByHandRegardsDefaults, Regulations.NKB2012);
+                        Wrapper.WriteResults(amnt, poly, ref extDict, CalculationType.AMENITY, Regulations.NKB2012);
 
                         poly.XData = new ResultBuffer((TypedValue[])extDict[AcadEntityDataKeys.XData]);
                         // Only result keys are read but all amenity keys are written back, so the
@@ -790,7 +790,7 @@ namespace BrameRo.DataAccessLayer
                 extDict.Add(AcadEntityDataKeys.XData, xData);
 
                 GetExtensionDictionary(poly, AmenityDictionaryKeys.ResultKeys, acTrans, extDict, OpenMode.ForWrite);
-                Wrapper.WriteResults(amnt, poly, ref extDict, CalculationType.ByHandRegardsDefaults, Regulations.NKB2012);
+                Wrapper.WriteResults(amnt, poly, ref extDict, CalculationType.AMENITY, Regulations.NKB2012);
 
                 poly.XData = new ResultBuffer((TypedValue[])extDict[AcadEntityDataKeys.XData]);
                 SetExtensionDictionary(poly, acTrans, AmenityDictionaryKeys.AllAmenityKeys, extDict);
@@ -1011,15 +1011,15 @@ namespace BrameRo.DataAccessLayer
                     // When no hand-calculated result exists, a pair of -1 values is stored, so the
                     // record always holds exactly two reals; readers can treat -1 as "not yet
                     // calculated".
-                    if (!amnt.LitAreas.ContainsKey(CalculationType.ByHandRegardsDefaults))
+                    if (!amnt.LitAreas.ContainsKey(CalculationType.AMENITY))
                     {
-                        amnt.LitAreas.Add(CalculationType.ByHandRegardsDefaults, new DoubleArrayWrapper(new double[] { -1, -1 }));
+                        amnt.LitAreas.Add(CalculationType.AMENITY, new DoubleArrayWrapper(new double[] { -1, -1 }));
                     }
 
                     // Only the ByHandRegardsDefaults entry is persisted; other calculation types
                     // in LitAreas are not written.
-                    values.Add(new TypedValue((int)DxfCode.ExtendedDataReal, amnt.LitAreas[CalculationType.ByHandRegardsDefaults].Result[0]));
-                    values.Add(new TypedValue((int)DxfCode.ExtendedDataReal, amnt.LitAreas[CalculationType.ByHandRegardsDefaults].Result[1]));
+                    values.Add(new TypedValue((int)DxfCode.ExtendedDataReal, amnt.LitAreas[CalculationType.AMENITY].Result[0]));
+                    values.Add(new TypedValue((int)DxfCode.ExtendedDataReal, amnt.LitAreas[CalculationType.AMENITY].Result[1]));
 
                     xRec.Data = values;
                 }

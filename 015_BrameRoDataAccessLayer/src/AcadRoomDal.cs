@@ -1718,8 +1718,8 @@ namespace BrameRo.DataAccessLayer
 
 						var height = 0.0;
 						// The height comes from the working plane for the current calculation
-						// type. If that type has none, SKYLIGHT_VSC uses the VSC height and other
-						// types use the SKYLIGHT height, and these keys must exist or the lookup
+						// type. If that type has none, ROLDF uses the ROL height and other
+						// types use the DD height, and these keys must exist or the lookup
 						// throws.
 						if (room.WorkingPlaneHeights.ContainsKey(room.CalculationType))
 						{
@@ -1727,13 +1727,13 @@ namespace BrameRo.DataAccessLayer
 						}
 						else
 						{
-							if (room.CalculationType == CalculationType.SKYLIGHT_VSC)
+							if (room.CalculationType == CalculationType.ROLDF)
 							{
-								height += room.WorkingPlaneHeights[CalculationType.VSC];
+								height += room.WorkingPlaneHeights[CalculationType.ROL];
 							}
 							else if (room.CalculationType != CalculationType.None)
 							{
-								height += room.WorkingPlaneHeights[CalculationType.SKYLIGHT];
+								height += room.WorkingPlaneHeights[CalculationType.DD];
 							}
 						}
 
@@ -2162,19 +2162,19 @@ namespace BrameRo.DataAccessLayer
 						{
 							r.PreLitAreas = new Dictionary<CalculationType, DoubleArrayWrapper>();
 						}
-						if (!r.PreLitAreas.ContainsKey(CalculationType.VSC))
+						if (!r.PreLitAreas.ContainsKey(CalculationType.ROL))
 						{
-							r.PreLitAreas.Add(CalculationType.VSC, new DoubleArrayWrapper(new double[2]));
+							r.PreLitAreas.Add(CalculationType.ROL, new DoubleArrayWrapper(new double[2]));
 						}
-						if (!r.PreLitAreas.ContainsKey(CalculationType.SKYLIGHT))
+						if (!r.PreLitAreas.ContainsKey(CalculationType.DD))
 						{
-							r.PreLitAreas.Add(CalculationType.SKYLIGHT, new DoubleArrayWrapper(new double[2]));
+							r.PreLitAreas.Add(CalculationType.DD, new DoubleArrayWrapper(new double[2]));
 						}
 
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.PreLitAreas[CalculationType.VSC].Result[0]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.PreLitAreas[CalculationType.VSC].Result[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.PreLitAreas[CalculationType.SKYLIGHT].Result[0]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.PreLitAreas[CalculationType.SKYLIGHT].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.PreLitAreas[CalculationType.ROL].Result[0]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.PreLitAreas[CalculationType.ROL].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.PreLitAreas[CalculationType.DD].Result[0]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.PreLitAreas[CalculationType.DD].Result[1]));
 
 						rec.Data = resBuff;
 					}
@@ -2210,65 +2210,65 @@ namespace BrameRo.DataAccessLayer
 					{
 						r.LitAreas = new Dictionary<CalculationType, DoubleArrayWrapper>
 							{
-								{ CalculationType.VSC, RoomResultSizeKey.GetDefaultArray(2) },
-								{ CalculationType.SKYLIGHT, RoomResultSizeKey.GetDefaultArray(2) },
-								{ CalculationType.TWO_POINT, RoomResultSizeKey.GetDefaultArray(21) },
-								{ CalculationType.Daylight, RoomResultSizeKey.GetDefaultArray(2) },
-								{ CalculationType.DAYLIGHT_AUTONOMY, RoomResultSizeKey.GetDefaultArray(10) },
-								{ CalculationType.LIGHTING, RoomResultSizeKey.GetDefaultArray(8) },
-								{ CalculationType.GLARE, RoomResultSizeKey.GetDefaultArray(2) },
-								{ CalculationType.REFLECTIVE_GLARE, RoomResultSizeKey.GetDefaultArray(4) },
-								{ CalculationType.NATURAL_SKYLIGHT, RoomResultSizeKey.GetDefaultArray(2) },
-								{ CalculationType.ARTIFICIAL_LIGHTING, RoomResultSizeKey.GetDefaultArray(12) },
+								{ CalculationType.ROL, RoomResultSizeKey.GetDefaultArray(2) },
+								{ CalculationType.DD, RoomResultSizeKey.GetDefaultArray(2) },
+								{ CalculationType.View, RoomResultSizeKey.GetDefaultArray(21) },
+								{ CalculationType.SE, RoomResultSizeKey.GetDefaultArray(2) },
+								{ CalculationType.DF, RoomResultSizeKey.GetDefaultArray(10) },
+								{ CalculationType.SDA, RoomResultSizeKey.GetDefaultArray(8) },
+								{ CalculationType.ASE, RoomResultSizeKey.GetDefaultArray(2) },
+								{ CalculationType.UDI, RoomResultSizeKey.GetDefaultArray(4) },
+								{ CalculationType.PointInTime, RoomResultSizeKey.GetDefaultArray(2) },
+								{ CalculationType.SGA, RoomResultSizeKey.GetDefaultArray(12) },
 							};
 
 						// -1 marks a result that has not been calculated yet.
 						r.AverageDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>()
 							{
-								{ Regulations.NONE, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
-								{ Regulations.ENGLISH, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
-								{ Regulations.SCOTTISH, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
+								{ Regulations.BREEAM, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
+								{ Regulations.EN, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
+								{ Regulations.EN52033_1, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
 							};
 						r.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>()
 							{
-								{ Regulations.NONE, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
-								{ Regulations.ENGLISH, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
-								{ Regulations.SCOTTISH, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
+								{ Regulations.BREEAM, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
+								{ Regulations.EN, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
+								{ Regulations.EN52033_1, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
 							};
 						r.MaxDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>()
 							{
-								{ Regulations.NONE, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
+								{ Regulations.BREEAM, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
 							};
 						r.SunlightSummer = new[] { -1F, -1F };
 						r.SunlightWinter = new[] { -1F, -1F };
 						r.DaylightAutonomyResults = new[] { -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0, -1.0 };
 
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.VSC].Result[0]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.VSC].Result[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.SKYLIGHT].Result[0]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.SKYLIGHT].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.ROL].Result[0]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.ROL].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DD].Result[0]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DD].Result[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.SunlightSummer[0]));//SUMMER
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.SunlightSummer[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.SunlightWinter[0]));//WINTER
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.SunlightWinter[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT_AUTONOMY].Result[0]));//Autonomy
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT_AUTONOMY].Result[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.NONE].Result[0]));//Non Domestic
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.NONE].Result[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.LIGHTING].Result[0]));//NATURAL LIGHTING
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.LIGHTING].Result[3]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.NONE].Result[0]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.NONE].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[0]));//Autonomy
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.BREEAM].Result[0]));//Non Domestic
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.BREEAM].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.SDA].Result[0]));//NATURAL LIGHTING
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.SDA].Result[3]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.BREEAM].Result[0]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.BREEAM].Result[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[0]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.GLARE].Result[0]));//GLARE SUN
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.GLARE].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.ASE].Result[0]));//GLARE SUN
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.ASE].Result[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[2]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[3]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[6]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[7]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.LIGHTING].Result[1]));//ARTIFICIAL LIGHTING
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.LIGHTING].Result[2]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.SDA].Result[1]));//ARTIFICIAL LIGHTING
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.SDA].Result[2]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[4]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[5]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
@@ -2276,44 +2276,44 @@ namespace BrameRo.DataAccessLayer
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.Daylight].Result[0]));//DAYLIGHT
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.Daylight].Result[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.LIGHTING].Result[4]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.SE].Result[0]));//DAYLIGHT
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.SE].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.SDA].Result[4]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[8]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[9]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.LIGHTING].Result[5]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.SDA].Result[5]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[10]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[11]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.NATURAL_SKYLIGHT].Result[0]));//NATURAL SKYLIGHT
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.NATURAL_SKYLIGHT].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.PointInTime].Result[0]));//NATURAL SKYLIGHT
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.PointInTime].Result[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT_AUTONOMY].Result[2]));//AVG_DA
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT_AUTONOMY].Result[3]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.ENGLISH].Result[0]));//Average Daylight Factor
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.ENGLISH].Result[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.ENGLISH].Result[0]));//Min Daylight Factor
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.ENGLISH].Result[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT_AUTONOMY].Result[4]));//UDI
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT_AUTONOMY].Result[5]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.SCOTTISH].Result[0]));//AVG DAYLIGHT FACTOR
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.SCOTTISH].Result[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.SCOTTISH].Result[0]));//Min Daylight Factor
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.SCOTTISH].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[2]));//AVG_DA
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[3]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN].Result[0]));//Average Daylight Factor
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.EN].Result[0]));//Min Daylight Factor
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.EN].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[4]));//UDI
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[5]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN52033_1].Result[0]));//AVG DAYLIGHT FACTOR
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN52033_1].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.EN52033_1].Result[0]));//Min Daylight Factor
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.EN52033_1].Result[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT_AUTONOMY].Result[6]));//CDA300
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT_AUTONOMY].Result[7]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DAYLIGHT_AUTONOMY].Result[8]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.SCOTTISH].Result[2]));//AVG DAYLIGHT FACTOR
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.ENGLISH].Result[2]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MaxDaylightFactor[Regulations.NONE].Result[0]));//MAX DAYLIGHT FACTOR
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MaxDaylightFactor[Regulations.NONE].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[6]));//CDA300
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[7]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[8]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN52033_1].Result[2]));//AVG DAYLIGHT FACTOR
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN].Result[2]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MaxDaylightFactor[Regulations.BREEAM].Result[0]));//MAX DAYLIGHT FACTOR
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MaxDaylightFactor[Regulations.BREEAM].Result[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[12]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[13]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[14]));
@@ -2468,7 +2468,7 @@ namespace BrameRo.DataAccessLayer
 		/// <summary>
 		/// The order sets the slot indexes that readers use. Slot 1 is the type and slots 2 to 4
 		/// are building, floor and room name, so new fields must only be added at the end. The
-		/// WorkingPlaneHeights entries for ROL, DD and Views (slots 15, 17, 26, as WrapRoom reads them) must exist, or the lookup
+		/// WorkingPlaneHeights entries for ROL, DD and View (slots 15, 17, 26, as WrapRoom reads them) must exist, or the lookup
 		/// throws.
 		/// </summary>
 		private void InsertXData(Room r, Polyline poly)
@@ -2501,7 +2501,7 @@ namespace BrameRo.DataAccessLayer
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WallReflectance));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.FloorReflectance));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AreaWeightedAvgReflectance));
-				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WorkingPlaneHeights[CalculationType.Views]));
+				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WorkingPlaneHeights[CalculationType.View]));
 
 				poly.XData = resBuff;
 			}

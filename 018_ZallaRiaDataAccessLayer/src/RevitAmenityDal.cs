@@ -152,7 +152,7 @@ namespace ZallaRia.DataAccessLayer
 
 
             //Create parameters:
-            amenity.LitAreas[CalculationType.LIT] = new DoubleArrayWrapper(new double[] { -1, -1, amenity.Face.Area });
+            amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[] { -1, -1, amenity.Face.Area });
 
             //Write data into schema entity.
             wrapper.Write(amenity, element, entity);
@@ -738,7 +738,7 @@ namespace ZallaRia.DataAccessLayer
                 if (entity == null)
                     return;
 
-                wrapper.WriteResults(amenity, entity, CalculationType.LIT, regulation);
+                wrapper.WriteResults(amenity, entity, CalculationType.AMENITY, regulation);
 
                 if (amenity.IsFromLinkedModel) // is amenity belongs to linked model
                 {

@@ -987,32 +987,32 @@ namespace ZallaRia.DataAccessLayer
         {
             r.LitAreas = new Dictionary<CalculationType, DoubleArrayWrapper>
             {
-                { CalculationType.AreaType, RoomResultSizeKey.GetDefaultArray(2) },
-                { CalculationType.AreaType2, RoomResultSizeKey.GetDefaultArray(2) },
-                { CalculationType.HourlyAdjustedAreaType, RoomResultSizeKey.GetDefaultArray(21) },
-                { CalculationType.AreaType3, RoomResultSizeKey.GetDefaultArray(2) },
-                { CalculationType.Daylight, RoomResultSizeKey.GetDefaultArray(10) },
-                { CalculationType.Darkness, RoomResultSizeKey.GetDefaultArray(8) },
-                { CalculationType.TotalDarkness, RoomResultSizeKey.GetDefaultArray(2) },
-                { CalculationType.TotalGlampSleepAreaScotopicHours, RoomResultSizeKey.GetDefaultArray(4) },
-                { CalculationType.TotalGlampSleepAreaScotopicHoursType2, RoomResultSizeKey.GetDefaultArray(2) },
-                { CalculationType.ForJointRoomCalculation, RoomResultSizeKey.GetDefaultArray(12) }
+                { CalculationType.ROL, RoomResultSizeKey.GetDefaultArray(2) },
+                { CalculationType.DD, RoomResultSizeKey.GetDefaultArray(2) },
+                { CalculationType.View, RoomResultSizeKey.GetDefaultArray(21) },
+                { CalculationType.SE, RoomResultSizeKey.GetDefaultArray(2) },
+                { CalculationType.DF, RoomResultSizeKey.GetDefaultArray(10) },
+                { CalculationType.SDA, RoomResultSizeKey.GetDefaultArray(8) },
+                { CalculationType.ASE, RoomResultSizeKey.GetDefaultArray(2) },
+                { CalculationType.UDI, RoomResultSizeKey.GetDefaultArray(4) },
+                { CalculationType.PointInTime, RoomResultSizeKey.GetDefaultArray(2) },
+                { CalculationType.SGA, RoomResultSizeKey.GetDefaultArray(12) }
             };
 
             r.SunlightSummer = new float[] { -1f, -1f };
             r.SunlightWinter = new float[] { -1f, -1f };
             r.AverageDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>();
-            r.AverageDaylightFactor.Add(Regulations.BCA, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
-            r.AverageDaylightFactor.Add(Regulations.AS1680, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
-            r.AverageDaylightFactor.Add(Regulations.GreenRatingTool, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
+            r.AverageDaylightFactor.Add(Regulations.BREEAM, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
+            r.AverageDaylightFactor.Add(Regulations.EN, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
+            r.AverageDaylightFactor.Add(Regulations.BSEN, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
 
             r.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>();
-            r.MinDaylightFactor.Add(Regulations.BCA, new DoubleArrayWrapper(new double[] { -1d, -1d }));
-            r.MinDaylightFactor.Add(Regulations.AS1680, new DoubleArrayWrapper(new double[] { -1d, -1d }));
-            r.MinDaylightFactor.Add(Regulations.GreenRatingTool, new DoubleArrayWrapper(new double[] { -1d, -1d }));
+            r.MinDaylightFactor.Add(Regulations.BREEAM, new DoubleArrayWrapper(new double[] { -1d, -1d }));
+            r.MinDaylightFactor.Add(Regulations.EN, new DoubleArrayWrapper(new double[] { -1d, -1d }));
+            r.MinDaylightFactor.Add(Regulations.BSEN, new DoubleArrayWrapper(new double[] { -1d, -1d }));
 
             r.MaxDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>();
-            r.MaxDaylightFactor.Add(Regulations.BCA, new DoubleArrayWrapper(new double[] { -1d, -1d }));
+            r.MaxDaylightFactor.Add(Regulations.BREEAM, new DoubleArrayWrapper(new double[] { -1d, -1d }));
 
             // There are twenty daylight-autonomy slots, all starting at -1 meaning not calculated.
             r.DaylightAutonomyResults = Enumerable.Repeat<double>(-1, 20).ToArray();
@@ -1023,11 +1023,11 @@ namespace ZallaRia.DataAccessLayer
             if (r.PreLitAreas == null)
                 r.PreLitAreas = new Dictionary<CalculationType, DoubleArrayWrapper>();
 
-            if (!r.PreLitAreas.ContainsKey(CalculationType.AreaType))
-                r.PreLitAreas.Add(CalculationType.AreaType, new DoubleArrayWrapper(new double[2]));
+            if (!r.PreLitAreas.ContainsKey(CalculationType.ROL))
+                r.PreLitAreas.Add(CalculationType.ROL, new DoubleArrayWrapper(new double[2]));
 
-            if (!r.PreLitAreas.ContainsKey(CalculationType.AreaType2))
-                r.PreLitAreas.Add(CalculationType.AreaType2, new DoubleArrayWrapper(new double[2]));
+            if (!r.PreLitAreas.ContainsKey(CalculationType.DD))
+                r.PreLitAreas.Add(CalculationType.DD, new DoubleArrayWrapper(new double[2]));
         }
 
         private void AssignReflectanceValues(Autodesk.Revit.DB.Architecture.Room revitRoom, Room r)

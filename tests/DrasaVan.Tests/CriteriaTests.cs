@@ -123,9 +123,9 @@ namespace DrasaVan.Tests
             var efa = CalculationResults.GetInstance(CalculationType.SDA, Regulations.EFA);
             var room = NewRoom();
             Crit<SDAEFACriterion>(CalculationType.SDA, Regulations.EFA).SetRoomCriterion(room);
-            room.LitAreas[CalculationType.SDAES] = new DoubleArrayWrapper(new double[] { 0, 0, 0, 0, 8, 0 });
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 0, 0, 0, 8, 0 });
             Assert.Equal(1, efa.GetResults(room).PassOrFail);
-            room.LitAreas[CalculationType.SDAES].Result[4] = 7.9;
+            room.LitAreas[CalculationType.SDA].Result[4] = 7.9;
             Assert.Equal(0, efa.GetResults(room).PassOrFail);
         }
 

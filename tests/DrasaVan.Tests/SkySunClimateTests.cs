@@ -122,10 +122,10 @@ namespace DrasaVan.Tests
             face.CreateGridPoints(0.5, 0.25);
             // Points west of x = 2 see the sky (1), the rest do not (0); the 0.5 contour runs at x = 2.
             foreach (var gp in room.PerimeterGridPoints.Concat(room.AreaGridPoints)) gp.Results = new double[] { gp.Point.X < 2 ? 1 : 0, 0 };
-            room.LitAreas[CalculationType.Workplane] = new DoubleArrayWrapper(new double[4]);
+            room.LitAreas[CalculationType.ROL] = new DoubleArrayWrapper(new double[4]);
             room.ContourFaces = Enumerable.Range(0, 20).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray();
-            bll.CalculateContour(room, 0.5, CalculationType.Workplane, GROUPS.EXISTING);
-            Assert.Equal(8, room.LitAreas[CalculationType.Workplane].Result[0], 0.1);
+            bll.CalculateContour(room, 0.5, CalculationType.ROL, GROUPS.EXISTING);
+            Assert.Equal(8, room.LitAreas[CalculationType.ROL].Result[0], 0.1);
             Assert.Single(room.ContourFaces[0].Faces);
         }
     }

@@ -15,7 +15,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
     internal class WrapAmenity : WrapRoom
     {
         private readonly List<CalculationType> CalcValuesCalcTypes = new List<CalculationType>() {
-            CalculationType.DF
+            CalculationType.AMENITY
         };
         public WrapAmenity(Database db) : base(db) { }
 
@@ -60,13 +60,13 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             if (exData.ContainsKey(RoomDictionaryKeys.AreaValues))
             {
                 xData = (TypedValue[])exData[RoomDictionaryKeys.AreaValues];
-                ent.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] {
+                ent.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[] {
                     Convert.ToDouble(xData[0].Value), Convert.ToDouble(xData[1].Value) });
             }
             else
             {
                 // No stored areas gives two zeros, so LitAreas[DF] always exists for WriteResults.
-                ent.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[2]);
+                ent.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[2]);
             }
 
             bool isMigrationRequire = Helper.CompareVer(ent.FileVersion, "1.5.0.0") < 0;
@@ -293,7 +293,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
             if (ws.ContourIds != null)
             {
-                WriteRoomContourHandles(ws.ContourIds, ref exData, RoomDictionaryKeys.ContourKeys, CalculationType.DF, false);
+                WriteRoomContourHandles(ws.ContourIds, ref exData, RoomDictionaryKeys.ContourKeys, CalculationType.AMENITY, false);
             }
         }
 
@@ -311,21 +311,21 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             if (exData.ContainsKey(RoomDictionaryKeys.AreaValues))
             {
                 xData = (TypedValue[])exData[RoomDictionaryKeys.AreaValues];
-                xData[0] = new TypedValue((int)xData[0].TypeCode, ws.LitAreas[CalculationType.DF].Result[0]);
-                xData[1] = new TypedValue((int)xData[1].TypeCode, ws.LitAreas[CalculationType.DF].Result[1]);
+                xData[0] = new TypedValue((int)xData[0].TypeCode, ws.LitAreas[CalculationType.AMENITY].Result[0]);
+                xData[1] = new TypedValue((int)xData[1].TypeCode, ws.LitAreas[CalculationType.AMENITY].Result[1]);
             }
             else
             {
-                xData = new TypedValue[] { new TypedValue((int)DxfCode.ExtendedDataReal, ws.LitAreas[CalculationType.DF].Result[0]),
-                    new TypedValue((int)DxfCode.ExtendedDataReal, ws.LitAreas[CalculationType.DF].Result[1])};
+                xData = new TypedValue[] { new TypedValue((int)DxfCode.ExtendedDataReal, ws.LitAreas[CalculationType.AMENITY].Result[0]),
+                    new TypedValue((int)DxfCode.ExtendedDataReal, ws.LitAreas[CalculationType.AMENITY].Result[1])};
                 exData.Add(RoomDictionaryKeys.AreaValues, xData);
             }
 
-            WriteCalcInfo(ws, AcadEntityDataKeys.CalcValues, CalculationType.DF, CalcValuesCalcTypes, ref exData);
+            WriteCalcInfo(ws, AcadEntityDataKeys.CalcValues, CalculationType.AMENITY, CalcValuesCalcTypes, ref exData);
 
             if (ws.ContourIds != null)
             {
-                WriteRoomContourHandles(ws.ContourIds, ref exData, RoomDictionaryKeys.ContourKeys, CalculationType.DF, false);
+                WriteRoomContourHandles(ws.ContourIds, ref exData, RoomDictionaryKeys.ContourKeys, CalculationType.AMENITY, false);
             }
         }
     }

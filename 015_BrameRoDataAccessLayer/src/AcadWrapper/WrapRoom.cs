@@ -25,10 +25,10 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             CalculationType.DF, 
             CalculationType.SDA, 
             CalculationType.ASE, 
-            CalculationType.Views, 
+            CalculationType.View, 
             CalculationType.SE, 
             CalculationType.UDI,
-            CalculationType.SSC,
+            CalculationType.SGA,
             CalculationType.DI,
         };
 
@@ -237,7 +237,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 room.WallReflectance = ParseXData<double>(xData, 23, .5);
                 room.FloorReflectance = ParseXData<double>(xData, 24, .3);
                 room.AreaWeightedAvgReflectance = ParseXData<bool>(xData, 25, false);
-                room.WorkingPlaneHeights[CalculationType.Views] = ParseXData<double>(xData, 26, 1.2);
+                room.WorkingPlaneHeights[CalculationType.View] = ParseXData<double>(xData, 26, 1.2);
                 string faceInfo = ParseXData<string>(xData, 27, "");
                 // Slot 27 is the "area,x,y,z" text from WriteFaceInfoAtReg. The values go straight
                 // into the face's fields through ref.
@@ -410,7 +410,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     ParseXData<double>(xData, RoomResultKey.SEEx, -1),
                     ParseXData<double>(xData, RoomResultKey.SEPr,-1),
                 });
-                room.LitAreas[CalculationType.SSS2013] = new DoubleArrayWrapper(new double[2]
+                room.LitAreas[CalculationType.PointInTime] = new DoubleArrayWrapper(new double[2]
                 {
                     ParseXData<double>(xData, RoomResultKey.PointInTimeLitAreaPr, -1),
                      ParseXData<double>(xData, RoomResultKey.PointInTimeAvgLuxPr, -1),
@@ -459,11 +459,11 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     SDALEEDCalcFactors = new Dictionary<CalculationType, DoubleArrayWrapper>();
                     ADFCalcFactors[CalculationType.DI] = ilDI;
                     ADFCalcFactors[CalculationType.SDA] = ilSD;
-                    ADFCalcFactors[CalculationType.SSC] = ilSSCBREEAM;
+                    ADFCalcFactors[CalculationType.SGA] = ilSSCBREEAM;
                     SDAEnCalcFactors[CalculationType.SDA] = ilSDA;
                     SDALEEDCalcFactors[CalculationType.SDA] = ilASE;
                     SDALEEDCalcFactors[CalculationType.ASE] = ilSE;
-                    SDAEnCalcFactors[CalculationType.SSC] = ilSSCEN;
+                    SDAEnCalcFactors[CalculationType.SGA] = ilSSCEN;
                 }
 
                 room.ClimateCalcFactors[Regulations.BREEAM] = ADFCalcFactors;
@@ -527,26 +527,26 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 // if SGA factors for EN are available write these otherwise default arrays
                 if (arrSize > RoomResultKey.SGAFactorsEN)
                 {
-                    WrapClimateData(ref SDAEnCalcFactors, CalculationType.SSC, xData[RoomResultKey.SGAFactorsEN].Value.ToString(), ilSSCEN);
-                    WrapClimateData(ref SDABSENCalcFactors, CalculationType.SSC, xData[RoomResultKey.SGAFactorsBSEN].Value.ToString(), ilSSCBSEN);
+                    WrapClimateData(ref SDAEnCalcFactors, CalculationType.SGA, xData[RoomResultKey.SGAFactorsEN].Value.ToString(), ilSSCEN);
+                    WrapClimateData(ref SDABSENCalcFactors, CalculationType.SGA, xData[RoomResultKey.SGAFactorsBSEN].Value.ToString(), ilSSCBSEN);
                 }
                 else
                 {
                     if (SDAEnCalcFactors == null) SDAEnCalcFactors = new Dictionary<CalculationType, DoubleArrayWrapper>();
-                    SDAEnCalcFactors[CalculationType.SSC] = ilSSCEN;
+                    SDAEnCalcFactors[CalculationType.SGA] = ilSSCEN;
                     // Unlike the EN line above, there is no null check here; this relies on the
                     // BSEN block above having already created the dictionary.
-                    SDABSENCalcFactors[CalculationType.SSC] = ilSSCBSEN;
+                    SDABSENCalcFactors[CalculationType.SGA] = ilSSCBSEN;
                 }
 
                 //BREEAM SSC has a different key
                 if (arrSize > RoomResultKey.SGAFactorsBREEAM)
                 {
-                    WrapClimateData(ref ADFCalcFactors, CalculationType.SSC, xData[RoomResultKey.SGAFactorsBREEAM].Value.ToString(), ilSSCBREEAM);
+                    WrapClimateData(ref ADFCalcFactors, CalculationType.SGA, xData[RoomResultKey.SGAFactorsBREEAM].Value.ToString(), ilSSCBREEAM);
                 }
                 else
                 {
-                    ADFCalcFactors[CalculationType.SSC] = ilSSCBREEAM;
+                    ADFCalcFactors[CalculationType.SGA] = ilSSCBREEAM;
                 }
 
                 // The dictionaries are assigned again because the SSC steps may have created new
@@ -560,11 +560,11 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 {
                     // Views, UDI and SSC are stored as comma separated text in one slot each, so
                     // they go through WrapClimateData with room.LitAreas as the target dictionary.
-                    WrapClimateData(ref room.LitAreas, CalculationType.Views, xData[RoomResultKey.ViewResults].Value.ToString(), ilRes);
+                    WrapClimateData(ref room.LitAreas, CalculationType.View, xData[RoomResultKey.ViewResults].Value.ToString(), ilRes);
                 }
                 else
                 {
-                    room.LitAreas[CalculationType.Views] = ilRes;
+                    room.LitAreas[CalculationType.View] = ilRes;
                 }
 
                 if (arrSize > RoomResultKey.UDILitAreaEFA)
@@ -578,11 +578,11 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
                 if (arrSize > RoomResultKey.SGALitArea)
                 {
-                    WrapClimateData(ref room.LitAreas, CalculationType.SSC, xData[RoomResultKey.SGALitArea].Value.ToString(), ilSGA);
+                    WrapClimateData(ref room.LitAreas, CalculationType.SGA, xData[RoomResultKey.SGALitArea].Value.ToString(), ilSGA);
                 }
                 else
                 {
-                    room.LitAreas[CalculationType.SSC] = ilSGA;
+                    room.LitAreas[CalculationType.SGA] = ilSGA;
                 }
 
                 if (arrSize > RoomResultKey.ROLDFLitAreaPr)
@@ -613,7 +613,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[8] { -1, -1, -1, -1, -1, -1, -1, -1 });
                 room.LitAreas[CalculationType.ASE] = new DoubleArrayWrapper(new double[2] { -1, -1 });
                 room.LitAreas[CalculationType.SE] = new DoubleArrayWrapper(new double[2] { -1, -1 });
-                room.LitAreas[CalculationType.Views] = ilRes;
+                room.LitAreas[CalculationType.View] = ilRes;
                 room.LitAreas[CalculationType.UDI] = ilUDI;
                 room.LitAreas[CalculationType.ROLDF] = ilROLDF;
 
@@ -650,7 +650,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 {
                     {CalculationType.SDA,ilSDA },
                     {CalculationType.DF,ilDFEN },
-                    {CalculationType.SSC,ilSSCEN },
+                    {CalculationType.SGA,ilSSCEN },
                 };
                 room.ClimateCalcFactors[Regulations.EFA] = new Dictionary<CalculationType, DoubleArrayWrapper>()
                 {
@@ -952,7 +952,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[23] = new TypedValue((int)DxfCode.ExtendedDataReal, room.WallReflectance);
                 xData[24] = new TypedValue((int)DxfCode.ExtendedDataReal, room.FloorReflectance);
                 xData[25] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, room.AreaWeightedAvgReflectance);
-                xData[26] = new TypedValue((int)DxfCode.ExtendedDataReal, room.WorkingPlaneHeights[CalculationType.Views]);
+                xData[26] = new TypedValue((int)DxfCode.ExtendedDataReal, room.WorkingPlaneHeights[CalculationType.View]);
                 xData[27] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteFaceInfoAtReg(room.Face));
 
                 // The polyline's layer follows the face's layer name on every write.
@@ -1037,9 +1037,9 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[RoomResultKey.ASEPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.ASE].Result[1]);
                 xData[RoomResultKey.SEEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SE].Result[0]);
                 xData[RoomResultKey.SEPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SE].Result[1]);
-                xData[RoomResultKey.ViewResults] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.Views));
+                xData[RoomResultKey.ViewResults] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.View));
                 xData[RoomResultKey.UDILitAreaEFA] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.UDI));
-                xData[RoomResultKey.SGALitArea] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.SSC));
+                xData[RoomResultKey.SGALitArea] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.SGA));
                 xData[RoomResultKey.DI_BREEAM_AvgLux] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 18 ? -1 : room.DaylightAutonomyResults[12]);
                 xData[RoomResultKey.DI_BREEAM_LitAreaAvgLux] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 18 ? -1 : room.DaylightAutonomyResults[13]);
                 xData[RoomResultKey.DI_BREEAM_AvgAchievedHours] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 18 ? -1 : room.DaylightAutonomyResults[14]);
@@ -1207,13 +1207,13 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             #region contours
             // writeAllCalcs is true here, but the dispatcher takes its first branch for it, so
             // this call writes contour indices 0, 1 and 4.
-            WriteRoomContourHandles(room.ContourIds, ref extDict, RoomDictionaryKeys.ContourKeys, CalculationType.Null, true);
+            WriteRoomContourHandles(room.ContourIds, ref extDict, RoomDictionaryKeys.ContourKeys, CalculationType.None, true);
             #endregion
         }
 
         /// <summary>
         /// Writes only the results of one calculation: calcType picks the group, and regulation
-        /// picks the standard within DF and SDA. CalculationType.Null writes every group.
+        /// picks the standard within DF and SDA. CalculationType.None writes every group.
         /// </summary>
         public override void WriteResults(Entity entity, AcadEntity acadEntity, ref Dictionary<string, object> extDict, CalculationType calcType, Regulations regulation)
         {
@@ -1247,18 +1247,18 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             }
 
             // BREEAM MONTH 1 & 2
-            if (calcType == CalculationType.ROL || calcType == CalculationType.Null)
+            if (calcType == CalculationType.ROL || calcType == CalculationType.None)
             {
                 xData[RoomResultKey.ROLEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.ROL].Result[0]);
                 xData[RoomResultKey.ROLPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.ROL].Result[1]);
             }
-            if (calcType == CalculationType.DD || calcType == CalculationType.Null)
+            if (calcType == CalculationType.DD || calcType == CalculationType.None)
             {
                 xData[RoomResultKey.DDEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DD].Result[0]);
                 xData[RoomResultKey.DDPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DD].Result[1]);
             }
             //BREEAM MONTH 5 SUNLIGHT HOURS
-            if (calcType == CalculationType.SSS || calcType == CalculationType.Null)
+            if (calcType == CalculationType.APSH || calcType == CalculationType.None)
             {
                 xData[RoomResultKey.SPSHEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.SunlightSummer[0]);
                 xData[RoomResultKey.SPSHPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.SunlightSummer[1]);
@@ -1266,7 +1266,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[RoomResultKey.WPSHPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.SunlightWinter[1]);
             }
             // BREEAM AREA
-            if (calcType == CalculationType.Null || (calcType == CalculationType.DF && regulation == Regulations.BREEAM))
+            if (calcType == CalculationType.None || (calcType == CalculationType.DF && regulation == Regulations.BREEAM))
             {
                 xData[RoomResultKey.DF_BREEAM_LitAreaEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[0]);
                 xData[RoomResultKey.DF_BREEAM_LitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[1]);
@@ -1280,7 +1280,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[RoomResultKey.DF_BREEAM_MaxPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MaxDaylightFactor[Regulations.BREEAM].Result[1]);
             }
             //EN
-            if (calcType == CalculationType.Null || (calcType == CalculationType.DF && regulation == Regulations.EN))
+            if (calcType == CalculationType.None || (calcType == CalculationType.DF && regulation == Regulations.EN))
             {
                 xData[RoomResultKey.DF_EN_LitAreaEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[2]);
                 xData[RoomResultKey.DF_EN_LitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[3]);
@@ -1296,7 +1296,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[RoomResultKey.DFFactorsEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN], CalculationType.DF));
             }
             //BSEN
-            if (calcType == CalculationType.Null || (calcType == CalculationType.DF && regulation == Regulations.EN52033_1))
+            if (calcType == CalculationType.None || (calcType == CalculationType.DF && regulation == Regulations.EN52033_1))
             {
                 xData[RoomResultKey.DF_BSEN_LitAreaEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[4]);
                 xData[RoomResultKey.DF_BSEN_LitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[5]);
@@ -1311,14 +1311,14 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
             // Point in time results are {lit area, average lux}, the same order Wrap reads them
             // in.
-            if (calcType == CalculationType.Null || calcType == CalculationType.SSS2013)
+            if (calcType == CalculationType.None || calcType == CalculationType.PointInTime)
             {
-                xData[RoomResultKey.PointInTimeLitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SSS2013].Result[0]);
-                xData[RoomResultKey.PointInTimeAvgLuxPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SSS2013].Result[1]);
+                xData[RoomResultKey.PointInTimeLitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.PointInTime].Result[0]);
+                xData[RoomResultKey.PointInTimeAvgLuxPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.PointInTime].Result[1]);
             }
 
             // EN MONTH 1 & 2
-            if (calcType == CalculationType.Null || (calcType == CalculationType.DI))
+            if (calcType == CalculationType.None || (calcType == CalculationType.DI))
             {
                 //send some dummy values if doesnt exists
                 xData[RoomResultKey.DILitAreaBREEAM] = new TypedValue((int)DxfCode.ExtendedDataReal, -1);
@@ -1337,7 +1337,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 // two values.
                 xData[RoomResultKey.DIFactorsBREEAM] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.BREEAM], CalculationType.DI));
             }
-            if (calcType == CalculationType.Null || (calcType == CalculationType.SDA && regulation == Regulations.EN))
+            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EN))
             {
                 xData[RoomResultKey.SDALitAreaEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[1]);
                 xData[RoomResultKey.SDALitAreaMinEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[2]);
@@ -1345,7 +1345,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[RoomResultKey.SDAOccupiedHrEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 8 ? -1 : room.DaylightAutonomyResults[5]);
                 xData[RoomResultKey.SDAFactorsEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN], CalculationType.SDA));
             }
-            if (calcType == CalculationType.Null || (calcType == CalculationType.SDA && regulation == Regulations.BREEAM))
+            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.BREEAM))
             {
                 xData[RoomResultKey.SDALitAreaBREEAM] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[6]);
                 xData[RoomResultKey.SDALitAreaMinBREEAM] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[7]);
@@ -1353,55 +1353,55 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[RoomResultKey.SDAOccupiedHrBREEAM] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 17 ? -1 : room.DaylightAutonomyResults[19]);
                 xData[RoomResultKey.SDAFactorsBREEAM] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.BREEAM], CalculationType.SDA));
             }
-            if (calcType == CalculationType.Null || (calcType == CalculationType.SDA && regulation == Regulations.ASHRAE))
+            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.ASHRAE))
             {
                 xData[RoomResultKey.SDALitAreaLEED] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[3]);
                 xData[RoomResultKey.SDAAvgLuxLEED] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 8 ? -1 : room.DaylightAutonomyResults[6]);
                 xData[RoomResultKey.SDAOccupiedHrLEED] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 8 ? -1 : room.DaylightAutonomyResults[7]);
                 xData[RoomResultKey.SDAFactorsLEED] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.ASHRAE], CalculationType.SDA));
             }
-            if (calcType == CalculationType.Null || (calcType == CalculationType.SDA && regulation == Regulations.EFA))
+            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EFA))
             {
                 xData[RoomResultKey.SDALitAreaEFA] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[4]);
                 xData[RoomResultKey.SDAAvgLuxEFA] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 10 ? -1 : room.DaylightAutonomyResults[8]);
                 xData[RoomResultKey.SDAOccupiedHrEFA] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 10 ? -1 : room.DaylightAutonomyResults[9]);
                 xData[RoomResultKey.SDAFactorsEFA] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EFA], CalculationType.SDA));
             }
-            if (calcType == CalculationType.Null || (calcType == CalculationType.SDA && regulation == Regulations.EN52033_1))
+            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EN52033_1))
             {
                 xData[RoomResultKey.SDALitAreaBSEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[5]);
                 xData[RoomResultKey.SDAOccupiedHrBSEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 11 ? -1 : room.DaylightAutonomyResults[10]);
                 xData[RoomResultKey.SDAMedianLuxBSEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 12 ? -1 : room.DaylightAutonomyResults[11]);
                 xData[RoomResultKey.SDAFactorsBSEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN52033_1], CalculationType.SDA));
             }
-            if (calcType == CalculationType.Null || (calcType == CalculationType.ASE))
+            if (calcType == CalculationType.None || (calcType == CalculationType.ASE))
             {
                 xData[RoomResultKey.ASEEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.ASE].Result[0]);
                 xData[RoomResultKey.ASEPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.ASE].Result[1]);
                 xData[RoomResultKey.ASEFactorsLEED] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.ASHRAE], CalculationType.ASE));
             }
-            if (calcType == CalculationType.Null || (calcType == CalculationType.Views))
+            if (calcType == CalculationType.None || (calcType == CalculationType.View))
             {
-                xData[RoomResultKey.ViewResults] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.Views));
+                xData[RoomResultKey.ViewResults] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.View));
             }
-            if (calcType == CalculationType.Null || calcType == CalculationType.SE)
+            if (calcType == CalculationType.None || calcType == CalculationType.SE)
             {
                 xData[RoomResultKey.SEEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SE].Result[0]);
                 xData[RoomResultKey.SEPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SE].Result[1]);
             }
-            if (calcType == CalculationType.Null || calcType == CalculationType.UDI)
+            if (calcType == CalculationType.None || calcType == CalculationType.UDI)
             {
                 xData[RoomResultKey.UDILitAreaEFA] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.UDI));
                 xData[RoomResultKey.UDIFactorsEFA] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EFA], CalculationType.UDI));
             }
-            if (calcType == CalculationType.Null || calcType == CalculationType.SSC)
+            if (calcType == CalculationType.None || calcType == CalculationType.SGA)
             {
-                xData[RoomResultKey.SGALitArea] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.SSC));
-                xData[RoomResultKey.SGAFactorsEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN], CalculationType.SSC));
-                xData[RoomResultKey.SGAFactorsBSEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN52033_1], CalculationType.SSC));
-                xData[RoomResultKey.SGAFactorsBREEAM] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.BREEAM], CalculationType.SSC));
+                xData[RoomResultKey.SGALitArea] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.SGA));
+                xData[RoomResultKey.SGAFactorsEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN], CalculationType.SGA));
+                xData[RoomResultKey.SGAFactorsBSEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN52033_1], CalculationType.SGA));
+                xData[RoomResultKey.SGAFactorsBREEAM] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.BREEAM], CalculationType.SGA));
             }
-            if (calcType == CalculationType.Null || calcType == CalculationType.ROLDF)
+            if (calcType == CalculationType.None || calcType == CalculationType.ROLDF)
             {
                 // ROLDF values are stored with the ASCII string type code, unlike the other
                 // numeric results, which use the real type code.
@@ -1426,12 +1426,12 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
             if (room.PreLitAreas.HasElement())
             {
-                if (calcType == CalculationType.ROL || calcType == CalculationType.Null)
+                if (calcType == CalculationType.ROL || calcType == CalculationType.None)
                 {
                     xData[0] = new TypedValue((int)DxfCode.ExtendedDataReal, room.PreLitAreas[CalculationType.ROL].Result[0]);
                     xData[1] = new TypedValue((int)DxfCode.ExtendedDataReal, room.PreLitAreas[CalculationType.ROL].Result[1]);
                 }
-                if (calcType == CalculationType.DD || calcType == CalculationType.Null)
+                if (calcType == CalculationType.DD || calcType == CalculationType.None)
                 {
                     xData[2] = new TypedValue((int)DxfCode.ExtendedDataReal, room.PreLitAreas[CalculationType.DD].Result[0]);
                     xData[3] = new TypedValue((int)DxfCode.ExtendedDataReal, room.PreLitAreas[CalculationType.DD].Result[1]);
@@ -1468,7 +1468,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     {
                         try
                         {
-                            if ((calcType == CalculationType.ROL || calcType == CalculationType.Null) && k % 4 == 0)
+                            if ((calcType == CalculationType.ROL || calcType == CalculationType.None) && k % 4 == 0)
                             {
                                 xData[xDataInterval] = new TypedValue(xData[xDataInterval].TypeCode, gp.Results[k]);
                                 ++xDataInterval;
@@ -1477,7 +1477,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                                 ++k;
                                 xData[xDataInterval] = new TypedValue(xData[xDataInterval].TypeCode, gp.Results[k]);
                             }
-                            else if ((calcType == CalculationType.DD || calcType == CalculationType.Null) && k % 4 == 2)
+                            else if ((calcType == CalculationType.DD || calcType == CalculationType.None) && k % 4 == 2)
                             {
                                 xData[xDataInterval] = new TypedValue(xData[xDataInterval].TypeCode, gp.Results[k]);
                                 ++xDataInterval;
@@ -1504,9 +1504,9 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 {
                     for (int k = 0; k < gp.Results.Length; k++)
                     {
-                        // For Null, this older layout writes only the first pair of results and
+                        // For None, this older layout writes only the first pair of results and
                         // leaves the loop. The +3 below then steps to the next point's results.
-                        if (calcType == CalculationType.Null)
+                        if (calcType == CalculationType.None)
                         {
                             xData[xDataInterval] = new TypedValue(xData[xDataInterval].TypeCode, gp.Results[k]);
                             ++xDataInterval;
@@ -1545,7 +1545,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
         /// <summary>
         /// Chooses which contour slots to write for a calculation type: 0, 1, 4 for ROL; 2, 3, 5
         /// for DD; 6, 7 for DF; up to 19, 20 for ROLDF. The chain is if/else, so only the first
-        /// matching branch runs, and Null, ContourDelete or writeAllCalcs all land on the first
+        /// matching branch runs, and None, AMENITY or writeAllCalcs all land on the first
         /// branch.
         /// </summary>
         protected void WriteRoomContourHandles(ContourIdsWrapper[] contourIds, ref Dictionary<string, object> extDict,
@@ -1553,47 +1553,47 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
         {
             if (contourIds == null) return;
 
-            if (calcType == CalculationType.ROL || calcType == CalculationType.ContourDelete || calcType == CalculationType.Null || writeAllCalcs)
+            if (calcType == CalculationType.ROL || calcType == CalculationType.AMENITY || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[3] { 0, 1, 4 });
             }
-            else if (calcType == CalculationType.DD || calcType == CalculationType.Null || writeAllCalcs)
+            else if (calcType == CalculationType.DD || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[3] { 2, 3, 5 });
             }
-            else if (calcType == CalculationType.DF || calcType == CalculationType.Null || writeAllCalcs)
+            else if (calcType == CalculationType.DF || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[2] { 6, 7 });
             }
-            else if (calcType == CalculationType.SDA || calcType == CalculationType.Null || writeAllCalcs)
+            else if (calcType == CalculationType.SDA || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[2] { 8, 9 });
             }
-            else if (calcType == CalculationType.ASE || calcType == CalculationType.Null || writeAllCalcs)
+            else if (calcType == CalculationType.ASE || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[2] { 10, 11 });
             }
-            else if (calcType == CalculationType.UDI || calcType == CalculationType.Null || writeAllCalcs)
+            else if (calcType == CalculationType.UDI || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[2] { 12, 13 });
             }
-            else if (calcType == CalculationType.Views || calcType == CalculationType.Null || writeAllCalcs)
+            else if (calcType == CalculationType.View || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[2] { 14, 15 });
             }
-            else if (calcType == CalculationType.SSS2013 || calcType == CalculationType.Null || writeAllCalcs)
+            else if (calcType == CalculationType.PointInTime || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[1] { 16 });
             }
-            else if (calcType == CalculationType.SSC || calcType == CalculationType.Null || writeAllCalcs)
+            else if (calcType == CalculationType.SGA || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[1] { 17 });
             }
-            else if (calcType == CalculationType.DI || calcType == CalculationType.Null || writeAllCalcs)
+            else if (calcType == CalculationType.DI || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[1] { 18 });
             }
-            else if (calcType == CalculationType.ROLDF || calcType == CalculationType.Null || writeAllCalcs)
+            else if (calcType == CalculationType.ROLDF || calcType == CalculationType.None || writeAllCalcs)
             {
                 WriteRoomContourHandles(contourIds, ref extDict, keys, new int[2] { 19, 20 });
             }

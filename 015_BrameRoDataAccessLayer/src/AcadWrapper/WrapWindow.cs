@@ -19,7 +19,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
         /// These calculation types are the ones whose values are read from and written to the
         /// CalcValues record.
         /// </summary>
-        readonly List<Helper.CalculationType> CalcValuesCalcTypes = new List<Helper.CalculationType>() { Helper.CalculationType.VSC, Helper.CalculationType.Sunlight, Helper.CalculationType.ADF };
+        readonly List<Helper.CalculationType> CalcValuesCalcTypes = new List<Helper.CalculationType>() { Helper.CalculationType.VSC, Helper.CalculationType.APSH, Helper.CalculationType.ADF };
         public WrapWindow(Database db) : base(db)
         {
         }
@@ -355,7 +355,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     value[WindowResultKey.VSCEx] = new TypedValue(1040, window.SkyComponents[0]);
                     value[WindowResultKey.VSCPr] = new TypedValue(1040, window.SkyComponents[1]);
                 }
-                if (window.CalculationType == Helper.CalculationType.Sunlight || window.CalculationType == Helper.CalculationType.ALL)
+                if (window.CalculationType == Helper.CalculationType.APSH || window.CalculationType == Helper.CalculationType.ALL)
                 {
                     value[WindowResultKey.SunlightSummerExisting] = new TypedValue(1040, window.SunlightSummerExisting);
                     value[WindowResultKey.SunlightWinterExisting] = new TypedValue(1040, window.SunlightWinterExisting);
@@ -374,7 +374,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     value[WindowResultKey.ADFBelowEx] = new TypedValue(1040, window.SkyComponents[4]);
                     value[WindowResultKey.ADFBelowPr] = new TypedValue(1040, window.SkyComponents[5]);
                 }
-                if (window.CalculationType == Helper.CalculationType.APSH || window.CalculationType == Helper.CalculationType.ALL)
+                if (window.CalculationType == Helper.CalculationType.SE || window.CalculationType == Helper.CalculationType.ALL)
                 {
                     value[WindowResultKey.SunlightExposureEx] = new TypedValue(1040, window.SunlightExposure[0]);
                     value[WindowResultKey.SunlightExposurePr] = new TypedValue(1040, window.SunlightExposure[1]);
@@ -511,7 +511,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 value[WindowResultKey.VSCEx] = new TypedValue(1040, window.SkyComponents[0]);
                 value[WindowResultKey.VSCPr] = new TypedValue(1040, window.SkyComponents[1]);
             }
-            if (calcType == Helper.CalculationType.Sunlight || calcType == Helper.CalculationType.ALL)
+            if (calcType == Helper.CalculationType.APSH || calcType == Helper.CalculationType.ALL)
             {
                 value[WindowResultKey.SunlightSummerExisting] = new TypedValue(1040, window.SunlightSummerExisting);
                 value[WindowResultKey.SunlightWinterExisting] = new TypedValue(1040, window.SunlightWinterExisting);
@@ -530,7 +530,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 value[WindowResultKey.ADFBelowEx] = new TypedValue(1040, window.SkyComponents[4]);
                 value[WindowResultKey.ADFBelowPr] = new TypedValue(1040, window.SkyComponents[5]);
             }
-            if (calcType == Helper.CalculationType.APSH || calcType == Helper.CalculationType.ALL)
+            if (calcType == Helper.CalculationType.SE || calcType == Helper.CalculationType.ALL)
             {
                 value[WindowResultKey.SunlightExposureEx] = new TypedValue(1040, window.SunlightExposure[0]);
                 value[WindowResultKey.SunlightExposurePr] = new TypedValue(1040, window.SunlightExposure[1]);

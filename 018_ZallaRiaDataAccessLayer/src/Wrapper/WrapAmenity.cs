@@ -163,7 +163,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
                 // Slots are lit area existing, lit area proposed and effective area; -1 marks a
                 // result not yet calculated, and the effective area defaults to the whole floor
                 // area until a stored value replaces it.
-                amenity.LitAreas[CalculationType.Automatic] = new DoubleArrayWrapper(new[]
+                amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new[]
                 {
                     -1d, -1d, amenity.Face.Area
                 });
@@ -172,11 +172,11 @@ namespace ZallaRia.DataAccessLayer.Wrapper
                 // result maps keep the remaining defaults.
                 var resultDoubleMap = RevitBaseDal.RevitVersionHandler?.GetEntityDoubleResultMap(schemaEntity);
                 if (resultDoubleMap.ContainsKey(AmenityResultKey.LitAreaEx))
-                    amenity.LitAreas[CalculationType.Automatic].Result[0] = resultDoubleMap[AmenityResultKey.LitAreaEx];
+                    amenity.LitAreas[CalculationType.AMENITY].Result[0] = resultDoubleMap[AmenityResultKey.LitAreaEx];
                 if (resultDoubleMap.ContainsKey(AmenityResultKey.LitAreaPr))
-                    amenity.LitAreas[CalculationType.Automatic].Result[1] = resultDoubleMap[AmenityResultKey.LitAreaPr];
+                    amenity.LitAreas[CalculationType.AMENITY].Result[1] = resultDoubleMap[AmenityResultKey.LitAreaPr];
                 if (resultDoubleMap.ContainsKey(AmenityResultKey.EffectiveArea))
-                    amenity.LitAreas[CalculationType.Automatic].Result[2] = resultDoubleMap[AmenityResultKey.EffectiveArea];
+                    amenity.LitAreas[CalculationType.AMENITY].Result[2] = resultDoubleMap[AmenityResultKey.EffectiveArea];
 
                 var stringMap = schemaEntity.Get<IDictionary<string, string>>(Schema.GetField("StringMap"));
                 WrapCalculationInfo(amenity, stringMap);
@@ -208,11 +208,11 @@ namespace ZallaRia.DataAccessLayer.Wrapper
             if (Schema == null) return;
 
             var resultDoubleMap = RevitBaseDal.RevitVersionHandler?.GetEntityDoubleResultMap(schemaEntity);
-            // Results are always read from the Automatic slot regardless of calcType; calcType
+            // Results are always read from the AMENITY slot regardless of calcType; calcType
             // only affects the calculation info written to the string map.
-            resultDoubleMap[AmenityResultKey.LitAreaEx] = amenity.LitAreas[CalculationType.Automatic].Result[0];
-            resultDoubleMap[AmenityResultKey.LitAreaPr] = amenity.LitAreas[CalculationType.Automatic].Result[1];
-            resultDoubleMap[AmenityResultKey.EffectiveArea] = amenity.LitAreas[CalculationType.Automatic].Result[2];
+            resultDoubleMap[AmenityResultKey.LitAreaEx] = amenity.LitAreas[CalculationType.AMENITY].Result[0];
+            resultDoubleMap[AmenityResultKey.LitAreaPr] = amenity.LitAreas[CalculationType.AMENITY].Result[1];
+            resultDoubleMap[AmenityResultKey.EffectiveArea] = amenity.LitAreas[CalculationType.AMENITY].Result[2];
 
             var stringMap = schemaEntity.Get<IDictionary<string, string>>(Schema.GetField("StringMap"));
             WriteCalculationInfo(amenity, stringMap, calcType);

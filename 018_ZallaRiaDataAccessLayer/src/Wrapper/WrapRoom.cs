@@ -66,7 +66,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 				// set back at the end of the method.
 				var map = RevitBaseDal.RevitVersionHandler?.GetEntityDoubleResultMap(schemaEntity);
 
-				if (calcType == CalculationType.SunPathAnalysisUsingHourlyGrid || calcType == CalculationType.None)
+				if (calcType == CalculationType.APSH || calcType == CalculationType.None)
 				{
 					map[RoomResultKey.SPSHEx] = room.SunlightSummer[0];
 					map[RoomResultKey.SPSHPr] = room.SunlightSummer[1];
@@ -74,24 +74,24 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					map[RoomResultKey.WPSHPr] = room.SunlightWinter[1];
 				}
 
-				if (calcType == CalculationType.DirectDaylightInRoomsAndInterior || calcType == CalculationType.None)
+				if (calcType == CalculationType.DD || calcType == CalculationType.None)
 				{
 					// The index of each Result slot must match the slot WrapResults rebuilds from
 					// the same key. Otherwise reloaded values land in the wrong position.
-					map[RoomResultKey.DDEx] = room.LitAreas[CalculationType.DirectDaylightInRoomsAndInterior].Result[0];
-					map[RoomResultKey.DDPr] = room.LitAreas[CalculationType.DirectDaylightInRoomsAndInterior].Result[1];
+					map[RoomResultKey.DDEx] = room.LitAreas[CalculationType.DD].Result[0];
+					map[RoomResultKey.DDPr] = room.LitAreas[CalculationType.DD].Result[1];
 				}
 
 				if (calcType == CalculationType.None
-				    || (calcType == CalculationType.DaylightFactor_AreaMethod && regulation == Regulations.BREEAM))
+				    || (calcType == CalculationType.DF && regulation == Regulations.BREEAM))
 				{
 					// The area-method Result array is shared by regulations. Slots 0-1 are BREEAM,
 					// 2-3 EN, 4-5 BSEN, 6-7 EN minimum, 8 is the BREEAM calculation area and 9 the
 					// BREEAM target ADF.
-					map[RoomResultKey.DF_BREEAM_LitAreaEx] = room.LitAreas[CalculationType.DaylightFactor_AreaMethod].Result[0];
-					map[RoomResultKey.DF_BREEAM_LitAreaPr] = room.LitAreas[CalculationType.DaylightFactor_AreaMethod].Result[1];
-					map[RoomResultKey.DF_BREEAMCalculationArea] = room.LitAreas[CalculationType.DaylightFactor_AreaMethod].Result[8];
-					map[RoomResultKey.DF_BREEAMTargetAdf] = room.LitAreas[CalculationType.DaylightFactor_AreaMethod].Result[9];
+					map[RoomResultKey.DF_BREEAM_LitAreaEx] = room.LitAreas[CalculationType.DF].Result[0];
+					map[RoomResultKey.DF_BREEAM_LitAreaPr] = room.LitAreas[CalculationType.DF].Result[1];
+					map[RoomResultKey.DF_BREEAMCalculationArea] = room.LitAreas[CalculationType.DF].Result[8];
+					map[RoomResultKey.DF_BREEAMTargetAdf] = room.LitAreas[CalculationType.DF].Result[9];
 					map[RoomResultKey.ADF_BREEAM_Ex] = room.AverageDaylightFactor[Regulations.BREEAM].Result[0];
 					map[RoomResultKey.ADF_BREEAM_Pr] = room.AverageDaylightFactor[Regulations.BREEAM].Result[1];
 					map[RoomResultKey.DF_BREEAM_MinEx] = room.MinDaylightFactor[Regulations.BREEAM].Result[0];
@@ -101,13 +101,13 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 				}
 
 				if (calcType == CalculationType.None ||
-				    (calcType == CalculationType.DaylightFactor_AreaMethod && regulation == Regulations.EN))
+				    (calcType == CalculationType.DF && regulation == Regulations.EN))
 				{
-					map[RoomResultKey.DF_EN_LitAreaEx] = room.LitAreas[CalculationType.DaylightFactor_AreaMethod].Result[2];
-					map[RoomResultKey.DF_EN_LitAreaPr] = room.LitAreas[CalculationType.DaylightFactor_AreaMethod].Result[3];
+					map[RoomResultKey.DF_EN_LitAreaEx] = room.LitAreas[CalculationType.DF].Result[2];
+					map[RoomResultKey.DF_EN_LitAreaPr] = room.LitAreas[CalculationType.DF].Result[3];
 
-					map[RoomResultKey.DF_EN_MinLitAreaEx] = room.LitAreas[CalculationType.DaylightFactor_AreaMethod].Result[6];
-					map[RoomResultKey.DF_EN_MinLitAreaPr] = room.LitAreas[CalculationType.DaylightFactor_AreaMethod].Result[7];
+					map[RoomResultKey.DF_EN_MinLitAreaEx] = room.LitAreas[CalculationType.DF].Result[6];
+					map[RoomResultKey.DF_EN_MinLitAreaPr] = room.LitAreas[CalculationType.DF].Result[7];
 
 					map[RoomResultKey.ADF_EN_Existing] = room.AverageDaylightFactor[Regulations.EN].Result[0];
 					map[RoomResultKey.ADF_EN_Proposed] = room.AverageDaylightFactor[Regulations.EN].Result[1];
@@ -116,12 +116,12 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					map[RoomResultKey.DF_EN_MedianPr] = room.AverageDaylightFactor[Regulations.EN].Result[2];
 					map[RoomResultKey.DF_EN_MinEx] = room.MinDaylightFactor[Regulations.EN].Result[0];
 					map[RoomResultKey.DF_EN_MinPr] = room.MinDaylightFactor[Regulations.EN].Result[1];
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.DaylightFactor_AreaMethod, Regulations.EN,
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.DF, Regulations.EN,
 						RoomResultKey.DFFactorsEN);
 				}
 
 				if (calcType == CalculationType.None
-				    || (calcType == CalculationType.DaylightFactor_AreaMethod && regulation == Regulations.BSEN))
+				    || (calcType == CalculationType.DF && regulation == Regulations.BSEN))
 				{
 					map[RoomResultKey.ADF_BSEN_Existing] = room.AverageDaylightFactor[Regulations.BSEN].Result[0];
 					map[RoomResultKey.ADF_BSEN_Proposed] = room.AverageDaylightFactor[Regulations.BSEN].Result[1];
@@ -129,20 +129,20 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					map[RoomResultKey.DF_BSEN_MinEx] = room.MinDaylightFactor[Regulations.BSEN].Result[0];
 					map[RoomResultKey.DF_BSEN_MinPr] = room.MinDaylightFactor[Regulations.BSEN].Result[1];
 
-					map[RoomResultKey.DF_BSEN_LitAreaEx] = room.LitAreas[CalculationType.DaylightFactor_AreaMethod].Result[4];
-					map[RoomResultKey.DF_BSEN_LitAreaPr] = room.LitAreas[CalculationType.DaylightFactor_AreaMethod].Result[5];
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.DaylightFactor_AreaMethod,
+					map[RoomResultKey.DF_BSEN_LitAreaEx] = room.LitAreas[CalculationType.DF].Result[4];
+					map[RoomResultKey.DF_BSEN_LitAreaPr] = room.LitAreas[CalculationType.DF].Result[5];
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.DF,
 						Regulations.BSEN, RoomResultKey.DFFactorsBSEN);
 				}
 
 				// Array-valued results use the key times 100 plus the index as the map key. For a
 				// key of 7, slot 3 is stored under 703, so one group may hold at most 100 slots
 				// before it reaches the next key's range.
-				if (calcType == CalculationType.DirectIlluminanceViewSensor || calcType == CalculationType.None)
+				if (calcType == CalculationType.View || calcType == CalculationType.None)
 					for (var i = 0; i < 21; i++)
-						map[RoomResultKey.ViewResults * 100 + i] = room.LitAreas[CalculationType.DirectIlluminanceViewSensor].Result[i];
+						map[RoomResultKey.ViewResults * 100 + i] = room.LitAreas[CalculationType.View].Result[i];
 
-				if (calcType == CalculationType.DaylightIlluminanceSensor_BREEAM || calcType == CalculationType.None)
+				if (calcType == CalculationType.DI || calcType == CalculationType.None)
 				{
 					map[RoomResultKey.DIReqLuxHrsBREEAM] = room.DaylightAutonomyResults[0];
 					map[RoomResultKey.DIOffsetFromPerimeterBREEAM] = room.DaylightAutonomyResults[1];
@@ -159,100 +159,100 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					map[RoomResultKey.DI_BREEAM_LitAreaWLPAchievedHours] =
 						room.DaylightAutonomyResults.Length < 18 ? -1 : room.DaylightAutonomyResults[17];
 
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.DaylightIlluminanceSensor_BREEAM,
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.DI,
 						Regulations.BREEAM, RoomResultKey.DIFactorsBREEAM);
 				}
 
 				// Spatial daylight autonomy results for each regulation sit at fixed slots of one
 				// shared LitAreas array and one shared DaylightAutonomyResults array. The slot
 				// numbers here must stay in step with the array order in WrapResults.
-				if (calcType == CalculationType.None || (calcType == CalculationType.SpatialDaylightAutonomy && regulation == Regulations.BREEAM))
+				if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.BREEAM))
 				{
-					map[RoomResultKey.SDALitAreaBREEAM] = room.LitAreas[CalculationType.SpatialDaylightAutonomy].Result[6];
-					map[RoomResultKey.SDALitAreaMinBREEAM] = room.LitAreas[CalculationType.SpatialDaylightAutonomy].Result[7];
+					map[RoomResultKey.SDALitAreaBREEAM] = room.LitAreas[CalculationType.SDA].Result[6];
+					map[RoomResultKey.SDALitAreaMinBREEAM] = room.LitAreas[CalculationType.SDA].Result[7];
 					map[RoomResultKey.SDAAvgLuxBREEAM] = room.DaylightAutonomyResults[18];
 					map[RoomResultKey.SDAOccupiedHrBREEAM] = room.DaylightAutonomyResults[19];
 
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SpatialDaylightAutonomy, Regulations.BREEAM, RoomResultKey.SDAFactorsBREEAM);
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SDA, Regulations.BREEAM, RoomResultKey.SDAFactorsBREEAM);
 				}
 
-				if (calcType == CalculationType.None || (calcType == CalculationType.SpatialDaylightAutonomy && regulation == Regulations.EN))
+				if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EN))
 				{
-					map[RoomResultKey.SDALitAreaEN] = room.LitAreas[CalculationType.SpatialDaylightAutonomy].Result[1];
-					map[RoomResultKey.SDALitAreaMinEN] = room.LitAreas[CalculationType.SpatialDaylightAutonomy].Result[2];
+					map[RoomResultKey.SDALitAreaEN] = room.LitAreas[CalculationType.SDA].Result[1];
+					map[RoomResultKey.SDALitAreaMinEN] = room.LitAreas[CalculationType.SDA].Result[2];
 					map[RoomResultKey.SDAAvgLuxEN] = room.DaylightAutonomyResults[4];
 					map[RoomResultKey.SDAOccupiedHrEN] = room.DaylightAutonomyResults[5];
 
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SpatialDaylightAutonomy,
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SDA,
 						Regulations.EN, RoomResultKey.SDAFactorsEN);
 				}
 
-				if (calcType == CalculationType.None || (calcType == CalculationType.SpatialDaylightAutonomy && regulation == Regulations.LEED))
+				if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.LEED))
 				{
-					map[RoomResultKey.SDALitAreaLEED] = room.LitAreas[CalculationType.SpatialDaylightAutonomy].Result[3];
+					map[RoomResultKey.SDALitAreaLEED] = room.LitAreas[CalculationType.SDA].Result[3];
 					map[RoomResultKey.SDAAvgLuxLEED] = room.DaylightAutonomyResults[6];
 					map[RoomResultKey.SDAOccupiedHrLEED] = room.DaylightAutonomyResults[7];
 
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SpatialDaylightAutonomy, Regulations.LEED, RoomResultKey.SDAFactorsLEED);
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SDA, Regulations.LEED, RoomResultKey.SDAFactorsLEED);
 				}
 
-				if (calcType == CalculationType.None || (calcType == CalculationType.SpatialDaylightAutonomy && regulation == Regulations.EFA))
+				if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EFA))
 				{
-					map[RoomResultKey.SDALitAreaEFA] = room.LitAreas[CalculationType.SpatialDaylightAutonomy].Result[4];
+					map[RoomResultKey.SDALitAreaEFA] = room.LitAreas[CalculationType.SDA].Result[4];
 					map[RoomResultKey.SDAAvgLuxEFA] = room.DaylightAutonomyResults[8];
 					map[RoomResultKey.SDAOccupiedHrEFA] = room.DaylightAutonomyResults[9];
 
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SpatialDaylightAutonomy, Regulations.EFA, RoomResultKey.SDAFactorsEFA);
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SDA, Regulations.EFA, RoomResultKey.SDAFactorsEFA);
 				}
 
-				if (calcType == CalculationType.None || (calcType == CalculationType.SpatialDaylightAutonomy && regulation == Regulations.BSEN))
+				if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.BSEN))
 				{
-					map[RoomResultKey.SDALitAreaBSEN] = room.LitAreas[CalculationType.SpatialDaylightAutonomy].Result[5];
+					map[RoomResultKey.SDALitAreaBSEN] = room.LitAreas[CalculationType.SDA].Result[5];
 					map[RoomResultKey.SDAOccupiedHrBSEN] = room.DaylightAutonomyResults[10];
 					map[RoomResultKey.SDAMedianLuxBSEN] = room.DaylightAutonomyResults[11];
 
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SpatialDaylightAutonomy, Regulations.BSEN,
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SDA, Regulations.BSEN,
 						RoomResultKey.SDAFactorsBSEN);
 				}
 
-				if (calcType == CalculationType.UsefulDaylightIlluminance_EFA || calcType == CalculationType.None)
+				if (calcType == CalculationType.UDI || calcType == CalculationType.None)
 				{
 					for (var i = 0; i < 4; ++i)
-						map[RoomResultKey.UDILitAreaEFA * 100 + i] = room.LitAreas[CalculationType.UsefulDaylightIlluminance_EFA].Result[i];
+						map[RoomResultKey.UDILitAreaEFA * 100 + i] = room.LitAreas[CalculationType.UDI].Result[i];
 
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.UsefulDaylightIlluminance_EFA, Regulations.EFA, RoomResultKey.UDIFactorsEFA);
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.UDI, Regulations.EFA, RoomResultKey.UDIFactorsEFA);
 				}
 
-				if (calcType == CalculationType.AnnualSunlightExposure_LEED || calcType == CalculationType.None)
+				if (calcType == CalculationType.ASE || calcType == CalculationType.None)
 				{
-					map[RoomResultKey.ASEEx] = room.LitAreas[CalculationType.AnnualSunlightExposure_LEED].Result[0];
-					map[RoomResultKey.ASEPr] = room.LitAreas[CalculationType.AnnualSunlightExposure_LEED].Result[1];
+					map[RoomResultKey.ASEEx] = room.LitAreas[CalculationType.ASE].Result[0];
+					map[RoomResultKey.ASEPr] = room.LitAreas[CalculationType.ASE].Result[1];
 
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.AnnualSunlightExposure_LEED, Regulations.LEED,
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.ASE, Regulations.LEED,
 						RoomResultKey.ASEFactorsLEED);
 				}
 
-				if (calcType == CalculationType.ShortTermExposure_LEED || calcType == CalculationType.None)
+				if (calcType == CalculationType.SE || calcType == CalculationType.None)
 				{
-					map[RoomResultKey.SEEx] = room.LitAreas[CalculationType.ShortTermExposure_LEED].Result[0];
-					map[RoomResultKey.SEPr] = room.LitAreas[CalculationType.ShortTermExposure_LEED].Result[1];
+					map[RoomResultKey.SEEx] = room.LitAreas[CalculationType.SE].Result[0];
+					map[RoomResultKey.SEPr] = room.LitAreas[CalculationType.SE].Result[1];
 				}
 
-				if (calcType == CalculationType.SpatialGlareAutonomy || calcType == CalculationType.None)
+				if (calcType == CalculationType.SGA || calcType == CalculationType.None)
 				{
 					for (var i = 0; i < 8; ++i)
-						map[RoomResultKey.SGALitArea * 100 + i] = room.LitAreas[CalculationType.SpatialGlareAutonomy].Result[i];
+						map[RoomResultKey.SGALitArea * 100 + i] = room.LitAreas[CalculationType.SGA].Result[i];
 
 					// Glare results keep climate factors for both EN and BSEN, and both are
 					// written on every glare save.
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SpatialGlareAutonomy, Regulations.EN, RoomResultKey.SGAFactorsEN);
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SpatialGlareAutonomy, Regulations.BSEN, RoomResultKey.SGAFactorsBSEN);
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SGA, Regulations.EN, RoomResultKey.SGAFactorsEN);
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SGA, Regulations.BSEN, RoomResultKey.SGAFactorsBSEN);
 				}
 
-				if (calcType == CalculationType.PointInTimeFootprint || calcType == CalculationType.None)
+				if (calcType == CalculationType.PointInTime || calcType == CalculationType.None)
 				{
-					map[RoomResultKey.PointInTimeLitAreaPr] = room.LitAreas[CalculationType.PointInTimeFootprint].Result[0];
-					map[RoomResultKey.PointInTimeAvgLuxPr] = room.LitAreas[CalculationType.PointInTimeFootprint].Result[1];
+					map[RoomResultKey.PointInTimeLitAreaPr] = room.LitAreas[CalculationType.PointInTime].Result[0];
+					map[RoomResultKey.PointInTimeAvgLuxPr] = room.LitAreas[CalculationType.PointInTime].Result[1];
 				}
 
 				// set calculation info for all calc types:
@@ -539,9 +539,9 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 			r.SurfaceArea = doubleMap["SurfaceArea"];
 			r.VSCUsed = doubleMap["VSCUsed"];
 			r.BelowWPFactor = doubleMap["BelowWPFactor"];
-			r.WorkingPlaneHeights[CalculationType.RayOriginLocations] = doubleMap["ROLWorkingPlaneHeight"];
-			r.WorkingPlaneHeights[CalculationType.DirectDaylightInRoomsAndInterior] = doubleMap["DDWorkingPlaneHeight"];
-			r.WorkingPlaneHeights[CalculationType.DirectIlluminanceViewSensor] = doubleMap["ViewWorkingPlaneHeight"];
+			r.WorkingPlaneHeights[CalculationType.ROL] = doubleMap["ROLWorkingPlaneHeight"];
+			r.WorkingPlaneHeights[CalculationType.DD] = doubleMap["DDWorkingPlaneHeight"];
+			r.WorkingPlaneHeights[CalculationType.View] = doubleMap["ViewWorkingPlaneHeight"];
 
 			var intMap = schemaEntity.Get<IDictionary<string, int>>("IntMap");
 			r.OverideSurfArea = intMap["OverideSurfArea"] != 0;
@@ -616,7 +616,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 				(float)doubleResultMap.GetValueOrDefault(RoomResultKey.WPSHEx, -1), (float)doubleResultMap.GetValueOrDefault(RoomResultKey.WPSHPr, -1)
 			};
 
-			r.LitAreas[CalculationType.DirectDaylightInRoomsAndInterior] = new DoubleArrayWrapper(new[]
+			r.LitAreas[CalculationType.DD] = new DoubleArrayWrapper(new[]
 			{
 				doubleResultMap.GetValueOrDefault(RoomResultKey.DDEx, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.DDPr, -1)
 			});
@@ -651,7 +651,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 				}
 			};
 
-			r.LitAreas[CalculationType.DaylightFactor_AreaMethod] = new DoubleArrayWrapper(new[]
+			r.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new[]
 			{
 				doubleResultMap.GetValueOrDefault(RoomResultKey.DF_BREEAM_LitAreaEx, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.DF_BREEAM_LitAreaPr, -1),
 				doubleResultMap.GetValueOrDefault(RoomResultKey.DF_EN_LitAreaEx, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.DF_EN_LitAreaPr, -1),
@@ -701,7 +701,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 				}
 			};
 
-			r.LitAreas[CalculationType.SpatialDaylightAutonomy] = new DoubleArrayWrapper(new[]
+			r.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new[]
 			{
 				doubleResultMap.GetValueOrDefault(RoomResultKey.DILitAreaBREEAM, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.SDALitAreaEN, -1),
 				doubleResultMap.GetValueOrDefault(RoomResultKey.SDALitAreaMinEN, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.SDALitAreaLEED, -1),
@@ -711,9 +711,9 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 
 			// Each slot i is read from the key UDILitAreaEFA times 100 plus i, the same layout
 			// WriteResults uses.
-			r.LitAreas[CalculationType.UsefulDaylightIlluminance_EFA] = new DoubleArrayWrapper(new double[4]);
+			r.LitAreas[CalculationType.UDI] = new DoubleArrayWrapper(new double[4]);
 			for (var i = 0; i < 4; ++i)
-				r.LitAreas[CalculationType.UsefulDaylightIlluminance_EFA].Result[i] = doubleResultMap.GetValueOrDefault(RoomResultKey.UDILitAreaEFA * 100 + i, -1);
+				r.LitAreas[CalculationType.UDI].Result[i] = doubleResultMap.GetValueOrDefault(RoomResultKey.UDILitAreaEFA * 100 + i, -1);
 
 			r.DaylightAutonomyResults = new[]
 			{
@@ -734,50 +734,50 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 			// The default arrays set how many factor slots each group has and the values used when
 			// none are stored. For example, the BREEAM sensor group has four slots that default to
 			// 300, 100, 2000 and -1.
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DaylightIlluminanceSensor_BREEAM, Regulations.BREEAM,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DI, Regulations.BREEAM,
 				RoomResultKey.DIFactorsBREEAM, new[] { 300d, 100, 2000, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SpatialDaylightAutonomy, Regulations.EN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.EN,
 				RoomResultKey.SDAFactorsEN, new[] { 300d, 100, 0.5, 1, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SpatialDaylightAutonomy, Regulations.LEED, RoomResultKey.SDAFactorsLEED,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.LEED, RoomResultKey.SDAFactorsLEED,
 				new[] { 300d, 0.5, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SpatialDaylightAutonomy, Regulations.EFA, RoomResultKey.SDAFactorsEFA,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.EFA, RoomResultKey.SDAFactorsEFA,
 				new[] { 300d, 0.5, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SpatialDaylightAutonomy, Regulations.BSEN, RoomResultKey.SDAFactorsBSEN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.BSEN, RoomResultKey.SDAFactorsBSEN,
 				new[] { 300d, 0.5, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.AnnualSunlightExposure_LEED, Regulations.LEED, RoomResultKey.ASEFactorsLEED,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.ASE, Regulations.LEED, RoomResultKey.ASEFactorsLEED,
 				new[] { 1000d, 250, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.UsefulDaylightIlluminance_EFA, Regulations.EFA, RoomResultKey.UDIFactorsEFA,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.UDI, Regulations.EFA, RoomResultKey.UDIFactorsEFA,
 				new[] { 300d, 3000, 0.8, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DaylightFactor_AreaMethod, Regulations.EN, RoomResultKey.DFFactorsEN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DF, Regulations.EN, RoomResultKey.DFFactorsEN,
 				new[] { 300d, 100, 1, -1, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DaylightFactor_AreaMethod, Regulations.BSEN, RoomResultKey.DFFactorsBSEN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DF, Regulations.BSEN, RoomResultKey.DFFactorsBSEN,
 				new[] { 300d, -1, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SpatialGlareAutonomy, Regulations.EN, RoomResultKey.SGAFactorsEN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SGA, Regulations.EN, RoomResultKey.SGAFactorsEN,
 				new[] { -1d, -1, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SpatialGlareAutonomy, Regulations.BSEN, RoomResultKey.SGAFactorsBSEN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SGA, Regulations.BSEN, RoomResultKey.SGAFactorsBSEN,
 				new[] { -1d, -1, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SpatialDaylightAutonomy, Regulations.BREEAM, RoomResultKey.SDAFactorsBREEAM,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.BREEAM, RoomResultKey.SDAFactorsBREEAM,
 				new[] { 300d, 100, 0.5, 1, -1 });
 
-			r.LitAreas[CalculationType.SpatialGlareAutonomy] = new DoubleArrayWrapper(new double[12]);
+			r.LitAreas[CalculationType.SGA] = new DoubleArrayWrapper(new double[12]);
 			for (var i = 0; i < 12; ++i)
-				r.LitAreas[CalculationType.SpatialGlareAutonomy].Result[i] = doubleResultMap.GetValueOrDefault(RoomResultKey.SGALitArea * 100 + i, -1);
+				r.LitAreas[CalculationType.SGA].Result[i] = doubleResultMap.GetValueOrDefault(RoomResultKey.SGALitArea * 100 + i, -1);
 
-			r.LitAreas[CalculationType.AnnualSunlightExposure_LEED] = new DoubleArrayWrapper(new[]
+			r.LitAreas[CalculationType.ASE] = new DoubleArrayWrapper(new[]
 			{
 				doubleResultMap.GetValueOrDefault(RoomResultKey.ASEEx, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.ASEPr, -1)
 			});
 
-			r.LitAreas[CalculationType.DirectIlluminanceViewSensor] = new DoubleArrayWrapper(new double[21]);
+			r.LitAreas[CalculationType.View] = new DoubleArrayWrapper(new double[21]);
 			for (var i = 0; i < 21; ++i)
-				r.LitAreas[CalculationType.DirectIlluminanceViewSensor].Result[i] = doubleResultMap.GetValueOrDefault(RoomResultKey.ViewResults * 100 + i, -1);
+				r.LitAreas[CalculationType.View].Result[i] = doubleResultMap.GetValueOrDefault(RoomResultKey.ViewResults * 100 + i, -1);
 
-			r.LitAreas[CalculationType.ShortTermExposure_LEED] = new DoubleArrayWrapper(new[]
+			r.LitAreas[CalculationType.SE] = new DoubleArrayWrapper(new[]
 			{
 				doubleResultMap.GetValueOrDefault(RoomResultKey.SEEx, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.SEPr, -1)
 			});
 
-			r.LitAreas[CalculationType.PointInTimeFootprint] = new DoubleArrayWrapper(new[]
+			r.LitAreas[CalculationType.PointInTime] = new DoubleArrayWrapper(new[]
 			{
 				doubleResultMap.GetValueOrDefault(RoomResultKey.PointInTimeLitAreaPr, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.PointInTimeAvgLuxPr, -1)
 			});
@@ -804,7 +804,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 			IDictionary<string, double> doubleMap = new Dictionary<string, double>
 			{
 				{ "AvgSurfaceReflectance", r.AvgSurfaceReflectance }, { "SurfaceArea", r.SurfaceArea }, { "VSCUsed", r.VSCUsed }, { "BelowWPFactor", r.BelowWPFactor },
-				{ "ROLWorkingPlaneHeight", r.WorkingPlaneHeights[CalculationType.RayOriginLocations] }, { "DDWorkingPlaneHeight", r.WorkingPlaneHeights[CalculationType.DirectDaylightInRoomsAndInterior] }, { "ViewWorkingPlaneHeight", r.WorkingPlaneHeights[CalculationType.DirectIlluminanceViewSensor] }
+				{ "ROLWorkingPlaneHeight", r.WorkingPlaneHeights[CalculationType.ROL] }, { "DDWorkingPlaneHeight", r.WorkingPlaneHeights[CalculationType.DD] }, { "ViewWorkingPlaneHeight", r.WorkingPlaneHeights[CalculationType.View] }
 			};
 
 			// Rooms from linked models keep their user settings in these maps, because Write does

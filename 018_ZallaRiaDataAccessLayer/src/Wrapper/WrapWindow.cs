@@ -79,14 +79,14 @@ namespace ZallaRia.DataAccessLayer.Wrapper
                 doubleResultMap[WindowResultKey.ADFUpperEx] = window.SkyComponents[6];
                 doubleResultMap[WindowResultKey.ADFUpperPr] = window.SkyComponents[7];
             }
-            if (calcType == CalculationType.Sunlight || calcType == CalculationType.Undefined)
+            if (calcType == CalculationType.APSH || calcType == CalculationType.Undefined)
             {
                 doubleResultMap[WindowResultKey.SunlightSummerExisting] = window.SunlightSummerExisting;
                 doubleResultMap[WindowResultKey.SunlightWinterExisting] = window.SunlightWinterExisting;
                 doubleResultMap[WindowResultKey.SunlightSummerProposed] = window.SunlightSummerProposed;
                 doubleResultMap[WindowResultKey.SunlightWinterProposed] = window.SunlightWinterProposed;
             }
-            if (calcType == CalculationType.SunlightExposure || calcType == CalculationType.Undefined)
+            if (calcType == CalculationType.SE || calcType == CalculationType.Undefined)
             {
                 doubleResultMap[WindowResultKey.SunlightExposureEx] = window.SunlightExposure[0];
                 doubleResultMap[WindowResultKey.SunlightExposurePr] = window.SunlightExposure[1];

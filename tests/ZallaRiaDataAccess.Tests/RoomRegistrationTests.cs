@@ -1,0 +1,44 @@
+using System;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.ApplicationServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using DrasaVan.DataAccessLayer;
+using DrasaVan.DataAccessLayer.Framework;
+using Xunit;
+using static BridaNex.Helper;
+
+// The Revit stand-in document and the data access caches are process-wide: test classes take turns.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace ZallaRiaDataAccess.Tests
+{
+    /// <summary>A room registered through DataLayerFactory keeps the working-plane heights the engine reads.</summary>
+    public class RoomRegistrationTests
+    {
+        [Fact]
+        public void ARegisteredRoomIsReadBackWithItsWorkingPlaneHeights()
+        {
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            var uiApp = new UIApplication(new Application());
+            uiApp.OpenAndActivateDocument(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            (DataLayerFactory.CreateDalInstance("Entity") as IDALBase).SetApplicationObject(new ExternalCommandData(uiApp));
+            var conn = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+            var roomDal = DataLayerFactory.CreateDalInstance("Room") as IRoomDal;
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+            room.WorkingPlaneHeights[CalculationType.DD] = 0.7;
+
+            conn.StartTransaction();
+            Assert.True(roomDal.Insert(room, conn));
+            conn.CommitTransaction();
+
+            var read = roomDal.SelectAll().Single();
+            Assert.Equal("101", read.Name);
+            Assert.Equal(new[] { 0.8382, 0.7, 1.2 }, new[] { CalculationType.ROL, CalculationType.DD, CalculationType.View }.Select(t => read.WorkingPlaneHeights[t]));
+            read.CalculationType = CalculationType.DD;
+            Assert.Equal(read.Face.Vertecies[0].Z + 0.7, read.CalculationHeight, 6);
+        }
+    }
+}
