@@ -338,6 +338,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void __std_exception_destroy(__std_exception_data* p0);
 
+    [DllImport(NativeLibrary, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe AmenityApplication* RunAmenityCalculation(AmenityApplication* p0, global::System.Int32 p1, global::System.Int32 p2, global::System.Int32 p3, global::System.Int32 p4);
@@ -479,6 +480,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern global::System.Single powf(global::System.Single p0, global::System.Single p1);
 
+    [DllImport(NativeLibrary, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe RenderApplication* CreateRenderView(RenderApplication* p0, global::System.Int32 p1, global::System.Int32 p2);
@@ -649,6 +651,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern global::System.Single atan2f(global::System.Single p0, global::System.Single p1);
 
+    [DllImport(NativeLibrary, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe ROLApplication* RunRolCalculation(ROLApplication* p0, global::System.Int32 p1, global::System.Int32 p2, global::SELLARIOCuda.CalcType p3, global::System.Int32 p4);
@@ -657,10 +660,12 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void ExportRolResults(ROLApplication* p0, std.NodeSource* p1, global::System.Int32 p2, global::System.Int32 p3, global::System.Int32 p4);
 
+    [DllImport(NativeLibrary, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe DIBREEAMApplication* RunDibreeamCalculation(DIBREEAMApplication* p0, global::System.Int32 p1, global::System.Int32 p2, global::SELLARIOCuda.CalcType p3, global::System.Int32 p4);
 
+    [DllImport(NativeLibrary, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe SDAApplication* RunSdaCalculation(SDAApplication* p0, global::System.Int32 p1, global::System.Int32 p2, global::SELLARIOCuda.CalcType p3, global::System.Int32 p4);
@@ -669,6 +674,7 @@ internal partial class Module1
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe void SetSgaOffset(SGAApplication* p0, global::System.Single p1, global::System.Single p2);
 
+    [DllImport(NativeLibrary, CallingConvention = CallingConvention.Cdecl)]
     [MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
     [SuppressUnmanagedCodeSecurity]
     internal static extern unsafe SGAApplication* RunSgaCalculation(SGAApplication* p0, global::System.Int32 p1, global::System.Int32 p2, global::SELLARIOCuda.CalcType p3, global::System.Int32 p4);

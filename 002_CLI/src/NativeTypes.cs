@@ -3,273 +3,273 @@
 // declarations compile; their layout lives in the native library.
 using System;
 
-public struct ASEApplication { }
-public struct Allocator12 { }
-public struct Allocator32 { }
-public struct AllocatorEight { }
-public struct AllocatorKb { }
-public struct AllocatorTwentyFour { }
-public struct AmenityApplication { }
-public struct Application { }
-public struct AssignableJj { }
-public struct BVHNode { }
-public struct ByteAllocator { }
-public struct ByteAllocatorFx { }
-public struct ByteAllocatorII { }
-public struct CudaBVH { }
-public struct DFApplication { }
-public struct DIBREEAMApplication { }
-public struct DiffBb { }
-public struct DiffCb { }
-public struct DirectSunApplication { }
-public struct DirectSunRoomApplication { }
-public struct DmAllocProxy { }
-public struct DmAllocator { }
-public struct DmIterator { }
-public struct DmPair { }
-public struct DmValue { }
-public struct EmptyAllocator { }
-public struct EmptyDeleter { }
-public struct FhRef { }
-public struct Float3AllocProxy { }
-public struct Float3Ref { }
-public struct Float3Value { }
-public struct FloatArg { }
-public struct FloatValue { }
-public struct HKEY__ { }
-public struct HandleBuffer { }
-public struct IcRef { }
-public struct KeyComparer { }
-public struct LeafNode { }
-public struct LightDefinition { }
-public struct LinkedNode { }
-public struct LinkedNodeRef { }
-public struct ListAllocator { }
-public struct ListBase { }
-public struct ListNodeBxty { public struct _Bxty { } }
-public struct Mat3f { }
-public struct Mat4f { }
-public struct MaterialAllocProxy { }
-public struct MaterialAllocator { }
-public struct MaterialAllocatorFi { }
-public struct MaterialParameter { }
-public struct MaterialValue { }
-public struct MemoryBlock { }
-public struct MiRef { }
-public struct ModelDetails { }
-public struct NodeAllocator { }
-public struct NodeAllocator12 { }
-public struct NodeAllocatorMr { }
-public struct NodeBuffer { }
-public struct NodeIterator { }
-public struct NodeIteratorCn { }
-public struct NodeListBase { }
-public struct NodeListHead { }
-public struct NodePtr { }
-public struct PlainAllocator { }
-public struct PointerAllocator { }
-public struct PointerAllocatorHz { }
-public struct PointerIterator { }
-public struct PointerIteratorCj { }
-public struct PointerList { }
-public struct PointerPtr { }
-public struct ROLApplication { }
-public struct RenderApplication { }
-public struct RenderFacadeApplication { }
-public struct SCApplication { }
-public struct SDAApplication { }
-public struct SGAApplication { }
-public struct Scene { public struct Triangle { } }
-public struct SceneLoader { }
-public enum ShadingMode { }
-public enum SkyType { }
-public struct StringPair { }
-public struct StringStorage { }
-public struct SunDotAllocProxy { }
-public struct SunDotAllocator { }
-public struct SunDotPair { }
-public struct SunDotValue { }
-public struct SunDotVector { }
-public struct TriangleAllocProxy { }
-public struct TriangleBuffer { }
-public struct TriangleRef { }
-public struct TriangleValue { }
-public struct VSCApplication { }
-public struct Vec3f { }
-public struct Vec3fBuffer { }
-public struct Vec4f { }
-public struct VertexAllocator { }
-public struct VertexAttributes { }
-public struct VertexPoint { }
-public struct VertexPointAllocProxy { }
-public struct VertexPointPair { }
-public struct VertexPointValue { }
-public struct VertexPointVector { }
-public struct WindowAllocProxy { }
-public struct WindowAllocator { }
-public struct WindowListAllocator { }
-public struct WindowPair { }
-public struct WindowValue { }
-public struct _Container_base12 { }
-public struct _EXCEPTION_POINTERS { }
-public struct _Iterator_base0 { }
-public struct _Iterator_base12 { }
-public struct __half2 { }
-public struct __nv_bfloat162 { }
-public struct __std_exception_data { }
-public struct _iobuf { }
-public struct _s__ThrowInfo { }
-public struct exception_ptr { }
-public struct float3 { }
-public struct int3 { }
+internal struct ASEApplication { }
+internal struct Allocator12 { }
+internal struct Allocator32 { }
+internal struct AllocatorEight { }
+internal struct AllocatorKb { }
+internal struct AllocatorTwentyFour { }
+internal struct AmenityApplication { }
+internal struct Application { }
+internal struct AssignableJj { }
+internal struct BVHNode { }
+internal struct ByteAllocator { }
+internal struct ByteAllocatorFx { }
+internal struct ByteAllocatorII { }
+internal struct CudaBVH { }
+internal struct DFApplication { }
+internal struct DIBREEAMApplication { }
+internal struct DiffBb { }
+internal struct DiffCb { }
+internal struct DirectSunApplication { }
+internal struct DirectSunRoomApplication { }
+internal struct DmAllocProxy { }
+internal struct DmAllocator { }
+internal struct DmIterator { }
+internal struct DmPair { }
+internal struct DmValue { }
+internal struct EmptyAllocator { }
+internal struct EmptyDeleter { }
+internal struct FhRef { }
+internal struct Float3AllocProxy { }
+internal struct Float3Ref { }
+internal struct Float3Value { }
+internal struct FloatArg { }
+internal struct FloatValue { }
+internal struct HKEY__ { }
+internal struct HandleBuffer { }
+internal struct IcRef { }
+internal struct KeyComparer { }
+internal struct LeafNode { }
+internal struct LightDefinition { }
+internal struct LinkedNode { }
+internal struct LinkedNodeRef { }
+internal struct ListAllocator { }
+internal struct ListBase { }
+internal struct ListNodeBxty { internal struct _Bxty { } }
+internal struct Mat3f { }
+internal struct Mat4f { }
+internal struct MaterialAllocProxy { }
+internal struct MaterialAllocator { }
+internal struct MaterialAllocatorFi { }
+internal struct MaterialParameter { }
+internal struct MaterialValue { }
+internal struct MemoryBlock { }
+internal struct MiRef { }
+internal struct ModelDetails { }
+internal struct NodeAllocator { }
+internal struct NodeAllocator12 { }
+internal struct NodeAllocatorMr { }
+internal struct NodeBuffer { }
+internal struct NodeIterator { }
+internal struct NodeIteratorCn { }
+internal struct NodeListBase { }
+internal struct NodeListHead { }
+internal struct NodePtr { }
+internal struct PlainAllocator { }
+internal struct PointerAllocator { }
+internal struct PointerAllocatorHz { }
+internal struct PointerIterator { }
+internal struct PointerIteratorCj { }
+internal struct PointerList { }
+internal struct PointerPtr { }
+internal struct ROLApplication { }
+internal struct RenderApplication { }
+internal struct RenderFacadeApplication { }
+internal struct SCApplication { }
+internal struct SDAApplication { }
+internal struct SGAApplication { }
+internal struct Scene { public struct Triangle { } }
+internal struct SceneLoader { }
+internal enum ShadingMode { }
+internal enum SkyType { }
+internal struct StringPair { }
+internal struct StringStorage { }
+internal struct SunDotAllocProxy { }
+internal struct SunDotAllocator { }
+internal struct SunDotPair { }
+internal struct SunDotValue { }
+internal struct SunDotVector { }
+internal struct TriangleAllocProxy { }
+internal struct TriangleBuffer { }
+internal struct TriangleRef { }
+internal struct TriangleValue { }
+internal struct VSCApplication { }
+internal struct Vec3f { }
+internal struct Vec3fBuffer { }
+internal struct Vec4f { }
+internal struct VertexAllocator { }
+internal struct VertexAttributes { }
+internal struct VertexPoint { }
+internal struct VertexPointAllocProxy { }
+internal struct VertexPointPair { }
+internal struct VertexPointValue { }
+internal struct VertexPointVector { }
+internal struct WindowAllocProxy { }
+internal struct WindowAllocator { }
+internal struct WindowListAllocator { }
+internal struct WindowPair { }
+internal struct WindowValue { }
+internal struct _Container_base12 { }
+internal struct _EXCEPTION_POINTERS { }
+internal struct _Iterator_base0 { }
+internal struct _Iterator_base12 { }
+internal struct __half2 { }
+internal struct __nv_bfloat162 { }
+internal struct __std_exception_data { }
+internal struct _iobuf { }
+internal struct _s__ThrowInfo { }
+internal struct exception_ptr { }
+internal struct float3 { }
+internal struct int3 { }
 
 namespace std
 {
-    public struct AllocTag { }
-    public struct AllocatorTag { }
-    public struct ArgRef { }
-    public struct BucketAllocator { }
-    public struct BucketAllocatorRef { }
-    public struct BucketStorage { }
-    public struct ByteAllocator2 { }
-    public struct DmPtr { }
-    public struct DmPtrAllocator { }
-    public struct ElementAllocator { }
-    public struct Float3Allocator { }
-    public struct FloatBuffer { }
-    public struct FloatKeyComparer { }
-    public struct HashBucket { }
-    public struct HashBucketData { }
-    public struct HashIterator { }
-    public struct HashKeyPolicy { }
-    public struct HashTable { }
-    public struct IntAllocator { }
-    public struct IntIterator { }
-    public struct IntStorage { }
-    public struct IteratorBase { }
-    public struct IteratorTag { }
-    public struct LightBucketAllocator { }
-    public struct LightBucketAllocatorRef { }
-    public struct LightBucketIterator { }
-    public struct LightBucketIteratorRef { }
-    public struct LightBucketList { }
-    public struct LightBucketStorage { }
-    public struct LightBucketStorageRef { }
-    public struct LightIterator { }
-    public struct LightIteratorBase { }
-    public struct LightIteratorStorage { }
-    public struct LightNodeAllocator { }
-    public struct LightNodePtr { }
-    public struct LightStorage { }
-    public struct LightStorageBase { }
-    public struct LightVectorAllocator { }
-    public struct NilTag { }
-    public struct NodeAllocator2 { }
-    public struct NodeAllocatorRef { }
-    public struct NodeBucketAllocator { }
-    public struct NodeBucketListRef { }
-    public struct NodeBucketStorage { }
-    public struct NodeIterator2 { }
-    public struct NodeIteratorRef { }
-    public struct NodeIteratorStorage { }
-    public struct NodeLink { }
-    public struct NodeSource { }
-    public struct NodeStorage { }
-    public struct TreeAllocator { }
-    public struct TreeAllocatorBase { }
-    public struct TreeComparer { }
-    public struct TreeIterator { }
-    public struct TreeIteratorCopy { }
-    public struct TreeNode { }
-    public struct TreeNodeHead { }
-    public struct TreeNodeList { }
-    public struct TreeNodePtr { }
-    public struct TreeNodeStorage { }
-    public struct TreeStorage { }
-    public struct TriangleAllocator { }
-    public struct Vec4fBucketAllocator { }
-    public struct Vec4fBucketList { }
-    public struct Vec4fBucketStorage { }
-    public struct Vec4fIterator { }
-    public struct Vec4fMarker { }
-    public struct Vec4fNodeList { }
-    public struct Vec4fPointerHolder { }
-    public struct Vec4fStorage { }
-    public struct VectorAllocator { }
-    public struct WindowAllocatorBp { }
-    public struct _Any_tag { }
-    public struct _Container_base0 { }
-    public struct _Exact_args_t { }
-    public struct _General_ptr_iterator_tag { }
-    public struct _One_then_variadic_args_t { }
-    public struct _Really_trivial_ptr_iterator_tag { }
-    public struct _Trivially_copyable_ptr_iterator_tag { }
-    public struct bi { }
-    public struct bm { }
-    public struct bn { }
-    public struct bo { }
-    public struct bq { }
-    public struct bu { }
-    public struct bv { }
-    public struct dw { }
-    public struct ew { }
-    public struct fv { }
-    public struct fz { }
-    public struct gb { }
-    public struct hm { }
-    public struct hn { }
-    public struct ho { }
-    public struct hp { }
-    public struct hr { }
-    public struct ia { }
-    public struct ios_base { }
-    public struct jh { }
-    public struct jl { }
-    public struct ku { }
-    public struct kv { }
-    public struct kx { }
-    public struct kz { }
-    public struct lq { }
-    public struct lu { }
-    public struct lw { }
-    public struct mj { }
-    public struct mk { }
-    public struct ml { }
-    public struct mu { }
-    public struct ni { }
-    public struct nn { }
-    public struct piecewise_construct_t { }
-    public struct vg { }
-    public struct vh { }
-    public struct vj { }
-    public struct wi { }
-    public struct wj { }
-    public struct wk { }
-    public struct wl { }
-    public struct xj { }
-    public struct xm { }
-    public struct xn { }
-    public struct xq { }
-    public struct xr { }
-    public struct xu { }
+    internal struct AllocTag { }
+    internal struct AllocatorTag { }
+    internal struct ArgRef { }
+    internal struct BucketAllocator { }
+    internal struct BucketAllocatorRef { }
+    internal struct BucketStorage { }
+    internal struct ByteAllocator2 { }
+    internal struct DmPtr { }
+    internal struct DmPtrAllocator { }
+    internal struct ElementAllocator { }
+    internal struct Float3Allocator { }
+    internal struct FloatBuffer { }
+    internal struct FloatKeyComparer { }
+    internal struct HashBucket { }
+    internal struct HashBucketData { }
+    internal struct HashIterator { }
+    internal struct HashKeyPolicy { }
+    internal struct HashTable { }
+    internal struct IntAllocator { }
+    internal struct IntIterator { }
+    internal struct IntStorage { }
+    internal struct IteratorBase { }
+    internal struct IteratorTag { }
+    internal struct LightBucketAllocator { }
+    internal struct LightBucketAllocatorRef { }
+    internal struct LightBucketIterator { }
+    internal struct LightBucketIteratorRef { }
+    internal struct LightBucketList { }
+    internal struct LightBucketStorage { }
+    internal struct LightBucketStorageRef { }
+    internal struct LightIterator { }
+    internal struct LightIteratorBase { }
+    internal struct LightIteratorStorage { }
+    internal struct LightNodeAllocator { }
+    internal struct LightNodePtr { }
+    internal struct LightStorage { }
+    internal struct LightStorageBase { }
+    internal struct LightVectorAllocator { }
+    internal struct NilTag { }
+    internal struct NodeAllocator2 { }
+    internal struct NodeAllocatorRef { }
+    internal struct NodeBucketAllocator { }
+    internal struct NodeBucketListRef { }
+    internal struct NodeBucketStorage { }
+    internal struct NodeIterator2 { }
+    internal struct NodeIteratorRef { }
+    internal struct NodeIteratorStorage { }
+    internal struct NodeLink { }
+    internal struct NodeSource { }
+    internal struct NodeStorage { }
+    internal struct TreeAllocator { }
+    internal struct TreeAllocatorBase { }
+    internal struct TreeComparer { }
+    internal struct TreeIterator { }
+    internal struct TreeIteratorCopy { }
+    internal struct TreeNode { }
+    internal struct TreeNodeHead { }
+    internal struct TreeNodeList { }
+    internal struct TreeNodePtr { }
+    internal struct TreeNodeStorage { }
+    internal struct TreeStorage { }
+    internal struct TriangleAllocator { }
+    internal struct Vec4fBucketAllocator { }
+    internal struct Vec4fBucketList { }
+    internal struct Vec4fBucketStorage { }
+    internal struct Vec4fIterator { }
+    internal struct Vec4fMarker { }
+    internal struct Vec4fNodeList { }
+    internal struct Vec4fPointerHolder { }
+    internal struct Vec4fStorage { }
+    internal struct VectorAllocator { }
+    internal struct WindowAllocatorBp { }
+    internal struct _Any_tag { }
+    internal struct _Container_base0 { }
+    internal struct _Exact_args_t { }
+    internal struct _General_ptr_iterator_tag { }
+    internal struct _One_then_variadic_args_t { }
+    internal struct _Really_trivial_ptr_iterator_tag { }
+    internal struct _Trivially_copyable_ptr_iterator_tag { }
+    internal struct bi { }
+    internal struct bm { }
+    internal struct bn { }
+    internal struct bo { }
+    internal struct bq { }
+    internal struct bu { }
+    internal struct bv { }
+    internal struct dw { }
+    internal struct ew { }
+    internal struct fv { }
+    internal struct fz { }
+    internal struct gb { }
+    internal struct hm { }
+    internal struct hn { }
+    internal struct ho { }
+    internal struct hp { }
+    internal struct hr { }
+    internal struct ia { }
+    internal struct ios_base { }
+    internal struct jh { }
+    internal struct jl { }
+    internal struct ku { }
+    internal struct kv { }
+    internal struct kx { }
+    internal struct kz { }
+    internal struct lq { }
+    internal struct lu { }
+    internal struct lw { }
+    internal struct mj { }
+    internal struct mk { }
+    internal struct ml { }
+    internal struct mu { }
+    internal struct ni { }
+    internal struct nn { }
+    internal struct piecewise_construct_t { }
+    internal struct vg { }
+    internal struct vh { }
+    internal struct vj { }
+    internal struct wi { }
+    internal struct wj { }
+    internal struct wk { }
+    internal struct wl { }
+    internal struct xj { }
+    internal struct xm { }
+    internal struct xn { }
+    internal struct xq { }
+    internal struct xr { }
+    internal struct xu { }
 }
 
 namespace SELLARIOCuda
 {
-    public enum CalcType { }
-    public enum ImageType { }
-    public struct Room { }
-    public struct Window { }
-    public struct SunDot { }
-    public struct Triangle { }
+    internal enum CalcType { }
+    internal enum ImageType { }
+    internal struct Room { }
+    internal struct Window { }
+    internal struct SunDot { }
+    internal struct Triangle { }
 }
 
 namespace e
 {
-    public struct Progress { }
+    internal struct Progress { }
 }
 
 namespace msclr.interop.details
 {
-    public struct CharBuffer { }
+    internal struct CharBuffer { }
 }

@@ -2,7 +2,7 @@
  * Stand-in for the native half of MBSGPUNativeWrapper (the CUDA library the C++/CLI wrapper
  * is built over; not in the project). It holds only the entry points the managed CLI classes
  * reach when they are created: memory (operator new/delete), the native model and the
- * calculation applications. There is no CUDA device here: each application is built without
+ * calculation applications and the render view. There is no CUDA device here: each is built without
  * one and says so on standard error; the calculations themselves are not available.
  */
 #include <stdio.h>
@@ -34,4 +34,36 @@ void *RunAseCalculation(void *app, int width, int height, int calcType, int tdrD
 void *RunDaylightCalculation(void *app, int width, int height, int calcType, int tdrDelay)
 {
     return NoDevice(app, "Daylight application", width, height, calcType);
+}
+
+void *RunAmenityCalculation(void *app, int width, int height, int tdrDelay, int typeToIgnore)
+{
+    fprintf(stderr, "Amenity application (%dx%d): no CUDA device.\n", width, height);
+    return app;
+}
+
+void *RunRolCalculation(void *app, int width, int height, int calcType, int tdrDelay)
+{
+    return NoDevice(app, "ROL application", width, height, calcType);
+}
+
+void *RunSdaCalculation(void *app, int width, int height, int calcType, int tdrDelay)
+{
+    return NoDevice(app, "SDA application", width, height, calcType);
+}
+
+void *RunDibreeamCalculation(void *app, int width, int height, int calcType, int tdrDelay)
+{
+    return NoDevice(app, "DIBREEAM application", width, height, calcType);
+}
+
+void *RunSgaCalculation(void *app, int width, int height, int calcType, int tdrDelay)
+{
+    return NoDevice(app, "SGA application", width, height, calcType);
+}
+
+void *CreateRenderView(void *app, int width, int height)
+{
+    fprintf(stderr, "Render view (%dx%d): no CUDA device.\n", width, height);
+    return app;
 }

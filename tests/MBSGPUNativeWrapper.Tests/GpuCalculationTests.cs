@@ -26,12 +26,21 @@ namespace MBSGPUNativeWrapper.Tests
         static CalculationBll Gpu(CalculationType type, Regulations reg) => CalculationFactory.CreateCalculation(RenderingMethod.GPU, type, reg, 64, 64);
 
         [Theory]
-        [InlineData(CalculationType.APSH, "CLI.APSHCalculation")]
-        [InlineData(CalculationType.DaylightFactor, "CLI.DFCalculation")]
-        [InlineData(CalculationType.ASE, "CLI.ASECalculation")]
-        public void GpuMode_CreatesTheWrapperCalculation(CalculationType type, string name)
+        [InlineData(CalculationType.AMENITY, Regulations.LEED, "CLI.AmenityCalculation")]
+        [InlineData(CalculationType.Daylight, Regulations.LEED, "CLI.ROLCalculation")]
+        [InlineData(CalculationType.SUNATPOINT, Regulations.LEED, "CLI.VSCCalculation")]
+        [InlineData(CalculationType.DEWPOINT, Regulations.LEED, "CLI.ADFCalculation")]
+        [InlineData(CalculationType.APSH, Regulations.LEED, "CLI.APSHCalculation")]
+        [InlineData(CalculationType.SE, Regulations.EN17037, "CLI.APSHCalculation")]
+        [InlineData(CalculationType.DaylightFactor, Regulations.LEED, "CLI.DFCalculation")]
+        [InlineData(CalculationType.SDA, Regulations.LEED, "CLI.SDACalculation")]
+        [InlineData(CalculationType.DI, Regulations.BREEAM, "CLI.DIBREEAMCalculation")]
+        [InlineData(CalculationType.UDI, Regulations.EFA, "CLI.UDICalculation")]
+        [InlineData(CalculationType.ASE, Regulations.LEED, "CLI.ASECalculation")]
+        [InlineData(CalculationType.SGA, Regulations.EN17037, "CLI.SGACalculation")]
+        public void GpuMode_CreatesTheWrapperCalculation(CalculationType type, Regulations reg, string name)
         {
-            var calc = Gpu(type, Regulations.LEED);
+            var calc = Gpu(type, reg);
             Assert.Equal(name, calc.GetType().FullName);
             Assert.Equal("MBSGPUNativeWrapper", calc.GetType().Assembly.GetName().Name);
             Assert.Equal(type, calc.CalcType);

@@ -62,7 +62,7 @@ namespace CLI
                 if (File.Exists(existingDiagram))
                 {
                     var source = System.Drawing.Image.FromFile(existingDiagram);
-                    var pixels = Helper.BmpToInt((Bitmap)source, PixelFormat.Format32bppArgb);
+                    var pixels = BridaNex.Helper.BmpToInt((Bitmap)source, PixelFormat.Format32bppArgb);
                     source.Dispose();
 
                     weightEx = 0;
@@ -95,7 +95,7 @@ namespace CLI
             if (helper.hasPr && File.Exists(preDiagram))
             {
                 var source = System.Drawing.Image.FromFile(preDiagram);
-                var pixels = Helper.BmpToInt((Bitmap)source, PixelFormat.Format32bppArgb);
+                var pixels = BridaNex.Helper.BmpToInt((Bitmap)source, PixelFormat.Format32bppArgb);
                 source.Dispose();
 
                 weightPr = 0;
@@ -150,7 +150,7 @@ namespace CLI
             if (File.Exists(existingDiagram))
             {
                 var source = System.Drawing.Image.FromFile(existingDiagram);
-                var pixels = Helper.BmpToInt((Bitmap) source, PixelFormat.Format32bppArgb);
+                var pixels = BridaNex.Helper.BmpToInt((Bitmap) source, PixelFormat.Format32bppArgb);
                 source.Dispose();
 
                 var sunDots = helper.SunLocation.SunlightDots;
@@ -315,8 +315,8 @@ namespace CLI
                 Init(renderGroups);
             }
 
-            this.apshHelper.roomSunlocationsEx = Helper.CloneObject(this.apshHelper.SunLocation.SunlightDots);
-            this.apshHelper.roomSunlocationsPr = Helper.CloneObject(this.apshHelper.SunLocation.SunlightDots);
+            this.apshHelper.roomSunlocationsEx = BridaNex.Helper.CloneObject(this.apshHelper.SunLocation.SunlightDots);
+            this.apshHelper.roomSunlocationsPr = BridaNex.Helper.CloneObject(this.apshHelper.SunLocation.SunlightDots);
 
             if (this.apshHelper.WithImage) return base.CalcWindows(wins, renderGroups);
             return this.CalcWindowsWithoutImage(wins, renderGroups);
@@ -373,7 +373,7 @@ namespace CLI
 
         private static double RatioOrOne(double value, double reference)
         {
-            double ratio = Helper.Ratio(value, reference, 2);
+            double ratio = BridaNex.Helper.Ratio(value, reference, 2);
             if (double.IsInfinity(ratio) || double.IsNaN(ratio))
                 ratio = 1;
             return ratio;

@@ -14,6 +14,26 @@ namespace CLI
     internal static class NativeModelHolder
     {
         internal static unsafe ModelDetails* m_nativeMD = null;
+
+        /// <summary>
+        /// Builds a native model in memory of the size the calculations allocate for it.
+        /// </summary>
+        internal static unsafe ModelDetails* Construct()
+        {
+            ModelDetails* mdMemory = (ModelDetails*)Module1.@new(512ul);
+            bool mdConstructed = false;
+            try
+            {
+                ModelDetails* md = mdMemory != null ? Module1.ConstructModelDetails(mdMemory) : null;
+                mdConstructed = true;
+                return md;
+            }
+            finally
+            {
+                if (!mdConstructed)
+                    Module1.delete(mdMemory, 512ul);
+            }
+        }
     }
 
     /// <summary>
@@ -21,9 +41,14 @@ namespace CLI
     /// the window diagrams into m_BriroliaTempFolder (one folder per group), the derived class
     /// reads them in PostProcessImages.
     /// </summary>
-    public abstract class CalculationBase : CalculationBll, IDisposable
+    internal abstract class CalculationBase : CalculationBll, IDisposable
     {
         internal const string NativeCalculationMissing = "The GPU calculation runs in the native CUDA library, which is not part of this build.";
+        /// <summary>
+        /// Memory allocated for a native application whose size the decompiled files don't give
+        /// (they give 768 bytes for VSC, 1136 for DF, 1592 for ASE).
+        /// </summary>
+        internal const ulong NativeApplicationSize = 2048ul;
 
         protected unsafe VSCApplication* m_nativeInstance;
         protected int tdr_delay = 2;
@@ -36,6 +61,7 @@ namespace CLI
         public CalculationBase(int width, int height) : base(width, height)
         {
             tdr_delay = GetTdrDelay();
+            typeToIgnore = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.EntityTypeToIgnore;
         }
 
         protected virtual void Init(List<GROUPS> renderGroups)

@@ -7,7 +7,7 @@ using static BridaNex.Helper;
 
 namespace CLI
 {
-    public partial class DfNativeCalculationBase : DrasaVan.BusinessLayer.Calculation.CalculationBll, IDisposable
+    internal partial class DfNativeCalculationBase : DrasaVan.BusinessLayer.Calculation.CalculationBll, IDisposable
     {
         protected unsafe DFApplication* m_nativeInstance;
         protected static unsafe ModelDetails* m_nativeMD = null;

@@ -9,7 +9,7 @@ using static BridaNex.Helper;
 
 namespace CLI
 {
-    public partial class NativeCalculationBase : DrasaVan.BusinessLayer.Calculation.CalculationBll, IDisposable
+    internal partial class NativeCalculationBase : DrasaVan.BusinessLayer.Calculation.CalculationBll, IDisposable
     {
         protected unsafe ASEApplication* m_nativeInstance;
         protected static unsafe ModelDetails* m_nativeMD = null;

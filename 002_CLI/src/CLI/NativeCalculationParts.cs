@@ -6,7 +6,7 @@ using static BridaNex.Helper;
 namespace CLI
 {
     // The halves of the partial native calculation bases that the decompiled files lack.
-    public partial class NativeCalculationBase
+    internal partial class NativeCalculationBase
     {
         protected unsafe void DisposeInner()
         {
@@ -18,7 +18,7 @@ namespace CLI
         }
     }
 
-    public partial class DfNativeCalculationBase
+    internal partial class DfNativeCalculationBase
     {
         protected unsafe void DisposeInner()
         {
