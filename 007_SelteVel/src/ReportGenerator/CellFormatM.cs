@@ -105,7 +105,7 @@ namespace SelteVel.ReportGenerator
             WrapText = copyformat.WrapText;
             NumberFormatId = copyformat.NumberFormatId;
         }
-        public void SetFonts(string name, double size, bool bold, bool italic, string hexcolor)
+        public void SetFonts(string name, double size, bool bold, bool italic = false, string hexcolor = "FF000000")
         {
             TextColor = hexcolor;
             Bold = bold;

@@ -56,7 +56,7 @@ namespace SelteVel.ReportGenerator
         /// Resets all state, so OpenReport must run before any other member; the template path is
         /// not read for this format.
         /// </summary>
-        public void OpenReport(string TemplatePath, string ReportPath)
+        public void OpenReport(string TemplatePath = null, string ReportPath = null)
         {
             header = string.Empty;
             body = string.Empty;

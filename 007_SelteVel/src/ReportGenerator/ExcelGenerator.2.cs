@@ -1,5 +1,4 @@
 using BridaNex;
-using SelteVel.ReportData;
 using System.Collections.Generic;
 using System.Data;
 using System.Drawing;

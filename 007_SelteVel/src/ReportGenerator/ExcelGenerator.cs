@@ -52,7 +52,7 @@ namespace SelteVel.ReportGenerator
 
         public abstract void DrawBorderLine(string sCell, string eCell, BorderStyles borderWeight, string borderColor = "FF000000");
 
-        public abstract void DrawBorderLine(string sCell, string eCell, BorderStyles borderWeight, bool left, bool bottom, bool right, bool top);
+        public abstract void DrawBorderLine(string sCell, string eCell, BorderStyles borderWeight, bool left, bool bottom, bool right = false, bool top = false);
 
         public abstract object GetCellsValue(string stCell, string endCell);
 
@@ -183,11 +183,11 @@ namespace SelteVel.ReportGenerator
         {
         }
 
-        public virtual void DeleteUnusedSheets(int[] indexesOfUsedSheets)
+        public virtual void DeleteUnusedSheets(params int[] indexesOfUsedSheets)
         {
         }
 
-        public virtual void ReOrderSheets(int[] indexesOfSheets)
+        public virtual void ReOrderSheets(params int[] indexesOfSheets)
         {
         }
 
@@ -224,11 +224,11 @@ namespace SelteVel.ReportGenerator
         {
         }
 
-        public virtual void HideColumnsByName(HashSet<int> columnNamesToHide, bool clearCellContents, int startRow = 0)
+        public virtual void HideColumnsByName(HashSet<int> columnNamesToHide, bool clearCellContents = false, int startRow = 0)
         {
         }
 
-        public virtual void HideColumnsByIndex(HashSet<int> columnsToHide, bool clearCellContents, int startRow = 0)
+        public virtual void HideColumnsByIndex(HashSet<int> columnsToHide, bool clearCellContents = false, int startRow = 0)
         {
         }
 
@@ -236,7 +236,7 @@ namespace SelteVel.ReportGenerator
         /// The base returns 0, which is not a created format; it should not be passed on to
         /// SetConditionalFormatting as a real ID.
         /// </summary>
-        public virtual uint CreateDifferentialFormats(string fontHexColor, string hexForeColor, bool bold, bool italic, uint noFormatID, string formatCode)
+        public virtual uint CreateDifferentialFormats(string fontHexColor = "", string hexForeColor = "", bool bold = false, bool italic = false, uint noFormatID = 0, string formatCode = "General")
         {
             return 0;
         }

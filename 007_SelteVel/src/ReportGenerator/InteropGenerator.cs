@@ -131,7 +131,7 @@ namespace SelteVel.ReportGenerator
             catch (Exception err)
             {
                 hasError = true;
-                Helper.Logger.Log(err, "Error Occurred when exporting the excel sheet as PDF", LogCategory.Core);
+                Helper.Logger.Log(err, "Error Occurred when exporting the excel sheet as PDF", LogCategory.Error);
             }
             finally
             {
@@ -276,6 +276,11 @@ namespace SelteVel.ReportGenerator
         {
             objApp.Quit();
             ReleaseComObjects();
+        }
+
+        public override void GetSheet(int index)
+        {
+            objSheet = (_Worksheet)objSheets[index];
         }
 
         public override string GetCurrentSheetName()

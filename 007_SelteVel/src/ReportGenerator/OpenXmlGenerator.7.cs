@@ -1,12 +1,10 @@
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
-using SelteVel.ReportData;
 using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Path = BridaNex.Path;
 
 namespace SelteVel.ReportGenerator
 {

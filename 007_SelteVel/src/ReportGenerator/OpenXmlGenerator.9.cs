@@ -3,7 +3,6 @@ using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using BridaNex;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Report;
 using System;
 using A = DocumentFormat.OpenXml.Drawing;
 using Xdr = DocumentFormat.OpenXml.Drawing.Spreadsheet;

@@ -28,12 +28,18 @@ namespace SelteVel.ReportGenerator
             }
             else if (provider.Equals("OpenXmlGenerator"))
             {
-                if (Helper.PlatFormID == PlatformID.MacOSX)
+                // The isolated domain uses Windows .NET evidence; other platforms (macOS, Mono)
+                // create the generator in this domain.
+                if (Helper.PlatFormID != PlatformID.Win32NT)
                 {
-                    _reportGenerator = Activator.CreateInstance(Type.GetType("SelteVel.reportGenerator.OpenXmlGenerator"));
+                    _reportGenerator = Activator.CreateInstance(Type.GetType("SelteVel.ReportGenerator.OpenXmlGenerator"));
                 }
                 else
                 {
+                    CreateInIsolatedDomain();
+                    // A separate method, so a runtime without the evidence API never compiles it.
+                    void CreateInIsolatedDomain()
+                    {
                     // Only one isolated domain is kept. Creating a new generator unloads the
                     // previous domain, so proxies that earlier callers hold into it stop working.
                     if (ad != null)
@@ -75,6 +81,7 @@ namespace SelteVel.ReportGenerator
                     finally
                     {
                         AppDomain.CurrentDomain.AssemblyResolve -= CurrentDomain_AssemblyResolve;
+                    }
                     }
                 }
             }

@@ -21,25 +21,25 @@ namespace SelteVel.Reports
            
             // When VSC and VSCAPSH are both selected, one VSC entry produces the combined sheet
             // and the VSCAPSH entities are dropped, so the same output is not built twice.
-            if (calcTypes[VSC] || calcTypes[VSCAPSH])
+            if (calcTypes[(int)VSC] || calcTypes[(int)VSC_APSH])
             {
-                if (!calcTypes[VSC])
+                if (!calcTypes[(int)VSC])
                 {
-                    reportDelegatesDict.Add(VSCAPSH, CreateVSCAPSH);
+                    reportDelegatesDict.Add(VSC_APSH, CreateVSCAPSH);
                 }
                 else
                 {
                     reportDelegatesDict.Add(VSC, CreateVSCAPSH);
-                    entitiesByCalcType.Remove(VSCAPSH);
+                    entitiesByCalcType.Remove(VSC_APSH);
                 }
             }
 
-            if (calcTypes[DD])
+            if (calcTypes[(int)DD])
             {
                 reportDelegatesDict.Add(DD, CreateDD);
             }
 
-            if (calcTypes[ADF])
+            if (calcTypes[(int)ADF])
             {
                 reportDelegatesDict.Add(ADF, CreateADF);
             }
@@ -48,30 +48,30 @@ namespace SelteVel.Reports
             // regulations, even when those calculation types are selected.
             if (Regulation == Helper.Regulations.AU_NCC || Regulation == Helper.Regulations.NZ_NCC)
             {
-                if (calcTypes[CalculationType.DF_EN17037])
+                if (calcTypes[(int)CalculationType.DF_EN17037])
                 {
                     reportDelegatesDict.Add(CalculationType.DF_EN17037, CreateDF);
                 }
 
-                if (calcTypes[CalculationType.SDA_EN17037])
+                if (calcTypes[(int)CalculationType.SDAEN17037])
                 {
-                    reportDelegatesDict.Add(CalculationType.SDA_EN17037, CreateSDA);
+                    reportDelegatesDict.Add(CalculationType.SDAEN17037, CreateSDA);
                 }
             }
 
-            if (calcTypes[SE])
+            if (calcTypes[(int)SE])
             {
                 reportDelegatesDict.Add(SE, CreateSE);
             }
 
-            if (calcTypes[ROL])
+            if (calcTypes[(int)ROL])
             {
                 reportDelegatesDict.Add(ROL, CreateROL);
             }
 
-            if (calcTypes[Amenity])
+            if (calcTypes[(int)AMENITY])
             {
-                reportDelegatesDict.Add(Amenity, CreateAmenity);
+                reportDelegatesDict.Add(AMENITY, CreateAmenity);
             }
         }
 

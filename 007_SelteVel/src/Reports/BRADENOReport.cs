@@ -1,21 +1,18 @@
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Spreadsheet;
 using BridaNex;
-using BridaNex.Logging;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.GenerativeFacadeModel.Algorithm;
 using DrasaVan.Notification;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using SelteVel.AppBase;
-using BridaNex.AppBase;
 
 namespace SelteVel.Reports
 {
@@ -243,7 +240,7 @@ namespace SelteVel.Reports
             // The ACM criterion gives the two thresholds used in the YES/NO formula in column H:
             // PassTarget multiplies the amenity area and RatioTarget multiplies the existing lit
             // area.
-            var results = CalculationResults.GetInstance(CalculationType.ACM, Regulations.BRADENO_575);
+            var results = CalculationResults.GetInstance(CalculationType.AMENITY, Regulations.BRADENO_575);
             for (var r = 0; r < amnts.Count; r++)
             {
                 // A change of building name starts a three-row header block: one top row and the
@@ -257,7 +254,7 @@ namespace SelteVel.Reports
                         Borders = new[] { true, true, false, false },
                         Font = "Calibri",
                         FontSize = 12,
-                        IsBold = true,
+                        Bold = true,
                         HorizontalAlign = HorizontalStyles.Center
                     };
                     // Only header rows set Merged on cell 0. The merge loop below uses this flag
@@ -341,9 +338,9 @@ namespace SelteVel.Reports
                 // holds the rounded number and not the full double.
                 cellsM[3].Content = Convert.ToDouble(string.Format("{0:F2}", amnts[r].Face.Area));
                 cellsM[3].Format.NumberFormatId = 2;
-                cellsM[4].Content = Convert.ToDouble(string.Format("{0:F2}", amnts[r].LitAreas[CalculationType.ACM].Result[0]));
+                cellsM[4].Content = Convert.ToDouble(string.Format("{0:F2}", amnts[r].LitAreas[CalculationType.AMENITY].Result[0]));
                 cellsM[4].Format.NumberFormatId = 2;
-                cellsM[5].Content = Convert.ToDouble(string.Format("{0:F2}", amnts[r].LitAreas[CalculationType.ACM].Result[1]));
+                cellsM[5].Content = Convert.ToDouble(string.Format("{0:F2}", amnts[r].LitAreas[CalculationType.AMENITY].Result[1]));
                 cellsM[5].Format.NumberFormatId = 2;
                 // Ratio of proposed to existing lit area. Existing zero gives 0, not a divide
                 // error. Example: E=40, F=30 gives 0.75.
@@ -395,9 +392,9 @@ namespace SelteVel.Reports
                 //to complete the right border
                 rowsM[rowsM.Count - 1].Cells[2].Format = new CellFormatM() { Borders = new[] { true, false, false, true } ,HorizontalAlign = HorizontalStyles.Center };
                 rowsM[rowsM.Count - 1].Cells[3].Format = new CellFormatM() { Borders = new[] { false, false, false, true } ,HorizontalAlign = HorizontalStyles.Center };
-                rowsM[rowsM.Count - 1].Cells[4].Format = new CellFormatM() { Borders = new[] { true, false, false, true },Font="Calibri",FontSize=11,IsBold=false,IsItalic=false,FontColor="FF00B050",HorizontalAlign = HorizontalStyles.Center};
+                rowsM[rowsM.Count - 1].Cells[4].Format = new CellFormatM() { Borders = new[] { true, false, false, true },Font="Calibri",FontSize=11,Bold=false,Italic=false,TextColor="FF00B050",HorizontalAlign = HorizontalStyles.Center};
                 rowsM[rowsM.Count - 1].Cells[4].Format.NumberFormatId = 9;
-                rowsM[rowsM.Count - 1].Cells[5].Format = new CellFormatM() { Borders = new[] { false, false, true, true }, Font = "Calibri", FontSize = 11, IsBold = false, IsItalic = false, FontColor = "FFFF0000",HorizontalAlign = HorizontalStyles.Center };
+                rowsM[rowsM.Count - 1].Cells[5].Format = new CellFormatM() { Borders = new[] { false, false, true, true }, Font = "Calibri", FontSize = 11, Bold = false, Italic = false, TextColor = "FFFF0000",HorizontalAlign = HorizontalStyles.Center };
                 rowsM[rowsM.Count - 1].Cells[5].Format.NumberFormatId = 9;
 
 
@@ -476,7 +473,7 @@ namespace SelteVel.Reports
             var cellsM = rowM.Cells;
             var buildingTag = string.Empty;
             var eADFMethod = Settings.Instance.ConfigSection.Calculation.ADFCalcMethod;
-            var results = CalculationResults.GetInstance(CalculationType.EADF, Regulations.BRADENO_575);
+            var results = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BRADENO_575);
             for (var i = 0; i < rooms.Count; i++)
             {
                 var room = rooms[i];
@@ -1310,7 +1307,7 @@ namespace SelteVel.Reports
                 TagNorthFacingWindowsinRooms(wins);
 
             var results = CalculationResults.GetInstance(CalculationType.APSH, Regulations.BRADENO_575);
-            var resultsWinter = CalculationResults.GetInstance(CalculationType.APSHWinter, Regulations.BRADENO_575);
+            var resultsWinter = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.BRADENO_575);
             for (var i = 0; i < wins.Count; i++)
             {
                 var win = wins[i];

@@ -1,6 +1,6 @@
 #region library
 
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
@@ -18,7 +18,7 @@ namespace SelteVel.Reports
     /// Writes the summary parts of the daylight and sunlight report: per-building counts against
     /// the guidance thresholds, and a paged summary sheet of per-window and per-room figures.
     /// </summary>
-    internal class BelrilinReport : ExcelBase
+    internal partial class BelrilinReport : ExcelBase
     {
         /// <summary>
         /// Returns one BuildingRow per run of consecutive windows with the same BuildingName. The
@@ -44,8 +44,8 @@ namespace SelteVel.Reports
             // Results are fetched once and reused for every building. A RoundingPrecision of -1 is
             // set on each before any count is taken.
             CalculationResults rslt = CalculationResults.GetInstance(CalculationType.BRENZ, Regulations.TALDETECGulianceReportGenerator, "meter");
-            CalculationResults rsltBP1 = CalculationResults.GetInstance(CalculationType.Part1APSH, Regulations.TALDETECGulianceReportGenerator, "meter");
-            CalculationResults rsltBP2 = CalculationResults.GetInstance(CalculationType.Part2APSH, Regulations.TALDETECGulianceReportGenerator, "meter");
+            CalculationResults rsltBP1 = CalculationResults.GetInstance(CalculationType.APSH, Regulations.TALDETECGulianceReportGenerator, "meter");
+            CalculationResults rsltBP2 = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.TALDETECGulianceReportGenerator, "meter");
             CalculationResults rsltBP3 = CalculationResults.GetInstance(CalculationType.RWSR, Regulations.TALDETECGulianceReportGenerator, "meter");
             rslt.RoundingPrecision = -1;
             rsltBP1.RoundingPrecision = -1;

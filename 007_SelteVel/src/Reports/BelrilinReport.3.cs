@@ -1,5 +1,4 @@
-using BridaNex.Helper;
-using SelteVel.Template;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
@@ -10,7 +9,7 @@ using System.Linq;
 
 namespace SelteVel.Reports
 {
-    internal class BelrilinReport : ExcelBase
+    internal partial class BelrilinReport : ExcelBase
     {
         #region Methods
 

@@ -1,10 +1,8 @@
 using DocumentFormat.OpenXml.Spreadsheet;
 using DocumentFormat.OpenXml.VariantTypes;
 using SelteVel.ReportGenerator;
-using DrasaVan.BusinessLayer.Assessment.Limit;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.DAO;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -252,7 +250,7 @@ namespace SelteVel.Reports
                             // columns.
                             excelGenerator.DrawBorderLine("A" + rowStart, "H" + rowStart,
                             BorderStyles.Medium,
-                            isSideLeft: false, isSideTop: false, isSideRight: false, isSideBottom: true);
+                            left: false, top: false, right: false, bottom: true);
 
                             // draw thick border from begginning of top, til the end of data
                             excelGenerator.DrawBorderLine("A" + (rowStart - 1), "H" + (pageSize + rowStart - 1),
@@ -320,7 +318,7 @@ namespace SelteVel.Reports
 
                             excelGenerator.DrawBorderLine("J" + rowStart, "Q" + rowStart,
                             BorderStyles.Medium,
-                            isSideLeft: false, isSideTop: false, isSideRight: false, isSideBottom: true);
+                            left: false, top: false, right: false, bottom: true);
 
                             // draw thick border from begginning of top, til the end of data
                             excelGenerator.DrawBorderLine("J" + (rowStart - 1), "Q" + (pageSize + rowStart - 1),
@@ -396,13 +394,13 @@ namespace SelteVel.Reports
                     {
                         excelGenerator.DrawBorderLine("A" + (rowStart + windowCounter), "H" + (rowStart + windowCounter),
                         BorderStyles.Hairline,
-                        isSideLeft: false, isSideTop: true, isSideRight: false, isSideBottom: false);
+                        left: false, top: true, right: false, bottom: false);
                     }
                     else
                     {
                         excelGenerator.DrawBorderLine("J" + (rowStart + windowCounter), "Q" + (rowStart + windowCounter),
                         BorderStyles.Hairline,
-                        isSideLeft: false, isSideTop: true, isSideRight: false, isSideBottom: false);
+                        left: false, top: true, right: false, bottom: false);
                     }
                 }
 
@@ -507,12 +505,12 @@ namespace SelteVel.Reports
 
                 excelGenerator.DrawBorderLine("A" + rowStart, "H" + rowStart,
                 BorderStyles.Medium,
-                isSideLeft: false, isSideTop: false, isSideRight: false, isSideBottom: true);
+                left: false, top: false, right: false, bottom: true);
 
                 // Hairline at rowStart + lastI - 1, on the last filled row.
                 excelGenerator.DrawBorderLine("B" + (rowEnd - (pageSize - lastI) - 1), "H" + (rowEnd - (pageSize - lastI) - 1),
                 BorderStyles.Hairline,
-                isSideLeft: false, isSideTop: true, isSideRight: false, isSideBottom: false);
+                left: false, top: true, right: false, bottom: false);
 
                 // draw thick border from begginning of top, til the end of data
                 excelGenerator.DrawBorderLine("A" + (rowStart - 1), "H" + (pageSize + rowStart - 1),
@@ -572,12 +570,12 @@ namespace SelteVel.Reports
 
                 excelGenerator.DrawBorderLine("J" + rowStart, "Q" + rowStart,
                 BorderStyles.Medium,
-                isSideLeft: false, isSideTop: false, isSideRight: false, isSideBottom: true);
+                left: false, top: false, right: false, bottom: true);
 
                 // Right-block counterpart of the closing hairline. It starts at K, not J.
                 excelGenerator.DrawBorderLine("K" + (rowEnd - (pageSize - lastI) - 1), "Q" + (rowEnd - (pageSize - lastI) - 1),
                 BorderStyles.Hairline,
-                isSideLeft: false, isSideTop: true, isSideRight: false, isSideBottom: false);
+                left: false, top: true, right: false, bottom: false);
 
                 // draw thick border from begginning of top, til the end of data
                 excelGenerator.DrawBorderLine("J" + (rowStart - 1), "Q" + (pageSize + rowStart - 1),
@@ -599,7 +597,7 @@ namespace SelteVel.Reports
 
             excelGenerator.DrawBorderLine("J" + rowStart, "Q" + rowStart,
                 BorderStyles.Medium,
-                isSideLeft: false, isSideTop: false, isSideRight: false, isSideBottom: true);
+                left: false, top: false, right: false, bottom: true);
 
             // The row offset is letterCounterSetTo, which is 0 when the last page is a left page.
             excelGenerator.SetRowHeight(
@@ -835,7 +833,7 @@ namespace SelteVel.Reports
 
                             excelGenerator.DrawBorderLine("A" + rowStart, "H" + rowStart,
                             BorderStyles.Medium,
-                            isSideLeft: false, isSideTop: false, isSideRight: false, isSideBottom: true);
+                            left: false, top: false, right: false, bottom: true);
 
                             // draw thick border from begginning of top, til the end of data
                             excelGenerator.DrawBorderLine("A" + (rowStart - 1), "H" + (pageSize + rowStart - 1),
@@ -903,7 +901,7 @@ namespace SelteVel.Reports
 
                             excelGenerator.DrawBorderLine("J" + rowStart, "Q" + rowStart,
                             BorderStyles.Medium,
-                            isSideLeft: false, isSideTop: false, isSideRight: false, isSideBottom: true);
+                            left: false, top: false, right: false, bottom: true);
 
                             // draw thick border from begginning of top, til the end of data
                             excelGenerator.DrawBorderLine("J" + (rowStart - 1), "Q" + (pageSize + rowStart - 1),
@@ -965,13 +963,13 @@ namespace SelteVel.Reports
                     {
                         excelGenerator.DrawBorderLine("A" + (rowStart + windowCounter), "H" + (rowStart + windowCounter),
                         BorderStyles.Hairline,
-                        isSideLeft: false, isSideTop: true, isSideRight: false, isSideBottom: false);
+                        left: false, top: true, right: false, bottom: false);
                     }
                     else
                     {
                         excelGenerator.DrawBorderLine("J" + (rowStart + windowCounter), "Q" + (rowStart + windowCounter),
                         BorderStyles.Hairline,
-                        isSideLeft: false, isSideTop: true, isSideRight: false, isSideBottom: false);
+                        left: false, top: true, right: false, bottom: false);
                     }
                 }
 
@@ -1071,12 +1069,12 @@ namespace SelteVel.Reports
 
                 excelGenerator.DrawBorderLine("A" + rowStart, "H" + rowStart,
                 BorderStyles.Medium,
-                isSideLeft: false, isSideTop: false, isSideRight: false, isSideBottom: true);
+                left: false, top: false, right: false, bottom: true);
 
                 // Closes the final left page with a hairline on its last data row.
                 excelGenerator.DrawBorderLine("B" + (rowEnd - (pageSize - lastI) - 1), "H" + (rowEnd - (pageSize - lastI) - 1),
                 BorderStyles.Hairline,
-                isSideLeft: false, isSideTop: true, isSideRight: false, isSideBottom: false);
+                left: false, top: true, right: false, bottom: false);
 
                 // draw thick border from begginning of top, til the end of data
                 excelGenerator.DrawBorderLine("A" + (rowStart - 1), "H" + (pageSize + rowStart - 1),
@@ -1136,11 +1134,11 @@ namespace SelteVel.Reports
 
                 excelGenerator.DrawBorderLine("J" + rowStart, "Q" + rowStart,
                 BorderStyles.Medium,
-                isSideLeft: false, isSideTop: false, isSideRight: false, isSideBottom: true);
+                left: false, top: false, right: false, bottom: true);
 
                 excelGenerator.DrawBorderLine("K" + (rowEnd - (pageSize - lastI) - 1), "Q" + (rowEnd - (pageSize - lastI) - 1),
                 BorderStyles.Hairline,
-                isSideLeft: false, isSideTop: true, isSideRight: false, isSideBottom: false);
+                left: false, top: true, right: false, bottom: false);
 
                 // draw thick border from begginning of top, til the end of data
                 excelGenerator.DrawBorderLine("J" + (rowStart - 1), "Q" + (pageSize + rowStart - 1),
@@ -1162,7 +1160,7 @@ namespace SelteVel.Reports
 
             excelGenerator.DrawBorderLine("J" + rowStart, "Q" + rowStart,
                 BorderStyles.Medium,
-                isSideLeft: false, isSideTop: false, isSideRight: false, isSideBottom: true);
+                left: false, top: false, right: false, bottom: true);
             // Unlike the proposed sheet, this always sizes the right-block header row. It matches
             // the header copied to offset 9 above.
             excelGenerator.SetRowHeight(

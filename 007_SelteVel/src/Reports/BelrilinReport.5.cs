@@ -1,4 +1,4 @@
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;

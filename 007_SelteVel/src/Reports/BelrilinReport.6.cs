@@ -8,7 +8,7 @@ using System.Collections.Generic;
 namespace SelteVel.Reports
 {
     // ReSharper disable once UnusedType.Global
-    internal class BelrilinReport : ExcelBase
+    internal partial class BelrilinReport : ExcelBase
     {
         private void CreateVSC(List<Window> wins)
         {
@@ -143,7 +143,7 @@ namespace SelteVel.Reports
                             $"A{currentTableStartsRow - 1}",
                             $"I{RECORDS_PER_TABLE + currentTableStartsRow - 1}",
                             ReportGenerator.BorderStyles.Thick,
-                            line_color: "FF000000");
+                            borderColor: "FF000000");
                     }
                     else
                     {
@@ -201,7 +201,7 @@ namespace SelteVel.Reports
                             $"K{currentTableStartsRow - 1}",
                             $"S{RECORDS_PER_TABLE + currentTableStartsRow - 1}",
                             ReportGenerator.BorderStyles.Thick,
-                            line_color: "FF000000");
+                            borderColor: "FF000000");
                     }
                     tableCounter++;
                     // The pad count goes up once per completed pair, meaning after every second
@@ -391,7 +391,7 @@ namespace SelteVel.Reports
                     $"A{currentTableStartsRow - 1}",
                     $"I{RECORDS_PER_TABLE + currentTableStartsRow - 1}",
                     ReportGenerator.BorderStyles.Thick,
-                    line_color: "FF000000");
+                    borderColor: "FF000000");
             }
             else
             {
@@ -447,13 +447,13 @@ namespace SelteVel.Reports
                     $"K{currentTableStartsRow - 1}",
                     $"S{RECORDS_PER_TABLE + currentTableStartsRow - 1}",
                     ReportGenerator.BorderStyles.Thick,
-                    line_color: "FF000000");
+                    borderColor: "FF000000");
             }
 
             //Re-align missing header because of uneven last numbers
             excelGenerator.CopyRangeFromTo("A1", "I1", $"{GetLetterFor(COLUMN_RIGHT_WIDTH + 1)}{currentTableStartsRow - 1}");
             //Cover the gaps by applying right border correctly
-            excelGenerator.DrawBorderLine($"K{currentTableStartsRow - 1}", $"S{RECORDS_PER_TABLE + currentTableStartsRow - 1}", ReportGenerator.BorderStyles.Thick, line_color: "FF000000");
+            excelGenerator.DrawBorderLine($"K{currentTableStartsRow - 1}", $"S{RECORDS_PER_TABLE + currentTableStartsRow - 1}", ReportGenerator.BorderStyles.Thick, borderColor: "FF000000");
             excelGenerator.DrawBorderLine(
                     $"K{currentTableStartsRow}",
                     $"S{currentTableStartsRow}",

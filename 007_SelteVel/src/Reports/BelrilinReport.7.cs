@@ -4,12 +4,10 @@ using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.XmlHelper;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Table;
 using System.Linq;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 
@@ -20,7 +18,7 @@ namespace SelteVel.Reports
     /// columns A–M, odd blocks use O–AA. Each pair sits below the previous pair, with a page break
     /// between pairs.
     /// </summary>
-    class BelrilinReport : ExcelBase
+    partial class BelrilinReport : ExcelBase
     {
         private void CreateAPSH(List<Window> wins)
         {
@@ -559,7 +557,7 @@ namespace SelteVel.Reports
             TableBll tableBll = new TableBll();
             switch (calcType)
             {
-                case CalculationType.Lighting:
+                case CalculationType.LIGHTING:
                     tableValue = CreateROLDataTable(rooms);
                     tableBll.InsertTable(tableValue);
                     break;
@@ -623,8 +621,8 @@ namespace SelteVel.Reports
                 // remaining rooms are still processed.
                 try
                 {
-                    RemoveHatch(entBll, roomBll, r, CalculationType.Lighting, GROUPS.WorkingPlane, angle_1);
-                    RemoveHatch(entBll, roomBll, r, CalculationType.Lighting, GROUPS.NoSkyLine, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.LIGHTING, GROUPS.WorkingPlane, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.LIGHTING, GROUPS.NoSkyLine, angle_1);
                     RemoveHatch(entBll, roomBll, r, CalculationType.DiscomfortGlare, GROUPS.WorkingPlane, angle_1);
                     RemoveHatch(entBll, roomBll, r, CalculationType.DiscomfortGlare, GROUPS.NoSkyLine, angle_1);
                 }
@@ -683,7 +681,7 @@ namespace SelteVel.Reports
             // Nothing is hatched when no entities were found.
             if (lst.Count > 0)
             {
-                entBll.HatchEntity(lst.ToArray(), "", "LINE", 256, 0.1, angle + angle1);
+                entBll.HatchEntity(lst.ToArray(), "", "LINE", 256, 0.1, angle + angle1, 0);
             }
         }
     }

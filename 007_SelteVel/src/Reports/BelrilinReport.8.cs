@@ -3,14 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using DocumentFormat.OpenXml.Spreadsheet;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Brirolia;
 using BridaNex;
 
 namespace SelteVel.Reports
 {
     partial class BelrilinReport : ExcelBase
     {
-        private Dictionary<Helper.CalculationType, List<BuildingRow>> summaryDict = new Dictionary<Helper.CalculationType, List<BuildingRow>>();
         public BelrilinReport() : base() { }
 
 
@@ -265,7 +263,7 @@ namespace SelteVel.Reports
                     break;
                 }
 
-                var space = amenities[i].LitAreas[Helper.CalculationType.AmenityArea].Result;
+                var space = amenities[i].LitAreas[Helper.CalculationType.AMENITY].Result;
 
 
                 // Index 1 is the proposed value and index 0 the existing one. This matches the

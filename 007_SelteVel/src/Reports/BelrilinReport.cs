@@ -1,9 +1,8 @@
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Orientations;
 using DrasaVan.Notification;
 using System;
 using System.Collections.Generic;
@@ -13,7 +12,7 @@ namespace SelteVel.Reports
     // Use this class for creating reports for Belrilin
     // Follows almost exactly the same format as the Excel Output
     // But with the new addition of a special summary Window table                  
-    internal class BelrilinReport : ExcelBase
+    internal partial class BelrilinReport : ExcelBase
     {
 
         // Requested by Belrilin

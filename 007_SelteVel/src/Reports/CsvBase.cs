@@ -1,7 +1,6 @@
 using BridaNex;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
-using DrasaVan.Reports;
 using System;
 using System.Collections.Generic;
 

@@ -2,7 +2,6 @@ using BridaNex;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.CustomisedDAC.all_dam.Framework.BriroliaData;
 using System.Collections.Generic;
 using System.Linq;
 using System;

@@ -80,7 +80,7 @@ namespace SelteVel.Reports
                     ReportName = $"ROL-Settings-{ModelName}-{dt2}";
                     RolSettings(srvcDtls.Rooms, def);
                 }
-                else if (srvcDtls.Calc_Type == Helper.CalculationType.Amenity)
+                else if (srvcDtls.Calc_Type == Helper.CalculationType.AMENITY)
                 {
                     if (srvcDtls.Amenities.HasNoElement())
                     {

@@ -13,7 +13,7 @@ namespace SelteVel.Reports {
     public partial class CsvReport : CsvBase {
         private void CreateSEFacadeReport( List<ServiceDetails> ServiceDetailMeshesForReport ) {
             int counter = -1;
-            CalculationResults results = CalculationResults.GetInstance( CalculationType.SkyExposure, Regulations.BREeam, "meter" );
+            CalculationResults results = CalculationResults.GetInstance( CalculationType.SkyExposure, Regulations.BREEAM, "meter" );
             if( NeighbourTest ) {
                 // The commas in this group row line up the titles over the column blocks below;
                 // changing the column layout requires changing these commas too.
@@ -89,7 +89,7 @@ namespace SelteVel.Reports {
 
         private void CreateAmenityFacadeReport( List<ServiceDetails> ServiceDetailMeshesForReport ) {
             int counter = -1;
-            CalculationResults results = CalculationResults.GetInstance( CalculationType.Amenity, Regulations.BREeam, "meter" );
+            CalculationResults results = CalculationResults.GetInstance( CalculationType.AMENITY, Regulations.BREEAM, "meter" );
             csvGenerator.HeaderRow.Add( 51, new ColumnInfo( ++counter, 51, "Facade Name" ) );
             csvGenerator.HeaderRow.Add( 52, new ColumnInfo( ++counter, 52, "Facade Area" ) );
             if( NeighbourTest ) {

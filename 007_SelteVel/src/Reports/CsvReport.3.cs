@@ -156,8 +156,8 @@ namespace SelteVel.Reports
                     }
                     else
                     {
-                        facadeBll.GetResultPercentNonGradientQuads(serviceDetails.Meshes, layout.Values, projIndex: 0,
-                            lockObject: input);
+                        facadeBll.GetResultPercentNonGradientQuads(serviceDetails.Meshes, layout.Values, false, resultIndex: 0,
+                            applyRatioLock: input);
                     }
 
                     for (var i = 0; i < layout.Values.Count; i++)
@@ -181,8 +181,8 @@ namespace SelteVel.Reports
                 }
                 else
                 {
-                    facadeBll.GetResultPercentNonGradientQuads(serviceDetails.Meshes, layout.Values, projIndex: 1,
-                        lockObject: input);
+                    facadeBll.GetResultPercentNonGradientQuads(serviceDetails.Meshes, layout.Values, false, resultIndex: 1,
+                        applyRatioLock: input);
                 }
 
                 for (var i = 0; i < layout.Values.Count; i++)
@@ -260,7 +260,7 @@ namespace SelteVel.Reports
                     {
                         area.TALDETECProposedOrRatio += r;
                     }
-                    else if (annualLossTarget >= 0 && list[(int)Direction.Existing] - list[(int)Direction.Proposed] <= annualLossTarget)
+                    else if (annualLossTarget >= 0 && list[exIndex] - list[prIndex] <= annualLossTarget)
                     {
                         area.TALDETECProposedOrRatio += r;
                     }
@@ -350,7 +350,7 @@ namespace SelteVel.Reports
         {
             var wAmnts = amnts.OfType<Amenity>().ToList();
 
-            var amntName = AddGroupName(CalculationType.Amenity, "AMENITY");
+            var amntName = AddGroupName(CalculationType.AMENITY, "AMENITY");
             OpenReport(amntName, SelfTest);
             DefineAmenityColumnHeaders();
             CreateAmenity(wAmnts);
@@ -374,7 +374,7 @@ namespace SelteVel.Reports
                     DefineDF_EN17037ColumnHeaders();
                     CreateDF_EN17037(wRooms);
                     break;
-                case Regulations.BS_EN:
+                case Regulations.BSEN:
                     DefineDF_BS_EN17037ColumnHeaders();
                     CreateDF_BS_EN17037(wRooms);
                     break;
@@ -404,7 +404,7 @@ namespace SelteVel.Reports
             {
                 CreateSDA_EN(wRooms);
             }
-            else if (Regulation == Regulations.BS_EN)
+            else if (Regulation == Regulations.BSEN)
             {
                 CreateSDA_BS_EN(wRooms);
             }
@@ -483,7 +483,7 @@ namespace SelteVel.Reports
         {
             var wRooms = rooms.OfType<Room>().ToList();
 
-            var viewName = AddGroupName(CalculationType.VIEW, $"VIEW-{Regulation}");
+            var viewName = AddGroupName(CalculationType.View, $"VIEW-{Regulation}");
             OpenReport(viewName, SelfTest);
 
             if (Regulation == Regulations.BREEAM)
@@ -515,12 +515,12 @@ namespace SelteVel.Reports
         {
             var wRooms = rooms.OfType<Room>().ToList();
 
-            var roName = AddGroupName(CalculationType.ROL_DF, "ROL_DF");
+            var roName = AddGroupName(CalculationType.ROLDF, "ROL_DF");
             OpenReport(roName, false);
             // ROL_DF uses the same column headers as ROL, and only the calculation type passed to
             // CreateROL differs.
             DefineROLColumnHeaders();
-            CreateROL(wRooms, CalculationType.ROL_DF);
+            CreateROL(wRooms, CalculationType.ROLDF);
             SaveReport();
         }
 

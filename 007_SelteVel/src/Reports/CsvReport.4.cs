@@ -1,8 +1,6 @@
 using BridaNex;
-using SelteVel.File;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.DataAccessLayer.Entity;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
@@ -78,7 +76,7 @@ namespace SelteVel.Reports
 			PSHResultDetails? resultAPSH = null, resultAPSW = null;
 			const Regulations regType = Regulations.TALDETEC;
 			var calcResultsAPSH = CalculationResults.GetInstance(CalculationType.APSH, regType, "meter");
-			var calcResultsAPSW = CalculationResults.GetInstance(CalculationType.APSW, regType, "meter");
+			var calcResultsAPSW = CalculationResults.GetInstance(CalculationType.WPSH, regType, "meter");
 			var northFace = false;
 			foreach (var window in wins.GroupBy(groupWindowsByBuildingName))
 			{
@@ -131,7 +129,7 @@ namespace SelteVel.Reports
 						AddDataToColumn(707, resultAPSH!.Version);
 						AddDataToColumn(708, resultAPSH!.CalcMethod);
 
-						AddDataToColumn(705, CreateAPSHString(northFace, resultAPSH.AnnualLoss, unsupportedRegionText: "N/A"));
+						AddDataToColumn(705, CreateAPSHString(northFace, resultAPSH.AnnualLoss, 0, "N/A"));
 
 						AddDataToColumn(709, northFace ? "" : resultAPSH.PassingCriteria);
 						AddDataToColumn(1009, northFace ? "" : resultAPSW.PassingCriteria);
@@ -176,7 +174,7 @@ namespace SelteVel.Reports
 								AddDataToColumn(5101, CreateAPSHString(northRoomFace, sunlightWinterPr, 0, "N/R", format));
 
 								AddDataToColumn(5002, CreateAPSHString(northRoomFace, resultRoomAPSH!.Ratio, 0, "N/A", ""));
-								AddDataToColumn(5005, CreateAPSHString(northRoomFace, resultRoomAPSH.AnnualLoss, unsupportedRegionText: "N/A"));
+								AddDataToColumn(5005, CreateAPSHString(northRoomFace, resultRoomAPSH.AnnualLoss, 0, "N/A"));
 								AddDataToColumn(5009, northRoomFace ? "" : resultRoomAPSH!.PassingCriteria);
 								AddDataToColumn(5004, northRoomFace ? "" : resultRoomAPSH!.YesOrNoText);
 
@@ -432,7 +430,7 @@ namespace SelteVel.Reports
             StartCurrentDataRow();
             AddEntityID(13, room.Id);
 
-            var scresultsArr = room.LitAreas[CalculationType.NSL].Result;
+            var scresultsArr = room.LitAreas[CalculationType.DD].Result;
             AddDataToColumn(200, CreateString(scresultsArr[0], 0, "N/R", format));
             AddDataToColumn(201, CreateString(scresultsArr[1], 0, "N/R", format));
 

@@ -2,14 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using DrasaVan.BusinessLayer.Model;
-using DrasaVan.BusinessLayer.Report;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.Results;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
 namespace SelteVel.Reports
 {
@@ -272,7 +270,7 @@ namespace SelteVel.Reports
         private void CreateDF_BREEAM(List<Room> rooms)
         {
              DFResultDetails resultDetails = null;
-            CalculationResults chk = CalculationResults.GetInstance(CalculationType.DF_BREEAM, Regulation, "meter");
+            CalculationResults chk = CalculationResults.GetInstance(CalculationType.DF, Regulation, "meter");
 
             var roomsByBuilding = rooms.GroupBy(groupRoomsByBuildingName);
 
@@ -357,7 +355,7 @@ namespace SelteVel.Reports
         private void CreateDF_EN17037(List<Room> rooms)
         {
              DFResultDetails resultDetails = null;
-            CalculationResults chk = CalculationResults.GetInstance(CalculationType.DF_BREEAM, Regulation, "meter");
+            CalculationResults chk = CalculationResults.GetInstance(CalculationType.DF, Regulation, "meter");
            
             var roomsByBuilding = rooms.GroupBy(groupRoomsByBuildingName);
 
@@ -419,7 +417,7 @@ namespace SelteVel.Reports
         private void CreateDF_BS_EN17037(List<Room> rooms)
         {
             DFResultDetails resultDetails = null;
-            CalculationResults chk = CalculationResults.GetInstance(CalculationType.DF_BREEAM, Regulation, "meter");
+            CalculationResults chk = CalculationResults.GetInstance(CalculationType.DF, Regulation, "meter");
 
             var roomsByBuilding = rooms.GroupBy(groupRoomsByBuildingName);
 
@@ -474,7 +472,7 @@ namespace SelteVel.Reports
         private void CreateDI_BREEAM(List<Room> rooms)
         {
             DIBREEAMResultDetails resultDetails = null;
-            CalculationResults chk = CalculationResults.GetInstance(CalculationType.DI_BREEAM, Regulation, "meter");
+            CalculationResults chk = CalculationResults.GetInstance(CalculationType.DI, Regulation, "meter");
 
             var roomsByBuilding = rooms.GroupBy(groupRoomsByBuildingName);
 

@@ -1,10 +1,9 @@
 using System.Collections.Generic;
 using System.Linq;
 
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.UDIMaps;
 
 namespace SelteVel.Reports
 {
@@ -15,7 +14,6 @@ namespace SelteVel.Reports
         /// across every scheme. Percentages, whole-lux targets and hour counts keep their own fixed
         /// formats in each method.
         /// </summary>
-        protected string format;
         /// <summary>
         /// Writes one EN 17037 row per room, in grouped order, with both the main and the minimum
         /// target pair. Each Start/Append pair frames exactly one row.
@@ -51,7 +49,7 @@ namespace SelteVel.Reports
 
                         StartCurrentDataRow();
 
-                        AddEntityID(CalculationType.SDAEN17037, room.Id);
+                        AddEntityID(13, room.Id);
                         AddDataToColumn(1, GetName(buildingIndex, room.BuildingName));
                         AddDataToColumn(2, GetName(floorIndex, room.FloorName));
                         AddDataToColumn(3, room.Name);
@@ -118,7 +116,7 @@ namespace SelteVel.Reports
 
                         StartCurrentDataRow();
 
-                        AddEntityID(CalculationType.SDAEN17037, room.Id);
+                        AddEntityID(13, room.Id);
                         AddDataToColumn(1, GetName(buildingIndex, room.BuildingName));
                         AddDataToColumn(2, GetName(floorIndex, room.FloorName));
                         AddDataToColumn(3, room.Name);
@@ -169,7 +167,7 @@ namespace SelteVel.Reports
 
                         StartCurrentDataRow();
 
-                        AddEntityID(CalculationType.SDAEN17037, room.Id);
+                        AddEntityID(13, room.Id);
                         AddDataToColumn(1, GetName(buildingIndex, room.BuildingName));
                         AddDataToColumn(2, GetName(floorIndex, room.FloorName));
                         AddDataToColumn(3, room.Name);
@@ -226,7 +224,7 @@ namespace SelteVel.Reports
 
                         StartCurrentDataRow();
 
-                        AddEntityID(CalculationType.SDAEN17037, room.Id);
+                        AddEntityID(13, room.Id);
                         AddDataToColumn(1, GetName(buildingIndex, room.BuildingName));
                         AddDataToColumn(2, GetName(floorIndex, room.FloorName));
                         AddDataToColumn(3, room.Name);
@@ -279,7 +277,7 @@ namespace SelteVel.Reports
 
                         StartCurrentDataRow();
 
-                        AddEntityID(CalculationType.SDAEN17037, room.Id);
+                        AddEntityID(13, room.Id);
                         AddDataToColumn(1, GetName(buildingIndex, room.BuildingName));
                         AddDataToColumn(2, GetName(floorIndex, room.FloorName));
                         AddDataToColumn(3, room.Name);
@@ -314,7 +312,7 @@ namespace SelteVel.Reports
         private void CreateUDI_EFA(List<Room> rooms)
         {
             UDIEFAResultDetails results = null;
-            CalculationResults calcResults = CalculationResults.GetInstance(CalculationType.UDIa, Regulation, "meter");
+            CalculationResults calcResults = CalculationResults.GetInstance(CalculationType.UDI, Regulation, "meter");
 
             foreach (var byBuilding in rooms.GroupBy(groupRoomsByBuildingName))
             {
@@ -331,7 +329,7 @@ namespace SelteVel.Reports
 
                         StartCurrentDataRow();
 
-                        AddEntityID(CalculationType.SDAEN17037, room.Id);
+                        AddEntityID(13, room.Id);
                         AddDataToColumn(1, GetName(buildingIndex, room.BuildingName));
                         AddDataToColumn(2, GetName(floorIndex, room.FloorName));
                         AddDataToColumn(3, room.Name);
@@ -391,7 +389,7 @@ namespace SelteVel.Reports
                         {
                             StartCurrentDataRow();
 
-                            AddEntityID(CalculationType.SDAEN17037, room.Id);
+                            AddEntityID(13, room.Id);
                             AddDataToColumn(1, GetName(buildingIndex, room.BuildingName));
                             AddDataToColumn(2, GetName(floorIndex, room.FloorName));
                             AddDataToColumn(3, room.Name);

@@ -1,10 +1,7 @@
 using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Spreadsheet;
 using BridaNex;
-using BridaNex.Helper;
-using BridaNex.Helper.Interfaces;
-using SelteVel.ExceldataTypes;
-using SelteVel.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.DataAccessLayer.Framework;
@@ -13,9 +10,8 @@ using System.Linq;
 
 namespace SelteVel.Reports
 {
-    public class CsvReport : CsvBase
+    public partial class CsvReport : CsvBase
     {
-        protected string format;
 
         /// <summary>
         /// Creates the SE rows
@@ -119,7 +115,7 @@ namespace SelteVel.Reports
         /// <param name="rooms">all the rooms</param>
         private void CreateView(List<Room> rooms)
         {
-            CalculationResults results = CalculationResults.GetInstance(CalculationType.ViewEN17037, Regulation, "meter");
+            CalculationResults results = CalculationResults.GetInstance(CalculationType.View, Regulation, "meter");
 
             ViewEN17037Criterion criterion = results.Criterion as ViewEN17037Criterion;
 
@@ -216,7 +212,7 @@ namespace SelteVel.Reports
         /// <param name="rooms">all the rooms</param>
         private void CreateView_BREEAM(List<Room> rooms)
         {
-            CalculationResults results = CalculationResults.GetInstance(CalculationType.ViewEN17037, Regulation, "meter");
+            CalculationResults results = CalculationResults.GetInstance(CalculationType.View, Regulation, "meter");
 
             ViewEN17037Criterion criterion = results.Criterion as ViewEN17037Criterion;
             foreach (var building in rooms.GroupBy(groupRoomsByBuildingName))
@@ -273,7 +269,7 @@ namespace SelteVel.Reports
         private void CreateSGA(List<Room> rooms)
         {
             SGAResultDetails result = null;
-            CalculationResults results = CalculationResults.GetInstance(CalculationType.SGAEN17037, Regulation, "meter");
+            CalculationResults results = CalculationResults.GetInstance(CalculationType.SGA, Regulation, "meter");
             foreach (var building in rooms.GroupBy(groupRoomsByBuildingName))
             {
                 int buildingCounter = 0;

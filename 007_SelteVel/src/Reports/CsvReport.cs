@@ -17,7 +17,6 @@ namespace SelteVel.Reports
         protected bool Summary;
         protected ReportColumns reportColumns;
         private Dictionary<CalculationType, string> groupNamesByCalcTypes;
-        protected string format;
 
         protected override string StartMessage => "Creating CSV Report";
         #endregion 
@@ -213,7 +212,7 @@ namespace SelteVel.Reports
         /// </summary>
         private void DefineSDAColumnHeaders()
         {
-            if (Regulation == Regulations.EN_17037)
+            if (Regulation == Regulations.EN17037)
                 DefineSDA_ENColumnHeaders();
             else if (Regulation == Regulations.BS_17037)
                 DefineSDA_BS_ENColumnHeaders();
@@ -394,7 +393,7 @@ namespace SelteVel.Reports
                     CreateAmenityFacadeReport(ServiceDetailMeshesForReport);
                 else if (calcType == CalculationType.Thermal)
                     CreateSolarFacadeReport(ServiceDetailMeshesForReport);
-                else if (calcType == CalculationType.Shadow)
+                else if (calcType == CalculationType.SHADOW)
                     CreateShadowFacadeReport(ServiceDetailMeshesForReport);
                 else
                     return;

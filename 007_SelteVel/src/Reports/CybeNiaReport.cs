@@ -34,41 +34,41 @@ namespace SelteVel.Reports
         {
             // When both VSC and APSH are requested, a single combined report covers both. The APSH
             // entities are removed so that the combined sheet is not produced twice.
-            if (calcTypes[(int)CalculationType.VerticalSkyComponent] || calcTypes[(int)CalculationType.AnnualProbableSunlightHour])
+            if (calcTypes[(int)CalculationType.VSC] || calcTypes[(int)CalculationType.APSH])
             {
-                if (!calcTypes[(int)CalculationType.VerticalSkyComponent])
+                if (!calcTypes[(int)CalculationType.VSC])
                 {
-                    reportDelegatesDict.Add(CalculationType.AnnualProbableSunlightHour, CreateVSCAPSH);
+                    reportDelegatesDict.Add(CalculationType.APSH, CreateVSCAPSH);
                 }
                 else
                 {
-                    reportDelegatesDict.Add(CalculationType.VerticalSkyComponent, CreateVSCAPSH);
-                    entitiesByCalcType.Remove(CalculationType.AnnualProbableSunlightHour);
+                    reportDelegatesDict.Add(CalculationType.VSC, CreateVSCAPSH);
+                    entitiesByCalcType.Remove(CalculationType.APSH);
                 }
             }
-            if (calcTypes[(int)CalculationType.RadiusOfObstruction])
+            if (calcTypes[(int)CalculationType.ROL])
             {
-                reportDelegatesDict.Add(CalculationType.RadiusOfObstruction, CreateROL);
+                reportDelegatesDict.Add(CalculationType.ROL, CreateROL);
             }
-            if (calcTypes[(int)CalculationType.DaylightDistribution])
+            if (calcTypes[(int)CalculationType.DD])
             {
-                reportDelegatesDict.Add(CalculationType.DaylightDistribution, CreateDD);
+                reportDelegatesDict.Add(CalculationType.DD, CreateDD);
             }
-            if (calcTypes[(int)CalculationType.Amenity])
+            if (calcTypes[(int)CalculationType.AMENITY])
             {
-                reportDelegatesDict.Add(CalculationType.Amenity, CreateAmenity);
+                reportDelegatesDict.Add(CalculationType.AMENITY, CreateAmenity);
             }
             // Sunlight duration and sun exposure reports are only registered under the BS EN 17037
             // regulation.
             if (Regulation == Regulations.BS_EN_17037_2018)
             {
-                if (calcTypes[(int)CalculationType.SunlightDurationAssessment])
+                if (calcTypes[(int)CalculationType.SDA])
                 {
-                    reportDelegatesDict.Add(CalculationType.SunlightDurationAssessment, CreateSDA);
+                    reportDelegatesDict.Add(CalculationType.SDA, CreateSDA);
                 }
-                if (calcTypes[(int)CalculationType.SunExposure])
+                if (calcTypes[(int)CalculationType.SE])
                 {
-                    reportDelegatesDict.Add(CalculationType.SunExposure, CreateSE);
+                    reportDelegatesDict.Add(CalculationType.SE, CreateSE);
                 }
             }
         }
@@ -380,7 +380,7 @@ namespace SelteVel.Reports
             List<Room> roomEnts = rooms.OfType<Room>().ToList();
             OpenReport($"DD", SelfTest);
 
-            var ddResults = CalculationResults.GetInstance(CalculationType.DaylightDistribution, Regulations.BREEAMTRA, "meter");
+            var ddResults = CalculationResults.GetInstance(CalculationType.DD, Regulations.BREEAMTRA, "meter");
 
             int ddSheetIndex = ExcelSheetIndicesByCalcType["DD"];
             int summarySheetIndex = ExcelSheetIndicesByCalcType["DD-Summary"];
@@ -404,9 +404,9 @@ namespace SelteVel.Reports
 
         private List<BuildingResult> CreateVSCAPSH(List<Window> windows)
         {
-            CalculationResults vscResults = CalculationResults.GetInstance(CalculationType.VerticalSkyComponent, Regulations.BREEAMTRA, "meter");
-            CalculationResults winAPSHResults = CalculationResults.GetInstance(CalculationType.AnnualProbableSunlightHour, Regulations.BREEAMTRA, "meter");
-            CalculationResults winWPSHResults = CalculationResults.GetInstance(CalculationType.WinterProbableSunlightHour, Regulations.BREEAMTRA, "meter");
+            CalculationResults vscResults = CalculationResults.GetInstance(CalculationType.VSC, Regulations.BREEAMTRA, "meter");
+            CalculationResults winAPSHResults = CalculationResults.GetInstance(CalculationType.APSH, Regulations.BREEAMTRA, "meter");
+            CalculationResults winWPSHResults = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.BREEAMTRA, "meter");
             var colHeaderDict = excelGenerator.HeaderRow;
 
             var bldgWindowGroup = windows.GroupBy(groupWindowsByBuildingName);
@@ -1195,7 +1195,7 @@ namespace SelteVel.Reports
             bool showCalcColumns = true;
             string rolFormula;
             double rolCriterion;
-            CalculationResults rolResults = CalculationResults.GetInstance(CalculationType.RadiusOfObstruction, Regulations.BREEAMTRA, useSqFeet ? "feet" : "meter");
+            CalculationResults rolResults = CalculationResults.GetInstance(CalculationType.ROL, Regulations.BREEAMTRA, useSqFeet ? "feet" : "meter");
             double rolPassTolerance = rolResults.Criterion.PassTolerance;
 
             var colHeaderDict = excelGenerator.HeaderRow;

@@ -1,24 +1,15 @@
 using BridaNex;
-using DrasaVan.BusinessLayer.Configurations;
-using DrasaVan.BusinessLayer.Analysis;
 using CalculationType = BridaNex.Helper.CalculationType;
 using Regulations = BridaNex.Helper.Regulations;
-using DrasaVan.DataAccessLayer.Results;
-using DrasaVan.DataAccessLayer.Reports;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.BusinessLayer.Collections;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.BusinessLayer.Results;
-using DrasaVan.DataAccessLayer.Settings;
 using SelteVel.ReportGenerator;
-using DrasaVan.BusinessLayer.Utility;
-using RegulationsConfigurations = DrasaVan.BusinessLayer.Configurations.RegulationsConfigurations;
 using System;
 using System.Collections.Generic;
 
 using System.Linq;
-using static DrasaVan.BusinessLayer.Analysis.SELLARIOComputingModule;
 
 namespace SelteVel.Reports
 {
@@ -66,21 +57,21 @@ namespace SelteVel.Reports
         /// </summary>
         protected override void DefineDelegateMethods()
         {
-            if (calcTypes[(int)CalculationType.VerticalSkyComponent])
+            if (calcTypes[(int)CalculationType.VSC])
             {
-                reportDelegatesDict.Add(CalculationType.VerticalSkyComponent, CreateVSC);
+                reportDelegatesDict.Add(CalculationType.VSC, CreateVSC);
             }
-            if (calcTypes[(int)CalculationType.AnnualProbableSunlightHours])
+            if (calcTypes[(int)CalculationType.APSH])
             {
-                reportDelegatesDict.Add(CalculationType.AnnualProbableSunlightHours, CreateAPSH);
+                reportDelegatesDict.Add(CalculationType.APSH, CreateAPSH);
             }
-            if (calcTypes[(int)CalculationType.DaylightDistribution])
+            if (calcTypes[(int)CalculationType.DD])
             {
-                reportDelegatesDict.Add(CalculationType.DaylightDistribution, CreateDD);
+                reportDelegatesDict.Add(CalculationType.DD, CreateDD);
             }
-            if (calcTypes[(int)CalculationType.AverageDaylightFactor])
+            if (calcTypes[(int)CalculationType.ADF])
             {
-                reportDelegatesDict.Add(CalculationType.AverageDaylightFactor, CreateADF);
+                reportDelegatesDict.Add(CalculationType.ADF, CreateADF);
             }
             if (calcTypes[(int)CalculationType.ROL])
             {
@@ -404,7 +395,7 @@ namespace SelteVel.Reports
             DefineVSCColumns();
             // The criterion is always taken from BR209_2022_Version_3, whatever regulation was
             // passed to CreateAll.
-            CalculationResults vscResults = CalculationResults.GetInstance(CalculationType.VerticalSkyComponent, Regulations.BR209_2022_Version_3, "meter");
+            CalculationResults vscResults = CalculationResults.GetInstance(CalculationType.VSC, Regulations.BR209_2022_Version_3, "meter");
 
             List<ResultDetails> vscResultDetailsList = CreateVSC(windows, vscResults);
 
@@ -439,10 +430,10 @@ namespace SelteVel.Reports
 
             excelGenerator.SetupNewSheet(pshSheetIndex);
             DefineAPSHColumns();
-            CalculationResults apshResults = CalculationResults.GetInstance(CalculationType.AnnualProbableSunlightHours, Regulations.BR209_2022_Version_3, "meter");
+            CalculationResults apshResults = CalculationResults.GetInstance(CalculationType.APSH, Regulations.BR209_2022_Version_3, "meter");
             // Winter results come from a separate calculation type but are read against the same
             // windows and rooms.
-            CalculationResults wpshResults = CalculationResults.GetInstance(CalculationType.WinterProbableSunlightHours, Regulations.BR209_2022_Version_3, "meter");
+            CalculationResults wpshResults = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.BR209_2022_Version_3, "meter");
 
             Tuple<List<ResultDetails>, List<ResultDetails>> resultDetails = CreateAPSH(windows, apshResults, wpshResults);
 
@@ -479,7 +470,7 @@ namespace SelteVel.Reports
 
             excelGenerator.SetupNewSheet(ddSheetIndex);
             DefineDDColumns();
-            CalculationResults ddResults = CalculationResults.GetInstance(CalculationType.DaylightDistribution, Regulations.BR209_2022_Version_3, "meter");
+            CalculationResults ddResults = CalculationResults.GetInstance(CalculationType.DD, Regulations.BR209_2022_Version_3, "meter");
             // The returned details feed only the sensitivity table; the summary recounts from the
             // sheet's own formulas.
             List<ResultDetails> ddResultDetailsList = CreateDD(dayRooms, ddResults);
@@ -504,7 +495,7 @@ namespace SelteVel.Reports
             OpenReport("Room By Room");
             // The room-by-room template sheet is used as a source for per-building copies. Only
             // the copies listed in validSheetIndexList survive the delete below.
-            excelGenerator.SetupNewSheet(roomByRoomSheetIndex, true);
+            excelGenerator.SetupNewSheet(roomByRoomSheetIndex, 1);
             DefineRoomByRoomSummaryColumns();
             List<int> validSheetIndexList = CreateRoomByRoomSummary(dayRooms);
 
@@ -566,7 +557,7 @@ namespace SelteVel.Reports
             string sqMColLetter = excelGenerator.HeaderRow[123].Letter;
             string sqFtColLetter = excelGenerator.HeaderRow[124].Letter;
             meetsCriteriaColumnName = excelGenerator.HeaderRow[104].Letter;
-            CreateROL(EFZRooms, stats: true, selfTest: false, CalculationType.ROL);
+            CreateROL(EFZRooms, ratioInNewRows: true, useSqFeet: false, CalculationType.ROL);
 
             // Repeats the header row, which sits just above the first data row, on every printed
             // page.
@@ -681,7 +672,7 @@ namespace SelteVel.Reports
 
                                 excelGenerator.AddDataToColumn(610, maxProposedFormular);
                                 excelGenerator.AddDataToColumn(611, minRatioFormular);
-                                excelGenerator.AddDataToColumn(612, roomVSCPasssFormular, decimals: 0);
+                                excelGenerator.AddDataToColumn(612, roomVSCPasssFormular, numberFormatId: 0);
                             }
                             #endregion
 
@@ -824,13 +815,13 @@ namespace SelteVel.Reports
                                     {
                                         excelGenerator.AddDataToColumn(5101, "#");
                                         excelGenerator.AddDataToColumn(5102, "#");
-                                        excelGenerator.AddDataToColumn(5104, "#", decimals: 0);
+                                        excelGenerator.AddDataToColumn(5104, "#", numberFormatId: 0);
                                         excelGenerator.AddDataToColumn(5000, "#");
                                         excelGenerator.AddDataToColumn(5001, "#");
                                         excelGenerator.AddDataToColumn(5002, "#");
                                         excelGenerator.AddDataToColumn(5005, "#");
-                                        excelGenerator.AddDataToColumn(5004, "#", decimals: 0);
-                                        excelGenerator.AddDataToColumn(5010, "#", decimals: 0);
+                                        excelGenerator.AddDataToColumn(5004, "#", numberFormatId: 0);
+                                        excelGenerator.AddDataToColumn(5010, "#", numberFormatId: 0);
                                     }
                                     else
                                     {
@@ -845,12 +836,12 @@ namespace SelteVel.Reports
                                         // the proposed winter value and ratio appear.
                                         excelGenerator.AddDataToColumn(5101, CreateCellValue(roomWPSHDetails.Proposed, 0, "N/R"));
                                         excelGenerator.AddDataToColumn(5102, CreateCellValue(roomWPSHDetails.Ratio, 0, "N/R"));
-                                        excelGenerator.AddDataToColumn(5104, roomWPSHPasssFormular, decimals: 0);
+                                        excelGenerator.AddDataToColumn(5104, roomWPSHPasssFormular, numberFormatId: 0);
                                         excelGenerator.AddDataToColumn(5000, CreateCellValue(roomAPSHDetails.Existing, 0, "N/R"));
                                         excelGenerator.AddDataToColumn(5001, CreateCellValue(roomAPSHDetails.Proposed, 0, "N/R"));
                                         excelGenerator.AddDataToColumn(5002, CreateCellValue(roomAPSHDetails.Ratio, 0, "N/R"));
                                         excelGenerator.AddDataToColumn(5005, roomAnnualReductionMarkFormula);
-                                        excelGenerator.AddDataToColumn(5004, roomAPSHPasssFormular, decimals: 0);
+                                        excelGenerator.AddDataToColumn(5004, roomAPSHPasssFormular, numberFormatId: 0);
 
                                         // The room passes on sunlight when both the room winter
                                         // and room annual verdicts are YES, or when the room's
@@ -928,10 +919,10 @@ namespace SelteVel.Reports
 
                         excelGenerator.AddDataToColumn(200, CreateCellValue(ddReslutDetails.Existing, 0, "N/R"));
                         excelGenerator.AddDataToColumn(201, CreateCellValue(ddReslutDetails.Proposed, 0, "N/R"));
-                        excelGenerator.AddDataToColumn(202, CreateCellValue(ddReslutDetails.Ratio, 0, "N/R"), decimals: 2);
+                        excelGenerator.AddDataToColumn(202, CreateCellValue(ddReslutDetails.Ratio, 0, "N/R"), numberFormatId: 2);
                         // The lit-area fractions are turned into a percentage-point loss. For
                         // example, 0.85 − 0.70 = 0.15, written as 15.0.
-                        excelGenerator.AddDataToColumn(205, (ddReslutDetails.litAreaExPercent - ddReslutDetails.litAreaPrPercent) * 100, decimals: 1);
+                        excelGenerator.AddDataToColumn(205, (ddReslutDetails.litAreaExPercent - ddReslutDetails.litAreaPrPercent) * 100, numberFormatId: 1);
                         // The room verdict uses only the ratio against B4. Neither the absolute
                         // value nor the loss column affects it.
                         string roomPassMarkFormular = $"=IF({headerRow[202].Letter}{excelGenerator.CurrentRowIndex}>=$B$4,\"YES\",\"NO\")";
@@ -960,7 +951,7 @@ namespace SelteVel.Reports
         /// </summary>
         private List<ResultDetails> CreateADF(List<Room> rooms)
         {
-            CalculationResults adfResults = CalculationResults.GetInstance(CalculationType.AverageDaylightFactor, Regulations.BR209_2022_Version_3, "meter");
+            CalculationResults adfResults = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BR209_2022_Version_3, "meter");
             Dictionary<int, ColumnInfo> headerRow = excelGenerator.HeaderRow;
 
             IEnumerable<IGrouping<string, Room>> buildingNameGroups = rooms.GroupBy(groupRoomsByBuildingName);
@@ -1082,11 +1073,11 @@ namespace SelteVel.Reports
         private List<int> CreateRoomByRoomSummary(List<Room> rooms)
         {
             int tableFirstRow = 1;
-            CalculationResults vscResults = CalculationResults.GetInstance(CalculationType.VerticalSkyComponent, Regulations.BR209_2022_Version_3, "meter");
-            CalculationResults apshResults = CalculationResults.GetInstance(CalculationType.AnnualProbableSunlightHours, Regulations.BR209_2022_Version_3, "meter");
-            CalculationResults wpshResults = CalculationResults.GetInstance(CalculationType.WinterProbableSunlightHours, Regulations.BR209_2022_Version_3, "meter");
+            CalculationResults vscResults = CalculationResults.GetInstance(CalculationType.VSC, Regulations.BR209_2022_Version_3, "meter");
+            CalculationResults apshResults = CalculationResults.GetInstance(CalculationType.APSH, Regulations.BR209_2022_Version_3, "meter");
+            CalculationResults wpshResults = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.BR209_2022_Version_3, "meter");
 
-            CalculationResults ddResults = CalculationResults.GetInstance(CalculationType.DaylightDistribution, Regulations.BR209_2022_Version_3, "meter");
+            CalculationResults ddResults = CalculationResults.GetInstance(CalculationType.DD, Regulations.BR209_2022_Version_3, "meter");
             bool ignoreNorthFace = ProjectDetails.Instance.IgnoreNorthFace;
 
             List<int> validSheetIndex = new();
@@ -1107,7 +1098,7 @@ namespace SelteVel.Reports
                 // The copy is named after the building. The chart ranges later quote this name as
                 // the sheet name.
                 int sheetIndex = excelGenerator.DuplicateSheet("Room by Room Report", buildingName);
-                excelGenerator.SetupNewSheet(sheetIndex, true);
+                excelGenerator.SetupNewSheet(sheetIndex, 1);
                 validSheetIndex.Add(sheetIndex);
 
                 // Reset for each building because every copy starts from the template's own top
@@ -1177,8 +1168,8 @@ namespace SelteVel.Reports
                                 DDResultDetails ddReslutDetails = (DDResultDetails)ddResults.GetResults(rm);
                                 excelGenerator.AddDataToColumn(200, CreateCellValue(ddReslutDetails.Existing, 0, "N/R"));
                                 excelGenerator.AddDataToColumn(201, CreateCellValue(ddReslutDetails.Proposed, 0, "N/R"));
-                                excelGenerator.AddDataToColumn(202, CreateCellValue(ddReslutDetails.Ratio, 0, "N/R"), decimals: 2);
-                                excelGenerator.AddDataToColumn(205, (ddReslutDetails.litAreaExPercent - ddReslutDetails.litAreaPrPercent) * 100, decimals: 1);
+                                excelGenerator.AddDataToColumn(202, CreateCellValue(ddReslutDetails.Ratio, 0, "N/R"), numberFormatId: 2);
+                                excelGenerator.AddDataToColumn(205, (ddReslutDetails.litAreaExPercent - ddReslutDetails.litAreaPrPercent) * 100, numberFormatId: 1);
                                 // On this sheet the DD verdict compares the ratio with the
                                 // criterion's PassTarget.
                                 string roomPassMarkFormular = $"=IF({headerRow[202].Letter}{excelGenerator.CurrentRowIndex}>={ddResults.Criterion.PassTarget},\"YES\",\"NO\")";
@@ -1237,16 +1228,16 @@ namespace SelteVel.Reports
 
                                 // Daylight is worth 2 points and sunlight 1 point.
                                 string roomSatisfiedVSCCountFormular = $"=IF({headerRow[55].Letter}{excelGenerator.CurrentRowIndex}=\"YES\", 2, 0)";
-                                excelGenerator.AddDataToColumn(60, roomSatisfiedVSCCountFormular, decimals: 1);
+                                excelGenerator.AddDataToColumn(60, roomSatisfiedVSCCountFormular, numberFormatId: 1);
 
                                 string roomSatisfiedDDCountFormular = $"=IF({headerRow[56].Letter}{excelGenerator.CurrentRowIndex}=\"YES\", 1, 0)";
-                                excelGenerator.AddDataToColumn(61, roomSatisfiedDDCountFormular, decimals: 1);
+                                excelGenerator.AddDataToColumn(61, roomSatisfiedDDCountFormular, numberFormatId: 1);
 
                                 // The available total is 3. It drops to 2 when the first window's
                                 // PSH verdict is "#", so an ignored sunlight check is not counted
                                 // against the room.
                                 string roomSatisfiedRelevantMetricCountFormular = $"=IF({headerRow[710].Letter}{excelGenerator.CurrentRowIndex}=\"#\", 2, 3)";
-                                excelGenerator.AddDataToColumn(62, roomSatisfiedRelevantMetricCountFormular, decimals: 1);
+                                excelGenerator.AddDataToColumn(62, roomSatisfiedRelevantMetricCountFormular, numberFormatId: 1);
 
                                 // Produces text such as "3 out of 3 Satisfied", or "2 out of 2
                                 // Satisfied" when sunlight is ignored.
@@ -1267,7 +1258,7 @@ namespace SelteVel.Reports
 
                                 excelGenerator.AddDataToColumn(610, maxProposedFormular);
                                 excelGenerator.AddDataToColumn(611, minRatioFormular);
-                                excelGenerator.AddDataToColumn(612, roomVSCPasssFormular, decimals: 0);
+                                excelGenerator.AddDataToColumn(612, roomVSCPasssFormular, numberFormatId: 0);
 
                                 // Unlike the PSH sheet, the room sunlight verdicts here are fixed
                                 // texts computed in code, not formulas.
@@ -1293,9 +1284,9 @@ namespace SelteVel.Reports
                                     // results report PassOrFail equal to 1.
                                     roomPSHPasssFormular = roomAPSHDetails.PassOrFail == 1 && roomWPSHDetails.PassOrFail == 1 ? "YES" : "NO";
                                 }
-                                excelGenerator.AddDataToColumn(5104, roomWPSHPasssFormular, decimals: 0);
-                                excelGenerator.AddDataToColumn(5004, roomAPSHPasssFormular, decimals: 0);
-                                excelGenerator.AddDataToColumn(5010, roomPSHPasssFormular, decimals: 0);
+                                excelGenerator.AddDataToColumn(5104, roomWPSHPasssFormular, numberFormatId: 0);
+                                excelGenerator.AddDataToColumn(5004, roomAPSHPasssFormular, numberFormatId: 0);
+                                excelGenerator.AddDataToColumn(5010, roomPSHPasssFormular, numberFormatId: 0);
                                 #endregion
                             }
                             #endregion
@@ -1911,17 +1902,17 @@ namespace SelteVel.Reports
                 string buildingTotalRange = $"D{summaryFirstRow}:F{buildingTotalLastRow}";
                 // The currency format is applied through conditional formatting on non-blank cells
                 // in D to F, not as a fixed cell format.
-                uint differentialFormatIdx = excelGenerator.CreateDifferentialFormats("FF000000", cellFillColor: "", false, false, 2U, "£#,###");
+                uint differentialFormatIdx = excelGenerator.CreateDifferentialFormats("FF000000", hexForeColor: "", false, false, 2U, "£#,###");
                 string formula = $"D{summaryFirstRow}<>\" \"";
                 excelGenerator.SetConditionalFormatting(buildingTotalRange, DocumentFormat.OpenXml.Spreadsheet.ConditionalFormatValues.Expression, differentialFormatIdx, formula);
 
                 string buildingGrandTotalRange = $"D{buildingTotalFirstRow}:F{buildingTotalFirstRow}";
-                uint differentialGrandTotalFormatIdx = excelGenerator.CreateDifferentialFormats("FF000000", cellFillColor: "", true, false, 2U, "£#,###");
+                uint differentialGrandTotalFormatIdx = excelGenerator.CreateDifferentialFormats("FF000000", hexForeColor: "", true, false, 2U, "£#,###");
                 string formularGrandTotal = $"D{buildingTotalFirstRow}<>\" \"";
                 excelGenerator.SetConditionalFormatting(buildingGrandTotalRange, DocumentFormat.OpenXml.Spreadsheet.ConditionalFormatValues.Expression, differentialGrandTotalFormatIdx, formularGrandTotal);
 
                 string buildingGrandTotal1Range = $"D{buildingTotalFailFirstRow}:F{buildingTotalFailFirstRow}";
-                uint differentialGrandTotal1FormatIdx = excelGenerator.CreateDifferentialFormats("FFFF0000", cellFillColor: "", true, false, 2U, "£#,###");
+                uint differentialGrandTotal1FormatIdx = excelGenerator.CreateDifferentialFormats("FFFF0000", hexForeColor: "", true, false, 2U, "£#,###");
                 string formularGrandTotal1 = $"D{buildingTotalFailFirstRow}<>\" \"";
                 excelGenerator.SetConditionalFormatting(buildingGrandTotal1Range, DocumentFormat.OpenXml.Spreadsheet.ConditionalFormatValues.Expression, differentialGrandTotal1FormatIdx, formularGrandTotal1);
 
@@ -1929,7 +1920,7 @@ namespace SelteVel.Reports
                 // case-insensitive in Excel.
                 excelGenerator.SetConditionalFormatting($"G{summaryFirstRow}:G{buildingTotalLastRow}",
                                                       DocumentFormat.OpenXml.Spreadsheet.ConditionalFormatValues.Expression,
-                                                      excelGenerator.CreateDifferentialFormats("FFFF0000", cellFillColor: "", false, false, 0U, "General"),
+                                                      excelGenerator.CreateDifferentialFormats("FFFF0000", hexForeColor: "", false, false, 0U, "General"),
                                                       $"$G{summaryFirstRow}=\"NO\"");
                 #endregion
 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.DataAccessLayer.Framework;
@@ -30,7 +30,7 @@ namespace SelteVel.Reports
 
                 AddBuildingNameRows(buildingRooms[0].BuildingName);
 
-                var result = new BuildingResult(buildingRooms[0].BuildingName, new List<CalculationType> { CalculationType.DFBREEAM });
+                var result = new BuildingResult(buildingRooms[0].BuildingName, new List<CalculationType> { CalculationType.DF_BREEAM });
                 buildingResults.Add(result);
 
                 //start for each Floor and push it all to building result
@@ -52,7 +52,7 @@ namespace SelteVel.Reports
                         if (rd == null) continue;
                         // Added before the row is written, so the summaries count exactly the
                         // rooms that appear in the detail sheet.
-                        result.EntitiesResults[CalculationType.DFBREEAM].Add(rd);
+                        result.EntitiesResults[CalculationType.DF_BREEAM].Add(rd);
 
                         this.excelGenerator.StartCurrentDataRow();
                         this.excelGenerator.AddDataToColumn(2, room.FloorName);
@@ -162,7 +162,7 @@ namespace SelteVel.Reports
                 for (int cell = 1; cell < NumberOfColumns; cell++)
                 {
                     // Cells 1 to 4 share one format. Cell 0 gets its own format just below.
-                    cells[cell].Format = new CellFormatM(new[] { false, false, true, false }, fontSize: this.summaryFontSize);
+                    cells[cell].Format = new CellFormatM(new[] { false, false, true, false }, size: this.summaryFontSize);
                 }
 
                 cells[0].Content = buildingResult.Name;
@@ -187,7 +187,7 @@ namespace SelteVel.Reports
                 var row2 = new RowM(NumberOfColumns);
                 for (int cell = 0; cell < NumberOfColumns; cell++)
                 {
-                    row2.Cells[cell].Format = new CellFormatM(outlineBorder: new[] { true, true, true, true }, fontSize: this.summaryFontSize, isBold: true);
+                    row2.Cells[cell].Format = new CellFormatM(borders: new[] { true, true, true, true }, size: this.summaryFontSize, bold: true);
                 }
 
                 row2[0].Content = "Total";
@@ -231,7 +231,7 @@ namespace SelteVel.Reports
             var outRows = new List<RowM>();
             foreach (var buildingResult in buildingResults)
             {
-                var rows = buildingResult.EntitiesResults[CalculationType.DFBREEAM].Where(rd => rd.HasBeenRun).ToList();
+                var rows = buildingResult.EntitiesResults[CalculationType.DF_BREEAM].Where(rd => rd.HasBeenRun).ToList();
                 // Buildings with no runs get no summary row, so every row written has at least one
                 // run result.
                 if (rows.HasNoElement())
@@ -243,7 +243,7 @@ namespace SelteVel.Reports
                 cells = row.Cells;
                 for (int cell = 0; cell < NumberOfColumns; cell++)
                 {
-                    cells[cell].Format = new CellFormatM(outlineBorder: new[] { true, false, true, false }, fontSize: 11);
+                    cells[cell].Format = new CellFormatM(borders: new[] { true, false, true, false }, size: 11);
                 }
 
                 //column for building name, number of room, total room

@@ -2,32 +2,22 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BridaNex;
-using SelteVel.Contracts;
-using SelteVel.Properties;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer;
-using DrasaVan.DataAccessLayer.DataAccessObject;
 using DrasaVan.DataAccessLayer.Framework;
 using Room = DrasaVan.DataAccessLayer.Framework.Room;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.Logging;
 using DrasaVan.BusinessLayer.Results;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
 
 namespace SelteVel.Reports
 {
-    internal class DefaultReport : ExcelBase
+    internal partial class DefaultReport : ExcelBase
     {
-        protected bool mergeFloorNameRows;
 
         // Cell Formats
-        protected CellFormatM greyBackGroundCF1;
 
-        protected string HeaderFillColor;
-        protected string HeaderFontName;
-        protected string HeaderFontColor;
-        protected bool IsHeaderFontChanged;
 
         #region Graph/Table Methods
 
@@ -134,13 +124,13 @@ namespace SelteVel.Reports
 
             var buildingResults = new List<BuildingResult>();
 
-            var diCal = CalculationResults.GetInstance(CalculationType.BREEAMDI, Regulation, "meter");
+            var diCal = CalculationResults.GetInstance(CalculationType.DI, Regulation, "meter");
             //  Determine if data will be group by floor name or an attribute value
             int OrderIndex = ReportSettings.Instance.SortByAttributeOrderIndex;
             // Room attributes are loaded only when the order index asks for attribute grouping.
             // Values 0 and 1 both keep grouping by floor name.
             if (OrderIndex > 0)
-                roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.Room);
+                roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.ROOM);
            
             IEnumerable<IGrouping<string, Room>> buildingGroupRooms = rooms.GroupBy(groupRoomsByBuildingName);
 

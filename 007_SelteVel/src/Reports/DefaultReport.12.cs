@@ -21,7 +21,7 @@ namespace SelteVel.Reports
         {
             var headerRow = excelGenerator.HeaderRow;
             var buildingResults = new List<BuildingResult>();
-            var calResults = CalculationResults.GetInstance(Helper.CalculationType.SDA_EN, Regulation, "meter");
+            var calResults = CalculationResults.GetInstance(Helper.CalculationType.SDA, Regulation, "meter");
 
             //Collect and arrange the room attributes if sorting by a room attribute is to be done            
             var roomAttributeBy = ReportSettings.Instance.SortByAttributeOrderIndex;
@@ -65,7 +65,7 @@ namespace SelteVel.Reports
                         // within the building.
                         buildingResult.EntitiesResults[Helper.CalculationType.SDA_EN].Add(result);
 
-                        excelGenerator.StartCurrentDataRow(grayBackgroundCF);
+                        excelGenerator.StartCurrentDataRow(greyBackGroundCF0);
 
                         // This holds only for a group's first row, because CurrentRowIndex moves
                         // only on append. The group label is written once so the merged cell keeps
@@ -162,7 +162,7 @@ namespace SelteVel.Reports
         {
             var headerRow = excelGenerator.HeaderRow;
             var buildingResults = new List<BuildingResult>();
-            var calResults = CalculationResults.GetInstance(Helper.CalculationType.SDA_EN, Regulation, "meter");
+            var calResults = CalculationResults.GetInstance(Helper.CalculationType.SDA, Regulation, "meter");
 
             //Collect and arrange the room attributes if sorting by a room attribute is to be done            
             var roomAttributeBy = ReportSettings.Instance.SortByAttributeOrderIndex;
@@ -200,7 +200,7 @@ namespace SelteVel.Reports
 
                         buildingResult.EntitiesResults[Helper.CalculationType.SDA_EN].Add(result);
 
-                        excelGenerator.StartCurrentDataRow(grayBackgroundCF);
+                        excelGenerator.StartCurrentDataRow(greyBackGroundCF0);
 
                         // True only before the group's first append, so the group label goes into
                         // its first row alone.

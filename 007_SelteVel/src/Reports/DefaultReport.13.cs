@@ -1,12 +1,11 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Material = DrasaVan.DataAccessLayer.Framework.Material;
 
 namespace SelteVel.Reports
 {
@@ -101,21 +100,21 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(Col.Type, r.PropertyType);
                         excelGenerator.AddDataToColumn(Col.UseType, r.RoomType);
 
-                        excelGenerator.AddDataToColumn(Col.RoomArea, res.RoomArea, digits: 2);
-                        excelGenerator.AddDataToColumn(Col.CalcArea, res.CalculationArea, digits: 2);
+                        excelGenerator.AddDataToColumn(Col.RoomArea, res.RoomArea, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(Col.CalcArea, res.CalculationArea, numberFormatId: 2);
                         // A zero median lux is written as the text "N/R" instead of 0, so a zero
                         // shows as not relevant rather than as a failed value; the same holds for
                         // the other CreateCellValue columns.
-                        excelGenerator.AddDataToColumn(Col.MedianLux, CreateCellValue(res.MedianLux, 0d, "N/R"), digits: 0);
-                        excelGenerator.AddDataToColumn(Col.Proposed, CreateCellValue(res.Proposed, 0d, "N/R"), digits: 2);
+                        excelGenerator.AddDataToColumn(Col.MedianLux, CreateCellValue(res.MedianLux, 0d, "N/R"), numberFormatId: 0);
+                        excelGenerator.AddDataToColumn(Col.Proposed, CreateCellValue(res.Proposed, 0d, "N/R"), numberFormatId: 2);
                         // Nine digits keep the stored percentage unrounded for the grey
                         // conditional formats to compare against.
-                        excelGenerator.AddDataToColumn(Col.Percentage, CreateCellValue(res.PercentOfAreaPr, 0d, "N/R"), digits: 9);
+                        excelGenerator.AddDataToColumn(Col.Percentage, CreateCellValue(res.PercentOfAreaPr, 0d, "N/R"), numberFormatId: 9);
                         excelGenerator.AddDataToColumn(Col.TargetLux, CreateCellValue(res.TargetLux, 0d, "N/R"), greyBackGroundCF1);
                         excelGenerator.AddDataToColumn(Col.Area, res.AreaToComply, greyBackGroundCF9);
                         excelGenerator.AddDataToColumn(Col.PerYear, CreateCellValue(res.HrPerYr, 0d, "N/R"), greyBackGroundCF9);
                         excelGenerator.AddDataToColumn(Col.Occupied, CreateCellValue(res.OccupiedHours, 0d, "N/R"), greyBackGroundCF1);
-                        excelGenerator.AddDataToColumn(Col.Achieved, res.AchievedCreditText, digits: 0);
+                        excelGenerator.AddDataToColumn(Col.Achieved, res.AchievedCreditText, numberFormatId: 0);
                         excelGenerator.AddDataToColumn(Col.CalcDate, res.CalcDateTime);
                         excelGenerator.AddDataToColumn(Col.Version, res.Version);
                         excelGenerator.AddDataToColumn(Col.CalcMethod, res.CalcMethod);
@@ -223,17 +222,17 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(Col.Type, r.PropertyType);
                         excelGenerator.AddDataToColumn(Col.UseType, r.RoomType);
 
-                        excelGenerator.AddDataToColumn(Col.RoomArea, res.RoomArea, digits: 2);
-                        excelGenerator.AddDataToColumn(Col.CalcArea, res.CalculationArea, digits: 2);
-                        excelGenerator.AddDataToColumn(Col.Proposed, res.Proposed, digits: 2);
-                        excelGenerator.AddDataToColumn(Col.Percentage, res.PercentOfAreaPr, digits: 9);
-                        excelGenerator.AddDataToColumn(Col.AvgLux, res.AvgLux, digits: 1);
+                        excelGenerator.AddDataToColumn(Col.RoomArea, res.RoomArea, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(Col.CalcArea, res.CalculationArea, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(Col.Proposed, res.Proposed, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(Col.Percentage, res.PercentOfAreaPr, numberFormatId: 9);
+                        excelGenerator.AddDataToColumn(Col.AvgLux, res.AvgLux, numberFormatId: 1);
                         excelGenerator.AddDataToColumn(Col.TargetLux, res.TargetLux, greyBackGroundCF1);
                         excelGenerator.AddDataToColumn(Col.Area, res.AreaToComply, greyBackGroundCF9);
                         excelGenerator.AddDataToColumn(Col.Percent, res.AreaToComply2, greyBackGroundCF9);
                         excelGenerator.AddDataToColumn(Col.PerYear, res.HrPerYr, greyBackGroundCF9);
                         excelGenerator.AddDataToColumn(Col.Occupied, res.OccupiedHours, greyBackGroundCF1);
-                        excelGenerator.AddDataToColumn(Col.Achieved, res.AchievedCreditText, digits: 0);
+                        excelGenerator.AddDataToColumn(Col.Achieved, res.AchievedCreditText, numberFormatId: 0);
                         excelGenerator.AddDataToColumn(Col.CalcDate, res.CalcDateTime);
                         excelGenerator.AddDataToColumn(Col.Version, res.Version);
                         excelGenerator.AddDataToColumn(Col.CalcMethod, res.CalcMethod);

@@ -8,7 +8,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static BridaNex.Helper;
-using static DrasaVan.BusinessLayer.Results.ComputeManager;
 using static DrasaVan.BusinessLayer.Settings.ReportSettings;
 
 namespace SelteVel.Reports
@@ -33,7 +32,7 @@ namespace SelteVel.Reports
             // and columns 2 and 4 then swap roles.
             int sortByAttributeOrderIndex = ReportSettings.Instance.SortByAttributeOrderIndex;
             //get rooms attribute values
-            if (sortByAttributeOrderIndex >0) roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.roomAttribute);
+            if (sortByAttributeOrderIndex >0) roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.RoomAttribute);
 
             foreach (var building in rooms.GroupBy(groupRoomsByBuildingName))
             {
@@ -63,7 +62,7 @@ namespace SelteVel.Reports
                         buildingResult.EntitiesResults[CalculationType.SDAEFA].Add(results);
 
 
-                        excelGenerator.StartCurrentDataRow(VerticalStyles.Middle);
+                        excelGenerator.StartCurrentDataRow(new CellFormatM { VerticalAlign = VerticalStyles.Middle });
 
                         // Only the group's first row carries the group label, so a later merge
                         // over that column shows a single value.
@@ -130,11 +129,11 @@ namespace SelteVel.Reports
         {
 
             Dictionary<int, ColumnInfo> headerRow = excelGenerator.HeaderRow;
-            CalculationResults calculationResults = CalculationResults.GetInstance(CalculationType.UDIEFA, Regulation, "meter");
+            CalculationResults calculationResults = CalculationResults.GetInstance(CalculationType.UDI, Regulation, "meter");
 
             int sortByAttributeOrderIndex = ReportSettings.Instance.SortByAttributeOrderIndex;
             //get rooms attribute values
-            if (sortByAttributeOrderIndex > 0) roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.roomAttribute);
+            if (sortByAttributeOrderIndex > 0) roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.RoomAttribute);
 
             foreach (var building in rooms.GroupBy(groupRoomsByBuildingName))
             {
@@ -154,7 +153,7 @@ namespace SelteVel.Reports
                         // below fail on null.
                         UDIEFAResultDetails results = calculationResults.GetResults(room) as UDIEFAResultDetails;
 
-                        excelGenerator.StartCurrentDataRow(VerticalStyles.Middle);
+                        excelGenerator.StartCurrentDataRow(new CellFormatM { VerticalAlign = VerticalStyles.Middle });
 
                         // Only the group's first row carries the group label.
                         if (startIndexOfFloor == excelGenerator.CurrentRowIndex)

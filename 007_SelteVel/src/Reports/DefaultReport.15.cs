@@ -12,15 +12,10 @@ using static BridaNex.Helper;
 
 namespace SelteVel.Reports
 {
-    internal class DefaultReport : ExcelBase
+    internal partial class DefaultReport : ExcelBase
     {
         #region Properties
 
-        protected string HeaderFillColor;
-        protected string HeaderFontName;
-        protected string HeaderFontColor;
-        protected bool IsHeaderFontChanged;
-        protected int summaryFontSize;
 
         #endregion Properties
 
@@ -31,7 +26,7 @@ namespace SelteVel.Reports
         /// a footer with the unit count and the passing-unit count. Nothing is written, not even
         /// the page print area, when buildingResults is empty.
         /// </summary>
-        protected void CreateSESummary(List<BuildingResult> buildingResults, bool unitSummary)
+        protected void CreateSESummary(List<BuildingResult> buildingResults, bool unitSummary = false)
         {
             int iFirstCellIndex = 0;
             int startRowIndex = excelGenerator.GetStartingRowNumber("A");
@@ -199,7 +194,7 @@ namespace SelteVel.Reports
             var SortByAttributeOrderIndex = ReportSettings.Instance.SortByAttributeOrderIndex;
             if (SortByAttributeOrderIndex > 0)
             {
-                roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.Rooms);
+                roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.ROOMS);
             }
             foreach (var building in rooms.GroupBy(groupRoomsByBuildingName))
             {
@@ -288,7 +283,7 @@ namespace SelteVel.Reports
                         excelGenerator.StartCurrentDataRow(contentStyles);
                         excelGenerator.AddDataToColumn(1600, seData.ExistingHours, null, CellBorder.ALL, 164);
                         excelGenerator.AddDataToColumn(1601, seData.ProposedHours, null, CellBorder.ALL, 164);
-                        excelGenerator.AddDataToColumn(1604, seData.ProposedRating, border: CellBorder.ALL);
+                        excelGenerator.AddDataToColumn(1604, seData.ProposedRating, cellBorder: CellBorder.ALL);
 
                         excelGenerator.AddDataToColumn(1606, seData.CalcDateTime);
                         excelGenerator.AddDataToColumn(1607, seData.Version);
@@ -316,12 +311,12 @@ namespace SelteVel.Reports
                 // The relative row in the formula matches the first row of formatRange, so each
                 // cell in the range tests its own row for Failed.
                 var formula = $"${columnLetter}{excelGenerator.StartRowIndex + 1}=\"Failed\"";
-                excelGenerator.SetConditionalFormatting(formatRange, ConditionalFormatValues.Expression, dfIndex, formula: formula);
+                excelGenerator.SetConditionalFormatting(formatRange, ConditionalFormatValues.Expression, dfIndex, formulaText: formula);
                 #endregion Conditional Formatting
 
                 buildingResults.Add(buildingResult);
             }
-            return Tuple.Create(buildingResults, individualFloorResults.Select(kvp => kvp.Value).ToList());
+            return System.Tuple.Create(buildingResults, individualFloorResults.Select(kvp => kvp.Value).ToList());
         }
 
 

@@ -2,8 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BridaNex;
-using BridaNex.IO;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
@@ -18,7 +17,7 @@ namespace SelteVel.Reports
         private void CreateASE(List<Room> rooms)
         {
             ASEResultDetails resultDetails = null;
-            CalculationResults results = CalculationResults.GetInstance(CalculationType.ASEAssessment, Regulation, "meter");
+            CalculationResults results = CalculationResults.GetInstance(CalculationType.ASE, Regulation, "meter");
             Dictionary<int, ColumnInfo> headerRow = excelGenerator.HeaderRow;
 
             var attributeOrderIndex = DrasaVan.BusinessLayer.Settings.ReportSettings.Instance.SortByAttributeOrderIndex;
@@ -122,7 +121,7 @@ namespace SelteVel.Reports
         private void CreateView(List<Room> rooms)
         {
             ViewResultDetails resultDetails = null;
-            CalculationResults results = CalculationResults.GetInstance(CalculationType.ViewEN17037Assessment, Regulation, "meter");
+            CalculationResults results = CalculationResults.GetInstance(CalculationType.View, Regulation, "meter");
             // Each level row takes its angle and distance thresholds from this criterion (Min, Mid
             // and Max values). The row also shows the room's achieved percentages for that level.
             var criterion = results.Criterion as ViewEN17037Criterion;

@@ -4,9 +4,8 @@ using System.Linq;
 using BridaNex;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.DataAccessLayer.Framework;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;   
-using DrasaVan.BusinessLayer.AssessmentsResult;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 using DrasaVan.BusinessLayer.Settings;
 
@@ -19,7 +18,7 @@ namespace SelteVel.Reports
 		private List<BuildingResult> CreateView_BREEAM(List<Room> rooms)
 		{
 			ViewResultDetails rd = null;
-			CalculationResults calculationResults = CalculationResults.GetInstance(CalculationType.BREEAM, Regulation, "meter");
+			CalculationResults calculationResults = CalculationResults.GetInstance(CalculationType.View, Regulation, "meter");
 			ViewEN17037Criterion criterion = calculationResults.Criterion as ViewEN17037Criterion;
 
 			//  bit of housekeeping pre loop
@@ -30,7 +29,7 @@ namespace SelteVel.Reports
 			// Room attributes are loaded only when sorting by attribute, because attribute
 			// grouping reads them.
 			if (sortByAttrOrderIndex > 0)
-				roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.RoomAttributes);
+				roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.ROOM_ATTRIBUTES);
 			var buildingGrpByand = rooms.GroupBy(groupRoomsByBuildingName);
 			foreach (IGrouping<string, Room> buildingGrp in buildingGrpByand)
 			{

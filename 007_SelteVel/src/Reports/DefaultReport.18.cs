@@ -2,18 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BridaNex;
-using SelteVel.Properties;
 using SelteVel.ReportGenerator;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Helpers;
-using DrasaVan.DataAccessLayer.Manager;
-using DrasaVan.Framework.XMLHandler;
 using SelteVel.Reports;
-using SelteVel.ReportGenerator.DynamicTableCreator;
-using DrasaVan.BusinessLayer.ClientOperations;
-using DrasaVan.BusinessLayer.Common;
 using DrasaVan.BusinessLayer.Settings;
-using SelteVel.ReportGenerator.Styler;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 
 namespace SelteVel.Reports
@@ -124,7 +116,7 @@ namespace SelteVel.Reports
                             string windowName = string.Format("{0} / Pane {1}", window.Name, paneCount + 1);
                             excelGenerator.AddDataToColumn(7, windowName);
                             string orientationText = window.CardinalDirection;
-                            string orientationDegreeText = window.GetOrientationInfo(addBrackets: true);
+                            string orientationDegreeText = window.GetOrientationInfo(true, false, false);
                             // Only the first character of the cardinal direction is shown; an
                             // empty direction string would throw here.
                             excelGenerator.AddDataToColumn(9, string.Format("{0} {1}", orientationDegreeText, orientationText[0]));

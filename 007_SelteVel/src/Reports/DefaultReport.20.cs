@@ -55,7 +55,7 @@ namespace SelteVel.Reports
                 cellMs[0].Format = new CellFormatM(new bool[] { true, false, true, false },
                     BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
 
-                List<ResultDetails> windowResult = buildingResult.EntitiesResults[CalculationType.Window_40_IgnoreNN];
+                List<ResultDetails> windowResult = buildingResult.EntitiesResults[CalculationType.VSC];
 
                 cellMs[1].Content = windowResult.Count;
 
@@ -275,7 +275,7 @@ namespace SelteVel.Reports
         /// This writes one row per building that has window APSH results, plus a total row, across
         /// 17 columns (A to Q). isRoomApsh selects the room or window calculation pair.
         /// </summary>
-        protected virtual void CreateAPSHSummary(List<ComputableEntity> ents, List<BuildingResult> buildingResults, bool isRoomApsh)
+        protected virtual void CreateAPSHSummary(List<ComputableEntity> ents, List<BuildingResult> buildingResults, bool isRoomApsh = false)
         {
             // This guard also protects ents[0] further down, which would throw on an empty list.
             if (ents.HasNoElement()) return;
@@ -308,8 +308,8 @@ namespace SelteVel.Reports
                 // The two lists are read as parallel. Entry j of each is taken to be the same
                 // item, and roomResult must have at least windowResult.Count entries, or
                 // roomResult[j] below throws.
-                var windowResult = buildingResult.EntitiesResults[isRoomApsh ? CalculationType.Room_APSH_40_IgnoreNN : CalculationType.Window_APSH_40_IgnoreNN];
-                var roomResult = buildingResult.EntitiesResults[isRoomApsh ? CalculationType.Room_APSH_Sun : CalculationType.Window_APSH_Sun];
+                var windowResult = buildingResult.EntitiesResults[isRoomApsh ? CalculationType.Room_PSH : CalculationType.PSH];
+                var roomResult = buildingResult.EntitiesResults[isRoomApsh ? CalculationType.RoomAPSH : CalculationType.APSH];
 
 
                 // A building with no results gets no row and does not advance

@@ -46,7 +46,7 @@ internal partial class DefaultReport : ExcelBase
                 "FF000000", "FFFFFFFF", VerticalStyles.Center,
                 HorizontalStyles.Center, false, 0d, 2));
 
-            var entities = building.EntitiesResults[Helper.CalculationType.DayLighting];
+            var entities = building.EntitiesResults[Helper.CalculationType.DD];
             rowM.AddCellContent(1, entities.Count);
             rowM.AddCellContent(2, entities.Count(rd => rd.PassOrFail == 1));
             // The formula uses rowIndex, which stays equal to the sheet row only while rows are
@@ -236,24 +236,24 @@ internal partial class DefaultReport : ExcelBase
                     excelGenerator.AddDataToColumn(2102, date.ToString("h tt"));
                     // Column 2112 holds distinct minutes. Column 2117 below holds the raw detail
                     // count, which can be larger.
-                    excelGenerator.AddDataToColumn(2112, totalGlareMins, cellNumberFormatIndex: 1);
+                    excelGenerator.AddDataToColumn(2112, totalGlareMins, numberFormatId: 1);
                     excelGenerator.AddDataToColumn(2114, sunlightWeights);
                     excelGenerator.AddDataToColumn(2113, reflectedMinutes);
                     excelGenerator.AddDataToColumn(2106, Helper.Round(neThetaAngle, 3), 
-                        cellNumberFormatIndex: 2);
+                        numberFormatId: 2);
                     excelGenerator.AddDataToColumn(2107, Helper.Round(minThetaAngle, 3), 
-                        cellNumberFormatIndex: 2);
+                        numberFormatId: 2);
                     excelGenerator.AddDataToColumn(2108, Helper.Round(maxThetaAngle, 3), 
-                        cellNumberFormatIndex: 2);
+                        numberFormatId: 2);
                     excelGenerator.AddDataToColumn(2110, Helper.Round(minReflectionAngle, 1), 
-                        cellNumberFormatIndex: 167);
+                        numberFormatId: 167);
                     excelGenerator.AddDataToColumn(2111, Helper.Round(maxReflectionAngle, 1), 
-                        cellNumberFormatIndex: 167);
+                        numberFormatId: 167);
                     excelGenerator.AddDataToColumn(2109, Helper.Round(avgSunAltitude, 2));
                     excelGenerator.AddDataToColumn(2116, glareMinsArr,
-                        hAlign: HorizontalStyles.Left);
+                        horizontalAlign: HorizontalStyles.Left);
                     excelGenerator.AddDataToColumn(2117, glareList.Count, 
-                        cellNumberFormatIndex: 1);
+                        numberFormatId: 1);
                     excelGenerator.AppendCurrentDataRow();
                 }
             }
@@ -289,24 +289,24 @@ internal partial class DefaultReport : ExcelBase
                     
                     excelGenerator.AddDataToColumn(2101, date.ToString("dd-MMM"));
                     excelGenerator.AddDataToColumn(2102, date.ToString("h tt"));
-                    excelGenerator.AddDataToColumn(2112, totalGlareMins, cellNumberFormatIndex: 1);
+                    excelGenerator.AddDataToColumn(2112, totalGlareMins, numberFormatId: 1);
                     excelGenerator.AddDataToColumn(2114, sunlightWeights);
                     excelGenerator.AddDataToColumn(2113, reflectedMinutes);
                     excelGenerator.AddDataToColumn(2106, Helper.Round(neThetaAngle, 3), 
-                        cellNumberFormatIndex: 2);
+                        numberFormatId: 2);
                     excelGenerator.AddDataToColumn(2107, Helper.Round(minThetaAngle, 3), 
-                        cellNumberFormatIndex: 2);
+                        numberFormatId: 2);
                     excelGenerator.AddDataToColumn(2108, Helper.Round(maxThetaAngle, 3), 
-                        cellNumberFormatIndex: 2);
+                        numberFormatId: 2);
                     excelGenerator.AddDataToColumn(2110, Helper.Round(minReflectionAngle, 1), 
-                        cellNumberFormatIndex: 167);
+                        numberFormatId: 167);
                     excelGenerator.AddDataToColumn(2111, Helper.Round(maxReflectionAngle, 1), 
-                        cellNumberFormatIndex: 167);
+                        numberFormatId: 167);
                     excelGenerator.AddDataToColumn(2109, Helper.Round(avgSunAltitude, 2));
                     excelGenerator.AddDataToColumn(2116, glareMinsArr,
-                        hAlign: HorizontalStyles.Left);
+                        horizontalAlign: HorizontalStyles.Left);
                     excelGenerator.AddDataToColumn(2117, reflectedGlareList.Count,
-                        cellNumberFormatIndex: 1);
+                        numberFormatId: 1);
                     excelGenerator.AppendCurrentDataRow();
                 }
             }

@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.Settings;

@@ -404,7 +404,7 @@ namespace SelteVel.Reports
         {
             List<Amenity> ams = amnts.OfType<Amenity>().ToList();
 
-            string calcName = AddGroupName(Helper.CalculationType.Amenity, "2Hr Sunlight to Amenity");
+            string calcName = AddGroupName(Helper.CalculationType.AMENITY, "2Hr Sunlight to Amenity");
             OpenReport(calcName, SelfTest);
 
             int sheetIndex = ExcelSheetIndicesByCalcType[Report.SheetName_AMENITY];
@@ -432,7 +432,7 @@ namespace SelteVel.Reports
             List<Room> roms = rooms.OfType<Room>().ToList();
 
             //<-- Calc DF -->
-            CalculationResults calcResults = CalculationResults.GetInstance(Helper.CalculationType.DF_EN17037,
+            CalculationResults calcResults = CalculationResults.GetInstance(Helper.CalculationType.DF,
                 this.Regulation, "meter");
             // The regulation returned by the results replaces the current one, so the sheet names
             // below use the resolved value.

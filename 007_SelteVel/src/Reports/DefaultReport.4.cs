@@ -1,17 +1,13 @@
 using BridaNex;
-using BridaNex.Resources;
-using SelteVel.Models;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.MaterialDB;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using static BridaNex.Helper;
 using System.IO;
-using static BridaNex.Constants;
 using static BridaNex.ReportHelper;
 
 
@@ -72,7 +68,7 @@ namespace SelteVel.Reports
         {
             var selectedRooms = rooms.OfType<Room>().ToList();
 
-            string groupName = AddGroupName(CalculationType.ROL_DF, "ROL_DF");
+            string groupName = AddGroupName(CalculationType.ROLDF, "ROL_DF");
             OpenReport(groupName, false);
 
             int rolSheetIndex = ExcelSheetIndicesByCalcType["ROL"];
@@ -102,7 +98,7 @@ namespace SelteVel.Reports
             string footCellAddress = excelGenerator.HeaderRow[(int)PdfHeaders47p1.EfzSqFt].Letter;
 
             // Create ROL sheet
-            CreateROL(selectedRooms, true, false, CalculationType.ROL_DF);
+            CreateROL(selectedRooms, true, false, CalculationType.ROLDF);
 
             excelGenerator.GetSheet(rolEfzSheetIndex);
 

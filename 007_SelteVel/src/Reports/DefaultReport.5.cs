@@ -1,5 +1,5 @@
 using DocumentFormat.OpenXml.Spreadsheet;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;

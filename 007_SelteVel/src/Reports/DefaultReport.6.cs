@@ -3,7 +3,6 @@ using DrasaVan;
 
 using BridaNex;
 
-using SelteVel.Properties;
 
 namespace SelteVel.Reports
 {

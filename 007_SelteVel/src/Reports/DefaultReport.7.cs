@@ -2,24 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using SelteVel.Reporttypes.CAP;
-using SelteVel.Reporttypes.PSH;
-using SelteVel.Reporttypes.VSC;
-using SelteVel.Reporttypes.Input;
-using SelteVel.Reporttypes.LAZCalcs;
-using SelteVel.Reporttypes.LAZCalcs.AHSH;
-using SelteVel.Reporttypes.LAZCalcs.PHPP;
-using SelteVel.Reporttypes.LAZCalcs.PHPP.Summary;
-using SelteVel.Reporttypes.Summary;
 using SelteVel.ReportGenerator;
-using SelteVel.Utilities;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.BusinessLayer.Results;
-using SelteVel.ReportGenerator.Utilities;
-using DrasaVan.BusinessLayer.BLL;
-using DrasaVan.BusinessLayer.Sorting;
-using DrasaVan.DataAccessLayer.Framework.IFC;
 
 namespace SelteVel.Reports
 {
@@ -36,8 +22,8 @@ namespace SelteVel.Reports
         private List<BuildingResult> FillVSCAPSHData(List<Window> wins, bool calcRoomVscApsh)
         {
             CalculationResults vscResults = CalculationResults.GetInstance(BridaNex.Helper.CalculationType.VSC, BridaNex.Helper.Regulations.LAZ, "meter");
-            CalculationResults pshResults = CalculationResults.GetInstance(BridaNex.Helper.CalculationType.PSH, BridaNex.Helper.Regulations.LAZ, "meter");
-            CalculationResults apshResults = CalculationResults.GetInstance(BridaNex.Helper.CalculationType.APSH, BridaNex.Helper.Regulations.LAZ, "meter");
+            CalculationResults pshResults = CalculationResults.GetInstance(BridaNex.Helper.CalculationType.APSH, BridaNex.Helper.Regulations.LAZ, "meter");
+            CalculationResults apshResults = CalculationResults.GetInstance(BridaNex.Helper.CalculationType.WPSH, BridaNex.Helper.Regulations.LAZ, "meter");
             bool hasHeatingPeriod = true;
             bool ignoreNorthFace = ProjectDetails.Instance.IgnoreNorthFace;
             string rFormat = Settings.Instance.ConfigSection.Calculation.ImageFormat;
@@ -86,7 +72,7 @@ namespace SelteVel.Reports
                     BridaNex.Helper.CalculationType.PSH,
                     BridaNex.Helper.CalculationType.APSH,
                     BridaNex.Helper.CalculationType.Room_PSH,
-                    BridaNex.Helper.CalculationType.Room_APSH,
+                    BridaNex.Helper.CalculationType.RoomAPSH,
                 });
                 buildingResults1.Add(buildingResult);
                 // Set after the building name rows, so the building's range starts at its first
@@ -172,41 +158,41 @@ namespace SelteVel.Reports
                             if (SelfTest)
                             {
                                 excelGenerator.AddDataToColumn(51, "Proposed");
-                                excelGenerator.AddDataToColumn(600, CreateCellValue(vsc.Proposed, 0.0, "N/R"), backgroundColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(600, CreateCellValue(vsc.Proposed, 0.0, "N/R"), textColor: _proposedColor);
                             }
                             else
                             {
-                                excelGenerator.AddDataToColumn(51, "Existing", backgroundColor: _existingColor);
-                                excelGenerator.AddDataToColumn(600, CreateCellValue(vsc.Existing, 0.0, "N/R"), backgroundColor: _existingColor);
+                                excelGenerator.AddDataToColumn(51, "Existing", textColor: _existingColor);
+                                excelGenerator.AddDataToColumn(600, CreateCellValue(vsc.Existing, 0.0, "N/R"), textColor: _existingColor);
                                 // A negative ratio is shown as "N/A". An infinite ratio is written
                                 // as text because a spreadsheet cell cannot hold an infinite
                                 // number.
                                 excelGenerator.AddDataToColumn(602, vsc.Ratio < 0.0 ? (object)"N/A" : (double.IsInfinity(vsc.Ratio) ? vsc.Ratio.ToString() : (object)vsc.Ratio));
                             }
                             excelGenerator.AddDataToColumn(604, vsc.YesOrNoText);
-                            excelGenerator.AddDataToColumn(9, window.GetOrientationInfo(), format: 0);
-                            excelGenerator.AddDataToColumn(11, window.Area, format: 2);
+                            excelGenerator.AddDataToColumn(9, window.GetOrientationInfo(true, true, true), numberFormatId: 0);
+                            excelGenerator.AddDataToColumn(11, window.Area, numberFormatId: 2);
                             // Every window row is marked "YES" here. The room formulas below
                             // multiply by --(cell="yes"), which turns this text into 1 or 0.
-                            excelGenerator.AddDataToColumn(617, "YES", format: 0);
+                            excelGenerator.AddDataToColumn(617, "YES", numberFormatId: 0);
                             if (columns.ContainsKey(616))
                             {
-                                excelGenerator.AddDataToColumn(616, rowCounter, format: 1);
+                                excelGenerator.AddDataToColumn(616, rowCounter, numberFormatId: 1);
                             }
 
                             if (SelfTest)
                             {
-                                excelGenerator.AddDataToColumn(700, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(psh.Proposed, 0.0, "N/R"), backgroundColor: _proposedColor);
-                                excelGenerator.AddDataToColumn(1000, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(apsh.Proposed, 0.0, "N/R"), backgroundColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(700, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(psh.Proposed, 0.0, "N/R"), textColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(1000, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(apsh.Proposed, 0.0, "N/R"), textColor: _proposedColor);
                             }
                             else
                             {
-                                excelGenerator.AddDataToColumn(700, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(psh.Existing, 0.0, "N/R"), backgroundColor: _existingColor);
+                                excelGenerator.AddDataToColumn(700, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(psh.Existing, 0.0, "N/R"), textColor: _existingColor);
                                 // The ratio shows "*North" for any north facing window, even if
                                 // its PSH value is still printed because other windows in the room
                                 // do not face north.
                                 excelGenerator.AddDataToColumn(702, winIsNorthFacing ? "*North" : psh.Ratio < 0.0 ? (object)"N/A" : (double.IsInfinity(psh.Ratio) ? psh.Ratio.ToString() : (object)psh.Ratio));
-                                excelGenerator.AddDataToColumn(1000, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(apsh.Existing, 0.0, "N/R"), backgroundColor: _existingColor);
+                                excelGenerator.AddDataToColumn(1000, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(apsh.Existing, 0.0, "N/R"), textColor: _existingColor);
                                 excelGenerator.AddDataToColumn(1002, winIsNorthFacing ? "*North" : apsh.Ratio < 0.0 ? (object)"N/A" : (double.IsInfinity(apsh.Ratio) ? apsh.Ratio.ToString() : (object)apsh.Ratio));
                             }
 
@@ -239,13 +225,13 @@ namespace SelteVel.Reports
                             if (NeighbourTest)
                             {
                                 excelGenerator.StartCurrentDataRow();
-                                excelGenerator.AddDataToColumn(51, "Proposed", backgroundColor: _proposedColor);
-                                excelGenerator.AddDataToColumn(600, CreateCellValue(vsc.Proposed, 0.0, "N/R"), backgroundColor: _proposedColor);
-                                excelGenerator.AddDataToColumn(700, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(psh.Proposed, 0.0, "N/R"), backgroundColor: _proposedColor);
-                                excelGenerator.AddDataToColumn(1000, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(apsh.Proposed, 0.0, "N/R"), backgroundColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(51, "Proposed", textColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(600, CreateCellValue(vsc.Proposed, 0.0, "N/R"), textColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(700, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(psh.Proposed, 0.0, "N/R"), textColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(1000, winIsNorthFacing && allWinsInRoomNortFacing ? "" : CreateCellValue(apsh.Proposed, 0.0, "N/R"), textColor: _proposedColor);
                                 if (columns.ContainsKey(616))
                                 {
-                                    excelGenerator.AddDataToColumn(616, rowCounter, format: 1);
+                                    excelGenerator.AddDataToColumn(616, rowCounter, numberFormatId: 1);
                                 }
                                 excelGenerator.AppendCurrentDataRow();
                             }
@@ -313,7 +299,7 @@ namespace SelteVel.Reports
                             if (!allWindowsInRoomAreNorthFacing)
                             {
                                 buildingResult.EntitiesResults[BridaNex.Helper.CalculationType.Room_PSH].Add(roomPsh);
-                                buildingResult.EntitiesResults[BridaNex.Helper.CalculationType.Room_APSH].Add(roomApsh);
+                                buildingResult.EntitiesResults[BridaNex.Helper.CalculationType.RoomAPSH].Add(roomApsh);
                             }
                             excelGenerator.StartCurrentDataRow();
 
@@ -333,8 +319,8 @@ namespace SelteVel.Reports
                                     , columns[609].Letter, excelGenerator.CurrentRowIndex
                                     , vscResults.Criterion.PassTarget);
                                 int currentExcelRow = excelGenerator.CurrentRowIndex;
-                                excelGenerator.AddDataToColumn(5000, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomPsh.Proposed, 0.0, "N/R"), backgroundColor: _proposedColor);
-                                excelGenerator.AddDataToColumn(5100, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomApsh.Proposed, 0.0, "N/R"), backgroundColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(5000, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomPsh.Proposed, 0.0, "N/R"), textColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(5100, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomApsh.Proposed, 0.0, "N/R"), textColor: _proposedColor);
 
                                 excelGenerator.AddDataToColumn(5004, allWindowsInRoomAreNorthFacing ? "*North" : roomPsh.YesOrNoText);
                                 excelGenerator.AddDataToColumn(5104, allWindowsInRoomAreNorthFacing ? "*North" : roomApsh.YesOrNoText);
@@ -349,8 +335,8 @@ namespace SelteVel.Reports
                             }
                             else
                             {
-                                excelGenerator.AddDataToColumn(5000, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomPsh.Existing, 0.0, "N/R"), backgroundColor: _existingColor);
-                                excelGenerator.AddDataToColumn(5100, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomApsh.Existing, 0.0, "N/R"), backgroundColor: _existingColor);
+                                excelGenerator.AddDataToColumn(5000, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomPsh.Existing, 0.0, "N/R"), textColor: _existingColor);
+                                excelGenerator.AddDataToColumn(5100, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomApsh.Existing, 0.0, "N/R"), textColor: _existingColor);
                             }
                             // This must come before the 609 references below, and before the
                             // proposed row, which uses the same connection strings.
@@ -364,17 +350,17 @@ namespace SelteVel.Reports
                             string vscCriticalTargetFactor = string.Format("=IF(OR({0}=\"N/A\", {1}=\"N/A\"), 0, IF({2}=0, 1, ROUND({3}/{4}, {5})))"
                                 , roomVscProposedRatio, roomVscBaseRatio, roomVscBaseRatio, roomVscProposedRatio, roomVscBaseRatio
                                 , RoundingPrecision);
-                            excelGenerator.AddDataToColumn(611, vscCriticalTargetFactor, format: 2);
+                            excelGenerator.AddDataToColumn(611, vscCriticalTargetFactor, numberFormatId: 2);
 
-                            excelGenerator.AddDataToColumn(612, vscCriticalFactor, format: 0);
+                            excelGenerator.AddDataToColumn(612, vscCriticalFactor, numberFormatId: 0);
                             excelGenerator.AppendCurrentDataRow();
 
                             if (NeighbourTest)
                             {
                                 excelGenerator.StartCurrentDataRow();
                                 int currentExcelRow = excelGenerator.CurrentRowIndex;
-                                excelGenerator.AddDataToColumn(5000, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomPsh.Proposed, 0.0, "N/R"), backgroundColor: _proposedColor);
-                                excelGenerator.AddDataToColumn(5100, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomApsh.Proposed, 0.0, "N/R"), backgroundColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(5000, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomPsh.Proposed, 0.0, "N/R"), textColor: _proposedColor);
+                                excelGenerator.AddDataToColumn(5100, allWindowsInRoomAreNorthFacing ? "" : CreateCellValue(roomApsh.Proposed, 0.0, "N/R"), textColor: _proposedColor);
 
                                 excelGenerator.AddDataToColumn(5004, allWindowsInRoomAreNorthFacing ? "*North" : roomPsh.YesOrNoText);
                                 excelGenerator.AddDataToColumn(5104, allWindowsInRoomAreNorthFacing ? "*North" : roomApsh.YesOrNoText);

@@ -1,7 +1,6 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
-using SelteVel.Utilities;
 using DrasaVan;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Results;
@@ -167,7 +166,7 @@ namespace SelteVel.Reports
                 // The grouping key decides which column carries the group label, the floor name in
                 // column 2 or the description in column 4; the other column is filled on every
                 // row.
-                foreach (var roomsPerFloor in buildingRooms.GroupBy(sortByRoomAttributeOrderIndex < 2 ? (Func<ComputableEntity, string>)groupRoomsByFloorName : groupRoomsByRoomAttribute))
+                foreach (var roomsPerFloor in buildingRooms.GroupBy(sortByRoomAttributeOrderIndex < 2 ? (Func<Room, string>)groupRoomsByFloorName : groupRoomsByRoomAttribute))
                 {
                     var floorRooms = roomsPerFloor.ToList();
                     int floorStartRowIndex = excelGenerator.CurrentRowIndex;
@@ -297,7 +296,7 @@ namespace SelteVel.Reports
 
                 AddBuildingNameRows(buildingRooms[0].BuildingName);
 
-                foreach (var roomsPerFloor in buildingRooms.GroupBy(sortByRoomAttributeOrderIndex < 2 ? (Func<ComputableEntity, string>)groupRoomsByFloorName : groupRoomsByRoomAttribute))
+                foreach (var roomsPerFloor in buildingRooms.GroupBy(sortByRoomAttributeOrderIndex < 2 ? (Func<Room, string>)groupRoomsByFloorName : groupRoomsByRoomAttribute))
                 {
                     var floorRooms = roomsPerFloor.ToList();
                     int firstRowIdx = excelGenerator.CurrentRowIndex;

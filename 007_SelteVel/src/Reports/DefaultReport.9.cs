@@ -4,9 +4,9 @@ using System.Drawing.Imaging;
 using System.Linq;
 using DrasaVan.BusinessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.BusinessLayer.BusinessObjects;
 using DrasaVan.BusinessLayer.Results;
 using BridaNex;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using SelteVel.DataSets;
 using DocumentFormat.OpenXml.Spreadsheet;
@@ -29,7 +29,7 @@ namespace SelteVel.Reports
             // instead of floor.
             var sortBy = ReportSettings.Instance.SortByAttributeOrderIndex;
             if (sortBy > 0)
-                roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.ROOM_PARAM); // Room attributes are used for sorting
+                roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.RoomAttribute2); // Room attributes are used for sorting
 
             // Each building group starts with its name rows and a fresh BuildingResult, and its
             // rooms' DF details are collected for the caller. This method never yields an empty
@@ -160,7 +160,7 @@ namespace SelteVel.Reports
 
             var sortBy = ReportSettings.Instance.SortByAttributeOrderIndex;
             if (sortBy > 0)
-                roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.ROOM_PARAM); // Room attributes are used for sorting
+                roomBll.RoomAttributes = roomBll.GetParameterList(ParameterMapName.RoomAttribute2); // Room attributes are used for sorting
 
             foreach (var buildings in rooms.GroupBy(groupRoomsByBuildingName))
             {

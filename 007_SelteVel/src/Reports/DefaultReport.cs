@@ -4,15 +4,10 @@ using System.Collections.Generic;
 using DrasaVan.Notification;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.Exceptions;
-using DrasaVan.DataAccessLayer.EntityDAL;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.Entities;
-using DrasaVan.Helper;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
-using SelteVel.Reports.WD;
 
 namespace SelteVel.Reports
 {
@@ -90,46 +85,46 @@ namespace SelteVel.Reports
         /// </summary>
         protected override void DefineDelegateMethods()
         {
-            // VolumeSummary and APSHSummary share one sheet builder, CreateVSCAPSH. Only one of
-            // them is registered, VolumeSummary taking precedence, so the shared sheet is built
+            // VSC and APSH share one sheet builder, CreateVSCAPSH. Only one of
+            // them is registered, VSC taking precedence, so the shared sheet is built
             // once even when both are selected.
-            if (calcTypes[(int)CalculationType.VolumeSummary] || calcTypes[(int)CalculationType.APSHSummary])
+            if (calcTypes[(int)CalculationType.VSC] || calcTypes[(int)CalculationType.APSH])
             {
-                if (calcTypes[(int)CalculationType.VolumeSummary])
-                    reportDelegatesDict.Add(CalculationType.VolumeSummary, new CreateReport(CreateVSCAPSH));
+                if (calcTypes[(int)CalculationType.VSC])
+                    reportDelegatesDict.Add(CalculationType.VSC, new CreateReport(CreateVSCAPSH));
                 else
-                    reportDelegatesDict.Add(CalculationType.APSHSummary, new CreateReport(CreateVSCAPSH));
+                    reportDelegatesDict.Add(CalculationType.APSH, new CreateReport(CreateVSCAPSH));
             }
-            if (calcTypes[(int)CalculationType.DDSummary])
-                reportDelegatesDict.Add(CalculationType.DDSummary, new CreateReport(CreateDD));
-            if (calcTypes[(int)CalculationType.ADFSummary])
-                reportDelegatesDict.Add(CalculationType.ADFSummary, new CreateReport(CreateADF));
-            if (calcTypes[(int)CalculationType.DFSummary])
-                reportDelegatesDict.Add(CalculationType.DFSummary, new CreateReport(CreateDF));
-            if (calcTypes[(int)CalculationType.DISummary])
-                reportDelegatesDict.Add(CalculationType.DISummary, new CreateReport(CreateDI));
-            if (calcTypes[(int)CalculationType.SDASummary])
-                reportDelegatesDict.Add(CalculationType.SDASummary, new CreateReport(CreateSDA));
-            if (calcTypes[(int)CalculationType.ASESummary])
-                reportDelegatesDict.Add(CalculationType.ASESummary, new CreateReport(CreateASE));
-            if (calcTypes[(int)CalculationType.SESummary])
-                reportDelegatesDict.Add(CalculationType.SESummary, new CreateReport(CreateSE));
-            if (calcTypes[(int)CalculationType.ViewSummary])
-                reportDelegatesDict.Add(CalculationType.ViewSummary, new CreateReport(CreateView));
-            if (calcTypes[(int)CalculationType.UDISummary])
-                reportDelegatesDict.Add(CalculationType.UDISummary, new CreateReport(CreateUDI));
-            if (calcTypes[(int)CalculationType.ROLSummary])
-                reportDelegatesDict.Add(CalculationType.ROLSummary, new CreateReport(CreateROL));
-            if (calcTypes[(int)CalculationType.AmenitySummary])
-                reportDelegatesDict.Add(CalculationType.AmenitySummary, new CreateReport(CreateAmenity));
-            if (calcTypes[(int)CalculationType.SGASummary])
-                reportDelegatesDict.Add(CalculationType.SGASummary, new CreateReport(CreateSGA));
-            if (calcTypes[(int)CalculationType.PartOSummary])
-                reportDelegatesDict.Add(CalculationType.PartOSummary, new CreateReport(CreatePartO_SM));
-            if (calcTypes[(int)CalculationType.ROL_DFSummary])
-                reportDelegatesDict.Add(CalculationType.ROL_DFSummary, new CreateReport(CreateROL_DF));
-            if (calcTypes[(int)CalculationType.GlareCIESummary])
-                reportDelegatesDict.Add(CalculationType.GlareCIESummary, new CreateReport(CreateGlareCIE));
+            if (calcTypes[(int)CalculationType.DD])
+                reportDelegatesDict.Add(CalculationType.DD, new CreateReport(CreateDD));
+            if (calcTypes[(int)CalculationType.ADF])
+                reportDelegatesDict.Add(CalculationType.ADF, new CreateReport(CreateADF));
+            if (calcTypes[(int)CalculationType.DF])
+                reportDelegatesDict.Add(CalculationType.DF, new CreateReport(CreateDF));
+            if (calcTypes[(int)CalculationType.DI])
+                reportDelegatesDict.Add(CalculationType.DI, new CreateReport(CreateDI));
+            if (calcTypes[(int)CalculationType.SDA])
+                reportDelegatesDict.Add(CalculationType.SDA, new CreateReport(CreateSDA));
+            if (calcTypes[(int)CalculationType.ASE])
+                reportDelegatesDict.Add(CalculationType.ASE, new CreateReport(CreateASE));
+            if (calcTypes[(int)CalculationType.SE])
+                reportDelegatesDict.Add(CalculationType.SE, new CreateReport(CreateSE));
+            if (calcTypes[(int)CalculationType.View])
+                reportDelegatesDict.Add(CalculationType.View, new CreateReport(CreateView));
+            if (calcTypes[(int)CalculationType.UDI])
+                reportDelegatesDict.Add(CalculationType.UDI, new CreateReport(CreateUDI));
+            if (calcTypes[(int)CalculationType.ROL])
+                reportDelegatesDict.Add(CalculationType.ROL, new CreateReport(CreateROL));
+            if (calcTypes[(int)CalculationType.AMENITY])
+                reportDelegatesDict.Add(CalculationType.AMENITY, new CreateReport(CreateAmenity));
+            if (calcTypes[(int)CalculationType.SGA])
+                reportDelegatesDict.Add(CalculationType.SGA, new CreateReport(CreateSGA));
+            if (calcTypes[(int)CalculationType.PartO])
+                reportDelegatesDict.Add(CalculationType.PartO, new CreateReport(CreatePartO_SM));
+            if (calcTypes[(int)CalculationType.ROLDF])
+                reportDelegatesDict.Add(CalculationType.ROLDF, new CreateReport(CreateROL_DF));
+            if (calcTypes[(int)CalculationType.GlareCIE112004])
+                reportDelegatesDict.Add(CalculationType.GlareCIE112004, new CreateReport(CreateGlareCIE));
         }
 
         protected override void DefineExcelSheetIndices()

@@ -3,8 +3,6 @@ using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Repositories;
-using DrasaVan.DataAccessLayer.SqlServer;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,14 +11,14 @@ using static SelteVel.ReportGenerator.ExcelGenerator;
 
 namespace SelteVel.Reports
 {
-    class Eb7Report : ExcelBase
+    partial class Eb7Report : ExcelBase
     {
         private double sePassTarget = 1.5;
         private int ThreeRoundingPrecision = 3;
         private string projNo = string.Empty;
         private DateTime projectDate = System.DateTime.Today; //Default todays date
-        private CalculationType taldetecCalcType = CalculationType.TALDETEC;
-        private CalculationType dsprCalcType = CalculationType.TALDETEC;
+        private CalculationType taldetecCalcType = CalculationType.NOT_DEFINED;
+        private CalculationType dsprCalcType = CalculationType.NOT_DEFINED;
 
         void CreateDSPRSummary(List<Room> rooms, int dsStartRow)
         {

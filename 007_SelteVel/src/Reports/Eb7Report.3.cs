@@ -254,7 +254,7 @@ namespace SelteVel.Reports
                         if (!String.IsNullOrWhiteSpace(roomsOfRoomAttributes.Key))
                         {
                             sePassesByBuildingUnits[roomsList[0].BuildingName].Add(
-                                Tuple.Create(roomsOfFloorList[0].FloorName + '_' + roomsOfRoomAttributes.Key, sePassesForRoom));
+                                System.Tuple.Create(roomsOfFloorList[0].FloorName + '_' + roomsOfRoomAttributes.Key, sePassesForRoom));
                         }
                     }
                 }

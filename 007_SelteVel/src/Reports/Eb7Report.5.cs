@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BridaNex;
-using BridaNex.Entities;
-using SelteVel.Helpers;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.Settings.BusinessLayers;
-using DrasaVan.DataAccessLayer.Dao;
 using DrasaVan.DataAccessLayer.Framework;
 
 namespace SelteVel.Reports
@@ -102,8 +98,8 @@ namespace SelteVel.Reports
 
             CalculationResults DDResults = CalculationResults.GetInstance(Helper.CalculationType.DD, Helper.Regulations.Australian, "meter");
             CalculationResults adfResults = CalculationResults.GetInstance(Helper.CalculationType.ADF, Helper.Regulations.Australian, "meter");
-            CalculationResults summerSunlightResults = CalculationResults.GetInstance(Helper.CalculationType.SUNLIGHTSUMMER, Helper.Regulations.Australian, "meter");
-            CalculationResults winterSunlightResults = CalculationResults.GetInstance(Helper.CalculationType.SUNLIGHTWINTER, Helper.Regulations.Australian, "meter");
+            CalculationResults summerSunlightResults = CalculationResults.GetInstance(Helper.CalculationType.APSH, Helper.Regulations.Australian, "meter");
+            CalculationResults winterSunlightResults = CalculationResults.GetInstance(Helper.CalculationType.WPSH, Helper.Regulations.Australian, "meter");
             AssessmentCriterion summerCriterion = summerSunlightResults.Criterion;
             AssessmentCriterion winterCriterion = winterSunlightResults.Criterion;
 

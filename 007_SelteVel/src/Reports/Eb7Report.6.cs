@@ -1,7 +1,6 @@
 using BridaNex;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
-using DrasaVan.BusinessLayer.Criterion;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;

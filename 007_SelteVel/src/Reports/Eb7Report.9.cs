@@ -1,5 +1,6 @@
 using DocumentFormat.OpenXml.Spreadsheet;
 using BridaNex;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using System;
 using System.Collections.Generic;
@@ -11,7 +12,7 @@ using DrasaVan.DataAccessLayer.Framework;
 
 namespace SelteVel.Reports
 {
-  internal class Eb7Report : ExcelBase
+  internal partial class Eb7Report : ExcelBase
   {
     private void CreateDSPR_OldVersion(List<Room> rooms, out int dsStartRow)
     {

@@ -3,19 +3,15 @@ using System.Collections.Generic;
 using System.Linq;
 using DocumentFormat.OpenXml.Spreadsheet;
 using BridaNex;
-using BridaNex.Helper;
-using SelteVel.ReportGeneration.ExcelGeneration;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer;
-using DrasaVan.BusinessLayer.Additional;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;
 using SelteVel.Reports;
-using DrasaVan.BusinessLayer.Common;
-using DrasaVan.DataAccessLayer.Drawing;
 
 namespace SelteVel.Reports
 {
@@ -57,9 +53,9 @@ namespace SelteVel.Reports
         private void GetProjectDetails()
         {
             // Get Project Number and Date
-            if (Settings.ProjectDetails.Instance.ProjectDetailTags.Count > 0)
+            if (ProjectDetails.Instance.ProjectDetailTags.Count > 0)
             {
-                foreach (TagKeyValue<string, string> tagKeyValue in Settings.ProjectDetails.Instance.ProjectDetailTags)
+                foreach (TagKeyValue<string, string> tagKeyValue in ProjectDetails.Instance.ProjectDetailTags)
                 {
                     string key = tagKeyValue.Key.ToLower();
                     string value = tagKeyValue.Value;
@@ -280,7 +276,7 @@ namespace SelteVel.Reports
             this.ReportName = $"{residentialGroupName}{ModelName}-{projNo}-SDAPR-{date}";
             excelGenerator.OpenReport(TemplatePath, ReportPath);
 
-            excelGenerator.InsertFont(fontName: "Calibri", fontSize: 11, true, false, "FF000000");
+            excelGenerator.InsertFont(name: "Calibri", size: 11, true, false, "FF000000");
             // Sheets 4 to 8 hold the detail sheet, one summary per room-type calculation and the
             // SE unit summary. Any other template sheet is deleted before saving.
             excelGenerator.SetupNewSheet(4);
@@ -403,7 +399,7 @@ namespace SelteVel.Reports
             var lightBlue80Percent = GetHexColor(219, 229, 241);
             var darkWhite5Percent = GetHexColor(242, 242, 242);
 
-            excelGenerator.InsertFont(fontName: "Calibri", fontSize: 11, true, false, "FF000000");
+            excelGenerator.InsertFont(name: "Calibri", size: 11, true, false, "FF000000");
             var results = CalculationResults.GetInstance(CalculationType.CPR,
                                                      Regulations.TALDETEC, "feet");
 
@@ -559,7 +555,7 @@ namespace SelteVel.Reports
                         cells2[j].Format = new CellFormatM(
                             new bool[] { false, false, false, false },
                                                                    BorderStyles.Thin, "Calibri", 11, true, false, "FF000000", "FFFFFFFF", VerticalStyles.Center,
-                                                                   HorizontalStyles.Center, fontItalic: false, 0, 164);
+                                                                   HorizontalStyles.Center, false, 0, 164);
                     }
 
                     // SUMIF with ">0" leaves the text values "N/R", "N/A" and "" out of the

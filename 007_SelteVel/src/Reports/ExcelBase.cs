@@ -4,8 +4,6 @@ using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Repositories;
-using DrasaVan.DataAccessLayer.SqlServer;
 using System;
 using System.Collections.Generic;
 using static BridaNex.Helper;
@@ -52,7 +50,7 @@ namespace SelteVel.Reports
 
 
         //For Comparisons reports
-        protected object CreateCellValue(double value, double threshold, string belowThresholdText)
+        protected object CreateCellValue(double value, double threshold = 0, string belowThresholdText = "N/R")
         {
             // A value under the threshold is replaced by the given text; infinity is written as
             // text, while NaN fails the comparison and passes through as a number.
@@ -77,6 +75,11 @@ namespace SelteVel.Reports
         }
 
         protected static string FontName = "Calibri";
+
+        // Font colours (ARGB hex) and the plain row format of the SGA/DD sheets.
+        public const string black_HTML = "FF000000", white_HTML = "FFFFFFFF", red_HTML = "FFFF0000", orange_HTML = "FFFFA500",
+            green_HTML = "FF00B050", green2_HTML = "FF92D050";
+        public static CellFormatM SGA_ROW_HEIGHT => new CellFormatM();
 
         /// <summary>
         /// Writes three cells only when this calculation type has info, and cellindex moves on only

@@ -1,13 +1,10 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using SelteVel.DataSets;
-using SelteVel.Reports.CellData;
-using SelteVel.Reports.Column;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Standards.Building;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -54,7 +51,7 @@ namespace SelteVel.Reports
                 // row, not the building name row.
                 BuildingResult buildingResult = new BuildingResult(currentBuildingName, new List<CalculationType>
                 { CalculationType.DD, CalculationType.ADF, CalculationType.VSC, CalculationType.APSH_Window,
-                CalculationType.WPSH_Window, CalculationType.APSH_Room, CalculationType.WPSH_Room })
+                CalculationType.WPSH_Window, CalculationType.APSH_ROOM, CalculationType.WPSH_Room })
                 {
                     FirstRowIndex = excelGenerator.CurrentRowIndex
                 };
@@ -106,7 +103,7 @@ namespace SelteVel.Reports
                             // add only if ignoring NorthFaceArea is false
                             if (!ignoreNorthFaceArea)
                             {
-                                buildingResult.AddResults(currentFloorName, CalculationType.APSH_Room, aPSHRoomResults); // add aPSH result
+                                buildingResult.AddResults(currentFloorName, CalculationType.APSH_ROOM, aPSHRoomResults); // add aPSH result
                                 buildingResult.AddResults(currentFloorName, CalculationType.WPSH_Room, wPSHRoomResults); // add wPSH result
                             }
                         }

@@ -36,21 +36,21 @@ namespace SelteVel.Reports
                 excelGenerator.StartCurrentDataRow(normalRowCF);
                 excelGenerator.AddDataToColumn(1, buildingResult.Name);
 
-                excelGenerator.AddDataToColumn(6001, vscAllResultDetailsList.Count, rowSpan: 1);
+                excelGenerator.AddDataToColumn(6001, vscAllResultDetailsList.Count, numberFormatId: 1);
 
                 //Calculate number of Rooms / Windows passed
                 var vscWindowsPassed = vscAllResultDetailsList.Count(rd => rd.PassOrFail == 1);
-                excelGenerator.AddDataToColumn(6002, vscWindowsPassed, rowSpan: 1);
+                excelGenerator.AddDataToColumn(6002, vscWindowsPassed, numberFormatId: 1);
 
                 //Calculate Percentage Room/window Passed
-                excelGenerator.AddDataToColumn(6004, Helper.GetExcelSafeRatio100(vscWindowsPassed, vscAllResultDetailsList.Count, -1), rowSpan: 1);
+                excelGenerator.AddDataToColumn(6004, Helper.GetExcelSafeRatio100(vscWindowsPassed, vscAllResultDetailsList.Count, -1), numberFormatId: 1);
 
                 //Calculate Number of Rooms Failed Less Than 10 percent
-                excelGenerator.AddDataToColumn(6010, vscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio >= 0.7 && rd.Ratio < 0.8), rowSpan: 1);
+                excelGenerator.AddDataToColumn(6010, vscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio >= 0.7 && rd.Ratio < 0.8), numberFormatId: 1);
                 //Calculate Number of Rooms Failed Less Than 20 percent
-                excelGenerator.AddDataToColumn(6011, vscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio >= 0.6 && rd.Ratio < 0.7), rowSpan: 1);
+                excelGenerator.AddDataToColumn(6011, vscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio >= 0.6 && rd.Ratio < 0.7), numberFormatId: 1);
                 //Calculate Number of Rooms Failed More Than 20 percent
-                excelGenerator.AddDataToColumn(6012, vscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio < 0.6), rowSpan: 1);
+                excelGenerator.AddDataToColumn(6012, vscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio < 0.6), numberFormatId: 1);
 
 
                 // Average and Min throw on an empty sequence, so a building with no VSC windows
@@ -62,17 +62,17 @@ namespace SelteVel.Reports
                     detailsListForAllBuildings.AddRange(vscAllResultDetailsList);
                     
                     //Average VSC Existing
-                    excelGenerator.AddDataToColumn(6013, vscAllResultDetailsList.Average(rd => rd.Existing), rowSpan: 2);
+                    excelGenerator.AddDataToColumn(6013, vscAllResultDetailsList.Average(rd => rd.Existing), numberFormatId: 2);
                     //Minimum VSC Existing
-                    excelGenerator.AddDataToColumn(6014, vscAllResultDetailsList.Min(rd => rd.Existing), rowSpan: 2);
+                    excelGenerator.AddDataToColumn(6014, vscAllResultDetailsList.Min(rd => rd.Existing), numberFormatId: 2);
 
                     //Average VSC Proposed
-                    excelGenerator.AddDataToColumn(6015, vscAllResultDetailsList.Average(rd => rd.Proposed), rowSpan: 2);
+                    excelGenerator.AddDataToColumn(6015, vscAllResultDetailsList.Average(rd => rd.Proposed), numberFormatId: 2);
                     //Minimum VSC Proposed
-                    excelGenerator.AddDataToColumn(6016, vscAllResultDetailsList.Min(rd => rd.Proposed), rowSpan: 2);
+                    excelGenerator.AddDataToColumn(6016, vscAllResultDetailsList.Min(rd => rd.Proposed), numberFormatId: 2);
 
                     //Absolute Reduction
-                    excelGenerator.AddDataToColumn(6017, $"=({headerRow[6013].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6015].Letter}{excelGenerator.CurrentRowIndex})", rowSpan: 2);
+                    excelGenerator.AddDataToColumn(6017, $"=({headerRow[6013].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6015].Letter}{excelGenerator.CurrentRowIndex})", numberFormatId: 2);
                     //% Readction
                     var existingCellReference = $"{headerRow[6013].Letter}{excelGenerator.CurrentRowIndex}";
                     // Both references point at the current row, so they must be built before
@@ -80,13 +80,13 @@ namespace SelteVel.Reports
                     var absoulteReductionCellReference = $"{headerRow[6017].Letter}{excelGenerator.CurrentRowIndex}";
                     // This is the percentage reduction, taken as absolute reduction over existing.
                     // For example, existing 25 and proposed 20 give 5 / 25, which is 20 percent.
-                    excelGenerator.AddDataToColumn(6018, GetReductionFormula100(absoulteReductionCellReference, existingCellReference), rowSpan: 1);
+                    excelGenerator.AddDataToColumn(6018, GetReductionFormula100(absoulteReductionCellReference, existingCellReference), numberFormatId: 1);
                     //Worsened VS
-                    excelGenerator.AddDataToColumn(6019, vscAllResultDetailsList.Count(rd => rd.Proposed > rd.Existing), rowSpan: 1);
+                    excelGenerator.AddDataToColumn(6019, vscAllResultDetailsList.Count(rd => rd.Proposed > rd.Existing), numberFormatId: 1);
                 }
 
                 // adding north facing VSC data
-                excelGenerator.AddDataToColumn(6006, northFaceVscAllResultDetailsList.Count, rowSpan: 1);
+                excelGenerator.AddDataToColumn(6006, northFaceVscAllResultDetailsList.Count, numberFormatId: 1);
                 // When there are no north-facing windows, the whole north-facing block is replaced
                 // by one merged italic label.
                 if (northFaceVscAllResultDetailsList.Count > 0)
@@ -96,27 +96,27 @@ namespace SelteVel.Reports
                     northFacePresentFlag = true;
                     detailsListForNorthFace.AddRange(northFaceVscAllResultDetailsList);
                     //Add Total Facing north Window Passed
-                    excelGenerator.AddDataToColumn(6052, northFaceVscAllResultDetailsList.Count(rd => rd.PassOrFail == 1), rowSpan: 1);
+                    excelGenerator.AddDataToColumn(6052, northFaceVscAllResultDetailsList.Count(rd => rd.PassOrFail == 1), numberFormatId: 1);
                     //% building Passed
-                    excelGenerator.AddDataToColumn(6054, Helper.GetExcelSafeRatio100(northFaceVscAllResultDetailsList.Count(rd => rd.PassOrFail == 1), northFaceVscAllResultDetailsList.Count, -1), rowSpan: 1);
+                    excelGenerator.AddDataToColumn(6054, Helper.GetExcelSafeRatio100(northFaceVscAllResultDetailsList.Count(rd => rd.PassOrFail == 1), northFaceVscAllResultDetailsList.Count, -1), numberFormatId: 1);
 
                     //Add Total Less than 10% Failed
-                    excelGenerator.AddDataToColumn(6060, northFaceVscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio >= 0.7 && rd.Ratio < 0.8), rowSpan: 1);
+                    excelGenerator.AddDataToColumn(6060, northFaceVscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio >= 0.7 && rd.Ratio < 0.8), numberFormatId: 1);
                     //Add Total More than 10% Failed
-                    excelGenerator.AddDataToColumn(6061, northFaceVscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio >= 0.6 && rd.Ratio < 0.7), rowSpan: 1);
+                    excelGenerator.AddDataToColumn(6061, northFaceVscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio >= 0.6 && rd.Ratio < 0.7), numberFormatId: 1);
                     //Add Total More than 20% Failed
-                    excelGenerator.AddDataToColumn(6062, northFaceVscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio < 0.6), rowSpan: 1);
+                    excelGenerator.AddDataToColumn(6062, northFaceVscAllResultDetailsList.Count(rd => (rd.PassOrFail == 0) && rd.Ratio < 0.6), numberFormatId: 1);
 
                     // There are no minimum columns for north-facing windows. Only averages go into
                     // 6063 and 6065.
-                    excelGenerator.AddDataToColumn(6063, northFaceVscAllResultDetailsList.Average(rd => rd.Existing), rowSpan: 2);
-                    excelGenerator.AddDataToColumn(6065, northFaceVscAllResultDetailsList.Average(rd => rd.Proposed), rowSpan: 2);
-                    excelGenerator.AddDataToColumn(6067, $"=({headerRow[6063].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6065].Letter}{excelGenerator.CurrentRowIndex})", rowSpan: 2);
+                    excelGenerator.AddDataToColumn(6063, northFaceVscAllResultDetailsList.Average(rd => rd.Existing), numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6065, northFaceVscAllResultDetailsList.Average(rd => rd.Proposed), numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6067, $"=({headerRow[6063].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6065].Letter}{excelGenerator.CurrentRowIndex})", numberFormatId: 2);
                     var apheExistingCellReference = $"{headerRow[6063].Letter}{excelGenerator.CurrentRowIndex}";
                     var apheAbsoulteReductionCellReference = $"{headerRow[6067].Letter}{excelGenerator.CurrentRowIndex}";
-                    excelGenerator.AddDataToColumn(6068, GetReductionFormula100(apheAbsoulteReductionCellReference, apheExistingCellReference), rowSpan: 1);
+                    excelGenerator.AddDataToColumn(6068, GetReductionFormula100(apheAbsoulteReductionCellReference, apheExistingCellReference), numberFormatId: 1);
 
-                    excelGenerator.AddDataToColumn(6069, northFaceVscAllResultDetailsList.Count(rd => rd.Proposed > rd.Existing), rowSpan: 1);
+                    excelGenerator.AddDataToColumn(6069, northFaceVscAllResultDetailsList.Count(rd => rd.Proposed > rd.Existing), numberFormatId: 1);
                 }
                 else
                 {
@@ -136,48 +136,48 @@ namespace SelteVel.Reports
 
 
             excelGenerator.AddDataToColumn(1, "Total");
-            excelGenerator.AddDataToColumn(6001, getSumFormula(6001), rowSpan: 1);
-            excelGenerator.AddDataToColumn(6002, getSumFormula(6002), rowSpan: 1);
+            excelGenerator.AddDataToColumn(6001, getSumFormula(6001), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(6002, getSumFormula(6002), numberFormatId: 1);
             // The total pass percentage is recomputed from the summed columns (passed over total).
             // Summing the percentages of each building would give a different result.
-            excelGenerator.AddDataToColumn(6004, GetReductionFormula100($"{headerRow[6002].Letter}{excelGenerator.CurrentRowIndex}", $"{headerRow[6001].Letter}{excelGenerator.CurrentRowIndex}"), rowSpan: 1);
-            excelGenerator.AddDataToColumn(6010, getSumFormula(6010), rowSpan: 1);
-            excelGenerator.AddDataToColumn(6011, getSumFormula(6011), rowSpan: 1);
-            excelGenerator.AddDataToColumn(6012, getSumFormula(6012), rowSpan: 1);
+            excelGenerator.AddDataToColumn(6004, GetReductionFormula100($"{headerRow[6002].Letter}{excelGenerator.CurrentRowIndex}", $"{headerRow[6001].Letter}{excelGenerator.CurrentRowIndex}"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(6010, getSumFormula(6010), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(6011, getSumFormula(6011), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(6012, getSumFormula(6012), numberFormatId: 1);
             // These values use the pooled list. They come from individual windows, not from the
             // per-building averages shown above.
-            excelGenerator.AddDataToColumn(6013, detailsListForAllBuildings.Average(rd => rd.Existing), rowSpan: 2);
-            excelGenerator.AddDataToColumn(6014, detailsListForAllBuildings.Min(rd => rd.Existing), rowSpan: 2);
-            excelGenerator.AddDataToColumn(6015, detailsListForAllBuildings.Average(rd => rd.Proposed), rowSpan: 2);
-            excelGenerator.AddDataToColumn(6016, detailsListForAllBuildings.Min(rd => rd.Proposed), rowSpan: 2);
-            excelGenerator.AddDataToColumn(6017, $"=({headerRow[6013].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6015].Letter}{excelGenerator.CurrentRowIndex})", rowSpan: 2);
+            excelGenerator.AddDataToColumn(6013, detailsListForAllBuildings.Average(rd => rd.Existing), numberFormatId: 2);
+            excelGenerator.AddDataToColumn(6014, detailsListForAllBuildings.Min(rd => rd.Existing), numberFormatId: 2);
+            excelGenerator.AddDataToColumn(6015, detailsListForAllBuildings.Average(rd => rd.Proposed), numberFormatId: 2);
+            excelGenerator.AddDataToColumn(6016, detailsListForAllBuildings.Min(rd => rd.Proposed), numberFormatId: 2);
+            excelGenerator.AddDataToColumn(6017, $"=({headerRow[6013].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6015].Letter}{excelGenerator.CurrentRowIndex})", numberFormatId: 2);
             var vscTotalExistingCellReference = $"{headerRow[6013].Letter}{excelGenerator.CurrentRowIndex}";
             var vscTotalAbsoulteReductionCellReference = $"{headerRow[6017].Letter}{excelGenerator.CurrentRowIndex}";
-            excelGenerator.AddDataToColumn(6018, GetReductionFormula100(vscTotalAbsoulteReductionCellReference, vscTotalExistingCellReference), rowSpan: 1);
-            excelGenerator.AddDataToColumn(6019, getSumFormula(6019), rowSpan: 1);
+            excelGenerator.AddDataToColumn(6018, GetReductionFormula100(vscTotalAbsoulteReductionCellReference, vscTotalExistingCellReference), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(6019, getSumFormula(6019), numberFormatId: 1);
             //Add Total for north facing
-            excelGenerator.AddDataToColumn(6006, getSumFormula(6006), rowSpan: 1);
+            excelGenerator.AddDataToColumn(6006, getSumFormula(6006), numberFormatId: 1);
 
             if (northFacePresentFlag)
             {
-                excelGenerator.AddDataToColumn(6052, getSumFormula(6052), rowSpan: 1);
+                excelGenerator.AddDataToColumn(6052, getSumFormula(6052), numberFormatId: 1);
                 // The north-facing pass rate uses column 6006, the summed north-facing count, as
                 // its denominator.
-                excelGenerator.AddDataToColumn(6054, GetReductionFormula100($"{headerRow[6052].Letter}{excelGenerator.CurrentRowIndex}", $"{headerRow[6006].Letter}{excelGenerator.CurrentRowIndex}"), rowSpan: 1);
+                excelGenerator.AddDataToColumn(6054, GetReductionFormula100($"{headerRow[6052].Letter}{excelGenerator.CurrentRowIndex}", $"{headerRow[6006].Letter}{excelGenerator.CurrentRowIndex}"), numberFormatId: 1);
 
-                excelGenerator.AddDataToColumn(6060, getSumFormula(6060), rowSpan: 1);
-                excelGenerator.AddDataToColumn(6061, getSumFormula(6061), rowSpan: 1);
-                excelGenerator.AddDataToColumn(6062, getSumFormula(6062), rowSpan: 1);
+                excelGenerator.AddDataToColumn(6060, getSumFormula(6060), numberFormatId: 1);
+                excelGenerator.AddDataToColumn(6061, getSumFormula(6061), numberFormatId: 1);
+                excelGenerator.AddDataToColumn(6062, getSumFormula(6062), numberFormatId: 1);
 
                 // This is non-empty here, because the flag is set only after some list added
                 // entries.
-                excelGenerator.AddDataToColumn(6063, detailsListForNorthFace.Average(rd => rd.Existing), rowSpan: 2);
-                excelGenerator.AddDataToColumn(6065, detailsListForNorthFace.Average(rd => rd.Proposed), rowSpan: 2);
-                excelGenerator.AddDataToColumn(6067, $"=({headerRow[6063].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6065].Letter}{excelGenerator.CurrentRowIndex})", rowSpan: 2);
+                excelGenerator.AddDataToColumn(6063, detailsListForNorthFace.Average(rd => rd.Existing), numberFormatId: 2);
+                excelGenerator.AddDataToColumn(6065, detailsListForNorthFace.Average(rd => rd.Proposed), numberFormatId: 2);
+                excelGenerator.AddDataToColumn(6067, $"=({headerRow[6063].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6065].Letter}{excelGenerator.CurrentRowIndex})", numberFormatId: 2);
                 var apheTotalExistingCellReference1 = $"{headerRow[6063].Letter}{excelGenerator.CurrentRowIndex}";
                 var apheTotalAbsoulteReductionCellReference1 = $"{headerRow[6067].Letter}{excelGenerator.CurrentRowIndex}";
-                excelGenerator.AddDataToColumn(6068, GetReductionFormula100(apheTotalAbsoulteReductionCellReference1, apheTotalExistingCellReference1), rowSpan: 1);
-                excelGenerator.AddDataToColumn(6069, getSumFormula(6069), rowSpan: 1);
+                excelGenerator.AddDataToColumn(6068, GetReductionFormula100(apheTotalAbsoulteReductionCellReference1, apheTotalExistingCellReference1), numberFormatId: 1);
+                excelGenerator.AddDataToColumn(6069, getSumFormula(6069), numberFormatId: 1);
             }
             else
             {

@@ -2,12 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using DrasaVan.BusinessLayer;
-using SelteVel.ReportGenerator;using SelteVel.Constants;
+using SelteVel.ReportGenerator;
 using BridaNex;
 using DrasaVan.BusinessLayer.Results;
-using SelteVel.Authentication;
-using static DrasaVan.BusinessLayer.Constants.RelevantFilesToAttachLAA2014Constant;
-using static SelteVel.Constants.CSVReportConstant;
 
 namespace SelteVel.Reports
 { 
@@ -53,11 +50,11 @@ namespace SelteVel.Reports
                     if(resultDetails.HasElement()) 
                     {
                         allResultDetailsOverheating.AddRange(resultDetails);
-                        excelGenerator.AddDataToColumn(6010, resultDetails.Average(rd => rd.Existing), null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
-                        excelGenerator.AddDataToColumn(6011, resultDetails.Average(rd => rd.Proposed), null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
+                        excelGenerator.AddDataToColumn(6010, resultDetails.Average(rd => rd.Existing), null, CellBorder.None, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(6011, resultDetails.Average(rd => rd.Proposed), null, CellBorder.None, numberFormatId: 2);
                         // The difference is an Excel formula over this row's cells, so it uses
                         // CurrentRowIndex before AppendCurrentDataRow moves on to the next row.
-                        excelGenerator.AddDataToColumn(6012, $"=({headerRow[6010].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6011].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
+                        excelGenerator.AddDataToColumn(6012, $"=({headerRow[6010].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6011].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, numberFormatId: 2);
                         var existingValueCellRef = $"{headerRow[6010].Letter}{excelGenerator.CurrentRowIndex}";
                         var differenceValueCellRef = $"{headerRow[6012].Letter}{excelGenerator.CurrentRowIndex}";
                         // The reduction divides the difference by the existing value, so it
@@ -70,9 +67,9 @@ namespace SelteVel.Reports
                     if (matchingApshResultDetails.HasElement())
                     {
                         allResultDetailsOverhanging.AddRange(matchingApshResultDetails);
-                        excelGenerator.AddDataToColumn(6060, matchingApshResultDetails.Average(rd => rd.Existing), null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
-                        excelGenerator.AddDataToColumn(6061, matchingApshResultDetails.Average(rd => rd.Proposed), null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
-                        excelGenerator.AddDataToColumn(6062, $"=({headerRow[6060].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6061].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
+                        excelGenerator.AddDataToColumn(6060, matchingApshResultDetails.Average(rd => rd.Existing), null, CellBorder.None, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(6061, matchingApshResultDetails.Average(rd => rd.Proposed), null, CellBorder.None, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(6062, $"=({headerRow[6060].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6061].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, numberFormatId: 2);
                         var existingValueCellRef = $"{headerRow[6060].Letter}{excelGenerator.CurrentRowIndex}";
                         var differenceValueCellRef = $"{headerRow[6062].Letter}{excelGenerator.CurrentRowIndex}";
                         excelGenerator.AddDataToColumn(6063, GetReductionFormula100(differenceValueCellRef, existingValueCellRef), null, CellBorder.None, 1);
@@ -97,9 +94,9 @@ namespace SelteVel.Reports
                 // North Facing label, unlike the APSH side.
                 if (allResultDetailsOverheating.HasElement())
                 {
-                    excelGenerator.AddDataToColumn(6010, allResultDetailsOverheating.Average(rd => rd.Existing), null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
-                    excelGenerator.AddDataToColumn(6011, allResultDetailsOverheating.Average(rd => rd.Proposed), null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
-                    excelGenerator.AddDataToColumn(6012, $"=({headerRow[6010].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6011].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
+                    excelGenerator.AddDataToColumn(6010, allResultDetailsOverheating.Average(rd => rd.Existing), null, CellBorder.None, numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6011, allResultDetailsOverheating.Average(rd => rd.Proposed), null, CellBorder.None, numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6012, $"=({headerRow[6010].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6011].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, numberFormatId: 2);
                     var existingValueCellRef = $"{headerRow[6010].Letter}{excelGenerator.CurrentRowIndex}";
                     var differenceValueCellRef = $"{headerRow[6012].Letter}{excelGenerator.CurrentRowIndex}";
                     excelGenerator.AddDataToColumn(6013, GetReductionFormula100(differenceValueCellRef, existingValueCellRef), null, CellBorder.None, 1);
@@ -107,9 +104,9 @@ namespace SelteVel.Reports
 
                 if (allResultDetailsOverhanging.HasElement())
                 {
-                    excelGenerator.AddDataToColumn(6060, allResultDetailsOverhanging.Average(rd => rd.Existing), null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
-                    excelGenerator.AddDataToColumn(6061, allResultDetailsOverhanging.Average(rd => rd.Proposed), null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
-                    excelGenerator.AddDataToColumn(6062, $"=({headerRow[6060].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6061].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, decimalPlacesToRoundValuesTo: 2);
+                    excelGenerator.AddDataToColumn(6060, allResultDetailsOverhanging.Average(rd => rd.Existing), null, CellBorder.None, numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6061, allResultDetailsOverhanging.Average(rd => rd.Proposed), null, CellBorder.None, numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6062, $"=({headerRow[6060].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6061].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, numberFormatId: 2);
                     var existingValueCellRefOverhang = $"{headerRow[6060].Letter}{excelGenerator.CurrentRowIndex}";
                     var differenceValueCellRefOverhang = $"{headerRow[6062].Letter}{excelGenerator.CurrentRowIndex}";
                     excelGenerator.AddDataToColumn(6063, GetReductionFormula100(differenceValueCellRefOverhang, existingValueCellRefOverhang), null, CellBorder.None, 1);

@@ -1,20 +1,7 @@
 using BridaNex;
 using SelteVel.ReportGenerator;
-using DrasaVan.BusinessLayer.Categories;
-using DrasaVan.BusinessLayer.GeoUtils;
 using DrasaVan.BusinessLayer.Results;
-using DrasaVan.DataAccessLayer.Appearances;
-using DrasaVan.DataAccessLayer.Appearances.ExternalM;
-using DrasaVan.DataAccessLayer.Appearances.InternalM;
-using DrasaVan.DataAccessLayer.Appearances.InternalM.Vloer;
-using DrasaVan.DataAccessLayer.Appearances.InternalM.Wand;
-using DrasaVan.DataAccessLayer.BuildingElements;
-using DrasaVan.DataAccessLayer.Calculations.Results;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Openings;
-using DrasaVan.DataAccessLayer.WandWindow;
-using DrasaVan.DataAccessLayer.Woningen;
-using DrasaVan.Reports;
 namespace SelteVel.Reports {
     partial class FenralixReport : ExcelBase {
 

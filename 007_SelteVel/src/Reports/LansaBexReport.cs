@@ -252,7 +252,7 @@ namespace SelteVel.Reports
             //Results
             CalculationResults resultVSC = CalculationResults.GetInstance(CalculationType.VSC, Regulations.BREEAM, "meter");
             CalculationResults resultAPSH = CalculationResults.GetInstance(CalculationType.APSH, Regulations.BREEAM, "meter");
-            CalculationResults resultDD = CalculationResults.GetInstance(CalculationType.DD_ADF, Regulations.BREEAM, "meter");
+            CalculationResults resultDD = CalculationResults.GetInstance(CalculationType.DD, Regulations.BREEAM, "meter");
             CalculationResults resultAmenity = CalculationResults.GetInstance(CalculationType.AMENITY, Regulations.BREEAM, "meter");
 
             List<BuildingResult> buildingResults = new List<BuildingResult>();

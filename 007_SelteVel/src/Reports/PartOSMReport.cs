@@ -56,9 +56,9 @@ namespace SelteVel.Reports
         {
             // A delegate is registered only when Part O is selected, so no other calculation type
             // produces output here.
-            if (calcTypes[(int)CalculationType.FutureHome_PartO])
+            if (calcTypes[(int)CalculationType.PartO])
             {
-                reportDelegatesDict.Add(CalculationType.FutureHome_PartO, CreatePartO_SM);
+                reportDelegatesDict.Add(CalculationType.PartO, CreatePartO_SM);
             }
         }
 
@@ -156,7 +156,7 @@ namespace SelteVel.Reports
 
         private void CreateDataInput(List<Room> rooms)
         {
-            int headerRow = excelGenerator.HeaderRow;
+            var headerRow = excelGenerator.HeaderRow;
             IEnumerable<IGrouping<string, Room>> roomsGroup;
             // Rooms are grouped by room attribute only when every room has a description. A single
             // room without one switches the whole report to grouping by building name.
@@ -328,7 +328,7 @@ namespace SelteVel.Reports
 
         private void CreateResults(List<Room> rooms)
         {
-            int headerRow = excelGenerator.HeaderRow;
+            var headerRow = excelGenerator.HeaderRow;
             IEnumerable<IGrouping<string, Room>> roomsGroup;
             if (rooms.All(r => !string.IsNullOrEmpty(r.Description)))
                 roomsGroup = rooms.GroupBy(groupRoomsByRoomAttribute);

@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.Reports.Columns;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
@@ -7,7 +7,6 @@ using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static SelteVel.ReportGenerator.ExcelExportLogger;
 
 namespace SelteVel.Reports
 {
@@ -82,7 +81,7 @@ namespace SelteVel.Reports
                     {
                         {Helper.CalculationType.ROL , CreateROL},
                         {Helper.CalculationType.DD , CreateDD},
-                        {Helper.CalculationType.Amenity , CreateAmenity},
+                        {Helper.CalculationType.AMENITY , CreateAmenity},
                         {Helper.CalculationType.ADF , CreateADF},
                         {Helper.CalculationType.VSC , CreateVSC},
                         {Helper.CalculationType.APSH , CreateAPSH},
@@ -96,7 +95,7 @@ namespace SelteVel.Reports
                         {Helper.CalculationType.SGA , CreateSGA},
                         {Helper.CalculationType.DI , CreateDI},
                         {Helper.CalculationType.PartO_SolarMatrix , CreatePartO_SM},
-                        {Helper.CalculationType.ROL_DF , CreateROL_DF},
+                        {Helper.CalculationType.ROLDF , CreateROL_DF},
                     };
 
             return reportDelegates[calculationType];
@@ -115,7 +114,7 @@ namespace SelteVel.Reports
                     {
                         {Helper.CalculationType.ROL , "Right of Light Analysis"},
                         {Helper.CalculationType.DD , "Daylight Distribution"},
-                        {Helper.CalculationType.Amenity , "Amenity"},
+                        {Helper.CalculationType.AMENITY , "Amenity"},
                         {Helper.CalculationType.ADF , "Average Daylight Factor"},
                         {Helper.CalculationType.VSC , "VSC"},
                         {Helper.CalculationType.APSH , "APSH"},
@@ -129,7 +128,7 @@ namespace SelteVel.Reports
                         {Helper.CalculationType.SGA , "Spatial Glare Autonomy"},
                         {Helper.CalculationType.DI , "BREEAM DI"},
                         {Helper.CalculationType.PartO_SolarMatrix , "Part O Simplified"},
-                        {Helper.CalculationType.ROL_DF , "Right of Light Analysis (DF)"},
+                        {Helper.CalculationType.ROLDF , "Right of Light Analysis (DF)"},
                     };
 
             return reportDelegates[calculationType];
@@ -225,7 +224,7 @@ namespace SelteVel.Reports
             try
             {
                 ReportColumnVisibility curReportColumns = ReportSettings.Instance.ColumnsVisibility.Where(x => x.Regulations == Helper.Regulations.TALDETEC_Residential &&
-                x.CalculationType == Helper.CalculationType.Amenity).FirstOrDefault();
+                x.CalculationType == Helper.CalculationType.AMENITY).FirstOrDefault();
                 base.DefineAmenityColumnHeaders();
                 HideColumns(curReportColumns);
             }
@@ -238,7 +237,7 @@ namespace SelteVel.Reports
 
         protected override void DefineDF_BS_EN17037ColumnHeaders()
         {
-            ReportColumnVisibility curReportColumns = ReportSettings.Instance.ColumnsVisibility.Where(x => x.Regulations == Helper.Regulations.BS_EN_17037 &&
+            ReportColumnVisibility curReportColumns = ReportSettings.Instance.ColumnsVisibility.Where(x => x.Regulations == Helper.Regulations.BS_EN17037 &&
                 x.CalculationType == Helper.CalculationType.DF).FirstOrDefault();
             base.DefineDF_BS_EN17037ColumnHeaders();
             HideColumns(curReportColumns);
@@ -246,7 +245,7 @@ namespace SelteVel.Reports
 
         protected override void DefineSDA_BS_ENColumnHeaders()
         {
-            ReportColumnVisibility curReportColumns = ReportSettings.Instance.ColumnsVisibility.Where(x => x.Regulations == Helper.Regulations.BS_EN_17037 &&
+            ReportColumnVisibility curReportColumns = ReportSettings.Instance.ColumnsVisibility.Where(x => x.Regulations == Helper.Regulations.BS_EN17037 &&
                 x.CalculationType == Helper.CalculationType.SDA).FirstOrDefault();
             base.DefineSDA_BS_ENColumnHeaders();
             HideColumns(curReportColumns);
@@ -298,7 +297,7 @@ namespace SelteVel.Reports
 
         protected override void DefineDF_EN17037ColumnHeaders()
         {
-            ReportColumnVisibility curReportColumns = ReportSettings.Instance.ColumnsVisibility.Where(x => x.Regulations == Helper.Regulations.EN_17037 &&
+            ReportColumnVisibility curReportColumns = ReportSettings.Instance.ColumnsVisibility.Where(x => x.Regulations == Helper.Regulations.EN17037 &&
                 x.CalculationType == Helper.CalculationType.DF).FirstOrDefault();
             base.DefineDF_EN17037ColumnHeaders();
             HideColumns(curReportColumns);
@@ -306,7 +305,7 @@ namespace SelteVel.Reports
 
         protected override void DefineSDA_ENColumnHeaders()
         {
-            ReportColumnVisibility curReportColumns = ReportSettings.Instance.ColumnsVisibility.Where(x => x.Regulations == Helper.Regulations.EN_17037 &&
+            ReportColumnVisibility curReportColumns = ReportSettings.Instance.ColumnsVisibility.Where(x => x.Regulations == Helper.Regulations.EN17037 &&
                 x.CalculationType == Helper.CalculationType.SDA).FirstOrDefault();
             base.DefineSDA_ENColumnHeaders();
             HideColumns(curReportColumns);
@@ -469,7 +468,7 @@ namespace SelteVel.Reports
             // Both result sets are fixed to the TALDETEC Residential regulation and meters, whatever
             // Regulation the report has.
             CalculationResults calcResults = CalculationResults.GetInstance(Helper.CalculationType.APSH, Helper.Regulations.TALDETEC_Residential, "meter");
-            CalculationResults calcWResults = CalculationResults.GetInstance(Helper.CalculationType.APSHW, Helper.Regulations.TALDETEC_Residential, "meter");
+            CalculationResults calcWResults = CalculationResults.GetInstance(Helper.CalculationType.WPSH, Helper.Regulations.TALDETEC_Residential, "meter");
 
             foreach (var buildingGroup in wins.GroupBy(groupWindowsByBuildingName))
             {

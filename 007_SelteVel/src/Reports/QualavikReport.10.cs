@@ -4,9 +4,8 @@ using System.Linq;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.BusinessLayer.Results;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
-using DrasaVan.DataAccessLayer.Obstructions;
 using DrasaVan.DataAccessLayer.Framework;
 using DocumentFormat.OpenXml.Spreadsheet;
 using Color = System.Drawing.Color;
@@ -50,7 +49,7 @@ namespace SelteVel.Reports
             excelGenerator.InsertFont("Arial", 10, true, false, "FF000000");    //0
             excelGenerator.InsertFont("Arial", 10, false, false, "FF000000");   //1
 
-            var calculationResults = CalculationResults.GetInstance(CalculationType.ROLFinalAssessment, Regulations.Qualavik, "feet");
+            var calculationResults = CalculationResults.GetInstance(CalculationType.ROL, Regulations.Qualavik, "feet");
             var assessmentCriteria = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ROLFinalAssessment, Regulations.Qualavik);
 
             //Pass tolerance as ROL does not need any pass tolerance vlaue
@@ -412,7 +411,7 @@ namespace SelteVel.Reports
             excelGenerator.InsertFont("Arial", 10, true, false, "FF000000");    //0
             excelGenerator.InsertFont("Arial", 10, false, false, "FF000000");   //1
 
-            var assessmentCriteria = CalculationResults.GetInstance(CalculationType.ROLFinalAssessment, Regulations.Qualavik, "meter").Criterion as ROLBRECriterion;
+            var assessmentCriteria = CalculationResults.GetInstance(CalculationType.ROL, Regulations.Qualavik, "meter").Criterion as ROLBRECriterion;
 
             for (int i = 0; i < rooms.Count; i++)
             {
@@ -429,7 +428,7 @@ namespace SelteVel.Reports
                     currentFloorCount++;
                 }
 
-                var lightResults = room.LitAreas[CalculationType.ROLFinalAssessment].Result;
+                var lightResults = room.LitAreas[CalculationType.ROL].Result;
 
                 var existingResult = lightResults[0];
                 var proposedResult = lightResults[1];

@@ -1,7 +1,7 @@
 #region
 
 using DocumentFormat.OpenXml.Spreadsheet;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.DataAccessLayer.Framework;
@@ -18,14 +18,9 @@ namespace SelteVel.Reports
     /// Writes two report sections: outdoor amenity areas with pass/fail formulas, and window
     /// sunlight hours with per-building and per-description group results.
     /// </summary>
-    internal class QualavikReport : ExcelBase
+    internal partial class QualavikReport : ExcelBase
     {
 
-        private CellFormatM floorRefCF;
-        private CellFormatM summaryBuildingNameCF;
-        private CellFormatM emptyColCF;
-        private CellFormatM yesCF;
-        private CellFormatM noCF;
 
 
         /// <summary>
@@ -286,7 +281,7 @@ namespace SelteVel.Reports
             SEResultDetails res = null;
             var generalBuildingResults = new List<BuildingResult>();
             var multiRoomResults = new Dictionary<string, BuildingResult>();
-            var results = CalculationResults.GetInstance(CalculationType.SE_CALC, Regulation, "meter");
+            var results = CalculationResults.GetInstance(CalculationType.SE, Regulation, "meter");
 
             var headerRow = excelGenerator.HeaderRow;
 
@@ -438,7 +433,7 @@ namespace SelteVel.Reports
 
             // Sorting by key lists the groups by building, then by description, whatever order the
             // rooms came in.
-            return Tuple.Create(generalBuildingResults,multiRoomResults.OrderBy(kvp=>kvp.Key).Select(kvp=>kvp.Value).ToList());
+            return System.Tuple.Create(generalBuildingResults,multiRoomResults.OrderBy(kvp=>kvp.Key).Select(kvp=>kvp.Value).ToList());
         }
 
     }

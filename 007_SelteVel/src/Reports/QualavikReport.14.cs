@@ -36,7 +36,7 @@ namespace SelteVel.Reports
                     // room in the ACM results must be of that type.
                     var className = floorResult.Value.Cast<SEResultDetails>().ToList();
 
-                    excelGenerator.StartCurrentDataRow( excelRow : ge );
+                    excelGenerator.StartCurrentDataRow( cellFormat : ge );
 
                     if (startRowIndex == 0) excelGenerator.AddDataToColumn( 1, result.Name, summaryBuildingNameCF, CellBorder.None );
 
@@ -59,7 +59,7 @@ namespace SelteVel.Reports
                 // building name cells across all of the building's floors.
                 excelGenerator.MergeCells( 1, rowIndex, 1, excelGenerator.PreviousRowIndex, false, BorderStyles.Thin );
 
-                excelGenerator.StartCurrentDataRow( excelRow : totalCF );
+                excelGenerator.StartCurrentDataRow( cellFormat : totalCF );
 
                 excelGenerator.AddDataToColumn( 1, "Total" );
                 excelGenerator.AddDataToColumn( 6, "" );
@@ -84,7 +84,7 @@ namespace SelteVel.Reports
             // that its height can be reduced as well.
             totalRows.Add( InsertEmptyRow( null ) );
 
-            excelGenerator.StartCurrentDataRow( excelRow : totalCF );
+            excelGenerator.StartCurrentDataRow( cellFormat : totalCF );
 
             excelGenerator.AddDataToColumn( 1, "Grand Total" );
             excelGenerator.AddDataToColumn( 6, "" );
@@ -100,8 +100,8 @@ namespace SelteVel.Reports
             excelGenerator.AppendCurrentDataRow();
             // The rows are reduced to a height of 6 only after CreateSheet, because they must
             // exist in the sheet before their height can change.
-            excelGenerator.CreateSheet( startColumnLetter : excelGenerator.StartColumnLetter, endColumnLetter : excelGenerator.EndColumnLetter, TagsToReplaceByValue );
-            excelGenerator.ChangeRowsHeight( rowIndexes : totalRows, newHeight : 6 );
+            excelGenerator.CreateSheet( printAreaStartCol : excelGenerator.StartColumnLetter, printAreaEndCol : excelGenerator.EndColumnLetter, TagsToReplaceByValue );
+            excelGenerator.ChangeRowsHeight( rowIndexes : totalRows, rowHeight : 6 );
         }
 
         // * Same as the above method, but counts only the rooms that are not north facing.
@@ -123,7 +123,7 @@ namespace SelteVel.Reports
                     // counts use this cast list. Both must see the same rooms.
                     var className = floorResult.Value.Cast<SEResultDetails>().ToList();
 
-                    excelGenerator.StartCurrentDataRow( excelRow : ge );
+                    excelGenerator.StartCurrentDataRow( cellFormat : ge );
 
                     if (startRowIndex == 0) excelGenerator.AddDataToColumn( 1, result.Name, summaryBuildingNameCF, CellBorder.None );
 
@@ -144,7 +144,7 @@ namespace SelteVel.Reports
 
                 excelGenerator.MergeCells( 1, rowIndex, 1, excelGenerator.PreviousRowIndex, false, BorderStyles.Thin );
 
-                excelGenerator.StartCurrentDataRow( excelRow : totalCF );
+                excelGenerator.StartCurrentDataRow( cellFormat : totalCF );
 
                 excelGenerator.AddDataToColumn( 1, "Total" );
                 excelGenerator.AddDataToColumn( 6, "" );
@@ -164,7 +164,7 @@ namespace SelteVel.Reports
 
             totalRows.Add( InsertEmptyRow( null ) );
 
-            excelGenerator.StartCurrentDataRow( excelRow : totalCF );
+            excelGenerator.StartCurrentDataRow( cellFormat : totalCF );
 
             excelGenerator.AddDataToColumn( 1, "Grand Total" );
             excelGenerator.AddDataToColumn( 6, "" );
@@ -176,9 +176,9 @@ namespace SelteVel.Reports
             excelGenerator.AddDataToColumn( 7002, GetGrandTotalFormula( roomsRows, "H" ), null, CellBorder.None, 1 );
 
             excelGenerator.AppendCurrentDataRow();
-            excelGenerator.CreateSheet( startColumnLetter : excelGenerator.StartColumnLetter, endColumnLetter : excelGenerator.EndColumnLetter, TagsToReplaceByValue );
+            excelGenerator.CreateSheet( printAreaStartCol : excelGenerator.StartColumnLetter, printAreaEndCol : excelGenerator.EndColumnLetter, TagsToReplaceByValue );
             // The spacer rows recorded in totalRows are narrowed after the sheet is created.
-            excelGenerator.ChangeRowsHeight( rowIndexes : totalRows, newHeight : 6 );
+            excelGenerator.ChangeRowsHeight( rowIndexes : totalRows, rowHeight : 6 );
         }
 
     } // class

@@ -174,14 +174,14 @@ namespace SelteVel.Reports
         /// </summary>
         private List<BuildingResult> CreateSDA_BS_EN(List<Room> rooms)
         {
-            uint columnIndex = excelGenerator.HeaderRow;
+            var columnIndex = excelGenerator.HeaderRow;
 
             List<BuildingResult> results = new List<BuildingResult>();
 
             string colour = GetHexColor(216, 216, 216);
 
             CellFormatM formatBuildingName = new CellFormatM() { ForeColor = colour };
-            CalculationResults calculationResults = CalculationResults.GetInstance(CalculationType.SDA_BS_EN17037, Regulation, "meter");
+            CalculationResults calculationResults = CalculationResults.GetInstance(CalculationType.SDABS_EN17037, Regulation, "meter");
             foreach (IGrouping<string, Room> buildingGrouping in rooms.GroupBy(groupRoomsByBuildingName))
             {
                 List<Room> roomsInBuilding = buildingGrouping.ToList();
@@ -189,20 +189,20 @@ namespace SelteVel.Reports
                 // element.
                 AddBuildingNameRows(roomsInBuilding[0].BuildingName, 2, 1304, HorizontalStyles.Left, 12);
 
-                BuildingResult buildingResult = new BuildingResult(roomsInBuilding[0].BuildingName, new List<CalculationType>() { CalculationType.SDA_BS_EN17037 });
+                BuildingResult buildingResult = new BuildingResult(roomsInBuilding[0].BuildingName, new List<CalculationType>() { CalculationType.SDABS_EN17037 });
                 results.Add(buildingResult);
 
                 foreach (IGrouping<string, Room> floorGrouping in roomsInBuilding.GroupBy(groupRoomsByFloorName))
                 {
                     List<Room> roomsOnFloor = floorGrouping.ToList();
-                    uint rowIndex = excelGenerator.CurrentRowIndex;
+                    int rowIndex = excelGenerator.CurrentRowIndex;
                     for (int i = 0; i < roomsOnFloor.Count; i++)
                     {
                         Room room = roomsOnFloor[i];
                         // Each room's result must be an SDABS_EN17037ResultsDetails. Otherwise the
                         // `as` cast yields null and the reads below throw.
                         SDABS_EN17037ResultsDetails resultDetails = calculationResults.GetResults(room) as SDABS_EN17037ResultsDetails;
-                        buildingResult.AddResults(CalculationType.SDA_BS_EN17037, resultDetails, "", room.RoomType);
+                        buildingResult.AddResults(CalculationType.SDABS_EN17037, resultDetails, "", room.RoomType);
 
                         excelGenerator.StartCurrentDataRow(ge);
 

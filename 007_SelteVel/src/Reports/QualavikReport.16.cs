@@ -2,14 +2,11 @@ using DocumentFormat.OpenXml;
 using DocumentFormat.OpenXml.Packaging;
 using DocumentFormat.OpenXml.Spreadsheet;
 using BridaNex;
-using BridaNex.Helper;
-using SelteVel.Helpers;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.DataAccessLayer.Data;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Drawing.Imaging;
@@ -38,7 +35,7 @@ namespace SelteVel.Reports
             CellFormatM bigTextCF = new CellFormatM();
             bigTextCF.ForeColor = GetHexColor(216, 216, 216);
 
-            CalculationResults cr = CalculationResults.GetInstance(CalculationType.SDA_EN17037, Regulation, "meter");
+            CalculationResults cr = CalculationResults.GetInstance(CalculationType.SDAEN17037, Regulation, "meter");
 
             var groupedRooms = rooms.GroupBy(groupRoomsByBuildingName);
 
@@ -84,7 +81,7 @@ namespace SelteVel.Reports
                 // Calculations
                 BuildingResult bd_res = new BuildingResult(
                     groupedRoomsByBuildingName[0].BuildingName,
-                    new List<CalculationType> { CalculationType.SDA_EN17037 });
+                    new List<CalculationType> { CalculationType.SDAEN17037 });
 
                 buildingResults.Add(bd_res);
 
@@ -105,7 +102,7 @@ namespace SelteVel.Reports
                         SDABS_EN17037ResultsDetails cr_results = cr.GetResults(room) as SDABS_EN17037ResultsDetails;
                         // Every room's result is added before its rows are written, so the
                         // building totals keep the same room order as the sheet.
-                        bd_res.EntitiesResults[CalculationType.SDA_EN17037].Add(cr_results);
+                        bd_res.EntitiesResults[CalculationType.SDAEN17037].Add(cr_results);
 
                         // The first window row of this room; the subtotal SUM ranges start here.
                         int firstWindowDataRowIndex = excelGenerator.CurrentRowIndex;

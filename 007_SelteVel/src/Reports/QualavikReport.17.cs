@@ -1,19 +1,12 @@
 using DocumentFormat.OpenXml.Wordprocessing;
 using BridaNex;
 using SelteVel.ReportGenerator;
-using SelteVel.Reports.Utilities;
 using DrasaVan.BusinessLayer.Results;
-using DrasaVan.BusinessLayer.Sessions;
-using DrasaVan.DataLayer;
-using DrasaVan.DataLayer.EntityModels;
-using DrasaVan.BriroliaCalc.LightwaveCalc;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using static BridaNex.Helper;
-using static SelteVel.Reports.BriroliaReport;
-using static DrasaVan.BusinessLayer.Helper.SELLARIOCalculatorHelper;
 using Font = System.Drawing.Font;
 
 namespace SelteVel.Reports

@@ -1,5 +1,4 @@
-using BridaNex.Helper;
-using BridaNex.ReportGenerator;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
@@ -7,7 +6,6 @@ using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using static BridaNex.Helper.DocumentProperties;
 
 namespace SelteVel.Reports
 {
@@ -15,9 +13,6 @@ namespace SelteVel.Reports
     {
         #region Variables
 
-        private CellFormatM floorRefCF;
-        private CellFormatM totalCFColorCoded;
-        private CellFormatM yellowBGCF, boldYellowBGCF, passFailBGCF, SELLARIODataCF;
         public static readonly double[] MaintenanceFactor =new double[] { 0.7, 0.8, 0.9, 1.0 };
 
         #region Methods
@@ -136,15 +131,15 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(4, room.Description);
                                 excelGenerator.AddDataToColumn(5, room.PropertyType);
                                 excelGenerator.AddDataToColumn(6, room.RoomType);
-                                excelGenerator.AddDataToColumn(10, result_df.RoomArea, Decimals: 2);
-                                excelGenerator.AddDataToColumn(1123, result_df.CalculationArea, Decimals: 2);
-                                excelGenerator.AddDataToColumn(1140, CreateCellValue(result_df.MedianDf, 0), Decimals: 0);
-                                excelGenerator.AddDataToColumn(1101, CreateCellValue(result_df.LitAreaPr, 0), Decimals: 2);
-                                excelGenerator.AddDataToColumn(1134, CreateCellValue(result_df.PercentOfAreaPr, 0), Decimals: 9);
-                                excelGenerator.AddDataToColumn(1104, result_df.YesOrNoText, GetCriteriaCF(result_df.YesOrNoText), Decimals: 0);
-                                excelGenerator.AddDataToColumn(1120, CreateCellValue(result_df.ReqADF, 0), yellowBGCF, Decimals: 10);
-                                excelGenerator.AddDataToColumn(1132, result_df.AreaToComply, yellowBGCF, Decimals: 9);
-                                excelGenerator.AddDataToColumn(1122, CreateCellValue(result_df.Median_Diffuse_Hr_Lux, 0), yellowBGCF, Decimals: 1);
+                                excelGenerator.AddDataToColumn(10, result_df.RoomArea, numberFormatId: 2);
+                                excelGenerator.AddDataToColumn(1123, result_df.CalculationArea, numberFormatId: 2);
+                                excelGenerator.AddDataToColumn(1140, CreateCellValue(result_df.MedianDf, 0), numberFormatId: 0);
+                                excelGenerator.AddDataToColumn(1101, CreateCellValue(result_df.LitAreaPr, 0), numberFormatId: 2);
+                                excelGenerator.AddDataToColumn(1134, CreateCellValue(result_df.PercentOfAreaPr, 0), numberFormatId: 9);
+                                excelGenerator.AddDataToColumn(1104, result_df.YesOrNoText, GetCriteriaCF(result_df.YesOrNoText), numberFormatId: 0);
+                                excelGenerator.AddDataToColumn(1120, CreateCellValue(result_df.ReqADF, 0), yellowBGCF, numberFormatId: 10);
+                                excelGenerator.AddDataToColumn(1132, result_df.AreaToComply, yellowBGCF, numberFormatId: 9);
+                                excelGenerator.AddDataToColumn(1122, CreateCellValue(result_df.Median_Diffuse_Hr_Lux, 0), yellowBGCF, numberFormatId: 1);
                                 excelGenerator.AddDataToColumn(1106, result_df.CalcDateTime, SELLARIODataCF);
                                 excelGenerator.AddDataToColumn(1107, result_df.Version, SELLARIODataCF);
                                 excelGenerator.AddDataToColumn(1108, result_df.CalcMethod, SELLARIODataCF);
@@ -180,9 +175,9 @@ namespace SelteVel.Reports
                             // to millimetres. Abs keeps it positive even when the window sits
                             // below the floor elevation. For example, 1.35 m minus 0.60 m gives
                             // 750.0.
-                            excelGenerator.AddDataToColumn(57, Math.Abs(w.Face.BoundingBoxMin.BottomLeft.Z - room.Face.Elevation) * 1000, yellowBGCF, Decimals: 1);
-                            excelGenerator.AddDataToColumn(58, w.Height * 1000, yellowBGCF, Decimals: 1);
-                            excelGenerator.AddDataToColumn(59, room.Windows[w_i].Width * 1000, yellowBGCF, Decimals: 1);
+                            excelGenerator.AddDataToColumn(57, Math.Abs(w.Face.BoundingBoxMin.BottomLeft.Z - room.Face.Elevation) * 1000, yellowBGCF, numberFormatId: 1);
+                            excelGenerator.AddDataToColumn(58, w.Height * 1000, yellowBGCF, numberFormatId: 1);
+                            excelGenerator.AddDataToColumn(59, room.Windows[w_i].Width * 1000, yellowBGCF, numberFormatId: 1);
                             // The formulas point at the row being built, so the index is read
                             // after StartCurrentDataRow and before AppendCurrentDataRow.
                             var currentRowIndex = excelGenerator.CurrentRowIndex;
@@ -269,12 +264,12 @@ namespace SelteVel.Reports
                 excelGenerator.AddDataToColumn(1134, "TOTAL - Passing", passFailBGCF);
                 // Counts the "yes" cells in column L for this building's rows only. COUNTIFS
                 // ignores case. The building's own total rows fall outside this range.
-                excelGenerator.AddDataToColumn(1104, $"=COUNTIFS(L{startIndex}:L{endRowIndex},\"yes\")", totalCFColorCoded, Decimals: 1);
+                excelGenerator.AddDataToColumn(1104, $"=COUNTIFS(L{startIndex}:L{endRowIndex},\"yes\")", totalCFColorCoded, numberFormatId: 1);
                 excelGenerator.AppendCurrentDataRow();
 
                 excelGenerator.StartCurrentDataRow();
                 excelGenerator.AddDataToColumn(1134, "TOTAL - Failing", passFailBGCF);
-                excelGenerator.AddDataToColumn(1104, $"=COUNTIFS(L{startIndex}:L{endRowIndex},\"no\")", totalCFColorCoded, Decimals: 1);
+                excelGenerator.AddDataToColumn(1104, $"=COUNTIFS(L{startIndex}:L{endRowIndex},\"no\")", totalCFColorCoded, numberFormatId: 1);
                 excelGenerator.AppendCurrentDataRow();
             }
 

@@ -1,8 +1,7 @@
 using DocumentFormat.OpenXml.Spreadsheet;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
-using DrasaVan.BusinessLayer.Calculations.BriroliaBased;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
@@ -114,7 +113,7 @@ namespace SelteVel.Reports
         protected void CreateAmenity(List<ComputableEntity> amenities)
         {
             List<Amenity> amens = amenities.OfType<Amenity>().ToList();
-            string fileName = string.Format("AMENITY{0}", GetGroupName(CalculationType.Amenity));
+            string fileName = string.Format("AMENITY{0}", GetGroupName(CalculationType.AMENITY));
 
             OpenReport(fileName, SelfTest);
 

@@ -1,19 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using DocumentFormat.OpenXml.Spreadsheet;
-using SelteVel.ReportDataset;
 using SelteVel.ReportGenerator;
-using DrasaVan.BusinessLayer.BuildingState;
-using DrasaVan.BusinessLayer.Entities;
-using DrasaVan.BusinessLayer.Helper;
 using DrasaVan.BusinessLayer.Results;
 using BridaNex;
-using SelteVel.ReportServices;
-using DrasaVan.BusinessLayer.DataManager;
 using System;
-using DrasaVan.BusinessLayer.GeomObj3D;
-using DrasaVan.BusinessLayer.BriroliaCalc;
-using SelteVel.Properties;
 
 namespace SelteVel.Reports
 {

@@ -1,8 +1,6 @@
 using BridaNex;
 using DrasaVan.BusinessLayer;
-using DrasaVan.BusinessLayer.DataItems;
 using DrasaVan.BusinessLayer.Results;
-using DrasaVan.BusinessLayer.Services;
 using SelteVel.ReportGenerator;
 using System;
 using System.Collections.Generic;
@@ -53,31 +51,31 @@ namespace SelteVel.Reports
 
                     excelGenerator.AddDataToColumn(6, item.Key);
                     // The required ADF shown for the floor is read from its first room only.
-                    excelGenerator.AddDataToColumn(1310, CreateCellValue(dfResults.FirstOrDefault().ReqADF, 0, "N/R"), decimalPlaceToShow: 10);
-                    excelGenerator.AddDataToColumn(7001, dfResults.Count, decimalPlaceToShow: 1);
+                    excelGenerator.AddDataToColumn(1310, CreateCellValue(dfResults.FirstOrDefault().ReqADF, 0, "N/R"), numberFormatId: 10);
+                    excelGenerator.AddDataToColumn(7001, dfResults.Count, numberFormatId: 1);
                     // Only rooms with PassOrFail 1 count as passes here, and only rooms with 0
                     // count as fails below. A room with any other value counts in neither column,
                     // but it still counts in D.
-                    excelGenerator.AddDataToColumn(7002, item.Value.Count(rd => rd.PassOrFail == 1), decimalPlaceToShow: 1);
+                    excelGenerator.AddDataToColumn(7002, item.Value.Count(rd => rd.PassOrFail == 1), numberFormatId: 1);
                     // Pass rate per floor. The IF returns 0 for a floor with no rooms instead of a
                     // division error. Example: E=8 passes over D=10 rooms gives 0.8.
-                    excelGenerator.AddDataToColumn(7004, $"=IF(D{excelGenerator.CurrentRowIndex}=0,0,E{excelGenerator.CurrentRowIndex}/D{excelGenerator.CurrentRowIndex})", decimalPlaceToShow: 9);
-                    excelGenerator.AddDataToColumn(7003, dfResults.Count(rd => rd.PassOrFail == 0), decimalPlaceToShow: 1);
+                    excelGenerator.AddDataToColumn(7004, $"=IF(D{excelGenerator.CurrentRowIndex}=0,0,E{excelGenerator.CurrentRowIndex}/D{excelGenerator.CurrentRowIndex})", numberFormatId: 9);
+                    excelGenerator.AddDataToColumn(7003, dfResults.Count(rd => rd.PassOrFail == 0), numberFormatId: 1);
                     // The top band includes exactly 1. Every lower band is half-open, so a value
                     // on a boundary lands in the higher band. Values above 1 or below 0 fall in no
                     // band, so the band columns can add up to less than D.
-                    excelGenerator.AddDataToColumn(7010, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.9 && rd.PercentOfAreaPr <= 1), decimalPlaceToShow: 1);
-                    excelGenerator.AddDataToColumn(7011, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.8 && rd.PercentOfAreaPr < 0.9), decimalPlaceToShow: 1);
-                    excelGenerator.AddDataToColumn(7012, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.7 && rd.PercentOfAreaPr < 0.8), decimalPlaceToShow: 1);
-                    excelGenerator.AddDataToColumn(7013, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.6 && rd.PercentOfAreaPr < 0.7), decimalPlaceToShow: 1);
-                    excelGenerator.AddDataToColumn(7014, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.5 && rd.PercentOfAreaPr < 0.6), decimalPlaceToShow: 1);
+                    excelGenerator.AddDataToColumn(7010, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.9 && rd.PercentOfAreaPr <= 1), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7011, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.8 && rd.PercentOfAreaPr < 0.9), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7012, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.7 && rd.PercentOfAreaPr < 0.8), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7013, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.6 && rd.PercentOfAreaPr < 0.7), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7014, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.5 && rd.PercentOfAreaPr < 0.6), numberFormatId: 1);
                     // InternalFloor and ExternalWall act as band boundaries here. Each must stay
                     // between its neighbouring thresholds, or the bands overlap or leave gaps.
-                    excelGenerator.AddDataToColumn(7015, dfResults.Count(rd => rd.PercentOfAreaPr >= QualavikReport.InternalFloor && rd.PercentOfAreaPr < 0.5), decimalPlaceToShow: 1);
-                    excelGenerator.AddDataToColumn(7016, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.3 && rd.PercentOfAreaPr < QualavikReport.InternalFloor), decimalPlaceToShow: 1);
-                    excelGenerator.AddDataToColumn(7017, dfResults.Count(rd => rd.PercentOfAreaPr >= QualavikReport.ExternalWall && rd.PercentOfAreaPr < 0.3), decimalPlaceToShow: 1);
-                    excelGenerator.AddDataToColumn(7018, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.1 && rd.PercentOfAreaPr < QualavikReport.ExternalWall), decimalPlaceToShow: 1);
-                    excelGenerator.AddDataToColumn(7019, dfResults.Count(rd => rd.PercentOfAreaPr >= 0 && rd.PercentOfAreaPr < 0.1), decimalPlaceToShow: 1);
+                    excelGenerator.AddDataToColumn(7015, dfResults.Count(rd => rd.PercentOfAreaPr >= QualavikReport.InternalFloor && rd.PercentOfAreaPr < 0.5), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7016, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.3 && rd.PercentOfAreaPr < QualavikReport.InternalFloor), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7017, dfResults.Count(rd => rd.PercentOfAreaPr >= QualavikReport.ExternalWall && rd.PercentOfAreaPr < 0.3), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7018, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.1 && rd.PercentOfAreaPr < QualavikReport.ExternalWall), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7019, dfResults.Count(rd => rd.PercentOfAreaPr >= 0 && rd.PercentOfAreaPr < 0.1), numberFormatId: 1);
                     excelGenerator.AppendCurrentDataRow();
                     count++;
                 }
@@ -87,20 +85,20 @@ namespace SelteVel.Reports
                 // The totals sum columns by fixed letter. They depend on 7001 landing in D, 7002
                 // in E, 7004 in F, 7003 in G and 7010 to 7019 in H to Q. If the column layout
                 // changes, these letters must change with it.
-                excelGenerator.AddDataToColumn(7001, $"=SUM(D{tempRowIndex}:D{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7002, $"=SUM(E{tempRowIndex}:E{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7004, $"=IF(D{excelGenerator.CurrentRowIndex}=0,0,E{excelGenerator.CurrentRowIndex}/D{excelGenerator.CurrentRowIndex})", decimalPlaceToShow: 9);
-                excelGenerator.AddDataToColumn(7003, $"=SUM(G{tempRowIndex}:G{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7010, $"=SUM(H{tempRowIndex}:H{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7011, $"=SUM(I{tempRowIndex}:I{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7012, $"=SUM(J{tempRowIndex}:J{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7013, $"=SUM(K{tempRowIndex}:K{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7014, $"=SUM(L{tempRowIndex}:L{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7015, $"=SUM(M{tempRowIndex}:M{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7016, $"=SUM(N{tempRowIndex}:N{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7017, $"=SUM(O{tempRowIndex}:O{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7018, $"=SUM(P{tempRowIndex}:P{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
-                excelGenerator.AddDataToColumn(7019, $"=SUM(Q{tempRowIndex}:Q{excelGenerator.PreviousRowIndex})", decimalPlaceToShow: 1);
+                excelGenerator.AddDataToColumn(7001, $"=SUM(D{tempRowIndex}:D{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7002, $"=SUM(E{tempRowIndex}:E{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7004, $"=IF(D{excelGenerator.CurrentRowIndex}=0,0,E{excelGenerator.CurrentRowIndex}/D{excelGenerator.CurrentRowIndex})", numberFormatId: 9);
+                excelGenerator.AddDataToColumn(7003, $"=SUM(G{tempRowIndex}:G{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7010, $"=SUM(H{tempRowIndex}:H{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7011, $"=SUM(I{tempRowIndex}:I{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7012, $"=SUM(J{tempRowIndex}:J{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7013, $"=SUM(K{tempRowIndex}:K{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7014, $"=SUM(L{tempRowIndex}:L{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7015, $"=SUM(M{tempRowIndex}:M{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7016, $"=SUM(N{tempRowIndex}:N{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7017, $"=SUM(O{tempRowIndex}:O{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7018, $"=SUM(P{tempRowIndex}:P{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
+                excelGenerator.AddDataToColumn(7019, $"=SUM(Q{tempRowIndex}:Q{excelGenerator.PreviousRowIndex})", numberFormatId: 1);
                 // The index is recorded before AppendCurrentDataRow because appending moves
                 // CurrentRowIndex on to the next row.
                 grandTotalRowIndices.Add(excelGenerator.CurrentRowIndex);
@@ -117,25 +115,25 @@ namespace SelteVel.Reports
             // counted twice.
             excelGenerator.StartCurrentDataRow(this.totalCF);
             excelGenerator.AddDataToColumn(6, "Grand Total");
-            excelGenerator.AddDataToColumn(7001, GetGrandTotalFormula(grandTotalRowIndices, "D"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7002, GetGrandTotalFormula(grandTotalRowIndices, "E"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7004, $"=IF(D{excelGenerator.CurrentRowIndex}=0,0,E{excelGenerator.CurrentRowIndex}/D{excelGenerator.CurrentRowIndex})", decimalPlaceToShow: 9);
-            excelGenerator.AddDataToColumn(7003, GetGrandTotalFormula(grandTotalRowIndices, "G"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7010, GetGrandTotalFormula(grandTotalRowIndices, "H"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7011, GetGrandTotalFormula(grandTotalRowIndices, "I"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7012, GetGrandTotalFormula(grandTotalRowIndices, "J"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7013, GetGrandTotalFormula(grandTotalRowIndices, "K"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7014, GetGrandTotalFormula(grandTotalRowIndices, "L"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7015, GetGrandTotalFormula(grandTotalRowIndices, "M"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7016, GetGrandTotalFormula(grandTotalRowIndices, "N"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7017, GetGrandTotalFormula(grandTotalRowIndices, "O"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7018, GetGrandTotalFormula(grandTotalRowIndices, "P"), decimalPlaceToShow: 1);
-            excelGenerator.AddDataToColumn(7019, GetGrandTotalFormula(grandTotalRowIndices, "Q"), decimalPlaceToShow: 1);
+            excelGenerator.AddDataToColumn(7001, GetGrandTotalFormula(grandTotalRowIndices, "D"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7002, GetGrandTotalFormula(grandTotalRowIndices, "E"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7004, $"=IF(D{excelGenerator.CurrentRowIndex}=0,0,E{excelGenerator.CurrentRowIndex}/D{excelGenerator.CurrentRowIndex})", numberFormatId: 9);
+            excelGenerator.AddDataToColumn(7003, GetGrandTotalFormula(grandTotalRowIndices, "G"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7010, GetGrandTotalFormula(grandTotalRowIndices, "H"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7011, GetGrandTotalFormula(grandTotalRowIndices, "I"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7012, GetGrandTotalFormula(grandTotalRowIndices, "J"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7013, GetGrandTotalFormula(grandTotalRowIndices, "K"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7014, GetGrandTotalFormula(grandTotalRowIndices, "L"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7015, GetGrandTotalFormula(grandTotalRowIndices, "M"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7016, GetGrandTotalFormula(grandTotalRowIndices, "N"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7017, GetGrandTotalFormula(grandTotalRowIndices, "O"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7018, GetGrandTotalFormula(grandTotalRowIndices, "P"), numberFormatId: 1);
+            excelGenerator.AddDataToColumn(7019, GetGrandTotalFormula(grandTotalRowIndices, "Q"), numberFormatId: 1);
             excelGenerator.AppendCurrentDataRow();
 
             excelGenerator.CreateSheet(excelGenerator.StartColumnLetter, excelGenerator.EndColumnLetter, this.TagsToReplaceByValue);
             // The height is applied after CreateSheet, to every spacer row recorded above.
-            excelGenerator.ChangeRowsHeight(subTotalRowIndices, 6.00);
+            excelGenerator.ChangeRowsHeight(subTotalRowIndices, 6);
         }
 
         /// <summary>
@@ -192,12 +190,12 @@ namespace SelteVel.Reports
                     // to later users of that format.
                     this.buildingNameCF.HorizontalAlign = HorizontalStyles.Left;
                     this.buildingNameCF.FontSize = 12;
-                    excelGenerator.AddDataToColumn(colnumber: 2, value: buildingName, cf: this.buildingNameCF);
+                    excelGenerator.AddDataToColumn(columnName: 2, cellValue: buildingName, cellFormat: this.buildingNameCF);
                 }
                 else
                 {
                     int columnNumber = currentHeader.ElementAt(i).Value.ColumnName;
-                    excelGenerator.AddDataToColumn(columnNumber, "", cf: this.buildingNameCF);
+                    excelGenerator.AddDataToColumn(columnNumber, "", cellFormat: this.buildingNameCF);
                 }
             }
 
@@ -223,7 +221,7 @@ namespace SelteVel.Reports
             this.buildingNameCF.HorizontalAlign = horizontalAlign;
             this.buildingNameCF.FontSize = fontSize;
             // Two leading spaces indent the name inside the merged cell.
-            excelGenerator.AddDataToColumn(colnumber: 2, value: $"  {buildingName}", cf: this.buildingNameCF);
+            excelGenerator.AddDataToColumn(columnName: 2, cellValue: $"  {buildingName}", cellFormat: this.buildingNameCF);
             var buildingNameRow = excelGenerator.CurrentRowIndex;
             excelGenerator.AppendCurrentDataRow();
             return buildingNameRow;

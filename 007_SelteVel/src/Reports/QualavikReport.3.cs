@@ -1,6 +1,6 @@
 #region USINGS
 using DocumentFormat.OpenXml.Spreadsheet;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.DataAccessLayer;
@@ -9,7 +9,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Data;
-using Dimensions = DrasaVan.DataAccessLayer.Dimensions;
 
 #endregion
 

@@ -36,9 +36,9 @@ namespace SelteVel.Reports
 
             //U="NO"OR X="NO" OR AA="NO" OR AD="NO"
             uint yellowDifferentialId = this.excelGenerator.CreateDifferentialFormats(
-                fontColor: "FFFF0000",
-                backgroundColor: "FFFFFF99",
-                isBold: true
+                fontHexColor: "FFFF0000",
+                hexForeColor: "FFFFFF99",
+                bold: true
             );
 
             // Each formula names only the first cell of its range. Excel shifts the relative
@@ -47,37 +47,37 @@ namespace SelteVel.Reports
             // comparison is exact text, so "no " or "No" with a trailing space would not be
             // highlighted.
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"U{startRow + 3}:U{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: yellowDifferentialId,
-                formula: $"U{startRow + 3}=\"NO\""
+                sqRef: $"U{startRow + 3}:U{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: yellowDifferentialId,
+                formulaText: $"U{startRow + 3}=\"NO\""
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"X{startRow + 3}:X{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: yellowDifferentialId,
-                formula: $"X{startRow + 3}=\"NO\""
+                sqRef: $"X{startRow + 3}:X{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: yellowDifferentialId,
+                formulaText: $"X{startRow + 3}=\"NO\""
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"AA{startRow + 3}:AA{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: yellowDifferentialId,
-                formula: $"AA{startRow + 3}=\"NO\""
+                sqRef: $"AA{startRow + 3}:AA{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: yellowDifferentialId,
+                formulaText: $"AA{startRow + 3}=\"NO\""
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"AD{startRow + 3}:AD{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: yellowDifferentialId,
-                formula: $"AD{startRow + 3}=\"NO\""
+                sqRef: $"AD{startRow + 3}:AD{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: yellowDifferentialId,
+                formulaText: $"AD{startRow + 3}=\"NO\""
             );
 
             //Values circle green yellow
             uint blackYellowDifferentialId = this.excelGenerator.CreateDifferentialFormats(
-                backgroundColor: blackYellowFill,
-                numberFormat: "0.00"
+                hexForeColor: blackYellowFill,
+                formatCode: "0.00"
             );
 
             // This marks a value only when its partner column is a number above 1. The "-" checks
@@ -85,38 +85,38 @@ namespace SelteVel.Reports
             // For example, with H = 0.72 and T = 1.3 the H cell gets this fill, but with T = "-"
             // it does not.
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"H{startRow + 3}:H{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: blackYellowDifferentialId,
-                formula: $"AND(H{startRow + 3}<>\"-\",T{startRow + 3}<>\"-\",T{startRow + 3}>1)"
+                sqRef: $"H{startRow + 3}:H{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: blackYellowDifferentialId,
+                formulaText: $"AND(H{startRow + 3}<>\"-\",T{startRow + 3}<>\"-\",T{startRow + 3}>1)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"K{startRow + 3}:K{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: blackYellowDifferentialId,
-                formula: $"AND(K{startRow + 3}<>\"-\",W{startRow + 3}<>\"-\",W{startRow + 3}>1)"
+                sqRef: $"K{startRow + 3}:K{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: blackYellowDifferentialId,
+                formulaText: $"AND(K{startRow + 3}<>\"-\",W{startRow + 3}<>\"-\",W{startRow + 3}>1)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"N{startRow + 3}:N{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: blackYellowDifferentialId,
-                formula: $"AND(N{startRow + 3}<>\"-\",Z{startRow + 3}<>\"-\",Z{startRow + 3}>1)"
+                sqRef: $"N{startRow + 3}:N{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: blackYellowDifferentialId,
+                formulaText: $"AND(N{startRow + 3}<>\"-\",Z{startRow + 3}<>\"-\",Z{startRow + 3}>1)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"Q{startRow + 3}:Q{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: blackYellowDifferentialId,
-                formula: $"AND(Q{startRow + 3}<>\"-\",AC{startRow + 3}<>\"-\",AC{startRow + 3}>1)"
+                sqRef: $"Q{startRow + 3}:Q{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: blackYellowDifferentialId,
+                formulaText: $"AND(Q{startRow + 3}<>\"-\",AC{startRow + 3}<>\"-\",AC{startRow + 3}>1)"
             );
 
 
             //Values circle grey
             uint greyDifferentialId = this.excelGenerator.CreateDifferentialFormats(
-                backgroundColor: greyFill,
-                numberFormat: "0.00"
+                hexForeColor: greyFill,
+                formatCode: "0.00"
             );
 
             // "YES*" is matched as the literal text with an asterisk, because "=" in a formula
@@ -124,37 +124,37 @@ namespace SelteVel.Reports
             // The same cell may also fall inside a coloured band below, so the fill that shows
             // depends on the priority each rule is given.
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"H{startRow + 3}:H{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: greyDifferentialId,
-                formula: $"OR(U{startRow + 3}=\"YES\",U{startRow + 3}=\"YES*\")"
+                sqRef: $"H{startRow + 3}:H{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: greyDifferentialId,
+                formulaText: $"OR(U{startRow + 3}=\"YES\",U{startRow + 3}=\"YES*\")"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"K{startRow + 3}:K{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: greyDifferentialId,
-                formula: $"OR(X{startRow + 3}=\"YES\",X{startRow + 3}=\"YES*\")"
+                sqRef: $"K{startRow + 3}:K{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: greyDifferentialId,
+                formulaText: $"OR(X{startRow + 3}=\"YES\",X{startRow + 3}=\"YES*\")"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"N{startRow + 3}:N{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: greyDifferentialId,
-                formula: $"OR(AA{startRow + 3}=\"YES\",AA{startRow + 3}=\"YES*\")"
+                sqRef: $"N{startRow + 3}:N{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: greyDifferentialId,
+                formulaText: $"OR(AA{startRow + 3}=\"YES\",AA{startRow + 3}=\"YES*\")"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"Q{startRow + 3}:Q{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: greyDifferentialId,
-                formula: $"OR(AD{startRow + 3}=\"YES\",AD{startRow + 3}=\"YES*\")"
+                sqRef: $"Q{startRow + 3}:Q{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: greyDifferentialId,
+                formulaText: $"OR(AD{startRow + 3}=\"YES\",AD{startRow + 3}=\"YES*\")"
             );
 
             //GREEN
             uint greenDifferentialId = this.excelGenerator.CreateDifferentialFormats(
-                backgroundColor: greenFill,
-                numberFormat: "0.00"
+                hexForeColor: greenFill,
+                formatCode: "0.00"
             );
 
             // The bands are half-open and do not overlap. For example, 0.70 and 0.79 are green,
@@ -162,102 +162,102 @@ namespace SelteVel.Reports
             // its normal style. If a bound is changed here, the matching orange or red bound must
             // change too, or a gap or overlap appears.
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"H{startRow + 3}:H{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: greenDifferentialId,
-                formula: $"AND(H{startRow + 3}>=0.7,H{startRow + 3}<0.8)"
+                sqRef: $"H{startRow + 3}:H{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: greenDifferentialId,
+                formulaText: $"AND(H{startRow + 3}>=0.7,H{startRow + 3}<0.8)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"K{startRow + 3}:K{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: greenDifferentialId,
-                formula: $"AND(K{startRow + 3}>=0.7,K{startRow + 3}<0.8)"
+                sqRef: $"K{startRow + 3}:K{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: greenDifferentialId,
+                formulaText: $"AND(K{startRow + 3}>=0.7,K{startRow + 3}<0.8)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"N{startRow + 3}:N{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: greenDifferentialId,
-                formula: $"AND(N{startRow + 3}>=0.7,N{startRow + 3}<0.8)"
+                sqRef: $"N{startRow + 3}:N{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: greenDifferentialId,
+                formulaText: $"AND(N{startRow + 3}>=0.7,N{startRow + 3}<0.8)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"Q{startRow + 3}:Q{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: greenDifferentialId,
-                formula: $"AND(Q{startRow + 3}>=0.7,Q{startRow + 3}<0.8)"
+                sqRef: $"Q{startRow + 3}:Q{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: greenDifferentialId,
+                formulaText: $"AND(Q{startRow + 3}>=0.7,Q{startRow + 3}<0.8)"
             );
 
             //ORANGE
             uint orangeDifferentialId = this.excelGenerator.CreateDifferentialFormats(
-                backgroundColor: orangeFill,
-                numberFormat: "0.00"
+                hexForeColor: orangeFill,
+                formatCode: "0.00"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"H{startRow + 3}:H{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: orangeDifferentialId,
-                formula: $"AND(H{startRow + 3}>=0.6,H{startRow + 3}<0.7)"
+                sqRef: $"H{startRow + 3}:H{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: orangeDifferentialId,
+                formulaText: $"AND(H{startRow + 3}>=0.6,H{startRow + 3}<0.7)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"K{startRow + 3}:K{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: orangeDifferentialId,
-                formula: $"AND(K{startRow + 3}>=0.6,K{startRow + 3}<0.7)"
+                sqRef: $"K{startRow + 3}:K{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: orangeDifferentialId,
+                formulaText: $"AND(K{startRow + 3}>=0.6,K{startRow + 3}<0.7)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"N{startRow + 3}:N{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: orangeDifferentialId,
-                formula: $"AND(N{startRow + 3}>=0.6,N{startRow + 3}<0.7)"
+                sqRef: $"N{startRow + 3}:N{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: orangeDifferentialId,
+                formulaText: $"AND(N{startRow + 3}>=0.6,N{startRow + 3}<0.7)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"Q{startRow + 3}:Q{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: orangeDifferentialId,
-                formula: $"AND(Q{startRow + 3}>=0.6,Q{startRow + 3}<0.7)"
+                sqRef: $"Q{startRow + 3}:Q{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: orangeDifferentialId,
+                formulaText: $"AND(Q{startRow + 3}>=0.6,Q{startRow + 3}<0.7)"
             );
 
             //RED
             uint redDifferentialId = this.excelGenerator.CreateDifferentialFormats(
-                backgroundColor: redFill,
-                numberFormat: "0.00"
+                hexForeColor: redFill,
+                formatCode: "0.00"
             );
 
             // The non-blank test is needed because Excel reads an empty cell as 0 in a numeric
             // comparison. Without it, every empty row down to MaxRowsCount would turn red. A "-"
             // placeholder is text, which ranks above any number, so it never matches "<0.6".
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"H{startRow + 3}:H{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: redDifferentialId,
-                formula: $"AND(H{startRow + 3}<>\"\",H{startRow + 3}<0.6)"
+                sqRef: $"H{startRow + 3}:H{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: redDifferentialId,
+                formulaText: $"AND(H{startRow + 3}<>\"\",H{startRow + 3}<0.6)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"K{startRow + 3}:K{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: redDifferentialId,
-                formula: $"AND(K{startRow + 3}<>\"\",K{startRow + 3}<0.6)"
+                sqRef: $"K{startRow + 3}:K{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: redDifferentialId,
+                formulaText: $"AND(K{startRow + 3}<>\"\",K{startRow + 3}<0.6)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"N{startRow + 3}:N{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: redDifferentialId,
-                formula: $"AND(N{startRow + 3}<>\"\",N{startRow + 3}<0.6)"
+                sqRef: $"N{startRow + 3}:N{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: redDifferentialId,
+                formulaText: $"AND(N{startRow + 3}<>\"\",N{startRow + 3}<0.6)"
             );
 
             this.excelGenerator.SetConditionalFormatting(
-                sqref: $"Q{startRow + 3}:Q{MaxRowsCount}",
-                conditionalFormatValues: ConditionalFormatValues.Expression,
-                differentialId: redDifferentialId,
-                formula: $"AND(Q{startRow + 3}<>\"\",Q{startRow + 3}<0.6)"
+                sqRef: $"Q{startRow + 3}:Q{MaxRowsCount}",
+                type: ConditionalFormatValues.Expression,
+                formatID: redDifferentialId,
+                formulaText: $"AND(Q{startRow + 3}<>\"\",Q{startRow + 3}<0.6)"
             );
 
             // Fills the project detail tags in the sheet from TagsToReplaceByValue.

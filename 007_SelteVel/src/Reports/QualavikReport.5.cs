@@ -1,5 +1,5 @@
 using DocumentFormat.OpenXml.Spreadsheet;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
 using DrasaVan.BusinessLayer.Results;

@@ -1,9 +1,7 @@
 using DocumentFormat.OpenXml.Spreadsheet;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
-using DrasaVan.BusinessLayer.Occupations;
 using DrasaVan.BusinessLayer.Results;
-using DrasaVan.DataAccessLayer.DTOs;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
@@ -15,10 +13,8 @@ namespace SelteVel.Reports
     /// Report sheet with one summary row per building for annual (APSH) and winter (WPSH) self-test
     /// results, plus a totals row; the two result sets are used side by side.
     /// </summary>
-    internal class QualavikReport : ExcelBase
+    internal partial class QualavikReport : ExcelBase
     {
-        private CalculationResults apshResults;
-        private CalculationResults wpshResults;
 
         /// <summary>
         /// Writes the given rows starting at startRow, then adds colour bands that compare values

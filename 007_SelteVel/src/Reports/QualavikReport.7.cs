@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SelteVel.ReportGenerator;
-using DrasaVan.DataAccessLayer.Modules.EnvironmentalServices;
 using DrasaVan.DataAccessLayer.Framework;
-using SelteVel.GeneralTools;
-using DrasaVan.DataAccessLayer.Enums;
 using System.Linq;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.DataAccessLayer;

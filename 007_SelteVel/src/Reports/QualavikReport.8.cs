@@ -1,7 +1,6 @@
 using BridaNex;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
-using DrasaVan.DataAccessLayer.EntityClasses;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
@@ -11,8 +10,6 @@ namespace SelteVel.Reports
 {
     internal partial class QualavikReport : ExcelBase
     {
-        private CalculationResults apshResults;
-        private CalculationResults wpshResults;
 
         #region APSH
 

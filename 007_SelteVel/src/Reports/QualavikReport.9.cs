@@ -8,7 +8,7 @@ using DocumentFormat.OpenXml.Spreadsheet;
 
 namespace SelteVel.Reports
 {
-    internal class QualavikReport : ExcelBase
+    internal partial class QualavikReport : ExcelBase
     {
         /// <summary>
         /// Builds the main table, one block per building: a grey building header row, then for each
@@ -35,7 +35,7 @@ namespace SelteVel.Reports
             excelGenerator.InsertFont("Arial", 10, true, false, "FF000000");
             excelGenerator.InsertFont("Arial", 10, false, false, "FF000000");
 
-            CalculationResults results = CalculationResults.GetInstance(BridaNex.Helper.CalculationType.Windows, BridaNex.Helper.Regulations.SAUS7, "feet");
+            CalculationResults results = CalculationResults.GetInstance(BridaNex.Helper.CalculationType.DD, BridaNex.Helper.Regulations.SAUS7, "feet");
 
             for (int roomId = 0; roomId < rooms.Count; roomId++) {
                 Room room = rooms[roomId];

@@ -5,7 +5,7 @@ namespace SelteVel.Reports
 
     using DocumentFormat.OpenXml.Spreadsheet;
 
-    using BridaNex.Helper;
+    using static BridaNex.Helper;
 
     using DrasaVan.DataAccessLayer.Framework;
     using DrasaVan.BusinessLayer.AssessmentsCriterion;

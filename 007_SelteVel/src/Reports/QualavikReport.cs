@@ -105,11 +105,11 @@ namespace SelteVel.Reports
             if (this.calcTypes[2]) { this.reportDelegatesDict.Add(CalculationType.DD, new CreateReport(this.CreateDD)); }
             if (this.calcTypes[4]) { this.reportDelegatesDict.Add(CalculationType.ADF, new CreateReport(this.CreateADF)); }
             if (this.calcTypes[1]) { this.reportDelegatesDict.Add(CalculationType.ROL, new CreateReport(this.CreateROL)); }
-            if (this.calcTypes[3]) { this.reportDelegatesDict.Add(CalculationType.Amenity, new CreateReport(this.CreateAmenity)); }
+            if (this.calcTypes[3]) { this.reportDelegatesDict.Add(CalculationType.AMENITY, new CreateReport(this.CreateAmenity)); }
 
             // TI, SE and DF sheets are registered only for a self test under BSEN17037, whatever
             // their calcTypes flags say.
-            if (this.SelfTest && this.Regulation == Regulations.BSEN17037)
+            if (this.SelfTest && this.Regulation == Regulations.BS_EN17037)
             {
                 if (this.calcTypes[13]) { this.reportDelegatesDict.Add(CalculationType.TI, new CreateReport(this.CreateTI)); }
                 if (this.calcTypes[16]) { this.reportDelegatesDict.Add(CalculationType.SE, new CreateReport(this.CreateSE)); }

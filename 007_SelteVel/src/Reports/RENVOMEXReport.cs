@@ -3,7 +3,6 @@ using System.Linq;
 using DocumentFormat.OpenXml.Spreadsheet;
 using BridaNex;
 using SelteVel.ReportGenerator;
-using DrasaVan.DataAccessLayer.Data;
 using DrasaVan.DataAccessLayer.Framework;
 
 namespace SelteVel.Reports
@@ -113,7 +112,7 @@ namespace SelteVel.Reports
             rolStartRow = excelGenerator.CurrentRowIndex;
 
             string rolName = excelGenerator.GetCurrentSheetName();
-            CreateROL(roomsByBuilding, printHeaders: true, resizeColumns: false);
+            CreateROL(roomsByBuilding, ratioInNewRows: true, useSqFeet: false, Helper.CalculationType.ROL);
 
             // Columns 123 and 124 of the header row are the EFZ and after-improvement EFZ columns
             // that the summary formulas point to. They must be read while the ROL sheet is still

@@ -1,7 +1,6 @@
 using BridaNex;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer;
-using DrasaVan.BusinessLayer.Response;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;

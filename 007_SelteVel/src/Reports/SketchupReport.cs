@@ -60,10 +60,10 @@ namespace SelteVel.Reports
             HashSet<int> colsToHide = new HashSet<int> { 3, 4, 5, 6, 611, 612, 609, 611, 612, 700, 702, 704, 1000, 1002, 1004, 705, 709, 1009, 710, 706, 707, 708 };
 
             this.excelGenerator.HideColumnsByName(colsToHide, true);
-            this.excelGenerator.SetRowHeight("A4");
+            this.excelGenerator.SetRowHeight("A4", 15);
             this.excelGenerator.SetCellValue("TrafficLight Id", "G8");
 
-            var summary = this.excelGenerator.GetSheet(summarySheet);
+            this.excelGenerator.GetSheet(summarySheet);
 
             // The summary is filled from the buildings returned by CreateVSCAPSH, so it must run
             // after the main sheet has been built.
@@ -95,11 +95,11 @@ namespace SelteVel.Reports
             HashSet<int> colsToHide = new HashSet<int> { 3, 4, 5, 6, 600, 602, 604, 609, 611,612, 606, 607, 608};
 
             this.excelGenerator.HideColumnsByName(colsToHide, true);
-            this.excelGenerator.SetRowHeight("A4");
+            this.excelGenerator.SetRowHeight("A4", 15);
             this.excelGenerator.SetCellValue("TrafficLight Id", "G8");
             this.excelGenerator.SetCellValue("APSH", "AP7");
 
-            var summary = this.excelGenerator.GetSheet(summarySheet);
+            this.excelGenerator.GetSheet(summarySheet);
 
             CreateAPSHSummary(ents, calculatedBuildings, false);
 

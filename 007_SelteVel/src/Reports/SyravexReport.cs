@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DocumentFormat.OpenXml.Spreadsheet;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Results;
@@ -33,7 +33,7 @@ namespace SelteVel.Reports
                 // Self-test mode is forced off for this template whatever the caller passes.
                 // grpNamesDict is not forwarded to the base call.
                 selfTest = false; //We don't do self tests for Syravex.
-                base.CreateAll(entitiesDict, selfTest, reg);
+                base.CreateAll(entitiesDict, selfTest, reg, null);
             }
             catch (Exception e)
             {
@@ -52,37 +52,37 @@ namespace SelteVel.Reports
          protected override void DefineDelegateMethods()
         {
             //For Syravex, VSC and APSH are to be grouped together.
-            if (calcTypes[(int)CalculationType.VSCValue] || calcTypes[(int)CalculationType.APSHValue])
+            if (calcTypes[(int)CalculationType.VSC] || calcTypes[(int)CalculationType.APSH])
             {
                 // VSC and APSH share one report. APSH is registered on its own only when VSC is
                 // off, so CreateVSCAPSH runs once either way.
-                if (!calcTypes[(int)CalculationType.VSCValue]) //Only if there is no VSC to calculate, we will handle APSH alone.
+                if (!calcTypes[(int)CalculationType.VSC]) //Only if there is no VSC to calculate, we will handle APSH alone.
                 {
-                    reportDelegatesDict.Add(CalculationType.APSHValue, CreateVSCAPSH);
+                    reportDelegatesDict.Add(CalculationType.APSH, CreateVSCAPSH);
                 }
                 else
                 {
-                    reportDelegatesDict.Add(CalculationType.VSCValue, CreateVSCAPSH);
+                    reportDelegatesDict.Add(CalculationType.VSC, CreateVSCAPSH);
                     // The APSH results are written by the VSC pass, so the separate APSH entry is
                     // removed to keep a second APSH report from being produced.
-                    entitiesByCalcType.Remove(CalculationType.APSHValue);
+                    entitiesByCalcType.Remove(CalculationType.APSH);
                 }
             }
-            if (calcTypes[(int)CalculationType.DDLight])
+            if (calcTypes[(int)CalculationType.DD])
             {
-                reportDelegatesDict.Add(CalculationType.DDLight, CreateDD);
+                reportDelegatesDict.Add(CalculationType.DD, CreateDD);
             }
-            if (calcTypes[(int)CalculationType.UDSLightOther])
+            if (calcTypes[(int)CalculationType.ADF])
             {
-                reportDelegatesDict.Add(CalculationType.UDSLightOther, CreateADF);
+                reportDelegatesDict.Add(CalculationType.ADF, CreateADF);
             }
-            if (calcTypes[(int)CalculationType.SkyView])
+            if (calcTypes[(int)CalculationType.ROL])
             {
-                reportDelegatesDict.Add(CalculationType.SkyView, CreateROL);
+                reportDelegatesDict.Add(CalculationType.ROL, CreateROL);
             }
-            if (calcTypes[(int)CalculationType.DaylightAmenity])
+            if (calcTypes[(int)CalculationType.AMENITY])
             {
-                reportDelegatesDict.Add(CalculationType.DaylightAmenity, CreateAmenity);
+                reportDelegatesDict.Add(CalculationType.AMENITY, CreateAmenity);
             }
         }
 
@@ -178,7 +178,7 @@ namespace SelteVel.Reports
 
                 // A separate differential format is created for each of the three rules (VSC,
                 // APSH, WPSH), even though they use the same colour.
-                uint differential = excelGenerator.CreateDifferentialFormats(FAILED_COLOR_AS_HTML, "", isFillColorSolid: true);
+                uint differential = excelGenerator.CreateDifferentialFormats(FAILED_COLOR_AS_HTML, "");
 
                 excelGenerator.SetConditionalFormatting(areaToApply, ConditionalFormatValues.Expression,
                     differential, formula);//one formula to be applied to each row
@@ -187,14 +187,14 @@ namespace SelteVel.Reports
                 var wpshColumn = headerRow[CellPosition.WPSHResultH4].Letter;
                 areaToApply = string.Format("{0}{1}:{0}{2}", column, startRowIndex, MaxRowsCount);
                 formula = string.Format("${0}{1}=\"NO\"", column, startRowIndex);
-                differential = excelGenerator.CreateDifferentialFormats(FAILED_COLOR_AS_HTML, "", isFillColorSolid: true);
+                differential = excelGenerator.CreateDifferentialFormats(FAILED_COLOR_AS_HTML, "");
 
                 excelGenerator.SetConditionalFormatting(areaToApply, ConditionalFormatValues.Expression,
                     differential, formula);//one formula to be applied to each row
 
                 areaToApply = string.Format("{0}{1}:{0}{2}", wpshColumn, startRowIndex, MaxRowsCount);
                 formula = string.Format("${0}{1}=\"NO\"", wpshColumn, startRowIndex);
-                differential = excelGenerator.CreateDifferentialFormats(FAILED_COLOR_AS_HTML, "", isFillColorSolid: true);
+                differential = excelGenerator.CreateDifferentialFormats(FAILED_COLOR_AS_HTML, "");
 
                 excelGenerator.SetConditionalFormatting(areaToApply, ConditionalFormatValues.Expression,
                     differential, formula);//one formula to be applied to each row
@@ -218,9 +218,9 @@ namespace SelteVel.Reports
         /// <returns>The data of VSC, APSH, & WPSH results for each building.</returns>
         private List<BuildingResult> FillVSCAPSHData(List<Window> wins, bool calcRoomApsh)
         {
-            CalculationResults vscResults = CalculationResults.GetInstance(CalculationType.VSCValue, Regulations.BREEAM2014);
-            CalculationResults wpshResults = CalculationResults.GetInstance(CalculationType.APSHValue, Regulations.BREEAM2014);
-            CalculationResults eswpshResults = CalculationResults.GetInstance(CalculationType.ESWPSH, Regulations.BREEAM2014);
+            CalculationResults vscResults = CalculationResults.GetInstance(CalculationType.VSC, Regulations.BREEAM2014);
+            CalculationResults wpshResults = CalculationResults.GetInstance(CalculationType.APSH, Regulations.BREEAM2014);
+            CalculationResults eswpshResults = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.BREEAM2014);
 
             const bool addSpecOuter = true;
             bool ignoreNorthFacingWindows = ProjectDetails.Instance.IgnoreNorthFace;
@@ -323,13 +323,13 @@ namespace SelteVel.Reports
                             if (SelfTest)
                             {
                                 excelGenerator.AddDataToColumn(CellPosition.ROResultH0, "Proposed");//Scenario
-                                excelGenerator.AddDataToColumn(CellPosition.ROResultH1, CreateCellValue(vscDetails.Proposed, 0, "N/R"), fontColor: red_HTML);
+                                excelGenerator.AddDataToColumn(CellPosition.ROResultH1, CreateCellValue(vscDetails.Proposed, 0, "N/R"), textColor: red_HTML);
                             }
                             else
                             {
-                                excelGenerator.AddDataToColumn(CellPosition.ROResultH0, "Existing", fontColor: ExcelBase.green2_HTML);//Scenario
+                                excelGenerator.AddDataToColumn(CellPosition.ROResultH0, "Existing", textColor: ExcelBase.green2_HTML);//Scenario
                                 excelGenerator.AddDataToColumn(CellPosition.ROResultH1, CreateCellValue(vscDetails.Existing, 0, "N/R"),
-                                       fontColor: ExcelBase.green2_HTML);
+                                       textColor: ExcelBase.green2_HTML);
                                 // A negative ratio shows "N/A", and an infinite ratio is written
                                 // as text. Any other ratio is written as a number.
                                 excelGenerator.AddDataToColumn(CellPosition.ROResultH3, vscDetails.Ratio < 0
@@ -338,25 +338,25 @@ namespace SelteVel.Reports
                             }
                             excelGenerator.AddDataToColumn(CellPosition.ROResultH4, vscDetails.YesOrNoText);//Meets TALDETEC Criteria
 
-                            excelGenerator.AddDataToColumn(CellPosition.WindowOrientation, win.GetOrientationInfo(true, true), null, CellBorder.None, 0);
+                            excelGenerator.AddDataToColumn(CellPosition.WindowOrientation, win.GetOrientationInfo(true, true, true), null, CellBorder.None, 0);
 
                             if (SelfTest)//When self testing we only save the proposed data (in addition to the existing/desired info) in each column.
                             {
                                 //'WinAPSH' and 'WPSH'
-                                excelGenerator.AddDataToColumn(CellPosition.APSHResultH0, isWinNorthfacing & hideResults ? "" : CreateCellValue(wpshDetails.Proposed), fontColor: orange_HTML);
-                                excelGenerator.AddDataToColumn(CellPosition.WPSHResultH0, isWinNorthfacing & hideResults ? "" : CreateCellValue(eswpshDetails.Proposed), fontColor: "FF8DB4E2");
+                                excelGenerator.AddDataToColumn(CellPosition.APSHResultH0, isWinNorthfacing & hideResults ? "" : CreateCellValue(wpshDetails.Proposed), textColor: orange_HTML);
+                                excelGenerator.AddDataToColumn(CellPosition.WPSHResultH0, isWinNorthfacing & hideResults ? "" : CreateCellValue(eswpshDetails.Proposed), textColor: "FF8DB4E2");
                             }
                             else
                             {
                                 excelGenerator.AddDataToColumn(CellPosition.APSHResultH0, isWinNorthfacing & hideResults ? "" : CreateCellValue(wpshDetails.Existing),
-                                    fontColor: red_HTML);
+                                    textColor: red_HTML);
                                 // The ratio is replaced by "*North" for every north-facing window,
                                 // even when the values themselves are shown.
                                 excelGenerator.AddDataToColumn(CellPosition.APSHResultH3, !isWinNorthfacing ? (wpshDetails.Ratio < 0
                                             ? "N/A" : (double.IsInfinity(wpshDetails.Ratio)
                                                 ? wpshDetails.Ratio.ToString() : (Object)wpshDetails.Ratio)) : "*North");//Ratio
                                 excelGenerator.AddDataToColumn(CellPosition.WPSHResultH0, isWinNorthfacing & hideResults ? "" : CreateCellValue(eswpshDetails.Existing),
-                                    fontColor: "FF0000FF");
+                                    textColor: "FF0000FF");
                                 excelGenerator.AddDataToColumn(CellPosition.WPSHResultH3, !isWinNorthfacing ? (eswpshDetails.Ratio < 0
                                             ? "N/A" : (double.IsInfinity(eswpshDetails.Ratio)
                                                 ? eswpshDetails.Ratio.ToString() : (Object)eswpshDetails.Ratio)) : "*North");//Ratio
@@ -374,12 +374,12 @@ namespace SelteVel.Reports
                                 // scenario and result columns, so the room and floor cells stay
                                 // empty until they are merged.
                                 excelGenerator.StartCurrentDataRow(null);
-                                excelGenerator.AddDataToColumn(CellPosition.ROResultH0, "Proposed", fontColor: red_HTML);//Scenario
+                                excelGenerator.AddDataToColumn(CellPosition.ROResultH0, "Proposed", textColor: red_HTML);//Scenario
                                 // We also fill in the desired values.
-                                excelGenerator.AddDataToColumn(CellPosition.ROResultH1, CreateCellValue(vscDetails.Proposed, 0, "N/R"), fontColor: red_HTML);
+                                excelGenerator.AddDataToColumn(CellPosition.ROResultH1, CreateCellValue(vscDetails.Proposed, 0, "N/R"), textColor: red_HTML);
                                 //'WinAPSH' and 'WPSH'
-                                excelGenerator.AddDataToColumn(CellPosition.APSHResultH0, isWinNorthfacing & hideResults ? "" : CreateCellValue(wpshDetails.Proposed), fontColor: orange_HTML);
-                                excelGenerator.AddDataToColumn(CellPosition.WPSHResultH0, isWinNorthfacing & hideResults ? "" : CreateCellValue(eswpshDetails.Proposed), fontColor: "FF8DB4E2");
+                                excelGenerator.AddDataToColumn(CellPosition.APSHResultH0, isWinNorthfacing & hideResults ? "" : CreateCellValue(wpshDetails.Proposed), textColor: orange_HTML);
+                                excelGenerator.AddDataToColumn(CellPosition.WPSHResultH0, isWinNorthfacing & hideResults ? "" : CreateCellValue(eswpshDetails.Proposed), textColor: "FF8DB4E2");
                                 excelGenerator.AppendCurrentDataRow();//add data to list and prepare for next row
                             }
                         }
@@ -399,15 +399,15 @@ namespace SelteVel.Reports
                             excelGenerator.StartCurrentDataRow(null);
                             if (SelfTest)
                             {
-                                excelGenerator.AddDataToColumn(CellPosition.RoomAPSHResult, hasOnlyNorthWindows ? "" : CreateCellValue(wpshRmDetails.Proposed), fontColor: orange_HTML);
-                                excelGenerator.AddDataToColumn(CellPosition.RoomWPSHResult, hasOnlyNorthWindows ? "" : CreateCellValue(eswpshRmDetails.Proposed), fontColor: "FF8DB4E2");
+                                excelGenerator.AddDataToColumn(CellPosition.RoomAPSHResult, hasOnlyNorthWindows ? "" : CreateCellValue(wpshRmDetails.Proposed), textColor: orange_HTML);
+                                excelGenerator.AddDataToColumn(CellPosition.RoomWPSHResult, hasOnlyNorthWindows ? "" : CreateCellValue(eswpshRmDetails.Proposed), textColor: "FF8DB4E2");
                             }
                             else
                             {
                                 excelGenerator.AddDataToColumn(CellPosition.RoomAPSHResult, hasOnlyNorthWindows ? "" : CreateCellValue(wpshRmDetails.Existing),
-                                         fontColor: red_HTML);
+                                         textColor: red_HTML);
                                 excelGenerator.AddDataToColumn(CellPosition.RoomWPSHResult, hasOnlyNorthWindows ? "" : CreateCellValue(eswpshRmDetails.Existing),
-                                         fontColor: "FF0000FF");
+                                         textColor: "FF0000FF");
                             }
                             excelGenerator.AppendCurrentDataRow();//add data to list and prepare for next row
                              // if neighbour-testing add a new row for the proposed results
@@ -415,9 +415,9 @@ namespace SelteVel.Reports
                             {
                                 excelGenerator.StartCurrentDataRow(null);
                                 excelGenerator.AddDataToColumn(CellPosition.RoomAPSHResult, hasOnlyNorthWindows ? "" : CreateCellValue(wpshRmDetails.Proposed),
-                                        fontColor: orange_HTML);
+                                        textColor: orange_HTML);
                                 excelGenerator.AddDataToColumn(CellPosition.RoomWPSHResult, hasOnlyNorthWindows ? "" : CreateCellValue(eswpshRmDetails.Proposed),
-                                        fontColor: "FF8DB4E2");
+                                        textColor: "FF8DB4E2");
                                 excelGenerator.AppendCurrentDataRow();//add data to list and prepare for next row
                             }
                         }
@@ -467,7 +467,7 @@ namespace SelteVel.Reports
             OpenReport("DD", SelfTest);
             excelGenerator.SetupNewSheet(SheetNumber.DD);
             DefineDDColumnHeaders();
-            CalculationResults calcRes = CalculationResults.GetInstance(CalculationType.DDLight, Regulations.BREEAM2014);
+            CalculationResults calcRes = CalculationResults.GetInstance(CalculationType.DD, Regulations.BREEAM2014);
             CreateDD(droomDD, calcRes);
             excelGenerator.DeleteUnusedSheets(SheetNumber.DD);//we add sheets when needed
             excelGenerator.SaveReport(ReportPath);
@@ -481,7 +481,7 @@ namespace SelteVel.Reports
         {
             var droomADF = rooms.OfType<Room>().ToList();
             OpenReport("ADF", SelfTest);
-            CalculationResults calcRes = CalculationResults.GetInstance(CalculationType.UDSLightOther, Regulations.BREEAM2014);
+            CalculationResults calcRes = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BREEAM2014);
             excelGenerator.SetupNewSheet(SheetNumber.ADF);
             DefineADFColumnHeaders();
             // The value 401 is passed on to the base ADF builder as given.
@@ -503,7 +503,7 @@ namespace SelteVel.Reports
             OpenReport("ROL", false);
             excelGenerator.SetupNewSheet(SheetNumber.OBS);
             DefineROLColumnHeaders();
-            CreateROL(roomROL, true, useROLForAnyRay: false);
+            CreateROL(roomROL, true, useSqFeet: false, CalculationType.ROL);
 
             excelGenerator.DeleteUnusedSheets(SheetNumber.OBS);
             excelGenerator.SaveReport(ReportPath);
@@ -553,7 +553,7 @@ namespace SelteVel.Reports
             excelGenerator.InsertFont("Calibri", 11, false, false, black_HTML);
             excelGenerator.InsertFont("Calibri", 11, false, false, red_HTML);
             excelGenerator.InsertFont("Calibri", 11, false, false, green_HTML);
-            excelGenerator.InsertFont("Calibri", 11, false, false, SelteVel.ReportGenerator.ExcelBase.green2_HTML);
+            excelGenerator.InsertFont("Calibri", 11, false, false, ExcelBase.green2_HTML);
             excelGenerator.InsertFont("Calibri", 11, false, false, orange_HTML);
             excelGenerator.InsertFont("Calibri", 11, false, false, "FF8DB4E2");
             excelGenerator.InsertFont("Calibri", 11, false, false, "FF140BC5");

@@ -96,9 +96,9 @@ namespace SelteVel.Reports
         private void CreateSummary(List<Room> rooms)
         {
             var vscResults = CalculationResults.GetInstance(Helper.CalculationType.VSC, Helper.Regulations.TALDETEC2022, "meter");
-            var ddResults = CalculationResults.GetInstance(Helper.CalculationType.DaylightDistribution, Helper.Regulations.TALDETEC2022, "meter");
+            var ddResults = CalculationResults.GetInstance(Helper.CalculationType.DD, Helper.Regulations.TALDETEC2022, "meter");
             var apshResults = CalculationResults.GetInstance(Helper.CalculationType.APSH, Helper.Regulations.TALDETEC2022, "meter");
-            var viewOutResults = CalculationResults.GetInstance(Helper.CalculationType.ViewOut, Helper.Regulations.TALDETEC2022, "meter");
+            var viewOutResults = CalculationResults.GetInstance(Helper.CalculationType.View, Helper.Regulations.TALDETEC2022, "meter");
             var ignoreNorthFace = ProjectDetails.Instance.IgnoreNorthFace;
             var rBll = roomBll;
             // Windows are loaded onto the rooms before grouping, because the loop below reads

@@ -4,11 +4,9 @@ using System.Linq;
 using BridaNex;
 using SelteVel.Reports.JSON;
 using DrasaVan.BusinessLayer;
-using DrasaVan.BusinessLayer.DataProcess;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using PolygonTriangulation;
 using static BridaNex.Helper;
 
 namespace SelteVel.Reports.JSON
@@ -58,7 +56,7 @@ namespace SelteVel.Reports.JSON
         {
             try
             {
-                EntityBll entityBll = new EntityBll(reportToLogHandle: true);
+                EntityBll entityBll = new EntityBll(true);
                 string meter = "meter";
 
                 CalculationResults results =

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DrasaVan.BusinessLayer.Results;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer.Framework;
 using SerializationHelper;
 using DrasaVan.BusinessLayer;

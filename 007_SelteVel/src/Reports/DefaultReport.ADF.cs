@@ -1,0 +1,88 @@
+using System.Collections.Generic;
+using BridaNex;
+using System.Linq;
+using DrasaVan.BusinessLayer.Results;
+using DrasaVan.DataAccessLayer.Framework;
+using SelteVel.ReportGenerator;
+
+namespace SelteVel.Reports
+{
+    internal partial class DefaultReport
+    {
+        /// <summary>
+        /// Writes the 'ADF' sheet rows for the header set by DefineADFColumnHeaders: one row per
+        /// window, the room's required value, ratio and verdict on its first window row, the
+        /// proposed ADF in adfColumn. The sheet is written from the row after the template header.
+        /// </summary>
+        protected void CreateADF(List<Room> rooms, int adfColumn, CalculationResults calcResults)
+        {
+            roomBll.GetWindows(rooms.Where(r => r.Windows.HasNoElement()).ToList());
+
+            foreach (var building in rooms.GroupBy(groupRoomsByBuildingName))
+            {
+                AddBuildingNameRows(building.First().BuildingName);
+                foreach (var floor in building.GroupBy(groupRoomsByFloorName))
+                {
+                    int floorStartRow = excelGenerator.CurrentRowIndex;
+                    foreach (var room in floor)
+                    {
+                        var roomResult = calcResults.GetResultDetails(room, SelfTest);
+                        int roomFirstRow = excelGenerator.CurrentRowIndex;
+                        var windows = room.Windows ?? new List<Window>();
+                        for (int i = 0; i < windows.Count; i++)
+                        {
+                            var win = windows[i];
+                            var rd = calcResults.GetResults(win) as ADFResultDetails ?? new ADFResultDetails();
+                            excelGenerator.StartCurrentDataRow(null);
+                            if (excelGenerator.CurrentRowIndex == floorStartRow)
+                                excelGenerator.AddDataToColumn(2, room.FloorName);
+                            if (i == 0)
+                            {
+                                excelGenerator.AddDataToColumn(3, room.Name);
+                                excelGenerator.AddDataToColumn(4, room.Description);
+                                excelGenerator.AddDataToColumn(5, room.PropertyType);
+                                excelGenerator.AddDataToColumn(6, room.RoomType);
+                                excelGenerator.AddDataToColumn(403, room.RequiredADF);
+                                excelGenerator.AddDataToColumn(402, CreateCellValue(roomResult.Ratio, 0, "N/A"));
+                                excelGenerator.AddDataToColumn(404, roomResult.YesOrNoText);
+                                excelGenerator.AddDataToColumn(414, room.FloorReflectance);
+                                excelGenerator.AddDataToColumn(415, room.CeilingReflectance);
+                                excelGenerator.AddDataToColumn(416, room.WallReflectance);
+                                excelGenerator.AddDataToColumn(417, room.AreaWeightedAvgReflectance ? "Yes" : "No");
+                                excelGenerator.AddDataToColumn(418, room.CeilingHeight);
+                                excelGenerator.AddDataToColumn(419, room.Face.Area);
+                                excelGenerator.AddDataToColumn(420, room.Face.Primeter);
+                            }
+                            excelGenerator.AddDataToColumn(7, win.Name);
+                            excelGenerator.AddDataToColumn(429, win.GlazingTransmitance);
+                            excelGenerator.AddDataToColumn(430, win.MaintenanceFactor);
+                            excelGenerator.AddDataToColumn(431, rd.GlazedArea);
+                            excelGenerator.AddDataToColumn(432, CreateCellValue(rd.ClearSkyAngleExisting, 0, "N/A"));
+                            excelGenerator.AddDataToColumn(433, CreateCellValue(rd.ClearSkyAngleProposed, 0, "N/A"));
+                            excelGenerator.AddDataToColumn(409, rd.TotalRoomSurfaceArea);
+                            excelGenerator.AddDataToColumn(410, rd.AverageSurfaceReflectance);
+                            excelGenerator.AddDataToColumn(434, rd.BelowWPFactor);
+                            excelGenerator.AddDataToColumn(400, CreateCellValue(rd.Existing));
+                            excelGenerator.AddDataToColumn(adfColumn, CreateCellValue(rd.Proposed));
+                            excelGenerator.AddDataToColumn(411, CreateCellValue(rd.SCExisting, 0, "N/A"));
+                            excelGenerator.AddDataToColumn(412, CreateCellValue(rd.SCProposed, 0, "N/A"));
+                            excelGenerator.AddDataToColumn(413, rd.AdfCalculationMethod.ToString());
+                            excelGenerator.AddDataToColumn(406, rd.CalcDateTime);
+                            excelGenerator.AddDataToColumn(407, rd.Version);
+                            excelGenerator.AddDataToColumn(408, rd.CalcMethod);
+                            excelGenerator.AppendCurrentDataRow();
+                        }
+                        if (windows.Count > 1)
+                        {
+                            foreach (var column in new[] { 3, 4, 5, 6, 402, 403, 404 })
+                                excelGenerator.MergeCells(column, roomFirstRow, column, excelGenerator.PreviousRowIndex);
+                        }
+                    }
+                    if (mergeFloorNameRows && excelGenerator.PreviousRowIndex > floorStartRow)
+                        excelGenerator.MergeCells(2, floorStartRow, 2, excelGenerator.PreviousRowIndex);
+                }
+            }
+            CreateSheet(excelGenerator.StartRowIndex - 1, 1);
+        }
+    }
+}

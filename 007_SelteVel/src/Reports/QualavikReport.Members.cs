@@ -1,0 +1,94 @@
+using System.Collections.Generic;
+using BridaNex;
+using DocumentFormat.OpenXml.Spreadsheet;
+using DrasaVan.BusinessLayer.Settings;
+using DrasaVan.DataAccessLayer.Framework;
+using SelteVel.ReportGenerator;
+
+namespace SelteVel.Reports
+{
+    /// <summary>Joins a list of values into "a,b,c".</summary>
+    internal delegate string OutputCommaSeparate(List<string> arr);
+
+    internal partial class QualavikReport
+    {
+        /// <summary>Sheet row the ADF writers are at (shared by the ADF sheet and its summary).</summary>
+        private int xcl;
+
+        private readonly CellFormatM dataRowCF = new CellFormatM();
+        private readonly CellFormatM RightAlignedCF = new CellFormatM { HorizontalAlign = HorizontalStyles.Right };
+        private int grayeredRowCount;
+
+        /// <summary>Criteria text to its cell format; other texts use emptyColCF.</summary>
+        private Dictionary<string, CellFormatM> criteriaCF => new Dictionary<string, CellFormatM> { { "YES", yesCF }, { "NO", noCF } };
+
+        /// <summary>Every second data row gets the light grey background.</summary>
+        private CellFormatM GetGrayeredEvenRowStyle()
+        {
+            return ++grayeredRowCount % 2 == 0 ? new CellFormatM { ForeColor = GetHexColor(242, 242, 242) } : new CellFormatM();
+        }
+
+        /// <summary>Names the report and opens the template (as the other template reports do).</summary>
+        private void OpenReport(string calcType, bool selfTest)
+        {
+            ReportName = selfTest ? "SelfTest-" : "";
+            ReportName += string.IsNullOrWhiteSpace(ProjectNo) ? "" : ProjectNo + "-";
+            ReportName += (string.IsNullOrWhiteSpace(ProjectName) ? ModelName : ProjectName) + "-" + calcType;
+            excelGenerator.OpenReport(TemplatePath, ReportPath);
+            excelGenerator.BorderWeight = BorderStyles.Thin;
+            excelGenerator.VerticalAlign = VerticalStyles.Center;
+            excelGenerator.HorizontalAlign = HorizontalStyles.Center;
+        }
+
+        /// <summary>
+        /// The existing-versus-proposed APSH sheet: one row per window (A-F names, G-L existing and
+        /// proposed annual and winter hours with their ratios, U and X the window verdicts, AA and AD
+        /// the room verdicts on the room's last window). Returns the rows for the colour-coded sheet.
+        /// </summary>
+        private List<RowM> CreateAPSH(List<Window> wins, out int startRow, out int lastRow)
+        {
+            const int width = 30;
+            int firstRow = excelGenerator.GetStartingRowNumber("A");
+            int currentRow = firstRow;
+            startRow = firstRow;
+            var apsh = apshResults.Criterion.PassTarget;
+            var wpsh = wpshResults.Criterion.PassTarget;
+            var rows = new List<RowM>();
+            for (int i = 0; i < wins.Count; i++)
+            {
+                Window window = wins[i];
+                RowM row = new RowM(width);
+                var cells = row.Cells;
+                cells[0].Content = window.Room == null ? "No room attached" : window.Room.Name;
+                cells[1].Content = window.Room?.PropertyType ?? "";
+                cells[2].Content = window.Room?.Description ?? "";
+                cells[3].Content = window.Name;
+                cells[4].Content = window.Room?.RoomType ?? "";
+                cells[5].Content = window.IsNorthFacing ? "Northerly" : "Southerly";
+                cells[6].Content = CreateCellValue(window.SunlightAnnualExisting);
+                cells[7].Content = CreateCellValue(window.SunlightAnnualProposed);
+                cells[8].Content = window.SunlightAnnualExisting <= 0 ? "N/A" : (object)Helper.GetExcelSafeRatio(window.SunlightAnnualProposed, window.SunlightAnnualExisting);
+                cells[9].Content = CreateCellValue(window.SunlightWinterExisting);
+                cells[10].Content = CreateCellValue(window.SunlightWinterProposed);
+                cells[11].Content = window.SunlightWinterExisting <= 0 ? "N/A" : (object)Helper.GetExcelSafeRatio(window.SunlightWinterProposed, window.SunlightWinterExisting);
+                cells[20].Content = window.SunlightAnnualProposed < 0 ? "N/A" : string.Format("=IF(OR(H{0}>={1},I{0}>=0.8),\"YES\",\"NO\")", currentRow, apsh);
+                cells[23].Content = window.SunlightWinterProposed < 0 ? "N/A" : string.Format("=IF(OR(K{0}>={1},L{0}>=0.8),\"YES\",\"NO\")", currentRow, wpsh);
+                Room room = window.Room;
+                if (room != null && (i == wins.Count - 1 || wins[i + 1].Room == null || room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId)))
+                {
+                    cells[26].Content = room.SunlightAnnualPr < 0 ? "N/A" : (room.SunlightAnnualPr >= apsh || room.SunlightAnnualPr >= 0.8 * room.SunlightAnnualEx ? "YES" : "NO");
+                    cells[29].Content = room.SunlightWinterPr < 0 ? "N/A" : (room.SunlightWinterPr >= wpsh || room.SunlightWinterPr >= 0.8 * room.SunlightWinterEx ? "YES" : "NO");
+                }
+                rows.Add(row);
+                currentRow++;
+            }
+            if (rows.Count > 0)
+            {
+                excelGenerator.CreateRows(rows, $"{GetLetterFor(0)}{firstRow}");
+                excelGenerator.SetProjectInformationTags(TagsToReplaceByValue);
+            }
+            lastRow = currentRow - 1;
+            return rows;
+        }
+    }
+}
