@@ -115,6 +115,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height }) as CalculationBll;
 					break;
 				case CalculationType.APSH:
+				case CalculationType.SE:
 				case CalculationType.SENSIBLETEMPERATURE:
 				case CalculationType.WINDSFORFACADE:
 					if (useMBSGPUNative)
@@ -180,7 +181,6 @@ namespace DrasaVan.BusinessLayer.Calculation
 
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height, regulation, calcType }) as CalculationBll;
 					break;
-				case CalculationType.SE:
 				case CalculationType.ASE:
 					if (useMBSGPUNative)
 					{
