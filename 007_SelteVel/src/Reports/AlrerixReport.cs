@@ -19,18 +19,18 @@ namespace SelteVel.Reports
         protected override void DefineDelegateMethods()
         {
            
-            // When VSC and VSCAPSH are both selected, one VSC entry produces the combined sheet
-            // and the VSCAPSH entities are dropped, so the same output is not built twice.
-            if (calcTypes[(int)VSC] || calcTypes[(int)VSC_APSH])
+            // When VSC and APSH are both selected, one VSC entry produces the combined sheet
+            // and the APSH entities are dropped, so the same output is not built twice.
+            if (calcTypes[(int)VSC] || calcTypes[(int)APSH])
             {
                 if (!calcTypes[(int)VSC])
                 {
-                    reportDelegatesDict.Add(VSC_APSH, CreateVSCAPSH);
+                    reportDelegatesDict.Add(APSH, CreateVSCAPSH);
                 }
                 else
                 {
                     reportDelegatesDict.Add(VSC, CreateVSCAPSH);
-                    entitiesByCalcType.Remove(VSC_APSH);
+                    entitiesByCalcType.Remove(APSH);
                 }
             }
 

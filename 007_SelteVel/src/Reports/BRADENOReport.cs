@@ -48,7 +48,7 @@ namespace SelteVel.Reports
         #region Create Reports Methods
 
         /// <summary>
-        /// CalculationType.EADF always gets a report when VSC or EADF ran. With VSC only, the ADF
+        /// CalculationType.ADF always gets a report when VSC or ADF ran. With VSC only, the ADF
         /// report is built from the VSC entities. CalcTypeSummary ends up as the last enabled of
         /// APSH, VSC and DD, so only that one report also builds the combined summary.
         /// </summary>
@@ -56,13 +56,13 @@ namespace SelteVel.Reports
         {
             base.InitialiseReport();
 
-            if (calcTypes[(int)CalculationType.EADF])
-                reportDelegatesDict.Add(CalculationType.EADF, CreateADF);
+            if (calcTypes[(int)CalculationType.ADF])
+                reportDelegatesDict.Add(CalculationType.ADF, CreateADF);
             else if (calcTypes[(int)CalculationType.VSC])
             {
                 //construct a file report with ADF results
-                entitiesByCalcType[CalculationType.EADF] = entitiesByCalcType[CalculationType.VSC];
-                reportDelegatesDict.Add(CalculationType.EADF, CreateADF);
+                entitiesByCalcType[CalculationType.ADF] = entitiesByCalcType[CalculationType.VSC];
+                reportDelegatesDict.Add(CalculationType.ADF, CreateADF);
             }
 
             if (calcTypes[(int)CalculationType.APSH])
@@ -82,8 +82,8 @@ namespace SelteVel.Reports
             }
             if (calcTypes[(int)CalculationType.ROL])
                 reportDelegatesDict.Add(CalculationType.ROL, CreateROL);
-            if (calcTypes[(int)CalculationType.ACM])
-                reportDelegatesDict.Add(CalculationType.ACM, CreateAmenity);
+            if (calcTypes[(int)CalculationType.AMENITY])
+                reportDelegatesDict.Add(CalculationType.AMENITY, CreateAmenity);
         }
 
         void CreateDD(List<ComputableEntity> rooms)
@@ -526,7 +526,7 @@ namespace SelteVel.Reports
                     cellsM[11].Content = room.RoomType;
                     cellsM[12].Content = room.Description;
 
-                    if (calcTypes[(int)CalculationType.EADF])
+                    if (calcTypes[(int)CalculationType.ADF])
                     {
                         var r3Objects = results.GetResults(window) as ADFResultDetails;
                         #region RoomADF     
@@ -769,7 +769,7 @@ namespace SelteVel.Reports
                     // leave count = 10 and index = 3, giving SUM(F7:F9).
                     if (r == room.Windows.Count - 1)
                     {//ROOM
-                        if (calcTypes[(int)CalculationType.EADF])
+                        if (calcTypes[(int)CalculationType.ADF])
                         {
                             cellsM[6].Content = string.Format("=SUM(F{0}:F{1})", count - index, count - 1);
                             cellsM[6].Format.NumberFormatId = 0;
@@ -897,7 +897,7 @@ namespace SelteVel.Reports
                     cellsM[4].Format.NumberFormatId = 164;
                     cellsM[6].Format = new CellFormatM() { Borders = new[] { false, false, true, false },  HorizontalAlign = HorizontalStyles.Center };
                     cellsM[6].Format.NumberFormatId = 164;
-                    if (calcTypes[(int)CalculationType.EADF])
+                    if (calcTypes[(int)CalculationType.ADF])
                     {
                         cellsM[9].Content = string.Format("='Details'!A{0}", count - index);
                         cellsM[9].Format.HorizontalAlign = HorizontalStyles.Left;
@@ -1070,7 +1070,7 @@ namespace SelteVel.Reports
                     cellsM[4].Format = new CellFormatM() { Borders = new[] { false, false, true, false }, HorizontalAlign = HorizontalStyles.Center };
                     cellsM[4].Format.NumberFormatId = 164;
                     cellsM[6].Format = new CellFormatM() { Borders = new[] { false, false, true, false },HorizontalAlign = HorizontalStyles.Center};
-                    if (calcTypes[(int)CalculationType.EADF])
+                    if (calcTypes[(int)CalculationType.ADF])
                     {
                         cellsM[9].Content = string.Format("='Details'!A{0}", (count - index));
                         cellsM[9].Format.HorizontalAlign = HorizontalStyles.Left;

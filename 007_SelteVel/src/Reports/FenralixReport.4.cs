@@ -22,13 +22,13 @@ namespace SelteVel.Reports
             int totalRowIndex = 0, adTotalCount = 0, apshTotalCount = 0, currentRowIndex = excelGenerator.StartRowIndex;
             foreach (BuildingResult buildingResult in buildingResults)
             {
-                List<ResultDetails> vscResults = buildingResult.GetAllResultDetails(Helper.CalculationType.SBEMVentilationSpaceConditioning);
-                List<ResultDetails> vscNd45Results = buildingResult.GetAllResultDetails(Helper.CalculationType.SBEMVentilationSpaceConditioning_45);
-                List<ResultDetails> ddResults = buildingResult.GetAllResultDetails(Helper.CalculationType.SBEMDaylightAlumina);
-                List<ResultDetails> adResults = buildingResult.GetAllResultDetails(Helper.CalculationType.SBEMDaylightMuseum);
-                List<ResultDetails> adfResults = buildingResult.GetAllResultDetails(Helper.CalculationType.SBEMDoorsAlumina);
-                List<ResultDetails> apshResults = buildingResult.GetAllResultDetails(Helper.CalculationType.SBEMAutomaticPedestrianSensingAlumina);
-                List<ResultDetails> apshNd45Results = buildingResult.GetAllResultDetails(Helper.CalculationType.SBEMAutomaticPedestrianSensingAlumina_45);
+                List<ResultDetails> vscResults = buildingResult.GetAllResultDetails(Helper.CalculationType.VSC);
+                List<ResultDetails> vscNd45Results = buildingResult.GetAllResultDetails(Helper.CalculationType.DD);
+                List<ResultDetails> ddResults = buildingResult.GetAllResultDetails(Helper.CalculationType.ADF);
+                List<ResultDetails> adResults = buildingResult.GetAllResultDetails(Helper.CalculationType.APSH_Window);
+                List<ResultDetails> adfResults = buildingResult.GetAllResultDetails(Helper.CalculationType.WPSH_Window);
+                List<ResultDetails> apshResults = buildingResult.GetAllResultDetails(Helper.CalculationType.APSH_ROOM);
+                List<ResultDetails> apshNd45Results = buildingResult.GetAllResultDetails(Helper.CalculationType.WPSH_Room);
 
                 int adResultsCount = adResults.Count, apshResultsCount = apshResults.Count;
                 // These running totals decide whether the total row shows formulas or the "North

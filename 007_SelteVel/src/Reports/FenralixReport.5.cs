@@ -27,10 +27,10 @@ namespace SelteVel.Reports
             foreach (var buildingResult in buildingResults)
             {
                 // The all-window VSC list and the north-facing list are fetched separately. The
-                // north-facing count and its totals are built only from the VSC_NFA list. The APSH
-                // list is fetched but nothing here writes it.
+                // north-facing count and its totals are built only from the APSH_Window list, which
+                // holds the windows not facing north. The APSH list is fetched but nothing writes it.
                 var vscAllResultDetailsList = buildingResult.GetAllResultDetails(Helper.CalculationType.VSC);
-                var northFaceVscAllResultDetailsList = buildingResult.GetAllResultDetails(Helper.CalculationType.VSC_NFA);
+                var northFaceVscAllResultDetailsList = buildingResult.GetAllResultDetails(Helper.CalculationType.APSH_Window);
                 var apshAllResultDetailsList = buildingResult.GetAllResultDetails(Helper.CalculationType.APSH);
 
                 excelGenerator.StartCurrentDataRow(normalRowCF);

@@ -32,7 +32,7 @@ namespace SelteVel.Reports
                 var allResultDetailsOverheating = new List<ResultDetails>();
                 var allResultDetailsOverhanging = new List<ResultDetails>();
                 var vscResultsByFloorDict = bs.GetResultDetailsByFloor(Helper.CalculationType.VSC);
-                var apshResultsByFloorDict = bs.GetResultDetailsByFloor(Helper.CalculationType.APSH);
+                var apshResultsByFloorDict = bs.GetResultDetailsByFloor(Helper.CalculationType.APSH_Window);
                 
                 // Rows follow the floors in the VSC dictionary only, so a floor with APSH results
                 // but no VSC results gets no row and is left out of the APSH total.

@@ -62,16 +62,16 @@ namespace SelteVel.Reports
             // other run types stay as the base set them.
             BridaNex.Helper.CalculationType calculationType = 0;
             // The order is a priority. Flags 2, 4, 6 and 7 are tested in turn and the first one
-            // set wins. For example, if flags 4 and 7 are both set, VSC_DD_ADF is kept and
-            // VSC_DD_ADF_APSH is dropped.
+            // set wins. For example, if flags 4 and 7 are both set, the ADF run is kept and
+            // the APSH run is dropped.
             if (calcTypes[2])
-                calculationType = BridaNex.Helper.CalculationType.VSC_APSH;
+                calculationType = BridaNex.Helper.CalculationType.DD;
             else if (calcTypes[4])
-                calculationType = BridaNex.Helper.CalculationType.VSC_DD_ADF;
+                calculationType = BridaNex.Helper.CalculationType.ADF;
             else if (calcTypes[6])
-                calculationType = BridaNex.Helper.CalculationType.VSC_APSH_BSPS_ADF;
+                calculationType = BridaNex.Helper.CalculationType.VSC;
             else if (calcTypes[7])
-                calculationType = BridaNex.Helper.CalculationType.VSC_DD_ADF_APSH;
+                calculationType = BridaNex.Helper.CalculationType.APSH;
 
             if (calculationType != 0)
             {
@@ -83,8 +83,8 @@ namespace SelteVel.Reports
                 // than the chosen run has its entities removed, so it produces no report of its
                 // own.
                 List<BridaNex.Helper.CalculationType> calcTypesToRemove = new List<BridaNex.Helper.CalculationType>();
-                calcTypesToRemove.Add(BridaNex.Helper.CalculationType.VSC_APSH); calcTypesToRemove.Add(BridaNex.Helper.CalculationType.VSC_DD_ADF);
-                calcTypesToRemove.Add(BridaNex.Helper.CalculationType.VSC_DD_ADF_APSH); calcTypesToRemove.Add(BridaNex.Helper.CalculationType.VSC_APSH_BSPS_ADF);
+                calcTypesToRemove.Add(BridaNex.Helper.CalculationType.DD); calcTypesToRemove.Add(BridaNex.Helper.CalculationType.ADF);
+                calcTypesToRemove.Add(BridaNex.Helper.CalculationType.APSH); calcTypesToRemove.Add(BridaNex.Helper.CalculationType.VSC);
                 // Remove on a key that is absent does nothing, so run types with no entities need
                 // no check.
                 foreach (BridaNex.Helper.CalculationType ct in calcTypesToRemove)

@@ -74,12 +74,12 @@ namespace SelteVel.Reports
         protected override void DefineDelegateMethods()
         {
             // VSC_AMENITY_150_PERCENT is a sentinel meaning "no summary type found". The first
-            // enabled type, in the order DD_ADF, VSC, APSH, registers the single summary delegate,
+            // enabled type, in the order DD, VSC, APSH, registers the single summary delegate,
             // so that sheet is built once even when several of these types are enabled.
             CalculationType summaryType = CalculationType.VSC_AMENITY_150_PERCENT;
 
-            if (calcTypes[(int)CalculationType.DD_ADF])
-                summaryType = CalculationType.DD_ADF;
+            if (calcTypes[(int)CalculationType.DD])
+                summaryType = CalculationType.DD;
             else if (calcTypes[(int)CalculationType.VSC])
                 summaryType = CalculationType.VSC;
             else if (calcTypes[(int)CalculationType.APSH])

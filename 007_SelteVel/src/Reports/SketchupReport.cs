@@ -21,7 +21,7 @@ namespace SelteVel.Reports
         {
             if (calcTypes[6]) reportDelegatesDict.Add(CalculationType.VSC, CreateVSC);
             if (calcTypes[7]) reportDelegatesDict.Add(CalculationType.APSH, CreateAPSH);
-            if (calcTypes[2]) reportDelegatesDict.Add(CalculationType.DDIssues, CreateDD);
+            if (calcTypes[2]) reportDelegatesDict.Add(CalculationType.DD, CreateDD);
             if (calcTypes[4]) reportDelegatesDict.Add(CalculationType.ADF, CreateADF);
             if (calcTypes[11]) reportDelegatesDict.Add(CalculationType.DF, CreateDF);
             if (calcTypes[25]) reportDelegatesDict.Add(CalculationType.DI, CreateDI);
@@ -31,7 +31,7 @@ namespace SelteVel.Reports
             if (calcTypes[15]) reportDelegatesDict.Add(CalculationType.View, CreateView);
             if (calcTypes[17]) reportDelegatesDict.Add(CalculationType.UDI, CreateUDI);
             if (calcTypes[1]) reportDelegatesDict.Add(CalculationType.ROL, CreateROL);
-            if (calcTypes[3]) reportDelegatesDict.Add(CalculationType.Ameniry, CreateAmenity);
+            if (calcTypes[3]) reportDelegatesDict.Add(CalculationType.AMENITY, CreateAmenity);
             if (calcTypes[23]) reportDelegatesDict.Add(CalculationType.SGA, CreateSGA);
             if (calcTypes[26]) reportDelegatesDict.Add(CalculationType.PartO_SM, CreatePartO_SM);
             if (calcTypes[27]) reportDelegatesDict.Add(CalculationType.ROLDF, CreateROL_DF);

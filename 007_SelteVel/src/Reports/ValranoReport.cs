@@ -26,12 +26,12 @@ namespace SelteVel.Reports
             base.InitialiseReport();
             // All three calculation types must be selected, because CreateSummary reads VSC,
             // daylight distribution and APSH results for each room and window. The report is
-            // registered under the DaylightDistribution key only.
+            // registered under the DD key only.
             if (calcTypes[(int)Helper.CalculationType.VSC] &&
                 calcTypes[(int)Helper.CalculationType.APSH] &&
-                calcTypes[(int)Helper.CalculationType.DaylightDistribution])
+                calcTypes[(int)Helper.CalculationType.DD])
 
-                reportDelegatesDict.Add(Helper.CalculationType.DaylightDistribution, CreateSummary);
+                reportDelegatesDict.Add(Helper.CalculationType.DD, CreateSummary);
             else
                 throw new Exception("Please select VSC, DD and APSH calculations");
         }
@@ -98,7 +98,7 @@ namespace SelteVel.Reports
             var vscResults = CalculationResults.GetInstance(Helper.CalculationType.VSC, Helper.Regulations.TALDETEC2022, "meter");
             var ddResults = CalculationResults.GetInstance(Helper.CalculationType.DD, Helper.Regulations.TALDETEC2022, "meter");
             var apshResults = CalculationResults.GetInstance(Helper.CalculationType.APSH, Helper.Regulations.TALDETEC2022, "meter");
-            var viewOutResults = CalculationResults.GetInstance(Helper.CalculationType.View, Helper.Regulations.TALDETEC2022, "meter");
+            var viewOutResults = CalculationResults.GetInstance(Helper.CalculationType.WPSH, Helper.Regulations.TALDETEC2022, "meter");
             var ignoreNorthFace = ProjectDetails.Instance.IgnoreNorthFace;
             var rBll = roomBll;
             // Windows are loaded onto the rooms before grouping, because the loop below reads

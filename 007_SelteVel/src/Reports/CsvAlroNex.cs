@@ -1,0 +1,10 @@
+namespace SelteVel.Reports
+{
+	/// <summary>
+	/// CSV export for the "AlroNex" provider (ReportsFactory). Written from its callers, which use only
+	/// the ReportBase members: the files carry the rows and columns of CsvReport.
+	/// </summary>
+	class CsvAlroNex : CsvReport
+	{
+	}
+}
