@@ -67,7 +67,7 @@ namespace ZENVELORHelper
         }
 
         /// <summary>Binds a list control to the source, showing displayMember and giving valueMember ("" for the item itself).</summary>
-        public static void AddBindingSourceToListControl(ListControl control, BindingSource bindingSource, string displayMember, string valueMember)
+        public static void AddBindingSourceToListControl(this ListControl control, BindingSource bindingSource, string displayMember, string valueMember)
         {
             control.DataSource = bindingSource;
             control.DisplayMember = displayMember ?? "";

@@ -30,7 +30,7 @@ namespace ZENVELORHelper
         /// Reads a value of type T from text (surrounding spaces ignored). Text that is empty or
         /// is not a valid T, for example "2.5" read as an int, gives defaultValue.
         /// </summary>
-        public static T Parse<T>(string text, T defaultValue = default(T))
+        public static T Parse<T>(this string text, T defaultValue = default(T))
         {
             if (string.IsNullOrWhiteSpace(text))
                 return defaultValue;
@@ -69,7 +69,7 @@ namespace ZENVELORHelper
         /// Writes a number rounded to the given number of decimals, without trailing zeros:
         /// 8.000000001 with 3 decimals gives "8", 0.12345 gives "0.123".
         /// </summary>
-        public static string WrapNumberToText(double value, int decimals)
+        public static string WrapNumberToText(this double value, int decimals)
         {
             var format = decimals > 0 ? "0." + new string('#', decimals) : "0";
             return Math.Round(value, decimals, MidpointRounding.AwayFromZero).ToString(format, CultureInfo.CurrentCulture);
@@ -87,7 +87,7 @@ namespace ZENVELORHelper
         }
 
         /// <summary>"1 Room", "3 Rooms", "2 Amenities".</summary>
-        public static string EntityCountPrefix(int count, string entityName)
+        public static string EntityCountPrefix(this int count, string entityName)
         {
             if (count == 1 || string.IsNullOrEmpty(entityName))
                 return count + " " + entityName;
@@ -95,7 +95,7 @@ namespace ZENVELORHelper
         }
 
         /// <summary>The plural ending for a count: "" for one, "s" otherwise.</summary>
-        public static string EntityCountSuffix(int count)
+        public static string EntityCountSuffix(this int count)
         {
             return count == 1 ? "" : "s";
         }

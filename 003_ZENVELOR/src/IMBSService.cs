@@ -2,7 +2,7 @@ using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.ServiceModel;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.Settings;
 

@@ -807,7 +807,7 @@ namespace DrasaVan.BusinessLayer
             return EntityDal.SelectPoints(msg, numberOfPoints);
         }
 
-        public string GetUserOptions(string msg, string[] options)
+        public string GetUserOptions(string msg, params string[] options)
         {
             // Options come back lowercased, so callers must compare against lowercase keywords.
             return EntityDal.GetUserOptions(msg, options).ToLower();

@@ -428,7 +428,7 @@ namespace DrasaVan.BusinessLayer
         /// the existing sunlight values; REGION_B clears the odd slots and the proposed values;
         /// BOTH clears both sets. UNKNOWN clears every calculation type.
         /// </summary>
-        public void ClearResult(Window w, Helper.CalculationType calcType, Helper.GROUPS group)
+        public void ClearResult(Window w, Helper.CalculationType calcType = Helper.CalculationType.UNKNOWN, Helper.GROUPS group = Helper.GROUPS.BOTH)
         {
             switch (group)
             {

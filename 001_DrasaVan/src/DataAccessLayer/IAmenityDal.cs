@@ -7,7 +7,7 @@ namespace DrasaVan.DataAccessLayer
     /// <summary>
     /// The numeric values are explicit, so reordering the members does not change stored values.
     /// </summary>
-    public enum FilterType { Group=0, Window= 1, Room= 2, Face=3, SolidFace=4, Amenity=5, Links=6}
+    public enum FilterType { Group=0, Window= 1, Room= 2, Face=3, SolidFace=4, Amenity=5, Links=6, Polyline, Selection, RoomWin}
     public interface IAmenityDal:IDALBase
     {
         Face GetAmenityFace(Amenity amenity);

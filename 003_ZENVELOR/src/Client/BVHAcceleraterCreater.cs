@@ -1,10 +1,9 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.Converter;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
-using DrasaVan.Reader.Helper;
 using System;
 using System.Collections.Generic;
 using System.Threading;

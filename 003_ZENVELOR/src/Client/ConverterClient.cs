@@ -5,7 +5,7 @@ using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;
 using System.IO;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using System.Drawing;
 using DrasaVan.BusinessLayer;
 using DrasaVan.Converter;
@@ -16,6 +16,7 @@ using DravoVan.Integrator;
 using DravoVan.Integrator.RadianceInterface;
 using DrasaVan.DataAccessLayer.Framework.Materials;
 using DrasaVan.BusinessLayer.Settings;
+using Settings = DrasaVan.BusinessLayer.Settings;
 using DrasaVan.BusinessLayer.DiagramType;
 using DrasaVan.DataAccessLayer.Framework.GeometryShapes;
 using DrasaVan.DataAccessLayer.Framework.Cameras;
@@ -269,7 +270,7 @@ namespace ZENVELOR.Client
                 }
                 catch (Exception ex)
                 {
-                    Logger.Log(ex, "Error occurred when saving convert details for " + model.Group.ToString(), LogCategory.ACTION);
+                    Logger.Log(ex, "Error occurred when saving convert details for " + model.Group.ToString(), LogCategory.Info);
                 }
             }
         }
@@ -345,7 +346,7 @@ namespace ZENVELOR.Client
             // Removal runs after AddNewMaterialsToMap so that blank entries added in this same
             // pass are also taken out.
             Settings.MaterialLibrary.Instance.MaterialSection.RemoveMaterialsFromMap(blankmap);
-            Settings.MaterialLibrary.Instance.MaterialSection.SortBySELLARIOLayerNames();
+            Settings.MaterialLibrary.Instance.MaterialSection.SortByMBSLayerNames();
         }
 
         /// <summary>
@@ -457,7 +458,7 @@ namespace ZENVELOR.Client
             {
                 Logger.Log(string.Format("No user-defined material found for below layers:{1}{0}." +
                                          "{1}Diffuse material with reflectivity derived from {2} color is used. Use Material Dialogue to override the default values.",
-                    string.Join(Environment.NewLine, nonUserMat), Environment.NewLine, BridaNex.Helper.GetProductName()), LogCategory.WARNING);
+                    string.Join(Environment.NewLine, nonUserMat), Environment.NewLine, BridaNex.Helper.GetProductName()), LogCategory.Warning);
             }
 
             return result;
@@ -671,10 +672,9 @@ namespace ZENVELOR.Client
                     var accBll = new AccelerateBll();
                     var path = IntegratorFactory.Create(
                         radianceImage ? RaytracingMethod.Radiance : RaytracingMethod.Path, 
-                        samples: 1,
-                        imageMode: ImageMode.Even, 
-                        shadingMode: ShadingMode.LightShadingNoMaterialColour,
-                        maxPathBounce: 1);
+                        skysubdiv: 1,
+                        imagemode: ImageMode.Even, 
+                        shadingMode: ShadingMode.LightShadingNoMaterialColour);
                     var filename = string.Format("{0}-Planview.png", md.GroupName);
                     var file = Path.Combine(entityBll.DocumentAssetsFolder, filename);
                     path.RenderBackface = true;
@@ -751,7 +751,7 @@ namespace ZENVELOR.Client
                     // here and the thread sleeps briefly before the file is opened.
                     if (!radianceImage)
                     {
-                        path.ImageFilm.GetImage(path.PixelSamples).Save(file);
+                        path.ImageFilm.GetImage(path.PixelSamples, false, 1).Save(file);
                         System.Threading.Thread.Sleep(500);
                     }
                     FileHelper.StartProcess(file);

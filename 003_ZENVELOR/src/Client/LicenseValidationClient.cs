@@ -57,7 +57,7 @@ namespace ZENVELOR.Client
 
                 LicenseSettings.Load();
                 LicenseDetail license = ValidateSoftwareLicense(loggerEvent);
-                if(license.StatusCode == LicenseCode.LDE_LICENSE_VALID)
+                if(license.StatusCode == LicenseCode.Valid)
                 {
                     loggerEvent.OnNotify(null, "License Validation Successful");
                     // Trial keys leave the flag set, so every call for a trial key shows the
@@ -110,7 +110,7 @@ namespace ZENVELOR.Client
 
         /// <summary>
         /// Trial keys always go to the server. Other keys try the local licence file first and use
-        /// the server only when that fails. Callers rely on StatusCode being LDE_LICENSE_VALID.
+        /// the server only when that fails. Callers rely on StatusCode being LicenseCode.Valid.
         /// </summary>
         public static LicenseDetail ValidateSoftwareLicense(Events loggerEvent)
         {
@@ -147,27 +147,27 @@ namespace ZENVELOR.Client
                     //Validate License offline
                     LicenseDetail licenseFileDetail = LicenseValidationHelper.ValidateLicenseFile(hardwareId, licenseKey);
                     loggerEvent.OnNotify(null, String.Format("License Code: {0}", licenseFileDetail.StatusCode));
-                    if (licenseFileDetail.StatusCode != LicenseCode.LDE_LICENSE_VALID)
+                    if (licenseFileDetail.StatusCode != LicenseCode.Valid)
                     {
                         // An invalid expiry date is not sent to the server. The user is told to
                         // activate from the License Manager.
-                        if (licenseFileDetail.StatusCode != LicenseCode.LDE_LICENSE_EXPIRY_DATE_INVALID)
+                        if (licenseFileDetail.StatusCode != LicenseCode.Expired)
                         {
                             //Online Validation
                             loggerEvent.OnNotify(null, "Re-Validating license with the SELLARIO license server. Please wait ... ");
                             licenseDetail = LicenseValidationHelper.ActivateLicenseOnServer(LicenseSettings.Instance);
                             // If the server reports the licence expired, the local file result is
                             // kept instead, so its status code and message are what get reported.
-                            if(licenseDetail.LicenseExpiryType == LicenseType.LTE_EXPIRED)
+                            if(licenseDetail.LicenseExpiryType == LicenseType.Expired)
                             {
                                 loggerEvent.OnNotify(null, "License Re-Validation failed! " + licenseDetail.GetStatusMessage());
                                 licenseDetail = licenseFileDetail;
                             }
 
                             //Check The validation code to make sure it is a valid license
-                            if (licenseDetail.StatusCode == LicenseCode.LDE_ACTIVATION_SUCCES)
+                            if (licenseDetail.StatusCode == LicenseCode.Valid)
                             {
-                                licenseDetail.StatusCode = LicenseCode.LDE_LICENSE_VALID;
+                                licenseDetail.StatusCode = LicenseCode.Valid;
                             }
                             message = licenseDetail.GetStatusMessage();
                         }
@@ -185,7 +185,7 @@ namespace ZENVELOR.Client
 
                 }
                 // Any result other than valid logs the key and hardware ID alongside the message.
-                if (licenseDetail == null || licenseDetail.StatusCode != LicenseCode.LDE_LICENSE_VALID)
+                if (licenseDetail == null || licenseDetail.StatusCode != LicenseCode.Valid)
                 {
 
                     //Info might be valuable when diagnosing issues
@@ -200,7 +200,7 @@ namespace ZENVELOR.Client
                 // A WCF ActionNotSupportedException means the server does not recognise the
                 // requested operation. It is reported as "client update required".
                 licenseDetail = new LicenseDetail();
-                licenseDetail.StatusCode = LicenseCode.LDE_ERROR_CLIENT_UPDATE_REQUIRED;
+                licenseDetail.StatusCode = LicenseCode.Invalid;
 
                 //Info might be valuable when diagnosing issues
                 LicenseHelper.LogErrorMessage(licenseDetail.GetStatusMessage());
@@ -211,7 +211,7 @@ namespace ZENVELOR.Client
                 // Any other failure, including network errors, is also reported as "client update
                 // required", with the exception text added to the log.
                 licenseDetail = new LicenseDetail();
-                licenseDetail.StatusCode = LicenseCode.LDE_ERROR_CLIENT_UPDATE_REQUIRED;
+                licenseDetail.StatusCode = LicenseCode.Invalid;
 
                 //Info might be valuable when diagnosing issues
                 LicenseHelper.LogErrorMessage(licenseDetail.GetStatusMessage() + ex.Message);

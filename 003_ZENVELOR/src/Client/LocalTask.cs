@@ -5,8 +5,8 @@ using System.Linq;
 using System.ServiceModel;
 using BridaNex;
 using DrasaVan.BusinessLayer;
+using Settings = DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.HelperClasses;
 using DrasaVan.Notification;
 
 namespace ZENVELOR.Client
@@ -77,7 +77,7 @@ namespace ZENVELOR.Client
 
                 var connected = ConnectToService(uiClient,
                                                    this,
-                                                   serviceEndPointFullName: string.Join(":", new string[] { hostIp, port }),
+                                                   ip: string.Join(":", new string[] { hostIp, port }),
                                                    modelDetails,
                                                    Settings.ProjectDetails.Instance,
                                                    Settings.Settings.Instance,

@@ -9,12 +9,10 @@ using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
 using DrasaVan.DataAccessLayer.Framework.GeometryShapes;
 using DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
-using ZENVELOR.UIBase.Helper;
 using DrasaVan.BusinessLayer;
 using DrasaVan.Notification;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.BusinessLayer.SunHelper;
 using System.Diagnostics;
 
 namespace ZENVELOR.Client

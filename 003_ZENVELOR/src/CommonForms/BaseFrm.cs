@@ -1,14 +1,12 @@
 namespace ZENVELOR.CommonForms
 {
   using BridaNex;
-  using BridaNex.Protobuf;
   using ZENVELOR.Client;
   using ZENVELOR.Controls;
   using ZENVELOR.UIBase;
   using ZENVELOR.WriteResults;
   using ZENVELORHelper;
   using DrasaVan.BusinessLayer.Settings;
-  using DrasaVan.DataAccessLayer.Entities;
   using DrasaVan.DataAccessLayer.Framework;
   using DrasaVan.Notification;
   using System;
@@ -500,7 +498,7 @@ namespace ZENVELOR.CommonForms
           this.Close();
         }
 
-        this.uiBase.LoadParametersList(firstLoad: true);
+        this.uiBase.LoadParametersList(loadWindowNames: true);
       }
     }
 

@@ -1,6 +1,6 @@
 using System;
 using System.Windows.Forms;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer.Framework;
 
 /// <summary>

@@ -22,7 +22,6 @@ namespace ZENVELOR.CommonForms
     using System.Collections.Generic;
     using DrasaVan.Notification;
     using static BridaNex.Helper;
-    using ZENVELOR.Dialogues;
     using ZENVELORHelper;
 
     /// <summary>
@@ -182,7 +181,7 @@ namespace ZENVELOR.CommonForms
                 sunloc.CalcSolarPositionAndIrradiance(sunloc.Longitude, sunloc.Latitude, sunloc.Timezone, drefdate, SkyType.ANGMAP);
                 this.imagedtls = new DrasaVan.DataAccessLayer.Framework.ImageDetails()
                 {
-                    RenderingGroup = GROUPS.Room,
+                    RenderingGroup = GROUPS.ROOM,
                     ShadingMode = BridaNex.Helper.ShadingMode.All,
                     Cameratype = (CameraType)BridaNex.Helper.CameraType.Hemispherical_Fisheye,
                     Bounces = 5,

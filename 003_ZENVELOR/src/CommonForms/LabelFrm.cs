@@ -12,10 +12,8 @@ using static BridaNex.Helper;
 using static BridaNex.ListExtensions;
 
 using DrasaVan.BusinessLayer;
-using DrasaVan.BusinessLayer.MultiBuildingBlls;
 using DrasaVan.BusinessLayer.RegisterBlls;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.UnitOfTransformationBlls;
 
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
@@ -50,7 +48,7 @@ namespace ZENVELOR.CommonForms
         protected double roomLabelOffset;
         protected double windowLabelOffset;
         protected bool roomLabelOffsetUsed = true;
-        protected View viewType = View.DISPLAYED;
+        protected Helper.View viewType = Helper.View.DISPLAYED;
         #endregion
 
         // Dictionary that maps entity type to a Dictionary of CalculationTypes mapped to CheckBoxes
@@ -88,15 +86,15 @@ namespace ZENVELOR.CommonForms
                 comboBox_Font.Items.Add(fFamily.Name);
 
             // Create calculation type CheckBoxes for each entity type
-            calcTypesByEntityType[EntityType.ROOM] = AddCalcTypeCheckBoxes(groupBox_RoomCalcTypes, txtBll.SupportedRoomLabelCalcTypes);
+            calcTypesByEntityType[EntityType.Room] = AddCalcTypeCheckBoxes(groupBox_RoomCalcTypes, txtBll.SupportedRoomLabelCalcTypes);
             // The amenity group has a single AMENITY calc type.
-            calcTypesByEntityType[EntityType.WINDOW] = AddCalcTypeCheckBoxes(groupBox_WindowCalcTypes, txtBll.SupportedWindowLabelCalcTypes);
-            calcTypesByEntityType[EntityType.AMENITY] = AddCalcTypeCheckBoxes(groupBox_AmenityCalcTypes, new List<CalculationType> { CalculationType.AMENITY });
+            calcTypesByEntityType[EntityType.Window] = AddCalcTypeCheckBoxes(groupBox_WindowCalcTypes, txtBll.SupportedWindowLabelCalcTypes);
+            calcTypesByEntityType[EntityType.Amenity] = AddCalcTypeCheckBoxes(groupBox_AmenityCalcTypes, new List<CalculationType> { CalculationType.AMENITY });
 
             // Add GroupBoxes to entity type to GroupBox dictionary
-            groupBoxesByEntityType[EntityType.ROOM] = groupBox_RoomCalcTypes;
-            groupBoxesByEntityType[EntityType.WINDOW] = groupBox_WindowCalcTypes;
-            groupBoxesByEntityType[EntityType.AMENITY] = groupBox_AmenityCalcTypes;
+            groupBoxesByEntityType[EntityType.Room] = groupBox_RoomCalcTypes;
+            groupBoxesByEntityType[EntityType.Window] = groupBox_WindowCalcTypes;
+            groupBoxesByEntityType[EntityType.Amenity] = groupBox_AmenityCalcTypes;
 
             // Create list of "Property" CheckBoxes
             propertiesCheckBoxes.Add(checkBox_Attribute);
@@ -276,11 +274,11 @@ namespace ZENVELOR.CommonForms
                 // Only the current tab is saved here; the other tabs were saved when the user left
                 // them.
                 if (rdbtn_Amnt.Checked)
-                    SaveDetails(EntityType.AMENITY);
+                    SaveDetails(EntityType.Amenity);
                 else if (rdbtn_Room.Checked)
-                    SaveDetails(EntityType.ROOM);
+                    SaveDetails(EntityType.Room);
                 else if (rdbtn_Win.Checked)
-                    SaveDetails(EntityType.WINDOW);
+                    SaveDetails(EntityType.Window);
 
                 uiBase.EntityBll.UnHighLight();
             }
@@ -611,7 +609,7 @@ namespace ZENVELOR.CommonForms
 
                     // When APSH is selected, AddRoomLabels has already loaded each room's windows,
                     // so loading them again is skipped.
-                    if (!IsCalcTypeSelected(EntityType.ROOM, CalculationType.APSH))
+                    if (!IsCalcTypeSelected(EntityType.Room, CalculationType.APSH))
                         uiBase.RoomBll.GetWindows(tmpRooms);
 
                     foreach (Room room in tmpRooms)
@@ -693,7 +691,7 @@ namespace ZENVELOR.CommonForms
                 };
                 
                 labelDetails.viewType = viewType;
-                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.WINDOW);
+                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.Window);
 
                 // ignoreNF is read here but not used in this method.
                 bool ignoreNF = ProjectDetails.Instance.IgnoreNorthFace;
@@ -786,7 +784,7 @@ namespace ZENVELOR.CommonForms
                 };
 
                 labelDetails.viewType = viewType;
-                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.ROOM);
+                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.Room);
 
                 var layerNamesToPurge = new HashSet<string>();
 
@@ -875,7 +873,7 @@ namespace ZENVELOR.CommonForms
                     showAmenityArea = checkBox_ShowAmenityArea.Checked
                 };
 
-                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.AMENITY);
+                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.Amenity);
 
                 // Calc amenity label height once rather than for each amenity
                 var refRowsHeight = txtBll.GetRefRowsHeight(labelDetails);
@@ -1044,13 +1042,13 @@ namespace ZENVELOR.CommonForms
                     // do not support.
                     OnLoadDetailsFixOptions();
                 }
-                else if (entityType == EntityType.ROOM)
+                else if (entityType == EntityType.Room)
                 {
                     checkBox_ShowAreaDFSDA.Checked =
                     checkBox_ShowMedianDFSDA.Checked = true;
                     textBox_Offset.Text = roomLabelOffset.ToString();
                 }
-                else if (entityType == EntityType.WINDOW)
+                else if (entityType == EntityType.Window)
                 {
                     textBox_Offset.Text = windowLabelOffset.ToString();
                 }
@@ -1071,16 +1069,16 @@ namespace ZENVELOR.CommonForms
         {
             if (rdbtn_Win.Checked)
             {
-                LoadDetails(EntityType.WINDOW, ref winLabelDetails);
+                LoadDetails(EntityType.Window, ref winLabelDetails);
                 EnableButtons(false);
-                ToggleControlsForEntityType(EntityType.WINDOW);
+                ToggleControlsForEntityType(EntityType.Window);
             }
             else
             {
                 // Leaving a type drops its selection and saves its options. When the form has
                 // failed to initialise nothing is saved, so bad state is not written to file.
                 if (tmpWins?.Count > 0) tmpWins.Clear();
-                if (!initError) winLabelDetails = SaveDetails(EntityType.WINDOW);
+                if (!initError) winLabelDetails = SaveDetails(EntityType.Window);
             }
         }
 
@@ -1091,14 +1089,14 @@ namespace ZENVELOR.CommonForms
 
             if (rdbtn_Room.Checked)
             {
-                LoadDetails(EntityType.ROOM, ref roomLabelDetails);
+                LoadDetails(EntityType.Room, ref roomLabelDetails);
                 EnableButtons(false);
-                ToggleControlsForEntityType(EntityType.ROOM);
+                ToggleControlsForEntityType(EntityType.Room);
             }
             else
             {
                 if (tmpRooms?.Count > 0) tmpRooms.Clear();
-                if (!initError) roomLabelDetails = SaveDetails(EntityType.ROOM);
+                if (!initError) roomLabelDetails = SaveDetails(EntityType.Room);
             }
         }
 
@@ -1106,14 +1104,14 @@ namespace ZENVELOR.CommonForms
         {
             if (rdbtn_Amnt.Checked)
             {
-                LoadDetails(EntityType.AMENITY, ref amntLabelDetails);
+                LoadDetails(EntityType.Amenity, ref amntLabelDetails);
                 EnableButtons(false);
-                ToggleControlsForEntityType(EntityType.AMENITY);
+                ToggleControlsForEntityType(EntityType.Amenity);
             }
             else
             {
                 if (tmpAmnts?.Count > 0) tmpAmnts.Clear();
-                if (!initError) amntLabelDetails = SaveDetails(EntityType.AMENITY);
+                if (!initError) amntLabelDetails = SaveDetails(EntityType.Amenity);
             }
         }
 
@@ -1127,21 +1125,21 @@ namespace ZENVELOR.CommonForms
             foreach (var pair in groupBoxesByEntityType)
                 pair.Value.Visible = pair.Key == entityType;
 
-            checkBox_WinRoomRef.Visible = entityType == EntityType.WINDOW;
+            checkBox_WinRoomRef.Visible = entityType == EntityType.Window;
             // Horizontal text shows only for windows, and only when the form lists it among
             // VisibleControls.
-            checkBox_HorizontalText.Visible = VisibleControls.Contains(checkBox_HorizontalText) && entityType == EntityType.WINDOW;
-            checkBox_RoomSolids.Visible = entityType == EntityType.ROOM;
-            checkBox_RoomUse.Visible = entityType == EntityType.ROOM;
-            checkBox_Attribute.Visible = !(entityType == EntityType.AMENITY);
-            checkBox_ShowMedianDFSDA.Visible = entityType == EntityType.ROOM;
-            checkBox_ShowAreaDFSDA.Visible = entityType == EntityType.ROOM;
-            checkBox_ExtraRoomRefLabel.Visible = entityType == EntityType.ROOM;
-            checkBox_ShowAmenityArea.Visible = entityType == EntityType.AMENITY;
+            checkBox_HorizontalText.Visible = VisibleControls.Contains(checkBox_HorizontalText) && entityType == EntityType.Window;
+            checkBox_RoomSolids.Visible = entityType == EntityType.Room;
+            checkBox_RoomUse.Visible = entityType == EntityType.Room;
+            checkBox_Attribute.Visible = !(entityType == EntityType.Amenity);
+            checkBox_ShowMedianDFSDA.Visible = entityType == EntityType.Room;
+            checkBox_ShowAreaDFSDA.Visible = entityType == EntityType.Room;
+            checkBox_ExtraRoomRefLabel.Visible = entityType == EntityType.Room;
+            checkBox_ShowAmenityArea.Visible = entityType == EntityType.Amenity;
 
             // Offset is shown for windows, and for rooms only when a subclass keeps
             // roomLabelOffsetUsed true.
-            label_offset.Visible = textBox_Offset.Visible = (entityType == EntityType.WINDOW || (entityType == EntityType.ROOM && roomLabelOffsetUsed));
+            label_offset.Visible = textBox_Offset.Visible = (entityType == EntityType.Window || (entityType == EntityType.Room && roomLabelOffsetUsed));
             
 
             int x, y;
@@ -1222,7 +1220,7 @@ namespace ZENVELOR.CommonForms
                     proposed = checkBox_Proposed.Checked,
                 };
 
-                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.WINDOW);
+                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.Window);
                 // Only the selected types that also have window solids are kept. If none are left,
                 // the user is warned and no transaction is started.
                 labelDetails.SelectedCalcTypes.IntersectWith(solidBll.SupportedWinSolidCalcTypes);
@@ -1280,7 +1278,7 @@ namespace ZENVELOR.CommonForms
                     room_hz = checkBox_RoomSolids.Checked
                 };
 
-                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.ROOM);
+                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.Room);
                 labelDetails.SelectedCalcTypes.IntersectWith(solidBll.SupportedRoomSolidCalcTypes);
 
                 if (labelDetails.SelectedCalcTypes.HasNoElement())
@@ -1337,7 +1335,7 @@ namespace ZENVELOR.CommonForms
                     proposed = checkBox_Proposed.Checked
                 };
 
-                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.AMENITY);
+                labelDetails.SelectedCalcTypes = GetSelectedCalcTypes(EntityType.Amenity);
 
                 if (labelDetails.SelectedCalcTypes.HasNoElement())
                 {
@@ -1455,7 +1453,7 @@ namespace ZENVELOR.CommonForms
             {
                 // Only these three types can show window points. Unselected ones are still looped
                 // so their old points get deleted.
-                selectedOptions.Add(kvp.Key, IsCalcTypeSelected(EntityType.WINDOW, kvp.Key));
+                selectedOptions.Add(kvp.Key, IsCalcTypeSelected(EntityType.Window, kvp.Key));
             }
 
             if (selectedOptions.Values.All(v => !v))
@@ -1554,7 +1552,7 @@ namespace ZENVELOR.CommonForms
             // windows.
             foreach (var kvp in new Dictionary<CalculationType, bool> { { CalculationType.APSH, false }, { CalculationType.DFVIEW, false } })
             {
-                selectedOptions.Add(kvp.Key, IsCalcTypeSelected(EntityType.ROOM, kvp.Key));
+                selectedOptions.Add(kvp.Key, IsCalcTypeSelected(EntityType.Room, kvp.Key));
             }
 
             if (selectedOptions.Values.All(v => !v))

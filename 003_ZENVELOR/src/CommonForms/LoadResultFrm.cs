@@ -1,8 +1,7 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.Reports;
 using ZENVELOR.Properties;
-using ZENVELOR.ScriptBase;
 using ZENVELOR.UIBase;
 using ZENVELOR.WriteResults;
 using DrasaVan.BusinessLayer.Settings;
@@ -429,7 +428,7 @@ namespace ZENVELOR.CommonForms
 
             if (reports.HasElement())
             {
-                var reportBase = ReportsFactory.CreateInstance("default");
+                var reportBase = ReportsFactory.CreateInstance("default", true);
                 reportBase.ModelName = uiBase.EntityBll.ModelName;
                 foreach (var report in reports)
                 {

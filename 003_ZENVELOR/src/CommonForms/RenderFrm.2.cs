@@ -1,11 +1,9 @@
 using BridaNex;
-using DravoVan.Geometries;
 using DravoVan.Integrator;
+using RadianceInterface = DravoVan.Integrator.RadianceInterface;
 using ZENVELORHelper;
-using DrasaVan.BLL;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Cameras;
-using DrasaVan.DataAccessLayer.Framework.Models;
 using DrasaVan.Notification;
 using System;
 using System.Drawing;
@@ -72,11 +70,11 @@ namespace ZENVELOR.CommonForms
             // Order matters: EvalGlare is checked first, so it keeps a uniform sky even if other
             // flags are set.
             if (result.Imagemode == ImageMode.EvalGlare)
-                result.Skytype = SkyType.uniform;
-            else if (result.Imagemode.HasFlag(ImageMode.SingleCapSky) && result.Imagemode.HasFlag(ImageMode.Shadow))
+                result.Skytype = SkyType.UNIFORM;
+            else if (result.Imagemode.HasFlag(ImageMode.SingleCapSky) && result.Imagemode.HasFlag(ImageMode.SHADOW))
                 result.Skytype = SkyType.None;
             else if (result.Imagemode.HasFlag(ImageMode.NoSun) || result.Imagemode.HasFlag(ImageMode.WhiteSkyNoSun))
-                result.Skytype = SkyType.uniform;
+                result.Skytype = SkyType.UNIFORM;
             result.RemoveVirtualGround = chk_RemoveFalseground.Checked;
             result.ShadingMode = GetShadingMode();
             result.Cameratype = camType;
@@ -212,7 +210,7 @@ namespace ZENVELOR.CommonForms
                 // The glare evaluation always uses a uniform sky, and GetImageDetails applies the
                 // same rule.
                 if (imageMode == ImageMode.EvalGlare) //always use a uniform sky if glare is selected
-                    skyTypeSelected = SkyType.uniform;
+                    skyTypeSelected = SkyType.UNIFORM;
 
                 var modelInfo = renderer.LoadModelInfo(raytracingMethod, renderingGroup, skyTypeSelected);
                 var imageDtls = GetImageDetails(raytracingMethod, imageMode, renderingGroup, modelInfo.ImageFolder, translationP);

@@ -9,10 +9,7 @@ using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.DiagramType;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.AmbientCondition;
 using DrasaVan.DataAccessLayer.Framework.Cameras;
-using DrasaVan.DataAccessLayer.Framework.Scene;
-using DrasaVan.DataAccessLayer.ProjectDot;
 using DrasaVan.Notification;
 using SerializationHelper;
 using System;
@@ -24,7 +21,7 @@ using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using static BridaNex.Helper;
-using static ZENVELOR.UIBase;
+using ZENVELOR.UIBase;
 
 namespace ZENVELOR.CommonForms
 {
@@ -399,7 +396,7 @@ namespace ZENVELOR.CommonForms
                     {
                         string input = $"{Path.Combine(fileDir, filename)}.png";
                         RadianceCommand convertToPng = new RabmpCommand(openFileDialog1.FileName, input, "human");
-                        convertToPng.Run();
+                        convertToPng.Run(fileDir);
                         Helper.RunCommands($"wxfalsecolor \"{openFileDialog1.FileName}\"", Helper.GetConfigGlobalSettingsFolder(), false, false, null, true);
 
                         SetImage(Image.FromFile(input));

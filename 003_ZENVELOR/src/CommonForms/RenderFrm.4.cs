@@ -595,7 +595,7 @@ namespace ZENVELOR.CommonForms
                 txt_Res.Enabled = false;
                 button_Resize.Enabled = false;
                 checkBox_SetResolutionToDialogSize.Enabled = false;
-                cmb_CameraType.SelectedValue = Helper.CameraType.FISHEYE;
+                cmb_CameraType.SelectedValue = Helper.CameraType.Fisheye;
                 _width = _height = 1000;
                 uiInputs.Width = uiInputs.Height = 1000;
                 txt_viewAng.Text = "180";

@@ -6,11 +6,9 @@ using static BridaNex.Helper;
 using ZENVELOR.Client;
 using DrasaVan.DataAccessLayer.Framework.Cameras;
 using ZENVELOR.UIBase;
-using ZENVELOR.UIHelper;
-using ZENVELORHelper.Render;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.Notification.Events;
+using static DrasaVan.Notification.Events;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -57,7 +55,6 @@ namespace ZENVELOR.CommonForms
 
         #region Controls
 
-        private IContainer components;
         private Button btnStartStop;
         private NumericUpDown num_noRaypPx;
         private Label lbl_subPixel;
@@ -360,11 +357,11 @@ namespace ZENVELOR.CommonForms
                 // The continuation may run off the UI thread, so RenderImage is marshalled back
                 // with Invoke. It runs even if the Existing render failed or was cancelled. The
                 // Proposed task returned through Invoke is not awaited.
-                if (renderingGroup == GROUPS.Both)
+                if (renderingGroup == GROUPS.BOTH)
                 {
-                    await RenderImage(raytracingMethod, imageMode, GROUPS.Existing, _translationP).ContinueWith(delegate (Task t)
+                    await RenderImage(raytracingMethod, imageMode, GROUPS.EXISTING, _translationP).ContinueWith(delegate (Task t)
                     {
-                        renderingGroup = GROUPS.Proposed;
+                        renderingGroup = GROUPS.PROPOSED;
                         Invoke(new Func<RaytracingMethod, ImageMode, GROUPS, Point3D, Task>(RenderImage), new object[] { raytracingMethod, imageMode, renderingGroup, _translationP });
                     });
                 }
@@ -447,7 +444,7 @@ namespace ZENVELOR.CommonForms
             if (imageMode.HasFlag(ImageMode.MLUXFALSECOLOR_24BIT) && imageMode.HasFlag(ImageMode.MLUXIMAGE))
                 toReturn = RaytracingMethod.AdaptiveDistributionWIN;
 
-            else if ((imageMode.HasFlag(ImageMode.IRRADIANCE) || imageMode.HasFlag(ImageMode.IRRADIANCE_NON_DIRECT) || imageMode == ImageMode.POTENTIAL_GLARE))
+            else if ((imageMode.HasFlag(ImageMode.Irradiance) || imageMode.HasFlag(ImageMode.IRRADIANCE_NON_DIRECT) || imageMode == ImageMode.Potential_Glare))
                 toReturn = RaytracingMethod.Irradiance;
 
 

@@ -3,11 +3,9 @@ using Ookii.Dialogs.Wpf;
 using System.Windows;
 using System.Windows.Controls;
 using BridaNex;
-using SelteVel.Interface;
 using SelteVel.ReportGenerator;
 using SelteVel.Reports;
 using ZENVELOR.CommonForms.Data;
-using ZENVELOR.Contracts;
 using ZENVELOR.GetEntity;
 using ZENVELOR.WPFControls;
 using ZENVELOR.WPFControls.ViewModel;
@@ -60,7 +58,7 @@ namespace ZENVELOR.CommonForms
         // set when the page is changed by the previous and next buttons,
         // so the following scroll change doesn't update the current page
         private bool _isFromPrevNext = false;
-        private WinResultCtrl winRsltCtrl;
+        private WPFControls.WinResultCtrl winRsltCtrl;
         private ReportPreviewVM _reportVM;
         private SELLARIOProgressBarViewModel _progressBarVM = new SELLARIOProgressBarViewModel(Visibility.Visible);
 
@@ -417,7 +415,7 @@ namespace ZENVELOR.CommonForms
                     ?? throw new Exception("Please select the amenities manually or select a group name for AMENITY"); ;
 
                 var dict = new Dictionary<CalculationType, List<ComputableEntity>>() {
-                    { CalculationType.Amenity, amenities.ToComputableEntity() }
+                    { CalculationType.AMENITY, amenities.ToComputableEntity() }
                 };
 
                 // Amenity reports always use BNR, whatever regulation tab is selected.
@@ -554,7 +552,7 @@ namespace ZENVELOR.CommonForms
                 {
                     // The key is built inline here with the same "Regulation,Calculation" format
                     // as GetKey.
-                    if (!this._reportVM.selectedCalcEntitiesDict.TryGetValue(_currentRegulation + "," + CalculationType.Amenity, out List<ComputableEntity> selected))
+                    if (!this._reportVM.selectedCalcEntitiesDict.TryGetValue(_currentRegulation + "," + CalculationType.AMENITY, out List<ComputableEntity> selected))
                         return null;
 
                     var currents = selected.OfType<Amenity>().ToList();
@@ -731,7 +729,7 @@ namespace ZENVELOR.CommonForms
                     {
                         ToggleUIBaseEvent(otherUIBase, true);
                     }
-                    wins = getEntityObj.GetWindows(groupName, calcType, DrasaVan.DataAccessLayer.Framework.Point3D.Zero, false, false, sortRule: ReportSettings.Instance.SortByAttributeOrderIndex);
+                    wins = getEntityObj.GetWindows(groupName, calcType, DrasaVan.DataAccessLayer.Framework.Point3D.Zero, false, false, sortByAttributeOrderIndex: ReportSettings.Instance.SortByAttributeOrderIndex);
                 }
 
                 // Windows from room groups are not linked to rooms again here.
@@ -1184,7 +1182,7 @@ namespace ZENVELOR.CommonForms
                 // only allow one type of report at time
                 switch (_currentCalcType)
                 {
-                    case CalculationType.Amenity:
+                    case CalculationType.AMENITY:
                         CreateAmenityRpt(selfTest);
                         break;
 
@@ -1427,7 +1425,7 @@ namespace ZENVELOR.CommonForms
                 _reportVM.WindowCount = (wins.HasElement()) ? wins.Count : 0;
                 return Tuple.Create("windows", wins.ToComputableEntity());
             }
-            else if (calcType == CalculationType.Amenity)
+            else if (calcType == CalculationType.AMENITY)
             {
                 List<Amenity> ameties = uiBase.AmenityBll.GetFromCommand("\nSelect amenities...");
                 _reportVM.AmenityCount = (ameties.HasElement()) ? ameties.Count : 0;
@@ -1472,7 +1470,7 @@ namespace ZENVELOR.CommonForms
                 // The palette shows window results, so it uses the windows of the current group or
                 // selection under the VSC key.
                 var wins = GetWindows(CalculationType.VSC);
-                winRsltCtrl = new WinResultCtrl();
+                winRsltCtrl = new WPFControls.WinResultCtrl();
                 if (wins.HasElement())
                 {
                     winRsltCtrl.PopulateWindowData(wins);

@@ -5,23 +5,16 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BridaNex;
-using ZENVELOR.BusinessLayer;
-using ZENVELOR.Core.GUIHelpers.Info;
-using ZENVELOR.MaterailBLL.Helper;
 using ZENVELOR.UIBase;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.RegisterBlls;
-using DrasaVan.BusinessLayer.RegisterBlls.Interface;
-using DrasaVan.BusinessLayer.Tree;
-using DrasaVan.DataAccessLayer.Registers;
-using DrasaVan.DataAccessLayer.VectorialEntities;
 using SerializationHelper;
-using SerializationHelper.Sers;
 
 namespace ZENVELOR.CommonForms
 {
 	public partial class RoomTypesLayerFrm : Form
 	{
+		private enum GridColumns { Selected, LayerName, LayerColor }
 		ZENVELORBase uiBase;
 		RoomRegisterBll roomRgstBll;
 

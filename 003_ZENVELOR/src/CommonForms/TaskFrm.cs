@@ -3,7 +3,6 @@ using SelteVel.Reports;
 using DrasaVan;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.Settings.View;
 using DrasaVan.Converter;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
@@ -849,7 +848,7 @@ namespace ZENVELOR.CommonForms
                         uiBase.RoomBll.Sort(service.Rooms, 0);
                     }
 
-                    ReportBase rprtBase = ReportsFactory.CreateInstance("CsvHelper");
+                    ReportBase rprtBase = ReportsFactory.CreateInstance("CsvHelper", true);
                     rprtBase.CreateAllSettings(service);
 
                     MessageBox.Show(this, "Settings Exported to folder\n" + rprtBase.ReportFolder);
@@ -1000,7 +999,7 @@ namespace ZENVELOR.CommonForms
                 result += string.Format("| {0,-25} | {1,-20} | {2,-20} | {3,-20} |\n", item.Key.ToString(), group1, group2, message);
             }
 
-            MessageFrm.Show(result, "Group Comparison", MessageBoxButtons.OK, MessageSection.Functions.TXT);
+            MessageFrm.Show(result, "Group Comparison", MessageBoxButtons.OK, MessageSection.Functions.General_ShowAlways);
         }
 
         #region LOAD RESULTS
@@ -1631,7 +1630,7 @@ namespace ZENVELOR.CommonForms
                 // check if rad cleaner should be added
                 if (task.SelectionEntityType != MHelper.EntityType.None)
                 {
-                    if (task.CalculationType == MHelper.CalculationType.ROL && task.Regulation == MHelper.Regulations.None)
+                    if (task.CalculationType == MHelper.CalculationType.ROL && task.Regulation == MHelper.Regulations.NONE)
                     {
                         var roomCleanerTask = tasksDetailsList.Where(t => t.CalculationType == MHelper.CalculationType.ROLRoomCleaner).FirstOrDefault();
                         if (roomCleanerTask == null)
@@ -1650,7 +1649,7 @@ namespace ZENVELOR.CommonForms
 
         private bool CalcTypeIsProposedOnly(MHelper.CalculationType calcType, MHelper.Regulations regulation)
         {
-            if ((calcType == MHelper.CalculationType.ROL && regulation != MHelper.Regulations.None)
+            if ((calcType == MHelper.CalculationType.ROL && regulation != MHelper.Regulations.NONE)
                 || (calcType == MHelper.CalculationType.SDA)
                 || (calcType == MHelper.CalculationType.ASE)
                 || (calcType == MHelper.CalculationType.UDI)
@@ -1806,7 +1805,7 @@ namespace ZENVELOR.CommonForms
 
                             // Spot tasks always use the CIE sky and the current global rendering
                             // method.
-                            task.SkyDistrib = MHelper.SkyType.CIE;
+                            task.SkyDistrib = MHelper.SkyType.Cie;
                         }
                         else
                         {
@@ -2513,7 +2512,7 @@ namespace ZENVELOR.CommonForms
                     {
                         // One report is created with the model name and filled once per facade
                         // calc type.
-                        var report = ReportsFactory.CreateInstance("default");
+                        var report = ReportsFactory.CreateInstance("default", true);
                         report.ModelName = uiBase.EntityBll.ModelName;
                         foreach (var kvp in serviceDetailsForFacadeCsvReport)
                         {

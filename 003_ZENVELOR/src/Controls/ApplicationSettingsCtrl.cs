@@ -1,4 +1,3 @@
-using BraneNo.View;
 using ElteDor;
 using BridaNex;
 using SelteVel.Reports.Columns;
@@ -811,7 +810,7 @@ namespace ZENVELOR.Controls
                 case CalculationType.SE:
                     headerColumns = columsObj.GetSEHeaders_BS_EN17037();
                     break;
-                case CalculationType.Glare:
+                case CalculationType.GLARE:
                     //not required
                     break;
                 case CalculationType.ASE:
@@ -820,7 +819,7 @@ namespace ZENVELOR.Controls
                 case CalculationType.SGA:
                     headerColumns = columsObj.GetSGAHeaders_BS_EN17037();
                     break;
-                case CalculationType.VIEW:
+                case CalculationType.View:
                     headerColumns = columsObj.GetViewHeaders_BS_EN17037();
                     break;
                 case CalculationType.TA:
@@ -829,7 +828,7 @@ namespace ZENVELOR.Controls
                 case CalculationType.UDI:
                     //not required
                     break;
-                case CalculationType.POINT_IN_TIME:
+                case CalculationType.PointInTime:
                     headerColumns = columsObj.GetPointInTimeHeaders_BS_EN17037();
                     break;
                 case CalculationType.DI:
@@ -857,7 +856,7 @@ namespace ZENVELOR.Controls
                 case CalculationType.SE:
                     headerColumns = columnsObj.GetSEHeaders_EN17037();
                     break;
-                case CalculationType.Glare:
+                case CalculationType.GLARE:
                     //not required
                     break;
                 case CalculationType.ASE:
@@ -866,7 +865,7 @@ namespace ZENVELOR.Controls
                 case CalculationType.SGA:
                     headerColumns = columnsObj.GetSGAHeaders_EN17037();
                     break;
-                case CalculationType.VIEW:
+                case CalculationType.View:
                     headerColumns = columnsObj.GetViewHeaders_EN17037();
                     break;
                 case CalculationType.TA:
@@ -875,7 +874,7 @@ namespace ZENVELOR.Controls
                 case CalculationType.UDI:
                     //not required
                     break;
-                case CalculationType.POINT_IN_TIME:
+                case CalculationType.PointInTime:
                     headerColumns = columnsObj.GetPointInTimeHeaders_EN17037();
                     break;
                 case CalculationType.DI:
@@ -949,10 +948,10 @@ namespace ZENVELOR.Controls
 
                     headerColumns = columnsObj.GetADFHeader();
                     break;
-                case CalculationType.PART_O:
+                case CalculationType.PartO:
                     headerColumns = columnsObj.GetPartOHeaders();
                     break;
-                case CalculationType.POINT_IN_TIME:
+                case CalculationType.PointInTime:
                     headerColumns = columnsObj.GetPointInTimeHeaders_EN17037();
                     break;
             }

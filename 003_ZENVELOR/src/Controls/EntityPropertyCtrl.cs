@@ -22,6 +22,8 @@ namespace ZENVELOR.Controls
         protected UIBase.ZENVELORBase uiBase;
         protected ComputableEntity state;
         protected HashSet<string> VisibleCtrls;
+        /// <summary>Shown in a field when the selected entities hold different values.</summary>
+        protected const string ComboClear = ZENVELORHelper.UIHelper.Varies;
         public int Mode;
         public bool OverrideFloorName;
         public ComputableEntity SelectedEntity;

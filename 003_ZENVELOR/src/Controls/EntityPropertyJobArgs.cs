@@ -2,7 +2,7 @@ using System;
 namespace ZENVELOR.Controls
 {
     using DrasaVan.Notification;
-    using BridaNex.Helper;
+    using static BridaNex.Helper;
     public class EntityPropertyJobArgs : JobArgs
     {
         /// <summary>

@@ -4,7 +4,7 @@ using System.Windows.Forms;
 using DrasaVan.Notification;
 using DrasaVan.BusinessLayer.Settings;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
 namespace ZENVELOR.Controls
 {
@@ -79,7 +79,7 @@ namespace ZENVELOR.Controls
         /// </summary>
         public static LegendMinMaxCtrl GetControl(CalculationType calcType, LegendMode legendMode, bool visible = false)
         {
-            if (calcType == CalculationType.Solar_Radiation)
+            if (calcType == CalculationType.SolarRadiation)
                 calcType = CalculationType.WindSpeed;
 
             if (calcType == CalculationType.Base || calcType == CalculationType.Shading)

@@ -12,8 +12,6 @@ using ZENVELOR.Client;
 using ZENVELOR.UIBase;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.DataAccessLayer.Framework.Common;
-using DrasaVan.DataAccessLayer.Framework.Model;
 using Attribute = System.Attribute;
 using Exception = System.Exception;
 using System.Data;

@@ -1,12 +1,11 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.Properties;
 using ZENVELOR.WPFControls.View;
 using ZENVELORHelper;
 using DrasaVan;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.DiagramType;
-using DrasaVan.BusinessLayer.ImageRendering;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
@@ -213,7 +212,7 @@ namespace ZENVELOR.Controls
             {
                 matDetails = new MaterialDetails(matName, matType, new Mirror(refl).ToString(), groupName);
             }
-            else if (matType == Material_Types.Translucent)
+            else if (matType == Material_Types.TRANSLUCENT)
             {
                 if (ValidateMaterialVectorString(textBox_Reflectivity.Text, "Reflectance", ref refl) == false) return false;
                 roughnessU = UIHelper.ParseAndCheckParameter(textBox_Roughness.Text.Trim(), "roughness", 0, 1);
@@ -461,13 +460,13 @@ namespace ZENVELOR.Controls
         {
             if (comboBox_MaterialTypes.SelectedItem == null) return;
             var matType = ((KeyValuePair<Material_Types, string>)comboBox_MaterialTypes.SelectedItem).Key;
-            if ((matType == Material_Types.Translucent) ||
+            if ((matType == Material_Types.TRANSLUCENT) ||
                (matType == Material_Types.ThinMaterial))
             {
                 // "-" is what VectorMinusOneToString writes for an unset vector, so there is
                 // nothing to compute from.
                 if (string.IsNullOrWhiteSpace(textBox_Transmittance.Text) || textBox_Transmittance.Text == "-") return;
-                if (matType == Material_Types.Translucent)
+                if (matType == Material_Types.TRANSLUCENT)
                 {
                     var txt = textBox_Transmittance.Text.Split(',');
                     if (txt.Length == 2 && string.IsNullOrWhiteSpace(txt[1]))
@@ -564,7 +563,7 @@ namespace ZENVELOR.Controls
                 case Material_Types.Reflective:
                     ShowMaterialProperties(true, false, false, false, false, false, false, false);
                     break;
-                case Material_Types.Translucent:
+                case Material_Types.TRANSLUCENT:
                     ShowMaterialProperties(true, false, false, false, true, true, true, true);
                     label_Reflectivity.Text = "Color:";
                     break;
@@ -781,10 +780,10 @@ namespace ZENVELOR.Controls
                 new LightTriangleUV(7,5,6, 3, 1, 2, mesh, 1),
             };
 
-            scene = new NoAccelStructure();
+            scene = new NoAccelStructure(null);
             scene.SkyColor = new LightVector(0.53, 0.81, 0.92);
             scene.Mesh = mesh;
-            SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(SkyType.CIE_CLEAR, 0, 0, 0, DateTime.Now);
+            SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(SkyType.CIE_CLEAR, 0, 0, 0, DateTime.Now, null);
             intg = DravoVan.Integrator.IntegratorFactory.Create(RaytracingMethod.BDPT, 1, ImageMode.COLOR, ShadingMode.TOBLER, 1, default(DateTime), default(DateTime), 60, null);
             intg.PathLength = 2;
             intg.MaxPathLength = 10;
@@ -839,7 +838,7 @@ namespace ZENVELOR.Controls
                 }
             }
 
-            if (type == Material_Types.Translucent.ToString())
+            if (type == Material_Types.TRANSLUCENT.ToString())
             {
                 // Translucent material goes on the upright panel, ents[3] and ents[4], which use
                 // slot 0 and stand over the checker floor.
@@ -863,7 +862,7 @@ namespace ZENVELOR.Controls
             {
                 intg.RenderParallel(new System.Random());
             }
-            picturebox_image.Image = intg.ImageFilm.GetImage(intg.PixelSamples, false);
+            picturebox_image.Image = intg.ImageFilm.GetImage(intg.PixelSamples, false, 1);
             label_RenderingStatus.Text = "";
         }
 
@@ -1003,7 +1002,7 @@ namespace ZENVELOR.Controls
                         // stored (0.8, 0.8, 0.8) shows 0.8.
                         this.textBox_Transmittance.Text = string.Format("{0:0.######}", matparams.Transmittance.Dot(LightVector.One) / 3);
                     }
-                    else if (matparams.Name == (Material_Types.Translucent).ToString())
+                    else if (matparams.Name == (Material_Types.TRANSLUCENT).ToString())
                     {
                         this.textBox_DiffuseTransmittance.Text = string.Format("{0:0.######}", matparams.Transmittance.Dot(LightVector.One) / 3);
                     }

@@ -310,7 +310,7 @@ namespace ZENVELOR.Controls
                         ModelDetails modelDetails = new ModelDetails(drive, GROUPS.WHOLE, AggregateMethod.Average);
                         SELLARIORaytrace.RadOctreeAcceleraterCreater raytrace = new SELLARIORaytrace.RadOctreeAcceleraterCreater();
                         Directory.CreateDirectory(modelDetails.SkyFolder);
-                        raytrace.WriteSkyRad(modelDetails.SkyFolder, selSkyType, true, DateTime.Now);
+                        raytrace.WriteSkyRad(modelDetails.SkyFolder, selSkyType, true, DateTime.Now, ProjectDetails.Instance.WeatherInfo.LocationInfo.Latitude, ProjectDetails.Instance.WeatherInfo.LocationInfo.Longitude, ProjectDetails.Instance.WeatherInfo.LocationInfo.Timezone, "", "Sky");
 
                         //if Whole group is ready.
                         if (uiBase.GroupBll.Exist(modelDetails.GroupName))
@@ -388,12 +388,12 @@ namespace ZENVELOR.Controls
                 // is new, but its elements are shared between both calculation types.
                 if (sdaEn17037.Criteria.HasElement())
                 {
-                    DFEN17037Criterion dfEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.DFEN17037][Regulations.EN17037] as DFEN17037Criterion;
+                    DFEN17037Criterion dfEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF_EN17037][Regulations.EN17037] as DFEN17037Criterion;
                     dfEnCriterion = new DFEN17037Criterion();
                     dfEnCriterion.Criteria = new List<ClimateCriterion>();
                     sdaEn17037.Criteria.ForEach(c => dfEnCriterion.Criteria.Add(c));
                     //Replace original with synchronised one.
-                    ProjectDetails.Instance.AssessmentCriteria[CalculationType.DFEN17037][Regulations.EN17037] = dfEnCriterion;
+                    ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF_EN17037][Regulations.EN17037] = dfEnCriterion;
                 }
 
                 // The same copy is made for the BS EN 17037 regulation, from the sDA criteria into
@@ -401,11 +401,11 @@ namespace ZENVELOR.Controls
                 SDABS_EN17037Criterion sdaBsEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.SDAEN17037][Regulations.BS_EN17037] as SDABS_EN17037Criterion;
                 if (sdaBsEnCriterion.Criteria.HasElement())
                 {
-                    DFBS_EN17037Criterion dfBsEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.DFEN17037][Regulations.BS_EN17037] as DFBS_EN17037Criterion;
+                    DFBS_EN17037Criterion dfBsEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF_EN17037][Regulations.BS_EN17037] as DFBS_EN17037Criterion;
                     dfBsEnCriterion = new DFBS_EN17037Criterion();
                     dfBsEnCriterion.Criteria = new List<ClimateCriterion>();
                     sdaBsEnCriterion.Criteria.ForEach(c => dfBsEnCriterion.Criteria.Add(c));
-                    ProjectDetails.Instance.AssessmentCriteria[CalculationType.DFEN17037][Regulations.BS_EN17037] = dfBsEnCriterion;
+                    ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF_EN17037][Regulations.BS_EN17037] = dfBsEnCriterion;
                 }
                 
                 // Both stores are written only after every field has been assigned, so an
@@ -437,11 +437,11 @@ namespace ZENVELOR.Controls
             }
             if (tabName == "tab_ClimateDaylight")
             {
-                Helper.OpenKnowledgeBase(Helper.HelpSections.Climate_Daylighting);
+                Helper.OpenKnowledgeBase(Helper.HelpSections.CBDM);
             }
             else
             {
-                Helper.OpenKnowledgeBase(Helper.HelpSections.ProjectSettings_General);
+                Helper.OpenKnowledgeBase(Helper.HelpSections.Main);
             }
         }
 

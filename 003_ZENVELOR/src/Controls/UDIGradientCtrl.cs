@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.Settings;
 
 namespace ZENVELOR.Controls

@@ -1,7 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer.Settings;
 
 namespace ZENVELOR.Controls
@@ -73,7 +73,7 @@ namespace ZENVELOR.Controls
 
         private void radioButton_ViewMode_CheckedChanged(object sender, EventArgs e)
         {
-            CalculationTypeLegend legend = LegendSettings.Instance.GetCalcTypeLegend(CalculationType.ViewFactor);
+            CalculationTypeLegend legend = LegendSettings.Instance.GetCalcTypeLegend(CalculationType.VIEW_FACTOR);
             
             // Stays -1 only if no radio is checked. The SetMode call and the MinMaxRanges index
             // below then receive -1.

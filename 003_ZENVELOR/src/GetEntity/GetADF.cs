@@ -1,4 +1,4 @@
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using System;

@@ -1,12 +1,12 @@
-using BridaNex.Helper;
+using BridaNex;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.RegisterBlls;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using static ZENVELOR.UIBase;
+using ZENVELOR.UIBase;
 
 namespace ZENVELOR.GetEntity
 {

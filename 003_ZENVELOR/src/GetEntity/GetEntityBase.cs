@@ -1,6 +1,4 @@
 using BridaNex;
-using BridaNex.Settings;
-using DravoVanWrapper;
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls.View;
 using ZENVELOR.WriteResults;
@@ -110,7 +108,7 @@ namespace ZENVELOR.GetEntity
                     typeName = string.Format("Get{0}", calcType);
                     break;
                 case CalculationType.RoofSun:
-                    typeName = string.Format("Get{0}", CalculationType.RoofLight);
+                    typeName = string.Format("Get{0}", CalculationType.ROOFLIGHT);
                     break;
                 case CalculationType.TotalSun:
                 case CalculationType.TotalSun2014:
@@ -599,7 +597,7 @@ namespace ZENVELOR.GetEntity
         {
             // Creating 2D Raytracing mesh for sunlight results.
             bool messageSent = false;
-            string msg = string.Format("Creating mesh for {0} for {1} calculation...", rooms.Count.EntityCountPrefix("room", false), calcType);
+            string msg = string.Format("Creating mesh for {0} for {1} calculation...", rooms.Count.EntityCountPrefix("room"), calcType);
 
             var roomRgstBll = RoomRegisterBll.GetInstance();
 

@@ -1,10 +1,9 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.Parameters;
 
 namespace ZENVELOR.GetEntity
 {

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
 using ZENVELORHelper;
 

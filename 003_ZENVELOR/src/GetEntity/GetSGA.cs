@@ -1,8 +1,7 @@
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.Parameters;
 
 namespace ZENVELOR.GetEntity
 {

@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
 using DrasaVan.BusinessLayer.Settings;
 

@@ -2,11 +2,10 @@ using System.Collections.Generic;
 using System.Linq;
 
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.Parameters;
 
 namespace ZENVELOR.GetEntity
 {

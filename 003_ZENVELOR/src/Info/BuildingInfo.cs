@@ -67,7 +67,7 @@ namespace ZENVELOR.Info
             this.OrderIndex = orderIndex;
             this.Category = category;
         }
-        public void AddFilterItem(string name, bool isSelected)
+        public void AddFilterItem(string name, bool isSelected = true)
         {
             // Name matching is exact and case-sensitive, so "A" and "a" become separate items.
             FilterItem existingItem = FilterItems.Where(item => item.Name == name).FirstOrDefault();

@@ -21,6 +21,8 @@ namespace ZENVELOR.UIBase
         AmbientOcclusion,
         LocalShading,
         BidirectionalTracing,
-        Stencil
+        Stencil,
+        Luminance_fisheye,
+        Luminance_line
     }
 }

@@ -7,7 +7,6 @@ using System.Windows.Forms;
 using System.Windows.Media;
 using BridaNex;
 using ZENVELOR.Client;
-using ZENVELOR.Common;
 using ZENVELOR.Controls;
 using ZENVELOR.WPFControls.View;
 using ZENVELORHelper;
@@ -64,10 +63,10 @@ namespace ZENVELOR.UIBase {
         /// </summary>
         public static ZENVELORBase GetInstance() {
             var product = GetProductName();
-            if (product == Product.SketchUp)
+            if (product == Product.Sketchup)
                 return (ZENVELORBase)Activator.CreateInstance(Type.GetType("SELLARIOSketchupUI.UIBase.SkupUI,SELLARIOSketchupUI"));
 
-            if (product == Product.AutoCad)
+            if (product == Product.Acad)
                 return (ZENVELORBase)Activator.CreateInstance(Type.GetType("BraneNo.UIBase.AcadUI,BraneNo"));
 
             if (product == Product.Revit)
@@ -86,15 +85,15 @@ namespace ZENVELOR.UIBase {
         /// </summary>
         public virtual void Initialize(object applicationObject = null) {
             //Entity bll is required by view bll
-            EntityBll = new EntityBll(disposableBll: true);
+            EntityBll = new EntityBll(createDataAccessObj: true);
 
             if (applicationObject != null)
                 EntityBll.SetApplicationObject(applicationObject);
 
-            RoomBll = new RoomBll(disposableBll: true);
+            RoomBll = new RoomBll(createDataAccessObj: true);
             WindowBll = new WindowBll();
             GroupBll = new GroupBll();
-            AmenityBll = new AmenityBll(disposableBll: true);
+            AmenityBll = new AmenityBll(createDataAccessObj: true);
             ViewBll = new ViewBll();
 
             // Config files are copied to AppData before the settings form is created, so
@@ -471,7 +470,7 @@ namespace ZENVELOR.UIBase {
 
                 if (calcInfos.Count == 0) continue;
                 if (addAllCalculationType && calcInfos.Count > 1) {
-                    calcInfos.Add(new CalculationInfo(CalculationType.All, reg.Key));
+                    calcInfos.Add(new CalculationInfo(CalculationType.ALL, reg.Key));
                 }
 
                 // A new RegulationInfo is built so the filtered list does not replace the
@@ -494,7 +493,7 @@ namespace ZENVELOR.UIBase {
 
                 if (calcInfos.Count == 0) continue;
                 if (addAllCalculationType && calcInfos.Count > 1) {
-                    calcInfos.Add(new CalculationInfo(CalculationType.All, reg.Key));
+                    calcInfos.Add(new CalculationInfo(CalculationType.ALL, reg.Key));
                 }
 
                 var newreg = new RegulationInfo(reg.Key) { Calculations = calcInfos };
@@ -514,7 +513,7 @@ namespace ZENVELOR.UIBase {
 
                 if (gpuCalcInfos.Count == 0) continue;
                 if (addAllCalculationType && gpuCalcInfos.Count > 1)
-                    gpuCalcInfos.Add(new CalculationInfo(CalculationType.All, reg.Key));
+                    gpuCalcInfos.Add(new CalculationInfo(CalculationType.ALL, reg.Key));
 
                 list.Add(new RegulationInfo(reg.Key) { Calculations = gpuCalcInfos });
             }

@@ -10,6 +10,7 @@ using ZENVELOR.CommonForms;
 using ZENVELOR.CommonForms.View;
 using ZENVELORHelper;
 using DrasaVan.DataAccessLayer.Framework;
+using Window = System.Windows.Window;
 using ZENVELOR.WPFControls.ViewModel;
 using DrasaVan.BusinessLayer.Settings;
 
@@ -495,7 +496,7 @@ namespace ZENVELOR.WPFControls
         {
             try
             {
-                Helper.OpenKnowledgeBase(HelpSections.DrasaVan);
+                Helper.OpenKnowledgeBase(HelpSections.Main);
             }
             catch (Exception ex)
             {

@@ -129,7 +129,7 @@ namespace ZENVELOR.WriteResults
                 WriteFacadeResult(serviceDetails, 0);
                 return;
             }
-            else if (entityType == Helper.EntityType.WINDOW)
+            else if (entityType == Helper.EntityType.Window)
             {
                 // Room results are written before window results, and both run when the setting is
                 // on.
@@ -175,7 +175,7 @@ namespace ZENVELOR.WriteResults
             if (this.writeFacade.HasBothGroups)
             {
                 // The comparison group label depends only on legend mode; it does not add a mean.
-                renderingMode = this.writeFacade.LegendMode == Helper.LegendMode.PASSFAIL ? " Pass Fail" : " Ratio ( Pr / Ex)";
+                renderingMode = this.writeFacade.LegendMode == Helper.LegendMode.PassFail ? " Pass Fail" : " Ratio ( Pr / Ex)";
                 this.writeFacade.WriteResults(serviceDetails.Meshes, Helper.GROUPS.PR_EX, renderingMode);
             }
         }

@@ -10,6 +10,8 @@ using System.Data.Common;
 using System.Drawing;
 using System.Security.Policy;
 using System.Windows;
+using Window = DrasaVan.DataAccessLayer.Framework.Window;
+using Vector = DrasaVan.DataAccessLayer.Framework.Vector;
 
 namespace ZENVELOR.WriteResults
 {
@@ -86,17 +88,17 @@ namespace ZENVELOR.WriteResults
 
             if (serviceDetails.Windows != null)
             {
-                return Helper.EntityType.WINDOW;
+                return Helper.EntityType.Window;
             }
 
             if (serviceDetails.Rooms != null)
             {
-                return Helper.EntityType.ROOM;
+                return Helper.EntityType.Room;
             }
 
             if (serviceDetails.Amenities != null)
             {
-                return Helper.EntityType.AMENITY;
+                return Helper.EntityType.Amenity;
             }
 
             throw new Exception("Unsupported calculation entity");
@@ -191,7 +193,7 @@ namespace ZENVELOR.WriteResults
 
             // showProgress false because this method already raised its own report start and end.
             ClearResultsWindow(windows, calcType, regulation, renderingGroups, false);
-            Events.OnReportCreated(this);
+            Events.OnReportCreated(this, null);
         }
 
         protected void ClearWindowResultSolids(List<Window> windows, Helper.CalculationType calcType)
@@ -423,25 +425,25 @@ namespace ZENVELOR.WriteResults
                     case Helper.CalculationType.FACADELAYER:
                         // Facade layer results are never rejected.
                         return false;
-                    case Helper.CalculationType.VERTICALSKYCOMPONENT:
+                    case Helper.CalculationType.VerticalSkyComponent:
                         if (window.SkyComponents[baseIndex] > -1.0)
                         {
                             return false;
                         }
                         break;
-                    case Helper.CalculationType.ANNUALSUNLIGHTHOURS:
+                    case Helper.CalculationType.AnnualSunlightHours:
                         if (window.SkyComponents[2 + baseIndex] > -1.0)
                         {
                             return false;
                         }
                         break;
-                    case Helper.CalculationType.DAYLIGHTFACTOR:
+                    case Helper.CalculationType.DaylightFactor:
                         if (window.SkyComponents[6 + baseIndex] > -1.0)
                         {
                             return false;
                         }
                         break;
-                    case Helper.CalculationType.SUNLIGHTEXPOSURE:
+                    case Helper.CalculationType.SunlightExposure:
                         if (window.SunlightExposure[baseIndex] > -1.0)
                         {
                             return false;

@@ -17,7 +17,6 @@ using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer;
 using System.Windows.Media.Media3D;
 using System.Windows.Threading;
-using DrasaVan.BusinessLayer.Logic;
 using System.Windows.Ink;
 
 
@@ -33,8 +32,8 @@ namespace ZENVELOR.WriteResults
         {
             var product = GetProductName();
             string methodName = string.Format("{0}{1}", "WriteResultsFacade", string.Empty);
-            string assemblyName = string.Format("SELLARIO{0}UI", product),
-                   nameSpace = string.Format("SELLARIO{0}UI.WriteResults", product);
+            string assemblyName = product == Product.Acad ? "BraneNo" : "SelreVel",
+                   nameSpace = string.Format("{0}.WriteResults", assemblyName);
             // Type.GetType takes an assembly-qualified name, so the host UI assembly must already
             // be loadable; it returns null rather than throwing when the type is absent.
             Type instanceType = Type.GetType(string.Format("{0}.{1}, {2}", nameSpace, methodName, assemblyName));

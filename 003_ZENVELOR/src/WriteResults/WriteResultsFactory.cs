@@ -61,7 +61,7 @@ namespace ZENVELOR.WriteResults
                 assemblyName = "SELLARIOSketchupUI";
                 nameSpace = "SELLARIOSketchupUI.WriteResults";
             }
-            else if(product == Product.AUTOCAD)
+            else if(product == Product.Acad)
             {
                 HashSet<CalculationType> acadCalcTypes = new HashSet<CalculationType>()
                 {
@@ -78,7 +78,7 @@ namespace ZENVELOR.WriteResults
                     nameSpace = "BraneNo.WriteResults";
                 }
             }
-            else if (product == Product.REVIT)
+            else if (product == Product.Revit)
             {
                 HashSet<CalculationType> revitCalcTypes = new HashSet<CalculationType>()
                 {

@@ -4,6 +4,7 @@ using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.DiagramType;
 using DrasaVan.BusinessLayer.RegisterBlls;
 using DrasaVan.BusinessLayer.Settings;
+using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;
 using System;
@@ -11,7 +12,6 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
-using ZENVELOR.WriteResults.WriteResultsHelper;
 using static BridaNex.Helper;
 
 namespace ZENVELOR.WriteResults
@@ -131,7 +131,7 @@ namespace ZENVELOR.WriteResults
                 List<CalculationType> calcTypes;
                 // All expands to a fixed list of types, so a type that is not listed here is never
                 // cleared by All.
-                if (calcType == CalculationType.All)
+                if (calcType == CalculationType.ALL)
                 {
                     calcTypes = new List<CalculationType>()
                     {
@@ -610,7 +610,7 @@ namespace ZENVELOR.WriteResults
             // created it.
             string path = Path.Combine(this.legendImageFolder, string.Format("{0}_Ratio.png", calcType));
             var legend = new LegendColor(LegendSettings.Instance.LegendKeyTextColor,
-                VerticalAlignStyle.BASELINE)
+                VerticalAlignStyle.Bottom)
             {
                 LegendFilePath = path,
                 LegendTitle = string.Format("{0} Ratio", calcType)

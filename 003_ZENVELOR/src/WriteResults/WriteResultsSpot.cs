@@ -32,7 +32,7 @@ namespace ZENVELOR.WriteResults
         {
             // Only facade and window entities write results; any other entity type writes nothing.
             var enType = GetEntityType(serviceDetails);
-            if(enType == BridaNex.Helper.EntityType.FACADE)
+            if(enType == BridaNex.Helper.EntityType.Facade)
             {
                 // Before anything is written, mesh result groups 0 and 1 are scaled by 100, and
                 // the prior facade results are initialised and then cleared.
@@ -59,11 +59,11 @@ namespace ZENVELOR.WriteResults
                 {
                     // When both groups exist, a third result is written whose label depends on the
                     // legend mode: pass/fail or the Pr/Ex ratio.
-                    dispText = writeFacade.LegendMode == BridaNex.Helper.LegendMode.PASS_FAIL ? " Pass Fail" : " Ratio ( Pr / Ex)";
+                    dispText = writeFacade.LegendMode == BridaNex.Helper.LegendMode.PassFail ? " Pass Fail" : " Ratio ( Pr / Ex)";
                     writeFacade.WriteResults(serviceDetails.Meshes, BridaNex.Helper.GROUPS.GR_RatioPrEx, dispText, true);
                 }
             }
-            else if (enType == BridaNex.Helper.EntityType.WINDOW)
+            else if (enType == BridaNex.Helper.EntityType.Window)
             {
                 WriteResultsWindow(serviceDetails);
             }

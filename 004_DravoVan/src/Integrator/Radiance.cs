@@ -698,11 +698,11 @@ namespace DravoVan.Integrator
             {
                 var i = c;
                 var info = new IterationInfo();
-                info.Index = i;
+                info.Index = iterationsInfo.Count;
                 info.Start = i * range;
                 info.End = i == numProcs - 1 ? size : info.Start + range;
                 // Empty chunks are dropped. With 3 sensors and 7 chunks the range is 0, so only
-                // the last chunk [0,3) is kept, with Index 6.
+                // the last chunk [0,3) is kept, with Index 0 (its files keep the number 6).
                 if (info.End > info.Start)
                 {
                     info.InputPath = Path.Combine(taskRadFolderRelative, string.Format("sensors_{0}.rin", i));

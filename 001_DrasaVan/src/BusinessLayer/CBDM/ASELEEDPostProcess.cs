@@ -90,7 +90,7 @@ namespace DrasaVan.BusinessLayer.CBDM
                     pixAchievedTarget += point.Area;
                 totalTopLevelArea += point.Area;
             }
-            int grpIndx = group == GROUPS.GROUP1 ? 0 : 1;
+            int grpIndx = group == GROUPS.EXISTING ? 0 : 1;
             room.LitAreas[CalcType].Result[grpIndx] = pixAchievedTarget;
             // Total grid area is written to Result[2] for later percentage calculations.
             room.ClimateCalcFactors[Regulation][CalcType].Result[2] = totalTopLevelArea;

@@ -21,7 +21,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         public override void ProcessResult(Room room, GROUPS gr, object options)
         {
             int medianIndex = 2;
-            int grIndex = gr == GROUPS.GROUP1 ? 0 : 1;
+            int grIndex = gr == GROUPS.EXISTING ? 0 : 1;
             double[] result = room.ClimateCalcFactors[Regulations.BS_EN17037_A][CalculationType.DF].Result;
             // Target is result[0] divided by result[2], rounded to 3 places.
             double targetMedian = Ratio(result[0], result[2], 3);
@@ -90,7 +90,7 @@ namespace DrasaVan.BusinessLayer.CBDM
 
         public override void ProcessResult(Room room, GROUPS gr, object options)
         {
-            int grIndex = gr == GROUPS.GROUP1 ? 0 : 1;
+            int grIndex = gr == GROUPS.EXISTING ? 0 : 1;
             //bugfix:2816
             double median = 0.01 * room.LitAreas[CalculationType.DF].Result[9];
             double sdMax = SkyIlluminance.SkyDistribution.Max;
@@ -162,7 +162,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             int minIndex = 4;
             int medianIndex = 2;
-            int grIndex = gr == GROUPS.GROUP1 ? 0 : 1;
+            int grIndex = gr == GROUPS.EXISTING ? 0 : 1;
             double[] result = room.ClimateCalcFactors[Regulations.EN_15193_A_1][CalculationType.DF].Result;
             double targetMedian = Ratio(result[0], result[minIndex], 3);
             // Bug 1232
@@ -227,7 +227,7 @@ namespace DrasaVan.BusinessLayer.CBDM
 
         public override void ProcessResult(Room room, GROUPS gr, object options)
         {
-            int grIndex = gr == GROUPS.GROUP1 ? 0 : 1;
+            int grIndex = gr == GROUPS.EXISTING ? 0 : 1;
             //bugfix:2816
             double sdMax = SkyIlluminance.SkyDistribution.Max;
             // Read only after the check below, but taken from the rights-of-light slot 2 as a

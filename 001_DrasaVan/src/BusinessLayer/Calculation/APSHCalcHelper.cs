@@ -83,7 +83,7 @@ namespace DrasaVan.BusinessLayer.Calculation
         public virtual void SetRoomResults(List<SunDot> sundots, Room room, GROUPS gr)
         {
             // Index 0 holds existing results and index 1 holds proposed.
-            var i = gr == GROUPS.MeshExisting ? 0 : 1;
+            var i = gr == GROUPS.EXISTING ? 0 : 1;
             room.SunlightSummer[i] = room.SunlightWinter[i] = 0;
 
             //Adding sunlight different:  addition takes time!

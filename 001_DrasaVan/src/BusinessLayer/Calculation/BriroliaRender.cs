@@ -49,7 +49,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 		public abstract void RenderBriroliaParallel(LightVector viewpoint, double viewdirAngle, string currentWinId);
 		public abstract void RenderBriroliaSpot(LightVector viewpoint, double viewdirAngle, double[] havaBB, string winId, HashSet<string> winIds);
 		public abstract double GetResult(int[] data, int backgroundColor, bool withTransparency = false);
-		public double GetResult(int[] data) { return GetResult(data, Backcolor); }
+		public double GetResult(int[] data) { return GetResult(data, 1); } // the share of a CalcContourPoint mask (1 = sky seen)
 		public abstract LightRay CreateRay(LightVector vp, double viewdirAngle, int pixelX, int pixelY);
 
 		public void SetFixRenderingColorFor(GROUPS gr)
@@ -57,7 +57,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 			// Existing geometry is drawn green and proposed geometry blue, so the two can be told
 			// apart in one image.
 			this.intColor = Color.Green.ToArgb();
-			if (gr == GROUPS.PR)
+			if (gr == GROUPS.PROPOSED)
 			{
 				this.intColor = Color.Blue.ToArgb();
 			}

@@ -55,6 +55,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height }) as CalculationBll;
 					break;
 				case CalculationType.VIEWCONTRIBUTION:
+				case CalculationType.View:
 					calcType2 = dllRaytrace.GetType("DravoVan.BusinessLayer.Calculation.RayViewCalc", true);
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height, viewFalsecolor }) as CalculationBll;
 					break;
@@ -80,6 +81,8 @@ namespace DrasaVan.BusinessLayer.Calculation
 					break;
 				case CalculationType.Daylight:
 				case CalculationType.SKYVISIBILITY:
+				case CalculationType.ROL:
+				case CalculationType.DD:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.ROLCalculation");
@@ -93,6 +96,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 				case CalculationType.SUNATPOINT:
 				case CalculationType.SUNATPOINT_AREA:
 				case CalculationType.VIEWSUN:
+				case CalculationType.VSC:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.VSCCalculation");
@@ -104,6 +108,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height }) as CalculationBll;
 					break;
 				case CalculationType.DEWPOINT:
+				case CalculationType.ADF:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.ADFCalculation");
@@ -130,6 +135,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					break;
 				case CalculationType.DaylightFactor:
 				case CalculationType.DF_FACADE:
+				case CalculationType.DF:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.DFCalculation");

@@ -57,8 +57,8 @@ namespace DrasaVan.BusinessLayer.Calculation
         {
             // These flags decide which of the existing and proposed result columns later code
             // fills.
-            hasEx = renderGroups.Contains(GROUPS.MeshExisting);
-            hasPr = renderGroups.Contains(GROUPS.MeshProposed);
+            hasEx = renderGroups.Contains(GROUPS.EXISTING);
+            hasPr = renderGroups.Contains(GROUPS.PROPOSED);
 
             strCalcType = calcObj.CalcType.ToString();
             // Must run before the WithImage check below, since it sets WithImage and subclasses
@@ -196,7 +196,7 @@ namespace DrasaVan.BusinessLayer.Calculation
         /// <returns></returns>
         public Bitmap DrawDrooplinesAndMergeBackground(Bitmap image, Diagram_Type dt)
         {
-            // Diagrams with no precomputed droop lines, such as Moon or any type when images are
+            // Diagrams with no precomputed droop lines, such as the oblique one or any type when images are
             // off, are returned unchanged.
             if (droopImgData.ContainsKey(dt))
             {
@@ -226,17 +226,17 @@ namespace DrasaVan.BusinessLayer.Calculation
             skyIllums = new Dictionary<Diagram_Type, SkyIlluminance>();
 
             var diagrams = new List<Diagram_Type>();
-            // Ground sunlight calculations also need the spring and equinox diagrams, on top of
-            // summer, winter and moon.
+            // Ground sunlight calculations also need the uniform diagrams, on top of the
+            // overcast ones.
             if (calcType == CalculationType.CalcSunlightHoursOnGround)
             {
-                diagrams.Add(Diagram_Type.UknSpring);
-                diagrams.Add(Diagram_Type.UkDecEqui);
+                diagrams.Add(Diagram_Type.VERTICAL_UNIFORM);
+                diagrams.Add(Diagram_Type.HORIZONTAL_UNIFORM);
             }
 
-            diagrams.Add(Diagram_Type.UkSummer);
-            diagrams.Add(Diagram_Type.UkWinter);
-            diagrams.Add(Diagram_Type.Moon);
+            diagrams.Add(Diagram_Type.VERTICAL_OVERCAST);
+            diagrams.Add(Diagram_Type.HORIZONTAL_OVERCAST);
+            diagrams.Add(Diagram_Type.OBLIQUE_OVERCAST);
 
             for (int i = 0; i < diagrams.Count; i++)
             {
@@ -244,7 +244,7 @@ namespace DrasaVan.BusinessLayer.Calculation
                 var skyillum = SkyIlluminanceFactory.CreateByDiagramType(diagrams[i], calcObj.Width, calcObj.Height, 1);
 
                 //Precalculate drooplines
-                if (WithImage && diagrams[i] != Diagram_Type.Moon)
+                if (WithImage && diagrams[i] != Diagram_Type.OBLIQUE_OVERCAST)
                 {
                     var data = new int[calcObj.Width * calcObj.Height];
 

@@ -23,8 +23,8 @@ namespace DrasaVan.BusinessLayer.Calculation
 
 		public override void Init(List<GROUPS> renderGroups)
 		{
-			this.hasEx = renderGroups.Contains(GROUPS.EX);
-			this.hasPr = renderGroups.Contains(GROUPS.PR);
+			this.hasEx = renderGroups.Contains(GROUPS.EXISTING);
+			this.hasPr = renderGroups.Contains(GROUPS.PROPOSED);
 			this.strCalcType = this.calcObj.CalcType.ToString();
 			if (this.sundots.HasNoElement())
 			{

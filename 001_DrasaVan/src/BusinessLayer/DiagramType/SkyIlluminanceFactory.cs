@@ -71,6 +71,16 @@ namespace DrasaVan.BusinessLayer.DiagramType
                 case CalculationType.Arver_Arup_3_Point:
                 case CalculationType.Arver_Internal_Relief:
                 case CalculationType.Arver_Internal:
+                case CalculationType.SUNATPOINT:
+                case CalculationType.SUNATPOINT_AREA:
+                case CalculationType.VIEWSUN:
+                case CalculationType.DEWPOINT:
+                case CalculationType.APSH:
+                case CalculationType.SENSIBLETEMPERATURE:
+                case CalculationType.WINDSFORFACADE:
+                case CalculationType.SUNPATH:
+                case CalculationType.VSC:
+                case CalculationType.ADF:
 
                     // For these calculations the sky is always overcast, so only the orientation
                     // decides the type, and horizontal is tested before slope.
@@ -129,7 +139,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
         /// A zenithRad of -1 or lower keeps the zenith radiance computed from the sun position; any
         /// larger value replaces it.
         /// </summary>
-        public static SkyIlluminance CreateBySkyType(SkyType sky, double longtitude, double latitude, double timezone, DateTime localDateTime, string skymapFilepath, double zenithRad = -1)
+        public static SkyIlluminance CreateBySkyType(SkyType sky, double longtitude, double latitude, double timezone, DateTime localDateTime, string skymapFilepath = "", double zenithRad = -1)
         {
             SkyIlluminance result = null;
 

@@ -232,7 +232,7 @@ namespace DrasaVan.BusinessLayer.Settings
                 var ch = ClimateHours[index];
                 // This changes the stored entry itself, so the flag stays set and is saved with
                 // the settings.
-                if (ch.SunriseToSunset && (regulation == Regulations.BREEAM || regulation == Regulations.LEEDv4))
+                if (ch.SunriseToSunset && (regulation == Regulations.BREEAM || regulation == Regulations.LEED))
                     ch.PickHighestHours = true;
                 return ch;
             }

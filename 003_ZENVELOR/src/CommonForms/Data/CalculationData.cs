@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.DataAccessLayer.Framework;
 using ProtoBuf;
 using System.Collections.Generic;

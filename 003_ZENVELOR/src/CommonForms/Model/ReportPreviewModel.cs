@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.CommonForms.ViewModel;
 using System.Collections.Generic;
 using System.Windows;

@@ -15,7 +15,6 @@ using DravoVan.Integrator.RadianceInterface;
 using SelteVel.Reports;
 
 using ZENVELOR.CommonForms.Data;
-using ZENVELOR.Extensions;
 using ZENVELOR.GetEntity;
 using ZENVELOR.Properties;
 using ZENVELOR.WPFControls.View;
@@ -25,10 +24,8 @@ using ZENVELOR.WriteResults;
 using ZENVELORHelper;
 
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.UserData;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using DrasaVan.DataAccessLayer.Framework.Neighbouring;
 using DrasaVan.Notification;
 
 using SerializationHelper;
@@ -302,7 +299,7 @@ namespace ZENVELOR.CommonForms.Service
                 taskDetails.SelectedRooms=this.selectedCalcEntitiesDict[selectedCalcEntitiesDictKey].Cast<Room>().ToList();
                 taskDetails.Count=1;
                 taskDetails.RenderingMethod=ProjectDetails.Instance.RenderingMethod;
-                taskDetails.SkyDistrib=SkyType.CIE_Clear;
+                taskDetails.SkyDistrib=SkyType.CIE_CLEAR;
               }
             }
             else
@@ -909,7 +906,7 @@ namespace ZENVELOR.CommonForms.Service
         else
         {
           // Without a ServiceDetails payload, the error text travels in AcadModelName.
-          string errorMessage=args.Data.AcadModelName;
+          string errorMessage=(args.Data as ServiceDetails)?.AcadModelName;
           if(!string.IsNullOrWhiteSpace(errorMessage))
           {
             this.ShowMessage(errorMessage, "Task Error");

@@ -261,7 +261,7 @@ namespace ZENVELOR.CommonForms.Service
                     {
                         if (_progress != null)
                         {
-                            _progress.FinishProgress();
+                            _progress.HideProgressBar();
                             _progress.StatusMessage = "Error: " + ex.Message;
                         }
                         MessageBox.Show(ex.Message, "Report Export", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -367,9 +367,9 @@ namespace ZENVELOR.CommonForms.Service
             var calcs = selectedRegulationCalculations.Select(x => x.CalculationType).ToList();
             // Calculation types that report per room. Sunlight is added to the room list or the
             // window list according to the CalcRoomSunlights setting.
-            var roomCalcsTypes = new List<CalculationType>() { CalculationType.Room, CalculationType.VSC_QV_FP, CalculationType.VSC, CalculationType.VSC_EQ,
+            var roomCalcsTypes = new List<CalculationType>() { CalculationType.ROOM, CalculationType.VSC_QV_FP, CalculationType.VSC, CalculationType.VSC_EQ,
             CalculationType.VSC_EQ_FP, CalculationType.VSC_Median, CalculationType.VSC_QV, CalculationType.SVFI_CurrentMethod, CalculationType.SVFI_AverageWindowsMethod,
-            CalculationType.NoSkyline, CalculationType.SkylineMask, CalculationType.SVFI_FullMethod, CalculationType.PartO};
+            CalculationType.NoSkyLine, CalculationType.SkylineMask, CalculationType.SVFI_FullMethod, CalculationType.PartO};
             var windowCalsTypes = new List<CalculationType>() { CalculationType.Window };
             if (ReportSettings.Instance.CalcRoomSunlights)
             {
@@ -394,10 +394,10 @@ namespace ZENVELOR.CommonForms.Service
                 AddWindowsToEntitiesDict(entitiesDict, windowCalcType, regulation, groupName);
             }
 
-            if (calcs.Contains(CalculationType.Amenity))
+            if (calcs.Contains(CalculationType.AMENITY))
             {
-                var groupName = selectedRegulationCalculations.Where(x => x.CalculationType == CalculationType.Amenity).Single().GroupName;
-                AddAmenitiesToEntitiesDict(entitiesDict, CalculationType.Amenity, regulation, groupName);
+                var groupName = selectedRegulationCalculations.Where(x => x.CalculationType == CalculationType.AMENITY).Single().GroupName;
+                AddAmenitiesToEntitiesDict(entitiesDict, CalculationType.AMENITY, regulation, groupName);
             }
         }
 
@@ -745,7 +745,7 @@ namespace ZENVELOR.CommonForms.Service
                         message = string.Format("{0} {1} name(s) are missing from {2} list text file\n", message, autocadFloorNames.Count, "Floor");
                     }
                     message = string.Format("{0}The report will be created but it may come out of order.\nPlease add the missing names to the text files.", message);
-                    MessageFrm.Show(message, "Report", MessageBoxButtons.OK, MessageSection.Functions.Reports);
+                    MessageFrm.Show(message, "Report", MessageBoxButtons.OK, MessageSection.Functions.Report_MissingNamesFromList);
                     checkMissingNames = false;
                 }
             }
@@ -773,7 +773,7 @@ namespace ZENVELOR.CommonForms.Service
             if (count > 0 && count < wins.Count)
             {
                 MessageFrm.Show(count.ToString() + " windows are not attached to any room.\n" +
-                    "This a warning and the process will proceed. Please refer to the log file for details.","Report", MessageBoxButtons.OK, MessageSection.Functions.General);
+                    "This a warning and the process will proceed. Please refer to the log file for details.","Report", MessageBoxButtons.OK, MessageSection.Functions.Report_WinWithNoRoomAttached);
             }
         }
 
@@ -821,7 +821,7 @@ namespace ZENVELOR.CommonForms.Service
                 if (calType == CalculationType.Window || 
                     (calType == CalculationType.Sunlight && !ReportSettings.Instance.CalcRoomSunlights))
                     return regulation + _selectedWindowKey;
-                else if (calType == CalculationType.Amenity)
+                else if (calType == CalculationType.AMENITY)
                     return regulation + _selectedAmentityKey;
                 else
                     return regulation + _selectedRoomKey;

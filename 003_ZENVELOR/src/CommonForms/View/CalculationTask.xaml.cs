@@ -1,7 +1,6 @@
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls;
 using ZENVELOR.WPFControls.ViewModel;
-using ZENVELORHelper.Helper;
 using System;
 using System.Windows;
 using System.Windows.Controls;

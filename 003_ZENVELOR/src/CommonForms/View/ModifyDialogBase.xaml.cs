@@ -6,7 +6,7 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.Controls;
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls;

@@ -1,14 +1,12 @@
 using MahApps.Metro.IconPacks;
 using BridaNex;
-using BridaNex.Extension;
-using BridaNex.ListHelper;
-using BridaNex.StringHelper;
 using ZENVELOR.CommonForms.View;
 using ZENVELOR.CommonForms.ViewModel;
 using ZENVELOR.GetEntity;
 using ZENVELOR.Info;
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls;
+using CtrlEnum = ZENVELOR.WPFControls.CtrlEnum;
 using ZENVELOR.WPFControls.View;
 using ZENVELOR.WPFControls.View.WindowProperties;
 using ZENVELOR.WPFControls.ViewModel;
@@ -21,7 +19,6 @@ using DrasaVan.BusinessLayer.RegisterBlls;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.Helpers.Extensions;
 using DrasaVan.Notification;
 using System;
 using System.Collections.Generic;
@@ -122,7 +119,7 @@ namespace ZENVELOR.CommonForms.View
 				 uiBase.EntityBll.FloorIdsSortRef, "Floor", "Floor Name",
 				  uiBase, "", "All Floors");
 
-			entityNamesControl = new SelectEntitiesControl(ParameterMapName.Window, EntityType.Window,
+			entityNamesControl = new SelectEntitiesControl(ParameterMapName.WINDOW, EntityType.Window,
 				     uiBase.WindowBll.WinIdsSortRef, "Ref", "Entity Name",
 				  uiBase, "", "All Windows");
 
@@ -314,7 +311,7 @@ namespace ZENVELOR.CommonForms.View
 					floorNamesControl.UpdateEntries(uiBase.EntityBll.FloorIdsSortRef, null, "All Floors");
 					break;
 
-				case ParameterMapName.Window:
+				case ParameterMapName.WINDOW:
 					entityNamesControl.UpdateEntries(uiBase.WindowBll.WinIdsSortRef, null, "All Windows");
 					break;
 
@@ -425,7 +422,7 @@ namespace ZENVELOR.CommonForms.View
 					MessageBox.Show("No window has been selected. Please select one and only one window.");
 					return;
 				}
-				MessageFrm.Show(Properties.Resources.wallthickness, "Set Wall Thickness", System.Windows.Forms.MessageBoxButtons.OK, MessageSection.Functions.WindowOrientations);
+				MessageFrm.Show(Properties.Resources.wallthickness, "Set Wall Thickness", System.Windows.Forms.MessageBoxButtons.OK, MessageSection.Functions.Register_Win_OffsetFromModel);
 
 				Point3D point1 = uiBase.EntityBll.GetPointFromCommand("Pick the First point.");
 				Point3D point2 = uiBase.EntityBll.GetPointFromCommand("Pick the Second point.");

@@ -3,7 +3,6 @@ namespace ZENVELOR.CommonForms.View
   using ZENVELOR.CommonForms.ViewModel;
   using ZENVELOR.UIBase;
   using ZENVELOR.WPFControls.View;
-  using DrasaVan.UIData;
   using System;
   using System.Windows;
   using System.Windows.Input;

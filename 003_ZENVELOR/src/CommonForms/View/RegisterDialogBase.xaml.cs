@@ -1,8 +1,7 @@
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.RegisterBlls;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.SELLARIOBusiness;
 using DrasaVan.Notification;
 using ZENVELOR.Controls;
 using ZENVELOR.UIBase;
@@ -201,9 +200,9 @@ namespace ZENVELOR.CommonForms.View
         {
             var entityTypeList = new List<EntityType>
             {
-                EntityType.WINDOW,
-                EntityType.ROOM,
-                EntityType.AMENITY
+                EntityType.Window,
+                EntityType.Room,
+                EntityType.Amenity
             };
 
             foreach (var entityType in entityTypeList)

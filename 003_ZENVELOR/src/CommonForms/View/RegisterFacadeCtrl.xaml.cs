@@ -4,16 +4,11 @@ namespace ZENVELOR.CommonForms.View
   using ZENVELOR.UIBase;
   using System.Windows;
   using System.Windows.Controls;
-  using ZENVELOR.ProjectSettings.View;
   using DravoVan;
-  using ZENVELOR.Geometry3DHelper.Data;
   using ZENVELOR.CommonForms.Data;
   using ZENVELOR.Controls;
-  using ZENVELOR.HighlightProviderHelper;
   using BridaNex;
   using DrasaVan.BusinessLayer.Settings;
-  using ZENVELOR.CommonForms.Data.EventArguments;
-  using ZENVELOR.CommonFormsHelper;
   using ZENVELOR.WPFControls.View;
 
   /// <summary>

@@ -176,7 +176,7 @@ namespace ZENVELOR.CommonForms.View
         {
           var hardwareId = LanraNo.LicenseSettings.Instance.HardwareId;
           var activationCode = LanraNo.LicenseSettings.Instance.LicenseKey;
-          LanraNo.Client.LicenseManager licenseInfo = LanraNo.Client.LicenseValidationHelper.ValidateLicenseFile(hardwareId, activationCode);
+          LanraNo.LicenseDetail licenseInfo = LanraNo.Client.LicenseValidationHelper.ValidateLicenseFile(hardwareId, activationCode);
           if (!licenseInfo.HasFeature(currReportProvider + " Report"))
           {
             string msg = currReportProvider + " report is not supported by this license key.\n";

@@ -20,7 +20,9 @@ using ZENVELOR.WPFControls.ViewModel;
 using Microsoft.Win32;
 using ZENVELORHelper.WPFCustomControls;
 using DrasaVan.BusinessLayer;
+using Settings = DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
+using Window = System.Windows.Window;
 
 #endregion
 
@@ -504,7 +506,7 @@ namespace ZENVELOR.CommonForms.View
 
 		private void Button_CalculationDialogHelp_Click(object sender, RoutedEventArgs e)
 		{
-			Helper.OpenKnowledgeBase(Helper.HelpSections.CALCULATION_DIALOG);
+			Helper.OpenKnowledgeBase(Helper.HelpSections.Calculation);
 		}
 	}
 }

@@ -1,7 +1,7 @@
 namespace ZENVELOR.CommonForms.ViewModel
 {
     using BridaNex;
-    using BridaNex.Helper;
+    using static BridaNex.Helper;
     using ZENVELOR.UIBase;
     using ZENVELOR.WriteResults;
     using DrasaVan.BusinessLayer.RegisterBlls;

@@ -1,16 +1,13 @@
 using BridaNex;
 using SelteVel;
 using ZENVELOR.CommonForms.Model;
-using ZENVELOR.CommonForms.MVVM;
 using ZENVELOR.CommonForms.View;
-using ZENVELOR.Helper;
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls.ViewModel;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DatabaseInitializer;
 using SerializationHelper;
 using System;
 using System.Collections.Generic;
@@ -21,7 +18,6 @@ using System.IO.Compression;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
-using Point = DrasaVan.DataAccessLayer.Framework.Point;
 
 namespace ZENVELOR.CommonForms.ViewModel
 {
@@ -683,7 +679,7 @@ namespace ZENVELOR.CommonForms.ViewModel
                 var oldFacesID = facadeBll.GetIDsFromMesh(oldMeshes).ToList();
                 List<ID> finalFacesID;
                 //add selected mesh to the old one for add facade
-                if (ActionType == FacadeAction.Add)
+                if (ActionType == FacadeAction.AddFace)
                 {
                     // AddFace and RemoveFace change oldFacesID in place and return that same list.
                     finalFacesID = AddFace(oldFacesID, _newFacesID);

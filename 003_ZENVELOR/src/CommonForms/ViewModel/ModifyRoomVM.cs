@@ -12,8 +12,7 @@ using System.Linq;
 using System.Windows.Forms;
 
 using BridaNex;
-using BridaNex.Helper;
-using DrasaVan.DataAccessLayer.DataAccess;
+using static BridaNex.Helper;
 using DrasaVan.BusinessLayer;
 using DrasaVan.Notification;
 using ZENVELORHelper;

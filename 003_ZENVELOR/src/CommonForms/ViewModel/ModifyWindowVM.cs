@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.CommonForms.View;
 using ZENVELOR.Info;
 using ZENVELOR.UIBase;

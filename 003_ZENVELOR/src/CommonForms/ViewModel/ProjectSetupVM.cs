@@ -10,6 +10,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
+using Window = System.Windows.Window;
 
 namespace ZENVELOR.CommonForms.ViewModel
 {
@@ -51,7 +52,7 @@ namespace ZENVELOR.CommonForms.ViewModel
             GetProjectTag();
 
             _model.SelectedRenderingMethod = this._projectDetails.RenderingMethod;
-            _model.SelectedAnalysisType = this._projectDetails.NeighbourAnalysis ? AnalysisType.Neighbour : AnalysisType.Normal;
+            _model.SelectedAnalysisType = this._projectDetails.NeighbourAnalysis ? AnalysisType.Neighbour : AnalysisType.Proposed;
             // UseTaldetecLocation is the inverse of ApshWeatherData. The save writes it back the same
             // inverted way.
             _model.UseTaldetecLocation = !this._projectDetails.ApshWeatherData;
@@ -326,7 +327,7 @@ namespace ZENVELOR.CommonForms.ViewModel
                         // must be non-null here, or this line throws.
                         this.SelectedLocation = Helper.ParseEnum<TALDETECLocation>(this._projectDetails.TALDETECLocationInfo.Location, true);
                         this.SelectedClimateFile = this._projectDetails.WeatherFilePath;
-                        this.SelectedAnalysisType = this._projectDetails.NeighbourAnalysis ? AnalysisType.Neighbour : AnalysisType.Normal;
+                        this.SelectedAnalysisType = this._projectDetails.NeighbourAnalysis ? AnalysisType.Neighbour : AnalysisType.Proposed;
                         this.SelectedRenderingMethod = this._projectDetails.RenderingMethod;
                         this.UseTaldetecLocation = !this._projectDetails.ApshWeatherData;
                     }

@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelteVel.Reports;
 using ZENVELOR.Client;
 using ZENVELOR.UIBase;
@@ -813,7 +813,7 @@ namespace ZENVELOR.CommonForms.ViewModel
 					{
 						if (sd.Windows != null)
 						{
-							uiBase.WindowBll.SetRoom(uiBase.RoomBll, sd.Windows, forceSetRoom: true);
+							uiBase.WindowBll.SetRoom(uiBase.RoomBll, sd.Windows);
 							uiBase.WindowBll.Sort(sd.Windows);
 						}
 					}
@@ -833,7 +833,7 @@ namespace ZENVELOR.CommonForms.ViewModel
 						uiBase.RoomBll.Sort(sd.Rooms);
 					}
 
-					ReportsFactory.CreateInstance("CsvHelper").CreateAllSettings(sd);
+					ReportsFactory.CreateInstance("CsvHelper", true).CreateAllSettings(sd);
 
 					// Only files that reached the report are counted. Failed or empty files are
 					// left out of the status total.
@@ -977,7 +977,7 @@ namespace ZENVELOR.CommonForms.ViewModel
 					strMsg += $"| {keyValuePair.Key,-25} | {currentStatus,-20} | {importedStatus,-20} | {comparison,-20} |\n";
 				}
 
-				MessageFrm.Show(strMsg, "Import and Compare Group Information", SystemForms.MessageBoxButtons.OK, DrasaVan.BusinessLayer.Settings.MessageSection.Functions.LoadResults);
+				MessageFrm.Show(strMsg, "Import and Compare Group Information", SystemForms.MessageBoxButtons.OK, DrasaVan.BusinessLayer.Settings.MessageSection.Functions.General_ShowAlways);
 
 			}
 			catch (Exception exp)

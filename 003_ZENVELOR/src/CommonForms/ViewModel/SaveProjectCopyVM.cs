@@ -1,6 +1,5 @@
 using BridaNex;
 using ZENVELOR.CommonForms.Model;
-using ZENVELOR.WPFControls.Helper;
 using ZENVELOR.WPFControls.ViewModel;
 using DrasaVan.BusinessLayer;
 using Ookii.Dialogs.Wpf;

@@ -7,9 +7,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Windows.Forms;
 using ZENVELOR.UIBase;
-using DrasaVan.BusinessLayer.Utilities.Notification.Data;
 using BridaNex;
-using ZENVELORHelper.Style;
 #endregion
 
 namespace ZENVELOR.Controls.GPUControls

@@ -2,7 +2,6 @@ using ZENVELOR.UIBase;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using DrasaVan.DataAccessLayer.Framework.Views;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

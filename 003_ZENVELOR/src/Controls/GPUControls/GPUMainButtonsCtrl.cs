@@ -1,13 +1,8 @@
 using BridaNex;
-using SelteVel.Class;
 using ZENVELOR.UIBase;
 using DrasaVan.BusinessLayer.Calculation;
-using DrasaVan.BusinessLayer.Extensions;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.Workspace;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Io;
-using DrasaVan.DataAccessLayer.Readers;
 using System;
 using System.Collections.Generic;
 using System.Drawing;

@@ -3,8 +3,6 @@ using ZENVELOR.UIBase;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Settings;
-using DrasaVan.GeometryHandling;
 using DrasaVan.Notification;
 using System;
 using System.Drawing;

@@ -393,7 +393,7 @@ namespace ZENVELOR.Controls.GPUControls
                 textBox_TransmittedSpecularity.Enabled = textBox_Roughness.Enabled = textBox_Specularity.Enabled = textBox_Transmittance.Enabled = false;
                 textBox_ReflectanceRed.Enabled = textBox_ReflectanceGreen.Enabled = textBox_ReflectanceBlue.Enabled = false;
 
-                if (kvp.Key == Material_Types.METAL || kvp.Key == Material_Types.PLASTIC)
+                if (kvp.Key == Material_Types.Metal || kvp.Key == Material_Types.Plastic)
                 {
                     slider_ReflRed.Enabled = slider_ReflGreen.Enabled = slider_ReflBlue.Enabled = true;
                     textBox_ReflectanceRed.Enabled = textBox_ReflectanceGreen.Enabled = textBox_ReflectanceBlue.Enabled = true;

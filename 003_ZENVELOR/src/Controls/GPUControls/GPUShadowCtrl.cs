@@ -7,7 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Forms;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELORHelper;
 using ZENVELOR.Properties;
 using DrasaVan.BusinessLayer;
@@ -299,9 +299,9 @@ namespace ZENVELOR.Controls.GPUControls
                     // combined model.
                     if (nextGroupForBothRendering != (GROUPS)(-1))
                     {
-                        GPUMainPanelCtrl.selectedGroup = GROUPS.Both;
+                        GPUMainPanelCtrl.selectedGroup = GROUPS.BOTH;
                         nextGroupForBothRendering = (GROUPS)(-1);
-                        LoadModelForGroup(GROUPS.Both);
+                        LoadModelForGroup(GROUPS.BOTH);
                     }
                 }
                 else
@@ -310,11 +310,11 @@ namespace ZENVELOR.Controls.GPUControls
                     // Choosing both groups runs two passes: the existing model first, then the new
                     // one. nextGroupForBothRendering remembers the pending pass, and -1 marks that
                     // no pass is pending.
-                    if (GPUMainPanelCtrl.selectedGroup == GROUPS.Both && nextGroupForBothRendering == (GROUPS)(-1))
+                    if (GPUMainPanelCtrl.selectedGroup == GROUPS.BOTH && nextGroupForBothRendering == (GROUPS)(-1))
                     {
-                        GPUMainPanelCtrl.selectedGroup = GROUPS.Existing;
+                        GPUMainPanelCtrl.selectedGroup = GROUPS.EXISTING;
                         nextGroupForBothRendering = GROUPS.New;
-                        LoadModelForGroup(GROUPS.Existing);
+                        LoadModelForGroup(GROUPS.EXISTING);
                     }
                     imagePathsByGroup[GPUMainPanelCtrl.selectedGroup] = new List<Tuple<string, string>>();
                 }
@@ -329,13 +329,13 @@ namespace ZENVELOR.Controls.GPUControls
                     isNormalRendering = false;
                     isShadowBeingRendered = false;
                     GPUMainPanelCtrl.selectedGroup = GROUPS.New;
-                    nextGroupForBothRendering = GROUPS.Both;
+                    nextGroupForBothRendering = GROUPS.BOTH;
                     imagePathsByGroup[GPUMainPanelCtrl.selectedGroup] = new List<Tuple<string, string>>();
                     Task.Run(() => { LoadModelForGroup(GPUMainPanelCtrl.selectedGroup); });
                 }
-                else if (nextGroupForBothRendering == GROUPS.Both)
+                else if (nextGroupForBothRendering == GROUPS.BOTH)
                 {
-                    GPUMainPanelCtrl.selectedGroup = GROUPS.Both;
+                    GPUMainPanelCtrl.selectedGroup = GROUPS.BOTH;
                     nextGroupForBothRendering = (GROUPS)(-1);
                     Task.Run(() => { LoadModelForGroup(GPUMainPanelCtrl.selectedGroup); });
                 }
@@ -415,9 +415,9 @@ namespace ZENVELOR.Controls.GPUControls
                         imageCaptions.Add(item.Item2);
                     }
                 }
-                else if (imagePathsByGroup.ContainsKey(GROUPS.Existing) && imagePathsByGroup.ContainsKey(GROUPS.New)) //  Both shadows. Existing shadows first, New shadows 2nd
+                else if (imagePathsByGroup.ContainsKey(GROUPS.EXISTING) && imagePathsByGroup.ContainsKey(GROUPS.New)) //  Both shadows. Existing shadows first, New shadows 2nd
                 {
-                    var existingShadowPaths = imagePathsByGroup[GROUPS.Existing];
+                    var existingShadowPaths = imagePathsByGroup[GROUPS.EXISTING];
                     var newShadowPaths = imagePathsByGroup[GROUPS.New];
                     for (var i = 0; i < existingShadowPaths.Count; ++i)
                     {

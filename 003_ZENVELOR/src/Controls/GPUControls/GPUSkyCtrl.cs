@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.CommonForms;
 using ZENVELOR.UIBase;
 using ZENVELORHelper;
@@ -139,7 +139,7 @@ namespace ZENVELOR.Controls.GPUControls
                         sundetails.CalcSolarPositionAndIrradiance(
                         loc.Longitude, loc.Latitude, loc.Timezone,
                         datetime, skytype);
-                        gpuApp.SetSunSky(sundetails.SolarPosition, skyrad);
+                        gpuApp.SetSunSky(sundetails.SolarPosition, skyrad, 0, 2D);
                         err = 0;
                     }
                     if (ground_vis_changed)

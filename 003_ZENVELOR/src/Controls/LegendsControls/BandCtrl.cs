@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.UIBase;
 using ZENVELORHelper;
 using DrasaVan;
@@ -36,7 +36,7 @@ namespace ZENVELOR.Controls.LegendsControls
         /// <summary>
         /// Types for which the ratio colour and ratio value columns are shown.
         /// </summary>
-        private List<CalculationType> calcTypesWithRatioColumns = new List<CalculationType>() { CalculationType.Infiltration, CalculationType.AverageDayLightFactor, CalculationType.CondensationRisk, CalculationType.DaylightGlareProbability };
+        private List<CalculationType> calcTypesWithRatioColumns = new List<CalculationType>() { CalculationType.Infiltration, CalculationType.AverageDayLightFactor, CalculationType.CondensationRisk, CalculationType.DAYLIGHT_GLARE_PROBABILITY };
 
         #endregion Private properties
 

@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -320,7 +320,7 @@ namespace ZENVELOR.Controls.LegendsControls
             LegendSettings.Instance.GradientSourceColorsByColorMode[GradientColorMode.RainbowColors] = mode2Settings;
 
             // Mode 3
-            var mode3Settings = new GradientColorsSource(GradientColorMode.SELLARIOColors, UIHelper.Parse<int>(textBox_SELLARIOInt.Text, 1), LegendSettings.defaultSellarioColors.ToList());
+            var mode3Settings = new GradientColorsSource(GradientColorMode.SELLARIOColors, UIHelper.Parse<int>(textBox_SELLARIOInt.Text, 1), LegendSettings.defaultMbsColors.ToList());
             // Same as rainbow: the fixed default list is stored, not the button colours.
             LegendSettings.Instance.GradientSourceColorsByColorMode[GradientColorMode.SELLARIOColors] = mode3Settings;
 

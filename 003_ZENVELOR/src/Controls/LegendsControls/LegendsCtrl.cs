@@ -192,7 +192,7 @@ namespace ZENVELOR.Controls.LegendsControls
 
         private void button_Help_Click(object sender, EventArgs e)
         {
-            Helper.OpenKnowledgeBase(Helper.HelpSections.Legends);
+            Helper.OpenKnowledgeBase(Helper.HelpSections.Legend);
         }
     }
 }

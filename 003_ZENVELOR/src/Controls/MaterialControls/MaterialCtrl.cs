@@ -1012,7 +1012,7 @@ namespace ZENVELOR.Controls.MaterialControls
 
         private void button_Help_Click(object sender, EventArgs e)
         {
-            BridaNex.Helper.OpenKnowledgeBase(BridaNex.Helper.HelpSections.HELPSECTION_MATERIAL_LAYERMATERIALS);
+            BridaNex.Helper.OpenKnowledgeBase(BridaNex.Helper.HelpSections.Material);
         }
     }
 }

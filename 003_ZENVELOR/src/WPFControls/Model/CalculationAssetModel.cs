@@ -2,8 +2,7 @@ namespace ZENVELOR.WPFControls.Model
 {
     using System.Collections.ObjectModel;
     using System.Windows;
-    using BridaNex.Helper;
-    using ZENVELOR.Main;
+    using static BridaNex.Helper;
     using DrasaVan.BusinessLayer.Settings;
     using DrasaVan.DataAccessLayer.Framework;
 

@@ -4,7 +4,7 @@ namespace ZENVELOR.WPFControls.Model
     using System.Collections.ObjectModel;
     using System.Windows;
     using BridaNex;
-    using BridaNex.Helper;
+    using static BridaNex.Helper;
     using ZENVELOR.WPFControls.ViewModel;
     using DrasaVan.DataAccessLayer.Framework;
 

@@ -1,6 +1,6 @@
 namespace ZENVELOR.WPFControls.Model
 {
-    using BridaNex.Helper;
+    using static BridaNex.Helper;
 
     /// <summary>
     /// Pairs each display name with its typed value; nothing keeps a pair consistent.

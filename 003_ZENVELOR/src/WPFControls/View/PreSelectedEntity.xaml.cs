@@ -5,7 +5,6 @@ using ZENVELORHelper.WPFCustomControls;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;
-using DrasaVan.Systems;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Controls;
 using System.Windows.Forms;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.CommonForms;
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls.ViewModel;

@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.CommonForms;
 using ZENVELOR.UIBase;
 using DrasaVan.BusinessLayer.Settings;

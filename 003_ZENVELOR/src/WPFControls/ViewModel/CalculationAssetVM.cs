@@ -361,7 +361,7 @@ namespace ZENVELOR.WPFControls.ViewModel
                 CancelConversionVisibility = System.Windows.Visibility.Visible;
 
                 Point3D ptTranslation = ((ZENVELORBase)uiBase).EntityBll.DocumentUserData.LastTranslationPoint;
-                List<ModelDetails> mds = await _converterClient.ConvertModelAsync(IsConvertRadiance, IsConvertToGPU, ptTranslation, convertFullModel: false);
+                List<ModelDetails> mds = await _converterClient.ConvertModelAsync(IsConvertRadiance, IsConvertToGPU, ptTranslation, false);
                 // The surrounding group was added only for this run, so its Convert flag is
                 // restored to false to keep the user's saved selection as it was.
                 if(surroundingAdded)
@@ -410,7 +410,7 @@ namespace ZENVELOR.WPFControls.ViewModel
                 else if (!ProjectDetails.Instance.IsConvertToGPU
                     && ProjectDetails.Instance.RenderingMethod == Helper.RenderingMethod.GPU)
                 {
-                    renderArgs.RenderingMethod = Helper.RenderingMethod.Cpu;
+                    renderArgs.RenderingMethod = Helper.RenderingMethod.CPU;
                 }
                 else if (ProjectDetails.Instance.IsConvertToGPU
                     && ProjectDetails.Instance.RenderingMethod != Helper.RenderingMethod.GPU)

@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.CommonForms.Model;
 using ZENVELOR.UIBase;
 using DrasaVan.DataAccessLayer.Framework;

@@ -174,11 +174,11 @@ namespace DravoVan.BusinessLayer.Calculation {
 			}
 
 			if (apshHelper.hasEx) {
-				apshHelper.SetRoomResults(apshHelper.roomSunlocationsEx, room, GROUPS.EX);
+				apshHelper.SetRoomResults(apshHelper.roomSunlocationsEx, room, GROUPS.EXISTING);
 			}
 
 			if (apshHelper.hasPr) {
-				apshHelper.SetRoomResults(apshHelper.roomSunlocationsPr, room, GROUPS.PR);
+				apshHelper.SetRoomResults(apshHelper.roomSunlocationsPr, room, GROUPS.PROPOSED);
 			}
 		}
 
@@ -238,7 +238,7 @@ namespace DravoVan.BusinessLayer.Calculation {
 				}
 				if (generateImage) {
 					//Generate Image
-					this.CalcWindow(win, GROUPS.EX);
+					this.CalcWindow(win, GROUPS.EXISTING);
 					exResult = apshHelper.GetSunlightResultWithBrirolia(apshHelper.roomSunlocationsEx, win.Face.Normal.Angle2D, this.Raytracer.SkyIllum, this.Raytracer.Data, this.Raytracer.Backcolor);
 
 					// The raw buffer is cloned because the proposed pass renders into the same
@@ -267,7 +267,7 @@ namespace DravoVan.BusinessLayer.Calculation {
 				}
 				if (generateImage) {
 					//Generate Image
-					this.CalcWindow(win, GROUPS.PR);
+					this.CalcWindow(win, GROUPS.PROPOSED);
 					prResult = apshHelper.GetSunlightResultWithBrirolia(apshHelper.roomSunlocationsPr, win.Face.Normal.Angle2D, this.Raytracer.SkyIllum, this.Raytracer.Data, this.Raytracer.Backcolor);
 					prraydata = (int[])this.Raytracer.Data.Clone();
 
@@ -359,12 +359,12 @@ namespace DravoVan.BusinessLayer.Calculation {
 			// scheme was not calculated.
 			q.Results = new double[] { -1.0, -1.0, -1.0, -1.0, -1.0, -1.0 };
 			if (apshHelper.hasEx) {
-				var r = CalcPoint(q.Face.Centre, q.Face.Normal.ToLightVector(), GROUPS.EX, raycaster);
+				var r = CalcPoint(q.Face.Centre, q.Face.Normal.ToLightVector(), GROUPS.EXISTING, raycaster);
 				q.Results[0] = r[0];
 				q.Results[3] = r[1];
 			}
 			if (apshHelper.hasPr) {
-				var r = CalcPoint(q.Face.Centre, q.Face.Normal.ToLightVector(), GROUPS.PR, raycaster);
+				var r = CalcPoint(q.Face.Centre, q.Face.Normal.ToLightVector(), GROUPS.PROPOSED, raycaster);
 				q.Results[1] = r[0];
 				q.Results[4] = r[1];
 			}
@@ -386,12 +386,12 @@ namespace DravoVan.BusinessLayer.Calculation {
 		protected override void CalcMeshVertices(Vertex v, BriroliaRender raycaster) {
 			v.Results = new double[] { -1.0, -1.0, -1.0, -1.0, -1.0, -1.0 };
 			if (apshHelper.hasEx) {
-				var r = CalcPoint(v.Point, v.Normal, GROUPS.EX, raycaster);
+				var r = CalcPoint(v.Point, v.Normal, GROUPS.EXISTING, raycaster);
 				v.Results[0] = r[0];
 				v.Results[3] = r[1];
 			}
 			if (apshHelper.hasPr) {
-				var r = CalcPoint(v.Point, v.Normal, GROUPS.PR, raycaster);
+				var r = CalcPoint(v.Point, v.Normal, GROUPS.PROPOSED, raycaster);
 				v.Results[1] = r[0];
 				v.Results[4] = r[1];
 			}
@@ -413,7 +413,7 @@ namespace DravoVan.BusinessLayer.Calculation {
 
 			//No Rendering Local Coord System Direction should be passed as argument
 			//Earth Global Coord matters
-			raycaster.Scene = gr == GROUPS.EX ? CalculationBll.ExistingScene : CalculationBll.ProposedScene;
+			raycaster.Scene = gr == GROUPS.EXISTING ? CalculationBll.ExistingScene : CalculationBll.ProposedScene;
 
 			LightVector viewPoint = position.ToLightVector();
 			// The point is pushed 0.001 along the normal so the ray does not hit its own surface,

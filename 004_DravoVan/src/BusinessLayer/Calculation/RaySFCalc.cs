@@ -49,7 +49,7 @@ namespace DravoVan.BusinessLayer.Calculation
             bool isPr = renderGroups.Contains(GROUPS.PROPOSED);
 
             
-            skyill = SkyIlluminanceFactory.CreateByDiagramType(Diagram_Type.SKYDOME, Width, Height);
+            skyill = SkyIlluminanceFactory.CreateByDiagramType(Diagram_Type.VERTICAL_UNIFORM, Width, Height);
 
             double passFactor = (double)roombll.GetCalculationFactor(CalcType);
 

@@ -119,14 +119,14 @@ namespace DravoVan.BusinessLayer.Calculation
 			// can be overlaid on PR.
 			if (calcHelper.hasEx)
 			{
-				this.CalcWindow(win, GROUPS.EX, null);
+				this.CalcWindow(win, GROUPS.EXISTING, null);
 				if (calcHelper.WithImage && !win.Face.IsSlope())
 					bmpEx = calcHelper.imageHelper.CreateImage(base.Raytracer.Data, base.Raytracer.BackgroundData, base.Raytracer.Backcolor, false, PixelFormat.Format32bppArgb, calcHelper.hasEx && calcHelper.hasPr, true);
 			}
 
 			if (calcHelper.hasPr)
 			{
-				this.CalcWindow(win, GROUPS.PR, null);
+				this.CalcWindow(win, GROUPS.PROPOSED, null);
 				if (calcHelper.WithImage && !win.Face.IsSlope())
 					bmpPr = calcHelper.imageHelper.CreateImage(base.Raytracer.Data, base.Raytracer.BackgroundData, base.Raytracer.Backcolor, false, PixelFormat.Format32bppArgb, false, true);
 			}

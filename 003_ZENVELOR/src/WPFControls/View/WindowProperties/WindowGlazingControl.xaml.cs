@@ -1,4 +1,4 @@
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.UIBase;
 using ZENVELORHelper;
 using DrasaVan.DataAccessLayer.Framework;

@@ -4,7 +4,6 @@ namespace ZENVELOR.WPFControls.View.WindowProperties
     using System.Windows.Controls;
     using ZENVELOR.WPFControls.ViewModel.WindowProperties;
     using DrasaVan.DataAccessLayer.Framework;
-    using DrasaVan.NonPersistent;
     using Window = DrasaVan.DataAccessLayer.Framework.Window;
 
     /// <summary>

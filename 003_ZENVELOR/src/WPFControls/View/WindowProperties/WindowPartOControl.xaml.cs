@@ -1,9 +1,8 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.CommonForms.View;
 using ZENVELOR.CommonForms.ViewModel;
 using ZENVELOR.UIBase;
-using ZENVELOR.View.Main;
 using ZENVELORHelper;
 using ZENVELORHelper.WPFCustomControls;
 using DrasaVan.BusinessLayer;

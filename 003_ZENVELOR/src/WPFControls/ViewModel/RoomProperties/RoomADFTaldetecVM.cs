@@ -1,11 +1,7 @@
 using System.Windows;
-using ZENVELOR.WPFControls.Helper;
-using SelteVelHelper.BriroliaFormat.Dto;
 using ZENVELORHelper.WPFCustomControls.Model;
-using DrasaVan.DataAccessLayer.Entity;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.WPFControls.Model;
-using ZENVELOR.WPFControls.Structures.StatisticsSummary;
 
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;

@@ -1,11 +1,7 @@
 using System.Windows;
-using ZENVELOR.WPFControls.Helper;
-using SelteVelHelper.BriroliaFormat.Dto;
 using ZENVELORHelper.WPFCustomControls.Model;
-using DrasaVan.DataAccessLayer.Entity;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.WPFControls.Model;
-using ZENVELOR.WPFControls.Structures.StatisticsSummary;
 
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
@@ -71,12 +67,12 @@ namespace ZENVELOR.WPFControls.ViewModel.RoomProperties
         {
             // Heights missing from the dictionary fall back to these defaults. GetDetail uses the
             // same values, so they must match.
-            var rol = room.WorkingPlaneHeights.ContainsKey(CalculationType.DirectLighting) ?
-                room.WorkingPlaneHeights[CalculationType.DirectLighting] : 0.8382;
+            var rol = room.WorkingPlaneHeights.ContainsKey(CalculationType.ROL) ?
+                room.WorkingPlaneHeights[CalculationType.ROL] : 0.8382;
             var view = room.WorkingPlaneHeights.ContainsKey(CalculationType.View) ?
                 room.WorkingPlaneHeights[CalculationType.View] : 1.2;
-            var dd = room.WorkingPlaneHeights.ContainsKey(CalculationType.DayLight) ?
-                room.WorkingPlaneHeights[CalculationType.DayLight] : 0.85;
+            var dd = room.WorkingPlaneHeights.ContainsKey(CalculationType.DD) ?
+                room.WorkingPlaneHeights[CalculationType.DD] : 0.85;
             ROLWPH = UIHelper.WrapNumberToText(rol, 4);
             DDWPH = UIHelper.WrapNumberToText(dd, 4);
             ViewWPH = UIHelper.WrapNumberToText(view, 4);
@@ -94,11 +90,11 @@ namespace ZENVELOR.WPFControls.ViewModel.RoomProperties
 
             // The indexer throws KeyNotFoundException if either room lacks the key. This path
             // assumes all three heights are present.
-            if (!currentRoom.WorkingPlaneHeights[CalculationType.DirectLighting].IsEqual(referenceRoom.WorkingPlaneHeights[CalculationType.DirectLighting]))
+            if (!currentRoom.WorkingPlaneHeights[CalculationType.ROL].IsEqual(referenceRoom.WorkingPlaneHeights[CalculationType.ROL]))
             {
                 ROLWPH = "*VARIES*";
             }
-            if (!currentRoom.WorkingPlaneHeights[CalculationType.DayLight].IsEqual(referenceRoom.WorkingPlaneHeights[CalculationType.DayLight]))
+            if (!currentRoom.WorkingPlaneHeights[CalculationType.DD].IsEqual(referenceRoom.WorkingPlaneHeights[CalculationType.DD]))
             {
                 DDWPH = "*VARIES*";
             }
@@ -122,15 +118,15 @@ namespace ZENVELOR.WPFControls.ViewModel.RoomProperties
         /// </summary>
         public void GetDetail(DrasaVan.DataAccessLayer.Framework.Room room)
         {
-            var rol = room.WorkingPlaneHeights.ContainsKey(CalculationType.DirectLighting) ?
-                room.WorkingPlaneHeights[CalculationType.DirectLighting] : 0.8382;
-            room.WorkingPlaneHeights[CalculationType.DirectLighting] = UIHelper.Parse(ROLWPH, rol);
+            var rol = room.WorkingPlaneHeights.ContainsKey(CalculationType.ROL) ?
+                room.WorkingPlaneHeights[CalculationType.ROL] : 0.8382;
+            room.WorkingPlaneHeights[CalculationType.ROL] = UIHelper.Parse(ROLWPH, rol);
             var view = room.WorkingPlaneHeights.ContainsKey(CalculationType.View) ?
                 room.WorkingPlaneHeights[CalculationType.View] : 1.2;
             room.WorkingPlaneHeights[CalculationType.View] = UIHelper.Parse(ViewWPH, view);
-            var dd = room.WorkingPlaneHeights.ContainsKey(CalculationType.DayLight) ?
-                room.WorkingPlaneHeights[CalculationType.DayLight] : 0.85;
-            room.WorkingPlaneHeights[CalculationType.DayLight] = UIHelper.Parse(DDWPH, dd);
+            var dd = room.WorkingPlaneHeights.ContainsKey(CalculationType.DD) ?
+                room.WorkingPlaneHeights[CalculationType.DD] : 0.85;
+            room.WorkingPlaneHeights[CalculationType.DD] = UIHelper.Parse(DDWPH, dd);
             room.GridSpacing = UIHelper.Parse(GridSpacing, room.GridSpacing);
         }
 

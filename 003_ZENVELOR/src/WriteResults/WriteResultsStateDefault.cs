@@ -1,0 +1,37 @@
+using System;
+using DrasaVan.BusinessLayer.Settings;
+using DrasaVan.DataAccessLayer.Framework;
+using static BridaNex.Helper;
+
+namespace ZENVELOR.WriteResults
+{
+    /// <summary>
+    /// The state WriteResultsFactory.CreateStateInstance falls back to when no
+    /// WriteResultsState{CalculationType} class exists.
+    /// </summary>
+    public class WriteResultsStateDefault : IWriteResultsState
+    {
+        public WriteResultsDetails State { get; } = new WriteResultsDetails();
+
+        public bool CreateResultText { get; set; }
+
+        public virtual void InitCalcState(ServiceDetails serviceDetails, GROUPS group, string jobFolder, int resultMode)
+        {
+            // Results are stored per group: slot 0 for the existing group, 1 for the others
+            // (Room.GetContourArrayIndex uses the same offset).
+            State.ResultIndex = State.GroupIndex = group == GROUPS.EXISTING ? 0 : 1;
+            State.ResultMultiplier = 1;
+            State.LayerNameSuffix = string.Empty;
+            State.IsHighMap = Settings.Instance.ConfigSection.Calculation.HighPlotContour;
+            State.InterpolationFilterMode = Settings.Instance.ConfigSection.Calculation.Filter;
+            State.FontSize = Settings.Instance.ConfigSection.Color.TextFormat.FontSize;
+            // The regulation post-processing reads the grid offset from the room perimeter.
+            State.Options = Tuple.Create(serviceDetails.GridpointMinDistFromRoomPerimeter);
+        }
+
+        public virtual string ResultToText(double[] results, int index)
+        {
+            return Round(results[index], 2).ToString();
+        }
+    }
+}
