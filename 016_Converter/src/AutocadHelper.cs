@@ -11,6 +11,7 @@ using Autodesk.AutoCAD.Runtime;
 using DrasaVan.BusinessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using Application = Autodesk.AutoCAD.ApplicationServices.Core.Application;
+using Curve = Autodesk.AutoCAD.DatabaseServices.Curve;
 
 namespace Converter
 {

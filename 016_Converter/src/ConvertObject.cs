@@ -9,6 +9,7 @@ using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer;
 using Autodesk.AutoCAD.ApplicationServices;
 using ProgressMeter = Autodesk.AutoCAD.Runtime.ProgressMeter;
+using Face = DrasaVan.DataAccessLayer.Framework.Face;
 
 namespace Converter
 {

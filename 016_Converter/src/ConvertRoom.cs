@@ -3,12 +3,13 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using BridaNex;
 using DrasaVan.BusinessLayer.RegisterBlls;
-using DrasaVan.DataAccessLayer.Attributes;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
+using Exception = System.Exception;
+using Face = DrasaVan.DataAccessLayer.Framework.Face;
 
 namespace Converter
 {
@@ -381,11 +382,11 @@ namespace Converter
                     RetainContours=true,
                     SplitWindowCalc=true
                 };
-                smallRoom.WorkingPlaneHeights[Helper.CalculationType.DF] = workingPlaneHeight;
-                // The second DF working-plane entry takes defaultDD, which is 0.85 or the value
+                smallRoom.WorkingPlaneHeights[Helper.CalculationType.ROL] = workingPlaneHeight;
+                // The DD working-plane entry takes defaultDD, which is 0.85 or the value
                 // from solRoom.txt.
-                smallRoom.WorkingPlaneHeights[Helper.CalculationType.DFSecondInterval] = defaultDD;
-                smallRoom.WorkingPlaneHeights[Helper.CalculationType.EmergencyLighting] = 1.2;
+                smallRoom.WorkingPlaneHeights[Helper.CalculationType.DD] = defaultDD;
+                smallRoom.WorkingPlaneHeights[Helper.CalculationType.View] = 1.2;
 
                 // Registration is tried first with argument 1 and then with 3. regRooms goes up by
                 // one only if either call succeeds.

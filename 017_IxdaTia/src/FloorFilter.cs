@@ -2,7 +2,7 @@ using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.EditorInput;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DrasaVan;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer;
@@ -233,10 +233,10 @@ namespace IxdaTia
             try
             {
                 //get the names from SELLARIO model. x xreferenced models provides the names with file name
-                entBll.BuildingIdsSortRef = entBll.GetParameterList(ParameterMapName.BuildingId);
+                entBll.BuildingIdsSortRef = entBll.GetParameterList(ParameterMapName.BuildingName);
 
                 //floor names remain unique
-                entBll.FloorIdsSortRef = entBll.GetParameterList(ParameterMapName.FloorId);
+                entBll.FloorIdsSortRef = entBll.GetParameterList(ParameterMapName.FloorName);
 
 
                 //from x ref files
@@ -312,7 +312,7 @@ namespace IxdaTia
                 CalculationType.VIEWAREA,
                 CalculationType.SGAAREA,
                 CalculationType.ROOM,
-                CalculationType.Amenity
+                CalculationType.AMENITY
             };
             // Button text is the enum name; PopulateDataAndApplyFilter finds the saved result type
             // by that text.
@@ -355,7 +355,7 @@ namespace IxdaTia
                  layerNamesToThaw.AddRange(permanentLayerNames); //always add permanent layers;
              
                 //but remove the one not aplicable
-                if (contourCalcType == CalculationType.Amenity)
+                if (contourCalcType == CalculationType.AMENITY)
                     filterLayerNames.RemoveAll(l => !l.Contains("_AMENITY"));
                 else
                     filterLayerNames.RemoveAll(l => l.Contains("_AMENITY"));
@@ -378,7 +378,7 @@ namespace IxdaTia
                         foreach (var l in filterLayerNames)
                             layerNamesToThaw.Add(filterId + l);
 
-                        if (contourCalcType == CalculationType.Amenity)
+                        if (contourCalcType == CalculationType.AMENITY)
                             layerNamesToThaw.AddRange(GetAmenityLayersToThaw(filterId));
                         else
                         {
@@ -651,7 +651,7 @@ namespace IxdaTia
             // key.
             var contourCalcType = contourCalcTypeRadioButtons.FirstOrDefault(kvp => kvp.Value.Checked).Key;
             //if none then thaw undress contours only
-            if (contourCalcType == CalculationType.NONE) contourCalcType = CalculationType.Undress;
+            if (contourCalcType == CalculationType.None) contourCalcType = CalculationType.Undress;
 
             // Kept so UpdateData can save the result type for the current layout.
             _currentCalcType = contourCalcType;
@@ -890,7 +890,7 @@ namespace IxdaTia
                 layerNamesToFreeze.Remove(selectedCalcTypeString);
             }
 
-            if (calcType == CalculationType.Amenity)
+            if (calcType == CalculationType.AMENITY)
             {
                 layerNamesToThaw.Add(selectedCalcTypeString);
                 layerNamesToFreeze.Remove(selectedCalcTypeString);
@@ -1041,7 +1041,7 @@ namespace IxdaTia
 
             var calcType = facadeCalcTypeRadioButtons.FirstOrDefault(kvp => kvp.Value.Checked).Key;
             //if none then thaw undress contours only
-            if (calcType == CalculationType.NONE) calcType = CalculationType.Undress;
+            if (calcType == CalculationType.None) calcType = CalculationType.Undress;
 
             GROUPS group = GROUPS.NONE;
 
@@ -1350,7 +1350,7 @@ namespace IxdaTia
         {
             var supportedCalcTypes = new HashSet<CalculationType>(solidBll.SupportedWinSolidCalcTypes);
             supportedCalcTypes.UnionWith(solidBll.SupportedRoomSolidCalcTypes);
-            supportedCalcTypes.Add(CalculationType.Amenity);
+            supportedCalcTypes.Add(CalculationType.AMENITY);
             AddCalcTypeRadioButtons(groupBox_SolidCalcTypes, supportedCalcTypes.ToList(), solidCalcTypeRadioButtons);
 
             foreach (var calcType in solidCalcTypeRadioButtons)
@@ -1455,7 +1455,7 @@ namespace IxdaTia
 
                 // A new entry is made only once a result type, a building and a floor are all
                 // chosen.
-                if (_currentCalcType != CalculationType.NONE && buildings.HasElement() && floors.HasElement())
+                if (_currentCalcType != CalculationType.None && buildings.HasElement() && floors.HasElement())
                     _filter.Add(new FloorFilterData
                     {
                         LayoutName = _currentLayout,

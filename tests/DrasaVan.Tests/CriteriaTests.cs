@@ -10,6 +10,9 @@ using DrasaVan.DataAccessLayer.Framework;
 using Xunit;
 using static BridaNex.Helper;
 
+// The settings are one instance per process (ProjectDetails.Instance): test classes that load them must not run at once.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace DrasaVan.Tests
 {
     // Assessment criteria as the project settings load them, and the pass/fail the results draw from them.

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.DataAccessLayer.Framework;
 using Xunit;
@@ -29,7 +31,10 @@ namespace DravoVan.Tests
                 (CalculationType.AMENITY, Regulations.BRE), (CalculationType.Daylight, Regulations.BRE), (CalculationType.SUNATPOINT, Regulations.BRE),
                 (CalculationType.DEWPOINT, Regulations.BRE), (CalculationType.APSH, Regulations.BRE), (CalculationType.DaylightFactor, Regulations.BRE),
                 (CalculationType.SDA, Regulations.LEED), (CalculationType.DI, Regulations.BREEAM), (CalculationType.UDI, Regulations.EFA),
-                (CalculationType.ASE, Regulations.LEED), (CalculationType.SGA, Regulations.EN17037) })
+                (CalculationType.ASE, Regulations.LEED), (CalculationType.SGA, Regulations.EN17037),
+                // the names the plug-ins' calculation tasks pass
+                (CalculationType.VSC, Regulations.BRE), (CalculationType.ADF, Regulations.BRE), (CalculationType.ROL, Regulations.BRE),
+                (CalculationType.DD, Regulations.BRE), (CalculationType.DF, Regulations.BRE), (CalculationType.View, Regulations.BRE) })
             {
                 var calc = Create(t, reg);
                 Assert.Equal("DravoVan", calc.GetType().Assembly.GetName().Name);
@@ -37,14 +42,75 @@ namespace DravoVan.Tests
             }
         }
 
-        [Fact(Skip = "CalculationHelper.CacheSkyIllums caches diagram types CreateByDiagramType does not build (UkSummer...): DrasaVan, see notes/drasavan_requests.txt [C]")]
+        [Fact]
         public void SkyComponent_FallsWhenTheObstructionRises()
         {
             Scene.Load(2, 12);
             var w = Scene.Window();
-            Create(CalculationType.SUNATPOINT).CalcWindows(new List<Window> { w }, Both);
+            Create(CalculationType.VSC).CalcWindows(new List<Window> { w }, Both);
             Assert.InRange(w.SkyComponents[2], 30, 40);
             Assert.InRange(w.SkyComponents[3], 1, w.SkyComponents[2] - 10);
+            // The ADF engine takes the sky component of each window of the room.
+            Create(CalculationType.ADF).CalcRooms(new List<Room> { Scene.Room(w) }, Both);
+            Assert.Equal(new[] { w.SkyComponents[2], w.SkyComponents[3] }, new[] { w.SkyComponents[6], w.SkyComponents[7] });
+        }
+
+        [Fact]
+        public void Apsh_FewerHoursWhenTheWindowTurnsNorthOrTheBlockRises()
+        {
+            Scene.Load(2, 12);
+            Scene.Weather();
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.ApshWeatherData = true;
+            var (south, north) = (Scene.Window(0, -1), Scene.Window());
+            Create(CalculationType.APSH).CalcWindows(new List<Window> { south, north }, Both);
+            Assert.InRange(north.SunlightSummerExisting, 1, south.SunlightSummerExisting - 1);
+            Assert.InRange(north.SunlightSummerProposed, 1, north.SunlightSummerExisting - 1);
+        }
+
+        [Fact]
+        public void SkyVisibility_LitAreaShrinksWhenTheObstructionRises()
+        {
+            Scene.Load(2, 12);
+            var room = Scene.Room(Scene.Window());
+            var calc = Create(CalculationType.ROL);
+            calc.BllObject = new RoomBll(); // the room logic the engine draws the contours with
+            calc.CalcRooms(new List<Room> { room }, Both);
+            var lit = room.LitAreas[CalculationType.ROL].Result;
+            Assert.Equal(12, lit[0], 1); // all of the 3 x 4 m room sees sky past the low block
+            Assert.InRange(lit[1], 1, 9);
+        }
+
+        [Fact]
+        public void View_ReachesTheProposedBlockPastTheWindow()
+        {
+            Scene.Load(2, 12);
+            var room = Scene.Room(Scene.Window());
+            var calc = Create(CalculationType.View);
+            calc.CalcRooms(new List<Room> { room }, Both);
+            Assert.Empty(calc.EntityErrorList);
+            Assert.All(room.AreaGridPoints, gp => Assert.InRange(gp.Results[8], 11, 15));
+        }
+
+        [Fact]
+        public void Climate_EachRegulationRunsAndPostProcesses()
+        {
+            Scene.Load(2, 12);
+            Scene.Weather();
+            foreach (var (t, reg) in new[] { (CalculationType.SDA, Regulations.LEED), (CalculationType.DI, Regulations.BREEAM),
+                (CalculationType.UDI, Regulations.EFA), (CalculationType.ASE, Regulations.LEED), (CalculationType.SGA, Regulations.EN17037) })
+            {
+                var room = Scene.Room(Scene.Window());
+                foreach (var r in new[] { Regulations.BREEAM, Regulations.EN17037, Regulations.LEED, Regulations.EFA })
+                    room.ClimateCalcFactors[r] = new Dictionary<CalculationType, DoubleArrayWrapper>();
+                room.LitAreas[t] = new DoubleArrayWrapper(new double[8]);
+                room.DaylightAutonomyResults = new double[20];
+                new RoomBll().SetClimateDaylightCriteria(room, t, reg);
+                var calc = Create(t, reg);
+                calc.CalcRooms(new List<Room> { room }, new List<GROUPS> { GROUPS.PROPOSED });
+                Assert.Empty(calc.EntityErrorList);
+                calc.ProcessResult(room, GROUPS.PROPOSED, 6);
+                Assert.NotEqual(0, room.LitAreas[t].Result.Sum() + room.DaylightAutonomyResults.Sum());
+            }
         }
 
         [Fact]

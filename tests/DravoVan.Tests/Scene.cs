@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
+using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
@@ -33,9 +36,18 @@ namespace DravoVan.Tests
             // GenCumulativeSky is looked for in the product's temp folder.
             Directory.CreateDirectory(GetTempFolder());
             Process.Start("ln", $"-sf \"{Path.Combine(radiance, "GenCumulativeSky")}\" \"{Path.Combine(GetTempFolder(), "GenCumulativeSky")}\"").WaitForExit();
+            // The installer puts the settings templates in the shared settings folder; the drawing is
+            // open in the host, so the settings load through its data layer.
+            Environment.SetEnvironmentVariable("ProgramData", Path.Combine(Job, "ProgramData"));
+            var lists = Path.Combine(GetConfigGlobalFolder(), "Model Lists");
+            Directory.CreateDirectory(lists);
+            foreach (var f in Directory.GetFiles(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Settings", "Model Lists")))
+                File.Copy(f, Path.Combine(lists, Path.GetFileName(f)), true);
+            File.WriteAllText(Path.Combine(Job, "Model.txt"), "Layer 0\n");
+            Application.DocumentManager.Open(Path.Combine(Job, "Model.txt"));
         }
 
-        /// <summary>Loads a model with an obstruction block of the given height for each group.</summary>
+        /// <summary>Loads a model of the ground and an obstruction block of the given height for each group.</summary>
         public static void Load(double existingHeight, double proposedHeight)
         {
             foreach (var (gr, h) in new[] { (GROUPS.EXISTING, existingHeight), (GROUPS.PROPOSED, proposedHeight) })
@@ -44,13 +56,16 @@ namespace DravoVan.Tests
                 mesh.Materials.Add(0, new Diffuse(new LightVector(0.2)));
                 for (int i = 0; i < 8; i++)
                     mesh.Vertices.Add(new LightVector(i % 4 == 0 || i % 4 == 3 ? -50 : 50, i % 4 < 2 ? 10 : 11, i < 4 ? 0 : h));
+                // The ground in front of the block, under the room.
+                foreach (var (x, y) in new[] { (-50, -10), (50, -10), (50, 10), (-50, 10) })
+                    mesh.Vertices.Add(new LightVector(x, y, 0));
                 var tris = new List<LEntity>();
-                var f = new[] { 0, 2, 1, 0, 3, 2, 4, 5, 6, 4, 6, 7, 0, 1, 5, 0, 5, 4, 2, 3, 7, 2, 7, 6, 0, 4, 7, 0, 7, 3, 1, 2, 6, 1, 6, 5 };
+                var f = new[] { 0, 2, 1, 0, 3, 2, 4, 5, 6, 4, 6, 7, 0, 1, 5, 0, 5, 4, 2, 3, 7, 2, 7, 6, 0, 4, 7, 0, 7, 3, 1, 2, 6, 1, 6, 5, 8, 9, 10, 8, 10, 11 };
                 for (int i = 0; i < f.Length; i += 3)
                     tris.Add(new LightTriangle(f[i], f[i + 1], f[i + 2], mesh));
                 var grid = AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { gr.ToString().ToLower(), tris } }, gr, null);
                 // The Radiance model (the accelerator creator CreateModelGrid runs in the plug-in).
-                new RadOctreeAcceleraterCreater().Create(tris, grid.BoundingBox, new ModelDetails(Job, gr), -1);
+                new RadOctreeAcceleraterCreater().Create(tris, grid.BoundingBox, new ModelDetails(Job, gr) { TregenzaSkySubDivision = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.ClimateDaylighting.TregenzaSkySubDivision }, -1);
                 AccelerateBll.AssignSceneToCalculationObj(grid, gr, 0.2);
             }
         }
@@ -63,7 +78,8 @@ namespace DravoVan.Tests
             var pts = new List<Point3D>();
             foreach (var (s, z) in new[] { (-0.5, 1.0), (0.5, 1.0), (0.5, 2.5), (-0.5, 2.5) })
                 pts.Add(new Point3D(side.X * s * width, side.Y * s * width, z));
-            var w = new Window { Face = new Face(pts) };
+            // The data layer lays the minimum box corners out as bottom-left, top-left, top-right, bottom-right.
+            var w = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D> { pts[0], pts[3], pts[2], pts[1] }) } };
             w.LoadDefaultValues();
             w.Face.Normal = n;
             w.Area = width * 1.5;
@@ -72,16 +88,28 @@ namespace DravoVan.Tests
             return w;
         }
     
-        /// <summary>A 3 x 4 m room behind the window (y &lt; 0), with sensors 0.85 m above its floor.</summary>
+        /// <summary>A 3 x 4 m room behind the window (y &lt; 0), gridded at 1 m as the register command grids it.</summary>
         public static Room Room(Window w)
         {
-            var r = new Room { Face = new Face(new List<Point3D> { new Point3D(-1.5, -4, 0), new Point3D(1.5, -4, 0), new Point3D(1.5, 0, 0), new Point3D(-1.5, 0, 0) }) };
+            var r = new Room { Face = new Face(new List<Point3D> { new Point3D(-1.5, -4, 0), new Point3D(1.5, -4, 0), new Point3D(1.5, 0, 0), new Point3D(-1.5, 0, 0) }) { Normal = new Vector(0, 0, 1) } };
             r.LoadDefaultValues();
+            r.FileVersion = GetFileVersion();
+            r.GridSpacing = 1;
             r.Windows.Add(w);
             w.Room = r;
-            r.AreaGridPoints = new List<GridPoint>();
-            for (double y = -3.5; y < 0; y += 1)
-                r.AreaGridPoints.Add(new GridPoint(new LightVector(0, y, 0.85), new LightVector(0, 0, 1), new double[2]));
+            var bll = new RoomBll(false);
+            bll.CreateGridPoints(r);
+            bll.CreateTriangles(r);
+            foreach (var gp in r.PerimeterGridPoints.Concat(r.AreaGridPoints))
+            {
+                gp.Point.Z = 0.85;
+                gp.Normal = new LightVector(0, 0, 1);
+                gp.Results = new double[2];
+            }
+            // The result slots the data layer lays on a room it loads.
+            r.LitAreas[CalculationType.ROL] = new DoubleArrayWrapper(new double[2]);
+            r.LitAreas[CalculationType.View] = new DoubleArrayWrapper(new double[21]);
+            r.ContourFaces = Enumerable.Range(0, 21).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray();
             return r;
         }
     

@@ -91,6 +91,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
                             foreach (var n in tok.Skip(2)) g.Append(entities[int.Parse(n, Inv) - 1].ObjectId);
                             continue;
                         }
+                        if (kind == "Prop")
+                        {
+                            // A property of the entity above, e.g. "Prop ConstantWidth 0.05" or "Prop AlignmentPoint 3,3,0".
+                            var pi = last.GetType().GetProperty(tok[1]);
+                            pi.SetValue(last, pi.PropertyType == typeof(Point3d) ? P(tok[2]) : Convert.ChangeType(tok[2], pi.PropertyType, Inv));
+                            continue;
+                        }
                         var lc = tok[1].Split(':');
                         var args = tok.Skip(2).ToList();
                         Entity e = Create(kind, args);
@@ -113,7 +120,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             bool closed = a.Count > 0 && a[0] == "closed";
             List<Point3d> pts = null;
-            if (kind != "Text" && kind != "MText" && kind != "Solid3d") pts = a.Where(t => t != "closed" && t != "/").Select(P).ToList();
+            if (kind != "Text" && kind != "MText" && kind != "Solid3d" && kind != "Attdef") pts = a.Where(t => t != "closed" && t != "/").Select(P).ToList();
             switch (kind)
             {
                 case "Line": return new Line(pts[0], pts[1]);
@@ -132,6 +139,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 case "Face": return pts.Count == 3 ? new Face(pts[0], pts[1], pts[2], true, true, true, true) : new Face(pts[0], pts[1], pts[2], pts[3], true, true, true, true);
                 case "Region": return new Region(pts);
                 case "Text": return new DBText { Position = P(a[0]), Height = double.Parse(a[1], Inv), TextString = string.Join(" ", a.Skip(2)) };
+                case "Attdef": return new AttributeDefinition { Position = P(a[0]), Height = double.Parse(a[1], Inv), Tag = a[2], TextString = string.Join(" ", a.Skip(3)) };
                 case "MText": return new MText { Location = P(a[0]), TextHeight = double.Parse(a[1], Inv), Contents = string.Join(" ", a.Skip(2)) };
                 case "Mesh":
                 {

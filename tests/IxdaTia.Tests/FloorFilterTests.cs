@@ -1,0 +1,72 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using DrasaVan.BusinessLayer;
+using IxdaTia;
+using SerializationHelper;
+using Xunit;
+using static BridaNex.Helper;
+
+namespace IxdaTia.Tests
+{
+    // One class, so the tests sharing the settings file and the active drawing don't run at once.
+    public class FloorFilterTests
+    {
+        [Fact]
+        public void Settings_SavedAndLoadedBack_UnreadableFileGivesDefaults()
+        {
+            Directory.CreateDirectory(GetConfigFolder());
+            FloorFilterSettings.Reset();
+            FloorFilterSettings.Instance.MatchFullName = true;
+            FloorFilterSettings.Instance.ContourLayers.ModelSpaceLayers.Add("_EXTRA");
+            FloorFilterSettings.Update();
+
+            FloorFilterSettings.Instance = null;
+            Assert.True(FloorFilterSettings.Instance.MatchFullName);
+            Assert.Equal("_EXTRA", FloorFilterSettings.GetLayerNamesForCategory("Contours", true).Last());
+            Assert.Equal(8, FloorFilterSettings.GetLayerNamesForCategory("Contours", false).Count);
+            Assert.Empty(FloorFilterSettings.GetLayerNamesForCategory("Other", true));
+
+            File.WriteAllText(Path.Combine(GetConfigFolder(), "FloorFilter.xml"), "not xml");
+            FloorFilterSettings.Instance = null;
+            Assert.False(FloorFilterSettings.Instance.MatchFullName);
+            Assert.Equal(8, FloorFilterSettings.GetLayerNamesForCategory("Contours", true).Count);
+        }
+
+        // FloorFilter opens on the saved choice of the layout (B1, floor L01, existing LitAREA): the
+        // layers of that building, floor, group and result stay thawed, the others are frozen.
+        [Fact]
+        public void FloorFilter_AppliesTheSavedFilterOfTheLayout()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+            var layers = new[] { "B1_L01_EXISTINGLITAREA", "B1_L01_WALL", "B1_L01_PROPOSEDLITAREA", "B1_L02_EXISTINGLITAREA", "3D_EXISTING_BUILDING" };
+            File.WriteAllLines(file, layers.Select(l => "Layer " + l + " 1"));
+            Application.DocumentManager.CloseAll();
+            var doc = Application.DocumentManager.Open(file);
+            FloorFilterSettings.Reset();
+            var entBll = new EntityBll(true);
+            entBll.UpdateParameterList(ParameterMapName.BuildingName, new List<string> { "B1" });
+            entBll.UpdateParameterList(ParameterMapName.FloorName, new List<string> { "L01", "L02" });
+            Directory.CreateDirectory(entBll.DocumentSettingsFolder);
+            var xml = Path.Combine(entBll.DocumentSettingsFolder, "filter.xml");
+            XMLSerializeHelper.Serialize<List<FloorFilterData>>(new List<FloorFilterData> { new FloorFilterData {
+                LayoutName = "Model", BuildingsName = new List<string> { "B1" }, FloorsName = new List<string> { "L01" },
+                Group = "Existing", Results = CalculationType.LitAREA } }, xml);
+
+            new AutocadCommand().FloorFilter();
+            var form = System.Windows.Forms.Application.OpenForms["FloorFilter"];
+            form.Close();
+
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var table = (LayerTable)tr.GetObject(doc.Database.LayerTableId, OpenMode.ForRead);
+                var frozen = layers.Select(l => ((LayerTableRecord)tr.GetObject(table[l], OpenMode.ForRead)).IsFrozen);
+                Assert.Equal(new[] { false, false, true, true, true }, frozen);
+            }
+            Assert.Equal(CalculationType.LitAREA, XMLSerializeHelper.Deserialize<List<FloorFilterData>>(xml).Single().Results);
+        }
+    }
+}
