@@ -23,6 +23,9 @@ namespace ZENVELOR.UIBase
         BidirectionalTracing,
         Stencil,
         Luminance_fisheye,
-        Luminance_line
+        Luminance_line,
+        Render,
+        FacadeVertex,
+        MaterialJob
     }
 }

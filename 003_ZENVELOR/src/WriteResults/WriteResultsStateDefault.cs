@@ -17,9 +17,9 @@ namespace ZENVELOR.WriteResults
 
         public virtual void InitCalcState(ServiceDetails serviceDetails, GROUPS group, string jobFolder, int resultMode)
         {
-            // Results are stored per group: slot 0 for the existing group, 1 for the others
-            // (Room.GetContourArrayIndex uses the same offset).
-            State.ResultIndex = State.GroupIndex = group == GROUPS.EXISTING ? 0 : 1;
+            // Results are stored per group: slot 0 for the existing group (GROUP1 to the
+            // engines), 1 for the others, as Room.GetContourArrayIndex offsets them.
+            State.ResultIndex = State.GroupIndex = group == GROUPS.EXISTING || group == GROUPS.GROUP1 ? 0 : 1;
             State.ResultMultiplier = 1;
             State.LayerNameSuffix = string.Empty;
             State.IsHighMap = Settings.Instance.ConfigSection.Calculation.HighPlotContour;

@@ -2,14 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Forms;
-using BrameRoHelper.Helper;
 using ZENVELOR.GetEntity;
 using ZENVELOR.WriteResults;
 using DrasaVan.BusinessLayer;
-using DrasaVan.BusinessLayer.Bll.Daylight.RightOfLight.WriteResults;
-using DrasaVan.BusinessLayer.Bll.Daylight.VSC.WriteResults;
 using DrasaVan.BusinessLayer.Calculation;
-using DrasaVan.BusinessLayer.Register;
 using DrasaVan.BusinessLayer.RegisterBlls;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
@@ -19,11 +15,8 @@ using static BridaNex.Helper;
 using SerializationHelper;
 using DrasaVan.DataAccessLayer;
 using SDA_Results = DrasaVan.DataAccessLayer.Framework.Room;
-using DrasaVan.BusinessLayer.Bll.Daylight.SkyDivisionArea.WriteResults;
-using DrasaVan.BusinessLayer.Misc;
 using ZENVELOR.UIBase;
 using ZENVELORHelper;
-using DrasaVan.BusinessLayer.Bll.Daylight.SunExposure.WriteResults;
 using LanraNo.Client;
 using LanraNo;
 
@@ -154,7 +147,7 @@ namespace BraneNo.Autocad
 				LicenseSettings.Load();
 				string hardwareId = LicenseSettings.Instance.HardwareId;
 				string key = LicenseSettings.Instance.LicenseKey;
-				LicenseValidationHelper.ValidateLicenseFileResult validateResult = LicenseValidationHelper.ValidateLicenseFile(hardwareId, key);
+				LicenseDetail validateResult = LicenseValidationHelper.ValidateLicenseFile(hardwareId, key);
 				bool hasAlroNexExportFeature = validateResult.HasFeature("ALRONEXEXPORT");
 				if (hasAlroNexExportFeature) return true;
 				else if (reactivateIfDisabled)
@@ -238,7 +231,7 @@ namespace BraneNo.Autocad
 						SetStatusAndProgress("Exporting VSC results...", false);
 						// This passes the shift and the shifted flag so that window coordinates
 						// match the exported geometry.
-						List<Window> windows = GetEntityBase.GetInstance(Helper.CalculationType.Visualisation).GetWindows(VSC_RoomOrWindowGroup, Helper.CalculationType.Visualisation, shiftCoordinate, shifted);
+						List<Window> windows = GetEntityBase.GetInstance(Helper.CalculationType.Visualisation).GetWindows(VSC_RoomOrWindowGroup, Helper.CalculationType.Visualisation, shiftCoordinate, shifted, false);
 						// Windows are sorted before export so the JSON order is stable.
 						uiBase.WindowBll.Sort(windows, 0);
 						if (windows.HasElement())
@@ -264,7 +257,7 @@ namespace BraneNo.Autocad
 					if (!string.IsNullOrWhiteSpace(VSC_RoomOrWindowGroup))
 					{
 						SetStatusAndProgress("Exporting APSH results...", false);
-						List<Window> windows = GetEntityBase.GetInstance(Helper.CalculationType.APSH).GetWindows(VSC_RoomOrWindowGroup, Helper.CalculationType.APSH, shiftCoordinate, shifted);
+						List<Window> windows = GetEntityBase.GetInstance(Helper.CalculationType.APSH).GetWindows(VSC_RoomOrWindowGroup, Helper.CalculationType.APSH, shiftCoordinate, shifted, false);
 						uiBase.WindowBll.Sort(windows, 0);
 						if (windows.HasElement())
 						{
@@ -289,7 +282,7 @@ namespace BraneNo.Autocad
 					if (!string.IsNullOrWhiteSpace(ROL_RoomOrWindowGroup))
 					{
 						SetStatusAndProgress("Exporting ROL results...", false);
-						List<Room> rooms = GetEntityBase.GetInstance(Helper.CalculationType.ROL).GetRooms(ROL_RoomOrWindowGroup, Helper.CalculationType.ROL, shiftCoordinate, shifted);
+						List<Room> rooms = GetEntityBase.GetInstance(Helper.CalculationType.ROL).GetRooms(ROL_RoomOrWindowGroup, Helper.CalculationType.ROL, shiftCoordinate, shifted, false);
 						uiBase.RoomBll.Sort(rooms, 0);
 						foreach (Room r in rooms) uiBase.WindowBll.Sort(r.Windows, 0);
 						var reportType = new List<GROUPS>() { GROUPS.Designer };
@@ -322,7 +315,7 @@ namespace BraneNo.Autocad
 					// a prompt here.
 					if (VSC_RoomOrWindowGroup.StartsWith("RG_"))
 					{
-						List<Room> rooms = GetEntityBase.GetInstance(Helper.CalculationType.Depravity).GetRooms(VSC_RoomOrWindowGroup, Helper.CalculationType.Depravity, shiftCoordinate, shifted);
+						List<Room> rooms = GetEntityBase.GetInstance(Helper.CalculationType.Depravity).GetRooms(VSC_RoomOrWindowGroup, Helper.CalculationType.Depravity, shiftCoordinate, shifted, false);
 						uiBase.RoomBll.Sort(rooms, 0);
 						foreach (Room r in rooms) uiBase.WindowBll.Sort(r.Windows, 0);
 						var reportType = new List<GROUPS>() { GROUPS.Designer };

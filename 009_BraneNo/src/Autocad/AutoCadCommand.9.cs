@@ -7,12 +7,11 @@ using System.Text;
 using Autodesk.AutoCAD.Runtime;
 using DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
 using DrasaVan.BusinessLayer.Calculation;
-using BraneNo.Autocad.RenderContext;
 using Autodesk.AutoCAD.DatabaseServices;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using MathNet.Iridium;
 using System.Diagnostics;
+using Microsoft.Win32;
 using System.Windows.Controls;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
@@ -20,12 +19,10 @@ using SerializationHelper;
 using DrasaVan.BusinessLayer;
 using ZENVELORHelper;
 using ZENVELOR;
-using ZENVELOR.EntityForms;
 using ZENVELOR.WPFControls.View;
 using System.Windows.Forms;
 using ZENVELOR.CommonForms;
 using ZENVELOR.UIBase;
-using DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure.Flatbvh;
 using static BridaNex.Helper;
 
 namespace BraneNo.Autocad
@@ -235,7 +232,7 @@ namespace BraneNo.Autocad
                 switch (calctype)
                 {
                     case CalculationType.DaylightFactor:
-                    case CalculationType.SunLight:
+                    case CalculationType.Sunlight:
                         uiBase.RoomBll.GetAll().ForEach( r => 
                         {
                              // A room counts as having no result when the calculation was never
@@ -249,7 +246,7 @@ namespace BraneNo.Autocad
                         break;
 
                     case CalculationType.AmenityAreaDF:
-                        new AmenityBll(isReadOnly: true).GetAll().ForEach(a =>
+                        new AmenityBll(createDataAccessObj: true).GetAll().ForEach(a =>
                         {
                             if ((!a.LitAreas.ContainsKey(calctype)) || a.LitAreas[calctype].Result == null || a.LitAreas[calctype].Result[resindex] <= 0)
                             {

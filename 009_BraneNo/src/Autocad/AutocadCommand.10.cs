@@ -16,6 +16,7 @@ using System.Drawing;
 using Color = Autodesk.AutoCAD.Colors.Color;
 using Region = Autodesk.AutoCAD.DatabaseServices.Region;
 using Face = DrasaVan.DataAccessLayer.Framework.Face;
+using Entity = Autodesk.AutoCAD.DatabaseServices.Entity;
 
 namespace BraneNo.Autocad
 {

@@ -5,47 +5,30 @@ using System.Text;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Customization;
-using BraneNo.Autocad.PlotLayout;
 using ZENVELOR;
 using ZENVELOR.UIBase;
 using Autodesk.AutoCAD.DatabaseServices;
 using System.Runtime.InteropServices;
 using Autodesk.AutoCAD.ApplicationServices;
 using System.Drawing;
-using BrameRo.Resources;
 using DrasaVan.DataAccessLayer.Framework;
-using Autodesk.AutoCAD.Interop;
 using DrasaVan.DataAccessLayer;
 using System.IO;
 using BridaNex;
-using DrasaVan.Adapter.BuildingWindow;
-using DrasaVan.Adapter.Report;
 using DrasaVan.Converter;
-using DrasaVan.Adapter.RegisterWindow;
-using DrasaVan.Adapter.Rooms;
-using DrasaVan.Adapter.Data;
-using DrasaVan.Adapter.Operations;
 using DrasaVan.BusinessLayer.Calculation;
 using Autodesk.AutoCAD.Geometry;
 using System.Windows;
 using DrasaVan.BusinessLayer.RegisterBlls;
-using DrasaVan.BusinessLayer.Polygon;
 using DrasaVan.BusinessLayer.Settings;
-using BridaNex.Helper;
-using ZENVELOR.CommonForms.Controller;
-using DrasaVan.Adapter.ComputeSectionCalculation;
-using DrasaVan.Converter.Operations;
+using static BridaNex.Helper;
 using System.Windows.Media;
 using System.Windows.Forms;
 using System.Windows.Controls;
-using DrasaVan.BusinessLayer.Operations;
-using Autodesk.AutoCAD.Geometry.Utility;
-using ZENVELOR.CommonForms.View.CalculationPlane;
 using ZENVELOR.CommonForms.ViewModel;
-using DrasaVan.Adapter.UserSession;
-using DrasaVan.BusinessLayer.Adapter;
 using DrasaVan;
 using DrasaVan.BusinessLayer;
+using AccelerateDataStructure = DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
 
 namespace BraneNo.Autocad
 {
@@ -81,7 +64,7 @@ namespace BraneNo.Autocad
                 // The registration layer is created before the transaction, so inserted faces can
                 // be placed on it.
                 uiBase.EntityBll.CreateLayer(winregbll.DefaultRegLayer, System.Drawing.Color.Cyan, false, false, false, null);
-                IConnectionDal dal = DataLayerFactory.CreateDalInstance(DatabaseType.Transaction.ToString()) as IConnectionDal;
+                IConnectionDal dal = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
                 {
                     using (Transaction txn = acCurDb.TransactionManager.StartTransaction())
                     {
@@ -323,7 +306,7 @@ namespace BraneNo.Autocad
                 var ids = Explode(objIds, uiBase);
                 // The exploded geometry is triangulated into a single "proposed" group so the rays
                 // can be traced through one acceleration grid.
-                var lShapes = new TriangulateBll().Triangulate<ID>(ids.ToArray());
+                var lShapes = new TriangulateBll().Triangulate<ID>(ids.ToArray(), null, null);
                 Dictionary<string, List<LEntity>> shapes = new Dictionary<string, List<LEntity>>() {
                     { GROUPS.PROPOSED.ToString().ToLower(), lShapes }
                 };

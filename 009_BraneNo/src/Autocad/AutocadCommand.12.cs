@@ -6,6 +6,9 @@ namespace BraneNo.Autocad
     {
         private sealed partial class bh
         {
+            internal (BridaNex.Helper.CalculationType calctype, System.Collections.Generic.List<ComputableEntity> errorEntities) gl;
+            internal int resindex;
+
             /// <summary>
             /// Adds the amenity to the error list when there is no lit-area entry for the current
             /// calculation type, the entry has no result array, or the value at resindex is zero or

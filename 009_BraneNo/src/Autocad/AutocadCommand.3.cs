@@ -17,6 +17,7 @@ using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 
 using Face = DrasaVan.DataAccessLayer.Framework.Face;
+using Line = Autodesk.AutoCAD.DatabaseServices.Line;
 using DrasaVan.BusinessLayer.DiagramType;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
@@ -98,7 +99,7 @@ namespace BraneNo.Autocad
 					ID[] ids1 = uiBase.EntityBll.GetEntitiesByLayer(layerName, this.conn);
 					uiBase.EntityBll.DeleteEntity(ids1, this.conn);
 				}
-				uiBase.EntityBll.CreateLayer(layerName, Color.Cyan, isFrozen: false, isLocked: false, isPlottable: false, this.conn, setTransparency: false, 0);
+				uiBase.EntityBll.CreateLayer(layerName, Color.Cyan, false, false, false, this.conn, false, 0);
 
 				// The confirmation comes after the transaction has started and the old normals are
 				// deleted. Answering "No" returns without committing.

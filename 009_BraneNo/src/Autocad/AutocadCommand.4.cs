@@ -46,7 +46,7 @@ namespace BraneNo.Autocad
                     }
                 }
 
-                CalculationBll calcbll = CalculationFactory.CreateCalculation(RenderingMethod.Raytracer, CalculationType.Illuminance, ProjectDetails.Instance.ClimateDaylighting.Regulation, 0, 0, Settings.Instance.ConfigSection.Raytracing.RaytracingMethod, false, false, default(LocationDetails), default(DateTime));
+                CalculationBll calcbll = CalculationFactory.CreateCalculation(RenderingMethod.Raytracer, CalculationType.ILLUMINANCE, ProjectDetails.Instance.ClimateDaylighting.Regulation, 0, 0, Settings.Instance.ConfigSection.Raytracing.RaytracingMethod, false, false, default(LocationDetails), default(DateTime));
 
                 calcbll.JobFolder = uiBase.EntityBll.DocumentJobFolder;
                 calcbll.ModelName = uiBase.EntityBll.ModelName;

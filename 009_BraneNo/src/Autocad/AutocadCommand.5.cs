@@ -18,12 +18,11 @@ using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.DataAccessLayer.Framework;
+using Face = Autodesk.AutoCAD.DatabaseServices.Face;
 using BridaNex;
-using SelteVel.Rfa;
 using ZENVELORHelper;
 using ZENVELOR.UIBase;
 using DrasaVan.BusinessLayer.DiagramType;
-using ZENVELOR.CommonControl.Vertex;
 using static BridaNex.Helper;
 
 namespace BraneNo.Autocad
@@ -70,7 +69,7 @@ namespace BraneNo.Autocad
                 LightVector vecCamera;
                 ModelDetails model;
                 int WindowSizeX = 800, WindowSizeY = 640;
-                CalculationBll calc = CalculationFactory.CreateCalculation(RenderingMethod.Raytracing, CalculationType.ManualCalculationPoint, Regulations.Breeam, WindowSizeX, WindowSizeY, RaytracingMethod.PseudoDiffuse);
+                CalculationBll calc = CalculationFactory.CreateCalculation(RenderingMethod.Raytracing, CalculationType.ManualCalculationPoint, Regulations.BREEAM, WindowSizeX, WindowSizeY, RaytracingMethod.PseudoDiffuse);
                 if (!this.LoadModel(calc, sellarioBase.WindowBll.DocumentJobFolder, out vecCamera, out model, sellarioBase, false, GROUPS.INTERIOR))
                     return;
 
@@ -337,7 +336,7 @@ namespace BraneNo.Autocad
                 
                 ModelDetails model;
                 LightVector camera;
-                CalculationBll calc = CalculationFactory.CreateCalculation(RenderingMethod.Raytracing, CalculationType.ManualCalculationPoint, Regulations.Breeam, 0, 0, RaytracingMethod.PseudoDiffuse);
+                CalculationBll calc = CalculationFactory.CreateCalculation(RenderingMethod.Raytracing, CalculationType.ManualCalculationPoint, Regulations.BREEAM, 0, 0, RaytracingMethod.PseudoDiffuse);
 
                 if (!this.LoadModel(calc, sellarioBase.WindowBll.DocumentJobFolder, out camera, out model, sellarioBase, false, GROUPS.INTERIOR))
                     return;

@@ -9,15 +9,12 @@ using System.Windows.Controls;
 using System.Drawing;
 using app = Autodesk.AutoCAD.ApplicationServices;
 
-using Autodesk.AutoCAD.PlottingServices;
 
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Colors;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
-using Autodesk.AutoCAD.Internal;
-using Autodesk.AutoCAD.GraphicsSystem;
 using Autodesk.AutoCAD.Windows;
 using BridaNex;
 using DrasaVan.BusinessLayer;
@@ -26,6 +23,7 @@ using DrasaVan.BusinessLayer.DiagramType;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
+using Line = Autodesk.AutoCAD.DatabaseServices.Line;
 using Microsoft.Win32.SafeHandles;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
 using Color = System.Drawing.Color;

@@ -8,7 +8,7 @@ using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using DravoVan.BusinessLayer.Calculation;
 using ZENVELOR;
 using ZENVELOR.UIBase;
@@ -92,7 +92,7 @@ namespace BraneNo.Autocad
 
             // Unparseable input falls back to 10 samples. The count stays a double, so the loop
             // below runs floor(n) times; 0 or a negative value draws nothing.
-            double nSamples = pr.StringResult.Parse<double>(10);
+            double nSamples = UIHelper.Parse<double>(pr.StringResult, 10);
 
             Diffuse diff = new Diffuse(LightVector.One);
 
@@ -140,7 +140,7 @@ namespace BraneNo.Autocad
                 PromptResult pr = acCurEd.GetString("\nEnter Offset (Floor Height): ");
                 double offset = 0;
                 if (pr.Status == PromptStatus.OK)
-                    offset = pr.StringResult.Parse(offset);
+                    offset = UIHelper.Parse(pr.StringResult, offset);
 
                 // Zero is also the fallback when input is cancelled or fails to parse, so both end
                 // up here. A negative offset is accepted and copies downward.
@@ -155,7 +155,7 @@ namespace BraneNo.Autocad
                 var nFloors = 1;
                 if (!string.IsNullOrWhiteSpace(response))
                 {
-                    nFloors = response.Parse(nFloors);
+                    nFloors = UIHelper.Parse(response, nFloors);
                 }
 
                 // Parsing can yield zero or a negative number; at least one floor is always
@@ -228,7 +228,7 @@ namespace BraneNo.Autocad
                         uiBase.EntityBll.DisplayMessage("\nCopying Windows to " + floorName);
                         foreach (var window in currentWindows)
                         {
-                            var pline = tr.GetObject(window.Id.SessionId, OpenMode.ForRead) as Polyline;
+                            var pline = tr.GetObject((ObjectId)window.Id.SessionId, OpenMode.ForRead) as Polyline;
                             if (pline != null)
                             {
                                 var newpline = pline.Clone() as Polyline;
@@ -295,7 +295,7 @@ namespace BraneNo.Autocad
 
                         foreach (var sourceRoom in rooms)
                         {
-                            var pline = tr.GetObject(sourceRoom.Id.SessionId, OpenMode.ForRead) as Polyline;
+                            var pline = tr.GetObject((ObjectId)sourceRoom.Id.SessionId, OpenMode.ForRead) as Polyline;
                             if (pline != null)
                             {
                                 var newpline = pline.Clone() as Polyline;

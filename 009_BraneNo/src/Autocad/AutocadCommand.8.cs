@@ -1,5 +1,4 @@
 using BridaNex;
-using DrasaVan.DataAccessLayer.EntityFramework;
 using ZENVELOR;
 using ZENVELOR.GetEntity;
 using System;
@@ -129,7 +128,7 @@ namespace BraneNo.Autocad
 				{
 					// BREEAM_2014 is shown with a hyphen in the prompt. The next line turns the
 					// hyphen back into an underscore so the enum parse still matches.
-					var regOptions = new[]{ Helper.Regulations.BREEAM_2014.ToString().Replace("_","-"), Helper.Regulations.BREEAM.ToString(), Helper.Regulations.MGROSS.ToString() };
+					var regOptions = new[]{ Helper.Regulations.BREEAM2014.ToString().Replace("_","-"), Helper.Regulations.BREEAM.ToString(), Helper.Regulations.MGROSS.ToString() };
 					var choice = Helper.ParseEnum<Helper.Regulations>(braneNo.EntityBll.GetUserOptions("Select Regulation. Used For offset from wall.", regOptions).Replace("-","_"), true);
 					var getRoom = GetEntityBase.GetInstance(calculationType);
 					// The offset is taken from the first vertex of the first room. The empty check
@@ -259,18 +258,18 @@ namespace BraneNo.Autocad
                         selectedRooms.Add(room);
                     }
                 }
-				var calcbll = CalculationFactory.CreateCalculation(service.RenderingMethod, service.Calc_Type, service.Regulation, dWidth:service.Width, dHeight:service.Height, service.RaytracingMethod, false, false, service.LocationInfo, service.LocalTime, service.GlareViewDivs);
+				var calcbll = CalculationFactory.CreateCalculation(service.RenderingMethod, service.Calc_Type, service.Regulation, width:service.Width, height:service.Height, service.RaytracingMethod, false, false, service.LocationInfo, service.LocalTime, service.GlareViewDivs);
 
 				// The sky distribution is set on a shared static, so it stays in effect after this
 				// command finishes.
-				SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(service.SkyDistrib, service.LocationInfo.Longitude, service.LocationInfo.Latitude, service.LocationInfo.Timezone, service.LocalTime, sunlightReportV2: "", directDiffuse: -1);
+				SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(service.SkyDistrib, service.LocationInfo.Longitude, service.LocationInfo.Latitude, service.LocationInfo.Timezone, service.LocalTime, skymapFilepath: "", zenithRad: -1);
 				// The sky is rescaled only after it has been created and assigned.
 				SkyIlluminance.SkyDistribution.MakeMax100();				
 				var roomBll = GetEntityBase.GetInstance(Helper.CalculationType.ROOM_DF);
 				var roomReg = DrasaVan.BusinessLayer.RegisterBlls.RoomRegisterBll.GetInstance();
 				
 				var facadeBll = new DrasaVan.BusinessLayer.FacadeBll();
-				var writeResults = ZENVELOR.WriteResults.WriteResultsFacadeBase.GetInstance(braneNo.EntityBll, facadeBll, conn);
+				var writeResults = ZENVELOR.WriteResults.WriteResultsFacadeBase.GetInstance(braneNo.EntityBll, facadeBll, conn, new DrasaVan.Notification.Events());
 				writeResults.ShowRatioWithSteps = true;
 				writeResults.calculationType = service.Calc_Type;
 				writeResults.regulation = service.Regulation;

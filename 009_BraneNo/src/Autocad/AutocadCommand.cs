@@ -1,14 +1,11 @@
 using Autodesk.AutoCAD.EditorInput;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.Runtime;
-using BraneNo.PInvoke;
 using BraneNo.UIBase;
 using BridaNex;
-using DravoVan.Framework.Data;
 using ZENVELOR;
 using ZENVELOR.Client;
 using ZENVELOR.CommonForms;
-using ZENVELOR.CommonForms.D3;
 using ZENVELOR.CommonForms.Service;
 using ZENVELOR.CommonForms.View;
 using ZENVELOR.CommonForms.ViewModel;
@@ -77,7 +74,7 @@ namespace BraneNo.Autocad
         /// command. A failure is not thrown: it is recorded on the instance for HasInitializeError
         /// to report, and the result is null only if GetInstance itself failed.
         /// </summary>
-        public static ZENVELORBase InitializeUIBase()
+        public ZENVELORBase InitializeUIBase()
         {
             ZENVELORBase uiBase = null;
             try
@@ -377,7 +374,7 @@ namespace BraneNo.Autocad
         {
             DrasaVan.BusinessLayer.Settings.MaterialLibrary.Load();
             DrasaVan.BusinessLayer.Settings.ProjectDetails.Load();
-            uiBase.LoadParametersList();
+            uiBase.LoadParametersList(true);
         }
 
         [CommandMethod("SELLARIOMaterial")]
@@ -692,7 +689,7 @@ namespace BraneNo.Autocad
                 // For example, two tasks of types A and B print "Running A,B calculation(s)...".
                 acCurEd.WriteMessage("\nRunning " + string.Join(",", tasksToRun.Select(task => task.CalculationType).ToArray()) + " calculation(s)...\n");
 
-                var calService = new CalculationService(uiBase);
+                var calService = new CalculationService(uiBase, true);
                 calService.RunTasks(tasksToRun);
 
                 return true;
@@ -708,12 +705,12 @@ namespace BraneNo.Autocad
         {
             var groupBll = new DrasaVan.BusinessLayer.GroupBll();
             var tasksToSave = new List<TaskDetails>();
-            var calService = new CalculationService(uiBase);
+            var calService = new CalculationService(uiBase, true);
 
             Helper.RenderingMethod renderingMethod = ProjectDetails.Instance.RenderingMethod;
             // The regulation choices depend on the project rendering method, so a GPU project
             // offers only GPU-supported regulations.
-            var regulations = renderingMethod == Helper.RenderingMethod.Gpu ? uiBase.SupportedGPURegulationInfos() : uiBase.SupportedCPURegulationInfos();
+            var regulations = renderingMethod == Helper.RenderingMethod.GPU ? uiBase.SupportedGPURegulationInfos() : uiBase.SupportedCPURegulationInfos();
             // Underscores in enum names show as hyphens in the prompt and are turned back before
             // parsing; ASHRAE_009_10 is shown as ASHRAE-009-10.
             var regsToDisplay = regulations.Select(r => r.Regulation.ToString().Replace("_", "-")).ToArray();

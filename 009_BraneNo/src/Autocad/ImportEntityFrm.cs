@@ -1,19 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DrasaVan.Geometry;
 using DrasaVan.BusinessLayer;
 using DrasaVan.DataAccessLayer;
 using SerializationHelper;
 using BridaNex;
 using DrasaVan.BusinessLayer.RegisterBlls;
 
-using DrasaVan.BusinessLayer.CivilBll;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.BusinessLayer.DaylightBlls;
-using DrasaVan.DataAccessLayer.Factories;
-using DrasaVan.BusinessLayer.BRUKLBlls;
-using DrasaVan.BusinessLayer.ILSRB_2022.Models;
 
 namespace BraneNo.Autocad
 {
@@ -177,6 +171,25 @@ namespace BraneNo.Autocad
                 string winMsg = string.Format("{0} windows imported. {1} errors", winImport, winImport == 0 ? 0 : wins.Count - winImport);
                 lbl_roomsCount.Text = roomMsg + Environment.NewLine + Environment.NewLine + winMsg;
             }
+        }
+
+        /// <summary>
+        /// Turns the registered windows on the chosen Revit glazing layers to face away from their
+        /// rooms (Revit glazings come in facing inwards). Missing from the shipped files: written
+        /// from the button and the layer list it goes with.
+        /// </summary>
+        private void btn_AdjustGlazings_Click(object sender, EventArgs e)
+        {
+            var layers = new HashSet<string>();
+            foreach (var item in checkedListBox1.CheckedItems)
+                layers.Add(item.ToString());
+            var wins = uiBase.WindowBll.GetAll().FindAll(w => layers.Contains(w.Face.LayerName));
+            if (wins.HasNoElement())
+            {
+                MessageBox.Show("No registered window found on the selected layers.");
+                return;
+            }
+            lbl_roomsCount.Text = uiBase.WindowBll.SpinWindows(wins) ? $"{wins.Count} windows adjusted." : "Failed to adjust the windows.";
         }
 
         /// <summary>

@@ -4,30 +4,23 @@ using System.IO;
 using System.Windows.Forms;
 using System.Windows.Media;
 using Autodesk.AutoCAD.Colors;
-using Autodesk.AutoCAD.Interop;
 using Autodesk.AutoCAD.Windows;
-using BraneNo.Helper;
-using BraneNo.Utils;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.UIBase;
 using ZENVELOR.Client;
-using ZENVELOR.Common;
 using DrasaVan.BusinessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
 using System.Linq;
-using BridaNex.AcadHelper;
 using DravoVan.Integrator.RadianceInterface;
 using System.Collections.Concurrent;
 using System.Drawing;
 using BraneNo.Model;
-using DrasaVan.DataAccessLayer.Framework.WinDataStructures;
 using System.Windows.Forms.Integration;
 using DrasaVan.BusinessLayer.Settings;
 using Autodesk.AutoCAD.Runtime;
 using Autodesk.AutoCAD.ApplicationServices;
-using Autodesk.AutoCAD.DatabaseServices.Filters;
 using Autodesk.AutoCAD.EditorInput;
 using DravoVan.Integrator;
 using DrasaVan.Converter;
@@ -101,7 +94,7 @@ namespace BraneNo.UIBase
             {
                 Calculations = new List<CalculationInfo>()
                 {
-                    new CalculationInfo(CalculationType.Illuminance,Regulations.Generic),
+                    new CalculationInfo(CalculationType.ILLUMINANCE,Regulations.Generic),
                     new CalculationInfo(CalculationType.UGR,Regulations.Generic)
                 }
             };
@@ -300,7 +293,7 @@ namespace BraneNo.UIBase
                     md.MaterialsSection = MaterialLibrary.Instance.MaterialSection;
                 }
 
-                renderModel = acclrate.LoadScene(md);
+                renderModel = acclrate.LoadScene(md, true);
             }
 
             return renderModel;

@@ -87,13 +87,13 @@ namespace BraneNo.View
         {
             switch (entityType)
             {
-                case Helper.EntityType.WINDOW:
+                case Helper.EntityType.Window:
                     modifyWindowControl.RefreshParameterList(parameterMapName);
                     break;
-                case Helper.EntityType.ROOM:
+                case Helper.EntityType.Room:
                     modifyRoomControl.RefreshParameterList(parameterMapName);
                     break;
-                case Helper.EntityType.AMENITY:
+                case Helper.EntityType.Amenity:
                     modifyAmenityControl.RefreshParameterList(parameterMapName);
                     break;
                 default:

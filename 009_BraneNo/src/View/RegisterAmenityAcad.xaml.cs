@@ -101,7 +101,7 @@ namespace BraneNo.View
             stateFilePath = System.IO.Path.Combine(inputFolder, "AmenityRgst.UIN");
             // If the text does not parse, the previous spacing is kept, so invalid input never
             // overwrites the saved value.
-            amenityState.GridSpacing = textBox_GridSpacing.Text.Parse(amenityState.GridSpacing);
+            amenityState.GridSpacing = UIHelper.Parse(textBox_GridSpacing.Text, amenityState.GridSpacing);
             ProtoBufHelper.SerializeX(amenityState, stateFilePath);
         }
 
@@ -280,7 +280,7 @@ namespace BraneNo.View
                 Face = amenityFace
             };
             // Parse falls back to the new object's default spacing, not to the saved value.
-            amenityState.GridSpacing = textBox_GridSpacing.Text.Parse(amenityState.GridSpacing);
+            amenityState.GridSpacing = UIHelper.Parse(textBox_GridSpacing.Text, amenityState.GridSpacing);
             // The first vertex is translated and used as the anchor point. A failed add throws,
             // which stops a single or multiple run at that face; earlier faces stay registered.
             if (!amenityRgstBll.Add(amenityState, uiBase.GetTranslationPoint(amenityState.Face.Vertecies[0]), addLabel))

@@ -63,7 +63,7 @@ namespace BraneNo.View
 			entityNamesControl = new SelectEntitiesControl(ParameterMapName.RoomName, EntityType.Room, uiBase.RoomBll.RoomIdsSortRef, "Ref",
 				"Entity Name", uiBase, string.Empty, string.Empty, false);
 
-			attributeNamesControl = new SelectEntitiesControl(ParameterMapName.RoomAttributes, EntityType.Room, uiBase.RoomBll.RoomAttributes,
+			attributeNamesControl = new SelectEntitiesControl(ParameterMapName.ROOM_ATTRIBUTES, EntityType.Room, uiBase.RoomBll.RoomAttributes,
 					"Attribute", "Attribute", uiBase, string.Empty, "None", false);
 
 			propertyTypesControl = new SelectKVPsControl(ParameterMapName.PropertyType, ProjectDetails.Instance.ROLPassValues, "Property Type",
@@ -153,8 +153,8 @@ namespace BraneNo.View
 
 		public void SaveState()
 		{
-			roomState.RoomType = roomTypesControl.CurrentKey.Parse(roomState.RoomType);
-			roomState.PropertyType = propertyTypesControl.CurrentKey.Parse(roomState.PropertyType);
+			roomState.RoomType = UIHelper.Parse(roomTypesControl.CurrentKey, roomState.RoomType);
+			roomState.PropertyType = UIHelper.Parse(propertyTypesControl.CurrentKey, roomState.PropertyType);
 
 			roomWorkingPlaneControl?.GetDetail(roomState);
 			roomADFTaldetecControl?.GetDetail(roomState);
@@ -196,7 +196,7 @@ namespace BraneNo.View
 					entityNamesControl.UpdateEntries(uiBase.RoomBll.RoomIdsSortRef);
 					break;
 
-				case ParameterMapName.RoomAttributes:
+				case ParameterMapName.ROOM_ATTRIBUTES:
 					attributeNamesControl.UpdateEntries(uiBase.RoomBll.RoomAttributes, null, "None");
 					break;
 
@@ -544,8 +544,8 @@ namespace BraneNo.View
 				room.BuildingName = buildingNamesControl.CurrentName;
 				room.Description = (attributeNamesControl.CurrentName == "None" ? "" : attributeNamesControl.CurrentName);
 				// Parse falls back to the saved state value when the control has no current key.
-				room.RoomType = roomTypesControl.CurrentKey.Parse(roomState.RoomType);
-				room.PropertyType = propertyTypesControl.CurrentKey.Parse(roomState.PropertyType);
+				room.RoomType = UIHelper.Parse(roomTypesControl.CurrentKey, roomState.RoomType);
+				room.PropertyType = UIHelper.Parse(propertyTypesControl.CurrentKey, roomState.PropertyType);
 
 				roomWorkingPlaneControl?.GetDetail(room);
 				roomADFTaldetecControl?.GetDetail(room);
@@ -554,7 +554,7 @@ namespace BraneNo.View
 				// that the working plane control just wrote.
 				if (RegisterSettings.IsAStairRoomType(room.RoomType))
 				{
-					room.WorkingPlaneHeights[CalculationType.Circulation] = RegisterSettings.Instance.StairWorkingPlaneHeight;
+					room.WorkingPlaneHeights[CalculationType.ROL] = RegisterSettings.Instance.StairWorkingPlaneHeight;
 					room.GridSpacing = RegisterSettings.Instance.StairGridSpacing;
 				}
 			}

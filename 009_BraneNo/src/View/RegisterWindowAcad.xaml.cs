@@ -5,14 +5,12 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using BraneNo.BusinessLayer.RegisterBlls;
-using BraneNo.Extensions;
 using BridaNex;
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls.View;
 using ZENVELOR.WPFControls.View.WindowProperties;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.Extensions;
 using SerializationHelper;
 using static ZENVELOR.WPFControls.View.SelectEntitiesControl;
 using Window = DrasaVan.DataAccessLayer.Framework.Window;
@@ -45,6 +43,45 @@ namespace BraneNo.View
         }
 
         #region Control Events
+        /// <summary>
+        /// Builds the name selectors and the offset, factor and glazing editors from the saved
+        /// state (written from the room and amenity pages, which do the same).
+        /// </summary>
+        private void UserControl_Initialized(object sender, EventArgs e)
+        {
+            LoadState();
+
+            grid_EntityInfoBuildingNameRow.Children.Clear();
+            grid_EntityInfoFloorNameRow.Children.Clear();
+            grid_EntityInfoWindowNameRow.Children.Clear();
+            grid_EntityInfoAttributeNameRow.Children.Clear();
+            grid_Offsets.Children.Clear();
+            grid_Factors.Children.Clear();
+            grid_Glazing.Children.Clear();
+
+            buildingNamesControl = new SelectEntitiesControl(Helper.ParameterMapName.BuildingName, Helper.EntityType.Window, uiBase.EntityBll.BuildingIdsSortRef, "Building",
+                "Building Name", uiBase, string.Empty, string.Empty, true);
+            floorNamesControl = new SelectEntitiesControl(Helper.ParameterMapName.FloorName, Helper.EntityType.Window, uiBase.EntityBll.FloorIdsSortRef, "Floor",
+                "Floor Name", uiBase, string.Empty, string.Empty, false);
+            entityNamesControl = new SelectEntitiesControl(Helper.ParameterMapName.WindowName, Helper.EntityType.Window, uiBase.WindowBll.WinIdsSortRef, "Ref",
+                "Entity Name", uiBase, string.Empty, string.Empty, false);
+            attributeNamesControl = new SelectEntitiesControl(Helper.ParameterMapName.WinDescription, Helper.EntityType.Window, uiBase.WindowBll.WindowAttributes,
+                "Attribute", "Attribute", uiBase, string.Empty, "None", false);
+
+            grid_EntityInfoBuildingNameRow.Children.Add(buildingNamesControl);
+            grid_EntityInfoFloorNameRow.Children.Add(floorNamesControl);
+            grid_EntityInfoWindowNameRow.Children.Add(entityNamesControl);
+            grid_EntityInfoAttributeNameRow.Children.Add(attributeNamesControl);
+
+            windowOffsetsControl = new WindowOffsetsControl(windowState);
+            windowFactorsControl = new WindowFactorsControl(windowState);
+            windowGlazingControl = new WindowGlazingControl(windowState, uiBase.EntityBll.GetParameterMap(Helper.ParameterMapName.GlazingCategory), uiBase);
+
+            grid_Offsets.Children.Add(windowOffsetsControl);
+            grid_Factors.Children.Add(windowFactorsControl);
+            grid_Glazing.Children.Add(windowGlazingControl);
+        }
+
         private void UserControl_Loaded(object sender, RoutedEventArgs e)
         {
             // The controls may not be built yet, so subscriptions are skipped when they are null.
@@ -71,7 +108,7 @@ namespace BraneNo.View
         private void LoadState()
         {
             this.stateFilePath = System.IO.Path.Combine(Helper.GetTempFolder(), @"UserInput\Register", "WindowRgst.UIN");
-            this.windowState = stateFilePath.DeSerializeX<Window>();
+            this.windowState = ProtoBufHelper.DeSerializeX<Window>(stateFilePath);
 
             if (this.windowState == null)
             {
@@ -103,7 +140,7 @@ namespace BraneNo.View
             System.IO.Directory.CreateDirectory(windowStateParentFolder);
 
             stateFilePath = System.IO.Path.Combine(windowStateParentFolder, "WindowRgst.UIN");
-            windowState.SerializeX(stateFilePath);
+            ProtoBufHelper.SerializeX(windowState, stateFilePath);
         }
 
         public void Reset()
@@ -200,7 +237,7 @@ namespace BraneNo.View
             var winNames = items.Select(n => n.Split('_').Last()).ToList();
             // Alphanumeric sorting puts "W10" after "W9", so the last entry holds the highest
             // number.
-            winNames.SortByAlphaNumericRule();
+            winNames = Helper.SortByAlphaNumericRule(winNames);
             string lastWinName = winNames.Last();
             int selectedNumber = Helper.ExtractNumber(lastWinName);
             int nextNumber = selectedNumber + 1;
@@ -230,7 +267,7 @@ namespace BraneNo.View
             var items = this.uiBase.WindowBll.GetNamesBy(refWindow.BuildingName, refWindow.FloorName, "-1");
 
             var winNames = items.Select(n => n.Split('_').Last()).ToList() ;
-            winNames.SortByAlphaNumericRule();
+            winNames = Helper.SortByAlphaNumericRule(winNames);
             string lastWinName = winNames.Last();
             int selectedNumber = Helper.ExtractNumber(lastWinName);
             int nextNumber = selectedNumber + 1;

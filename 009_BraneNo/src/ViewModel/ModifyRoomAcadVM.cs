@@ -45,9 +45,9 @@ namespace BraneNo.ViewModel
             // the height still matches the stair value.
             if ((StringExtensions.IsNotSameAs(room.RoomType, oldRoomType) &&
                  RegisterSettings.IsAStairRoomType(oldRoomType)) &&
-                (room.WorkingPlaneHeights[Helper.CalculationType.Adf] == RegisterSettings.Instance.StairWorkingPlaneHeight))
+                (room.WorkingPlaneHeights[Helper.CalculationType.ROL] == RegisterSettings.Instance.StairWorkingPlaneHeight))
             {
-                room.WorkingPlaneHeights[Helper.CalculationType.Adf] = 0.8382;
+                room.WorkingPlaneHeights[Helper.CalculationType.ROL] = 0.8382;
                 room.GridSpacing = 0.3;
             }
         }

@@ -1,9 +1,9 @@
 using BridaNex;
+using static BridaNex.Helper;
 using SelteVel.Reports;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.Settings.Legend;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;
 using System;
@@ -30,7 +30,7 @@ namespace BraneNo.WriteResults
         {
             // A WINDOW entity type takes the façade path and never reaches the amenity contour
             // code below.
-            if (GetEntityType(serviceDetails) == EntityType.WINDOW)
+            if (GetEntityType(serviceDetails) == EntityType.Window)
             {
                 double viewFactorMultiplier = 1;
                 writeFacade.InitialiseFacadeResult(serviceDetails, viewFactorMultiplier, ResultsState.CreateResultText);
@@ -279,7 +279,7 @@ namespace BraneNo.WriteResults
                 // The connection is disposed even when the commit fails, and OnReportCreated
                 // always fires so the progress reporting closes.
                 conn?.Dispose();
-                Events.OnReportCreated(this);
+                Events.OnReportCreated(this, args);
             }
         }
 

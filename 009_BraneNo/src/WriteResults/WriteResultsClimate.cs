@@ -1,12 +1,11 @@
 using BridaNex;
+using static BridaNex.Helper;
 using SelteVel.Reports;
 using ZENVELOR.WriteResults;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.BusinessLayer.Settings.Legend;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.Grid;
 using DrasaVan.Notification;
 using System;
 using System.Collections.Generic;
@@ -112,7 +111,7 @@ namespace BraneNo.WriteResults
 
             // This runs after finally, so it still runs when errors were reported in the catch
             // block.
-            Events.OnReportCreated(this);
+            Events.OnReportCreated(this, args);
 
             Helper.SetFocus(((BllBase)uiBase.EntityBll).MainWindowHandlePtr);
 
@@ -154,7 +153,7 @@ namespace BraneNo.WriteResults
             List<ID> resuiltImageIds = null;
 
             // set result multiplier
-            foreach (GridPointBase gp in room.AreaGridPoints)
+            foreach (GridPoint gp in room.AreaGridPoints)
             {
                 // This scales the stored result in place, so every later reader sees the
                 // multiplied value. For example, 0.42 with a multiplier of 100 becomes 42. A
@@ -260,7 +259,7 @@ namespace BraneNo.WriteResults
                 // as the mesh has vertices.
                 for (int i = 0; i < m.Vertices.Count; i++)
                 {
-                    string txt = ResultsState.ResultToText(gps[i].Results);
+                    string txt = ResultsState.ResultToText(gps[i].Results, ResultsState.State.ResultIndex);
 
                     Text txtInfo = base.CreateText(
                         txt,
@@ -285,7 +284,7 @@ namespace BraneNo.WriteResults
                     GridPoint ogp = gps[rgIndx++];
                     System.Drawing.Color c = wlpIndex == i ? System.Drawing.Color.Red : System.Drawing.Color.White;
 
-                    string txt = ResultsState.ResultToText(ogp.Results);
+                    string txt = ResultsState.ResultToText(ogp.Results, ResultsState.State.ResultIndex);
 
                     Text txtInfo = base.CreateText(
                         txt,

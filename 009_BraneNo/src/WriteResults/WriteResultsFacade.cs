@@ -250,7 +250,7 @@ namespace BraneNo.WriteResults
 
             //Get facade name
             string facadeName = GetFacadeLayerName(calcType, FacadeName, group) + "_Text";
-            entBll.CreateLayer(facadeName);
+            entBll.CreateLayer(facadeName, Color.White);
 
             // The 0.001 lifts the labels just past the mesh, which is inserted at the same
             // Facade.Offset, so the text sits in front of the coloured faces and is not hidden
@@ -265,7 +265,7 @@ namespace BraneNo.WriteResults
                     // Labels are placed at the face centre plus the last translation point, so
                     // they land where the meshes were drawn, and the value is shown with 2
                     // decimals.
-                    var text = new Text(quad.Results[resultIndex].WrapNumberToText(2), quad.Face.Centre + trans, quad.Face.Normal);
+                    var text = new Text(UIHelper.WrapNumberToText(quad.Results[resultIndex], 2), quad.Face.Centre + trans, quad.Face.Normal);
                     text.Location.Extent(text.Normal, extentDistance);
                     text.Allignment = ContentAlignment.MiddleCenter;
                     text.Color = Color.White;

@@ -123,7 +123,7 @@ namespace BraneNo.WriteResults
             // it.
             passFactor = roomBll.GetCalculationFactor(serviceDetails.Calc_Type);
             SetupLegend(serviceDetails);
-            this.ResultsState.InitCalcState(serviceDetails, group, uiBase.EntityBll.DocumentJobFolder);
+            this.ResultsState.InitCalcState(serviceDetails, group, uiBase.EntityBll.DocumentJobFolder, 0);
 
             // Colour banding and plain contours are exclusive; banding builds its own faces per
             // threshold step.
@@ -387,7 +387,7 @@ namespace BraneNo.WriteResults
                 {
                     CreateLossLegend(calcType, passFactor, passFactorColor, failFactorColor, lossColor, gainColor);
                     string filepath = System.IO.Path.Combine(legendImageFolder, string.Format("{0}_Ratio.png", calcType));
-                    LegendColor legend = new LegendColor(LegendSettings.Instance.LegendKeyTextColor, VerticalAlignStyle.Middle) { LegendFilePath = filepath, LegendTitle = string.Format("{0} Ratio", calcType) };
+                    LegendColor legend = new LegendColor(LegendSettings.Instance.LegendKeyTextColor, VerticalAlignStyle.Center) { LegendFilePath = filepath, LegendTitle = string.Format("{0} Ratio", calcType) };
                     legend.AddEntry(string.Format("< {0}", passFactor), failFactorColor);
                     legend.AddEntry(string.Format(">= {0}", passFactor), passFactorColor);
                     legend.AddEntry("Loss", lossColor);

@@ -1,6 +1,5 @@
 using BridaNex;
 using DrasaVan.BusinessLayer.Settings;
-using DrasaVan.Calculation;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
@@ -54,8 +53,8 @@ namespace BraneNo.WriteResults
                     Face face = new Face();
 
                     //translate point to two outer polyline points
-                    LightVector start3D = new LightVector(Math.Cos(start), Math.Sin(start));
-                    LightVector end3D = new LightVector(Math.Cos(end), Math.Sin(end));
+                    LightVector start3D = new LightVector(Math.Cos(start), Math.Sin(start), 0);
+                    LightVector end3D = new LightVector(Math.Cos(end), Math.Sin(end), 0);
                     face.Normal = (Vector)room.Face.Normal.Clone();
                     face.Vertecies = new List<Point3D>()
                     { Point3D.FromLightVector(gp.Point), Point3D.FromLightVector(gp.Point.Extent(start3D, limDist)),

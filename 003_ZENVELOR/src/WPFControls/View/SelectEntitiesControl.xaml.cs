@@ -30,7 +30,7 @@ namespace ZENVELOR.WPFControls.View
         public SelectEntitiesVM EntityInfoViewModel { get; } = new SelectEntitiesVM();
 
         public SelectEntitiesControl(ParameterMapName parameterName, EntityType entityType, List<string> entries, string column1Text,
-                                     string displayLabel, ZENVELORBase uiBase, string selectedEntry = "", string noneEntryText = "", bool isEditable = false)
+                                     string displayLabel, ZENVELORBase uiBase, string selectedEntry = "", string noneEntryText = "", bool isEditable = false, object tag = null)
         {
             InitializeComponent();
             this.uiBase = uiBase;

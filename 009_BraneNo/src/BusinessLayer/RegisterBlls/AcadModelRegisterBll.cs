@@ -44,7 +44,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 		#region DoRegister(5)
 
 
-		public List<Face> GetBuildingPolylineFaces(bool getFromCommand, IConnectionDal conn)
+		public List<Face> GetBuildingPolylineFaces(bool getFromCommand = false, IConnectionDal conn = null)
 		{
 			var defaultRegLayerLocal = DefaultRegLayer.ToLower();
 
@@ -53,7 +53,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
 			if (getFromCommand)
 			{
-				ids = entityBll.GetEntitiesFromCommand("\nSelect building polylines", FilterType.POLYLINE);
+				ids = entityBll.GetEntitiesFromCommand("\nSelect building polylines", FilterType.Polyline);
 			}
 			else
 			{
@@ -100,7 +100,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 			return buildingSubPolylines;
 		}
 
-		public List<Block> GetBuildingDetailBlocks(IConnectionDal conn)
+		public List<Block> GetBuildingDetailBlocks(IConnectionDal conn = null)
 		{
 			var bdlist = new List<Block>();
 
@@ -549,7 +549,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 				{
 					entityBll.UpdateParameterList(Helper.ParameterMapName.WINDOW, windowBll.WinIdsSortRef);
 					if (SelectEntitiesControl.ParameterListChangedEvent != null)
-						SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.WINDOW, Helper.ParameterMapName.WINDOW);
+						SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.Window, Helper.ParameterMapName.WINDOW);
 				}
 
 				var logText = string.Format("\n{0} Window(s) registered in the building : {1}", totalregisteredwindows, buildingName);
@@ -656,7 +656,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 						continue;
 					}
 
-					windowBll.Sort(windows, RwFilterByTypes.Window);
+					windowBll.Sort(windows);
 					#endregion
 
 					#region RETRIVES ROOM FACES FROM LAYERS
@@ -690,7 +690,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 							// Tag marks a room already claimed by a window, so each room is
 							// registered at most once even when several windows point at it.
 							if (cface.Tag != null && (bool)cface.Tag) continue;
-							if (cface.IntersectWith(leftLine, ref inter))
+							if (cface.IntersectWith(leftLine, out inter))
 							{
 								cface.Tag = true;
 								joinWindowFaces.Add(cface);
@@ -745,7 +745,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 						if (roomRegBll.SetRoomAdfForRoomTypeLayer(regRoom, roomPolyLayer, roomBll.RoomTypeIdsSortRef))
 						{
 							if (SelectEntitiesControl.ParameterListChangedEvent != null)
-								SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.ROOM, Helper.ParameterMapName.ROOMTYPE);
+								SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.Room, Helper.ParameterMapName.RoomType);
 						}
 
 						if (roomRegBll.Add(regRoom, shiftCoord, autofindWinTolerance, false))
@@ -787,7 +787,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 				{
 					entityBll.UpdateParameterList(Helper.ParameterMapName.ROOM, roomBll.RoomIdsSortRef);
 					if (SelectEntitiesControl.ParameterListChangedEvent != null)
-						SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.ROOM, Helper.ParameterMapName.ROOM);
+						SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.Room, Helper.ParameterMapName.ROOM);
 				}
 
 				var logText = string.Format("\n{0} Room(s) registered in building : {1}", totalRegisteredRooms, buildingName);
@@ -896,7 +896,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 						if (cface == null) continue;
 						Point3D inter = default(Point3D);
 						
-						if (cface.IntersectWith(linee, ref inter))
+						if (cface.IntersectWith(linee, out inter))
 						{
 							windowFacingInside++;
 							Helper.Logger.Log("Error !!! " + win.UniqueId + " is facing inside");

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.WPFControls.View;
 using DrasaVan;
 using DrasaVan.BusinessLayer;
@@ -64,8 +64,8 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
             if (addParamId)
             {
-                winBll.UpdateParameterList(ParameterMapName.windowName, winBll.WinIdsSortRef);
-                SelectEntitiesControl.ParameterListChangedEvent?.Invoke(EntityType.window, ParameterMapName.windowName);
+                winBll.UpdateParameterList(ParameterMapName.WindowName, winBll.WinIdsSortRef);
+                SelectEntitiesControl.ParameterListChangedEvent?.Invoke(EntityType.Window, ParameterMapName.WindowName);
             }
             return sortedWindows;
         }
@@ -146,8 +146,8 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
             if (addParamId)
             {
-                roomBll.UpdateParameterList(ParameterMapName.roomName, roomBll.RoomIdsSortRef);
-                SelectEntitiesControl.ParameterListChangedEvent?.Invoke(EntityType.room, ParameterMapName.roomName);
+                roomBll.UpdateParameterList(ParameterMapName.RoomName, roomBll.RoomIdsSortRef);
+                SelectEntitiesControl.ParameterListChangedEvent?.Invoke(EntityType.Room, ParameterMapName.RoomName);
             }
             // Rooms with no window in sortedWindows, or already tagged, are not in the returned
             // list and keep their names.

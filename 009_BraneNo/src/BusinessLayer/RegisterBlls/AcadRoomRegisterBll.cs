@@ -20,6 +20,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
         }
 
         private AcadWindowRegisterBll winRgstBll = new AcadWindowRegisterBll();
+        private WindowBll winBll;
 
         public AcadRoomRegisterBll()
         {
@@ -579,7 +580,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
             {
                 if (BridaNex.Helper.CompareVer(r.FileVersion, "1.2.3.0") < 0)
                 {
-                    r.Face.Transfer(0, 0, -r.WorkingPlaneHeights[BridaNex.Helper.CalculationType.E1x1]);
+                    r.Face.Transfer(0, 0, -r.WorkingPlaneHeights[BridaNex.Helper.CalculationType.ROL]);
 
                     if (!UpdateRoomAndFace(r, null, null, r.Face.Elevation, r.Face.LayerName, RegLayerColor, r.Face.Closed, conn))
                     {

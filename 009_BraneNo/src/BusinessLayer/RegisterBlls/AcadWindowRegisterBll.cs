@@ -39,7 +39,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
             SetUCSToWorld();
             if (addLabel)
             {
-                txtBll.AddWindowLabel(w, isLabelingStreetUi: false, conn: conn);
+                txtBll.AddWindowLabel(w, showResults: false, conn: conn);
             }
             SetUCS(acsC);
             return true;
@@ -70,7 +70,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
             {
                 if (addLabel)
                 {
-                    this.txtBll.AddWindowLabel(w, isLabelingStreetUi: false, conn:conn);
+                    this.txtBll.AddWindowLabel(w, showResults: false, conn:conn);
                 }
                 else
                 {
@@ -90,7 +90,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
             // files stamped older than 1.2.7.0.
             if (layerName.IsNotSameAs(w.Face.LayerName) || w.FileVersion.CompareVer("1.2.7.0") < 0)
             {
-                this.UpdateLabelLayers(w, "Window", w.LayerId);
+                this.UpdateLabelLayers(w, "Window", w.LayerId, this.txtBll.SupportedWindowLabelCalcTypes);
             }
             if (!this.UpdateWindowAndFace(w, null, null, w.Face.Elevation, layerName, layerColor, w.Face.Closed, conn))
             {
@@ -118,18 +118,18 @@ namespace BraneNo.BusinessLayer.RegisterBlls
         public override bool Delete(Window w, bool keepPropertiesOnLayer, IConnectionDal conn = null)
         {
             string windowLayer = this.DefaultRegLayer;
-            if (w.PropertiesFromParam == ParamMode.BOTH)
+            if (w.PropertiesFromParam == ParamMode.All)
             {
                 // The layer name encodes glazing values. For example, GM 0.8 and transmittance
                 // 0.637 give "_GM 80_VLT 70", since 0.637 * 100 / 0.91 = 70.
                 // SetPropertiesFromLayer reverses this.
                 windowLayer = $"{this.DefaultRegLayer}_GM {w.GlazeMulitplier * 100}_VLT {(w.GlazingTransmitance * 100 / 0.91).Round(1)}";
             }
-            else if (w.PropertiesFromParam == ParamMode.GLAZE)
+            else if (w.PropertiesFromParam == ParamMode.GMOnly)
             {
                 windowLayer = $"{this.DefaultRegLayer}_GM {w.GlazeMulitplier * 100}";
             }
-            else if (w.PropertiesFromParam == ParamMode.THIERMAL)
+            else if (w.PropertiesFromParam == ParamMode.VLTOnly)
             {
                 windowLayer = $"{this.DefaultRegLayer}_VLT {(w.GlazingTransmitance * 100 / 0.91).Round(1)}";
             }
@@ -169,7 +169,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
         public override void SetPropertiesFromLayer(Window w, string windowLayer)
         {
-            ParamMode param = ParamMode.NIL;
+            ParamMode param = ParamMode.None;
             // Everything up to and including "Window_Polylines" is dropped. For example,
             // "X_Window_Polylines_GM 80" becomes "GM 80".
             windowLayer = AcadWindowRegisterBll.TrimLayer(windowLayer, "Window_Polylines");
@@ -190,7 +190,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                     // as the fallback for ExtractNumber.
                     w.GlazeMulitplier = gm / 100;
                     // Flags accumulate, so a layer with both tokens sets both bits.
-                    param |= ParamMode.GLAZE;
+                    param |= ParamMode.GMOnly;
                 }
                 else if (arr[i].StartsWith("VLT", StringComparison.OrdinalIgnoreCase))
                 {
@@ -207,9 +207,9 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                         map.Add($"No Name ({w.GlazingTransmitance})", w.GlazingTransmitance);
                         this.UpdateParameterMap(Helper.ParameterMapName.G_VLT_MAP, map);
                         // Listeners are told only when the map actually grew.
-                        SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.WINDOW, Helper.ParameterMapName.G_VLT_MAP);
+                        SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Window, Helper.ParameterMapName.G_VLT_MAP);
                     }
-                    param |= ParamMode.THIERMAL;
+                    param |= ParamMode.VLTOnly;
                 }
             }
             w.PropertiesFromParam = param;

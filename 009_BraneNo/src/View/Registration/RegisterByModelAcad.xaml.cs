@@ -1,6 +1,5 @@
 using BraneNo.BusinessLayer.RegisterBlls;
 using BraneNo.Model;
-using BraneNo.View.Common;
 using BraneNo.ViewModel;
 using BridaNex;
 using ZENVELOR.CommonForms;
@@ -253,7 +252,7 @@ namespace BraneNo.View.Registration
                     // The layer is thawed, with an empty colour passed in. The screen is
                     // regenerated afterwards so the thawed entities are drawn again.
                     uiBase.EntityBll.UpdateLayer(layerName: layerName, color: Color.Empty, 
-                        isFreeze: false , isOn: false, isLocked: false,suspendScreenRefresh: false , conn:conn);
+                        frozen: false , hidden: false, locked: false,off: false , conn:conn);
                 }
                 conn.CommitTransaction();
 
@@ -281,7 +280,7 @@ namespace BraneNo.View.Registration
                 {
                     // The layer is frozen. Every selected layer is updated inside one transaction.
                     uiBase.EntityBll.UpdateLayer(layerName: layerName, color: Color.Empty,
-                         isFreeze: true,isOn: false, isLocked: false,suspendScreenRefresh: false, conn: conn);
+                         frozen: true,hidden: false, locked: false,off: false, conn: conn);
                 }
                 conn.CommitTransaction();
                 BridaNex.Helper.SetFocus(uiBase.EntityBll.MainWindowHandlePtr);
@@ -446,9 +445,9 @@ namespace BraneNo.View.Registration
                 int result = modelRgstBll.UpdateBuildingNames(buildingNames);
                 if (result > 0)
                 {
-                    uiBase.EntityBll.UpdateParameterList(Helper.ParameterMapName.BUILDING, uiBase.EntityBll.BuildingIdsSortRef);
-                    ZENVELOR.WPFControls.View.SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.ROOM, Helper.ParameterMapName.BUILDING);
-                    ZENVELOR.WPFControls.View.SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.WINDOW, Helper.ParameterMapName.BUILDING);
+                    uiBase.EntityBll.UpdateParameterList(Helper.ParameterMapName.Building, uiBase.EntityBll.BuildingIdsSortRef);
+                    ZENVELOR.WPFControls.View.SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Room, Helper.ParameterMapName.Building);
+                    ZENVELOR.WPFControls.View.SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Window, Helper.ParameterMapName.Building);
                     richTextBox.AppendText($" {result} building name(s) added. The text file is also updated\n");
                 }
                 else

@@ -1,0 +1,56 @@
+// Missing from the shipped files: the control of the SELLARIOInfo palette, written from its caller
+// (AutocadCommand.SELLARIOInfo: constructor taking the UI base, LinkedDocumentFullPath, PaletteGuid,
+// PaletteHidden) in the style of the other palettes (register, modify).
+using System;
+using System.Linq;
+using System.Windows.Forms;
+using BridaNex;
+using ZENVELOR.UIBase;
+using static BridaNex.Helper;
+
+namespace BraneNo.Autocad
+{
+    /// <summary>
+    /// Lists the registered rooms of the active drawing with their building, floor, area, windows
+    /// and stored results, so the model can be checked before a calculation.
+    /// </summary>
+    public class RoomInfoCtrl : UserControl
+    {
+        /// <summary>The drawing the palette shows; empty until it is first filled.</summary>
+        public static string LinkedDocumentFullPath = string.Empty;
+        public readonly Guid PaletteGuid = new Guid("5b0f7d53-4c1e-4a5e-9e43-2a8f0d6b7c11");
+        private readonly ZENVELORBase uiBase;
+        private readonly ListView listView = new ListView { Dock = DockStyle.Fill, View = System.Windows.Forms.View.Details, FullRowSelect = true };
+
+        public RoomInfoCtrl(ZENVELORBase _uiBase)
+        {
+            uiBase = _uiBase;
+            Name = "RoomInfoCtrl";
+            foreach (var column in new[] { "Ref", "Building", "Floor", "Area", "Windows", "Results" })
+                listView.Columns.Add(column, 70);
+            var refreshButton = new Button { Text = "Refresh", Dock = DockStyle.Top };
+            refreshButton.Click += (s, e) => Populate();
+            Controls.Add(listView);
+            Controls.Add(refreshButton);
+            Populate();
+        }
+
+        public void Populate()
+        {
+            LinkedDocumentFullPath = uiBase.EntityBll.DocumentFilePath;
+            listView.Items.Clear();
+            foreach (var room in uiBase.RoomBll.GetAll())
+            {
+                var results = room.LitAreas == null ? "" : string.Join(",", room.LitAreas.Where(kv => kv.Value?.Result != null).Select(kv => kv.Key));
+                listView.Items.Add(new ListViewItem(new[] { room.Name, room.BuildingName, room.FloorName, room.Face?.Area.ToString("F2"),
+                    (room.Windows?.Count ?? 0).ToString(), results }));
+            }
+        }
+
+        /// <summary>Hiding the palette unlinks it, so the next SELLARIOInfo fills it for the active drawing.</summary>
+        public void PaletteHidden(object sender)
+        {
+            LinkedDocumentFullPath = string.Empty;
+        }
+    }
+}
