@@ -157,7 +157,7 @@ namespace ZENVELOR.CommonForms
         {
             // Starts the checker from this assembly's folder and returns without waiting.
             // Process.Start throws if the file is missing.
-            Process.Start(new ProcessStartInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "SyraLor.exe")) { UseShellExecute = true });
+            Process.Start(new ProcessStartInfo(Path.Combine(Path.GetDirectoryName(System.Reflection.Assembly.GetExecutingAssembly().Location), "LicenseChecker.exe")) { UseShellExecute = true });
         }
         #endregion
     }
