@@ -5,8 +5,8 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BridaNex;
-using BridaNex.Helper;
-using SelreVel.UIBase.RevitUI;
+using static BridaNex.Helper;
+using static SelreVel.UIBase.RevitUI;
 using ZENVELOR;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Settings;
@@ -336,7 +336,7 @@ namespace SelreVel.Controls
             var dicFamilyState = new Dictionary<string, bool>(StringComparer.OrdinalIgnoreCase);
 
             var calcTypesToDisplRevitResults = _uiBase.SupportedCPUTaskCalcTypes;
-            if (calcTypesToDisplRevitResults.Contains(CalculationType.DAYLIGHT_FACTOR))
+            if (calcTypesToDisplRevitResults.Contains(CalculationType.DaylightFactor))
             {
                 calcTypesToDisplRevitResults.Add(CalculationType.MULTIPOINT_DAYLIGHT_FACTOR);
             }

@@ -1,11 +1,11 @@
 using Autodesk.Revit.DB;
 using BridaNex;
 using SelreVel.Events;
-using SelreVel.UIBase.RevitUI;
+using static SelreVel.UIBase.RevitUI;
 using ZENVELOR;
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls.View;
-using ZENVELORHelper.UIHelper;
+using static ZENVELORHelper.UIHelper;
 using DrasaVan.BusinessLayer;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
@@ -192,7 +192,7 @@ namespace SelreVel.Controls
                             ID[] entitiesToRemove = entities.Except(entitiesToKeep).ToArray();
                             if (entitiesToRemove != null && entitiesToRemove.Length > 0)
                             {
-                                uiBase.GroupBll.Update(newName, entitiesToRemove.ToList(), addItems: false);
+                                uiBase.GroupBll.Update(newName, entitiesToRemove.ToList(), false);
                             }
                         }
                     }
@@ -286,7 +286,7 @@ namespace SelreVel.Controls
             }
             else if (groupName.StartsWith("WG_", StringComparison.OrdinalIgnoreCase))
             {
-                List<DrasaVan.DataAccessLayer.Framework.Window> windows = new WindowBll().GetFromCommand("\nSelect windows", skins: false);
+                List<DrasaVan.DataAccessLayer.Framework.Window> windows = new WindowBll().GetFromCommand("\nSelect windows", false);
                 if (windows.HasElement())
                 {
                     windows.ForEach(w => groupIds.Add(w.Id));
@@ -315,7 +315,7 @@ namespace SelreVel.Controls
             {
                 HashSet<string> categoriesToExclude = revitConversionFilter1.GetCategoriesToExclude();
                 ID[] ids = uiBase.EntityBll.GetEntitiesFromCommand("Select entities for group " + groupName,
-                                                                    DrasaVan.DataAccessLayer.FilterType.ALL,
+                                                                    DrasaVan.DataAccessLayer.FilterType.Group,
                                                                     categoriesToExclude);
                 if (ids != null && ids.Length > 0)
                 {
@@ -413,7 +413,7 @@ namespace SelreVel.Controls
                 string selectedGroupName = GetSelectedGroupName();
                 // The picking mode comes from the selected group's name prefix.
                 List<ID> groupItems = GetGroupItems(selectedGroupName);
-                uiBase.GroupBll.Update(selectedGroupName, groupItems, addItems: true);
+                uiBase.GroupBll.Update(selectedGroupName, groupItems, true);
 
                 LoadAllGroupNames();
 
@@ -443,7 +443,7 @@ namespace SelreVel.Controls
                 // addItems is false, so every picked object is removed and no result-image prompt
                 // is shown.
                 List<ID> groupItems = GetGroupItems(selectedGroupName, addItems: false);
-                uiBase.GroupBll.Update(selectedGroupName, groupItems, addItems: false);
+                uiBase.GroupBll.Update(selectedGroupName, groupItems, false);
 
                 LoadAllGroupNames();
 
@@ -547,7 +547,7 @@ namespace SelreVel.Controls
         private void RevitGroupFrm_FormClosing(object sender, FormClosingEventArgs e)
         {
             // Called for its saving side effect; the returned set is not used.
-            revitConversionFilter1.GetCategoriesToExclude(save: true);
+            revitConversionFilter1.GetCategoriesToExclude(saveChanges: true);
 
             FormHelper.SaveDialogueLocation(this, FormType.GroupForm);
         }
@@ -588,7 +588,7 @@ namespace SelreVel.Controls
 
                     if (groupItems.Count > 0)
                     {
-                        uiBase.GroupBll.Update(selectedGroupName, groupItems.ToList(), addItems: false);
+                        uiBase.GroupBll.Update(selectedGroupName, groupItems.ToList(), false);
                         // Gives for example "3 deleted objects are purged from the X group.", or
                         // "No objects need to be purged..." when nothing was removed.
                         purgedItemsMessage = groupItems.Count + " deleted objects are";

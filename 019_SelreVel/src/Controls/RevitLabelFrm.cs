@@ -3,22 +3,16 @@ namespace SelreVel.Controls
     using BridaNex;
     using SelreVel.UIBase;
     using ZENVELOR.Controls;
-    using ZENVELOR.CoreMethod;
-    using ZENVELOR.Laguage;
-    using DrasaVan.BusinessLayer.Settings.Utility;
     using DrasaVan.DataAccessLayer.Framework;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows.Forms;
     using System.Drawing;
-    using ZENVELOR.SmallForms;
     using ZENVELOR.UIBase;
-    using ZENVELOR.Tree;
     using ZENVELOR.CommonForms;
     using DrasaVan.BusinessLayer.Settings;
     using SelreVel.Events;
-    using SelreVel.ExtensionMethods;
 
     /// <summary>
     /// Label form for the host, where every model change is queued to the host's API context

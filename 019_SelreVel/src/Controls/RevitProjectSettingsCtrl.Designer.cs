@@ -1,6 +1,5 @@
 namespace SelreVel.Controls
 {
-    using ZENVELOR.Laguage;
 
     class RevitProjectSettingsCtrl : ZENVELOR.Controls.ProjectSettingsCtrl
     {

@@ -1,13 +1,7 @@
 namespace SelreVel.Controls
 {
-    using DravoVan.Model;
-    using SelreVel.ExtensionMethods;
-    using SelreVel.RevitRendering;
     using ZENVELOR.Controls;
-    using ZENVELOR.CoreMethod;
-    using ZENVELOR.Laguage;
     using ZENVELOR.UIBase;
-    using DrasaVan.BusinessLayer.Rendering;
     using DrasaVan.BusinessLayer.Settings;
     using DrasaVan.DataAccessLayer.Framework;
     using System.Collections.Generic;

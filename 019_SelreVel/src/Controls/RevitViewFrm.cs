@@ -1,13 +1,9 @@
 namespace SelreVel.Controls
 {
-    using SelreVel.Core;
     using SelreVel.Events;
     using SelreVel.UIBase;
     using ZENVELOR.CommonForms;
-    using ZENVELOR.CoreMethod;
-    using ZENVELOR.Laguage;
     using ZENVELOR.UIBase;
-    using DrasaVan.BusinessLayer.Core;
     using DrasaVan.DataAccessLayer.Framework;
     using System.Collections.Generic;
 

@@ -6,7 +6,7 @@ using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZallaRia.DataAccessLayer;
 using SelreVel.BusinessLayer.RegisterBlls;
 using ZENVELOR;

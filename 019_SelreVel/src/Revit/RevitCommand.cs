@@ -15,7 +15,6 @@ using MediaColor = System.Windows.Media.Color;
 using System.Reflection;
 using System.Collections.Generic;
 using Autodesk.Revit.UI.Events;
-using ZENVELOR.UserControls.VM;
 using ZENVELOR.CommonForms.ViewModel;
 using BridaNex;
 using ZallaRia.DataAccessLayer;
@@ -327,8 +326,10 @@ namespace SelreVel.Revit
             return Result.Succeeded;
         }
 
-        public static RegisterDockHolder RegPane { get; set; }
-        public static ModifyDockHolder ModifyPane { get; set; }
+        // Kept in object fields: a static field of a WPF type fails the whole class to load where WPF is missing (Mono).
+        private static object regPane, modifyPane;
+        public static RegisterDockHolder RegPane { get => (RegisterDockHolder)regPane; set => regPane = value; }
+        public static ModifyDockHolder ModifyPane { get => (ModifyDockHolder)modifyPane; set => modifyPane = value; }
 
         /// <summary>
         /// Only hide events are passed on. Each pane's subscribers are raised only for the GUID of

@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelreVel.Controls;
 using SelreVel.Events;
 using ZENVELOR.Client;
@@ -18,6 +18,7 @@ using System.Windows;
 using System.Windows.Forms;
 using System.Windows.Media;
 using DravoVan.Integrator.RadianceInterface;
+using AccelerateDataStructure = DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure;
 using Button = System.Windows.Forms.Button;
 using Color = System.Drawing.Color;
 using Window = System.Windows.Window;
@@ -136,7 +137,7 @@ namespace SelreVel.UIBase
             // The ALL entry reuses the calculation types of other regulations and tags each one
             // with its source regulation instead of ALL. The third flag is false throughout this
             // entry, unlike most single-regulation entries.
-            calculationInfosByRegulation[Regulations.ALL] = new RegulationInfo(Regulations.ALL)
+            calculationInfosByRegulation[Regulations.All] = new RegulationInfo(Regulations.All)
             {
                 Calculations = new List<CalculationInfo>
                 {
@@ -442,9 +443,9 @@ namespace SelreVel.UIBase
             AccelerateDataStructure.AccelarateIntersect accelarateIntersect = null;
             //Load the scene
             var converterClient = new ConverterClient(false);
-            if (method == RaytracingMethod.RADIANCE)
+            if (method == RaytracingMethod.Radiance)
             {
-                md.AggregateType = AggregateMethod.OCTREE;
+                md.AggregateType = AggregateMethod.Octree;
                 //Run only if the Octree does not exists 
                 if (!System.IO.File.Exists(md.AggregateFilePath))
                 {

@@ -28,7 +28,7 @@ using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;
 using SelreVel.Events;
-using SelreVel.UIBase.RevitUI;
+using static SelreVel.UIBase.RevitUI;
 using static BridaNex.Helper;
 #endregion
 #endregion IMPORTS
@@ -69,8 +69,8 @@ namespace SelreVel.View
 			LoadState();
 
 			PreSelectedCtrl.UIBase = uiBase;
-			PreSelectedCtrl.FilterType = FilterType.PreSelection;
-			PreSelectedCtrl.QueryMode = ZENVELOR.WPFControls.CtrlEnum.PreselectionMode.QueryModeWithInputs;
+			PreSelectedCtrl.FilterType = FilterType.Amenity;
+			PreSelectedCtrl.QueryMode = ZENVELOR.WPFControls.CtrlEnum.PreselectionMode.Unregistered;
 
 			this.buildingNamesControl = new SelectEntitiesControl(BridaNex.Helper.ParameterMapName.BuildingName, EntityType.Amenity, uiBase.EntityBll.BuildingIdsSortRef,
 				"Building", "Building Name", uiBase, "", "");
@@ -280,7 +280,7 @@ namespace SelreVel.View
 			try
 			{
 				Helper.SetFocus(this.uiBase.EntityBll.MainWindowHandlePtr);
-				var pickedIds = this.uiBase.EntityBll.GetEntitiesFromCommand("Select Floor or Mass for Amenity Registration.", FilterType.PreSelection);
+				var pickedIds = this.uiBase.EntityBll.GetEntitiesFromCommand("Select Floor or Mass for Amenity Registration.", FilterType.Amenity);
 				this.DetectUnRegisteredAmenity(pickedIds);
 			}
 			catch (Exception ex) { MessageBox.Show(ex.Message, "Selection Error"); }

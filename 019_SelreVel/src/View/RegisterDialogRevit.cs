@@ -1,12 +1,12 @@
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using ZENVELOR.CommonForms.View;
 using ZENVELOR.UIBase;
 using SelreVel.Events;
 using SelreVel.Revit;
-using SelreVel.UIBase.RevitUI;
+using static SelreVel.UIBase.RevitUI;
 
 namespace SelreVel.View
 {

@@ -1,15 +1,13 @@
 using BridaNex;
 using SelreVel.BusinessLayer.RegisterBlls;
 using SelreVel.Events;
-using SelreVel.Help;
-using SelreVel.UIBase.RevitUI;
+using static SelreVel.UIBase.RevitUI;
 using ZENVELOR;
 using ZENVELOR.CommonForms;
 using ZENVELOR.Info;
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls.View;
 using ZENVELOR.WPFControls.ViewModel;
-using ZENVELOR.Models;
 using System.Windows.Controls;
 using System;
 using System.Collections.Generic;
@@ -56,11 +54,11 @@ namespace SelreVel.View
         private List<FilterInfo> _selectedRoomFilters;
         private ComputableEntityViewModel detectedRoomViewModel;
         private ObservableCollection<ComputableEntity> unfilteredComputableEntities;
-        public MBSProgressBarViewModel _pBar;
+        public SELLARIOProgressBarViewModel _pBar;
         #endregion
 
         #region Constructor
-        public RegisterRoomRevit(ZENVELORBase _uiBase, MBSProgressBarViewModel pbar)
+        public RegisterRoomRevit(ZENVELORBase _uiBase, SELLARIOProgressBarViewModel pbar)
         {
             this.uiBase = _uiBase;
             this._pBar = pbar;
@@ -77,8 +75,8 @@ namespace SelreVel.View
             LoadState();
 
             PreSelectedCtrl.UIBase = uiBase;
-            PreSelectedCtrl.FilterType = FilterType.Rooms;
-            PreSelectedCtrl.QueryMode = PreselectionMode.Selection;
+            PreSelectedCtrl.FilterType = FilterType.Room;
+            PreSelectedCtrl.QueryMode = PreselectionMode.Unregistered;
 
             buildingNamesControl = new SelectEntitiesControl(ParameterMapName.BuildingName, EntityType.Rooms, uiBase.EntityBll.BuildingIdsSortRef, "Building", "Building Name", uiBase);
             attributeNamesControl = new SelectEntitiesControl(ParameterMapName.RoomAttribute, EntityType.Rooms, uiBase.RoomBll.RoomAttributes, "Attribute", "Attribute", uiBase, "", "None", false);
@@ -452,7 +450,7 @@ namespace SelreVel.View
             {
                 BridaNex.Helper.SetFocus(uiBase.EntityBll.MainWindowHandlePtr);
                 // Get rooms manually picked/selected
-                ID[] unregistereds = this.uiBase.EntityBll.GetEntitiesFromCommand("Select Rooms to Register", FilterType.Rooms, null);
+                ID[] unregistereds = this.uiBase.EntityBll.GetEntitiesFromCommand("Select Rooms to Register", FilterType.Room, null);
                 this.DetectUnRegisteredRooms(unregistereds);
             }
             catch (Exception ex)
@@ -531,7 +529,7 @@ namespace SelreVel.View
                         $"Please check the log file for the element ids\n" +
                         $"Please set them in Revit and try again";
                     Helper.Logger.Log("Element Ids of the linked models without Mark\n" + String.Join(",", linkedIdsWithEmptyMarks));
-                    MBSMessageBox.ShowWarning("Linked Model Mark Empty", message);
+                    SELLARIOMessageBox.ShowWarning("Linked Model Mark Empty", message);
                 }
                 else
                 {
@@ -801,7 +799,7 @@ namespace SelreVel.View
         {
             try
             {
-                MBSEventArgs mbsArgs = e as MBSEventArgs;
+                SELLARIOEventArgs mbsArgs = e as SELLARIOEventArgs;
                 if (mbsArgs != null)
                 {
                     ID[] preSellectIds = mbsArgs.Data as ID[];

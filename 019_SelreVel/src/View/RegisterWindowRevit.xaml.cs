@@ -7,9 +7,8 @@ using System.Windows;
 using System.Windows.Controls;
 using MathNet.Numerics;
 using BridaNex;
-using ZallaRiaDataAccess;
 using SelreVel.BusinessLayer.RegisterBlls;
-using SelreVel.UIBase.RevitUI;
+using static SelreVel.UIBase.RevitUI;
 using ZENVELOR.CommonForms;
 using ZENVELOR.Info;
 using ZENVELOR.UIBase;
@@ -66,13 +65,13 @@ namespace SelreVel.View
             LoadState();
             PreSelectedCtrl.UIBase = this.uiBase;
             PreSelectedCtrl.FilterType = FilterType.Window;
-            PreSelectedCtrl.QueryMode = CtrlEnum.PreselectionMode.SingleOnly;
+            PreSelectedCtrl.QueryMode = ZENVELOR.WPFControls.CtrlEnum.PreselectionMode.Unregistered;
             buildingNamesControl =
                 new SelectEntitiesControl(
                     ParameterMapName.BuildingName, EntityType.Invalid, uiBase.EntityBll.BuildingIdsSortRef, "Building",
                     "Building Name", uiBase);
 
-            attributeNamesControl = new SelectEntitiesControl(ParameterMapName.WindowAttribute, EntityType.Invalid,
+            attributeNamesControl = new SelectEntitiesControl(ParameterMapName.WINDOW_ATTRIBUTE, EntityType.Invalid,
                 uiBase.WindowBll.WindowAttributes, "Attribute", "Attribute", uiBase, "", "None", false, null);
 
             grid_EntityInfoBuildingNameRow.Children.Add(buildingNamesControl);
@@ -304,7 +303,7 @@ namespace SelreVel.View
                         details += "They can be added quicker from label dialog later.";
                         addLabels = !SELLARIOMessageBox.ShowYesNo(
                             $"Add Labels for {registeredWindows.Count} registered windows?",
-                            details, yesMessage: "Skip", noMessage: "Add Anyway");
+                            details, yesText: "Skip", noText: "Add Anyway");
                     }
 
                     if (addLabels)
@@ -560,11 +559,11 @@ namespace SelreVel.View
 
             foreach (var entity in entities)
             {
-                contextSourceFilterInfo.AddFilterItem(entity.LinkedModelName, incrementItemCount: true);
-                floorFilterInfo.AddFilterItem(entity.FloorName, incrementItemCount: true);
-                windowCategoryFilterInfo.AddFilterItem(entity.Description, incrementItemCount: true);
-                designOptionFilterInfo.AddFilterItem(entity.DesignOptionName, incrementItemCount: true);
-                phaseFilterInfo.AddFilterItem(entity.FamilyName, incrementItemCount: true);
+                contextSourceFilterInfo.AddFilterItem(entity.LinkedModelName);
+                floorFilterInfo.AddFilterItem(entity.FloorName);
+                windowCategoryFilterInfo.AddFilterItem(entity.Description);
+                designOptionFilterInfo.AddFilterItem(entity.DesignOptionName);
+                phaseFilterInfo.AddFilterItem(entity.FamilyName);
             }
 
             var filterInfos = new List<FilterInfo>

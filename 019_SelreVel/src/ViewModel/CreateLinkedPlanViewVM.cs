@@ -4,7 +4,7 @@ using Autodesk.Revit.UI.Selection;
 using BridaNex;
 using ZallaRia.DataAccessLayer;
 using SelreVel.Model;
-using SelreVel.UIBase.RevitUI;
+using static SelreVel.UIBase.RevitUI;
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls.View;
 using ZENVELOR.WPFControls.ViewModel;
@@ -490,7 +490,7 @@ namespace SelreVel.ViewModel
                     plan.CropBoxVisible = true;
                     plan.CropBox = mergedBoundingBox;
 #pragma warning disable CS0618 // Type or member is obsolete
-                    plan.SetBuiltInParameterForElement(BuiltInParameter.VIEW_DESCRIPTION, usedPrefix);
+                    RevitParamHelper.SetBuiltInParameterForElement(plan, BuiltInParameter.VIEW_DESCRIPTION, usedPrefix);
 #pragma warning restore CS0618 // Type or member is obsolete
                     elementIds.Add(newLevel.Id.ToString());
                 }

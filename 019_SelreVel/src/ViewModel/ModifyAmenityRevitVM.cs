@@ -1,14 +1,10 @@
 using BridaNex;
 using ZENVELOR.CommonForms.ViewModel;
-using DrasaVan.BusinessLayer.Room;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using ZENVELOR.UIBase;
-using ZENVELOR.Wrapper;
 
-using SelreVel.UIBase.RevitUI;
-using BridaNex.CommonEnums;
-using SelreVel.ViewModel.Helper;
+using static SelreVel.UIBase.RevitUI;
 
 namespace SelreVel.ViewModel
 {
@@ -26,7 +22,7 @@ namespace SelreVel.ViewModel
         public override void AddToVisibleControls()
         {
             // Only the pre-selection control is made visible for amenities in Revit.
-            SetControlVisibility(nameof(PreSelectedCtrl));
+            SetControlVisibility("PreSelectedCtrl");
         }
 
         public override void UpdateAmenities(object _roomsToBeUpdated)

@@ -1,15 +1,9 @@
 using Autodesk.Revit.UI.Selection;
 using BridaNex;
-using BridaNex.CommonEnums;
-using SelreVel.RevitDataAccess.Helper;
-using SelreVel.UIBase.RevitUI;
-using SelreVel.ViewModel.Helper;
-using SelreVel.Wrapper;
+using static SelreVel.UIBase.RevitUI;
 using ZENVELOR.CommonForms.ViewModel;
 using ZENVELOR.UIBase;
-using ZENVELOR.Wrapper;
 using ZENVELOR.WriteResults;
-using DrasaVan.BusinessLayer.Material;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;

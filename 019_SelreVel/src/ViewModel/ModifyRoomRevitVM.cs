@@ -1,15 +1,11 @@
 using BridaNex;
 using ZENVELOR.CommonForms.ViewModel;
-using DrasaVan.BusinessLayer.Room;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using ZENVELOR.UIBase;
-using BridaNex.CommonEnums;
-using ZENVELOR.Wrapper;
-using SelreVel.UIBase.RevitUI;
+using static SelreVel.UIBase.RevitUI;
 using ZENVELOR.WPFControls.ViewModel;
 using ZENVELOR.Info;
-using SelreVel.ViewModel.Helper;
 
 namespace SelreVel.ViewModel
 {
@@ -27,12 +23,12 @@ namespace SelreVel.ViewModel
 
         public override void AddToVisibleControls()
         {
-            SetControlVisibility(nameof(OverrideRoomWindowsPanel));
-            SetControlVisibility(nameof(OverrideFloorNamePanel));
-            SetControlVisibility(nameof(PreSelectedCtrl));
-            SetControlVisibility(nameof(DesignOptionMenu));
-            SetControlVisibility(nameof(DesignOptionPanel));
-            SetControlVisibility(nameof(Menu_RoomInfo));
+            SetControlVisibility("OverrideRoomWindowsPanel");
+            SetControlVisibility("OverrideFloorNamePanel");
+            SetControlVisibility("PreSelectedCtrl");
+            SetControlVisibility("DesignOptionMenu");
+            SetControlVisibility("DesignOptionPanel");
+            SetControlVisibility("Menu_RoomInfo");
         }
 
         public override void UpdateRooms(object _roomsToBeUpdated)
@@ -60,7 +56,7 @@ namespace SelreVel.ViewModel
                 return;
             }
 
-            if (!(uiBase.EntityBll.GetViewForEntity(m) is SELLARIOView view))
+            if (!(uiBase.EntityBll.GetViewForEntity(m) is MBSView view))
             {
                 // The status text depends on the source: rooms from linked models need a named
                 // plan view to exist first.

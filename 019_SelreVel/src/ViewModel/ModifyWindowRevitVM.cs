@@ -3,24 +3,14 @@ using System.Collections.Generic;
 
 using BridaNex;
 using ZENVELOR.CommonForms.ViewModel;
-using DrasaVan.BusinessLayer.Material;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.Framework.ComplexEntities;
-using DrasaVan.DataAccessLayer.Framework.Material;
 using DrasaVan.DataAccessLayer.Framework.Materials;
-using BridaNex.CommonEnums;
 using ZENVELOR.WPFControls.ViewModel;
 
 using ZENVELOR.UIBase;
-using ZENVELOR.Wrapper;
-using SelreVel.UIBase.RevitUI;
+using static SelreVel.UIBase.RevitUI;
 using ZENVELOR.Info;
-using SelreVel.ViewModel.Helper;
-using DrasaVan.BusinessLayer.PlanViewCrop;
-using BridaNex.StringUtilities;
-using ZENVELOR.ModifyDialog.RevitUI;
-using DrasaVan.DataAccessLayer.Framework.BriroliaRuntime;
 
 namespace SelreVel.ViewModel
 {
@@ -36,13 +26,13 @@ namespace SelreVel.ViewModel
 
         public override void AddToVisibleControls()
         {
-            SetControlVisibility(nameof(ReCalculateOffsetPanel));
-            SetControlVisibility(nameof(OverrideFloorNamePanel));
-            SetControlVisibility(nameof(PreSelectedCtrl));
-            SetControlVisibility(nameof(DesignOptionMenu));
-            SetControlVisibility(nameof(DesignOptionPanel));
-            SetControlVisibility(nameof(PartOControl));
-            SetControlVisibility(nameof(Menu_OpenPlanView));
+            SetControlVisibility("ReCalculateOffsetPanel");
+            SetControlVisibility("OverrideFloorNamePanel");
+            SetControlVisibility("PreSelectedCtrl");
+            SetControlVisibility("DesignOptionMenu");
+            SetControlVisibility("DesignOptionPanel");
+            SetControlVisibility("PartOControl");
+            SetControlVisibility("Menu_OpenPlanView");
         }
 
         public override void UpdateWindows(object _windowsToBeUpdated)
@@ -121,7 +111,7 @@ namespace SelreVel.ViewModel
 
             // This follows the same rules as the room version: activate the view only when it is
             // native, otherwise report based on linked-model status.
-            if (uiBase.EntityBll.GetViewForEntity(m) is SELLARIOView view)
+            if (uiBase.EntityBll.GetViewForEntity(m) is MBSView view)
             {
                 if(view.NativeObject is Autodesk.Revit.DB.View)
                 {

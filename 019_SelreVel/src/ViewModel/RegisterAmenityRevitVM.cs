@@ -1,18 +1,12 @@
 using BridaNex;
-using BridaNex.CommonEnums;
 using SelreVel.Events;
 using SelreVel.Model;
-using SelreVel.ViewModel.Helper;
-using SelreVel.Wrapper;
 using ZENVELOR.UIBase;
 using ZENVELOR.WPFControls.ViewModel;
-using DrasaVan.BusinessLayer.Material;
-using DrasaVan.BusinessLayer.Room;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
-using DrasaVan.DataAccessLayer.BriroliaRuntime.Calculation;
 using System.Collections.ObjectModel;
-using SelreVel.UIBase.RevitUI;
+using static SelreVel.UIBase.RevitUI;
 
 namespace SelreVel.ViewModel
 {

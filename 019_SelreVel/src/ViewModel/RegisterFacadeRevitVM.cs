@@ -1,6 +1,5 @@
 using Autodesk.Revit.UI.Selection;
 using BridaNex;
-using BridaNex.CommonEnums;
 using ZENVELOR.CommonForms.ViewModel;
 using ZENVELOR.Info;
 using ZENVELOR.UIBase;
@@ -8,8 +7,7 @@ using ZENVELOR.WPFControls.ViewModel;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using System.Collections.Generic;
-using ZENVELOR.Wrapper;
-using SelreVel.UIBase.RevitUI;
+using static SelreVel.UIBase.RevitUI;
 
 namespace SelreVel.ViewModel
 {

@@ -1,5 +1,5 @@
 using BridaNex;
-using BridaNex.Helper;
+using static BridaNex.Helper;
 using SelreVel.UIBase;
 using ZENVELOR.WriteResults;
 using ZENVELOR.WPFControls;
@@ -33,7 +33,7 @@ namespace SelreVel.ViewModel
             // PD and Glare are taken off the list of calculation types whose results can be
             // cleared, so the clear menu built by the base class does not offer them here.
             calcTypesToClear.Remove(CalculationType.PD);
-            calcTypesToClear.Remove(CalculationType.Glare);
+            calcTypesToClear.Remove(CalculationType.GLARE);
         }
 
         /// <summary>

@@ -412,8 +412,8 @@ namespace SelreVel.WriteResults
 
             // The group's slot receives the passing area, and the EffectiveArea key slot receives
             // the total area.
-            amenity.LitAreas[Helper.CalculationType.DA].Result[resultIndex] = effectiveArea;
-            amenity.LitAreas[Helper.CalculationType.DA].Result[effectiveAreaKey] = totalArea;
+            amenity.LitAreas[Helper.CalculationType.AMENITY].Result[resultIndex] = effectiveArea;
+            amenity.LitAreas[Helper.CalculationType.AMENITY].Result[effectiveAreaKey] = totalArea;
         }
 
         public override void UpdateLabels(ServiceDetails serviceDetails)

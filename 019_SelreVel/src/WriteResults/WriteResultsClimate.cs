@@ -1,8 +1,6 @@
 using BridaNex;
-using SelreVel.RevitTypes;
 using ZENVELOR.WriteResults;
 using DrasaVan;
-using DrasaVan.BusinessLayer.Objects;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
@@ -108,7 +106,7 @@ namespace SelreVel.WriteResults
           if (!useImageTexture)
           {
             var viewName = room.FloorName;
-            SELLARIOView view;
+            MBSView view;
             if ((view = uiBase.EntityBll.GetViewForEntity(room)) != null)
             {
               viewName = view.Name;
@@ -147,7 +145,7 @@ namespace SelreVel.WriteResults
             {
               var text = ResultsState.ResultToText(resultGridPoint.Results, ResultsState.State.ResultIndex);
   
-              var resultText = CreateText(text, (Point3D)resultVertex.Point.Clone(), up, resultGridPoint.Point.Z, resultTextureImageName, ResultsState.State.FontSize);
+              var resultText = CreateText(text, (Point3D)resultVertex.Point.Clone(), up, resultGridPoint.Point.Z, resultTextureImageName, ResultsState.State.FontSize, System.Drawing.Color.White);
 
               resultTexts.Add(resultText);
             }
@@ -163,7 +161,7 @@ namespace SelreVel.WriteResults
 
           if (ResultsState.CreateResultText)
           {
-            txtBll.SetViewForLabel(resultTexts, room, View.ThreeD);
+            txtBll.SetViewForLabel(resultTexts, room, Helper.View.THREED);
             txtBll.CreateTexts(resultTexts);
           }
 
@@ -254,7 +252,7 @@ namespace SelreVel.WriteResults
       }
       catch (Exception ex)
       {
-        Logger.Log(ex, type: LogCategory.Exception);
+        Logger.Log(ex, category: LogCategory.Error);
 
         var args = new ReportArgs($"Write Results {serviceDetails.Calc_Type}\n\n{ex.Message}");
         args.DisplayPopupMessage = true;
@@ -403,7 +401,7 @@ namespace SelreVel.WriteResults
       foreach (var room in rooms)
       {
         var viewName = room.FloorName;
-        SELLARIOView view;
+        MBSView view;
         if ((view = uiBase.EntityBll.GetViewForEntity(room)) != null)
         {
           viewName = view.Name;

@@ -5,8 +5,7 @@ using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using BridaNex;
-using BridaNex.Helper;
-using ZallaRiaDataAccess.Conversions;
+using static BridaNex.Helper;
 using ZENVELOR;
 using ZENVELORHelper;
 using ZENVELOR.WPFControls.View;
@@ -18,6 +17,7 @@ using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.Notification;
 using Face = DrasaVan.DataAccessLayer.Framework.Face;
+using Settings = DrasaVan.BusinessLayer.Settings;
 
 namespace SelreVel.WriteResults    
 {
@@ -29,7 +29,7 @@ namespace SelreVel.WriteResults
         private readonly RoomBll  roomBll;
 
         public WriteResultsFacade(EntityBll entityBll, FacadeBll facadeBll, IConnectionDal connDal,
-            Events events) : base(entityBll, facadeBll, connDal, events)
+            DrasaVan.Notification.Events events) : base(entityBll, facadeBll, connDal, events)
         {
             roomBll = new RoomBll(true);
         }
@@ -206,8 +206,8 @@ namespace SelreVel.WriteResults
                             $"{calculationType} {headerInfo}",
                             hideModels, resultImageTransparency);
                         
-                        fcdBll.InsertMeshes(meshes, layerName, resultBasedModelIndex: resultIndex,
-                            elevation: FacadeOffset);
+                        fcdBll.InsertMeshes(meshes, layerName, conn, resultIndex,
+                            FacadeOffset);
                     }
 
                     var imageFile = Path.Combine(LegendDir, layerName + ".png");
@@ -237,7 +237,7 @@ namespace SelreVel.WriteResults
             }
             catch(Exception ex)
             {
-                MBSMessageBox.ShowError("Facade Analysis", ex.Message);
+                SELLARIOMessageBox.ShowError("Facade Analysis", ex.Message);
                 Logger.Log(ex.Message);
             }
         }
@@ -447,7 +447,7 @@ namespace SelreVel.WriteResults
                 }
 
                 var textBll = new TextBll();
-                textBll.SetViewForLabel(textNotes);
+                textBll.SetViewForLabel(textNotes, null, Helper.View.Other);
                 // The view is taken from the first label, so this step needs at least one vertex;
                 // any failure is logged by the catch below. When that view is not 3D, the view
                 // link is cleared on all labels.

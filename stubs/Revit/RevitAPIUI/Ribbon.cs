@@ -100,6 +100,7 @@ namespace Autodesk.Revit.UI
         public DockPosition DockPosition { get; set; } = DockPosition.Floating;
         public DockablePaneId TabBehind { get; set; }
         public System.Windows.Rect FloatingRectangle { get; set; }
+        public int MinimumWidth { get; set; }
     }
     public class DockablePaneProviderData
     {

@@ -1,5 +1,4 @@
 using BridaNex;
-using ZENVELOR.Bll;
 using DrasaVan.BusinessLayer.RegisterBlls;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;

@@ -10,6 +10,7 @@ namespace Autodesk.Revit.DB
     {
         public double Elevation { get; internal set; }
         public double ProjectElevation => Elevation;
+        public static Level Create(Document document, double elevation) => document.AddNew(new Level { Elevation = elevation, Category = new Category(BuiltInCategory.OST_Levels) });
     }
 
     public class HostObject : Element

@@ -30,6 +30,9 @@ namespace Autodesk.Revit.DB
             set => get_Parameter(BuiltInParameter.MODEL_GRAPHICS_STYLE).Set((int)value);
         }
         public SketchPlane SketchPlane { get; set; }
+        public bool CropBoxActive { get; set; }
+        public bool CropBoxVisible { get; set; }
+        public BoundingBoxXYZ CropBox { get; set; }
         public ElementId AnalysisDisplayStyleId { get; set; } = ElementId.InvalidElementId;
         public bool GetCategoryHidden(ElementId categoryId) => hiddenCategories.Contains(categoryId.Value);
         public void SetCategoryHidden(ElementId categoryId, bool hide) { Document.CheckModifiable(); if (hide) hiddenCategories.Add(categoryId.Value); else hiddenCategories.Remove(categoryId.Value); }
