@@ -2226,14 +2226,14 @@ namespace BrameRo.DataAccessLayer
 						r.AverageDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>()
 							{
 								{ Regulations.BREEAM, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
-								{ Regulations.EN, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
-								{ Regulations.EN52033_1, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
+								{ Regulations.EN17037, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
+								{ Regulations.BS_EN17037, new DoubleArrayWrapper(new[] {-1.0, -1.0, -1.0})},
 							};
 						r.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>()
 							{
 								{ Regulations.BREEAM, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
-								{ Regulations.EN, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
-								{ Regulations.EN52033_1, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
+								{ Regulations.EN17037, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
+								{ Regulations.BS_EN17037, new DoubleArrayWrapper(new[] {-1.0, -1.0})},
 							};
 						r.MaxDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>()
 							{
@@ -2294,24 +2294,24 @@ namespace BrameRo.DataAccessLayer
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[2]));//AVG_DA
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[3]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN].Result[0]));//Average Daylight Factor
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN].Result[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.EN].Result[0]));//Min Daylight Factor
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.EN].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN17037].Result[0]));//Average Daylight Factor
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN17037].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.EN17037].Result[0]));//Min Daylight Factor
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.EN17037].Result[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[4]));//UDI
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[5]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN52033_1].Result[0]));//AVG DAYLIGHT FACTOR
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN52033_1].Result[1]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.EN52033_1].Result[0]));//Min Daylight Factor
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.EN52033_1].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.BS_EN17037].Result[0]));//AVG DAYLIGHT FACTOR
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.BS_EN17037].Result[1]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.BS_EN17037].Result[0]));//Min Daylight Factor
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MinDaylightFactor[Regulations.BS_EN17037].Result[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, ""));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[6]));//CDA300
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[7]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.LitAreas[CalculationType.DF].Result[8]));
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN52033_1].Result[2]));//AVG DAYLIGHT FACTOR
-						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN].Result[2]));
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.BS_EN17037].Result[2]));//AVG DAYLIGHT FACTOR
+						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AverageDaylightFactor[Regulations.EN17037].Result[2]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MaxDaylightFactor[Regulations.BREEAM].Result[0]));//MAX DAYLIGHT FACTOR
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.MaxDaylightFactor[Regulations.BREEAM].Result[1]));
 						resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.DaylightAutonomyResults[12]));

@@ -172,9 +172,9 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     if (!this.useMaterialMap)
       this.LoadUniqueMaterials();
     this.writer = sw;
-    // With no writer, triangles are collected in memory and returned.
-    if (this.writer == null)
-      this.tris = new List<LEntity>();
+    // With no writer, triangles are collected in memory and returned; with one the list stays
+    // empty, as the per-entity count checks read it either way.
+    this.tris = new List<LEntity>();
     this.uniqueWindowIdsInGroup = new Dictionary<string, string>();
     if (groupName == GROUPS.SURROUNDING.ToString())
       this.uniqueWindowIdsInSurroundingGroup = new Dictionary<string, string>();

@@ -1003,13 +1003,13 @@ namespace ZallaRia.DataAccessLayer
             r.SunlightWinter = new float[] { -1f, -1f };
             r.AverageDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>();
             r.AverageDaylightFactor.Add(Regulations.BREEAM, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
-            r.AverageDaylightFactor.Add(Regulations.EN, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
-            r.AverageDaylightFactor.Add(Regulations.BSEN, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
+            r.AverageDaylightFactor.Add(Regulations.EN17037, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
+            r.AverageDaylightFactor.Add(Regulations.BS_EN17037, new DoubleArrayWrapper(new double[] { -1d, -1d, -1d }));
 
             r.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>();
             r.MinDaylightFactor.Add(Regulations.BREEAM, new DoubleArrayWrapper(new double[] { -1d, -1d }));
-            r.MinDaylightFactor.Add(Regulations.EN, new DoubleArrayWrapper(new double[] { -1d, -1d }));
-            r.MinDaylightFactor.Add(Regulations.BSEN, new DoubleArrayWrapper(new double[] { -1d, -1d }));
+            r.MinDaylightFactor.Add(Regulations.EN17037, new DoubleArrayWrapper(new double[] { -1d, -1d }));
+            r.MinDaylightFactor.Add(Regulations.BS_EN17037, new DoubleArrayWrapper(new double[] { -1d, -1d }));
 
             r.MaxDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>();
             r.MaxDaylightFactor.Add(Regulations.BREEAM, new DoubleArrayWrapper(new double[] { -1d, -1d }));

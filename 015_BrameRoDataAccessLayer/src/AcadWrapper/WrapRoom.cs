@@ -327,13 +327,13 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     ParseXData<double>(xData, RoomResultKey.ADF_BREEAM_Pr,-1),
                     -1,
                 });
-                room.AverageDaylightFactor[Regulations.EN] = new DoubleArrayWrapper(new double[3]
+                room.AverageDaylightFactor[Regulations.EN17037] = new DoubleArrayWrapper(new double[3]
                 {
                     ParseXData<double>(xData, RoomResultKey.ADF_EN_Existing, -1),
                     ParseXData<double>(xData, RoomResultKey.ADF_EN_Proposed, -1),
                     ParseXData<double>(xData, RoomResultKey.DF_EN_MedianPr, -1),
                 });
-                room.AverageDaylightFactor[Regulations.EN52033_1] = new DoubleArrayWrapper(new double[3]
+                room.AverageDaylightFactor[Regulations.BS_EN17037] = new DoubleArrayWrapper(new double[3]
                 {
                     ParseXData<double>(xData, RoomResultKey.ADF_BSEN_Existing,-1),
                     ParseXData<double>(xData, RoomResultKey.ADF_BSEN_Proposed,-1),
@@ -345,12 +345,12 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     ParseXData<double>(xData, RoomResultKey.DF_BREEAM_MinEx,-1),
                     ParseXData<double>(xData, RoomResultKey.DF_BREEAM_MinPr,-1)
                 });
-                room.MinDaylightFactor[Regulations.EN] = new DoubleArrayWrapper(new double[2]
+                room.MinDaylightFactor[Regulations.EN17037] = new DoubleArrayWrapper(new double[2]
                 {
                     ParseXData<double>(xData, RoomResultKey.DF_EN_MinEx,-1),
                     ParseXData<double>(xData, RoomResultKey.DF_EN_MinPr,-1)
                 });
-                room.MinDaylightFactor[Regulations.EN52033_1] = new DoubleArrayWrapper(new double[2]
+                room.MinDaylightFactor[Regulations.BS_EN17037] = new DoubleArrayWrapper(new double[2]
                 {
                     ParseXData<double>(xData, RoomResultKey.DF_BSEN_MinEx,-1),
                     ParseXData<double>(xData, RoomResultKey.DF_BSEN_MinPr,-1)
@@ -420,10 +420,10 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 // instead of replacing them. A regulation with no entry starts as null, and
                 // WrapClimateData creates the dictionary on first use.
                 Dictionary<CalculationType, DoubleArrayWrapper> ADFCalcFactors = room.ClimateCalcFactors.ContainsKey(Regulations.BREEAM) ? room.ClimateCalcFactors[Regulations.BREEAM] : null;
-                Dictionary<CalculationType, DoubleArrayWrapper> SDAEnCalcFactors = room.ClimateCalcFactors.ContainsKey(Regulations.EN) ? room.ClimateCalcFactors[Regulations.EN] : null;
-                Dictionary<CalculationType, DoubleArrayWrapper> SDALEEDCalcFactors = room.ClimateCalcFactors.ContainsKey(Regulations.ASHRAE) ? room.ClimateCalcFactors[Regulations.ASHRAE] : null;
+                Dictionary<CalculationType, DoubleArrayWrapper> SDAEnCalcFactors = room.ClimateCalcFactors.ContainsKey(Regulations.EN17037) ? room.ClimateCalcFactors[Regulations.EN17037] : null;
+                Dictionary<CalculationType, DoubleArrayWrapper> SDALEEDCalcFactors = room.ClimateCalcFactors.ContainsKey(Regulations.LEED) ? room.ClimateCalcFactors[Regulations.LEED] : null;
                 Dictionary<CalculationType, DoubleArrayWrapper> SDAEFACalcFactors = room.ClimateCalcFactors.ContainsKey(Regulations.EFA) ? room.ClimateCalcFactors[Regulations.EFA] : null;
-                Dictionary<CalculationType, DoubleArrayWrapper> SDABSENCalcFactors = room.ClimateCalcFactors.ContainsKey(Regulations.EN52033_1) ? room.ClimateCalcFactors[Regulations.EN52033_1] : null;
+                Dictionary<CalculationType, DoubleArrayWrapper> SDABSENCalcFactors = room.ClimateCalcFactors.ContainsKey(Regulations.BS_EN17037) ? room.ClimateCalcFactors[Regulations.BS_EN17037] : null;
 
 
                 // ASEFactorsLEED is the highest of these four factor slots, so one check covers
@@ -467,8 +467,8 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 }
 
                 room.ClimateCalcFactors[Regulations.BREEAM] = ADFCalcFactors;
-                room.ClimateCalcFactors[Regulations.EN] = SDAEnCalcFactors;
-                room.ClimateCalcFactors[Regulations.ASHRAE] = SDALEEDCalcFactors;
+                room.ClimateCalcFactors[Regulations.EN17037] = SDAEnCalcFactors;
+                room.ClimateCalcFactors[Regulations.LEED] = SDALEEDCalcFactors;
 
                 // Same pattern for EFA: the highest slot read is UDIFactorsEFA, so it stands for
                 // both reads.
@@ -494,7 +494,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     SDABSENCalcFactors = new Dictionary<CalculationType, DoubleArrayWrapper>();
                     SDABSENCalcFactors[CalculationType.SDA] = ilSDABSEN;
                 }
-                room.ClimateCalcFactors[Regulations.EN52033_1] = SDABSENCalcFactors;
+                room.ClimateCalcFactors[Regulations.BS_EN17037] = SDABSENCalcFactors;
 
                 // DF factors for BSEN and EN are added to the dictionaries built above, so these
                 // blocks must run after the SDA blocks that may create them.
@@ -509,7 +509,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     if (SDABSENCalcFactors == null) SDABSENCalcFactors = new Dictionary<CalculationType, DoubleArrayWrapper>();
                     SDABSENCalcFactors[CalculationType.DF] = ilDFBSEN;
                 }
-                room.ClimateCalcFactors[Regulations.EN52033_1] = SDABSENCalcFactors;
+                room.ClimateCalcFactors[Regulations.BS_EN17037] = SDABSENCalcFactors;
 
                 if (arrSize > RoomResultKey.DFFactorsEN)
                 {
@@ -522,7 +522,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 }
                 // Each result is assigned back because WrapClimateData may have replaced a null
                 // local with a new dictionary.
-                room.ClimateCalcFactors[Regulations.EN] = SDAEnCalcFactors;
+                room.ClimateCalcFactors[Regulations.EN17037] = SDAEnCalcFactors;
 
                 // if SGA factors for EN are available write these otherwise default arrays
                 if (arrSize > RoomResultKey.SGAFactorsEN)
@@ -551,8 +551,8 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
                 // The dictionaries are assigned again because the SSC steps may have created new
                 // ones after the earlier assignments.
-                room.ClimateCalcFactors[Regulations.EN] = SDAEnCalcFactors;
-                room.ClimateCalcFactors[Regulations.EN52033_1] = SDABSENCalcFactors;
+                room.ClimateCalcFactors[Regulations.EN17037] = SDAEnCalcFactors;
+                room.ClimateCalcFactors[Regulations.BS_EN17037] = SDABSENCalcFactors;
                 room.ClimateCalcFactors[Regulations.BREEAM] = ADFCalcFactors;
 
                 #region Calculation Grid values
@@ -622,14 +622,14 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 room.AverageDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>()
                 {
                     { Regulations.BREEAM, new DoubleArrayWrapper(new double[3]{ -1, -1 , -1 } )},
-                    { Regulations.EN, new DoubleArrayWrapper(new double[3]{ -1, -1, -1 } ) },
-                    { Regulations.EN52033_1, new DoubleArrayWrapper(new double[3]{ -1, -1, -1 } ) }
+                    { Regulations.EN17037, new DoubleArrayWrapper(new double[3]{ -1, -1, -1 } ) },
+                    { Regulations.BS_EN17037, new DoubleArrayWrapper(new double[3]{ -1, -1, -1 } ) }
                 };
                 room.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper>()
                 {
                     { Regulations.BREEAM, new DoubleArrayWrapper(new double[2]{ -1, -1 } )},
-                    { Regulations.EN, new DoubleArrayWrapper(new double[2]{ -1, -1 } ) },
-                    { Regulations.EN52033_1, new DoubleArrayWrapper(new double[2]{ -1, -1 } ) }
+                    { Regulations.EN17037, new DoubleArrayWrapper(new double[2]{ -1, -1 } ) },
+                    { Regulations.BS_EN17037, new DoubleArrayWrapper(new double[2]{ -1, -1 } ) }
                 };
                 // DaylightAutonomyResults gets all 20 positions so the index based reads in Write
                 // and WriteResults stay in range.
@@ -641,12 +641,12 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     {CalculationType.DI,ilDI },
                     {CalculationType.SDA,ilSD },
                 };
-                room.ClimateCalcFactors[Regulations.ASHRAE] = new Dictionary<CalculationType, DoubleArrayWrapper>()
+                room.ClimateCalcFactors[Regulations.LEED] = new Dictionary<CalculationType, DoubleArrayWrapper>()
                 {
                     {CalculationType.SDA,ilASE },
                     {CalculationType.ASE,ilSE },
                 };
-                room.ClimateCalcFactors[Regulations.EN] = new Dictionary<CalculationType, DoubleArrayWrapper>()
+                room.ClimateCalcFactors[Regulations.EN17037] = new Dictionary<CalculationType, DoubleArrayWrapper>()
                 {
                     {CalculationType.SDA,ilSDA },
                     {CalculationType.DF,ilDFEN },
@@ -657,7 +657,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     {CalculationType.SDA,ilSDAEFA },
                     {CalculationType.UDI,ilUDIEFA }
                 };
-                room.ClimateCalcFactors[Regulations.EN52033_1] = new Dictionary<CalculationType, DoubleArrayWrapper>()
+                room.ClimateCalcFactors[Regulations.BS_EN17037] = new Dictionary<CalculationType, DoubleArrayWrapper>()
                 {
                     {CalculationType.SDA,ilSDABSEN },
                     {CalculationType.DF,ilDFBSEN },
@@ -995,18 +995,18 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[RoomResultKey.DF_EN_LitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[3]);
                 xData[RoomResultKey.DF_EN_MinLitAreaEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[6]);
                 xData[RoomResultKey.DF_EN_MinLitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[7]);
-                xData[RoomResultKey.ADF_EN_Existing] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN].Result[0]);
-                xData[RoomResultKey.ADF_EN_Proposed] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN].Result[1]);
-                xData[RoomResultKey.DF_EN_MedianPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN].Result[2]);
-                xData[RoomResultKey.DF_EN_MinEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN].Result[0]);
-                xData[RoomResultKey.DF_EN_MinPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN].Result[1]);
+                xData[RoomResultKey.ADF_EN_Existing] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN17037].Result[0]);
+                xData[RoomResultKey.ADF_EN_Proposed] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN17037].Result[1]);
+                xData[RoomResultKey.DF_EN_MedianPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN17037].Result[2]);
+                xData[RoomResultKey.DF_EN_MinEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN17037].Result[0]);
+                xData[RoomResultKey.DF_EN_MinPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN17037].Result[1]);
                 xData[RoomResultKey.DF_BSEN_LitAreaEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[4]);
                 xData[RoomResultKey.DF_BSEN_LitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[5]);
-                xData[RoomResultKey.ADF_BSEN_Existing] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN52033_1].Result[0]);
-                xData[RoomResultKey.ADF_BSEN_Proposed] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN52033_1].Result[1]);
-                xData[RoomResultKey.DF_BSEN_MedianPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN52033_1].Result[2]);
-                xData[RoomResultKey.DF_BSEN_MinEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN52033_1].Result[0]);
-                xData[RoomResultKey.DF_BSEN_MinPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN52033_1].Result[1]);
+                xData[RoomResultKey.ADF_BSEN_Existing] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.BS_EN17037].Result[0]);
+                xData[RoomResultKey.ADF_BSEN_Proposed] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.BS_EN17037].Result[1]);
+                xData[RoomResultKey.DF_BSEN_MedianPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.BS_EN17037].Result[2]);
+                xData[RoomResultKey.DF_BSEN_MinEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.BS_EN17037].Result[0]);
+                xData[RoomResultKey.DF_BSEN_MinPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.BS_EN17037].Result[1]);
                 // Slot DILitAreaBREEAM is always written as -1, whatever the room holds at
                 // LitAreas[SDA][0].
                 xData[RoomResultKey.DILitAreaBREEAM] = new TypedValue((int)DxfCode.ExtendedDataReal, -1);
@@ -1280,32 +1280,32 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[RoomResultKey.DF_BREEAM_MaxPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MaxDaylightFactor[Regulations.BREEAM].Result[1]);
             }
             //EN
-            if (calcType == CalculationType.None || (calcType == CalculationType.DF && regulation == Regulations.EN))
+            if (calcType == CalculationType.None || (calcType == CalculationType.DF && regulation == Regulations.EN17037))
             {
                 xData[RoomResultKey.DF_EN_LitAreaEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[2]);
                 xData[RoomResultKey.DF_EN_LitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[3]);
                 xData[RoomResultKey.DF_EN_MinLitAreaEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[6]);
                 xData[RoomResultKey.DF_EN_MinLitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[7]);
-                xData[RoomResultKey.ADF_EN_Existing] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN].Result[0]);
-                xData[RoomResultKey.ADF_EN_Proposed] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN].Result[1]);
-                xData[RoomResultKey.DF_EN_MedianPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN].Result[2]);
-                xData[RoomResultKey.DF_EN_MinEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN].Result[0]);
-                xData[RoomResultKey.DF_EN_MinPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN].Result[1]);
+                xData[RoomResultKey.ADF_EN_Existing] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN17037].Result[0]);
+                xData[RoomResultKey.ADF_EN_Proposed] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN17037].Result[1]);
+                xData[RoomResultKey.DF_EN_MedianPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN17037].Result[2]);
+                xData[RoomResultKey.DF_EN_MinEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN17037].Result[0]);
+                xData[RoomResultKey.DF_EN_MinPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN17037].Result[1]);
                 // The climate factor strings are rewritten with their results, so a later Wrap can
                 // restore them through WrapClimateData.
-                xData[RoomResultKey.DFFactorsEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN], CalculationType.DF));
+                xData[RoomResultKey.DFFactorsEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN17037], CalculationType.DF));
             }
             //BSEN
-            if (calcType == CalculationType.None || (calcType == CalculationType.DF && regulation == Regulations.EN52033_1))
+            if (calcType == CalculationType.None || (calcType == CalculationType.DF && regulation == Regulations.BS_EN17037))
             {
                 xData[RoomResultKey.DF_BSEN_LitAreaEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[4]);
                 xData[RoomResultKey.DF_BSEN_LitAreaPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.DF].Result[5]);
-                xData[RoomResultKey.ADF_BSEN_Existing] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN52033_1].Result[0]);
-                xData[RoomResultKey.ADF_BSEN_Proposed] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN52033_1].Result[1]);
-                xData[RoomResultKey.DF_BSEN_MedianPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.EN52033_1].Result[2]);
-                xData[RoomResultKey.DF_BSEN_MinEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN52033_1].Result[0]);
-                xData[RoomResultKey.DF_BSEN_MinPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.EN52033_1].Result[1]);
-                xData[RoomResultKey.DFFactorsBSEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN52033_1], CalculationType.DF));
+                xData[RoomResultKey.ADF_BSEN_Existing] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.BS_EN17037].Result[0]);
+                xData[RoomResultKey.ADF_BSEN_Proposed] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.BS_EN17037].Result[1]);
+                xData[RoomResultKey.DF_BSEN_MedianPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.AverageDaylightFactor[Regulations.BS_EN17037].Result[2]);
+                xData[RoomResultKey.DF_BSEN_MinEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.BS_EN17037].Result[0]);
+                xData[RoomResultKey.DF_BSEN_MinPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.MinDaylightFactor[Regulations.BS_EN17037].Result[1]);
+                xData[RoomResultKey.DFFactorsBSEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.BS_EN17037], CalculationType.DF));
             }
 
 
@@ -1337,13 +1337,13 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 // two values.
                 xData[RoomResultKey.DIFactorsBREEAM] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.BREEAM], CalculationType.DI));
             }
-            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EN))
+            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EN17037))
             {
                 xData[RoomResultKey.SDALitAreaEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[1]);
                 xData[RoomResultKey.SDALitAreaMinEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[2]);
                 xData[RoomResultKey.SDAAvgLuxEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 8 ? -1 : room.DaylightAutonomyResults[4]);
                 xData[RoomResultKey.SDAOccupiedHrEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 8 ? -1 : room.DaylightAutonomyResults[5]);
-                xData[RoomResultKey.SDAFactorsEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN], CalculationType.SDA));
+                xData[RoomResultKey.SDAFactorsEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN17037], CalculationType.SDA));
             }
             if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.BREEAM))
             {
@@ -1353,12 +1353,12 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[RoomResultKey.SDAOccupiedHrBREEAM] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 17 ? -1 : room.DaylightAutonomyResults[19]);
                 xData[RoomResultKey.SDAFactorsBREEAM] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.BREEAM], CalculationType.SDA));
             }
-            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.ASHRAE))
+            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.LEED))
             {
                 xData[RoomResultKey.SDALitAreaLEED] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[3]);
                 xData[RoomResultKey.SDAAvgLuxLEED] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 8 ? -1 : room.DaylightAutonomyResults[6]);
                 xData[RoomResultKey.SDAOccupiedHrLEED] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 8 ? -1 : room.DaylightAutonomyResults[7]);
-                xData[RoomResultKey.SDAFactorsLEED] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.ASHRAE], CalculationType.SDA));
+                xData[RoomResultKey.SDAFactorsLEED] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.LEED], CalculationType.SDA));
             }
             if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EFA))
             {
@@ -1367,18 +1367,18 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData[RoomResultKey.SDAOccupiedHrEFA] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 10 ? -1 : room.DaylightAutonomyResults[9]);
                 xData[RoomResultKey.SDAFactorsEFA] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EFA], CalculationType.SDA));
             }
-            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EN52033_1))
+            if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.BS_EN17037))
             {
                 xData[RoomResultKey.SDALitAreaBSEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.SDA].Result[5]);
                 xData[RoomResultKey.SDAOccupiedHrBSEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 11 ? -1 : room.DaylightAutonomyResults[10]);
                 xData[RoomResultKey.SDAMedianLuxBSEN] = new TypedValue((int)DxfCode.ExtendedDataReal, room.DaylightAutonomyResults.Length < 12 ? -1 : room.DaylightAutonomyResults[11]);
-                xData[RoomResultKey.SDAFactorsBSEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN52033_1], CalculationType.SDA));
+                xData[RoomResultKey.SDAFactorsBSEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.BS_EN17037], CalculationType.SDA));
             }
             if (calcType == CalculationType.None || (calcType == CalculationType.ASE))
             {
                 xData[RoomResultKey.ASEEx] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.ASE].Result[0]);
                 xData[RoomResultKey.ASEPr] = new TypedValue((int)DxfCode.ExtendedDataReal, room.LitAreas[CalculationType.ASE].Result[1]);
-                xData[RoomResultKey.ASEFactorsLEED] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.ASHRAE], CalculationType.ASE));
+                xData[RoomResultKey.ASEFactorsLEED] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.LEED], CalculationType.ASE));
             }
             if (calcType == CalculationType.None || (calcType == CalculationType.View))
             {
@@ -1397,8 +1397,8 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             if (calcType == CalculationType.None || calcType == CalculationType.SGA)
             {
                 xData[RoomResultKey.SGALitArea] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.LitAreas, CalculationType.SGA));
-                xData[RoomResultKey.SGAFactorsEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN], CalculationType.SGA));
-                xData[RoomResultKey.SGAFactorsBSEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN52033_1], CalculationType.SGA));
+                xData[RoomResultKey.SGAFactorsEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.EN17037], CalculationType.SGA));
+                xData[RoomResultKey.SGAFactorsBSEN] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.BS_EN17037], CalculationType.SGA));
                 xData[RoomResultKey.SGAFactorsBREEAM] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, WriteClimateData(room.ClimateCalcFactors[Regulations.BREEAM], CalculationType.SGA));
             }
             if (calcType == CalculationType.None || calcType == CalculationType.ROLDF)

@@ -101,7 +101,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 				}
 
 				if (calcType == CalculationType.None ||
-				    (calcType == CalculationType.DF && regulation == Regulations.EN))
+				    (calcType == CalculationType.DF && regulation == Regulations.EN17037))
 				{
 					map[RoomResultKey.DF_EN_LitAreaEx] = room.LitAreas[CalculationType.DF].Result[2];
 					map[RoomResultKey.DF_EN_LitAreaPr] = room.LitAreas[CalculationType.DF].Result[3];
@@ -109,30 +109,30 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					map[RoomResultKey.DF_EN_MinLitAreaEx] = room.LitAreas[CalculationType.DF].Result[6];
 					map[RoomResultKey.DF_EN_MinLitAreaPr] = room.LitAreas[CalculationType.DF].Result[7];
 
-					map[RoomResultKey.ADF_EN_Existing] = room.AverageDaylightFactor[Regulations.EN].Result[0];
-					map[RoomResultKey.ADF_EN_Proposed] = room.AverageDaylightFactor[Regulations.EN].Result[1];
+					map[RoomResultKey.ADF_EN_Existing] = room.AverageDaylightFactor[Regulations.EN17037].Result[0];
+					map[RoomResultKey.ADF_EN_Proposed] = room.AverageDaylightFactor[Regulations.EN17037].Result[1];
 					// Slot 2 of the EN average array holds the proposed median, and WrapResults
 					// reads it back into the same slot.
-					map[RoomResultKey.DF_EN_MedianPr] = room.AverageDaylightFactor[Regulations.EN].Result[2];
-					map[RoomResultKey.DF_EN_MinEx] = room.MinDaylightFactor[Regulations.EN].Result[0];
-					map[RoomResultKey.DF_EN_MinPr] = room.MinDaylightFactor[Regulations.EN].Result[1];
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.DF, Regulations.EN,
+					map[RoomResultKey.DF_EN_MedianPr] = room.AverageDaylightFactor[Regulations.EN17037].Result[2];
+					map[RoomResultKey.DF_EN_MinEx] = room.MinDaylightFactor[Regulations.EN17037].Result[0];
+					map[RoomResultKey.DF_EN_MinPr] = room.MinDaylightFactor[Regulations.EN17037].Result[1];
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.DF, Regulations.EN17037,
 						RoomResultKey.DFFactorsEN);
 				}
 
 				if (calcType == CalculationType.None
-				    || (calcType == CalculationType.DF && regulation == Regulations.BSEN))
+				    || (calcType == CalculationType.DF && regulation == Regulations.BS_EN17037))
 				{
-					map[RoomResultKey.ADF_BSEN_Existing] = room.AverageDaylightFactor[Regulations.BSEN].Result[0];
-					map[RoomResultKey.ADF_BSEN_Proposed] = room.AverageDaylightFactor[Regulations.BSEN].Result[1];
-					map[RoomResultKey.DF_BSEN_MedianPr] = room.AverageDaylightFactor[Regulations.BSEN].Result[2];
-					map[RoomResultKey.DF_BSEN_MinEx] = room.MinDaylightFactor[Regulations.BSEN].Result[0];
-					map[RoomResultKey.DF_BSEN_MinPr] = room.MinDaylightFactor[Regulations.BSEN].Result[1];
+					map[RoomResultKey.ADF_BSEN_Existing] = room.AverageDaylightFactor[Regulations.BS_EN17037].Result[0];
+					map[RoomResultKey.ADF_BSEN_Proposed] = room.AverageDaylightFactor[Regulations.BS_EN17037].Result[1];
+					map[RoomResultKey.DF_BSEN_MedianPr] = room.AverageDaylightFactor[Regulations.BS_EN17037].Result[2];
+					map[RoomResultKey.DF_BSEN_MinEx] = room.MinDaylightFactor[Regulations.BS_EN17037].Result[0];
+					map[RoomResultKey.DF_BSEN_MinPr] = room.MinDaylightFactor[Regulations.BS_EN17037].Result[1];
 
 					map[RoomResultKey.DF_BSEN_LitAreaEx] = room.LitAreas[CalculationType.DF].Result[4];
 					map[RoomResultKey.DF_BSEN_LitAreaPr] = room.LitAreas[CalculationType.DF].Result[5];
 					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.DF,
-						Regulations.BSEN, RoomResultKey.DFFactorsBSEN);
+						Regulations.BS_EN17037, RoomResultKey.DFFactorsBSEN);
 				}
 
 				// Array-valued results use the key times 100 plus the index as the map key. For a
@@ -176,7 +176,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SDA, Regulations.BREEAM, RoomResultKey.SDAFactorsBREEAM);
 				}
 
-				if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EN))
+				if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.EN17037))
 				{
 					map[RoomResultKey.SDALitAreaEN] = room.LitAreas[CalculationType.SDA].Result[1];
 					map[RoomResultKey.SDALitAreaMinEN] = room.LitAreas[CalculationType.SDA].Result[2];
@@ -184,7 +184,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					map[RoomResultKey.SDAOccupiedHrEN] = room.DaylightAutonomyResults[5];
 
 					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SDA,
-						Regulations.EN, RoomResultKey.SDAFactorsEN);
+						Regulations.EN17037, RoomResultKey.SDAFactorsEN);
 				}
 
 				if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.LEED))
@@ -205,13 +205,13 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SDA, Regulations.EFA, RoomResultKey.SDAFactorsEFA);
 				}
 
-				if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.BSEN))
+				if (calcType == CalculationType.None || (calcType == CalculationType.SDA && regulation == Regulations.BS_EN17037))
 				{
 					map[RoomResultKey.SDALitAreaBSEN] = room.LitAreas[CalculationType.SDA].Result[5];
 					map[RoomResultKey.SDAOccupiedHrBSEN] = room.DaylightAutonomyResults[10];
 					map[RoomResultKey.SDAMedianLuxBSEN] = room.DaylightAutonomyResults[11];
 
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SDA, Regulations.BSEN,
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SDA, Regulations.BS_EN17037,
 						RoomResultKey.SDAFactorsBSEN);
 				}
 
@@ -245,8 +245,8 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 
 					// Glare results keep climate factors for both EN and BSEN, and both are
 					// written on every glare save.
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SGA, Regulations.EN, RoomResultKey.SGAFactorsEN);
-					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SGA, Regulations.BSEN, RoomResultKey.SGAFactorsBSEN);
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SGA, Regulations.EN17037, RoomResultKey.SGAFactorsEN);
+					WriteClimateInfo(room.ClimateCalcFactors, map, CalculationType.SGA, Regulations.BS_EN17037, RoomResultKey.SGAFactorsBSEN);
 				}
 
 				if (calcType == CalculationType.PointInTime || calcType == CalculationType.None)
@@ -634,7 +634,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					})
 				},
 				{
-					Regulations.EN,
+					Regulations.EN17037,
 					new DoubleArrayWrapper(new[]
 					{
 						doubleResultMap.GetValueOrDefault(RoomResultKey.ADF_EN_Existing, -1),
@@ -642,7 +642,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					})
 				},
 				{
-					Regulations.BSEN,
+					Regulations.BS_EN17037,
 					new DoubleArrayWrapper(new[]
 					{
 						doubleResultMap.GetValueOrDefault(RoomResultKey.ADF_BSEN_Existing, -1),
@@ -672,7 +672,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					})
 				},
 				{
-					Regulations.EN,
+					Regulations.EN17037,
 					new DoubleArrayWrapper(new[]
 					{
 						doubleResultMap.GetValueOrDefault(RoomResultKey.DF_EN_MinEx, -1),
@@ -680,7 +680,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					})
 				},
 				{
-					Regulations.BSEN,
+					Regulations.BS_EN17037,
 					new DoubleArrayWrapper(new[]
 					{
 						doubleResultMap.GetValueOrDefault(RoomResultKey.DF_BSEN_MinEx, -1),
@@ -736,25 +736,25 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 			// 300, 100, 2000 and -1.
 			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DI, Regulations.BREEAM,
 				RoomResultKey.DIFactorsBREEAM, new[] { 300d, 100, 2000, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.EN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.EN17037,
 				RoomResultKey.SDAFactorsEN, new[] { 300d, 100, 0.5, 1, -1 });
 			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.LEED, RoomResultKey.SDAFactorsLEED,
 				new[] { 300d, 0.5, -1 });
 			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.EFA, RoomResultKey.SDAFactorsEFA,
 				new[] { 300d, 0.5, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.BSEN, RoomResultKey.SDAFactorsBSEN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.BS_EN17037, RoomResultKey.SDAFactorsBSEN,
 				new[] { 300d, 0.5, -1 });
 			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.ASE, Regulations.LEED, RoomResultKey.ASEFactorsLEED,
 				new[] { 1000d, 250, -1 });
 			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.UDI, Regulations.EFA, RoomResultKey.UDIFactorsEFA,
 				new[] { 300d, 3000, 0.8, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DF, Regulations.EN, RoomResultKey.DFFactorsEN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DF, Regulations.EN17037, RoomResultKey.DFFactorsEN,
 				new[] { 300d, 100, 1, -1, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DF, Regulations.BSEN, RoomResultKey.DFFactorsBSEN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.DF, Regulations.BS_EN17037, RoomResultKey.DFFactorsBSEN,
 				new[] { 300d, -1, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SGA, Regulations.EN, RoomResultKey.SGAFactorsEN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SGA, Regulations.EN17037, RoomResultKey.SGAFactorsEN,
 				new[] { -1d, -1, -1 });
-			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SGA, Regulations.BSEN, RoomResultKey.SGAFactorsBSEN,
+			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SGA, Regulations.BS_EN17037, RoomResultKey.SGAFactorsBSEN,
 				new[] { -1d, -1, -1 });
 			WrapClimateInfo(r.ClimateCalcFactors, doubleResultMap, CalculationType.SDA, Regulations.BREEAM, RoomResultKey.SDAFactorsBREEAM,
 				new[] { 300d, 100, 0.5, 1, -1 });

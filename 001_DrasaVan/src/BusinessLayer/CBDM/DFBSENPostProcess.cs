@@ -22,7 +22,7 @@ namespace DrasaVan.BusinessLayer.CBDM
         {
             int medianIndex = 2;
             int grIndex = gr == GROUPS.EXISTING ? 0 : 1;
-            double[] result = room.ClimateCalcFactors[Regulations.BS_EN17037_A][CalculationType.DF].Result;
+            double[] result = room.ClimateCalcFactors[Regulations.BS_EN17037][CalculationType.DF].Result;
             // Target is result[0] divided by result[2], rounded to 3 places.
             double targetMedian = Ratio(result[0], result[2], 3);
 
@@ -68,17 +68,17 @@ namespace DrasaVan.BusinessLayer.CBDM
                 totalArea = room.Face.Area;
             }
 
-            room.AverageDaylightFactor[Regulations.BS_EN17037_A].Result[grIndex] = totalTopLevelArea / totalArea;
-            room.MinDaylightFactor[Regulations.BS_EN17037_A].Result[grIndex] = min;
+            room.AverageDaylightFactor[Regulations.BS_EN17037].Result[grIndex] = totalTopLevelArea / totalArea;
+            room.MinDaylightFactor[Regulations.BS_EN17037].Result[grIndex] = min;
 
             // Median is over point values, not weighted by area.
             var median = hourlyLit.Median();
-            room.AverageDaylightFactor[Regulations.BS_EN17037_A].Result[medianIndex]
+            room.AverageDaylightFactor[Regulations.BS_EN17037].Result[medianIndex]
                 = BridaNex.Helper.Round(median, 3); //Median is calculated now.
             // Slots grIndex+4 hold the EN 17037 lit area, kept apart from the BREEAM (0–1) and EN
             // 15193 (2–3, 6–7) slots.
             room.LitAreas[CalculationType.DF].Result[grIndex + 4] = pixAchievedTarget;
-            room.ClimateCalcFactors[Regulations.BS_EN17037_A][CalculationType.DF].Result[1] = totalArea;
+            room.ClimateCalcFactors[Regulations.BS_EN17037][CalculationType.DF].Result[1] = totalArea;
         }
     }
     internal class DFBREEAMPostProcess : DFPostProcess
@@ -144,9 +144,9 @@ namespace DrasaVan.BusinessLayer.CBDM
             if (offset == 0d)
                 totalArea = room.Face.Area;
 
-            room.AverageDaylightFactor[Regulations.BREEAM_2016_Part1].Result[grIndex] = totalTopLevelArea / totalArea;
-            room.MinDaylightFactor[Regulations.BREEAM_2016_Part1].Result[grIndex] = min;
-            room.MaxDaylightFactor[Regulations.BREEAM_2016_Part1].Result[grIndex] = max;
+            room.AverageDaylightFactor[Regulations.BREEAM].Result[grIndex] = totalTopLevelArea / totalArea;
+            room.MinDaylightFactor[Regulations.BREEAM].Result[grIndex] = min;
+            room.MaxDaylightFactor[Regulations.BREEAM].Result[grIndex] = max;
             room.LitAreas[CalculationType.DF].Result[grIndex] = pixAchievedTarget;
             room.LitAreas[CalculationType.DF].Result[8] = totalArea;
         }
@@ -163,7 +163,7 @@ namespace DrasaVan.BusinessLayer.CBDM
             int minIndex = 4;
             int medianIndex = 2;
             int grIndex = gr == GROUPS.EXISTING ? 0 : 1;
-            double[] result = room.ClimateCalcFactors[Regulations.EN_15193_A_1][CalculationType.DF].Result;
+            double[] result = room.ClimateCalcFactors[Regulations.EN17037][CalculationType.DF].Result;
             double targetMedian = Ratio(result[0], result[minIndex], 3);
             // Bug 1232
             double targetMin = (result[1] < 0d || result[minIndex] < 0d) ? -1d : Ratio(result[1], result[minIndex], 3);
@@ -208,14 +208,14 @@ namespace DrasaVan.BusinessLayer.CBDM
                 totalArea = room.Face.Area;
             }
 
-            room.AverageDaylightFactor[Regulations.EN_15193_A_1].Result[grIndex] = totalTopLevelArea / totalArea;
-            room.MinDaylightFactor[Regulations.EN_15193_A_1].Result[grIndex] = min;
+            room.AverageDaylightFactor[Regulations.EN17037].Result[grIndex] = totalTopLevelArea / totalArea;
+            room.MinDaylightFactor[Regulations.EN17037].Result[grIndex] = min;
             var median = hourlyLit.Median();
-            room.AverageDaylightFactor[Regulations.EN_15193_A_1].Result[medianIndex]
+            room.AverageDaylightFactor[Regulations.EN17037].Result[medianIndex]
                 = BridaNex.Helper.Round(median, 3); //Median is calculated now.
             room.LitAreas[CalculationType.DF].Result[grIndex + 2] = pixAchievedTarget;
             room.LitAreas[CalculationType.DF].Result[grIndex + 6] = pixAchievedTargetMin;
-            room.ClimateCalcFactors[Regulations.EN_15193_A_1][CalculationType.DF].Result[3] = totalArea;
+            room.ClimateCalcFactors[Regulations.EN17037][CalculationType.DF].Result[3] = totalArea;
         }
     }
     internal class DFROLPostProcess : DFPostProcess

@@ -81,12 +81,12 @@ namespace DrasaVan.BusinessLayer.Results
                 // ADF values are fractions, such as 0.0212 for 2.12%, so rounding to 2 places
                 // would drop the useful digits; at least 4 places are kept.
                 var ap = RoundingPrecision <= 2 ? 4 : RoundingPrecision;
-                DFRD.ADFEx = Helper.Round(r.AverageDaylightFactor[Regulations.BREEAM2011].Result[0], ap);
-                DFRD.ADFPr = Helper.Round(r.AverageDaylightFactor[Regulations.BREEAM2011].Result[1], ap);
-                DFRD.MinDFEx = Helper.Round(r.MinDaylightFactor[Regulations.BREEAM2011].Result[0], ap);
-                DFRD.MinDFPr = Helper.Round(r.MinDaylightFactor[Regulations.BREEAM2011].Result[1], ap);
-                DFRD.MaxDFEx = Helper.Round(r.MaxDaylightFactor[Regulations.BREEAM2011].Result[0], ap);
-                DFRD.MaxDFPr = Helper.Round(r.MaxDaylightFactor[Regulations.BREEAM2011].Result[1], ap);
+                DFRD.ADFEx = Helper.Round(r.AverageDaylightFactor[Regulations.BREEAM].Result[0], ap);
+                DFRD.ADFPr = Helper.Round(r.AverageDaylightFactor[Regulations.BREEAM].Result[1], ap);
+                DFRD.MinDFEx = Helper.Round(r.MinDaylightFactor[Regulations.BREEAM].Result[0], ap);
+                DFRD.MinDFPr = Helper.Round(r.MinDaylightFactor[Regulations.BREEAM].Result[1], ap);
+                DFRD.MaxDFEx = Helper.Round(r.MaxDaylightFactor[Regulations.BREEAM].Result[0], ap);
+                DFRD.MaxDFPr = Helper.Round(r.MaxDaylightFactor[Regulations.BREEAM].Result[1], ap);
                 // A -1 in the calculation area or in the proposed ADF means no run has been done
                 // for this room.
                 DFRD.HasBeenRun = DFRD.CalculationArea != -1 && DFRD.ADFPr != -1;
