@@ -58,8 +58,8 @@ namespace SelteVel.Reports
             var sdaRoomsMeetTargetCL = headerRow[53].Letter;
 
             CalculationResults sdaResults = CalculationResults.GetInstance(CalculationType.SDABS_EN17037, Regulations.EcoHomes_BREEAM_2025, "meter");
-            CalculationResults dfResults = CalculationResults.GetInstance(CalculationType.FDF, Regulations.EcoHomes_BREEAM_2025, "meter");
-            CalculationResults seResults = CalculationResults.GetInstance(CalculationType.SunlightExposure, Regulations.EcoHomes_BREEAM_2025, "meter");
+            CalculationResults dfResults = CalculationResults.GetInstance(CalculationType.DF, Regulations.EcoHomes_BREEAM_2025, "meter");
+            CalculationResults seResults = CalculationResults.GetInstance(CalculationType.SE, Regulations.EcoHomes_BREEAM_2025, "meter");
 
             // Rooms are grouped by building, then floor, then room attribute. Each grouping below
             // relies on this nesting when it builds the row structure.
@@ -81,7 +81,7 @@ namespace SelteVel.Reports
                 // string.
                 roomsList.ForEach(r => r.Description = r.Description ?? "");
                 // roomsList[0] is safe because GroupBy never yields an empty group.
-                var buildingResult = new BuildingResult(roomsList[0].BuildingName, new List<CalculationType> { CalculationType.SDABS_EN17037, CalculationType.FDF, CalculationType.SunlightExposure });
+                var buildingResult = new BuildingResult(roomsList[0].BuildingName, new List<CalculationType> { CalculationType.SDABS_EN17037, CalculationType.DF, CalculationType.SE });
                 buildingResults.Add(buildingResult);
 
                 // Assigning rather than adding means a second group with the same building name
@@ -140,8 +140,8 @@ namespace SelteVel.Reports
                             // Results are stored per room type on the building. Empty strings are
                             // passed for the third argument.
                             buildingResult.AddResults(CalculationType.SDABS_EN17037, sdaResultsObject, "", room.RoomType);
-                            buildingResult.AddResults(CalculationType.FDF, dfResultsObject, "", room.RoomType);
-                            buildingResult.AddResults(CalculationType.SunlightExposure, seResultsObject, "", room.RoomType);
+                            buildingResult.AddResults(CalculationType.DF, dfResultsObject, "", room.RoomType);
+                            buildingResult.AddResults(CalculationType.SE, seResultsObject, "", room.RoomType);
 
                             for (int windowIndex = 0; windowIndex < room.Windows.Count; windowIndex++)
                             {

@@ -152,7 +152,7 @@ namespace SelteVel.Reports
                         cells[1].Content = room.Name;
                     }
 
-                    if (calcTypes[(int)Helper.CalculationType.SUNLIGHTSUMMER])
+                    if (calcTypes[(int)Helper.CalculationType.APSH])
                     {
                         bool isNorhtFacingWindow = window.IsNorthFacing;
                         bool skipSunlights = ignoreNorthFace && isNorhtFacingWindow;
@@ -307,7 +307,7 @@ namespace SelteVel.Reports
                             cells[19].Content = string.Format("=IF(S{0}=\"\",\"\",IF(S{0}>=50%,\"Yes\",\"No\"))", rowIndex - 1);
                         }
 
-                        if (reportSunLights && calcTypes[(int)Helper.CalculationType.SUNLIGHTSUMMER])
+                        if (reportSunLights && calcTypes[(int)Helper.CalculationType.APSH])
                         {
                             if (ignoreNorthFace && AreAllWindowsInRoomNorthFacing(room))
                             {

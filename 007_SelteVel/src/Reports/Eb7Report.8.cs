@@ -42,11 +42,11 @@ namespace SelteVel.Reports
 			var fileFormat = Settings.Instance.ConfigSection.Calculation.ImageFormat;
 			var adfMethod = Settings.Instance.ConfigSection.Calculation.ADFCalcMethod;
 
-			var ddResult = CalculationResults.GetInstance(CalculationType.DayLightDesignRatio, Regulations.Building_Regulation, "meter");
-			var ssResult = CalculationResults.GetInstance(CalculationType.WindowSolarControlAPSH, Regulations.Building_Regulation, "meter");
-			var cbResult = CalculationResults.GetInstance(CalculationType.WindowSolarControlAPSHBRE, Regulations.Building_Regulation, "meter");
-			var vtResult = CalculationResults.GetInstance(CalculationType.VisualTransmittance, Regulations.Building_Regulation, "meter");
-			var adfResult = CalculationResults.GetInstance(CalculationType.AreaWeightedAverage, Regulations.Building_Regulation, "meter");
+			var ddResult = CalculationResults.GetInstance(CalculationType.VSC, Regulations.Building_Regulation, "meter");
+			var ssResult = CalculationResults.GetInstance(CalculationType.APSH, Regulations.Building_Regulation, "meter");
+			var cbResult = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.Building_Regulation, "meter");
+			var vtResult = CalculationResults.GetInstance(CalculationType.DD, Regulations.Building_Regulation, "meter");
+			var adfResult = CalculationResults.GetInstance(CalculationType.ADF, Regulations.Building_Regulation, "meter");
 
 			#region columns related to cell format
 			var cellsWithLeftAlign = new List<int>() { 0, 1, 2, 3 };
@@ -120,7 +120,7 @@ namespace SelteVel.Reports
 
 					// Summer solar gain
 					windowIndex = 3;
-					if (calcTypes[(int)CalculationType.DayLightDesignRatio]) {
+					if (calcTypes[(int)CalculationType.VSC]) {
 						var windowResult =
 							ddResult.GetResults(currentWindow);
 						// A negative result means the value was not run. It shows as "N/R", and
@@ -147,7 +147,7 @@ namespace SelteVel.Reports
 
 					// Winter solar gain
 					windowIndex = 28;
-					if (calcTypes[(int)CalculationType.WindowSolarControlAPSH]) {
+					if (calcTypes[(int)CalculationType.APSH]) {
 						if (ignoreNorthFace && currentWindow.IsNorthFacing) {
 							// A north-facing window that is ignored gets "N/F" in every cell from
 							// AD to AJ.
@@ -190,7 +190,7 @@ namespace SelteVel.Reports
 
 					// Average daylight factor
 					windowIndex = 19;
-					if (calcTypes[(int)CalculationType.AreaWeightedAverage]) {
+					if (calcTypes[(int)CalculationType.ADF]) {
 						var windowResultADF =
 							adfResult.GetResults(currentWindow) as ADFResultDetails;
 						// A window with BelowArea > 0 takes two rows. The first row is the lower
@@ -199,7 +199,7 @@ namespace SelteVel.Reports
 						// currentRow is stepped for it, before the second row is built.
 						if(currentWindow.BelowArea > 0) {
 							string[] fileNames = winBll.GetImageFilePath(
-								currentWindow, CalculationType.AreaWeightedAverage,
+								currentWindow, CalculationType.ADF,
 								BriroliaImageFolder, fileFormat);
 
 							cell[2].Content = string.Format("=HYPERLINK(\"{0}\", \"{1}-L\")", fileNames[0], currentWindow.Name);
@@ -217,7 +217,7 @@ namespace SelteVel.Reports
 							cell = energyRow.Cells;
 							createCellStyle(energyRow);
 
-							string[] finalPath = winBll.GetImageFilePath(currentWindow, CalculationType.AreaWeightedAverage, BriroliaImageFolder, fileFormat);
+							string[] finalPath = winBll.GetImageFilePath(currentWindow, CalculationType.ADF, BriroliaImageFolder, fileFormat);
 							cell[2].Content = currentWindow.BelowArea > 0 ? String.Format("=HYPERLINK(\"{0}\", \"{1}-U\")", finalPath[1], currentWindow.Name) : String.Format("=HYPERLINK(\"{0}\", \"{1}\")", finalPath[0], currentWindow.Name);
 
 							cell[20].Content = windowResultADF.Existing < 0 ? "N/R" : (object)windowResultADF.Existing;
@@ -228,7 +228,7 @@ namespace SelteVel.Reports
 
 						} else {
 
-							string[] finalPath = winBll.GetImageFilePath(currentWindow, CalculationType.AreaWeightedAverage, BriroliaImageFolder, fileFormat);
+							string[] finalPath = winBll.GetImageFilePath(currentWindow, CalculationType.ADF, BriroliaImageFolder, fileFormat);
 							cell[2].Content = currentWindow.BelowArea > 0 ? String.Format("=HYPERLINK(\"{0}\", \"{1}-U\")", finalPath[1], currentWindow.Name) : String.Format("=HYPERLINK(\"{0}\", \"{1}\")", finalPath[0], currentWindow.Name);
 
 							cell[20].Content = windowResultADF.Existing < 0 ? "N/R" : (object)windowResultADF.Existing;
@@ -246,7 +246,7 @@ namespace SelteVel.Reports
 					// count is the number of worksheet rows this room's windows have used so far,
 					// and split windows count twice. The room totals below sum over exactly these
 					// rows.
-					if (calcTypes[(int)CalculationType.AreaWeightedAverage] && currentWindow.BelowArea > 0)
+					if (calcTypes[(int)CalculationType.ADF] && currentWindow.BelowArea > 0)
 						count += 2;
 					else count++;
 
@@ -254,7 +254,7 @@ namespace SelteVel.Reports
 					// point currentRow has already moved past that row, so the room formulas refer
 					// to currentRow - 1.
 					if (j == currentRoom.Windows.Count - 1) {
-						if (calcTypes[(int)CalculationType.AreaWeightedAverage]) {
+						if (calcTypes[(int)CalculationType.ADF]) {
 							// The increments put the sums in V (21) and X (23). Then come Y = V-X,
 							// Z = Y/V*100, the two pass checks in AA and AB against the required
 							// value in AU (46), and the room type in AC.
@@ -287,7 +287,7 @@ namespace SelteVel.Reports
 						// Starting at 10, the writes land in L (room area), M (existing), N (M/L),
 						// O (proposed) and P (O/L). Q to T follow.
 						windowIndex = 10;
-						if (calcTypes[(int)CalculationType.VisualTransmittance]) {
+						if (calcTypes[(int)CalculationType.DD]) {
 							var windowResultVT =
 								vtResult.GetResults(currentRoom) as DDResultDetails;
 							cell[windowIndex = windowIndex + 1].Content = windowResultVT.RoomArea;
@@ -334,7 +334,7 @@ namespace SelteVel.Reports
 
 						// Internal & External Solar gain
 						windowIndex = 35;
-						if (calcSunlight && calcTypes[(int)CalculationType.WindowSolarControlAPSH]) {
+						if (calcSunlight && calcTypes[(int)CalculationType.APSH]) {
 							// "N/F" fills the room's columns only when every window in the room
 							// faces north and north faces are ignored.
 							if (ignoreNorthFace && AreAllWindowsInRoomNorthFacing(currentRoom)) {

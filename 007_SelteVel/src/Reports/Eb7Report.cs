@@ -101,43 +101,43 @@ namespace SelteVel.Reports
         {
             base.InitialiseReport();
 
-            // The checks run in priority order, so the first enabled type wins. Residential
-            // self-test outranks DSPR, and DSPR outranks ROL self-test.
+            // The checks run in priority order, so the first enabled type wins. SDA
+            // outranks DF, and DF outranks SE.
             if (SelfTest && Regulation == Regulations.BREEAM_En)
             {
                 // Local Residential
-                if (calcTypes[(int)CalculationType.IAPR_Residential_SelfTest])
+                if (calcTypes[(int)CalculationType.SDA])
                 {
-                    dsprCalcType = CalculationType.IAPR_Residential_SelfTest;
+                    dsprCalcType = CalculationType.SDA;
                 }
                 // International Residential
-                else if (calcTypes[(int)CalculationType.DSPR])
+                else if (calcTypes[(int)CalculationType.DF])
                 {
-                    dsprCalcType = CalculationType.DSPR;
+                    dsprCalcType = CalculationType.DF;
                 }
                 // Local General
-                else if (calcTypes[(int)CalculationType.ROL_SelfTest])
+                else if (calcTypes[(int)CalculationType.SE])
                 {
-                    dsprCalcType = CalculationType.ROL_SelfTest;
+                    dsprCalcType = CalculationType.SE;
                 }
             }
 
-            // Direct daylight outranks ROL_Other, which outranks the two DDP types.
-            if (calcTypes[(int)CalculationType.ROL_DirectDaylight])
+            // DD outranks ADF, which outranks VSC and APSH.
+            if (calcTypes[(int)CalculationType.DD])
             {
-                taldetecCalcType = CalculationType.ROL_DirectDaylight;
+                taldetecCalcType = CalculationType.DD;
             }
-            else if (calcTypes[(int)CalculationType.ROL_Other])
+            else if (calcTypes[(int)CalculationType.ADF])
             {
-                taldetecCalcType = CalculationType.ROL_Other;
+                taldetecCalcType = CalculationType.ADF;
             }
-            else if (calcTypes[(int)CalculationType.DDP_seca])
+            else if (calcTypes[(int)CalculationType.VSC])
             {
-                taldetecCalcType = CalculationType.DDP_seca;
+                taldetecCalcType = CalculationType.VSC;
             }
-            else if (calcTypes[(int)CalculationType.DDP_suds])
+            else if (calcTypes[(int)CalculationType.APSH])
             {
-                taldetecCalcType = CalculationType.DDP_suds;
+                taldetecCalcType = CalculationType.APSH;
             }
 
             if (taldetecCalcType != CalculationType.NOT_DEFINED)
@@ -146,21 +146,21 @@ namespace SelteVel.Reports
                 // Each registered report family adds 4 to the job count used for progress.
                 ReportArgs.TotalJobs += 4;
 
-                // In a self-test DDP_seca is absent from this list, so its entities are kept even
+                // In a self-test VSC is absent from this list, so its entities are kept even
                 // when another TALDETEC type was chosen.
                 List<CalculationType> calcTypesToRemove = SelfTest ?
                     new List<CalculationType>()
                     {
-                        CalculationType.DDP_suds,
-                        CalculationType.ROL_Other,
-                        CalculationType.ROL_DirectDaylight
+                        CalculationType.APSH,
+                        CalculationType.ADF,
+                        CalculationType.DD
                     } :
                     new List<CalculationType>()
                         {
-                            CalculationType.DDP_suds,
-                            CalculationType.DDP_seca,
-                            CalculationType.ROL_Other,
-                            CalculationType.ROL_DirectDaylight
+                            CalculationType.APSH,
+                            CalculationType.VSC,
+                            CalculationType.ADF,
+                            CalculationType.DD
                         };
 
                 foreach (var calcType in calcTypesToRemove)
@@ -179,9 +179,9 @@ namespace SelteVel.Reports
 
                 List<CalculationType> calcTypesToRemove = new List<CalculationType>
                 {
-                    CalculationType.IAPR_Residential_SelfTest,
-                    CalculationType.DSPR,
-                    CalculationType.ROL_SelfTest
+                    CalculationType.SDA,
+                    CalculationType.DF,
+                    CalculationType.SE
                 };
 
                 foreach (var calcType in calcTypesToRemove)
@@ -193,10 +193,10 @@ namespace SelteVel.Reports
                 }
             }
 
-            // CPR is registered on its own and removes nothing from entitiesByCalcType.
-            if (calcTypes[(int)CalculationType.CPR])
+            // ROL (the CPR workbook) is registered on its own and removes nothing from entitiesByCalcType.
+            if (calcTypes[(int)CalculationType.ROL])
             {
-                reportDelegatesDict.Add(CalculationType.CPR, CreateROL);
+                reportDelegatesDict.Add(CalculationType.ROL, CreateROL);
             }
         }
 
@@ -286,13 +286,13 @@ namespace SelteVel.Reports
             var results = CreateInternalDaylightSunlight(allRooms, out var seUnits);
 
             excelGenerator.SetupNewSheet(5);
-            CreateRoomTypeSummary(results, CalculationType.IAPR_Residential_SelfTest);
+            CreateRoomTypeSummary(results, CalculationType.SDABS_EN17037);
 
             excelGenerator.SetupNewSheet(6);
-            CreateRoomTypeSummary(results, CalculationType.DSPR);
+            CreateRoomTypeSummary(results, CalculationType.DF);
 
             excelGenerator.SetupNewSheet(7);
-            CreateRoomTypeSummary(results, CalculationType.ROL_SelfTest);
+            CreateRoomTypeSummary(results, CalculationType.SE);
 
             excelGenerator.SetupNewSheet(8);
             CreateSEUnitSummary(seUnits);
@@ -358,7 +358,7 @@ namespace SelteVel.Reports
             List<Room> allRooms = rooms.OfType<Room>().ToList();
             roomBll.GetWindows(allRooms);
 
-            var cibseGroupName = AddGroupName(CalculationType.CPR);
+            var cibseGroupName = AddGroupName(CalculationType.ROL);
             var date = projectDate.ToString("yyMMdd");
 
             this.ReportName = $"{cibseGroupName}{ModelName}-{projNo}-CPR{date}";
@@ -400,7 +400,7 @@ namespace SelteVel.Reports
             var darkWhite5Percent = GetHexColor(242, 242, 242);
 
             excelGenerator.InsertFont(name: "Calibri", size: 11, true, false, "FF000000");
-            var results = CalculationResults.GetInstance(CalculationType.CPR,
+            var results = CalculationResults.GetInstance(CalculationType.ROL,
                                                      Regulations.TALDETEC, "feet");
 
             // Cell indexes map to columns: 0 is A, 4 is E (room area), 5 is F (existing), 7 is H

@@ -126,7 +126,7 @@ namespace SelteVel.Reports
         {
             var roomEntities = rooms.OfType<Room>().ToList();
             CheckRoomsWithoutWindows(roomEntities);
-            string calcTypeName = AddGroupName(CalculationType.FutureHome_PartO, "PartO_SM_FHHV2");
+            string calcTypeName = AddGroupName(CalculationType.PartO, "PartO_SM_FHHV2");
 
             // OpenReport must run before any sheet is set up, because it opens the template and
             // sets the generator's default formatting.
@@ -170,7 +170,7 @@ namespace SelteVel.Reports
 
             // Throws when there is no Part O criterion or no unit information, which stops the
             // report before any rows are written.
-            PartOCriterion criterion = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.FutureHome_PartO, Regulations.AustralianBuildingCode) as PartOCriterion;
+            PartOCriterion criterion = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PartO, Regulations.PartO) as PartOCriterion;
             if (criterion == null || criterion.UnitInfo.HasNoElement())
                 throw new Exception("Please set the Unit Information on Project settings Part O first!");
 
@@ -335,7 +335,7 @@ namespace SelteVel.Reports
             else
                 roomsGroup = rooms.GroupBy(groupRoomsByBuildingName);
 
-            PartOCriterion criterion = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.FutureHome_PartO, Regulations.AustralianBuildingCode) as PartOCriterion;
+            PartOCriterion criterion = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PartO, Regulations.PartO) as PartOCriterion;
             // The criterion is not null-checked here; CreateDataInput runs first and has already
             // thrown if it was missing.
             string location = criterion.RiskLocation + " Risk";
