@@ -359,14 +359,14 @@ namespace SelreVel.Revit
         {
             try
             {
-                RegisterDockHolder registerDock = new RegisterDockHolder();
-                RegPane = registerDock;
+                IDockablePaneProvider registerDock = NewRegisterDock();
+                regPane = registerDock;
 
                 if (DockablePane.PaneIsRegistered(RegisterPaneId) == false)
                     application.RegisterDockablePane(RegisterPaneId, "SELLARIO Register", registerDock);
 
-                ModifyDockHolder modifyDock = new ModifyDockHolder();
-                ModifyPane = modifyDock;
+                IDockablePaneProvider modifyDock = NewModifyDock();
+                modifyPane = modifyDock;
 
                 if (DockablePane.PaneIsRegistered(ModifyPaneID) == false)
                     application.RegisterDockablePane(ModifyPaneID, "SELLARIO Modify", modifyDock);
@@ -380,6 +380,10 @@ namespace SelreVel.Revit
 
             return Result.Succeeded;
         }
+
+        // The panes are WPF pages, made apart so that RegisterDockablePane runs (and catches their failure) where WPF is missing (Mono).
+        private static IDockablePaneProvider NewRegisterDock() => new RegisterDockHolder();
+        private static IDockablePaneProvider NewModifyDock() => new ModifyDockHolder();
 
 
 
@@ -566,7 +570,7 @@ namespace SelreVel.Revit
 
             // to prevent the form from resizing, we can't set the size when using Paint event directly
             // lets override this action
-            WindowHandle hWndRevit = new WindowHandle(Process.GetCurrentProcess().MainWindowHandle);
+            WindowHandle hWndRevit = new WindowHandle(_cachedUiCtrApp.MainWindowHandle);
             form.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
             // Example: a 1920x1040 working area and a 400x300 form give a location of (1520, 740).
             form.Location = new System.Drawing.Point(System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Width - form.Width, System.Windows.Forms.Screen.PrimaryScreen.WorkingArea.Height - form.Height);

@@ -57,8 +57,14 @@ namespace SelreVel.Service
                 string msg = "Error occurred when Running calculations" + "\n";
 
                 Helper.Logger.Log(ex, msg);
-                MessageBox.Show(msg + " " + ex.Message, "Calculations", MessageBoxButton.OK, MessageBoxImage.Error);
+                ShowError(msg + " " + ex.Message);
             }
+        }
+
+        // The WPF message box is named only here, so RunTasksWrapper runs (and reports) where WPF is missing (Mono).
+        private static void ShowError(string text)
+        {
+            MessageBox.Show(text, "Calculations", MessageBoxButton.OK, MessageBoxImage.Error);
         }
 
         protected override void CheckWindowsGlazingArea()

@@ -319,12 +319,12 @@ namespace SelreVel.UIBase
             }
         }
 
-        public override void AddPaletteSet(System.Windows.Controls.UserControl control, bool visibility, string title,
+        public override void AddPaletteSet(object control0, bool visibility, string title,
             Guid guid, Delegate paletteHiddenMethod)
         {
             try
             {
-                string guidStr = guid.ToString();
+                var control = (System.Windows.Controls.UserControl)control0; string guidStr = guid.ToString();
                 // A window already open for this guid stops a second one being created.
                 if (UIHelper.IsWPFWindowOpen(guidStr, true))
                 {
@@ -387,10 +387,10 @@ namespace SelreVel.UIBase
             button.BackColor = colorTuple.Item1;
         }
 
-        protected override Tuple<System.Windows.Media.Brush, string> SetBrushColor(Color buttonColor)
+        protected override Tuple<object, string> SetBrushColor(Color buttonColor)
         {
             string legend = string.Empty;
-            return new Tuple<Brush, string>(new SolidColorBrush(System.Windows.Media.Color.FromArgb(buttonColor.A, buttonColor.R, buttonColor.G, buttonColor.B)), legend);
+            return new Tuple<object, string>(new SolidColorBrush(System.Windows.Media.Color.FromArgb(buttonColor.A, buttonColor.R, buttonColor.G, buttonColor.B)), legend);
         }
 
         public override bool IsModelShiftRequired()

@@ -52,7 +52,8 @@ namespace Autodesk.Revit.UI
         public Autodesk.Revit.ApplicationServices.Application Application { get; }
         internal ControlledApplication ControlledApplication { get; }
         public UIDocument ActiveUIDocument => active;
-        public IntPtr MainWindowHandle => IntPtr.Zero;
+        /// <summary>The host's main window (set by the host program).</summary>
+        public IntPtr MainWindowHandle { get; set; }
 
         public event EventHandler<IdlingEventArgs> Idling;
         public event EventHandler<ViewActivatedEventArgs> ViewActivated;
@@ -63,7 +64,7 @@ namespace Autodesk.Revit.UI
             var doc = Application.OpenDocumentFile(path);
             var previous = active?.ActiveView;
             active = new UIDocument(doc, this);
-            ViewActivated?.Invoke(this, new ViewActivatedEventArgs(doc, doc.ActiveView, previous));
+            OnViewActivated(active, previous);
             return active;
         }
 
@@ -89,18 +90,26 @@ namespace Autodesk.Revit.UI
         /// <summary>Stand-in host hook: one turn of the host's idle loop (Idling handlers, then the raised external events).</summary>
         public void RaiseIdling()
         {
-            Idling?.Invoke(this, new IdlingEventArgs());
+            Reported("Idling", () => Idling?.Invoke(this, new IdlingEventArgs()));
             while (pendingEvents.Count > 0)
             {
                 var ev = pendingEvents.Dequeue();
                 ev.pending = false;
-                ev.handler.Execute(this);
+                Reported(ev.handler.GetName(), () => ev.handler.Execute(this));
             }
+        }
+        // As the host does, an add-in's failing event handler is reported and the host goes on.
+        static void Reported(string name, Action handler)
+        {
+            try { handler(); }
+            catch (Exception e) { Console.WriteLine(name + ": " + (e.InnerException ?? e).Message); }
         }
         internal void OnFrameVisibility(DockablePane pane, bool shown) =>
             DockableFrameVisibilityChanged?.Invoke(this, new DockableFrameVisibilityChangedEventArgs(pane.Id, shown));
-        internal void OnViewActivated(UIDocument doc, View previous) =>
-            ViewActivated?.Invoke(this, new ViewActivatedEventArgs(doc.Document, doc.ActiveView, previous));
+        internal void OnViewActivated(UIDocument doc, View previous)
+        {
+            Reported("ViewActivated", () => ViewActivated?.Invoke(this, new ViewActivatedEventArgs(doc.Document, doc.ActiveView, previous)));
+        }
     }
 
     /// <summary>The host as an add-in sees it in OnStartup.</summary>

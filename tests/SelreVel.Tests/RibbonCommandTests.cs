@@ -1,0 +1,106 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using DrasaVan.DataAccessLayer;
+using DrasaVan.DataAccessLayer.Framework;
+using DrasaVan.BusinessLayer.RegisterBlls;
+using ZENVELOR.WPFControls.ViewModel.RoomProperties;
+using SelreVel.Events;
+using Xunit;
+using Room = DrasaVan.DataAccessLayer.Framework.Room;
+using Window = DrasaVan.DataAccessLayer.Framework.Window;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace SelreVel.Tests
+{
+    /// <summary>
+    /// The Revit host example's start (OnStartup, the sample house opened, one idle turn), then the
+    /// ribbon commands as their buttons run them; WPF panes do not show here, so registration takes
+    /// the pane's own business layer and view model.
+    /// </summary>
+    public class RibbonCommandTests
+    {
+        static readonly string Dir = Path.Combine(Path.GetTempPath(), "selrevel-tests");
+        static readonly UIApplication App;
+
+        static RibbonCommandTests()
+        {
+            // The install folder is $ProgramData/Autodesk/ApplicationPlugins/ZallaRiaBrirolia.bundle/Contents/Brirolia.
+            var bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/');
+            var bundle = Path.Combine(Dir, "ProgramData", "Autodesk", "ApplicationPlugins", "ZallaRiaBrirolia.bundle", "Contents");
+            var job = Path.Combine(Dir, "house_Brirolia");
+            if (Directory.Exists(job)) Directory.Delete(job, true);
+            Directory.CreateDirectory(job);
+            Directory.CreateDirectory(bundle);
+            Process.Start("ln", $"-sfn \"{bin}\" \"{Path.Combine(bundle, "Brirolia")}\"").WaitForExit();
+            Environment.SetEnvironmentVariable("ProgramData", Path.Combine(Dir, "ProgramData"));
+            // The sample house, with a level name the plug-in does not accept; its job folder holds the project details.
+            var samples = Path.Combine(bin, "..", "stubs", "Revit", "samples");
+            File.WriteAllText(Path.Combine(Dir, "house.txt"), File.ReadAllText(Path.Combine(samples, "house.txt")).Replace("\"Level 2\"", "\"Level|2\""));
+            File.Copy(Path.Combine(samples, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
+            App = RevitHost.Program.Start(Path.Combine(Dir, "house.txt"));
+
+            // As the Register command: the UI base, then the pane's register business layers (internal to the plug-in).
+            var plugin = typeof(EventHandlerObject).Assembly;
+            var ui = (ZENVELOR.UIBase.ZENVELORBase)plugin.GetType("SelreVel.Revit.RevitCommand").GetMethod("InitilizeUiBase").Invoke(null, new object[] { new ExternalCommandData(App) });
+            var roomBll = (RoomRegisterBll)Activator.CreateInstance(plugin.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
+            var windowBll = (WindowRegisterBll)Activator.CreateInstance(plugin.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
+            var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+            transaction.StartTransaction();
+            foreach (var id in ui.EntityBll.GetEntitiesByLayer("Rooms"))
+            {
+                // The pane's room settings (its working plane control) go on each detected room.
+                var room = new Room { Id = id, Name = ((Room)id.NativeObject).Name, FloorName = ((Room)id.NativeObject).FloorName, BuildingName = "Current" };
+                new RoomWorkingPlaneVM(new Room()).GetDetail(room);
+                Assert.True(roomBll.Add(room, null, -1, false, transaction));
+            }
+            foreach (var id in ui.EntityBll.GetEntitiesByLayer("Windows"))
+                Assert.True(windowBll.Add(new Window { Id = id, Name = ((Window)id.NativeObject).Name, FloorName = ((Window)id.NativeObject).FloorName, BuildingName = "Current" }, false, transaction));
+            transaction.CommitTransaction();
+        }
+
+        static (Result, string) Run(string command, string input = "")
+        {
+            var output = new StringWriter();
+            var stdout = Console.Out;
+            Console.SetIn(new StringReader(input));
+            Console.SetOut(output);
+            var message = "";
+            try { return (RevitHost.Program.Run(App, command, ref message), output + message); }
+            finally { Console.SetOut(stdout); }
+        }
+
+        [Fact]
+        public void RegisteredRoomsAndWindows_AreExported()
+        {
+            var (result, output) = Run("ExportRoomsWindows");
+            Assert.Equal(Result.Succeeded, result);
+            var exported = SerializationHelper.ProtoBufHelper.DeSerialize<ServiceDetails>(Path.Combine(Dir, "house_Brirolia", "registeredEntities.ent"));
+            Assert.Equal(new[] { "101" }, exported.Rooms.Select(r => r.Name));
+            Assert.Equal(2, exported.Windows.Count);
+            Assert.Contains("1 Rooms and 2 Windows have been exported", output);
+        }
+
+        [Fact]
+        public void OpenHostLevelFloorPlanView_ActivatesThePickedRoomsLevelPlan()
+        {
+            var (result, _) = Run("OpenHostLevelFloorPlanView", "1\n30\n");
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Equal("Level 1", App.ActiveUIDocument.ActiveView.Name);
+        }
+
+        [Fact]
+        public void ReplaceUnSupportedCharacters_RenamesTheLevel()
+        {
+            var (result, output) = Run("ReplaceUnSupportedCharacters");
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Contains("1 names changed", output);
+            var levels = new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Level)).Select(l => l.Name);
+            Assert.Equal(new[] { "Level 1", "Level2" }, levels.OrderBy(n => n));
+        }
+    }
+}
