@@ -39,15 +39,9 @@ namespace ZENVELOR.Client
                         activationMessageFrm = new SplashFrm(loggerEvent, ownerForm.Location, ownerForm.Width);
                         activationMessageFrm.Show(ownerForm);
                     }
-                    else
+                    else if (owner != null && !(owner is Form))
                     {
-                        // A WPF window is not a WinForms owner, so the splash is shown without an
-                        // owner and placed at the window's position, rounded to whole pixels.
-                        if (owner is System.Windows.Window ownerWindow)
-                        {
-                            activationMessageFrm = new SplashFrm(loggerEvent, new System.Drawing.Point((int)ownerWindow.Left, (int)ownerWindow.Top), (int)ownerWindow.Width);
-                            activationMessageFrm.Show();
-                        }
+                        activationMessageFrm = ShowSplashAtWindow(owner, loggerEvent);
                     }
 
                 }
@@ -100,6 +94,20 @@ namespace ZENVELOR.Client
                 }
             }
             return false;
+        }
+
+        // The WPF window is named only here, so ValidateLicense runs where WPF is missing.
+        private static SplashFrm ShowSplashAtWindow(Object owner, Events loggerEvent)
+        {
+                        SplashFrm activationMessageFrm = null;
+                        // A WPF window is not a WinForms owner, so the splash is shown without an
+                        // owner and placed at the window's position, rounded to whole pixels.
+                        if (owner is System.Windows.Window ownerWindow)
+                        {
+                            activationMessageFrm = new SplashFrm(loggerEvent, new System.Drawing.Point((int)ownerWindow.Left, (int)ownerWindow.Top), (int)ownerWindow.Width);
+                            activationMessageFrm.Show();
+                        }
+                        return activationMessageFrm;
         }
 
         /// <summary>

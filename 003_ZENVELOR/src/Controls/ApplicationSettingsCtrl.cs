@@ -28,7 +28,7 @@ namespace ZENVELOR.Controls
         private int iterationRayTracing;
         private bool textFilesUpdated = false;
 
-        private RegisterSettingsCtrl registrationSettings;
+        private object registrationSettings;
 
         protected ZENVELORBase uiBase;
 
@@ -42,7 +42,6 @@ namespace ZENVELOR.Controls
         {
             InitializeComponent();
             this.uiBase = _uiBase;
-            this.registrationSettings = new RegisterSettingsCtrl(uiBase);
         }
 
         /// <summary>
@@ -68,7 +67,7 @@ namespace ZENVELOR.Controls
             // WinForms UserControl before it goes onto the Register tab.
             var elementHost = new ElementHost();
             elementHost.Dock = DockStyle.Fill;
-            elementHost.Child = registrationSettings;
+            elementHost.Child = (RegisterSettingsCtrl)(registrationSettings = new RegisterSettingsCtrl(uiBase));
             var uControl = new UserControl();
             uControl.Dock = DockStyle.Fill;
             uControl.Controls.Add(elementHost);
@@ -198,7 +197,7 @@ namespace ZENVELOR.Controls
                     txt_tdr.Text = $"{TdrDelay.Get()}";
                 }
                 catch { }
-                registrationSettings?.Populate();
+                (registrationSettings as RegisterSettingsCtrl)?.Populate();
 
                 PopulateReportSettings();
                 checkBox_RaytracingDefault.Checked = Settings.Instance.ConfigSection.Raytracing.UseDefaultValues;
@@ -470,7 +469,7 @@ namespace ZENVELOR.Controls
                 Settings.Instance.ConfigSection.Calculation.ExportReport = checkBox_ExportReport.Checked;
                 Settings.Instance.ConfigSection.Calculation.ClimateResultAsTextureImage = checkBox_ClimateResultAsImage.Checked;
 
-                registrationSettings?.Save();
+                (registrationSettings as RegisterSettingsCtrl)?.Save();
 
                 // Report settings are written here, and SaveColumnVisibilities inside it persists
                 // ReportSettings on its own.

@@ -40,7 +40,7 @@ namespace ZENVELOR.UIBase {
         public abstract int GetButtonColor(Button button);
         protected abstract void SetButtonColor(Button button, Color buttonColor);
         protected abstract void SetButtonColor(Button button, Tuple<Color, string> colorTuple);
-        protected abstract Tuple<Brush,string> SetBrushColor(Color buttonColor);
+        protected abstract Tuple<object,string> SetBrushColor(Color buttonColor);
         public GroupBll GroupBll { get; private set; }
         public WindowBll WindowBll { get; private set; }
         public RoomBll RoomBll { get; private set; }
@@ -551,7 +551,7 @@ namespace ZENVELOR.UIBase {
             }
         }
 
-        public virtual void AddPaletteSet(System.Windows.Controls.UserControl control, bool visibility, string title,Guid guid, Delegate paletteHiddenMethod) {
+        public virtual void AddPaletteSet(object control, bool visibility, string title,Guid guid, Delegate paletteHiddenMethod) {
 
         }
 
@@ -595,7 +595,7 @@ namespace ZENVELOR.UIBase {
             var setColor = Color.FromArgb(argbColor);
             SetButtonColor(button, setColor);
         }
-        public Tuple<Brush, string> SetBrushColor(int argbColor) {
+        public Tuple<object, string> SetBrushColor(int argbColor) {
             var setColor = System.Drawing.Color.FromArgb(argbColor);
             return SetBrushColor(setColor);
         }
@@ -610,7 +610,7 @@ namespace ZENVELOR.UIBase {
             return colorTuple.Item1;
         }
 
-        public Tuple<Brush, string> SetBrushColorFromDialog(int startColorArgb) {
+        public Tuple<object, string> SetBrushColorFromDialog(int startColorArgb) {
             var colorTuple = GetColorTupleByDialog(startColorArgb);
             // Null means the dialog was cancelled, and no brush is created.
             if (colorTuple.Item1 == Color.Empty) return null;

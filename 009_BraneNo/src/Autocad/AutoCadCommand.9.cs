@@ -213,14 +213,14 @@ namespace BraneNo.Autocad
 
                     // The option text is parsed straight into the enum, so each option must match
                     // an enum member name.
-                    group = Helper.ParseEnum<GROUPS>(grpwanted);
+                    group = Helper.ParseEnum<GROUPS>(grpwanted, true);
 
                     string calcwanted = uiBase.EntityBll.GetUserOptions("", new[] { "ROL", "DD", "ADF", "VSC", "APSH", "AMENITY" });
 
                     if (String.IsNullOrWhiteSpace(calcwanted))
                         throw new System.Exception("Please select a valid Calculation type");
 
-                    calctype = Helper.ParseEnum<CalculationType>(calcwanted);
+                    calctype = Helper.ParseEnum<CalculationType>(calcwanted, true);
                 }
 
                  // Existing results sit at index 0 and proposed results at index 1 in each

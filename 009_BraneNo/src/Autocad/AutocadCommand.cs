@@ -808,7 +808,7 @@ namespace BraneNo.Autocad
                 var calInfo = reg.Calculations.Where(x => x.CalculationType == selectedcalculation).FirstOrDefault();
                 // Its first letter already checked, the answer is parsed into GROUPS. The boolean
                 // is true only for ASHRAE_009_10.
-                var tsd = calService.CreateTaskDetails(selectedcalculation, Helper.ParseEnum<Helper.GROUPS>(modelGroupTypeSelected), assetEntityType, true, calInfo, renderingMethod, reg.Regulation == Helper.Regulations.ASHRAE_009_10, reg.Regulation);
+                var tsd = calService.CreateTaskDetails(selectedcalculation, Helper.ParseEnum<Helper.GROUPS>(modelGroupTypeSelected, true), assetEntityType, true, calInfo, renderingMethod, reg.Regulation == Helper.Regulations.ASHRAE_009_10, reg.Regulation);
 
                 #endregion Task Details
 

@@ -374,7 +374,7 @@ namespace BraneNo.UIBase
             }
         }
 
-        protected override Tuple<System.Windows.Media.Brush, string> SetBrushColor(System.Drawing.Color buttonColor)
+        protected override Tuple<object, string> SetBrushColor(System.Drawing.Color buttonColor)
         {
             // Color.Empty gives an empty name and a fully transparent brush, since its channels
             // are all zero.
@@ -385,7 +385,7 @@ namespace BraneNo.UIBase
                 colorName = GetColorName(acadColorIndex, buttonColor);
             }
 
-            return new Tuple<System.Windows.Media.Brush, string>(new SolidColorBrush(System.Windows.Media.Color.FromArgb(buttonColor.A, buttonColor.R, buttonColor.G, buttonColor.B)), colorName);
+            return new Tuple<object, string>(new SolidColorBrush(System.Windows.Media.Color.FromArgb(buttonColor.A, buttonColor.R, buttonColor.G, buttonColor.B)), colorName);
         }
 
         #endregion
@@ -447,13 +447,13 @@ namespace BraneNo.UIBase
             }
         }
 
-        public override void AddPaletteSet(System.Windows.Controls.UserControl wpfControl, bool visibility, string title, Guid guid, Delegate paletteHiddenMethod)
+        public override void AddPaletteSet(object wpfControl, bool visibility, string title, Guid guid, Delegate paletteHiddenMethod)
         {
             // WPF content is wrapped in an ElementHost inside a WinForms control because the
             // palette takes WinForms controls.
             var host = new ElementHost();
             host.Dock = System.Windows.Forms.DockStyle.Fill;
-            host.Child = wpfControl;
+            host.Child = (System.Windows.UIElement)wpfControl;
 
             var wfCtrl = new System.Windows.Forms.UserControl();
             wfCtrl.Controls.Add(host);

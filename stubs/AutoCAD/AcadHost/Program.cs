@@ -2,6 +2,8 @@
 // stand-in (its plain text format, stubs/AutoCAD/README.md), loads the plug-in assemblies given by path,
 // calls their IExtensionApplication, then reads command names from standard input and runs the matching
 // [CommandMethod]; the command's prompts read the next lines through the stand-in's Editor.
+// With no user at the screen, a Windows Forms message box is answered with its first button; its caption and text
+// are written to standard output.
 // Usage: mono AcadHost.exe DRAWING PLUGIN.dll [PLUGIN.dll ...]
 using System;
 using System.Collections.Generic;
@@ -25,6 +27,9 @@ namespace AcadHost
                 Console.Error.WriteLine("usage: AcadHost DRAWING PLUGIN.dll [PLUGIN.dll ...]");
                 return 2;
             }
+            var answer = new System.Windows.Forms.Timer { Interval = 100 };
+            answer.Tick += (s, e) => AnswerMessageBoxes();
+            answer.Start();
             var doc = Application.DocumentManager.Open(args[0]);
             var apps = new List<IExtensionApplication>();
             foreach (var path in args.Skip(1))
@@ -64,6 +69,23 @@ namespace AcadHost
             foreach (var f in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList()) f.Close();
             foreach (var app in apps) app.Terminate();
             return 0;
+        }
+
+        private static void AnswerMessageBoxes()
+        {
+            const BindingFlags field = BindingFlags.NonPublic | BindingFlags.Instance;
+            foreach (var box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType().Name == "MessageBoxForm").ToList())
+            {
+                Console.Write("\nMessageBox " + box.Text + ": " + box.GetType().GetField("msgbox_text", field)?.GetValue(box));
+                var first = (box.GetType().GetField("buttons", field)?.GetValue(box) as System.Windows.Forms.Button[])?.FirstOrDefault(b => b != null);
+                if (first != null) first.PerformClick(); else box.Close();
+            }
+            // The plug-in's own message box is a plain Form with a label and its first button as AcceptButton.
+            foreach (var box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f.GetType() == typeof(System.Windows.Forms.Form) && f.Modal && f.AcceptButton != null).ToList())
+            {
+                Console.Write("\nMessageBox " + box.Text + ": " + string.Join(" ", box.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => c.Controls.OfType<System.Windows.Forms.Label>()).Select(l => l.Text)));
+                ((System.Windows.Forms.Button)box.AcceptButton).PerformClick();
+            }
         }
 
         private static T Safe<T>(Func<T> get, T fallback)

@@ -122,7 +122,8 @@ namespace ZENVELOR.CommonForms.Service
 
     #region public fields
 
-    public SELLARIOProgressBarViewModel progressBarVM = new SELLARIOProgressBarViewModel(Visibility.Visible);
+    // Set by the calculation dialog to its own bar; a script run has none.
+    public SELLARIOProgressBarViewModel progressBarVM;
 
     #endregion
     #region constructors
@@ -339,7 +340,7 @@ namespace ZENVELOR.CommonForms.Service
             }
             else
             {
-              MessageBox.Show(messageString, "Select Entity", MessageBoxButton.OK, MessageBoxImage.Warning);
+              ShowWarning(messageString, "Select Entity");
             }
             return null;
           }
@@ -355,7 +356,7 @@ namespace ZENVELOR.CommonForms.Service
           messageString=$"Cannot add the task for {calcType}{Environment.NewLine}{ex.Message}";
           if(isScriptCall)
           {
-            MessageBox.Show(messageString, "Add task ", MessageBoxButton.OK, MessageBoxImage.Warning);
+            ShowWarning(messageString, "Add task ");
           }
           else
           {
@@ -364,7 +365,7 @@ namespace ZENVELOR.CommonForms.Service
         }
         else
         {
-          MessageBox.Show(ex.Message, "Add task ", MessageBoxButton.OK, MessageBoxImage.Warning);
+          ShowWarning(ex.Message, "Add task ");
         }
 
         return null;
@@ -425,7 +426,7 @@ namespace ZENVELOR.CommonForms.Service
           }
           else
           {
-            MessageBox.Show(messageString);
+            ShowMessage(messageString, "");
           }
           return false;
         }
@@ -468,7 +469,7 @@ namespace ZENVELOR.CommonForms.Service
 
       try
       {
-        this.progressBarVM.UpdateStatusBarLabel("Running calculation(s)...");
+        this.progressBarVM?.UpdateStatusBarLabel("Running calculation(s)...");
         // Also covers a non-list argument, because the "as" cast then yields null.
         if(taskDetailsList.HasNoElement())
         {
@@ -505,7 +506,7 @@ namespace ZENVELOR.CommonForms.Service
         {
           // The listener is attached only when a conversion runs. The finally block removes it in
           // every case, which is harmless when it was never added.
-          WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.AddHandler(_trace, "PropertyChanged", traceOnPropertyChanged);
+          AddTraceHandler();
           Logger.AddListener(_trace);
           bool isGPUFormat=ProjectDetails.Instance.IsConvertToGPU;
           // The Radiance format is produced only when at least one task needs raytracing.
@@ -720,14 +721,14 @@ namespace ZENVELOR.CommonForms.Service
       var modelEntity=GetEntityBase.GetInstance(tskRow.CalculationType);
       // The handler is detached after PrepareEntity, but if PrepareEntity throws it stays attached
       // to that entity instance.
-      modelEntity.CreateRoomMeshEvent+=this.progressBarVM.StatusMessageChange_Notified;
+      if(this.progressBarVM!=null) modelEntity.CreateRoomMeshEvent+=this.progressBarVM.StatusMessageChange_Notified;
       taskDetails.Rooms=tskRow.SelectedRooms;
       taskDetails.Windows=tskRow.SelectedWins;
       taskDetails.Amenities=tskRow.SelectedAmnts;
       // "select" tells PrepareEntity to use the preloaded Rooms, Windows and Amenities instead of
       // a named group.
       tskRow.Count=modelEntity.PrepareEntity(tskRow.ModelGroup==_selectedItem? "select" : tskRow.ModelGroup, taskDetails);
-      modelEntity.CreateRoomMeshEvent-=this.progressBarVM.StatusMessageChange_Notified;
+      if(this.progressBarVM!=null) modelEntity.CreateRoomMeshEvent-=this.progressBarVM.StatusMessageChange_Notified;
 
       return taskDetails;
     }
@@ -1009,7 +1010,7 @@ namespace ZENVELOR.CommonForms.Service
         string msg=$"Cannot write the result. Wrong active document. {resultFolder} \nCheck log file for details";
         Logger.Log(msg);
         Logger.Log($"Active document folder: {uiBase.WindowBll.DocumentJobFolder} \nResult document folder: {serviceDetails.BriroliaDir}");
-        System.Windows.MessageBox.Show(msg, "Write Result", MessageBoxButton.OK, MessageBoxImage.Error);
+        ShowWriteResultError(msg);
         return;
       }
 
@@ -1046,7 +1047,7 @@ namespace ZENVELOR.CommonForms.Service
         writeResult.ResultsState.CreateResultText=isTextDisplayed;
       }
 
-      this.progressBarVM.UpdateStatusBarLabel($"Writing {serviceDetails.Calc_Type} results");
+      this.progressBarVM?.UpdateStatusBarLabel($"Writing {serviceDetails.Calc_Type} results");
       writeResult.WriteResults(serviceDetails);
       this.UpdateLabelsAndSolids(writeResult, this.tasksList, serviceDetails);
       this._taskDatas.Add(new TaskData() {
@@ -1089,7 +1090,7 @@ namespace ZENVELOR.CommonForms.Service
         {
           currentTaskDetails.Status=_successStatus;
         }
-        this.progressBarVM.UpdateStatusBarLabel("");
+        this.progressBarVM?.UpdateStatusBarLabel("");
         // A task counts as finished when it failed during preparation or got a success or error
         // status. The last one to finish triggers the saving, reporting and detaching below.
         if(this.tasksList.Count(t => t.IsFinished)==this.tasksList.Count)
@@ -1206,6 +1207,18 @@ namespace ZENVELOR.CommonForms.Service
       }
 
       return this.tasksList.Count;
+    }
+
+    // The WPF message boxes are named only in these methods, so WriteResult and CreateTaskDetails
+    // compile where WPF is missing.
+    private static void ShowWriteResultError(string msg)
+    {
+      System.Windows.MessageBox.Show(msg, "Write Result", MessageBoxButton.OK, MessageBoxImage.Error);
+    }
+
+    private static void ShowWarning(string text, string caption)
+    {
+      MessageBox.Show(text, caption, MessageBoxButton.OK, MessageBoxImage.Warning);
     }
 
     private void ShowMessage(string text, string caption)
@@ -1383,6 +1396,12 @@ namespace ZENVELOR.CommonForms.Service
       }
     }
     #endregion
+    // WPF's weak event manager is named only here, so RunTasks compiles where WPF is missing.
+    private void AddTraceHandler()
+    {
+      WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.AddHandler(_trace, "PropertyChanged", traceOnPropertyChanged);
+    }
+
     private void traceOnPropertyChanged(object sender, PropertyChangedEventArgs e)
     {
     }

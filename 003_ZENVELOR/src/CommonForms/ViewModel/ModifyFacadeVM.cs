@@ -93,7 +93,7 @@ namespace ZENVELOR.CommonForms.ViewModel
                 FacadeNames = new ObservableCollection<SelectedFacade>(facadeNamesWithDetails),
                 MeshLength = Settings.Instance.ConfigSection.Facade.QuadLength,
                 SelectionType = new ObservableCollection<string>(GetGroupNames()),
-                HighlightColor = defaultHighlightColor.Item1,
+                HighlightColor = (System.Windows.Media.Brush)defaultHighlightColor.Item1,
                 HighlightColorName = defaultHighlightColor.Item2,
                 EditFormVisibility = Visibility.Collapsed,
                 RenameFormVisibility = Visibility.Collapsed,
@@ -445,7 +445,7 @@ namespace ZENVELOR.CommonForms.ViewModel
                 var color = _uiBase.SetBrushColorFromDialog(Settings.Instance.ConfigSection.Facade.HighlightCol);
                 if (color != null)
                 {
-                    HighlightColor = color.Item1;
+                    HighlightColor = (System.Windows.Media.Brush)color.Item1;
                     HighlightColorName = color.Item2;
 
                     SaveSettings();

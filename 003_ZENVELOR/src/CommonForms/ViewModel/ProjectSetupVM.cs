@@ -415,7 +415,12 @@ namespace ZENVELOR.CommonForms.ViewModel
         {
             string projectDetailsFile = Path.Combine(uiBase.EntityBll.DocumentJobFolder, "ProjectDetails.xml");
             if (!File.Exists(projectDetailsFile))
-            {
+                ShowProjectSetup(uiBase);
+        }
+
+        // The WPF window and message box are named only here, so CheckProjectFile compiles where WPF is missing.
+        private static void ShowProjectSetup(ZENVELORBase uiBase)
+        {
                 try
                 {
                     Window projectSetup = new View.ProjectSetup(uiBase);
@@ -427,7 +432,6 @@ namespace ZENVELOR.CommonForms.ViewModel
                 {
                     MessageBox.Show("Error occurred when opening One time setup. " + ex.Message);
                 }
-            }
         }
 
         #endregion

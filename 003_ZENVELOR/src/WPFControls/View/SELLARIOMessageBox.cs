@@ -37,7 +37,7 @@ namespace ZENVELOR.WPFControls.View
             return ShowDialog(owner, caption, message, MessageBoxIcon.Question, yesText, noText);
         }
 
-        private static bool ShowDialog(System.Windows.Window owner, string caption, string message, MessageBoxIcon icon, string yesText, string noText)
+        private static bool ShowDialog(object owner, string caption, string message, MessageBoxIcon icon, string yesText, string noText)
         {
             using (var form = new Form())
             {
@@ -50,7 +50,7 @@ namespace ZENVELOR.WPFControls.View
                 if (owner != null)
                 {
                     form.StartPosition = FormStartPosition.Manual;
-                    form.Location = new Point((int)owner.Left + 40, (int)owner.Top + 40);
+                    form.Location = OwnerCorner(owner);
                 }
                 else
                 {
@@ -75,6 +75,13 @@ namespace ZENVELOR.WPFControls.View
                     System.Media.SystemSounds.Exclamation.Play();
                 return form.ShowDialog() == DialogResult.Yes;
             }
+        }
+
+        // The WPF window is named only here, so ShowDialog runs where WPF is missing.
+        private static Point OwnerCorner(object owner)
+        {
+            var window = (System.Windows.Window)owner;
+            return new Point((int)window.Left + 40, (int)window.Top + 40);
         }
     }
 }

@@ -78,7 +78,7 @@ namespace ZENVELOR.CommonForms.ViewModel
                 IsSelectEnable = true,
                 FacadePrefix = "FC_",
                 FacadeName = "",
-                HighlightColor = defaultHighlightColor.Item1,
+                HighlightColor = (System.Windows.Media.Brush)defaultHighlightColor.Item1,
                 HighlightColorName = defaultHighlightColor.Item2,
                 SelectionHintVisibility = Visibility.Collapsed,
                 ClearButtonVisibility = Visibility.Collapsed
@@ -264,7 +264,7 @@ namespace ZENVELOR.CommonForms.ViewModel
             var color = _uiBase.SetBrushColorFromDialog(Settings.Instance.ConfigSection.Facade.HighlightCol);
             if (color != null)
             {
-                HighlightColor = color.Item1;
+                HighlightColor = (System.Windows.Media.Brush)color.Item1;
                 HighlightColorName = color.Item2;
                 SaveSettings();
             }
