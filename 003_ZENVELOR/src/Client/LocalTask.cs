@@ -42,14 +42,14 @@ namespace ZENVELOR.Client
                     if (sdList.HasNoElement())
                         continue;
 
-                    if (sdList.First().RenderingMethod == BridaNex.Helper.RenderingMethod.Raytracer_GPU)
+                    if (sdList.First().RenderingMethod == BridaNex.Helper.RenderingMethod.GPU)
                     {
-                        RunService(sdList, modelDetails, BridaNex.Helper.RenderingMethod.Raytracer_GPU, Settings.CloudSettings.Instance.Config.Network.LocalPortGPU);
+                        RunService(sdList, modelDetails, BridaNex.Helper.RenderingMethod.GPU, Settings.CloudSettings.Instance.Config.Network.LocalPortGPU);
                     }
 
-                    if (sdList.First().RenderingMethod == BridaNex.Helper.RenderingMethod.Raytracer_CPU)
+                    if (sdList.First().RenderingMethod == BridaNex.Helper.RenderingMethod.CPU)
                     {
-                        RunService(sdList, modelDetails, BridaNex.Helper.RenderingMethod.Raytracer_CPU, Settings.CloudSettings.Instance.Config.Network.LocalPortRay);
+                        RunService(sdList, modelDetails, BridaNex.Helper.RenderingMethod.CPU, Settings.CloudSettings.Instance.Config.Network.LocalPortRay);
                     }
                 }
             }
@@ -57,7 +57,7 @@ namespace ZENVELOR.Client
 
         private void RunService(List<ServiceDetails> serviceDetailsList, Dictionary<BridaNex.Helper.GROUPS, ModelDetails> modelDetails, BridaNex.Helper.RenderingMethod renderMethod, string port)
         {
-            var uiClient = renderMethod == BridaNex.Helper.RenderingMethod.Raytracer_GPU ? clientRayGpu : clientRay;
+            var uiClient = renderMethod == BridaNex.Helper.RenderingMethod.GPU ? clientRayGpu : clientRay;
             var hostIp = "localhost";
             var servicePath = BridaNex.Helper.GetBriroliaServicePath();
 

@@ -92,7 +92,7 @@ namespace ZENVELOR.WPFControls.ViewModel
         /// </summary>
         private void LoadRegulations(bool neighbourAnalysis)
         {
-            var infos = SelectedRenderingMethod == RenderingMethod.GPU || SelectedRenderingMethod == RenderingMethod.Raytracer_GPU
+            var infos = SelectedRenderingMethod == RenderingMethod.GPU
                 ? uiBase.SupportedGPURegulationInfos()
                 : uiBase.SupportedCPURegulationInfos();
             if (!neighbourAnalysis)
