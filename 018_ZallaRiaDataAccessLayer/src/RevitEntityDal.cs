@@ -2512,7 +2512,7 @@ namespace ZallaRia.DataAccessLayer
                 // A new set is built on each read, so callers may change it freely.
                 return new HashSet<Helper.CalculationType>()
                 {
-                    Helper.CalculationType.CALC_SKYCOMP
+                    Helper.CalculationType.VSC
                     ,Helper.CalculationType.CALC_VSCUSER
                     , Helper.CalculationType.CALC_VSCMCKELVEY
                     , Helper.CalculationType.CALC_VSCCODE3

@@ -780,7 +780,7 @@ namespace ZallaRia.DataAccessLayer
         #endregion
     }
 
-    public class GroupSelectionFilter : ISelectionFilterDal
+    public class GroupSelectionFilter : ISelectionFilterDal, Autodesk.Revit.UI.Selection.ISelectionFilter
     {
         HashSet<string> exclusionTypes;
 
@@ -811,7 +811,7 @@ namespace ZallaRia.DataAccessLayer
         }
     }
 
-    public class WindowSelectionFilter : ISelectionFilterDal
+    public class WindowSelectionFilter : ISelectionFilterDal, Autodesk.Revit.UI.Selection.ISelectionFilter
     {
 		Document document;
 		public WindowSelectionFilter(Document _document)

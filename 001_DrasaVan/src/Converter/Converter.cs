@@ -168,7 +168,7 @@ namespace DrasaVan.Converter
                     var currentModelDetail = currentModelDetailKvp.Value;
                     // Only PHN and OSR groups are converted here. Other groups only supply
                     // triangles to merge in.
-                    if (currentModelDetail.GroupName == GROUPS.PHN || currentModelDetail.GroupName == GROUPS.OSR)
+                    if (currentModelDetail.GroupName == GROUPS.PROPOSED || currentModelDetail.GroupName == GROUPS.EXISTING)
                     {
                         Logger.Log($"{currentModelDetail.AggregateName} {(isSurroundingValid ? "SURROUNDING" : string.Empty)}");
 
@@ -181,7 +181,7 @@ namespace DrasaVan.Converter
                             Logger.Log("No triangle is extracted for " + currentModelDetail.AggregateName, LogCategory.Error);
                             return false;
                         }
-                        if (convertToGpu && currentModelDetail.GroupName == GROUPS.PHN)
+                        if (convertToGpu && currentModelDetail.GroupName == GROUPS.PROPOSED)
                         {
                             // The copy is taken before the surrounding triangles are appended, so
                             // it holds only the PHN group's own triangles for the combined model.
@@ -264,13 +264,13 @@ namespace DrasaVan.Converter
                         // Needs PHN to have been visited before OSR in the dictionary order;
                         // otherwise lightConvertedEntities is still null and no combined model is
                         // built.
-                        if (convertToGpu && currentModelDetail.GroupName == GROUPS.OSR && lightConvertedEntities != null)
+                        if (convertToGpu && currentModelDetail.GroupName == GROUPS.EXISTING && lightConvertedEntities != null)
                         {
                             var slcr = acceleratorCreators.Where(ac => ac.AggregateType == AggregateMethod.BVH).FirstOrDefault();
-                            if (slcr != null && modelDetails.ContainsKey(GROUPS.PHN))
+                            if (slcr != null && modelDetails.ContainsKey(GROUPS.PROPOSED))
                             {
-                                var bottomLeft = modelDetails[GROUPS.PHN].BoundingBox.BottomLeft.ToLightVector();
-                                var topRight = modelDetails[GROUPS.PHN].BoundingBox.TopRight.ToLightVector();
+                                var bottomLeft = modelDetails[GROUPS.PROPOSED].BoundingBox.BottomLeft.ToLightVector();
+                                var topRight = modelDetails[GROUPS.PROPOSED].BoundingBox.TopRight.ToLightVector();
                                 var phnBBox = new LBBox(bottomLeft, topRight);
 
                                 var phnSurroundingBBox = LBBox.Surround(bbox, phnBBox);
