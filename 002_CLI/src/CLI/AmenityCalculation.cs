@@ -10,29 +10,23 @@ namespace CLI
     /// </summary>
     class AmenityCalculation : CalculationBll, IDisposable
     {
-        private unsafe AmenityApplication* m_nativeInstance;
+        private unsafe void* m_nativeInstance;
         private int tdr_delay = 2;
-        private int typeToIgnore;
 
-        public unsafe AmenityCalculation(int width, int height) : base(width, height)
+        public unsafe AmenityCalculation(int width, int height)
+            : this(width, height, (app, tdr) => Module1.RunAmenityCalculation((AmenityApplication*)app, width, height, tdr, DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.EntityTypeToIgnore))
+        {
+        }
+
+        /// <summary>
+        /// Runs the calculation on the native application that run starts (ROL shares this class's lifetime).
+        /// </summary>
+        protected unsafe AmenityCalculation(int width, int height, NativeRun run) : base(width, height)
         {
             tdr_delay = GetTdrDelay();
-            typeToIgnore = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.EntityTypeToIgnore;
             if (NativeModelHolder.m_nativeMD == null)
                 NativeModelHolder.m_nativeMD = NativeModelHolder.Construct();
-            AmenityApplication* appMemory = (AmenityApplication*)Module1.@new(CalculationBase.NativeApplicationSize);
-            bool appConstructed = false;
-            try
-            {
-                if (appMemory != null)
-                    m_nativeInstance = Module1.RunAmenityCalculation(appMemory, width, height, tdr_delay, typeToIgnore);
-                appConstructed = true;
-            }
-            finally
-            {
-                if (!appConstructed)
-                    Module1.delete(appMemory, CalculationBase.NativeApplicationSize);
-            }
+            m_nativeInstance = CalculationBase.StartNative(run, tdr_delay);
         }
 
         public override unsafe void Dispose()

@@ -9,6 +9,11 @@ using static BridaNex.Helper;
 namespace CLI
 {
     /// <summary>
+    /// Starts a native application in the memory given, with the TDR delay.
+    /// </summary>
+    internal unsafe delegate void* NativeRun(void* appMemory, int tdrDelay);
+
+    /// <summary>
     /// Native model shared by the window calculations (APSHCalculation).
     /// </summary>
     internal static class NativeModelHolder
@@ -49,6 +54,26 @@ namespace CLI
         /// (they give 768 bytes for VSC, 1136 for DF, 1592 for ASE).
         /// </summary>
         internal const ulong NativeApplicationSize = 2048ul;
+
+        /// <summary>
+        /// Allocates a native application and starts it by run, freeing the memory if run throws.
+        /// </summary>
+        internal static unsafe void* StartNative(NativeRun run, int tdrDelay)
+        {
+            void* appMemory = Module1.@new(NativeApplicationSize);
+            bool appConstructed = false;
+            try
+            {
+                void* app = appMemory != null ? run(appMemory, tdrDelay) : null;
+                appConstructed = true;
+                return app;
+            }
+            finally
+            {
+                if (!appConstructed)
+                    Module1.delete(appMemory, NativeApplicationSize);
+            }
+        }
 
         protected unsafe VSCApplication* m_nativeInstance;
         protected int tdr_delay = 2;

@@ -8,23 +8,19 @@ namespace CLI
     /// </summary>
     class SDACalculation : AseCalculationBase
     {
-        private unsafe SDAApplication* m_sdaInstance;
+        private unsafe void* m_sdaInstance;
 
-        public unsafe SDACalculation(int width, int height, Regulations regulation, CalculationType calctype) : base(width, height, regulation, calctype)
+        public unsafe SDACalculation(int width, int height, Regulations regulation, CalculationType calctype)
+            : this(width, height, regulation, calctype, (app, tdr) => Module1.RunSdaCalculation((SDAApplication*)app, width, height, (SELLARIOCuda.CalcType)calctype, tdr))
         {
-            SDAApplication* appMemory = (SDAApplication*)Module1.@new(CalculationBase.NativeApplicationSize);
-            bool appConstructed = false;
-            try
-            {
-                if (appMemory != null)
-                    m_sdaInstance = Module1.RunSdaCalculation(appMemory, width, height, (SELLARIOCuda.CalcType)calctype, tdr_delay);
-                appConstructed = true;
-            }
-            finally
-            {
-                if (!appConstructed)
-                    Module1.delete(appMemory, CalculationBase.NativeApplicationSize);
-            }
+        }
+
+        /// <summary>
+        /// Runs the calculation on the native application that run starts (DIBREEAM and SGA share this class's lifetime).
+        /// </summary>
+        protected unsafe SDACalculation(int width, int height, Regulations regulation, CalculationType calctype, NativeRun run) : base(width, height, regulation, calctype)
+        {
+            m_sdaInstance = CalculationBase.StartNative(run, tdr_delay);
         }
 
         protected override void Initialize(int iterations, int minbounces, int maxbounces)
