@@ -79,7 +79,7 @@ namespace BrameRo.DataAccessLayer
             // Moves the eye 0.001 along the unit view direction toward the target; the camera is
             // never placed exactly at the eye point the view reports.
             newViewDirection = newViewDirection.Extent(vDir, 0.001);
-            Camera cameraAlt = Camera.Create(BridaNex.Helper.CameraType.Pinhole, bbox, newViewDirection, newTarget, width, height, fov, 0, false);
+            Camera cameraAlt = Camera.Create(BridaNex.Helper.CameraType.Perspective, bbox, newViewDirection, newTarget, width, height, fov, 0, false);
             cameraAlt.Name = name;
             return cameraAlt;
         }

@@ -163,7 +163,6 @@ namespace BrameRo.DataAccessLayer
                         BlockTableRecord btr = (conn.CurrentTransaction as Transaction).GetObject(acCurDb.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
                         txt.Id = Wrapper.WrapId(btr.AppendEntity(acTxt));
                         conn.InsertObject(acTxt);
-                        conn.CommitTransaction();
                     }
                 }
             }

@@ -9,6 +9,10 @@ using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.RegisterBlls;
 using ZENVELOR.WPFControls.ViewModel.RoomProperties;
 using SelreVel.Events;
+using SelreVel.Service;
+using System.Collections.Generic;
+using BridaNex;
+using static BridaNex.Helper;
 using Xunit;
 using Room = DrasaVan.DataAccessLayer.Framework.Room;
 using Window = DrasaVan.DataAccessLayer.Framework.Window;
@@ -26,6 +30,7 @@ namespace SelreVel.Tests
     {
         static readonly string Dir = Path.Combine(Path.GetTempPath(), "selrevel-tests");
         static readonly UIApplication App;
+        static readonly ZENVELOR.UIBase.ZENVELORBase Ui;
 
         static RibbonCommandTests()
         {
@@ -46,7 +51,7 @@ namespace SelreVel.Tests
 
             // As the Register command: the UI base, then the pane's register business layers (internal to the plug-in).
             var plugin = typeof(EventHandlerObject).Assembly;
-            var ui = (ZENVELOR.UIBase.ZENVELORBase)plugin.GetType("SelreVel.Revit.RevitCommand").GetMethod("InitilizeUiBase").Invoke(null, new object[] { new ExternalCommandData(App) });
+            var ui = Ui = (ZENVELOR.UIBase.ZENVELORBase)plugin.GetType("SelreVel.Revit.RevitCommand").GetMethod("InitilizeUiBase").Invoke(null, new object[] { new ExternalCommandData(App) });
             var roomBll = (RoomRegisterBll)Activator.CreateInstance(plugin.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
             var windowBll = (WindowRegisterBll)Activator.CreateInstance(plugin.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
             var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
@@ -60,6 +65,8 @@ namespace SelreVel.Tests
             }
             foreach (var id in ui.EntityBll.GetEntitiesByLayer("Windows"))
                 Assert.True(windowBll.Add(new Window { Id = id, Name = ((Window)id.NativeObject).Name, FloorName = ((Window)id.NativeObject).FloorName, BuildingName = "Current" }, false, transaction));
+            // The group form makes the EXISTING group of the registered rooms and windows.
+            ui.GroupBll.Add("EXISTING", ui.WindowBll.GetAll().Select(w => w.Id).Concat(ui.RoomBll.GetAll().Select(r => r.Id)).ToList(), false);
             transaction.CommitTransaction();
         }
 
@@ -101,6 +108,34 @@ namespace SelreVel.Tests
             Assert.Contains("1 names changed", output);
             var levels = new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Level)).Select(l => l.Name);
             Assert.Equal(new[] { "Level 1", "Level2" }, levels.OrderBy(n => n));
+        }
+
+        // Reports: the export dialog's service writes the CSV report of the EXISTING group's rooms (its
+        // generator runs on a worker thread, the rest on the host's message loop).
+        [Fact]
+        public void ReportExportService_WritesTheGroupsCsvReport()
+        {
+            var service = new ZENVELOR.CommonForms.Service.ReportExportService(Ui);
+            service.ExportReport(false, true, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true, true) { GroupName = "EXISTING" } });
+            var file = Path.Combine(service.reportDir, "house-VSC.csv");
+            for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains("Window Ref")); i++) { System.Threading.Thread.Sleep(200); System.Windows.Forms.Application.DoEvents(); }
+            Assert.Contains("Room Ref,Room Attribute,Property Type,Room Use,Window Ref,Window Attribute,VSC Existing,VSC Proposed", File.ReadAllText(file));
+        }
+
+        // Calculation: with the EXISTING group made (as the group form makes it) and the translation point
+        // recorded (as the calculation dialog does on opening), CalculationServiceRevit hands a VSC task
+        // to the host's next idle turn, where the group's registered windows are prepared for it.
+        [Fact]
+        public void CalculationServiceRevit_PreparesTheGroupsWindowsOnTheIdleTurn()
+        {
+            var service = new CalculationServiceRevit(Ui);
+            var info = new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true);
+            var task = service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BR209);
+            new EventHandlerObject().Raise(() => { Ui.GetTranslationPoint(); }, true);
+            service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { task });
+            Assert.Equal(0, task.Count);
+            App.RaiseIdling();
+            Assert.Equal(2, task.Count);
         }
     }
 }

@@ -1,15 +1,26 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Windows.Forms;
 using SelectionMode = ZENVELOR.GetEntity.SelectionMode;
+using Application = Autodesk.AutoCAD.ApplicationServices.Application;
+using BraneNo.Autocad;
 using BridaNex;
+using DrasaVan.BusinessLayer.RegisterBlls;
+using DrasaVan.DataAccessLayer;
+using DrasaVan.BusinessLayer.AssessmentsCriterion;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using Xunit;
 using ZENVELOR.CommonForms;
+using ZENVELOR.CommonForms.Service;
+using ZENVELOR.CommonForms.ViewModel;
+using ZENVELOR.Controls;
+using ZENVELOR.UIBase;
 using ZENVELOR.GetEntity;
 using ZENVELOR.Info;
 using ZENVELOR.WPFControls.ViewModel;
+using ZENVELOR.WPFControls.ViewModel.RoomProperties;
 using ZENVELOR.WriteResults;
 using static BridaNex.Helper;
 
@@ -81,6 +92,85 @@ namespace ZENVELOR.Tests
             floors.FilterItems[0].IsSelected = false;
             Assert.False(floors.FilterNotApplied);
             Assert.Equal(new[] { "L2" }, floors.FilteredItemNames);
+        }
+
+        // The AutoCAD UI base on a drawing opened in the stand-in, after the one-time project setup
+        // that its (WPF) dialog's view model saves.
+        static ZENVELORBase ui;
+        static ZENVELORBase Ui()
+        {
+            if (ui != null) return ui;
+            new Initialization().Initialize();
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+            File.WriteAllLines(file, new[] { "Polyline RoomA closed 0,0,0 4,0,0 4,3,0 0,3,0", "Polyline WinA closed 1,0,0.9 3,0,0.9 3,0,2.1 1,0,2.1" });
+            Application.DocumentManager.Open(file);
+            new ProjectSetupVM(new AutocadCommand().InitializeUIBase()).SaveCommand.Execute(null);
+            return ui = new AutocadCommand().InitializeUIBase();
+        }
+
+        // Export (the work behind the export dialog): the rooms picked with Select go to the
+        // service, which reads their registered windows (with the VSC results they hold) from the
+        // drawing and has SelteVel write the default Excel VSC/APSH report into the job's Reports.
+        [Fact]
+        public void Export_service_writes_the_VSC_report_of_the_selected_rooms()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            var ids = entity.SelectAllEntities();
+            var sw = new StringWriter(); Console.SetOut(sw);
+            Console.SetIn(new StringReader(ids[1].HandleId + "\n"));
+            Assert.True(WindowRegisterBll.GetInstance().Add(new Window { Id = ids[1], Face = entity.SelectFaceBy(ids[1], null), Name = "W1", FloorName = "L01", BuildingName = "B1", SkyComponents = new double[] { 30, 20, 0, 0, 0, 0, 0, 0 } }, false));
+            var room = new Room { Id = ids[0], Face = entity.SelectFaceBy(ids[0], null), Name = "R1", FloorName = "L01", BuildingName = "B1" };
+            room.Face.MakeClockWise();
+            new RoomWorkingPlaneVM(room).GetDetail(room);
+            Assert.True(RoomRegisterBll.GetInstance().Add(room, ui.GetTranslationPoint(room.Face.Vertecies[0]), -1, true));
+
+            // The report templates, where the installer leaves them.
+            Helper.CopyFilesRecursively(new DirectoryInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportTemplates")), new DirectoryInfo(Helper.GetReportTemplatesFolder()));
+            // Names missing from the sort lists are warned about, unless the user turned that off.
+            Settings.Instance.MessageSection.DisplayMessages[MessageSection.Functions.Report_MissingNamesFromList] = false;
+            var service = new ReportExportService(ui);
+            service.AddEntitiesToDictionary(service.GetKey(CalculationType.VSC, Regulations.BRE, service.SelectedItem), ui.RoomBll.GetAll().ToComputableEntity());
+            // Started off the test's synchronisation context, as from the dialog's command, so the
+            // export's continuations run while the test waits for its closing message.
+            System.Threading.Tasks.Task.Run(() => service.ExportReport(true, false, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.VSC, Regulations.BRE) { GroupName = service.SelectedItem } }));
+            var report = Path.Combine(service.reportDir, ui.EntityBll.ModelName + "-VSC-APSH.xlsx");
+            for (int i = 0; i < 200 && !sw.ToString().Contains("Report exported"); i++) System.Threading.Thread.Sleep(100);
+            Assert.True(File.Exists(report), sw.ToString());
+            // The window's existing VSC (30) is on the report's sheet.
+            using (var zip = System.IO.Compression.ZipFile.OpenRead(report))
+                Assert.Contains(zip.Entries, e => e.FullName.StartsWith("xl/worksheets/") && new StreamReader(e.Open()).ReadToEnd().Contains("<x:v>30</x:v>"));
+        }
+
+        // Settings: the project settings read and save the criteria where the project stores them
+        // (they read them under other names before): the BREEAM DI property types join the ROL pass
+        // values, the point-in-time target round-trips, the EN 17037 sDA criteria are copied to DF.
+        [Fact]
+        public void Project_settings_save_the_criteria_where_the_project_keeps_them()
+        {
+            var ui = Ui();
+            var di = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DI, Regulations.BREEAM);
+            di.Criteria.Add(new DIBREEAMCriterion { PropertyType = "Hotel", SpaceType = "Bedroom" });
+            ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTime, Regulations.BREEAM).PassTarget = 321;
+            // The climate file the location tab lists, where the installer leaves them.
+            var climate = Path.Combine(Helper.GetConfigFolder(), "Climate Files", "GBR_London.epw");
+            Directory.CreateDirectory(Path.GetDirectoryName(climate));
+            File.WriteAllText(climate, "");
+            ProjectDetails.Instance.WeatherFilePath = climate;
+            // The settings show their errors in message boxes: each is noted and closed.
+            var boxes = new List<string>();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { boxes.Add(f.Text); f.Close(); break; } };
+            timer.Start();
+            var ctrl = new ProjectSettingsCtrl(ui);
+            ctrl.Populate();
+            Assert.Equal(0.5, ProjectDetails.Instance.ROLPassValues["Hotel"]);
+            Assert.True(new ClimateAssesmentsCriteriaCtrl(ui).Save());
+            Assert.True(ctrl.Save());
+            Assert.DoesNotContain("Load Project Settings", boxes);
+            Assert.Equal(321, ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTime, Regulations.BREEAM).PassTarget);
+            Assert.Same(((ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.EN17037)).Criteria[0],
+                ((ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DF, Regulations.EN17037)).Criteria[0]);
         }
     }
 }

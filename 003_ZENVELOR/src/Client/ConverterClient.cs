@@ -696,7 +696,7 @@ namespace ZENVELOR.Client
                     path.Scene.Sun = new DirectionalLight(sphere, sunDir, lightWatts);
 
                     accBll.EnableDefaultLight(path.Scene, 1.0, 1.0);
-                    path.Scene.Camera = Camera.Create(CameraType.Orthographic, path.Scene.BoundingBox, new LightVector(0.0, 0, 200), LightVector.Zero,
+                    path.Scene.Camera = Camera.Create(CameraType.Orthogonal, path.Scene.BoundingBox, new LightVector(0.0, 0, 200), LightVector.Zero,
                         path.ImageFilm.Width, path.ImageFilm.Height, 40, 0, true);
                     // Setting vertical FoV equal to horizontal keeps the square 600×600 film
                     // undistorted.

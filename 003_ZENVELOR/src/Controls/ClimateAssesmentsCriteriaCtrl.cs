@@ -46,7 +46,7 @@ namespace ZENVELOR.Controls
 
         public void Populate()
         {
-            DIBREEAMCriterion diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI_BREEAM, BridaNex.Helper.Regulations.BREEAM));
+            DIBREEAMCriterion diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI, BridaNex.Helper.Regulations.BREEAM));
             // The combos get snapshots of the keys. Later changes to either dictionary appear only
             // after ReloadPropertyAndRoomType.
             cmb_CBDMProperty.DataSource = ProjectDetails.Instance.ROLPassValues.Keys.ToList();
@@ -108,8 +108,8 @@ namespace ZENVELOR.Controls
         /// </summary>
         public bool Save()
         {
-            DIBREEAMCriterion diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI_BREEAM, BridaNex.Helper.Regulations.BREEAM));
-            SDALEEDCriterion sda = (SDALEEDCriterion)ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.LEED);
+            DIBREEAMCriterion diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI, BridaNex.Helper.Regulations.BREEAM));
+            SDALEEDCriterion sda = (SDALEEDCriterion)ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.LEED);
             int i = -1;
             if ((i = diBreeam.Criteria.FindIndex(c => string.IsNullOrWhiteSpace(c.PropertyType) || string.IsNullOrWhiteSpace(c.SpaceType))) >= 0)
             {
@@ -153,7 +153,7 @@ namespace ZENVELOR.Controls
                         List<ClimateCriterion> selectedCriterion;
                         if (rdbtn_DF.Checked)
                         {
-                            diBreeam = (DFBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF_BREEAM, BridaNex.Helper.Regulations.BREEAM));
+                            diBreeam = (DFBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF, BridaNex.Helper.Regulations.BREEAM));
                             // Within one property and space type pair, only the clicked row stays
                             // selected. The other matches returned by GetCriteria are cleared
                             // first, then the clicked criterion is set.
@@ -169,7 +169,7 @@ namespace ZENVELOR.Controls
                         }
                         else if (rdbtn_DI.Checked)
                         {
-                            diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI_BREEAM, BridaNex.Helper.Regulations.BREEAM));
+                            diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI, BridaNex.Helper.Regulations.BREEAM));
                             selectedCriterion = diBreeam.GetCriteria(new ClimateCriterion() { PropertyType = criterion.PropertyType, SpaceType = criterion.SpaceType });
                             if (selectedCriterion != null)
                                 selectedCriterion.ForEach(p => p.IsSelected = false);
@@ -184,7 +184,7 @@ namespace ZENVELOR.Controls
                 {
                     if (rdbtn_SDA.Checked)
                     {
-                        ClimateCriterion sda = (SDAEN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.EN1));
+                        ClimateCriterion sda = (SDAEN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.EN17037));
                         // For EN1, selection works per Level. Every row is cleared, then every row
                         // sharing the clicked row's Level is set. Clicking any column of a row
                         // therefore selects its whole rating group.
@@ -195,7 +195,7 @@ namespace ZENVELOR.Controls
                     }
                     else if (rdbtn_SGA.Checked)
                     {
-                        ClimateCriterion sga = (SGAEN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SGA_EN17037, BridaNex.Helper.Regulations.EN1));
+                        ClimateCriterion sga = (SGAEN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SGA, BridaNex.Helper.Regulations.EN17037));
                         sga.Criteria.ForEach(c => c.IsSelected = false);
                         List<ClimateCriterion> selectedCriterion = sga.GetCriteria(new SGAEN17037Criterion() { Level = (criterion as SGAEN17037Criterion).Level });
                         if (selectedCriterion != null)
@@ -206,7 +206,7 @@ namespace ZENVELOR.Controls
                 {
                     if (rdbtn_SGA.Checked)
                     {
-                        ClimateCriterion sga = (SGABS_EN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SGA_EN17037, BridaNex.Helper.Regulations.BS_EN17037));
+                        ClimateCriterion sga = (SGABS_EN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SGA, BridaNex.Helper.Regulations.BS_EN17037));
                         sga.Criteria.ForEach(c => c.IsSelected = false);
                         List<ClimateCriterion> selectedCriterion = sga.GetCriteria(new SGABS_EN17037Criterion() { Level = (criterion as SGABS_EN17037Criterion).Level });
                         if (selectedCriterion != null)
@@ -219,13 +219,13 @@ namespace ZENVELOR.Controls
                     // current criteria.
                     if (rdbtn_ASE.Checked)
                     {
-                        ASELEEDCriterion ase = (ASELEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.ASE_LEED, BridaNex.Helper.Regulations.LEED));
+                        ASELEEDCriterion ase = (ASELEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.Regulations.LEED));
                         // ASE has a single criterion, shown as a one-row list.
                         dataGridView_ClimateCriteria.DataSource = new List<ClimateCriterion>() { ase };
                     }
                     else
                     {
-                        SDALEEDCriterion sda = (SDALEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.LEED));
+                        SDALEEDCriterion sda = (SDALEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.LEED));
                         this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sda.Criteria)
                            .Cast<SDALEEDCriterion>().ToList();
                     }
@@ -284,7 +284,7 @@ namespace ZENVELOR.Controls
                     diBreemCr.CreditForAreaToComply = ZENVELORHelper.UIHelper.Parse<int>(this.txt_CreditForAreaToComply.Text, 1);
                     diBreemCr.IsSelected = false;
 
-                    DIBREEAMCriterion diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI_BREEAM, BridaNex.Helper.Regulations.BREEAM));
+                    DIBREEAMCriterion diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI, BridaNex.Helper.Regulations.BREEAM));
 
                     // A DI row counts as a duplicate only when all seven fields match exactly,
                     // with case-sensitive strings. The same property and space pair may appear
@@ -325,7 +325,7 @@ namespace ZENVELOR.Controls
                     dfBreemCr.CreditForAreaToComply = ZENVELORHelper.UIHelper.Parse<int>(this.txt_CreditForAreaToComply.Text, 1);
                     dfBreemCr.IsSelected = false;
 
-                    DFBREEAMCriterion diBreeam = (DFBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF_BREEAM, BridaNex.Helper.Regulations.BREEAM));
+                    DFBREEAMCriterion diBreeam = (DFBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF, BridaNex.Helper.Regulations.BREEAM));
 
                     if (diBreeam.Criteria.Where(c => c.AreaToComply == dfBreemCr.AreaToComply
                     && c.CreditForAreaToComply == dfBreemCr.CreditForAreaToComply
@@ -354,7 +354,7 @@ namespace ZENVELOR.Controls
                 }
 
                 string propeertyType = this.cmb_CBDMProperty.SelectedItem.ToString();
-                SDALEEDCriterion sda = (SDALEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.LEED));
+                SDALEEDCriterion sda = (SDALEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.LEED));
                 // One LEED SDA row per property type, compared case-insensitively. The room combo
                 // is not read.
                 SDALEEDCriterion sdaLEED = (SDALEEDCriterion)sda.Criteria.Where(c => c.PropertyType.Equals(propeertyType, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
@@ -401,7 +401,7 @@ namespace ZENVELOR.Controls
 
                     string propertyType = this.cmb_CBDMProperty.SelectedItem.ToString();
                     string spaceType = this.cmb_CBDMRoom.SelectedItem.ToString();
-                    UDIEFACriterion udi = (UDIEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.UDI_EFA, BridaNex.Helper.Regulations.EFA));
+                    UDIEFACriterion udi = (UDIEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.UDI, BridaNex.Helper.Regulations.EFA));
                     // UDI rows are unique per property and room type pair, compared
                     // case-insensitively.
                     UDIEFACriterion udiEFA = (UDIEFACriterion)udi.Criteria.Where(c => c.PropertyType.Equals(propertyType,
@@ -449,7 +449,7 @@ namespace ZENVELOR.Controls
                         return;
                     }
                     string propertyType = this.cmb_CBDMProperty.SelectedItem.ToString();
-                    SDAEFACriterion sda = (SDAEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.EFA));
+                    SDAEFACriterion sda = (SDAEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.EFA));
                     // One EFA SDA row per property type, compared case-insensitively.
                     SDAEFACriterion sdaEFA = (SDAEFACriterion)sda.Criteria.Where(c => c.PropertyType.Equals(propertyType, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
 
@@ -485,7 +485,7 @@ namespace ZENVELOR.Controls
                         return;
                     }
                     string roomtype = this.cmb_CBDMRoom.SelectedItem.ToString();
-                    SDABS_EN17037Criterion sda = (SDABS_EN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.BS_EN17037));
+                    SDABS_EN17037Criterion sda = (SDABS_EN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.BS_EN17037));
                     // BS_EN17037 SDA rows are unique per room type, compared case-insensitively.
                     // The property combo is not read.
                     SDABS_EN17037Criterion sdaBS_EN17037 = (SDABS_EN17037Criterion)sda.Criteria.Where(c => c.SpaceType.Equals(roomtype, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
@@ -511,7 +511,7 @@ namespace ZENVELOR.Controls
                     // After sorting, this same criteria list is also assigned to the DF_BREEAM
                     // entry stored under BS_EN17037, so both entries are given the sorted list.
                     sda.Criteria = ((List<ClimateCriterion>)sda.Criteria).OrderBy(c => c.SpaceType).ToList();
-                    ((ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF_BREEAM, BridaNex.Helper.Regulations.BS_EN17037))
+                    ((ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF, BridaNex.Helper.Regulations.BS_EN17037))
                         .Criteria = sda.Criteria;
 
                     this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sda.Criteria).Cast<SDABS_EN17037Criterion>().ToList();
@@ -560,7 +560,7 @@ namespace ZENVELOR.Controls
             {
                 if (this.rdbtn_DI.Checked)
                 {
-                    DIBREEAMCriterion diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI_BREEAM, BridaNex.Helper.Regulations.BREEAM));
+                    DIBREEAMCriterion diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI, BridaNex.Helper.Regulations.BREEAM));
                     diBreeam.Criteria.Remove(criterion as DIBREEAMCriterion);
                     // The selection is fixed up after removal, because the deleted row may have
                     // been the selected one of its group.
@@ -570,7 +570,7 @@ namespace ZENVELOR.Controls
                 }
                 else if (this.rdbtn_DF.Checked)
                 {
-                    DFBREEAMCriterion dfBreeam = (DFBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF_BREEAM, BridaNex.Helper.Regulations.BREEAM));
+                    DFBREEAMCriterion dfBreeam = (DFBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF, BridaNex.Helper.Regulations.BREEAM));
                     dfBreeam.Criteria.Remove(criterion as DFBREEAMCriterion);
                     dfBreeam.Criteria = ClimateCriterion.FixSelectedElements(dfBreeam.Criteria);
                     dfBreeam.Criteria = ((List<ClimateCriterion>)dfBreeam.Criteria).OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
@@ -580,7 +580,7 @@ namespace ZENVELOR.Controls
             }
             else if (activeReg == Helper.Regulations.LEED)
             {
-                SDALEEDCriterion sdaLEED = (SDALEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.LEED));
+                SDALEEDCriterion sdaLEED = (SDALEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.LEED));
                 // The row is removed from the stored criteria, and the grid is rebound since its
                 // list is a separate copy.
                 sdaLEED.Criteria.Remove(criterion as SDALEEDCriterion);
@@ -591,7 +591,7 @@ namespace ZENVELOR.Controls
             {
                 if (this.rdbtn_UDI.Checked)
                 {
-                    UDIEFACriterion udiEFA = (UDIEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.UDI_EFA, BridaNex.Helper.Regulations.EFA));
+                    UDIEFACriterion udiEFA = (UDIEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.UDI, BridaNex.Helper.Regulations.EFA));
                     udiEFA.Criteria.Remove(criterion as UDIEFACriterion);
                     udiEFA.Criteria = ((List<ClimateCriterion>)udiEFA.Criteria).OrderBy(c => c.PropertyType).ToList();
                     this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)udiEFA.Criteria).Cast<UDIEFACriterion>().ToList();
@@ -599,7 +599,7 @@ namespace ZENVELOR.Controls
                 }
                 else if (rdbtn_SDA.Checked)
                 {
-                    SDAEFACriterion sdaEFA = (SDAEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.EFA));
+                    SDAEFACriterion sdaEFA = (SDAEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.EFA));
                     sdaEFA.Criteria.Remove(criterion as SDAEFACriterion);
                     sdaEFA.Criteria = ((List<ClimateCriterion>)sdaEFA.Criteria).OrderBy(c => c.SpaceType).ToList();
                     this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sdaEFA.Criteria).Cast<SDAEFACriterion>().ToList();
@@ -609,7 +609,7 @@ namespace ZENVELOR.Controls
             {
                 if (this.rdbtn_SDA.Checked)
                 {
-                    SDABS_EN17037Criterion sdaBS = (SDABS_EN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.BS_EN17037));
+                    SDABS_EN17037Criterion sdaBS = (SDABS_EN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.BS_EN17037));
                     sdaBS.Criteria.Remove(criterion as SDABS_EN17037Criterion);
                     sdaBS.Criteria = ((List<ClimateCriterion>)sdaBS.Criteria).OrderBy(c => c.SpaceType).ToList();
                     this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sdaBS.Criteria).Cast<SDABS_EN17037Criterion>().ToList();
@@ -830,7 +830,7 @@ namespace ZENVELOR.Controls
             dgv.Columns.Add(this.CreateDGVColumn("Target Hours", "TargetHours", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Area To Comply", "AreaToComply", false, false));
             // ASE is not passed in; it is fetched here and shown as a single row.
-            ASELEEDCriterion ase = (ASELEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.ASE_LEED, BridaNex.Helper.Regulations.LEED));
+            ASELEEDCriterion ase = (ASELEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.Regulations.LEED));
             dgv.DataSource = new List<ASELEEDCriterion>() { ase };
         }
 
@@ -887,14 +887,14 @@ namespace ZENVELOR.Controls
                 if (activeReg == Helper.Regulations.EN1)
                 {
                     SDAEN17037Criterion sda = (SDAEN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance
-                       .GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.EN1));
+                       .GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.EN17037));
                     this.LoadENSdaCriteria(sda, this.dataGridView_ClimateCriteria);
                     editable = false;
                 }
                 else if (activeReg == Helper.Regulations.LEED)
                 {
                     SDALEEDCriterion sdaLEED = (SDALEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.
-                       GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.LEED));
+                       GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.LEED));
                     this.LoadLEEDSdaCriteria(sdaLEED, this.dataGridView_ClimateCriteria);
                     // LEED SDA has no room type and no lux minimum. The room combo is disabled and
                     // the lux minimum box hidden, while both area/credit pairs are shown.
@@ -906,7 +906,7 @@ namespace ZENVELOR.Controls
                 else if (activeReg == Helper.Regulations.EFA)
                 {
                     SDAEFACriterion sdaEFA = (SDAEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(
-                       BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.EFA));
+                       BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.EFA));
                     this.LoadEFASdaCriteria(sdaEFA, this.dataGridView_ClimateCriteria);
                     enabledFlags = new List<bool>() { true, false, true, false, true, true, false, false, false };
                     newRowTexts = new List<string>() { "", "", sdaEFA.TargetLux.ToString(), "", sdaEFA.TargetHours.ToString(),
@@ -916,7 +916,7 @@ namespace ZENVELOR.Controls
                 else if (activeReg == Helper.Regulations.BS_EN17037)
                 {
                     SDABS_EN17037Criterion sdaBS = (SDABS_EN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.
-                       GetAssessmentCriteria(BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.BS_EN17037));
+                       GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.BS_EN17037));
                     this.LoadBS_ENSdaCriteria(sdaBS, this.dataGridView_ClimateCriteria);
                     // BS_EN17037 SDA rows are keyed by room type, but the property combo stays
                     // enabled here. The credit box is disabled, and area 2 and credit 2 are
@@ -940,7 +940,7 @@ namespace ZENVELOR.Controls
                 if (activeReg == Helper.Regulations.EFA)
                 {
                     UDIEFACriterion udi = (UDIEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.
-                       GetAssessmentCriteria(BridaNex.Helper.CalculationType.UDI_EFA, BridaNex.Helper.Regulations.EFA));
+                       GetAssessmentCriteria(BridaNex.Helper.CalculationType.UDI, BridaNex.Helper.Regulations.EFA));
                     this.LoadEFAUDICriteria(udi, this.dataGridView_ClimateCriteria);
                     // UDI uses the first six inputs. The area box holds Average UDI, which is why
                     // the label is renamed below.
@@ -956,7 +956,7 @@ namespace ZENVELOR.Controls
                 if (activeReg == Helper.Regulations.EN1)
                 {
                     SGAEN17037Criterion sga = (SGAEN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(
-                       BridaNex.Helper.CalculationType.SGA_EN17037, BridaNex.Helper.Regulations.EN1));
+                       BridaNex.Helper.CalculationType.SGA, BridaNex.Helper.Regulations.EN17037));
                     this.LoadENSgaCriteria(sga, this.dataGridView_ClimateCriteria);
                     editable = false;
                 }
@@ -966,7 +966,7 @@ namespace ZENVELOR.Controls
                 if (activeReg == Helper.Regulations.BREEAM)
                 {
                     DIBREEAMCriterion diBreeam = (DIBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.
-                       GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI_BREEAM, BridaNex.Helper.Regulations.BREEAM));
+                       GetAssessmentCriteria(BridaNex.Helper.CalculationType.DI, BridaNex.Helper.Regulations.BREEAM));
                     this.LoadBREEAMDiCriteria(diBreeam, this.dataGridView_ClimateCriteria);
                     enabledFlags = new List<bool>() { true, true, true, true, true, true, true, false, false };
                     newRowTexts = new List<string>() { "", "", diBreeam.TargetLux.ToString(), diBreeam.TargetLuxMin.ToString(),
@@ -980,7 +980,7 @@ namespace ZENVELOR.Controls
                 if (activeReg == Helper.Regulations.BREEAM)
                 {
                     DFBREEAMCriterion dfBreeam = (DFBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.
-                       GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF_BREEAM, BridaNex.Helper.Regulations.BREEAM));
+                       GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF, BridaNex.Helper.Regulations.BREEAM));
                     this.LoadBREEAMDfCriteria(dfBreeam, this.dataGridView_ClimateCriteria);
                     enabledFlags = new List<bool>() { true, true, true, false, false, true, true, false, false };
                     newRowTexts = new List<string>() { "", "", dfBreeam.TargetAdf.ToString(), "", "", dfBreeam.AreaToComply.ToString(),
@@ -1122,7 +1122,7 @@ namespace ZENVELOR.Controls
             }
 
             SDABS_EN17037Criterion sda = (SDABS_EN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(
-                   BridaNex.Helper.CalculationType.DAYLIGHT_FACTOR_LEED, BridaNex.Helper.Regulations.BS_EN17037));
+                   BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.BS_EN17037));
             // The same room-type map updates both the BS_EN17037 SDA criteria and the parameter
             // map, so the two stay in step.
             sda.UpdateByRoomTypes(roomTypeMinADFDict);

@@ -97,7 +97,7 @@ namespace ZENVELOR.Controls
       // The range for the chosen mode is copied from the global settings and replaces the local
       // one before base.Populate shows it. With mode -1 the local ranges stay as they are.
       CalculationTypeLegend calcTypeLegend =
-                  LegendSettings.Instance.GetCalcTypeLegend(BridaNex.Helper.CalculationType.ConfigurationDAEvaluations);
+                  LegendSettings.Instance.GetCalcTypeLegend(BridaNex.Helper.CalculationType.DI);
       if (legendMode != -1)
       {
         LegendValues.MinMaxRanges[legendMode] = calcTypeLegend.LegendValues.GetMinMaxRange(legendMode);

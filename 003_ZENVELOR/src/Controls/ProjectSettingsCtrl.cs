@@ -192,9 +192,9 @@ namespace ZENVELOR.Controls
                     ProjectDetails.Instance.LocalDateTime = new DateTime(DateTime.Now.Year, 3, 21, 12, 0, 0);
                 }
 
-                // The point-in-time target is read from the PointInTimeIlluminance criterion, not
+                // The point-in-time target is read from the BREEAM point-in-time criterion, not
                 // from a field of its own, and Save writes it back to the same place.
-                this.textBox_PointInTimeTargetLux.Text = Convert.ToString(ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTimeIlluminance).PassTarget);
+                this.textBox_PointInTimeTargetLux.Text = Convert.ToString(ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTime, Regulations.BREEAM).PassTarget);
 
                 this.dateTime_PinT.Value = ProjectDetails.Instance.LocalDateTime;
                 this.num_PinTHr.Value = ProjectDetails.Instance.LocalDateTime.Hour;
@@ -361,7 +361,7 @@ namespace ZENVELOR.Controls
                                                              (int)num_PinTMin.Value, 0);
                 // Target lux text that fails to parse is saved as 500, not as the previous value.
                 // The ROL fields instead fall back to their current stored values.
-                ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTimeIlluminance).PassTarget = 
+                ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTime, Regulations.BREEAM).PassTarget = 
                     UIHelper.Parse(this.textBox_PointInTimeTargetLux.Text, 500.0);
 
                 ProjectDetails.Instance.SunpathDateStart = dateTimePicker_SunpathStart.Value;
@@ -382,30 +382,30 @@ namespace ZENVELOR.Controls
                 climateCtrl.Save();
                 partOCriteriaCtrl.Save();
 
-                SDAEN17037Criterion sdaEn17037 = ProjectDetails.Instance.AssessmentCriteria[CalculationType.SDAEN17037][Regulations.EN17037] as SDAEN17037Criterion;
+                SDAEN17037Criterion sdaEn17037 = ProjectDetails.Instance.AssessmentCriteria[CalculationType.SDA][Regulations.EN17037] as SDAEN17037Criterion;
                 // When the sDA EN 17037 criterion has entries, the DF EN 17037 criterion is
                 // replaced by a new object holding the same ClimateCriterion references. The list
                 // is new, but its elements are shared between both calculation types.
                 if (sdaEn17037.Criteria.HasElement())
                 {
-                    DFEN17037Criterion dfEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF_EN17037][Regulations.EN17037] as DFEN17037Criterion;
+                    DFEN17037Criterion dfEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF][Regulations.EN17037] as DFEN17037Criterion;
                     dfEnCriterion = new DFEN17037Criterion();
                     dfEnCriterion.Criteria = new List<ClimateCriterion>();
                     sdaEn17037.Criteria.ForEach(c => dfEnCriterion.Criteria.Add(c));
                     //Replace original with synchronised one.
-                    ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF_EN17037][Regulations.EN17037] = dfEnCriterion;
+                    ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF][Regulations.EN17037] = dfEnCriterion;
                 }
 
                 // The same copy is made for the BS EN 17037 regulation, from the sDA criteria into
                 // the DF criteria.
-                SDABS_EN17037Criterion sdaBsEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.SDAEN17037][Regulations.BS_EN17037] as SDABS_EN17037Criterion;
+                SDABS_EN17037Criterion sdaBsEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.SDA][Regulations.BS_EN17037] as SDABS_EN17037Criterion;
                 if (sdaBsEnCriterion.Criteria.HasElement())
                 {
-                    DFBS_EN17037Criterion dfBsEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF_EN17037][Regulations.BS_EN17037] as DFBS_EN17037Criterion;
+                    DFBS_EN17037Criterion dfBsEnCriterion = ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF][Regulations.BS_EN17037] as DFBS_EN17037Criterion;
                     dfBsEnCriterion = new DFBS_EN17037Criterion();
                     dfBsEnCriterion.Criteria = new List<ClimateCriterion>();
                     sdaBsEnCriterion.Criteria.ForEach(c => dfBsEnCriterion.Criteria.Add(c));
-                    ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF_EN17037][Regulations.BS_EN17037] = dfBsEnCriterion;
+                    ProjectDetails.Instance.AssessmentCriteria[CalculationType.DF][Regulations.BS_EN17037] = dfBsEnCriterion;
                 }
                 
                 // Both stores are written only after every field has been assigned, so an
@@ -514,10 +514,10 @@ namespace ZENVELOR.Controls
 
             var count = 0;
 
-            var c31 = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.AverageRelativeHumidity);
+            var c31 = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DI, Regulations.BREEAM);
 
-            var c2 = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDAEN17037, Regulations.LEED);
-            var c3 = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ROLTMRS, Regulations.WELL);
+            var c2 = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.LEED);
+            var c3 = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.BS_EN17037);
 
             count += this.AddMissedPropertyTypes(c31.Criteria.Select(c => c.PropertyType).ToList(),
                                             ProjectDetails.Instance.ROLPassValues, 0.5);

@@ -73,7 +73,7 @@ namespace ZENVELOR.Controls
 
         private void radioButton_ViewMode_CheckedChanged(object sender, EventArgs e)
         {
-            CalculationTypeLegend legend = LegendSettings.Instance.GetCalcTypeLegend(CalculationType.VIEW_FACTOR);
+            CalculationTypeLegend legend = LegendSettings.Instance.GetCalcTypeLegend(CalculationType.View);
             
             // Stays -1 only if no radio is checked. The SetMode call and the MinMaxRanges index
             // below then receive -1.

@@ -154,7 +154,7 @@ namespace ZENVELOR.WriteResults
                 // single group.
                 if (!OnlyExposedCalcTypes.Contains(calculationType))
                 {
-                    if (LegendMode == LegendMode.PassFailResult && HasBothGroups)
+                    if (LegendMode == LegendMode.PassFail && HasBothGroups)
                     {
                         HasExGroup = false;
                         HasPrGroup = false;
@@ -251,9 +251,9 @@ namespace ZENVELOR.WriteResults
                         int legendIndex = -1;
 
                         var result = q.Results[calcTypeDefaultResults.FacadeResultIndicesByGroup[group]];
-                        if (this.LegendMode == LegendMode.ContourBand || this.LegendMode == LegendMode.SmoothGradient)
+                        if (this.LegendMode == LegendMode.Band || this.LegendMode == LegendMode.Gradient)
                             legendIndex = calcTypeDefaultResults.GetBandResultLegendIndex(this.calcTypeLegendInfo, result, group);
-                        else if (this.LegendMode == LegendMode.PassFailResult)
+                        else if (this.LegendMode == LegendMode.PassFail)
                         {
                             var extra = calcTypeDefaultResults.GetFacadeExtraResult(q.Results);
                             legendIndex = calcTypeDefaultResults.GetPassFailResultLegendIndex(this.calcTypeLegendInfo, result, extra.Item1,extra.Item2, group, q.Face.Normal);

@@ -40,9 +40,9 @@ namespace ZENVELOR.WriteResults
             writeFacade.InitialiseFacadeResult(serviceDetails, 1, ResultsState.CreateResultText);
 
             writeFacade.ClearResults(serviceDetails);
-            // In NON_UNIFORM_REF mode with both groups, both value sets are written even when a
+            // In PassFail mode with both groups, both value sets are written even when a
             // group flag was off.
-            if (writeFacade.LegendMode== LegendMode.NON_UNIFORM_REF && writeFacade.HasBothGroups)
+            if (writeFacade.LegendMode== LegendMode.PassFail && writeFacade.HasBothGroups)
             {
                 writeFacade.HasExGroup = true;
                 writeFacade.HasPrGroup = true;

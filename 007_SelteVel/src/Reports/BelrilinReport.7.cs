@@ -557,15 +557,15 @@ namespace SelteVel.Reports
             TableBll tableBll = new TableBll();
             switch (calcType)
             {
-                case CalculationType.LIGHTING:
+                case CalculationType.ROL:
                     tableValue = CreateROLDataTable(rooms);
                     tableBll.InsertTable(tableValue);
                     break;
-                case CalculationType.DiscomfortGlare:
+                case CalculationType.DD:
                     tableValue = CreateDDDataTable(rooms);
                     tableBll.InsertTable(tableValue);
                     break;
-                case CalculationType.NoSkyLine:
+                case CalculationType.AMENITY:
                     List<Amenity> amenities_1 = rooms.OfType<Amenity>().ToList();
                     tableValue = CreateAmenityDataTable(amenities_1);
                     // Amenity tables are inserted with InsertTable1 rather than InsertTable.
@@ -621,10 +621,10 @@ namespace SelteVel.Reports
                 // remaining rooms are still processed.
                 try
                 {
-                    RemoveHatch(entBll, roomBll, r, CalculationType.LIGHTING, GROUPS.WorkingPlane, angle_1);
-                    RemoveHatch(entBll, roomBll, r, CalculationType.LIGHTING, GROUPS.NoSkyLine, angle_1);
-                    RemoveHatch(entBll, roomBll, r, CalculationType.DiscomfortGlare, GROUPS.WorkingPlane, angle_1);
-                    RemoveHatch(entBll, roomBll, r, CalculationType.DiscomfortGlare, GROUPS.NoSkyLine, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.WorkingPlane, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.NoSkyLine, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.WorkingPlane, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.NoSkyLine, angle_1);
                 }
                 catch (Exception)
                 {

@@ -64,7 +64,7 @@ namespace SelteVel.Reports
                     data[i + 3, 13] = string.Format("%<\\AcExpr (M{0} * {1}) \\f  \"%lu2%pr2\">%", (i + 4), 10.76391);
                     break;
                 }
-                var area = rooms[i].LitAreas[Helper.CalculationType.BeforeAndAfterComparison].Result;
+                var area = rooms[i].LitAreas[Helper.CalculationType.ROL].Result;
 
                 data[i + 3, 0] = rooms[i].FloorName;
                 data[i + 3, 1] = string.Format("{0}\\\\{1}", rooms[i].Name, rooms[i].RoomType);
@@ -195,7 +195,7 @@ namespace SelteVel.Reports
                 {
                     break;
                 }
-                var area = rooms[i].LitAreas[Helper.CalculationType.BeforeAfterUnoccupied].Result;
+                var area = rooms[i].LitAreas[Helper.CalculationType.DD].Result;
 
                 data[i + 3, 0] = rooms[i].FloorName;
                 data[i + 3, 1] = string.Format("{0}\\\\{1}", rooms[i].Name, rooms[i].RoomType);

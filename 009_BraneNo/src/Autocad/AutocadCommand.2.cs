@@ -180,7 +180,7 @@ namespace BraneNo.Autocad
           {
             Group = reportExportClient.SelectedItem;
             var key = reportExportClient.GetKey(SelectedCalculationType, SelectedRegulation, Group);
-            // VSC and APSH act on windows and A acts on amenities; every other calculation type
+            // VSC and APSH act on windows and AMENITY acts on amenities; every other calculation type
             // selects rooms.
             if (SelectedCalculationType == BridaNex.Helper.CalculationType.VSC || SelectedCalculationType == BridaNex.Helper.CalculationType.APSH)
             {
@@ -191,7 +191,7 @@ namespace BraneNo.Autocad
                 selectedWindows = reportExportClient.selectedCalcEntitiesDict[key].Cast<Window>().ToList();
               }
             }
-            else if (SelectedCalculationType == BridaNex.Helper.CalculationType.A)
+            else if (SelectedCalculationType == BridaNex.Helper.CalculationType.AMENITY)
             {
               reportExportClient.GetEntitiesFromCommand("amenity", SelectedRegulation);
               if (reportExportClient.selectedCalcEntitiesDict.ContainsKey(key))
@@ -439,7 +439,7 @@ namespace BraneNo.Autocad
     [CommandMethod("ctbl")]
     public void MakeRolTable()
     {
-      MakeDataTable(BridaNex.Helper.CalculationType.LBO);
+      MakeDataTable(BridaNex.Helper.CalculationType.ROL);
     }
     [CommandMethod("dctbl")]
     public void MakeDdTable()
@@ -449,7 +449,7 @@ namespace BraneNo.Autocad
     [CommandMethod("actbl")]
     public void MakeAmnTable()
     {
-      MakeDataTable(BridaNex.Helper.CalculationType.A);
+      MakeDataTable(BridaNex.Helper.CalculationType.AMENITY);
     }
     private void MakeDataTable(BridaNex.Helper.CalculationType calcType)
     {
@@ -463,7 +463,7 @@ namespace BraneNo.Autocad
         return;
       }
       List<Room> rooms = new List<Room>();
-      if (calcType == BridaNex.Helper.CalculationType.A)
+      if (calcType == BridaNex.Helper.CalculationType.AMENITY)
       {
         var amenityBll = new DrasaVan.BusinessLayer.AmenityBll(true);
         var amenities = amenityBll.GetFromCommand("\nSelect amenities", true);

@@ -428,7 +428,7 @@ namespace BraneNo.Autocad
 
 						try
 						{
-							uiBase.EntityBll.BooleanOperation(id1, id2, Helper.BooleanOperation.Intersect, true,
+							uiBase.EntityBll.BooleanOperation(id1, id2, Helper.BooleanOperation.Subtract, true,
 								layerName);
 						}
 						catch (ArithmeticException)

@@ -162,10 +162,10 @@ namespace BraneNo.Autocad
                 // copied.
                 nFloors = Math.Max(nFloors, 1);
 
-                // The floor order comes from the LEVEL parameter list when no order is loaded yet.
+                // The floor order comes from the floor name parameter list when no order is loaded yet.
                 // Every index below assumes this list is in stacking order.
                 if (uiBase.RoomBll.FloorIdsSortRef.HasNoElement())
-                    uiBase.RoomBll.FloorIdsSortRef = uiBase.EntityBll.GetParameterList(ParameterMapName.LEVEL);
+                    uiBase.RoomBll.FloorIdsSortRef = uiBase.EntityBll.GetParameterList(ParameterMapName.FloorName);
 
                 var srcIndex = uiBase.RoomBll.FloorIdsSortRef.FindIndex(id =>
                     id.Equals(room.FloorName, StringComparison.OrdinalIgnoreCase));

@@ -276,6 +276,7 @@ namespace SelreVel.Revit
             try
             {
                 Document document = commandData.Application.ActiveUIDocument.Document;    
+                RevitCommand.InitilizeUiBase(commandData); // the data access works on this command's document
                 transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
                 transaction.StartTransaction();
 

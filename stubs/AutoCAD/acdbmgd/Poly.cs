@@ -227,9 +227,18 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             var r = new Facets();
             var cut = new List<Point3d>();
+            bool inPlane = false;
             foreach (var f in F)
             {
                 var pts = f.Select(k => V[k]).ToList();
+                // A face lying in the plane: facing along n it closes the cut itself (no cap); facing
+                // against n the convex body lies wholly on the far side and nothing is kept.
+                if (pts.All(p => Math.Abs((p - o).DotProduct(n)) <= 1e-10))
+                {
+                    if (Poly.Normal(pts).DotProduct(n) < 0) return new Facets();
+                    r.AddFace(pts); inPlane = true;
+                    continue;
+                }
                 var outPts = new List<Point3d>();
                 for (int i = 0; i < pts.Count; i++)
                 {
@@ -246,7 +255,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (outPts.Count >= 3 && Poly.Area(outPts) > 1e-12) r.AddFace(outPts);
             }
             cut = cut.Distinct(new PointComparer()).ToList();
-            if (cut.Count >= 3)
+            if (cut.Count >= 3 && !inPlane)
             {
                 // Order the cap's points around their centre, facing along n.
                 var c = new Point3d(cut.Average(p => p.X), cut.Average(p => p.Y), cut.Average(p => p.Z));

@@ -148,7 +148,7 @@ namespace ZENVELOR.WPFControls.View.WindowProperties
             double widthOffset = 10;
             double heightOffset = 10;
 
-            if (ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.GlazingOpeningFactorPartO,Regulations.PartO) is PartOCriterion criterion)
+            if (ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PartO,Regulations.PartO) is PartOCriterion criterion)
             {
                 widthOffset = criterion.DefaultFrameWidth;
                 heightOffset = criterion.DefaultFrameHeight;
