@@ -143,5 +143,52 @@ namespace DrasaVan.Tests
             partO.LoadDefaultUnitInfo(new List<Room> { NewRoom(desc: "Flat 1"), NewRoom(building: "B2") });
             Assert.Equal(new[] { "B1", "B2" }, partO.UnitInfo.Select(u => u.UnitName));
         }
+
+        [Fact]
+        public void RolDfLegend_IsBuiltByItsResultsClass()
+        {
+            // WriteResultsROL asks the legend of a ROLDF room; the "{calcType}Results" lookup found no class.
+            var legend = new LegendSettings().GetCalcTypeLegend(CalculationType.ROLDF);
+            Assert.Equal(CalculationType.ROLDF, legend.CalculationType);
+            Assert.Equal(0.2, legend.LegendValues.MinMaxRanges[0].Max);
+        }
+
+        [Fact]
+        public void PassFailLegend_NamesItsBands()
+        {
+            // Pass/fail mode as LegendSettings hands it to the room/facade legends.
+            var s = new LegendSettings();
+            s.PassFailSourceColors.LoadDefault();
+            var legend = s.GetCalcTypeLegend(CalculationType.VSC);
+            legend.CreatePassFailLegendColors(s.PassFailSourceColors);
+            var mode = LegendMode.PassFail;
+            var info = legend.GetActiveLegendColors(mode);
+            info.InitializeLegendResults(mode, GROUPS.PROPOSED);
+            Assert.Equal(new[] { "Fail", "Nearly Pass", "Pass" }, info.LegendResults.Select(r => r.Key));
+        }
+
+        class Text : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            public Text() : base(typeof(DrasaVan.DataAccessLayer.ITextDal)) { }
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+            {
+                var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg;
+                object ret = call.MethodName == "get_NewLine" ? "|" : "[" + call.Args[0] + "]";
+                return new System.Runtime.Remoting.Messaging.ReturnMessage(ret, null, 0, null, call);
+            }
+        }
+
+        [Fact]
+        public void ApshRoomLabel_MarksWinterAgainstTheWpshTarget()
+        {
+            // APSHResults' constructor opens the host's facade data layer (a drawing): made bare, its own annual target is 0.
+            var apsh = (CalculationResults)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CalculationResults).Assembly.GetType("DrasaVan.BusinessLayer.Results.APSHResults"));
+            typeof(CalculationResults).GetField("textDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(apsh, new Text().GetTransparentProxy());
+            var room = NewRoom();
+            room.SunlightSummer = new float[] { 27, 27 };
+            room.SunlightWinter = new float[] { 3, 3 }; // winter 3 fails WPSH's target 5
+            var ld = new LabelDetails { existing = true, showFailures = true };
+            Assert.Equal("APSH: 30.00 / [3.00]|", apsh.GetResultLabel(room, ld));
+        }
     }
 }

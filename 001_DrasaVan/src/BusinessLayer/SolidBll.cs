@@ -751,7 +751,7 @@ namespace DrasaVan.BusinessLayer
             string uniqueId = string.Empty;
             try
             {
-                var solidResults = SolidResultsFactory.GetInstance(CalculationType.Area, Regulations.NOREG);
+                var solidResults = SolidResultsFactory.GetInstance(CalculationType.AMENITY, Regulations.NOREG);
                 if (solidResults is null) return;
                 var ld = ProtoBufHelper.DeSerializeX<LabelDetails>(Path.Combine(Helper.GetTempFolder(), @"UserInput", @"Labels", @"AmenityLbl.UIN")) 
                     ?? new LabelDetails();
@@ -820,10 +820,10 @@ namespace DrasaVan.BusinessLayer
                 var calcType = "AMN";
                 var calcTypeLayer = "AMENITY";
 
-                var amenityCalcType = CalculationType.Area;
+                var amenityCalcType = CalculationType.AMENITY;
                 var solidResults = SolidResultsFactory.GetInstance(amenityCalcType, Regulations.NOREG);
 
-                // Amenities are created only when the Area type is selected in the labels.
+                // Amenities are created only when the AMENITY type is selected in the labels.
                 var createWindowSolid = ld.IsSelected(amenityCalcType);
 
                 var legendMode = solidResults.GetLegendMode(LegendSettings.Instance.LegendMode);

@@ -805,8 +805,8 @@ namespace DrasaVan.BusinessLayer
 
             Text refText = this.CreateAmenityRefText(amenity, ld, conn);
 
-            // Amenity labels support only the AMA calc type.
-            this.CreateResultLabels(amenity, Regulations.NONE, refText, ld, EntityType.Amenity, refRowsHeight, new List<CalculationType> { CalculationType.AMA }, conn);
+            // Amenity labels support only the AMENITY calc type.
+            this.CreateResultLabels(amenity, Regulations.NONE, refText, ld, EntityType.Amenity, refRowsHeight, new List<CalculationType> { CalculationType.AMENITY }, conn);
 
             foreach (var item in amenity.Texts)
             {
@@ -871,8 +871,8 @@ namespace DrasaVan.BusinessLayer
             LabelDetails ld = ProtoBufHelper.DeSerializeX<LabelDetails>(Path.Combine(Helper.GetTempFolder(), "UserInput", "Labels", "AmenityLbl.UIN")) ?? new LabelDetails();
             if (!showResults)
             {
-                // Only AMA is removed. Other selected types have no amenity row anyway.
-                ld.SelectedCalcTypes.Remove(CalculationType.AMA);
+                // Only AMENITY is removed. Other selected types have no amenity row anyway.
+                ld.SelectedCalcTypes.Remove(CalculationType.AMENITY);
             }
             ld.existing = ld.existing && ProjectDetails.Instance.NeighbourAnalysis;
             double rowsHeight = showResults ? this.GetRefRowsHeight(ld) : 0;
@@ -884,7 +884,7 @@ namespace DrasaVan.BusinessLayer
             LabelDetails ld = ProtoBufHelper.DeSerializeX<LabelDetails>(Path.Combine(Helper.GetTempFolder(), "UserInput", "Labels", "AmenityLbl.UIN")) ?? new LabelDetails();
             if (!showResults)
             {
-                ld.SelectedCalcTypes.Remove(CalculationType.AMA);
+                ld.SelectedCalcTypes.Remove(CalculationType.AMENITY);
             }
             ld.existing = ld.existing && ProjectDetails.Instance.NeighbourAnalysis;
             double rowsHeight = this.GetRefRowsHeight(ld);

@@ -15,7 +15,7 @@ namespace DrasaVan.BusinessLayer.Results
     /// <summary>
     /// Annual probable sunlight hours results for windows and rooms. Each result compares existing
     /// and proposed values against the TALDETEC pass, ratio and annual-loss targets. Winter values are
-    /// labelled from the SolarWheel results.
+    /// labelled from the WPSH results.
     /// </summary>
     class APSHResults : CalculationResults, ISolidResults
     {
@@ -134,7 +134,7 @@ namespace DrasaVan.BusinessLayer.Results
 
             StringBuilder sb = new StringBuilder();
             string nl = TextDal.NewLine;
-            CalculationResults solarWheelResults = GetInstance(CalculationType.SolarWheel, Regulations.TALDETEC, "meter");
+            CalculationResults solarWheelResults = GetInstance(CalculationType.WPSH, Regulations.TALDETEC, "meter");
             double solarwheelpssTarget = Helper.Round(solarWheelResults.Criterion.PassTarget, RoundingPrecision);
             string exAnStr = CreateLabel(win.SunlightAnnualExisting, 0, "T2", "N/R");
             string prAnStr = CreateLabel(win.SunlightAnnualProposed, 0, "T2", "N/R");
@@ -178,7 +178,7 @@ namespace DrasaVan.BusinessLayer.Results
                 string exRatioStr = exDetails.Ratio < 0 ? "N/R": string.Format("{0:0.00}", exDetails.Ratio);
                 string prRatioStr = solarWheelExDetails.Ratio < 0 ? "N/R" : string.Format("{0:0.00}", solarWheelExDetails.Ratio);
                 // The annual check is red-marked when the combined existing/proposed result fails.
-                // The winter check uses the SolarWheel result. North-facing windows are never
+                // The winter check uses the WPSH result. North-facing windows are never
                 // red-marked when the project ignores them.
                 if (showFailures && !ignoreNorthFacing && GetResults(win).PassOrFail != 1)
                 {
@@ -211,7 +211,7 @@ namespace DrasaVan.BusinessLayer.Results
             bool hidePrefixes = ld.hidePrefixes;
 
             StringBuilder sb = new StringBuilder();
-            CalculationResults solarWheelResults = GetInstance(CalculationType.SolarWheel, Regulations.TALDETEC, "meter");
+            CalculationResults solarWheelResults = GetInstance(CalculationType.WPSH, Regulations.TALDETEC, "meter");
             double solarwheelpssTarget = Helper.Round(solarWheelResults.Criterion.PassTarget, RoundingPrecision);
             string exAnStr = CreateLabel(room.SunlightAnnualEx, 0, "T2", "N/R");
             string exWiStr = CreateLabel(room.SunlightWinterEx, 0, "T2", "N/R");

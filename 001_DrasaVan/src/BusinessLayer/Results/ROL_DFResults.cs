@@ -6,7 +6,7 @@ using System.Drawing;
 
 namespace DrasaVan.BusinessLayer.Results
 {
-    class ROL_DFResults : ROLResults
+    class ROLDFResults : ROLResults
     {
         /// <summary>
         /// Default legend is a gradient from blue at 0 to yellow at 0.2 percent.

@@ -618,7 +618,7 @@ namespace DrasaVan.BusinessLayer.Settings
                     legendColor.AddEntry(value, legendColors.ExPrColor);
                 }
 
-                if (legendMode == LegendMode.CBSRA_PassFailBanding && Values.Count == 3)
+                if (legendMode == LegendMode.PassFail && Values.Count == 3)
                 {
                     legendColor.Entries[0].Key = "Fail";
                     legendColor.Entries[1].Key = "Nearly Pass";
@@ -668,7 +668,7 @@ namespace DrasaVan.BusinessLayer.Settings
                     legendColor.AddEntry(value, legendColors.ExPrColor);
                 }
 
-                if (legendMode == LegendMode.CBSRA_PassFailBanding && Values.Count == 3)
+                if (legendMode == LegendMode.PassFail && Values.Count == 3)
                 {
                     legendColor.Entries[0].Key = "Fail";
                     legendColor.Entries[1].Key = "Nearly Pass";
@@ -713,7 +713,7 @@ namespace DrasaVan.BusinessLayer.Settings
                     LegendResult legendResult;
                     // The energy group outside pass/fail banding uses the ratio value and colour.
                     // Both must be set, because .Value throws InvalidOperationException on null.
-                    if (legendMode != LegendMode.CBSRA_PassFailBanding && group == GROUPS.ENERGY)
+                    if (legendMode != LegendMode.PassFail && group == GROUPS.ENERGY)
                         legendResult = new LegendResult(legendColors.RatioValue.ToString(), legendColors.RatioValue.Value, legendColors.RatioColor.Value);
                     else
                         legendResult = new LegendResult(legendColors.ExPrValue.ToString(), legendColors.ExPrValue, legendColors.ExPrColor);
@@ -721,7 +721,7 @@ namespace DrasaVan.BusinessLayer.Settings
                     LegendResults.Add(legendResult);
                 }
 
-                if (legendMode == LegendMode.CBSRA_PassFailBanding && LegendResults.Count == 3)
+                if (legendMode == LegendMode.PassFail && LegendResults.Count == 3)
                 {
                     LegendResults[0].Key = "Fail";
                     LegendResults[1].Key = "Nearly Pass";
