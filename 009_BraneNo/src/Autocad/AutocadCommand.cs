@@ -428,33 +428,39 @@ namespace BraneNo.Autocad
                 if (!LicenseValidationClient.ValidateLicense(uiBase))
                     return;
 
-                RegisterDialogAcad registerDialog = new RegisterDialogAcad(uiBase);
-                bool notLinkedWithOpenedDoc = true;
-                try
-                {
-                    // Despite its name, a true result means the dialog's stored document matches
-                    // the active one; false, or any exception, removes the old palette so it is
-                    // built again for the current document.
-                    notLinkedWithOpenedDoc = uiBase.IsDialogLinkedWithActiveDocument(RegisterDialogAcad.LinkedDocumentFullPath, formName, registerDialog);
-                }
-                catch
-                {
-                    notLinkedWithOpenedDoc = false;
-                }
-                if (!notLinkedWithOpenedDoc)
-                {
-                    uiBase.RemovePaletteSet(registerDialog.PaletteGuid);
-                }
-                // Parameters are loaded after any stale palette is removed and before the new one
-                // is added, so it starts from the current project data.
-                LoadProjectParameters(uiBase);
-                Action<object> paletteCallBackFn = registerDialog.PaletteHidden;
-                uiBase.AddPaletteSet(registerDialog, true, formName, registerDialog.PaletteGuid, paletteCallBackFn);
+                ShowRegisterDialog(uiBase, formName);
             }
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("Error occurred when opening the " + formName + " dialog\n" + ex.Message, formName);
             }
+        }
+
+        // The dialog is a WPF palette; it is built here, so the command above runs without WPF up to it.
+        private void ShowRegisterDialog(ZENVELORBase uiBase, string formName)
+        {
+            RegisterDialogAcad registerDialog = new RegisterDialogAcad(uiBase);
+            bool notLinkedWithOpenedDoc = true;
+            try
+            {
+                // Despite its name, a true result means the dialog's stored document matches
+                // the active one; false, or any exception, removes the old palette so it is
+                // built again for the current document.
+                notLinkedWithOpenedDoc = uiBase.IsDialogLinkedWithActiveDocument(RegisterDialogAcad.LinkedDocumentFullPath, formName, registerDialog);
+            }
+            catch
+            {
+                notLinkedWithOpenedDoc = false;
+            }
+            if (!notLinkedWithOpenedDoc)
+            {
+                uiBase.RemovePaletteSet(registerDialog.PaletteGuid);
+            }
+            // Parameters are loaded after any stale palette is removed and before the new one
+            // is added, so it starts from the current project data.
+            LoadProjectParameters(uiBase);
+            Action<object> paletteCallBackFn = registerDialog.PaletteHidden;
+            uiBase.AddPaletteSet(registerDialog, true, formName, registerDialog.PaletteGuid, paletteCallBackFn);
         }
 
         [CommandMethod("SELLARIOModify")]
@@ -470,29 +476,35 @@ namespace BraneNo.Autocad
                 if (!LicenseValidationClient.ValidateLicense(uiBase))
                     return;
 
-                ModifyDialogAcad modifyDialog = new ModifyDialogAcad(uiBase);
-                bool notLinkedWithOpenedDoc = true;
-                try
-                {
-                    notLinkedWithOpenedDoc = uiBase.IsDialogLinkedWithActiveDocument(ModifyDialogAcad.LinkedDocumentFullPath, formName, modifyDialog);
-                }
-                catch
-                {
-                    notLinkedWithOpenedDoc = false;
-                }
-
-                if (!notLinkedWithOpenedDoc)
-                {
-                    uiBase.RemovePaletteSet(modifyDialog.PaletteGuid);
-                }
-                LoadProjectParameters(uiBase);
-                Action<object> paletteCallBackFn = modifyDialog.PaletteHidden;
-                uiBase.AddPaletteSet(modifyDialog, true, formName, modifyDialog.PaletteGuid, paletteCallBackFn);
+                ShowModifyDialog(uiBase, formName);
             }
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show("Error occurred when opening the " + formName + " dialog\n" + ex.Message, formName);
             }
+        }
+
+        // The dialog is a WPF palette; it is built here, so the command above runs without WPF up to it.
+        private void ShowModifyDialog(ZENVELORBase uiBase, string formName)
+        {
+            ModifyDialogAcad modifyDialog = new ModifyDialogAcad(uiBase);
+            bool notLinkedWithOpenedDoc = true;
+            try
+            {
+                notLinkedWithOpenedDoc = uiBase.IsDialogLinkedWithActiveDocument(ModifyDialogAcad.LinkedDocumentFullPath, formName, modifyDialog);
+            }
+            catch
+            {
+                notLinkedWithOpenedDoc = false;
+            }
+
+            if (!notLinkedWithOpenedDoc)
+            {
+                uiBase.RemovePaletteSet(modifyDialog.PaletteGuid);
+            }
+            LoadProjectParameters(uiBase);
+            Action<object> paletteCallBackFn = modifyDialog.PaletteHidden;
+            uiBase.AddPaletteSet(modifyDialog, true, formName, modifyDialog.PaletteGuid, paletteCallBackFn);
         }
 
         [CommandMethod("SELLARIOPreview")]
