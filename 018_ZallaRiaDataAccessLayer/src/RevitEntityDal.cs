@@ -211,7 +211,7 @@ namespace ZallaRia.DataAccessLayer
                 LightVector upDir = new LightVector(0, 1, 0);
                 // upDir is passed as the ref lookAt argument, so it is overwritten with the
                 // computed look-at point, not used as an up vector.
-                var cam = CreateCameraFromView(view, Helper.CameraType.Pinhole, null, width, height, aHorizontalFoV, modelOffset, 0, ref upDir);
+                var cam = CreateCameraFromView(view, Helper.CameraType.Perspective, null, width, height, aHorizontalFoV, modelOffset, 0, ref upDir);
                 if (cam != null)
                     result.Add(cam);
             }

@@ -137,5 +137,12 @@ namespace SelreVel.Tests
             App.RaiseIdling();
             Assert.Equal(2, task.Count);
         }
+
+        // Render: the render dialogs' cameras are made from the document's 3D views.
+        [Fact]
+        public void GetAllCameras_MakesACameraOfThe3DView()
+        {
+            Assert.Equal("{3D}", Assert.Single(Ui.EntityBll.GetAllCameras(64, 48)).Name);
+        }
     }
 }
