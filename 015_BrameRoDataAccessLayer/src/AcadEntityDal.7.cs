@@ -389,13 +389,13 @@ namespace BrameRo.DataAccessLayer
             {
                 // A new set is built on every read, so callers can change it without affecting
                 // later reads.
-                return new HashSet<BridaNex.Helper.CalculationType>() { BridaNex.Helper.CalculationType.DaylightSignleDay,
-                BridaNex.Helper.CalculationType.DaylightSignleDayDD, BridaNex.Helper.CalculationType.DaylightSignleDayMax,
-                BridaNex.Helper.CalculationType.DaylightSignleDayMin, BridaNex.Helper.CalculationType.DaylightSignleDayTooMuch,
-                BridaNex.Helper.CalculationType.Daylight, BridaNex.Helper.CalculationType.BlackBox, BridaNex.Helper.CalculationType.DeltaTemperature,
-                BridaNex.Helper.CalculationType.DifferenceMaximum, BridaNex.Helper.CalculationType.MRT, BridaNex.Helper.CalculationType.PMV,
-                BridaNex.Helper.CalculationType.PPD, BridaNex.Helper.CalculationType.Surface, BridaNex.Helper.CalculationType.SurfaceMaximum, BridaNex.Helper.CalculationType.TairC,
-                BridaNex.Helper.CalculationType.TairF, BridaNex.Helper.CalculationType.Graph, BridaNex.Helper.CalculationType.DifferenceMinimum
+                return new HashSet<BridaNex.Helper.CalculationType>() { BridaNex.Helper.CalculationType.ROL,
+                BridaNex.Helper.CalculationType.DD, BridaNex.Helper.CalculationType.AMENITY,
+                BridaNex.Helper.CalculationType.VSC, BridaNex.Helper.CalculationType.WPSH,
+                BridaNex.Helper.CalculationType.APSH, BridaNex.Helper.CalculationType.DF, BridaNex.Helper.CalculationType.SDA,
+                BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.CalculationType.View, BridaNex.Helper.CalculationType.SE,
+                BridaNex.Helper.CalculationType.UDI, BridaNex.Helper.CalculationType.SGA, BridaNex.Helper.CalculationType.DI, BridaNex.Helper.CalculationType.ROLDF,
+                BridaNex.Helper.CalculationType.PointInTime, BridaNex.Helper.CalculationType.SHADOW, BridaNex.Helper.CalculationType.Solar
                 };
             }
         }

@@ -2513,23 +2513,23 @@ namespace ZallaRia.DataAccessLayer
                 return new HashSet<Helper.CalculationType>()
                 {
                     Helper.CalculationType.VSC
-                    ,Helper.CalculationType.CALC_VSCUSER
-                    , Helper.CalculationType.CALC_VSCMCKELVEY
-                    , Helper.CalculationType.CALC_VSCCODE3
+                    ,Helper.CalculationType.ROL
+                    , Helper.CalculationType.DD
+                    , Helper.CalculationType.AMENITY
 
-                    , Helper.CalculationType.CALC_IRC
-                    , Helper.CalculationType.CALC_SUNLIGHT
-                    , Helper.CalculationType.CALC_SUNGLARE
-                    , Helper.CalculationType.CALC_APSHINOUTUSER
-                    , Helper.CalculationType.CALC_APSHINOUTMCKELVEY
+                    , Helper.CalculationType.PointInTime
+                    , Helper.CalculationType.APSH
+                    , Helper.CalculationType.DF
+                    , Helper.CalculationType.SDA
+                    , Helper.CalculationType.ASE
 
-                    , Helper.CalculationType.CALC_APSHOUTUSER
-                    , Helper.CalculationType.CALC_APSHOUTCODE3
+                    , Helper.CalculationType.View
+                    , Helper.CalculationType.SE
 
-                    , Helper.CalculationType.CALC_APSHINUSER
-                    , Helper.CalculationType.CALC_APSHINMCKELVEY
-                    , Helper.CalculationType.CALC_APSHINCODE3
-                    , Helper.CalculationType.CALC_APSHINOUTCODE3
+                    , Helper.CalculationType.UDI
+                    , Helper.CalculationType.SGA
+                    , Helper.CalculationType.DI
+                    , Helper.CalculationType.ROLDF
                 };
             }
         }
