@@ -69,9 +69,9 @@ namespace ZENVELORHelper
         /// <summary>Binds a list control to the source, showing displayMember and giving valueMember ("" for the item itself).</summary>
         public static void AddBindingSourceToListControl(this ListControl control, BindingSource bindingSource, string displayMember, string valueMember)
         {
-            control.DataSource = bindingSource;
             control.DisplayMember = displayMember ?? "";
             control.ValueMember = valueMember ?? "";
+            control.DataSource = bindingSource;
         }
 
         /// <summary>

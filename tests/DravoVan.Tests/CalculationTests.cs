@@ -48,11 +48,11 @@ namespace DravoVan.Tests
             Scene.Load(2, 12);
             var w = Scene.Window();
             Create(CalculationType.VSC).CalcWindows(new List<Window> { w }, Both);
-            Assert.InRange(w.SkyComponents[2], 30, 40);
-            Assert.InRange(w.SkyComponents[3], 1, w.SkyComponents[2] - 10);
+            Assert.InRange(w.SkyComponents[0], 30, 40);
+            Assert.InRange(w.SkyComponents[1], 1, w.SkyComponents[0] - 10);
             // The ADF engine takes the sky component of each window of the room.
             Create(CalculationType.ADF).CalcRooms(new List<Room> { Scene.Room(w) }, Both);
-            Assert.Equal(new[] { w.SkyComponents[2], w.SkyComponents[3] }, new[] { w.SkyComponents[6], w.SkyComponents[7] });
+            Assert.Equal(new[] { w.SkyComponents[0], w.SkyComponents[1] }, new[] { w.SkyComponents[6], w.SkyComponents[7] });
         }
 
         [Fact]

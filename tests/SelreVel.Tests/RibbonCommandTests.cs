@@ -122,13 +122,22 @@ namespace SelreVel.Tests
             Assert.Contains("Room Ref,Room Attribute,Property Type,Room Use,Window Ref,Window Attribute,VSC Existing,VSC Proposed", File.ReadAllText(file));
         }
 
+        class Service : CalculationServiceRevit
+        {
+            public Service() : base(Ui) { }
+            public ServiceDetails Sent => serviceDetailsList.Single();
+            public void JobDone(ServiceDetails returned) => WriteResult(returned);
+        }
+
         // Calculation: with the EXISTING group made (as the group form makes it) and the translation point
         // recorded (as the calculation dialog does on opening), CalculationServiceRevit hands a VSC task
-        // to the host's next idle turn, where the group's registered windows are prepared for it.
+        // to the host's next idle turn, where the group's registered windows are prepared for it. The
+        // service (behind the licence check) returns them with their VSC slots filled (values of a DravoVan
+        // VSC run: 38.886 existing, 15.599 proposed); the next idle turn writes them onto the window elements.
         [Fact]
-        public void CalculationServiceRevit_PreparesTheGroupsWindowsOnTheIdleTurn()
+        public void CalculationServiceRevit_PreparesTheGroupsWindowsAndWritesTheirResultsBack()
         {
-            var service = new CalculationServiceRevit(Ui);
+            var service = new Service();
             var info = new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true);
             var task = service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BR209);
             new EventHandlerObject().Raise(() => { Ui.GetTranslationPoint(); }, true);
@@ -136,6 +145,13 @@ namespace SelreVel.Tests
             Assert.Equal(0, task.Count);
             App.RaiseIdling();
             Assert.Equal(2, task.Count);
+            var returned = service.Sent;
+            returned.Windows[0].SkyComponents = new[] { 38.886, 15.599, -1, -1, -1, -1, -1, -1 };
+            returned.IsComplete = true;
+            service.JobDone(returned);
+            App.RaiseIdling();
+            var written = Ui.WindowBll.GetAll().Single(w => w.Name == returned.Windows[0].Name);
+            Assert.Equal(new[] { 38.886, 15.599 }, written.SkyComponents.Take(2));
         }
 
         // Render: the render dialogs' cameras are made from the document's 3D views.

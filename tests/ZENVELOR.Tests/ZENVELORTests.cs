@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using SelectionMode = ZENVELOR.GetEntity.SelectionMode;
 using Application = Autodesk.AutoCAD.ApplicationServices.Application;
@@ -9,6 +10,7 @@ using BridaNex;
 using DrasaVan.BusinessLayer.RegisterBlls;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
+using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using Xunit;
@@ -95,17 +97,28 @@ namespace ZENVELOR.Tests
         }
 
         // The AutoCAD UI base on a drawing opened in the stand-in, after the one-time project setup
-        // that its (WPF) dialog's view model saves.
+        // that its (WPF) dialog's view model saves, with a room and its window registered.
         static ZENVELORBase ui;
         static ZENVELORBase Ui()
         {
             if (ui != null) return ui;
             new Initialization().Initialize();
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
-            File.WriteAllLines(file, new[] { "Polyline RoomA closed 0,0,0 4,0,0 4,3,0 0,3,0", "Polyline WinA closed 1,0,0.9 3,0,0.9 3,0,2.1 1,0,2.1" });
+            File.WriteAllLines(file, new[] { "Polyline RoomA closed 0,0,0 4,0,0 4,3,0 0,3,0", "Polyline WinA closed 1,0,0.9 3,0,0.9 3,0,2.1 1,0,2.1",
+                "Polyline WinB closed 5,0,0.9 7,0,0.9 7,0,2.1 5,0,2.1", "Group EXISTING 3" });
             Application.DocumentManager.Open(file);
             new ProjectSetupVM(new AutocadCommand().InitializeUIBase()).SaveCommand.Execute(null);
-            return ui = new AutocadCommand().InitializeUIBase();
+            ui = new AutocadCommand().InitializeUIBase();
+            // RoomA and WinA registered as R1 and its window W1 (with an existing VSC of 30).
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            var ids = entity.SelectAllEntities();
+            Console.SetIn(new StringReader(ids[1].HandleId + "\n"));
+            Assert.True(WindowRegisterBll.GetInstance().Add(new Window { Id = ids[1], Face = entity.SelectFaceBy(ids[1], null), Name = "W1", FloorName = "L01", BuildingName = "B1", SkyComponents = new double[] { 30, 20, 0, 0, 0, 0, 0, 0 } }, false));
+            var room = new Room { Id = ids[0], Face = entity.SelectFaceBy(ids[0], null), Name = "R1", FloorName = "L01", BuildingName = "B1" };
+            room.Face.MakeClockWise();
+            new RoomWorkingPlaneVM(room).GetDetail(room);
+            Assert.True(RoomRegisterBll.GetInstance().Add(room, ui.GetTranslationPoint(room.Face.Vertecies[0]), -1, true));
+            return ui;
         }
 
         // Export (the work behind the export dialog): the rooms picked with Select go to the
@@ -115,15 +128,7 @@ namespace ZENVELOR.Tests
         public void Export_service_writes_the_VSC_report_of_the_selected_rooms()
         {
             var ui = Ui();
-            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
-            var ids = entity.SelectAllEntities();
             var sw = new StringWriter(); Console.SetOut(sw);
-            Console.SetIn(new StringReader(ids[1].HandleId + "\n"));
-            Assert.True(WindowRegisterBll.GetInstance().Add(new Window { Id = ids[1], Face = entity.SelectFaceBy(ids[1], null), Name = "W1", FloorName = "L01", BuildingName = "B1", SkyComponents = new double[] { 30, 20, 0, 0, 0, 0, 0, 0 } }, false));
-            var room = new Room { Id = ids[0], Face = entity.SelectFaceBy(ids[0], null), Name = "R1", FloorName = "L01", BuildingName = "B1" };
-            room.Face.MakeClockWise();
-            new RoomWorkingPlaneVM(room).GetDetail(room);
-            Assert.True(RoomRegisterBll.GetInstance().Add(room, ui.GetTranslationPoint(room.Face.Vertecies[0]), -1, true));
 
             // The report templates, where the installer leaves them.
             Helper.CopyFilesRecursively(new DirectoryInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportTemplates")), new DirectoryInfo(Helper.GetReportTemplatesFolder()));
@@ -140,6 +145,51 @@ namespace ZENVELOR.Tests
             // The window's existing VSC (30) is on the report's sheet.
             using (var zip = System.IO.Compression.ZipFile.OpenRead(report))
                 Assert.Contains(zip.Entries, e => e.FullName.StartsWith("xl/worksheets/") && new StreamReader(e.Open()).ReadToEnd().Contains("<x:v>30</x:v>"));
+        }
+
+        class Service : CalculationService
+        {
+            public Service(ZENVELORBase ui) : base(ui, true) { }
+            public ServiceDetails Sent => serviceDetailsList.Single();
+            public void JobDone(ServiceDetails sd) => WriteResult(sd);
+        }
+
+        // Write-back: CalculationService prepares a VSC task on the EXISTING group (as the calculation
+        // script does; the run stops at the licence check before sending it), DravoVan computes the
+        // window's sky component behind a 2 m high wall 10 m away, and WriteResult, as on the
+        // service's JobDone, puts it on the drawing's window.
+        [Fact]
+        public void WriteResult_puts_the_VSC_DravoVan_computed_on_the_drawings_window()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            var id = entity.SelectAllEntities()[2];
+            Console.SetIn(new StringReader(id.HandleId + "\n"));
+            Assert.True(WindowRegisterBll.GetInstance().Add(new Window { Id = id, Face = entity.SelectFaceBy(id, null), Name = "W2", FloorName = "L01", BuildingName = "B1" }, false));
+            var service = new Service(ui);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "EXISTING", true,
+                new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true), RenderingMethod.CPU, false, Regulations.BR209) });
+            var sd = service.Sent;
+
+            // DravoVan.exe is loaded from the installation folder: a link there to the test output.
+            var pf = Path.Combine(Path.GetTempPath(), "zenvelor_pf");
+            Directory.CreateDirectory(Path.Combine(pf, "Autodesk", "ApplicationPlugins", "Brirolia.bundle"));
+            System.Diagnostics.Process.Start("ln", $"-sfn {AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')} {pf}/Autodesk/ApplicationPlugins/Brirolia.bundle/Contents").WaitForExit();
+            Environment.SetEnvironmentVariable("ProgramFiles", pf);
+            var mesh = new LightMesh();
+            mesh.Materials.Add(0, new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2)));
+            foreach (var (x, z) in new[] { (-50, 0), (50, 0), (50, 2), (-50, 2) }) mesh.Vertices.Add(new LightVector(x, -10, z));
+            var wall = new List<LEntity> { new LightTriangle(0, 1, 2, mesh), new LightTriangle(0, 2, 3, mesh) };
+            AccelerateBll.AssignSceneToCalculationObj(AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { "existing", wall } }, GROUPS.EXISTING, null), GROUPS.EXISTING, 0.2);
+            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.VSC, Regulations.BRE, 90, 90);
+            calc.JobFolder = sd.BriroliaDir;
+            calc.CalcWindows(sd.Windows, sd.RenderingGroups);
+
+            sd.IsComplete = true;
+            service.JobDone(sd);
+            var vsc = ui.WindowBll.GetAll().Single(w => w.Name == "W2").SkyComponents[0];
+            Assert.Equal(sd.Windows[0].SkyComponents[0], vsc, 6);
+            Assert.InRange(vsc, 30, 39);
         }
 
         // Settings: the project settings read and save the criteria where the project stores them

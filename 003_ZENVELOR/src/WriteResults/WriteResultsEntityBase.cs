@@ -416,7 +416,7 @@ namespace ZENVELOR.WriteResults
         {
             // Ex reads offset 0, any other group offset 1. For example, annual sunlight hours for
             // Pr reads SkyComponents[3] and daylight factor for Ex reads SkyComponents[6].
-            var baseIndex = group == Helper.GROUPS.EX ? 0 : 1;
+            var baseIndex = group == Helper.GROUPS.EXISTING ? 0 : 1;
 
             foreach (var window in windows)
             {
@@ -425,7 +425,7 @@ namespace ZENVELOR.WriteResults
                     case Helper.CalculationType.FACADELAYER:
                         // Facade layer results are never rejected.
                         return false;
-                    case Helper.CalculationType.VerticalSkyComponent:
+                    case Helper.CalculationType.VSC:
                         if (window.SkyComponents[baseIndex] > -1.0)
                         {
                             return false;
@@ -443,13 +443,13 @@ namespace ZENVELOR.WriteResults
                             return false;
                         }
                         break;
-                    case Helper.CalculationType.SunlightExposure:
+                    case Helper.CalculationType.SE:
                         if (window.SunlightExposure[baseIndex] > -1.0)
                         {
                             return false;
                         }
                         break;
-                    case Helper.CalculationType.SUNLIGHTHOUR:
+                    case Helper.CalculationType.APSH:
                         // Either season having a value above -1 makes the window valid.
                         if (baseIndex == 0)
                         {

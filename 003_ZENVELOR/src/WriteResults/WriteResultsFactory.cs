@@ -20,14 +20,14 @@ namespace ZENVELOR.WriteResults
             {
                 return new List<CalculationType>()
                 {
-                    CalculationType.F20,
-                    CalculationType.ERA_PUBS105,
-                    CalculationType.F20_WINDOW_IMC,
-                    CalculationType.E1051,
-                    CalculationType.S16TierF,
-                    CalculationType.NFRC100,
-                    CalculationType.F20_WINDOW_IMC_LAMINATE,
-                    CalculationType.E120NFRC100
+                    CalculationType.DF,
+                    CalculationType.SDA,
+                    CalculationType.ASE,
+                    CalculationType.View,
+                    CalculationType.UDI,
+                    CalculationType.PointInTime,
+                    CalculationType.DI,
+                    CalculationType.ROLDF
                 };
             }
         }
@@ -65,10 +65,10 @@ namespace ZENVELOR.WriteResults
             {
                 HashSet<CalculationType> acadCalcTypes = new HashSet<CalculationType>()
                 {
-                    CalculationType.T6H,
-                    CalculationType.T6V,
-                    CalculationType.EU14351Whole,
-                    CalculationType.S16TierD
+                    CalculationType.ROL,
+                    CalculationType.DD,
+                    CalculationType.AMENITY,
+                    CalculationType.SGA
                 };
                 // The climate check must come before the AutoCAD set, because climate types are
                 // renamed and would not appear in that set.
@@ -82,8 +82,8 @@ namespace ZENVELOR.WriteResults
             {
                 HashSet<CalculationType> revitCalcTypes = new HashSet<CalculationType>()
                 {
-                    CalculationType.T6V,
-                    CalculationType.S16TierD,
+                    CalculationType.ROL,
+                    CalculationType.AMENITY,
                     CalculationType.EU14351Whole
                 };
                 if (CalcTypesUsingClimate.Contains(calcType) || revitCalcTypes.Contains(calcType))

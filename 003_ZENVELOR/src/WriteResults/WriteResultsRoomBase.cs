@@ -167,16 +167,16 @@ namespace ZENVELOR.WriteResults
 
                 foreach (var cType in calcTypes)
                 {
-                    if (group == GROUPS.VIEWED || group == GROUPS.BOTH)
+                    if (group == GROUPS.EXISTING || group == GROUPS.BOTH)
                     {
-                        // For VIEWED the hatch is cleared only when VIEWED alone is asked for;
-                        // with BOTH the hatch is cleared once, in the DAYLIT pass.
-                        this.CleanContoursAndRetain(rooms, cType, GROUPS.VIEWED, group == GROUPS.VIEWED);
+                        // For EXISTING the hatch is cleared only when EXISTING alone is asked for;
+                        // with BOTH the hatch is cleared once, in the PROPOSED pass.
+                        this.CleanContoursAndRetain(rooms, cType, GROUPS.EXISTING, group == GROUPS.EXISTING);
                     }
 
-                    if (group == GROUPS.DAYLIT || group == GROUPS.BOTH)
+                    if (group == GROUPS.PROPOSED || group == GROUPS.BOTH)
                     {
-                        this.CleanContoursAndRetain(rooms, cType, GROUPS.DAYLIT, true);
+                        this.CleanContoursAndRetain(rooms, cType, GROUPS.PROPOSED, true);
                     }
                 }
                 this.conn.CommitTransaction();
@@ -462,20 +462,20 @@ namespace ZENVELOR.WriteResults
             // hasBoth is reset on every call; subclasses read it while the per-group draws are
             // running.
             this.hasBoth = false;
-            if (serviceDetails.RenderingGroups.Contains(GROUPS.VIEWED) &&
-                serviceDetails.RenderingGroups.Contains(GROUPS.DAYLIT))
+            if (serviceDetails.RenderingGroups.Contains(GROUPS.EXISTING) &&
+                serviceDetails.RenderingGroups.Contains(GROUPS.PROPOSED))
             {
                 this.hasBoth = true;
-                this.DrawResults(serviceDetails, GROUPS.VIEWED);
-                this.DrawResults(serviceDetails, GROUPS.DAYLIT);
+                this.DrawResults(serviceDetails, GROUPS.EXISTING);
+                this.DrawResults(serviceDetails, GROUPS.PROPOSED);
             }
-            else if (serviceDetails.RenderingGroups.Contains(GROUPS.DAYLIT))
+            else if (serviceDetails.RenderingGroups.Contains(GROUPS.PROPOSED))
             {
-                this.DrawResults(serviceDetails, GROUPS.DAYLIT);
+                this.DrawResults(serviceDetails, GROUPS.PROPOSED);
             }
-            else if (serviceDetails.RenderingGroups.Contains(GROUPS.VIEWED))
+            else if (serviceDetails.RenderingGroups.Contains(GROUPS.EXISTING))
             {
-                this.DrawResults(serviceDetails, GROUPS.VIEWED);
+                this.DrawResults(serviceDetails, GROUPS.EXISTING);
             }
         }
 

@@ -23,7 +23,7 @@ namespace ZENVELOR.WriteResults
 
         public override void WriteResults(ServiceDetails serviceDetails)
         {
-            if (this.GetEntityType(serviceDetails) == EntityType.FACADEVIEWER)
+            if (this.GetEntityType(serviceDetails) == EntityType.FACADELAYER)
             {
                 WriteFacadeResult(serviceDetails, 0);
             }

@@ -19,7 +19,7 @@ namespace ZENVELOR.WriteResults
         public override void WriteResults(ServiceDetails serviceDetails)
         {
           
-            if (this.GetEntityType(serviceDetails) == EntityType.FACADEVIEWER)
+            if (this.GetEntityType(serviceDetails) == EntityType.FACADELAYER)
             {
                 // Solar values are written unscaled, in kWh/m2.
                 double scale = 1;

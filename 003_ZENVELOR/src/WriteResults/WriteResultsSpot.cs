@@ -32,7 +32,7 @@ namespace ZENVELOR.WriteResults
         {
             // Only facade and window entities write results; any other entity type writes nothing.
             var enType = GetEntityType(serviceDetails);
-            if(enType == BridaNex.Helper.EntityType.Facade)
+            if(enType == BridaNex.Helper.EntityType.FACADELAYER)
             {
                 // Before anything is written, mesh result groups 0 and 1 are scaled by 100, and
                 // the prior facade results are initialised and then cleared.

@@ -13,7 +13,7 @@ namespace SelteVel.Reports {
     public partial class CsvReport : CsvBase {
         private void CreateSEFacadeReport( List<ServiceDetails> ServiceDetailMeshesForReport ) {
             int counter = -1;
-            CalculationResults results = CalculationResults.GetInstance( CalculationType.SkyExposure, Regulations.BREEAM, "meter" );
+            CalculationResults results = CalculationResults.GetInstance( CalculationType.SE, Regulations.BREEAM, "meter" );
             if( NeighbourTest ) {
                 // The commas in this group row line up the titles over the column blocks below;
                 // changing the column layout requires changing these commas too.

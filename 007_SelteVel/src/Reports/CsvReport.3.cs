@@ -27,7 +27,7 @@ namespace SelteVel.Reports
             var legendMode = LegendSettings.Instance.LegendMode;
             // legendMode is passed by ref, so the call may change which mode is used to pick the
             // active legend.
-            var layout = LegendSettings.Instance.GetCalcTypeActiveLegendInfo(CalculationType.ShadowFacade, ref legendMode);
+            var layout = LegendSettings.Instance.GetCalcTypeActiveLegendInfo(CalculationType.SHADOW, ref legendMode);
             var facadeBll = new FacadeBll();
             // When no legend bands are configured, two bands are built from the facade shadow min
             // and max settings, so the band loops below always have values.

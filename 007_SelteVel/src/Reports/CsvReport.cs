@@ -387,11 +387,11 @@ namespace SelteVel.Reports
                     CreateVSCFacadeReport(ServiceDetailMeshesForReport);
                 else if (calcType == CalculationType.APSH)
                     CreateAPSHFacadeReport(ServiceDetailMeshesForReport);
-                else if (calcType == CalculationType.SunExposure)
+                else if (calcType == CalculationType.SE)
                     CreateSEFacadeReport(ServiceDetailMeshesForReport);
-                else if (calcType == CalculationType.GDI)
+                else if (calcType == CalculationType.AMENITY)
                     CreateAmenityFacadeReport(ServiceDetailMeshesForReport);
-                else if (calcType == CalculationType.Thermal)
+                else if (calcType == CalculationType.Solar)
                     CreateSolarFacadeReport(ServiceDetailMeshesForReport);
                 else if (calcType == CalculationType.SHADOW)
                     CreateShadowFacadeReport(ServiceDetailMeshesForReport);

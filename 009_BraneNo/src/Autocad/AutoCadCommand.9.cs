@@ -231,8 +231,8 @@ namespace BraneNo.Autocad
                 // reported for them.
                 switch (calctype)
                 {
-                    case CalculationType.DaylightFactor:
-                    case CalculationType.Sunlight:
+                    case CalculationType.ROL:
+                    case CalculationType.DD:
                         uiBase.RoomBll.GetAll().ForEach( r => 
                         {
                              // A room counts as having no result when the calculation was never
@@ -245,7 +245,7 @@ namespace BraneNo.Autocad
                         });
                         break;
 
-                    case CalculationType.AmenityAreaDF:
+                    case CalculationType.AMENITY:
                         new AmenityBll(createDataAccessObj: true).GetAll().ForEach(a =>
                         {
                             if ((!a.LitAreas.ContainsKey(calctype)) || a.LitAreas[calctype].Result == null || a.LitAreas[calctype].Result[resindex] <= 0)
@@ -255,10 +255,10 @@ namespace BraneNo.Autocad
                         });
                         break;
 
-                    case CalculationType.APSH:
+                    case CalculationType.ADF:
                         uiBase.WindowBll.GetAll().ForEach( w => 
                         {
-                            // APSH values for a window start at slot 6 of SkyComponents, so
+                            // ADF (upper) values for a window start at slot 6 of SkyComponents, so
                             // existing is slot 6 and proposed is slot 7.
                             if (w.SkyComponents[6+ resindex] <= 0)
                             {
@@ -267,7 +267,7 @@ namespace BraneNo.Autocad
                         });
                         break;
 
-                    case CalculationType.SkyView:
+                    case CalculationType.VSC:
                         uiBase.WindowBll.GetAll().ForEach(w =>
                         {
                             if (w.SkyComponents[resindex] <= 0)
@@ -278,7 +278,7 @@ namespace BraneNo.Autocad
                         break;
 
 
-                    case CalculationType.VSCDome:
+                    case CalculationType.APSH:
                         uiBase.WindowBll.GetAll().ForEach(w =>
                         {
                             // For this case a window is listed when either its summer or its

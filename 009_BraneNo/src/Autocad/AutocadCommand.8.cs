@@ -265,7 +265,7 @@ namespace BraneNo.Autocad
 				SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(service.SkyDistrib, service.LocationInfo.Longitude, service.LocationInfo.Latitude, service.LocationInfo.Timezone, service.LocalTime, skymapFilepath: "", zenithRad: -1);
 				// The sky is rescaled only after it has been created and assigned.
 				SkyIlluminance.SkyDistribution.MakeMax100();				
-				var roomBll = GetEntityBase.GetInstance(Helper.CalculationType.ROOM_DF);
+				var roomBll = GetEntityBase.GetInstance(Helper.CalculationType.DF);
 				var roomReg = DrasaVan.BusinessLayer.RegisterBlls.RoomRegisterBll.GetInstance();
 				
 				var facadeBll = new DrasaVan.BusinessLayer.FacadeBll();
@@ -276,7 +276,7 @@ namespace BraneNo.Autocad
 				string imgDir = Path.Combine(braneNo.EntityBll.DocumentJobFolder, "Images", "DFResultLegend");
 				Directory.CreateDirectory(imgDir);
                 var legendMode = DrasaVan.BusinessLayer.Settings.LegendSettings.Instance.LegendMode;
-                writeResults.calcTypeLegendInfo = DrasaVan.BusinessLayer.Settings.LegendSettings.Instance.GetCalcTypeActiveLegendInfo(Helper.CalculationType.ROOM_DF, ref legendMode);
+                writeResults.calcTypeLegendInfo = DrasaVan.BusinessLayer.Settings.LegendSettings.Instance.GetCalcTypeActiveLegendInfo(Helper.CalculationType.DF, ref legendMode);
                 
                 // Only the keys of this dictionary are used, and only ART and TOTAL can be added.
                 // If the file holds neither group, no images are written.
@@ -295,7 +295,7 @@ namespace BraneNo.Autocad
                     // Rooms without area grid points get no legend image.
                     if (!room.AreaGridPoints.HasNoElement())
                     {
-						room.CalculationType = Helper.CalculationType.ROOM_DF;
+						room.CalculationType = Helper.CalculationType.DF;
 
 						var meshes = new List<Mesh>();
 						// Each room gets one mesh. Its SurfaceArea is the sum of the quad areas,

@@ -173,9 +173,9 @@ namespace BraneNo.WriteResults
             //total loss/gain areas only needed for grid point calcs, temp calcs/etc. do not need it
             //only calc if Group 1 (flipped = false) or if Group 2 (flipped = true)
             bool canCalculateLossGain = true;
-            // When both groups exist, loss/gain is drawn only on the GROUP2 pass, so it runs once
+            // When both groups exist, loss/gain is drawn only on the PROPOSED pass, so it runs once
             // with both groups' contours available.
-            if (hasBoth && group == Helper.GROUPS.GROUP1)
+            if (hasBoth && group == Helper.GROUPS.EXISTING)
                 canCalculateLossGain = false;
 
             //no loss gain if using texture
@@ -287,13 +287,13 @@ namespace BraneNo.WriteResults
                             // no loss/gain is drawn unless textures are used.
                             if (useImageTexture || !(Math.Abs(tA - tS) < low))
                             {
-                                Helper.GROUPS lg_group = Helper.GROUPS.GROUP1;
+                                Helper.GROUPS lg_group = Helper.GROUPS.EXISTING;
                                 // The other group's area slot sits next to this one: index-1 when
-                                // drawing GROUP2, index+1 when drawing GROUP1.
-                                var lossGainContourIdIndex = group == Helper.GROUPS.GROUP2 ? groupAreaIdIndex - 1 : groupAreaIdIndex;
-                                if (group == Helper.GROUPS.GROUP1)
+                                // drawing PROPOSED, index+1 when drawing EXISTING.
+                                var lossGainContourIdIndex = group == Helper.GROUPS.PROPOSED ? groupAreaIdIndex - 1 : groupAreaIdIndex;
+                                if (group == Helper.GROUPS.EXISTING)
                                 {
-                                    lg_group = Helper.GROUPS.GROUP2;
+                                    lg_group = Helper.GROUPS.PROPOSED;
                                     lossGainContourIdIndex++;
                                 }
 
@@ -533,8 +533,8 @@ namespace BraneNo.WriteResults
         /// </summary>
         private string CreateLossImage(string roomId, Helper.CalculationType calcType, double passFactor)
         {
-            string group1File = roomBll.GetResultTextureImageFilename(roomId, calcType, Helper.GROUPS.GROUP1, false, this.ResultsState.State.LayerNameSuffix);
-            string group2File = roomBll.GetResultTextureImageFilename(roomId, calcType, Helper.GROUPS.GROUP2, false, this.ResultsState.State.LayerNameSuffix);
+            string group1File = roomBll.GetResultTextureImageFilename(roomId, calcType, Helper.GROUPS.EXISTING, false, this.ResultsState.State.LayerNameSuffix);
+            string group2File = roomBll.GetResultTextureImageFilename(roomId, calcType, Helper.GROUPS.PROPOSED, false, this.ResultsState.State.LayerNameSuffix);
             if (!File.Exists(group1File) || !File.Exists(group2File))
             {
                 return string.Empty;
@@ -582,7 +582,7 @@ namespace BraneNo.WriteResults
             // The source bitmaps are not disposed here, so their files may stay locked.
             ImageHelper imgHelper = new ImageHelper(g1Bmp.Width, g1Bmp.Height);
             Bitmap newbm = imgHelper.CreateImage(colorResult, false, PixelFormat.Undefined);
-            string diffFile = roomBll.GetResultTextureImageFilename(roomId, calcType, Helper.GROUPS.GROUP1, true, this.ResultsState.State.LayerNameSuffix);
+            string diffFile = roomBll.GetResultTextureImageFilename(roomId, calcType, Helper.GROUPS.EXISTING, true, this.ResultsState.State.LayerNameSuffix);
             newbm.Save(diffFile);
             newbm.Dispose();
             return diffFile;

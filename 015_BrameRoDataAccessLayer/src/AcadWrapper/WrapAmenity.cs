@@ -65,7 +65,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             }
             else
             {
-                // No stored areas gives two zeros, so LitAreas[DF] always exists for WriteResults.
+                // No stored areas gives two zeros, so LitAreas[AMENITY] always exists for WriteResults.
                 ent.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[2]);
             }
 

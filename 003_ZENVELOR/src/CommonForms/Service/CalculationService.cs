@@ -710,11 +710,11 @@ namespace ZENVELOR.CommonForms.Service
       {
         taskDetails.RenderingGroups.Add(GROUPS.NONE);
       }
-      if(tskRow.RenderingGroup==GROUPS.SURROUNDING||tskRow.RenderingGroup==GROUPS.ALL)
+      if(tskRow.RenderingGroup==GROUPS.EXISTING||tskRow.RenderingGroup==GROUPS.BOTH)
       {
-        taskDetails.RenderingGroups.Add(GROUPS.SURROUNDING);
+        taskDetails.RenderingGroups.Add(GROUPS.EXISTING);
       }
-      if(tskRow.RenderingGroup==GROUPS.PROPOSED||tskRow.RenderingGroup==GROUPS.ALL)
+      if(tskRow.RenderingGroup==GROUPS.PROPOSED||tskRow.RenderingGroup==GROUPS.BOTH)
       {
         taskDetails.RenderingGroups.Add(GROUPS.PROPOSED);
       }

@@ -103,9 +103,9 @@ namespace DravoVan.BusinessLayer.Calculation
 
                 calcHelper.CacheSkyIllums(CalcType);
 
-                // Normal windows write to SkyComponents[0] and [1]; every other calculation type
+                // VSC writes to SkyComponents[0] and [1]; every other calculation type
                 // writes to [2] and [3].
-                resindex = (CalcType == CalculationType.NORMALWINDOW) ? 0 : 2;
+                resindex = (CalcType == CalculationType.VSC) ? 0 : 2;
 
                 CalculationBll.entityIndex = 0;
 

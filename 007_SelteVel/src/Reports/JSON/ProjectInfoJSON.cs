@@ -94,10 +94,10 @@ namespace SelteVel.Reports.JSON
 				};
 
 				var vscLegend = legendSettings.GetCalcTypeLegend(CalculationType.VSC).BandLegendColors;
-				var apshLegend = legendSettings.GetCalcTypeLegend(CalculationType.APS).BandLegendColors;
-				var wpshLegend = legendSettings.GetCalcTypeLegend(CalculationType.WPS).BandLegendColors;
+				var apshLegend = legendSettings.GetCalcTypeLegend(CalculationType.APSH).BandLegendColors;
+				var wpshLegend = legendSettings.GetCalcTypeLegend(CalculationType.WPSH).BandLegendColors;
 				var seLegend = legendSettings.GetCalcTypeLegend(CalculationType.SE).BandLegendColors;
-				var sdaLegendSDAH = legendSettings.GetCalcTypeLegend(CalculationType.SDAH).BandLegendColors;
+				var sdaLegendSDAH = legendSettings.GetCalcTypeLegend(CalculationType.SDA).BandLegendColors;
 				// SDAH legend values are split by Mode: Mode 0 goes to SDAHourBreakdownCategories
 				// and Mode 1 to SDALuxBreakdownCategories.
 				var sdaLuxLegendData = new LegendInfo
