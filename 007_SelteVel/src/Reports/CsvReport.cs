@@ -75,16 +75,16 @@ namespace SelteVel.Reports
             // two of them gives no summary.
             Summary = calcTypes[(int)CalculationType.DD] && calcTypes[(int)CalculationType.VSC] && calcTypes[(int)CalculationType.APSH];
 
-            if (calcTypes[(int)CalculationType.ADF_BREEAM_ODE_2018])
-                reportDelegatesDict.Add(CalculationType.ADF_BREEAM_ODE_2018, CreateDF);
-            if (calcTypes[(int)CalculationType.Sunlight])
-                reportDelegatesDict.Add(CalculationType.Sunlight, CreateSDA);
-            if (calcTypes[(int)CalculationType.Transient])
-                reportDelegatesDict.Add(CalculationType.Transient, CreateDI);
+            if (calcTypes[(int)CalculationType.DF])
+                reportDelegatesDict.Add(CalculationType.DF, CreateDF);
+            if (calcTypes[(int)CalculationType.SDA])
+                reportDelegatesDict.Add(CalculationType.SDA, CreateSDA);
+            if (calcTypes[(int)CalculationType.DI])
+                reportDelegatesDict.Add(CalculationType.DI, CreateDI);
             if (calcTypes[(int)CalculationType.ASE])
                 reportDelegatesDict.Add(CalculationType.ASE, CreateASE);
-            if (calcTypes[(int)CalculationType.SunExposure])
-                reportDelegatesDict.Add(CalculationType.SunExposure, CreateSE);
+            if (calcTypes[(int)CalculationType.SE])
+                reportDelegatesDict.Add(CalculationType.SE, CreateSE);
             if (calcTypes[(int)CalculationType.View])
                 reportDelegatesDict.Add(CalculationType.View, CreateVIEW);
             if (calcTypes[(int)CalculationType.UDI])
@@ -93,12 +93,12 @@ namespace SelteVel.Reports
                 reportDelegatesDict.Add(CalculationType.ROL, CreateROL);
             if (calcTypes[(int)CalculationType.SGA])
                 reportDelegatesDict.Add(CalculationType.SGA, CreateSGA);
-            if (calcTypes[(int)CalculationType.GDI])
-                reportDelegatesDict.Add(CalculationType.GDI, CreateAmenity);
-            if (calcTypes[(int)CalculationType.ADF_BREEAM_ODE_2018_Part_O_SM])
-                reportDelegatesDict.Add(CalculationType.ADF_BREEAM_ODE_2018_Part_O_SM, CreatePartO_SM);
-            if (calcTypes[(int)CalculationType.ROL_ADF_BREEAM_ODE_2018])
-                reportDelegatesDict.Add(CalculationType.ROL_ADF_BREEAM_ODE_2018, CreateROL_DF);
+            if (calcTypes[(int)CalculationType.AMENITY])
+                reportDelegatesDict.Add(CalculationType.AMENITY, CreateAmenity);
+            if (calcTypes[(int)CalculationType.PartO_SM])
+                reportDelegatesDict.Add(CalculationType.PartO_SM, CreatePartO_SM);
+            if (calcTypes[(int)CalculationType.ROLDF])
+                reportDelegatesDict.Add(CalculationType.ROLDF, CreateROL_DF);
         }
         #endregion
 
