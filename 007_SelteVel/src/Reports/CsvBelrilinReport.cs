@@ -27,22 +27,22 @@ namespace SelteVel.Reports
             {
                 // Cleared first so that no per-calculation report runs alongside the summary.
                 this.reportDelegatesDict.Clear();
-                // The key is the first selected type in the fixed order ADFRet, DA, SDARet, DFRet,
-                // DLRetA, SERet. If none of these is selected, nothing is registered and no report
+                // The key is the first selected type in the fixed order ADF, DD, SDA, DF,
+                // APSH, SE. If none of these is selected, nothing is registered and no report
                 // is produced.
                 var calcType = Helper.CalculationType.None;
-                if (calcTypes[(int)Helper.CalculationType.ADFRet])
-                    calcType = Helper.CalculationType.ADFRet;
-                else if (calcTypes[(int)Helper.CalculationType.DA])
-                    calcType = Helper.CalculationType.DA;
-                else if (calcTypes[(int)Helper.CalculationType.SDARet])
-                    calcType = Helper.CalculationType.SDARet;
-                else if (calcTypes[(int)Helper.CalculationType.DFRet])
-                    calcType = Helper.CalculationType.DFRet;
-                else if (calcTypes[(int)Helper.CalculationType.DLRetA])
-                    calcType = Helper.CalculationType.DLRetA;
-                else if (calcTypes[(int)Helper.CalculationType.SERet])
-                    calcType = Helper.CalculationType.SERet;
+                if (calcTypes[(int)Helper.CalculationType.ADF])
+                    calcType = Helper.CalculationType.ADF;
+                else if (calcTypes[(int)Helper.CalculationType.DD])
+                    calcType = Helper.CalculationType.DD;
+                else if (calcTypes[(int)Helper.CalculationType.SDA])
+                    calcType = Helper.CalculationType.SDA;
+                else if (calcTypes[(int)Helper.CalculationType.DF])
+                    calcType = Helper.CalculationType.DF;
+                else if (calcTypes[(int)Helper.CalculationType.APSH])
+                    calcType = Helper.CalculationType.APSH;
+                else if (calcTypes[(int)Helper.CalculationType.SE])
+                    calcType = Helper.CalculationType.SE;
                 else
                     return;
                 // Only the key changes with the selection; every key maps to the same
@@ -231,13 +231,13 @@ namespace SelteVel.Reports
             // The ADF, DD and APSH results are always read under TALDETECEnhance2011Form1 and SDA under
             // BS82062023, whatever the report's Regulation. Only SE follows Regulation, and DF
             // uses the default regulation.
-            var adfResults = CalculationResults.GetInstance(Helper.CalculationType.ADFRet, Helper.Regulations.TALDETECEnhance2011Form1);
-            var ddResults = CalculationResults.GetInstance(Helper.CalculationType.DA, Helper.Regulations.TALDETECEnhance2011Form1);
-            var sdaResults = CalculationResults.GetInstance(Helper.CalculationType.SDARet, Helper.Regulations.BS82062023);
-            var dfResults = CalculationResults.GetInstance(Helper.CalculationType.DFRet, default(Helper.Regulations));
-            var annapshResults = CalculationResults.GetInstance(Helper.CalculationType.DLRetA, Helper.Regulations.TALDETECEnhance2011Form1);
-            var winapshResults = CalculationResults.GetInstance(Helper.CalculationType.DLRetAW, Helper.Regulations.TALDETECEnhance2011Form1);
-            var seResults = CalculationResults.GetInstance(Helper.CalculationType.SERet, Regulation);
+            var adfResults = CalculationResults.GetInstance(Helper.CalculationType.ADF, Helper.Regulations.TALDETECEnhance2011Form1);
+            var ddResults = CalculationResults.GetInstance(Helper.CalculationType.DD, Helper.Regulations.TALDETECEnhance2011Form1);
+            var sdaResults = CalculationResults.GetInstance(Helper.CalculationType.SDA, Helper.Regulations.BS82062023);
+            var dfResults = CalculationResults.GetInstance(Helper.CalculationType.DF, default(Helper.Regulations));
+            var annapshResults = CalculationResults.GetInstance(Helper.CalculationType.APSH, Helper.Regulations.TALDETECEnhance2011Form1);
+            var winapshResults = CalculationResults.GetInstance(Helper.CalculationType.WPSH, Helper.Regulations.TALDETECEnhance2011Form1);
+            var seResults = CalculationResults.GetInstance(Helper.CalculationType.SE, Regulation);
             for (var i = 0; i < rooms.Count; i++)
             {
                 var r = rooms[i];
