@@ -7,6 +7,7 @@ using Autodesk.Revit.UI;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.RegisterBlls;
+using DrasaVan.BusinessLayer.Settings;
 using ZENVELOR.WPFControls.ViewModel.RoomProperties;
 using SelreVel.Events;
 using SelreVel.Service;
@@ -152,6 +153,64 @@ namespace SelreVel.Tests
             App.RaiseIdling();
             var written = Ui.WindowBll.GetAll().Single(w => w.Name == returned.Windows[0].Name);
             Assert.Equal(new[] { 38.886, 15.599 }, written.SkyComponents.Take(2));
+        }
+
+        static IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control control) =>
+            control.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
+
+        // Settings: the settings dialog as its button opens it (with a climate file where the installer
+        // leaves them). Its OK saves the application tab too, whose Save names the WPF register settings
+        // control (no WPF under Mono), so the project tab's control saves: the Revit link option is
+        // kept in the job folder's project details and loads back.
+        [Fact]
+        public void OpenSettingsDialogCommand_SavesTheProjectSettingsThatLoadBack()
+        {
+            var climate = Path.Combine(GetConfigFolder(), "Climate Files", "GBR_London.epw");
+            Directory.CreateDirectory(Path.GetDirectoryName(climate));
+            File.WriteAllText(climate, "");
+            var (result, _) = Run("OpenSettingsDialogCommand");
+            Assert.Equal(Result.Succeeded, result);
+            var form = System.Windows.Forms.Application.OpenForms["ProjectAndAppSettingsForm"];
+            var settings = Controls(form).OfType<ZENVELOR.Controls.ProjectSettingsBaseControl>().Single();
+            var links = (System.Windows.Forms.CheckBox)Controls(settings).Single(c => c.Name == "checkBox_AllowEntitiesFromLinks");
+            Assert.True(links.Checked);
+            links.Checked = false;
+            Assert.True(settings.Save());
+            form.Close();
+            ProjectDetails.Load();
+            Assert.False(ProjectDetails.Instance.IncludeEntitiesFromLinks);
+        }
+
+        // Filter results (the form the command shows once the licence check lets it stay): the room's
+        // image results of two calculation types, placed as the room writer places them, are shown one
+        // calculation type at a time in the active view.
+        [Fact]
+        public void FilterResults_ShowsTheRoomImageResultsOfTheChosenCalculationType()
+        {
+            var doc = App.ActiveUIDocument.Document;
+            new EventHandlerObject().Raise(() =>
+            {
+                foreach (var calc in new[] { CalculationType.ILLUMINANCE, CalculationType.VIEW_FACTOR })
+                {
+                    var room = Ui.RoomBll.GetAll().Single();
+                    room.OffsetFace = Ui.RoomBll.GetRoomOffsetFace(room, 0.1);
+                    Ui.RoomBll.AddImageAndCrop(room, null, Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, calc, GROUPS.PROPOSED, false), 0);
+                }
+            }, true);
+            App.RaiseIdling();
+            var form = (System.Windows.Forms.Form)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.Controls.RevitFilterFrm"), Ui, "RealisticWithEdges", doc);
+            form.Show();
+            ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_ImageTextureResults")).Checked = true;
+            ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Name == "radioButton_AnalysisProposed")).Checked = true;
+            Func<string, string> show = calc =>
+            {
+                ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Text == calc)).Checked = true;
+                App.RaiseIdling();
+                return Assert.Single(new FilteredElementCollector(doc, doc.ActiveView.Id).OfCategory(BuiltInCategory.OST_GenericModel).ToElements()).Name;
+            };
+            Assert.EndsWith("_ILLUMINANCE_PROPOSED", show("ILLUMINANCE"));
+            Assert.EndsWith("_VIEW_FACTOR_PROPOSED", show("VIEW_FACTOR"));
+            form.Close();
         }
 
         // Render: the render dialogs' cameras are made from the document's 3D views.

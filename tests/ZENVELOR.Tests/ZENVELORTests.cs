@@ -105,7 +105,7 @@ namespace ZENVELOR.Tests
             new Initialization().Initialize();
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
             File.WriteAllLines(file, new[] { "Polyline RoomA closed 0,0,0 4,0,0 4,3,0 0,3,0", "Polyline WinA closed 1,0,0.9 3,0,0.9 3,0,2.1 1,0,2.1",
-                "Polyline WinB closed 5,0,0.9 7,0,0.9 7,0,2.1 5,0,2.1", "Group EXISTING 3" });
+                "Polyline WinB closed 5,0,0.9 7,0,0.9 7,0,2.1 5,0,2.1", "Solid3d Block box 10,10,0 14,13,6", "Group EXISTING 3 4" });
             Application.DocumentManager.Open(file);
             new ProjectSetupVM(new AutocadCommand().InitializeUIBase()).SaveCommand.Execute(null);
             ui = new AutocadCommand().InitializeUIBase();
@@ -221,6 +221,47 @@ namespace ZENVELOR.Tests
             Assert.Equal(321, ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTime, Regulations.BREEAM).PassTarget);
             Assert.Same(((ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.EN17037)).Criteria[0],
                 ((ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DF, Regulations.EN17037)).Criteria[0]);
+        }
+
+        // Render (the work RenderFrm's Render button starts once the licence check lets the form
+        // open): the converted EXISTING group, a 6 m block, is rendered as the form asks Render for
+        // it (LoadModelInfo, then GetImageDetails' details and header, LoadModel, InitializeRender,
+        // RenderImage, which saves the png). The path tracer and the uniform sky stand in for the
+        // form's method and sky lists, which the integrator and sky factories have no case for.
+        [Fact]
+        public void Render_saves_the_image_of_the_converted_block_from_the_camera()
+        {
+            var ui = Ui();
+            // The model converted as SELLARIOConvert converts it, with the triangles kept in memory
+            // for the grid: the EXP text file the plug-ins' fixed setting writes is not read back.
+            Settings.Instance.ConfigSection.Calculation.AssetsTrianglesFormat = AssetsFormat.Protobuf;
+            var converter = new Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(false, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails);
+
+            var render = Client.Render.GetInstance(ImageMode.Image, ui);
+            var md = render.LoadModelInfo(RaytracingMethod.Path, GROUPS.EXISTING, SkyType.UNIFORM);
+            var image = new ImageDetails(md.ImageFolder, "2-re", ".png", ImageMode.Image, true, false, 1, false, 0.5, false)
+            {
+                Method = RaytracingMethod.Path, Iterations = 2, LocalDatetime = new DateTime(2026, 6, 21, 12, 0, 0), Skytype = SkyType.UNIFORM,
+                ShadingMode = ShadingMode.LOCAL, Cameratype = CameraType.Perspective, FOV = 40, LensApertureRadius = 0,
+                Viewpoint = new LightVector(12, -20, 3), LookAt = new LightVector(12, 11.5, 3),
+            };
+            int width = 96, height = 64;
+            render.InitialiseHeaderImage(image, ref width, ref height);
+            image.Width = width; image.Height = height;
+            var scene = render.LoadModel(image, md, GROUPS.EXISTING, out bool octRecreated);
+            render.InitializeRender(scene, image, md, ui.GetTranslationPoint(), octRecreated);
+            render.RenderImage(image, -1);
+
+            // The requested size (header included); the block's face, lit by the sky, stands out
+            // from the sky beside it.
+            using (var png = new System.Drawing.Bitmap(image.ImagePath))
+            {
+                Assert.Equal((96, 64), (png.Width, png.Height));
+                double Mean(int x0, int x1) => Enumerable.Range(x0, x1 - x0).SelectMany(x => Enumerable.Range(26, 8).Select(y => (double)png.GetPixel(x, y).GetBrightness())).Average();
+                Assert.InRange(Mean(44, 54) - Mean(2, 30), 0.25, 1);
+            }
         }
     }
 }

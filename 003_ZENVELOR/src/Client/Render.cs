@@ -136,6 +136,7 @@ namespace ZENVELOR.Client
             imageHelper = new ImageHelper(width, height);
             if (!imageDetails.AddHeader)
                 return;
+            imageHelper.LoadHeader(true);
             headerImage = imageHelper.DrawHeader(imageDetails.Name, uiBase.WindowBll.ModelName, false);
             if (headerImage == null)
                 return;

@@ -43,10 +43,10 @@ namespace SelteVel.Reports
             string room = wins[0].Room == null ? string.Empty : wins[0].Room.UniqueId;
             // Results are fetched once and reused for every building. A RoundingPrecision of -1 is
             // set on each before any count is taken.
-            CalculationResults rslt = CalculationResults.GetInstance(CalculationType.BRENZ, Regulations.TALDETECGulianceReportGenerator, "meter");
+            CalculationResults rslt = CalculationResults.GetInstance(CalculationType.VSC, Regulations.TALDETECGulianceReportGenerator, "meter");
             CalculationResults rsltBP1 = CalculationResults.GetInstance(CalculationType.APSH, Regulations.TALDETECGulianceReportGenerator, "meter");
             CalculationResults rsltBP2 = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.TALDETECGulianceReportGenerator, "meter");
-            CalculationResults rsltBP3 = CalculationResults.GetInstance(CalculationType.RWSR, Regulations.TALDETECGulianceReportGenerator, "meter");
+            CalculationResults rsltBP3 = CalculationResults.GetInstance(CalculationType.DD, Regulations.TALDETECGulianceReportGenerator, "meter");
             rslt.RoundingPrecision = -1;
             rsltBP1.RoundingPrecision = -1;
             rsltBP2.RoundingPrecision = -1;
@@ -520,15 +520,15 @@ namespace SelteVel.Reports
                 // "NoRoomAttached" branch is not reached.
                 summaryWindows[count, 2] = (room == null ? "NoRoomAttached" : $"{room.RoomType}/{room.Name}");
                 summaryWindows[count, 3] = win.Name;
-                // When BRENZ is not selected, zeros are written, and the column G formula then
+                // When VSC is not selected, zeros are written, and the column G formula then
                 // shows N/A.
-                summaryWindows[count, 4] = calcTypes[(int)CalculationType.BRENZ] ? win.SkyComponents[0] : 0;
-                summaryWindows[count, 5] = calcTypes[(int)CalculationType.BRENZ] ? win.SkyComponents[1] : 0;
+                summaryWindows[count, 4] = calcTypes[(int)CalculationType.VSC] ? win.SkyComponents[0] : 0;
+                summaryWindows[count, 5] = calcTypes[(int)CalculationType.VSC] ? win.SkyComponents[1] : 0;
                 // This formula is per window: it gives the negative fractional change from E to F,
                 // and N/A when E is 0 or either value is N/A.
                 summaryWindows[count, 6] = $"=IF(OR(E{accrows + count}=0,E{accrows + count}=\"N/A\",F{accrows + count}=\"N/A\"),\"N/A\", -(1-(F{accrows + count}/E{accrows + count})))";
 
-                if (calcTypes[(int)CalculationType.BRENZ])
+                if (calcTypes[(int)CalculationType.VSC])
                 {
                     if (totalaexist <= 0)
                     {
@@ -554,7 +554,7 @@ namespace SelteVel.Reports
                     summaryWindows[count, 9] = 0;
                 }
 
-                if (win.Room == null || !calcTypes[(int)CalculationType.RWSR])
+                if (win.Room == null || !calcTypes[(int)CalculationType.DD])
                 {
                     summaryWindows[count, 10] = 0.0;
                     summaryWindows[count, 11] = 0.0;
@@ -563,8 +563,8 @@ namespace SelteVel.Reports
                 {
                     // These are the lit-area results divided by the room's face area, which gives
                     // fractions of the room.
-                    summaryWindows[count, 10] = win.Room.LitAreas[CalculationType.RWSR].Result[0] / win.Room.Face.Area;
-                    summaryWindows[count, 11] = win.Room.LitAreas[CalculationType.RWSR].Result[1] / win.Room.Face.Area;
+                    summaryWindows[count, 10] = win.Room.LitAreas[CalculationType.DD].Result[0] / win.Room.Face.Area;
+                    summaryWindows[count, 11] = win.Room.LitAreas[CalculationType.DD].Result[1] / win.Room.Face.Area;
                 }
                 // decendrow is the room's first row, so every row of the room refers to the same
                 // cells. Those cells are merged above.

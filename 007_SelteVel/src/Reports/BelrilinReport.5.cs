@@ -41,7 +41,7 @@ namespace SelteVel.Reports
 			object[,] valuesToAdd = new object[rowsToAdd + 1, colsForBelrilinHeader];
 
 			// Get our calculation type
-			var calculationResults = CalculationResults.GetInstance(CalculationType.BelrilinCalculation, Regulations.TM52_3, "meter");
+			var calculationResults = CalculationResults.GetInstance(CalculationType.DD, Regulations.TM52_3, "meter");
 			calculationResults.RoundingPrecision = -1;
 
 			int runningRows = 0; // This is used to denote from index 0 for every rowsToAdd
@@ -243,8 +243,8 @@ namespace SelteVel.Reports
 				{
 					// Result[0] and Result[1] are the lit areas before and after, divided by the
 					// room face area to give a share of the floor.
-					valuesToAdd[runningRows, 5] = wins[i].Room.LitAreas[CalculationType.BelrilinCalculation].Result[0] / wins[i].Room.Face.Area;
-					valuesToAdd[runningRows, 6] = wins[i].Room.LitAreas[CalculationType.BelrilinCalculation].Result[1] / wins[i].Room.Face.Area;
+					valuesToAdd[runningRows, 5] = wins[i].Room.LitAreas[CalculationType.DD].Result[0] / wins[i].Room.Face.Area;
+					valuesToAdd[runningRows, 6] = wins[i].Room.LitAreas[CalculationType.DD].Result[1] / wins[i].Room.Face.Area;
 				}
 				// Change = after/before - 1, written as a formula in the block's own column
 				// letters. Example: F 0.5 and G 0.4 give -0.2. Row numbers use the current block's
@@ -253,8 +253,8 @@ namespace SelteVel.Reports
 
 				// Only evaluate when we have windows
 				if (wins[i].Room == null ||
-					(wins[i].Room.LitAreas[CalculationType.BelrilinCalculation].Result[0] == 0 &&
-					wins[i].Room.LitAreas[CalculationType.BelrilinCalculation].Result[1] == 0))
+					(wins[i].Room.LitAreas[CalculationType.DD].Result[0] == 0 &&
+					wins[i].Room.LitAreas[CalculationType.DD].Result[1] == 0))
 				{
 					valuesToAdd[runningRows, 8] = "Pass";
 				}

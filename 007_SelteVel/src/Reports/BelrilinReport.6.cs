@@ -29,7 +29,7 @@ namespace SelteVel.Reports
             int rowSequence = 0;
 
             // The criterion targets used in the pass/fail formulas come from this instance.
-            var calc = DrasaVan.BusinessLayer.Results.CalculationResults.GetInstance(Helper.CalculationType.BELRILIN, Helper.Regulations.ENG, "meter");
+            var calc = DrasaVan.BusinessLayer.Results.CalculationResults.GetInstance(Helper.CalculationType.VSC, Helper.Regulations.ENG, "meter");
             calc.RoundingPrecision = -1; // No rounding
 
             for (int i = 0; i < wins.Count; i++)

@@ -37,7 +37,7 @@ namespace SelteVel.Reports
             object[,] values = new object[totalrow + 1, colCnt];
             int rCounter = 0;
 
-            CalculationResults calcResApshExisting = CalculationResults.GetInstance(CalculationType.Irradiance, Regulations.BelrilinBerlin, EDistanceUnits.meter.ToString());
+            CalculationResults calcResApshExisting = CalculationResults.GetInstance(CalculationType.APSH, Regulations.BelrilinBerlin, EDistanceUnits.meter.ToString());
             CalculationResults calcResApshProposed = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.BelrilinBerlin, EDistanceUnits.meter.ToString());
 
             calcResApshExisting.RoundingPrecision = -1;

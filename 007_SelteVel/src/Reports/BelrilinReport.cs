@@ -52,19 +52,19 @@ namespace SelteVel.Reports
             base.InitialiseReport();
 
             // Setup up a dictionary of which work sheet to activate when creating the appropriate calc outputs
-            if (calcTypes[(int)CalculationType.Daylight]) reportDelegatesDict.Add(CalculationType.Daylight, CreateADF);
-            if (calcTypes[(int)CalculationType.WindowVSC]) reportDelegatesDict.Add(CalculationType.WindowVSC, CreateVSC);
-            if (calcTypes[(int)CalculationType.DaylightDistribution]) reportDelegatesDict.Add(CalculationType.DaylightDistribution, CreateDD);
+            if (calcTypes[(int)CalculationType.ADF]) reportDelegatesDict.Add(CalculationType.ADF, CreateADF);
+            if (calcTypes[(int)CalculationType.VSC]) reportDelegatesDict.Add(CalculationType.VSC, CreateVSC);
+            if (calcTypes[(int)CalculationType.DD]) reportDelegatesDict.Add(CalculationType.DD, CreateDD);
             if (calcTypes[(int)CalculationType.APSH]) reportDelegatesDict.Add(CalculationType.APSH, CreateAPSH);
 
             OnReportProgress(ReportArgs);
 
 
             //solar access sheet doesn't have pass all not pass BCA requirement check box
-            if (!calcTypes[(int)CalculationType.SolarAccess])
+            if (!calcTypes[(int)CalculationType.ROL])
                 ReportName = string.Format("{0}", ModelName);
             else
-                reportDelegatesDict[CalculationType.SolarAccess] = CreateROL;
+                reportDelegatesDict[CalculationType.ROL] = CreateROL;
 
             // Connect Excel report generator
             excelGenerator.OpenReport(TemplatePath, ReportPath);
@@ -336,7 +336,7 @@ namespace SelteVel.Reports
         {
             List<Room> solarRooms = rooms.OfType<Room>().ToList();
             
-            // ReportName is only reset to ModelName in InitialiseReport when SolarAccess is off.
+            // ReportName is only reset to ModelName in InitialiseReport when ROL is off.
             // This method is only registered when it is on, so the null test depends on the base
             // class leaving ReportName null.
             if (ReportName == null)
@@ -424,11 +424,11 @@ namespace SelteVel.Reports
                 // stay right after a block boundary. Column D is half the room area.
                 table[index, 3] = "=C" + (red + index) + "/2";
 
-                table[index, 4] = (rooms[n].LitAreas[CalculationType.SolarAccess].Result[0]) * 10.76391;
+                table[index, 4] = (rooms[n].LitAreas[CalculationType.ROL].Result[0]) * 10.76391;
 
                 table[index, 5] = "=E" + (red + index) + "/C" + (red + index);
 
-                table[index, 6] = (rooms[n].LitAreas[CalculationType.SolarAccess].Result[1]) * 10.76391;
+                table[index, 6] = (rooms[n].LitAreas[CalculationType.ROL].Result[1]) * 10.76391;
 
                 table[index, 7] = "=G" + (red + index) + "/C" + (red + index);
 

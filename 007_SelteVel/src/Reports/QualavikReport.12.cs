@@ -295,7 +295,7 @@ namespace SelteVel.Reports
                 AddBuildingNameRows(bdData[0].BuildingName, 2, 1601, HorizontalStyles.Left, 12);
 
                 var generalBuildingResult =
-                    new BuildingResult(bdData[0].BuildingName, new List<CalculationType> {CalculationType.SE_CALC});
+                    new BuildingResult(bdData[0].BuildingName, new List<CalculationType> {CalculationType.SE});
 
                 // Floor Column
                 var sFranges = bdData.GroupBy(groupRoomsByFloorName);
@@ -321,9 +321,9 @@ namespace SelteVel.Reports
                             res.NorthFacing = isNorthFacing;
 
                             //Add Value
-                            generalBuildingResult.EntitiesResults[CalculationType.SE_CALC].Add(res);
+                            generalBuildingResult.EntitiesResults[CalculationType.SE].Add(res);
 
-                            generalBuildingResult.AddResults(CalculationType.SE_CALC, res, "", room.RoomType);
+                            generalBuildingResult.AddResults(CalculationType.SE, res, "", room.RoomType);
 
                             // Multi rooms processing
                             BuildingResult multiRoomResult = null;
@@ -341,7 +341,7 @@ namespace SelteVel.Reports
                                 else
                                 {
                                     multiRoomResult = new BuildingResult(keyname,
-                                        new List<CalculationType> { CalculationType.SE_CALC });
+                                        new List<CalculationType> { CalculationType.SE });
 
                                     multiRoomResults[keyname] = multiRoomResult;
                                 }
@@ -349,9 +349,9 @@ namespace SelteVel.Reports
 
                             if (multiRoomResult != null)
                             {
-                                multiRoomResult.EntitiesResults[CalculationType.SE_CALC].Add(res);
+                                multiRoomResult.EntitiesResults[CalculationType.SE].Add(res);
 
-                                multiRoomResult.AddResults(CalculationType.SE_CALC, res, "", room.RoomType);
+                                multiRoomResult.AddResults(CalculationType.SE, res, "", room.RoomType);
                             }
                             // GVA Mesh windows processing
                             var startRowmeshWindowData = excelGenerator.CurrentRowIndex;

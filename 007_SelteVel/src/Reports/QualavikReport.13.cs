@@ -20,7 +20,7 @@ namespace SelteVel.Reports
             SEResultDetails res = null;
 
             // One calculator serves both the room and the window results, in metres.
-            var SECalculator = DrasaVan.BusinessLayer.Results.CalculationResults.GetInstance(CalculationType.SolarEnergyCalculation, Regulation, "meter");
+            var SECalculator = DrasaVan.BusinessLayer.Results.CalculationResults.GetInstance(CalculationType.SE, Regulation, "meter");
 
             var dicColumns = excelGenerator.HeaderRow;
 

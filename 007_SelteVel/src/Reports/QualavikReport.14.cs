@@ -30,10 +30,10 @@ namespace SelteVel.Reports
                 // =SUM(C5:C7).
                 int rowIndex = excelGenerator.CurrentRowIndex;
 
-                foreach (var floorResult in result.FloorsResults[Helper.CalculationType.ACM])
+                foreach (var floorResult in result.FloorsResults[Helper.CalculationType.SE])
                 {
                     // Cast throws InvalidCastException if a room is not SEResultDetails, so every
-                    // room in the ACM results must be of that type.
+                    // room in the SE results must be of that type.
                     var className = floorResult.Value.Cast<SEResultDetails>().ToList();
 
                     excelGenerator.StartCurrentDataRow( cellFormat : ge );
@@ -117,7 +117,7 @@ namespace SelteVel.Reports
                 int startRowIndex = 0;
                 int rowIndex = excelGenerator.CurrentRowIndex;
 
-                foreach (var floorResult in result.FloorsResults[Helper.CalculationType.ACM])
+                foreach (var floorResult in result.FloorsResults[Helper.CalculationType.SE])
                 {
                     // The room count below is taken from floorResult.Value, while the rating
                     // counts use this cast list. Both must see the same rooms.

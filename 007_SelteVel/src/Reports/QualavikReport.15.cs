@@ -40,9 +40,9 @@ namespace SelteVel.Reports
                 // "A###Flat 1" gives "A" as the root and "Flat 1" as the last part.
                 string buildingNameRoot = buildingResult.Name.Split("###".ToCharArray()).First();
                 string buildingName = buildingResult.Name.Split("###".ToCharArray()).Last();
-                List<SEResultDetails> buildingResultDetails = buildingResult.EntitiesResults[CalculationType.SE_ADF1E2013]
+                List<SEResultDetails> buildingResultDetails = buildingResult.EntitiesResults[CalculationType.SE]
                     .Cast<SEResultDetails>().ToList();
-                Dictionary<string, List<ResultDetails>> floorResults = buildingResult.FloorsResults[CalculationType.SE_ADF1E2013];
+                Dictionary<string, List<ResultDetails>> floorResults = buildingResult.FloorsResults[CalculationType.SE];
                 // A root change closes the previous group. The first result only records its root,
                 // so no summary row is written before it.
                 if (!String.IsNullOrEmpty(currentBuildingName) && buildingNameRoot != currentBuildingName)
@@ -189,7 +189,7 @@ namespace SelteVel.Reports
                 // element.
                 AddBuildingNameRows(roomsInBuilding[0].BuildingName, 2, 1304, HorizontalStyles.Left, 12);
 
-                BuildingResult buildingResult = new BuildingResult(roomsInBuilding[0].BuildingName, new List<CalculationType>() { CalculationType.SDABS_EN17037 });
+                BuildingResult buildingResult = new BuildingResult(roomsInBuilding[0].BuildingName, new List<CalculationType>() { CalculationType.SDA });
                 results.Add(buildingResult);
 
                 foreach (IGrouping<string, Room> floorGrouping in roomsInBuilding.GroupBy(groupRoomsByFloorName))
@@ -202,7 +202,7 @@ namespace SelteVel.Reports
                         // Each room's result must be an SDABS_EN17037ResultsDetails. Otherwise the
                         // `as` cast yields null and the reads below throw.
                         SDABS_EN17037ResultsDetails resultDetails = calculationResults.GetResults(room) as SDABS_EN17037ResultsDetails;
-                        buildingResult.AddResults(CalculationType.SDABS_EN17037, resultDetails, "", room.RoomType);
+                        buildingResult.AddResults(CalculationType.SDA, resultDetails, "", room.RoomType);
 
                         excelGenerator.StartCurrentDataRow(ge);
 

@@ -35,7 +35,7 @@ namespace SelteVel.Reports
             CellFormatM bigTextCF = new CellFormatM();
             bigTextCF.ForeColor = GetHexColor(216, 216, 216);
 
-            CalculationResults cr = CalculationResults.GetInstance(CalculationType.SDAEN17037, Regulation, "meter");
+            CalculationResults cr = CalculationResults.GetInstance(CalculationType.SDABS_EN17037, Regulation, "meter");
 
             var groupedRooms = rooms.GroupBy(groupRoomsByBuildingName);
 

@@ -30,7 +30,7 @@ namespace SelteVel.Reports
                 excelGenerator.StartCurrentDataRow(ge);
                 excelGenerator.AddDataToColumn(1, buildingResult.Name, summaryBuildingNameCF, CellBorder.None, -1);
 
-                var rds = buildingResult.EntitiesResults[CalculationType.ServicedDistance]
+                var rds = buildingResult.EntitiesResults[CalculationType.SDA]
                     .Cast<SDAResultDetails>().ToList();
 
                 excelGenerator.AddDataToColumn(7001, rds.Count);

@@ -41,7 +41,7 @@ namespace SelteVel.Reports
                 ForeColor = GetHexColor(216, 216, 216)
             };
 
-            var calc = CalculationResults.GetInstance(CalculationType.RuleOfThumb, Regulation, "meter");
+            var calc = CalculationResults.GetInstance(CalculationType.DF, Regulation, "meter");
 
             // Only the first room of each group supplies the building name, so every room in a
             // group is expected to share it.

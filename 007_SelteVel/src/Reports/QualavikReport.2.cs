@@ -146,13 +146,13 @@ namespace SelteVel.Reports
         {
             List<Room> rms = rooms.OfType<Room>().ToList();
             List<BuildingResult> brs = new List<BuildingResult>();
-            CalculationResults results = CalculationResults.GetInstance(CalculationType.TI, Regulation, "meter");
+            CalculationResults results = CalculationResults.GetInstance(CalculationType.SDA, Regulation, "meter");
             Regulation = results.Regulation;
             int tisheetIndex = ExcelSheetIndicesByCalcType["TI-BSEN17037"];
             int ticolorcodedsheetIndex = ExcelSheetIndicesByCalcType["TI-BSEN17037-ColorCoded"];
             int tisummary1sheetIndex = ExcelSheetIndicesByCalcType["TI-Summary-Building"];
             int tisummary2sheetIndex = ExcelSheetIndicesByCalcType["TI-Summary-Room"];
-            string fileName = string.Format("TI{0}", GetGroupName(CalculationType.TI));
+            string fileName = string.Format("TI{0}", GetGroupName(CalculationType.SDA));
 
             OpenReport(fileName, false);
 

@@ -25,7 +25,7 @@ namespace SelteVel.Reports
 
                 // The cast throws if any stored result for this calculation type is not a
                 // DFResultDetails.
-                var dfResult = bildingResult.EntitiesResults[BridaNex.Helper.CalculationType.CalculateDF].Cast<DFResultDetails>().ToList();
+                var dfResult = bildingResult.EntitiesResults[BridaNex.Helper.CalculationType.DF].Cast<DFResultDetails>().ToList();
                 excelGenerator.AddDataToColumn(7001, dfResult.Count, null, CellBorder.None, 1);
                 excelGenerator.AddDataToColumn(7002, dfResult.Count(rd => rd.PassOrFail == 1), null, CellBorder.None, 1);
                 // The pass rate is a live formula that divides column C by column B on this same

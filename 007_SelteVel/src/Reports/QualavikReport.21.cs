@@ -40,7 +40,7 @@ namespace SelteVel.Reports
                 // This is the first floor row of the building. It is captured after the spacer
                 // row, so the spacer stays out of the SUM ranges and the merge.
                 var tempRowIndex = excelGenerator.CurrentRowIndex;
-                foreach (var item in buildingResult.FloorsResults[CalculationType.DFSummary])
+                foreach (var item in buildingResult.FloorsResults[CalculationType.DF])
                 {
                     var dfResults = item.Value.Cast<DFResultDetails>().ToList();
                     excelGenerator.StartCurrentDataRow(this.ge);

@@ -111,7 +111,7 @@ namespace SelteVel.Reports
             // their calcTypes flags say.
             if (this.SelfTest && this.Regulation == Regulations.BS_EN17037)
             {
-                if (this.calcTypes[13]) { this.reportDelegatesDict.Add(CalculationType.TI, new CreateReport(this.CreateTI)); }
+                if (this.calcTypes[13]) { this.reportDelegatesDict.Add(CalculationType.SDA, new CreateReport(this.CreateTI)); }
                 if (this.calcTypes[16]) { this.reportDelegatesDict.Add(CalculationType.SE, new CreateReport(this.CreateSE)); }
                 if (this.calcTypes[11]) { this.reportDelegatesDict.Add(CalculationType.DF, new CreateReport(this.CreateDF)); }
             }

@@ -148,7 +148,7 @@ namespace DrasaVan.BusinessLayer.Calculation
             AccelarateIntersect scene = null;
             if (md.GroupName != GROUPS.NONE)
             {
-                var fullname = Path.Combine(md.AggregateFolder, string.Format("{0}.{1}", md.AggregateName, md.AggregateExtension));
+                var fullname = Path.Combine(md.AggregateFolder, string.Format("{0}.grd", md.AggregateName));
 
                 // reading data.
                 DummyGrid dgrid = (DummyGrid)SerializationHelper.ProtoBufHelper.DeSerialize<DummyGrid>(fullname);

@@ -375,7 +375,7 @@ namespace ZENVELOR.Controls.MaterialControls
                 // -1 then leaves nothing chosen.
                 listBox_mat_allias.SelectedIndexChanged -= listBox_mat_allias_SelectedIndexChanged;
                 listBox_mat_allias.DataSource = matDetails;
-                listBox_mat_allias.DisplayMember = "ToShortString";
+                listBox_mat_allias.DisplayMember = "Name";
                 listBox_mat_allias.ValueMember = "ID";
                 listBox_mat_allias.SelectedIndex = -1;
                 listBox_mat_allias.SelectedIndexChanged += listBox_mat_allias_SelectedIndexChanged;
