@@ -232,9 +232,7 @@ namespace ZENVELOR.Tests
         public void Render_saves_the_image_of_the_converted_block_from_the_camera()
         {
             var ui = Ui();
-            // The model converted as SELLARIOConvert converts it, with the triangles kept in memory
-            // for the grid: the EXP text file the plug-ins' fixed setting writes is not read back.
-            Settings.Instance.ConfigSection.Calculation.AssetsTrianglesFormat = AssetsFormat.Protobuf;
+            // The model converted as SELLARIOConvert converts it.
             var converter = new Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
             converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
             converter.ConvertModel(false, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails);

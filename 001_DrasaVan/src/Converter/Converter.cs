@@ -175,7 +175,7 @@ namespace DrasaVan.Converter
                         List<LEntity> tris;
                         tris = currentModelDetail.Entities.HasElement()
                             ? currentModelDetail.Entities
-                            : ProtoBufHelper.DeSerialize<List<LEntity>>(currentModelDetail.AssetFilePath);
+                            : new GridAcceleraterCreater().ParseTriangles(currentModelDetail);
                         if (tris.HasNoElement())
                         {
                             Logger.Log("No triangle is extracted for " + currentModelDetail.AggregateName, LogCategory.Error);

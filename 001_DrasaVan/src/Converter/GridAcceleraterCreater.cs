@@ -350,7 +350,7 @@ namespace DrasaVan.Converter
 
             LightTriangle newEntity = null;
 
-            if (lineTokens[currentToken] == "UV")
+            if (currentToken < lineTokens.Length && lineTokens[currentToken] == "UV")
             {
                 currentToken++;
                 var uvIndices = ParseTriangleVertices(lineTokens, mesh.TextureVertices, uniqeUVvrtxs, ref currentToken);

@@ -88,7 +88,7 @@ namespace DrasaVan.BusinessLayer.Settings
         [ProtoMember(40)] public string LicenseServerAddress = "";
         [ProtoMember(41, IsRequired = true)] public bool CreateAPSHImage = true;
 
-        [ProtoMember(42)] public Helper.AssetsFormat AssetsTrianglesFormat = Helper.AssetsFormat.EXP;
+        [ProtoMember(42)] public Helper.AssetsFormat AssetsTrianglesFormat = Helper.AssetsFormat.rad;
 
         /// <summary>
         /// Above this triangle count, nested grids are used.
@@ -246,7 +246,7 @@ namespace DrasaVan.BusinessLayer.Settings
         protected override void SetFixedValuesForApp(string currentReportProvider)
         {
             RenderBackface = true;
-            AssetsTrianglesFormat = Helper.AssetsFormat.EXP;
+            AssetsTrianglesFormat = Helper.AssetsFormat.rad;
             EntityTypeToIgnore = -7; //ignore soft landscaping and Water
             // When the provider is "BRADENO", the user's raycasting shading choice is left unchanged.
             if (!currentReportProvider.Equals("BRADENO", StringComparison.OrdinalIgnoreCase))
@@ -311,7 +311,7 @@ namespace DrasaVan.BusinessLayer.Settings
         {
             HighPlotContour = false;
             RenderBackface = false;
-            AssetsTrianglesFormat = Helper.AssetsFormat.EXP;
+            AssetsTrianglesFormat = Helper.AssetsFormat.rad;
             // A very large limit means nested grids are effectively never used, which is slow
             // here.
             TriangleLimitToUseNestedGrid = 1000000000; //something really big to avoid nested grids since that is very slow                                                           
@@ -357,7 +357,7 @@ namespace DrasaVan.BusinessLayer.Settings
         {
             UseSoftwareLicense = true;
             RenderBackface = false;
-            AssetsTrianglesFormat = Helper.AssetsFormat.EXP;
+            AssetsTrianglesFormat = Helper.AssetsFormat.rad;
             HighPlotContour = false;
             // The tolerance becomes the sine of 1.5 degrees, about 0.026.
             SurfaceInclinationTol = Math.Sin(Helper.ToRadian(1.5));
