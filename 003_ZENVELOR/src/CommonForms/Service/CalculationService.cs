@@ -379,7 +379,7 @@ namespace ZENVELOR.CommonForms.Service
     /// </summary>
     private bool CheckRenderGroups(RenderingMethod renderingMethod, GROUPS renderingGroup, bool isScriptCall,bool checkRadiance)
     {
-      var format=ProjectDetails.Instance.RenderingMethod==RenderingMethod.Standard?AssetsFormat.standard:AssetsFormat.GPU;
+      var format=ProjectDetails.Instance.RenderingMethod==RenderingMethod.Standard?AssetsFormat.grd:AssetsFormat.GPU;
       List<GROUPS> renderingGroups=new List<GROUPS>();
       if(renderingGroup==GROUPS.SURROUNDING||renderingGroup==GROUPS.ALL)
       {
