@@ -83,6 +83,22 @@ namespace SelteVel.Reports
             base.InitialiseReport();
             this.DefineExcelSheetIndices();
             this.DefineDelegateMethods();
+
+            // The shared cell formats of the sheets: bold building and floor names, the yellow
+            // input columns, green YES and red NO criteria, and the grey total rows.
+            string yellow = "FFFFFF99", grey = GetHexColor(216, 216, 216);
+            buildingNameCF = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 12, true, false, black_HTML, white_HTML, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
+            summaryBuildingNameCF = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 10, true, false, black_HTML, white_HTML, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
+            floorRefCF = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 11, true, false, black_HTML, white_HTML, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
+            yellowBGCF = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 11, false, false, black_HTML, yellow, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
+            boldYellowBGCF = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 11, true, false, black_HTML, yellow, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
+            SELLARIODataCF = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 11, false, false, black_HTML, yellow, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 0);
+            emptyColCF = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 11, false, false, black_HTML, white_HTML, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
+            yesCF = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 11, true, false, green_HTML, white_HTML, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
+            noCF = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 11, true, false, red_HTML, white_HTML, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
+            passFailBGCF = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 11, true, false, black_HTML, grey, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
+            totalCFColorCoded = new CellFormatM(new bool[4], BorderStyles.Thin, FontName, 11, true, false, black_HTML, grey, VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
+            totalCF = new CellFormatM(new[] { true, false, true, false }, BorderStyles.Thin, FontName, 10, true, false, white_HTML, GetHexColor(136, 139, 141), VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
         }
 
         protected override void DefineDelegateMethods()
