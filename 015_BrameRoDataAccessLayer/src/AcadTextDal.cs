@@ -223,8 +223,6 @@ namespace BrameRo.DataAccessLayer
                             mText.XData = new ResultBuffer(exDic["XData"] as TypedValue[]);
                         }
                     }
-
-                    conn.CommitTransaction();
                 }
                 catch (System.Exception ex)
                 {
