@@ -290,7 +290,7 @@ namespace ZallaRia.DataAccessLayer
                         // the method goes on with the next loop.
                         try
                         {
-                            newElementId = RevitHelper.InsertFace(document, xyzPoints, tagFace, null, null);
+                            newElementId = RevitHelper.InsertFace(document, xyzPoints, tagFace, null, windowFace.Normal.ToLocal());
                         }
                         catch (Exception)
                         {
@@ -385,7 +385,7 @@ namespace ZallaRia.DataAccessLayer
                             ID belowElementId = null;
                             try
                             {
-                                belowElementId = RevitHelper.InsertFace(document, xyzBelowPoints, "SELLARIO_BelowGlazingFace", null, null);
+                                belowElementId = RevitHelper.InsertFace(document, xyzBelowPoints, "SELLARIO_BelowGlazingFace", null, windowFace.Normal.ToLocal());
                             }
                             catch (Exception)
                             {
@@ -426,7 +426,7 @@ namespace ZallaRia.DataAccessLayer
                             ID aboveElementId = null;
                             try
                             {
-                                aboveElementId = RevitHelper.InsertFace(document, xyzAbovePoints, "SELLARIO_AboveGlazingFace", null, null);
+                                aboveElementId = RevitHelper.InsertFace(document, xyzAbovePoints, "SELLARIO_AboveGlazingFace", null, windowFace.Normal.ToLocal());
                             }
                             catch (Exception)
                             {

@@ -213,6 +213,35 @@ namespace SelreVel.Tests
             form.Close();
         }
 
+        // Groups (the form the command shows once the licence check lets it stay): with the window group
+        // type chosen, Create takes the picked registered windows into the named group, which reads back.
+        [Fact]
+        public void GroupForm_CreatesTheWindowGroupOfThePickedWindow()
+        {
+            var form = (System.Windows.Forms.Form)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.Controls.RevitGroupFrm"), Ui, App.ActiveUIDocument.Document);
+            form.Show();
+            ((System.Windows.Forms.ComboBox)Controls(form).Single(c => c.Name == "groupNameComboBox")).SelectedItem = "New Window Group";
+            Controls(form).Single(c => c.Name == "textBox_GroupName").Text = "WG_South";
+            Console.SetIn(new StringReader("40\n"));
+            ((System.Windows.Forms.Button)Controls(form).Single(c => c.Name == "button_CreateGroup")).PerformClick();
+            App.RaiseIdling();
+            form.Close();
+            var member = Assert.Single(Ui.GroupBll.GetEntities("WG_South"));
+            Assert.Equal("W1", Ui.WindowBll.GetAll().Single(w => w.Id.SerializableId == member.SerializableId).Name);
+        }
+
+        // Model tools: Window ADF Glazing Faces inserts each picked window's glazing as a face of its own, and
+        // its delete option takes them out again.
+        [Fact]
+        public void WindowBelowAreaFace_InsertsTheGlazingFacesOfThePickedWindowsAndDeletesThem()
+        {
+            Func<int> faces = () => new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).Count(e => e.Name.EndsWith("GlazingFace"));
+            Assert.Equal(Result.Succeeded, Run("WindowBelowAreaFace", "1\n2\n40 41\n").Item1);
+            Assert.Equal(2, faces());
+            Assert.Equal(Result.Succeeded, Run("WindowBelowAreaFace", "2\n").Item1);
+            Assert.Equal(0, faces());
+        }
+
         // Render: the render dialogs' cameras are made from the document's 3D views.
         [Fact]
         public void GetAllCameras_MakesACameraOfThe3DView()
