@@ -29,7 +29,7 @@ using static BridaNex.Helper;
 namespace ZENVELOR.Tests
 {
     // The rules the register, modify, calculation and settings jobs of the common UI rest on.
-    public class ZENVELORTests
+    public partial class ZENVELORTests
     {
         [Fact]
         public void Only_the_group_name_select_prepares_the_preloaded_entities()

@@ -140,6 +140,11 @@ namespace ZENVELOR.WriteResults
 
                 WriteResultsWindow(serviceDetails);
             }
+            else if (entityType == Helper.EntityType.Room)
+            {
+                // GetAPSH sends rooms (with their windows) only when CalcRoomSunlights is on.
+                base.WriteResults(serviceDetails);
+            }
         }
 
         #endregion
