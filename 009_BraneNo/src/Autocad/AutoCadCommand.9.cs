@@ -570,8 +570,8 @@ namespace BraneNo.Autocad
                 if (keepgo)
                 {
                     // The model for each group is read from "<group>.MDS" in the job's Assets
-                    // folder, for example "Proposed.MDS".
-                    string grdmeta = Path.Combine(assetFolder, grpwanted + ".MDS");
+                    // folder, for example "PROPOSED.MDS".
+                    string grdmeta = Path.Combine(assetFolder, grpwanted.ToUpper() + ".MDS");
                     md = ProtoBufHelper.DeSerializeX<ModelDetails>(grdmeta);
 
                     if (md == null)

@@ -178,7 +178,7 @@ namespace BraneNo.Autocad
                     radius = UIHelper.Parse(result.StringResult, radius);
                 }
 
-                var calcType = Helper.CalculationType.Lines;
+                var calcType = Helper.CalculationType.SUNPATH;
 
                 var calculation = CalculationFactory.CreateCalculation(Helper.RenderingMethod.Classic,
                     calcType, Helper.Regulations.BREEAM2014, 800, 640,

@@ -81,6 +81,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					break;
 				case CalculationType.Daylight:
 				case CalculationType.SKYVISIBILITY:
+				case CalculationType.CostFunction:
 				case CalculationType.ROL:
 				case CalculationType.DD:
 					if (useMBSGPUNative)
