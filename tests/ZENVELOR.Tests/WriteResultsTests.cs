@@ -16,22 +16,26 @@ namespace ZENVELOR.Tests
     public partial class ZENVELORTests
     {
         // Write-back of the room writers: CalculationService prepares an APSH task (rooms, as the
-        // default CalcRoomSunlights setting sends them) and a DF task (BraneNo's Climate writer) on
-        // the room group RG_R1, DravoVan computes them (APSH from the project's weather file, DF
-        // through the Radiance stand-in) and WriteResult puts them on the drawing's room.
+        // default CalcRoomSunlights setting sends them) and BREEAM and EN 17037 DF tasks (BraneNo's
+        // Climate writer) on the room group RG_R1, DravoVan computes them (APSH from the project's
+        // weather file, DF through the Radiance stand-in) and WriteResult puts them on the drawing's
+        // room.
         [Fact]
         public void WriteResult_puts_the_APSH_and_DF_DravoVan_computed_on_the_drawings_room()
         {
             var ui = Ui();
             var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
             ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
-            // DravoVan.exe from the installation folder, the Radiance stand-in on PATH, a wall 10 m
+            // DravoVan.exe from the installation folder, the Radiance stand-in on PATH and as the
+            // Radiance bin folder (DF is raytracing-based, so its task needs epw2wea), a wall 10 m
             // to the south in the EXISTING scene and a one-day weather file for the sun positions.
             var pf = Path.Combine(Path.GetTempPath(), "zenvelor_pf");
             Directory.CreateDirectory(Path.Combine(pf, "Autodesk", "ApplicationPlugins", "Brirolia.bundle"));
             System.Diagnostics.Process.Start("ln", $"-sfn {AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')} {pf}/Autodesk/ApplicationPlugins/Brirolia.bundle/Contents").WaitForExit();
             Environment.SetEnvironmentVariable("ProgramFiles", pf);
-            Environment.SetEnvironmentVariable("PATH", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs")) + ":" + Environment.GetEnvironmentVariable("PATH"));
+            var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
+            Environment.SetEnvironmentVariable("PATH", radiance + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
             var mesh = new LightMesh();
             mesh.Materials.Add(0, new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2)));
             foreach (var (x, z) in new[] { (-50, 0), (50, 0), (50, 2), (-50, 2) }) mesh.Vertices.Add(new LightVector(x, -10, z));
@@ -48,7 +52,7 @@ namespace ZENVELOR.Tests
             timer.Start();
 
             var computed = new List<Room>();
-            foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM) })
+            foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM), (CalculationType.DF, Regulations.EN17037) })
             {
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
@@ -66,9 +70,15 @@ namespace ZENVELOR.Tests
             var room = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
             Assert.InRange(computed[0].SunlightSummer[0], 1, 100);
             Assert.Equal(computed[0].SunlightSummer[0], room.SunlightSummer[0], 6);
-            // The BREEAM DF post-process ran on the writer's sky and its calculation area is on the room.
-            Assert.True(room.LitAreas[CalculationType.DF].Result[8] > 0);
+            // The BREEAM DF post-process ran on the writer's sky: the room's DF is a number and its
+            // calculation area is the 4 x 3 m room less the 0.5 m BREEAM band from the walls.
+            Assert.InRange(room.AverageDaylightFactor[Regulations.BREEAM].Result[0], 0.5, 1);
+            Assert.Equal(6, room.LitAreas[CalculationType.DF].Result[8], 6);
             Assert.Equal(computed[1].LitAreas[CalculationType.DF].Result[8], room.LitAreas[CalculationType.DF].Result[8], 6);
+            // The EN 17037 DF goes through the EN post-process onto the room's EN slots, over the
+            // room's area.
+            Assert.InRange(room.AverageDaylightFactor[Regulations.EN17037].Result[0], 0.5, 1);
+            Assert.Equal(12, computed[2].ClimateCalcFactors[Regulations.EN17037][CalculationType.DF].Result[3], 6);
         }
     }
 }

@@ -526,6 +526,7 @@ namespace ZENVELOR.UIBase {
                     CalculationType.Daylight,
                     CalculationType.DaylightIntegrals,
                     CalculationType.DaylightFactor,
+                    CalculationType.DF,
                     CalculationType.MeanDaylightFactor,
                     CalculationType.WindowVisibleTransmission,
                     CalculationType.WindowFrameVisibleTransmission,

@@ -16,9 +16,9 @@ namespace DrasaVan.BusinessLayer.CBDM
         /// </summary>
         public static DFPostProcess GetInstance(Helper.Regulations reg)
         {
-            if (reg == Helper.Regulations.EN_15193_A_1)
+            if (reg == Helper.Regulations.EN17037)
                 return new DFENPostProcess();
-            else if (reg == Helper.Regulations.BS_EN17037_A)
+            else if (reg == Helper.Regulations.BS_EN17037)
                 return new DFBSENPostProcess();
             else if (reg == Helper.Regulations.RightsOfLight)
             {

@@ -219,7 +219,7 @@ namespace DravoVan.Integrator.RadianceInterface
         public bool DeleteOutput { get; set; } = true;
         /// <summary>
         /// This checks the Radiance bin folder under Program Files with ".exe" on Windows, and the
-        /// fixed /usr/local/radiance/bin path without an extension on macOS.
+        /// Radiance bin folder the other Radiance commands run from without an extension on macOS.
         /// </summary>
         public static bool CommandFileExists(string name)
         {
@@ -228,7 +228,7 @@ namespace DravoVan.Integrator.RadianceInterface
             if (Helper.PlatFormID == PlatformID.MacOSX)
             {
                 cmandFile = name;
-                folder = Path.Combine("/usr/local/radiance/bin");
+                folder = Helper.RadianceBinFolder;
             }
             return System.IO.File.Exists(Path.Combine(folder, cmandFile));
         }
