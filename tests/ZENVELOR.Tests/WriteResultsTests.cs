@@ -16,10 +16,10 @@ namespace ZENVELOR.Tests
     public partial class ZENVELORTests
     {
         // Write-back of the room writers: CalculationService prepares an APSH task (rooms, as the
-        // default CalcRoomSunlights setting sends them) and BREEAM and EN 17037 DF tasks (BraneNo's
-        // Climate writer) on the room group RG_R1, DravoVan computes them (APSH from the project's
-        // weather file, DF through the Radiance stand-in) and WriteResult puts them on the drawing's
-        // room.
+        // default CalcRoomSunlights setting sends them), BREEAM and EN 17037 DF tasks and an EN 17037
+        // sDA task (BraneNo's Climate writer) on the room group RG_R1, DravoVan computes them (APSH
+        // from the project's weather file, DF and sDA through the Radiance stand-in) and WriteResult
+        // puts them on the drawing's room.
         [Fact]
         public void WriteResult_puts_the_APSH_and_DF_DravoVan_computed_on_the_drawings_room()
         {
@@ -27,8 +27,9 @@ namespace ZENVELOR.Tests
             var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
             ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
             // DravoVan.exe from the installation folder, the Radiance stand-in on PATH and as the
-            // Radiance bin folder (DF is raytracing-based, so its task needs epw2wea), a wall 10 m
-            // to the south in the EXISTING scene and a one-day weather file for the sun positions.
+            // Radiance bin folder (DF is raytracing-based, so its task needs epw2wea), the model
+            // converted to Radiance (sDA reads its sky patches), a wall 10 m to the south in the
+            // EXISTING scene and a one-day weather file for the sun positions.
             var pf = Path.Combine(Path.GetTempPath(), "zenvelor_pf");
             Directory.CreateDirectory(Path.Combine(pf, "Autodesk", "ApplicationPlugins", "Brirolia.bundle"));
             System.Diagnostics.Process.Start("ln", $"-sfn {AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')} {pf}/Autodesk/ApplicationPlugins/Brirolia.bundle/Contents").WaitForExit();
@@ -36,6 +37,9 @@ namespace ZENVELOR.Tests
             var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
             Environment.SetEnvironmentVariable("PATH", radiance + ":" + Environment.GetEnvironmentVariable("PATH"));
             Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(true, false, ui.GetTranslationPoint());
             var mesh = new LightMesh();
             mesh.Materials.Add(0, new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2)));
             foreach (var (x, z) in new[] { (-50, 0), (50, 0), (50, 2), (-50, 2) }) mesh.Vertices.Add(new LightVector(x, -10, z));
@@ -52,7 +56,8 @@ namespace ZENVELOR.Tests
             timer.Start();
 
             var computed = new List<Room>();
-            foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM), (CalculationType.DF, Regulations.EN17037) })
+            var sent = new List<ServiceDetails>();
+            foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM), (CalculationType.DF, Regulations.EN17037), (CalculationType.SDA, Regulations.EN17037) })
             {
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
@@ -64,6 +69,7 @@ namespace ZENVELOR.Tests
                 sd.IsComplete = true;
                 service.JobDone(sd);
                 computed.Add(sd.Rooms.Single());
+                sent.Add(sd);
             }
             timer.Dispose();
 
@@ -79,6 +85,16 @@ namespace ZENVELOR.Tests
             // room's area.
             Assert.InRange(room.AverageDaylightFactor[Regulations.EN17037].Result[0], 0.5, 1);
             Assert.Equal(12, computed[2].ClimateCalcFactors[Regulations.EN17037][CalculationType.DF].Result[3], 6);
+            // The sDA (raytracing-based too) goes through the EN sDA post-process: a median lux and
+            // the area meeting the target summed over the grid points of the whole room.
+            Assert.InRange(room.DaylightAutonomyResults[(int)Results.Median_lux], 1, 100000);
+            Assert.Equal(12, room.LitAreas[CalculationType.SDA].Result[1], 6);
+            // The EN 17037 DF result loaded again (as Load Results loads a single task) replaces
+            // the room's DF drawing: the earlier one is cleared first.
+            var load = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);
+            load.SetTaskDetails(new List<TaskDetails> { new TaskDetails { CalculationType = CalculationType.DF, IsComplete = true, ServiceDetails = sent[2] } });
+            Assert.Equal(1, load.LoadCalculatedResult(false));
+            Assert.Single(ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(room.LayerId, CalculationType.DF, GROUPS.EXISTING)));
         }
     }
 }
