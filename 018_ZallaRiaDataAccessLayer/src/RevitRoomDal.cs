@@ -1373,12 +1373,13 @@ namespace ZallaRia.DataAccessLayer
                         TransmissionSpecularity = 0
                     });
 
-                    // This uses the working-plane height for the room's calculation type and falls
-                    // back to the joint-room entry. If neither key exists, the indexer throws, the
-                    // catch below logs it, and null is returned with MaterialID already set.
+                    // This uses the working-plane height for the room's calculation type and, as
+                    // Room.CalculationHeight does, falls back to the ROL height for ROLDF and the DD
+                    // height otherwise. If neither key exists, the indexer throws, the catch below
+                    // logs it, and null is returned with MaterialID already set.
                     double wph = room.WorkingPlaneHeights.ContainsKey(room.CalculationType)
                                 ? room.WorkingPlaneHeights[room.CalculationType]
-                                : room.WorkingPlaneHeights[CalculationType.ForJointRoomCalculation];
+                                : room.WorkingPlaneHeights[room.CalculationType == CalculationType.ROLDF ? CalculationType.ROL : CalculationType.DD];
 
                     Face faceAtWPH = Helper.CloneObject<Face>(maskFace);
                     faceAtWPH.Transfer(0, 0, wph);

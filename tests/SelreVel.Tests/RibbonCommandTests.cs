@@ -155,6 +155,41 @@ namespace SelreVel.Tests
             Assert.Equal(new[] { 38.886, 15.599 }, written.SkyComponents.Take(2));
         }
 
+        // Room results: a BREEAM DF task on the EXISTING group, computed by DravoVan through the Radiance
+        // stand-in (on PATH and as the Radiance bin folder; DF tasks need epw2wea), is written back by the
+        // next idle turn: the DF goes on the room and its result image becomes the texture of the room's
+        // result face (the Default material's appearance asset duplicated, as in a Revit template).
+        [Fact]
+        public void CalculationServiceRevit_WritesTheRoomsDFAndItsResultImageBack()
+        {
+            var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
+            Environment.SetEnvironmentVariable("PATH", radiance + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
+            // The sample project's DF sky (the settings test's save leaves a CIE sky the writer's sky factory has no branch for).
+            ProjectDetails.Instance.DaylightFactorSkyType = SkyType.Overcast;
+            var service = new Service();
+            var info = new CalculationInfo(CalculationType.DF, Regulations.BREEAM, true, false, true);
+            var task = service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BREEAM);
+            new EventHandlerObject().Raise(() => { Ui.GetTranslationPoint(); }, true);
+            service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { task });
+            App.RaiseIdling();
+            var sent = service.Sent;
+            var calc = DrasaVan.BusinessLayer.Calculation.CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.DF, sent.Regulation, 90, 90);
+            calc.JobFolder = sent.BriroliaDir;
+            calc.CalcRooms(sent.Rooms, sent.RenderingGroups);
+            sent.IsComplete = true;
+            service.JobDone(sent);
+            App.RaiseIdling();
+            var room = Ui.RoomBll.GetAll().Single();
+            Assert.InRange(room.AverageDaylightFactor[Regulations.BREEAM].Result[0], 0.5, 1);
+            var image = Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, CalculationType.DF, GROUPS.GROUP2, false);
+            var doc = App.ActiveUIDocument.Document;
+            var material = new FilteredElementCollector(doc).OfClass(typeof(Material)).Cast<Material>().Single(m => m.Name == Path.GetFileNameWithoutExtension(image));
+            var asset = Assert.IsType<AppearanceAssetElement>(doc.GetElement(material.AppearanceAssetId));
+            var diffuse = asset.GetRenderingAsset().FindByName("generic_diffuse");
+            Assert.Equal(image, ((Autodesk.Revit.DB.Visual.AssetPropertyString)((Autodesk.Revit.DB.Visual.Asset)diffuse.GetConnectedProperty(0)).FindByName("unifiedbitmap_Bitmap")).Value);
+        }
+
         static IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control control) =>
             control.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 

@@ -173,13 +173,15 @@ namespace Autodesk.Revit.DB
             return id;
         }
 
-        /// <summary>What a new model from the host's template holds: a phase, plan and 3D view types, a 3D view, a text type.</summary>
+        /// <summary>What a new model from the host's template holds: a phase, plan and 3D view types, a 3D view, a text type, the Default material (a generic appearance asset).</summary>
         static void AddTemplateElements(Document doc)
         {
             if (!doc.LiveElements.OfType<Phase>().Any()) doc.Add(new Phase { name = "New Construction" });
             if (!doc.LiveElements.OfType<ViewFamilyType>().Any(v => v.ViewFamily == ViewFamily.FloorPlan)) doc.Add(new ViewFamilyType { name = "Floor Plan", ViewFamily = ViewFamily.FloorPlan });
             if (!doc.LiveElements.OfType<ViewFamilyType>().Any(v => v.ViewFamily == ViewFamily.ThreeDimensional)) doc.Add(new ViewFamilyType { name = "3D View", ViewFamily = ViewFamily.ThreeDimensional });
             if (!doc.LiveElements.OfType<TextNoteType>().Any()) doc.Add(new TextNoteType { name = "2.5mm Arial" });
+            if (!doc.LiveElements.OfType<Material>().Any(m => m.Name == "Default"))
+                doc.Add(new Material { name = "Default", Category = new Category(BuiltInCategory.OST_Materials), AppearanceAssetId = doc.Add(new AppearanceAssetElement { name = "Default", asset = Visual.Asset.Generic(), Category = new Category(BuiltInCategory.OST_AppearanceAssets) }).Id });
             if (!doc.LiveElements.OfType<View3D>().Any()) doc.Add(new View3D { name = "{3D}", ViewType = ViewType.ThreeD, ViewDirection = new XYZ(-1, 1, -1).Normalize() });
             if (doc.ActiveView == null) doc.ActiveView = doc.LiveElements.OfType<View>().First();
             foreach (var v in doc.LiveElements.OfType<View>()) v.SetParameter(BuiltInParameterNames.NameOf(BuiltInParameter.VIEW_PHASE), doc.LiveElements.OfType<Phase>().Last().Id);
