@@ -16,10 +16,10 @@ namespace ZENVELOR.Tests
     public partial class ZENVELORTests
     {
         // Write-back of the room writers: CalculationService prepares an APSH task (rooms, as the
-        // default CalcRoomSunlights setting sends them), BREEAM and EN 17037 DF tasks and an EN 17037
-        // sDA task (BraneNo's Climate writer) on the room group RG_R1, DravoVan computes them (APSH
-        // from the project's weather file, DF and sDA through the Radiance stand-in) and WriteResult
-        // puts them on the drawing's room.
+        // default CalcRoomSunlights setting sends them), BREEAM and EN 17037 DF tasks, an EN 17037 sDA
+        // and a BREEAM daylight illuminance task (BraneNo's Climate writer) on the room group RG_R1,
+        // DravoVan computes them (APSH from the project's weather file, DF, sDA and DI through the
+        // Radiance stand-in) and WriteResult puts them on the drawing's room.
         [Fact]
         public void WriteResult_puts_the_APSH_and_DF_DravoVan_computed_on_the_drawings_room()
         {
@@ -57,7 +57,7 @@ namespace ZENVELOR.Tests
 
             var computed = new List<Room>();
             var sent = new List<ServiceDetails>();
-            foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM), (CalculationType.DF, Regulations.EN17037), (CalculationType.SDA, Regulations.EN17037) })
+            foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM), (CalculationType.DF, Regulations.EN17037), (CalculationType.SDA, Regulations.EN17037), (CalculationType.DI, Regulations.BREEAM) })
             {
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
@@ -89,6 +89,9 @@ namespace ZENVELOR.Tests
             // the area meeting the target summed over the grid points of the whole room.
             Assert.InRange(room.DaylightAutonomyResults[(int)Results.Median_lux], 1, 100000);
             Assert.Equal(12, room.LitAreas[CalculationType.SDA].Result[1], 6);
+            // The BREEAM daylight illuminance (raytracing-based too) leaves the room's average annual
+            // lux where DIBREEAMResults reads it (slot 12).
+            Assert.InRange(room.DaylightAutonomyResults[12], 1, 100000);
             // The EN 17037 DF result loaded again (as Load Results loads a single task) replaces
             // the room's DF drawing: the earlier one is cleared first.
             var load = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);

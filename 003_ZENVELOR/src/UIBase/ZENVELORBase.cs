@@ -528,6 +528,7 @@ namespace ZENVELOR.UIBase {
                     CalculationType.DaylightFactor,
                     CalculationType.DF,
                     CalculationType.SDA,
+                    CalculationType.DI,
                     CalculationType.MeanDaylightFactor,
                     CalculationType.WindowVisibleTransmission,
                     CalculationType.WindowFrameVisibleTransmission,
