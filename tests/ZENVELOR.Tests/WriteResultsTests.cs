@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using BridaNex;
+using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Calculation;
+using DrasaVan.BusinessLayer.RegisterBlls;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
@@ -17,8 +19,9 @@ namespace ZENVELOR.Tests
     {
         // Write-back of the room writers: CalculationService prepares an APSH task (rooms, as the
         // default CalcRoomSunlights setting sends them), BREEAM and EN 17037 DF tasks, an EN 17037 sDA
-        // and a BREEAM daylight illuminance task (BraneNo's Climate writer) on the room group RG_R1,
-        // DravoVan computes them (APSH from the project's weather file, DF, sDA and DI through the
+        // and a BREEAM daylight illuminance task, LEED ASE, EFA UDI, EN 17037 glare, view and
+        // rights-of-light DF tasks (BraneNo's Climate and SGA writers) on the room group RG_R1,
+        // DravoVan computes them (APSH from the project's weather file, the others through the
         // Radiance stand-in) and WriteResult puts them on the drawing's room.
         [Fact]
         public void WriteResult_puts_the_APSH_and_DF_DravoVan_computed_on_the_drawings_room()
@@ -30,20 +33,13 @@ namespace ZENVELOR.Tests
             // Radiance bin folder (DF is raytracing-based, so its task needs epw2wea), the model
             // converted to Radiance (sDA reads its sky patches), a wall 10 m to the south in the
             // EXISTING scene and a one-day weather file for the sun positions.
-            var pf = Path.Combine(Path.GetTempPath(), "zenvelor_pf");
-            Directory.CreateDirectory(Path.Combine(pf, "Autodesk", "ApplicationPlugins", "Brirolia.bundle"));
-            System.Diagnostics.Process.Start("ln", $"-sfn {AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')} {pf}/Autodesk/ApplicationPlugins/Brirolia.bundle/Contents").WaitForExit();
-            Environment.SetEnvironmentVariable("ProgramFiles", pf);
             var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
             Environment.SetEnvironmentVariable("PATH", radiance + ":" + Environment.GetEnvironmentVariable("PATH"));
             Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
             var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
             converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
             converter.ConvertModel(true, false, ui.GetTranslationPoint());
-            var mesh = new LightMesh();
-            mesh.Materials.Add(0, new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2)));
-            foreach (var (x, z) in new[] { (-50, 0), (50, 0), (50, 2), (-50, 2) }) mesh.Vertices.Add(new LightVector(x, -10, z));
-            AccelerateBll.AssignSceneToCalculationObj(AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { "existing", new List<LEntity> { new LightTriangle(0, 1, 2, mesh), new LightTriangle(0, 2, 3, mesh) } } }, GROUPS.EXISTING, null), GROUPS.EXISTING, 0.2);
+            InstallDravoVanBehindAWall();
             var epw = Path.Combine(Path.GetTempPath(), "zenvelor_tests.epw");
             File.WriteAllLines(epw, new[] { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" }.Concat(Enumerable.Range(1, 7).Select(i => "HEADER" + i))
                 .Concat(Enumerable.Range(1, 24).Select(h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,0,0,1,2")));
@@ -57,7 +53,8 @@ namespace ZENVELOR.Tests
 
             var computed = new List<Room>();
             var sent = new List<ServiceDetails>();
-            foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM), (CalculationType.DF, Regulations.EN17037), (CalculationType.SDA, Regulations.EN17037), (CalculationType.DI, Regulations.BREEAM) })
+            foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM), (CalculationType.DF, Regulations.EN17037), (CalculationType.SDA, Regulations.EN17037), (CalculationType.DI, Regulations.BREEAM),
+                (CalculationType.ASE, Regulations.LEED), (CalculationType.UDI, Regulations.EFA), (CalculationType.SGA, Regulations.EN17037), (CalculationType.View, Regulations.EN17037), (CalculationType.ROLDF, Regulations.RightsOfLight) })
             {
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
@@ -92,12 +89,85 @@ namespace ZENVELOR.Tests
             // The BREEAM daylight illuminance (raytracing-based too) leaves the room's average annual
             // lux where DIBREEAMResults reads it (slot 12).
             Assert.InRange(room.DaylightAutonomyResults[12], 1, 100000);
+            // ASE and UDI (prepared as sDA is, on its mesh grid) go through the LEED ASE and EFA
+            // UDI post-processes over the room's area; a one-day weather file gives no point 250 h
+            // over 1000 lux.
+            Assert.Equal(12, room.ClimateCalcFactors[Regulations.LEED][CalculationType.ASE].Result[2], 6);
+            Assert.Equal(0, room.LitAreas[CalculationType.ASE].Result[0]);
+            Assert.Equal(12, room.ClimateCalcFactors[Regulations.EFA][CalculationType.UDI].Result[3], 6);
+            Assert.InRange(room.LitAreas[CalculationType.UDI].Result[3], 0, 1);
+            // The EN 17037 glare post-process counts the views of every grid point (six each) and
+            // averages their DGP; the view's effective area is the room's.
+            Assert.Equal(computed[7].AreaGridPoints.Count * 6, room.LitAreas[CalculationType.SGA].Result[3]);
+            Assert.InRange(room.LitAreas[CalculationType.SGA].Result[1], 0, 1);
+            Assert.Equal(12, room.LitAreas[CalculationType.View].Result[20], 6);
+            // The rights-of-light DF (a DF on the mesh grid, under the ROL post-process) gives the
+            // room's area lit to the project's ROL DF target, which it keeps beside it.
+            Assert.Equal(12, room.LitAreas[CalculationType.ROLDF].Result[0], 6);
+            Assert.Equal(ProjectDetails.Instance.ROLDFTarget, room.LitAreas[CalculationType.ROLDF].Result[2]);
             // The EN 17037 DF result loaded again (as Load Results loads a single task) replaces
             // the room's DF drawing: the earlier one is cleared first.
             var load = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);
             load.SetTaskDetails(new List<TaskDetails> { new TaskDetails { CalculationType = CalculationType.DF, IsComplete = true, ServiceDetails = sent[2] } });
             Assert.Equal(1, load.LoadCalculatedResult(false));
             Assert.Single(ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(room.LayerId, CalculationType.DF, GROUPS.EXISTING)));
+        }
+
+        // Write-back of the sun writers: CalculationService prepares a DD and an SE task on the room
+        // group RG_R1 and an AMENITY task on an amenity registered as the register palette registers
+        // it, and WriteResult, as on the service's JobDone, puts the results on the drawing's room,
+        // window and amenity. DravoVan computes the DD (2 m wall 10 m to the south). SE and amenity
+        // sunlight take their sun positions from the EvdeFen service, whose named pipe Mono does not
+        // carry: the window's SE minutes and the amenity's sun counts are set where SECalcHelper and
+        // RayAmenityCalc put them, and AmenityBll draws the amenity's contour as RayAmenityCalc does.
+        [Fact]
+        public void WriteResult_puts_the_DD_SE_and_amenity_results_on_the_drawings_entities()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
+            var id = ui.EntityBll.InsertEntity(ui.EntityBll.CreatePolyline(new List<Point3D> { new Point3D(0, -8, 0), new Point3D(4, -8, 0), new Point3D(4, -4, 0), new Point3D(0, -4, 0) }), "Model");
+            var amenity = new Amenity { Face = entity.SelectFaceBy(id, null), Name = "A1", FloorName = "L00", BuildingName = "B1" };
+            Assert.True(AmenityRegisterBll.GetInstance().Add(amenity, ui.GetTranslationPoint(amenity.Face.Vertecies[0]), false));
+            InstallDravoVanBehindAWall();
+            // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            ServiceDetails Run(CalculationType type, string group, Regulations regulation, Action<CalculationBll, ServiceDetails> calc)
+            {
+                var service = new Service(ui);
+                service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, group, true,
+                    new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
+                var sd = service.Sent;
+                var bll = CalculationFactory.CreateCalculation(RenderingMethod.CPU, type, sd.Regulation, 90, 90);
+                bll.JobFolder = sd.BriroliaDir;
+                calc(bll, sd);
+                sd.IsComplete = true;
+                service.JobDone(sd);
+                return sd;
+            }
+
+            // The room logic the engine draws the DD contours with, as the DravoVan tests hand it.
+            Run(CalculationType.DD, "RG_R1", Regulations.BRE, (c, s) => { c.BllObject = new RoomBll(); c.CalcRooms(s.Rooms, s.RenderingGroups); });
+            Run(CalculationType.SE, "RG_R1", Regulations.LEED, (c, s) => s.Rooms.Single().Windows.Single().SunlightExposure[0] = 90);
+            var sent = Run(CalculationType.AMENITY, "AG_ALL", Regulations.BRE, (c, s) =>
+            {
+                var bll = new AmenityBll();
+                var a = s.Amenities.Single();
+                // 300 sun minutes on the northern half, 60 on the southern.
+                a.AreaGridPoints.Concat(a.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Y > -6 ? 300 : 60);
+                bll.CalculateContour(a, bll.GetCalculationFactor(CalculationType.AMENITY) - 0.001, CalculationType.AMENITY, GROUPS.EXISTING);
+            });
+            timer.Dispose();
+
+            // The whole 4 x 3 m room sees the sky over the wall; the window's SE minutes; the amenity's
+            // sunlit area, about its northern half.
+            Assert.Equal(12, ui.RoomBll.GetAll().Single(r => r.Name == "R1").LitAreas[CalculationType.DD].Result[0], 6);
+            Assert.Equal(90, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SunlightExposure[0]);
+            var lit = ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result[0];
+            Assert.Equal(sent.Amenities.Single().LitAreas[CalculationType.AMENITY].Result[0], lit, 6);
+            Assert.InRange(lit, 7, 9);
         }
     }
 }

@@ -147,6 +147,20 @@ namespace ZENVELOR.Tests
                 Assert.Contains(zip.Entries, e => e.FullName.StartsWith("xl/worksheets/") && new StreamReader(e.Open()).ReadToEnd().Contains("<x:v>30</x:v>"));
         }
 
+        // DravoVan.exe is loaded from the installation folder (a link there to the test output); a
+        // 2 m high wall 10 m to the south of the rooms in the EXISTING scene.
+        static void InstallDravoVanBehindAWall()
+        {
+            var pf = Path.Combine(Path.GetTempPath(), "zenvelor_pf");
+            Directory.CreateDirectory(Path.Combine(pf, "Autodesk", "ApplicationPlugins", "Brirolia.bundle"));
+            System.Diagnostics.Process.Start("ln", $"-sfn {AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')} {pf}/Autodesk/ApplicationPlugins/Brirolia.bundle/Contents").WaitForExit();
+            Environment.SetEnvironmentVariable("ProgramFiles", pf);
+            var mesh = new LightMesh();
+            mesh.Materials.Add(0, new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2)));
+            foreach (var (x, z) in new[] { (-50, 0), (50, 0), (50, 2), (-50, 2) }) mesh.Vertices.Add(new LightVector(x, -10, z));
+            AccelerateBll.AssignSceneToCalculationObj(AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { "existing", new List<LEntity> { new LightTriangle(0, 1, 2, mesh), new LightTriangle(0, 2, 3, mesh) } } }, GROUPS.EXISTING, null), GROUPS.EXISTING, 0.2);
+        }
+
         class Service : CalculationService
         {
             public Service(ZENVELORBase ui) : base(ui, true) { }
@@ -171,16 +185,7 @@ namespace ZENVELOR.Tests
                 new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true), RenderingMethod.CPU, false, Regulations.BR209) });
             var sd = service.Sent;
 
-            // DravoVan.exe is loaded from the installation folder: a link there to the test output.
-            var pf = Path.Combine(Path.GetTempPath(), "zenvelor_pf");
-            Directory.CreateDirectory(Path.Combine(pf, "Autodesk", "ApplicationPlugins", "Brirolia.bundle"));
-            System.Diagnostics.Process.Start("ln", $"-sfn {AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/')} {pf}/Autodesk/ApplicationPlugins/Brirolia.bundle/Contents").WaitForExit();
-            Environment.SetEnvironmentVariable("ProgramFiles", pf);
-            var mesh = new LightMesh();
-            mesh.Materials.Add(0, new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2)));
-            foreach (var (x, z) in new[] { (-50, 0), (50, 0), (50, 2), (-50, 2) }) mesh.Vertices.Add(new LightVector(x, -10, z));
-            var wall = new List<LEntity> { new LightTriangle(0, 1, 2, mesh), new LightTriangle(0, 2, 3, mesh) };
-            AccelerateBll.AssignSceneToCalculationObj(AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { "existing", wall } }, GROUPS.EXISTING, null), GROUPS.EXISTING, 0.2);
+            InstallDravoVanBehindAWall();
             var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.VSC, Regulations.BRE, 90, 90);
             calc.JobFolder = sd.BriroliaDir;
             calc.CalcWindows(sd.Windows, sd.RenderingGroups);

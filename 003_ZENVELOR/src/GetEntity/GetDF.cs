@@ -70,12 +70,12 @@ namespace ZENVELOR.GetEntity
                         roomBll.SetClimateDaylightCriteria(item, serviceDetails.Calc_Type, serviceDetails.Regulation);
                     }
                 }
-                else if (serviceDetails.Regulation == Regulations.LandSize)
+                else if (serviceDetails.Regulation == Regulations.RightsOfLight)
                 {
                     foreach (Room item in serviceDetails.Rooms)
                     {
-                        // LandSize stores the project target directly instead of applying climate
-                        // criteria.
+                        // Rights of light stores the project target directly instead of applying
+                        // climate criteria.
                         item.LitAreas[serviceDetails.Calc_Type].Result[2] = ProjectDetails.Instance.ROLDFTarget;
                     }
                 }

@@ -95,8 +95,9 @@ namespace ZENVELOR.GetEntity
 
             var product = GetProductName();
             // Several calculation types share one preparation class. RoofSun maps to GetRoofLight,
-            // the 2014 variants and RoomRadiation map to their base class, and VisualDepth maps to
-            // GetDF. Only FacadeVisualDepth under Sketchup is looked up in another assembly.
+            // the 2014 variants and RoomRadiation map to their base class, VisualDepth and ROLDF map
+            // to GetDF, and ASE and UDI to GetSDA. Only FacadeVisualDepth under Sketchup is looked
+            // up in another assembly.
             switch (calcType)
             {
                 case CalculationType.FacadeVisualDepth:
@@ -115,7 +116,15 @@ namespace ZENVELOR.GetEntity
                     typeName = string.Format("Get{0}", CalculationType.TotalSun);
                     break;
                 case CalculationType.VisualDepth:
+                case CalculationType.ROLDF:
                     typeName = "GetDF";
+                    break;
+                case CalculationType.ASE:
+                case CalculationType.UDI:
+                    typeName = "GetSDA";
+                    break;
+                case CalculationType.DD:
+                    typeName = string.Format("Get{0}", CalculationType.ROL);
                     break;
                 case CalculationType.RoomSunlight:
                 case CalculationType.RoomSunlight2014:

@@ -115,9 +115,9 @@ namespace ZENVELOR.WriteResults
                 serviceDetails.Calc_Type, regulation, serviceDetails.Width, serviceDetails.Height,
                 serviceDetails.RaytracingMethod, false, false, serviceDetails.LocationInfo, serviceDetails.LocalTime, serviceDetails.GlareViewDivs);
             SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(serviceDetails.SkyDistrib, serviceDetails.LocationInfo.Longitude, serviceDetails.LocationInfo.Latitude, serviceDetails.LocationInfo.Timezone, serviceDetails.LocalTime, "");
-            // WDF, EN17037 glare and DF use a sky normalised by MakeMax100 (the DF post-process
-            // requires it); other types keep the sky as it was created.
-            if (serviceDetails.Calc_Type == CalculationType.WDF || serviceDetails.Calc_Type == CalculationType.GlareFactorEN17037 || serviceDetails.Calc_Type == CalculationType.DF)
+            // WDF, EN17037 glare, DF and ROLDF use a sky normalised by MakeMax100 (the DF
+            // post-process requires it); other types keep the sky as it was created.
+            if (serviceDetails.Calc_Type == CalculationType.WDF || serviceDetails.Calc_Type == CalculationType.GlareFactorEN17037 || serviceDetails.Calc_Type == CalculationType.DF || serviceDetails.Calc_Type == CalculationType.ROLDF)
             {
                 SkyIlluminance.SkyDistribution.MakeMax100();
             }

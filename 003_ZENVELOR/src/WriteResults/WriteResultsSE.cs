@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using BridaNex;
 using DrasaVan.BusinessLayer;
 using DrasaVan.DataAccessLayer;
@@ -30,6 +31,9 @@ namespace ZENVELOR.WriteResults
             else
             {
                 base.WriteResults(serviceDetails);
+                // GetSE sends rooms; the SE results are on their windows, which the window write
+                // and the window labels read from Windows (as ClearResults reads them from Rooms).
+                serviceDetails.Windows = serviceDetails.Windows ?? serviceDetails.Rooms.SelectMany(r => r.Windows).ToList();
                 this.WriteResultsWindow(serviceDetails);
             }
         }

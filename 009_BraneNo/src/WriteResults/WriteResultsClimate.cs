@@ -65,7 +65,7 @@ namespace BraneNo.WriteResults
                    
                     try
                     {
-                        calcBll.ProcessResult(r, group, ResultsState.State.Options);
+                        calcBll.ProcessResult(r, group, calculationType == CalculationType.SGA ? serviceDetails.GlareViewDivs : ResultsState.State.Options);
 
                         DrawResults(r, serviceDetails, group, cntrIdIndx);
 

@@ -137,6 +137,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 				case CalculationType.DaylightFactor:
 				case CalculationType.DF_FACADE:
 				case CalculationType.DF:
+				case CalculationType.ROLDF:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.DFCalculation");
