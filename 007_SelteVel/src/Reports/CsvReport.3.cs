@@ -280,6 +280,10 @@ namespace SelteVel.Reports
         protected void CreateVSC(List<ComputableEntity> wins)
         {
             var wWins = wins.OfType<Window>().ToList();
+            // Rooms handed in (the export hands the VSC rooms with their windows loaded) report
+            // their windows, as CreateAPSH does.
+            if (ReportSettings.Instance.CalcRoomSunlights && wWins.HasNoElement())
+                wWins = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
 
             var srName = AddGroupName(CalculationType.VSC, "VSC");
             OpenReport(srName, SelfTest);
@@ -370,11 +374,11 @@ namespace SelteVel.Reports
                     DefineDF_BREEAMColumnHeaders();
                     CreateDF_BREEAM(wRooms);
                     break;
-                case Regulations.EN:
+                case Regulations.EN17037:
                     DefineDF_EN17037ColumnHeaders();
                     CreateDF_EN17037(wRooms);
                     break;
-                case Regulations.BSEN:
+                case Regulations.BS_EN17037:
                     DefineDF_BS_EN17037ColumnHeaders();
                     CreateDF_BS_EN17037(wRooms);
                     break;
@@ -400,11 +404,11 @@ namespace SelteVel.Reports
             var sdaName = AddGroupName(CalculationType.SDA, $"SDA-{Regulation}");
             OpenReport(sdaName, false);
             DefineSDAColumnHeaders();
-            if (Regulation == Regulations.EN)
+            if (Regulation == Regulations.EN17037)
             {
                 CreateSDA_EN(wRooms);
             }
-            else if (Regulation == Regulations.BSEN)
+            else if (Regulation == Regulations.BS_EN17037)
             {
                 CreateSDA_BS_EN(wRooms);
             }

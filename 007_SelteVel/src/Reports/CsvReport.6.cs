@@ -99,7 +99,7 @@ namespace SelteVel.Reports
         private void CreateSDA_BS_EN(List<Room> rooms)
         {
             SDABS_EN17037ResultsDetails results = null;
-            CalculationResults calcResults = CalculationResults.GetInstance(CalculationType.SDAEN17037, Regulation, "meter");
+            CalculationResults calcResults = CalculationResults.GetInstance(CalculationType.SDABS_EN17037, Regulation, "meter");
 
             foreach (var byBuilding in rooms.GroupBy(groupRoomsByBuildingName))
             {

@@ -214,7 +214,7 @@ namespace SelteVel.Reports
         {
             if (Regulation == Regulations.EN17037)
                 DefineSDA_ENColumnHeaders();
-            else if (Regulation == Regulations.BS_17037)
+            else if (Regulation == Regulations.BS_EN17037)
                 DefineSDA_BS_ENColumnHeaders();
             else if (Regulation == Regulations.BREEAM)
                 DefineSDA_BREEAMColumnHeaders();

@@ -485,7 +485,7 @@ namespace SelteVel.Reports
 
                 //<-- 'DF_EN17037 Summary' Sheet -->
                 excelGenerator.GetSheet(sheetSummaryIndex);
-                CreateBuildingSummary(building_results, Helper.CalculationType.DF_EN17037);
+                CreateBuildingSummary(building_results, Helper.CalculationType.DF);
             }
 
             excelGenerator.DeleteUnusedSheets(sheetIndex, sheetSummaryIndex);

@@ -16,7 +16,7 @@ namespace DrasaVan.BusinessLayer.Results
        
         public override Regulations Regulation
         {
-            get { return Regulations.BREEAM2011; }
+            get { return Regulations.BREEAM; }
         }
 
         public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DF, Regulations.BREEAM);

@@ -8,13 +8,13 @@ namespace DrasaVan.BusinessLayer.Results
 {
 	/// <summary>
 	/// Results for the sDA calculation (300 lux target, 100 lux minimum, half of occupied hours)
-	/// under the EN17037UK regulation.
+	/// under the EN17037 regulation.
 	/// </summary>
 	internal class SDAEN17037Results : SDAResults, ISolidResults
 	{
 		private SDAEN17037Criterion criterion;
 
-		public override Helper.Regulations Regulation => Helper.Regulations.EN17037UK;
+		public override Helper.Regulations Regulation => Helper.Regulations.EN17037;
 
 		public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SDA, Helper.Regulations.EN17037);
 

@@ -369,7 +369,9 @@ namespace ZENVELOR.CommonForms.Service
             // window list according to the CalcRoomSunlights setting.
             var roomCalcsTypes = new List<CalculationType>() { CalculationType.ROOM, CalculationType.VSC_QV_FP, CalculationType.VSC, CalculationType.VSC_EQ,
             CalculationType.VSC_EQ_FP, CalculationType.VSC_Median, CalculationType.VSC_QV, CalculationType.SVFI_CurrentMethod, CalculationType.SVFI_AverageWindowsMethod,
-            CalculationType.NoSkyLine, CalculationType.SkylineMask, CalculationType.SVFI_FullMethod, CalculationType.PartO};
+            CalculationType.NoSkyLine, CalculationType.SkylineMask, CalculationType.SVFI_FullMethod, CalculationType.PartO,
+            CalculationType.APSH, CalculationType.DD, CalculationType.ADF, CalculationType.DF, CalculationType.DI, CalculationType.SDA, CalculationType.ASE,
+            CalculationType.SE, CalculationType.View, CalculationType.UDI, CalculationType.ROL, CalculationType.SGA, CalculationType.ROLDF};
             var windowCalsTypes = new List<CalculationType>() { CalculationType.Window };
             if (ReportSettings.Instance.CalcRoomSunlights)
             {
