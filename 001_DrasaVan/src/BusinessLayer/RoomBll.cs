@@ -454,6 +454,7 @@ namespace DrasaVan.BusinessLayer
             var gridPoints = room.PerimeterGridPoints.Concat(room.AreaGridPoints).ToList();
             if (drawPoints)
             {
+                CreateLayer(GridPointLayer(calcType), Color.White);
                 InsertPoints(gridPoints.Select(gp => Point3D.FromLightVector(gp.Point)).ToList(), GridPointLayer(calcType));
             }
             if (drawValues)
@@ -480,6 +481,7 @@ namespace DrasaVan.BusinessLayer
                 lines.Add(new Line(gps[(int)t.B], gps[(int)t.C]));
                 lines.Add(new Line(gps[(int)t.C], gps[(int)t.A]));
             }
+            CreateLayer("Room_Triangles", Color.White);
             InsertLines(lines, "Room_Triangles");
         }
         #endregion

@@ -54,13 +54,16 @@ namespace AcadHost
                 }
             }
 
+            // As on the host's command line, a string the plug-in sends is typed in: each space or newline is an Enter.
+            var typed = new Queue<string>();
+            Console.SetIn(new TypedAhead(typed, Console.In));
             Console.Write("\nCommand: ");
             string line;
             while ((line = Console.In.ReadLine()) != null)
             {
                 Console.WriteLine(line);
                 Run(line);
-                while (doc.SentCommands.Count > 0) Run(doc.SentCommands.Dequeue());
+                while (doc.SentCommands.Count > 0) { var words = doc.SentCommands.Dequeue().Split(' ', '\n'); foreach (var w in words.Take(words.Length - 1)) typed.Enqueue(w); }
                 if (System.Windows.Forms.Application.OpenForms.Count > 0) System.Windows.Forms.Application.DoEvents();
                 Console.Write("\nCommand: ");
             }
@@ -88,6 +91,14 @@ namespace AcadHost
             }
         }
 
+        private sealed class TypedAhead : TextReader
+        {
+            private readonly Queue<string> typed;
+            private readonly TextReader input;
+            public TypedAhead(Queue<string> typed, TextReader input) { this.typed = typed; this.input = input; }
+            public override string ReadLine() => typed.Count > 0 ? typed.Dequeue() : input.ReadLine();
+        }
+
         private static T Safe<T>(Func<T> get, T fallback)
         {
             try { return get(); }
@@ -98,6 +109,8 @@ namespace AcadHost
         {
             var name = text.Trim().Split(' ', '\n')[0].TrimStart('_', '.', '\'');
             if (name.Length == 0) return;
+            // QSAVE, the host's own command, saves the drawing to its file.
+            if (name.Equals("QSAVE", StringComparison.OrdinalIgnoreCase)) { var db = Application.DocumentManager.MdiActiveDocument.Database; db.SaveAs(db.Filename, Autodesk.AutoCAD.DatabaseServices.DwgVersion.Current); return; }
             if (!commands.TryGetValue(name, out var m))
             {
                 // As on the host's command line, a system variable's name asks for its new value.

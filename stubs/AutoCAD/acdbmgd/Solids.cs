@@ -103,6 +103,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (c.Closed || (pts.Count > 2 && pts[0].IsEqualTo(pts[pts.Count - 1])))
                 {
                     if (!c.IsPlanarCurve) throw new Runtime.Exception(ErrorStatus.NotApplicable, "Curve is not planar.");
+                    if (c is Polyline pl && Poly.Normal(pts).DotProduct(pl.Normal) < 0) pts.Reverse(); // the region faces the polyline's normal, whichever way it runs
                     if (Poly.Area(pts) > 1e-12) result.Add(c.CopyPropertiesTo(new Region(pts)));
                 }
                 else open.Add(pts);
