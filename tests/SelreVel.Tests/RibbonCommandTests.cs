@@ -131,63 +131,123 @@ namespace SelreVel.Tests
         }
 
         // Calculation: with the EXISTING group made (as the group form makes it) and the translation point
-        // recorded (as the calculation dialog does on opening), CalculationServiceRevit hands a VSC task
-        // to the host's next idle turn, where the group's registered windows are prepared for it. The
-        // service (behind the licence check) returns them with their VSC slots filled (values of a DravoVan
-        // VSC run: 38.886 existing, 15.599 proposed); the next idle turn writes them onto the window elements.
+        // recorded (as the calculation dialog does on opening), CalculationServiceRevit hands a VSC task and
+        // an APSH task (windows chosen over rooms in the report settings) to the host's next idle turn, where
+        // the group's registered windows are prepared for it. The service (behind the licence check) returns
+        // them with their slots filled (VSC values of a DravoVan VSC run: 38.886 existing, 15.599 proposed;
+        // APSH: 60 summer and 5 winter hours existing); the next idle turn writes them onto the window elements.
         [Fact]
         public void CalculationServiceRevit_PreparesTheGroupsWindowsAndWritesTheirResultsBack()
         {
-            var service = new Service();
-            var info = new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true);
-            var task = service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BR209);
-            new EventHandlerObject().Raise(() => { Ui.GetTranslationPoint(); }, true);
-            service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { task });
-            Assert.Equal(0, task.Count);
-            App.RaiseIdling();
-            Assert.Equal(2, task.Count);
-            var returned = service.Sent;
-            returned.Windows[0].SkyComponents = new[] { 38.886, 15.599, -1, -1, -1, -1, -1, -1 };
-            returned.IsComplete = true;
-            service.JobDone(returned);
-            App.RaiseIdling();
-            var written = Ui.WindowBll.GetAll().Single(w => w.Name == returned.Windows[0].Name);
-            Assert.Equal(new[] { 38.886, 15.599 }, written.SkyComponents.Take(2));
+            ReportSettings.Instance.CalcRoomSunlights = false;
+            foreach (var (type, regulation, fill, read, expected) in new (CalculationType, Regulations, Action<Window>, Func<Window, double[]>, double[])[] {
+                (CalculationType.VSC, Regulations.BR209, w => w.SkyComponents = new[] { 38.886, 15.599, -1, -1, -1, -1, -1, -1 }, w => w.SkyComponents.Take(2).ToArray(), new[] { 38.886, 15.599 }),
+                (CalculationType.APSH, Regulations.BRE, w => { w.SunlightSummerExisting = 60; w.SunlightWinterExisting = 5; }, w => new double[] { w.SunlightSummerExisting, w.SunlightWinterExisting }, new[] { 60d, 5 }) })
+            {
+                var service = new Service();
+                var info = new CalculationInfo(type, regulation, true, false, true);
+                var task = service.CreateTaskDetails(type, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, regulation);
+                new EventHandlerObject().Raise(() => { Ui.GetTranslationPoint(); }, true);
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { task });
+                Assert.Equal(0, task.Count);
+                App.RaiseIdling();
+                Assert.Equal(2, task.Count);
+                var returned = service.Sent;
+                fill(returned.Windows[0]);
+                returned.IsComplete = true;
+                service.JobDone(returned);
+                App.RaiseIdling();
+                Assert.Equal(expected, read(Ui.WindowBll.GetAll().Single(w => w.Name == returned.Windows[0].Name)));
+            }
+            ReportSettings.Instance.CalcRoomSunlights = true;
         }
 
-        // Room results: a BREEAM DF task on the EXISTING group, computed by DravoVan through the Radiance
-        // stand-in (on PATH and as the Radiance bin folder; DF tasks need epw2wea), is written back by the
-        // next idle turn: the DF goes on the room and its result image becomes the texture of the room's
-        // result face (the Default material's appearance asset duplicated, as in a Revit template).
+        // Room results: BREEAM DF, EN 17037 sDA, BREEAM daylight illuminance and view tasks on the EXISTING
+        // group, computed by DravoVan through the Radiance stand-in (on PATH and as the Radiance bin folder;
+        // DF tasks need epw2wea) on the model as the calculation dialog's Convert leaves it (the Radiance sky
+        // patches sDA and DI read, the grid scene the view engine traces, loaded as the service loads it) and
+        // a one-day weather file, are written back by the next idle turn: each result goes on the room and its
+        // result image becomes the texture of the room's result face (the Default material's appearance asset
+        // duplicated, as in a Revit template).
         [Fact]
-        public void CalculationServiceRevit_WritesTheRoomsDFAndItsResultImageBack()
+        public void CalculationServiceRevit_WritesTheRoomsResultsAndResultImagesBack()
         {
             var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
             Environment.SetEnvironmentVariable("PATH", radiance + ":" + Environment.GetEnvironmentVariable("PATH"));
             Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
             // The sample project's DF sky (the settings test's save leaves a CIE sky the writer's sky factory has no branch for).
             ProjectDetails.Instance.DaylightFactorSkyType = SkyType.Overcast;
+            var epw = Path.Combine(Dir, "house.epw");
+            File.WriteAllLines(epw, new[] { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" }.Concat(Enumerable.Range(1, 7).Select(i => "HEADER" + i))
+                .Concat(Enumerable.Range(1, 24).Select(h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,0,0,1,2")));
+            ProjectDetails.Instance.WeatherFilePath = epw;
+            ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(epw);
+            List<ModelDetails> models = null;
+            new EventHandlerObject().Raise(() =>
+            {
+                var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+                converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+                models = converter.ConvertModel(true, false, Ui.GetTranslationPoint());
+            }, true);
+            foreach (var (type, regulation, result, min, max) in new (CalculationType, Regulations, Func<Room, double>, double, double)[] {
+                (CalculationType.DF, Regulations.BREEAM, r => r.AverageDaylightFactor[Regulations.BREEAM].Result[0], 0.5, 1),
+                (CalculationType.SDA, Regulations.EN17037, r => r.DaylightAutonomyResults[(int)Results.Median_lux], 1, 100000),
+                (CalculationType.DI, Regulations.BREEAM, r => r.DaylightAutonomyResults[12], 1, 100000), // the average annual lux DIBREEAMResults reads
+                (CalculationType.View, Regulations.BRE, r => r.LitAreas[CalculationType.View].Result[5], 0.01, 1) }) // the existing share with a view out
+            {
+                var service = new Service();
+                var info = new CalculationInfo(type, regulation, true, false, true);
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, regulation) });
+                App.RaiseIdling();
+                var sent = service.Sent;
+                var calc = DrasaVan.BusinessLayer.Calculation.CalculationFactory.CreateCalculation(RenderingMethod.CPU, type, sent.Regulation, 90, 90);
+                calc.JobFolder = sent.BriroliaDir;
+                models.ForEach(calc.LoadScene);
+                calc.CalcRooms(sent.Rooms, sent.RenderingGroups);
+                sent.IsComplete = true;
+                service.JobDone(sent);
+                App.RaiseIdling();
+                var room = Ui.RoomBll.GetAll().Single();
+                Assert.InRange(result(room), min, max);
+                var image = Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, type, GROUPS.GROUP2, false);
+                var doc = App.ActiveUIDocument.Document;
+                var material = new FilteredElementCollector(doc).OfClass(typeof(Material)).Cast<Material>().Single(m => m.Name == Path.GetFileNameWithoutExtension(image));
+                var asset = Assert.IsType<AppearanceAssetElement>(doc.GetElement(material.AppearanceAssetId));
+                var diffuse = asset.GetRenderingAsset().FindByName("generic_diffuse");
+                Assert.Equal(image, ((Autodesk.Revit.DB.Visual.AssetPropertyString)((Autodesk.Revit.DB.Visual.Asset)diffuse.GetConnectedProperty(0)).FindByName("unifiedbitmap_Bitmap")).Value);
+            }
+        }
+
+        // Amenity results: the floor picked in the register form's manual selection is registered as an
+        // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. DravoVan takes the
+        // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
+        // them with sun hours filled in by hand (3 hours on every other point, 1 hour on the rest; the BRE
+        // target is 2); the next idle turn puts the area meeting the target, and the whole area, on the amenity.
+        [Fact]
+        public void CalculationServiceRevit_WritesTheAmenitysLitAreaBack()
+        {
+            var amenityBll = (AmenityRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitAmenityRegisterBll"), true);
+            Console.SetIn(new StringReader("20\n"));
+            var picked = Ui.EntityBll.GetEntitiesFromCommand("Select Floor or Mass for Amenity Registration.", FilterType.Amenity).Single();
+            var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+            transaction.StartTransaction();
+            Assert.True(amenityBll.Add(new Amenity { Id = picked, Name = ((Amenity)picked.NativeObject).Name, FloorName = ((Amenity)picked.NativeObject).FloorName, BuildingName = "Current", GridSpacing = 1 }, null, false, transaction));
+            Ui.GroupBll.Add("AG_1", Ui.AmenityBll.GetAll().Select(a => a.Id).ToList(), false);
+            transaction.CommitTransaction();
             var service = new Service();
-            var info = new CalculationInfo(CalculationType.DF, Regulations.BREEAM, true, false, true);
-            var task = service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BREEAM);
+            var info = new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true);
+            var task = service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.EXISTING, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE);
             new EventHandlerObject().Raise(() => { Ui.GetTranslationPoint(); }, true);
             service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { task });
             App.RaiseIdling();
-            var sent = service.Sent;
-            var calc = DrasaVan.BusinessLayer.Calculation.CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.DF, sent.Regulation, 90, 90);
-            calc.JobFolder = sent.BriroliaDir;
-            calc.CalcRooms(sent.Rooms, sent.RenderingGroups);
-            sent.IsComplete = true;
-            service.JobDone(sent);
+            var points = service.Sent.Amenities.Single().AreaGridPoints;
+            for (int i = 0; i < points.Count; i++) points[i].Results[0] = i % 2 == 0 ? 180 : 60;
+            service.Sent.IsComplete = true;
+            service.JobDone(service.Sent);
             App.RaiseIdling();
-            var room = Ui.RoomBll.GetAll().Single();
-            Assert.InRange(room.AverageDaylightFactor[Regulations.BREEAM].Result[0], 0.5, 1);
-            var image = Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, CalculationType.DF, GROUPS.GROUP2, false);
-            var doc = App.ActiveUIDocument.Document;
-            var material = new FilteredElementCollector(doc).OfClass(typeof(Material)).Cast<Material>().Single(m => m.Name == Path.GetFileNameWithoutExtension(image));
-            var asset = Assert.IsType<AppearanceAssetElement>(doc.GetElement(material.AppearanceAssetId));
-            var diffuse = asset.GetRenderingAsset().FindByName("generic_diffuse");
-            Assert.Equal(image, ((Autodesk.Revit.DB.Visual.AssetPropertyString)((Autodesk.Revit.DB.Visual.Asset)diffuse.GetConnectedProperty(0)).FindByName("unifiedbitmap_Bitmap")).Value);
+            var lit = Ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result;
+            Assert.InRange(lit[2], 1, 1000);
+            Assert.Equal(lit[2] * ((points.Count + 1) / 2) / points.Count, lit[0], 6);
         }
 
         static IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control control) =>
@@ -218,7 +278,7 @@ namespace SelreVel.Tests
 
         // Filter results (the form the command shows once the licence check lets it stay): the room's
         // image results of two calculation types, placed as the room writer places them, are shown one
-        // calculation type at a time in the active view.
+        // calculation type at a time in the active view (the images of the types it has no option for stay).
         [Fact]
         public void FilterResults_ShowsTheRoomImageResultsOfTheChosenCalculationType()
         {
@@ -241,7 +301,7 @@ namespace SelreVel.Tests
             {
                 ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Text == calc)).Checked = true;
                 App.RaiseIdling();
-                return Assert.Single(new FilteredElementCollector(doc, doc.ActiveView.Id).OfCategory(BuiltInCategory.OST_GenericModel).ToElements()).Name;
+                return Assert.Single(new FilteredElementCollector(doc, doc.ActiveView.Id).OfCategory(BuiltInCategory.OST_GenericModel).ToElements(), e => e.Name.Contains("_ILLUMINANCE_") || e.Name.Contains("_VIEW_FACTOR_")).Name;
             };
             Assert.EndsWith("_ILLUMINANCE_PROPOSED", show("ILLUMINANCE"));
             Assert.EndsWith("_VIEW_FACTOR_PROPOSED", show("VIEW_FACTOR"));
