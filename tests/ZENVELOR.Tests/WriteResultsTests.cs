@@ -53,6 +53,7 @@ namespace ZENVELOR.Tests
 
             var computed = new List<Room>();
             var sent = new List<ServiceDetails>();
+            ProjectDetails.Instance.ROLDFBounces = 3;
             foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM), (CalculationType.DF, Regulations.EN17037), (CalculationType.SDA, Regulations.EN17037), (CalculationType.DI, Regulations.BREEAM),
                 (CalculationType.ASE, Regulations.LEED), (CalculationType.UDI, Regulations.EFA), (CalculationType.SGA, Regulations.EN17037), (CalculationType.View, Regulations.EN17037), (CalculationType.ROLDF, Regulations.RightsOfLight) })
             {
@@ -63,6 +64,12 @@ namespace ZENVELOR.Tests
                 var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, type, sd.Regulation, 90, 90);
                 calc.JobFolder = sd.BriroliaDir;
                 calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
+                // The rights-of-light DF traces with the project's own bounce count.
+                if (type == CalculationType.ROLDF)
+                {
+                    var integrator = calc.GetType().GetProperty("Integrator").GetValue(calc);
+                    Assert.Equal(ProjectDetails.Instance.ROLDFBounces, integrator.GetType().GetField("PathLength").GetValue(integrator));
+                }
                 sd.IsComplete = true;
                 service.JobDone(sd);
                 computed.Add(sd.Rooms.Single());

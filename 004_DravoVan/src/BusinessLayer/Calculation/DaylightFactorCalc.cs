@@ -76,7 +76,7 @@ namespace DravoVan.BusinessLayer.Calculation
                 return -1;
             }
 
-            if (this.CalcType == CalculationType.RadiationOL)
+            if (this.CalcType == CalculationType.ROLDF)
             {
                 this.Integrator.PathLength = ProjectDetails.Instance.ROLDFBounces;
             }
