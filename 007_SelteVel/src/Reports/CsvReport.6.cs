@@ -150,7 +150,7 @@ namespace SelteVel.Reports
         private void CreateSDA_BREEAM(List<Room> rooms)
         {
             SDABREEAMResultDetails results = null;
-            CalculationResults calcResults = CalculationResults.GetInstance(CalculationType.SDAEN17037, Regulation, "meter");
+            CalculationResults calcResults = CalculationResults.GetInstance(CalculationType.SDA, Regulation, "meter");
 
             foreach (var byBuilding in rooms.GroupBy(groupRoomsByBuildingName))
             {
@@ -207,7 +207,7 @@ namespace SelteVel.Reports
         private void CreateSDA_LEED(List<Room> rooms)
         {
             SDALEEDResultDetails results = null;
-            CalculationResults calcResults = CalculationResults.GetInstance(CalculationType.SDAEN17037, Regulation, "meter");
+            CalculationResults calcResults = CalculationResults.GetInstance(CalculationType.SDALEED, Regulation, "meter");
 
             foreach (var byBuilding in rooms.GroupBy(groupRoomsByBuildingName))
             {
@@ -260,7 +260,7 @@ namespace SelteVel.Reports
         private void CreateSDA_EFA(List<Room> rooms)
         {
             SDAEFAResultDetails results = null;
-            CalculationResults calcResults = CalculationResults.GetInstance(CalculationType.SDAEN17037, Regulation, "meter");
+            CalculationResults calcResults = CalculationResults.GetInstance(CalculationType.SDAEFA, Regulation, "meter");
 
             foreach (var byBuilding in rooms.GroupBy(groupRoomsByBuildingName))
             {

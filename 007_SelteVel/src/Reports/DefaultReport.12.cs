@@ -41,7 +41,7 @@ namespace SelteVel.Reports
                 // outside every group's merge and borders.
                 AddBuildingNameRows(building[0].BuildingName);
 
-                var buildingResult = new BuildingResult(building[0].BuildingName, new List<Helper.CalculationType>() { Helper.CalculationType.SDA_EN });
+                var buildingResult = new BuildingResult(building[0].BuildingName, new List<Helper.CalculationType>() { Helper.CalculationType.SDA });
                 buildingResults.Add(buildingResult);
                 // Sort indexes 0 and 1 both group by floor name; 2 and above group by room
                 // attribute. The same test picks the label and merge column below, so all three
@@ -63,7 +63,7 @@ namespace SelteVel.Reports
 
                         // Results are added in row order, so list position matches sheet order
                         // within the building.
-                        buildingResult.EntitiesResults[Helper.CalculationType.SDA_EN].Add(result);
+                        buildingResult.EntitiesResults[Helper.CalculationType.SDA].Add(result);
 
                         excelGenerator.StartCurrentDataRow(greyBackGroundCF0);
 
@@ -156,7 +156,7 @@ namespace SelteVel.Reports
 
         /// <summary>
         /// Same layout as CreateSDA_EN, but each result is read as SDABREEAMResultDetails. Results
-        /// are still gathered under CalculationType.SDA_EN.
+        /// are gathered under CalculationType.SDA, which the summary reads.
         /// </summary>
         private List<BuildingResult> CreateSDA_BREEAM(List<Room> rooms)
         {
@@ -180,7 +180,7 @@ namespace SelteVel.Reports
 
                 AddBuildingNameRows(building[0].BuildingName);
 
-                var buildingResult = new BuildingResult(building[0].BuildingName, new List<Helper.CalculationType>() { Helper.CalculationType.SDA_EN });
+                var buildingResult = new BuildingResult(building[0].BuildingName, new List<Helper.CalculationType>() { Helper.CalculationType.SDA });
                 buildingResults.Add(buildingResult);
                 // Indexes below 2 group by floor. The same test chooses the label column and the
                 // merged column.
@@ -198,7 +198,7 @@ namespace SelteVel.Reports
                         // dereference it.
                         var result = calResults.GetResults(room) as SDABREEAMResultDetails;
 
-                        buildingResult.EntitiesResults[Helper.CalculationType.SDA_EN].Add(result);
+                        buildingResult.EntitiesResults[Helper.CalculationType.SDA].Add(result);
 
                         excelGenerator.StartCurrentDataRow(greyBackGroundCF0);
 

@@ -44,7 +44,7 @@ namespace SelteVel.Reports
                 AddBuildingNameRows(buildingRooms[0].BuildingName);
 
                 //Get Results for building
-                var b = new BuildingResult(buildingRooms[0].BuildingName, new List<CalculationType> { CalculationType.SDABS_EN17037 });
+                var b = new BuildingResult(buildingRooms[0].BuildingName, new List<CalculationType> { CalculationType.SDA });
                 buildingResults.Add(b);
 
                 // An index below 2 groups rooms by floor name; 2 or more groups them by room
@@ -68,7 +68,7 @@ namespace SelteVel.Reports
                         // Every room result is added to the building's result list whether or not
                         // its row prints anything, so the returned results match the rows in count
                         // and order.
-                        b.EntitiesResults[CalculationType.SDABS_EN17037].Add(res);
+                        b.EntitiesResults[CalculationType.SDA].Add(res);
 
                         excelGenerator.StartCurrentDataRow(defaultSmallRowHeight);
 
@@ -157,7 +157,7 @@ namespace SelteVel.Reports
             List<BuildingResult> buildingResults = new List<BuildingResult>();
 
             var sdaResults =
-                CalculationResults.GetInstance(CalculationType.SDABS_EN17037, Regulation,
+                CalculationResults.GetInstance(CalculationType.SDALEED, Regulation,
                     "meter");
 
             int sortByAttributeOrderIndex = ReportSettings.Instance.SortByAttributeOrderIndex;
@@ -173,7 +173,7 @@ namespace SelteVel.Reports
                 AddBuildingNameRows(buildingRooms[0].BuildingName);
 
                 //Get Results for building
-                var b = new BuildingResult(buildingRooms[0].BuildingName, new List<CalculationType> { CalculationType.SDABS_EN17037 });
+                var b = new BuildingResult(buildingRooms[0].BuildingName, new List<CalculationType> { CalculationType.SDA });
                 buildingResults.Add(b);
 
                 foreach (var floorGroup in buildingRooms.GroupBy(sortByAttributeOrderIndex < 2 ? groupRoomsByFloorName : groupRoomsByRoomAttribute))
@@ -192,7 +192,7 @@ namespace SelteVel.Reports
 
                         // Results are stored under the SDABS_EN17037 key because that is the only
                         // key the building result was created with.
-                        b.EntitiesResults[CalculationType.SDABS_EN17037].Add(res);
+                        b.EntitiesResults[CalculationType.SDA].Add(res);
 
                         excelGenerator.StartCurrentDataRow(defaultSmallRowHeight);
 

@@ -40,7 +40,7 @@ namespace SelteVel.Reports
                 // The building heading rows are added before the first room row of that building.
                 AddBuildingNameRows(bRooms[0].BuildingName);
 
-                BuildingResult buildingResult = new BuildingResult(bRooms[0].BuildingName, new List<CalculationType>() { CalculationType.SDAEFA });
+                BuildingResult buildingResult = new BuildingResult(bRooms[0].BuildingName, new List<CalculationType>() { CalculationType.SDA });
                 buildingResults.Add(buildingResult);
 
                 // The same grouping choice drives the label column and the merge column below, so
@@ -59,7 +59,7 @@ namespace SelteVel.Reports
                         // GetResults must return an SDAEFAResultDetails here; any other type gives
                         // null, and the column writes below would then fail.
                         var results = calculationResults.GetResults(room) as SDAEFAResultDetails;
-                        buildingResult.EntitiesResults[CalculationType.SDAEFA].Add(results);
+                        buildingResult.EntitiesResults[CalculationType.SDA].Add(results);
 
 
                         excelGenerator.StartCurrentDataRow(new CellFormatM { VerticalAlign = VerticalStyles.Middle });

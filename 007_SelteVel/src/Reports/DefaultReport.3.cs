@@ -529,7 +529,7 @@ namespace SelteVel.Reports
                 DefineSDA_BS_EN17037ColumnHeaders();
                 buildingResults = CreateSDA_BS_EN(roms);
             }
-            else if (Regulation == Helper.Regulations.GrabTool)
+            else if (Regulation == Helper.Regulations.LEED)
             {
                 //<-- 'SDA' Sheet -->
                 excelGenerator.SetupNewSheet(sheetIndex);

@@ -43,7 +43,7 @@ namespace DrasaVan.BusinessLayer.Results
     {
         private SDAEN17037Criterion criterion;
 
-        public override Regulations Regulation => Regulations.Undefined;
+        public override Regulations Regulation => Regulations.BREEAM;
         public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.EN17037);
         public override int[] LabelRows
         {

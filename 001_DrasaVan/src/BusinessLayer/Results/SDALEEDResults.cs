@@ -15,7 +15,7 @@ namespace DrasaVan.BusinessLayer.Results
     {
         private SDALEEDCriterion criterion;
 
-        public override Helper.Regulations Regulation => Helper.Regulations.SDALEED;
+        public override Helper.Regulations Regulation => Helper.Regulations.LEED;
 
         public override AssessmentCriterion Criterion => ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SDA, Helper.Regulations.LEED);
 

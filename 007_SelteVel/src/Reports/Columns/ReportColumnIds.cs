@@ -19,7 +19,7 @@ namespace SelteVel.Reports
         public const int Floor = 2, Name = 3, Room = 4, Type = 5, UseType = 6, RoomArea = 10, CalcArea = SDAColumnName.EffectiveArea,
             Proposed = SDAColumnName.Proposed, Percentage = SDAColumnName.PercentOfRoomPr, AvgLux = SDAColumnName.AverageLux,
             TargetLux = SDAColumnName.RequiredLux, Area = SDAColumnName.RequiredPercentOfSpace, Percent = SDAColumnName.RequiredPercentOfSpaceMin,
-            PerYear = SDAColumnName.RequiredPercentOfHours, Occupied = SDAColumnName.OccupiedHours, Achieved = SDAColumnName.AchievedCredit,
+            PerYear = SDAColumnName.RequiredPercentOfHours, Occupied = SDAColumnName.OccupiedHours, Achieved = SDAColumnName.MeetsCriteria,
             CalcDate = SDAColumnName.CalculationDate, Version = SDAColumnName.CalculationVersion, CalcMethod = SDAColumnName.CalculationMethod,
             MedianLux = SDAColumnName.MedianLux;
     }
