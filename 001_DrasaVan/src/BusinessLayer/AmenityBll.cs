@@ -188,8 +188,8 @@ namespace DrasaVan.BusinessLayer
             foreach (Room room in rooms)
             {
                 // -1 marks a result as not yet calculated. BOTH clears both result slots.
-                if (group == GROUPS.Assessment_Point_Level_5lx || group == GROUPS.BOTH) { room.LitAreas[calcType].Result[0] = -1; }
-                if (group == GROUPS.Assessment_Point_sky_view_30lx || group == GROUPS.BOTH) { room.LitAreas[calcType].Result[1] = -1; }
+                if (group == GROUPS.EXISTING || group == GROUPS.BOTH) { room.LitAreas[calcType].Result[0] = -1; }
+                if (group == GROUPS.PROPOSED || group == GROUPS.BOTH) { room.LitAreas[calcType].Result[1] = -1; }
 
                 if (room.ContourIds.HasElement())
                 {

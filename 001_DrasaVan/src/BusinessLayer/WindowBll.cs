@@ -424,20 +424,20 @@ namespace DrasaVan.BusinessLayer
         }
 
         /// <summary>
-        /// -1 marks a result as not calculated. REGION_A clears the even SkyComponents slots and
-        /// the existing sunlight values; REGION_B clears the odd slots and the proposed values;
+        /// -1 marks a result as not calculated. EXISTING clears the even SkyComponents slots and
+        /// the existing sunlight values; PROPOSED clears the odd slots and the proposed values;
         /// BOTH clears both sets. UNKNOWN clears every calculation type.
         /// </summary>
         public void ClearResult(Window w, Helper.CalculationType calcType = Helper.CalculationType.UNKNOWN, Helper.GROUPS group = Helper.GROUPS.BOTH)
         {
             switch (group)
             {
-                case Helper.GROUPS.REGION_A: //window handles
+                case Helper.GROUPS.EXISTING: //window handles
                 case Helper.GROUPS.BOTH: // both windows
-                    if (calcType == Helper.CalculationType.DF || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.VSC || calcType == Helper.CalculationType.UNKNOWN)
                     {
-                        // Slots pair up by calculation: 0/1 DF, 2/3 ADF, 4/6 and 5/7 area daylight
-                        // factor, each as region A/B.
+                        // Slots pair up by calculation: 0/1 VSC, 2/3 ADF, 4/6 and 5/7 area daylight
+                        // factor, each as existing/proposed.
                         w.SkyComponents[0] = -1d;
                     }
 
@@ -446,7 +446,7 @@ namespace DrasaVan.BusinessLayer
                         w.SkyComponents[2] = -1d;
                     }
 
-                    if (calcType == Helper.CalculationType.Sunlight || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.APSH || calcType == Helper.CalculationType.UNKNOWN)
                     {
                         w.SunlightSummerExisting = w.SunlightWinterExisting = -1f;
                     }
@@ -456,7 +456,7 @@ namespace DrasaVan.BusinessLayer
                         w.SkyComponents[4] = w.SkyComponents[6] = -1d;
                     }
 
-                    if (calcType == Helper.CalculationType.SunlightExposure || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.SE || calcType == Helper.CalculationType.UNKNOWN)
                     {
                         // SunlightExposure can be null, so it is skipped rather than dereferenced.
                         if (w.SunlightExposure != null)
@@ -470,9 +470,9 @@ namespace DrasaVan.BusinessLayer
 
             switch (group)
             {
-                case Helper.GROUPS.REGION_B: // secondary window handles
+                case Helper.GROUPS.PROPOSED: // secondary window handles
                 case Helper.GROUPS.BOTH: // secondary window handles
-                    if (calcType == Helper.CalculationType.DF || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.VSC || calcType == Helper.CalculationType.UNKNOWN)
                     {
                         w.SkyComponents[1] = -1d;
                     }
@@ -482,7 +482,7 @@ namespace DrasaVan.BusinessLayer
                         w.SkyComponents[3] = -1d;
                     }
 
-                    if (calcType == Helper.CalculationType.Sunlight || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.APSH || calcType == Helper.CalculationType.UNKNOWN)
                     {
                         w.SunlightSummerProposed = w.SunlightWinterProposed = -1f;
                     }
@@ -492,7 +492,7 @@ namespace DrasaVan.BusinessLayer
                        w.SkyComponents[5] = w.SkyComponents[7] = -1d;
                     }
 
-                    if (calcType == Helper.CalculationType.SunlightExposure || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.SE || calcType == Helper.CalculationType.UNKNOWN)
                     {
                         if (w.SunlightExposure != null)
                         {
