@@ -791,7 +791,7 @@ namespace ZallaRia.DataAccessLayer
             List<ID> ids = new List<ID>();
             Schema amnSchema = RevitSchemaHelper.CreateSchema("AMENITY", amnSchemaGuid);
             Dictionary<long, List<Element>> allamns = GetAllAmenities(IncludeRegisteredEntitiesOnLinkedModels);
-            List<string> filterValues = GetParameterList(ParameterMapName.Amenity);
+            List<string> filterValues = GetParameterList(ParameterMapName.AmenityDescription);
             foreach (var kvp in allamns)
             {
                 long linkedModelElementIdLong = kvp.Key;

@@ -44,6 +44,9 @@ namespace SelreVel.Tests
             Directory.CreateDirectory(bundle);
             Process.Start("ln", $"-sfn \"{bin}\" \"{Path.Combine(bundle, "Brirolia")}\"").WaitForExit();
             Environment.SetEnvironmentVariable("ProgramData", Path.Combine(Dir, "ProgramData"));
+            // The settings templates where the installer leaves them (the plug-in copies them to the user's settings).
+            var lists = Directory.CreateDirectory(Path.Combine(Dir, "ProgramData", "SELLARIO Software", "DaylightForRevit", "Model Lists")).FullName;
+            foreach (var file in Directory.GetFiles(Path.Combine(bin, "Settings", "Model Lists"))) File.Copy(file, Path.Combine(lists, Path.GetFileName(file)), true);
             // The sample house, with a level name the plug-in does not accept; its job folder holds the project details.
             var samples = Path.Combine(bin, "..", "stubs", "Revit", "samples");
             File.WriteAllText(Path.Combine(Dir, "house.txt"), File.ReadAllText(Path.Combine(samples, "house.txt")).Replace("\"Level 2\"", "\"Level|2\""));
@@ -274,6 +277,36 @@ namespace SelreVel.Tests
             form.Close();
             ProjectDetails.Load();
             Assert.False(ProjectDetails.Instance.IncludeEntitiesFromLinks);
+        }
+
+        // Register (behind the licence check): the command loads the lists the register pane shows - the
+        // building list the pane saves after registering, the model's levels, the registered rooms and windows,
+        // the room and window descriptions stored in the model, and the amenity marks "Detect All" looks for
+        // (the data layer's starter list); Detect All then finds the mass whose Mark holds one of them.
+        [Fact]
+        public void Register_LoadsThePanesListsAndDetectsTheMarkedAmenity()
+        {
+            Ui.UpdateParameterList(ParameterMapName.BuildingName, new List<string> { "Current", "Annex" });
+            new EventHandlerObject().Raise(() => { Ui.EntityBll.UpdateParameterList(ParameterMapName.RoomDescription, new List<string> { "Bedroom" }); Ui.EntityBll.UpdateParameterList(ParameterMapName.WindowDescription, new List<string> { "Bay" }); }, true);
+            App.RaiseIdling();
+            Ui.EntityBll.BuildingIdsSortRef = new List<string>();
+            typeof(EventHandlerObject).Assembly.GetType("SelreVel.Revit.RevitCommand").GetMethod("LoadProjectParameters").Invoke(null, new object[] { Ui });
+            Assert.Equal(new[] { "Current", "Annex" }, Ui.EntityBll.BuildingIdsSortRef);
+            Assert.Contains("Level 1", Ui.EntityBll.FloorIdsSortRef);
+            Assert.Equal(new[] { "101" }, Ui.RoomBll.RoomIdsSortRef);
+            Assert.Equal(new[] { "W1", "W2" }, Ui.WindowBll.WinIdsSortRef);
+            Assert.Equal(new[] { "Bedroom" }, Ui.RoomBll.RoomAttributes);
+            Assert.Equal(new[] { "Bay" }, Ui.WindowBll.WindowAttributes);
+            Assert.Equal(new[] { "Amenity", "Garden" }, Ui.AmenityBll.AmenityAttributes);
+            var doc = App.ActiveUIDocument.Document;
+            using (var t = new Transaction(doc, "Mark"))
+            {
+                t.Start();
+                doc.GetElement(new ElementId(50)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).Set("Roof garden");
+                var detected = Ui.EntityBll.GetEntitiesByLayer("Amenities");
+                t.RollBack();
+                Assert.Equal("Roof garden", ((Amenity)Assert.Single(detected).NativeObject).Name);
+            }
         }
 
         // Filter results (the form the command shows once the licence check lets it stay): the room's

@@ -205,14 +205,14 @@ namespace BraneNo.UIBase
         /// </summary>
         public override void LoadParametersList(bool loadWindowNames)
         {
-            EntityBll.BuildingIdsSortRef = EntityBll.GetParameterList(ParameterMapName.Sc_Building);
-            EntityBll.FloorIdsSortRef = EntityBll.GetParameterList(ParameterMapName.Sc_FloorPropertySet);
-            WindowBll.WinIdsSortRef = EntityBll.GetParameterList(ParameterMapName.Sc_WinPropertySet);
-            WindowBll.WindowAttributes = EntityBll.GetParameterList(ParameterMapName.Sc_WindowAttributes);
-            RoomBll.RoomIdsSortRef = EntityBll.GetParameterList(ParameterMapName.Sc_RoomSet);
-            RoomBll.RoomAttributes = EntityBll.GetParameterList(ParameterMapName.Sc_RoomProperties);
-            AmenityBll.AmenityIdsSortRef = EntityBll.GetParameterList(ParameterMapName.Sc_Amenity);
-            RoomBll.RoomTypeIdsSortRef = EntityBll.GetParameterMap(ParameterMapName.Sc_RoomType);
+            EntityBll.BuildingIdsSortRef = EntityBll.GetParameterList(ParameterMapName.BuildingName);
+            EntityBll.FloorIdsSortRef = EntityBll.GetParameterList(ParameterMapName.FloorName);
+            WindowBll.WinIdsSortRef = EntityBll.GetParameterList(ParameterMapName.WindowName);
+            WindowBll.WindowAttributes = EntityBll.GetParameterList(ParameterMapName.WindowDescription);
+            RoomBll.RoomIdsSortRef = EntityBll.GetParameterList(ParameterMapName.RoomName);
+            RoomBll.RoomAttributes = EntityBll.GetParameterList(ParameterMapName.RoomDescription);
+            AmenityBll.AmenityIdsSortRef = EntityBll.GetParameterList(ParameterMapName.AmenityName);
+            RoomBll.RoomTypeIdsSortRef = EntityBll.GetParameterMap(ParameterMapName.RoomType);
         }
 
         public override void InitSettingsFormInstance()

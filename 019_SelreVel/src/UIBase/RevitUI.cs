@@ -177,17 +177,17 @@ namespace SelreVel.UIBase
         /// </summary>
         public override void LoadParametersList(bool loadWindowNames)
         {
-            EntityBll.BuildingIdsSortRef = EntityBll.GetParameterList(ParameterMapName.BUILDINGS);
-            EntityBll.FloorIdsSortRef = EntityBll.GetParameterList(ParameterMapName.FLOORS);
-            RoomBll.RoomIdsSortRef = EntityBll.GetParameterList(ParameterMapName.ROOMS);
-            RoomBll.RoomAttributes = EntityBll.GetParameterList(ParameterMapName.ROOM_ATTRIBUTES);
-            AmenityBll.AmenityIdsSortRef = EntityBll.GetParameterList(ParameterMapName.AMENITIES);
-            AmenityBll.AmenityAttributes = EntityBll.GetParameterList(ParameterMapName.AMENITIES_ATTRIBUTES);
+            EntityBll.BuildingIdsSortRef = EntityBll.GetParameterList(ParameterMapName.BuildingName);
+            EntityBll.FloorIdsSortRef = EntityBll.GetParameterList(ParameterMapName.LevelName);
+            RoomBll.RoomIdsSortRef = EntityBll.GetParameterList(ParameterMapName.RoomName);
+            RoomBll.RoomAttributes = EntityBll.GetParameterList(ParameterMapName.RoomDescription);
+            AmenityBll.AmenityIdsSortRef = EntityBll.GetParameterList(ParameterMapName.AmenityName);
+            AmenityBll.AmenityAttributes = EntityBll.GetParameterList(ParameterMapName.AmenityDescription);
             RoomBll.RoomTypeIdsSortRef = EntityBll.GetParameterMap(ParameterMapName.ROOM_TYPES);
-            WindowBll.WindowAttributes = EntityBll.GetParameterList(ParameterMapName.WINDOW_ATTRIBUTES);
+            WindowBll.WindowAttributes = EntityBll.GetParameterList(ParameterMapName.WindowDescription);
             if (loadWindowNames)
             {
-                WindowBll.WinIdsSortRef = EntityBll.GetParameterList(ParameterMapName.WINDOW);
+                WindowBll.WinIdsSortRef = EntityBll.GetParameterList(ParameterMapName.WindowName);
             }
         }
 
@@ -199,7 +199,7 @@ namespace SelreVel.UIBase
         {
             switch (parameterMapName)
             {
-                case ParameterMapName.BUILDINGS:
+                case ParameterMapName.BuildingName:
                     EntityBll.BuildingIdsSortRef = updatedNames;
                     break;
 
