@@ -44,18 +44,18 @@ namespace SelteVel.Reports
                 reportDelegatesDict.Add(ADF, CreateADF);
             }
 
-            // The EN 17037 DF and SDA sheets are only registered for the AU and NZ NCC
-            // regulations, even when those calculation types are selected.
-            if (Regulation == Helper.Regulations.AU_NCC || Regulation == Helper.Regulations.NZ_NCC)
+            // The DF and SDA sheets are only registered for the EN 17037 and BS EN 17037
+            // regulations, the only ones the template has DF and SDA sheets for.
+            if (Regulation == Helper.Regulations.EN17037 || Regulation == Helper.Regulations.BS_EN17037)
             {
-                if (calcTypes[(int)CalculationType.DF_EN17037])
+                if (calcTypes[(int)DF])
                 {
-                    reportDelegatesDict.Add(CalculationType.DF_EN17037, CreateDF);
+                    reportDelegatesDict.Add(DF, CreateDF);
                 }
 
-                if (calcTypes[(int)CalculationType.SDAEN17037])
+                if (calcTypes[(int)SDA])
                 {
-                    reportDelegatesDict.Add(CalculationType.SDAEN17037, CreateSDA);
+                    reportDelegatesDict.Add(SDA, CreateSDA);
                 }
             }
 

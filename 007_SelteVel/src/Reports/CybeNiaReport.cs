@@ -60,7 +60,7 @@ namespace SelteVel.Reports
             }
             // Sunlight duration and sun exposure reports are only registered under the BS EN 17037
             // regulation.
-            if (Regulation == Regulations.BS_EN_17037_2018)
+            if (Regulation == Regulations.BS_EN17037)
             {
                 if (calcTypes[(int)CalculationType.SDA])
                 {

@@ -438,7 +438,7 @@ namespace SelteVel.Reports
             // below use the resolved value.
             this.Regulation = calcResults.Regulation;
 
-            string calcName = AddGroupName(Helper.CalculationType.DF_EN17037, string.Format("DF-{0}", Regulation));
+            string calcName = AddGroupName(Helper.CalculationType.DF, string.Format("DF-{0}", Regulation));
             // A true SelfTest flag is passed to OpenReport only for BREEAM. Every other regulation
             // opens with false.
             OpenReport(calcName, calcResults.Regulation == Helper.Regulations.BREEAM ? SelfTest : false);
@@ -613,7 +613,7 @@ namespace SelteVel.Reports
         {
             List<Room> roms = rooms.OfType<Room>().ToList();
 
-            string calcName = AddGroupName(Helper.CalculationType.UDI_EFA, "UDI-EFA");
+            string calcName = AddGroupName(Helper.CalculationType.UDI, "UDI-EFA");
             OpenReport(calcName, false);
 
             // Add column headers to UDI 
