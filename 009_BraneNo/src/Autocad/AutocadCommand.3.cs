@@ -497,7 +497,7 @@ namespace BraneNo.Autocad
 						if (!uiBase.EntityBll.BuildingIdsSortRef.Contains(roomReference, StringComparer.OrdinalIgnoreCase))
 							uiBase.EntityBll.BuildingIdsSortRef.Add(roomReference);
 					}
-					uiBase.UpdateParameterList(Helper.ParameterMapName.BuildingName, uiBase.EntityBll.BuildingIdsSortRef);
+					uiBase.EntityBll.UpdateParameterList(Helper.ParameterMapName.BuildingName, uiBase.EntityBll.BuildingIdsSortRef);
 					uiBase.EntityBll.DisplayMessage($"Imported {roomReferences.Count} building names");
 					// Room parameter lists listening elsewhere are told the building name list
 					// changed.

@@ -138,7 +138,7 @@ namespace BraneNo.Controls
             rptProvider.Events.ReportProgress += Events_ReportProgress;
             rptProvider.Events.ReportStarted += Events_ReportStarted;
 
-            var bldlst = roomBll.GetParameterList(0);
+            var bldlst = roomBll.GetParameterList(Helper.ParameterMapName.BuildingName);
 
             // The sentinel entry sits at index 0 and is selected by default, so the first report
             // covers every building.

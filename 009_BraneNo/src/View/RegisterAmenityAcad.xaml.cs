@@ -181,7 +181,7 @@ namespace BraneNo.View
                 // other pages are told through the static event.
                 if (addNew)
                 {
-                    this.uiBase.EntityBll.UpdateParameterList(ParameterMapName.EntityName, uiBase.AmenityBll.AmenityIdsSortRef);
+                    this.uiBase.EntityBll.UpdateParameterList(ParameterMapName.AmenityName, uiBase.AmenityBll.AmenityIdsSortRef);
                     SelectEntitiesControl.ParameterListChangedEvent?.Invoke(EntityType.SpatialZone, ParameterMapName.EntityName);
                 }
                 // Labels are drawn during registration, but the screen is refreshed only once, at
@@ -251,7 +251,7 @@ namespace BraneNo.View
                 }
                 if (addNew)
                 {
-                    this.uiBase.EntityBll.UpdateParameterList(ParameterMapName.EntityName, uiBase.AmenityBll.AmenityIdsSortRef);
+                    this.uiBase.EntityBll.UpdateParameterList(ParameterMapName.AmenityName, uiBase.AmenityBll.AmenityIdsSortRef);
                     SelectEntitiesControl.ParameterListChangedEvent?.Invoke(EntityType.SpatialZone, ParameterMapName.EntityName);
                 }
                 if (addLabel)

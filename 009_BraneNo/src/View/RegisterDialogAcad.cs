@@ -62,20 +62,20 @@ namespace BraneNo.View
             return registerFacadeControl;
         }
         /// <summary>
-        /// Only storey, space and spatial-zone lists are forwarded; any other entity type is
+        /// Only window, room and amenity lists are forwarded; any other entity type is
         /// ignored.
         /// </summary>
         protected override void RefreshParameterList(EntityType entityType, BridaNex.Helper.ParameterMapName parameterMapName)
         {
             switch (entityType)
             {
-                case EntityType.BuildingStorey:
+                case EntityType.Window:
                     registerWindowControl.RefreshParameterList(parameterMapName);
                     break;
-                case EntityType.Space:
+                case EntityType.Room:
                     registerRoomControl.RefreshParameterList(parameterMapName);
                     break;
-                case EntityType.SpatialZone:
+                case EntityType.Amenity:
                     registerAmenityControl.RefreshParameterList(parameterMapName);
                     break;
                 default:

@@ -66,7 +66,7 @@ namespace BraneNo.View
 			attributeNamesControl = new SelectEntitiesControl(ParameterMapName.ROOM_ATTRIBUTES, EntityType.Room, uiBase.RoomBll.RoomAttributes,
 					"Attribute", "Attribute", uiBase, string.Empty, "None", false);
 
-			propertyTypesControl = new SelectKVPsControl(ParameterMapName.PropertyType, ProjectDetails.Instance.ROLPassValues, "Property Type",
+			propertyTypesControl = new SelectKVPsControl(ParameterMapName.ROLType, ProjectDetails.Instance.ROLPassValues, "Property Type",
 				"Property Type", "ROL Pass Value", uiBase, roomState.PropertyType, false, true, 100);
 
 			roomTypesControl = new SelectKVPsControl(ParameterMapName.RoomType, uiBase.RoomBll.RoomTypeIdsSortRef, "Room Type", "Room Type",
@@ -200,7 +200,7 @@ namespace BraneNo.View
 					attributeNamesControl.UpdateEntries(uiBase.RoomBll.RoomAttributes, null, "None");
 					break;
 
-				case ParameterMapName.PropertyType:
+				case ParameterMapName.ROLType:
 					propertyTypesControl.UpdateEntries(ProjectDetails.Instance.ROLPassValues);
 					break;
 

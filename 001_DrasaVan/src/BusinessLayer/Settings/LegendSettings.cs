@@ -21,7 +21,7 @@ namespace DrasaVan.BusinessLayer.Settings
         public static readonly Color[] defaultCustomColors = { Color.FromArgb(0, 51, 102), Color.FromArgb(72, 61, 139), Color.FromArgb(153, 50, 204), Color.FromArgb(128, 0, 128), Color.FromArgb(255, 0, 0), Color.FromArgb(255, 69, 0), Color.FromArgb(255, 140, 0), Color.FromArgb(255, 165, 0), Color.FromArgb(218, 165, 32), Color.FromArgb(255, 215, 0), Color.FromArgb(255, 255, 0) };
         public string FileVersion = "1.0.7.0";
         public LegendMode LegendMode = LegendMode.Band;
-        public GradientColorMode GradientColorMode = GradientColorMode.Mbs;
+        public GradientColorMode GradientColorMode = GradientColorMode.SELLARIOColors;
         public int LegendKeyTextColor = Color.Black.ToArgb();
         public bool ShowRatioWithSteps = true;
         public int BandCalcTypeSelectedIndex;
@@ -300,13 +300,13 @@ namespace DrasaVan.BusinessLayer.Settings
             // types are built on demand by GetCalcTypeLegend.
             var entityBll = new EntityBll(true);
             instance.LegendMode = LegendMode.Band;
-            instance.GradientColorMode = GradientColorMode.Mbs;
+            instance.GradientColorMode = GradientColorMode.SELLARIOColors;
 
-            var defaultColorsForTwoRange = new GradientColorsSource(GradientColorMode.TwoColor, 19, defaultTwoColors.ToList());
-            var defaultColorsForThreeRange = new GradientColorsSource(GradientColorMode.ThreeColor, 9, defaultThreeColors.ToList());
-            var defaultColorsForRainbowRange = new GradientColorsSource(GradientColorMode.Rainbow, 3, defaultRainbowColors.ToList());
-            var defaultColorsForMbsRange = new GradientColorsSource(GradientColorMode.Mbs, 1, defaultMbsColors.ToList());
-            var defaultColorsForCustomRange = new GradientColorsSource(GradientColorMode.Custom, 1, defaultCustomColors.ToList());
+            var defaultColorsForTwoRange = new GradientColorsSource(GradientColorMode.TwoColors, 19, defaultTwoColors.ToList());
+            var defaultColorsForThreeRange = new GradientColorsSource(GradientColorMode.ThreeColors, 9, defaultThreeColors.ToList());
+            var defaultColorsForRainbowRange = new GradientColorsSource(GradientColorMode.RainbowColors, 3, defaultRainbowColors.ToList());
+            var defaultColorsForMbsRange = new GradientColorsSource(GradientColorMode.SELLARIOColors, 1, defaultMbsColors.ToList());
+            var defaultColorsForCustomRange = new GradientColorsSource(GradientColorMode.CustomColors, 1, defaultCustomColors.ToList());
 
             GradientSourceColors.Add(defaultColorsForTwoRange);
             GradientSourceColors.Add(defaultColorsForThreeRange);

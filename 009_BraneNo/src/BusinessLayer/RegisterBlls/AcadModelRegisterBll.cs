@@ -547,7 +547,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
 				if (mustUpdate)
 				{
-					entityBll.UpdateParameterList(Helper.ParameterMapName.WINDOW, windowBll.WinIdsSortRef);
+					entityBll.UpdateParameterList(Helper.ParameterMapName.WindowName, windowBll.WinIdsSortRef);
 					if (SelectEntitiesControl.ParameterListChangedEvent != null)
 						SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.Window, Helper.ParameterMapName.WINDOW);
 				}
@@ -785,9 +785,9 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
 				if (mustUpdate)
 				{
-					entityBll.UpdateParameterList(Helper.ParameterMapName.ROOM, roomBll.RoomIdsSortRef);
+					entityBll.UpdateParameterList(Helper.ParameterMapName.RoomName, roomBll.RoomIdsSortRef);
 					if (SelectEntitiesControl.ParameterListChangedEvent != null)
-						SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.Room, Helper.ParameterMapName.ROOM);
+						SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.Room, Helper.ParameterMapName.RoomName);
 				}
 
 				var logText = string.Format("\n{0} Room(s) registered in building : {1}", totalRegisteredRooms, buildingName);

@@ -445,7 +445,7 @@ namespace BraneNo.View.Registration
                 int result = modelRgstBll.UpdateBuildingNames(buildingNames);
                 if (result > 0)
                 {
-                    uiBase.EntityBll.UpdateParameterList(Helper.ParameterMapName.Building, uiBase.EntityBll.BuildingIdsSortRef);
+                    uiBase.EntityBll.UpdateParameterList(Helper.ParameterMapName.BuildingName, uiBase.EntityBll.BuildingIdsSortRef);
                     ZENVELOR.WPFControls.View.SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Room, Helper.ParameterMapName.Building);
                     ZENVELOR.WPFControls.View.SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Window, Helper.ParameterMapName.Building);
                     richTextBox.AppendText($" {result} building name(s) added. The text file is also updated\n");
