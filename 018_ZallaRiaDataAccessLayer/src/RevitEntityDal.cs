@@ -2157,7 +2157,7 @@ namespace ZallaRia.DataAccessLayer
             {
                 try
                 {
-                    cachedRoomTypeSortRef = GetParameterMap(Helper.ParameterMapName.RoomTypeSortRef);
+                    cachedRoomTypeSortRef = GetParameterMap(Helper.ParameterMapName.RoomType);
                 }
                 catch (Exception ex)
                 { }
@@ -2249,7 +2249,7 @@ namespace ZallaRia.DataAccessLayer
                 case Helper.ParameterMapName.AmenityDescription:
                     fileName = "AmenityDesc.txt";
                     break;
-                case Helper.ParameterMapName.RoomTypeSortRef:
+                case Helper.ParameterMapName.RoomType:
                     fileName = "RoomType.txt";
                     // These three maps take their path from the settings register. The others live
                     // in the user's Model Lists folder.
@@ -2404,7 +2404,7 @@ namespace ZallaRia.DataAccessLayer
             var map = FileHelper.GetParametersMapFromFile(path, delimitor);
             try
             { // backward compatibility: add type that does not exist.
-                if (parameterName == Helper.ParameterMapName.RoomTypeSortRef)
+                if (parameterName == Helper.ParameterMapName.RoomType)
                 {
                     var allRTypes = GetAllRoomTypes();
                     foreach (var rtype in allRTypes)

@@ -309,6 +309,43 @@ namespace SelreVel.Tests
             }
         }
 
+        // Room types: the required ADFs the modify pane's room type list saves (under the name the list gives them)
+        // are the room types the register command loads, and the ADF a room of that type (its department) is
+        // registered with.
+        [Fact]
+        public void RoomTypes_SavedByTheModifyPane_AreLoadedAndGiveTheRegisteredRoomItsAdf()
+        {
+            Ui.UpdateParameterMap(ParameterMapName.RoomType, new Dictionary<string, double> { { "Bedroom", 2 } });
+            App.RaiseIdling();
+            var plugin = typeof(EventHandlerObject).Assembly;
+            var ui = (ZENVELOR.UIBase.ZENVELORBase)plugin.GetType("SelreVel.Revit.RevitCommand").GetMethod("InitilizeUiBase").Invoke(null, new object[] { new ExternalCommandData(App) });
+            plugin.GetType("SelreVel.Revit.RevitCommand").GetMethod("LoadProjectParameters").Invoke(null, new object[] { ui });
+            Assert.Equal(2, ui.RoomBll.RoomTypeIdsSortRef["Bedroom"]);
+            var doc = App.ActiveUIDocument.Document;
+            using (var t = new Transaction(doc, "Department"))
+            {
+                t.Start();
+                doc.GetElement(new ElementId(30)).get_Parameter(BuiltInParameter.ROOM_DEPARTMENT).Set("Bedroom");
+                var room = ui.RoomBll.GetAll().Single();
+                Assert.True(((RoomRegisterBll)Activator.CreateInstance(plugin.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true)).Add(room, null, -1));
+                t.RollBack();
+                Assert.Equal(2, room.RequiredADF);
+            }
+        }
+
+        // Property types: the pass values the register pane's and the modify pane's property type lists save (under
+        // the names the lists give them) are kept in the project details.
+        [Fact]
+        public void PropertyTypes_SavedByTheRegisterAndModifyPanes_AreKeptInTheProjectDetails()
+        {
+            foreach (var (list, type) in new[] { (ParameterMapName.RoomPropertyType, "Studio"), (ParameterMapName.PropType, "Hotel") })
+            {
+                Ui.UpdateParameterMap(list, new Dictionary<string, double>(ProjectDetails.Instance.ROLPassValues) { [type] = 0.4 });
+                ProjectDetails.Load();
+                Assert.Equal(0.4, ProjectDetails.Instance.ROLPassValues[type]);
+            }
+        }
+
         // Filter results (the form the command shows once the licence check lets it stay): the room's
         // image results of two calculation types, placed as the room writer places them, are shown one
         // calculation type at a time in the active view (the images of the types it has no option for stay).

@@ -183,7 +183,7 @@ namespace SelreVel.UIBase
             RoomBll.RoomAttributes = EntityBll.GetParameterList(ParameterMapName.RoomDescription);
             AmenityBll.AmenityIdsSortRef = EntityBll.GetParameterList(ParameterMapName.AmenityName);
             AmenityBll.AmenityAttributes = EntityBll.GetParameterList(ParameterMapName.AmenityDescription);
-            RoomBll.RoomTypeIdsSortRef = EntityBll.GetParameterMap(ParameterMapName.ROOM_TYPES);
+            RoomBll.RoomTypeIdsSortRef = EntityBll.GetParameterMap(ParameterMapName.RoomType);
             WindowBll.WindowAttributes = EntityBll.GetParameterList(ParameterMapName.WindowDescription);
             if (loadWindowNames)
             {
@@ -266,7 +266,8 @@ namespace SelreVel.UIBase
         {
             switch (parameterMapName)
             {
-                case ParameterMapName.PASSVALUES:
+                case ParameterMapName.RoomPropertyType:
+                case ParameterMapName.PropType:
                     {
                         // Clearing first ensures keys that are missing from the new map do not
                         // survive from the old one.
@@ -283,9 +284,9 @@ namespace SelreVel.UIBase
                 case ParameterMapName.WINDOW_ATTRIBUTES:
                     return;
 
-                case ParameterMapName.ROOM_TYPES:
+                case ParameterMapName.RoomType:
                 case ParameterMapName.SURFACE_OFFSET:
-                    if (parameterMapName == ParameterMapName.ROOM_TYPES)
+                    if (parameterMapName == ParameterMapName.RoomType)
                     {
                         RoomBll.RoomTypeIdsSortRef = updatedParametersMap;
                     }
