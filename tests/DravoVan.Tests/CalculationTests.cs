@@ -34,7 +34,8 @@ namespace DravoVan.Tests
                 (CalculationType.ASE, Regulations.LEED), (CalculationType.SGA, Regulations.EN17037),
                 // the names the plug-ins' calculation tasks pass
                 (CalculationType.VSC, Regulations.BRE), (CalculationType.ADF, Regulations.BRE), (CalculationType.ROL, Regulations.BRE),
-                (CalculationType.DD, Regulations.BRE), (CalculationType.DF, Regulations.BRE), (CalculationType.View, Regulations.BRE) })
+                (CalculationType.DD, Regulations.BRE), (CalculationType.DF, Regulations.BRE), (CalculationType.View, Regulations.BRE),
+                (CalculationType.CostFunction, Regulations.CostFunction) /* HrSC's sky component */ })
             {
                 var calc = Create(t, reg);
                 Assert.Equal("DravoVan", calc.GetType().Assembly.GetName().Name);
