@@ -2255,7 +2255,7 @@ namespace ZallaRia.DataAccessLayer
                     // in the user's Model Lists folder.
                     filePath = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Register.GetFileLocation("Room Type");
                     break;
-                case Helper.ParameterMapName.PropTypeSortRef:
+                case Helper.ParameterMapName.PropertyType:
                     fileName = "PropertyType.txt";
                     filePath = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Register.GetFileLocation("Property Type");
                     break;

@@ -346,6 +346,22 @@ namespace SelreVel.Tests
             }
         }
 
+        // Project settings: a project with no ROL pass values takes them (percentages as fractions) from the
+        // property type file the register settings name.
+        [Fact]
+        public void ProjectDetails_FillsEmptyPassValuesFromThePropertyTypeFile()
+        {
+            var file = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Register.GetFileLocation("Property Type");
+            File.WriteAllLines(file, new[] { "Flat,20" });
+            try
+            {
+                Ui.UpdateParameterMap(ParameterMapName.PropType, new Dictionary<string, double>());
+                ProjectDetails.Load();
+                Assert.Equal(0.2, ProjectDetails.Instance.ROLPassValues["Flat"], 10);
+            }
+            finally { File.Delete(file); }
+        }
+
         // Filter results (the form the command shows once the licence check lets it stay): the room's
         // image results of two calculation types, placed as the room writer places them, are shown one
         // calculation type at a time in the active view (the images of the types it has no option for stay).

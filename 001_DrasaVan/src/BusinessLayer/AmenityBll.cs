@@ -83,7 +83,7 @@ namespace DrasaVan.BusinessLayer
            
             // The sort reference list is loaded only while it is empty. Because it is static,
             // every instance shares it until the list is replaced.
-            if(amenityIdsSortRef.HasNoElement()) { amenityIdsSortRef = GetParameterList(ParameterMapName.GroupIdsInAttributeOrder); }
+            if(amenityIdsSortRef.HasNoElement()) { amenityIdsSortRef = GetParameterList(ParameterMapName.AmenityName); }
             Amenity.IdsSortRef = CreateDictionaryWithIndexesFromList(amenityIdsSortRef);
         }
         public void Sort(List<Amenity> amnts)

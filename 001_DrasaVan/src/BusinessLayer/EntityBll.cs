@@ -971,7 +971,7 @@ namespace DrasaVan.BusinessLayer
                 // A list already held in memory is kept. The stored parameter list is only read
                 // when the in-memory list is empty.
                 if (BuildingIdsSortRef.HasNoElement())
-                    BuildingIdsSortRef = GetParameterList(Helper.ParameterMapName.BuildingIdsSortRef);
+                    BuildingIdsSortRef = GetParameterList(Helper.ParameterMapName.BuildingName);
                 // The lookup dictionaries are rebuilt on every call, so they follow the current
                 // order of the lists. The sortByAttributeOrderIndex argument is not used here.
                 ComputableEntity.BuildingIdsSortRef = CreateDictionaryWithIndexesFromList(BuildingIdsSortRef);

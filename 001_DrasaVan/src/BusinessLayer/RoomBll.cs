@@ -78,7 +78,7 @@ namespace DrasaVan.BusinessLayer
             base.PrepareSortParameters(0);
             if (roomIdsSortRef.HasNoElement())
             {
-                roomIdsSortRef = GetParameterList(ParameterMapName.ACTIVITY_TYPE);
+                roomIdsSortRef = GetParameterList(ParameterMapName.RoomName);
             }
             Room.SortByAttributeOrderIndex = sortByAttributeOrderIndex;
             Room.IdsSortRef = CreateDictionaryWithIndexesFromList(roomIdsSortRef);
@@ -86,7 +86,7 @@ namespace DrasaVan.BusinessLayer
             {
                 if (RoomAttributes.HasNoElement())
                 {
-                    RoomAttributes = GetParameterList(ParameterMapName.ROOM_ATTRIBUTES);
+                    RoomAttributes = GetParameterList(ParameterMapName.RoomDescription);
                 }
                 Room.AttributeSortRef = CreateDictionaryWithIndexesFromList(RoomAttributes);
             }

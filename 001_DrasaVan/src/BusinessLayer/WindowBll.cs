@@ -108,13 +108,13 @@ namespace DrasaVan.BusinessLayer
                 // Loaded once and then reused, because the list lives in a static field.
                 if (winIdsSortRef.HasNoElement() == true)
 	            {
-		            winIdsSortRef = GetParameterList(Helper.ParameterMapName.GLAZING_TYPE);
+		            winIdsSortRef = GetParameterList(Helper.ParameterMapName.WindowName);
 	            }
                 Window.IdsSortRef = CreateDictionaryWithIndexesFromList(winIdsSortRef);
                 
                 if (roomBll.RoomIdsSortRef.HasNoElement() == true)
 	            {
-		            roomBll.RoomIdsSortRef = GetParameterList(Helper.ParameterMapName.ACTIVITY_TYPE);
+		            roomBll.RoomIdsSortRef = GetParameterList(Helper.ParameterMapName.RoomName);
 	            }
 
                 // Room and Window sort behaviour is held in static state, so preparing here
@@ -126,7 +126,7 @@ namespace DrasaVan.BusinessLayer
                 {
                     if (WindowAttributes.HasNoElement() == true)
                     {
-                        WindowAttributes = GetParameterList(Helper.ParameterMapName.WINDOW_ATTRIBUTE);
+                        WindowAttributes = GetParameterList(Helper.ParameterMapName.WindowDescription);
                     }
 
                     // Built only while null; a later change to WindowAttributes is not picked up

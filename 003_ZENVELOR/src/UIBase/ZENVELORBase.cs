@@ -204,11 +204,12 @@ namespace ZENVELOR.UIBase {
             //Additional logic
             switch (parameterMapName) {
                 // RoomType and WindowType fall through to EntityBll.UpdateParameterMap for saving.
-                // ROLType is saved only in ProjectDetails. Name types are ignored.
+                // ROLType and PropType are saved only in ProjectDetails. Name types are ignored.
                 case ParameterMapName.RoomType:
                     RoomBll.RoomTypeIdsSortRef = updatedParametersMap;
                     break;
                 case ParameterMapName.ROLType:
+                case ParameterMapName.PropType:
                     // The pass values are cleared first so that keys missing from the new map do
                     // not survive. Assigning by indexer means a repeated key keeps its last value.
                     DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.ROLPassValues.Clear();

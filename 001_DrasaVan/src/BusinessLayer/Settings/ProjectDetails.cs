@@ -386,7 +386,7 @@ namespace DrasaVan.BusinessLayer.Settings
                 try
                 {
                     EntityBll entityBll = new EntityBll(true);
-                    var rolPassValues = entityBll.GetParameterMap(ParameterMapName.RolPassValues);
+                    var rolPassValues = entityBll.GetParameterMap(ParameterMapName.PropertyType);
                     foreach (var rolpass in rolPassValues)
                     {
                         // The dictionary ignores case, so keys in the map that differ only by case

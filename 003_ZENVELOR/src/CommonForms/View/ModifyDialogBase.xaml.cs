@@ -191,11 +191,11 @@ namespace ZENVELOR.CommonForms.View
 
         private void OnParameterListChangedEvent(object sender, ParameterMapName parameterMapName)
         {
-            // A parameter map change from either selector refreshes the window, space and amenity
+            // A parameter map change from either selector refreshes the window, room and amenity
             // lists, whichever list the change came from.
             List<EntityType> entityTypes = new List<EntityType>();
             entityTypes.Add(EntityType.Window);
-            entityTypes.Add(EntityType.Space);
+            entityTypes.Add(EntityType.Room);
             entityTypes.Add(EntityType.Amenity);
 
             foreach (EntityType entityType in entityTypes)

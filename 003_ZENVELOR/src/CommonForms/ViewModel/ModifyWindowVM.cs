@@ -415,8 +415,8 @@ namespace ZENVELOR.CommonForms.ViewModel
 
 		public virtual void RefreshWindowNames()
 		{
-			uiBase.WindowBll.WinIdsSortRef = uiBase.EntityBll.GetParameterList(ParameterMapName.LayerName);
-			WindowNamesChanged?.Invoke(EntityType.Window, ParameterMapName.LayerName);
+			uiBase.WindowBll.WinIdsSortRef = uiBase.EntityBll.GetParameterList(ParameterMapName.WindowName);
+			WindowNamesChanged?.Invoke(EntityType.Window, ParameterMapName.WINDOW);
 		}
 
 		public virtual void CreatePaneTexts(object _paneTexts)
