@@ -75,7 +75,7 @@ namespace BraneNo.View
 
             windowOffsetsControl = new WindowOffsetsControl(windowState);
             windowFactorsControl = new WindowFactorsControl(windowState);
-            windowGlazingControl = new WindowGlazingControl(windowState, uiBase.EntityBll.GetParameterMap(Helper.ParameterMapName.GlazingCategory), uiBase);
+            windowGlazingControl = new WindowGlazingControl(windowState, uiBase.EntityBll.GetParameterMap(Helper.ParameterMapName.GlassTransmittance), uiBase);
 
             grid_Offsets.Children.Add(windowOffsetsControl);
             grid_Factors.Children.Add(windowFactorsControl);
@@ -169,8 +169,8 @@ namespace BraneNo.View
                     attributeNamesControl.UpdateEntries(this.uiBase.WindowBll.WindowAttributes, noneEntryText: "None");
                     break;
 
-                case Helper.ParameterMapName.GlazingCategory:
-                    var glazingParameterMap = this.uiBase.EntityBll.GetParameterMap(Helper.ParameterMapName.GlazingCategory);
+                case Helper.ParameterMapName.GlassTransmittance:
+                    var glazingParameterMap = this.uiBase.EntityBll.GetParameterMap(Helper.ParameterMapName.GlassTransmittance);
                     windowGlazingControl.UpdateEntries(glazingParameterMap);
                     break;
 

@@ -326,7 +326,7 @@ namespace BraneNo.ViewModel
         /// </summary>
         private void RefreshBindEntityNames()
         {
-            RoomNamesChanged?.Invoke(Helper.EntityType.Room, Helper.ParameterMapName.RoomName);
+            RoomNamesChanged?.Invoke(Helper.EntityType.Room, Helper.ParameterMapName.Ref);
             SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.All, Helper.ParameterMapName.WindowName);
         }
 

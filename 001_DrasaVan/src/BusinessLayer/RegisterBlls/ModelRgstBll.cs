@@ -159,7 +159,7 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
             }   
 
             if (noOfBuildings > 0)
-                UpdateParameterList(Helper.ParameterMapName.BuildingNames, BuildingIdsSortRef);
+                UpdateParameterList(Helper.ParameterMapName.BuildingName, BuildingIdsSortRef);
 
             if (errorMessages.HasElement())
                 throw new Exception(string.Join(",", errorMessages.ToArray()));
@@ -864,7 +864,7 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
                 }
 
                 if (anyNewIdAdded)
-                    UpdateParameterList(Helper.ParameterMapName.WindowNames, winBLL.WinIdsSortRef);
+                    UpdateParameterList(Helper.ParameterMapName.WindowName, winBLL.WinIdsSortRef);
 
                 string message = string.Format("\n{0} Window(s) registered in the building : {1}", noOfWindows, buildingName);
                 Helper.Logger.Log(message);
@@ -992,7 +992,7 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
                 }
 
                 if (anyNewIdAdded)
-                    UpdateParameterList(Helper.ParameterMapName.WindowNames, winBLL.WinIdsSortRef);
+                    UpdateParameterList(Helper.ParameterMapName.WindowName, winBLL.WinIdsSortRef);
 
                 string message = string.Format("\n{0} Window(s) registered in the building : {1}", noOfWindows, buildingName);
                 Helper.Logger.Log(message);
@@ -1185,7 +1185,7 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
                     textBll.AddRoomRefOnly(registeredRooms, conn);
 
                 if (anyNewIdAdded)
-                    UpdateParameterList(Helper.ParameterMapName.RoomNames, roomBLL.RoomIdsSortRef);
+                    UpdateParameterList(Helper.ParameterMapName.RoomName, roomBLL.RoomIdsSortRef);
 
                 string message = string.Format("\n{0} Room(s) registered in building : {1}", totalRegisteredRooms, buildingName);
                 Helper.Logger.Log(message);
@@ -1237,7 +1237,7 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
             }
 
             if (anyNewIdAdded)
-                winBll.UpdateParameterList(Helper.ParameterMapName.WindowNames, winBll.WinIdsSortRef);
+                winBll.UpdateParameterList(Helper.ParameterMapName.WindowName, winBll.WinIdsSortRef);
 
             return sortedWindows;
         }
@@ -1318,7 +1318,7 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
             }
 
             if (anyNewIdAdded)
-                roomBll.UpdateParameterList(Helper.ParameterMapName.RoomNames, roomBll.RoomIdsSortRef);
+                roomBll.UpdateParameterList(Helper.ParameterMapName.RoomName, roomBll.RoomIdsSortRef);
 
             return sortedCSRooms;
         }

@@ -198,16 +198,16 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                     // This is the inverse of the encoding in Delete. "VLT 70" gives 70 * 0.91 /
                     // 100 = 0.637.
                     w.GlazingTransmitance = vlt * 0.91 / 100;
-                    var map = GetParameterMap(Helper.ParameterMapName.G_VLT_MAP);
+                    var map = GetParameterMap(Helper.ParameterMapName.GlassTransmittance);
                     // The entry name is built from the value, so loading the same VLT again adds
                     // nothing new to the map.
                     string name = $"No Name ({w.GlazingTransmitance})";
                     if (!map.ContainsKey(name))
                     {
                         map.Add($"No Name ({w.GlazingTransmitance})", w.GlazingTransmitance);
-                        this.UpdateParameterMap(Helper.ParameterMapName.G_VLT_MAP, map);
+                        this.UpdateParameterMap(Helper.ParameterMapName.GlassTransmittance, map);
                         // Listeners are told only when the map actually grew.
-                        SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Window, Helper.ParameterMapName.G_VLT_MAP);
+                        SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Window, Helper.ParameterMapName.GlassTransmittance);
                     }
                     param |= ParamMode.VLTOnly;
                 }
