@@ -2259,7 +2259,7 @@ namespace ZallaRia.DataAccessLayer
                     fileName = "PropertyType.txt";
                     filePath = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Register.GetFileLocation("Property Type");
                     break;
-                case Helper.ParameterMapName.WindowTransmittance:
+                case Helper.ParameterMapName.GlassTransmittance:
                     fileName = "GlassTransmittance.txt";
                     filePath = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Register.GetFileLocation("Glass Transmittance");
                     break;
@@ -2400,7 +2400,7 @@ namespace ZallaRia.DataAccessLayer
         public Dictionary<string, double> GetDefaultParameterMap(Helper.ParameterMapName parameterName)
         {
             var path = PrepareParameterTextFilePath(parameterName, true);
-            var delimitor = parameterName == Helper.ParameterMapName.WindowTransmittance ? ' ' : ',';
+            var delimitor = parameterName == Helper.ParameterMapName.GlassTransmittance ? ' ' : ',';
             var map = FileHelper.GetParametersMapFromFile(path, delimitor);
             try
             { // backward compatibility: add type that does not exist.

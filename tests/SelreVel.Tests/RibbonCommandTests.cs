@@ -362,6 +362,20 @@ namespace SelreVel.Tests
             finally { File.Delete(file); }
         }
 
+        // Glazing: the register window pane's diffuse transmittance list (read as the pane reads it) holds the
+        // glass transmittances of the file the register settings name.
+        [Fact]
+        public void RegisterWindowPane_ListsTheGlassTransmittancesOfTheRegisterSettingsFile()
+        {
+            var file = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Register.GetFileLocation("Glass Transmittance");
+            File.WriteAllLines(file, new[] { "0.7 Clear" });
+            try
+            {
+                Assert.Equal(0.7, Ui.EntityBll.GetParameterMap(ParameterMapName.GlassTransmittance).Values.Single());
+            }
+            finally { File.Delete(file); }
+        }
+
         // Filter results (the form the command shows once the licence check lets it stay): the room's
         // image results of two calculation types, placed as the room writer places them, are shown one
         // calculation type at a time in the active view (the images of the types it has no option for stay).

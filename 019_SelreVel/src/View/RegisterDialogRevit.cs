@@ -77,21 +77,20 @@ namespace SelreVel.View
         }
 
         /// <summary>
-        /// Door covers both windows and doors through the one window control. Other entity types
-        /// are ignored. These calls have no null checks, so the matching factory must have run
-        /// first.
+        /// Window, room and amenity lists are forwarded; other entity types are ignored. These
+        /// calls have no null checks, so the matching factory must have run first.
         /// </summary>
         protected override void RefreshParameterList(EntityType entityType, ParameterMapName parameterMapName)
         {
             switch (entityType)
             {
-                case EntityType.Door:
+                case EntityType.Window:
                     registerWindowControl.RefreshParameterList(parameterMapName);
                     break;
                 case EntityType.Room:
                     registerRoomControl.RefreshParameterList(parameterMapName);
                     break;
-                case EntityType.AmenityRoom:
+                case EntityType.Amenity:
                     registerAmenityControl.RefreshParameterList(parameterMapName);
                     break;
             }

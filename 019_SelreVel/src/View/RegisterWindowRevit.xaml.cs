@@ -82,7 +82,7 @@ namespace SelreVel.View
 
             windowFactorsControl = new WindowFactorsControl(windowState);
             
-            var defaultGlazing = uiBase.EntityBll.GetParameterMap(ParameterMapName.Glazing);
+            var defaultGlazing = uiBase.EntityBll.GetParameterMap(ParameterMapName.GlassTransmittance);
             windowGlazingControl = new WindowGlazingControl(windowState, defaultGlazing, uiBase);
             
             grid_Offsets.Children.Add(windowOffsetsControl);

@@ -154,7 +154,7 @@ namespace ZENVELOR.CommonForms.View
 			windowFactorsControl = new WindowFactorsControl(windowState);
 			expander_factors.Content = windowFactorsControl;
 
-			Dictionary<string, double> glazingList = uiBase.EntityBll.GetParameterMap(ParameterMapName.GlazingArea);
+			Dictionary<string, double> glazingList = uiBase.EntityBll.GetParameterMap(ParameterMapName.GlassTransmittance);
 			windowGlazingControl = new WindowGlazingControl(windowState, glazingList, uiBase);
 			expander_glazing.Content = windowGlazingControl;
 			if(expander_parto.Visibility == Visibility.Visible)
@@ -319,8 +319,8 @@ namespace ZENVELOR.CommonForms.View
 					attributeNamesControl.UpdateEntries(uiBase.WindowBll.WindowAttributes, null, "None");
 					break;
 
-				case ParameterMapName.GlazingArea:
-					var glazingList = uiBase.EntityBll.GetParameterMap(ParameterMapName.GlazingArea);
+				case ParameterMapName.GlassTransmittance:
+					var glazingList = uiBase.EntityBll.GetParameterMap(ParameterMapName.GlassTransmittance);
 					windowGlazingControl.UpdateEntries(glazingList);
 					break;
 			} // end of switch
