@@ -362,8 +362,8 @@ namespace SelreVel.Tests
             finally { File.Delete(file); }
         }
 
-        // Glazing: the register window pane's diffuse transmittance list (read as the pane reads it) holds the
-        // glass transmittances of the file the register settings name.
+        // Glazing: the window panes' diffuse transmittance list (read as the panes read it) holds the glass
+        // transmittances of the file the register settings name, and those the list saves.
         [Fact]
         public void RegisterWindowPane_ListsTheGlassTransmittancesOfTheRegisterSettingsFile()
         {
@@ -372,6 +372,9 @@ namespace SelreVel.Tests
             try
             {
                 Assert.Equal(0.7, Ui.EntityBll.GetParameterMap(ParameterMapName.GlassTransmittance).Values.Single());
+                Ui.UpdateParameterMap(ParameterMapName.GlassTransmittance, new Dictionary<string, double> { ["Tinted"] = 0.5 });
+                App.RaiseIdling();
+                Assert.Equal(0.5, Ui.EntityBll.GetParameterMap(ParameterMapName.GlassTransmittance)["Tinted"]);
             }
             finally { File.Delete(file); }
         }

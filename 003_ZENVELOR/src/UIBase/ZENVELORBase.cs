@@ -203,7 +203,7 @@ namespace ZENVELOR.UIBase {
         public virtual void UpdateParameterMap(ParameterMapName parameterMapName, Dictionary<string, double> updatedParametersMap) {
             //Additional logic
             switch (parameterMapName) {
-                // RoomType and WindowType fall through to EntityBll.UpdateParameterMap for saving.
+                // RoomType, WindowType and GlassTransmittance fall through to EntityBll.UpdateParameterMap for saving.
                 // ROLType and PropType are saved only in ProjectDetails. Name types are ignored.
                 case ParameterMapName.RoomType:
                     RoomBll.RoomTypeIdsSortRef = updatedParametersMap;
@@ -222,6 +222,7 @@ namespace ZENVELOR.UIBase {
                 case ParameterMapName.WindowName:
                     return;
                 case ParameterMapName.WindowType:
+                case ParameterMapName.GlassTransmittance:
                     break;
                 default:
                     return;

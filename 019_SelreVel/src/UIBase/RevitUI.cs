@@ -286,6 +286,7 @@ namespace SelreVel.UIBase
 
                 case ParameterMapName.RoomType:
                 case ParameterMapName.SURFACE_OFFSET:
+                case ParameterMapName.GlassTransmittance:
                     if (parameterMapName == ParameterMapName.RoomType)
                     {
                         RoomBll.RoomTypeIdsSortRef = updatedParametersMap;

@@ -38,7 +38,7 @@ namespace ZENVELOR.WPFControls.View.WindowProperties
         /// </summary>
         private void UserControl_Initialized(object sender, EventArgs e)
         {
-            glazingTransmittanceControl = new SelectKVPsControl(ParameterMapName.OpticalProperties, glazingTransmittancesByName, "Diffuse Transmittance", "Name", "Diffuse Transmittance", uiBase); 
+            glazingTransmittanceControl = new SelectKVPsControl(ParameterMapName.GlassTransmittance, glazingTransmittancesByName, "Diffuse Transmittance", "Name", "Diffuse Transmittance", uiBase); 
             glazingTransmittanceControl.SetDisplayLabelWidth(145);
             grid_GlazingTransmittanceRow.Children.Add(glazingTransmittanceControl);
             glazingTransmittanceControl.SubscribeToCurrentItemChanged(RefreshNormalTransmittance);
