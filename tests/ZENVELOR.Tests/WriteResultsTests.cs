@@ -122,7 +122,7 @@ namespace ZENVELOR.Tests
 
         // Write-back of the sun writers: CalculationService prepares a DD and an SE task on the room
         // group RG_R1 and an AMENITY task on an amenity registered as the register palette registers
-        // it, and WriteResult, as on the service's JobDone, puts the results on the drawing's room,
+        // it (or picked in the dialog), and WriteResult, as on the service's JobDone, puts the results on the drawing's room,
         // window and amenity. DravoVan computes the DD (2 m wall 10 m to the south). SE and amenity
         // sunlight take their sun positions from the EvdeFen service, whose named pipe Mono does not
         // carry: the window's SE minutes and the amenity's sun counts are set where SECalcHelper and
@@ -141,6 +141,12 @@ namespace ZENVELOR.Tests
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
             timer.Start();
+            // The amenity picked in the calculation dialog (Select) is the AMENITY task's on "Selected Items".
+            var picking = new Service(ui);
+            Console.SetIn(new StringReader(id.HandleId + "\n"));
+            picking.GetEntitiesFromCommand("amenity", Regulations.BRE);
+            Assert.Equal("A1", picking.CreateTaskDetails(CalculationType.AMENITY, GROUPS.EXISTING, "Selected Items", true,
+                new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE).SelectedAmnts.Single().Name);
             ServiceDetails Run(CalculationType type, string group, Regulations regulation, Action<CalculationBll, ServiceDetails> calc)
             {
                 var service = new Service(ui);

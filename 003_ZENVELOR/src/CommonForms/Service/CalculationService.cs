@@ -787,7 +787,7 @@ namespace ZENVELOR.CommonForms.Service
 
     public bool SupportsAmenityGroup(CalculationType calcType)
     {
-      return calcType == CalculationType.AmenitiesSunlightCheck;
+      return calcType == CalculationType.AMENITY;
     }
 
     /// <summary>
@@ -1290,7 +1290,7 @@ namespace ZENVELOR.CommonForms.Service
           key=regulation.ToString()+_selectedROLSpotKey;
           break;
 
-        case CalculationType.AmenitiesSunlightCheck:
+        case CalculationType.AMENITY:
           key=regulation.ToString()+_selectedAmentityKey;
           break;
 
