@@ -278,17 +278,17 @@ namespace BraneNo.Autocad
                 var legendMode = DrasaVan.BusinessLayer.Settings.LegendSettings.Instance.LegendMode;
                 writeResults.calcTypeLegendInfo = DrasaVan.BusinessLayer.Settings.LegendSettings.Instance.GetCalcTypeActiveLegendInfo(Helper.CalculationType.DF, ref legendMode);
                 
-                // Only the keys of this dictionary are used, and only ART and TOTAL can be added.
+                // Each group the file holds maps to the result slot it fills (EXISTING 0, PROPOSED 1).
                 // If the file holds neither group, no images are written.
                 var groupDict = new Dictionary<Helper.GROUPS, int>();
-                if (service.RenderingGroups.Contains(Helper.GROUPS.ART))
+                if (service.RenderingGroups.Contains(Helper.GROUPS.EXISTING))
                 {
-                    groupDict[Helper.GROUPS.ART] = 0;
+                    groupDict[Helper.GROUPS.EXISTING] = 0;
                 }
 
-                if (service.RenderingGroups.Contains(Helper.GROUPS.TOTAL))
+                if (service.RenderingGroups.Contains(Helper.GROUPS.PROPOSED))
                 {
-                    groupDict[Helper.GROUPS.TOTAL] = 1;
+                    groupDict[Helper.GROUPS.PROPOSED] = 1;
                 }
                 foreach (var room in selectedRooms)
                 {
@@ -325,9 +325,10 @@ namespace BraneNo.Autocad
 							// filled, so each image reflects only its own group.
 							calcbll.ProcessResult(room, group.Key, new Tuple<double>(service.GridpointMinDistFromRoomPerimeter));
                             writeResults.calcTypeLegendInfo.InitializeLegendResults(legendMode, group.Key);
-                            writeResults.GetFacadeMeshResults(meshes, group.Key);
+                            // The facade writer names result slots 0 and 1 First and Second.
+                            writeResults.GetFacadeMeshResults(meshes, group.Value == 0 ? Helper.GROUPS.First : Helper.GROUPS.Second);
 
-                            // A name looks like "DF_BREEAM_TOTAL_Legend_" followed by the room id.
+                            // A name looks like "DF_BREEAM_PROPOSED_Legend_" followed by the room id.
                             // An existing image with the same name is overwritten.
                             var title = $"DF_{service.Regulation}_{group.Key}_Legend_{room.UniqueId}";
                             var imgPath = Path.Combine(imgDir, title + ".png");
