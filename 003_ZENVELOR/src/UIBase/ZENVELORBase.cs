@@ -203,7 +203,8 @@ namespace ZENVELOR.UIBase {
         public virtual void UpdateParameterMap(ParameterMapName parameterMapName, Dictionary<string, double> updatedParametersMap) {
             //Additional logic
             switch (parameterMapName) {
-                // RoomType, WindowType and GlassTransmittance fall through to EntityBll.UpdateParameterMap for saving.
+                // RoomType, WindowType and GlassTransmittance fall through to
+                // EntityBll.UpdateParameterMap for saving.
                 // ROLType and PropType are saved only in ProjectDetails. Name types are ignored.
                 case ParameterMapName.RoomType:
                     RoomBll.RoomTypeIdsSortRef = updatedParametersMap;
