@@ -14,7 +14,7 @@ using static BridaNex.Helper;
 
 namespace ZallaRiaDataAccess.Tests
 {
-    /// <summary>A room registered through DataLayerFactory keeps the working-plane heights the engine reads.</summary>
+    /// <summary>A room registered through DataLayerFactory keeps the working-plane heights the engine reads and the room type a modify saves.</summary>
     public class RoomRegistrationTests
     {
         [Fact]
@@ -39,6 +39,13 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(new[] { 0.8382, 0.7, 1.2 }, new[] { CalculationType.ROL, CalculationType.DD, CalculationType.View }.Select(t => read.WorkingPlaneHeights[t]));
             read.CalculationType = CalculationType.DD;
             Assert.Equal(read.Face.Vertecies[0].Z + 0.7, read.CalculationHeight, 6);
+
+            // Modify saves the room type on the room's Department; the room is read back with it.
+            read.RoomType = "Bedroom";
+            conn.StartTransaction();
+            roomDal.Update(read, conn);
+            conn.CommitTransaction();
+            Assert.Equal("Bedroom", roomDal.SelectAll().Single().RoomType);
         }
     }
 }

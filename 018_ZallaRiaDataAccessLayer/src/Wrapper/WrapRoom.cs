@@ -324,8 +324,8 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 
 			sellarioRoom.DesignOptionName = GetDesignOptionName(revitRoom.DesignOption);
 
-			// RoomType is read from the ROOM_NUMBER parameter, and "Undefined" is the fallback.
-			sellarioRoom.RoomType = RevitParamHelper.GetBuiltInParameterValue(revitRoom, BuiltInParameter.ROOM_NUMBER, "Undefined");
+			// RoomType is read from the ROOM_DEPARTMENT parameter, and "Undefined" is the fallback.
+			sellarioRoom.RoomType = RevitParamHelper.GetBuiltInParameterValue(revitRoom, BuiltInParameter.ROOM_DEPARTMENT, "Undefined");
 
 			if (!sellarioRoom.IsFromLinkedModel)
 			{
