@@ -1,4 +1,8 @@
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using DrasaVan.BusinessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Cameras;
 using Xunit;
@@ -42,6 +46,48 @@ namespace DrasaVan.Tests
             // Beside the hypotenuse: inside the triangle's bounding box but not the triangle.
             Assert.False(tri.BoxOverlap(new LightVector(3.5, 3.5, 0), new LightVector(0.5), isect));
             Assert.False(tri.BoxOverlap(new LightVector(1, 1, 2), new LightVector(0.5), isect));
+        }
+
+        [Fact]
+        public void ApshWindow_TakesItsSunOffsetAndNamesItsDiagram()
+        {
+            // A 1 x 1.5 m window facing +Y, prepared for an APSH task as GetAPSH prepares it.
+            var pts = new List<Point3D> { new Point3D(-0.5, 0, 1), new Point3D(0.5, 0, 1), new Point3D(0.5, 0, 2.5), new Point3D(-0.5, 0, 2.5) };
+            var w = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D> { pts[0], pts[3], pts[2], pts[1] }) } };
+            w.LoadDefaultValues();
+            w.Face.Normal = new Vector(0, 1, 0);
+            w.SunOffset = 0.25;
+            w.CalculationType = CalculationType.APSH;
+            w.CalcCalculationPoint();
+            w.ApplyOffsetToCalcPoint();
+            // Moved 0.25 m in from the face (less the 1 mm kept outside).
+            Assert.Equal(-0.249, w.CalcPoint.Y, 6);
+            // RayAPSHCalc saves each window's diagram under these names.
+            Assert.Equal("APSH-" + w.UniqueId, w.GetBriroliaImageNames(CalculationType.APSH)[0]);
+        }
+
+        class TriangulateDal : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            public TriangulateDal() : base(typeof(DrasaVan.DataAccessLayer.ITriangulateDal)) { }
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+                => new System.Runtime.Remoting.Messaging.ReturnMessage("", null, 0, null, (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg);
+        }
+
+        [Fact]
+        public void ConversionError_SaysWhyTheDataLayersObjectsFailed()
+        {
+            // The triangulation failures of a group as the AutoCAD and Revit data layers file them.
+            var bll = (TriangulateBll)FormatterServices.GetUninitializedObject(typeof(TriangulateBll));
+            typeof(TriangulateBll).GetField("triDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(bll, new TriangulateDal().GetTransparentProxy());
+            List<ID> Ids(int n) => new List<ID>(new ID[n].Select((_, i) => new ID(i.ToString("X"))));
+            var failed = new Dictionary<TriangulationErrorType, List<ID>> { { TriangulationErrorType.error, Ids(1) }, { TriangulationErrorType.invalid, Ids(2) },
+                { TriangulationErrorType.hidden, Ids(1) }, { TriangulationErrorType.Cad_Reference_Not_Loaded, Ids(1) }, { TriangulationErrorType.RevitLink_Not_Loaded, Ids(2) } };
+            var message = bll.GetTriangulationErrorMessage(failed, "");
+            Assert.Contains("1 object failed to triangulate", message);
+            Assert.Contains("2 Xrefs are in the group but not loaded", message);
+            Assert.Contains("1 object is hidden", message);
+            Assert.Contains("1 Cad link is in the group but not loaded", message);
+            Assert.Contains("2 Revit links are in the group but not loaded", message);
         }
 
         [Fact]

@@ -280,29 +280,29 @@ namespace DrasaVan.BusinessLayer
                         // Ids from every error type go into one list, which feeds both the error
                         // group and the log.
                         kvp.Value.ForEach(id => failedIds.Add(id));
-                        if (kvp.Key == Helper.TriangulationErrorType.ValueSetProblem)
+                        if (kvp.Key == Helper.TriangulationErrorType.error)
                         {
                             var err = string.Format("{0} object", objectCount) + (objectCount > 1 ? "s" : "");
                             errorMessage += err + " failed to triangulate.\n";
                         }
-                        else if (kvp.Key == Helper.TriangulationErrorType.UnloadedXref)
+                        else if (kvp.Key == Helper.TriangulationErrorType.invalid)
                         {
                             var err = string.Format("{0} Xref{1}", objectCount, pluralize(objectCount));
                             errorMessage += err +
                             " in the group but not loaded. Load the Xref Or Remove it from the groupand try again\n";
                         }
-                        else if (kvp.Key == Helper.TriangulationErrorType.InvisibleObjects)
+                        else if (kvp.Key == Helper.TriangulationErrorType.hidden)
                         {
                             var err = string.Format("{0} object{1}", objectCount, pluralize(objectCount));
                             errorMessage += err + " hidden. End object isolation and try again\n";
                         }
-                        else if (kvp.Key == Helper.TriangulationErrorType.UnloadedCadLink)
+                        else if (kvp.Key == Helper.TriangulationErrorType.Cad_Reference_Not_Loaded)
                         {
                             var err = string.Format("{0} Cad link{1}", objectCount, pluralize(objectCount));
                             errorMessage += err + " in the group but not loaded.\n";
                             errorMessage += "Reload the Cad link Or Remove it from the group and try again\n";
                         }
-                        else if (kvp.Key == Helper.TriangulationErrorType.UnloadedRevitLink)
+                        else if (kvp.Key == Helper.TriangulationErrorType.RevitLink_Not_Loaded)
                         {
                             var err = string.Format("{0} Revit link{1}", objectCount, pluralize(objectCount));
                             errorMessage += err + " in the group but not loaded.\n";

@@ -276,7 +276,7 @@ namespace DrasaVan.DataAccessLayer.Framework
                 case Helper.CalculationType.VSC:
                 case Helper.CalculationType.VSC2:
                     return this.VSCOffset;
-                case Helper.CalculationType.Sunlight:
+                case Helper.CalculationType.APSH:
                     return this.SunOffset;
                 case Helper.CalculationType.SE:
                     return this.SEOffset;
@@ -376,7 +376,7 @@ namespace DrasaVan.DataAccessLayer.Framework
                     }
 
                     break;
-                case Helper.CalculationType.Sunlight:
+                case Helper.CalculationType.APSH:
                 case Helper.CalculationType.Winter:
                 case Helper.CalculationType.VSC2:
                 case Helper.CalculationType.SE:
