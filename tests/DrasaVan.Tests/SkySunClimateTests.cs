@@ -6,6 +6,7 @@ using BridaNex;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.CBDM;
 using DrasaVan.BusinessLayer.DiagramType;
+using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using Xunit;
 using static BridaNex.Helper;
@@ -75,6 +76,43 @@ namespace DrasaVan.Tests
             Assert.Equal(500, data.Records[0].DirectNormalRadiation);
             Assert.Equal(18000, data.Records[0].DiffuseHorizontalIlluminance);
             Assert.Empty(new EpwImporter().GetSiteInfo(path).Records);
+        }
+
+        [Fact]
+        public void ClimateSky_KeepsOnlyTheProjectsCustomDateRange()
+        {
+            // The Radiance programs (the stand-in) where the climate engines run them from.
+            Environment.SetEnvironmentVariable("RADIANCE_BIN", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs")));
+            // Daylight on 21 and 22 June; the project's custom range starts on 22 June.
+            var name = "drasavan_custom_" + Guid.NewGuid().ToString("N");
+            var epw = Path.Combine(Path.GetTempPath(), name + ".epw");
+            var lines = new List<string> { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" };
+            for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
+            for (int d = 21; d < 23; d++)
+                for (int h = 1; h <= 24; h++)
+                    lines.Add($"2021,6,{d},{h},60,?,15,10,80,100000,0,0,300,400,300,150,0,0,0,0,1,2");
+            File.WriteAllLines(epw, lines);
+            var project = ProjectDetails.Instance;
+            var c = project.ClimateDaylighting;
+            var saved = (project.WeatherInfo, c.UseClimateFileCustomDate, c.ClimateFileCustomStartDate, c.ClimateFileCustomEndDate);
+            project.WeatherInfo = new EpwImporter().Import(epw);
+            (c.UseClimateFileCustomDate, c.ClimateFileCustomStartDate, c.ClimateFileCustomEndDate) = (true, new DateTime(2021, 6, 22), new DateTime(2021, 6, 30));
+            try
+            {
+                // ClimateDaylightCalc asks for the Custom filter when the project uses its custom dates.
+                var sky = CBDMPostProcess.GetInstance(CalculationType.SDA, Regulations.LEED)
+                    .CreateSkyDistributions(new ClimateHour { SunriseToSunset = false }, epw, 1, ClimateFileDateFilter.Custom, false, true);
+                // The hours the sky matrices are built from, and under a name of their own.
+                var hours = File.ReadAllLines(sky.WeaFilepath).Skip(6).ToList();
+                Assert.Equal(24, hours.Count);
+                Assert.All(hours, l => Assert.StartsWith("6 22 ", l));
+                Assert.Contains("-Custom-22-06-30-06", sky.RadianceSMXfilepath);
+            }
+            finally
+            {
+                (project.WeatherInfo, c.UseClimateFileCustomDate, c.ClimateFileCustomStartDate, c.ClimateFileCustomEndDate) = saved;
+                foreach (var f in Directory.GetFiles(WEAImporter.GetRadianceFolder(), name + "*").Append(epw)) File.Delete(f);
+            }
         }
 
         [Fact]

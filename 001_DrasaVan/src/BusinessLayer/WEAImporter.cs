@@ -210,7 +210,7 @@ namespace DrasaVan.BusinessLayer
                     lines.ForEach(h => sw.WriteLine(h));
                     foreach (var record in records.Records)
                     {
-                        if (dateFilter == Helper.ClimateFileDateFilter.CustomDate)
+                        if (dateFilter == Helper.ClimateFileDateFilter.Custom)
                         {
                             var CustomStart = ProjectDetails.Instance.ClimateDaylighting.ClimateFileCustomStartDate;
                             var CustomEnd = ProjectDetails.Instance.ClimateDaylighting.ClimateFileCustomEndDate;
@@ -489,7 +489,7 @@ namespace DrasaVan.BusinessLayer
             {
                 var recordTime = data.Key.Time;
                 //Using DateFilter:
-                if (dateFilter == Helper.ClimateFileDateFilter.CustomDate)
+                if (dateFilter == Helper.ClimateFileDateFilter.Custom)
                 {
                     var CustomStart = ProjectDetails.Instance.ClimateDaylighting.ClimateFileCustomStartDate;
                     var CustomEnd = ProjectDetails.Instance.ClimateDaylighting.ClimateFileCustomEndDate;

@@ -503,7 +503,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
                 else if (dateFilter == Helper.ClimateFileDateFilter.ShowWinterDesignDay)
                     filesuffix += "-" + Winter + "-" + Summer;
             }
-            else if (dateFilter == Helper.ClimateFileDateFilter.DisplayCustomStartAndEndDate)
+            else if (dateFilter == Helper.ClimateFileDateFilter.Custom)
             {
                 string Start = ProjectDetails.Instance.ClimateDaylighting.ClimateFileCustomStartDate.ToString("dd-MM");
                 string End = ProjectDetails.Instance.ClimateDaylighting.ClimateFileCustomEndDate.ToString("dd-MM");
