@@ -544,7 +544,7 @@ namespace SelteVel.Reports
             var wRooms = rooms.OfType<Room>().ToList();
             CheckRoomsWithoutWindows(wRooms);
 
-            var partOName = AddGroupName(CalculationType.PartO_SM, "PartO_SM");
+            var partOName = AddGroupName(CalculationType.PartO, "PartO_SM");
             OpenReport(partOName, SelfTest);
             DefinePartOColumnHeaders();
             CreatePartO(wRooms);

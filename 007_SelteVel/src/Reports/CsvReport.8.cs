@@ -32,9 +32,9 @@ namespace SelteVel.Reports
                 roomGroups = rooms.GroupBy(this.groupRoomsByRoomAttribute);
             }
 
-            // The Part O criterion is always read for the RMIS4_0 regulation; reporting stops with
+            // The Part O criterion is kept under the PartO regulation; reporting stops with
             // an exception when no unit information is set.
-            var partOCriterion = (PartOCriterion)DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PartO, Regulations.RMIS4_0);
+            var partOCriterion = (PartOCriterion)DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PartO, Regulations.PartO);
             if (partOCriterion.UnitInfo.HasNoElement())
             {
                 throw new Exception("Please set the Unit Information on Project settings Part O first!");

@@ -95,8 +95,8 @@ namespace SelteVel.Reports
                 reportDelegatesDict.Add(CalculationType.SGA, CreateSGA);
             if (calcTypes[(int)CalculationType.AMENITY])
                 reportDelegatesDict.Add(CalculationType.AMENITY, CreateAmenity);
-            if (calcTypes[(int)CalculationType.PartO_SM])
-                reportDelegatesDict.Add(CalculationType.PartO_SM, CreatePartO_SM);
+            if (calcTypes[(int)CalculationType.PartO])
+                reportDelegatesDict.Add(CalculationType.PartO, CreatePartO_SM);
             if (calcTypes[(int)CalculationType.ROLDF])
                 reportDelegatesDict.Add(CalculationType.ROLDF, CreateROL_DF);
         }
