@@ -1358,9 +1358,8 @@ namespace IxdaTia
                 calcType.Value.CheckedChanged += new EventHandler(solidCalcType_CheckedChanged);
             }
 
-            rdBtn_ContourExisting.CheckedChanged += new EventHandler(contourCalcType_CheckedChanged);
-            rdBtn_ContourProposed.CheckedChanged += new EventHandler(contourCalcType_CheckedChanged);
-            rdBtn_ContourBoth.CheckedChanged += new EventHandler(contourCalcType_CheckedChanged);
+            checkBox_WindowSolid.CheckedChanged += new EventHandler(solidCalcType_CheckedChanged);
+            checkBox_RoomSolid.CheckedChanged += new EventHandler(solidCalcType_CheckedChanged);
         }
 
         /// <summary>

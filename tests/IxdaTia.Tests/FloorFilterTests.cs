@@ -68,5 +68,32 @@ namespace IxdaTia.Tests
             }
             Assert.Equal(CalculationType.LitAREA, XMLSerializeHelper.Deserialize<List<FloorFilterData>>(xml).Single().Results);
         }
+
+        // Solids tab: with CalcAway picked, unticking Window freezes the window solids layer again.
+        [Fact]
+        public void FloorFilter_SolidEntityTickRefiltersTheSolidLayers()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+            File.WriteAllLines(file, new[] { "Layer CalcAway 1" });
+            Application.DocumentManager.CloseAll();
+            var doc = Application.DocumentManager.Open(file);
+            FloorFilterSettings.Reset();
+
+            new AutocadCommand().FloorFilter();
+            var form = System.Windows.Forms.Application.OpenForms["FloorFilter"];
+            var solids = form.Controls.Find("tabPage_Solids", true).Single();
+            solids.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => c.Controls.OfType<System.Windows.Forms.RadioButton>())
+                .Single(r => r.Text == "CalcAway").Checked = true;
+            bool CalcAwayFrozen()
+            {
+                using (var tr = doc.Database.TransactionManager.StartTransaction())
+                    return ((LayerTableRecord)tr.GetObject(((LayerTable)tr.GetObject(doc.Database.LayerTableId, OpenMode.ForRead))["CalcAway"], OpenMode.ForRead)).IsFrozen;
+            }
+            Assert.False(CalcAwayFrozen());
+
+            ((System.Windows.Forms.CheckBox)form.Controls.Find("checkBox_WindowSolid", true).Single()).Checked = false;
+            form.Close();
+            Assert.True(CalcAwayFrozen());
+        }
     }
 }
