@@ -89,6 +89,9 @@ namespace DrasaVan.Tests
             Assert.Equal(1, res.GetResults(room).PassOrFail);
             room.DaylightAutonomyResults[2] = 3000; // WLP hours short of 3450
             Assert.Equal(0, res.GetResults(room).PassOrFail);
+            // The CSV DI rows print the calculation info the room keeps under its task's type.
+            room.CalculationsInfo[CalculationType.DI] = new[] { "date", "6.0.0.8", "CPU" };
+            Assert.Equal("6.0.0.8", res.GetResults(room).Version);
         }
 
         [Fact]
@@ -189,6 +192,18 @@ namespace DrasaVan.Tests
             room.SunlightWinter = new float[] { 3, 3 }; // winter 3 fails WPSH's target 5
             var ld = new LabelDetails { existing = true, showFailures = true };
             Assert.Equal("APSH: 30.00 / [3.00]|", apsh.GetResultLabel(room, ld));
+        }
+
+        [Fact]
+        public void AmenitySolid_WithBothGroupsShown_TakesThePassFailColour()
+        {
+            // SELLARIOLabel: the label dialog's SolidBll.AddAmenitySolid asks for BOTH when existing and proposed are shown.
+            var legends = new LegendSettings();
+            legends.PassFailSourceColors.LoadDefault();
+            LegendSettings.Instance = legends;
+            var amenity = new Amenity { Face = NewRoom(size: 10).Face };
+            amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[] { 60, 55, 100 });
+            Assert.Equal("Pass", SolidResultsFactory.GetInstance(CalculationType.AMENITY, Regulations.NOREG).GetSolidColor(GROUPS.BOTH, amenity, null, LegendMode.PassFail).DisplayName);
         }
     }
 }

@@ -261,7 +261,7 @@ namespace DrasaVan.BusinessLayer.Results
 				return DrasaVan.BusinessLayer.Settings.SolidColour.Transparent;
 			}
 
-			if (group == GROUPS.Proposed_with_existing_compared)
+			if (group == GROUPS.BOTH)
 			{
 				pass = results.PassOrFail == 1;
 				warn = results.litAreaPrPercent >= warningMargin || results.Ratio >= ratioWarningMargin;

@@ -166,7 +166,7 @@ namespace DrasaVan.BusinessLayer.Results
                 // than -1.
                 ad.PassOrFail = ad.AchievedCredit == 0 ? 0 : 1;
 
-                ad.WrapCalcInfo(room, Helper.CalculationType.DI_BREEAM);
+                ad.WrapCalcInfo(room, Helper.CalculationType.DI);
             }
             catch (Exception e)
             {
