@@ -112,6 +112,10 @@ namespace ZENVELOR.Tests
             // room's area lit to the project's ROL DF target, which it keeps beside it.
             Assert.Equal(12, room.LitAreas[CalculationType.ROLDF].Result[0], 6);
             Assert.Equal(ProjectDetails.Instance.ROLDFTarget, room.LitAreas[CalculationType.ROLDF].Result[2]);
+            // The report preview's window palette lists the APSH diagram DravoVan drew for the room's window.
+            var palette = new ZENVELOR.WPFControls.ViewModel.WinResultViewModel();
+            palette.InitializeData(ui.WindowBll.GetAll().Where(w => w.Name == "W1").ToList());
+            Assert.Contains(palette.Images?.Values.AsEnumerable() ?? new string[0], p => Path.GetFileName(p).StartsWith("APSH-"));
             // The EN 17037 DF result loaded again (as Load Results loads a single task) replaces
             // the room's DF drawing: the earlier one is cleared first.
             var load = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);

@@ -301,7 +301,7 @@ namespace ZENVELOR.WPFControls.ViewModel
             if (winDiagrams != null) imgs.AddRange(winDiagrams);
             winDiagrams = GetWindowImages(_waldImgsDir, CalculationType.Winter.ToString(), SelectedWindow.UniqueId);
             if (winDiagrams != null) imgs.AddRange(winDiagrams);
-            winDiagrams = GetWindowImages(_waldImgsDir, CalculationType.Annually.ToString(), SelectedWindow.UniqueId);
+            winDiagrams = GetWindowImages(_waldImgsDir, CalculationType.APSH.ToString(), SelectedWindow.UniqueId);
             if (winDiagrams != null) imgs.AddRange(winDiagrams);
 
             if (imgs.HasElement())
