@@ -171,7 +171,7 @@ namespace SelreVel.Tests
         // patches sDA and DI read, the grid scene the view engine traces, loaded as the service loads it) and
         // a one-day weather file, are written back by the next idle turn: each result goes on the room and its
         // result image becomes the texture of the room's result face (the Default material's appearance asset
-        // duplicated, as in a Revit template).
+        // duplicated, as in a Revit template); preparing the task again clears that result face.
         [Fact]
         public void CalculationServiceRevit_WritesTheRoomsResultsAndResultImagesBack()
         {
@@ -212,20 +212,24 @@ namespace SelreVel.Tests
                 App.RaiseIdling();
                 var room = Ui.RoomBll.GetAll().Single();
                 Assert.InRange(result(room), min, max);
-                var image = Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, type, GROUPS.GROUP2, false);
+                var image = Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, type, GROUPS.EXISTING, false);
                 var doc = App.ActiveUIDocument.Document;
                 var material = new FilteredElementCollector(doc).OfClass(typeof(Material)).Cast<Material>().Single(m => m.Name == Path.GetFileNameWithoutExtension(image));
                 var asset = Assert.IsType<AppearanceAssetElement>(doc.GetElement(material.AppearanceAssetId));
                 var diffuse = asset.GetRenderingAsset().FindByName("generic_diffuse");
                 Assert.Equal(image, ((Autodesk.Revit.DB.Visual.AssetPropertyString)((Autodesk.Revit.DB.Visual.Asset)diffuse.GetConnectedProperty(0)).FindByName("unifiedbitmap_Bitmap")).Value);
+                new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, regulation) });
+                App.RaiseIdling();
+                Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements(), e => e.Name == material.Name);
             }
         }
 
         // Amenity results: the floor picked in the register form's manual selection is registered as an
         // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. DravoVan takes the
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
-        // them with sun hours filled in by hand (3 hours on every other point, 1 hour on the rest; the BRE
-        // target is 2); the next idle turn puts the area meeting the target, and the whole area, on the amenity.
+        // them with sun hours filled in by hand (existing: 3 hours on every other point, 1 hour on the rest;
+        // proposed: 1 hour everywhere; the BRE target is 2); the next idle turn puts the area meeting the target,
+        // and the whole area, on the amenity, and gives its face the loss image of the two groups' result images.
         [Fact]
         public void CalculationServiceRevit_WritesTheAmenitysLitAreaBack()
         {
@@ -239,18 +243,20 @@ namespace SelreVel.Tests
             transaction.CommitTransaction();
             var service = new Service();
             var info = new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true);
-            var task = service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.EXISTING, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE);
+            var task = service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.BOTH, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE);
             new EventHandlerObject().Raise(() => { Ui.GetTranslationPoint(); }, true);
             service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { task });
             App.RaiseIdling();
             var points = service.Sent.Amenities.Single().AreaGridPoints;
-            for (int i = 0; i < points.Count; i++) points[i].Results[0] = i % 2 == 0 ? 180 : 60;
+            for (int i = 0; i < points.Count; i++) { points[i].Results[0] = i % 2 == 0 ? 180 : 60; points[i].Results[1] = 60; }
             service.Sent.IsComplete = true;
             service.JobDone(service.Sent);
             App.RaiseIdling();
             var lit = Ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result;
             Assert.InRange(lit[2], 1, 1000);
             Assert.Equal(lit[2] * ((points.Count + 1) / 2) / points.Count, lit[0], 6);
+            var loss = Path.GetFileNameWithoutExtension(Ui.AmenityBll.GetResultTextureImageFilename(Ui.AmenityBll.GetAll().Single().UniqueId, CalculationType.AMENITY, GROUPS.EXISTING, true, "0"));
+            Assert.Contains(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Material)).Cast<Material>(), m => m.Name == loss);
         }
 
         static IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control control) =>

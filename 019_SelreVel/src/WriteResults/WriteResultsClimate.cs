@@ -178,8 +178,7 @@ namespace SelreVel.WriteResults
             faceCopy.Transformation = imageCs.Matrix;
             room.OffsetFace = faceCopy;
 
-            // The image is always requested with GROUP2, regardless of the group being drawn.
-            var resultImagePath = CreateResultImage(room, calculationType, GROUPS.GROUP2, calcTypeLegendInfo.LegendResults, ResultsState.State.ResultIndex);
+            var resultImagePath = CreateResultImage(room, calculationType, group, calcTypeLegendInfo.LegendResults, ResultsState.State.ResultIndex);
 
             imagesToCreate.Add(Tuple.Create(room, imageCs, resultImagePath));
           }

@@ -64,8 +64,8 @@ namespace SelreVel.WriteResults
         /// </summary>
         protected string CreateLossImage(string entityId, Helper.CalculationType calcType)
         {
-            string group1File = roomBll.GetResultTextureImageFilename(entityId, calcType, Helper.GROUPS.GROUP1, false, ResultsState.State.LayerNameSuffix);
-            string group2File = roomBll.GetResultTextureImageFilename(entityId, calcType, Helper.GROUPS.GROUP2, false, ResultsState.State.LayerNameSuffix);
+            string group1File = roomBll.GetResultTextureImageFilename(entityId, calcType, Helper.GROUPS.EXISTING, false, ResultsState.State.LayerNameSuffix);
+            string group2File = roomBll.GetResultTextureImageFilename(entityId, calcType, Helper.GROUPS.PROPOSED, false, ResultsState.State.LayerNameSuffix);
             if (!File.Exists(group1File) || !File.Exists(group2File))
                 return string.Empty;
 
@@ -81,7 +81,7 @@ namespace SelreVel.WriteResults
                     bool pass2 = color_factorMap.TryGetValue(g2Color[i], out var q) && q >= passFactor;
                     colorResult[i] = pass1 ? (pass2 ? passFactorColor : lossColor) : (pass2 ? gainColor : failFactorColor);
                 }
-                string diffFile = roomBll.GetResultTextureImageFilename(entityId, calcType, Helper.GROUPS.GROUP1, true, ResultsState.State.LayerNameSuffix);
+                string diffFile = roomBll.GetResultTextureImageFilename(entityId, calcType, Helper.GROUPS.EXISTING, true, ResultsState.State.LayerNameSuffix);
                 using (var newbm = new ImageHelper(g1Bmp.Width, g1Bmp.Height).CreateImage(colorResult, false, PixelFormat.Undefined))
                     newbm.Save(diffFile);
                 return diffFile;
