@@ -80,6 +80,9 @@ namespace ZENVELOR.Tests
             var room = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
             Assert.InRange(computed[0].SunlightSummer[0], 1, 100);
             Assert.Equal(computed[0].SunlightSummer[0], room.SunlightSummer[0], 6);
+            // The APSH of the room's window, computed with the room's (preparing cleared it), too.
+            Assert.InRange(computed[0].Windows.Single().SunlightSummerExisting, 0, 100);
+            Assert.Equal(computed[0].Windows.Single().SunlightSummerExisting, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SunlightSummerExisting, 6);
             // The BREEAM DF post-process ran on the writer's sky: the room's DF is a number and its
             // calculation area is the 4 x 3 m room less the 0.5 m BREEAM band from the walls.
             Assert.InRange(room.AverageDaylightFactor[Regulations.BREEAM].Result[0], 0.5, 1);

@@ -2,6 +2,7 @@ using BridaNex;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace ZENVELOR.WriteResults
 {
@@ -142,8 +143,13 @@ namespace ZENVELOR.WriteResults
             }
             else if (entityType == Helper.EntityType.Room)
             {
-                // GetAPSH sends rooms (with their windows) only when CalcRoomSunlights is on.
+                // GetAPSH sends rooms (with their windows) only when CalcRoomSunlights is on; the
+                // engine sets the windows' results too, which ClearResults cleared through the rooms.
                 base.WriteResults(serviceDetails);
+                // The rooms' write has moved their windows back by the model offset already.
+                serviceDetails.IsModelMoved = false;
+                serviceDetails.Windows = serviceDetails.Windows ?? serviceDetails.Rooms.SelectMany(r => r.Windows).ToList();
+                WriteResultsWindow(serviceDetails);
             }
         }
 

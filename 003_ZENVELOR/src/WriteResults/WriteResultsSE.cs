@@ -33,6 +33,8 @@ namespace ZENVELOR.WriteResults
                 base.WriteResults(serviceDetails);
                 // GetSE sends rooms; the SE results are on their windows, which the window write
                 // and the window labels read from Windows (as ClearResults reads them from Rooms).
+                // The rooms' write has moved their windows back by the model offset already.
+                serviceDetails.IsModelMoved = false;
                 serviceDetails.Windows = serviceDetails.Windows ?? serviceDetails.Rooms.SelectMany(r => r.Windows).ToList();
                 this.WriteResultsWindow(serviceDetails);
             }
