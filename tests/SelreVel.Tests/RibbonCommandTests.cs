@@ -229,7 +229,8 @@ namespace SelreVel.Tests
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
         // them with sun hours filled in by hand (existing: 3 hours on every other point, 1 hour on the rest;
         // proposed: 1 hour everywhere; the BRE target is 2); the next idle turn puts the area meeting the target,
-        // and the whole area, on the amenity, and gives its face the loss image of the two groups' result images.
+        // and the whole area, on the amenity, and gives its face the loss image of the two groups' result images;
+        // preparing the task again clears both groups' result images of each of the amenity's faces.
         [Fact]
         public void CalculationServiceRevit_WritesTheAmenitysLitAreaBack()
         {
@@ -257,6 +258,11 @@ namespace SelreVel.Tests
             Assert.Equal(lit[2] * ((points.Count + 1) / 2) / points.Count, lit[0], 6);
             var loss = Path.GetFileNameWithoutExtension(Ui.AmenityBll.GetResultTextureImageFilename(Ui.AmenityBll.GetAll().Single().UniqueId, CalculationType.AMENITY, GROUPS.EXISTING, true, "0"));
             Assert.Contains(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Material)).Cast<Material>(), m => m.Name == loss);
+            var images = new[] { GROUPS.EXISTING, GROUPS.PROPOSED }.Select(g => Path.GetFileNameWithoutExtension(Ui.AmenityBll.GetResultTextureImageFilename(Ui.AmenityBll.GetAll().Single().UniqueId, CalculationType.AMENITY, g, false, "0"))).ToList();
+            Assert.Equal(2, new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements().Count(e => images.Contains(e.Name)));
+            new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.BOTH, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
+            App.RaiseIdling();
+            Assert.DoesNotContain(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => images.Contains(e.Name));
         }
 
         static IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control control) =>

@@ -262,7 +262,7 @@ namespace SelreVel.WriteResults
 
     /// <summary>
     /// Removes images, texts and analysis meshes for the given rooms. CalculationType.None means
-    /// all climate types; GROUPS.ERROR_INDEX means all groups.
+    /// all climate types; GROUPS.BOTH means both groups.
     /// </summary>
     public override void CleanContoursRoom(List<Room> rooms, CalculationType calcType, GROUPS group)
     {
@@ -272,9 +272,10 @@ namespace SelreVel.WriteResults
 
       foreach (var room in rooms)
       {
-        if (calcType == CalculationType.Thermal_Comfort_Draught)
+        if (calcType == CalculationType.AMENITY)
         {
-          // Draught results get one image per inner face, named with the face index.
+          // Amenity results get one image per inner face, named with the face index; their texts
+          // keep the amenity's name below.
           for (var i = 0; i < room.Face.InnerFaces.Count; i++)
           {
             // "{0}" and "{1}" are placeholders filled later with the calculation type and group.
@@ -282,11 +283,7 @@ namespace SelreVel.WriteResults
             resImageExtensions.Add(resImageExt);
           }
         }
-        else
-        {
-          var resImageExt = roomBll.GetResultTextureImageName(room.UniqueId, "{0}", "{1}");
-          resImageExtensions.Add(resImageExt);
-        }
+        resImageExtensions.Add(roomBll.GetResultTextureImageName(room.UniqueId, "{0}", "{1}"));
       }
 
       var calcTypes = new List<CalculationType>();
@@ -311,10 +308,10 @@ namespace SelreVel.WriteResults
       }
 
       var groups = new List<GROUPS>();
-      if (group == GROUPS.ERROR_INDEX)
+      if (group == GROUPS.BOTH)
       {
-        groups.Add(GROUPS.GROUP1);
-        groups.Add(GROUPS.GROUP2);
+        groups.Add(GROUPS.EXISTING);
+        groups.Add(GROUPS.PROPOSED);
         groups.Add(GROUPS.ERROR_INDEX);
       }
       else
