@@ -24,8 +24,8 @@ namespace SelteVel.Reports
         {
             bool isSectionEDataEntered = false;
             Dictionary<int, ColumnInfo> columnInfo = excelGenerator.HeaderRow;
-            var partOCriterion = (PartOCriterion)ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.SbemSmartOMat,
-                Helper.Regulations.F1F2F3);
+            var partOCriterion = (PartOCriterion)ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.PartO,
+                Helper.Regulations.PartO);
             Helper.Product productName = Helper.GetProductName();
             PartOHelper partOHelper = new PartOHelper();
             IEnumerable<IGrouping<string, Room>> roomsGroupedByBuilding;
@@ -71,6 +71,12 @@ namespace SelteVel.Reports
                     // written only on the room's first pane row.
                     foreach (var window in roomItem.Windows)
                     {
+                        // A window with no inner faces is treated as a single pane made of its own
+                        // face, so it counts in the total and still produces one row below.
+                        if (window.Face.InnerFaces == null)
+                        {
+                            window.Face.InnerFaces = new List<Face>() { window.Face };
+                        }
                         foreach (var face in window.Face.InnerFaces)
                         {
                             double multiplier = productName == Helper.Product.SmartOMat ? window.GlazeMulitplier : 1;
@@ -81,13 +87,6 @@ namespace SelteVel.Reports
                     for (int windowCount = 0; windowCount < roomItem.Windows.Count; windowCount++)
                     {
                         var window = roomItem.Windows[windowCount];
-                        // A window with no inner faces is treated as a single pane made of its own
-                        // face, so it still produces one row; the total above has already been
-                        // taken and does not include it.
-                        if (window.Face.InnerFaces == null)
-                        {
-                            window.Face.InnerFaces = new List<Face>() { window.Face };
-                        }
 
                         for (int paneCount = 0; paneCount < window.Face.InnerFaces.Count; paneCount++)
                         {

@@ -21,7 +21,7 @@ namespace SelteVel.Reports
         private void CreatePartOSummary(Dictionary<string, List<Room>> roomsByUnitName)
         {
             var header = excelGenerator.HeaderRow;
-            var partOCriterion = (PartOCriterion)ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.PartO, Helper.Regulations.BCA_2022);
+            var partOCriterion = (PartOCriterion)ProjectDetails.Instance.GetAssessmentCriteria(Helper.CalculationType.PartO, Helper.Regulations.PartO);
 
             if (partOCriterion.UnitInfo.HasNoElement())
             {

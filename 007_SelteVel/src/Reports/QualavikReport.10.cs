@@ -50,7 +50,7 @@ namespace SelteVel.Reports
             excelGenerator.InsertFont("Arial", 10, false, false, "FF000000");   //1
 
             var calculationResults = CalculationResults.GetInstance(CalculationType.ROL, Regulations.Qualavik, "feet");
-            var assessmentCriteria = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ROLFinalAssessment, Regulations.Qualavik);
+            var assessmentCriteria = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ROL, Regulations.BRE);
 
             //Pass tolerance as ROL does not need any pass tolerance vlaue
             var passTolerance = 0.0;
