@@ -79,6 +79,13 @@ namespace DravoVan.Tests
             var lit = room.LitAreas[CalculationType.ROL].Result;
             Assert.Equal(12, lit[0], 1); // all of the 3 x 4 m room sees sky past the low block
             Assert.InRange(lit[1], 1, 9);
+            // The no-sky line (DD) counts the points that see any sky, so more of the room than ROL's threshold.
+            var dd = Scene.Room(Scene.Window());
+            dd.LitAreas[CalculationType.DD] = new DoubleArrayWrapper(new double[2]);
+            calc = Create(CalculationType.DD);
+            calc.BllObject = new RoomBll();
+            calc.CalcRooms(new List<Room> { dd }, Both);
+            Assert.InRange(dd.LitAreas[CalculationType.DD].Result[1], lit[1] + 0.1, 12);
         }
 
         [Fact]

@@ -328,6 +328,9 @@ namespace DrasaVan.BusinessLayer
 
         public virtual double GetCalculationFactor(CalculationType calcType)
         {
+            // The no-sky line (DD) takes its own criterion's factor; the other room contours take ROL's.
+            if (calcType == CalculationType.DD && ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DD, Regulations.BRE) is DDBRECriterion dd)
+                return Math.Max(0, dd.PassFactor);
             var criterion = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.ROL, Regulations.BRE) as ROLBRECriterion;
             return Math.Max(0, criterion != null ? criterion.PassFactor : ProjectDetails.Instance.ROLDFTarget);
         }
