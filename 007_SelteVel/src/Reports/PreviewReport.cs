@@ -94,7 +94,7 @@ namespace SelteVel.Reports
                         {Helper.CalculationType.PointInTime , CreatePointInTime},
                         {Helper.CalculationType.SGA , CreateSGA},
                         {Helper.CalculationType.DI , CreateDI},
-                        {Helper.CalculationType.PartO_SolarMatrix , CreatePartO_SM},
+                        {Helper.CalculationType.PartO , CreatePartO_SM},
                         {Helper.CalculationType.ROLDF , CreateROL_DF},
                     };
 
@@ -127,7 +127,7 @@ namespace SelteVel.Reports
                         {Helper.CalculationType.PointInTime , "Point in Time"},
                         {Helper.CalculationType.SGA , "Spatial Glare Autonomy"},
                         {Helper.CalculationType.DI , "BREEAM DI"},
-                        {Helper.CalculationType.PartO_SolarMatrix , "Part O Simplified"},
+                        {Helper.CalculationType.PartO , "Part O Simplified"},
                         {Helper.CalculationType.ROLDF , "Right of Light Analysis (DF)"},
                     };
 
