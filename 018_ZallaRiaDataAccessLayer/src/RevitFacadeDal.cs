@@ -296,7 +296,8 @@ namespace ZallaRia.DataAccessLayer
 				foreach (var mesh in meshes)
 				{
 					var element = RevitHelper.GetElementFromId(document, mesh.Id);
-					var face = GetFaceFromElement(mesh.Id, element);
+					// A room's mesh carries the room's id, so its results go on the room's floor face.
+					var face = GetFaceFromElement(mesh.Id, element) ?? RevitRoomHelper.GetRoomFace(element as Autodesk.Revit.DB.Architecture.Room);
 					if (face == null || mesh.Vertices.HasNoElement())
 						continue;
 

@@ -222,6 +222,30 @@ namespace SelreVel.Tests
                 App.RaiseIdling();
                 Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements(), e => e.Name == material.Name);
             }
+            // With texture results off in the settings, a DF task (the grid points given DF values by hand) is drawn
+            // as an analysis mesh on the room's floor face in its level's plan view under the DF_EXISTING result
+            // schema; preparing the task again takes the drawing off.
+            DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = false;
+            try
+            {
+                var service = new Service();
+                var info = new CalculationInfo(CalculationType.DF, Regulations.BREEAM, true, false, true);
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BREEAM) });
+                App.RaiseIdling();
+                var sent = service.Sent;
+                sent.Rooms.Single().AreaGridPoints.ForEach(p => p.Results[0] = 2);
+                sent.IsComplete = true;
+                service.JobDone(sent);
+                App.RaiseIdling();
+                var doc = App.ActiveUIDocument.Document;
+                var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1"));
+                var drawn = sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).Where(p => sfm.GetResultSchema(p.ResultIndex).Name == "DF_EXISTING").ToList();
+                Assert.Equal(sent.Rooms.Single().AreaGridPoints.Count, drawn.Single().Values.Count);
+                new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BREEAM) });
+                App.RaiseIdling();
+                Assert.DoesNotContain(sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData), p => sfm.GetResultSchema(p.ResultIndex).Name == "DF_EXISTING");
+            }
+            finally { DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = true; }
         }
 
         // Amenity results: the floor picked in the register form's manual selection is registered as an

@@ -431,16 +431,16 @@ namespace SelreVel.WriteResults
 
       foreach (var clcType in calcTypes)
       {
-        // ERROR_INDEX clears both GROUP1 and GROUP2 mesh layers.
-        if (group == GROUPS.GROUP1 || group == GROUPS.ERROR_INDEX)
+        // BOTH clears both the EXISTING and PROPOSED mesh layers.
+        if (group == GROUPS.EXISTING || group == GROUPS.BOTH)
         {
-          var layerName = $"{clcType}_{GROUPS.GROUP1}";
+          var layerName = $"{clcType}_{GROUPS.EXISTING}";
           DeleteRevitAnalysisResult(clcType, layerName, ids);
         }
 
-        if (group == GROUPS.GROUP2 || group == GROUPS.ERROR_INDEX)
+        if (group == GROUPS.PROPOSED || group == GROUPS.BOTH)
         {
-          var layerName = $"{clcType}_{GROUPS.GROUP2}";
+          var layerName = $"{clcType}_{GROUPS.PROPOSED}";
           DeleteRevitAnalysisResult(clcType, layerName, ids);
         }
       }
