@@ -57,6 +57,8 @@ namespace ZENVELOR.Tests
             foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM), (CalculationType.DF, Regulations.EN17037), (CalculationType.SDA, Regulations.EN17037), (CalculationType.DI, Regulations.BREEAM),
                 (CalculationType.ASE, Regulations.LEED), (CalculationType.UDI, Regulations.EFA), (CalculationType.SGA, Regulations.EN17037), (CalculationType.View, Regulations.EN17037), (CalculationType.ROLDF, Regulations.RightsOfLight) })
             {
+                // The glare task keeps its grid 0.5 m off the walls (the EN 17037 offset set to 0.5).
+                ProjectDetails.Instance.ClimateDaylighting.SetRegulationOffset(Regulations.EN17037, type == CalculationType.SGA ? 0.5 : 0);
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
                     new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
@@ -107,8 +109,10 @@ namespace ZENVELOR.Tests
             Assert.Equal(12, room.ClimateCalcFactors[Regulations.EFA][CalculationType.UDI].Result[3], 6);
             Assert.InRange(room.LitAreas[CalculationType.UDI].Result[3], 0, 1);
             // The EN 17037 glare post-process counts the views of every grid point (six each) and
-            // averages their DGP; the view's effective area is the room's.
+            // averages their DGP, on the mesh grid kept 0.5 m off the walls (3 x 2 m); the view's
+            // effective area is the room's.
             Assert.Equal(computed[7].AreaGridPoints.Count * 6, room.LitAreas[CalculationType.SGA].Result[3]);
+            Assert.Equal(6, computed[7].AreaGridPoints.Sum(g => g.Area), 6);
             Assert.InRange(room.LitAreas[CalculationType.SGA].Result[1], 0, 1);
             Assert.Equal(12, room.LitAreas[CalculationType.View].Result[20], 6);
             // The rights-of-light DF (a DF on the mesh grid, under the ROL post-process) gives the

@@ -534,6 +534,7 @@ namespace ZENVELOR.UIBase {
                     CalculationType.DI,
                     CalculationType.ASE,
                     CalculationType.UDI,
+                    CalculationType.SGA,
                     CalculationType.ROLDF,
                     CalculationType.MeanDaylightFactor,
                     CalculationType.WindowVisibleTransmission,
