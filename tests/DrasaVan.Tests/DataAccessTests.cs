@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Reflection.Emit;
+using System.Runtime.Serialization;
+using DrasaVan.BusinessLayer;
+using DrasaVan.BusinessLayer.RegisterBlls;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
@@ -65,6 +68,30 @@ namespace DrasaVan.Tests
                 Assert.Null(DataLayerFactory.CreateDalInstance("Nothing"));
             }
             finally { AppDomain.CurrentDomain.AssemblyResolve -= resolve; }
+        }
+
+        // The host's register class (AcadRoomRegisterBll); only the room type step of the base runs here.
+        class RoomRegister : RoomRegisterBll
+        {
+            public override bool Add(Room r, Point3D s, double t, bool f = false, IConnectionDal c = null) => throw new NotSupportedException();
+            public override void Update(Room r, IConnectionDal c = null) => throw new NotSupportedException();
+            public override bool Delete(Room r, IConnectionDal c = null) => throw new NotSupportedException();
+            public override List<Mesh> DeserializeMesh(string id, bool hp, double o, bool u) => throw new NotSupportedException();
+            public override List<Mesh> CreateMeshFromRoom(Room r, IConnectionDal c, Point3D s, double o, bool u) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void RegisterByModel_TypesTheRoomFromTheStoredRoomTypes()
+        {
+            // The plug-in loads the stored room types into its RoomBll (AcadUI.LoadParametersList); register by model
+            // (AcadModelRegisterBll.RegisterRoomsInBuilding) makes its own RoomBll and types each room on a room type layer
+            // from that RoomBll's list, adding and saving only the types the list lacks.
+            new RoomBll(false).RoomTypeIdsSortRef = new Dictionary<string, double> { ["Bedroom"] = 2 };
+            var room = new Room { Face = new Face { LayerName = "Room_Polylines_Bedroom" } };
+            var register = (RoomRegister)FormatterServices.GetUninitializedObject(typeof(RoomRegister));
+            Assert.False(register.SetRoomAdfForRoomTypeLayer(room, "Room_Polylines", new RoomBll(false).RoomTypeIdsSortRef));
+            Assert.Equal("Bedroom", room.RoomType);
+            Assert.Equal(2, room.RequiredADF);
         }
     }
 }

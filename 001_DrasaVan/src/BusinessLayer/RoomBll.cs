@@ -25,6 +25,7 @@ namespace DrasaVan.BusinessLayer
         protected IRoomDal roomDal;
         private TextBll _txtBll;
         private static List<string> roomIdsSortRef = new List<string>();
+        private static Dictionary<string, double> roomTypeIdsSortRef = new Dictionary<string, double>();
         #endregion
 
         #region properties
@@ -41,7 +42,7 @@ namespace DrasaVan.BusinessLayer
         }
         public List<string> RoomIdsSortRef { get { return roomIdsSortRef; } set { roomIdsSortRef = value; } }
         public List<string> RoomAttributes { get; set; } = new List<string>();
-        public Dictionary<string, double> RoomTypeIdsSortRef { get; set; } = new Dictionary<string, double>();
+        public Dictionary<string, double> RoomTypeIdsSortRef { get { return roomTypeIdsSortRef; } set { roomTypeIdsSortRef = value; } }
         public static string RoomNamePrefix { get { return GetPrefixFromList(roomIdsSortRef, "R"); } }
         #endregion
 
