@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Calculation;
@@ -131,6 +132,8 @@ namespace DravoVan.Tests
             Assert.Empty(calc.EntityErrorList);
             // The stand-in rtrace gives an unobstructed uniform sky: 100 on a horizontal sensor.
             Assert.All(room.AreaGridPoints, gp => Assert.Equal(new[] { 100.0, 100.0 }, gp.Results));
+            // The model's sky file defines the skyfunc its glow is made of: the CIE overcast sky.
+            Assert.StartsWith("!gensky -ang 45 0 -c -B 100", File.ReadLines(Path.Combine(new ModelDetails(Scene.Job, GROUPS.PROPOSED).SkyFolder, "Sky.rad")).First());
         }
     
         [Fact]

@@ -64,8 +64,11 @@ namespace DravoVan.Tests
                 for (int i = 0; i < f.Length; i += 3)
                     tris.Add(new LightTriangle(f[i], f[i + 1], f[i + 2], mesh));
                 var grid = AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { gr.ToString().ToLower(), tris } }, gr, null);
-                // The Radiance model (the accelerator creator CreateModelGrid runs in the plug-in).
-                new RadOctreeAcceleraterCreater().Create(tris, grid.BoundingBox, new ModelDetails(Job, gr) { TregenzaSkySubDivision = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.ClimateDaylighting.TregenzaSkySubDivision }, -1);
+                // The Radiance model (the accelerator creator CreateModelGrid runs in the plug-in), with
+                // the sky the converter gives it: the project's daylight factor sky.
+                var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
+                new RadOctreeAcceleraterCreater().Create(tris, grid.BoundingBox, new ModelDetails(Job, gr)
+                    { TregenzaSkySubDivision = project.ClimateDaylighting.TregenzaSkySubDivision, Skytype = project.DaylightFactorSkyType }, -1);
                 AccelerateBll.AssignSceneToCalculationObj(grid, gr, 0.2);
             }
         }

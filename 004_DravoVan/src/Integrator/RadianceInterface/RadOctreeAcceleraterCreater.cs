@@ -469,7 +469,7 @@ namespace DravoVan.Integrator.RadianceInterface
                
 
             string content = "";
-			if (skytype == Helper.SkyType.MonochromeOvercast) // cie sky gave better results that brightness
+			if (skytype == Helper.SkyType.Overcast) // cie sky gave better results that brightness
 			{
 				content = "!gensky -ang 45 0 -c " + (isRatio ? "-B 100" : "-b " + sun.ZenithRadiance);
 			}
