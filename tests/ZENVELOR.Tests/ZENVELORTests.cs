@@ -43,22 +43,39 @@ namespace ZENVELOR.Tests
             Assert.Throws<Exception>(() => entity.GetSelectionMode(null));
         }
 
+        // The calculation dialog's proposed group layers, edited before any conversion of the
+        // session, are the layers a later session's conversion makes the PROPOSED group from.
         [Fact]
-        public void Layer_settings_view_model_saves_the_group_layers_and_they_load_back()
+        public void Layer_settings_view_model_saves_the_layers_the_conversion_makes_the_proposed_group_from()
         {
-            LayerGroupSettings.FileDir = Path.Combine(Path.GetTempPath(), "zenvelor_tests_" + Guid.NewGuid().ToString("N"));
+            var ui = Ui();
+            LayerGroupSettings.FileDir = "";
             LayerGroupSettings.Instance = null;
-            var vm = new LayerSettingsViewModel(null, "ProposedGroupLayer", "Proposed Group Layer Setting");
+            var vm = new LayerSettingsViewModel(ui, "ProposedGroupLayer", "Proposed Group Layer Setting");
             Assert.Equal(new[] { "3D_PROPOSED_BUILDINGS" }, vm.Layers);
-            vm.AddLayer(" WALLS ");
-            vm.AddLayer("WALLS");
+            vm.AddLayer(" Block ");
+            vm.AddLayer("Block");
             vm.AddLayer(" ");
             vm.SelectedLayer = "3D_PROPOSED_BUILDINGS";
             vm.RemoveSelectedLayer();
             vm.Save();
 
             LayerGroupSettings.Instance = null;
-            Assert.Equal(new[] { "WALLS" }, LayerGroupSettings.Instance.GetLayersForGroup("ProposedGroupLayer"));
+            Settings.Instance.ConfigSection.Calculation.CreateProposedFromLayer = true;
+            var entities = ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities();
+            ui.GroupBll.Add("PROPOSED", new List<ID> { entities[2] }, false);
+            try
+            {
+                var converter = new Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+                converter.ConvertDetailsList.ForEach(cd => { cd.Convert = cd.Group == GROUPS.PROPOSED; cd.Auto = false; });
+                converter.ConvertModel(false, false, ui.GetTranslationPoint());
+                Assert.Equal(new[] { entities[3].HandleId }, ui.GroupBll.GetEntities("PROPOSED").Select(id => id.HandleId));
+            }
+            finally
+            {
+                Settings.Instance.ConfigSection.Calculation.CreateProposedFromLayer = false;
+                ui.GroupBll.Delete("PROPOSED");
+            }
         }
 
         [Fact]

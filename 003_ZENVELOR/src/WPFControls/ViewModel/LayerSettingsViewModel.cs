@@ -19,6 +19,7 @@ namespace ZENVELOR.WPFControls.ViewModel
         public LayerSettingsViewModel(ZENVELORBase uiBase, string groupName, string displayTitle)
         {
             this.uiBase = uiBase;
+            LayerGroupSettings.FileDir = uiBase.EntityBll.DocumentSettingsFolder;
             LayerGroupSettings.Load();
             var layers = LayerGroupSettings.Instance.GetLayersForGroup(groupName);
             model.LayersGroup = new LayersGroup { GroupName = groupName, Layers = layers };
