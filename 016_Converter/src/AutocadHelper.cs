@@ -480,7 +480,7 @@ namespace Converter
 
         public static string GetSolWindowFolder()
         {
-            return string.Format("{0}\\SELLARIO Software\\Brirolia Tools\\Model Lists", Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData));
+            return Path.Combine(BridaNex.Helper.GetConfigFolder(), "Model Lists");
         }
 
         /// <summary>
