@@ -124,10 +124,10 @@ namespace SelteVel.Reports
                     summaryRow[1].Content = buildingResults.Count;
                     summaryRow[1].Format = new CellFormatM(new bool[] { true, true, true, true }, BorderStyles.Thin, "", summaryFontSize, true, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 1);
 
-                    // The label moves to column C for SBEMNCM because columns E to H are hidden
+                    // The label moves to column C for BREEAM because columns E to H are hidden
                     // for that regulation below.
                     var column = 4;
-                    if (Regulation == Regulations.SBEMNCM)
+                    if (Regulation == Regulations.BREEAM)
                     {
                         column = 2;
                     }
@@ -151,7 +151,7 @@ namespace SelteVel.Reports
                     // Column index 2 is hidden for the building summary only; unit rows keep it.
                     excelGenerator.HideColumnsByIndex(new HashSet<int> { 2 });
                 }
-                if (Regulation == Regulations.SBEMNCM)
+                if (Regulation == Regulations.BREEAM)
                 {
                     excelGenerator.HideColumnsByIndex(new HashSet<int> { 4, 5, 6, 7 });
                 }

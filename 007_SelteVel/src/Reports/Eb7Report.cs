@@ -103,7 +103,7 @@ namespace SelteVel.Reports
 
             // The checks run in priority order, so the first enabled type wins. SDA
             // outranks DF, and DF outranks SE.
-            if (SelfTest && Regulation == Regulations.BREEAM_En)
+            if (SelfTest && Regulation == Regulations.BS_EN17037)
             {
                 // Local Residential
                 if (calcTypes[(int)CalculationType.SDA])
