@@ -82,6 +82,28 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Empty(doc.GetElement(new ElementId(40)).GetEntitySchemaGuids());
         }
 
+        // SELLARIOLabel's amenity solids (SolidBll.AddAmenitySolid, as the label dialog calls it on the registered
+        // amenities): the solid's id is kept on the amenity, so adding the solids again recolours it.
+        [Fact]
+        public void AnAmenitySolidAddedAgainIsRecolouredNotDoubled()
+        {
+            var amenityDal = Dal<IAmenityDal>("Amenity");
+            conn.StartTransaction();
+            Assert.True(amenityDal.Insert(new Amenity { Id = new ID(new ElementId(20)), Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
+            conn.CommitTransaction();
+            var ld = new LabelDetails { proposed = true, SelectedCalcTypes = { CalculationType.AMENITY } };
+
+            for (var i = 0; i < 2; i++)
+            {
+                conn.StartTransaction();
+                new DrasaVan.BusinessLayer.SolidBll().AddAmenitySolid(amenityDal.SelectAll(), ld, conn);
+                conn.CommitTransaction();
+            }
+
+            Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements());
+            Assert.Contains("AMN", amenityDal.SelectAll().Single().SolidId.Keys);
+        }
+
         [Fact]
         public void TriangulationGivesTheFacesOfWallsAndFloors()
         {

@@ -73,6 +73,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
             // Must follow the face step: the default effective area is taken from Face.Area.
             WrapResults(amenity, schemaEntity);
             WrapTextIDs(amenity, schemaEntity);
+            WrapSolidIDs(amenity, schemaEntity);
 
             return amenity;
         }
