@@ -104,6 +104,23 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Contains("AMN", amenityDal.SelectAll().Single().SolidId.Keys);
         }
 
+        // SELLARIOLabel's amenity labels (LabelFrm.AddAmenityLabels -> TextBll.CreateAmenityLabel, no view type set):
+        // the data layer keys the reference label "Ref-<view id>", and that label is drawn and its id kept.
+        [Fact]
+        public void AnAmenityLabelIsDrawnAndItsIdKept()
+        {
+            var amenityDal = Dal<IAmenityDal>("Amenity");
+            conn.StartTransaction();
+            Assert.True(amenityDal.Insert(new Amenity { Id = new ID(new ElementId(20)), Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
+            var ld = new LabelDetails { idRef = true, proposed = true, SelectedCalcTypes = { CalculationType.AMENITY } };
+            var txtBll = new DrasaVan.BusinessLayer.TextBll();
+            txtBll.CreateAmenityLabel(amenityDal.SelectAll().Single(), ld, txtBll.GetRefRowsHeight(ld), conn);
+            conn.CommitTransaction();
+
+            var refId = amenityDal.SelectAll().Single().TextsId.SingleOrDefault(t => t.Key.StartsWith("Ref")).Value;
+            Assert.IsType<TextNote>(doc.GetElement(ZallaRia.DataAccessLayer.RevitHelper.ReloadId(refId)));
+        }
+
         [Fact]
         public void TriangulationGivesTheFacesOfWallsAndFloors()
         {

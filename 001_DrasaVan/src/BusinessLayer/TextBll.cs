@@ -826,7 +826,7 @@ namespace DrasaVan.BusinessLayer
                 }
 
                 bool removeLabel = false;
-                if (((textKey != "Ref") && (ld.SelectedCalcTypes.Count((ct) => textKey == ct.ToString()) == 0)) || labelText.CreateMode == OperationMode.Empty)
+                if ((!textKey.StartsWith("Ref") && (ld.SelectedCalcTypes.Count((ct) => textKey == ct.ToString()) == 0)) || labelText.CreateMode == OperationMode.Empty)
                 {
                     //Not a texts to show, delete
                     if (labelText.Id != null)
