@@ -68,4 +68,15 @@ public class BridaNexTests
         Assert.Equal(new[] { "Room 2", "Room 10", "room 11" }, Helper.SortByAlphaNumericRule(new[] { "Room 10", "room 11", "Room 2" }));
         Assert.Equal(12, Helper.ExtractNumber("Level 12A"));
     }
+
+    [Fact]
+    public void WindowOrientationIsTheBearingFromNorthTheReportsPrint()
+    {
+        // The Part O CSV and the default report print a window's orientation as "90° E" (Window.British2DAngle, CardinalDirection).
+        foreach (var (x, y, text, side) in new[] { (1.0, 0.0, "90°", "East"), (0.0, -1.0, "180°", "South"), (-1.0, 0.0, "270°", "West"), (0.0, 1.0, "0°", "North") })
+        {
+            var w = new DrasaVan.DataAccessLayer.Framework.Window { Face = new DrasaVan.DataAccessLayer.Framework.Face { Normal = new DrasaVan.DataAccessLayer.Framework.Vector(x, y, 0) } };
+            Assert.Equal((text, side), (w.GetOrientationInfo(true, false, false), w.CardinalDirection));
+        }
+    }
 }
