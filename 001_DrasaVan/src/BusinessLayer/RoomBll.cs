@@ -365,9 +365,11 @@ namespace DrasaVan.BusinessLayer
         #endregion
 
         #region layers and images
+        // Contour layers are <LayerId>_<GROUP><area> and loss/gain hatches <LayerId>_LossGain<area>, the names
+        // FloorFilter, the contour colour settings and the Belrilin hatch clear look for.
         public static string ContourLayerSuffix(CalculationType calcType, GROUPS group)
         {
-            return string.Format("_{0}_{1}", calcType, group);
+            return "_" + group + (calcType == CalculationType.ROL ? "LitArea" : calcType == CalculationType.DD ? "NoSkyLine" : calcType + "Area");
         }
 
         public static string GridPointLayer(CalculationType calcType)
@@ -377,7 +379,7 @@ namespace DrasaVan.BusinessLayer
 
         public string GetContourLayerName(string layerId, CalculationType calcType, GROUPS group, bool isHatch = false, string suffix = "")
         {
-            return layerId + ContourLayerSuffix(calcType, group) + (isHatch ? "_Hatch" : "") + suffix;
+            return layerId + (isHatch ? "_LossGain" + (calcType == CalculationType.ROL ? "LitArea" : calcType == CalculationType.DD ? "NoSkyArea" : calcType + "Area") : ContourLayerSuffix(calcType, group)) + suffix;
         }
 
         public string CreateContourLayer(string layerId, CalculationType calcType, GROUPS group, IConnectionDal conn, bool isHatch = false, string suffix = "")
