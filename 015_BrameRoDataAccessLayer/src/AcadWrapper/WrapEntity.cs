@@ -448,6 +448,11 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 {
                     return (T)(object)outBool;
                 }
+                // Flags written as reals (1040) read back as numbers: 0 is false.
+                if (double.TryParse(value, out var outNum))
+                {
+                    return (T)(object)(outNum != 0);
+                }
                 return defaultValue;
             }
 
