@@ -41,9 +41,11 @@ namespace SelteVel.Reports
         }
 
         /// <summary>
-        /// The existing-versus-proposed APSH sheet: one row per window (A-F names, G-L existing and
-        /// proposed annual and winter hours with their ratios, U and X the window verdicts, AA and AD
-        /// the room verdicts on the room's last window). Returns the rows for the colour-coded sheet.
+        /// The existing-versus-proposed APSH sheet, laid out as its summaries read it (CreateAPSHWinSummary,
+        /// CreateAPSHWinSummaryAbs, CreateAPSHColorCoded): per building a name row, two rows per floor and
+        /// a row per window not tagged "ignore" (north facing), one empty row between buildings. A-E names,
+        /// F-H annual existing, proposed and Pr/Ex, I-K the same for winter, U and X the window verdicts,
+        /// AA and AD the room verdicts on the room's last window. Returns the rows for the colour-coded sheet.
         /// </summary>
         private List<RowM> CreateAPSH(List<Window> wins, out int startRow, out int lastRow)
         {
@@ -54,9 +56,33 @@ namespace SelteVel.Reports
             var apsh = apshResults.Criterion.PassTarget;
             var wpsh = wpshResults.Criterion.PassTarget;
             var rows = new List<RowM>();
+            TagNorthFacingWindowsinRooms(wins);
+            wins = wins.FindAll(w => w.Tag == null || w.Tag.ToString() != "ignore");
+            string building = null, floor = null;
             for (int i = 0; i < wins.Count; i++)
             {
                 Window window = wins[i];
+                if (window.BuildingName != building)
+                {
+                    if (building != null)
+                    {
+                        rows.Add(new RowM(width));
+                        currentRow++;
+                    }
+                    RowM buildingRow = new RowM(width);
+                    buildingRow[0].Content = building = window.BuildingName;
+                    rows.Add(buildingRow);
+                    currentRow++;
+                    floor = null;
+                }
+                if (window.FloorName != floor)
+                {
+                    RowM floorRow = new RowM(width);
+                    floorRow[0].Content = floor = window.FloorName;
+                    rows.Add(new RowM(width));
+                    rows.Add(floorRow);
+                    currentRow += 2;
+                }
                 RowM row = new RowM(width);
                 var cells = row.Cells;
                 cells[0].Content = window.Room == null ? "No room attached" : window.Room.Name;
@@ -64,15 +90,14 @@ namespace SelteVel.Reports
                 cells[2].Content = window.Room?.Description ?? "";
                 cells[3].Content = window.Name;
                 cells[4].Content = window.Room?.RoomType ?? "";
-                cells[5].Content = window.IsNorthFacing ? "Northerly" : "Southerly";
-                cells[6].Content = CreateCellValue(window.SunlightAnnualExisting);
-                cells[7].Content = CreateCellValue(window.SunlightAnnualProposed);
-                cells[8].Content = window.SunlightAnnualExisting <= 0 ? "N/A" : (object)Helper.GetExcelSafeRatio(window.SunlightAnnualProposed, window.SunlightAnnualExisting);
-                cells[9].Content = CreateCellValue(window.SunlightWinterExisting);
-                cells[10].Content = CreateCellValue(window.SunlightWinterProposed);
-                cells[11].Content = window.SunlightWinterExisting <= 0 ? "N/A" : (object)Helper.GetExcelSafeRatio(window.SunlightWinterProposed, window.SunlightWinterExisting);
-                cells[20].Content = window.SunlightAnnualProposed < 0 ? "N/A" : string.Format("=IF(OR(H{0}>={1},I{0}>=0.8),\"YES\",\"NO\")", currentRow, apsh);
-                cells[23].Content = window.SunlightWinterProposed < 0 ? "N/A" : string.Format("=IF(OR(K{0}>={1},L{0}>=0.8),\"YES\",\"NO\")", currentRow, wpsh);
+                cells[5].Content = CreateCellValue(window.SunlightAnnualExisting);
+                cells[6].Content = CreateCellValue(window.SunlightAnnualProposed);
+                cells[7].Content = window.SunlightAnnualExisting <= 0 ? "N/A" : (object)Helper.GetExcelSafeRatio(window.SunlightAnnualProposed, window.SunlightAnnualExisting);
+                cells[8].Content = CreateCellValue(window.SunlightWinterExisting);
+                cells[9].Content = CreateCellValue(window.SunlightWinterProposed);
+                cells[10].Content = window.SunlightWinterExisting <= 0 ? "N/A" : (object)Helper.GetExcelSafeRatio(window.SunlightWinterProposed, window.SunlightWinterExisting);
+                cells[20].Content = window.SunlightAnnualProposed < 0 ? "N/A" : string.Format("=IF(OR(G{0}>={1},H{0}>=0.8),\"YES\",\"NO\")", currentRow, apsh);
+                cells[23].Content = window.SunlightWinterProposed < 0 ? "N/A" : string.Format("=IF(OR(J{0}>={1},K{0}>=0.8),\"YES\",\"NO\")", currentRow, wpsh);
                 Room room = window.Room;
                 if (room != null && (i == wins.Count - 1 || wins[i + 1].Room == null || room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId)))
                 {
