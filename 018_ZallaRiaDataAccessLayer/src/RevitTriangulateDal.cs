@@ -125,8 +125,6 @@ namespace ZallaRia.DataAccessLayer
 
                 if (element != null)
                 {
-                    if (!triangulateWindows && IsWindowCategory(element))
-                        continue;
                     TriangulateObjType(element);
                     entCount++;
                 }
@@ -353,8 +351,9 @@ namespace ZallaRia.DataAccessLayer
         }
 
         /// <summary>
-        /// Adds the mesh triangles, in metres and less the shift, to the run's output: a line each to
-        /// the writer when there is one, otherwise triangles of the shared light mesh.
+        /// Adds the mesh triangles, in world metres as the registered faces are and less the shift, to
+        /// the run's output: a line each to the writer when there is one, otherwise triangles of the
+        /// shared light mesh.
         /// </summary>
         protected virtual void GetTrianglesFromMesh(Mesh mesh, ElementTriangulationOptions elementTriOptions)
         {
@@ -364,11 +363,11 @@ namespace ZallaRia.DataAccessLayer
                 MeshTriangle triangle = mesh.get_Triangle(i);
                 for (int v = 0; v < 3; v++)
                 {
-                    XYZ p = triangle.get_Vertex(v);
+                    var p = triangle.get_Vertex(v).ToWorldPoint();
                     elementTriOptions.TriangleVertices[v] = new LightVector(
-                        Math.Round(p.X * toMeter - shift.X, 6, MidpointRounding.AwayFromZero),
-                        Math.Round(p.Y * toMeter - shift.Y, 6, MidpointRounding.AwayFromZero),
-                        Math.Round(p.Z * toMeter - shift.Z, 6, MidpointRounding.AwayFromZero));
+                        Math.Round(p.X - shift.X, 6, MidpointRounding.AwayFromZero),
+                        Math.Round(p.Y - shift.Y, 6, MidpointRounding.AwayFromZero),
+                        Math.Round(p.Z - shift.Z, 6, MidpointRounding.AwayFromZero));
                 }
                 var t = elementTriOptions.TriangleVertices;
                 if (writer != null)

@@ -20,12 +20,13 @@ namespace ZallaRiaDataAccess.Tests
     {
         readonly Document doc;
         readonly IConnectionDal conn;
+        readonly UIApplication uiApp;
 
         public ZallaRiaDataAccessTests()
         {
             // As the plug-in does when another document's view is activated.
             ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
-            var uiApp = new UIApplication(new Application());
+            uiApp = new UIApplication(new Application());
             doc = uiApp.OpenAndActivateDocument(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt")).Document;
             (DataLayerFactory.CreateDalInstance("Entity") as IDALBase).SetApplicationObject(new ExternalCommandData(uiApp));
             conn = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
@@ -135,6 +136,41 @@ namespace ZallaRiaDataAccess.Tests
             double m2 = 0.3048 * 0.3048;
             double wall = 2 * (20 * 0.5 + 20 * 10 + 0.5 * 10), floor = 2 * (20 * 15 + 20 * 1 + 15 * 1);
             Assert.Equal((wall + floor) * m2, tris.Sum(t => t.Area()), 4);
+        }
+
+        // The calculation's model conversion (ConverterClient -> TriangulateBll, which always passes triangulateWindows
+        // false; AutoCAD's data layer never reads it): a registered window of the group becomes glazing.
+        [Fact]
+        public void AGroupsRegisteredWindowIsConvertedToGlazing()
+        {
+            RegisterWindows(Dal<IWindowDal>("Window"));
+            conn.StartTransaction();
+            new DrasaVan.BusinessLayer.GroupBll().Add("EXISTING", new[] { 10, 40 }.Select(i => new ID(new ElementId(i))).ToList());
+            conn.CommitTransaction();
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
+
+            var glazing = triDal.Triangulate("EXISTING", null, false).Where(t => t.EntityType == -1).ToList();
+
+            Assert.NotEmpty(glazing);
+            Assert.All(glazing, t => Assert.EndsWith("W1", (string)t.Tag));
+        }
+
+        // The calculation's model conversion in a document placed at shared coordinates (the stand-in has no file
+        // key for it): the wall's triangles lie where the window registered in it is, as the engine reads both.
+        [Fact]
+        public void TriangulatedWallsLieAroundTheirRegisteredWindowsInAMovedProjectLocation()
+        {
+            typeof(ProjectLocation).GetField("transform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(doc.ActiveProjectLocation, Transform.CreateTranslation(new XYZ(100, 0, 0)));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var window = RegisterWindows(Dal<IWindowDal>("Window")).Single(w => w.Name == "W1");
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
+
+            var wall = triDal.Triangulate(new[] { new ID(new ElementId(10)) }, false).Cast<LightTriangle>().SelectMany(t => new[] { t.P0, t.P1, t.P2 }).ToList();
+
+            Assert.All(window.Face.Vertecies, v => Assert.InRange(v.X, wall.Min(p => p.X), wall.Max(p => p.X)));
         }
 
         [Theory]
