@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BridaNex;
@@ -67,6 +68,12 @@ public class BridaNexTests
     {
         Assert.Equal(new[] { "Room 2", "Room 10", "room 11" }, Helper.SortByAlphaNumericRule(new[] { "Room 10", "room 11", "Room 2" }));
         Assert.Equal(12, Helper.ExtractNumber("Level 12A"));
+
+        // The register panes (RegisterWindowAcad/RegisterRoomAcad, WPF) sort the floor's names in place and take the
+        // number after the last one as the next reference, as ModelRgstBll does with List.Sort(AlphaNumericComparer).
+        var floorNames = new List<string> { "W9", "W10", "W2" };
+        floorNames.SortByAlphaNumericRule();
+        Assert.Equal(11, Helper.ExtractNumber(floorNames.Last()) + 1);
     }
 
     [Fact]
