@@ -166,5 +166,63 @@ namespace DrasaVan.Tests
             Assert.Equal(8, room.LitAreas[CalculationType.ROL].Result[0], 0.1);
             Assert.Single(room.ContourFaces[0].Faces);
         }
+
+        [Fact]
+        public void AmenityOnAWall_GridAndContourLieInTheWallsPlane()
+        {
+            // The AutoCAD amenity register (AcadAmenityRegisterBll) hands faces that are not horizontal to the base
+            // grid and triangles; the amenity calculation contours that grid in the face's plane.
+            var wall = new Face(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(4, 0, 0), new Point3D(4, 0, 3), new Point3D(0, 0, 3) }) { Normal = new Vector(0, -1, 0) };
+            var amenity = new Amenity { Face = wall, GridSpacing = 0.5 };
+            var bll = new AmenityBll(false);
+            bll.CreateGridPoints(amenity);
+            var points = amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints).ToList();
+            Assert.All(points, gp => Assert.True(Math.Abs(gp.Point.Y) < 1e-6 && gp.Point.Z > -1e-6 && gp.Point.Z < 3 + 1e-6));
+            // The result falls from 1 to 0 along the wall; the 0.45 contour runs at x = 2.2, lighting 2.2 x 3 of the wall.
+            foreach (var gp in points) gp.Results = new double[] { 1 - gp.Point.X / 4, 0 };
+            amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[3]);
+            amenity.ContourFaces = Enumerable.Range(0, 20).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray();
+            bll.CalculateContour(amenity, 0.45, CalculationType.AMENITY, GROUPS.EXISTING);
+            Assert.Equal(6.6, amenity.LitAreas[CalculationType.AMENITY].Result[0], 0.1);
+        }
+
+        [Fact]
+        public void ResultImage_IsLaidOutInTheFrameTheImageIsPlacedIn()
+        {
+            // The climate writers set the texturing face's Transformation to the room's window-aligned frame, make the
+            // image (CreateImageFromContour) and place it over the face's box in that frame (AddImageAndCrop).
+            // A 4 x 1 room turned 45 degrees with its window on a long side: the image is 4 : 1, not the world box's 1 : 1.
+            double c = Math.Sqrt(0.5);
+            var face = new Face(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(4 * c, 4 * c, 0), new Point3D(3 * c, 5 * c, 0), new Point3D(-c, c, 0) }) { Normal = new Vector(0, 0, 1) };
+            var window = new Window { Face = new Face(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(4 * c, 4 * c, 0), new Point3D(4 * c, 4 * c, 1), new Point3D(0, 0, 1) }) { Normal = new Vector(c, -c, 0) } };
+            var room = new Room { Face = face, GridSpacing = 0.25, Windows = new List<Window> { window } };
+            face.Transformation = room.GetAlignedCoordinateSystem().Matrix;
+            var points = new List<GridPoint> { new GridPoint { Point = new LightVector(2 * c, 2 * c, 0), Results = new double[] { 1 } } };
+            var film = new RoomBll(false).CreateImageFromContour(face, 0.25, points, 0, 401, FilterMode.Triangle);
+            Assert.Equal(4.0, (double)(film.Width - 1) / (film.Height - 1), 1);
+        }
+
+        [Fact]
+        public void RoomColourBanding_FollowsTheProjectsRolBandingOnTheRoomContourLayer()
+        {
+            // WriteResultsROL.DrawResults bands the room contours when the project's ROLColorBanding is on, from
+            // RolFactorMin to RolFactorMax by RolStep between the ROL banding colours, each band on a layer
+            // FloorFilter thaws with the room's contours (<building>_<floor>_EXISTINGLITAREA).
+            var project = ProjectDetails.Instance;
+            var saved = project.ROLColorBanding;
+            project.ROLColorBanding = true;
+            try
+            {
+                var bll = new RoomBll(false);
+                Assert.True(bll.EnabledContourColorBanding(CalculationType.ROL));
+                Assert.Equal(new[] { project.RolFactorMin, project.RolFactorMax, project.RolStep }, bll.GetCalculationFactorRange(CalculationType.ROL));
+                Assert.Equal(project.ROLColorBandingMax, bll.GetContourColorBandingMinMax(CalculationType.ROL)[1].ToArgb());
+                Assert.StartsWith("B1_L01_EXISTINGLITAREA", bll.GetContourColorBandingLayername("B1_L01", GROUPS.EXISTING, CalculationType.ROL, 0.05m).ToUpper());
+            }
+            finally
+            {
+                project.ROLColorBanding = saved;
+            }
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using BridaNex;
@@ -336,26 +335,26 @@ namespace DrasaVan.BusinessLayer
             return Math.Max(0, criterion != null ? criterion.PassFactor : ProjectDetails.Instance.ROLDFTarget);
         }
 
+        // Room colour banding reads the project's ROL banding settings, as AmenityBll reads the Amenity ones.
         public virtual double[] GetCalculationFactorRange(CalculationType calcType)
         {
-            double factor = GetCalculationFactor(calcType);
-            return new double[] { factor, factor, factor };
+            return new double[] { Math.Max(0, ProjectDetails.Instance.RolFactorMin), Math.Max(0, ProjectDetails.Instance.RolFactorMax), Math.Max(0, ProjectDetails.Instance.RolStep) };
         }
 
         public virtual bool EnabledContourColorBanding(CalculationType calcType)
         {
-            return false;
+            return ProjectDetails.Instance.ROLColorBanding;
         }
 
         public virtual Color[] GetContourColorBandingMinMax(CalculationType calcType)
         {
-            return new Color[] { Color.Blue, Color.Red };
+            return new Color[] { Color.FromArgb(ProjectDetails.Instance.ROLColorBandingMin), Color.FromArgb(ProjectDetails.Instance.ROLColorBandingMax) };
         }
 
+        // Band layers sit under the room's contour layer name, which FloorFilter thaws.
         public virtual string GetContourColorBandingLayername(string layerid, GROUPS gr, CalculationType calctype, decimal factor)
         {
-            CultureInfo EN_us = new CultureInfo("en-US", false);
-            return String.Join("_", layerid, "Room", EN_us.TextInfo.ToTitleCase(gr.ToString().ToLower()) + "LitArea", (int)factor);
+            return String.Join("_", GetContourLayerName(layerid, calctype, gr), (int)factor);
         }
 
         protected virtual double GetPointCalcHeight(Room r, LightVector p, double calcH)
@@ -427,13 +426,20 @@ namespace DrasaVan.BusinessLayer
 
         /// <summary>
         /// Splats the grid-point results of one slot onto a film covering the face, size pixels on
-        /// its longer side, each point spread over one grid spacing by the chosen filter. Faces
-        /// that are not horizontal are measured in their own plane.
+        /// its longer side, each point spread over one grid spacing by the chosen filter. The film
+        /// is laid out in the face's Transformation, the frame the image is placed in, when the
+        /// caller sets one; other faces that are not horizontal are measured in their own plane.
         /// </summary>
         public ImageFilmBase<double> CreateImageFromContour(Face face, double gridSpacing, List<GridPoint> gridPoints, int resultIndex, int size, FilterMode filterMode)
         {
             CoordinateSystem cs = face.IsHorizontal() ? null : face.CoordinateSystem;
-            Func<Point3D, Point3D> toPlane = p => cs == null ? p : p.ToLocal(cs);
+            Func<Point3D, Point3D> toPlane = p =>
+            {
+                if (face.Transformation == null) { return cs == null ? p : p.ToLocal(cs); }
+                var q = new Point3D(p.X, p.Y, p.Z);
+                q.Transform(face.Transformation);
+                return q;
+            };
             var corners = face.Vertecies.Select(toPlane).ToList();
             double minX = corners.Min(p => p.X), minY = corners.Min(p => p.Y);
             double extent = Math.Max(corners.Max(p => p.X) - minX, corners.Max(p => p.Y) - minY);
@@ -518,13 +524,24 @@ namespace DrasaVan.BusinessLayer
 
         /// <summary>
         /// Perimeter points at the grid spacing and a regular grid of area points over the face.
+        /// Faces that are not horizontal are laid out on a copy moved into their own plane, as the
+        /// Revit amenity register does.
         /// </summary>
         protected virtual void CreateGridPoints(Room room, bool isHorizontal)
         {
-            room.Face.CreatePrimeterValues(room.GridSpacing);
-            if (room.Face.CreateGridPoints(room.GridSpacing, room.GridSpacing) <= 0)
+            Face face = isHorizontal ? room.Face : Helper.CloneObject(room.Face);
+            CoordinateSystem cs = isHorizontal ? null : room.Face.CoordinateSystem;
+            if (cs != null) { face.ToLocal(cs); face.CreateEdges(face.Vertecies); }
+            face.CreatePrimeterValues(room.GridSpacing);
+            if (face.CreateGridPoints(room.GridSpacing, room.GridSpacing) <= 0)
             {
                 throw new ArithmeticException("Cannot create grid points.");
+            }
+            if (cs != null)
+            {
+                face.ToWorld(cs);
+                room.AreaGridPoints = face.AreaGridPoints;
+                room.PerimeterGridPoints = face.PerimeterGridPoints;
             }
         }
 
