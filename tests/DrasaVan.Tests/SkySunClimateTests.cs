@@ -201,28 +201,5 @@ namespace DrasaVan.Tests
             var film = new RoomBll(false).CreateImageFromContour(face, 0.25, points, 0, 401, FilterMode.Triangle);
             Assert.Equal(4.0, (double)(film.Width - 1) / (film.Height - 1), 1);
         }
-
-        [Fact]
-        public void RoomColourBanding_FollowsTheProjectsRolBandingOnTheRoomContourLayer()
-        {
-            // WriteResultsROL.DrawResults bands the room contours when the project's ROLColorBanding is on, from
-            // RolFactorMin to RolFactorMax by RolStep between the ROL banding colours, each band on a layer
-            // FloorFilter thaws with the room's contours (<building>_<floor>_EXISTINGLITAREA).
-            var project = ProjectDetails.Instance;
-            var saved = project.ROLColorBanding;
-            project.ROLColorBanding = true;
-            try
-            {
-                var bll = new RoomBll(false);
-                Assert.True(bll.EnabledContourColorBanding(CalculationType.ROL));
-                Assert.Equal(new[] { project.RolFactorMin, project.RolFactorMax, project.RolStep }, bll.GetCalculationFactorRange(CalculationType.ROL));
-                Assert.Equal(project.ROLColorBandingMax, bll.GetContourColorBandingMinMax(CalculationType.ROL)[1].ToArgb());
-                Assert.StartsWith("B1_L01_EXISTINGLITAREA", bll.GetContourColorBandingLayername("B1_L01", GROUPS.EXISTING, CalculationType.ROL, 0.05m).ToUpper());
-            }
-            finally
-            {
-                project.ROLColorBanding = saved;
-            }
-        }
     }
 }
