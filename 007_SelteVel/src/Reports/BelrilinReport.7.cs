@@ -681,7 +681,7 @@ namespace SelteVel.Reports
             // Nothing is hatched when no entities were found.
             if (lst.Count > 0)
             {
-                entBll.HatchEntity(lst.ToArray(), "", "LINE", 256, 0.1, angle + angle1, 0);
+                entBll.HatchEntity(lst.ToArray(), "", "LINE", 256, 0.1, angle + angle1, -1);
             }
         }
     }
