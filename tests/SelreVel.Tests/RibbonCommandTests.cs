@@ -133,6 +133,21 @@ namespace SelreVel.Tests
             public void JobDone(ServiceDetails returned) => WriteResult(returned);
         }
 
+        // The calculation dialog's Convert: the model groups converted on the host's idle turn, before tasks are added
+        // (a task is refused while its groups' converted grids, content/<GROUP>.grd, are missing).
+        static List<ModelDetails> Convert(bool radiance)
+        {
+            List<ModelDetails> models = null;
+            new EventHandlerObject().Raise(() =>
+            {
+                var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+                converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+                models = converter.ConvertModel(radiance, false, Ui.GetTranslationPoint());
+            }, true);
+            App.RaiseIdling();
+            return models;
+        }
+
         // Calculation: with the EXISTING group made (as the group form makes it) and the translation point
         // recorded (as the calculation dialog does on opening), CalculationServiceRevit hands a VSC task and
         // an APSH task (windows chosen over rooms in the report settings) to the host's next idle turn, where
@@ -143,6 +158,7 @@ namespace SelreVel.Tests
         public void CalculationServiceRevit_PreparesTheGroupsWindowsAndWritesTheirResultsBack()
         {
             ReportSettings.Instance.CalcRoomSunlights = false;
+            Convert(false);
             foreach (var (type, regulation, fill, read, expected) in new (CalculationType, Regulations, Action<Window>, Func<Window, double[]>, double[])[] {
                 (CalculationType.VSC, Regulations.BR209, w => w.SkyComponents = new[] { 38.886, 15.599, -1, -1, -1, -1, -1, -1 }, w => w.SkyComponents.Take(2).ToArray(), new[] { 38.886, 15.599 }),
                 (CalculationType.APSH, Regulations.BRE, w => { w.SunlightSummerExisting = 60; w.SunlightWinterExisting = 5; }, w => new double[] { w.SunlightSummerExisting, w.SunlightWinterExisting }, new[] { 60d, 5 }) })
@@ -185,13 +201,7 @@ namespace SelreVel.Tests
                 .Concat(Enumerable.Range(1, 24).Select(h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,0,0,1,2")));
             ProjectDetails.Instance.WeatherFilePath = epw;
             ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(epw);
-            List<ModelDetails> models = null;
-            new EventHandlerObject().Raise(() =>
-            {
-                var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
-                converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
-                models = converter.ConvertModel(true, false, Ui.GetTranslationPoint());
-            }, true);
+            var models = Convert(true);
             foreach (var (type, regulation, result, min, max) in new (CalculationType, Regulations, Func<Room, double>, double, double)[] {
                 (CalculationType.DF, Regulations.BREEAM, r => r.AverageDaylightFactor[Regulations.BREEAM].Result[0], 0.5, 1),
                 (CalculationType.SDA, Regulations.EN17037, r => r.DaylightAutonomyResults[(int)Results.Median_lux], 1, 100000),
@@ -265,7 +275,10 @@ namespace SelreVel.Tests
             transaction.StartTransaction();
             Assert.True(amenityBll.Add(new Amenity { Id = picked, Name = ((Amenity)picked.NativeObject).Name, FloorName = ((Amenity)picked.NativeObject).FloorName, BuildingName = "Current", GridSpacing = 1 }, null, false, transaction));
             Ui.GroupBll.Add("AG_1", Ui.AmenityBll.GetAll().Select(a => a.Id).ToList(), false);
+            // The group form makes the PROPOSED group as well; both groups are converted for a BOTH task.
+            if (!Ui.GroupBll.Exist("PROPOSED")) Ui.GroupBll.Add("PROPOSED", Ui.GroupBll.GetEntities("EXISTING").ToList(), false);
             transaction.CommitTransaction();
+            Convert(false);
             var service = new Service();
             var info = new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true);
             var task = service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.BOTH, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE);

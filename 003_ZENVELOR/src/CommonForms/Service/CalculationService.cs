@@ -381,11 +381,11 @@ namespace ZENVELOR.CommonForms.Service
     {
       var format=ProjectDetails.Instance.RenderingMethod==RenderingMethod.Standard?AssetsFormat.grd:AssetsFormat.GPU;
       List<GROUPS> renderingGroups=new List<GROUPS>();
-      if(renderingGroup==GROUPS.SURROUNDING||renderingGroup==GROUPS.ALL)
+      if(renderingGroup==GROUPS.EXISTING||renderingGroup==GROUPS.BOTH)
       {
-        renderingGroups.Add(GROUPS.SURROUNDING);
+        renderingGroups.Add(GROUPS.EXISTING);
       }
-      if(renderingGroup==GROUPS.PROPOSED||renderingGroup==GROUPS.ALL)
+      if(renderingGroup==GROUPS.PROPOSED||renderingGroup==GROUPS.BOTH)
       {
         renderingGroups.Add(GROUPS.PROPOSED);
       }
