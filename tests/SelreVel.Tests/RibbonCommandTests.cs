@@ -489,6 +489,26 @@ namespace SelreVel.Tests
             Assert.Equal(0, faces());
         }
 
+        // Modify window pane: the window normals shown twice (each show replaces the last) are all taken out
+        // again by the pane's remove.
+        [Fact]
+        public void ModifyWindowPane_RemovesTheWindowNormalsShownTwice()
+        {
+            var doc = App.ActiveUIDocument.Document;
+            Func<int> lines = () => new FilteredElementCollector(doc).OfClass(typeof(ModelCurve)).ToElements().Count;
+            var before = lines();
+            var vm = new SelreVel.ViewModel.ModifyWindowRevitVM(Ui);
+            for (var i = 0; i < 2; i++)
+            {
+                vm.ShowWindowOrientation(new List<DrasaVan.DataAccessLayer.Framework.Line> { new DrasaVan.DataAccessLayer.Framework.Line(new Point3D(0, 0, 1), new Point3D(0, 1, 1)) });
+                App.RaiseIdling();
+            }
+            Assert.Equal(before + 1, lines());
+            vm.RemoveNormalAndCalculationPoints();
+            App.RaiseIdling();
+            Assert.Equal(before, lines());
+        }
+
         // Render: the render dialogs' cameras are made from the document's 3D views.
         [Fact]
         public void GetAllCameras_MakesACameraOfThe3DView()

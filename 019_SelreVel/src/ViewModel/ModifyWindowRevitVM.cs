@@ -153,7 +153,7 @@ namespace SelreVel.ViewModel
                 uiBase.EntityBll.DeleteEntity(existingIds);
             }
 
-            uiBase.GroupBll.Update(normalLayerName, uiBase.EntityBll.InsertLines(lines, normalLayerName));
+            uiBase.GroupBll.Update(normalLayerName, uiBase.EntityBll.InsertLines(lines, normalLayerName), true);
             // Focus goes back to the Revit main window so the refresh shows the new lines straight
             // away.
             BridaNex.Helper.SetFocus(uiBase.EntityBll.MainWindowHandlePtr);
@@ -184,7 +184,7 @@ namespace SelreVel.ViewModel
                 }
                 
                 var ids = uiBase.EntityBll.InsertPoints(pair.Value, groupName);
-                uiBase.GroupBll.Update(groupName, ids);
+                uiBase.GroupBll.Update(groupName, ids, true);
             }
         }
 
