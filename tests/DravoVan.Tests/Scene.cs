@@ -47,8 +47,9 @@ namespace DravoVan.Tests
             Application.DocumentManager.Open(Path.Combine(Job, "Model.txt"));
         }
 
-        /// <summary>Loads a model of the ground and an obstruction block of the given height for each group.</summary>
-        public static void Load(double existingHeight, double proposedHeight)
+        /// <summary>Loads a model of the ground and an obstruction block of the given height for each group
+        /// (and what <paramref name="more"/> adds to the mesh and its triangles).</summary>
+        public static void Load(double existingHeight, double proposedHeight, Action<LightMesh, List<LEntity>> more = null)
         {
             foreach (var (gr, h) in new[] { (GROUPS.EXISTING, existingHeight), (GROUPS.PROPOSED, proposedHeight) })
             {
@@ -63,6 +64,7 @@ namespace DravoVan.Tests
                 var f = new[] { 0, 2, 1, 0, 3, 2, 4, 5, 6, 4, 6, 7, 0, 1, 5, 0, 5, 4, 2, 3, 7, 2, 7, 6, 0, 4, 7, 0, 7, 3, 1, 2, 6, 1, 6, 5, 8, 9, 10, 8, 10, 11 };
                 for (int i = 0; i < f.Length; i += 3)
                     tris.Add(new LightTriangle(f[i], f[i + 1], f[i + 2], mesh));
+                more?.Invoke(mesh, tris);
                 var grid = AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { gr.ToString().ToLower(), tris } }, gr, null);
                 // The Radiance model (the accelerator creator CreateModelGrid runs in the plug-in), with
                 // the sky the converter gives it: the project's daylight factor sky.

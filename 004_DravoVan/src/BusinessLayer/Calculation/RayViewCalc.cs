@@ -738,15 +738,15 @@ namespace DravoVan.BusinessLayer.Calculation
                 for (int tansample = 0; tansample < tansamples; tansample++)
                 {
                     // increase in horizontal direction
-                    binormP = binormP.Extent(tan, tansample * stan);
-                    LightVector rayDir = binormP - vp; rayDir.Normalize();
+                    LightVector tanP = binormP.Extent(tan, tansample * stan);
+                    LightVector rayDir = tanP - vp; rayDir.Normalize();
 
                     LightRay r = new LightRay(vp, rayDir);
                     ISect iSect = scene.Trace(r, false, false, true);
 
                     if (!ISect.IsNull(iSect) && iSect.Thing.Tag == wid)
                     {
-                        isectP = binormP;
+                        isectP = tanP;
                         return true;
                     }
                 }
