@@ -805,7 +805,7 @@ namespace Converter
                     double bThick = bElev + buildingPoly.Thickness;
 
                     //if true, we are assigning based on from floor elevation to ceiling elevation
-                    if (valWithin > bElev && valWithin < bThick)
+                    if (valWithin >= bElev && valWithin < bThick)
                     {
                         tempBid = possibleBid[b].Trim();
                         break;
