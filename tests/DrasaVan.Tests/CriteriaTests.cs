@@ -136,6 +136,33 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void En17037Df_RooflitRoomNeedsItsAreaShare()
+        {
+            // The DF EN 17037 report sheet (DefaultReport.CreateDF) reads each room through these results.
+            var df = CalculationResults.GetInstance(CalculationType.DF, Regulations.EN17037);
+            var room = NewRoom(size: 10);
+            Crit<DFEN17037Criterion>(CalculationType.DF, Regulations.EN17037).SetRoomCriterion(room);
+            room.Windows.Add(new Window { Face = new Face(new List<Point3D>()) { Normal = new Vector(0, 0, 1) } });
+            room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { 0, 0, 50, 50, 0, 0, 100, 100 });
+            room.AverageDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 2, 2, 2 }) };
+            room.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 1, 1 }) };
+            // A rooflit room takes the "Lit With Rooflights" row: the target over 95 % of the plane.
+            Assert.Equal(0, df.GetResults(room).PassOrFail);
+            room.LitAreas[CalculationType.DF].Result[3] = 96;
+            Assert.Equal(1, df.GetResults(room).PassOrFail);
+        }
+
+        [Fact]
+        public void En17037Se_FourHoursRateHigh()
+        {
+            // The SE report sheet (DefaultReport.CreateSE) counts the rooms' ratings; minutes as the room keeps them.
+            var room = NewRoom();
+            room.LitAreas[CalculationType.SE] = new DoubleArrayWrapper(new double[] { 180, 240 });
+            var rd = Assert.IsType<SEResultDetails>(CalculationResults.GetInstance(CalculationType.SE).GetResults(room));
+            Assert.Equal(new[] { "Medium", "High" }, new[] { rd.ExistingRating, rd.ProposedRating });
+        }
+
+        [Fact]
         public void PartO_UnitsGroupByFlatElseByBuilding()
         {
             var partO = Crit<PartOCriterion>(CalculationType.PartO, Regulations.PartO);

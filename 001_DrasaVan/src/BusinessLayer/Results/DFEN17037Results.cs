@@ -163,11 +163,11 @@ namespace DrasaVan.BusinessLayer.Results
 
                 resultDetails.AreaToComply = Helper.Round(ret.AreaToComply, RoundingPrecision);
                 resultDetails.AreaToComplyMin = Helper.Round(ret.AreaToComply2, RoundingPrecision);
-                // Rooflit rooms are judged on one threshold, and AreaToComply is replaced by the
-                // minimum-area value before the comparison.
+                // Rooflit rooms are judged on one threshold, the area share of their criterion row
+                // (which has no minimum area), so the minimum-area value takes it too.
                 if (resultDetails.HasRoofLight)
                 {
-                    resultDetails.AreaToComply = resultDetails.AreaToComplyMin;
+                    resultDetails.AreaToComplyMin = resultDetails.AreaToComply;
                     resultDetails.PassOrFail = resultDetails.PercentOfAreaPr >= resultDetails.AreaToComply ? 1 : 0;
                 }
                 else

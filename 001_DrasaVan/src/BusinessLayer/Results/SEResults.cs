@@ -197,7 +197,7 @@ namespace DrasaVan.BusinessLayer.Results
 			{
 				return "N/R";
 			}
-			// Bands: below 1.5 failed, 1.5 to under 3 minimum, 3 to 4 inclusive medium, above 4
+			// Bands: below 1.5 failed, 1.5 to under 3 minimum, 3 to under 4 medium, 4 and above
 			// high.
 			if (v < 1.5)
 			{
@@ -207,7 +207,7 @@ namespace DrasaVan.BusinessLayer.Results
 			{
 				return "Minimum";
 			}
-			if (v >= 3.0 && v <= 4.0)
+			if (v >= 3.0 && v < 4.0)
 			{
 				return "Medium";
 			}
