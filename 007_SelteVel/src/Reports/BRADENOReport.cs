@@ -1158,6 +1158,7 @@ namespace SelteVel.Reports
             var roomNumber = string.Empty;
 
             var results = CalculationResults.GetInstance(CalculationType.APSH, Regulations.BRADENO_575);
+            var resultsWinter = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.BRADENO_575);
             var apshCriterion = results.Criterion as APSHBRECriterion;
 
             var calcType = Settings.Instance.ConfigSection.Calculation.ImageFormat;
@@ -1236,7 +1237,7 @@ namespace SelteVel.Reports
                 cellsM[11].Content = string.Format("=IF(TRIM(F{0})<>\"\",IF(F{0}<>0,100*(F{0}-H{0})/F{0},0),\"\")", count);
                 cellsM[12].Content = string.Format("=IF(TRIM(G{0})<>\"\",IF(G{0}<>0,100*(G{0}-I{0})/G{0},0),\"\")", count);
 
-                cellsM[13].Content = $"=IF(TRIM($F{count})<>\"\",IF(AND(OR(AND($H{count}<{results.Criterion.PassTarget},$H{count}<{results.Criterion.RatioTarget}*$F{count}),AND($I{count}<{results.Criterion.PassTarget},$I{count}<{results.Criterion.RatioTarget}*$G{count})),$G{count}-$I{count}>{apshCriterion.DifferenceTarget}),\"FAIL\",\"PASS\"),\"\")";
+                cellsM[13].Content = $"=IF(TRIM($F{count})<>\"\",IF(AND(OR(AND($H{count}<{resultsWinter.Criterion.PassTarget},$H{count}<{results.Criterion.RatioTarget}*$F{count}),AND($I{count}<{results.Criterion.PassTarget},$I{count}<{results.Criterion.RatioTarget}*$G{count})),$G{count}-$I{count}>{apshCriterion.DifferenceTarget}),\"FAIL\",\"PASS\"),\"\")";
                 cellsM[13].Format = new CellFormatM() { Borders = new[] { false, false, true, false }, HorizontalAlign = HorizontalStyles.Center };
 
                 rowsM.Add(rowM); count++;
