@@ -30,6 +30,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             CalculationType.UDI,
             CalculationType.SGA,
             CalculationType.DI,
+            CalculationType.ROLDF,
         };
 
         public WrapRoom(Database db) : base(db)
