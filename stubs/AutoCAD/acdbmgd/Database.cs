@@ -264,7 +264,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private static int serials;
         private readonly Dictionary<long, DBObject> objects = new Dictionary<long, DBObject>();
-        private long nextHandle = 1;
+        internal long nextHandle = 1;
+        /// <summary>The handle the next added object takes back (a drawing file's saved handle); 0 gives it a new one.</summary>
+        internal long SavedHandle;
         internal int Serial { get; } = ++serials;
 
         public TransactionManager TransactionManager { get; }
@@ -325,7 +327,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal ObjectId AddObject(DBObject obj, ObjectId owner)
         {
             if (!obj.ObjectId.IsNull) return obj.ObjectId;
-            var id = new ObjectId(this, nextHandle++);
+            var id = new ObjectId(this, SavedHandle > 0 && Find(SavedHandle) == null ? SavedHandle : nextHandle++);
+            SavedHandle = 0;
             objects[id.H] = obj;
             obj.Attach(this, id, owner);
             obj.Attached();

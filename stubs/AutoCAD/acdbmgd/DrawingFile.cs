@@ -64,7 +64,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
             {
                 var ms = (BlockTableRecord)tr.GetObject(db.GetModelSpaceId(), OpenMode.ForWrite);
                 DBObject last = null;
-                foreach (var raw in File.ReadAllLines(fileName))
+                var lines = File.ReadAllLines(fileName);
+                // An entity takes back its saved handle ("Type@handle"); every other object takes one past the largest.
+                db.nextHandle = Math.Max(db.nextHandle, 1 + lines.Select(l => l.Trim().Split(' ', '\t')[0].Split('@')).Where(t => t.Length == 2 && !t[0].StartsWith("#")).Select(t => Convert.ToInt64(t[1], 16)).DefaultIfEmpty(0).Max());
+                foreach (var raw in lines)
                 {
                     lineNo++;
                     var line = raw.Trim();
@@ -72,8 +75,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     var tok = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
                     try
                     {
-                        string kind = tok[0];
-                        if (kind == "Layer") { Layer(db, tr, tok[1], tok.Length > 2 ? short.Parse(tok[2], Inv) : (short?)null); continue; }
+                        var kh = tok[0].Split('@');
+                        string kind = kh[0];
+                        if (kind == "Layer") { Layer(db, tr, Uri.UnescapeDataString(tok[1]), tok.Length > 2 ? short.Parse(tok[2], Inv) : (short?)null); continue; }
                         if (kind == "XData") { if (!((RegAppTable)db.RegAppTableId.Target).Has(tok[1])) { var rt = (RegAppTable)tr.GetObject(db.RegAppTableId, OpenMode.ForWrite); var ra = new RegAppTableRecord { Name = tok[1] }; rt.Add(ra); tr.AddNewlyCreatedDBObject(ra, true); } last.XData = new ResultBuffer(new[] { new TypedValue(1001, tok[1]) }.Concat(Values(tok.Skip(2))).ToArray()); continue; }
                         if (kind == "Dict")
                         {
@@ -99,9 +103,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
                             continue;
                         }
                         var lc = tok[1].Split(':');
+                        lc[0] = Uri.UnescapeDataString(lc[0]);
                         var args = tok.Skip(2).ToList();
                         Entity e = Create(kind, args);
                         Layer(db, tr, lc[0], null);
+                        if (kh.Length > 1) db.SavedHandle = Convert.ToInt64(kh[1], 16);
                         ms.AppendEntity(e); tr.AddNewlyCreatedDBObject(e, true);
                         e.Layer = lc[0];
                         if (lc.Length > 1) e.ColorIndex = int.Parse(lc[1], Inv);
@@ -176,14 +182,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             throw new InvalidDataException("Unknown entity: " + kind);
         }
 
-        /// <summary>Writes layers, model-space entities (with their XData and extension-dictionary records) and groups.</summary>
+        /// <summary>Writes layers, model-space entities (with their handles, XData and extension-dictionary records) and groups.</summary>
         public static void Write(Database db, string fileName)
         {
             var w = new List<string> { "# AutoCAD stand-in drawing" };
             foreach (ObjectId id in (LayerTable)db.LayerTableId.Target)
             {
                 var l = (LayerTableRecord)id.Target;
-                w.Add($"Layer {l.Name} {l.Color.ColorIndex}");
+                w.Add($"Layer {Uri.EscapeDataString(l.Name)} {l.Color.ColorIndex}");
             }
             var index = new Dictionary<ObjectId, int>();
             foreach (ObjectId id in (BlockTableRecord)db.GetModelSpaceId().Target)
@@ -191,9 +197,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 var e = id.Target as Entity;
                 string body = Describe(e);
                 if (body == null) continue;
-                string layer = e.Layer + (e.Color.IsByLayer ? "" : ":" + e.ColorIndex);
-                int sp = body.IndexOf(' ');
-                w.Add(sp < 0 ? body + " " + layer : body.Substring(0, sp) + " " + layer + body.Substring(sp));
+                string layer = Uri.EscapeDataString(e.Layer) + (e.Color.IsByLayer ? "" : ":" + e.ColorIndex);
+                int sp = (body + " ").IndexOf(' ');
+                w.Add(body.Substring(0, sp) + "@" + e.Handle + " " + layer + body.Substring(sp));
                 index[id] = index.Count + 1;
                 var xd = e.XData?.AsArray();
                 if (xd != null)
