@@ -171,7 +171,7 @@ namespace SelteVel.Reports
                             cells[20].Format.NumberFormatId = 1;
                             cells[21].Content = window.SunlightWinterProposed < 0 ? "N/R" : (object)(int)window.SunlightWinterProposed;
                             cells[21].Format.NumberFormatId = 1;
-                            cells[22].Content = string.Format("=IF(T{0}=\"\",\"\",IF(T{0}=\"N/R\",\"N/A\",IF(AND(T{0}>={1},U{0}>={2}),\"Yes\",\"No\")))", rowIndex, summerCriterion.PassTarget, winterCriterion.PassTarget);
+                            cells[22].Content = string.Format("=IF(U{0}=\"\",\"\",IF(U{0}=\"N/R\",\"N/A\",IF(AND(U{0}>={1},V{0}>={2}),\"Yes\",\"No\")))", rowIndex, summerCriterion.PassTarget, winterCriterion.PassTarget);
                             cells[26].Content = isNorhtFacingWindow ? "N/F" : "";  // if window is north facing. add n/f
                         }
                     }
