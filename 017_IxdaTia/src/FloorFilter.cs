@@ -122,7 +122,7 @@ namespace IxdaTia
         {
 
 
-            if (e.Name == "CVPORT" && IsLayoutVPActive())
+            if (e.Name == "CVPORT" && !Application.DocumentManager.MdiActiveDocument.Database.TileMode && IsLayoutVPActive())
             {
                 var dbDoc = Application.DocumentManager.MdiActiveDocument;
                 Editor ed = dbDoc.Editor;

@@ -58,7 +58,6 @@ namespace IxdaTia.Tests
 
             new AutocadCommand().FloorFilter();
             var form = System.Windows.Forms.Application.OpenForms["FloorFilter"];
-            form.Close();
 
             using (var tr = doc.Database.TransactionManager.StartTransaction())
             {
@@ -66,7 +65,16 @@ namespace IxdaTia.Tests
                 var frozen = layers.Select(l => ((LayerTableRecord)tr.GetObject(table[l], OpenMode.ForRead)).IsFrozen);
                 Assert.Equal(new[] { false, false, true, true, true }, frozen);
             }
-            Assert.Equal(CalculationType.LitAREA, XMLSerializeHelper.Deserialize<List<FloorFilterData>>(xml).Single().Results);
+
+            // Another tiled viewport in model space keeps the model's entry: floor L02 picked next is saved under "Model".
+            Application.SetSystemVariable("CVPORT", (short)3);
+            var floors = (System.Windows.Forms.ListBox)form.Controls.Find("FloorList", true).Single();
+            floors.SetSelected(floors.Items.IndexOf("L02"), true);
+            form.Close();
+            Application.SetSystemVariable("CVPORT", (short)2);
+            var saved = XMLSerializeHelper.Deserialize<List<FloorFilterData>>(xml).Single(f => f.LayoutName == "Model");
+            Assert.Equal(new[] { "L02" }, saved.FloorsName);
+            Assert.Equal(CalculationType.LitAREA, saved.Results);
         }
 
         // Solids tab: with CalcAway picked, unticking Window freezes the window solids layer again.
