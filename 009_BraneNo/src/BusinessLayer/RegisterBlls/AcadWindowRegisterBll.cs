@@ -194,7 +194,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                 }
                 else if (arr[i].StartsWith("VLT", StringComparison.OrdinalIgnoreCase))
                 {
-                    double vlt = arr[i].ExtractNumber(w.GlazingTransmitance * 0.91);
+                    double vlt = arr[i].ExtractNumber(w.GlazingTransmitance * 100 / 0.91);
                     // This is the inverse of the encoding in Delete. "VLT 70" gives 70 * 0.91 /
                     // 100 = 0.637.
                     w.GlazingTransmitance = vlt * 0.91 / 100;
