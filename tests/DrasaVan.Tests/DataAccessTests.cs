@@ -31,6 +31,18 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void LabelOptions_UntickedDefaultsSurviveTheLblFile()
+        {
+            // LabelFrm.SaveDetails writes the ticked options to <Type>Lbl.UIN; TextBll and FloorFilter read them back.
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DrasaVanTests-" + Guid.NewGuid() + "-RoomLbl.UIN");
+            ProtoBufHelper.SerializeX(new LabelDetails { idRef = false, showDFSDAMedian = false, showDFSDAArea = false, showAmenityArea = false, existing = true }, file);
+            var ld = ProtoBufHelper.DeSerializeX<LabelDetails>(file);
+            System.IO.File.Delete(file + "X");
+            Assert.True(ld.existing);
+            Assert.False(ld.idRef || ld.showDFSDAMedian || ld.showDFSDAArea || ld.showAmenityArea);
+        }
+
+        [Fact]
         public void MaterialStrings_ParseBackToTheirMaterials()
         {
             int i = 0;

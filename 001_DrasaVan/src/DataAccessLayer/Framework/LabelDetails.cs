@@ -19,7 +19,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         public bool roomUse = false;
         [ProtoMember(4)]
         public bool flatNo = false;
-        [ProtoMember(5)]
+        [ProtoMember(5, IsRequired = true)]
         public bool idRef = true;
         [ProtoMember(6)]
         public bool backMask = false;
@@ -39,14 +39,14 @@ namespace DrasaVan.DataAccessLayer.Framework
         public bool roomRef = false;
         [ProtoMember(14)]
         public bool hidePrefixes = false;
-        [ProtoMember(15)]
+        [ProtoMember(15, IsRequired = true)]
         public bool showDFSDAMedian = true;
-        [ProtoMember(16)]
+        [ProtoMember(16, IsRequired = true)]
         public bool showDFSDAArea = true;
         [ProtoMember(17)]
         public bool extraRoomRefLabel = false;
 
-        [ProtoMember(18)]
+        [ProtoMember(18, IsRequired = true)]
         public bool showAmenityArea = true;
 
         [ProtoMember(19)]
