@@ -52,9 +52,6 @@ namespace ZallaRia.DataAccessLayer
         public static XYZ ToLocal(this Point3D p) =>
             projectTransformInverse.OfPoint(new XYZ(p.X * toFoot, p.Y * toFoot, p.Z * toFoot));
 
-        /// <summary>The local offset of the world point from a local origin.</summary>
-        public static XYZ ToLocal(this Point3D p, Point3D localOrigin) => p.ToLocal() - localOrigin.ToXYZ();
-
         public static XYZ ToLocal(this Vector v) => projectTransformInverse.OfVector(new XYZ(v.X, v.Y, v.Z));
 
         public static XYZ ToLocalPoint(this LightVector p) =>

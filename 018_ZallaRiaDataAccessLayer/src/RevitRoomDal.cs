@@ -1484,7 +1484,7 @@ namespace ZallaRia.DataAccessLayer
                     // expressed in the DirectShape face's own frame. It is converted from feet to
                     // metres below because the texture offsets are written in metres, like the
                     // scale values.
-                    Point3D aligningOffset = worldOrigin.ToLocal(trueOrigin.ToPoint3D()).ToPoint3D().ToLocal(screenCS);
+                    Point3D aligningOffset = worldOrigin.ToLocal().ToPoint3D().ToLocal(screenCS);
                     aligningOffset.X = Helper.FootToMeter(aligningOffset.X);
                     aligningOffset.Y = Helper.FootToMeter(aligningOffset.Y);
                     aligningOffset.Z = Helper.FootToMeter(aligningOffset.Z);
@@ -1614,7 +1614,7 @@ namespace ZallaRia.DataAccessLayer
                     // rotation sign is therefore taken from the cross product projected on the
                     // face's own normal, captured before tFace was flattened to local coordinates.
                     rotation = originalCS.XAxis.ToLightVector().Cross(screenCS.XAxis.ToLightVector()).Dot(normal) < 0 ? -rotation : rotation;
-                    Point3D aligningOffset = worldOrigin.ToLocal(trueOrigin.ToPoint3D()).ToPoint3D().ToLocal(screenCS);
+                    Point3D aligningOffset = worldOrigin.ToLocal().ToPoint3D().ToLocal(screenCS);
                     aligningOffset.X = Helper.FootToMeter(aligningOffset.X);
                     aligningOffset.Y = Helper.FootToMeter(aligningOffset.Y);
                     aligningOffset.Z = Helper.FootToMeter(aligningOffset.Z);

@@ -228,6 +228,11 @@ namespace SelreVel.Tests
                 var asset = Assert.IsType<AppearanceAssetElement>(doc.GetElement(material.AppearanceAssetId));
                 var diffuse = asset.GetRenderingAsset().FindByName("generic_diffuse");
                 Assert.Equal(image, ((Autodesk.Revit.DB.Visual.AssetPropertyString)((Autodesk.Revit.DB.Visual.Asset)diffuse.GetConnectedProperty(0)).FindByName("unifiedbitmap_Bitmap")).Value);
+                // The image is as large as the face and its corner lies on the face's corner: half its size off the
+                // face's centre, where the face's texture coordinates start.
+                Func<string, double> texture = n => ((Autodesk.Revit.DB.Visual.AssetPropertyDouble)((Autodesk.Revit.DB.Visual.Asset)diffuse.GetConnectedProperty(0)).FindByName(n)).Value;
+                Assert.Equal(-texture("texture_RealWorldScaleX") / 2, texture("texture_RealWorldOffsetX"), 3);
+                Assert.Equal(-texture("texture_RealWorldScaleY") / 2, texture("texture_RealWorldOffsetY"), 3);
                 new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, regulation) });
                 App.RaiseIdling();
                 Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements(), e => e.Name == material.Name);
