@@ -719,6 +719,8 @@ namespace ZallaRia.DataAccessLayer
                 Autodesk.Revit.DB.ElementId matId = RevitHelper.ReloadId(materialID);
                 if (matId == null)
                     matId = Autodesk.Revit.DB.ElementId.InvalidElementId;
+                // The triangles lie near the origin by the shift (the translation point); it is added back.
+                var shift = (shiftCoord ?? Point3D.Zero).ToLightVector();
                 // Runs one past the last triangle so the final partial batch gets flushed. A new
                 // DirectShape is built every 10000 triangles; with 25000 triangles the flushes
                 // happen at i = 10000, 20000 and 25000, giving three elements. An empty array goes
@@ -751,7 +753,7 @@ namespace ZallaRia.DataAccessLayer
                         shapeBuilder.OpenConnectedFaceSet(true);
                     }
                     var tr = tris[i];
-                    TessellatedFace tessFace = new TessellatedFace(new List<XYZ>(3) { tr.P0.ToLocalPoint(), tr.P1.ToLocalPoint(), tr.P2.ToLocalPoint() }, matId);
+                    TessellatedFace tessFace = new TessellatedFace(new List<XYZ>(3) { (tr.P0 + shift).ToLocalPoint(), (tr.P1 + shift).ToLocalPoint(), (tr.P2 + shift).ToLocalPoint() }, matId);
                     shapeBuilder.AddFace(tessFace);
                 }
             }

@@ -307,6 +307,37 @@ namespace SelreVel.Tests
             Assert.DoesNotContain(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => images.Contains(e.Name));
         }
 
+        // Model tools: TriCommand draws the converted EXISTING model's triangles. In a project placed at large shared
+        // coordinates (the stand-in has no file key for it) the conversion moves the model near the origin by the
+        // translation point; the triangles are drawn back where the walls stand.
+        [Fact]
+        public void TriCommand_DrawsTheConvertedModelWhereItStandsInLargeCoordinates()
+        {
+            var doc = App.ActiveUIDocument.Document;
+            var transform = typeof(ProjectLocation).GetField("transform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            transform.SetValue(doc.ActiveProjectLocation, Transform.CreateTranslation(new XYZ(50000, 0, 0)));
+            try
+            {
+                ZallaRia.DataAccessLayer.PointVectorExtensions.SetProjectTransformation(doc);
+                Convert(false);
+                // The calculation dialog keeps the groups' conversion details (<GROUP>.MDS) that the command loads.
+                new EventHandlerObject().Raise(() => new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis).SaveConvertDetails(true), true);
+                App.RaiseIdling();
+                Assert.Equal(Result.Succeeded, Run("TriCommand", "1\n1\n").Item1);
+                var drawn = new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements().Where(e => e.Name == "SELLARIO_Triangles").Select(e => e.get_BoundingBox(null)).ToList();
+                Assert.NotEmpty(drawn);
+                Assert.All(drawn, b => Assert.InRange(b.Min.X, -1, 31));
+                Run("TriCommand", "2\n");
+            }
+            finally
+            {
+                transform.SetValue(doc.ActiveProjectLocation, Transform.Identity);
+                ZallaRia.DataAccessLayer.PointVectorExtensions.SetProjectTransformation(doc);
+                new EventHandlerObject().Raise(() => { Ui.GetTranslationPoint(); }, true);
+                App.RaiseIdling();
+            }
+        }
+
         static IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control control) =>
             control.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 

@@ -82,7 +82,7 @@ namespace SelreVel.Revit
                             // The grid itself is the root node, so one call gathers every triangle
                             // in the scene.
                             collectTriangles(grid);
-                            uiBase.EntityBll.InsertTriangles(triangles.ToArray(), "SELLARIO_Triangles", null, null);
+                            uiBase.EntityBll.InsertTriangles(triangles.ToArray(), "SELLARIO_Triangles", null, uiBase.GetTranslationPoint());
                             transaction.CommitTransaction();
                         }
                     }
