@@ -12,8 +12,9 @@ namespace SelteVel.Reports
 
     internal partial class QualavikReport
     {
-        /// <summary>Sheet row the ADF writers are at (shared by the ADF sheet and its summary).</summary>
-        private int xcl;
+        /// <summary>Sheet row the ADF writers are at (shared by the ADF sheet and its summary): CreateADF steps it
+        /// with every row from the sheet's first data row, 17, where CreateADFSummary counts from.</summary>
+        private int xcl = 17;
 
         private readonly CellFormatM dataRowCF = new CellFormatM();
         private readonly CellFormatM RightAlignedCF = new CellFormatM { HorizontalAlign = HorizontalStyles.Right };
