@@ -701,6 +701,8 @@ namespace BraneNo.Autocad
                 // For example, two tasks of types A and B print "Running A,B calculation(s)...".
                 acCurEd.WriteMessage("\nRunning " + string.Join(",", tasksToRun.Select(task => task.CalculationType).ToArray()) + " calculation(s)...\n");
 
+                // The run reads the drawing's translation point, worked out here as the calculation dialog does when it opens.
+                uiBase.GetTranslationPoint();
                 var calService = new CalculationService(uiBase, true);
                 calService.RunTasks(tasksToRun);
 
