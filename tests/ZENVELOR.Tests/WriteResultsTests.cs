@@ -238,5 +238,43 @@ namespace ZENVELOR.Tests
             ui.WindowBll.WriteResults(new List<Window> { w }, CalculationType.VSC, Regulations.BRE, false);
             Assert.True(AmenityRegisterBll.GetInstance().Delete(a));
         }
+
+        // Selection: the register palette makes RG_ALL with one room, and a task on RG_ALL gathers
+        // every registered room (the calculations' preparation rebuilds the group from them): an SE
+        // task on RG_ALL sends R1 and R2, a room registered (with its window W3) after the group.
+        [Fact]
+        public void A_task_on_RG_ALL_gathers_every_registered_room()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Delete("RG_ALL");
+            ui.GroupBll.Add("RG_ALL", new List<ID> { ui.RoomBll.GetAll().Single(r => r.Name == "R1").Face.Id }, false);
+            // R2 and W3: RoomA and WinA drawn again 30 m to the east.
+            ID Copy(int i) { var f = entity.SelectFaceBy(entity.SelectAllEntities()[i], null); f.Transfer(30, 0, 0); return ui.EntityBll.InsertEntity(ui.EntityBll.CreatePolyline(f), "Model"); }
+            var (winId, roomId) = (Copy(1), Copy(0));
+            Console.SetIn(new StringReader(winId.HandleId + "\n"));
+            Assert.True(WindowRegisterBll.GetInstance().Add(new Window { Id = winId, Face = entity.SelectFaceBy(winId, null), Name = "W3", FloorName = "L01", BuildingName = "B1" }, false));
+            var room = new Room { Id = roomId, Face = entity.SelectFaceBy(roomId, null), Name = "R2", FloorName = "L01", BuildingName = "B1" };
+            room.Face.MakeClockWise();
+            new ZENVELOR.WPFControls.ViewModel.RoomProperties.RoomWorkingPlaneVM(room).GetDetail(room);
+            Assert.True(RoomRegisterBll.GetInstance().Add(room, ui.GetTranslationPoint(room.Face.Vertecies[0]), -1, true));
+            // The model converted (the task needs the EXISTING grid).
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(false, false, ui.GetTranslationPoint());
+            // The rooms' windows are in no model group: the run's warning is answered "Ignore and Continue".
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            var service = new Service(ui);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.SE, GROUPS.EXISTING, "RG_ALL", true,
+                new CalculationInfo(CalculationType.SE, Regulations.LEED, true, false, true), RenderingMethod.CPU, false, Regulations.LEED) });
+            timer.Dispose();
+
+            Assert.Equal(new[] { "R1", "R2" }, service.Sent.Rooms.Select(r => r.Name).OrderBy(n => n));
+            // R2, W3 and RG_ALL gone for the other tests.
+            Assert.True(RoomRegisterBll.GetInstance().Delete(ui.RoomBll.GetAll().Single(r => r.Name == "R2"), true, false));
+            ui.GroupBll.Delete("RG_ALL");
+        }
     }
 }

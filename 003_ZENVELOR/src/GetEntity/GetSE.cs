@@ -29,7 +29,16 @@ namespace ZENVELOR.GetEntity
 				if (selectMode == SelectionMode.All)
 					serviceDetails.Rooms = roomBll.Reload(serviceDetails.Rooms);
 				else if (selectMode == SelectionMode.Grouped)
+				{
+					// "RG_ALL" is rebuilt from every room, as the other calculations' preparation does
+					// (the register palette makes it with one room).
+					if (groupName == "RG_ALL")
+					{
+						uiBase.GroupBll.Delete(groupName);
+						uiBase.GroupBll.Add(groupName, uiBase.RoomBll.GetAll().Select(r => r.Face.Id).ToList());
+					}
 					serviceDetails.Rooms = roomBll.GetBy(groupName);
+				}
 				// Windows must be loaded before PrepareWindows, which drops rooms that have none.
 				roomBll.GetWindows(serviceDetails.Rooms);
 				PrepareWindows(serviceDetails.Rooms);
