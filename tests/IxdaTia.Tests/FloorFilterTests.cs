@@ -15,10 +15,13 @@ namespace IxdaTia.Tests
     // One class, so the tests sharing the settings file and the active drawing don't run at once.
     public class FloorFilterTests
     {
+        // The plug-in's settings folder, which an installed plug-in has (a new HOME lacks it, and a failed
+        // settings save shows a message box that waits for a click).
+        public FloorFilterTests() => Directory.CreateDirectory(GetConfigFolder());
+
         [Fact]
         public void Settings_SavedAndLoadedBack_UnreadableFileGivesDefaults()
         {
-            Directory.CreateDirectory(GetConfigFolder());
             FloorFilterSettings.Reset();
             FloorFilterSettings.Instance.MatchFullName = true;
             FloorFilterSettings.Instance.ContourLayers.ModelSpaceLayers.Add("_EXTRA");
