@@ -40,9 +40,17 @@ namespace RadianceStandIn
                     EpwToWea(a[0], a[1]);
                     break;
                 case "dcglare":
-                    // No glare: a daylight glare probability of 0 for each view line.
-                    foreach (var line in File.ReadAllLines(Value(a, "-vf", "")).Where(l => l.Trim().Length > 0))
-                        Console.WriteLine("0");
+                    // dcglare -vf views -l limit DCdirect DCtotal skymatrix: the glare autonomy of each
+                    // view, the share of the sky matrix's hours whose daylight glare probability stays
+                    // under the limit. Nothing around the point is a glare source, so the probability
+                    // is 5.87e-5 Ev + 0.16 of the eye illuminance Ev the total coefficients give.
+                    var dc = Rows(a[a.Count - 2]).ToList();
+                    var smx = Rows(a.Last()).SelectMany(t => t).ToList();
+                    int hrs = smx.Count / (dc.Count > 0 ? dc[0].Length : 1);
+                    var limit = double.Parse(Value(a, "-l", "1"));
+                    foreach (var c in dc.Take(File.ReadAllLines(Value(a, "-vf", "")).Count(l => l.Trim().Length > 0)))
+                        Console.WriteLine(Enumerable.Range(0, hrs).Count(h => 5.87e-5 * 179 * Enumerable.Range(0, c.Length).Sum(p =>
+                            0.265 * c[p][0] * smx[p * hrs + h][0] + 0.67 * c[p][1] * smx[p * hrs + h][1] + 0.065 * c[p][2] * smx[p * hrs + h][2]) + 0.16 < limit) / (double)hrs);
                     break;
                 case "cnt":
                     for (int k = 0; k < int.Parse(a[0]); k++) Console.WriteLine(k);
@@ -78,6 +86,20 @@ namespace RadianceStandIn
         {
             int i = a.IndexOf(key);
             return i >= 0 && i + 1 < a.Count ? a[i + 1] : fallback;
+        }
+
+        /// <summary>
+        /// The RGB triplets of each data row of a matrix file (header, blank and letter-led lines
+        /// skipped): a coefficient row per ray, or a sky matrix's hours one triplet a line.
+        /// </summary>
+        private static IEnumerable<double[][]> Rows(string file)
+        {
+            foreach (var line in File.ReadLines(file))
+            {
+                var v = line.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+                if (v.Length < 3 || line.StartsWith("#") || char.IsLetter(line[0])) continue;
+                yield return Enumerable.Range(0, v.Length / 3).Select(k => new[] { double.Parse(v[3 * k]), double.Parse(v[3 * k + 1]), double.Parse(v[3 * k + 2]) }).ToArray();
+            }
         }
 
         /// <summary>Calls back with the normal's Z of each input line "x y z nx ny nz".</summary>

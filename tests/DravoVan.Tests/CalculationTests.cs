@@ -155,6 +155,11 @@ namespace DravoVan.Tests
                 Assert.Empty(calc.EntityErrorList);
                 calc.ProcessResult(room, GROUPS.PROPOSED, 6);
                 Assert.NotEqual(0, room.LitAreas[t].Result.Sum() + room.DaylightAutonomyResults.Sum());
+                // SGA: dcglare reads the coefficients and the sky matrix; of the 18 hours a day from
+                // sunrise to sunset the file's sky is bright (about 13,000 lx at the eye) in 15, and
+                // each view keeps the share of hours over the glare limit.
+                if (t == CalculationType.SGA)
+                    Assert.All(room.AreaGridPoints, gp => Assert.All(gp.Results, v => Assert.Equal(15 / 18.0, v, 6)));
             }
         }
 
