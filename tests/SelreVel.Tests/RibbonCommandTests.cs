@@ -268,8 +268,9 @@ namespace SelreVel.Tests
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
         // them with sun hours filled in by hand (existing: 3 hours on every other point, 1 hour on the rest;
         // proposed: 1 hour everywhere; the BRE target is 2); the next idle turn puts the area meeting the target,
-        // and the whole area, on the amenity, and gives its face the loss image of the two groups' result images;
-        // preparing the task again clears both groups' result images of each of the amenity's faces.
+        // and the whole area, on the amenity, colours its result images in the legends' mode (gradient), and
+        // gives its face the loss image of the two groups' result images; preparing the task again clears both
+        // groups' result images and the loss image of each of the amenity's faces.
         [Fact]
         public void CalculationServiceRevit_WritesTheAmenitysLitAreaBack()
         {
@@ -293,8 +294,17 @@ namespace SelreVel.Tests
             var points = service.Sent.Amenities.Single().AreaGridPoints;
             for (int i = 0; i < points.Count; i++) { points[i].Results[0] = i % 2 == 0 ? 180 : 60; points[i].Results[1] = 60; }
             service.Sent.IsComplete = true;
+            // The legends dialog's mode (gradient here) colours the result images.
+            LegendSettings.Instance.LegendMode = LegendMode.Gradient;
+            LegendSettings.Update();
             service.JobDone(service.Sent);
             App.RaiseIdling();
+            LegendSettings.Instance.LegendMode = LegendMode.Band;
+            LegendSettings.Update();
+            var band = LegendMode.Band;
+            using (var bmp = new System.Drawing.Bitmap(Ui.AmenityBll.GetResultTextureImageFilename(Ui.AmenityBll.GetAll().Single().UniqueId, CalculationType.AMENITY, GROUPS.EXISTING, false, "0")))
+                Assert.True(Enumerable.Range(0, bmp.Width * bmp.Height).Select(i => bmp.GetPixel(i % bmp.Width, i / bmp.Width).ToArgb()).Distinct().Count()
+                    > LegendSettings.Instance.GetCalcTypeActiveLegendInfo(CalculationType.AMENITY, ref band).Values.Count + 1);
             var lit = Ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result;
             Assert.InRange(lit[2], 1, 1000);
             Assert.Equal(lit[2] * ((points.Count + 1) / 2) / points.Count, lit[0], 6);
@@ -304,7 +314,7 @@ namespace SelreVel.Tests
             Assert.Equal(2, new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements().Count(e => images.Contains(e.Name)));
             new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.BOTH, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
             App.RaiseIdling();
-            Assert.DoesNotContain(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => images.Contains(e.Name));
+            Assert.DoesNotContain(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => images.Contains(e.Name) || e.Name == loss);
         }
 
         // Model tools: TriCommand draws the converted EXISTING model's triangles. In a project placed at large shared

@@ -75,7 +75,7 @@ namespace SelreVel.WriteResults
                 // the factor, give or take rounding, count as passing. For example, a factor of 2
                 // gives a threshold of 1.999, so a point scoring 2.0 passes.
                 passFactor = uiBase.AmenityBll.GetCalculationFactor(serviceDetails.Calc_Type) - 0.001;
-                
+                legendMode = LegendSettings.Instance.LegendMode;
                 SetupLegend(serviceDetails);
                 string units = LegendSettings.Instance.GetCalcTypeLegend(calculationType).LegendValues.GetUnit(legendMode);
 
