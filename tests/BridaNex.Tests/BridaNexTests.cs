@@ -86,4 +86,53 @@ public class BridaNexTests
             Assert.Equal((text, side), (w.GetOrientationInfo(true, false, false), w.CardinalDirection));
         }
     }
+
+    class AcadText : System.Runtime.Remoting.Proxies.RealProxy
+    {
+        // As AcadTextDal.ColourText: MText "{\C<AutoCAD colour index>;text}".
+        public AcadText() : base(typeof(DrasaVan.DataAccessLayer.ITextDal)) { }
+        public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage msg)
+        {
+            var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)msg;
+            object ret = call.MethodName == "get_NewLine" ? "\\P" : "{\\C" + call.Args[1] + ";" + call.Args[0] + "}";
+            return new System.Runtime.Remoting.Messaging.ReturnMessage(ret, null, 0, null, call);
+        }
+    }
+
+    [Fact]
+    public void FailedVscLabelIsColouredRedAsTheOtherResultLabels()
+    {
+        // SELLARIOLabel with failures shown: VSCResults colours with TextColourIndex.Red, the other results with AutoCAD index 1 (red).
+        var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+        var type = typeof(DrasaVan.BusinessLayer.Results.CalculationResults).Assembly.GetType("DrasaVan.BusinessLayer.Results.VSCResults");
+        var vsc = (DrasaVan.BusinessLayer.Results.CalculationResults)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(type);
+        type.GetField("passTarget", flags).SetValue(vsc, 27d);
+        typeof(DrasaVan.BusinessLayer.Results.CalculationResults).GetField("textDal", flags).SetValue(vsc, new AcadText().GetTransparentProxy());
+        var w = new DrasaVan.DataAccessLayer.Framework.Window { SkyComponents = new double[] { 20, 20, -1, -1, -1, -1, -1, -1 } };
+        Assert.Equal("{\\C1;VSC: 20.00\\P}", vsc.GetResultLabel(w, new DrasaVan.DataAccessLayer.Framework.LabelDetails { existing = true, showFailures = true }));
+    }
+
+    [Fact]
+    public void ShadowRenderColoursTheWindowsOfTheConvertedProposedGroup()
+    {
+        // SELLARIOConvert numbers a group's window materials from (group + 1) x 100000 (AcadTriangulateDal); the shadow render
+        // with a fixed colour for the proposed group recolours the materials from 300000 (RenderShadow.RenderImage).
+        var file = Path.Combine(Root, Guid.NewGuid() + ".txt");
+        Directory.CreateDirectory(Root);
+        File.WriteAllLines(file, new[] { "Polyline Windows closed 0,0,1 2,0,1 2,0,2 0,0,2", "Solid3d Massing box 10,10,0 14,13,6" });
+        Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.CloseAll();
+        Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Open(file);
+        T Dal<T>(string type) => (T)DrasaVan.DataAccessLayer.DataLayerFactory.CreateDalInstance(type);
+        var ids = Dal<DrasaVan.DataAccessLayer.IEntityDal>("Entity").SelectAllEntities();
+        Dal<DrasaVan.DataAccessLayer.IEntityDal>("Entity").CreateLayer("Registered_Windows", System.Drawing.Color.Blue, false, false, false, false, null);
+        Assert.True(Dal<DrasaVan.DataAccessLayer.IWindowDal>("Window").Insert(new DrasaVan.DataAccessLayer.Framework.Window { Face = Dal<DrasaVan.DataAccessLayer.IEntityDal>("Entity").SelectFaceBy(ids[0], null), BuildingName = "B1", FloorName = "F1", Name = "W1" }, null));
+        Dal<DrasaVan.DataAccessLayer.IGroupDal>("Group").Insert(Helper.GROUPS.PROPOSED.ToString(), new List<DrasaVan.DataAccessLayer.Framework.ID> { ids[1], ids[0] }, true);
+        var tri = Dal<DrasaVan.DataAccessLayer.ITriangulateDal>("Triangulate");
+        tri.Initialize(DrasaVan.DataAccessLayer.Framework.Point3D.Zero, null, false, false, false, 0);
+        var tris = tri.Triangulate(Helper.GROUPS.PROPOSED.ToString(), null, true);
+
+        var shadow = (ZENVELOR.Client.RenderShadow)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ZENVELOR.Client.RenderShadow));
+        shadow.ApplyProposedColor(tris.ToArray(), 300000);
+        Assert.All(tris, t => Assert.Equal(400001, t.MaterialIndex)); // the block's twelve triangles and the window's two
+    }
 }
