@@ -231,7 +231,8 @@ namespace ZallaRia.DataAccessLayer
                 { "Link", new RevitLinkTriangulateDal() },
                 { "Dwg", new RevitDwgTriangulateDal() },
                 { "Topography", new RevitTopographyTriangulateDal() },
-                { "Window", new RevitWindowTriangulateDal() },
+                // Window layer ids from (group + 1) x 100000, as AcadTriangulateDal; ConverterClient drops that block.
+                { "Window", new RevitWindowTriangulateDal { WindowId = ((int)Enum.Parse(typeof(GROUPS), groupName) + 1) * 100000 } },
                 { "UnRegisteredWindow", new RevitUnRegisteredWindowTriangulateDal() },
                 { "Family", new RevitLowDetailTriangulateDal() },
                 { "Other", new RevitTriangulateDal() },

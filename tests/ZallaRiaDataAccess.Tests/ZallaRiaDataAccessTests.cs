@@ -156,6 +156,28 @@ namespace ZallaRiaDataAccess.Tests
             Assert.All(glazing, t => Assert.EndsWith("W1", (string)t.Tag));
         }
 
+        // The calculation's conversion of both groups: each group's glazing takes its own window material ids, in the
+        // block ConverterClient.UpdateMaterialMaps replaces for that group (id / 100000 == group + 1), so the groups'
+        // window materials (keyed GLASS<id> in the shared window section) neither clash nor go stale.
+        [Fact]
+        public void EachGroupsGlazingTakesWindowMaterialIdsFromItsOwnBlock()
+        {
+            RegisterWindows(Dal<IWindowDal>("Window"));
+            conn.StartTransaction();
+            new DrasaVan.BusinessLayer.GroupBll().Add("EXISTING", new[] { 10, 40 }.Select(i => new ID(new ElementId(i))).ToList());
+            new DrasaVan.BusinessLayer.GroupBll().Add("PROPOSED", new[] { 10, 41 }.Select(i => new ID(new ElementId(i))).ToList());
+            conn.CommitTransaction();
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+
+            foreach (var group in new[] { GROUPS.EXISTING, GROUPS.PROPOSED })
+            {
+                triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
+                var glazing = triDal.Triangulate(group.ToString(), null, false).Where(t => t.EntityType == -1).Cast<LightTriangle>().ToList();
+                Assert.NotEmpty(glazing);
+                Assert.All(glazing, t => Assert.Equal((int)group + 1, t.MaterialIndex / 100000));
+            }
+        }
+
         // The calculation's model conversion in a document placed at shared coordinates (the stand-in has no file
         // key for it): the wall's triangles lie where the window registered in it is, as the engine reads both.
         [Fact]
