@@ -40,6 +40,8 @@ namespace Autodesk.AutoCAD.Colors
 
         public override bool Equals(object obj) => obj is Color c && c.ColorMethod == ColorMethod && c.ColorIndex == ColorIndex && c.ColorValue.ToArgb() == ColorValue.ToArgb();
         public override int GetHashCode() => ColorValue.ToArgb() ^ ColorIndex;
+        public static bool operator ==(Color a, Color b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(Color a, Color b) => !(a == b);
         public override string ToString() => ColorNameForDisplay;
 
         /// <summary>
