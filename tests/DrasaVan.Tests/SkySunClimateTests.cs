@@ -96,7 +96,8 @@ namespace DrasaVan.Tests
             var c = project.ClimateDaylighting;
             var saved = (project.WeatherInfo, c.UseClimateFileCustomDate, c.ClimateFileCustomStartDate, c.ClimateFileCustomEndDate);
             project.WeatherInfo = new EpwImporter().Import(epw);
-            (c.UseClimateFileCustomDate, c.ClimateFileCustomStartDate, c.ClimateFileCustomEndDate) = (true, new DateTime(2021, 6, 22), new DateTime(2021, 6, 30));
+            // Dates in the year the project defaults use (2020, a leap year), as a saved project holds them.
+            (c.UseClimateFileCustomDate, c.ClimateFileCustomStartDate, c.ClimateFileCustomEndDate) = (true, new DateTime(2020, 6, 22), new DateTime(2020, 6, 30));
             try
             {
                 // ClimateDaylightCalc asks for the Custom filter when the project uses its custom dates.

@@ -212,8 +212,12 @@ namespace DrasaVan.BusinessLayer
                     {
                         if (dateFilter == Helper.ClimateFileDateFilter.Custom)
                         {
+                            // Taken into the records' year, so day numbers match on and after 1 March when only one of
+                            // the two years is a leap year.
                             var CustomStart = ProjectDetails.Instance.ClimateDaylighting.ClimateFileCustomStartDate;
+                            CustomStart = CustomStart.AddYears(nowYear - CustomStart.Year);
                             var CustomEnd = ProjectDetails.Instance.ClimateDaylighting.ClimateFileCustomEndDate;
+                            CustomEnd = CustomEnd.AddYears(nowYear - CustomEnd.Year);
                             //CustomStartDate to CustomEndDate
                             if (CustomStart.DayOfYear < CustomEnd.DayOfYear)
                             {
@@ -491,8 +495,12 @@ namespace DrasaVan.BusinessLayer
                 //Using DateFilter:
                 if (dateFilter == Helper.ClimateFileDateFilter.Custom)
                 {
+                    // Taken into the records' year, so day numbers match on and after 1 March when only one of
+                    // the two years is a leap year.
                     var CustomStart = ProjectDetails.Instance.ClimateDaylighting.ClimateFileCustomStartDate;
+                    CustomStart = CustomStart.AddYears(nowYear - CustomStart.Year);
                     var CustomEnd = ProjectDetails.Instance.ClimateDaylighting.ClimateFileCustomEndDate;
+                    CustomEnd = CustomEnd.AddYears(nowYear - CustomEnd.Year);
                     if (CustomStart.DayOfYear < CustomEnd.DayOfYear) //CustomStartDate to CustomEndDate
                     {
                         if (recordTime.DayOfYear < CustomStart.DayOfYear || recordTime.DayOfYear > CustomEnd.DayOfYear)
