@@ -32,7 +32,9 @@ namespace BraneNo.Autocad
             refreshButton.Click += (s, e) => Populate();
             Controls.Add(listView);
             Controls.Add(refreshButton);
-            Populate();
+            // Filled (and linked to the drawing) when the palette shows it, as the register and modify palettes
+            // link on Loaded: SELLARIOInfo first reads the link of the palette already open.
+            Load += (s, e) => Populate();
         }
 
         public void Populate()
@@ -47,10 +49,12 @@ namespace BraneNo.Autocad
             }
         }
 
-        /// <summary>Hiding the palette unlinks it, so the next SELLARIOInfo fills it for the active drawing.</summary>
+        /// <summary>
+        /// Hiding the palette keeps its link, as the register and modify palettes keep theirs: SELLARIOInfo in
+        /// another drawing then replaces it rather than showing this drawing's rooms there.
+        /// </summary>
         public void PaletteHidden(object sender)
         {
-            LinkedDocumentFullPath = string.Empty;
         }
     }
 }
