@@ -1447,8 +1447,10 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
             #region contours
             WriteRoomContourHandles(room.ContourIds, ref extDict, RoomDictionaryKeys.ContourKeys, calcType);
-            // Pre-calculation contour handles are written only when the room keeps its contours.
-            if (room.RetainContours) WriteRoomContourHandles(room.PreContourIds, ref extDict, RoomDictionaryKeys.PreContourKeys, calcType);
+            // Pre-calculation contour handles are written only when the room keeps its contours,
+            // and only for ROL and DD: PreContourKeys holds no slots for the other calculations.
+            if (room.RetainContours && (calcType == CalculationType.ROL || calcType == CalculationType.DD || calcType == CalculationType.None))
+                WriteRoomContourHandles(room.PreContourIds, ref extDict, RoomDictionaryKeys.PreContourKeys, calcType);
             #endregion
         }
 
