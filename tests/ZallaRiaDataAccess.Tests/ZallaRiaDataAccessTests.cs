@@ -195,6 +195,36 @@ namespace ZallaRiaDataAccess.Tests
             Assert.All(window.Face.Vertecies, v => Assert.InRange(v.X, wall.Min(p => p.X), wall.Max(p => p.X)));
         }
 
+        // Modify's Part O pane info (WindowPartOControl.SavePaneInfo saves the selected pane, then the window is updated):
+        // a window of two glass panes given info for its second pane only reads that info back on the second pane.
+        [Fact]
+        public void PaneInfoSavedForTheSecondPaneIsReadBackOnTheSecondPane()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
+                .Select(l => l.StartsWith("Window 40") ? l.Replace("material=3", "material=5") : l)
+                .Concat(new[] { "GenericModel 42 level=1 parent=40 box=6,0,3,8,0.5,7 material=3", "GenericModel 43 level=1 parent=40 box=8,0,3,10,0.5,7 material=3" }));
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            uiApp.OpenAndActivateDocument(file);
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var winDal = Dal<IWindowDal>("Window");
+            conn.StartTransaction();
+            Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(40)) }, conn));
+            conn.CommitTransaction();
+            var w = winDal.SelectAll().Single();
+            Assert.Equal(2, w.Face.InnerFaces.Count);
+            w.FamilyWidePaneInfo = false;
+            w.Face.InnerFaces[1].GroupName = "Casement";
+            w.Face.InnerFaces[1].Tag = Tuple.Create(0.6, 1.2, 10.0, 10.0);
+
+            conn.StartTransaction();
+            winDal.Update(w, conn);
+            conn.CommitTransaction();
+
+            var panes = winDal.SelectAll().Single().Face.InnerFaces;
+            Assert.Equal(new[] { "", "Casement" }, panes.Select(f => f.GroupName ?? ""));
+        }
+
         [Theory]
         [InlineData("2020")]
         [InlineData("2024")]

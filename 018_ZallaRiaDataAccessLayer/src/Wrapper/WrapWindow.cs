@@ -496,12 +496,12 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 
             foreach (var info in win.Face.InnerFaces)
             {
+                // Every inner face takes a pane number, as in WrapPaneDetails and
+                // ClearPaneDetails, so a pane without info leaves its own number unused.
+                ++paneCount;
                 if (!string.IsNullOrWhiteSpace(info.GroupName) && info.Tag != null)
                 {
-                    // Pane numbers count only inner faces that have a group name and a tag, while
-                    // WrapPaneDetails and ClearPaneDetails number every inner face. The names line
-                    // up only when every pane carries info, or the skipped ones come last.
-                    var paramName = $"SELLARIO_PaneInfo_{namePrefix}{++paneCount}";
+                    var paramName = $"SELLARIO_PaneInfo_{namePrefix}{paneCount}";
 
                     var success = RevitParamHelper.BindSharedParameter(element.Document, element.Category, "ParameterType.Text", "PartO_Parameters", paramName, isInstance, true, true);
 
