@@ -150,6 +150,9 @@ namespace IxdaTia
             // Base.Text is set here and not in the designer, so the title includes the model name.
             base.Text = "SELLARIO Floor Filter | " + entBll.ModelName;
 
+            // The project settings of this drawing, as the plug-in's other forms load them on opening.
+            ProjectDetails.Load();
+
             //if it is self test mode, set contour type to proposed
             if (ProjectDetails.Instance.SelfTest)
                 rdBtn_ContourProposed.Checked = true;

@@ -5,6 +5,7 @@ using System.Linq;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using DrasaVan.BusinessLayer;
+using DrasaVan.BusinessLayer.Settings;
 using IxdaTia;
 using SerializationHelper;
 using Xunit;
@@ -78,6 +79,47 @@ namespace IxdaTia.Tests
             var saved = XMLSerializeHelper.Deserialize<List<FloorFilterData>>(xml).Single(f => f.LayoutName == "Model");
             Assert.Equal(new[] { "L02" }, saved.FloorsName);
             Assert.Equal(CalculationType.LitAREA, saved.Results);
+        }
+
+        // A second FloorFilter in another drawing takes that drawing's project settings: B is a self test (no
+        // neighbour analysis), so its proposed LitAREA shows the loss/gain layer that A's neighbour analysis hides.
+        [Fact]
+        public void FloorFilter_InAnotherDrawing_ReadsThatDrawingsProjectSettings()
+        {
+            Application.DocumentManager.CloseAll();
+            Document Open(bool neighbourAnalysis, params string[] layers)
+            {
+                var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+                File.WriteAllLines(file, layers.Select(l => "Layer " + l + " 1"));
+                var d = Application.DocumentManager.Open(file);
+                ProjectDetails.Load();
+                ProjectDetails.Instance.NeighbourAnalysis = neighbourAnalysis;
+                ProjectDetails.Update();
+                return d;
+            }
+            var b = Open(false, "B1_L01_PROPOSEDLITAREA", "B1_L01_LOSSGAINLITAREA");
+            var entBll = new EntityBll(true);
+            entBll.UpdateParameterList(ParameterMapName.BuildingName, new List<string> { "B1" });
+            entBll.UpdateParameterList(ParameterMapName.FloorName, new List<string> { "L01" });
+            Directory.CreateDirectory(entBll.DocumentSettingsFolder);
+            XMLSerializeHelper.Serialize<List<FloorFilterData>>(new List<FloorFilterData> { new FloorFilterData {
+                LayoutName = "Model", BuildingsName = new List<string> { "B1" }, FloorsName = new List<string> { "L01" },
+                Group = "Proposed", Results = CalculationType.LitAREA } }, Path.Combine(entBll.DocumentSettingsFolder, "filter.xml"));
+            Open(true, "A_LAYER");
+            FloorFilterSettings.Reset();
+            DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = false;
+
+            new AutocadCommand().FloorFilter();
+            System.Windows.Forms.Application.OpenForms["FloorFilter"].Close();
+            Application.DocumentManager.MdiActiveDocument = b;
+            new AutocadCommand().FloorFilter();
+            System.Windows.Forms.Application.OpenForms["FloorFilter"].Close();
+
+            using (var tr = b.Database.TransactionManager.StartTransaction())
+            {
+                var table = (LayerTable)tr.GetObject(b.Database.LayerTableId, OpenMode.ForRead);
+                Assert.False(((LayerTableRecord)tr.GetObject(table["B1_L01_LOSSGAINLITAREA"], OpenMode.ForRead)).IsFrozen);
+            }
         }
 
         // Solids tab: with CalcAway picked, unticking Window freezes the window solids layer again.
