@@ -232,7 +232,7 @@ namespace SelteVel.Reports
 
             //<-- VSC APSH Sheet A-->
             excelGenerator.GetSheet(apshVscAssessmentIndex);
-            CreateAPSHSummary(ents, resultBRsVsc);
+            CreateAPSHSummary(wnds.ToComputableEntity(), resultBRsVsc);
 
             // An index of -1 means the room sheets were not created because room sunlights were
             // off.

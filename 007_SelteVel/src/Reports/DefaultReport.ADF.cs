@@ -11,8 +11,9 @@ namespace SelteVel.Reports
     {
         /// <summary>
         /// Writes the 'ADF' sheet rows for the header set by DefineADFColumnHeaders: one row per
-        /// window, the room's required value, ratio and verdict on its first window row, the
-        /// proposed ADF in adfColumn. The sheet is written from the row after the template header.
+        /// window (two, "-L" and "-U", for a window partly below the working plane), then a room row
+        /// with the room's ADF, required value, ratio and verdict, as CreateADFSummary counts the
+        /// rows; the proposed ADF in adfColumn. The sheet is written from the row after the template header.
         /// </summary>
         protected void CreateADF(List<Room> rooms, int adfColumn, CalculationResults calcResults)
         {
@@ -33,6 +34,21 @@ namespace SelteVel.Reports
                         {
                             var win = windows[i];
                             var rd = calcResults.GetResults(win) as ADFResultDetails ?? new ADFResultDetails();
+                            bool split = win.BelowArea > 0 && !win.BelowArea.IsEqual(win.Area);
+                            if (split)
+                            {
+                                excelGenerator.StartCurrentDataRow(null);
+                                if (excelGenerator.CurrentRowIndex == floorStartRow)
+                                    excelGenerator.AddDataToColumn(2, room.FloorName);
+                                excelGenerator.AddDataToColumn(7, win.Name + "-L");
+                                excelGenerator.AddDataToColumn(431, rd.GlazedAreaBelow);
+                                excelGenerator.AddDataToColumn(432, CreateCellValue(rd.ClearSkyAngleExistingBelow, 0, "N/A"));
+                                excelGenerator.AddDataToColumn(433, CreateCellValue(rd.ClearSkyAngleProposedBelow, 0, "N/A"));
+                                excelGenerator.AddDataToColumn(434, rd.BelowWPFactor);
+                                excelGenerator.AddDataToColumn(400, CreateCellValue(rd.ADFExistingBelow));
+                                excelGenerator.AddDataToColumn(adfColumn, CreateCellValue(rd.ADFProposedBelow));
+                                excelGenerator.AppendCurrentDataRow();
+                            }
                             excelGenerator.StartCurrentDataRow(null);
                             if (excelGenerator.CurrentRowIndex == floorStartRow)
                                 excelGenerator.AddDataToColumn(2, room.FloorName);
@@ -42,9 +58,6 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(4, room.Description);
                                 excelGenerator.AddDataToColumn(5, room.PropertyType);
                                 excelGenerator.AddDataToColumn(6, room.RoomType);
-                                excelGenerator.AddDataToColumn(403, room.RequiredADF);
-                                excelGenerator.AddDataToColumn(402, CreateCellValue(roomResult.Ratio, 0, "N/A"));
-                                excelGenerator.AddDataToColumn(404, roomResult.YesOrNoText);
                                 excelGenerator.AddDataToColumn(414, room.FloorReflectance);
                                 excelGenerator.AddDataToColumn(415, room.CeilingReflectance);
                                 excelGenerator.AddDataToColumn(416, room.WallReflectance);
@@ -53,7 +66,7 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(419, room.Face.Area);
                                 excelGenerator.AddDataToColumn(420, room.Face.Primeter);
                             }
-                            excelGenerator.AddDataToColumn(7, win.Name);
+                            excelGenerator.AddDataToColumn(7, split ? win.Name + "-U" : win.Name);
                             excelGenerator.AddDataToColumn(429, win.GlazingTransmitance);
                             excelGenerator.AddDataToColumn(430, win.MaintenanceFactor);
                             excelGenerator.AddDataToColumn(431, rd.GlazedArea);
@@ -61,7 +74,7 @@ namespace SelteVel.Reports
                             excelGenerator.AddDataToColumn(433, CreateCellValue(rd.ClearSkyAngleProposed, 0, "N/A"));
                             excelGenerator.AddDataToColumn(409, rd.TotalRoomSurfaceArea);
                             excelGenerator.AddDataToColumn(410, rd.AverageSurfaceReflectance);
-                            excelGenerator.AddDataToColumn(434, rd.BelowWPFactor);
+                            excelGenerator.AddDataToColumn(434, split ? 1.0 : rd.BelowWPFactor);
                             excelGenerator.AddDataToColumn(400, CreateCellValue(rd.Existing));
                             excelGenerator.AddDataToColumn(adfColumn, CreateCellValue(rd.Proposed));
                             excelGenerator.AddDataToColumn(411, CreateCellValue(rd.SCExisting, 0, "N/A"));
@@ -72,11 +85,18 @@ namespace SelteVel.Reports
                             excelGenerator.AddDataToColumn(408, rd.CalcMethod);
                             excelGenerator.AppendCurrentDataRow();
                         }
-                        if (windows.Count > 1)
+                        if (excelGenerator.PreviousRowIndex > roomFirstRow)
                         {
-                            foreach (var column in new[] { 3, 4, 5, 6, 402, 403, 404 })
+                            foreach (var column in new[] { 3, 4, 5, 6 })
                                 excelGenerator.MergeCells(column, roomFirstRow, column, excelGenerator.PreviousRowIndex);
                         }
+                        excelGenerator.StartCurrentDataRow(null);
+                        excelGenerator.AddDataToColumn(400, CreateCellValue(roomResult.Existing));
+                        excelGenerator.AddDataToColumn(adfColumn, CreateCellValue(roomResult.Proposed));
+                        excelGenerator.AddDataToColumn(403, room.RequiredADF);
+                        excelGenerator.AddDataToColumn(402, CreateCellValue(roomResult.Ratio, 0, "N/A"));
+                        excelGenerator.AddDataToColumn(404, roomResult.YesOrNoText);
+                        excelGenerator.AppendCurrentDataRow();
                     }
                     if (mergeFloorNameRows && excelGenerator.PreviousRowIndex > floorStartRow)
                         excelGenerator.MergeCells(2, floorStartRow, 2, excelGenerator.PreviousRowIndex);
