@@ -105,6 +105,21 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Contains("AMN", amenityDal.SelectAll().Single().SolidId.Keys);
         }
 
+        // An amenity registered on a floor (20 x 15 ft, 1 ft thick) is its upward face only: the underside is not a
+        // second face of the same area (the amenity writer's images and the lit-area report are per face and area).
+        [Fact]
+        public void AnAmenityOnAFloorIsItsTopFaceOnly()
+        {
+            var amenityDal = Dal<IAmenityDal>("Amenity");
+            conn.StartTransaction();
+            Assert.True(amenityDal.Insert(new Amenity { Id = new ID(new ElementId(20)), Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
+            conn.CommitTransaction();
+
+            var face = amenityDal.SelectAll().Single().Face;
+            Assert.Equal(0.0, Assert.Single(face.InnerFaces).Vertecies[0].Z, 6);
+            Assert.Equal(20 * 15 * 0.3048 * 0.3048, face.Area, 6);
+        }
+
         // SELLARIOLabel's amenity labels (LabelFrm.AddAmenityLabels -> TextBll.CreateAmenityLabel, no view type set):
         // the data layer keys the reference label "Ref-<view id>", and that label is drawn and its id kept.
         [Fact]
