@@ -374,6 +374,78 @@ namespace SelreVel.Tests
             Assert.False(ProjectDetails.Instance.IncludeEntitiesFromLinks);
         }
 
+        static readonly Type Command = typeof(EventHandlerObject).Assembly.GetType("SelreVel.Revit.RevitCommand");
+        static ZENVELOR.UIBase.ZENVELORBase InitilizeUiBase() => (ZENVELOR.UIBase.ZENVELORBase)Command.GetMethod("InitilizeUiBase").Invoke(null, new object[] { new ExternalCommandData(App) });
+
+        // A second document opened and made active (annex.rvt, the house with a linked block of its own level; its project
+        // settings leave linked models out, the house's take them in); then the house is made active again.
+        static void InTheAnnex(Action work)
+        {
+            var house = App.ActiveUIDocument;
+            ProjectDetails.Instance.IncludeEntitiesFromLinks = true;
+            ProjectDetails.Update();
+            File.WriteAllText(Path.Combine(Dir, "block.txt"), "Document title=\"block.rvt\"\nLevel 1 name=\"Block L1\" elevation=20\n");
+            File.WriteAllText(Path.Combine(Dir, "annex.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "annex.rvt") + "\nLink 60 file=block.txt\n");
+            var job = Path.Combine(Dir, "annex_Brirolia");
+            if (Directory.Exists(job)) Directory.Delete(job, true);
+            Directory.CreateDirectory(job);
+            File.WriteAllText(Path.Combine(job, "ProjectDetails.xml"), File.ReadAllText(Path.Combine(Dir, "house_Brirolia", "ProjectDetails.xml")).Replace("<IncludeEntitiesFromLinks>true<", "<IncludeEntitiesFromLinks>false<"));
+            try
+            {
+                App.OpenAndActivateDocument(Path.Combine(Dir, "annex.txt"));
+                work();
+            }
+            finally
+            {
+                typeof(UIApplication).GetField("active", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(App, house);
+                house.ActiveView = house.ActiveView;
+                Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { InitilizeUiBase() });
+            }
+        }
+
+        // Register after a document switch (behind the licence check): the annex's floor list leaves the linked block's
+        // level out, as the annex's project settings ask.
+        [Fact]
+        public void Register_InAnotherDocument_TakesThatDocumentsLinkedModelOption()
+        {
+            InTheAnnex(() =>
+            {
+                var ui = InitilizeUiBase();
+                Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { ui });
+                Assert.Contains("Level 1", ui.EntityBll.FloorIdsSortRef);
+                Assert.DoesNotContain("Block L1", ui.EntityBll.FloorIdsSortRef);
+            });
+        }
+
+        // Settings after a document switch: the dialog's OK saves the annex's own material library, not the house's
+        // (whose user materials map is chosen).
+        [Fact]
+        public void OpenSettingsDialogCommand_InAnotherDocument_SavesThatDocumentsMaterials()
+        {
+            var climate = Path.Combine(GetConfigFolder(), "Climate Files", "GBR_London.epw");
+            Directory.CreateDirectory(Path.GetDirectoryName(climate));
+            File.WriteAllText(climate, "");
+            MaterialLibrary.Instance.UseUserMaterialsMap = true;
+            MaterialLibrary.Update();
+            try
+            {
+                InTheAnnex(() =>
+                {
+                    Assert.Equal(Result.Succeeded, Run("OpenSettingsDialogCommand").Item1);
+                    var form = System.Windows.Forms.Application.OpenForms["ProjectAndAppSettingsForm"];
+                    Assert.True(Controls(form).OfType<ZENVELOR.Controls.ProjectSettingsBaseControl>().Single().Save());
+                    form.Close();
+                    MaterialLibrary.Load();
+                    Assert.False(MaterialLibrary.Instance.UseUserMaterialsMap);
+                });
+            }
+            finally
+            {
+                MaterialLibrary.Instance.UseUserMaterialsMap = false;
+                MaterialLibrary.Update();
+            }
+        }
+
         // Register (behind the licence check): the command loads the lists the register pane shows - the
         // building list the pane saves after registering, the model's levels, the registered rooms and windows,
         // the room and window descriptions stored in the model, and the amenity marks "Detect All" looks for
