@@ -186,6 +186,10 @@ namespace Converter
             // "ROOM$L02" gives "L02".
             polyRoomFloor = poly.Layer.Split('$').Last();
             int objTextPosition = -1;
+            // The building is found from a point within the room: the matched label's point, as
+            // the centre of the room's bounding box may lie outside an L-shaped room and its
+            // building's address outline.
+            Point3d roomPoint = centrePoint;
             if (labelIds.Count > 0)
             {
                 Face polyFace = wrapper.WrapFace(poly);
@@ -214,6 +218,7 @@ namespace Converter
                                 if (poly.Elevation - label.AlignmentPoint.Z < 0.5) if (poly.Elevation - label.AlignmentPoint.Z > -0.5)
                                     {
                                         objTextPosition = i;
+                                        roomPoint = labPoint;
                                         break;
                                     }
                             }
@@ -234,7 +239,7 @@ namespace Converter
                 labPoint = new Point3d(label.AlignmentPoint.X, label.AlignmentPoint.Y, label.AlignmentPoint.Z);
 
                 double rmElev = poly.Elevation;
-                buildId = GetBuildId(tr, poly, centrePoint, rmElev);
+                buildId = GetBuildId(tr, poly, roomPoint, rmElev);
                 // The room id is the text before the first '/'. The floor id is the second '/'
                 // part, not the last one.
                 for (int i = 0; i < label.TextString.Length; i++)
