@@ -22,6 +22,7 @@ namespace BraneNo.Autocad
         var taskLogPath = string.Empty;
         var localTasksFolder = System.IO.Path.Combine(Helper.GetTempFolder(), "SavedTasks");
         var UIBase = InitializeUIBase();
+        LoadProjectParameters(UIBase);
         var option = UIBase.EntityBll.GetUserOptions("\nChoose Option", new string[] { "Local Script", "Shared Script", "New Script" });
         option = option.Trim();
         // Choices are matched by their lowercased first letter, so "Local Script" and "Shared
@@ -375,6 +376,7 @@ namespace BraneNo.Autocad
       try
       {
         ZENVELORBase objCmd = InitializeUIBase();
+        LoadProjectParameters(objCmd);
         var translationPoint = objCmd.GetTranslationPoint();
         var converterClient = new ZENVELOR.Client.ConverterClient(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.NeighbourAnalysis);
         List<string> optionList = new List<string>(new string[] { "All" });

@@ -128,6 +128,7 @@ namespace BraneNo.Autocad
             try
             {
                 ZENVELORBase uiBase = InitializeUIBase();
+                uiBase.LoadParametersList(true);
 
                 Room room = uiBase.RoomBll.GetSingleFromCommand("\nSelect Any Registered Room in the Building & Floor you wish to Copy From");
                 if (room == null)

@@ -625,6 +625,7 @@ namespace BraneNo.Autocad
                 if (UIHelper.IsFormOpen(formName))
                     return;
 
+                LoadProjectParameters(uiBase);
                 ZENVELOR.CommonForms.ProjectAndAppSettingsForm frm = new ZENVELOR.CommonForms.ProjectAndAppSettingsForm(uiBase);
                 frm.Show();
             }
