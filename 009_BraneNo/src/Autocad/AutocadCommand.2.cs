@@ -318,6 +318,7 @@ namespace BraneNo.Autocad
       {
         var localReportsFolder = System.IO.Path.Combine(Helper.GetTempFolder(), "SavedReports");
         var UIBase = InitializeUIBase();
+        LoadProjectParameters(UIBase);
         var option = UIBase.EntityBll.GetUserOptions("\nChoose Option", new string[] { "Local Script", "New Script" });
         option = option.Trim();
         if (option.StartsWith("l"))

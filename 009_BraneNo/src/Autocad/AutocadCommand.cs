@@ -908,6 +908,7 @@ namespace BraneNo.Autocad
             if (!string.IsNullOrWhiteSpace(scriptFile))
             {
                 var uiBase = InitializeUIBase();
+                LoadProjectParameters(uiBase);
                 // Adds the extension only when missing, so "c:\scripts\job" becomes
                 // "c:\scripts\job.in" and a path already ending in ".in" stays the same.
                 string scriptExtension = scriptFile.EndsWith(".in") ? "" : ".in";
