@@ -58,6 +58,24 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void Adf_RoofLightRunForOneGroupKeepsTheOtherGroupsStoredValue()
+        {
+            // A roof light (horizontal, 3 m up) is traced facing +Y and -Y and the halves summed;
+            // a task for the proposed group only must leave the existing slot the drawing stored.
+            Scene.Load(2, 12);
+            var pts = new List<Point3D> { new Point3D(-0.5, -2, 3), new Point3D(0.5, -2, 3), new Point3D(0.5, -1, 3), new Point3D(-0.5, -1, 3) };
+            var roof = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D> { pts[0], pts[3], pts[2], pts[1] }) } };
+            roof.LoadDefaultValues();
+            roof.Face.Normal = new Vector(0, 0, 1);
+            roof.CalcCalculationPoint();
+            roof.SkyComponents = new double[] { -1, -1, -1, -1, -1, -1, 5, -1 };
+            var room = Scene.Room(roof);
+            Create(CalculationType.ADF).CalcRooms(new List<Room> { room }, new List<GROUPS> { GROUPS.PROPOSED });
+            Assert.Equal(5, roof.SkyComponents[6]);
+            Assert.InRange(roof.SkyComponents[7], 1, 200);
+        }
+
+        [Fact]
         public void Apsh_FewerHoursWhenTheWindowTurnsNorthOrTheBlockRises()
         {
             Scene.Load(2, 12);

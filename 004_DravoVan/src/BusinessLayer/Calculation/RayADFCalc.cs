@@ -86,7 +86,8 @@ namespace DravoVan.BusinessLayer.Calculation
             double exPercent = -1, prPercent = -1;
 
             // A roof light is traced twice, once facing +Y and once facing -Y. The two halves are
-            // summed into components 6 and 7, and the original normal is restored afterwards.
+            // summed into components 6 and 7 (only the groups calculated, as RaySCCalc adds them),
+            // and the original normal is restored afterwards.
             if (win.IsRoofLight)
             {
                 Vector w = win.Face.Normal;
@@ -94,8 +95,8 @@ namespace DravoVan.BusinessLayer.Calculation
                 CalcADF(win, win.CalcPoint, raycaster, diagramNames[0], calcHelper.strCalcType, ref win.SkyComponents[6], ref win.SkyComponents[7]);
                 win.Face.Normal = new Vector(0, -1, 0);
                 CalcADF(win, win.CalcPoint, raycaster, diagramNames[1], calcHelper.strCalcType, ref exPercent, ref prPercent);
-                win.SkyComponents[6] += exPercent;
-                win.SkyComponents[7] += prPercent;
+                win.SkyComponents[6] += (calcHelper.hasEx ? exPercent : 0);
+                win.SkyComponents[7] += (calcHelper.hasPr ? prPercent : 0);
                 win.Face.Normal = w;
             }
             else
