@@ -135,4 +135,33 @@ public class BridaNexTests
         shadow.ApplyProposedColor(tris.ToArray(), 300000);
         Assert.All(tris, t => Assert.Equal(400001, t.MaterialIndex)); // the block's twelve triangles and the window's two
     }
+
+    [Fact]
+    public void AmenityDrawnClockwiseGetsItsGrid()
+    {
+        // SELLARIORegister's amenity pane (RegisterAmenityAcad) hands the polyline's face to the AutoCAD amenity register as
+        // the drawing gives it: a garden (a trapezoid 10 wide at y 0 and 6 wide at y 5) drawn clockwise with PLINE (normal +Z,
+        // whichever way the outline runs), its first corner not repeated.
+        var file = Path.Combine(Root, Guid.NewGuid() + ".txt");
+        Directory.CreateDirectory(Root);
+        File.WriteAllLines(file, new string[0]);
+        Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.CloseAll();
+        var db = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Open(file).Database;
+        using (var tr = db.TransactionManager.StartTransaction())
+        {
+            var ms = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(Autodesk.AutoCAD.DatabaseServices.SymbolUtilityServices.GetBlockModelSpaceId(db), Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite);
+            var garden = new Autodesk.AutoCAD.DatabaseServices.Polyline { Layer = "Gardens", Closed = true };
+            foreach (var (x, y) in new[] { (26.0, 5.0), (30.0, 0.0), (20.0, 0.0), (20.0, 5.0) })
+                garden.AddVertexAt(garden.NumberOfVertices, new Autodesk.AutoCAD.Geometry.Point2d(x, y), 0, 0, 0);
+            ms.AppendEntity(garden);
+            tr.AddNewlyCreatedDBObject(garden, true);
+            tr.Commit();
+        }
+        var entityBll = new DrasaVan.BusinessLayer.EntityBll();
+        var face = entityBll.GetFaceBy(entityBll.GetAllEntities()[0]);
+        var amenity = new DrasaVan.DataAccessLayer.Framework.Amenity { Name = "A1", FloorName = "F1", BuildingName = "B1", Face = face, GridSpacing = 1 };
+        Assert.True(DrasaVan.BusinessLayer.RegisterBlls.AmenityRegisterBll.GetInstance().Add(amenity, DrasaVan.DataAccessLayer.Framework.Point3D.Zero, false));
+        // The register lays the grid out along the first edge; every point lies within the outline (y 0..5, x left of 30 - 0.8 y).
+        Assert.All(amenity.AreaGridPoints, gp => Assert.True(gp.Point.Y < 5 && gp.Point.X < 30 - 0.8 * gp.Point.Y));
+    }
 }

@@ -879,17 +879,16 @@ namespace DrasaVan.DataAccessLayer.Framework
                     return fac.IsWithin( p );
                 }
 
-                // A ray is cast in the XY plane. Only consecutive pairs are visited, so the
-                // outline is expected to repeat its first vertex at the end, which JoinEnds
-                // provides.
-                for ( int i = 0; i < vertecies.Count - 1; ++i )
+                // A ray is cast in the XY plane. Each vertex is paired with the next, and the last
+                // with the first, so an outline that does not repeat its first vertex is closed too.
+                for ( int i = 0, j = 1; i < vertecies.Count; ++i, j = ( i + 1 ) % vertecies.Count )
                 {
-                    if ( vertecies[ i + 1 ].X - vertecies[ i ].X != 0.0 )
+                    if ( vertecies[ j ].X - vertecies[ i ].X != 0.0 )
                     {
-                        if ( vertecies[ i ].X > vertecies[ i + 1 ].X )
+                        if ( vertecies[ i ].X > vertecies[ j ].X )
                         {
-                            v1.X = vertecies[ i + 1 ].X;
-                            v1.Y = vertecies[ i + 1 ].Y;
+                            v1.X = vertecies[ j ].X;
+                            v1.Y = vertecies[ j ].Y;
                             v2.X = vertecies[ i ].X;
                             v2.Y = vertecies[ i ].Y;
 
@@ -898,8 +897,8 @@ namespace DrasaVan.DataAccessLayer.Framework
                         {
                             v1.X = vertecies[ i ].X;
                             v1.Y = vertecies[ i ].Y;
-                            v2.X = vertecies[ i + 1 ].X;
-                            v2.Y = vertecies[ i + 1 ].Y;
+                            v2.X = vertecies[ j ].X;
+                            v2.Y = vertecies[ j ].Y;
                         }
                         // The half-open X range makes a ray through a shared vertex count only one
                         // of its two edges.
@@ -921,10 +920,10 @@ namespace DrasaVan.DataAccessLayer.Framework
                     }
                     else if ( p.X > vertecies[ i ].X - Tolerance && p.X < vertecies[ i ].X + Tolerance )
                     {
-                        if ( vertecies[ i ].Y > vertecies[ i + 1 ].Y )
+                        if ( vertecies[ i ].Y > vertecies[ j ].Y )
                         {
-                            v1.X = vertecies[ i + 1 ].X;
-                            v1.Y = vertecies[ i + 1 ].Y;
+                            v1.X = vertecies[ j ].X;
+                            v1.Y = vertecies[ j ].Y;
                             v2.X = vertecies[ i ].X;
                             v2.Y = vertecies[ i ].Y;
                         }
@@ -932,8 +931,8 @@ namespace DrasaVan.DataAccessLayer.Framework
                         {
                             v1.X = vertecies[ i ].X;
                             v1.Y = vertecies[ i ].Y;
-                            v2.X = vertecies[ i + 1 ].X;
-                            v2.Y = vertecies[ i + 1 ].Y;
+                            v2.X = vertecies[ j ].X;
+                            v2.Y = vertecies[ j ].Y;
                         }
                         if ( p.Y >= v1.Y - Tolerance && p.Y <= v2.Y + Tolerance )
                         {
