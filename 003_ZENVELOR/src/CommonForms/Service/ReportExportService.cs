@@ -873,17 +873,17 @@ namespace ZENVELOR.CommonForms.Service
                     {
                         if (task.SelectionEntityType == EntityType.Window)
                         {
-                            uiBase.WindowBll.Reload(task.SelectedWindows);
+                            task.SelectedWindows = uiBase.WindowBll.Reload(task.SelectedWindows);
                             AddEntitiesToDictionary(key, task.SelectedWindows.ToComputableEntity());
                         }
                         else if (task.SelectionEntityType == EntityType.Room)
                         {
-                            uiBase.RoomBll.Reload(task.SelectedRooms, true);
+                            task.SelectedRooms = uiBase.RoomBll.Reload(task.SelectedRooms, true);
                             AddEntitiesToDictionary(key, task.SelectedRooms.ToComputableEntity());
                         }
                         else if (task.SelectionEntityType == EntityType.Amenity)
                         {
-                            uiBase.AmenityBll.Reload(task.SelectedAmenities);
+                            task.SelectedAmenities = uiBase.AmenityBll.Reload(task.SelectedAmenities);
                             AddEntitiesToDictionary(key, task.SelectedAmenities.ToComputableEntity());
                         }
                     }
