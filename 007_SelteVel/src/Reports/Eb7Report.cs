@@ -100,6 +100,8 @@ namespace SelteVel.Reports
         protected override void InitialiseReport()
         {
             base.InitialiseReport();
+            // Picked afresh for each export: the export hands one instance every regulation in turn.
+            taldetecCalcType = dsprCalcType = CalculationType.NOT_DEFINED;
 
             // The checks run in priority order, so the first enabled type wins. SDA
             // outranks DF, and DF outranks SE.
