@@ -594,9 +594,7 @@ namespace ZallaRia.DataAccessLayer
             for (int i = 0; i < faceBefore.Vertecies.Count; i++)
             {
                 var point = faceBefore.Vertecies[i];
-                // This assigns the transformed point only to the local variable. The vertex in
-                // faceBefore itself is not replaced.
-                point = transform.Inverse.OfPoint(point.ToLocal()).ToPoint3D();
+                faceBefore.Vertecies[i] = transform.Inverse.OfPoint(point.ToLocal()).ToPoint3D();
             }
             // The normal is moved into the instance's own coordinate system so the rotation below
             // is measured there.
@@ -679,9 +677,6 @@ namespace ZallaRia.DataAccessLayer
             aboveFace.Centre.rotateZ(-angle);
             //Converting the above center from Model coordinate system to Document coordinate system
             w.UpperCenter = transform.OfPoint(aboveFace.Centre.ToXYZ()).ToWorldPoint();
-            // This overwrites the transformed value just set, so UpperCenter ends up as the
-            // rotated local centre, without the instance transform.
-            w.UpperCenter = aboveFace.Centre;
             return true;
         }
 

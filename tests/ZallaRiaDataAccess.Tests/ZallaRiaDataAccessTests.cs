@@ -240,6 +240,19 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(new[] { "", "Casement" }, panes.Select(f => f.GroupName ?? ""));
         }
 
+        // ADF with split windows (GetADF -> WindowBll.GetBelowUpperCenter hands sloped panes to the data layer): W1
+        // (sill 3 ft, head 7 ft) cut at 5 ft has its lower and upper centres half way up each part, in metres.
+        [Fact]
+        public void AWindowCutAtTheWorkingHeightHasItsLowerAndUpperCentresInWorldMetres()
+        {
+            var winDal = Dal<IWindowDal>("Window");
+            var w1 = RegisterWindows(winDal).Single(w => w.Name == "W1");
+
+            Assert.True(winDal.GetBelowUpperCenter(w1, 5 * 0.3048));
+            Assert.Equal(4 * 0.3048, w1.BelowCenter.Z, 6);
+            Assert.Equal(6 * 0.3048, w1.UpperCenter.Z, 6);
+        }
+
         [Theory]
         [InlineData("2020")]
         [InlineData("2024")]
