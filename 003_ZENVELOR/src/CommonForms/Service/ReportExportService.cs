@@ -270,9 +270,10 @@ namespace ZENVELOR.CommonForms.Service
             }
             finally
             {
-                // Restores the configured provider after any Part O template export, whether or
-                // not it failed, undoing the "PartOSM" or "default" swap made above.
-                if(regulation == Helper.Regulations.PartO && !isCSV)
+                // Restores the configured provider after any template export, whether or not it
+                // failed, undoing the "PartOSM" or "default" swap made above, so the next
+                // regulation goes to the configured provider again.
+                if(!isCSV)
                 {
                     CreateReportProvider(CurrentReportProvider, isCSV);
                 }
