@@ -153,6 +153,21 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void BreeamDf_RoomDepthFallsBackToTheLastWindow()
+        {
+            // The DF BREEAM report sheet (CsvReport.CreateDF_BREEAM) reads each room through these results.
+            var df = CalculationResults.GetInstance(CalculationType.DF, Regulations.BREEAM);
+            var room = NewRoom(property: "School");
+            room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { 8, 8, 0, 0, 0, 0, 0, 0, 16, 2 });
+            room.AverageDaylightFactor = room.MinDaylightFactor = room.MaxDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.BREEAM] = new DoubleArrayWrapper(new double[] { 0.02, 0.02 }) };
+            // The first window's inward ray misses the floor (width 0); only the last one measures the room.
+            foreach (var x in new[] { 10.0, 1.5 })
+                room.Windows.Add(new Window { Face = new Face(new List<Point3D> { new Point3D(x, -0.1, 0), new Point3D(x + 1, -0.1, 0), new Point3D(x + 1, -0.1, 2), new Point3D(x, -0.1, 2) }) { Normal = new Vector(0, -1, 0) } });
+            var rd = Assert.IsType<DFResultDetails>(df.GetResults(room));
+            Assert.Equal(new[] { 4.0, 4.0 }, new[] { rd.RoomWidth, rd.RoomDepth }.Select(v => Math.Round(v, 6)));
+        }
+
+        [Fact]
         public void En17037Se_FourHoursRateHigh()
         {
             // The SE report sheet (DefaultReport.CreateSE) counts the rooms' ratings; minutes as the room keeps them.

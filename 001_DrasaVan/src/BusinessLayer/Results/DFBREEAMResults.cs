@@ -167,11 +167,11 @@ namespace DrasaVan.BusinessLayer.Results
                             var refWindow = r.Windows[index];
                             var w_d = GetRoomWidthAndDepth(r, refWindow);
                             // When the reference window gives a zero width or depth, each other
-                            // vertical window is tried in turn. The last window is never tried,
-                            // and litFromOppositeSides keeps its earlier value.
+                            // vertical window is tried in turn, and litFromOppositeSides keeps its
+                            // earlier value.
                             if (w_d.Item1 == 0 || w_d.Item2 == 0)
                             {
-                                for (var i = 0; i < r.Windows.Count - 1; i++)
+                                for (var i = 0; i < r.Windows.Count; i++)
                                 {
                                     if (r.Windows[i].Face.IsVertical())
                                     {
