@@ -215,9 +215,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 room.AvgSurfaceReflectance = ParseXData<double>(xData, 7, .5);
                 room.RoomType = ParseXData<string>(xData, 8, "");
                 room.RequiredADF = ParseXData<double>(xData, 9, 1.5);
-                // Slot 10 is written by Write but not read back here; the override flag always
-                // starts as false after loading.
-                room.OverideSurfArea = false;
+                room.OverideSurfArea = ParseXData<bool>(xData, 10, false);
                 room.SurfaceArea = ParseXData<double>(xData, 11, 0);
                 room.VSCUsed = ParseXData<double>(xData, 12, 0);
                 room.BelowWPFactor = ParseXData<double>(xData, 13, .15);
