@@ -216,9 +216,10 @@ namespace BraneNo.Autocad
                                                  new Autodesk.AutoCAD.Geometry.Point3d(X0 + prDistResLen.Value, Y0, Z0),
                                                  new Autodesk.AutoCAD.Geometry.Point3d(X0 + prDistResLen.Value, Y0 + prDistResLen.Value, Z0),
                                                  new Autodesk.AutoCAD.Geometry.Point3d(X0, Y0 + prDistResLen.Value, Z0), true, true, true, true);
-                            // The mesh is only created and is never appended to the database, so
-                            // nothing persists when the transaction commits.
                             mesh = Autodesk.AutoCAD.DatabaseServices.SubDMesh.CreateFrom(simpleSurface);
+                            BlockTableRecord btr = (BlockTableRecord)txn.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(acCurDb), OpenMode.ForWrite);
+                            btr.AppendEntity(mesh);
+                            txn.AddNewlyCreatedDBObject(mesh, true);
                             simpleSurface.Dispose();
                             face.Dispose();
                         }
