@@ -185,13 +185,9 @@ namespace SelteVel.Reports
                     for (int i = 0; i < floorRooms.Count; i++)
                     {
                         Room r = floorRooms[i];
-                        // Results are requested from the SDABS_EN17037 calculation instance and
-                        // cast to SDALEEDResultDetails; a mismatch yields null and the property
-                        // reads below throw.
                         SDALEEDResultDetails res = sdaResults.GetResults(r) as SDALEEDResultDetails;
 
-                        // Results are stored under the SDABS_EN17037 key because that is the only
-                        // key the building result was created with.
+                        // Results are stored under the SDA key, where the summary reads them.
                         b.EntitiesResults[CalculationType.SDA].Add(res);
 
                         excelGenerator.StartCurrentDataRow(defaultSmallRowHeight);

@@ -48,7 +48,7 @@ namespace SelteVel.Reports
 
         /// <summary>
         /// Matching is on lower-cased substrings, so any tag whose key contains "project no" or
-        /// "date" counts, and the last matching tag wins.
+        /// "date" counts, and the last matching tag wins (for the date, the last one that parses).
         /// </summary>
         private void GetProjectDetails()
         {
@@ -63,11 +63,9 @@ namespace SelteVel.Reports
                     {
                         this.projNo = value;
                     }
-                    if (key.Contains("date"))
+                    if (key.Contains("date") && DateTime.TryParse(value, out var date))
                     {
-                        // On a parse failure TryParse writes DateTime.MinValue, which overwrites a
-                        // date read from an earlier matching tag.
-                        DateTime.TryParse(value, out this.projectDate);
+                        this.projectDate = date;
                     }
                 }
             }
