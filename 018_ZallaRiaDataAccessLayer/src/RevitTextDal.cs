@@ -970,9 +970,9 @@ namespace ZallaRia.DataAccessLayer
                 txt.Content = txt.Content.Replace("APSH", "PSH");
             }
 
-            // Unlike InsertResultText, the room type line is not added back, so an updated linked
-            // room label drops it.
-            txt.Content = $"{entity.Name}{this.NewLine}{txt.Content}";
+            // Rooms keep their room type as a second line, as InsertResultText writes it.
+            string extraInfo = !(entity is Amenity) && entity is Room room ? $"{room.RoomType}{this.NewLine}" : "";
+            txt.Content = $"{entity.Name}{this.NewLine}{extraInfo}{txt.Content}";
             textNote.Text = txt.Content;
 
             return true;

@@ -253,6 +253,47 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(6 * 0.3048, w1.UpperCenter.Z, 6);
         }
 
+        // SELLARIOLabel on a room of a linked model, run again (TextBll.CreateRoomLabel -> Insert, then Update): the
+        // rewritten note keeps the room type line under the room's name, as it was first drawn.
+        [Fact]
+        public void ALinkedRoomsLabelDrawnAgainKeepsItsRoomTypeLine()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            var house = File.ReadAllLines(Path.Combine(dir, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "labelblock.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Mass"))
+                .Select(l => l.Replace("house.rvt", "labelblock.rvt").Replace("Room 30", "Room 31 p.Department=Bedroom")));
+            File.WriteAllLines(Path.Combine(dir, "labelhost.txt"), house.Select(l => l.Replace("house.rvt", "labelhost.rvt")).Concat(new[] { "Link 60 file=labelblock.txt" }));
+            var hostDoc = uiApp.OpenAndActivateDocument(Path.Combine(dir, "labelhost.txt")).Document;
+            (DataLayerFactory.CreateDalInstance("Entity") as IDALBase).SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            var entityBll = new DrasaVan.BusinessLayer.EntityBll();
+            entityBll.SetLinkedModelOptions();
+            // As the register dialog lists the unregistered rooms and registers the linked one.
+            var detected = entityBll.GetEntitiesByLayer("Rooms").Single(id => (id.NativeObject as Room).IsFromLinkedModel);
+            var roomDal = Dal<IRoomDal>("Room");
+            var newRoom = new Room { Id = detected, IsFromLinkedModel = true, LinkedModelId = (detected.NativeObject as Room).LinkedModelId };
+            newRoom.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(roomDal.Insert(newRoom, conn));
+            conn.CommitTransaction();
+            var ld = new LabelDetails { idRef = true, proposed = true };
+            var txtBll = new DrasaVan.BusinessLayer.TextBll();
+
+            var notes = new List<string>();
+            for (var i = 0; i < 2; i++)
+            {
+                var room = roomDal.SelectAll().Single(r => r.IsFromLinkedModel);
+                conn.StartTransaction();
+                txtBll.CreateRoomLabel(room, Regulations.BR209, ld, txtBll.GetRefRowsHeight(ld), conn);
+                roomDal.Update(room, conn);
+                conn.CommitTransaction();
+                notes.Add((hostDoc.GetElement(ZallaRia.DataAccessLayer.RevitHelper.ReloadId(room.TextsId.Single(t => t.Key.StartsWith("Ref")).Value)) as TextNote).Text);
+            }
+
+            Assert.Contains("Bedroom", notes[0]);
+            Assert.Equal(notes[0], notes[1]);
+        }
+
         [Theory]
         [InlineData("2020")]
         [InlineData("2024")]
