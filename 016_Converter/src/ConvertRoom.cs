@@ -172,10 +172,9 @@ namespace Converter
             catch (Exception)   //No Brirolia Room Xdata was found
             {
                 if (!err106) { err106 = true; string msg = "\nResolved error due to one or more rooms having no Xdata\n"; ed.WriteMessage(msg); helper.createLogFile(msg); };
-                // This fallback only runs inside the catch. When the xdata reads without error but
-                // has no "solH", ceilingHeight stays null and solCeilingHExist stays true.
-                if (ceilingHeight == null) { ceilingHeight = defaultCeilingH; solCeilingHExist = false; }
             }
+            // The default applies whenever no "solH" was found, with or without other xdata.
+            if (ceilingHeight == null) { ceilingHeight = defaultCeilingH; solCeilingHExist = false; }
         }
 
         //**This method attaches text extracts from attached text to a sol room.//
