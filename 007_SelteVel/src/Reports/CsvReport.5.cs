@@ -200,9 +200,9 @@ namespace SelteVel.Reports
                 }
             }
 
-            // The group is rebuilt only in preview and only when at least one room fails. When no
-            // room fails, any group left by an earlier run is not deleted.
-            if (IsPreview && injunctableRooms.HasElement())
+            // The group is rebuilt only in preview. When no room fails, the group left by an
+            // earlier run is deleted.
+            if (IsPreview)
             {
                 CreateROLInjunctableGroup(injunctableRooms);
             }
@@ -222,8 +222,7 @@ namespace SelteVel.Reports
             b_gBLL.Delete(gName);
 
 
-            // This repeats the caller's check, so an empty list leaves the group deleted rather
-            // than creating it empty.
+            // An empty list leaves the group deleted rather than creating it empty.
             if ( injunctableRooms.HasElement() )
             {
                 b_gBLL.Add(gName, injunctableRooms, false);
