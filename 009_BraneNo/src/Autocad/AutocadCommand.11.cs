@@ -613,9 +613,9 @@ namespace BraneNo.Autocad
                         if (objs.Count == 0)
                         {
                             // When an explode yields nothing, the original entity is kept as-is.
-                            // It is still erased below, though.
                             acCurEd.WriteMessage(string.Format("\nno explode object {0}", i));
                             res.Add(id);
+                            continue;
                         }
                         foreach (DBObject o in objs)
                         {
