@@ -37,8 +37,7 @@ namespace ZallaRia.DataAccessLayer
         /// </summary>
         double offsetFromFace = 3.2;
         /// <summary>
-        /// Floor for the wall width used when probing; walls thinner than 1.5 keep this value. It
-        /// is never reset, so a wide wall's width carries over to later, thinner walls.
+        /// Width of the wall being processed, used when probing; walls thinner than 1.5 use 1.5.
         /// </summary>
         double wallWidth = 1.5;
 
@@ -50,9 +49,8 @@ namespace ZallaRia.DataAccessLayer
                 {
                     wallNormal = (element as Wall).Orientation;
 
-                    // Only widths above the floor overwrite the stored value.
-                    if((element as Wall).Width > 1.5)
-                        wallWidth = (element as Wall).Width;
+                    // Set for each wall, with 1.5 as the floor.
+                    wallWidth = Math.Max((element as Wall).Width, 1.5);
 
                     // Cleared for each wall so a side face from an earlier wall is never compared
                     // with this one.

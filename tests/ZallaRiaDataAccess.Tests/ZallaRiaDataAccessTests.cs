@@ -153,6 +153,30 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal((wall + floor) * m2, tris.Sum(t => t.Area()), 4);
         }
 
+        // The calculation's model conversion with interior surfaces detected: each wall's probes go its own width
+        // through the wall, so a thin wall triangulated after a thick one still finds the room behind its outer
+        // face's twin and keeps that face's own material (not the interior one).
+        [Fact]
+        public void EachWallProbesForRoomsWithItsOwnWidth()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, new[] { "Document title=\"walls.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
+                "Material 4 name=\"Brick\" color=150,80,60", "View 7 name=\"{3D}\" type=ThreeD active=1",
+                "Wall 10 name=\"Thick\" level=1 box=0,50,0,20,54,10 material=4 orientation=0,1,0",
+                "Wall 11 name=\"Thin\" level=1 box=0,0,0,20,0.5,10 material=4 orientation=0,-1,0",
+                "Room 30 name=\"Behind\" number=101 level=1 poly=0,-5;20,-5;20,-4;0,-4 height=9" });
+            uiApp.OpenAndActivateDocument(file);
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            (DataLayerFactory.CreateDalInstance("Entity") as IDALBase).SetApplicationObject(new ExternalCommandData(uiApp));
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, null, false, true, false, 0);
+
+            var thin = triDal.Triangulate(new[] { 10, 11 }.Select(i => new ID(new ElementId(i))).ToArray(), false).Cast<LightTriangle>()
+                .Where(t => t.P0.Y < 1 && t.P1.Y < 1 && t.P2.Y < 1 && Math.Abs(t.Normal.Z) < 0.5).ToList();
+
+            Assert.Single(thin.Select(t => t.MaterialIndex).Distinct());
+        }
+
         // The calculation's model conversion (ConverterClient -> TriangulateBll, which always passes triangulateWindows
         // false; AutoCAD's data layer never reads it): a registered window of the group becomes glazing.
         [Fact]
