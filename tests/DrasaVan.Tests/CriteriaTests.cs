@@ -178,6 +178,18 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void View_ExistingLabelReadsTheEngineOddSlots()
+        {
+            // The room label written back after a View run; the engine keeps existing shares at odd slots 3 to 13.
+            var room = NewRoom();
+            room.LitAreas[CalculationType.View] = new DoubleArrayWrapper(Enumerable.Range(0, 21).Select(i => i / 100.0).ToArray());
+            var view = CalculationResults.GetInstance(CalculationType.View);
+            typeof(CalculationResults).GetField("textDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, new Text().GetTransparentProxy());
+            Assert.Equal("View HZA: Min:0 % Mid:1 % Max:2 %|OD: Min:9 % Mid:11 % Max:13 %|LS: Ground:7 % Landscape:5 % Sky:3 %|",
+                view.GetResultLabel(room, new LabelDetails { existing = true }));
+        }
+
+        [Fact]
         public void PartO_UnitsGroupByFlatElseByBuilding()
         {
             var partO = Crit<PartOCriterion>(CalculationType.PartO, Regulations.PartO);

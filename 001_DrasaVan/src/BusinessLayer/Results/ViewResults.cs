@@ -63,8 +63,6 @@ namespace DrasaVan.BusinessLayer.Results
             string hzaMid = CreateLabel(resultDetails.HzAnglePercentMid, 0.0, "P0", "N/R");
             string hzaMax = CreateLabel(resultDetails.HzAnglePercentMax, 0.0, "P0", "N/R");
 
-            // The existing-case fields are never filled by GetSelftestResults, so these always
-            // show "N/R" in this class.
             string dstMinEx = CreateLabel(resultDetails.MinDistExPercent, 0.0, "P0", "N/R");
             string dstMidEx = CreateLabel(resultDetails.MidDistExPercent, 0.0, "P0", "N/R");
             string dstMaxEx = CreateLabel(resultDetails.MaxDistExPercent, 0.0, "P0", "N/R");
@@ -183,8 +181,8 @@ namespace DrasaVan.BusinessLayer.Results
         }
 
         /// <summary>
-        /// Reads the view result array by fixed slot. Only the proposed-case fields are filled: 0
-        /// to 2 for the angle, even slots 4 to 14 for layers and distance, 15 to 17 for the share
+        /// Reads the view result array by fixed slot. 0 to 2 for the angle, odd slots 3 to 13
+        /// (existing) and even slots 4 to 14 (proposed) for layers and distance, 15 to 17 for the share
         /// of area meeting all criteria, 18 and 19 for the layers-seen shares, and 20 for the
         /// effective area.
         /// </summary>
@@ -210,6 +208,14 @@ namespace DrasaVan.BusinessLayer.Results
                 rd.MinDistPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[10], RoundingPrecision);
                 rd.MidDistPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[12], RoundingPrecision);
                 rd.MaxDistPrPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[14], RoundingPrecision);
+
+                // The existing case sits one slot before each proposed value (odd slots 3 to 13).
+                rd.SkyLayerExPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[3], RoundingPrecision);
+                rd.LandscapeLayerExPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[5], RoundingPrecision);
+                rd.GroundLayerExPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[7], RoundingPrecision);
+                rd.MinDistExPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[9], RoundingPrecision);
+                rd.MidDistExPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[11], RoundingPrecision);
+                rd.MaxDistExPercent = Helper.Round(r.LitAreas[Helper.CalculationType.View].Result[13], RoundingPrecision);
 
                 // At the minimum level the layers-seen share is taken to be the landscape-layer
                 // share.
