@@ -191,8 +191,8 @@ namespace SelteVel.Reports
 				rmw[2].Content = $"=SUM(C{C2}:C{row - 1})";   // column C
 				// The overall pass rate refers to this totals row's own Total and Pass cells. The
 				// IF returns 0 when the total is zero instead of a division error.
-				rmw[3].Content = $"=IF(B{row}=0,0,C{row}/B{row})";
-				rmw.Cells[3].Format.NumberFormatId = 9;                      // column D
+				rmw[9].Content = $"=IF(B{row}=0,0,C{row}/B{row})";
+				rmw.Cells[9].Format.NumberFormatId = 9;                      // column J
 				rmw[4].Content = $"=SUM(E{C2}:E{row - 1})";     // column E
 				rows.Add(rmw);
 
@@ -208,8 +208,7 @@ namespace SelteVel.Reports
 				excelGenerator.CreateRows(rows, $"{GetLetterFor(startColIndex)}{C2}");
 				excelGenerator.SetPagePrintArea("$A$1", $"${"J"}${row}");
 
-				// This hides the indexes 4 to 9. In the totals row that range covers the pass-rate
-				// cell in column D, and in building rows it covers the per-building Pass % in J.
+				// This hides the 1-based column indexes 4 to 9 (D to I); the Pass % in J stays shown.
 				excelGenerator.HideColumnsByIndex(new HashSet<int>() { 4, 5, 6, 7, 8,9 });
 			}
 
