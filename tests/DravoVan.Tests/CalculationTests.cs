@@ -58,6 +58,19 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void SkyComponent_FastModeDrawsTheProposedObstructionBlue()
+        {
+            // Without shading the obstruction is drawn in one colour per group: existing green, proposed blue.
+            Scene.Load(2, 12);
+            var calc = Create(CalculationType.VSC);
+            var section = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
+            section.ShadingForRaycasting = false;
+            try { calc.CalcWindows(new List<Window> { Scene.Window() }, Both); }
+            finally { section.ShadingForRaycasting = true; }
+            Assert.Contains(System.Drawing.Color.Blue.ToArgb(), calc.Raytracer.Data);
+        }
+
+        [Fact]
         public void Adf_RoofLightRunForOneGroupKeepsTheOtherGroupsStoredValue()
         {
             // A roof light (horizontal, 3 m up) is traced facing +Y and -Y and the halves summed;

@@ -37,7 +37,10 @@ namespace DrasaVan.BusinessLayer.Calculation
 
 		public SkyIlluminance SkyIllum;
 
-		private int intColor = Color.Green.ToArgb();
+		/// <summary>
+		/// The colour used for obstructed pixels in the fast (non-shaded) mode.
+		/// </summary>
+		protected int intColor = Color.Green.ToArgb();
 
 		protected double powerSpecular = 8.0;
 

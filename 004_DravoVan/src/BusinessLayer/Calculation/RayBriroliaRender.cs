@@ -14,10 +14,6 @@ namespace DravoVan.BusinessLayer.Calculation
 {
     public class RayBriroliaRender : BriroliaRender
     {
-        /// <summary>
-        /// The colour used for obstructed pixels in the fast (non-shaded) mode.
-        /// </summary>
-        private int intColor = Color.Green.ToArgb();
         private LightVector one = LightVector.One;
 
         public RayBriroliaRender(AccelarateIntersect scene, int width, int height, bool initData = true)
