@@ -170,10 +170,10 @@ namespace BraneNo.Autocad
 
                 var srcIndex = uiBase.RoomBll.FloorIdsSortRef.FindIndex(id =>
                     id.Equals(room.FloorName, StringComparison.OrdinalIgnoreCase));
-                // The check requires srcIndex + nFloors <= Count. That guarantees srcIndex + 1
+                // The nFloors floors after the source must be listed, which also guarantees srcIndex + 1
                 // exists for the default name below. For example, source at index 2 with 3 floors
-                // needs at least 5 entries.
-                if (srcIndex < 0 || srcIndex + nFloors > uiBase.RoomBll.FloorIdsSortRef.Count)
+                // needs at least 6 entries.
+                if (srcIndex < 0 || srcIndex + nFloors >= uiBase.RoomBll.FloorIdsSortRef.Count)
                 {
                     uiBase.EntityBll.DisplayMessage(string.Format(
                         "\nPlease add enough entries for {0} Floor Names and Try again.", nFloors));
