@@ -256,10 +256,9 @@ namespace IxdaTia
                                                 // text added to the prompt exactly.
                                                 if (pkRes.StringResult == "MIllimeters")
                                                 {
-                                                    // The value is truncated toward zero, not rounded. A
-                                                    // height of 1.2345 m becomes 1234, and -0.0009 m
-                                                    // becomes 0.
-                                                    attRef.TextString = String.Format("{0:D}", (long)(dbPoint.Position.Z * 1000));
+                                                    // Rounded to whole millimetres, as the metres text is
+                                                    // rounded to two decimals: 1.001 m becomes 1001.
+                                                    attRef.TextString = String.Format("{0:D}", (long)Math.Round(dbPoint.Position.Z * 1000));
                                                 }
                                                 else
                                                 {

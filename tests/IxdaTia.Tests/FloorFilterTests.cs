@@ -122,6 +122,40 @@ namespace IxdaTia.Tests
             }
         }
 
+        // H2L in a layout viewport labels the picked point with the secht block; in millimetres a height of
+        // 1.001 m reads 1001, as the metres answer reads 1.00.
+        [Fact]
+        public void H2L_LabelsThePickedPointsHeightInMillimetres()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+            File.WriteAllLines(file, new[] { "Point Survey 2,3,1.001" });
+            var secht = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+            File.WriteAllLines(secht, new[] { "Attdef 0 0,0,0 0.25 HEIGHT 0.00" });
+            Application.DocumentManager.CloseAll();
+            var doc = Application.DocumentManager.Open(file);
+            var block = new Database(false, true);
+            block.ReadDwgFile(secht, FileOpenMode.OpenForReadAndAllShare, true, "");
+            doc.Database.Insert("secht", block, true);
+            string point;
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+                point = ((BlockTableRecord)tr.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(doc.Database), OpenMode.ForRead)).Cast<ObjectId>().Single().Handle.Value.ToString("X");
+            var oldIn = Console.In;
+            Application.SetSystemVariable("TILEMODE", (short)0);
+            try
+            {
+                Console.SetIn(new StringReader($"MIllimeters\n{point}\n"));
+                new AutocadCommand().HeightToLayout_Method();
+            }
+            finally { Console.SetIn(oldIn); Application.SetSystemVariable("TILEMODE", (short)1); }
+
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var paper = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(doc.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.PaperSpace], OpenMode.ForRead);
+                var label = paper.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>().Single();
+                Assert.Equal(new[] { "1001" }, label.AttributeCollection.Cast<ObjectId>().Select(id => ((AttributeReference)tr.GetObject(id, OpenMode.ForRead)).TextString));
+            }
+        }
+
         // Solids tab: with CalcAway picked, unticking Window freezes the window solids layer again.
         [Fact]
         public void FloorFilter_SolidEntityTickRefiltersTheSolidLayers()
