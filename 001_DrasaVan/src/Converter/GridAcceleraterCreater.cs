@@ -340,12 +340,12 @@ namespace DrasaVan.Converter
             currentToken++;
             int materialId = int.Parse(lineTokens[currentToken++]);
 
-            Material material;
-            // A material is parsed only the first time its id appears; later lines with the same
-            // id leave their material tokens unread, so currentToken does not move past them.
-            if (!mesh.Materials.TryGetValue(materialId, out material))
+            // Every line carries its material, so it is read on each line to move currentToken past
+            // it; only the first reading of an id is kept.
+            Material material = MaterialHelper.Parse(lineTokens, ref currentToken);
+            if (!mesh.Materials.ContainsKey(materialId))
             {
-                mesh.Materials.Add(materialId, MaterialHelper.Parse(lineTokens, ref currentToken));
+                mesh.Materials.Add(materialId, material);
             }
 
             LightTriangle newEntity = null;
