@@ -78,6 +78,30 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // Project setup: the one-time setup starts on the London climate file of the config folder
+        // (as the settings' location tab does), also when its name starts with "London".
+        [Fact]
+        public void Project_setup_starts_on_the_London_climate_file()
+        {
+            var ui = Ui();
+            // A config folder of its own, holding only that file (Mono reads XDG_CONFIG_HOME on each call).
+            var config = Environment.GetEnvironmentVariable("XDG_CONFIG_HOME");
+            var own = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", own);
+            try
+            {
+                var climate = Path.Combine(Helper.GetConfigFolder(), "Climate Files", "London_LHR.epw");
+                Directory.CreateDirectory(Path.GetDirectoryName(climate));
+                File.WriteAllText(climate, "");
+                Assert.Equal(climate, new ProjectSetupVM(ui).SelectedClimateFile);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", config);
+                Directory.Delete(own, true);
+            }
+        }
+
         [Fact]
         public void Default_result_state_reads_the_existing_group_from_slot_0_and_carries_the_perimeter_offset()
         {

@@ -172,7 +172,7 @@ namespace ZENVELOR.CommonForms.ViewModel
 
                         // When more than one name contains "london", the last one listed is the
                         // one selected.
-                        if (cleanName.ToLower().IndexOf("london") > 0)
+                        if (cleanName.ToLower().IndexOf("london") >= 0)
                         {
                             _model.SelectedClimateFile = fileInfos[i].FullName;
                         }
