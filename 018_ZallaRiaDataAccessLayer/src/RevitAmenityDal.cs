@@ -725,10 +725,10 @@ namespace ZallaRia.DataAccessLayer
             {
                 ElementId elementId = RevitHelper.ReloadId(amenity.Face.Id);
                 Element element = GetAmenityElement(elementId, amenity.LinkedModelId);
-                // A missing element or entity returns from the whole method, so later amenities in
-                // the list get no results.
+                // An amenity with no element or entity left is skipped; the others still get their
+                // results, as the room and window writers skip theirs.
                 if (null == element)
-                    return;
+                    continue;
 
                 Dictionary<long, Entity> entitiesMap = null;
                 if (amenity.IsFromLinkedModel)
@@ -736,7 +736,7 @@ namespace ZallaRia.DataAccessLayer
                 Entity entity = GetComputableEntitySchemaEntity(element, wrapper.Schema, amnSchemaGuid, amenity.LinkedModelId, entitiesMap);
 
                 if (entity == null)
-                    return;
+                    continue;
 
                 wrapper.WriteResults(amenity, entity, CalculationType.AMENITY, regulation);
 

@@ -137,6 +137,32 @@ namespace ZallaRiaDataAccess.Tests
             Assert.IsType<TextNote>(doc.GetElement(ZallaRia.DataAccessLayer.RevitHelper.ReloadId(refId)));
         }
 
+        // An amenity task's write-back (WriteResultsRoomBase -> AmenityBll.WriteResults): an amenity of the group whose
+        // floor was deleted while the calculation ran is skipped, and the group's next amenity still gets its lit area.
+        [Fact]
+        public void AnAmenityDeletedDuringTheRunDoesNotStopTheNextOnesResults()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
+                .Concat(new[] { "Floor 21 name=\"Terrace\" level=1 poly=30,0;40,0;40,10;30,10 z=-1 height=1 material=5" }));
+            var house = uiApp.OpenAndActivateDocument(file).Document;
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var amenityDal = Dal<IAmenityDal>("Amenity");
+            conn.StartTransaction();
+            foreach (var id in new[] { 20, 21 })
+                Assert.True(amenityDal.Insert(new Amenity { Id = new ID(new ElementId(id)), FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
+            conn.CommitTransaction();
+            var amenities = amenityDal.SelectAll().OrderBy(a => a.Id.SerializableId).ToList();
+            amenities.ForEach(a => a.LitAreas[CalculationType.AMENITY].Result[0] = 12.5);
+
+            conn.StartTransaction();
+            house.Delete(new ElementId(20));
+            new DrasaVan.BusinessLayer.AmenityBll().WriteResults(amenities.Cast<Room>().ToList(), CalculationType.AMENITY, Regulations.BRE);
+            conn.CommitTransaction();
+
+            Assert.Equal(12.5, amenityDal.SelectAll().Single().LitAreas[CalculationType.AMENITY].Result[0]);
+        }
+
         [Fact]
         public void TriangulationGivesTheFacesOfWallsAndFloors()
         {
