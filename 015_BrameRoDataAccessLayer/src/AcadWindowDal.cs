@@ -1491,12 +1491,12 @@ namespace BrameRo.DataAccessLayer
                                                 (min3.Y + max3.Y) / 2.0,
                                                 (min3.Z + max3.Z) / 2.0);
 
-                            p0.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center2));
-                            p1.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center2));
-                            p2.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center2));
-                            p3.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center2));
+                            p0.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center));
+                            p1.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center));
+                            p2.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center));
+                            p3.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center));
 
-                            pol2.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center2));
+                            pol2.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center));
 
                             var planar_pt = new List<Point3D>();
                             var p0_coord = p0.Position;
