@@ -200,6 +200,10 @@ namespace DravoVan.Tests
             Scene.Load(2, 12);
             var room = Scene.Room(Scene.Window());
             var calc = Create(CalculationType.DaylightFactor);
+            // A job folder with a space in its path (the drawing's folder): the engine's shell
+            // script must still find the sensor files.
+            calc.JobFolder = Path.Combine(Path.GetTempPath(), "dravovan tests");
+            System.Diagnostics.Process.Start("ln", $"-sfn \"{Scene.Job}\" \"{calc.JobFolder}\"").WaitForExit();
             Assert.Equal(-1, calc.CalcRooms(new List<Room> { room }, Both));
             Assert.Empty(calc.EntityErrorList);
             // The stand-in rtrace gives an unobstructed uniform sky: 100 on a horizontal sensor.

@@ -276,9 +276,6 @@ namespace DravoVan.Integrator
             commandsForMac.Add("echo Calculating DF for " + tagText + ". Please wait... This window will close automatically.");
             bool isMapped;
             string mapPathAbs = Helper.MapDrive(ModelInfo.BriroliaDir, out isMapped);
-            // Spaces are backslash-escaped so the mapped path survives as one word in the
-            // generated shell script.
-            string mapPathMac = mapPathAbs.Replace(" ", "\\ ");
 
             Parallel.For(0, numProcs, new Action<int>((p) =>
             {
@@ -286,12 +283,13 @@ namespace DravoVan.Integrator
                 double start = i * range;
                 double end = i == numProcs - 1 ? size : start + range;
 
-                var rinPathRel = Path.Combine(mapPathMac, ModelInfo.TaskFolderRelative, "Radiance", string.Format("Roompoints_{0}.rin", i));
-                var rouPathRel = Path.Combine(mapPathMac, ModelInfo.TaskFolderRelative, "Radiance", string.Format("Roompoints_{0}.rou", i));
-                var octPathRel = Path.Combine(mapPathMac, this.ModelInfo.AggregateFilePathRelative);
+                var rinPathRel = Path.Combine(mapPathAbs, ModelInfo.TaskFolderRelative, "Radiance", string.Format("Roompoints_{0}.rin", i));
+                var rouPathRel = Path.Combine(mapPathAbs, ModelInfo.TaskFolderRelative, "Radiance", string.Format("Roompoints_{0}.rou", i));
+                var octPathRel = Path.Combine(mapPathAbs, this.ModelInfo.AggregateFilePathRelative);
 
                 var rinfile = Path.Combine(ModelInfo.BriroliaDir, ModelInfo.TaskFolderRelative, "Radiance", string.Format("Roompoints_{0}.rin", i));
-                // Paths are also wrapped in double quotes before they go into the command text.
+                // The paths are wrapped in double quotes, so spaces in them stay as they are (a
+                // backslash inside double quotes would stay in the path).
                 rinPathRel = "\"" + rinPathRel + "\"";
                 rouPathRel = "\"" + rouPathRel + "\"";
                 octPathRel = "\"" + octPathRel + "\"";
@@ -454,10 +452,10 @@ namespace DravoVan.Integrator
                 // The IterationInfo objects are rewritten in place to quoted, mapped absolute
                 // paths for the script. From here on they no longer hold BriroliaDir-relative
                 // paths, so results are read back by file name under taskRadFolderAbs.
-                info.InputPath = "\"" + Path.Combine(mapPathMac, info.InputPath) + "\"";
-                info.RfluxOutputPathDc = "\"" + Path.Combine(mapPathMac, info.RfluxOutputPathDc) + "\"";
-                info.RfluxOutputPathDcd = "\"" + Path.Combine(mapPathMac, info.RfluxOutputPathDcd) + "\"";
-                info.RcontribOutputPathCds = "\"" + Path.Combine(mapPathMac, info.RcontribOutputPathCds) + "\"";
+                info.InputPath = "\"" + Path.Combine(mapPathAbs, info.InputPath) + "\"";
+                info.RfluxOutputPathDc = "\"" + Path.Combine(mapPathAbs, info.RfluxOutputPathDc) + "\"";
+                info.RfluxOutputPathDcd = "\"" + Path.Combine(mapPathAbs, info.RfluxOutputPathDcd) + "\"";
+                info.RcontribOutputPathCds = "\"" + Path.Combine(mapPathAbs, info.RcontribOutputPathCds) + "\"";
             });
             var rfluxDC_Commands = new string[iterationsInfo.Count];
             Parallel.ForEach(iterationsInfo, info =>
@@ -625,8 +623,8 @@ namespace DravoVan.Integrator
 
             foreach (var info in iterationsInfo)
             {
-                info.InputPath = "\"" + Path.Combine(mapPathMac, info.InputPath) + "\"";
-                info.RcontribOutputPathCds = "\"" + Path.Combine(mapPathMac, info.RcontribOutputPathCds) + "\"";
+                info.InputPath = "\"" + Path.Combine(mapPathAbs, info.InputPath) + "\"";
+                info.RcontribOutputPathCds = "\"" + Path.Combine(mapPathAbs, info.RcontribOutputPathCds) + "\"";
             }
             Helper.Logger.Log("Step 3 A");
 
