@@ -1467,9 +1467,13 @@ namespace SelteVel.Reports
                             m--;
                         }
                     }
-                    // A building left with no rooms writes no row.
+                    // A building left with no rooms writes no row; its windows are dropped so the
+                    // next building's row does not count them.
                     if (rooms.Count == 0)
+                    {
+                        selectedWins.Clear();
                         continue;
+                    }
 
                     var rms = rooms.ToComputableEntity();
                     totalRoomsHavingWindows = rooms.Count;
@@ -1511,8 +1515,8 @@ namespace SelteVel.Reports
                         cellsM[4].Format = new CellFormatM() { Borders = new[] { false, false, true, false },HorizontalAlign = HorizontalStyles.Center };
 
                         rowsM.Add(rowM); count++;
-                        // The window buffer is cleared only after a row is written, so the next
-                        // building starts empty.
+                        // The window buffer is cleared after each building, so the next building
+                        // starts empty.
                         selectedWins.Clear();
                     }
                 }
