@@ -409,7 +409,7 @@ namespace SelteVel.Reports
         {
             var vscResults = CalculationResults.GetInstance(CalculationType.VSC, Regulations.TALDETEC, "meter");
             var apshResults = CalculationResults.GetInstance(CalculationType.APSH, Regulations.TALDETEC, "meter");
-            var winAPSHResults = CalculationResults.GetInstance(CalculationType.APSH, Regulations.TALDETEC, "meter");
+            var winAPSHResults = CalculationResults.GetInstance(CalculationType.WPSH, Regulations.TALDETEC, "meter");
             var headerRow = excelGenerator.HeaderRow;
 
             var group_byBuilding = windows.GroupBy(groupWindowsByBuildingName);
