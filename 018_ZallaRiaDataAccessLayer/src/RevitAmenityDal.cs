@@ -559,6 +559,9 @@ namespace ZallaRia.DataAccessLayer
             List<Amenity> amens = new List<Amenity>();
             if (null == wrapper.Schema)
                 return names;
+            buildingId = buildingId.ToLower();
+            floorId = floorId.ToLower();
+            winId = winId.ToLower();
 
             // Select amenities in APEX one by one.
             foreach (var kvp in allamens)
@@ -577,8 +580,6 @@ namespace ZallaRia.DataAccessLayer
                     {
                         bool match = false;
                         string[] amenityBuildingFloorName = wrapper.WrapName(element, schemaEntity, EntityType.Amenity);
-                        // The filter values are compared as given and not lower-cased here, while
-                        // the stored parts are, so a filter written in upper case does not match.
                         if (buildingId == "-1" || buildingId == amenityBuildingFloorName[0].ToLower())
                             if (floorId == "-1" || floorId == amenityBuildingFloorName[1].ToLower())
                                 if (winId == "-1" || winId == amenityBuildingFloorName[2].ToLower())

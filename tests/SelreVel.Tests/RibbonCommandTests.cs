@@ -627,6 +627,24 @@ namespace SelreVel.Tests
             Assert.Equal(before, lines());
         }
 
+        // Modify amenity pane (its register business layer's update): an amenity whose reference is changed to the
+        // building, floor and name a registered amenity holds is refused, as rooms and windows are.
+        [Fact]
+        public void ModifyAmenity_RefusesTheReferenceAnotherAmenityHolds()
+        {
+            var amenityBll = (AmenityRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitAmenityRegisterBll"), true);
+            Console.SetIn(new StringReader("20\n"));
+            var picked = Ui.EntityBll.GetEntitiesFromCommand("Select Floor or Mass for Amenity Registration.", FilterType.Amenity).Single();
+            using (var t = new Transaction(App.ActiveUIDocument.Document, "Amenity"))
+            {
+                t.Start();
+                Assert.True(amenityBll.Add(new Amenity { Id = picked, FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, null, false));
+                var refused = Record.Exception(() => amenityBll.Update(Ui.AmenityBll.GetAll().Single(), null, "Current_Level 1_Terrace"));
+                t.RollBack();
+                Assert.Contains("reserved", refused?.Message);
+            }
+        }
+
         // Render: the render dialogs' cameras are made from the document's 3D views.
         [Fact]
         public void GetAllCameras_MakesACameraOfThe3DView()
