@@ -222,7 +222,7 @@ namespace ZallaRia.DataAccessLayer
                 foreach (var item in value.TranslationsHistory)
                 {
                     listData.Add(item.Version);
-                    listData.Add(item.Datetime.ToString(dateTimeFormat));
+                    listData.Add(item.Datetime.ToString(dateTimeFormat, System.Globalization.CultureInfo.InvariantCulture));
                     listData.Add(item.TranslationPoint.ToString());
                     listData.Add(item.AddedByUser.ToString());
                 }

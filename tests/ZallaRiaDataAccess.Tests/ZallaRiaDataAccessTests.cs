@@ -260,6 +260,28 @@ namespace ZallaRiaDataAccess.Tests
             Assert.All(window.Face.Vertecies, v => Assert.InRange(v.X, wall.Min(p => p.X), wall.Max(p => p.X)));
         }
 
+        // The calculation's translation point for a model in large coordinates (EntityBll.GetTranslationPoint, each
+        // run), stored with the document on a machine writing day.month.year dates (the plug-in's start sets only the
+        // decimal point): the settings' translation history reads back the date it was stored on.
+        [Fact]
+        public void TheTranslationPointsDateIsReadBackInACultureWritingDotDates()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            var german = new System.Globalization.CultureInfo("de-DE");
+            german.NumberFormat.NumberDecimalSeparator = ".";
+            System.Threading.Thread.CurrentThread.CurrentCulture = german;
+            try
+            {
+                var entityBll = new DrasaVan.BusinessLayer.EntityBll();
+                conn.StartTransaction();
+                entityBll.GetTranslationPoint(new Point3D(512000.5, 186000.25, 3));
+                conn.CommitTransaction();
+
+                Assert.Equal(DateTime.Today, Assert.Single(entityBll.DocumentUserData.TranslationsHistory).Datetime.Date);
+            }
+            finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
+        }
+
         // Modify's Part O pane info (WindowPartOControl.SavePaneInfo saves the selected pane, then the window is updated):
         // a window of two glass panes given info for its second pane only reads that info back on the second pane.
         [Fact]
