@@ -134,10 +134,11 @@ namespace DravoVan.Tests
         [Fact]
         public void View_SightLinesEndWhereAPanelHidesTheWindow()
         {
-            // The window pane (tagged with the window's id) and, 1 cm in front of it, a panel that hides
-            // it left of x = -0.1: each point's horizontal sight angle (EN 17037) runs from the first
-            // pane point seen past the panel's edge (scanned in 1 cm steps) to the pane's right end.
-            var w = Scene.Window();
+            // The pane of a 3 m wide window (tagged with the window's id) and, 1 cm in front of it, a
+            // panel that hides its left 1.6 m (left of x = 0.1): each point's horizontal sight angle
+            // (EN 17037) runs from the first pane point seen past the panel's edge (scanned in 1 cm
+            // steps across the window's width) to the pane's right end.
+            var w = Scene.Window(0, 1, 3);
             void Quad(LightMesh m, List<LEntity> t, double x0, double x1, double y, double z0, double z1, int type, string tag)
             {
                 int n = m.Vertices.Count;
@@ -148,8 +149,8 @@ namespace DravoVan.Tests
             }
             Scene.Load(2, 12, (m, t) =>
             {
-                Quad(m, t, -0.51, 0.51, 0, 0.99, 2.5, (int)LEntity.EntityClass.EC_WINDOW, w.UniqueId);
-                Quad(m, t, -0.7, -0.1, -0.01, 0, 3, (int)LEntity.EntityClass.EC_EXTERN, null);
+                Quad(m, t, -1.51, 1.51, 0, 0.99, 2.5, (int)LEntity.EntityClass.EC_WINDOW, w.UniqueId);
+                Quad(m, t, -1.7, 0.1, -0.01, 0, 3, (int)LEntity.EntityClass.EC_EXTERN, null);
             });
             var room = Scene.Room(w);
             Create(CalculationType.View).CalcRooms(new List<Room> { room }, Both);
@@ -158,11 +159,11 @@ namespace DravoVan.Tests
                 var p = gp.Point;
                 double Angle(double x)
                 {
-                    LightVector a = new LightVector(x, 0, 1) - p, b = new LightVector(0.5, 0, 1) - p;
+                    LightVector a = new LightVector(x, 0, 1) - p, b = new LightVector(1.5, 0, 1) - p;
                     a.Normalize(); b.Normalize();
                     return ToDegree(a.Angle(b));
                 }
-                double edge = p.X + (-0.1 - p.X) * p.Y / (p.Y + 0.01);
+                double edge = p.X + (0.1 - p.X) * p.Y / (p.Y + 0.01);
                 Assert.InRange(gp.Results[0], Angle(edge + 0.01) - 0.05, Angle(edge) + 0.05);
             }
         }

@@ -728,9 +728,11 @@ namespace DravoVan.BusinessLayer.Calculation
         {
             isectP = LightVector.Zero;
             // Sample counts are truncated, so an edge shorter than its step yields zero samples
-            // and the scan returns false.
+            // and the scan returns false. The counts come from the edges' lengths (the window's
+            // width and height); the steps then run along the edges' directions.
             int tansamples = (int)(tan.Length() / stan);
             int binormsamples = (int)(binorm.Length() / sbinorm);
+            tan.Normalize(); binorm.Normalize();
             for (int binormsample = 0; binormsample < binormsamples; binormsample++)
             {
                 // increase in vertical direction
@@ -796,8 +798,6 @@ namespace DravoVan.BusinessLayer.Calculation
             // calculate the intersection point for sht
             // for each horizontal
             LightVector rayDir = ep1 - ep0;
-            rayDir.Normalize();
-            tan.Normalize();
 
             LightVector dir = rtn[0] - vp;
             dir.Normalize();
