@@ -474,7 +474,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         {
             v1.Normalize();
             v2.Normalize();
-            return Math.Acos(v1.Dot(v2)) <= tolerance;
+            return Math.Acos(Helper.Clamp(v1.Dot(v2), -1, 1)) <= tolerance;
         }
         /// <summary>
         /// A constant hash puts every vector in one bucket, so hashed lookups compare against all
