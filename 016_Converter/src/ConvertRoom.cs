@@ -275,9 +275,10 @@ namespace Converter
                 string[] s = tempPropType.Layer.Split('$');
                 try
                 {
-                    // The layer must look like "PROPERTYTYPE$<floor>". Layers with no '$' throw
-                    // IndexOutOfRange, the catch swallows it, and that text is skipped.
-                    if (polyRoomFloor == s[1] && s[0] == "PROPERTYTYPE")
+                    // The layer must look like "PROPERTYTYPE$<floor>" in any case, as SelectLabels
+                    // takes it. Layers with no '$' throw IndexOutOfRange, the catch swallows it,
+                    // and that text is skipped.
+                    if (polyRoomFloor == s[1] && s[0].ToUpper() == "PROPERTYTYPE")
                     {
                         DrasaVan.DataAccessLayer.Framework.Point3D p = new DrasaVan.DataAccessLayer.Framework.Point3D(pTerm.X, pTerm.Y, pTerm.Z);
                         if (polyFace.IsWithin(p))
@@ -315,9 +316,9 @@ namespace Converter
                 string[] s = tempRoomType.Layer.Split('$');
                 try
                 {
-                    // The layer must look like "ROOMUSE$<floor>". Layers with no '$' are skipped
-                    // the same way through the catch.
-                    if (polyRoomFloor == s[1] && s[0] == "ROOMUSE")
+                    // The layer must look like "ROOMUSE$<floor>" in any case. Layers with no '$'
+                    // are skipped the same way through the catch.
+                    if (polyRoomFloor == s[1] && s[0].ToUpper() == "ROOMUSE")
                     {
                         DrasaVan.DataAccessLayer.Framework.Point3D p = new DrasaVan.DataAccessLayer.Framework.Point3D(pTerm.X, pTerm.Y, pTerm.Z);
                         if (polyFace.IsWithin(p))
