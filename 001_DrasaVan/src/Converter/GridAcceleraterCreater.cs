@@ -338,6 +338,15 @@ namespace DrasaVan.Converter
 
             // One token between the vertices and the material id is skipped.
             currentToken++;
+
+            // A textured triangle carries "UV" and its three UV vertices before its material id
+            // (AcadTriangulateDal writes the image's triangles so).
+            int[] uvIndices = null;
+            if (lineTokens[currentToken] == "UV")
+            {
+                currentToken++;
+                uvIndices = ParseTriangleVertices(lineTokens, mesh.TextureVertices, uniqeUVvrtxs, ref currentToken);
+            }
             int materialId = int.Parse(lineTokens[currentToken++]);
 
             // Every line carries its material, so it is read on each line to move currentToken past
@@ -350,11 +359,8 @@ namespace DrasaVan.Converter
 
             LightTriangle newEntity = null;
 
-            if (currentToken < lineTokens.Length && lineTokens[currentToken] == "UV")
+            if (uvIndices != null)
             {
-                currentToken++;
-                var uvIndices = ParseTriangleVertices(lineTokens, mesh.TextureVertices, uniqeUVvrtxs, ref currentToken);
-
                 newEntity = new LightTriangleUV(indices[0], indices[1], indices[2], uvIndices[0], uvIndices[1], uvIndices[2], mesh, materialId);
             }
             else
