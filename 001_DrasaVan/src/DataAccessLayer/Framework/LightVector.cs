@@ -155,7 +155,7 @@ namespace DrasaVan.DataAccessLayer.Framework
             LightVector nv = v;
             nt.Normalize();
             nv.Normalize();
-            return Math.Acos(nt.Dot(nv));
+            return Math.Acos(Helper.Clamp(nt.Dot(nv), -1, 1));
         }
 
         /// <summary>
