@@ -30,5 +30,34 @@ namespace DrasaVan.Tests
 
             Assert.Equal(c, dir.X, 6);
         }
+
+        [Fact]
+        public void WestFacade_EitherSideOfTheAtan2SeamIsOneAspectAndNorthFacing()
+        {
+            // SELLARIORegister calls SetDualAspect. Two windows of one west facade whose normals
+            // carry the Y noise of a turn by +pi and -pi have Angle2D pi and -pi.
+            var r = new Room();
+            r.Windows.Add(Win(-1, 1.2246467991473532e-16, 0, 0, 1));
+            r.Windows.Add(Win(-1, -1.2246467991473532e-16, 0, 2, 1));
+            r.SetDualAspect();
+            Assert.False(r.GeoAspect);
+
+            // The APSH reports mark north-facing windows ("N/F"); due west counts, whichever sign.
+            Assert.True(r.Windows[0].IsNorthFacing);
+            Assert.True(r.Windows[1].IsNorthFacing);
+
+            r.Windows.Add(Win(0, 1, 1, 3, 1));
+            r.SetDualAspect();
+            Assert.True(r.GeoAspect);
+        }
+
+        [Fact]
+        public void Angle_SameDirectionIsZeroNotNaN()
+        {
+            // The Revit result image turns by the angle between the room's X axis and the image
+            // face's X axis (the same axis, in feet); at 10 degrees the normalised dot rounds above 1.
+            var x = new LightVector(Math.Cos(Math.PI / 18), Math.Sin(Math.PI / 18), 0);
+            Assert.Equal(0, x.Angle(x * 3.280839895), 6);
+        }
     }
 }

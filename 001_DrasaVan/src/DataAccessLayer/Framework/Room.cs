@@ -335,8 +335,9 @@ namespace DrasaVan.DataAccessLayer.Framework
                         break;
                     }
 
-                    if (win.Face.Normal.Angle2D > (windowAngle + Tolerance) ||
-                        win.Face.Normal.Angle2D < (windowAngle - Tolerance))
+                    // West lies on the atan2 seam: pi and -pi are one plan direction.
+                    double angleDiff = Math.Abs(win.Face.Normal.Angle2D - windowAngle);
+                    if (Math.Min(angleDiff, 2 * Math.PI - angleDiff) > Tolerance)
                     {
                         this.GeoAspect = true;
                         break;

@@ -205,6 +205,8 @@ namespace DrasaVan.DataAccessLayer.Framework
                 // Uses the raw Angle2D, not British2DAngle. Any angle in [0,180) within tolerance
                 // counts as north-facing. Roof lights are never north-facing.
                 double angle = Helper.ToDegree(this.Face.Normal.Angle2D);
+                // Due west comes as 180 or -180 by the sign of Y's rounding; both are 180 here.
+                if (angle <= -180.0 + Tolerance) angle += 360.0;
                 return (this.IsRoofLight == true) ? false : ((angle >= 0.0 - Tolerance) && (angle < 180.0 + Tolerance));
             }
         }
