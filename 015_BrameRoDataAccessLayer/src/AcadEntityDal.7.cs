@@ -107,8 +107,8 @@ namespace BrameRo.DataAccessLayer
                 using (var doc = acCurDoc.LockDocument())
                 {
                     Point3d origin = new Point3d(ucs.Origin.X, ucs.Origin.Y, ucs.Origin.Z);
-                    // The X axis value is treated as a point, and the direction is taken as that
-                    // point minus the origin.
+                    // The X axis is a direction, as GetUCS stores it (the coordinate system's
+                    // Xaxis vector), not a point.
                     Point3d x = new Point3d(ucs.XAxis.X, ucs.XAxis.Y, ucs.XAxis.Z);
 
                     // The matrix is built as displacement times rotation, so the rotation about
@@ -116,9 +116,9 @@ namespace BrameRo.DataAccessLayer
                     Matrix3d wcsToCArchObjCoordSys = Matrix3d.Displacement(new Vector3d(origin.X, origin.Y, origin.Z));
                     // Only the X axis direction projected onto the XY plane is used, as a rotation
                     // about world Z; the Y and Z axes of the given system are ignored, so a tilted
-                    // system is flattened. For an origin of (1,1,0) and an X axis point of (2,2,0)
-                    // the angle is 45 degrees.
-                    wcsToCArchObjCoordSys *= Matrix3d.Rotation(new Vector2d(x.X - origin.X, x.Y - origin.Y).Angle, new Vector3d(0, 0, 1), Point3d.Origin);
+                    // system is flattened. For an X axis of (1,1,0) the angle is 45 degrees,
+                    // wherever the origin is.
+                    wcsToCArchObjCoordSys *= Matrix3d.Rotation(new Vector2d(x.X, x.Y).Angle, new Vector3d(0, 0, 1), Point3d.Origin);
                     acCurDoc.Editor.CurrentUserCoordinateSystem = wcsToCArchObjCoordSys;
                 }
             }
