@@ -672,15 +672,15 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 xData = (TypedValue[])extDict[RoomDictionaryKeys.PreAreaValues];
                 room.PreLitAreas[CalculationType.ROL] = new DoubleArrayWrapper(new double[2]
                     {
-                    ParseXData<int> (xData, 0, -1),
-                    ParseXData<int>(xData, 1, -1)
+                    ParseXData<double>(xData, 0, -1),
+                    ParseXData<double>(xData, 1, -1)
                     });
                 if (xData.Length > 2)
                 {
                     room.PreLitAreas[CalculationType.DD] = new DoubleArrayWrapper(new double[2]
                         {
-                        ParseXData<int>(xData, 2, -1),
-                        ParseXData<int>(xData, 3, -1)
+                        ParseXData<double>(xData, 2, -1),
+                        ParseXData<double>(xData, 3, -1)
                         });
                 }
             }
