@@ -137,7 +137,7 @@ namespace SelteVel.Reports
             allColumns.Add(new ColumnInfo(++dcCounter, (int)ColumnIdId.DFMeetsViewOfSky, "Meets View Of Sky"));
             allColumns.Add(new ColumnInfo(++dcCounter, (int)ColumnIdId.DFReqd, "Reqd Val"));
             allColumns.Add(new ColumnInfo(++dcCounter, (int)ColumnIdId.DFMeetsTALDETEC, "Meets TALDETEC Criteria"));
-            allColumns.Add(new ColumnInfo(++dcCounter, (int)ColumnIdId.DFMaxRoomDepth, "Meets TALDETEC Criteria"));
+            allColumns.Add(new ColumnInfo(++dcCounter, (int)ColumnIdId.DFMaxRoomDepth, "Max Room Depth"));
             allColumns.Add(new ColumnInfo(++dcCounter, (int)ColumnIdId.DFCalculationDate, "DF Calculation Date"));
             allColumns.Add(new ColumnInfo(++dcCounter, (int)ColumnIdId.DFCalculationVersion, "DF Calculation Version"));
             allColumns.Add(new ColumnInfo(++dcCounter, (int)ColumnIdId.DFCalculationMethod, "DF Calculation Method"));
@@ -418,7 +418,7 @@ namespace SelteVel.Reports
                 AddDataToColumn((int)ColumnIdId.DFReqd, r.RequiredADF.ToString(format));
                 AddDataToColumn((int)ColumnIdId.DFMeetsTALDETEC, dfResult.YesOrNoText);
                 // When the room depth is not available, the explanatory comment is written instead
-                // of the number. This column also carries the header "Meets TALDETEC Criteria".
+                // of the number.
                 AddDataToColumn((int)ColumnIdId.DFMaxRoomDepth, dfResult.RoomDepthIsNotAvailable ? dfResult.MaxRoomDepthComment : dfResult.MaxRoomDepth.ToString());
                 AddCalculationInfo(dfResult, (int)ColumnIdId.DFCalculationDate, (int)ColumnIdId.DFCalculationVersion, (int)ColumnIdId.DFCalculationMethod);
 
