@@ -36,8 +36,9 @@ namespace BrameRo.DataAccessLayer
                     LayerFilterCollection lfs = lft.Root.NestedFilters;
 
                     // Every filter whose name matches, ignoring case, is handled. Filters nested
-                    // below the root level are not searched.
-                    foreach (LayerFilter lf in lfs)
+                    // below the root level are not searched. The loop runs over a copy, as the
+                    // matching filter is removed from the collection inside it.
+                    foreach (LayerFilter lf in new List<LayerFilter>(System.Linq.Enumerable.Cast<LayerFilter>(lfs)))
                     {
                         if (lf.Name.Equals(layerFilterName, StringComparison.OrdinalIgnoreCase))
                         {
@@ -47,9 +48,6 @@ namespace BrameRo.DataAccessLayer
                             }
                             else
                             {
-                                // Removing an item from the collection while the foreach is
-                                // enumerating it can throw. The outer catch then reports the
-                                // exception message.
                                 lfs.Remove(lf);
                                 // Changes to the tree only take effect when the tree is assigned
                                 // back to the database.
