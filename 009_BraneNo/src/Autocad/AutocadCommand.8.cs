@@ -482,14 +482,14 @@ namespace BraneNo.Autocad
 
                         acGeo.Point3d a3DCenterPoint4 = new acGeo.Point3d((a3DMinPoint4.X + a3DMaxPoint4.X) / 2, (a3DMinPoint4.Y + a3DMaxPoint4.Y) / 2, (a3DMinPoint4.Z + a3DMaxPoint4.Z) / 2);
 
-                        // Both reverse rotations use the third centre, so the corners and the
-                        // polyline stay in step with each other.
-                        bottomLeft.TransformBy(acGeo.Matrix3d.Rotation(-rad, cs3d.Zaxis, a3DCenterPoint3));
-                        bottomRight.TransformBy(acGeo.Matrix3d.Rotation(-rad, cs3d.Zaxis, a3DCenterPoint3));
-                        topRight.TransformBy(acGeo.Matrix3d.Rotation(-rad, cs3d.Zaxis, a3DCenterPoint3));
-                        topLeft.TransformBy(acGeo.Matrix3d.Rotation(-rad, cs3d.Zaxis, a3DCenterPoint3));
+                        // The turn about Z is undone about the first centre, the one it was made
+                        // about, so the corners and the polyline land where the window was.
+                        bottomLeft.TransformBy(acGeo.Matrix3d.Rotation(-rad, cs3d.Zaxis, a3DCenterPoint));
+                        bottomRight.TransformBy(acGeo.Matrix3d.Rotation(-rad, cs3d.Zaxis, a3DCenterPoint));
+                        topRight.TransformBy(acGeo.Matrix3d.Rotation(-rad, cs3d.Zaxis, a3DCenterPoint));
+                        topLeft.TransformBy(acGeo.Matrix3d.Rotation(-rad, cs3d.Zaxis, a3DCenterPoint));
 
-                        polyline.TransformBy(acGeo.Matrix3d.Rotation(-rad, cs3d.Zaxis, a3DCenterPoint3));
+                        polyline.TransformBy(acGeo.Matrix3d.Rotation(-rad, cs3d.Zaxis, a3DCenterPoint));
                         acTrans.Commit();
                     }
                 }
