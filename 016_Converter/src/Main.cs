@@ -48,20 +48,19 @@ namespace Converter
                     //prompt the user for input
                     Autodesk.AutoCAD.EditorInput.PromptIntegerResult z = doc.Editor.GetInteger(xpt);
 
-                    if (z.Status == PromptStatus.Keyword)
+                    // Pressing Enter with AllowNone set gives status None, not the default
+                    // keyword, so None takes the default "No" and the whole model is converted.
+                    if (z.Status == PromptStatus.Keyword || z.Status == PromptStatus.None)
                     {
                         bool qq = false;
-                        if (z.StringResult.Trim().ToUpper() == "YES")
+                        if (z.Status == PromptStatus.Keyword && z.StringResult.Trim().ToUpper() == "YES")
                         {
                             qq = true;
                         }
-                        else if (z.StringResult.Trim().ToUpper() == "NO")
+                        else if (z.Status == PromptStatus.Keyword && z.StringResult.Trim().ToUpper() == "NO")
                         {
                             qq = false;
                         }
-                        // Only a Yes/No keyword reaches here; pressing Enter with AllowNone set
-                        // gives status None, not the default keyword, so the conversion is
-                        // skipped.
                         StartApp(qq, ed);
 
                     }
