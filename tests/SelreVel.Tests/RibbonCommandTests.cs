@@ -595,6 +595,43 @@ namespace SelreVel.Tests
             Assert.Equal("W1", Ui.WindowBll.GetAll().Single(w => w.Id.SerializableId == member.SerializableId).Name);
         }
 
+        // Groups: Purge takes the objects deleted from the model out of the chosen group and keeps the model
+        // objects it holds (a wall and a mass, which are never registered).
+        [Fact]
+        public void GroupForm_PurgesTheDeletedObjectsAndKeepsTheModelObjects()
+        {
+            var doc = App.ActiveUIDocument.Document;
+            var t = new Transaction(doc, "Shape");
+            t.Start();
+            var shape = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_GenericModel)).Id;
+            t.Commit();
+            Console.SetIn(new StringReader($"10 50 {shape.IntegerValue}\n"));
+            new EventHandlerObject().Raise(() => Ui.GroupBll.Add("SURROUNDING", Ui.EntityBll.GetEntitiesFromCommand("Pick", FilterType.Group, new HashSet<string>()).ToList(), false), true);
+            App.RaiseIdling();
+            t = new Transaction(doc, "Delete");
+            t.Start();
+            doc.Delete(shape);
+            t.Commit();
+            var form = (System.Windows.Forms.Form)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.Controls.RevitGroupFrm"), Ui, doc);
+            form.Show();
+            try
+            {
+                Assert.Equal(3, Ui.GroupBll.GetEntitiesCount("SURROUNDING"));
+                var grid = (System.Windows.Forms.DataGridView)Controls(form).Single(c => c.Name == "dataGridView_RevitGroups");
+                grid.ClearSelection();
+                grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "SURROUNDING").Selected = true;
+                ((System.Windows.Forms.Button)Controls(form).Single(c => c.Name == "button_PurgeGroup")).PerformClick();
+                App.RaiseIdling();
+                Assert.Equal(2, Ui.GroupBll.GetEntitiesCount("SURROUNDING"));
+            }
+            finally
+            {
+                form.Close();
+                new EventHandlerObject().Raise(() => Ui.GroupBll.Delete("SURROUNDING"), true);
+                App.RaiseIdling();
+            }
+        }
+
         // Model tools: Window ADF Glazing Faces inserts each picked window's glazing as a face of its own, and
         // its delete option takes them out again.
         [Fact]

@@ -577,9 +577,9 @@ namespace SelreVel.Controls
                     List<ID> groupItems = new List<ID>();
                     foreach (ID entity in entities)
                     {
-                        // Members that are no longer registered are treated as deleted objects and
-                        // removed.
-                        bool isRegistered = uiBase.EntityBll.IsRegistered(entity);
+                        // Members whose element no longer exists are the deleted objects removed; a
+                        // model group's walls and masses are never registered, so they stay.
+                        bool isRegistered = uiBase.EntityBll.IsRegistered(entity, "element");
                         if (!isRegistered)
                         {
                             groupItems.Add(entity);
