@@ -1728,7 +1728,7 @@ namespace SelteVel.Reports
                 {
                     // Rooms that pass with a ratio above 1, meaning their lit area increased.
                     rm.AddCellContent(4, ddPassResults.Count(rd => rd.PassOrFail == 1 && rd.Ratio > 1));
-                    rm.AddCellContent(5, string.Format("=IF(B{0}=0,0,E{0}/B{0})", summarySheetRow));
+                    rm.AddCellContent(5, string.Format("=IF(B{0}=0,0,E{0}/B{0})", summarySheetRow), 9);
                     //3 ranges, 0.2-0.3, 0.3-0.4, >0.4
                     for (int k = 0; k < taldetecRatios.Length - 1; k++)
                     {

@@ -58,7 +58,7 @@ internal partial class DefaultReport : ExcelBase
             {
                 // This counts only passing rooms with Ratio strictly above 1.
                 rowM.AddCellContent(4, entities.Count(rd => rd.PassOrFail == 1 && rd.Ratio > 1));
-                rowM.AddCellContent(5, $"=IF(B{rowIndex}=0,0,E{rowIndex}/B{rowIndex})");
+                rowM.AddCellContent(5, $"=IF(B{rowIndex}=0,0,E{rowIndex}/B{rowIndex})", 9);
 
                 // Failing rooms are bucketed by shortfall, 1 - Ratio, into the ranges [0.2,0.3),
                 // [0.3,0.4) and [0.4,1). These go to columns 6, 7 and 8. For example, Ratio 0.65
