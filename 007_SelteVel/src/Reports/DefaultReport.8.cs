@@ -354,9 +354,9 @@ namespace SelteVel.Reports
 
                     if (mergeFloorNameRows)
                     {
-                        // Only the floor name column is merged, even when rows are grouped by room
-                        // attribute.
-                        excelGenerator.MergeCells(SGAReportColumns.FLOOR_NAME_COL, firstRowIdx, SGAReportColumns.FLOOR_NAME_COL, excelGenerator.PreviousRowIndex);
+                        // The merge follows the grouping label column, as in CreateDD.
+                        var labelColumn = sortByRoomAttributeOrderIndex < 2 ? SGAReportColumns.FLOOR_NAME_COL : SGAReportColumns.ROOM_NAME_COL;
+                        excelGenerator.MergeCells(labelColumn, firstRowIdx, labelColumn, excelGenerator.PreviousRowIndex);
                     }
 
                     // add outline border around the room data
