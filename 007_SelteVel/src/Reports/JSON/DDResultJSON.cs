@@ -203,8 +203,8 @@ namespace SelteVel.Reports.JSON
                         RoomArea = Round(result.RoomArea, decimalPlaces),
                         LitAreaEx = Round(result.Existing, decimalPlaces),
                         LitAreaPr = Round(result.Proposed, decimalPlaces),
-                        ExistingPercentage = (int)(result.litAreaExPercent * 100),
-                        ProposedPercentage = (int)(result.litAreaPrPercent * 100),
+                        ExistingPercentage = (int)Round(result.litAreaExPercent * 100, 0),
+                        ProposedPercentage = (int)Round(result.litAreaPrPercent * 100, 0),
                         PrEx = Round(result.Ratio, decimalPlaces),
                         PassTarget = Round(calculator.Criterion.RatioTarget, calculator.RoundingPrecision),
                     });

@@ -255,8 +255,8 @@ namespace SelteVel.Reports.JSON
                             LitAreaEx = Helper.Round(resultDetail.Existing, decimalPlaces),
                             LitAreaPr = Helper.Round(resultDetail.Proposed, decimalPlaces),
 
-                            ExistingPercentage = (int)(resultDetail.litAreaExPercent * 100),
-                            ProposedPercentage = (int)(resultDetail.litAreaPrPercent * 100),
+                            ExistingPercentage = (int)Helper.Round(resultDetail.litAreaExPercent * 100, 0),
+                            ProposedPercentage = (int)Helper.Round(resultDetail.litAreaPrPercent * 100, 0),
                             TotalAreaLost = Helper.Round(resultDetail.totalAreaLost, decimalPlaces),
                             PassTarget = Helper.Round(themePassValue * 100, 2),
 
