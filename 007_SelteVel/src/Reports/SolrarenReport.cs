@@ -1549,7 +1549,7 @@ namespace SelteVel.Reports
                 if (NeighbourTest)
                 {
                     row.AddCellContent(4, ddResults.Count(rd => rd.PassOrFail == 1 && rd.Ratio > 1));
-                    row.AddCellContent(5, $"=IF(B{startRowIndex}=0,0,E{startRowIndex}/B{startRowIndex})");
+                    row.AddCellContent(5, $"=IF(B{startRowIndex}=0,0,E{startRowIndex}/B{startRowIndex})", 9);
 
                     for (int neigI = 0; neigI < neigbourhoodFactors.Length - 1; ++neigI)
                     {
