@@ -168,6 +168,19 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void Adf_SummaryBandsTakeASumOnTheirLimit()
+        {
+            // The Qualavik ADF building summary (CreateAdfBuildingSummary) counts failing rooms in bands of the required ADF.
+            var adf = CalculationResults.GetInstance(CalculationType.ADF, Regulations.RECOMMENDATION, "meter");
+            var room = NewRoom(); // required ADF 1.5
+            room.Windows.Add(new Window { AdfPr = 0.7 });
+            room.Windows.Add(new Window { AdfPr = 0.5 });
+            var rooms = new List<ComputableEntity> { room };
+            // 1.2 is 0.8 x 1.5: marginal (0.8 to 1), not border (0.6 to 0.8).
+            Assert.Equal(new[] { 1, 0 }, new[] { adf.GetFailuresCount(rooms, 0.8, 1), adf.GetFailuresCount(rooms, 0.6, 0.8) });
+        }
+
+        [Fact]
         public void En17037Se_FourHoursRateHigh()
         {
             // The SE report sheet (DefaultReport.CreateSE) counts the rooms' ratings; minutes as the room keeps them.

@@ -601,7 +601,8 @@ namespace DrasaVan.BusinessLayer.Results
 
                     sum = Helper.Round(sum, RoundingPrecision);
 
-                    if (sum >= minfactor * room.RequiredADF && sum < maxfactor * room.RequiredADF)
+                    // The band limits are rounded like the sum, so a sum exactly on a limit (0.8 x 1.5 = 1.2) falls in its band.
+                    if (sum >= Helper.Round(minfactor * room.RequiredADF, RoundingPrecision) && sum < Helper.Round(maxfactor * room.RequiredADF, RoundingPrecision))
                         val++;
                 }
                 return val;
