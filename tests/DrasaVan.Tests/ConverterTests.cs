@@ -49,5 +49,25 @@ namespace DrasaVan.Tests
             Assert.All(tris, t => Assert.IsType<LightTriangleUV>(t));
             Assert.Equal("C:\\Site Plans\\plan.png", ((DiffuseTexture)tris[0].Mesh.Materials[12]).TexturePath);
         }
+
+        [Fact]
+        public void ConvertModel_TheSurroundingGroupsTextTrianglesAreMergedIntoTheProposedModel()
+        {
+            // SELLARIOConvert writes every group's triangles as text (Assets/<GROUP>.rad) and hands the
+            // groups to ConvertModel with the grid creator (ConverterClient.ConvertModelGroups).
+            string dir = Path.Combine(Path.GetTempPath(), "DrasaVanTests-" + System.Guid.NewGuid());
+            var proposed = new ModelDetails(dir, GROUPS.PROPOSED) { DetectCubeSize = true };
+            var surrounding = new ModelDetails(dir, GROUPS.SURROUNDING);
+            Directory.CreateDirectory(proposed.AssetDir);
+            File.WriteAllLines(proposed.AssetFilePath, new[] { "0 0 0 1 0 0 0 1 1 0 1 Diffuse 0.5 0.5 0.5" });
+            File.WriteAllLines(surrounding.AssetFilePath, new[] { "10 10 0 11 10 0 10 11 2 0 2 Diffuse 0.2 0.2 0.2" });
+            var groups = new System.Collections.Generic.Dictionary<GROUPS, ModelDetails> { { GROUPS.PROPOSED, proposed }, { GROUPS.SURROUNDING, surrounding } };
+
+            bool converted = new DrasaVan.Converter.Converter().ConvertModel(new System.Collections.Generic.List<IAcceleraterCreater> { new GridAcceleraterCreater() }, groups);
+            Directory.Delete(dir, true);
+
+            Assert.True(converted);
+            Assert.Equal(11, proposed.BoundingBox.TopRight.X, 2);
+        }
     }
 }

@@ -85,9 +85,9 @@ namespace DrasaVan.Converter
                 if (modelDetails.ContainsKey(GROUPS.SURROUNDING))
                 {
                     var surroundingModelDetails = modelDetails[GROUPS.SURROUNDING];
-                    // Entities held in memory take priority; the asset file is read only when the
-                    // list is empty.
-                    surroundingEntities = surroundingModelDetails.Entities.HasElement() ? surroundingModelDetails.Entities : ProtoBufHelper.DeSerialize<List<LEntity>>(surroundingModelDetails.AssetFilePath);
+                    // Entities held in memory take priority; the asset file (text triangles, as
+                    // for the PHN and OSR groups below) is read only when the list is empty.
+                    surroundingEntities = surroundingModelDetails.Entities.HasElement() ? surroundingModelDetails.Entities : new GridAcceleraterCreater().ParseTriangles(surroundingModelDetails);
                     // Only the first entity's mesh is used as the source of the material table. An
                     // empty list that is not null would fail on index 0 here.
                     if (surroundingEntities != null && surroundingEntities[0].Mesh != null)
@@ -109,7 +109,7 @@ namespace DrasaVan.Converter
                     pFrontAndBackFaceTriangles =
                         implicitModelDetails.Entities.HasElement()
                             ? implicitModelDetails.Entities
-                            : ProtoBufHelper.DeSerialize<List<LEntity>>(implicitModelDetails.AssetFilePath);
+                            : new GridAcceleraterCreater().ParseTriangles(implicitModelDetails);
 
                     if (pFrontAndBackFaceTriangles.HasElement())
                     {
