@@ -168,6 +168,17 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void BreeamDf_AnAdfOnItsTargetPasses()
+        {
+            // CsvReport.CreateDF_BREEAM prints ADF, target and verdict; slot 9 holds the row's target ADF in percent (here 1.8).
+            var df = CalculationResults.GetInstance(CalculationType.DF, Regulations.BREEAM);
+            var room = NewRoom(property: "School");
+            room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { 8, 8, 0, 0, 0, 0, 0, 0, 16, 1.8 });
+            room.AverageDaylightFactor = room.MinDaylightFactor = room.MaxDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.BREEAM] = new DoubleArrayWrapper(new double[] { 0.018, 0.018 }) };
+            Assert.Equal(1, df.GetResults(room).PassOrFail);
+        }
+
+        [Fact]
         public void Adf_SummaryBandsTakeASumOnTheirLimit()
         {
             // The Qualavik ADF building summary (CreateAdfBuildingSummary) counts failing rooms in bands of the required ADF.

@@ -73,14 +73,15 @@ namespace DrasaVan.BusinessLayer.Results
                 DFRD.CalculationArea = r.LitAreas[CalculationType.DF].Result[8];
                 DFRD.LitAreaEx = r.LitAreas[CalculationType.DF].Result[0];
                 DFRD.LitAreaPr = r.LitAreas[CalculationType.DF].Result[1];
-                DFRD.ReqADF = r.LitAreas[CalculationType.DF].Result[9]*0.01;
+                // ADF values are fractions, such as 0.0212 for 2.12%, so rounding to 2 places
+                // would drop the useful digits; at least 4 places are kept. The required ADF is
+                // rounded alike, so an ADF on it (1.8 x 0.01 = 0.018000000000000002) passes.
+                var ap = RoundingPrecision <= 2 ? 4 : RoundingPrecision;
+                DFRD.ReqADF = Helper.Round(r.LitAreas[CalculationType.DF].Result[9]*0.01, ap);
                 // A negative lit area marks a room that was not computed, so the percentage is set
                 // to -1 and is not divided.
                 DFRD.PercentOfAreaEx = DFRD.LitAreaEx < 0 ? -1 : Helper.Ratio(DFRD.LitAreaEx, DFRD.CalculationArea, RoundingPrecision);
                 DFRD.PercentOfAreaPr = DFRD.LitAreaPr < 0 ? -1 : Helper.Ratio(DFRD.LitAreaPr, DFRD.CalculationArea, RoundingPrecision);
-                // ADF values are fractions, such as 0.0212 for 2.12%, so rounding to 2 places
-                // would drop the useful digits; at least 4 places are kept.
-                var ap = RoundingPrecision <= 2 ? 4 : RoundingPrecision;
                 DFRD.ADFEx = Helper.Round(r.AverageDaylightFactor[Regulations.BREEAM].Result[0], ap);
                 DFRD.ADFPr = Helper.Round(r.AverageDaylightFactor[Regulations.BREEAM].Result[1], ap);
                 DFRD.MinDFEx = Helper.Round(r.MinDaylightFactor[Regulations.BREEAM].Result[0], ap);
