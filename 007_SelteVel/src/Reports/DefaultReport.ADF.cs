@@ -91,6 +91,11 @@ namespace SelteVel.Reports
                                 excelGenerator.MergeCells(column, roomFirstRow, column, excelGenerator.PreviousRowIndex);
                         }
                         excelGenerator.StartCurrentDataRow(null);
+                        // A room with no window is named on its room row, the floor's first row when it comes first.
+                        if (excelGenerator.CurrentRowIndex == floorStartRow)
+                            excelGenerator.AddDataToColumn(2, room.FloorName);
+                        if (windows.Count == 0)
+                            excelGenerator.AddDataToColumn(3, room.Name);
                         excelGenerator.AddDataToColumn(400, CreateCellValue(roomResult.Existing));
                         excelGenerator.AddDataToColumn(adfColumn, CreateCellValue(roomResult.Proposed));
                         excelGenerator.AddDataToColumn(403, room.RequiredADF);
