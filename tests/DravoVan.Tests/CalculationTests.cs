@@ -200,6 +200,7 @@ namespace DravoVan.Tests
         {
             Scene.Load(2, 12);
             var room = Scene.Room(Scene.Window());
+            room.BuildingName = "St John's"; // the script echoes the room's name
             var calc = Create(CalculationType.DaylightFactor);
             // A job folder with a space in its path (the drawing's folder): the engine's shell
             // script must still find the sensor files.

@@ -273,7 +273,7 @@ namespace DravoVan.Integrator
             // The script sets RAYPATH first so the toolkit can find its library files before any
             // command runs.
             commandsForMac.Add("export RAYPATH=.:/usr/local/radiance/lib");
-            commandsForMac.Add("echo Calculating DF for " + tagText + ". Please wait... This window will close automatically.");
+            commandsForMac.Add("echo \"Calculating DF for " + tagText + ". Please wait... This window will close automatically.\"");
             bool isMapped;
             string mapPathAbs = Helper.MapDrive(ModelInfo.BriroliaDir, out isMapped);
 
@@ -445,7 +445,7 @@ namespace DravoVan.Integrator
             var commandsForMac = new List<string>()
             { "export RAYPATH=.:/usr/local/radiance/lib",
                 "cd " + mapPathMac,
-                "echo Calculating SDA for " + tagText + ". Please wait... This window will close automatically."};
+                "echo \"Calculating SDA for " + tagText + ". Please wait... This window will close automatically.\""};
 
             Parallel.ForEach(iterationsInfo, info =>
             {
@@ -619,7 +619,7 @@ namespace DravoVan.Integrator
             var commandsForMac = new List<string>()
             { "export RAYPATH=.:/usr/local/radiance/lib",
                 "cd " + mapPathMac,
-                "echo Calculating ASE for " + tagText + ". Please wait... This window will close automatically."};
+                "echo \"Calculating ASE for " + tagText + ". Please wait... This window will close automatically.\""};
 
             foreach (var info in iterationsInfo)
             {
