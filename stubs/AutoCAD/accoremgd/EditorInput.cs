@@ -384,7 +384,9 @@ namespace Autodesk.AutoCAD.EditorInput
             var s = Ask(options.Text);
             if (s == null) return new PromptResult(PromptStatus.Cancel, null);
             if (s.Length == 0 && options.UseDefaultValue) return new PromptResult(PromptStatus.OK, options.DefaultValue);
-            if (!options.AllowSpaces && s.Contains(' ')) s = s.Substring(0, s.IndexOf(' '));
+            // As on the host's command line, a space ends the answer unless it is typed in double quotes (dropped).
+            if (!options.AllowSpaces && s.StartsWith("\"")) s = s.IndexOf('"', 1) < 0 ? s.Substring(1) : s.Substring(1, s.IndexOf('"', 1) - 1);
+            else if (!options.AllowSpaces && s.Contains(' ')) s = s.Substring(0, s.IndexOf(' '));
             if (options.Keywords.Count > 0 && Keyword(options, s, out var k)) return new PromptResult(PromptStatus.Keyword, k);
             return new PromptResult(PromptStatus.OK, s);
         }
