@@ -121,6 +121,20 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void SkyVisibility_LitAreaCoversATurnedRoomToItsOutline()
+        {
+            // Turned 30 degrees, the grid points are only nearly cocircular: the mesh must still hold a triangle
+            // on every outline edge, which the contour walk follows, else the lit area stays 0.
+            Scene.Load(2, 12);
+            double a = Math.PI / 6;
+            var room = Scene.Room(Scene.Window(-Math.Sin(a), Math.Cos(a)), a);
+            var calc = Create(CalculationType.ROL);
+            calc.BllObject = new RoomBll();
+            calc.CalcRooms(new List<Room> { room }, Both);
+            Assert.Equal(12, room.LitAreas[CalculationType.ROL].Result[0], 1);
+        }
+
+        [Fact]
         public void View_ReachesTheProposedBlockPastTheWindow()
         {
             Scene.Load(2, 12);

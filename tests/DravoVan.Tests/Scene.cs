@@ -93,10 +93,11 @@ namespace DravoVan.Tests
             return w;
         }
     
-        /// <summary>A 3 x 4 m room behind the window (y &lt; 0), gridded at 1 m as the register command grids it.</summary>
-        public static Room Room(Window w)
+        /// <summary>A 3 x 4 m room behind the window (y &lt; 0, turned by rotation radians about the origin), gridded at 1 m as the register command grids it.</summary>
+        public static Room Room(Window w, double rotation = 0)
         {
-            var r = new Room { Face = new Face(new List<Point3D> { new Point3D(-1.5, -4, 0), new Point3D(1.5, -4, 0), new Point3D(1.5, 0, 0), new Point3D(-1.5, 0, 0) }) { Normal = new Vector(0, 0, 1) } };
+            double c = Math.Cos(rotation), s = Math.Sin(rotation);
+            var r = new Room { Face = new Face(new[] { (-1.5, -4.0), (1.5, -4.0), (1.5, 0.0), (-1.5, 0.0) }.Select(p => new Point3D(p.Item1 * c - p.Item2 * s, p.Item1 * s + p.Item2 * c, 0)).ToList()) { Normal = new Vector(0, 0, 1) } };
             r.LoadDefaultValues();
             r.FileVersion = GetFileVersion();
             r.GridSpacing = 1;

@@ -571,7 +571,14 @@ namespace DrasaVan.BusinessLayer
             var tris = new List<int[]>() { new[] { n, n + 1, n + 2 } };
             for (int i = 0; i < n; i++)
             {
-                var bad = tris.Where(t => InCircumcircle(pts[t[0]], pts[t[1]], pts[t[2]], pts[i])).ToList();
+                // The cavity grows from the triangle holding the point through neighbours whose circumcircle
+                // holds it, so near-cocircular grid points cannot split it (overlapping triangles, lost edges).
+                var circ = tris.Where(t => InCircumcircle(pts[t[0]], pts[t[1]], pts[t[2]], pts[i])).ToList();
+                var bad = new List<int[]> { circ.FirstOrDefault(t => Inside(pts, t, pts[i]) >= 0) ?? tris.Aggregate((u, v) => Inside(pts, u, pts[i]) >= Inside(pts, v, pts[i]) ? u : v) };
+                for (int k = 0; k < bad.Count; k++)
+                {
+                    bad.AddRange(circ.Where(t => !bad.Contains(t) && t.Count(bad[k].Contains) == 2).ToList());
+                }
                 var edges = bad.SelectMany(t => new[] { Tuple.Create(t[0], t[1]), Tuple.Create(t[1], t[2]), Tuple.Create(t[2], t[0]) })
                     .GroupBy(e => Tuple.Create(Math.Min(e.Item1, e.Item2), Math.Max(e.Item1, e.Item2)))
                     .Where(g => g.Count() == 1).Select(g => g.First()).ToList();
@@ -586,6 +593,14 @@ namespace DrasaVan.BusinessLayer
                 }
                 room.TriangleValues.Add(new Triangle(t[0], t[1], t[2]));
             }
+        }
+
+        /// <summary>
+        /// Least signed distance-like value of p inside the counter-clockwise triangle t (negative outside).
+        /// </summary>
+        private static double Inside(List<Point3D> pts, int[] t, Point3D p)
+        {
+            return Enumerable.Range(0, 3).Min(k => (pts[t[(k + 1) % 3]].X - pts[t[k]].X) * (p.Y - pts[t[k]].Y) - (pts[t[(k + 1) % 3]].Y - pts[t[k]].Y) * (p.X - pts[t[k]].X));
         }
 
         private static bool InCircumcircle(Point3D a, Point3D b, Point3D c, Point3D p)
