@@ -139,9 +139,15 @@ namespace ZallaRia.DataAccessLayer
                         Element revitWin = elem;
                         Document doc = RevitBaseDal.document;
                         // For a linked window the room search has to run in the link's own
-                        // document, not in the host.
+                        // document, not in the host, at the window's point in the link's own
+                        // coordinates (the face was wrapped into the host's by the link's transform).
                         if (w.IsFromLinkedModel && RevitBaseDal.linkedModelWindowsById.ContainsKey(linkedModelElementId))
+                        {
                             doc = RevitBaseDal.linkedModelWindowsById[linkedModelElementId].Document;
+                            Transform linkTransform = GetLinkedModelTransform(elem, linkedModelElementId, EntityType.Window) ?? Transform.Identity;
+                            p = linkTransform.Inverse.OfPoint(p);
+                            n = linkTransform.Inverse.OfVector(n);
+                        }
                         Autodesk.Revit.DB.Architecture.Room revitRoom = RevitRoomHelper.GetRoomFromPoint(doc, revitWin, p, n);
                         
                         if (revitRoom != null && IsRoomRegistered(revitRoom, wrapper.Schema, ref schemaEntity, linkedModelElementId, linkedModelSchemaEntities))

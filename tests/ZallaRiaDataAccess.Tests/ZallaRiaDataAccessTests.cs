@@ -366,6 +366,38 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(notes[0], notes[1]);
         }
 
+        // The export's and the calculation's window rooms (WindowBll.SetRoom -> SelectRoomBy) for a window of a linked model
+        // placed 100 ft east whose room is not kept on the window (no from/to room): the room is looked for at the window
+        // in the link's own document, so the registered linked room is found.
+        [Fact]
+        public void ALinkedWindowWithoutARoomLinkFindsItsRegisteredRoomInAMovedLink()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "winblock.txt"), house.Select(l => l.Replace("house.rvt", "winblock.rvt").Replace(" to=30", "")));
+            File.WriteAllLines(Path.Combine(dir, "winhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room"))
+                .Select(l => l.Replace("house.rvt", "winhost.rvt")).Concat(new[] { "Link 60 file=winblock.txt origin=100,0,0" }));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "winhost.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            // As the register dialog lists the unregistered rooms and windows (the host has none of its own).
+            var roomId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms").Single();
+            var winId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Windows").Single(id => (id.NativeObject as Window).Name == "W1");
+            var room = new Room { Id = roomId, IsFromLinkedModel = true, LinkedModelId = (roomId.NativeObject as Room).LinkedModelId };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            Assert.True(Dal<IWindowDal>("Window").Insert(new Window { Id = winId, IsFromLinkedModel = true, LinkedModelId = (winId.NativeObject as Window).LinkedModelId }, conn));
+            conn.CommitTransaction();
+            var windows = Dal<IWindowDal>("Window").SelectAll();
+
+            new DrasaVan.BusinessLayer.WindowBll().SetRoom(new DrasaVan.BusinessLayer.RoomBll(), windows, null, false);
+
+            Assert.Equal("101", Assert.Single(windows).Room?.Name);
+        }
+
         [Theory]
         [InlineData("2020")]
         [InlineData("2024")]
