@@ -183,9 +183,33 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void EveryEntityThatFailsInTheParallelEnginesIsListed()
+        {
+            // The VSC/ADF/ROL/View engines run windows or rooms in parallel; each one that fails (here a
+            // window whose face was not read) goes into the error list the task's error group is made of.
+            Scene.Load(2, 12);
+            for (int run = 0; run < 3; run++)
+                foreach (var t in new[] { CalculationType.VSC, CalculationType.ADF, CalculationType.ROL, CalculationType.View })
+                {
+                    var calc = Create(t);
+                    calc.BllObject = new RoomBll();
+                    var wins = Enumerable.Range(0, 3000).Select(i => new Window()).ToList();
+                    if (t == CalculationType.VSC) calc.CalcWindows(wins, Both);
+                    else calc.CalcRooms(wins.Select(w => new Room { Windows = { w } }).ToList(), Both);
+                    Assert.Equal(3000, calc.EntityErrorList.Distinct().Count());
+                }
+        }
+
+        [Fact]
         public void Climate_EachRegulationRunsAndPostProcesses()
         {
-            Scene.Load(2, 12);
+            // Converted and calculated in a job folder whose name has a space and brackets: the
+            // engines' shell scripts must still reach the model and sensor files.
+            var job = Path.Combine(Path.GetTempPath(), "dravovan tests (2)");
+            if (Directory.Exists(job)) Directory.Delete(job, true);
+            Scene.Load(2, 12, job: job);
+            // Each group's model octree and the climate ones (direct sky, suns) the engines read.
+            Assert.Equal(6, Directory.GetFiles(new ModelDetails(job, GROUPS.PROPOSED).AggregateFolder, "*.oct").Length);
             Scene.Weather();
             foreach (var (t, reg) in new[] { (CalculationType.SDA, Regulations.LEED), (CalculationType.DI, Regulations.BREEAM),
                 (CalculationType.UDI, Regulations.EFA), (CalculationType.ASE, Regulations.LEED), (CalculationType.SGA, Regulations.EN17037) })
@@ -197,6 +221,7 @@ namespace DravoVan.Tests
                 room.DaylightAutonomyResults = new double[20];
                 new RoomBll().SetClimateDaylightCriteria(room, t, reg);
                 var calc = Create(t, reg);
+                calc.JobFolder = job;
                 calc.CalcRooms(new List<Room> { room }, new List<GROUPS> { GROUPS.PROPOSED });
                 Assert.Empty(calc.EntityErrorList);
                 calc.ProcessResult(room, GROUPS.PROPOSED, 6);

@@ -48,8 +48,8 @@ namespace DravoVan.Tests
         }
 
         /// <summary>Loads a model of the ground and an obstruction block of the given height for each group
-        /// (and what <paramref name="more"/> adds to the mesh and its triangles).</summary>
-        public static void Load(double existingHeight, double proposedHeight, Action<LightMesh, List<LEntity>> more = null)
+        /// (and what <paramref name="more"/> adds to the mesh and its triangles), converted into the job folder (Job by default).</summary>
+        public static void Load(double existingHeight, double proposedHeight, Action<LightMesh, List<LEntity>> more = null, string job = null)
         {
             foreach (var (gr, h) in new[] { (GROUPS.EXISTING, existingHeight), (GROUPS.PROPOSED, proposedHeight) })
             {
@@ -69,7 +69,7 @@ namespace DravoVan.Tests
                 // The Radiance model (the accelerator creator CreateModelGrid runs in the plug-in), with
                 // the sky the converter gives it: the project's daylight factor sky.
                 var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
-                new RadOctreeAcceleraterCreater().Create(tris, grid.BoundingBox, new ModelDetails(Job, gr)
+                new RadOctreeAcceleraterCreater().Create(tris, grid.BoundingBox, new ModelDetails(job ?? Job, gr)
                     { TregenzaSkySubDivision = project.ClimateDaylighting.TregenzaSkySubDivision, Skytype = project.DaylightFactorSkyType }, -1);
                 AccelerateBll.AssignSceneToCalculationObj(grid, gr, 0.2);
             }

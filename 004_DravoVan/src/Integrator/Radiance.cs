@@ -437,7 +437,7 @@ namespace DravoVan.Integrator
             var skyVectorLength = calcRegulation.SkyVectors.GetLength(1);
             bool isMapped;
             string mapPathAbs = Helper.MapDrive(ModelInfo.BriroliaDir, out isMapped);
-            string mapPathMac = mapPathAbs.Replace(" ", "\\ ");
+            string mapPathMac = "\"" + mapPathAbs + "\"";
             string skyFileName = Path.Combine(ModelInfo.SkyFolderRelative, "SkyDC.rad");
             string aggregateFilePath = Path.Combine(this.ModelInfo.AggregateFilePathRelative);
             string taskRadFolderAbs = Path.Combine(this.ModelInfo.TaskFolder, "Radiance");
@@ -613,7 +613,7 @@ namespace DravoVan.Integrator
 
             bool isMapped;
             string mapPathAbs = Helper.MapDrive(ModelInfo.BriroliaDir, out isMapped);
-            string mapPathMac = mapPathAbs.Replace(" ", "\\ ");
+            string mapPathMac = "\"" + mapPathAbs + "\"";
             string tagText = Tag as string ?? string.Empty;
             string taskRadFolderAbs = Path.Combine(this.ModelInfo.TaskFolder, "Radiance");
             var commandsForMac = new List<string>()

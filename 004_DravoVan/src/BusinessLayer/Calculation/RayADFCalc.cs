@@ -62,7 +62,7 @@ namespace DravoVan.BusinessLayer.Calculation
                            {
                                Console.WriteLine("{0}: {1}\n", room.UniqueId, ex.Message);
                                Helper.Logger.Log(ex, room.UniqueId);
-                               EntityErrorList.Add(room);
+                               lock (EntityErrorList) { EntityErrorList.Add(room); }
                            }
                            return raycaster;
                        },

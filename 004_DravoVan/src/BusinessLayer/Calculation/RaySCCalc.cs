@@ -177,7 +177,7 @@ namespace DravoVan.BusinessLayer.Calculation
                         Logger.Log(ex, win.UniqueId);
                         // A failing window is recorded and skipped, so the other windows still get
                         // calculated.
-                        EntityErrorList.Add(win);
+                        lock (EntityErrorList) { EntityErrorList.Add(win); }
                     }
                     return raycaster;
                 }, (raycast) => { });

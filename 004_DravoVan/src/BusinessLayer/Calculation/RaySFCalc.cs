@@ -70,7 +70,7 @@ namespace DravoVan.BusinessLayer.Calculation
                             loopState.Stop();
                         // A failure in one room is logged and the room is added to
                         // EntityErrorList, and the loop goes on with the other rooms.
-                        // EntityErrorList is written from several threads at once.
+                        // EntityErrorList is written from several threads at once, so the add is locked.
                         try
                         {
                             // When both groups are requested, the existing group is always
@@ -95,7 +95,7 @@ namespace DravoVan.BusinessLayer.Calculation
                         {
                             Console.WriteLine("{0}: {1}\n", room.UniqueId, ex.Message);
                             Helper.Logger.Log(ex, room.UniqueId);
-                            EntityErrorList.Add(room);
+                            lock (EntityErrorList) { EntityErrorList.Add(room); }
                         }
 
                         return raycaster;

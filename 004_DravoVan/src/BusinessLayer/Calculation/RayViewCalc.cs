@@ -66,8 +66,8 @@ namespace DravoVan.BusinessLayer.Calculation
                     Console.WriteLine("{0}: {1}\n", r.UniqueId, e.Message);
                     Helper.Logger.Log(e, r.UniqueId);
 
-                    // EntityErrorList is added to concurrently from parallel iterations.
-                    EntityErrorList.Add(r);
+                    // EntityErrorList is added to concurrently from parallel iterations, so the add is locked.
+                    lock (EntityErrorList) { EntityErrorList.Add(r); }
                 }
             });
 

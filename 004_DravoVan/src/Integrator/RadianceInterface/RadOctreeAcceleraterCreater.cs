@@ -332,10 +332,6 @@ namespace DravoVan.Integrator.RadianceInterface
 
 		private void ConvertRadToOctMacOS(ModelDetails md, string mappath)
 		{
-			// Spaces in the mapped path are backslash-escaped for the shell script that runs these
-			// commands.
-			string escapedMappath = mappath.Replace(" ", "\\ ");
-
 			string relSkyPath = Path.Combine(md.SkyFolderRelative, "Sky.rad");
 
 			List<string> errorsInExec = new List<string>();
@@ -343,7 +339,7 @@ namespace DravoVan.Integrator.RadianceInterface
 
 			// Use oconv from Radiance to create octree
 			// will need updating for furniture, may need throughput weighted version of oconv
-			string arguments = $"\"\"{Path.Combine(escapedMappath, relSkyPath)}\"\" \"\"{(File.Exists(md.MaterialWindowRadFilepath) ? Path.Combine(escapedMappath, md.MaterialWindowRadFilepathRelative) : string.Empty)}\"\" \"\"{Path.Combine(escapedMappath, md.MaterialRadFilepathRelative)}\"\" \"\"{Path.Combine(escapedMappath, md.AssetFilePathRelative)}\"\" > \"\"{Path.Combine(escapedMappath, md.AggregateFilePathRelative)}\"\"";
+			string arguments = $"\"{Path.Combine(mappath, relSkyPath)}\" \"{(File.Exists(md.MaterialWindowRadFilepath) ? Path.Combine(mappath, md.MaterialWindowRadFilepathRelative) : string.Empty)}\" \"{Path.Combine(mappath, md.MaterialRadFilepathRelative)}\" \"{Path.Combine(mappath, md.AssetFilePathRelative)}\" > \"{Path.Combine(mappath, md.AggregateFilePathRelative)}\"";
 
 			scriptText.Add(Helper.RadianceBinFolder + "/oconv " + arguments);
 
@@ -362,19 +358,19 @@ namespace DravoVan.Integrator.RadianceInterface
 			Helper.Logger.Log("Creating extra octrees for climate calculations");
 
 			string octreeWindowDcdPath = Path.Combine(md.AggregateFolderRelPath, md.AggregateName + "Dcd." + md.AggregateExtension);
-			arguments = $"\"\"{Path.Combine(escapedMappath, relSkyPath)}\"\" \"\"{(File.Exists(md.MaterialWindowRadFilepath) ? Path.Combine(escapedMappath, md.MaterialWindowRadFilepathRelative) : string.Empty)}\"\" \"\"{Path.Combine(escapedMappath, md.BlackMaterialRadFilepathRelative)}\"\" \"\"{Path.Combine(escapedMappath, md.AssetFilePathRelative)}\"\" > \"\"{Path.Combine(escapedMappath, octreeWindowDcdPath)}\"\"";
+			arguments = $"\"{Path.Combine(mappath, relSkyPath)}\" \"{(File.Exists(md.MaterialWindowRadFilepath) ? Path.Combine(mappath, md.MaterialWindowRadFilepathRelative) : string.Empty)}\" \"{Path.Combine(mappath, md.BlackMaterialRadFilepathRelative)}\" \"{Path.Combine(mappath, md.AssetFilePathRelative)}\" > \"{Path.Combine(mappath, octreeWindowDcdPath)}\"";
 			scriptText.Add(Helper.RadianceBinFolder + "/oconv " + arguments);
 
 			string octreeSunOconvPath = Path.Combine(md.AggregateFolderRelPath, md.AggregateName + "Cds." + md.AggregateExtension);
 			File.WriteAllText(Path.Combine(md.SkyFolder, "Suns.rad"), "void light solar 0 0 3 1e6 1e6 1e6\n");
 			string relSunPath = Path.Combine(md.SkyFolderRelative, "Suns.rad");
 
-			scriptText.Add(Helper.RadianceBinFolder + "/cnt 5165 | " + Helper.RadianceBinFolder + "/rcalc -e MF:6 -f /usr/local/radiance/lib/reinsrc.cal -e Rbin=recno -o 'solar source sun 0 0 4 ${Dx} ${Dy} ${Dz} 0.533' >> \"\"" + Path.Combine(escapedMappath, relSunPath) + "\"\"");
+			scriptText.Add(Helper.RadianceBinFolder + "/cnt 5165 | " + Helper.RadianceBinFolder + "/rcalc -e MF:6 -f /usr/local/radiance/lib/reinsrc.cal -e Rbin=recno -o 'solar source sun 0 0 4 ${Dx} ${Dy} ${Dz} 0.533' >> \"" + Path.Combine(mappath, relSunPath) + "\"");
 
 			if (this.Abort)
 				throw new OperationCanceledException("Conversion cancellation requested by the user");
 
-			arguments = $"\"\"{Path.Combine(escapedMappath, relSunPath)}\"\" \"\"{(File.Exists(md.MaterialWindowRadFilepath) ? Path.Combine(escapedMappath, md.MaterialWindowRadFilepathRelative) : string.Empty)}\"\" \"\"{Path.Combine(escapedMappath, md.BlackMaterialRadFilepathRelative)}\"\" \"\"{Path.Combine(escapedMappath, md.AssetFilePathRelative)}\"\" > \"\"{Path.Combine(escapedMappath, octreeSunOconvPath)}\"\"";
+			arguments = $"\"{Path.Combine(mappath, relSunPath)}\" \"{(File.Exists(md.MaterialWindowRadFilepath) ? Path.Combine(mappath, md.MaterialWindowRadFilepathRelative) : string.Empty)}\" \"{Path.Combine(mappath, md.BlackMaterialRadFilepathRelative)}\" \"{Path.Combine(mappath, md.AssetFilePathRelative)}\" > \"{Path.Combine(mappath, octreeSunOconvPath)}\"";
 			scriptText.Add(Helper.RadianceBinFolder + "/oconv " + arguments);
 
 			Helper.RunScriptsAsCommandMac(mappath, "radianceConversion", scriptText);
