@@ -418,7 +418,8 @@ namespace ZENVELOR.CommonForms.Service
                 if (calcType == CalculationType.VSC || calcType == CalculationType.VSC_EQ_FP ||
                     calcType == CalculationType.SkylineMask || calcType == CalculationType.SVFI_FullMethod ||
                     calcType == CalculationType.VSC_Median || calcType == CalculationType.VSC_EQ || calcType == CalculationType.PartO ||
-                    calcType == CalculationType.SE || calcType == CalculationType.ADF)
+                    calcType == CalculationType.SE || calcType == CalculationType.ADF || calcType == CalculationType.DF ||
+                    calcType == CalculationType.View)
                 {
                     // Windows for a room set are loaded and sorted only once per key per export
                     // run, even when several room calculations use the same group.
