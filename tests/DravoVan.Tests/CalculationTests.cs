@@ -211,7 +211,8 @@ namespace DravoVan.Tests
             // Each group's model octree and the climate ones (direct sky, suns) the engines read.
             Assert.Equal(6, Directory.GetFiles(new ModelDetails(job, GROUPS.PROPOSED).AggregateFolder, "*.oct").Length);
             Scene.Weather();
-            foreach (var (t, reg) in new[] { (CalculationType.SDA, Regulations.LEED), (CalculationType.DI, Regulations.BREEAM),
+            // BREEAM sDA takes its room targets from the EN 17037 criterion, as SDABREEAMResults judges it.
+            foreach (var (t, reg) in new[] { (CalculationType.SDA, Regulations.LEED), (CalculationType.SDA, Regulations.BREEAM), (CalculationType.DI, Regulations.BREEAM),
                 (CalculationType.UDI, Regulations.EFA), (CalculationType.ASE, Regulations.LEED), (CalculationType.SGA, Regulations.EN17037) })
             {
                 var room = Scene.Room(Scene.Window());

@@ -293,6 +293,9 @@ namespace DrasaVan.BusinessLayer
 
         public void SetClimateDaylightCriteria(Room room, CalculationType calcType, Regulations regulation)
         {
+            // BREEAM sDA has no criterion of its own: SDABREEAMResults judges by the EN 17037 one,
+            // whose SetRoomCriterion writes the BREEAM targets too.
+            if (calcType == CalculationType.SDA && regulation == Regulations.BREEAM) { regulation = Regulations.EN17037; }
             var criterion = ProjectDetails.Instance.GetAssessmentCriteria(calcType, regulation) as ClimateCriterion;
             if (criterion != null)
             {
