@@ -306,6 +306,20 @@ namespace ZENVELOR.Tests
                 double Mean(int x0, int x1) => Enumerable.Range(x0, x1 - x0).SelectMany(x => Enumerable.Range(26, 8).Select(y => (double)png.GetPixel(x, y).GetBrightness())).Average();
                 Assert.InRange(Mean(44, 54) - Mean(2, 30), 0.25, 1);
             }
+
+            // Stopped after its first pass (the form's Stop cancels the token the render reads),
+            // a render (again with the renderer, as for each camera) saves that pass as it showed
+            // it, below the header: the sky, untonemapped, not averaged over one pass more.
+            var stop = new System.Threading.CancellationTokenSource();
+            System.Drawing.Bitmap frame = null;
+            render.Events.ReportProgress += (s, e) => { frame = (System.Drawing.Bitmap)((object[])e.Data)[2]; stop.Cancel(); };
+            render.InitializeRender(scene, image, md, ui.GetTranslationPoint(), octRecreated);
+            image.Tonemapping = false; image.Exposure = 0.01;
+            Client.Render.CancellationToken = stop.Token;
+            try { Assert.Throws<OperationCanceledException>(() => render.RenderImage(image, 1)); }
+            finally { Client.Render.CancellationToken = default; }
+            using (var png = new System.Drawing.Bitmap(image.ImagePath))
+                Assert.Equal(frame.GetPixel(48, 48).ToArgb(), png.GetPixel(48, 48 + png.Height - frame.Height).ToArgb());
         }
     }
 }

@@ -147,7 +147,7 @@ namespace ZENVELOR.Client
         }
 
         /// <summary>
-        /// Runs the iterations; a cancelled render saves what it has and stops.
+        /// Runs the iterations; a cancelled render saves the passes it has made and stops.
         /// </summary>
         public virtual Bitmap RenderImage(ImageDetails imageDetails, int updateImgCount, string suffix = "")
         {
@@ -157,7 +157,7 @@ namespace ZENVELOR.Client
             {
                 if (CancellationToken.IsCancellationRequested)
                 {
-                    imageDetails.Iterations = i;
+                    imageDetails.Iterations = i - 1;
                     SaveImage(integrator.ImageFilm, imageDetails);
                     CancellationToken.ThrowIfCancellationRequested();
                 }
@@ -193,7 +193,8 @@ namespace ZENVELOR.Client
             if (!imageDetails.AddHeader || headerImage == null)
                 return finalImage;
             bool vertical = headerLocation == ImageHelper.HeaderLocation.Top || headerLocation == ImageHelper.HeaderLocation.Bottom;
-            return ImageHelper.Combine(new List<Bitmap> { headerImage, finalImage }, false, vertical);
+            // Combine disposes the images it is given: the header is kept for the next image.
+            return ImageHelper.Combine(new List<Bitmap> { headerImage.Clone() as Bitmap, finalImage }, false, vertical);
         }
 
         /// <summary>
