@@ -464,12 +464,14 @@ namespace ZallaRia.DataAccessLayer
 
     /// <summary>
     /// Prefers the non-template 3D view named {3D}, otherwise the first one found. The result is
-    /// cached across documents until ResetCachedValues runs or useCache is false.
+    /// cached across documents until ResetCachedValues runs; with useCache false (a linked
+    /// document's view) it is looked up and the cache is left as it was.
     /// </summary>
     public static View3D GetDefault3dView(Document document, bool useCache = true)
     {
       if (!useCache || default3dView == null)
       {
+        View3D view = null;
         var viewFamilyType = new FilteredElementCollector(document)
           .OfClass(typeof(View3D))
           .Cast<View3D>()
@@ -477,14 +479,17 @@ namespace ZallaRia.DataAccessLayer
 
         if (viewFamilyType != null)
         {
-          default3dView =
+          view =
             viewFamilyType.Where(v => v.Name == "{3D}")
               .FirstOrDefault();
 
-          if (default3dView == null)
-            default3dView = viewFamilyType.FirstOrDefault();
+          if (view == null)
+            view = viewFamilyType.FirstOrDefault();
         }
 
+        if (!useCache)
+          return view;
+        default3dView = view;
       }
 
 

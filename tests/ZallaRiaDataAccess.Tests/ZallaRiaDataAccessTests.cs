@@ -398,6 +398,37 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal("101", Assert.Single(windows).Room?.Name);
         }
 
+        // The calculation's conversion of a group holding a linked model (its elements are taken in the link's phase, read
+        // from the link's own 3D view), then a room registered in the register pane: the room's ceiling is looked for in the
+        // host's 3D view, so the floor above it gives its ceiling height.
+        [Fact]
+        public void ARoomRegisteredAfterALinkedModelsConversionTakesItsCeilingFromTheHost()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            File.WriteAllLines(Path.Combine(dir, "block.txt"), new[] { "Document title=\"block.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
+                "View 8 name=\"{3D}\" type=ThreeD active=1", "Wall 10 name=\"Block wall\" level=1 box=0,0,0,20,0.5,10 orientation=0,-1,0" });
+            File.WriteAllLines(Path.Combine(dir, "host.txt"), File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
+                .Concat(new[] { "Floor 21 name=\"First floor\" level=1 poly=0,0;20,0;20,15;0,15 z=8 height=0.5 material=5", "Link 60 file=block.txt origin=100,0,0" }));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "host.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            conn.StartTransaction();
+            new DrasaVan.BusinessLayer.GroupBll().Add("EXISTING", new[] { 10, 60 }.Select(i => new ID(new ElementId(i))).ToList());
+            conn.CommitTransaction();
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
+            // The link's wall, 100 ft east.
+            Assert.Contains(triDal.Triangulate("EXISTING", null, false).Cast<LightTriangle>(), t => t.P0.X > 30);
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            conn.CommitTransaction();
+
+            Assert.Equal(FootToMeter(8 - 0.001), Dal<IRoomDal>("Room").SelectAll().Single().CeilingHeight, 4);
+        }
+
         [Theory]
         [InlineData("2020")]
         [InlineData("2024")]

@@ -99,6 +99,8 @@ namespace Autodesk.Revit.DB
                     var file = Path.Combine(folder, k["file"]);
                     link.linkDocument = Read(file);
                     link.linkDocument.IsLinked = true;
+                    // Every link instance has its link type, named after the linked file, as in the host.
+                    link.typeId = doc.Add(new RevitLinkType { name = link.linkDocument.Title, Category = link.Category }).Id;
                     var o = Point(k, "origin");
                     if (o != null) link.transform = Transform.CreateTranslation(o);
                     e = link;
