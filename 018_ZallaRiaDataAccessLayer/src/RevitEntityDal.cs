@@ -2337,6 +2337,9 @@ namespace ZallaRia.DataAccessLayer
                     RevitVersionHandler?.SetEntityDoubleMap(ent, doubleMap);
                     ds.SetEntity(ent);
                 }
+                // A registration reads the required ADF of its room type from this map (GetRequiredADFValue).
+                if (parameterName == Helper.ParameterMapName.RoomType)
+                    cachedRoomTypeSortRef = null;
                 return true;
             }
             catch (Exception ex)

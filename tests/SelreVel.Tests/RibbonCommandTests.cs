@@ -500,6 +500,31 @@ namespace SelreVel.Tests
             }
         }
 
+        // Room types edited in the modify pane between two registrations in the open register pane (no command runs
+        // between them): the room registered after the edit takes the ADF the list now gives its type.
+        [Fact]
+        public void RoomTypes_EditedBetweenTwoRegistrations_GiveTheNextRegisteredRoomItsAdf()
+        {
+            var roomBll = (RoomRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
+            var doc = App.ActiveUIDocument.Document;
+            Func<double> register = () =>
+            {
+                using (var t = new Transaction(doc, "Register"))
+                {
+                    t.Start();
+                    doc.GetElement(new ElementId(30)).get_Parameter(BuiltInParameter.ROOM_DEPARTMENT).Set("Kitchen");
+                    var room = Ui.RoomBll.GetAll().Single();
+                    Assert.True(roomBll.Add(room, null, -1));
+                    t.RollBack();
+                    return room.RequiredADF;
+                }
+            };
+            register();
+            Ui.UpdateParameterMap(ParameterMapName.RoomType, new Dictionary<string, double> { { "Kitchen", 3 } });
+            App.RaiseIdling();
+            Assert.Equal(3, register());
+        }
+
         // Property types: the pass values the register pane's and the modify pane's property type lists save (under
         // the names the lists give them) are kept in the project details.
         [Fact]
