@@ -121,6 +121,34 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void SkyVisibility_AWallAloneInItsGroupCastsTheSameLitAreaAsWithTheGroundUnderTheRoom()
+        {
+            // A flat 15 m high wall 3 m in front of the window is the whole existing group, so the
+            // room lies outside the group's box; the proposed group keeps the ground under the room.
+            int group = 0;
+            Scene.Load(0, 0, (m, t) =>
+            {
+                t.RemoveRange(0, group++ == 0 ? 14 : 12); // the block, and in the existing group the ground
+                int n = m.Vertices.Count;
+                foreach (var (x, z) in new[] { (-7.5, 0.0), (7.5, 0.0), (7.5, 15.0), (-7.5, 15.0) })
+                    m.Vertices.Add(new LightVector(x, 3, z));
+                t.Add(new LightTriangle(n, n + 2, n + 1, m));
+                t.Add(new LightTriangle(n, n + 3, n + 2, m));
+            });
+            foreach (var type in new[] { CalculationType.ROL, CalculationType.DD })
+            {
+                var room = Scene.Room(Scene.Window());
+                room.LitAreas[type] = new DoubleArrayWrapper(new double[2]);
+                var calc = Create(type);
+                calc.BllObject = new RoomBll();
+                calc.CalcRooms(new List<Room> { room }, Both);
+                var lit = room.LitAreas[type].Result;
+                Assert.InRange(lit[1], 1, 11);
+                Assert.Equal(lit[1], lit[0], 1);
+            }
+        }
+
+        [Fact]
         public void SkyVisibility_LitAreaCoversATurnedRoomToItsOutline()
         {
             // Turned 30 degrees, the grid points are only nearly cocircular: the mesh must still hold a triangle

@@ -319,6 +319,9 @@ namespace DravoVan.BusinessLayer.Calculation
                                                     for (int y = heightMin; y < heightMax; y++)
                                                     {
                                                         LightRay ray = CreateRay(viewpoint, viewdirAngle, x, y);
+                                                        // The grid walk starts in a cell: a point outside the group's box is
+                                                        // first moved onto it, as Trace and TraceFirst(ray) do.
+                                                        Scene.SetRayStartWithinSceneBB(ray);
 
                                                         ISect sect = Scene.TraceFirst(ray, ray.Start, winId, winIds);
 
