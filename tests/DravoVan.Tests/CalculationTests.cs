@@ -121,10 +121,11 @@ namespace DravoVan.Tests
         }
 
         [Fact]
-        public void SkyVisibility_AWallAloneInItsGroupCastsTheSameLitAreaAsWithTheGroundUnderTheRoom()
+        public void AWallAloneInItsGroupGivesTheSameResultsAsWithTheGroundUnderTheRoom()
         {
             // A flat 15 m high wall 3 m in front of the window is the whole existing group, so the
             // room lies outside the group's box; the proposed group keeps the ground under the room.
+            // The ROL/DD lit area, the fast-mode sky diagram (VSC) and the view out read alike.
             int group = 0;
             Scene.Load(0, 0, (m, t) =>
             {
@@ -146,6 +147,15 @@ namespace DravoVan.Tests
                 Assert.InRange(lit[1], 1, 11);
                 Assert.Equal(lit[1], lit[0], 1);
             }
+            var w = Scene.Window();
+            var section = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
+            section.ShadingForRaycasting = false;
+            try { Create(CalculationType.VSC).CalcWindows(new List<Window> { w }, Both); }
+            finally { section.ShadingForRaycasting = true; }
+            Assert.Equal(w.SkyComponents[1], w.SkyComponents[0], 1);
+            var view = Scene.Room(Scene.Window());
+            Create(CalculationType.View).CalcRooms(new List<Room> { view }, Both);
+            Assert.All(view.AreaGridPoints, gp => Assert.Equal(gp.Results[8], gp.Results[7], 2)); // distance to the wall
         }
 
         [Fact]

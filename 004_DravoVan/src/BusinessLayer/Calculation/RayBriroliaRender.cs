@@ -166,6 +166,9 @@ namespace DravoVan.BusinessLayer.Calculation
                                                         LightRay ray = CreateRay(viewpoint, viewdirAngle, x, y);
                                                         ISect sect = shade ? Scene.Trace(ray, false, false, false, RenderBackface, currentWinId) :
                                                                              Scene.TraceFirst(ray);
+                                                        // The walk moves a start outside the group's box onto the box; the fast
+                                                        // fill measures altitudes from the ray start, the view point.
+                                                        ray.Start = viewpoint;
 
                                                         LightVector4 color = RenderTriangleWithTransparency(ref sect);
 

@@ -394,6 +394,8 @@ namespace DravoVan.BusinessLayer.Calculation
 
                     LightVector c = new LightVector();
                     ISect sect = scene.Trace(r0, false, true, false, true);
+                    // Trace moves a start outside the group's box onto the box; distances are from the eye.
+                    if (!ISect.IsNull(sect)) sect.Dist = sect.Position.DistanceTo(gp.Point);
                     if (ISect.IsNull(sect))
                     {
                         // the viewing rays captures gray if it does not intersect
