@@ -683,6 +683,10 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
           this.v0 = this.v0.TransformBy(this.matrix);
           this.v1 = this.v1.TransformBy(this.matrix);
           this.v2 = this.v2.TransformBy(this.matrix);
+          // A mirroring block transform (a negative scale factor) turns the face inside out, so
+          // two corners swap back to keep it facing out.
+          if (Vector3d.XAxis.TransformBy(this.matrix).CrossProduct(Vector3d.YAxis.TransformBy(this.matrix)).DotProduct(Vector3d.ZAxis.TransformBy(this.matrix)) < 0.0)
+            (this.v1, this.v2) = (this.v2, this.v1);
         }
         if (this.writer != null)
           this.writer.WriteLine(string.Format("{0:F6} {1:F6} {2:F6} {3:F6} {4:F6} {5:F6} {6:F6} {7:F6} {8:F6} {9} {10} {11} {12}", (object) (this.v0.X - this.shift.X), (object) (this.v0.Y - this.shift.Y), (object) (this.v0.Z - this.shift.Z), (object) (this.v1.X - this.shift.X), (object) (this.v1.Y - this.shift.Y), (object) (this.v1.Z - this.shift.Z), (object) (this.v2.X - this.shift.X), (object) (this.v2.Y - this.shift.Y), (object) (this.v2.Z - this.shift.Z), (object) this.entCount, (object) this.lyr_material.Item1.LayerID, (object) this.lyr_material.Item2.MaterialString, (object) this.tag));

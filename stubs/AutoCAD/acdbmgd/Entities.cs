@@ -848,12 +848,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal override void Transform(Matrix3d m)
         {
-            var x = new Vector3d(Math.Cos(rotation), Math.Sin(rotation), 0).TransformBy(Matrix3d.PlaneToWorld(normal)).TransformBy(m);
+            // A mirror keeps the insert a mirror image, as AutoCAD does: its X scale changes sign and its X axis turns round.
+            double mirror = m.Determinant < 0 ? -1 : 1;
+            var x = new Vector3d(Math.Cos(rotation), Math.Sin(rotation), 0).TransformBy(Matrix3d.PlaneToWorld(normal)).TransformBy(m) * mirror;
             double f = x.Length;
             position = position.TransformBy(m); normal = normal.TransformBy(m).GetNormal();
             var xl = x.TransformBy(Matrix3d.WorldToPlane(normal));
             rotation = Math.Atan2(xl.Y, xl.X);
-            scale = new Scale3d(scale.X * f, scale.Y * f, scale.Z * f);
+            scale = new Scale3d(scale.X * f * mirror, scale.Y * f, scale.Z * f);
         }
 
         public override void Explode(DBObjectCollection entitySet)
