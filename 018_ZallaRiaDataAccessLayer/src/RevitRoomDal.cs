@@ -753,8 +753,9 @@ namespace ZallaRia.DataAccessLayer
                 XYZ winFacing = ed.Orientation;
 
                 // The helper may adjust the point and facing. They are stored back on the shared
-                // details so rooms checked later start from the adjusted values.
-                bool isWinIntersectsRoom = RevitRoomHelper.IsWindowPointInRoom(RevitBaseDal.document, ed.Element, revitRoom, ref winPoint, ref winFacing);
+                // details so rooms checked later start from the adjusted values. The window is read
+                // in its own document, as a linked window's glazing materials are the link's.
+                bool isWinIntersectsRoom = RevitRoomHelper.IsWindowPointInRoom(ed.Element.Document, ed.Element, revitRoom, ref winPoint, ref winFacing);
                 ed.Centre = winPoint;
                 ed.Orientation = winFacing;
 

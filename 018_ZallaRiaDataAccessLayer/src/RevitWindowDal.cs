@@ -187,6 +187,11 @@ namespace ZallaRia.DataAccessLayer
             Element element = GetWindowElement(RevitHelper.ReloadId(w.Id), w.LinkedModelId);
             FamilyInstance instance = element as FamilyInstance;
             Transform transform = instance.GetTransform();
+            // A linked window's glazing is in the link's document and coordinates: its materials are
+            // read there, the axis is taken into them and the glazing points out of them, as its
+            // registered face (WrapWindow.WrapFace).
+            Transform linkTransform = GetLinkedModelTransform(element, w.LinkedModelId) ?? Transform.Identity;
+            rotationalAxis = linkTransform.Inverse.OfVector(rotationalAxis);
             Options geometryOptions = document.Application.Create.NewGeometryOptions();
             element.get_Geometry(geometryOptions);
 
@@ -195,7 +200,7 @@ namespace ZallaRia.DataAccessLayer
             Plane horizontalPlane = new Plane(new LightVector(0, 0, wph), new LightVector(0, 0, 1));
             LightVector xyzIntersect = new LightVector();
             List<LightVector> isectXYZ = new List<LightVector>();
-            var glazingFaces = RevitHelper.GetElementGlazingFaces(document, instance, rotationalAxis);
+            var glazingFaces = RevitHelper.GetElementGlazingFaces(element.Document, instance, rotationalAxis);
 
             List<ID> ids = new List<ID>();
             // Fixed height for the area labels this method creates.
@@ -217,7 +222,7 @@ namespace ZallaRia.DataAccessLayer
                             // become world coordinates.
                             if (curve is Autodesk.Revit.DB.Line)
                             {
-                                XYZ face_pt = glazingFace.Item2.OfPoint(curve.GetEndPoint(0));
+                                XYZ face_pt = linkTransform.OfPoint(glazingFace.Item2.OfPoint(curve.GetEndPoint(0)));
                                 worldCoordDoubles.Add(face_pt);
                             }
                             else
@@ -235,7 +240,7 @@ namespace ZallaRia.DataAccessLayer
                                     // endpoints are included. For a bound curve the samples fall
                                     // at 0, 1/19, …, 1.
                                     double angle = (((double)j / (Npts - 1)) * (endAngle - startAngle)) + startAngle;
-                                    XYZ face_pt = glazingFace.Item2.OfPoint(curve.Evaluate(angle, endpointsAnglesSpecified));
+                                    XYZ face_pt = linkTransform.OfPoint(glazingFace.Item2.OfPoint(curve.Evaluate(angle, endpointsAnglesSpecified)));
                                     worldCoordDoubles.Add(face_pt);
                                 }
                             }
@@ -465,6 +470,11 @@ namespace ZallaRia.DataAccessLayer
             Element element = GetWindowElement(RevitHelper.ReloadId(w.Id), w.LinkedModelId);
             FamilyInstance instance = element as FamilyInstance;
             Transform transform = instance.GetTransform();
+            // A linked window's glazing is in the link's document and coordinates: its materials are
+            // read there, the axis is taken into them and the glazing points out of them, as its
+            // registered face (WrapWindow.WrapFace).
+            Transform linkTransform = GetLinkedModelTransform(element, w.LinkedModelId) ?? Transform.Identity;
+            rotationalAxis = linkTransform.Inverse.OfVector(rotationalAxis);
             Options geometryOptions = document.Application.Create.NewGeometryOptions();
             element.get_Geometry(geometryOptions);
 
@@ -473,7 +483,7 @@ namespace ZallaRia.DataAccessLayer
             List<LightVector> isectXYZ = new List<LightVector>();
             // Sum of below-glazing area over all loops of all glazing faces of the window.
             double belowArea = 0;
-            var glazingFaces = RevitHelper.GetElementGlazingFaces(document, instance, rotationalAxis);
+            var glazingFaces = RevitHelper.GetElementGlazingFaces(element.Document, instance, rotationalAxis);
             foreach (var glazingFace in glazingFaces)
             {
                 foreach (CurveLoop curveLoop in glazingFace.Item1.GetEdgesAsCurveLoops())
@@ -485,7 +495,7 @@ namespace ZallaRia.DataAccessLayer
                         {
                             if (curve is Autodesk.Revit.DB.Line)
                             {
-                                XYZ face_pt = glazingFace.Item2.OfPoint(curve.GetEndPoint(0));
+                                XYZ face_pt = linkTransform.OfPoint(glazingFace.Item2.OfPoint(curve.GetEndPoint(0)));
                                 worldCoordDoubles.Add(face_pt);
                             }
                             else
@@ -497,7 +507,7 @@ namespace ZallaRia.DataAccessLayer
                                 for (int j = 0; j < Npts; j++)
                                 {
                                     double angle = (((double)j / (Npts - 1)) * (endAngle - startAngle)) + startAngle;
-                                    XYZ face_pt = glazingFace.Item2.OfPoint(curve.Evaluate(angle, endpointsAnglesSpecified));
+                                    XYZ face_pt = linkTransform.OfPoint(glazingFace.Item2.OfPoint(curve.Evaluate(angle, endpointsAnglesSpecified)));
                                     worldCoordDoubles.Add(face_pt);
                                 }
                             }

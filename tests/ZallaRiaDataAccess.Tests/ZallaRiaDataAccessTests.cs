@@ -398,6 +398,73 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal("101", Assert.Single(windows).Room?.Name);
         }
 
+        // Window ADF Glazing Faces (WindowBelowAreaFace -> WindowBll.AddGlazingFaces) on a window of a linked model placed
+        // 100 ft east and 10 ft up: the glazing (a material of the link's own) is found and its face inserted where the window
+        // stands in the host, as its registered face, and the ADF below-area split (GetBelowArea) takes the working plane at
+        // the window's host height.
+        [Fact]
+        public void ALinkedWindowsGlazingFaceIsInsertedWhereTheWindowStandsInTheHost()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            // The link's glass has an id of its own (the host has no element 33).
+            File.WriteAllLines(Path.Combine(dir, "glzblock.txt"), house.Select(l => l.Replace("house.rvt", "glzblock.rvt").Replace("Material 3 ", "Material 33 ").Replace("material=3 ", "material=33 ")));
+            File.WriteAllLines(Path.Combine(dir, "glzhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room"))
+                .Select(l => l.Replace("house.rvt", "glzhost.rvt")).Concat(new[] { "Link 60 file=glzblock.txt origin=100,0,10" }));
+            var hostDoc = uiApp.OpenAndActivateDocument(Path.Combine(dir, "glzhost.txt")).Document;
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            var winId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Windows").Single(id => (id.NativeObject as Window).Name == "W1");
+            conn.StartTransaction();
+            Assert.True(Dal<IWindowDal>("Window").Insert(new Window { Id = winId, IsFromLinkedModel = true, LinkedModelId = (winId.NativeObject as Window).LinkedModelId }, conn));
+            conn.CommitTransaction();
+            var window = Dal<IWindowDal>("Window").SelectAll().Single();
+
+            conn.StartTransaction();
+            new DrasaVan.BusinessLayer.WindowBll().AddGlazingFaces(window, FootToMeter(20));
+            conn.CommitTransaction();
+            // W1's glazing, x 6..10 ft and z 3..7 ft in the link.
+            var face = new FilteredElementCollector(hostDoc).OfClass(typeof(DirectShape)).Single(e => e.Name.EndsWith("GlazingFace")).get_BoundingBox(null);
+            Assert.Equal(106, face.Min.X, 3);
+            Assert.Equal(13, face.Min.Z, 3);
+            // Half the window lies below 15 ft in the host.
+            Assert.Equal(window.Face.Area / 2, Dal<IWindowDal>("Window").GetBelowArea(window, FootToMeter(15), Point3D.Zero), 4);
+        }
+
+        // The calculation's room windows (RoomBll.GetWindows -> SelectWindows) for a room of a linked model with a rooflight
+        // that keeps no room (no from/to room) and whose glass is a material of the link's own: the rooflight's glazing is
+        // read in the link's document, so its upward normal finds the room below it.
+        [Fact]
+        public void ALinkedRoomsRooflightWithoutARoomLinkIsFoundByItsGlazing()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "rlblock.txt"), house.Where(l => !l.StartsWith("Window")).Select(l => l.Replace("house.rvt", "rlblock.rvt").Replace("Material 3 ", "Material 33 "))
+                .Concat(new[] { "Window 42 level=1 family=\"Rooflight\" type=\"1200x1200\" box=8,6,9,12,10,9.2 material=33 mark=R1" }));
+            File.WriteAllLines(Path.Combine(dir, "rlhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room"))
+                .Select(l => l.Replace("house.rvt", "rlhost.rvt")).Concat(new[] { "Link 60 file=rlblock.txt origin=100,0,0" }));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "rlhost.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            var roomId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms").Single();
+            var winId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Windows").Single();
+            var newRoom = new Room { Id = roomId, IsFromLinkedModel = true, LinkedModelId = (roomId.NativeObject as Room).LinkedModelId };
+            newRoom.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(newRoom, conn));
+            Assert.True(Dal<IWindowDal>("Window").Insert(new Window { Id = winId, BuildingName = newRoom.BuildingName, IsFromLinkedModel = true, LinkedModelId = (winId.NativeObject as Window).LinkedModelId }, conn));
+            conn.CommitTransaction();
+            var room = Dal<IRoomDal>("Room").SelectAll().Single();
+
+            new DrasaVan.BusinessLayer.RoomBll().GetWindows(room);
+
+            Assert.Equal("R1", Assert.Single(room.Windows).Name);
+        }
+
         // The calculation's conversion of a group holding a linked model (its elements are taken in the link's phase, read
         // from the link's own 3D view), then a room registered in the register pane: the room's ceiling is looked for in the
         // host's 3D view, so the floor above it gives its ceiling height.
