@@ -131,6 +131,100 @@ namespace ZENVELOR.Tests
             Assert.Single(ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(room.LayerId, CalculationType.DF, GROUPS.EXISTING)));
         }
 
+        // Show results of a BREEAM DF and a rights-of-light DF task (AutoCAD, the default textured
+        // image): the grid's DF, fractions after the post-process, is drawn against the legends'
+        // percent bands, and the image, placed as AutoCAD places it (row 0 at its origin + v), has
+        // the room's north where the room's north is: DF 3.5 % (BREEAM) or 0.3 % (ROL) in R1's
+        // northern half, 0.5 % or 0.1 % in its southern.
+        [Fact]
+        public void WriteResult_draws_the_DF_images_in_percent_with_the_rooms_north_at_north()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
+            var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
+            Environment.SetEnvironmentVariable("PATH", radiance + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(true, false, ui.GetTranslationPoint());
+            InstallDravoVanBehindAWall();
+            // The DF legend's 3 % and 0.1 % bands; the ROL DF legend's 0.2 % (its target) and 0 %.
+            foreach (var (type, regulation, north, south, northColour, southColour) in new[] {
+                (CalculationType.DF, Regulations.BREEAM, 3.5, 0.5, System.Drawing.Color.FromArgb(238, 240, 43), System.Drawing.Color.FromArgb(102, 102, 52)),
+                (CalculationType.ROLDF, Regulations.RightsOfLight, 0.3, 0.1, System.Drawing.Color.FromArgb(242, 232, 104), System.Drawing.Color.Blue) })
+            {
+                var timer = new Timer { Interval = 100 };
+                timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+                timer.Start();
+                var service = new Service(ui);
+                service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
+                    new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
+                var sd = service.Sent;
+                // The engine's DF on the sky of 100 the post-process divides by.
+                sd.Rooms.Single().AreaGridPoints.ForEach(gp => gp.Results[0] = gp.Point.Y > 1.5 ? north : south);
+                sd.IsComplete = true;
+                service.JobDone(sd);
+                timer.Dispose();
+
+                var room = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
+                var image = ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(room.LayerId, type, GROUPS.EXISTING)).Single();
+                using (var tr = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
+                {
+                    var raster = (Autodesk.AutoCAD.DatabaseServices.RasterImage)tr.GetObject((Autodesk.AutoCAD.DatabaseServices.ObjectId)image.SessionId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                    var def = (Autodesk.AutoCAD.DatabaseServices.RasterImageDef)tr.GetObject(raster.ImageDefId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                    var toPixel = raster.PixelToModelTransform.Inverse();
+                    using (var png = new System.Drawing.Bitmap(def.ActiveFileName))
+                    {
+                        // The host's pixel (row 0 at the image's top edge) under a model point, in the image's pixels.
+                        System.Drawing.Color At(double x, double y)
+                        {
+                            var p = new Autodesk.AutoCAD.Geometry.Point3d(x, y, room.CalculationHeight).TransformBy(toPixel);
+                            return png.GetPixel((int)(p.X * png.Width / def.Size.X), (int)(p.Y * png.Height / def.Size.Y));
+                        }
+                        Assert.Equal(northColour.ToArgb(), At(2, 2.3).ToArgb());
+                        Assert.Equal(southColour.ToArgb(), At(2, 0.8).ToArgb());
+                    }
+                }
+            }
+        }
+
+
+        // Unregistered and registered again (SELLARIOModify, then SELLARIORegister or SOLMBS): a room drawn anew under
+        // the reference of one that was unregistered gets its own grid for the DF/sDA/View/ROLDF calculations (GetDF and
+        // its siblings read the room meshes cached under the room's reference): R8 4 x 3 m, then a 4 x 6 m R8, 24 m2.
+        [Fact]
+        public void A_room_registered_again_under_its_old_reference_is_calculated_on_its_new_outline()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ID Poly(double y, double z) => ui.EntityBll.InsertEntity(ui.EntityBll.CreatePolyline(new List<Point3D> { new Point3D(80, 0, 0), new Point3D(84, 0, 0), new Point3D(84, y, z), new Point3D(80, y, z) }), "Model");
+            var win = ui.EntityBll.InsertEntity(ui.EntityBll.CreatePolyline(new List<Point3D> { new Point3D(81, 0, 0.9), new Point3D(83, 0, 0.9), new Point3D(83, 0, 2.1), new Point3D(81, 0, 2.1) }), "Model");
+            Console.SetIn(new StringReader(win.HandleId + "\n"));
+            Assert.True(WindowRegisterBll.GetInstance().Add(new Window { Id = win, Face = entity.SelectFaceBy(win, null), Name = "W8", FloorName = "L05", BuildingName = "B1" }, false));
+            double Area(double depth)
+            {
+                var id = Poly(depth, 0);
+                var room = new Room { Id = id, Face = entity.SelectFaceBy(id, null), Name = "R8", FloorName = "L05", BuildingName = "B1" };
+                room.Face.MakeClockWise();
+                new ZENVELOR.WPFControls.ViewModel.RoomProperties.RoomWorkingPlaneVM(room).GetDetail(room);
+                Console.SetIn(new StringReader(win.HandleId + "\n"));
+                Assert.True(RoomRegisterBll.GetInstance().Add(room, ui.GetTranslationPoint(room.Face.Vertecies[0]), -1, true));
+                ui.GroupBll.Delete("RG_R8");
+                ui.GroupBll.Add("RG_R8", new List<ID> { id }, false);
+                return ZENVELOR.GetEntity.GetEntityBase.GetInstance(CalculationType.DF).GetRooms("RG_R8", CalculationType.DF, Point3D.Zero, false, false).Single().AreaGridPoints.Sum(g => g.Area);
+            }
+            Assert.Equal(12, Area(3), 6);
+            var r8 = ui.RoomBll.GetAll().Single(r => r.Name == "R8");
+            ui.RoomBll.GetWindows(r8);
+            Assert.True(RoomRegisterBll.GetInstance().Delete(r8, false, false));
+            ui.EntityBll.DeleteEntity(r8.Face.Id);
+            Assert.Equal(24, Area(6), 6);
+            // R8 and RG_R8 gone for the other tests.
+            Assert.True(RoomRegisterBll.GetInstance().Delete(ui.RoomBll.GetAll().Single(r => r.Name == "R8"), true, false));
+            ui.GroupBll.Delete("RG_R8");
+        }
+
         // Write-back of the sun writers: CalculationService prepares a DD and an SE task on the room
         // group RG_R1 and an AMENITY task on an amenity registered as the register palette registers
         // it (or picked in the dialog), and WriteResult, as on the service's JobDone, puts the results on the drawing's room,

@@ -444,7 +444,7 @@ namespace DrasaVan.BusinessLayer
                 return q;
             };
             var corners = face.Vertecies.Select(toPlane).ToList();
-            double minX = corners.Min(p => p.X), minY = corners.Min(p => p.Y);
+            double minX = corners.Min(p => p.X), minY = corners.Min(p => p.Y), maxY = corners.Max(p => p.Y);
             double extent = Math.Max(corners.Max(p => p.X) - minX, corners.Max(p => p.Y) - minY);
             if (extent <= 0 || size <= 1)
             {
@@ -458,7 +458,9 @@ namespace DrasaVan.BusinessLayer
             {
                 if (gp.Results == null || resultIndex >= gp.Results.Length) { continue; }
                 var p = toPlane(Point3D.FromLightVector(gp.Point));
-                double x = (p.X - minX) * scale, y = (p.Y - minY) * scale;
+                // y runs down from the face's top edge: the film keeps y = 0 in its last row and
+                // the writers flip the bitmap, so y = 0 lands in the image's top row (+Y).
+                double x = (p.X - minX) * scale, y = (maxY - p.Y) * scale;
                 film.AddToPixel((int)x, (int)y, new LightVector(x, y, 0), gp.Results[resultIndex]);
             }
             return film;

@@ -195,10 +195,9 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                 if (IsSelfIntersect(r.Face.Id, shiftCoord))
                     throw new ArithmeticException("Room polyline is self-intersected. " + handleId);
 
-                // Existing rooms drop their cached mesh files because the grid is rebuilt; new
-                // rooms have no cached files yet.
-                if (!newMode)
-                    DeleteMeshFiles(r.UniqueId);
+                // The cached mesh files are dropped because the grid is rebuilt; a new room can
+                // take the reference of an unregistered one whose files are still there.
+                DeleteMeshFiles(r.UniqueId);
 
                 CreateGridPoints(r);
 
