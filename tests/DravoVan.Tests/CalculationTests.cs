@@ -162,14 +162,17 @@ namespace DravoVan.Tests
         public void SkyVisibility_LitAreaCoversATurnedRoomToItsOutline()
         {
             // Turned 30 degrees, the grid points are only nearly cocircular: the mesh must still hold a triangle
-            // on every outline edge, which the contour walk follows, else the lit area stays 0.
+            // on every outline edge, which the contour walk follows, else the lit area stays 0. Turned 1 degree,
+            // a grid point (laid out on the drawing's axes) lies 0.5 mm inside an outline edge.
             Scene.Load(2, 12);
-            double a = Math.PI / 6;
-            var room = Scene.Room(Scene.Window(-Math.Sin(a), Math.Cos(a)), a);
-            var calc = Create(CalculationType.ROL);
-            calc.BllObject = new RoomBll();
-            calc.CalcRooms(new List<Room> { room }, Both);
-            Assert.Equal(12, room.LitAreas[CalculationType.ROL].Result[0], 1);
+            foreach (var a in new[] { Math.PI / 6, Math.PI / 180 })
+            {
+                var room = Scene.Room(Scene.Window(-Math.Sin(a), Math.Cos(a)), a);
+                var calc = Create(CalculationType.ROL);
+                calc.BllObject = new RoomBll();
+                calc.CalcRooms(new List<Room> { room }, Both);
+                Assert.Equal(12, room.LitAreas[CalculationType.ROL].Result[0], 1);
+            }
         }
 
         [Fact]

@@ -569,7 +569,9 @@ namespace DrasaVan.BusinessLayer
             int n = pts.Count;
             if (n < 3) { return; }
             double minX = pts.Min(p => p.X), maxX = pts.Max(p => p.X), minY = pts.Min(p => p.Y), maxY = pts.Max(p => p.Y);
-            double d = 10 * Math.Max(maxX - minX, maxY - minY) + 1, mx = (minX + maxX) / 2, my = (minY + maxY) / 2;
+            // The enclosing triangle lies far out: the circumcircle of an outline edge and an enclosing corner bulges
+            // inside the outline by about edge^2 / (4 x distance), and a grid point that close to the edge takes the edge away.
+            double d = 100000 * Math.Max(maxX - minX, maxY - minY) + 1, mx = (minX + maxX) / 2, my = (minY + maxY) / 2;
             pts.Add(new Point3D(mx - 2 * d, my - d, 0));
             pts.Add(new Point3D(mx + 2 * d, my - d, 0));
             pts.Add(new Point3D(mx, my + 2 * d, 0));
