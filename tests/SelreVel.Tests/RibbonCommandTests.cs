@@ -317,6 +317,32 @@ namespace SelreVel.Tests
             Assert.DoesNotContain(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => images.Contains(e.Name) || e.Name == loss);
         }
 
+        // Rights of light: the ROL task carries no sky; the next idle turn draws the room's existing sky visibility
+        // (set by hand: lit in the room's northern half, away from its south windows) as the room's result image,
+        // the room's north in the image's top rows, coloured as the ROL legend colours lit and unlit.
+        [Fact]
+        public void CalculationServiceRevit_DrawsTheRoomsRolImageWithItsNorthAtTheTop()
+        {
+            Convert(false);
+            var service = new Service();
+            var info = new CalculationInfo(CalculationType.ROL, Regulations.BRE, true, false, true);
+            service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.ROL, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
+            App.RaiseIdling();
+            var room = service.Sent.Rooms.Single();
+            room.AreaGridPoints.Concat(room.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Y > 2.2 ? 1 : 0);
+            service.Sent.IsComplete = true;
+            service.JobDone(service.Sent);
+            App.RaiseIdling();
+            var mode = LegendSettings.Instance.LegendMode;
+            var legend = LegendSettings.Instance.GetCalcTypeActiveLegendInfo(CalculationType.ROL, ref mode);
+            legend.InitializeLegendResults(mode, GROUPS.EXISTING);
+            using (var bmp = new System.Drawing.Bitmap(Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, CalculationType.ROL, GROUPS.EXISTING, false)))
+            {
+                Assert.Equal(LegendSettings.InterpolateColor(legend.LegendResults, mode, 1).ToArgb(), bmp.GetPixel(bmp.Width / 2, bmp.Height / 10).ToArgb());
+                Assert.Equal(LegendSettings.InterpolateColor(legend.LegendResults, mode, 0).ToArgb(), bmp.GetPixel(bmp.Width / 2, bmp.Height * 9 / 10).ToArgb());
+            }
+        }
+
         // Model tools: TriCommand draws the converted EXISTING model's triangles. In a project placed at large shared
         // coordinates (the stand-in has no file key for it) the conversion moves the model near the origin by the
         // translation point; the triangles are drawn back where the walls stand.

@@ -73,7 +73,10 @@ namespace SelreVel.WriteResults
 
         ResultsState.InitCalcState(serviceDetails, group, uiBase.EntityBll.DocumentJobFolder, legendIndex);
 
-        InitCalcObj(serviceDetails);
+        // A ROL task (WriteResultsROL) carries no sky (GetROL), which the sky factory has no sky
+        // for; its grid results need no post-process.
+        if (serviceDetails.SkyDistrib != SkyType.NoSky)
+          InitCalcObj(serviceDetails);
 
         var gridPointMinRoomDist = serviceDetails.GridpointMinDistFromRoomPerimeter;
         // Only the first room's calculation height is used for all meshes; an empty room list
@@ -98,7 +101,7 @@ namespace SelreVel.WriteResults
             ? roomBll.GetResultTextureImageName(room.UniqueId, calculationType.ToString(), group.ToString(), "_Text")
             : "";
         
-          calcBll.ProcessResult(room, group, ResultsState.State.Options);
+          calcBll?.ProcessResult(room, group, ResultsState.State.Options);
 
           var mesh = new Mesh();
           var resultTexts = new List<Text>();
