@@ -17,6 +17,50 @@ namespace ZENVELOR.Tests
 {
     public partial class ZENVELORTests
     {
+        // The model converted to Radiance, with the Radiance stand-in on PATH and as the Radiance bin folder.
+        static void ConvertToRadiance(UIBase.ZENVELORBase ui)
+        {
+            var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
+            Environment.SetEnvironmentVariable("PATH", radiance + ":" + Environment.GetEnvironmentVariable("PATH"));
+            Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(true, false, ui.GetTranslationPoint());
+        }
+
+        // A one-day weather file (21 June, sun from 6 to 20 h) as the project's.
+        static void UseOneDayWeatherFile()
+        {
+            var epw = Path.Combine(Path.GetTempPath(), "zenvelor_tests.epw");
+            File.WriteAllLines(epw, new[] { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" }.Concat(Enumerable.Range(1, 7).Select(i => "HEADER" + i))
+                .Concat(Enumerable.Range(1, 24).Select(h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,0,0,1,2")));
+            ProjectDetails.Instance.WeatherFilePath = epw;
+            ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(epw);
+        }
+
+        // The colours of R1's drawn result image in its northern (y 2.3) and southern (y 0.8) half, read as AutoCAD
+        // shows the image: row 0 at its top edge (origin + v), the pixel under a model point.
+        static (int, int) ResultImagePixels(UIBase.ZENVELORBase ui, CalculationType type, GROUPS group)
+        {
+            var room = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
+            var image = ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(room.LayerId, type, group)).Single();
+            using (var tr = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
+            {
+                var raster = (Autodesk.AutoCAD.DatabaseServices.RasterImage)tr.GetObject((Autodesk.AutoCAD.DatabaseServices.ObjectId)image.SessionId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                var def = (Autodesk.AutoCAD.DatabaseServices.RasterImageDef)tr.GetObject(raster.ImageDefId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                var toPixel = raster.PixelToModelTransform.Inverse();
+                using (var png = new System.Drawing.Bitmap(def.ActiveFileName))
+                {
+                    int At(double y)
+                    {
+                        var p = new Autodesk.AutoCAD.Geometry.Point3d(2, y, room.CalculationHeight).TransformBy(toPixel);
+                        return png.GetPixel((int)(p.X * png.Width / def.Size.X), (int)(p.Y * png.Height / def.Size.Y)).ToArgb();
+                    }
+                    return (At(2.3), At(0.8));
+                }
+            }
+        }
+
         // Write-back of the room writers: CalculationService prepares an APSH task (rooms, as the
         // default CalcRoomSunlights setting sends them), BREEAM and EN 17037 DF tasks, an EN 17037 sDA
         // and a BREEAM daylight illuminance task, LEED ASE, EFA UDI, EN 17037 glare, view and
@@ -33,18 +77,9 @@ namespace ZENVELOR.Tests
             // Radiance bin folder (DF is raytracing-based, so its task needs epw2wea), the model
             // converted to Radiance (sDA reads its sky patches), a wall 10 m to the south in the
             // EXISTING scene and a one-day weather file for the sun positions.
-            var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
-            Environment.SetEnvironmentVariable("PATH", radiance + ":" + Environment.GetEnvironmentVariable("PATH"));
-            Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
-            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
-            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
-            converter.ConvertModel(true, false, ui.GetTranslationPoint());
+            ConvertToRadiance(ui);
             InstallDravoVanBehindAWall();
-            var epw = Path.Combine(Path.GetTempPath(), "zenvelor_tests.epw");
-            File.WriteAllLines(epw, new[] { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" }.Concat(Enumerable.Range(1, 7).Select(i => "HEADER" + i))
-                .Concat(Enumerable.Range(1, 24).Select(h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,0,0,1,2")));
-            ProjectDetails.Instance.WeatherFilePath = epw;
-            ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(epw);
+            UseOneDayWeatherFile();
             ProjectDetails.Instance.ApshWeatherData = true;
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
             var timer = new Timer { Interval = 100 };
@@ -142,12 +177,7 @@ namespace ZENVELOR.Tests
             var ui = Ui();
             var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
             ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
-            var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
-            Environment.SetEnvironmentVariable("PATH", radiance + ":" + Environment.GetEnvironmentVariable("PATH"));
-            Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
-            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
-            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
-            converter.ConvertModel(true, false, ui.GetTranslationPoint());
+            ConvertToRadiance(ui);
             InstallDravoVanBehindAWall();
             // The DF legend's 3 % and 0.1 % bands; the ROL DF legend's 0.2 % (its target) and 0 %.
             foreach (var (type, regulation, north, south, northColour, southColour) in new[] {
@@ -167,28 +197,47 @@ namespace ZENVELOR.Tests
                 service.JobDone(sd);
                 timer.Dispose();
 
-                var room = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
-                var image = ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(room.LayerId, type, GROUPS.EXISTING)).Single();
-                using (var tr = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
-                {
-                    var raster = (Autodesk.AutoCAD.DatabaseServices.RasterImage)tr.GetObject((Autodesk.AutoCAD.DatabaseServices.ObjectId)image.SessionId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
-                    var def = (Autodesk.AutoCAD.DatabaseServices.RasterImageDef)tr.GetObject(raster.ImageDefId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
-                    var toPixel = raster.PixelToModelTransform.Inverse();
-                    using (var png = new System.Drawing.Bitmap(def.ActiveFileName))
-                    {
-                        // The host's pixel (row 0 at the image's top edge) under a model point, in the image's pixels.
-                        System.Drawing.Color At(double x, double y)
-                        {
-                            var p = new Autodesk.AutoCAD.Geometry.Point3d(x, y, room.CalculationHeight).TransformBy(toPixel);
-                            return png.GetPixel((int)(p.X * png.Width / def.Size.X), (int)(p.Y * png.Height / def.Size.Y));
-                        }
-                        Assert.Equal(northColour.ToArgb(), At(2, 2.3).ToArgb());
-                        Assert.Equal(southColour.ToArgb(), At(2, 0.8).ToArgb());
-                    }
-                }
+                Assert.Equal((northColour.ToArgb(), southColour.ToArgb()), ResultImagePixels(ui, type, GROUPS.EXISTING));
             }
         }
 
+
+        // Show results of a LEED ASE task on the proposed scene: the grid's hours over 1000 lux
+        // (slot 0 of the ASE grid, as the post-process reads them for either group; slot 1 holds
+        // the mean lux) are drawn against the legend's 0 to 250 hours: 300 h in R1's northern half
+        // above the 250 h band, 100 h (under 2000 lux) in its southern.
+        [Fact]
+        public void WriteResult_draws_the_proposed_ASE_image_in_hours()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
+            // The EXISTING scene's block as the PROPOSED scene too, for the run only.
+            var existing = ui.GroupBll.GetEntities("EXISTING").ToList();
+            ui.GroupBll.Add("PROPOSED", existing, false);
+            ConvertToRadiance(ui);
+            InstallDravoVanBehindAWall();
+            UseOneDayWeatherFile();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            var service = new Service(ui);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.ASE, GROUPS.PROPOSED, "RG_R1", true,
+                new CalculationInfo(CalculationType.ASE, Regulations.LEED, true, false, true), RenderingMethod.CPU, false, Regulations.LEED) });
+            var sd = service.Sent;
+            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ASE, sd.Regulation, 90, 90);
+            calc.JobFolder = sd.BriroliaDir;
+            calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
+            ui.GroupBll.Delete("PROPOSED");
+            ui.GroupBll.Update("EXISTING", existing, false);
+            ConvertToRadiance(ui);
+            sd.Rooms.Single().AreaGridPoints.ForEach(gp => gp.Results = gp.Point.Y > 1.5 ? new double[] { 300, 100 } : new double[] { 100, 2000 });
+            sd.IsComplete = true;
+            service.JobDone(sd);
+            timer.Dispose();
+
+            Assert.Equal((System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.Gray.ToArgb()), ResultImagePixels(ui, CalculationType.ASE, GROUPS.PROPOSED));
+        }
 
         // Unregistered and registered again (SELLARIOModify, then SELLARIORegister or SOLMBS): a room drawn anew under
         // the reference of one that was unregistered gets its own grid for the DF/sDA/View/ROLDF calculations (GetDF and
