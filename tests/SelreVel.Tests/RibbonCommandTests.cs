@@ -733,6 +733,30 @@ namespace SelreVel.Tests
             }
         }
 
+        // Modify amenity pane (its register business layer's delete): an amenity given its labels-job solid, then
+        // unregistered, leaves no solid on the model, as a window's unregistering takes its solids off (a registration
+        // and labels job again would add a second solid beside the orphan, which no later job clears).
+        [Fact]
+        public void ModifyAmenity_UnregisterTakesTheAmenitysSolidOff()
+        {
+            var amenityBll = (AmenityRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitAmenityRegisterBll"), true);
+            Console.SetIn(new StringReader("20\n"));
+            var picked = Ui.EntityBll.GetEntitiesFromCommand("Select Floor or Mass for Amenity Registration.", FilterType.Amenity).Single();
+            var doc = App.ActiveUIDocument.Document;
+            using (var t = new Transaction(doc, "Amenity"))
+            {
+                t.Start();
+                Assert.True(amenityBll.Add(new Amenity { Id = picked, FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, null, false));
+                Func<Amenity> amenity = () => Ui.AmenityBll.GetAll().Single(a => a.Id.SerializableId == picked.SerializableId);
+                new DrasaVan.BusinessLayer.SolidBll().AddAmenitySolid(new List<Amenity> { amenity() }, new LabelDetails { existing = true, SelectedCalcTypes = new HashSet<CalculationType> { CalculationType.AMENITY } }, null);
+                var solid = (ElementId)Assert.Single(amenity().SolidId.Values).SessionId;
+                Assert.True(amenityBll.Delete(amenity()));
+                var left = doc.GetElement(solid);
+                t.RollBack();
+                Assert.Null(left);
+            }
+        }
+
         // Render: the render dialogs' cameras are made from the document's 3D views.
         [Fact]
         public void GetAllCameras_MakesACameraOfThe3DView()

@@ -24,6 +24,9 @@ namespace SelreVel.BusinessLayer.RegisterBlls
 
         public override bool Delete(Amenity a, IConnectionDal conn = null)
         {
+            // The label and solids go first, as the base and the Revit window delete take them off.
+            txtBll.DeleteLabel(a, conn);
+            new DrasaVan.BusinessLayer.SolidBll().DeleteAllSolids(a, conn);
             return amenityDal.Delete(a, conn);
         }
 
