@@ -16,11 +16,12 @@ public class LicenseCheckerTests : IDisposable
     string Status => File.ReadAllText(Path.Combine(Folder, "Temp Files", "licenseStatus.txt"));
     string Settings => File.ReadAllText(Path.Combine(Folder, "LicenseSettings.xml"));
 
-    // Writes the settings file pointing the client at the stand-in server.
+    // Writes the settings file pointing the client at the stand-in server, with the zero time-out an older
+    // client's file holds (LicenseValidationHelper: "most often the time out setting is zero").
     void WriteSettings()
     {
         Directory.CreateDirectory(Folder);
-        File.WriteAllText(Path.Combine(Folder, "LicenseSettings.xml"), "<LicenseSettings><LicenseKey>OLD-KEY</LicenseKey><MachineName>m</MachineName>" +
+        File.WriteAllText(Path.Combine(Folder, "LicenseSettings.xml"), "<LicenseSettings><TimeoutInSeconds>0</TimeoutInSeconds><LicenseKey>OLD-KEY</LicenseKey><MachineName>m</MachineName>" +
             "<ServerAddress>localhost</ServerAddress><ServerPort>" + server.Ports.First().BoundPort + "</ServerPort></LicenseSettings>");
     }
 

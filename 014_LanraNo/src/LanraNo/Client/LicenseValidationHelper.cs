@@ -344,7 +344,7 @@ namespace LanraNo.Client
         {
             try
             {
-                DateTime deadline = DateTime.UtcNow.AddSeconds(licenseSettings.TimeoutInSeconds);
+                DateTime deadline = DateTime.UtcNow.AddSeconds(Math.Max(10, licenseSettings.TimeoutInSeconds)); //most often the time out setting is zero
                 var callOptions = CallContext.Default.CallOptions.WithDeadline(deadline);
                 callContext = callOptions; // send options
             }
