@@ -496,6 +496,28 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(FootToMeter(8 - 0.001), Dal<IRoomDal>("Room").SelectAll().Single().CeilingHeight, 4);
         }
 
+        // The register pane on a room raised 2 ft off its level (base offset; the plug-in adds it to the room's boundary
+        // and location point, which lie on the level): the room's floor face, where its grids and working planes
+        // start, is 2 ft up, and its ceiling height is taken from there to the floor 8 ft up.
+        [Fact]
+        public void ARoomRaisedOffItsLevelLiesAtItsBaseOffset()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
+                .Select(l => l.StartsWith("Room 30") ? l + " offset=2" : l).Concat(new[] { "Floor 21 level=1 poly=0,0;20,0;20,15;0,15 z=8 height=0.5 material=5" }));
+            uiApp.OpenAndActivateDocument(file);
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            conn.CommitTransaction();
+
+            var read = Dal<IRoomDal>("Room").SelectAll().Single();
+            Assert.All(read.Face.Vertecies, v => Assert.Equal(FootToMeter(2), v.Z, 6));
+            Assert.Equal(FootToMeter(6 - 0.001), read.CeilingHeight, 4);
+        }
+
         [Theory]
         [InlineData("2020")]
         [InlineData("2024")]

@@ -46,16 +46,19 @@ namespace Autodesk.Revit.DB
         public double LimitOffset => BaseOffset + height;
         public double UnboundedHeight => height;
         public double Volume => Area * height;
-        internal double BaseZ => (Level?.Elevation ?? 0) + BaseOffset;
+        internal double LevelZ => Level?.Elevation ?? 0;
+        internal double BaseZ => LevelZ + BaseOffset;
 
         public IList<IList<BoundarySegment>> GetBoundarySegments(SpatialElementBoundaryOptions options)
         {
             var loop = new List<BoundarySegment>();
             for (int i = 0; i < polygon.Count; i++)
-                loop.Add(new BoundarySegment(Line.CreateBound(At(polygon[i]), At(polygon[(i + 1) % polygon.Count])), i < boundaryIds.Count ? boundaryIds[i] : ElementId.InvalidElementId));
+                loop.Add(new BoundarySegment(Line.CreateBound(OnLevel(polygon[i]), OnLevel(polygon[(i + 1) % polygon.Count])), i < boundaryIds.Count ? boundaryIds[i] : ElementId.InvalidElementId));
             return new List<IList<BoundarySegment>> { loop };
         }
         XYZ At(XYZ p) => new XYZ(p.X, p.Y, BaseZ);
+        // As in the host, the boundary (and the location point) lie on the room's level; the base offset raises its solid.
+        XYZ OnLevel(XYZ p) => new XYZ(p.X, p.Y, LevelZ);
 
         public override GeometryElement get_Geometry(Options options)
         {
