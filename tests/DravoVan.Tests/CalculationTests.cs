@@ -101,6 +101,35 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void Apsh_WithoutDiagramsARoomKeepsTheSunItsClearWindowSees()
+        {
+            // Without sky diagrams (a setting; sloped windows always) a room's sun hours are the sun
+            // dots any of its windows sees; one seen in full through a clear window stays in full when
+            // the next window sees it through a tree that lets half through.
+            Scene.Load(2, 12, (m, t) =>
+            {
+                m.Materials.Add(1, new DrasaVan.DataAccessLayer.Framework.Materials.TransTree(new LightVector(0.2), 0.5));
+                int n = m.Vertices.Count;
+                foreach (var (x, z) in new[] { (2.0, 0.0), (6.0, 0.0), (6.0, 6.0), (2.0, 6.0) })
+                    m.Vertices.Add(new LightVector(x, -1.5, z));
+                t.Add(new LightTriangle(n, n + 1, n + 2, m) { MaterialIndex = 1 });
+                t.Add(new LightTriangle(n, n + 2, n + 3, m) { MaterialIndex = 1 });
+            });
+            Scene.Weather();
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.ApshWeatherData = true;
+            var (clear, treed) = (Scene.Window(0, -1), Scene.Window(0, -1, 1, -4));
+            var room = Scene.Room(clear);
+            room.Windows.Add(treed);
+            (room.SunlightSummer, room.SunlightWinter) = (new float[2], new float[2]);
+            var section = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
+            section.CreateAPSHImage = false;
+            try { Create(CalculationType.APSH).CalcRooms(new List<Room> { room }, Both); }
+            finally { section.CreateAPSHImage = true; }
+            Assert.InRange(treed.SunlightSummerExisting, 1, clear.SunlightSummerExisting - 1);
+            Assert.InRange(room.SunlightSummer[0], clear.SunlightSummerExisting, 100);
+        }
+
+        [Fact]
         public void SkyVisibility_LitAreaShrinksWhenTheObstructionRises()
         {
             Scene.Load(2, 12);

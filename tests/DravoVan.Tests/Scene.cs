@@ -75,14 +75,14 @@ namespace DravoVan.Tests
             }
         }
 
-        /// <summary>A window 1 m wide, 1.5 m high, on a vertical wall, facing the direction (x, y).</summary>
-        public static Window Window(double x = 0, double y = 1, double width = 1)
+        /// <summary>A window 1 m wide, 1.5 m high, on a vertical wall, facing the direction (x, y), its centre moved along the wall by shift (to its left seen from outside).</summary>
+        public static Window Window(double x = 0, double y = 1, double width = 1, double shift = 0)
         {
             var n = new Vector(x, y, 0);
             var side = new Vector(y, -x, 0);
             var pts = new List<Point3D>();
             foreach (var (s, z) in new[] { (-0.5, 1.0), (0.5, 1.0), (0.5, 2.5), (-0.5, 2.5) })
-                pts.Add(new Point3D(side.X * s * width, side.Y * s * width, z));
+                pts.Add(new Point3D(side.X * (s * width + shift), side.Y * (s * width + shift), z));
             // The data layer lays the minimum box corners out as bottom-left, top-left, top-right, bottom-right.
             var w = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D> { pts[0], pts[3], pts[2], pts[1] }) } };
             w.LoadDefaultValues();

@@ -341,13 +341,12 @@ namespace DravoVan.BusinessLayer.Calculation {
 					// Any season label other than "SummerDot" is counted as winter.
 					if (s.Season == "SummerDot") {
 						resultSummer += sunlightRes;
-						// This assigns the weight rather than adding to it, so a dot already lit
-						// by an earlier window is overwritten by the later value.
-						s.weightSummer = (float)sunlightRes;
+						// Each dot keeps the highest weight of the room's windows, as with diagrams.
+						s.weightSummer = Math.Max(s.weightSummer, (float)sunlightRes);
 					}
 					else {
 						resultWinter += sunlightRes;
-						s.weightWinter = (float)sunlightRes;
+						s.weightWinter = Math.Max(s.weightWinter, (float)sunlightRes);
 					}
 				}
 			}
