@@ -236,9 +236,10 @@ namespace BrameRo.DataAccessLayer
 			DrasaVan.DataAccessLayer.Framework.ID retId = null;
 			acDb.Entity _entity = entity as Entity;
 			if (_entity == null) return null;
-			// Any space string containing "PAPER_SPACE" maps to paper space. Every other value,
-			// including an unknown one, maps to model space.
-			space = space.Contains("PAPER_SPACE") ? BlockTableRecord.PaperSpace : BlockTableRecord.ModelSpace;
+			// Any space string containing "PAPER_SPACE" in any case (BlockTableRecord.PaperSpace is
+			// "*Paper_Space") maps to paper space. Every other value, including an unknown one, maps
+			// to model space.
+			space = space.ToUpper().Contains("PAPER_SPACE") ? BlockTableRecord.PaperSpace : BlockTableRecord.ModelSpace;
 			try
 			{
 				using (acCurDoc.LockDocument())
