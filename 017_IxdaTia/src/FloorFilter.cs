@@ -490,6 +490,13 @@ namespace IxdaTia
                             LayerTableRecord acLyrTblRec;
                             acLyrTblRec = acTrans.GetObject(idLayer, OpenMode.ForWrite) as LayerTableRecord;
 
+                            //0 is default, make it current when it is not frozen
+                            if (acLyrTblRec.Name.Equals("0") && !acLyrTblRec.IsFrozen)
+                            {
+                                db.Clayer = acLyrTbl["0"];
+                                continue;
+                            }
+
                             //always keep current layer on
                             if (db.Clayer == idLayer) continue;
 

@@ -41,7 +41,8 @@ namespace IxdaTia.Tests
         }
 
         // FloorFilter opens on the saved choice of the layout (B1, floor L01, existing LitAREA): the
-        // layers of that building, floor, group and result stay thawed, the others are frozen.
+        // layers of that building, floor, group and result stay thawed, the others are frozen, the
+        // one the user left current too (layer 0 is made current, as the form's 3D view buttons do).
         [Fact]
         public void FloorFilter_AppliesTheSavedFilterOfTheLayout()
         {
@@ -50,6 +51,8 @@ namespace IxdaTia.Tests
             File.WriteAllLines(file, layers.Select(l => "Layer " + l + " 1"));
             Application.DocumentManager.CloseAll();
             var doc = Application.DocumentManager.Open(file);
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+                doc.Database.Clayer = ((LayerTable)tr.GetObject(doc.Database.LayerTableId, OpenMode.ForRead))["3D_EXISTING_BUILDING"];
             FloorFilterSettings.Reset();
             var entBll = new EntityBll(true);
             entBll.UpdateParameterList(ParameterMapName.BuildingName, new List<string> { "B1" });
@@ -66,8 +69,8 @@ namespace IxdaTia.Tests
             using (var tr = doc.Database.TransactionManager.StartTransaction())
             {
                 var table = (LayerTable)tr.GetObject(doc.Database.LayerTableId, OpenMode.ForRead);
-                var frozen = layers.Select(l => ((LayerTableRecord)tr.GetObject(table[l], OpenMode.ForRead)).IsFrozen);
-                Assert.Equal(new[] { false, false, true, true, true }, frozen);
+                var frozen = layers.Prepend("0").Select(l => ((LayerTableRecord)tr.GetObject(table[l], OpenMode.ForRead)).IsFrozen);
+                Assert.Equal(new[] { false, false, false, true, true, true }, frozen);
             }
 
             // Another tiled viewport in model space keeps the model's entry: floor L02 picked next is saved under "Model".
