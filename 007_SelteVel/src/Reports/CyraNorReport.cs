@@ -923,9 +923,10 @@ namespace SelteVel.Reports
                         // The lit-area fractions are turned into a percentage-point loss. For
                         // example, 0.85 − 0.70 = 0.15, written as 15.0.
                         excelGenerator.AddDataToColumn(205, (ddReslutDetails.litAreaExPercent - ddReslutDetails.litAreaPrPercent) * 100, numberFormatId: 1);
-                        // The room verdict uses only the ratio against B4. Neither the absolute
-                        // value nor the loss column affects it.
-                        string roomPassMarkFormular = $"=IF({headerRow[202].Letter}{excelGenerator.CurrentRowIndex}>=$B$4,\"YES\",\"NO\")";
+                        // The room verdict uses only the ratio against the DD ratio target (as the DD
+                        // results and the sensitivity table take it; nothing writes a target into this
+                        // sheet's B4). Neither the absolute value nor the loss column affects it.
+                        string roomPassMarkFormular = $"=IF({headerRow[202].Letter}{excelGenerator.CurrentRowIndex}>={ddResults.Criterion.RatioTarget},\"YES\",\"NO\")";
                         excelGenerator.AddDataToColumn(204, roomPassMarkFormular);
 
                         #endregion
@@ -1170,9 +1171,9 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(201, CreateCellValue(ddReslutDetails.Proposed, 0, "N/R"));
                                 excelGenerator.AddDataToColumn(202, CreateCellValue(ddReslutDetails.Ratio, 0, "N/R"), numberFormatId: 2);
                                 excelGenerator.AddDataToColumn(205, (ddReslutDetails.litAreaExPercent - ddReslutDetails.litAreaPrPercent) * 100, numberFormatId: 1);
-                                // On this sheet the DD verdict compares the ratio with the
-                                // criterion's PassTarget.
-                                string roomPassMarkFormular = $"=IF({headerRow[202].Letter}{excelGenerator.CurrentRowIndex}>={ddResults.Criterion.PassTarget},\"YES\",\"NO\")";
+                                // The DD verdict compares the ratio with the criterion's RatioTarget,
+                                // as the DD results and the DD sheet do.
+                                string roomPassMarkFormular = $"=IF({headerRow[202].Letter}{excelGenerator.CurrentRowIndex}>={ddResults.Criterion.RatioTarget},\"YES\",\"NO\")";
                                 excelGenerator.AddDataToColumn(204, roomPassMarkFormular);
                                 #endregion
                             }
@@ -1202,10 +1203,9 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(702, CreateCellValue(apshResultDetails.Ratio, 0, "N/R"));
                                 string AnnualReductionMarkFormula = $"=IF({headerRow[700].Letter}{excelGenerator.CurrentRowIndex}-{headerRow[701].Letter}{excelGenerator.CurrentRowIndex} <= 4,\"YES\",\"NO\")";
                                 excelGenerator.AddDataToColumn(705, AnnualReductionMarkFormula);
-                                // This formula refers to B2, B3 and B4 of the building's own
-                                // sheet. The verdict therefore depends on what the template holds
-                                // in those cells.
-                                string passMarkFormulaShort = $"=IF(OR(AND(OR({headerRow[1001].Letter}{excelGenerator.CurrentRowIndex}>=$B$3,{headerRow[1002].Letter}{excelGenerator.CurrentRowIndex}>=$B$4), OR({headerRow[701].Letter}{excelGenerator.CurrentRowIndex}>=$B$2,{headerRow[702].Letter}{excelGenerator.CurrentRowIndex}>=$B$4)), {headerRow[705].Letter}{excelGenerator.CurrentRowIndex}=\"YES\"),\"YES\",\"NO\")";
+                                // The targets the PSH sheet holds in B2, B3 and B4 (this sheet's B2 and B3
+                                // hold the building and floor names), written in as the VSC and DD verdicts are.
+                                string passMarkFormulaShort = $"=IF(OR(AND(OR({headerRow[1001].Letter}{excelGenerator.CurrentRowIndex}>={wpshResults.Criterion.PassTarget},{headerRow[1002].Letter}{excelGenerator.CurrentRowIndex}>={apshResults.Criterion.RatioTarget}), OR({headerRow[701].Letter}{excelGenerator.CurrentRowIndex}>={apshResults.Criterion.PassTarget},{headerRow[702].Letter}{excelGenerator.CurrentRowIndex}>={apshResults.Criterion.RatioTarget})), {headerRow[705].Letter}{excelGenerator.CurrentRowIndex}=\"YES\"),\"YES\",\"NO\")";
                                 excelGenerator.AddDataToColumn(710, passMarkFormulaShort);
                             }
                             #endregion
