@@ -398,9 +398,9 @@ namespace DrasaVan.BusinessLayer.Results
                         // ROL ignores the regulation and always maps to one class.
                         resultType = Type.GetType("DrasaVan.BusinessLayer.Results.ROLResults");
                     }
-                    else if ((calcType == CalculationType.SB) && regulation == Regulations.BREEAM)
+                    else if ((calcType == CalculationType.SE) && regulation == Regulations.BREEAM)
                     {
-                        // Hard wired because SEB created as a CalculationType SB but ends up being implemented as SEBREEAM
+                        // Hard wired because SE under BREEAM is implemented as SEBREEAM
                         resultType = Type.GetType("DrasaVan.BusinessLayer.Results.SEBREEAMResults");
                     }
                     else
