@@ -250,7 +250,7 @@ namespace DrasaVan.BusinessLayer.Settings
             if (ProjectDetailTags.HasNoElement())
             {
                 var tags = new List<TagKeyValue<string, string>>();
-                if (Helper.CompareVer(FileVersion, "1.5.0.1") < 0)
+                if (Helper.CompareVer(FileVersion, "1.5.0.1") < 0 && Helper.CompareVer(FileVersion, "1.4.0.1") > 0)
                 {
                     try
                     {
