@@ -19,7 +19,7 @@ namespace SelteVel.DataSets
         public int RoomEndIndex = 0;
 
         bool taldetecExcludeWindowArea = false;
-        Helper.ADFCalculationMethod adfMethod = Helper.ADFCalculationMethod.BRZ352;
+        Helper.ADFCalculationMethod adfMethod = Helper.ADFCalculationMethod.TALDETEC_1987;
         bool isBelowWindow = false;
         bool isUpperWindow = false;
         
@@ -36,9 +36,9 @@ namespace SelteVel.DataSets
                     if (0.0 > win.SkyComponents[4])
                         return "N/R";
 
-                    // A formula is only written for the BRZ352 method; any other method, or no
+                    // A formula is only written for the TALDETEC_1987 method; any other method, or no
                     // formula, writes the computed value.
-                    if (null == CellFormula || Helper.ADFCalculationMethod.BRZ352 != adfMethod)
+                    if (null == CellFormula || Helper.ADFCalculationMethod.TALDETEC_1987 != adfMethod)
                         return adfRD.ADFExistingBelow;
                     else
                         return string.Format(CellFormula, RowIndex);
@@ -49,7 +49,7 @@ namespace SelteVel.DataSets
                 if (0.0 > win.SkyComponents[6])
                     return "N/R";
 
-                if (null == CellFormula || Helper.ADFCalculationMethod.BRZ352 != adfMethod)
+                if (null == CellFormula || Helper.ADFCalculationMethod.TALDETEC_1987 != adfMethod)
                     return adfRD.Existing;
                 else
                     return string.Format(CellFormula, RowIndex);
@@ -65,7 +65,7 @@ namespace SelteVel.DataSets
                     if (0.0 > win.SkyComponents[5])
                         return "N/R";
 
-                    if (null == CellFormula || Helper.ADFCalculationMethod.BRZ352 != adfMethod)
+                    if (null == CellFormula || Helper.ADFCalculationMethod.TALDETEC_1987 != adfMethod)
                         return adfRD.ADFProposedBelow;
                     else
                         return string.Format(CellFormula, RowIndex);
@@ -74,7 +74,7 @@ namespace SelteVel.DataSets
                 if (0.0 > win.SkyComponents[7])
                     return "N/R";
 
-                if (null == CellFormula || Helper.ADFCalculationMethod.BRZ352 != adfMethod)
+                if (null == CellFormula || Helper.ADFCalculationMethod.TALDETEC_1987 != adfMethod)
                     return adfRD.Proposed;
                 else
                     return string.Format(CellFormula, RowIndex);
@@ -309,7 +309,7 @@ namespace SelteVel.DataSets
         {
             get
             {
-                if (Helper.ADFCalculationMethod.BRZ352 == adfMethod)
+                if (Helper.ADFCalculationMethod.TALDETEC_1987 == adfMethod)
                 {
                     // When window area is excluded and reflectance is area weighted, the computed
                     // value is written in place of the formula.
@@ -329,7 +329,7 @@ namespace SelteVel.DataSets
         {
             get
             {
-                if (Helper.ADFCalculationMethod.BRZ352 == adfMethod)
+                if (Helper.ADFCalculationMethod.TALDETEC_1987 == adfMethod)
                 {
                     // A user-overridden surface area is written as a value so the sheet formula
                     // cannot recompute it.
@@ -393,10 +393,10 @@ namespace SelteVel.DataSets
                 ProposedSC = win.SkyComponents[5];
             }
 
-            // With the BRZ352JV method, clear-sky angles do not apply and are replaced by "N/A";
+            // With the BS8206_2008 method, clear-sky angles do not apply and are replaced by "N/A";
             // the wall-area and reflectance fields are filled only for this method and otherwise
             // stay null.
-            if (Helper.ADFCalculationMethod.BRZ352JV == adfMethod)
+            if (Helper.ADFCalculationMethod.BS8206_2008 == adfMethod)
             {
                 ClearSkyAngleExisting = ClearSkyAngleProposed = "N/A";
                 WallAreaBelowCentreOfWindow = adfRD.WallAreaBelowCentreOfWindowBelow;
@@ -436,7 +436,7 @@ namespace SelteVel.DataSets
                 ProposedSC = win.SkyComponents[7];
             }
             
-            if ( Helper.ADFCalculationMethod.BRZ352JV == adfMethod)
+            if ( Helper.ADFCalculationMethod.BS8206_2008 == adfMethod)
             {
                 ClearSkyAngleExisting = ClearSkyAngleProposed = "N/A";
                 WallAreaBelowCentreOfWindow = adfRD.WallAreaBelowCentreOfWindow;

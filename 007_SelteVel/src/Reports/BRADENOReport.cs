@@ -639,9 +639,9 @@ namespace SelteVel.Reports
                         cellsM[41].Content = room.CalculateTotalSurfArea();//'Total area of all wall, window, ceiling and floor surfaces               
                         cellsM[41].Format.NumberFormatId = 0;
                         // Separate wall, floor and ceiling reflectances are shown only for
-                        // area-weighted reflectance or for the TALDETEC2011 method. Otherwise the
+                        // area-weighted reflectance or for the BS8206_2008 method. Otherwise the
                         // dashes show that only the average in column AW applies.
-                        if (room.AreaWeightedAvgReflectance || window.ADFCalcMethod(eADFMethod) == ADFCalculationMethod.TALDETEC2011)
+                        if (room.AreaWeightedAvgReflectance || window.ADFCalcMethod(eADFMethod) == ADFCalculationMethod.BS8206_2008)
                         {
                             cellsM[42].Content = room.WallReflectance;
                             cellsM[42].Format.NumberFormatId = 2;
@@ -685,9 +685,9 @@ namespace SelteVel.Reports
                         // instead of getting a formula or a stored result.
                         if (window.SkyComponents[6] < 0)
                             cellsM[57].Content = "";
-                        else if (window.ADFCalcMethod(eADFMethod) == ADFCalculationMethod.TALDETEC2011)
+                        else if (window.ADFCalcMethod(eADFMethod) == ADFCalculationMethod.BS8206_2008)
                         {
-                            // For TALDETEC2011 the sky component and ADF come from the result object
+                            // For BS8206_2008 the sky component and ADF come from the result object
                             // and replace the values written above, and the angle column becomes
                             // N/A. The summary sheet reads these cells.
                             cellsM[13].Content = r3Objects.SCExisting; //Used by the summary sheet
@@ -703,7 +703,7 @@ namespace SelteVel.Reports
                         {
                             cellsM[58].Content = "";
                         }
-                        else if (window.ADFCalcMethod(eADFMethod) == ADFCalculationMethod.TALDETEC2011)
+                        else if (window.ADFCalcMethod(eADFMethod) == ADFCalculationMethod.BS8206_2008)
                         {
                             cellsM[14].Content = r3Objects.SCProposed; //Used by the summary sheet
                             cellsM[16].Content = "N/A";
@@ -714,7 +714,7 @@ namespace SelteVel.Reports
                             cellsM[58].Content = string.Format("=(({1:F2}*AG{0}*{2:F2})/(AP{0}*(1-(AW{0}*AW{0}))))", count, r3Objects.GlazedArea, r3Objects.ClearSkyAngleProposed);
                         }
 
-                        if (window.ADFCalcMethod(eADFMethod) == ADFCalculationMethod.TALDETEC2011)
+                        if (window.ADFCalcMethod(eADFMethod) == ADFCalculationMethod.BS8206_2008)
                         {
                             if (window.BelowArea > 0)
                             {

@@ -146,7 +146,7 @@ namespace SelteVel.Reports
                     // reflectance is recomputed. The window area and the reflectance of glass with
                     // index 1.52 at this transmittance are passed in, instead of using the stored
                     // average.
-                    if (win.ADFCalcMethod(adfCalcMethod) == ADFCalculationMethod.TALDETEC && ReportSettings.Instance.TaldetecExcludeWindowArea)
+                    if (win.ADFCalcMethod(adfCalcMethod) == ADFCalculationMethod.TALDETEC_1987 && ReportSettings.Instance.TaldetecExcludeWindowArea)
                     {
                         double[] surface = new double[2];
                         surface[0] = win.Area;
@@ -159,9 +159,9 @@ namespace SelteVel.Reports
                     }
                 }
 
-                // Under CIBSE, the ADF values come from the calculator in percent and are scaled
+                // Under BS8206_2008, the ADF values come from the calculator in percent and are scaled
                 // by 0.01 to fractions. The conversion columns R and S do not apply here.
-                if (win.ADFCalcMethod(adfCalcMethod) == ADFCalculationMethod.CIBSE)
+                if (win.ADFCalcMethod(adfCalcMethod) == ADFCalculationMethod.BS8206_2008)
                 {
                     rows[i, 17] = string.Format("N/A", (index + i));
                     rows[i, 18] = string.Format("N/A", (index + i));

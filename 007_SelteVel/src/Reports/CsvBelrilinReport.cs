@@ -246,9 +246,9 @@ namespace SelteVel.Reports
                     var w = r.Windows[j];
                     roomAdfResult = adfResults.GetSelftestResults(w) as ADFResultDetails;
 
-                    // When the method is not CIE, the Area Weighted column always shows True and
+                    // When the method is not TALDETEC_1987, the Area Weighted column always shows True and
                     // the exclude-window column always shows False.
-                    var useOnlyCieSky = roomAdfResult.AdfCalculationMethod == Helper.ADFCalculationMethod.CIE;
+                    var useOnlyCieSky = roomAdfResult.AdfCalculationMethod == Helper.ADFCalculationMethod.TALDETEC_1987;
                     csvGenerator.StartCurrentDataRow();
                     // A window with area below the working plane is written as two rows. The "-L"
                     // row carries the below-plane values (GlazedAreaBelow, SCProposedBelow,

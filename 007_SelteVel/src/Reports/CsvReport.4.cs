@@ -225,7 +225,7 @@ namespace SelteVel.Reports
               var window = room2.Windows[i];
               resultDetails = (calcResults.GetResults(window) as ADFResultDetails)!;
               var adfMethod = window.ADFCalcMethod(adfMethodGlobal);
-              var fullCalculationRequired = adfMethod == ADFCalculationMethod.Full;
+              var fullCalculationRequired = adfMethod == ADFCalculationMethod.TALDETEC_1987;
               StartCurrentDataRow();
               // A window with area below the working plane gets two rows. The "-L" row holds the
               // below-plane values and the "-U" row holds the rest. Without below area, only one

@@ -27,7 +27,7 @@ namespace SelteVel.Reports
                     int floorStartRow = excelGenerator.CurrentRowIndex;
                     foreach (var room in floor)
                     {
-                        var roomResult = calcResults.GetResultDetails(room, SelfTest);
+                        var roomResult = (ADFResultDetails)calcResults.GetResultDetails(room, SelfTest);
                         int roomFirstRow = excelGenerator.CurrentRowIndex;
                         var windows = room.Windows ?? new List<Window>();
                         for (int i = 0; i < windows.Count; i++)
@@ -96,10 +96,11 @@ namespace SelteVel.Reports
                             excelGenerator.AddDataToColumn(2, room.FloorName);
                         if (windows.Count == 0)
                             excelGenerator.AddDataToColumn(3, room.Name);
-                        excelGenerator.AddDataToColumn(400, CreateCellValue(roomResult.Existing));
-                        excelGenerator.AddDataToColumn(adfColumn, CreateCellValue(roomResult.Proposed));
+                        // The room's ADF is the sum ADFResults keeps for a room; the ratio is taken from it as the CSV takes it.
+                        excelGenerator.AddDataToColumn(400, CreateCellValue(roomResult.RoomADFExisting));
+                        excelGenerator.AddDataToColumn(adfColumn, CreateCellValue(roomResult.RoomADFProposed));
                         excelGenerator.AddDataToColumn(403, room.RequiredADF);
-                        excelGenerator.AddDataToColumn(402, CreateCellValue(roomResult.Ratio, 0, "N/A"));
+                        excelGenerator.AddDataToColumn(402, CreateCellValue(roomResult.RoomADFProposed.Ratio(roomResult.RoomADFExisting, calcResults.RoundingPrecision), 0, "N/A"));
                         excelGenerator.AddDataToColumn(404, roomResult.YesOrNoText);
                         excelGenerator.AppendCurrentDataRow();
                     }

@@ -197,7 +197,7 @@ namespace SelteVel.Reports
                             if (reportADF)
                                 cells[11].Content = adfResultDetails.ADFProposedBelow;
 
-                            if (window.ADFCalcMethod(calcMethod) == Helper.ADFCalculationMethod.Precise)
+                            if (window.ADFCalcMethod(calcMethod) == Helper.ADFCalculationMethod.TALDETEC_1987)
                             {
                                 cells[7].Content = adfResultDetails.ClearSkyAngleProposedBelow;
                             }
@@ -246,7 +246,7 @@ namespace SelteVel.Reports
                         if (reportADF)
                             cells[11].Content = adfResultDetails.Proposed;
 
-                        if (window.ADFCalcMethod(calcMethod) == Helper.ADFCalculationMethod.Precise)
+                        if (window.ADFCalcMethod(calcMethod) == Helper.ADFCalculationMethod.TALDETEC_1987)
                         {
                             cells[7].Content = adfResultDetails.ClearSkyAngleProposed;
                         }

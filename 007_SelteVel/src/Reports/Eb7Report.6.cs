@@ -184,7 +184,7 @@ namespace SelteVel.Reports
                                     cells[11].Content = adf.ADFProposedBelow;
                                 }
 
-                                cells[7].Content = adf.AdfCalculationMethod == ADFCalculationMethod.STANDARD ? (object)adf.ClearSkyAngleProposedBelow : "N/A";
+                                cells[7].Content = adf.AdfCalculationMethod == ADFCalculationMethod.TALDETEC_1987 ? (object)adf.ClearSkyAngleProposedBelow : "N/A";
                             }
                             cells[7].Format.HorizontalAlign = HorizontalStyles.Left;
 
@@ -257,7 +257,7 @@ namespace SelteVel.Reports
                                 cells[11].Content = adf.Proposed;
                             }
 
-                            cells[7].Content = adf.AdfCalculationMethod == ADFCalculationMethod.STANDARD ? (object)adf.ClearSkyAngleProposed : "N/A";
+                            cells[7].Content = adf.AdfCalculationMethod == ADFCalculationMethod.TALDETEC_1987 ? (object)adf.ClearSkyAngleProposed : "N/A";
                         }
 
                         cells[6].Content = adf.GlazedArea;

@@ -186,9 +186,9 @@ namespace DrasaVan.BusinessLayer.Results
 				ClearSkyAngleProposedExcel = ClearSkyAngleProposedBelow;
 				ProposedSC = Win.SkyComponents[5];
 			}
-			// In manual mode clear-sky angles do not apply and the entered wall areas and
+			// Under BS8206_2008 clear-sky angles do not apply and the entered wall areas and
 			// reflectances are reported instead.
-			if (AdfCalculationMethod == Helper.ADFCalculationMethod.manual)
+			if (AdfCalculationMethod == Helper.ADFCalculationMethod.BS8206_2008)
 			{
 				ClearSkyAngleExistingExcel = (ClearSkyAngleProposedExcel = "N/A");
 				WallAreaBelowCentreOfWindowExcel = WallAreaBelowCentreOfWindowBelow;
@@ -222,7 +222,7 @@ namespace DrasaVan.BusinessLayer.Results
 				ClearSkyAngleProposedExcel = ClearSkyAngleProposed;
 				ProposedSC = Win.SkyComponents[7];
 			}
-			if (AdfCalculationMethod == Helper.ADFCalculationMethod.manual)
+			if (AdfCalculationMethod == Helper.ADFCalculationMethod.BS8206_2008)
 			{
 				ClearSkyAngleExistingExcel = (ClearSkyAngleProposedExcel = "N/A");
 				WallAreaBelowCentreOfWindowExcel = WallAreaBelowCentreOfWindow;

@@ -321,9 +321,9 @@ namespace DrasaVan.BusinessLayer.Results
                 else if(method == Helper.ADFCalculationMethod.BS8206_2008)
                 {
                     // The sky model is built on first use and kept for later windows of this
-                    // instance.
+                    // instance: the oblique overcast sky, the one whose CalcMax gives a tilted plane.
                     if (skyillum == null)
-                        skyillum = SkyIlluminanceFactory.CreateByDiagramType(Helper.Diagram_Type.DayLightFactor, 1, 1, 1.0);
+                        skyillum = SkyIlluminanceFactory.CreateByDiagramType(Helper.Diagram_Type.OBLIQUE_OVERCAST, 1, 1, 1.0);
 
                     LightVector surfnormal = new LightVector(0.0, 0.0, 1.0);
                     LightVector winnormal = new LightVector(win.Face.Normal.X, win.Face.Normal.Y, win.Face.Normal.Z);

@@ -163,10 +163,11 @@ namespace DrasaVan.DataAccessLayer.Framework
 
         public Helper.ADFCalculationMethod ADFCalcMethod(Helper.ADFCalculationMethod adfCalcMethod)
         {
-            // Sloped faces always use Brirolia, whatever method is requested.
+            // Sloped faces always use split flux (BS8206_2008), whatever method is requested; the
+            // settings store split flux as Brirolia and TALDETEC (clear-sky angle) otherwise.
             if(this.Face.IsSlope() || adfCalcMethod == Helper.ADFCalculationMethod.Brirolia)
-                return Helper.ADFCalculationMethod.Brirolia;
-            return Helper.ADFCalculationMethod.Miszewski;
+                return Helper.ADFCalculationMethod.BS8206_2008;
+            return Helper.ADFCalculationMethod.TALDETEC_1987;
         }
 
         public double British2DAngle
