@@ -214,9 +214,9 @@ namespace BrameRo.DataAccessLayer
                                         // The field order here must match the read order in the
                                         // getter above.
                                         resBuffer.Add(new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)DxfCode.Text, translation.Version));
-                                        // The same dateTimeFormat is used for writing and parsing
-                                        // so stored dates round-trip.
-                                        resBuffer.Add(new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)DxfCode.Text, translation.Datetime.ToString(dateTimeFormat)));
+                                        // The same dateTimeFormat and culture are used for writing and
+                                        // parsing so stored dates round-trip.
+                                        resBuffer.Add(new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)DxfCode.Text, translation.Datetime.ToString(dateTimeFormat, CultureInfo.InvariantCulture)));
                                         resBuffer.Add(new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)DxfCode.Text, translation.TranslationPoint.ToString()));
                                         resBuffer.Add(new Autodesk.AutoCAD.DatabaseServices.TypedValue((int)DxfCode.Text, translation.AddedByUser.ToString()));
                                         xRec.Data = resBuffer;
