@@ -238,6 +238,24 @@ namespace ZENVELOR.Tests
             Assert.InRange(vsc, 30, 39);
         }
 
+        // The calculation script's rights-of-light task is sized as TaskFrm sizes it: the settings' ROL image
+        // (ROLWidth x ROLHeight, the sky grid the ROL engine renders per grid point); a DD task the diagram size.
+        [Fact]
+        public void A_ROL_task_takes_the_ROL_image_size()
+        {
+            var ui = Ui();
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(false, false, ui.GetTranslationPoint());
+            var size = Settings.Instance.ConfigSection.Calculation;
+            foreach (var (type, width, height) in new[] { (CalculationType.ROL, size.ROLWidth, size.ROLHeight), (CalculationType.DD, size.DiagramWidth, size.DiagramHeight) })
+            {
+                var task = new Service(ui).CreateTaskDetails(type, GROUPS.EXISTING, "EXISTING", true,
+                    new CalculationInfo(type, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE);
+                Assert.Equal((width, height), (task.Width, task.Height));
+            }
+        }
+
         // Settings: the project settings read and save the criteria where the project stores them
         // (they read them under other names before): the BREEAM DI property types join the ROL pass
         // values, the point-in-time target round-trips, the EN 17037 sDA criteria are copied to DF.

@@ -235,7 +235,7 @@ namespace ZENVELOR.CommonForms.Service
         {
           taskDetails.SelectionEntityType=EntityType.Room;
         }
-        if(calcType==CalculationType.ROLHorizontal||calcType==CalculationType.ROLVertical)
+        if(calcType==CalculationType.ROL||calcType==CalculationType.Sunlight)
         {
           taskDetails.Height=Settings.Instance.ConfigSection.Calculation.ROLHeight;
           taskDetails.Width=Settings.Instance.ConfigSection.Calculation.ROLWidth;
