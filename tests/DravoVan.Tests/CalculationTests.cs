@@ -130,6 +130,35 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void SkyComponent_ARayPassesOnThroughTwoTreesFacingEachOther()
+        {
+            // Half-transmitting trees 5 m in front of the window and 1.5 m behind it: a ray through
+            // the first goes on to the sky or the block, shaded or not, and the window gets its VSC.
+            Scene.Load(2, 12, (m, t) =>
+            {
+                m.Materials.Add(1, new DrasaVan.DataAccessLayer.Framework.Materials.TransTree(new LightVector(0.2), 0.5));
+                foreach (var y in new[] { 5.0, -1.5 })
+                {
+                    int n = m.Vertices.Count;
+                    foreach (var (x, z) in new[] { (-2.0, 0.0), (2.0, 0.0), (2.0, 6.0), (-2.0, 6.0) })
+                        m.Vertices.Add(new LightVector(x, y, z));
+                    t.Add(new LightTriangle(n, n + 1, n + 2, m) { MaterialIndex = 1 });
+                    t.Add(new LightTriangle(n, n + 2, n + 3, m) { MaterialIndex = 1 });
+                }
+            });
+            var section = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
+            foreach (var shade in new[] { true, false })
+            {
+                var w = Scene.Window();
+                section.ShadingForRaycasting = shade;
+                var run = System.Threading.Tasks.Task.Run(() => Create(CalculationType.VSC).CalcWindows(new List<Window> { w }, Both));
+                try { Assert.True(run.Wait(TimeSpan.FromSeconds(60)), "the VSC run did not end"); }
+                finally { section.ShadingForRaycasting = true; }
+                Assert.InRange(w.SkyComponents[0], 1, 40);
+            }
+        }
+
+        [Fact]
         public void SkyVisibility_LitAreaShrinksWhenTheObstructionRises()
         {
             Scene.Load(2, 12);

@@ -85,7 +85,7 @@ namespace DravoVan.BusinessLayer.Calculation
             while (!ISect.IsNull(sect) && (sect.Material.IsDelta()) && sect.Thing.EntityType < -1)
             {
                 LightVector minray; double minBsdfPdf, irradiance;
-                LightVector brdfFactor = sect.Material.SampleDeltaBrdf(sect, BSDFTypes.SPECULARREFLECTION,
+                LightVector brdfFactor = sect.Material.SampleDeltaBrdf(sect, BSDFTypes.SPECULARTRANSMISSION,
                                                                        out minray, out minBsdfPdf, out irradiance);
 
                 LightVector prevColor = ((sect.Material.BSDFType & BSDFTypes.SPECULARTRANSMISSION) != 0) ?
