@@ -158,6 +158,65 @@ namespace DravoVan.Tests
             }
         }
 
+        /// <summary>The Scene model (existing block 2 m, proposed 12 m) with a plane of the given material (none for null) on the four corners.</summary>
+        static void LoadWithPlane(DrasaVan.DataAccessLayer.Framework.Materials.Material mat, params (double x, double y, double z)[] corners)
+        {
+            Scene.Load(2, 12, (m, t) =>
+            {
+                if (mat == null) return;
+                m.Materials.Add(1, mat);
+                int n = m.Vertices.Count;
+                foreach (var (x, y, z) in corners) m.Vertices.Add(new LightVector(x, y, z));
+                t.Add(new LightTriangle(n, n + 1, n + 2, m) { MaterialIndex = 1 });
+                t.Add(new LightTriangle(n, n + 2, n + 3, m) { MaterialIndex = 1 });
+            });
+        }
+
+        [Fact]
+        public void SkyComponent_ATreeOfTransmittanceZeroBlocksAsAWallAndOfOneAsNothing()
+        {
+            // A tree 5 m in front of the window, shaded or in the fast diagram (drawn before the
+            // proposed block, which hides it from the window): of transmittance 0 it blocks as a
+            // wall there, of transmittance 1 the window sees as if it were not there.
+            var section = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
+            foreach (var shade in new[] { true, false })
+            {
+                double[] Vsc(DrasaVan.DataAccessLayer.Framework.Materials.Material mat)
+                {
+                    LoadWithPlane(mat, (-2, 5, 0), (2, 5, 0), (2, 5, 6), (-2, 5, 6));
+                    var w = Scene.Window();
+                    section.ShadingForRaycasting = shade;
+                    try { Create(CalculationType.VSC).CalcWindows(new List<Window> { w }, Both); }
+                    finally { section.ShadingForRaycasting = true; }
+                    return new[] { Math.Round(w.SkyComponents[0], 6), Math.Round(w.SkyComponents[1], 6) };
+                }
+                var tree = new Func<double, DrasaVan.DataAccessLayer.Framework.Materials.Material>(t => new DrasaVan.DataAccessLayer.Framework.Materials.TransTree(new LightVector(0.2), t));
+                Assert.Equal(Vsc(new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2))), Vsc(tree(0)));
+                Assert.Equal(Vsc(null), Vsc(tree(1)));
+            }
+        }
+
+        [Fact]
+        public void SkyComponent_ASlopedWindowSeesTheSkyThroughAHalfTransmittingTree()
+        {
+            // A window tilted 45 degrees (its sky summed ray by ray, not drawn) 3 m behind a tree:
+            // one that lets half through leaves it between the open and the walled-off window.
+            double Vsc(DrasaVan.DataAccessLayer.Framework.Materials.Material mat)
+            {
+                LoadWithPlane(mat, (-3, 3, 0), (3, 3, 0), (3, 3, 8), (-3, 3, 8));
+                var pts = new List<Point3D> { new Point3D(-0.5, 0, 1), new Point3D(0.5, 0, 1), new Point3D(0.5, -1, 2), new Point3D(-0.5, -1, 2) };
+                var w = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D> { pts[0], pts[3], pts[2], pts[1] }) } };
+                w.LoadDefaultValues();
+                w.Face.Normal = new Vector(0, Math.Sqrt(0.5), Math.Sqrt(0.5));
+                w.SkyComponents = new double[8];
+                w.CalcCalculationPoint();
+                Create(CalculationType.VSC).CalcWindows(new List<Window> { w }, Both);
+                return w.SkyComponents[0];
+            }
+            var (open, wall) = (Vsc(null), Vsc(new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2))));
+            Assert.InRange(Vsc(new DrasaVan.DataAccessLayer.Framework.Materials.TransTree(new LightVector(0.2), 0.5)), wall + 5, open - 5);
+        }
+
         [Fact]
         public void SkyVisibility_LitAreaShrinksWhenTheObstructionRises()
         {

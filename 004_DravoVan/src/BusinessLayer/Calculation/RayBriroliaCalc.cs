@@ -422,8 +422,11 @@ namespace DravoVan.BusinessLayer.Calculation
                                                               }
 
                                                               ISect sect = raycaster.Scene.TraceFirst(ray);
+                                                              // See-through layers (trees, glass) let 1 - W through, as in the
+                                                              // sky diagram and the sun dots.
+                                                              LightVector4 col = raycaster.RenderTriangleWithTransparency(ref sect);
 
-                                                              // Any hit means the sky patch is blocked, so it adds
+                                                              // Any other hit means the sky patch is blocked, so it adds
                                                               // nothing.
                                                               if (!ISect.IsNull(sect))
                                                               {
@@ -431,7 +434,7 @@ namespace DravoVan.BusinessLayer.Calculation
                                                               }
 
                                                               double illum = SkyIlluminance.CalcIlluminance(raycaster.SkyIllum.
-                                                                  CalcLuminance(havaStart, vaStart), ray.Dir, normal, va, dha, dva);
+                                                                  CalcLuminance(havaStart, vaStart), ray.Dir, normal, va, dha, dva) * (0 < col.W && col.W < 1 ? 1 - col.W : 1);
                                                               // Parallel horizontal steps all add to one total, so
                                                               // the addition is locked.
                                                               lock (objlock)

@@ -75,7 +75,8 @@ namespace DravoVan.BusinessLayer.Calculation
 
         /// <summary>
         /// Walks through consecutive delta-material surfaces with EntityType below -1, blending
-        /// their colours, and leaves sect at the first other hit or at none.
+        /// their colours, and leaves sect at the first other hit, at a layer letting nothing
+        /// through, or at none.
         /// </summary>
         public override LightVector4 RenderTriangleWithTransparency(ref ISect sect)
         {
@@ -92,6 +93,9 @@ namespace DravoVan.BusinessLayer.Calculation
                                         GetPhongShading(sect) : LightVector.Zero;
 
                 alpha = (1 - (brdfFactor.Y) * irradiance);
+                // A layer that lets nothing through (a tree of transmittance 0) ends the walk there:
+                // the caller takes it as the hit, as CalcContourPoint stops at a dense tree.
+                if (alpha >= 1) break;
                 ImageHelper.AlphaBlend(prevColor, alpha, ref color);
                 // The new ray starts at the hit with an epsilon offset so it does not hit the same
                 // surface again.
@@ -166,11 +170,11 @@ namespace DravoVan.BusinessLayer.Calculation
                                                         LightRay ray = CreateRay(viewpoint, viewdirAngle, x, y);
                                                         ISect sect = shade ? Scene.Trace(ray, false, false, false, RenderBackface, currentWinId) :
                                                                              Scene.TraceFirst(ray);
-                                                        // The walk moves a start outside the group's box onto the box; the fast
+                                                        LightVector4 color = RenderTriangleWithTransparency(ref sect);
+                                                        // The grid walk moves a start outside the group's box onto the box, and the
+                                                        // walk through see-through layers starts the ray at the last layer; the fast
                                                         // fill measures altitudes from the ray start, the view point.
                                                         ray.Start = viewpoint;
-
-                                                        LightVector4 color = RenderTriangleWithTransparency(ref sect);
 
                                                         if (!ISect.IsNull(sect))
                                                         {
@@ -194,7 +198,9 @@ namespace DravoVan.BusinessLayer.Calculation
                                                                 y = RenderTriangleFast(sect, x, y, Height);
                                                             }
                                                         }
-                                                        else if (0 < color.W && color.W < 1)
+                                                        // A layer letting nearly all through rounds to alpha 0, which GetResult
+                                                        // and the sun dots read as blocked: that pixel stays sky.
+                                                        else if (Math.Round(color.W * 255) > 0 && color.W < 1)
                                                         {
                                                             Data[ind] = Helper.ColorDoubleToInt(color.W, color.X, color.Y, color.Z, 242);
                                                         }
