@@ -213,6 +213,29 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void Adf_SplitFlux_ARoomSavedBefore1230CountsTheGlazingBelowItsWorkingPlane()
+        {
+            // A drawing saved before 1.2.3.0 keeps the room face at its working plane (ROL height, WrapRoom slot 15);
+            // the report export's split-flux ADF measures the glazing below it from the floor.
+            var adf = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BRE, "meter");
+            var room = NewRoom();
+            room.FileVersion = "1.2.2.0";
+            room.WorkingPlaneHeights[CalculationType.ROL] = room.Face.Elevation = 0.85;
+            var face = new Face(new List<Point3D> { new Point3D(1, 0, 0.5), new Point3D(3, 0, 0.5), new Point3D(3, 0, 1.5), new Point3D(1, 0, 1.5) }) { Normal = new Vector(0, -1, 0) };
+            room.Windows.Add(new Window { Room = room, Face = face, Area = 2, BelowArea = 0.7, GlazingTransmitance = 0.7, BelowCenter = new Point3D(2, 0, 0.675),
+                UpperCenter = new Point3D(2, 0, 1.175), SkyComponents = new double[] { 0, 0, 0, 0, 40, 40, 40, 40 } });
+            var calc = Settings.Instance.ConfigSection.Calculation;
+            var stored = calc.ADFCalcMethod;
+            try
+            {
+                calc.ADFCalcMethod = ADFCalculationMethod.Brirolia;
+                adf.GetResults(room);
+                Assert.Equal(2.0017, room.Windows[0].AdfPr, 4); // the upper and the below part
+            }
+            finally { calc.ADFCalcMethod = stored; }
+        }
+
+        [Fact]
         public void En17037Se_FourHoursRateHigh()
         {
             // The SE report sheet (DefaultReport.CreateSE) counts the rooms' ratings; minutes as the room keeps them.

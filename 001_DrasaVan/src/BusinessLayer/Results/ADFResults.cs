@@ -379,7 +379,7 @@ namespace DrasaVan.BusinessLayer.Results
                         if (Helper.CompareVer(room.FileVersion, "1.2.3.0") >= 0) //if the binary data has a working plane correction factor
                             HCB = win.BelowCenter.Z - room.Face.Elevation;  //This does not require a WP correction.
                         else
-                            HCB = win.BelowCenter.Z - (room.Face.Elevation - room.WorkingPlaneHeights[Helper.CalculationType.DF]); //else assume the given ceiling area as at floor level
+                            HCB = win.BelowCenter.Z - (room.Face.Elevation - room.WorkingPlaneHeights[Helper.CalculationType.ROL]); //else the floor face lies at the ROL working plane (as AcadRoomRegisterBll.Update moves it)
 
 
                         //Width of one of the walls is obvious as it is identified within the face
