@@ -197,6 +197,44 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void SkyComponent_AMirrorBlocksAsAWall()
+        {
+            // A mirror 5 m in front of the window (a layer's Reflective material) lets no sky through:
+            // shaded or in the fast diagram the window sees what it sees behind a wall, not the sky the
+            // mirror reflects.
+            var section = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
+            foreach (var shade in new[] { true, false })
+            {
+                double[] Vsc(DrasaVan.DataAccessLayer.Framework.Materials.Material mat)
+                {
+                    LoadWithPlane(mat, (-2, 5, 0), (2, 5, 0), (2, 5, 6), (-2, 5, 6));
+                    var w = Scene.Window();
+                    section.ShadingForRaycasting = shade;
+                    try { Create(CalculationType.VSC).CalcWindows(new List<Window> { w }, Both); }
+                    finally { section.ShadingForRaycasting = true; }
+                    return new[] { Math.Round(w.SkyComponents[0], 6), Math.Round(w.SkyComponents[1], 6) };
+                }
+                Assert.Equal(Vsc(new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2))), Vsc(new DrasaVan.DataAccessLayer.Framework.Materials.Mirror(new LightVector(0.9))));
+            }
+        }
+
+        [Fact]
+        public void SkyComponent_AColouredGlassLetsThroughTheLuminanceOfItsTransmittance()
+        {
+            // A green glass (a layer's Dielectric material, transmittance 0.2 0.9 0.2) 5 m in front of
+            // the window lets through what a grey one of its luminance (0.265 R + 0.670 G + 0.065 B =
+            // 0.669) does, not what a grey one of its green (0.9) does.
+            double Vsc(LightVector transmittance)
+            {
+                LoadWithPlane(new DrasaVan.DataAccessLayer.Framework.Materials.Dielectric(transmittance, LightVector.One, 1.52, 0), (-2, 5, 0), (2, 5, 0), (2, 5, 6), (-2, 5, 6));
+                var w = Scene.Window();
+                Create(CalculationType.VSC).CalcWindows(new List<Window> { w }, Both);
+                return w.SkyComponents[0];
+            }
+            Assert.Equal(Vsc(new LightVector(0.669)), Vsc(new LightVector(0.2, 0.9, 0.2)), 2);
+        }
+
+        [Fact]
         public void SkyComponent_ASlopedWindowSeesTheSkyThroughAHalfTransmittingTree()
         {
             // A window tilted 45 degrees (its sky summed ray by ray, not drawn) 3 m behind a tree:
@@ -412,6 +450,18 @@ namespace DravoVan.Tests
             Assert.StartsWith("!gensky -ang 45 0 -c -B 100", File.ReadLines(Path.Combine(new ModelDetails(Scene.Job, GROUPS.PROPOSED).SkyFolder, "Sky.rad")).First());
         }
     
+        [Fact]
+        public void ImportRadFile_ReadsEveryTriangleOfTheRadianceModelTheConverterWrote()
+        {
+            // The model file holds each triangle ("9 x y z" and two more vertex lines), the ground's
+            // plastic and its ring, a type the import does not read ("0" argument lines follow it).
+            Scene.Load(2, 12);
+            var faces = DravoVan.Integrator.RadianceInterface.RadianceRadGeometeryParser.ParseFile(new ModelDetails(Scene.Job, GROUPS.PROPOSED).AssetFilePath);
+            Assert.Equal(14, faces.Count);
+            Assert.Equal("m0", faces[0].LayerName);
+            Assert.Equal(new[] { -50.0, 10, 0, 50, 11, 0, 50, 10, 0 }, faces[0].Vertecies.SelectMany(p => new[] { p.X, p.Y, p.Z }));
+        }
+
         [Fact]
         public void PointInTime_TracesTheProposedRoomUnderTheSkyOfThatHour()
         {

@@ -92,10 +92,13 @@ namespace DravoVan.BusinessLayer.Calculation
                 LightVector prevColor = ((sect.Material.BSDFType & BSDFTypes.SPECULARTRANSMISSION) != 0) ?
                                         GetPhongShading(sect) : LightVector.Zero;
 
-                alpha = (1 - (brdfFactor.Y) * irradiance);
-                // A layer that lets nothing through (a tree of transmittance 0) ends the walk there:
-                // the caller takes it as the hit, as CalcContourPoint stops at a dense tree.
-                if (alpha >= 1) break;
+                // The share let through is weighted over the colour channels as the engines weigh
+                // light everywhere (0.265 R + 0.670 G + 0.065 B), not read from green alone.
+                alpha = (1 - ToScalarRadiation(brdfFactor.X, brdfFactor.Y, brdfFactor.Z, false) * irradiance);
+                // A layer that lets nothing through (a tree of transmittance 0, a mirror, which only
+                // reflects) ends the walk there: the caller takes it as the hit, as CalcContourPoint
+                // stops at a dense tree.
+                if (alpha >= 1 || sect.Material.BSDFType == BSDFTypes.SPECULARREFLECTION) break;
                 ImageHelper.AlphaBlend(prevColor, alpha, ref color);
                 // The new ray starts at the hit with an epsilon offset so it does not hit the same
                 // surface again.

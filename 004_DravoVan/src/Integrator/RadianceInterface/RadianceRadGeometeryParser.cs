@@ -85,9 +85,15 @@ namespace DravoVan.Integrator.RadianceInterface
 
             // A count of 12 gives 4 vertices, and integer division drops any remainder. int.Parse
             // throws on a non-numeric count.
-            for (int i = 0, l = int.Parse(lines[++token]) / 3; i < l; i++)
+            // The count may share its line with the first vertex ("9 x y z", as the converter writes
+            // the model): the vertex is then read from that line.
+            words = lines[++token].Trim().Split(' ');
+            for (int i = 0, l = int.Parse(words[0]) / 3; i < l; i++)
             {
-                words = lines[++token].Trim().Split(' ');
+                if (i == 0 && words.Length > 1)
+                    words[0] = string.Empty; // the count, dropped with the empty entries below
+                else
+                    words = lines[++token].Trim().Split(' ');
                 // Splitting on single spaces yields empty entries for repeated spaces. They are
                 // dropped so the three coordinates start at index 0.
                 List<string> cleanWords = new List<string>();
@@ -122,7 +128,11 @@ namespace DravoVan.Integrator.RadianceInterface
                 var l = lines[line].Trim();
                 if (string.IsNullOrWhiteSpace(l) || l[0] == '#')
                     continue;
-                var type = l.Trim().Split(' ')[1];
+                var words = l.Split(' ');
+                // An argument line ("0" and the like) of a primitive of an unknown type is no header.
+                if (words.Length < 2)
+                    continue;
+                var type = words[1];
 
                 switch (type)
                 {
