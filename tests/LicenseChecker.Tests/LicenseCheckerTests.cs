@@ -12,7 +12,8 @@ public class LicenseCheckerTests : IDisposable
     readonly string root = Path.Combine(Path.GetTempPath(), "LicenseCheckerTests-" + Guid.NewGuid());
     readonly Grpc.Core.Server server = LicenseServer.Program.Start("localhost", 0);
 
-    string Folder => Path.Combine(root, "SELLARIO Software", "DaylightForAutocad");
+    string product = "DaylightForAutocad", exeFolder = AppDomain.CurrentDomain.BaseDirectory;
+    string Folder => Path.Combine(root, "SELLARIO Software", product);
     string Status => File.ReadAllText(Path.Combine(Folder, "Temp Files", "licenseStatus.txt"));
     string Settings => File.ReadAllText(Path.Combine(Folder, "LicenseSettings.xml"));
 
@@ -27,10 +28,11 @@ public class LicenseCheckerTests : IDisposable
 
     int Run(params string[] args)
     {
-        var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LicenseChecker.exe") + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
+        var psi = new ProcessStartInfo("mono", "\"" + Path.Combine(exeFolder, "LicenseChecker.exe") + "\" " + string.Join(" ", args.Select(a => "\"" + a + "\"")))
         { UseShellExecute = false };
         psi.EnvironmentVariables["ProgramData"] = root;
         psi.EnvironmentVariables["XDG_CONFIG_HOME"] = root;
+        psi.EnvironmentVariables["MONO_PATH"] = AppDomain.CurrentDomain.BaseDirectory;
         using (var p = Process.Start(psi))
         {
             p.WaitForExit();
@@ -49,6 +51,19 @@ public class LicenseCheckerTests : IDisposable
         Assert.Equal(0, Run("getLicenseDetail", hid, key));
         Assert.Matches("^([0-9A-F]{4}-){7}[0-9A-F]{4}$", File.ReadAllText(hid));
         Assert.Equal(LicenseHelper.TrialLicenseKey, File.ReadAllText(key));
+        Assert.StartsWith("License file doesn't exist.", Status);
+    }
+
+    [Fact]
+    public void StartedFromTheRevitPlugInsFolderItManagesTheRevitLicence()
+    {
+        // The Revit plug-in's Manage License starts the checker from its install folder (its libraries from the build here).
+        exeFolder = Path.Combine(root, "Autodesk", "ApplicationPlugins", "ZallaRiaBrirolia.bundle", "Contents", "Brirolia");
+        Directory.CreateDirectory(exeFolder);
+        File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "LicenseChecker.exe"), Path.Combine(exeFolder, "LicenseChecker.exe"));
+        product = "DaylightForRevit";
+
+        Assert.Equal(0, Run("getLicenseDetail", Path.Combine(root, "hid.txt"), Path.Combine(root, "key.txt")));
         Assert.StartsWith("License file doesn't exist.", Status);
     }
 
