@@ -103,7 +103,7 @@ namespace MibeRen
 																																						account
 																																						, rights
 																																						, InheritanceFlags.None
-																																						, PropagationFlags.NoPropagateInherit
+																																						, PropagationFlags.None
 																																						, AccessControlType.Allow);
 
 			// Get current directory infomation
