@@ -287,6 +287,29 @@ namespace ZENVELOR.Tests
                 ((ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DF, Regulations.EN17037)).Criteria[0]);
         }
 
+        // Settings: the project's daylight factor sky (overcast, the one sky the DF write-back's sky
+        // factory and the converter's Radiance sky file both build) is kept when the settings are
+        // opened and saved; the DF write-back then builds its sky from it.
+        [Fact]
+        public void Project_settings_keep_the_overcast_daylight_factor_sky()
+        {
+            var ui = Ui();
+            ProjectDetails.Instance.DaylightFactorSkyType = SkyType.Overcast;
+            var climate = Path.Combine(Helper.GetConfigFolder(), "Climate Files", "GBR_London.epw");
+            Directory.CreateDirectory(Path.GetDirectoryName(climate));
+            File.WriteAllText(climate, "");
+            ProjectDetails.Instance.WeatherFilePath = climate;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { f.Close(); break; } };
+            timer.Start();
+            var ctrl = new ProjectSettingsCtrl(ui);
+            ctrl.Populate();
+            Assert.True(ctrl.Save());
+            timer.Dispose();
+            Assert.Equal(SkyType.Overcast, ProjectDetails.Instance.DaylightFactorSkyType);
+            Assert.NotNull(DrasaVan.BusinessLayer.DiagramType.SkyIlluminanceFactory.CreateBySkyType(ProjectDetails.Instance.DaylightFactorSkyType, 0, 51.5, 0, new DateTime(2026, 3, 21, 12, 0, 0)));
+        }
+
         // Render (the work RenderFrm's Render button starts once the licence check lets the form
         // open): the converted EXISTING group, a 6 m block, is rendered as the form asks Render for
         // it (LoadModelInfo, then GetImageDetails' details and header, LoadModel, InitializeRender,

@@ -161,7 +161,7 @@ namespace ZENVELOR.Controls
 
                 UIHelper.AddBindingSourceToComboBoxForEnum<SkyType>(new List<SkyType> {
                     SkyType.CIE_Clear_Sky_Of_Specific_Sun_Position,
-                    SkyType.Full_Standard_Overcast_Sky,
+                    SkyType.Overcast,
                     SkyType.Partial_Standard_Overcast_Sky,
                     SkyType.Full_Standard_Clear_Sky,
                     SkyType.Partial_Standard_Clear_Sky
