@@ -386,12 +386,12 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
         private void UpdateContourLayers(Room r, string oldid, IConnectionDal conn)
         {
-            // Indexed by position in ContourIds: even indexes are horizontal and odd are vertical,
-            // and 4 and 5 include the floor name in the layer. Entries beyond this list are
-            // skipped.
-            List<BridaNex.Helper.CalculationType> calcs = new List<BridaNex.Helper.CalculationType>() { BridaNex.Helper.CalculationType.E, BridaNex.Helper.CalculationType.E, BridaNex.Helper.CalculationType.EDir,
-                BridaNex.Helper.CalculationType.EDir,BridaNex.Helper.CalculationType.E, BridaNex.Helper.CalculationType.EDir, BridaNex.Helper.CalculationType.Lum, BridaNex.Helper.CalculationType.Lum,
-                BridaNex.Helper.CalculationType.UG, BridaNex.Helper.CalculationType.UG, BridaNex.Helper.CalculationType.UGR, BridaNex.Helper.CalculationType.UGR, BridaNex.Helper.CalculationType.DA,  BridaNex.Helper.CalculationType.DA };
+            // Indexed by position in ContourIds (RoomDictionaryKeys.ContourKeys): even indexes are
+            // existing and odd are proposed, and 4 and 5 are the ROL and DD loss/gain hatches.
+            // Entries beyond this list are skipped.
+            List<BridaNex.Helper.CalculationType> calcs = new List<BridaNex.Helper.CalculationType>() { BridaNex.Helper.CalculationType.ROL, BridaNex.Helper.CalculationType.ROL, BridaNex.Helper.CalculationType.DD,
+                BridaNex.Helper.CalculationType.DD,BridaNex.Helper.CalculationType.ROL, BridaNex.Helper.CalculationType.DD, BridaNex.Helper.CalculationType.DF, BridaNex.Helper.CalculationType.DF,
+                BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.CalculationType.UDI,  BridaNex.Helper.CalculationType.UDI };
 
             for (int i = 0; i < r.ContourIds.Length; i++)
             {
@@ -399,7 +399,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                 if (cids != null && cids.Ids.Count > 0 && i < calcs.Count)
                 {
                     bool includeFloorName = i == 4 || i == 5;
-                    var wp = i % 2 == 0 ? BridaNex.Helper.GROUPS.Horz : BridaNex.Helper.GROUPS.Vert;
+                    var wp = i % 2 == 0 ? BridaNex.Helper.GROUPS.EXISTING : BridaNex.Helper.GROUPS.PROPOSED;
                     var calc = calcs[i];
 
                     // Only the first six contour slots may hold the -1 placeholder handle, which
