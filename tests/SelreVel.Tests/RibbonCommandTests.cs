@@ -443,6 +443,26 @@ namespace SelreVel.Tests
             });
         }
 
+        // Remove Shared Parameters (in the annex, so the house keeps its registrations): each user-data parameter a
+        // window's registration binds (the ones its load reads back) is taken off the model; the result label the
+        // tags show stays.
+        [Fact]
+        public void RemoveSharedParameters_TakesOffEachUserDataParameterAWindowRegistrationBinds()
+        {
+            InTheAnnex(() =>
+            {
+                InitilizeUiBase();
+                var conn = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                conn.StartTransaction();
+                Assert.True((DataLayerFactory.CreateDalInstance("Window") as IWindowDal).Insert(new Window { Id = new ID(new ElementId(40)) }, conn));
+                conn.CommitTransaction();
+                Func<List<string>> bound = () => { var names = new List<string>(); var it = App.ActiveUIDocument.Document.ParameterBindings.ForwardIterator(); while (it.MoveNext()) names.Add(it.Key.Name); return names; };
+                Assert.Contains("SELLARIO_SeOffset", bound());
+                Assert.Equal(Result.Succeeded, Run("RemoveSharedParameters").Item1);
+                Assert.Equal(new[] { "SELLARIO_ResultLabel" }, bound());
+            });
+        }
+
         // Settings after a document switch: the dialog's OK saves the annex's own material library, not the house's
         // (whose user materials map is chosen).
         [Fact]

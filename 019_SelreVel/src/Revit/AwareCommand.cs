@@ -290,6 +290,7 @@ namespace SelreVel.Revit
                     "SELLARIO_AdfOffset",
                     "SELLARIO_VscOffset",
                     "SELLARIO_SunOffset",
+                    "SELLARIO_SeOffset",
                     "SELLARIO_PropertyType",
                     "SELLARIO_RequiredAdf",
                     "SELLARIO_GridSpacing",
