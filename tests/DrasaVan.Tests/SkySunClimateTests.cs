@@ -55,6 +55,26 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void ApshWeatherSuns_StandAtTheMiddleOfTheHourEachRecordCovers()
+        {
+            // Hours 12 and 13 of a weather file cover 11:00-12:00 and 12:00-13:00; on 15 April at 0 E, time zone 0,
+            // noon falls at 12:00, so their suns (at 11:30 and 12:30) stand equally high.
+            var path = Path.Combine(Path.GetTempPath(), "drasavan_apsh_" + Guid.NewGuid().ToString("N") + ".epw");
+            var lines = new List<string> { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" };
+            for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
+            foreach (var h in new[] { 12, 13 }) lines.Add($"2021,4,15,{h},60,?,15,10,80,100000,0,0,300,400,500,150,0,0,0,0,1,2");
+            File.WriteAllLines(path, lines);
+            try
+            {
+                var sun = new SunLocation("Testville", 0, 51.5, 0);
+                sun.LoadAPSHSunPositions(true, path);
+                Assert.Equal(2, sun.SunlightDots.Count);
+                Assert.Equal(sun.SunlightDots[0].Va.ToDegree(), sun.SunlightDots[1].Va.ToDegree(), 0.1);
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
         public void EpwImport_HeaderAndHourlyRecords()
         {
             var path = Path.Combine(Path.GetTempPath(), "drasavan_test.epw");
@@ -76,6 +96,23 @@ namespace DrasaVan.Tests
             Assert.Equal(500, data.Records[0].DirectNormalRadiation);
             Assert.Equal(18000, data.Records[0].DiffuseHorizontalIlluminance);
             Assert.Empty(new EpwImporter().GetSiteInfo(path).Records);
+        }
+
+        [Fact]
+        public void EpwImport_ABlankStateLeavesTheSiteInItsColumns()
+        {
+            // LOCATION: city, state (blank here), country, source, WMO, latitude, longitude, time zone, elevation.
+            var path = Path.Combine(Path.GetTempPath(), "drasavan_blankstate_" + Guid.NewGuid().ToString("N") + ".epw");
+            var lines = new List<string> { "LOCATION,Singapore,,SGP,IWEC Data,486980,1.37,103.98,8.0,16.0" };
+            for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
+            lines.Add("2021,6,21,13,60,?,15,10,1000,0,1300,1400,350,700,500,150,75000,50000,18000,9000,1,2");
+            File.WriteAllLines(path, lines);
+            try
+            {
+                var site = new EpwImporter().Import(path).LocationInfo;
+                Assert.Equal((1.37, 103.98, 8.0), (site.Latitude, site.Longitude, site.Timezone));
+            }
+            finally { File.Delete(path); }
         }
 
         [Fact]
@@ -112,6 +149,37 @@ namespace DrasaVan.Tests
             finally
             {
                 (project.WeatherInfo, c.UseClimateFileCustomDate, c.ClimateFileCustomStartDate, c.ClimateFileCustomEndDate) = saved;
+                foreach (var f in Directory.GetFiles(WEAImporter.GetRadianceFolder(), name + "*").Append(epw)) File.Delete(f);
+            }
+        }
+
+        [Fact]
+        public void ClimateSky_StepsWithinTheHourKeepEachHoursValueAtItsMiddle()
+        {
+            Environment.SetEnvironmentVariable("RADIANCE_BIN", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs")));
+            // Direct normal 100 W/m2 per hour of the day: hour 9 of the file (8:00-9:00) holds 900, stamped 8.5 in the sky file.
+            var name = "drasavan_steps_" + Guid.NewGuid().ToString("N");
+            var epw = Path.Combine(Path.GetTempPath(), name + ".epw");
+            var lines = new List<string> { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" };
+            for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
+            for (int h = 1; h <= 24; h++)
+                lines.Add($"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,400,{100 * h},150,0,0,0,0,1,2");
+            File.WriteAllLines(epw, lines);
+            var project = ProjectDetails.Instance;
+            var saved = project.WeatherInfo;
+            project.WeatherInfo = new EpwImporter().Import(epw);
+            try
+            {
+                // Occupied 8:00 to 10:00 in half hours.
+                var sky = CBDMPostProcess.GetInstance(CalculationType.SDA, Regulations.LEED).CreateSkyDistributions(
+                    new ClimateHour { SunriseToSunset = false, FilterHours = true, HrMin = 8, HrMax = 10, MinutesStep = 30 }, epw, 1, ClimateFileDateFilter.None, false, true);
+                var direct = File.ReadAllLines(sky.WeaFilepath).Skip(6).Select(l => l.Split(' ')).ToDictionary(t => t[2], t => double.Parse(t[3]));
+                Assert.Equal(new[] { "8.00", "8.50", "9.00", "9.50" }, direct.Keys);
+                Assert.Equal(new[] { 850.0, 900, 950, 1000 }, direct.Values);
+            }
+            finally
+            {
+                project.WeatherInfo = saved;
                 foreach (var f in Directory.GetFiles(WEAImporter.GetRadianceFolder(), name + "*").Append(epw)) File.Delete(f);
             }
         }

@@ -440,13 +440,20 @@ namespace DrasaVan.BusinessLayer
                                     string[] split_arr = line.Split(' ');
                                     double lux3 = double.Parse(split_arr[3]);
                                     double lux4 = double.Parse(split_arr[4]);
-                                    // The interpolation target is the next whole hour, one hour
-                                    // after the current line.
+                                    // The samples run to the next whole hour; the line's values stand at its own
+                                    // time (hours, the middle of its hour), the next line's an hour later.
                                     int prevHr = hrs + 1;
                                     //Linear Interpolation of Illuminance: 
                                     //https://math.stackexchange.com/questions/306368/linear-interpolation-between-multiple-points
                                     double nextLux3 = lux3, nextLux4 = lux4;
-                                    double lux3Inc = 0, lux4Inc = 0;
+                                    double lux3Inc = 0, lux4Inc = 0, lux3Dec = 0, lux4Dec = 0;
+                                    // Samples before the line's own time lean on the line before (none before the first).
+                                    if (i > 6)
+                                    {
+                                        var split_arr0 = lines[i - 1].Split(' ');
+                                        lux3Dec = lux3 - double.Parse(split_arr0[3]);
+                                        lux4Dec = lux4 - double.Parse(split_arr0[4]);
+                                    }
                                     // The last line has no successor, so its increments stay zero
                                     // and its values are repeated across the hour.
                                     if (i < lines.Length - 1) //(0 to n - 1)
@@ -469,8 +476,8 @@ namespace DrasaVan.BusinessLayer
                                             {
                                                 Time = new DateTime(recordTime.Year, recordTime.Month, recordTime.Day,
                                                 hrs, (int)((hr - hrs) * 60), recordTime.Second),
-                                                DirectNormalIlluminance = nextLux3 - (lux3Inc * (prevHr - hr)),
-                                                DiffuseHorizontalIlluminance = nextLux4 - (lux4Inc * (prevHr - hr))
+                                                DirectNormalIlluminance = lux3 + ((hr < hours ? lux3Dec : lux3Inc) * (hr - hours)),
+                                                DiffuseHorizontalIlluminance = lux4 + ((hr < hours ? lux4Dec : lux4Inc) * (hr - hours))
                                             };
                                             string line1 = string.Format("{0} {1} {2:F2} {3:F4} {4:F4}", split_arr[0], split_arr[1], hr,
                                                 rec.DirectNormalIlluminance, rec.DiffuseHorizontalIlluminance);

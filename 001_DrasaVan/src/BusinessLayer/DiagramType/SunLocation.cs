@@ -731,7 +731,8 @@ namespace DrasaVan.BusinessLayer.DiagramType
                     {
                         if (wd.DirectNormalRadiation > directIrradFactor)
                         {
-                            CalcSolarPositionAndIrradiance(weatherData.LocationInfo.Longitude, weatherData.LocationInfo.Latitude, weatherData.LocationInfo.Timezone, wd.Time, Helper.SkyType.UNIFORM);
+                            // A record's hour ends at the next whole hour (wd.Time is its start); its sun stands at the middle.
+                            CalcSolarPositionAndIrradiance(weatherData.LocationInfo.Longitude, weatherData.LocationInfo.Latitude, weatherData.LocationInfo.Timezone, wd.Time.AddMinutes(30), Helper.SkyType.UNIFORM);
 
                             // A record after 21 Mar 23:59:59 and before 21 Sep 00:00 of its own
                             // year becomes a SummerDot. Every other record becomes a WinterDot.
