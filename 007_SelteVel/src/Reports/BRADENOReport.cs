@@ -181,6 +181,9 @@ namespace SelteVel.Reports
             if (rooms.HasNoElement())
                 return;
             OpenReport("VSC-ADF");
+            // The window width and heights the ADF columns write come from the minimum bounding box, which the export fetches only for its own types.
+            if (calcTypes[(int)CalculationType.ADF])
+                rooms.ForEach(r => winBll.GetMinBoundingBox(r.Windows));
             excelGenerator.GetSheet(2);
             CreateADFDetail(rooms);
 
@@ -661,7 +664,8 @@ namespace SelteVel.Reports
                         cellsM[43].Content = "-";
                         cellsM[45].Content = "-";
                         cellsM[47].Content = "-";
-                        cellsM[48].Content = room.AvgSurfaceReflectance;
+                        // The average the ADF is calculated with (area weighted where AX says so); the formulas in BF to BI divide by it.
+                        cellsM[48].Content = r3Objects.AverageSurfaceReflectance;
                         cellsM[48].Format.NumberFormatId = 0;
 
                         cellsM[50].Content = 0.0;//'Is the window obstructed or the top of the window above a shallow angle of 5 deg? --External windows Only                

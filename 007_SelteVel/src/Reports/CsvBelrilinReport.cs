@@ -374,6 +374,8 @@ namespace SelteVel.Reports
                 // directly after its windows.
                 csvGenerator.StartCurrentDataRow();
                 reqADF = r.RequiredADF;
+                // Rounded before it is written and judged, as the ADF report and the room's ADF result round it.
+                totalProposedADF = Helper.Round(totalProposedADF, Settings.Instance.ConfigSection.Calculation.RoundingPrecision);
                 AddDataToColumn((int)Helper.ADFColumns.ADFPr, totalProposedADF.ToString(format));
                 AddDataToColumn((int)Helper.ADFColumns.ADFReqd, reqADF.ToString(format));
                 // A required value of -1 always gives NO. Otherwise the room passes when the

@@ -35,6 +35,8 @@ namespace SelteVel.Reports
                             var win = windows[i];
                             var rd = calcResults.GetResults(win) as ADFResultDetails ?? new ADFResultDetails();
                             bool split = win.BelowArea > 0 && !win.BelowArea.IsEqual(win.Area);
+                            // A window wholly below the working plane has its one row for its below part, the only part ADFResults counts.
+                            bool below = win.BelowArea > 0 && !split;
                             if (split)
                             {
                                 excelGenerator.StartCurrentDataRow(null);
@@ -61,7 +63,7 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(414, room.FloorReflectance);
                                 excelGenerator.AddDataToColumn(415, room.CeilingReflectance);
                                 excelGenerator.AddDataToColumn(416, room.WallReflectance);
-                                excelGenerator.AddDataToColumn(417, room.AreaWeightedAvgReflectance ? "Yes" : "No");
+                                excelGenerator.AddDataToColumn(417, rd.AreaWeightedReflectance ? "Yes" : "No");
                                 excelGenerator.AddDataToColumn(418, room.CeilingHeight);
                                 excelGenerator.AddDataToColumn(419, room.Face.Area);
                                 excelGenerator.AddDataToColumn(420, room.Face.Primeter);
@@ -69,16 +71,16 @@ namespace SelteVel.Reports
                             excelGenerator.AddDataToColumn(7, split ? win.Name + "-U" : win.Name);
                             excelGenerator.AddDataToColumn(429, win.GlazingTransmitance);
                             excelGenerator.AddDataToColumn(430, win.MaintenanceFactor);
-                            excelGenerator.AddDataToColumn(431, rd.GlazedArea);
-                            excelGenerator.AddDataToColumn(432, CreateCellValue(rd.ClearSkyAngleExisting, 0, "N/A"));
-                            excelGenerator.AddDataToColumn(433, CreateCellValue(rd.ClearSkyAngleProposed, 0, "N/A"));
+                            excelGenerator.AddDataToColumn(431, below ? rd.GlazedAreaBelow : rd.GlazedArea);
+                            excelGenerator.AddDataToColumn(432, CreateCellValue(below ? rd.ClearSkyAngleExistingBelow : rd.ClearSkyAngleExisting, 0, "N/A"));
+                            excelGenerator.AddDataToColumn(433, CreateCellValue(below ? rd.ClearSkyAngleProposedBelow : rd.ClearSkyAngleProposed, 0, "N/A"));
                             excelGenerator.AddDataToColumn(409, rd.TotalRoomSurfaceArea);
                             excelGenerator.AddDataToColumn(410, rd.AverageSurfaceReflectance);
-                            excelGenerator.AddDataToColumn(434, split ? 1.0 : rd.BelowWPFactor);
-                            excelGenerator.AddDataToColumn(400, CreateCellValue(rd.Existing));
-                            excelGenerator.AddDataToColumn(adfColumn, CreateCellValue(rd.Proposed));
-                            excelGenerator.AddDataToColumn(411, CreateCellValue(rd.SCExisting, 0, "N/A"));
-                            excelGenerator.AddDataToColumn(412, CreateCellValue(rd.SCProposed, 0, "N/A"));
+                            excelGenerator.AddDataToColumn(434, below ? rd.BelowWPFactor : 1.0);
+                            excelGenerator.AddDataToColumn(400, CreateCellValue(below ? rd.ADFExistingBelow : rd.Existing));
+                            excelGenerator.AddDataToColumn(adfColumn, CreateCellValue(below ? rd.ADFProposedBelow : rd.Proposed));
+                            excelGenerator.AddDataToColumn(411, CreateCellValue(below ? rd.SCExistingBelow : rd.SCExisting, 0, "N/A"));
+                            excelGenerator.AddDataToColumn(412, CreateCellValue(below ? rd.SCProposedBelow : rd.SCProposed, 0, "N/A"));
                             excelGenerator.AddDataToColumn(413, rd.AdfCalculationMethod.ToString());
                             excelGenerator.AddDataToColumn(406, rd.CalcDateTime);
                             excelGenerator.AddDataToColumn(407, rd.Version);

@@ -55,6 +55,12 @@ namespace SelteVel.Reports
             return buildingFirstRow + 1 + ((5)*buildingRoomCount); //standard
         }
 
+        protected override int GetFirstRoomAdfRowInBuilding(int buildingFirstRow)
+        {
+            // The building name takes 1 row here, so a building's first ADF row follows it.
+            return buildingFirstRow + 1;
+        }
+
         protected override void CreateROL(List<ComputableEntity> rooms)
         {
             //Report Assumptions
