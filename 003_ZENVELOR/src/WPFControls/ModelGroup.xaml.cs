@@ -1,5 +1,5 @@
 using ZENVELORHelper.WPFCustomControls;
-using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -41,17 +41,16 @@ namespace ZENVELOR.WPFControls
         }
 
         /// <summary>
-        /// There is no default, so the combo box is empty until a list is assigned. Edits made in
-        /// place to the List are not shown, because List&lt;string&gt; raises no change
-        /// notifications.
+        /// There is no default, so the combo box is empty until a list is assigned. The type is the
+        /// one the view models hold GroupsToUpdate in, so their binding can assign it.
         /// </summary>
         public static readonly DependencyProperty GroupsToUpdateProperty = DependencyProperty.Register("GroupsToUpdate",
-                                                                                                typeof(List<string>),
+                                                                                                typeof(ObservableCollection<string>),
                                                                                                 typeof(ModelGroup));
 
-        public List<string> GroupsToUpdate
+        public ObservableCollection<string> GroupsToUpdate
         {
-            get { return (List<string>)GetValue(GroupsToUpdateProperty); }
+            get { return (ObservableCollection<string>)GetValue(GroupsToUpdateProperty); }
             set { SetValue(GroupsToUpdateProperty, value); }
         }
 
