@@ -71,6 +71,37 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(new[] { 12.5, 20.25 }, read.SkyComponents.Take(2));
         }
 
+        // A modify pane's update after the results were written (the whole window, room and amenity written again): each keeps
+        // its calculation's date and version, which the reports' date and version columns read.
+        [Fact]
+        public void TheCalculationInfoOfResultsWrittenBackOutlivesAnUpdate()
+        {
+            var winDal = Dal<IWindowDal>("Window");
+            var roomDal = Dal<IRoomDal>("Room");
+            var amenityDal = Dal<IAmenityDal>("Amenity");
+            var w1 = RegisterWindows(winDal).Single(w => w.Name == "W1");
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(roomDal.Insert(room, conn));
+            Assert.True(amenityDal.Insert(new Amenity { Id = new ID(new ElementId(20)), Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
+            room = roomDal.SelectAll().Single();
+            var amenity = amenityDal.SelectAll().Single();
+            // As a task's preparation clears the results, then the write-back writes them.
+            w1.CalculationsInfo[CalculationType.VSC] = room.CalculationsInfo[CalculationType.DF] = amenity.CalculationsInfo[CalculationType.AMENITY] = new[] { "15/12/2026 10:00:00", "1.5.0.0", "" };
+            winDal.WriteResults(new List<Window> { w1 }, CalculationType.VSC, Regulations.NONE, false);
+            roomDal.WriteResults(new List<Room> { room }, CalculationType.DF, Regulations.BREEAM);
+            amenityDal.WriteResult(new List<Amenity> { amenity }, Regulations.BRE);
+            winDal.Update(winDal.SelectAll().Single(w => w.Name == "W1"), conn);
+            roomDal.Update(roomDal.SelectAll().Single(), conn);
+            amenityDal.Update(amenityDal.SelectAll().Single(), conn);
+            conn.CommitTransaction();
+
+            Assert.Equal("15/12/2026 10:00:00", winDal.SelectAll().Single(w => w.Name == "W1").CalculationsInfo[CalculationType.VSC][0]);
+            Assert.Equal("1.5.0.0", roomDal.SelectAll().Single().CalculationsInfo[CalculationType.DF][1]);
+            Assert.Equal("1.5.0.0", amenityDal.SelectAll().Single().CalculationsInfo[CalculationType.AMENITY][1]);
+        }
+
         [Fact]
         public void ATransactionLeftUncommittedTakesItsRegistrationsBack()
         {

@@ -290,6 +290,11 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 		protected void WriteCalculationInfo(ComputableEntity sellarioEntity, IDictionary<string, string> stringMap,
 			Helper.CalculationType calcType)
 		{
+			// A whole entity's write (None, Undefined, Manual) starts from a fresh string map: it writes every calculation's info.
+			var wholeEntity = new[] { Helper.CalculationType.None, Helper.CalculationType.Undefined, Helper.CalculationType.Manual };
+			if (sellarioEntity.CalculationsInfo != null && wholeEntity.Contains(calcType))
+				sellarioEntity.CalculationsInfo.Keys.Except(wholeEntity).ToList().ForEach(type => WriteCalculationInfo(sellarioEntity, stringMap, type));
+
 			if (sellarioEntity.CalculationsInfo == null ||
 			    !sellarioEntity.CalculationsInfo.ContainsKey(calcType) ||
 			    sellarioEntity.CalculationsInfo[calcType] == null ||
