@@ -495,14 +495,6 @@ namespace BraneNo.BusinessLayer.RegisterBlls
             CreateLayer(windowLayer, winRgstBll.RegLayerColor, false, false, false, conn);
             #endregion
 
-            if (pathChanged | BridaNex.Helper.CompareVer(r.FileVersion, "1.2.7.0") < 0)
-            {
-                UpdateLabelLayers(r, "Room", r.LayerId, new List<BridaNex.Helper.CalculationType>()
-                    { BridaNex.Helper.CalculationType.DA, BridaNex.Helper.CalculationType.E, BridaNex.Helper.CalculationType.EDir }, conn);
-
-                UpdateContourLayers(r, oldUniqueId, conn);
-            }
-
             if (updateLabels)
             {
                 if (addLabel)
@@ -513,6 +505,14 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                 {
                     txtBll.DeleteLabel(r, conn);
                 }
+            }
+
+            if (pathChanged | BridaNex.Helper.CompareVer(r.FileVersion, "1.2.7.0") < 0)
+            {
+                UpdateLabelLayers(r, "Room", r.LayerId, new List<BridaNex.Helper.CalculationType>()
+                    { BridaNex.Helper.CalculationType.DA, BridaNex.Helper.CalculationType.E, BridaNex.Helper.CalculationType.EDir }, conn);
+
+                UpdateContourLayers(r, oldUniqueId, conn);
             }
 
             string fileVersion = BridaNex.Helper.GetFileVersion();
