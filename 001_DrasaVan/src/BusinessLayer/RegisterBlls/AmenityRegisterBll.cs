@@ -114,13 +114,8 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
 
             string layerName = a.LayerId + "_AmenityArea";
             // Labels and layers are rebuilt when the identity changes or when the file is older
-            // than 1.2.7.0.
-            if (isUniqueIdUpdated || Helper.CompareVer(a.FileVersion, "1.2.7.0") < 0)
-            {
-                UpdateLabelLayers(a, "Amenity", a.LayerId,
-                    new List<Helper.CalculationType> { Helper.CalculationType.E_AMENITY }, conn);
-                CreateLayer(layerName, RegLayerColor, false, false, false, conn, false);
-            }
+            // than 1.2.7.0, after the label is written (its layer then takes the label colour).
+            bool updateLayers = isUniqueIdUpdated || Helper.CompareVer(a.FileVersion, "1.2.7.0") < 0;
 
             a.Face.LayerName = layerName;
             if (!isUniqueIdUpdated)
@@ -133,6 +128,12 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
             if (isUniqueIdUpdated)
             {
                 txtBll.AddAmenityLabel(a, false, conn);
+            }
+            if (updateLayers)
+            {
+                UpdateLabelLayers(a, "Amenity", a.LayerId,
+                    new List<Helper.CalculationType> { Helper.CalculationType.E_AMENITY }, conn);
+                CreateLayer(layerName, RegLayerColor, false, false, false, conn, false);
             }
 
             // patch to recalculate amenity coordinates
