@@ -173,11 +173,13 @@ namespace DravoVan.Tests
         }
 
         [Fact]
-        public void SkyComponent_ATreeOfTransmittanceZeroBlocksAsAWallAndOfOneAsNothing()
+        public void SkyComponent_ATreeOfTransmittanceZeroOrAMirrorBlocksAsAWallAndATreeOfOneAsNothing()
         {
             // A tree 5 m in front of the window, shaded or in the fast diagram (drawn before the
             // proposed block, which hides it from the window): of transmittance 0 it blocks as a
-            // wall there, of transmittance 1 the window sees as if it were not there.
+            // wall there, of transmittance 1 the window sees as if it were not there. A mirror there
+            // (a layer's Reflective material) lets no sky through either: the window sees what it
+            // sees behind a wall, not the sky the mirror reflects.
             var section = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
             foreach (var shade in new[] { true, false })
             {
@@ -191,30 +193,10 @@ namespace DravoVan.Tests
                     return new[] { Math.Round(w.SkyComponents[0], 6), Math.Round(w.SkyComponents[1], 6) };
                 }
                 var tree = new Func<double, DrasaVan.DataAccessLayer.Framework.Materials.Material>(t => new DrasaVan.DataAccessLayer.Framework.Materials.TransTree(new LightVector(0.2), t));
-                Assert.Equal(Vsc(new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2))), Vsc(tree(0)));
+                var wall = Vsc(new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2)));
+                Assert.Equal(wall, Vsc(tree(0)));
+                Assert.Equal(wall, Vsc(new DrasaVan.DataAccessLayer.Framework.Materials.Mirror(new LightVector(0.9))));
                 Assert.Equal(Vsc(null), Vsc(tree(1)));
-            }
-        }
-
-        [Fact]
-        public void SkyComponent_AMirrorBlocksAsAWall()
-        {
-            // A mirror 5 m in front of the window (a layer's Reflective material) lets no sky through:
-            // shaded or in the fast diagram the window sees what it sees behind a wall, not the sky the
-            // mirror reflects.
-            var section = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
-            foreach (var shade in new[] { true, false })
-            {
-                double[] Vsc(DrasaVan.DataAccessLayer.Framework.Materials.Material mat)
-                {
-                    LoadWithPlane(mat, (-2, 5, 0), (2, 5, 0), (2, 5, 6), (-2, 5, 6));
-                    var w = Scene.Window();
-                    section.ShadingForRaycasting = shade;
-                    try { Create(CalculationType.VSC).CalcWindows(new List<Window> { w }, Both); }
-                    finally { section.ShadingForRaycasting = true; }
-                    return new[] { Math.Round(w.SkyComponents[0], 6), Math.Round(w.SkyComponents[1], 6) };
-                }
-                Assert.Equal(Vsc(new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2))), Vsc(new DrasaVan.DataAccessLayer.Framework.Materials.Mirror(new LightVector(0.9))));
             }
         }
 
