@@ -54,7 +54,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         [ProtoMember(10)]
         public bool SplitWindowCalc { get; set; }
 
-        [ProtoMember(11)]
+        [ProtoMember(11, IsRequired = true)]
         public double BelowWPFactor { get; set; }
 
         [ProtoMember(12)]

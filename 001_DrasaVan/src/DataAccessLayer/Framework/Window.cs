@@ -17,7 +17,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         [ProtoMember(2)]
         public double SunOffset { get; set; }
 
-        [ProtoMember(3)]
+        [ProtoMember(3, IsRequired = true)]
         public double ADFOffset { get; set; }
 
         [ProtoMember(4)]
@@ -88,7 +88,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         /* secondary glazing */
         [ProtoMember(29)]
         public bool IsSecondaryGlazing { get; set; }
-        [ProtoMember(30)]
+        [ProtoMember(30, IsRequired = true)]
         public double SEOffset { get; set; }
 
         [ProtoMember(31)]
