@@ -274,10 +274,10 @@ namespace ZENVELOR.Tests
             ui.GroupBll.Delete("RG_R8");
         }
 
-        // Write-back of the sun writers: CalculationService prepares a DD and an SE task on the room
+        // Write-back of the sun writers: CalculationService prepares a DD, an ADF and an SE task on the room
         // group RG_R1 and an AMENITY task on an amenity registered as the register palette registers
         // it (or picked in the dialog), and WriteResult, as on the service's JobDone, puts the results on the drawing's room,
-        // window and amenity. DravoVan computes the DD (2 m wall 10 m to the south). SE and amenity
+        // window and amenity. DravoVan computes the DD and ADF (2 m wall 10 m to the south). SE and amenity
         // sunlight take their sun positions from the EvdeFen service, whose named pipe Mono does not
         // carry: the window's SE minutes and the amenity's sun counts are set where SECalcHelper and
         // RayAmenityCalc put them, and AmenityBll draws the amenity's contour as RayAmenityCalc does.
@@ -317,6 +317,7 @@ namespace ZENVELOR.Tests
 
             // The room logic the engine draws the DD contours with, as the DravoVan tests hand it.
             Run(CalculationType.DD, "RG_R1", Regulations.BRE, (c, s) => { c.BllObject = new RoomBll(); c.CalcRooms(s.Rooms, s.RenderingGroups); });
+            var adf = Run(CalculationType.ADF, "RG_R1", Regulations.BRE, (c, s) => c.CalcRooms(s.Rooms, s.RenderingGroups)).Rooms.Single().Windows.Single().SkyComponents[6];
             Run(CalculationType.SE, "RG_R1", Regulations.LEED, (c, s) => s.Rooms.Single().Windows.Single().SunlightExposure[0] = 90);
             var sent = Run(CalculationType.AMENITY, "AG_ALL", Regulations.BRE, (c, s) =>
             {
@@ -331,6 +332,9 @@ namespace ZENVELOR.Tests
             // The whole 4 x 3 m room sees the sky over the wall; the window's SE minutes; the amenity's
             // sunlit area, about its northern half.
             Assert.Equal(12, ui.RoomBll.GetAll().Single(r => r.Name == "R1").LitAreas[CalculationType.DD].Result[0], 6);
+            // The window's sky component the ADF is made of (upper slot, existing) is on the drawing's window.
+            Assert.InRange(adf, 30, 39);
+            Assert.Equal(adf, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SkyComponents[6], 6);
             Assert.Equal(90, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SunlightExposure[0]);
             var lit = ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result[0];
             Assert.Equal(sent.Amenities.Single().LitAreas[CalculationType.AMENITY].Result[0], lit, 6);
@@ -384,14 +388,14 @@ namespace ZENVELOR.Tests
 
         // Selection: the register palette makes RG_ALL with one room, and a task on RG_ALL gathers
         // every registered room (the calculations' preparation rebuilds the group from them): an SE
-        // task on RG_ALL sends R1 and R2, a room registered (with its window W3) after the group.
+        // and an ADF task on RG_ALL send R1 and R2, a room registered (with its window W3) after the group. In
+        // the calculation script (Select) the rooms or windows picked, rooms for the types the service
+        // names room types, go to the task on "Selected Items": R2 to an SE task, W3 to a VSC task.
         [Fact]
         public void A_task_on_RG_ALL_gathers_every_registered_room()
         {
             var ui = Ui();
             var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
-            ui.GroupBll.Delete("RG_ALL");
-            ui.GroupBll.Add("RG_ALL", new List<ID> { ui.RoomBll.GetAll().Single(r => r.Name == "R1").Face.Id }, false);
             // R2 and W3: RoomA and WinA drawn again 30 m to the east.
             ID Copy(int i) { var f = entity.SelectFaceBy(entity.SelectAllEntities()[i], null); f.Transfer(30, 0, 0); return ui.EntityBll.InsertEntity(ui.EntityBll.CreatePolyline(f), "Model"); }
             var (winId, roomId) = (Copy(1), Copy(0));
@@ -409,12 +413,26 @@ namespace ZENVELOR.Tests
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
             timer.Start();
-            var service = new Service(ui);
-            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.SE, GROUPS.EXISTING, "RG_ALL", true,
-                new CalculationInfo(CalculationType.SE, Regulations.LEED, true, false, true), RenderingMethod.CPU, false, Regulations.LEED) });
+            foreach (var (type, regulation) in new[] { (CalculationType.SE, Regulations.LEED), (CalculationType.ADF, Regulations.BRE) })
+            {
+                ui.GroupBll.Delete("RG_ALL");
+                ui.GroupBll.Add("RG_ALL", new List<ID> { ui.RoomBll.GetAll().Single(r => r.Name == "R1").Face.Id }, false);
+                var service = new Service(ui);
+                service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_ALL", true,
+                    new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
+                Assert.Equal(new[] { "R1", "R2" }, service.Sent.Rooms.Select(r => r.Name).OrderBy(n => n));
+            }
+            foreach (var (type, regulation, id) in new[] { (CalculationType.SE, Regulations.LEED, roomId), (CalculationType.VSC, Regulations.BR209, winId) })
+            {
+                var picking = new Service(ui);
+                Console.SetIn(new StringReader(id.HandleId + "\n"));
+                picking.GetEntitiesFromCommand(picking.SupportsRoomGroup(type) ? "room" : "window", regulation);
+                picking.RunTasks(new List<TaskDetails> { picking.CreateTaskDetails(type, GROUPS.EXISTING, "Selected Items", true,
+                    new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
+                Assert.Equal(type == CalculationType.SE ? "R2" : "W3", type == CalculationType.SE ? picking.Sent.Rooms.Single().Name : picking.Sent.Windows.Single().Name);
+            }
             timer.Dispose();
 
-            Assert.Equal(new[] { "R1", "R2" }, service.Sent.Rooms.Select(r => r.Name).OrderBy(n => n));
             // R2, W3 and RG_ALL gone for the other tests.
             Assert.True(RoomRegisterBll.GetInstance().Delete(ui.RoomBll.GetAll().Single(r => r.Name == "R2"), true, false));
             ui.GroupBll.Delete("RG_ALL");

@@ -33,6 +33,12 @@ namespace ZENVELOR.GetEntity
                 }
                 else if (selectMode == SelectionMode.ALL)
                 {
+                    // "RG_ALL" is rebuilt from every room, as the other calculations' preparation does.
+                    if (groupName == "RG_ALL")
+                    {
+                        uiBase.GroupBll.Delete(groupName);
+                        uiBase.GroupBll.Add(groupName, uiBase.RoomBll.GetAll().Select(r => r.Face.Id).ToList());
+                    }
                     serviceDetails.Rooms = roomBll.GetBy(groupName, false);
                     PrepareADFRooms(serviceDetails.Rooms, serviceDetails.MovingOffset, serviceDetails.IsModelMoved);
                 }

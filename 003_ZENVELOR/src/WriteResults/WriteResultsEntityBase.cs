@@ -437,6 +437,7 @@ namespace ZENVELOR.WriteResults
                             return false;
                         }
                         break;
+                    case Helper.CalculationType.ADF:
                     case Helper.CalculationType.DaylightFactor:
                         if (window.SkyComponents[6 + baseIndex] > -1.0)
                         {

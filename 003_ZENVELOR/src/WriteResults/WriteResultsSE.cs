@@ -116,4 +116,9 @@ namespace ZENVELOR.WriteResults
         {
         }
     }
+    /// <summary>
+    /// The ADF results are written as SE's: GetADF sends rooms, the engine puts the results on
+    /// their windows.
+    /// </summary>
+    internal class WriteResultsADF : WriteResultsSE { }
 }

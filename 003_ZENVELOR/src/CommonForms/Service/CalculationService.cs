@@ -791,12 +791,13 @@ namespace ZENVELOR.CommonForms.Service
     }
 
     /// <summary>
-    /// DIRSunlight runs per window only when room sunlight is turned off in the report settings.
+    /// DIRSunlight and APSH run per window only when room sunlight is turned off in the report
+    /// settings (GetAPSH reads the same flag).
     /// </summary>
     public bool SupportsWindowGroup(CalculationType calcType)
     {
-      if(calcType == CalculationType.ViewinRoom || calcType == CalculationType.ViewAssesment ||
-          (calcType == CalculationType.DIRSunlight && ReportSettings.Instance.CalcRoomSunlights==false))
+      if(calcType == CalculationType.ViewinRoom || calcType == CalculationType.ViewAssesment || calcType == CalculationType.VSC ||
+          ((calcType == CalculationType.DIRSunlight || calcType == CalculationType.APSH) && ReportSettings.Instance.CalcRoomSunlights==false))
       {
         return true;
       }
@@ -811,7 +812,13 @@ namespace ZENVELOR.CommonForms.Service
           calcType == CalculationType.EnergyGain || calcType == CalculationType.DIRSunlight || calcType == CalculationType.DawnDusk ||
           calcType == CalculationType.View_ImgVisualField ||
           calcType == CalculationType.GlareProfileImage || calcType == CalculationType.NaturalVentilation ||
-          calcType == CalculationType.Combination || calcType == CalculationType.PluginOutput)
+          calcType == CalculationType.Combination || calcType == CalculationType.PluginOutput ||
+          // The types whose preparation (GetEntity) reads the rooms it is sent.
+          (calcType == CalculationType.APSH && ReportSettings.Instance.CalcRoomSunlights) ||
+          calcType == CalculationType.ADF || calcType == CalculationType.DF || calcType == CalculationType.ROLDF ||
+          calcType == CalculationType.SDA || calcType == CalculationType.ASE || calcType == CalculationType.UDI || calcType == CalculationType.DI ||
+          calcType == CalculationType.SE || calcType == CalculationType.SGA || calcType == CalculationType.View || calcType == CalculationType.ROL ||
+          calcType == CalculationType.DD)
       {
         return true;
       }
@@ -1296,10 +1303,12 @@ namespace ZENVELOR.CommonForms.Service
 
         case CalculationType.ViewAssesment:
         case CalculationType.ViewinRoom:
+        case CalculationType.VSC:
           key=regulation.ToString()+_selectedWindowKey;
           break;
 
         case CalculationType.DIRSunlight:
+        case CalculationType.APSH:
           if(ReportSettings.Instance.CalcRoomSunlights)
             key=regulation.ToString()+_selectedRoomKey;
           else
