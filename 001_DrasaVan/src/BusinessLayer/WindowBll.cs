@@ -436,8 +436,8 @@ namespace DrasaVan.BusinessLayer
                 case Helper.GROUPS.BOTH: // both windows
                     if (calcType == Helper.CalculationType.VSC || calcType == Helper.CalculationType.UNKNOWN)
                     {
-                        // Slots pair up by calculation: 0/1 VSC, 2/3 ADF, 4/6 and 5/7 area daylight
-                        // factor, each as existing/proposed.
+                        // Slots pair up by calculation: 0/1 VSC, 2/3 (read as HSC), 4/6 and 5/7 the ADF
+                        // below and upper parts the engine writes, each as existing/proposed.
                         w.SkyComponents[0] = -1d;
                     }
 
@@ -451,7 +451,7 @@ namespace DrasaVan.BusinessLayer
                         w.SunlightSummerExisting = w.SunlightWinterExisting = -1f;
                     }
 
-                    if (calcType == Helper.CalculationType.AREADAYLIGHTFACTOR || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.ADF || calcType == Helper.CalculationType.UNKNOWN)
                     {
                         w.SkyComponents[4] = w.SkyComponents[6] = -1d;
                     }
@@ -487,7 +487,7 @@ namespace DrasaVan.BusinessLayer
                         w.SunlightSummerProposed = w.SunlightWinterProposed = -1f;
                     }
 
-                    if (calcType == Helper.CalculationType.AREADAYLIGHTFACTOR || calcType == Helper.CalculationType.UNKNOWN)
+                    if (calcType == Helper.CalculationType.ADF || calcType == Helper.CalculationType.UNKNOWN)
                     {
                        w.SkyComponents[5] = w.SkyComponents[7] = -1d;
                     }
