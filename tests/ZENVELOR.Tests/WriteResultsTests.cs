@@ -318,7 +318,8 @@ namespace ZENVELOR.Tests
 
             // The room logic the engine draws the DD contours with, as the DravoVan tests hand it.
             Run(CalculationType.DD, "RG_R1", Regulations.BRE, (c, s) => { c.BllObject = new RoomBll(); c.CalcRooms(s.Rooms, s.RenderingGroups); });
-            var adf = Run(CalculationType.ADF, "RG_R1", Regulations.BRE, (c, s) => c.CalcRooms(s.Rooms, s.RenderingGroups)).Rooms.Single().Windows.Single().SkyComponents[6];
+            var adfWindow = Run(CalculationType.ADF, "RG_R1", Regulations.BRE, (c, s) => c.CalcRooms(s.Rooms, s.RenderingGroups)).Rooms.Single().Windows.Single();
+            var adf = adfWindow.SkyComponents[6];
             Run(CalculationType.SE, "RG_R1", Regulations.LEED, (c, s) => s.Rooms.Single().Windows.Single().SunlightExposure[0] = 90);
             var sent = Run(CalculationType.AMENITY, "AG_ALL", Regulations.BRE, (c, s) =>
             {
@@ -333,7 +334,9 @@ namespace ZENVELOR.Tests
             // The whole 4 x 3 m room sees the sky over the wall; the window's SE minutes; the amenity's
             // sunlit area, about its northern half.
             Assert.Equal(12, ui.RoomBll.GetAll().Single(r => r.Name == "R1").LitAreas[CalculationType.DD].Result[0], 6);
-            // The window's sky component the ADF is made of (upper slot, existing) is on the drawing's window.
+            // The window's sky component the ADF is made of (upper slot, existing), traced from the window's centre
+            // (0.9 to 2.1 m) whatever its VSC height, is on the drawing's window.
+            Assert.Equal(1.5, adfWindow.CalcPoint.Z, 6);
             Assert.InRange(adf, 30, 39);
             Assert.Equal(adf, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SkyComponents[6], 6);
             Assert.Equal(90, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SunlightExposure[0]);

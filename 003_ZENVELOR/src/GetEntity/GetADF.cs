@@ -83,7 +83,7 @@ namespace ZENVELOR.GetEntity
                 {
                     foreach (Window w in r.Windows)
                     {
-                        w.CalculationType = CalculationType.EffectADF;
+                        w.CalculationType = CalculationType.ADF;
 
                         // Both split centres are reset first, so a room without split calculation
                         // never keeps stale ones; the offset below then moves only the centres
