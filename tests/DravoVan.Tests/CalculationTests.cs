@@ -258,6 +258,30 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void SkyVisibility_RolTakesTheSkyFactorOnTheHorizontalWorkingPlane()
+        {
+            // The window in a wall, open ground before it: 3 m behind the window, 0.5 m off its
+            // centre line, the sky factor on the working plane is 1.16 % (on a vertical plane 4.1 %).
+            Scene.Load(0, 0, (m, t) =>
+            {
+                foreach (var (x0, x1, z0, z1) in new[] { (-50.0, -0.5, 0.0, 10.0), (0.5, 50.0, 0.0, 10.0), (-0.5, 0.5, 0.0, 1.0), (-0.5, 0.5, 2.5, 10.0) })
+                {
+                    int n = m.Vertices.Count;
+                    foreach (var (x, z) in new[] { (x0, z0), (x1, z0), (x1, z1), (x0, z1) })
+                        m.Vertices.Add(new LightVector(x, 0.01, z));
+                    t.Add(new LightTriangle(n, n + 1, n + 2, m));
+                    t.Add(new LightTriangle(n, n + 2, n + 3, m));
+                }
+            });
+            var room = Scene.Room(Scene.Window());
+            var calc = Create(CalculationType.ROL);
+            calc.BllObject = new RoomBll();
+            calc.CalcRooms(new List<Room> { room }, Both);
+            var gp = room.AreaGridPoints.Single(p => Math.Abs(p.Point.X - 0.5) < 0.01 && Math.Abs(p.Point.Y + 3) < 0.01);
+            Assert.InRange(gp.Results[0], 1.0, 1.3);
+        }
+
+        [Fact]
         public void AWallAloneInItsGroupGivesTheSameResultsAsWithTheGroundUnderTheRoom()
         {
             // A flat 15 m high wall 3 m in front of the window is the whole existing group, so the

@@ -49,7 +49,8 @@ namespace DravoVan.BusinessLayer.Calculation
             bool isPr = renderGroups.Contains(GROUPS.PROPOSED);
 
             
-            skyill = SkyIlluminanceFactory.CreateByDiagramType(Diagram_Type.VERTICAL_UNIFORM, Width, Height);
+            // ROL is the sky factor on the horizontal working plane; the no-sky line (DD) only asks for any sky, which the vertical diagram's finer low rows find.
+            skyill = SkyIlluminanceFactory.CreateByDiagramType(CalcType == CalculationType.DD ? Diagram_Type.VERTICAL_UNIFORM : Diagram_Type.HORIZONTAL_UNIFORM, Width, Height);
 
             double passFactor = (double)roombll.GetCalculationFactor(CalcType);
 
