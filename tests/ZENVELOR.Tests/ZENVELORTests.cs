@@ -169,7 +169,7 @@ namespace ZENVELOR.Tests
         public void Export_service_writes_the_VSC_report_of_the_selected_rooms()
         {
             var ui = Ui();
-            var sw = new StringWriter(); Console.SetOut(sw);
+            var sw = CaptureConsole();
 
             // The report templates, where the installer leaves them.
             Helper.CopyFilesRecursively(new DirectoryInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportTemplates")), new DirectoryInfo(Helper.GetReportTemplatesFolder()));
@@ -181,8 +181,8 @@ namespace ZENVELOR.Tests
             // export's continuations run while the test waits for its closing message.
             System.Threading.Tasks.Task.Run(() => service.ExportReport(true, false, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.VSC, Regulations.BRE) { GroupName = service.SelectedItem } }));
             var report = Path.Combine(service.reportDir, ui.EntityBll.ModelName + "-VSC-APSH.xlsx");
-            for (int i = 0; i < 200 && !sw.ToString().Contains("Report exported"); i++) System.Threading.Thread.Sleep(100);
-            Assert.True(File.Exists(report), sw.ToString());
+            for (int i = 0; i < 200 && !sw().Contains("Report exported"); i++) System.Threading.Thread.Sleep(100);
+            Assert.True(File.Exists(report), sw());
             // The window's existing VSC (30) is on the report's sheet.
             using (var zip = System.IO.Compression.ZipFile.OpenRead(report))
                 Assert.Contains(zip.Entries, e => e.FullName.StartsWith("xl/worksheets/") && new StreamReader(e.Open()).ReadToEnd().Contains("<x:v>30</x:v>"));
