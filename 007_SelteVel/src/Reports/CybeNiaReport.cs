@@ -1694,9 +1694,9 @@ namespace SelteVel.Reports
             int i = excelGenerator.GetStartingRowNumber("A");
             int summarySheetRow = i;
             int headerColCountMax = 9;
-            // Loss bands for failing rooms, [0.2, 0.3), [0.3, 0.4) and [0.4, 1.0). A room with a
-            // ratio of 0 (a loss of exactly 1) falls outside every band.
-            double[] taldetecRatios = new double[] { 0.2, 0.3, 0.4, 1.0 };
+            // Loss bands for failing rooms, [0.2, 0.3), [0.3, 0.4) and [0.4, 1.001), as in the VSC
+            // summary: a room with a ratio of 0 (a loss of 1) falls into the last band.
+            double[] taldetecRatios = new double[] { 0.2, 0.3, 0.4, 1.001 };
 
             // Under SelfTest the gain and band columns are hidden, and the print area stops at D.
             HashSet<int> colsToSkip = SelfTest ? new HashSet<int>() { 5, 6, 7, 8, 9 } : new HashSet<int>();

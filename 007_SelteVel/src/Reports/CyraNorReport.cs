@@ -1627,7 +1627,7 @@ namespace SelteVel.Reports
 
                 excelGenerator.AddDataToColumn(7000, ratio, null, CellBorder.ALL, 10);
                 excelGenerator.AddDataToColumn(7001, resultDetails.Count, null, CellBorder.ALL, 1);
-                int cnt = resultDetails.Count(rd => rd.Ratio >= ratio);
+                int cnt = resultDetails.Count(rd => rd.Ratio >= Helper.Round(ratio, ddResults.RoundingPrecision));
                 excelGenerator.AddDataToColumn(7002, cnt, null, CellBorder.ALL, 1);
                 excelGenerator.AddDataToColumn(7003, resultDetails.Count - cnt, null, CellBorder.ALL, 1);
                 excelGenerator.AddDataToColumn(7004, (double)cnt / resultDetails.Count, null, CellBorder.ALL, 10);

@@ -17,7 +17,7 @@ internal partial class DefaultReport : ExcelBase
         var startRowIndex = excelGenerator.GetStartingRowNumber("A");
         var rowIndex = startRowIndex;
         var numberOfColumns = 9;
-        double[] bandRatios = [0.2, 0.3, 0.4, 1];
+        double[] bandRatios = [0.2, 0.3, 0.4, 1.001];
         // When SelfTest is on, sheet columns 5 to 9 (E to I) are hidden. The set holds 1-based
         // column numbers, while cell indexes in RowM are 0-based.
         var hiddenColumns = SelfTest 
@@ -61,9 +61,10 @@ internal partial class DefaultReport : ExcelBase
                 rowM.AddCellContent(5, $"=IF(B{rowIndex}=0,0,E{rowIndex}/B{rowIndex})", 9);
 
                 // Failing rooms are bucketed by shortfall, 1 - Ratio, into the ranges [0.2,0.3),
-                // [0.3,0.4) and [0.4,1). These go to columns 6, 7 and 8. For example, Ratio 0.65
-                // gives a shortfall of 0.35, which is counted in column 7. A shortfall below 0.2,
-                // or of 1 and above, is counted in none of them.
+                // [0.3,0.4) and [0.4,1.001), so a room that loses all its lit area (Ratio 0) is in
+                // the last. These go to columns 6, 7 and 8. For example, Ratio 0.65 gives a
+                // shortfall of 0.35, which is counted in column 7. A shortfall below 0.2 is counted
+                // in none of them.
                 for (var i = 0; i < bandRatios.Length - 1; i++)
                 {
                     var minFactor = bandRatios[i];

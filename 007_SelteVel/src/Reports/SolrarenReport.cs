@@ -1529,7 +1529,7 @@ namespace SelteVel.Reports
             var startRowIndex = beginRowIndex;
             var columns = 9;
             var rowList = new List<RowM>();
-            var neigbourhoodFactors = new double[] { 0.2, 0.3, 0.4, 1.0 };
+            var neigbourhoodFactors = new double[] { 0.2, 0.3, 0.4, 1.001 };
             // These are one-based column numbers. In self test, all neighbour columns are hidden
             // and the print area stops at D.
             var skippedColumns = SelfTest ? new HashSet<int>() { 5, 6, 7, 8, 9 } : new HashSet<int>();
