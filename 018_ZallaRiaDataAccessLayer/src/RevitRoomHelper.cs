@@ -280,7 +280,7 @@ namespace ZallaRia.DataAccessLayer
 
 
         /// <summary>
-        /// Returns one point per boundary segment, its start point. The first loop is keyed "Outer"
+        /// Returns the points of each boundary segment but its end point (an arc tessellated). The first loop is keyed "Outer"
         /// and the rest "Inner1", "Inner2" and so on. The dictionary is empty when the room is null
         /// or unbounded.
         /// </summary>
@@ -299,8 +299,9 @@ namespace ZallaRia.DataAccessLayer
                         List<XYZ> pointList = new List<XYZ>();
                         foreach (var geomSeg in geomSegList)
                         {
-                            XYZ iPoint = geomSeg.GetCurve().GetEndPoint(0);
-                            pointList.Add(iPoint);
+                            IList<XYZ> xyzOnCurve = geomSeg.GetCurve().Tessellate();
+                            for (int i = 0; i < xyzOnCurve.Count - 1; i++)
+                                pointList.Add(xyzOnCurve[i]);
                         }
                         string keyString = loopCount == 0 ? "Outer" : $"Inner{loopCount}";
                         retList[keyString] = pointList;

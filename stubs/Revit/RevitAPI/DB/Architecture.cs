@@ -26,6 +26,8 @@ namespace Autodesk.Revit.DB
     {
         internal List<XYZ> polygon = new List<XYZ>();
         internal List<ElementId> boundaryIds = new List<ElementId>();
+        /// <summary>Edges that are arcs (a curved wall): edge index to a point on the arc.</summary>
+        internal Dictionary<int, XYZ> arcPoints = new Dictionary<int, XYZ>();
         internal double height = 8;
         internal ElementId phaseId = ElementId.InvalidElementId;
 
@@ -40,8 +42,8 @@ namespace Autodesk.Revit.DB
             set => get_Parameter(BuiltInParameter.ROOM_NAME).Set(value);
         }
         public Level Level => Document.GetElement(LevelId) as Level;
-        public double Area => polygon.Count < 3 ? 0 : Polygon.Area(polygon);
-        public double Perimeter => Enumerable.Range(0, polygon.Count).Sum(i => polygon[i].DistanceTo(polygon[(i + 1) % polygon.Count]));
+        public double Area => polygon.Count < 3 ? 0 : Polygon.Area(Outline);
+        public double Perimeter => Enumerable.Range(0, polygon.Count).Sum(i => Edge(i, p => p).Length);
         public double BaseOffset { get; internal set; }
         public double LimitOffset => BaseOffset + height;
         public double UnboundedHeight => height;
@@ -53,9 +55,13 @@ namespace Autodesk.Revit.DB
         {
             var loop = new List<BoundarySegment>();
             for (int i = 0; i < polygon.Count; i++)
-                loop.Add(new BoundarySegment(Line.CreateBound(OnLevel(polygon[i]), OnLevel(polygon[(i + 1) % polygon.Count])), i < boundaryIds.Count ? boundaryIds[i] : ElementId.InvalidElementId));
+                loop.Add(new BoundarySegment(Edge(i, OnLevel), i < boundaryIds.Count ? boundaryIds[i] : ElementId.InvalidElementId));
             return new List<IList<BoundarySegment>> { loop };
         }
+        Curve Edge(int i, Func<XYZ, XYZ> at) => arcPoints.TryGetValue(i, out var m)
+            ? (Curve)Arc.Create(at(polygon[i]), at(polygon[(i + 1) % polygon.Count]), at(m)) : Line.CreateBound(at(polygon[i]), at(polygon[(i + 1) % polygon.Count]));
+        /// <summary>The floor outline with its arcs tessellated.</summary>
+        internal List<XYZ> Outline => Enumerable.Range(0, polygon.Count).SelectMany(i => { var t = Edge(i, p => p).Tessellate(); return t.Take(t.Count - 1); }).ToList();
         XYZ At(XYZ p) => new XYZ(p.X, p.Y, BaseZ);
         // As in the host, the boundary (and the location point) lie on the room's level; the base offset raises its solid.
         XYZ OnLevel(XYZ p) => new XYZ(p.X, p.Y, LevelZ);
@@ -63,7 +69,7 @@ namespace Autodesk.Revit.DB
         public override GeometryElement get_Geometry(Options options)
         {
             var g = new GeometryElement();
-            if (polygon.Count >= 3) g.objects.Add(Solid.Extrude(polygon.Select(At).ToList(), XYZ.BasisZ, height, this, null));
+            if (polygon.Count >= 3) g.objects.Add(Solid.Extrude(Outline.Select(At).ToList(), XYZ.BasisZ, height, this, null));
             return g;
         }
     }
@@ -81,7 +87,7 @@ namespace Autodesk.Revit.DB.Architecture
         public bool IsPointInRoom(XYZ point)
         {
             if (polygon.Count < 3 || point.Z < BaseZ - 1e-9 || point.Z > BaseZ + height + 1e-9) return false;
-            return Polygon.Contains(polygon.Select(p => new UV(p.X, p.Y)).ToList(), new UV(point.X, point.Y));
+            return Polygon.Contains(Outline.Select(p => new UV(p.X, p.Y)).ToList(), new UV(point.X, point.Y));
         }
         public Phase Phase => Document.GetElement(phaseId) as Phase;
     }

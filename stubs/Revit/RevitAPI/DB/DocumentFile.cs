@@ -86,6 +86,8 @@ namespace Autodesk.Revit.DB
                     var room = new Room { Category = new Category(BuiltInCategory.OST_Rooms), height = Num(k, "height", 8), BaseOffset = Num(k, "offset", 0), phaseId = Id(k, "phase") };
                     room.polygon = Poly(k, "poly");
                     room.boundaryIds = (Str(k, "bounds", "")).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => new ElementId(long.Parse(s, Inv))).ToList();
+                    foreach (var a in Str(k, "arcs", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Split(',').Select(n => double.Parse(n, Inv)).ToArray()))
+                        room.arcPoints[(int)a[0]] = new XYZ(a[1], a[2], 0);
                     e = room;
                     break;
                 case "Topography":
