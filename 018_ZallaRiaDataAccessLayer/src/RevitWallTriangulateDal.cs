@@ -158,7 +158,7 @@ namespace ZallaRia.DataAccessLayer
                             // parameter point and not a model point.
                             var boundingBox = wallFace.GetBoundingBox();
                             var uvMidPoint = (boundingBox.Min + boundingBox.Max) * 0.5;
-                            var thisOrientation = wallFace.ComputeNormal(uvMidPoint);
+                            var thisOrientation = geometryTransform.Inverse.OfVector(wallFace.ComputeNormal(uvMidPoint));
                             // Reset for each face so a result from the previous face never carries
                             // over into SetMaterial.
                             isInnerFace = false;
@@ -169,7 +169,7 @@ namespace ZallaRia.DataAccessLayer
                             if (wallNormal.IsAlmostEqualTo(thisOrientation, 0.0001)
                                 || wallNormal.IsAlmostEqualTo(-thisOrientation, 0.0001))
                             {
-                                var midPoint = wallFace.Evaluate(uvMidPoint);
+                                var midPoint = geometryTransform.Inverse.OfPoint(wallFace.Evaluate(uvMidPoint));
                                 // The probe is pushed 3.2 units outward along the face normal,
                                 // into the space the face looks at.
                                 midPoint += thisOrientation * offsetFromFace;
@@ -181,7 +181,7 @@ namespace ZallaRia.DataAccessLayer
                                     // the probe 1.5 UV units in from that corner.
                                     UV uvDirection = (boundingBox.Max - boundingBox.Min).Normalize();
                                     double dist =  wallWidth;
-                                    midPoint = wallFace.Evaluate(boundingBox.Min + uvDirection * dist);
+                                    midPoint = geometryTransform.Inverse.OfPoint(wallFace.Evaluate(boundingBox.Min + uvDirection * dist));
                                     midPoint += thisOrientation * offsetFromFace;
                                     theRoom = hostDocument.GetRoomAtPoint(midPoint, currentPhase);
                                 }
@@ -196,7 +196,7 @@ namespace ZallaRia.DataAccessLayer
                                 {
                                     //If not we try another longshot where we check for Room at offSet + wallWidth behind the face
                                     // Reverse the orientation so it moves it through the wall space
-                                    midPoint = wallFace.Evaluate(uvMidPoint);
+                                    midPoint = geometryTransform.Inverse.OfPoint(wallFace.Evaluate(uvMidPoint));
                                     XYZ reverseThisOrientation = thisOrientation * -1;
                                     // The probe goes through the wall, offset plus width behind
                                     // the face. A room there means this face looks away from the

@@ -234,6 +234,35 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Single(thin.Select(t => t.MaterialIndex).Distinct());
         }
 
+        // The calculation's conversion with interior surfaces detected, of a linked model placed 100 ft east (the link in
+        // the group): a partition wall between two of the link's rooms faces a room on both sides, so both its faces take
+        // the interior material, as with the link in place; the rooms are looked for in the link's own coordinates.
+        [Fact]
+        public void ALinkedPartitionWallFacesItsRoomsOnBothSidesInAMovedLink()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            File.WriteAllLines(Path.Combine(dir, "rooms.txt"), new[] { "Document title=\"rooms.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
+                "Material 4 name=\"Brick\" color=150,80,60", "View 7 name=\"{3D}\" type=ThreeD active=1",
+                "Wall 10 name=\"Partition\" level=1 box=0,9.75,0,20,10.25,10 material=4 orientation=0,1,0",
+                "Room 30 name=\"South\" number=101 level=1 poly=0,0;20,0;20,9.75;0,9.75 height=9",
+                "Room 31 name=\"North\" number=102 level=1 poly=0,10.25;20,10.25;20,20;0,20 height=9" });
+            File.WriteAllLines(Path.Combine(dir, "host.txt"), new[] { "Document title=\"host.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
+                "View 7 name=\"{3D}\" type=ThreeD active=1", "Link 60 file=rooms.txt origin=100,0,0" });
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "host.txt"));
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, null, false, true, false, 0);
+
+            var sides = triDal.Triangulate(new[] { new ID(new ElementId(60)) }, false).Cast<LightTriangle>()
+                .Where(t => Math.Abs(t.Normal.Y) > 0.5).ToList();
+            Directory.Delete(dir, true);
+
+            Assert.Equal(4, sides.Count);
+            Assert.Single(sides.Select(t => t.MaterialIndex).Distinct());
+        }
+
         // The calculation's model conversion (ConverterClient -> TriangulateBll, which always passes triangulateWindows
         // false; AutoCAD's data layer never reads it): a registered window of the group becomes glazing.
         [Fact]
@@ -547,6 +576,28 @@ namespace ZallaRiaDataAccess.Tests
             var read = Dal<IRoomDal>("Room").SelectAll().Single();
             Assert.All(read.Face.Vertecies, v => Assert.Equal(FootToMeter(2), v.Z, 6));
             Assert.Equal(FootToMeter(6 - 0.001), read.CeilingHeight, 4);
+        }
+
+        // A room whose east side is a curved wall (a half-round bay, 7 ft radius): Revit bounds it by an arc, and the
+        // registered room's floor face, whose area the ADF and the reports take, holds the bay, not its chord.
+        [Fact]
+        public void ARoomBoundedByAnArcKeepsTheAreaOfItsCurvedSide()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            var file = Path.Combine(Directory.CreateDirectory(dir).FullName, "bay.txt");
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
+                .Select(l => l.StartsWith("Room 30") ? l + " arcs=1,26.5,7.5" : l));
+            var revitRoom = (Autodesk.Revit.DB.Architecture.Room)uiApp.OpenAndActivateDocument(file).Document.GetElement(new ElementId(30));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            conn.CommitTransaction();
+            Directory.Delete(dir, true);
+
+            // 19 x 14 ft and the half round, about 343 square feet (266 with the chord).
+            Assert.Equal(revitRoom.Area * 0.3048 * 0.3048, Dal<IRoomDal>("Room").SelectAll().Single().Face.Area, 3);
         }
 
         [Theory]
