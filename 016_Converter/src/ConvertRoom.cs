@@ -197,7 +197,8 @@ namespace Converter
                 for (int i = 0; i < labelIds.Count; i++)
                 {
                     label = (DBText)tr.GetObject(labelIds[i], OpenMode.ForWrite, true, true);
-                    labPoint = new Point3d(label.AlignmentPoint.X, label.AlignmentPoint.Y, label.AlignmentPoint.Z);
+                    // A left-justified text has no alignment point (AutoCAD gives 0,0,0): its position places it.
+                    labPoint = label.IsDefaultAlignment ? label.Position : label.AlignmentPoint;
                     // The first character of the text gives the label kind, and only 'R' labels
                     // are matched to rooms. An empty TextString throws here.
                     char annotType = Convert.ToChar(label.TextString.Substring(0, 1).ToUpper());
@@ -214,7 +215,7 @@ namespace Converter
                                 // The label only counts if its Z is within 0.5 of the polyline
                                 // elevation, with both bounds strict. This stops a label on a
                                 // floor above or below being picked up.
-                                if (poly.Elevation - label.AlignmentPoint.Z < 0.5) if (poly.Elevation - label.AlignmentPoint.Z > -0.5)
+                                if (poly.Elevation - labPoint.Z < 0.5) if (poly.Elevation - labPoint.Z > -0.5)
                                     {
                                         objTextPosition = i;
                                         roomPoint = labPoint;
@@ -271,7 +272,7 @@ namespace Converter
             for (int i = 0; i < propertTypeeIds.Count; i++)
             {
                 tempPropType = (DBText)tr.GetObject(propertTypeeIds[i], OpenMode.ForRead, true, true);
-                Point3d pTerm = new Point3d(tempPropType.AlignmentPoint.X, tempPropType.AlignmentPoint.Y, tempPropType.AlignmentPoint.Z);
+                Point3d pTerm = tempPropType.IsDefaultAlignment ? tempPropType.Position : tempPropType.AlignmentPoint;
                 string[] s = tempPropType.Layer.Split('$');
                 try
                 {
@@ -312,7 +313,7 @@ namespace Converter
             for (int i = 0; i < roomUseIds.Count; i++)
             {
                 tempRoomType = (DBText)tr.GetObject(roomUseIds[i], OpenMode.ForRead, true, true);
-                Point3d pTerm = new Point3d(tempRoomType.AlignmentPoint.X, tempRoomType.AlignmentPoint.Y, tempRoomType.AlignmentPoint.Z);
+                Point3d pTerm = tempRoomType.IsDefaultAlignment ? tempRoomType.Position : tempRoomType.AlignmentPoint;
                 string[] s = tempRoomType.Layer.Split('$');
                 try
                 {
