@@ -417,6 +417,10 @@ namespace Converter
                                         // block-definition coordinates to the insertion's world
                                         // position, scale and rotation.
                                         polyClone.TransformBy(br.BlockTransform);
+                                        // A mirrored insert (a negative scale) runs the outline the other way round,
+                                        // which would turn the window to face the other side: it is run back.
+                                        if (br.ScaleFactors.X * br.ScaleFactors.Y * br.ScaleFactors.Z < 0)
+                                            polyClone.ReverseCurve();
                                         // The reference's XData and layer carry over to each copy.
                                         // Later lookups read the window attributes from the 3D
                                         // polyline and no longer from the erased block.

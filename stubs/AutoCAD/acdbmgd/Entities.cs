@@ -632,6 +632,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
             vertexIds = new List<ObjectId>(); pending = pts;
         }
 
+        internal override void Reverse()
+        {
+            var vs = Vertices; var pts = vs.Select(v => v.Position).Reverse().ToList();
+            for (int i = 0; i < vs.Count; i++) vs[i].Position = pts[i];
+        }
+
         public override void Explode(DBObjectCollection entitySet)
         {
             var pts = Tessellate();
