@@ -109,10 +109,31 @@ namespace ZENVELOR.Tests
             var details = new ServiceDetails { GridpointMinDistFromRoomPerimeter = 0.5 };
             state.InitCalcState(details, GROUPS.EXISTING, "", 0);
             Assert.Equal(0, state.State.ResultIndex);
-            Assert.Equal(0.5, ((Tuple<double>)state.State.Options).Item1);
+            Assert.Equal(0.5, ((Tuple<bool, double>)state.State.Options).Item2);
             state.InitCalcState(details, GROUPS.PROPOSED, "", 0);
             Assert.Equal(1, state.State.ResultIndex);
             Assert.Equal("0.13", state.ResultToText(new[] { 9, 0.126 }, 1));
+        }
+
+        // The BREEAM sDA written back (the sDA writer's state, as the export form takes it, hands its
+        // options to the post-process): R1's grid 0.5 m off the walls (3 x 2 of its 4 x 3 m), lit
+        // every hour, is 100 % of the calculation area.
+        [Fact]
+        public void SDA_result_state_gives_the_BREEAM_sDA_post_process_the_perimeter_offset()
+        {
+            Ui();
+            InstallDravoVanBehindAWall();
+            var state = WriteResultsFactory.CreateInstance(CalculationType.SDA).ResultsState;
+            state.InitCalcState(new ServiceDetails { GridpointMinDistFromRoomPerimeter = 0.5 }, GROUPS.EXISTING, "", 0);
+            var room = new Room { Face = new Face { Area = 12 }, DaylightAutonomyResults = new double[20] };
+            room.AreaGridPoints = Enumerable.Range(0, 6).Select(i => new GridPoint { Area = 1, Results = new double[] { 100, 100, 500 } }).ToList();
+            room.ClimateCalcFactors[Regulations.BREEAM] = new Dictionary<CalculationType, DoubleArrayWrapper>();
+            room.ClimateCalcFactors[Regulations.EN17037] = new Dictionary<CalculationType, DoubleArrayWrapper>();
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[8]);
+            room.DaylightAutonomyResults[(int)Results.BREEAM_Total_annual_hours] = 100;
+            new DrasaVan.BusinessLayer.RoomBll().SetClimateDaylightCriteria(room, CalculationType.SDA, Regulations.BREEAM);
+            CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.SDA, Regulations.BREEAM, 90, 90).ProcessResult(room, GROUPS.EXISTING, state.State.Options);
+            Assert.Equal(1, room.LitAreas[CalculationType.SDA].Result[6] / room.ClimateCalcFactors[Regulations.BREEAM][CalculationType.SDA].Result[4], 6);
         }
 
         [Fact]

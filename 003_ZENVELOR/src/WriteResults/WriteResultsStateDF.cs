@@ -1,3 +1,4 @@
+using System;
 using DrasaVan.DataAccessLayer.Framework;
 using static BridaNex.Helper;
 
@@ -12,6 +13,8 @@ namespace ZENVELOR.WriteResults
         {
             base.InitCalcState(serviceDetails, group, jobFolder, resultMode);
             State.ResultMultiplier = 100;
+            // The DF post-processes read the grid offset from the room perimeter as a Tuple<double>.
+            State.Options = Tuple.Create(serviceDetails.GridpointMinDistFromRoomPerimeter);
         }
     }
 }

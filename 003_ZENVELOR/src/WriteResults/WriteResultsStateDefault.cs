@@ -25,8 +25,9 @@ namespace ZENVELOR.WriteResults
             State.IsHighMap = Settings.Instance.ConfigSection.Calculation.HighPlotContour;
             State.InterpolationFilterMode = Settings.Instance.ConfigSection.Calculation.Filter;
             State.FontSize = Settings.Instance.ConfigSection.Color.TextFormat.FontSize;
-            // The regulation post-processing reads the grid offset from the room perimeter.
-            State.Options = Tuple.Create(serviceDetails.GridpointMinDistFromRoomPerimeter);
+            // The climate post-processes (sDA, DI) read the grid offset from the room perimeter as
+            // Item2 of a Tuple<bool, double>; Item1 (space grouping) is off.
+            State.Options = Tuple.Create(false, serviceDetails.GridpointMinDistFromRoomPerimeter);
         }
 
         public virtual string ResultToText(double[] results, int index)
