@@ -103,6 +103,15 @@ namespace ZENVELOR.Tests
         }
 
         [Fact]
+        public void The_register_and_modify_views_find_their_XAML_under_the_URIs_they_load()
+        {
+            // Application.LoadComponent looks the URI's part up, lower case and as .baml, in ZENVELOR.g.resources.
+            var resources = new System.Resources.ResourceManager("ZENVELOR.g", typeof(ZENVELORBase).Assembly);
+            foreach (var uri in new[] { "/ZENVELOR;component/commonforms/view/registerdialogbase.xaml", "/ZENVELOR;component/commonforms/view/ModifyDialogBase.xaml" })
+                Assert.NotNull(resources.GetStream(Path.ChangeExtension(uri.Substring("/ZENVELOR;component/".Length), ".baml").ToLowerInvariant()));
+        }
+
+        [Fact]
         public void Default_result_state_reads_the_existing_group_from_slot_0_and_carries_the_perimeter_offset()
         {
             var state = new WriteResultsStateDefault();
