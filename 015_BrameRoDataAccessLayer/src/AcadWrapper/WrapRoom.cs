@@ -190,11 +190,13 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
             #region Wrapping
             // The room takes its id from the wrapped face, so a room and its outline face always
-            // share one id. The normal is forced to +Z and the area comes from the polyline
-            // itself, never from stored data.
+            // share one id. The normal is forced to +Z, the elevation along it is the floor's
+            // world Z (the polyline's own elevation runs along its normal, which may point down),
+            // and the area comes from the polyline itself, never from stored data.
             Room room = new Room();
             room.Face = WrapFace(polyline);
             room.Face.Normal = new Vector(0, 0, 1);
+            room.Face.Elevation = polyline.StartPoint.Z;
             room.Face.Area = polyline.Area;
             room.Id = room.Face.Id;
             #endregion
