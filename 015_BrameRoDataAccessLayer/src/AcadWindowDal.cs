@@ -1622,7 +1622,8 @@ namespace BrameRo.DataAccessLayer
 
         /// <summary>
         /// Turns each window half a turn about its centre. Horizontal faces turn about their first
-        /// edge, others about world Z. Non-polylines are skipped.
+        /// edge, others about their upward direction in their plane (world Z for a vertical face).
+        /// Non-polylines are skipped.
         /// </summary>
         public bool SpinWindows(List<Window> wins)
         {
@@ -1659,7 +1660,9 @@ namespace BrameRo.DataAccessLayer
                             }
                             else
                             {
-                                pol.TransformBy(Matrix3d.Rotation(Math.PI, ucs.Zaxis, center));
+                                // About the face's own upward direction (world Z for a vertical
+                                // face), so a sloped face turns over in its plane.
+                                pol.TransformBy(Matrix3d.Rotation(Math.PI, ucs.Zaxis - pol.Normal * pol.Normal.Z, center));
                             }
 
                         }

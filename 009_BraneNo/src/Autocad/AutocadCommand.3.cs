@@ -123,9 +123,9 @@ namespace BraneNo.Autocad
 						Matrix3d ucsMatrix = Matrix3d.Identity;
 						CoordinateSystem3d wcsSystem = ucsMatrix.CoordinateSystem3d;
 						// A horizontal face is turned half a turn about its first edge, which
-						// reverses its normal. A face that is not horizontal is turned about the
-						// world Z axis through its centre instead, which points it the other way
-						// in plan.
+						// reverses its normal. A face that is not horizontal is turned about its
+						// upward direction in its plane (world Z for a vertical face) through its
+						// centre instead, which points it the other way in its own place.
 						if (face.IsHorizontal())
 						{
 							Vector v = new Vector(face.Vertecies[0], face.Vertecies[1]);
@@ -135,7 +135,7 @@ namespace BraneNo.Autocad
 						}
 						else
 						{
-							pL.TransformBy(Matrix3d.Rotation(Math.PI, wcsSystem.Zaxis, ptCenterOfFace));
+							pL.TransformBy(Matrix3d.Rotation(Math.PI, wcsSystem.Zaxis - pL.Normal * pL.Normal.Z, ptCenterOfFace));
 						}
 					}
 
