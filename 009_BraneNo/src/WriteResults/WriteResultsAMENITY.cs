@@ -190,7 +190,8 @@ namespace BraneNo.WriteResults
                             // recreate contour points and faces, second value slightly less
                             roomBll.CalculateContourWithoutRefinment(r, Math.Max(0, (double)(resultVal - (decimal).001)), calcType, group);
 
-                            double contourArea = 0;
+                            // The lit area the contour walk summed: a face round a shaded island is taken off it.
+                            double contourArea = r.LitAreas[calcType].Result[indx[4]];
                             if (r.ContourFaces.HasElement() && indx0 < r.ContourFaces.Length && r.ContourFaces[indx0] != null
                                 && r.ContourFaces[indx0].Faces.HasElement())
                             {
@@ -214,8 +215,6 @@ namespace BraneNo.WriteResults
                                     {
                                         r.ContourIds[indx1].Ids.Add(acadId);
                                     }
-
-                                    contourArea += face.Area;
                                 }
                             }
 
