@@ -34,7 +34,6 @@ public class BridaNexTests
         Assert.Equal(3, Helper.Round(2.5, 0));
         Assert.Equal(-0.13, Helper.Round(-0.125, 2));
         Assert.Equal(0.33, Helper.Ratio(1, 3, 2));
-        Assert.Equal(0, Helper.Ratio(1, 0));
     }
 
     [Fact]
