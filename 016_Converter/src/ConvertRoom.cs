@@ -212,10 +212,11 @@ namespace Converter
                             DrasaVan.DataAccessLayer.Framework.Point3D labelPoint = new DrasaVan.DataAccessLayer.Framework.Point3D(labPoint.X, labPoint.Y, labPoint.Z);
                             if (polyFace.IsWithin(labelPoint))
                             {
-                                // The label only counts if its Z is within 0.5 of the polyline
-                                // elevation, with both bounds strict. This stops a label on a
-                                // floor above or below being picked up.
-                                if (poly.Elevation - labPoint.Z < 0.5) if (poly.Elevation - labPoint.Z > -0.5)
+                                // The label only counts if its Z is within 0.5 of the polyline's
+                                // world Z (its Elevation runs along its normal, which may point
+                                // down), with both bounds strict. This stops a label on a floor
+                                // above or below being picked up.
+                                if (poly.StartPoint.Z - labPoint.Z < 0.5) if (poly.StartPoint.Z - labPoint.Z > -0.5)
                                     {
                                         objTextPosition = i;
                                         roomPoint = labPoint;
@@ -238,7 +239,7 @@ namespace Converter
                 label = (DBText)tr.GetObject(labelIds[objTextPosition], OpenMode.ForWrite, true, true);
                 labPoint = new Point3d(label.AlignmentPoint.X, label.AlignmentPoint.Y, label.AlignmentPoint.Z);
 
-                double rmElev = poly.Elevation;
+                double rmElev = poly.StartPoint.Z;
                 buildId = GetBuildId(tr, poly, roomPoint, rmElev);
                 // The room id is the text before the first '/'. The floor id is the second '/'
                 // part, not the last one.
