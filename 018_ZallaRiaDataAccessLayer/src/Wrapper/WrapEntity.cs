@@ -421,16 +421,15 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 				var pntList = new List<Point3D>();
 				foreach (Edge e in edges)
 				{
-					// Each edge contributes its start and end points, evaluated at parameters 0
-					// and 1 and moved by the transform.
-					var p1 = matrix.OfPoint(e.Evaluate(0));
-					var p2 = matrix.OfPoint(e.Evaluate(1));
-					// With returnInWorldCoord false the points keep their transformed model
-					// coordinates.
-					var p1P = returnInWorldCoord ? p1.ToWorldPoint() : p1.ToPoint3D();
-					var p2P = returnInWorldCoord ? p2.ToWorldPoint() : p2.ToPoint3D();
-					pntList.Add(p1P);
-					pntList.Add(p2P);
+					// Each edge contributes its tessellated points, from its start to its end (an
+					// arc more than its two ends), moved by the transform.
+					foreach (var p in e.Tessellate())
+					{
+						var p1 = matrix.OfPoint(p);
+						// With returnInWorldCoord false the points keep their transformed model
+						// coordinates.
+						pntList.Add(returnInWorldCoord ? p1.ToWorldPoint() : p1.ToPoint3D());
+					}
 				}
 
 				pntList = new HashSet<Point3D>(pntList, new Point3DEqualityComparer()).ToList();

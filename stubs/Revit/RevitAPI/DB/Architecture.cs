@@ -69,7 +69,14 @@ namespace Autodesk.Revit.DB
         public override GeometryElement get_Geometry(Options options)
         {
             var g = new GeometryElement();
-            if (polygon.Count >= 3) g.objects.Add(Solid.Extrude(Outline.Select(At).ToList(), XYZ.BasisZ, height, this, null));
+            if (polygon.Count < 3) return g;
+            var solid = Solid.Extrude(Outline.Select(At).ToList(), XYZ.BasisZ, height, this, null);
+            // As in the host, the floor face of a room by a curved wall is bounded by the arc itself.
+            if (arcPoints.Count > 0)
+                solid.faces.items[0].curves = new List<List<Curve>> { Polygon.Normal(Outline).Z > 0
+                    ? Enumerable.Range(0, polygon.Count).Reverse().Select(i => Edge(i, At).CreateReversed()).ToList()
+                    : Enumerable.Range(0, polygon.Count).Select(i => Edge(i, At)).ToList() };
+            g.objects.Add(solid);
             return g;
         }
     }

@@ -229,7 +229,7 @@ namespace Autodesk.Revit.DB
         public override double Length => radius * (a1 - a0);
         public override XYZ Evaluate(double t, bool normalized) => At(a0 + (a1 - a0) * (normalized ? t : t / Length));
         public override IList<XYZ> Tessellate() => Enumerable.Range(0, 17).Select(i => At(a0 + (a1 - a0) * i / 16.0)).ToList();
-        public override Curve CreateReversed() => new Arc { center = center, xAxis = At(a1) - center, yAxis = -yAxis, radius = radius, a0 = 0, a1 = a1 - a0 }.Fix();
+        public override Curve CreateReversed() => new Arc { center = center, xAxis = At(a1) - center, yAxis = xAxis * Math.Sin(a1) - yAxis * Math.Cos(a1), radius = radius, a0 = 0, a1 = a1 - a0 }.Fix();
         Arc Fix() { xAxis = xAxis.Normalize(); return this; }
         internal override GeometryObject Transformed(Transform t) => new Arc { center = t.OfPoint(center), xAxis = t.OfVector(xAxis), yAxis = t.OfVector(yAxis), radius = radius, a0 = a0, a1 = a1 };
     }
@@ -259,7 +259,7 @@ namespace Autodesk.Revit.DB
         {
             // Each edge moves sideways (normal x direction) by the offset; corners are joined where
             // neighbouring offset edges meet.
-            var pts = original.curves.Select(c => c.GetEndPoint(0)).ToList();
+            var pts = original.curves.SelectMany(c => { var t = c.Tessellate(); return t.Take(t.Count - 1); }).ToList();
             int n = pts.Count;
             var res = new List<XYZ>();
             for (int i = 0; i < n; i++)
@@ -349,10 +349,13 @@ namespace Autodesk.Revit.DB
     public class Face : GeometryObject
     {
         internal List<List<XYZ>> loops = new List<List<XYZ>>();
+        /// <summary>The edges of each loop where some are arcs (a room's floor by a curved wall); null: straight.</summary>
+        internal List<List<Curve>> curves;
         internal ElementId materialId = ElementId.InvalidElementId;
         internal ElementId paintMaterialId;
         internal Element owner;
         internal Face() { }
+        List<Curve> LoopCurves(int k) => curves != null ? curves[k] : Enumerable.Range(0, loops[k].Count).Select(i => (Curve)Line.CreateBound(loops[k][i], loops[k][(i + 1) % loops[k].Count])).ToList();
 
         public double Area => Polygon.Area(loops[0]) - loops.Skip(1).Sum(Polygon.Area);
         public ElementId MaterialElementId => paintMaterialId ?? materialId;
@@ -365,17 +368,16 @@ namespace Autodesk.Revit.DB
             get
             {
                 var a = new EdgeArrayArray();
-                foreach (var l in loops)
+                for (int k = 0; k < loops.Count; k++)
                 {
                     var ea = new EdgeArray();
-                    for (int i = 0; i < l.Count; i++) ea.items.Add(new Edge { curve = Line.CreateBound(l[i], l[(i + 1) % l.Count]), face = this });
+                    foreach (var c in LoopCurves(k)) ea.items.Add(new Edge { curve = c, face = this });
                     a.items.Add(ea);
                 }
                 return a;
             }
         }
-        public IList<CurveLoop> GetEdgesAsCurveLoops() =>
-            loops.Select(l => CurveLoop.Create(Enumerable.Range(0, l.Count).Select(i => (Curve)Line.CreateBound(l[i], l[(i + 1) % l.Count])).ToList())).ToList();
+        public IList<CurveLoop> GetEdgesAsCurveLoops() => Enumerable.Range(0, loops.Count).Select(k => CurveLoop.Create(LoopCurves(k))).ToList();
 
         // UV: coordinates along the face plane's X and Y vectors from the first vertex.
         internal Plane Plane => Plane.CreateByNormalAndOrigin(Polygon.Normal(loops[0]), loops[0][0]);
@@ -433,7 +435,7 @@ namespace Autodesk.Revit.DB
             f.materialId = materialId; f.paintMaterialId = paintMaterialId; f.owner = owner;
             return f;
         }
-        internal override GeometryObject Transformed(Transform t) => Copy(t.OfPoint);
+        internal override GeometryObject Transformed(Transform t) { var f = Copy(t.OfPoint); f.curves = curves?.Select(l => l.Select(c => c.CreateTransformed(t)).ToList()).ToList(); return f; }
         internal override IEnumerable<XYZ> Points() => loops.SelectMany(l => l);
     }
 
@@ -507,7 +509,7 @@ namespace Autodesk.Revit.DB
         internal override GeometryObject Transformed(Transform t)
         {
             var s = new Solid();
-            foreach (Face f in faces) s.faces.items.Add(f.Copy(t.OfPoint));
+            foreach (Face f in faces) s.faces.items.Add((Face)f.Transformed(t));
             return s;
         }
         internal override IEnumerable<XYZ> Points() => faces.items.SelectMany(f => f.loops[0]);
@@ -568,7 +570,7 @@ namespace Autodesk.Revit.DB
     {
         public static Solid CreateExtrusionGeometry(IList<CurveLoop> profileLoops, XYZ extrusionDir, double extrusionDist)
         {
-            var loop = profileLoops[0].curves.Select(c => c.GetEndPoint(0)).ToList();
+            var loop = profileLoops[0].curves.SelectMany(c => { var t = c.Tessellate(); return t.Take(t.Count - 1); }).ToList();
             return Solid.Extrude(loop, extrusionDir, extrusionDist, null, null);
         }
     }
