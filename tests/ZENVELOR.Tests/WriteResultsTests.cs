@@ -348,7 +348,7 @@ namespace ZENVELOR.Tests
         // Preparing a task (the work the calculation dialog and scripts start) clears, through the
         // calculation's writer, the earlier results of the entities it sends for the group it runs,
         // so a result the new run does not give back does not stay on the drawing: the window's SE,
-        // APSH, ADF and VSC and an amenity's sunlit area, each for EXISTING.
+        // APSH, ADF and VSC, its room's APSH hours and an amenity's sunlit area, each for EXISTING.
         [Fact]
         public void Preparing_a_task_clears_the_earlier_results_of_the_entities_it_sends()
         {
@@ -368,6 +368,10 @@ namespace ZENVELOR.Tests
             var a = ui.AmenityBll.GetAll().Single(x => x.Name == "A2");
             a.LitAreas[CalculationType.AMENITY].Result[0] = 8;
             ui.AmenityBll.WriteResults(new List<Room> { a }, CalculationType.AMENITY, Regulations.BRE);
+            // R1's own APSH hours (a room whose trace then fails is written back with what preparing left).
+            var r1 = ui.RoomBll.GetAll().Single(x => x.Name == "R1");
+            r1.SunlightSummer[0] = 40; r1.SunlightWinter[0] = 10;
+            ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.APSH, Regulations.BRE);
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
@@ -385,6 +389,8 @@ namespace ZENVELOR.Tests
             Assert.Equal(new[] { -1d, -1d, -1d, -1d }, new[] { w.SunlightExposure[0], w.SunlightSummerExisting, w.SkyComponents[0], w.SkyComponents[6] });
             a = ui.AmenityBll.GetAll().Single(x => x.Name == "A2");
             Assert.Equal(-1, a.LitAreas[CalculationType.AMENITY].Result[0]);
+            r1 = ui.RoomBll.GetAll().Single(x => x.Name == "R1");
+            Assert.Equal(new[] { -1f, -1f }, new[] { r1.SunlightSummer[0], r1.SunlightWinter[0] });
             // W1's VSC and ADF back and A2 gone for the other tests.
             w.SkyComponents = sky;
             foreach (var type in new[] { CalculationType.VSC, CalculationType.ADF }) ui.WindowBll.WriteResults(new List<Window> { w }, type, Regulations.BRE, false);

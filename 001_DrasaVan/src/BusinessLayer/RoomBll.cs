@@ -263,6 +263,12 @@ namespace DrasaVan.BusinessLayer
                         if (group == GROUPS.BOTH || i == arrIndex[4]) { result[i] = -1; }
                     }
                 }
+                // The room's APSH is held in its sunlight hours, as APSHCalcHelper.SetRoomResults writes it.
+                if (calcType == CalculationType.APSH)
+                {
+                    if (group == GROUPS.EXISTING || group == GROUPS.BOTH) { room.SunlightSummer[0] = room.SunlightWinter[0] = -1; }
+                    if (group == GROUPS.PROPOSED || group == GROUPS.BOTH) { room.SunlightSummer[1] = room.SunlightWinter[1] = -1; }
+                }
                 ClearContourIds(room.ContourIds, arrIndex, clearHatch);
                 if (clearPrev) { ClearContourIds(room.PreContourIds, arrIndex, clearHatch); }
                 room.CalculationsInfo[calcType] = new string[] { DateTime.Now.ToString(), Helper.GetAssemblyVersion(), "" };
