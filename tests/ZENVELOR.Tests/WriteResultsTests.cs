@@ -397,6 +397,37 @@ namespace ZENVELOR.Tests
             Assert.True(AmenityRegisterBll.GetInstance().Delete(a));
         }
 
+        // The run's check that the rooms' windows are in a converted group (the conversion takes a window in either
+        // the PROPOSED or the SURROUNDING group): an SE task on R1, whose window W1 is in the SURROUNDING group, runs
+        // without the "not in Proposed or Surrounding group" warning.
+        [Fact]
+        public void A_rooms_window_in_the_SURROUNDING_group_is_not_warned_about()
+        {
+            var ui = Ui();
+            ui.GroupBll.Add("RG_R1", new List<ID> { ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities()[0] }, false);
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(false, false, ui.GetTranslationPoint());
+            ui.GroupBll.Add("SURROUNDING", new List<ID> { ui.WindowBll.GetAll().Single(w => w.Name == "W1").Face.Id }, false);
+            var warnings = 0;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { warnings++; ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            try
+            {
+                var service = new Service(ui);
+                service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.SE, GROUPS.EXISTING, "RG_R1", true,
+                    new CalculationInfo(CalculationType.SE, Regulations.LEED, true, false, true), RenderingMethod.CPU, false, Regulations.LEED) });
+                Assert.Equal("W1", service.Sent.Rooms.Single().Windows.Single().Name);
+                Assert.Equal(0, warnings);
+            }
+            finally
+            {
+                timer.Dispose();
+                ui.GroupBll.Delete("SURROUNDING");
+            }
+        }
+
         // Selection: the register palette makes RG_ALL with one room, and a task on RG_ALL gathers
         // every registered room (the calculations' preparation rebuilds the group from them): an SE
         // and an ADF task on RG_ALL send R1 and R2, a room registered (with its window W3) after the group. In

@@ -762,9 +762,9 @@ namespace ZENVELOR.CommonForms.Service
       if(windowsInModel.HasElement())
       {
         List<GROUPS> groupDetails=new List<GROUPS> { GROUPS.PROPOSED };
-        if(uiBase.GroupBll.Exist(GROUPS.NONE))
+        if(uiBase.GroupBll.Exist(GROUPS.SURROUNDING))
         {
-          groupDetails.Add(GROUPS.NONE);
+          groupDetails.Add(GROUPS.SURROUNDING);
         }
         int missingcount=uiBase.GroupBll.GetMissingWindowsCount(groupDetails, windowsInModel);
         if(missingcount>0)
