@@ -199,7 +199,7 @@ namespace SelteVel.Reports
 
         public Func<Window, string> groupRoomByRoomName = (r => r.UniqueId.ToLower());
         public Func<Window, string> groupWindowsByBuildingName = (w => w.BuildingName.ToLower());
-        public Func<Window, string> groupWindowsByFloorName = (w => w.FloorName.ToLower());
+        public Func<Window, string> groupWindowsByFloorName = (w => (w.Room == null ? w.FloorName : w.Room.FloorName).ToLower());
         public Func<Window, string> groupWindowsByRoomName = (w => w.RoomUniqueId.ToLower());
 
         protected Dictionary<string, string> TagsToReplaceByValue = new Dictionary<string, string>();
