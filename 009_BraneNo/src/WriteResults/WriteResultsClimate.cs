@@ -200,12 +200,14 @@ namespace BraneNo.WriteResults
             else
             {
                 // we have grid meshes only
+                int gpIndex = 0; // each mesh's grid points follow the previous meshes' in the room's list
                 foreach (Mesh mesh in meshes)
                 {
                     // Vertices are lifted to the calculation height so the coloured quads sit at
                     // the working plane.
                     mesh.Vertices.ForEach(v => v.Point.Z = roomHeight);
-                    SetQuadsColor(calcTypeLegendInfo.LegendResults, mesh, room.AreaGridPoints, room.Face.Vertecies[0].Z, ResultsState.State.IsHighMap);
+                    SetQuadsColor(calcTypeLegendInfo.LegendResults, mesh, room.AreaGridPoints.Skip(gpIndex).ToList(), room.Face.Vertecies[0].Z, ResultsState.State.IsHighMap);
+                    gpIndex += ResultsState.State.IsHighMap ? mesh.Vertices.Count : mesh.Quads.Count;
                 }
 
                 resuiltImageIds = facadeBll.InsertMeshes(meshes, layerName, conn, ResultsState.State.ResultIndex, .001);
@@ -240,10 +242,12 @@ namespace BraneNo.WriteResults
                 string textLayerName = $"{layerName}Text";
                 uiBase.EntityBll.CreateLayer(textLayerName, System.Drawing.Color.White, false, false, false, conn);
 
+                int gpIndex = 0;
                 foreach (Mesh m in meshes)
                 {
                     // The worst-lit grid point is labelled in red and all other points in white.
-                    InsertTexts(m, room.AreaGridPoints, room.CalculationHeight, up, textLayerName, room.WorstLitPointGridIndex, ResultsState.State.IsHighMap);
+                    InsertTexts(m, room.AreaGridPoints.Skip(gpIndex).ToList(), room.CalculationHeight, up, textLayerName, room.WorstLitPointGridIndex - gpIndex, ResultsState.State.IsHighMap);
+                    gpIndex += ResultsState.State.IsHighMap ? m.Vertices.Count : m.Quads.Count;
                 }
             }
         }

@@ -231,8 +231,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var pts = Tessellate();
             var n = Poly.Normal(pts); if (n.IsZeroLength()) n = Normal;
             var off = Poly.Offset(pts, n, offsetDist, Closed);
-            var pl = new Polyline(); pl.SetFrom3d(off, n); pl.Closed = Closed;
-            r.Add(CopyPropertiesTo(pl));
+            // A closed outline whose offset crosses itself (a neck narrower than twice the distance) gives, as in
+            // AutoCAD, one curve per loop that turns like the outline; the turned-over loops are dropped.
+            foreach (var loop in Closed ? Poly.SplitLoops(off).Where(l => Poly.Normal(l).DotProduct(n) > 0).ToList() : new List<List<Point3d>> { off })
+            {
+                var pl = new Polyline(); pl.SetFrom3d(loop, n); pl.Closed = Closed;
+                r.Add(CopyPropertiesTo(pl));
+            }
             return r;
         }
 

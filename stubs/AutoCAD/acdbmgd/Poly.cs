@@ -98,6 +98,23 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return r;
         }
 
+        /// <summary>Splits a closed chain at the first crossing of two of its non-adjacent segments, again in each part.</summary>
+        public static List<List<Point3d>> SplitLoops(List<Point3d> p)
+        {
+            int cnt = p.Count;
+            for (int i = 0; i < cnt; i++)
+                for (int j = i + 2; j < cnt; j++)
+                {
+                    if (i == 0 && j == cnt - 1) continue;
+                    var x = SegmentIntersection(p[i], p[i + 1], p[j], p[(j + 1) % cnt], false, false);
+                    if (!x.HasValue) continue;
+                    var a = new List<Point3d> { x.Value }; a.AddRange(p.GetRange(i + 1, j - i));
+                    var b = new List<Point3d> { x.Value }; b.AddRange(p.Skip(j + 1)); b.AddRange(p.Take(i + 1));
+                    return SplitLoops(a).Concat(SplitLoops(b)).ToList();
+                }
+            return new List<List<Point3d>> { p };
+        }
+
         /// <summary>Ear-clipping triangulation of a simple planar polygon; triangles wind like the polygon.</summary>
         public static List<int[]> Triangulate(IList<Point3d> poly)
         {
