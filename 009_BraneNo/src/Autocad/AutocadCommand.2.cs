@@ -396,19 +396,19 @@ namespace BraneNo.Autocad
         }
         else
         {
-          // A chosen group is matched by its first two letters, and the EX group is also converted
-          // when "pr" is picked. An answer shorter than two characters throws here and is caught
-          // below.
+          // A chosen group is matched by its first two letters, and the SURROUNDING group is also
+          // converted when "ex" or "pr" is picked. An answer shorter than two characters throws
+          // here and is caught below.
           option = option.Substring(0, 2);
           foreach (ConvertDetails entry in converterClient.ConvertDetailsList)
           {
-            if (entry.Group.ToString().ToLower().StartsWith(option) || (entry.Group == BridaNex.Helper.GROUPS.EX && (option == "ex" || option == "pr")))
+            if (entry.Group.ToString().ToLower().StartsWith(option) || (entry.Group == BridaNex.Helper.GROUPS.SURROUNDING && (option == "ex" || option == "pr")))
             {
               entry.Convert = true;
-              if (entry.Group == BridaNex.Helper.GROUPS.EX)
+              if (entry.Group == BridaNex.Helper.GROUPS.SURROUNDING)
               {
-                // Only the EX group is written to file, which lets later conversions reuse it, as
-                // the "Reusing" message reports.
+                // Only the SURROUNDING group is written to file, which lets later conversions reuse
+                // it, as the "Reusing" message reports.
                 entry.SaveToFile = true;
               }
               objCmd.EntityBll.DisplayMessage(string.Format("{0} {1} group.\n", System.IO.File.Exists(entry.Filename) ? "Reusing" : "Converting", entry.Group));
