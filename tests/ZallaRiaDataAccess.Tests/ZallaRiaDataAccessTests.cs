@@ -578,15 +578,18 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(FootToMeter(6 - 0.001), read.CeilingHeight, 4);
         }
 
-        // A room whose east side is a curved wall (a half-round bay, 7 ft radius): Revit bounds it by an arc, and the
-        // registered room's floor face, whose area the ADF and the reports take, holds the bay, not its chord.
+        // A room whose east side is a curved wall (a half-round bay, 7 ft radius), with a 2 ft alcove in its north wall:
+        // Revit bounds it by an arc, and the registered room's floor face, whose area the ADF and the reports take, holds
+        // the bay, not its chord. Its calculation grid 1 ft off the walls (RevitRoomRegisterBll.CreateMeshFromRoom): Revit
+        // cannot offset the outline (the alcove's back edge shrinks to nothing), so the plug-in offsets the floor face's
+        // edges itself; the grid fills the bay too.
         [Fact]
-        public void ARoomBoundedByAnArcKeepsTheAreaOfItsCurvedSide()
+        public void ARoomBoundedByAnArcKeepsItsCurvedSideInItsAreaAndGrid()
         {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             var file = Path.Combine(Directory.CreateDirectory(dir).FullName, "bay.txt");
             File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
-                .Select(l => l.StartsWith("Room 30") ? l + " arcs=1,26.5,7.5" : l));
+                .Select(l => l.StartsWith("Room 30") ? l.Replace("19.5,14.5;0.5,14.5", "19.5,14.5;11,14.5;11,15.5;9,15.5;9,14.5;0.5,14.5") + " arcs=1,26.5,7.5" : l));
             var revitRoom = (Autodesk.Revit.DB.Architecture.Room)uiApp.OpenAndActivateDocument(file).Document.GetElement(new ElementId(30));
             Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
             var room = new Room { Id = new ID(new ElementId(30)) };
@@ -596,30 +599,9 @@ namespace ZallaRiaDataAccess.Tests
             conn.CommitTransaction();
             Directory.Delete(dir, true);
 
-            // 19 x 14 ft and the half round, about 343 square feet (266 with the chord).
-            Assert.Equal(revitRoom.Area * 0.3048 * 0.3048, Dal<IRoomDal>("Room").SelectAll().Single().Face.Area, 3);
-        }
-
-        // The calculation grid of that room 1 ft off its walls (RevitRoomRegisterBll.CreateMeshFromRoom), with a 2 ft alcove
-        // in its north wall: Revit cannot offset the outline (the alcove's back edge shrinks to nothing), so the plug-in
-        // offsets the floor face's edges itself; the grid fills the bay, whose arc is not cut to its chord.
-        [Fact]
-        public void TheGridOfARoomBoundedByAnArcFillsTheBayWhenRevitCannotOffsetItsOutline()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            var file = Path.Combine(Directory.CreateDirectory(dir).FullName, "bay.txt");
-            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
-                .Select(l => l.StartsWith("Room 30") ? l.Replace("19.5,14.5;0.5,14.5", "19.5,14.5;11,14.5;11,15.5;9,15.5;9,14.5;0.5,14.5") + " arcs=1,26.5,7.5" : l));
-            uiApp.OpenAndActivateDocument(file);
-            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
-            var room = new Room { Id = new ID(new ElementId(30)) };
-            room.LoadDefaultValues();
-            conn.StartTransaction();
-            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
-            conn.CommitTransaction();
-            Directory.Delete(dir, true);
-
+            // 19 x 14 ft, the alcove and the half round (the chord would leave out about 77 square feet).
             room = Dal<IRoomDal>("Room").SelectAll().Single();
+            Assert.Equal(revitRoom.Area * 0.3048 * 0.3048, room.Face.Area, 3);
             var mesh = Dal<IRoomDal>("Room").CreateMeshByID(room, 0.5, conn, Point3D.Zero, false, FootToMeter(1), false).Single();
             // The bay reaches 7 ft east of the line x = 19.5 ft, its offset 6 ft: grid points past x = 24 ft (none by the chord).
             Assert.Contains(mesh.Vertices, v => v.Point.X > FootToMeter(24));
