@@ -13,6 +13,7 @@ using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using Color = Autodesk.AutoCAD.Colors.Color;
 using Region = Autodesk.AutoCAD.DatabaseServices.Region;
 using Face = DrasaVan.DataAccessLayer.Framework.Face;
@@ -449,7 +450,8 @@ namespace BraneNo.Autocad
                 IConnectionDal conn = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
                 using (Transaction trans = acCurDb.TransactionManager.StartTransaction())
                 {
-                    foreach (SelectedObject item in psr.Value)
+                    // Each picked face is stored: the faces picked on one solid come as that item's subentities.
+                    foreach (var (item, subObj) in psr.Value.Cast<SelectedObject>().SelectMany(o => o.GetSubentities().DefaultIfEmpty().Select(s => (o, s))))
                     {
                         // The class is checked from the ObjectId, so non-solids are rejected
                         // before they are opened.
@@ -463,14 +465,12 @@ namespace BraneNo.Autocad
                         // get the solid
                         Solid3d solid = trans.GetObject(item.ObjectId, OpenMode.ForRead) as Solid3d;
 
-                        SelectedSubObject[] subObjIds = item.GetSubentities();
-                        // Only the first subentity picked on each solid is checked and stored.
-                        if (expectedType != subObjIds[0].FullSubentityPath.SubentId.Type)
+                        if (expectedType != subObj.FullSubentityPath.SubentId.Type)
                         {
-                            acCurEd.WriteMessage("\nInvalid Subentity Type: " + subObjIds[0].FullSubentityPath.SubentId.Type.ToString() + ", please try again...");
+                            acCurEd.WriteMessage("\nInvalid Subentity Type: " + subObj.FullSubentityPath.SubentId.Type.ToString() + ", please try again...");
                             continue;
                         }
-                        SubentityId subentId = subObjIds[0].FullSubentityPath.SubentId;
+                        SubentityId subentId = subObj.FullSubentityPath.SubentId;
                         // The path is rebuilt from the solid's own id together with the picked
                         // subentity id.
                         FullSubentityPath subEntPath = new FullSubentityPath(new ObjectId[] { solid.ObjectId }, subentId);

@@ -526,7 +526,10 @@ namespace Autodesk.AutoCAD.EditorInput
                 void Add(Entity e, SelectedSubObject[] subs)
                 {
                     if (e == null || (filter != null && !filter.Matches(e))) return;
-                    if (!options.AllowDuplicates && chosen.Any(c => c.ObjectId == e.ObjectId)) return;
+                    // Faces picked on a solid already chosen join its subentities, as the host gives them.
+                    var i = chosen.FindIndex(c => c.ObjectId == e.ObjectId);
+                    if (i >= 0 && subs != null) { chosen[i] = new SelectedObject(e.ObjectId, chosen[i].GetSubentities().Concat(subs).ToArray()); return; }
+                    if (!options.AllowDuplicates && i >= 0) return;
                     chosen.Add(new SelectedObject(e.ObjectId, subs));
                 }
                 foreach (var tok in s.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
