@@ -848,7 +848,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 							}
 							else if (layerName.Contains("PreReg_Window"))
 							{
-								realLayer = windowPolyLayer;
+								realLayer = windowPolyLayer + layerName.Substring(layerName.IndexOf("_PreReg_") + "_PreReg_".Length + windowPolyLayer.Length);
 								notRegisteredWindows += ids.Length;
 							}
 
