@@ -49,6 +49,17 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void WindowsOfAnUpperFloor_AreNumberedAlongTheOutlineNotByHeight()
+        {
+            // Register by model and renumbering walk the ground-level building outline; on a floor at 30 m a
+            // window at 1-2 m along the first edge comes before a taller door at 3-4 m.
+            Face Pane(double x, double bottom) => new Face(new List<Point3D> { new Point3D(x, 0, bottom), new Point3D(x + 1, 0, bottom), new Point3D(x + 1, 0, 32), new Point3D(x, 0, 32) });
+            Face window = Pane(1, 31), door = Pane(3, 30);
+            var sorted = new EntityBll(false).SortWindowsByRectangularPolyline(Square(10), new List<Face> { door, window });
+            Assert.Equal(new[] { window, door }, sorted);
+        }
+
+        [Fact]
         public void ApshWindow_TakesItsSunOffsetAndNamesItsDiagram()
         {
             // A 1 x 1.5 m window facing +Y, prepared for an APSH task as GetAPSH prepares it.

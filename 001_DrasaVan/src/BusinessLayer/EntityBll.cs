@@ -332,10 +332,11 @@ namespace DrasaVan.BusinessLayer
 
                     if (windowFace != null)
                     {
-                        // The distance is a straight 3D distance from the window centre to the
-                        // edge's start point, not a position projected onto the edge. For example,
-                        // centres 1 and 4 units from the start come out in that order.
-                        var dist = windowFace.Centre.DistanceTo(referenceFace.Edges[e].StartPoint);
+                        // The distance is taken in plan from the window centre to the edge's
+                        // start point, as the edge was picked in plan: the outline lies at its own
+                        // height, so on an upper floor a 3D distance would order by window height.
+                        // For example, centres 1 and 4 units from the start come out in that order.
+                        var dist = windowFace.Centre.ToLightVector().Distance2DTo(referenceFace.Edges[e].StartPoint.X, referenceFace.Edges[e].StartPoint.Y);
                         var windowDistFromStPoint = new KeyValuePair<T, double>((T)((object)win), dist);
                         windowDistFromStPointOfEdgeList.Add(windowDistFromStPoint);
                     }
