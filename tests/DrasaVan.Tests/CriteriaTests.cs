@@ -192,6 +192,18 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void RegisterSettings_AutoCadKeepsTheFloorHeightToleranceItSaved()
+        {
+            // The register settings pane sets the tolerance and calls Update; register by model reads it on the next start.
+            RegisterSettings.FilePath = Path.Combine(Path.GetTempPath(), "DrasaVanTests-" + Guid.NewGuid() + ".xml");
+            RegisterSettings.Instance = null;
+            RegisterSettings.Instance.FloorHeightTolerance = 1.7;
+            RegisterSettings.Update();
+            RegisterSettings.Instance = null;
+            Assert.Equal(1.7, RegisterSettings.Instance.FloorHeightTolerance);
+        }
+
+        [Fact]
         public void Adf_ARoomGetsItsWindowsAdfUnderEachMethodTheSettingsStore()
         {
             // A room's ADF after a run (labels, reports) under the settings dialog's two choices: TALDETEC, where VSC 40

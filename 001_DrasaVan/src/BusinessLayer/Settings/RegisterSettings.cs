@@ -8,6 +8,8 @@ using BridaNex;
 namespace DrasaVan.BusinessLayer.Settings
 {
     [Serializable]
+    [XmlInclude(typeof(AcadRegisterSettings))]
+    [XmlInclude(typeof(RevitRegisterSettings))]
     public class RegisterSettings
     {
         public string FileVersion = "";
@@ -138,7 +140,8 @@ namespace DrasaVan.BusinessLayer.Settings
         /// </summary>
         private static void InitializeDefault()
         {
-            Instance = new RegisterSettings();
+            var prod = Helper.GetProductName();
+            Instance = prod == Helper.Product.Acad ? new AcadRegisterSettings() : prod == Helper.Product.Revit ? new RevitRegisterSettings() : new RegisterSettings();
         }
 
         public static bool IsAStairRoomType(string roomType)
