@@ -1429,7 +1429,7 @@ namespace SelteVel.Reports
             excelGenerator.AddDataToColumn(1001, "Pass", null, CellBorder.None);
             excelGenerator.AddDataToColumn(701, $"=COUNTIF({roomWPSHPassColLetter}{buildingFirstRow}:{roomWPSHPassColLetter}{buildingLastRow}, \"YES\")", null, CellBorder.None, 1);
             excelGenerator.AddDataToColumn(705, "Both Fail", null, CellBorder.None);
-            excelGenerator.AddDataToColumn(710, $"=COUNTIF({roomPSHPassColLetter}{buildingFirstRow}:{roomPSHPassColLetter}{buildingLastRow}, \"NO\")", null, CellBorder.None, 1);
+            excelGenerator.AddDataToColumn(710, $"=COUNTIFS({roomWPSHPassColLetter}{buildingFirstRow}:{roomWPSHPassColLetter}{buildingLastRow}, \"NO\", {roomAPSHPassColLetter}{buildingFirstRow}:{roomAPSHPassColLetter}{buildingLastRow}, \"NO\")", null, CellBorder.None, 1);
             excelGenerator.AppendCurrentDataRow();
 
             excelGenerator.StartCurrentDataRow(cyraNorCF);
@@ -1442,7 +1442,7 @@ namespace SelteVel.Reports
             excelGenerator.AddDataToColumn(1001, "Fail", null, CellBorder.None);
             excelGenerator.AddDataToColumn(701, $"=COUNTIF({roomWPSHPassColLetter}{buildingFirstRow}:{roomWPSHPassColLetter}{buildingLastRow}, \"NO\")", null, CellBorder.None, 1);
             excelGenerator.AddDataToColumn(705, "Either or Both Pass", null, CellBorder.None);
-            excelGenerator.AddDataToColumn(710, $"=COUNTIF({roomPSHPassColLetter}{buildingFirstRow}:{roomPSHPassColLetter}{buildingLastRow}, {{\"YES\", \"NO\"}})-{roomAPSHAnnualReductionPassColLetter}{valueRow}", null, CellBorder.None, 1);
+            excelGenerator.AddDataToColumn(710, $"=SUM(COUNTIF({roomPSHPassColLetter}{buildingFirstRow}:{roomPSHPassColLetter}{buildingLastRow}, {{\"YES\", \"NO\"}}))-{roomAPSHAnnualReductionPassColLetter}{valueRow}", null, CellBorder.None, 1);
             excelGenerator.AppendCurrentDataRow();
 
 
