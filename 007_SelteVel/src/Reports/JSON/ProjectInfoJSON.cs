@@ -193,7 +193,7 @@ namespace SelteVel.Reports.JSON
 							// value of the band above it, and the last band is open downward.
 							calData.ResultCategory = $"(>= {calData.ResultValue})";
 							// A ratio of -1 marks a missing ratio and gives an empty ratio label.
-							calData.RatioCategory = calData.RatioValue == -1 ? "" : $"Loss (< " + y(calData.RatioValue) + ")";
+							calData.RatioCategory = calData.RatioValue == -1 ? "" : $"Loss (<= " + y(calData.RatioValue) + ")";
 						}
 						else
 						{
@@ -206,13 +206,13 @@ namespace SelteVel.Reports.JSON
 					{
 						ResultLegendColor prevCalData = calcTypeLegendColors[i - 1];
 						calData.ResultCategory = $"(< {prevCalData.ResultValue})";
-						calData.RatioCategory = prevCalData.RatioValue == -1 ? "" : $"Loss (>= " + y(prevCalData.RatioValue) + ")";
+						calData.RatioCategory = prevCalData.RatioValue == -1 ? "" : $"Loss (> " + y(prevCalData.RatioValue) + ")";
 					}
 					else
 					{
 						ResultLegendColor prevCalData = calcTypeLegendColors[i - 1];
 						calData.ResultCategory = $"(>= {calData.ResultValue} - < {prevCalData.ResultValue})";
-						calData.RatioCategory = prevCalData.RatioValue == -1 ? "" : $"Loss (>= " + y(prevCalData.RatioValue) + " - < " + y(calData.RatioValue) + ")";
+						calData.RatioCategory = prevCalData.RatioValue == -1 ? "" : $"Loss (> " + y(prevCalData.RatioValue) + " - <= " + y(calData.RatioValue) + ")";
 					}
 				}
 			}
