@@ -374,10 +374,11 @@ namespace DrasaVan.BusinessLayer
 
         #region layers and images
         // Contour layers are <LayerId>_<GROUP><area> and loss/gain hatches <LayerId>_LossGain<area>, the names
-        // FloorFilter, the contour colour settings and the Belrilin hatch clear look for.
+        // FloorFilter, the contour colour settings and the Belrilin hatch clear look for; amenities' go under
+        // <LayerId>_Amenity, as FloorFilter and AmenityBll's colour bands name them.
         public static string ContourLayerSuffix(CalculationType calcType, GROUPS group)
         {
-            return "_" + group + (calcType == CalculationType.ROL ? "LitArea" : calcType == CalculationType.DD ? "NoSkyLine" : calcType + "Area");
+            return (calcType == CalculationType.AMENITY ? "_Amenity" : "") + "_" + group + (calcType == CalculationType.ROL || calcType == CalculationType.AMENITY ? "LitArea" : calcType == CalculationType.DD ? "NoSkyLine" : calcType + "Area");
         }
 
         public static string GridPointLayer(CalculationType calcType)
@@ -387,7 +388,7 @@ namespace DrasaVan.BusinessLayer
 
         public string GetContourLayerName(string layerId, CalculationType calcType, GROUPS group, bool isHatch = false, string suffix = "")
         {
-            return layerId + (isHatch ? "_LossGain" + (calcType == CalculationType.ROL ? "LitArea" : calcType == CalculationType.DD ? "NoSkyArea" : calcType + "Area") : ContourLayerSuffix(calcType, group)) + suffix;
+            return layerId + (isHatch ? (calcType == CalculationType.AMENITY ? "_Amenity" : "") + "_LossGain" + (calcType == CalculationType.ROL || calcType == CalculationType.AMENITY ? "LitArea" : calcType == CalculationType.DD ? "NoSkyArea" : calcType + "Area") : ContourLayerSuffix(calcType, group)) + suffix;
         }
 
         public string CreateContourLayer(string layerId, CalculationType calcType, GROUPS group, IConnectionDal conn, bool isHatch = false, string suffix = "")
