@@ -457,6 +457,22 @@ namespace DravoVan.Tests
         }
     
         [Fact]
+        public void RadianceRender_APerspectiveCameraIsRenderedAsAPerspectiveView()
+        {
+            // The CPU render with the Radiance method (SELLARIORenderCpu): the integrator the factory
+            // gives for the image, the perspective camera the render creates and the rpict options
+            // it hands in (Render.GetRpictOptions); rpict must get -vtv, not an angular fisheye (-vta).
+            Scene.Load(2, 12);
+            var rad = (DravoVan.Integrator.Radiance)DravoVan.Integrator.IntegratorFactory.Create(RaytracingMethod.Radiance, 1, ImageMode.Image);
+            rad.ModelInfo = new ModelDetails(Scene.Job, GROUPS.PROPOSED);
+            var cam = DrasaVan.DataAccessLayer.Framework.Cameras.Camera.Create(CameraType.Perspective, null, new LightVector(0, -2, 1.5), new LightVector(0, 10, 1.5), 8, 6, 60, 0);
+            rad.CommandsOptions[DravoVan.Integrator.RadianceInterface.RpictCommand.Name] = new DravoVan.Integrator.RadianceInterface.RpictCommand(cam, 8, 6, "image.hdr",
+                rad.ModelInfo.AggregateFilePathRelative, "", 1, 0, 0, 0.3, 16, 0.002, 0.67, 0.05, 0.25, 0.65, 0.25, 0.05, 0.5, 0.3, 1, 0.15);
+            rad.RenderSequential(new Random());
+            Assert.StartsWith("rpict -vtv ", rad.CommandsToRun.Single().ToString());
+        }
+
+        [Fact]
         public void ImportRadFile_ReadsEveryTriangleOfTheRadianceModelTheConverterWrote()
         {
             // The model file holds each triangle ("9 x y z" and two more vertex lines), the ground's

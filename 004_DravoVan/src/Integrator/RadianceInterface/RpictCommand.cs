@@ -77,7 +77,7 @@ namespace DravoVan.Integrator.RadianceInterface
             {
                 Camera = camera;
                 // A perspective camera maps to -vtv. Every other camera type maps to -vta.
-                var projStr = camera.CameraType == Helper.CameraType.PERSP ? "v" : "a";
+                var projStr = camera.CameraType == Helper.CameraType.Perspective ? "v" : "a";
                 // The view-up vector is fixed at +Z. Fields of view are written with four
                 // decimals, so 60 becomes 60.0000.
                 Parameters["nokey#cam"] = string.Format(
