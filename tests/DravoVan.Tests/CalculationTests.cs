@@ -385,6 +385,37 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void View_APointUnderARoofLightSeesTheSkyThroughItAndNoGround()
+        {
+            // A room under a flat roof (2.5 m) with a 2 x 2 m roof light over its grid. A point under the
+            // roof light has its crop of the view image stretched to the image's top edge, the sky (the image's
+            // rows run upwards); stretched to its bottom edge, the room's own floor would count as the
+            // ground layer of its view out.
+            var pts = new List<Point3D> { new Point3D(-1, -3, 2.5), new Point3D(1, -3, 2.5), new Point3D(1, -1, 2.5), new Point3D(-1, -1, 2.5) };
+            var w = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D>(pts)) } };
+            w.LoadDefaultValues();
+            w.Face.Normal = new Vector(0, 0, 1);
+            Scene.Load(2, 12, (m, t) =>
+            {
+                foreach (var (x0, x1, y0, y1) in new[] { (-1.5, 1.5, -4.0, -3.0), (-1.5, 1.5, -1.0, 0.0), (-1.5, -1.0, -3.0, -1.0), (1.0, 1.5, -3.0, -1.0) })
+                {
+                    int n = m.Vertices.Count;
+                    foreach (var (x, y) in new[] { (x0, y0), (x1, y0), (x1, y1), (x0, y1) })
+                        m.Vertices.Add(new LightVector(x, y, 2.5));
+                    t.Add(new LightTriangle(n, n + 1, n + 2, m));
+                    t.Add(new LightTriangle(n, n + 2, n + 3, m));
+                }
+            });
+            var room = Scene.Room(w);
+            Create(CalculationType.View).CalcRooms(new List<Room> { room }, Both);
+            Assert.All(room.AreaGridPoints, gp =>
+            {
+                Assert.InRange(gp.Results[1], 0.01, 2 * Math.PI);
+                Assert.Equal(new[] { 0.0, 0.0 }, new[] { gp.Results[5], gp.Results[6] });
+            });
+        }
+
+        [Fact]
         public void EveryEntityThatFailsInTheParallelEnginesIsListed()
         {
             // The VSC/ADF/ROL/View engines run windows or rooms in parallel; each one that fails (here a

@@ -674,7 +674,7 @@ namespace DravoVan.BusinessLayer.Calculation
                         {
                             // checks if camera is within the upward extension of the window
                             // ensures that the sky region is also generated
-                            bb.Extends[0].Y = 0;
+                            bb.Extends[1].Y = cam.Height;
                         }
                     }
                 }
