@@ -828,7 +828,7 @@ namespace TelbeVia
         {
             try
             {
-                if (!isInUse && File.Exists(backupFileName))
+                if (File.Exists(backupFileName))
                 {
                     File.Move(backupFileName, downloadedFile);
                 }

@@ -92,4 +92,36 @@ public class UpdateHelperTests
         Assert.Equal("B", File.ReadAllText(Path.Combine(installed, "2024", "Sub", "B.txt")));
         Assert.StartsWith("Software is now updated", File.ReadAllText(Path.Combine(installed, "Temp Files", "TempDlls", "telbeviar.txt")));
     }
+
+    [Fact]
+    public void AFileInUseWhoseDownloadFailsIsPutBack()
+    {
+        string root = NewDir(), version = Path.Combine(root, "site", "DaylightForAutocadDlls", "2024"), plugin = Path.Combine(root, "plugin");
+        Directory.CreateDirectory(version);
+        Directory.CreateDirectory(plugin);
+        File.WriteAllText(Path.Combine(version, "dllnames.txt"), "SELLARIOLoaded.dll:" + plugin + "::false:false"); // not on the server
+        File.WriteAllText(Path.Combine(version, "Releasenotes.txt"), "*Release 1.0");
+        string loaded = Path.Combine(plugin, "SELLARIOLoaded.dll");
+        File.WriteAllText(loaded, "OLD");
+
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        string config = Path.Combine(root, "TelbeVia.exe.config");
+        File.WriteAllText(config, "<configuration><appSettings><add key=\"DownloadWebsiteUrl\" value=\"http://127.0.0.1:" + port + "/\" /></appSettings></configuration>");
+        // The updater runs in this process, as the host's loaded plug-in file is held open (renaming it is allowed, writing it not).
+        var domain = AppDomain.CreateDomain("updater", null, new AppDomainSetup { ApplicationBase = Bin, ConfigurationFile = config });
+        int exitCode;
+        using (var server = Mono(root, Path.Combine(Bin, "UpdateServer.exe"), Path.Combine(root, "site"), "http://127.0.0.1:" + port + "/"))
+        {
+            server.StandardOutput.ReadLine();
+            using (new FileStream(loaded, FileMode.Open, FileAccess.Read, FileShare.Read))
+                exitCode = domain.ExecuteAssembly(Path.Combine(Bin, "TelbeVia.exe"), new[] { "update", "acad", "2024" });
+            server.Kill();
+        }
+        AppDomain.Unload(domain);
+        Assert.Equal(1, exitCode);
+        Assert.Equal("OLD", File.ReadAllText(loaded));
+    }
 }
