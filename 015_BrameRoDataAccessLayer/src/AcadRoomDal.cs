@@ -1545,7 +1545,9 @@ namespace BrameRo.DataAccessLayer
 											ms = GetMeshForObject(obj, length, vector, loadheavydata, excludedOrientations: null, acTrans: tran, matrix: new MatrixRef(reAlignMat));
 
 										}
-										if (ms != null)
+										// A loop holding no grid point (a nook the offset cuts off) gives the uniform grid an empty
+										// mesh: like a faceted loop with no faces (null), it is left out, as a room needs cells.
+										if (ms != null && ms.Quads.HasElement())
 										{
 											// The offset curve is moved back to world space before
 											// it is wrapped, so the mesh boundary matches the
