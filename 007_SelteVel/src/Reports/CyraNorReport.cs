@@ -1233,10 +1233,10 @@ namespace SelteVel.Reports
                                 string roomSatisfiedDDCountFormular = $"=IF({headerRow[56].Letter}{excelGenerator.CurrentRowIndex}=\"YES\", 1, 0)";
                                 excelGenerator.AddDataToColumn(61, roomSatisfiedDDCountFormular, numberFormatId: 1);
 
-                                // The available total is 3. It drops to 2 when the first window's
-                                // PSH verdict is "#", so an ignored sunlight check is not counted
+                                // The available total is 3. It drops to 2 when the room's PSH
+                                // verdict is "#", so an ignored sunlight check is not counted
                                 // against the room.
-                                string roomSatisfiedRelevantMetricCountFormular = $"=IF({headerRow[710].Letter}{excelGenerator.CurrentRowIndex}=\"#\", 2, 3)";
+                                string roomSatisfiedRelevantMetricCountFormular = $"=IF({headerRow[5010].Letter}{excelGenerator.CurrentRowIndex}=\"#\", 2, 3)";
                                 excelGenerator.AddDataToColumn(62, roomSatisfiedRelevantMetricCountFormular, numberFormatId: 1);
 
                                 // Produces text such as "3 out of 3 Satisfied", or "2 out of 2
