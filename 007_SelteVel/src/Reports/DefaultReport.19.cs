@@ -118,10 +118,10 @@ namespace SelteVel.Reports
                         // MATCH gives the position of the largest column E value within the unit's
                         // range, and offset - 1 turns it into an absolute row. With offset 9 and
                         // the maximum in position 3, ADDRESS points at row 11. {{0}} survives this
-                        // Format as {0}, and the next Format fills it with the column: 3 for the
-                        // name, 4 for the area, 5 for the aperture.
+                        // Format as {0}, and the next Format fills it with the column: 2 for the
+                        // name (Room Id), 4 for the area, 5 for the aperture.
                         var formulaMostGlazedRoomFormat = string.Format("INDIRECT(CONCATENATE(\"{0}\", ADDRESS(MATCH(MAX({0}{1}{2}:{0}{1}{3}), {0}{1}{2}:{0}{1}{3}, 0) + {4}, {{0}})))", partOSheetFormula, "E", offset, nextOffset - 1, offset - 1);
-                        var mostGlazedRoomNameFormula = string.Format(formulaMostGlazedRoomFormat, 3);
+                        var mostGlazedRoomNameFormula = string.Format(formulaMostGlazedRoomFormat, 2);
                         var mostGlazedRoomAreaFormula = string.Format(formulaMostGlazedRoomFormat, 4);
                         var mostGlazedRoomAreaApertureFormula = string.Format(formulaMostGlazedRoomFormat, 5);
                         var proportionApertureFormula = string.Format("=ROUND({0}/{1}, 4)", mostGlazedRoomAreaApertureFormula, mostGlazedRoomAreaFormula);
