@@ -47,9 +47,9 @@ namespace SelreVel.Tests
             // The settings templates where the installer leaves them (the plug-in copies them to the user's settings).
             var lists = Directory.CreateDirectory(Path.Combine(Dir, "ProgramData", "SELLARIO Software", "DaylightForRevit", "Model Lists")).FullName;
             foreach (var file in Directory.GetFiles(Path.Combine(bin, "Settings", "Model Lists"))) File.Copy(file, Path.Combine(lists, Path.GetFileName(file)), true);
-            // The sample house, with a level name the plug-in does not accept; its job folder holds the project details.
+            // The sample house, with a level name and a door mark the plug-in does not accept; its job folder holds the project details.
             var samples = Path.Combine(bin, "..", "stubs", "Revit", "samples");
-            File.WriteAllText(Path.Combine(Dir, "house.txt"), File.ReadAllText(Path.Combine(samples, "house.txt")).Replace("\"Level 2\"", "\"Level|2\""));
+            File.WriteAllText(Path.Combine(Dir, "house.txt"), File.ReadAllText(Path.Combine(samples, "house.txt")).Replace("\"Level 2\"", "\"Level|2\"") + "\nDoor 42 level=1 host=13 mark=\"D|1\"\n");
             File.Copy(Path.Combine(samples, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
             App = RevitHost.Program.Start(Path.Combine(Dir, "house.txt"));
 
@@ -104,14 +104,17 @@ namespace SelreVel.Tests
             Assert.Equal("Level 1", App.ActiveUIDocument.ActiveView.Name);
         }
 
+        // Window names are the marks of windows, doors, curtain panels and generic models (the window listing's
+        // categories): the door's mark is cleaned with the level name.
         [Fact]
-        public void ReplaceUnSupportedCharacters_RenamesTheLevel()
+        public void ReplaceUnSupportedCharacters_RenamesTheLevelAndTheDoorMark()
         {
             var (result, output) = Run("ReplaceUnSupportedCharacters");
             Assert.Equal(Result.Succeeded, result);
-            Assert.Contains("1 names changed", output);
+            Assert.Contains("2 names changed", output);
             var levels = new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Level)).Select(l => l.Name);
             Assert.Equal(new[] { "Level 1", "Level2" }, levels.OrderBy(n => n));
+            Assert.Equal("D1", App.ActiveUIDocument.Document.GetElement(new ElementId(42)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString());
         }
 
         // Reports: the export dialog's service writes the CSV report of the EXISTING group's rooms (its
