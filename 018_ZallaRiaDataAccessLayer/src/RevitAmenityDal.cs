@@ -1065,6 +1065,9 @@ namespace ZallaRia.DataAccessLayer
         /// </summary>
         public Element GetAmenityElement(ElementId elementId, long linkedModelElementIdLong)
         {
+            // As for rooms: the linked amenities' cache emptied by a view of another document is filled again.
+            if (linkedModelElementIdLong != -1 && linkedModelAmenitiesById.HasNoElement())
+                GetAllAmenities(true);
            return GetComputableEntityElement(elementId, linkedModelElementIdLong, linkedModelAmenitiesById);
         }
     }

@@ -1908,6 +1908,10 @@ namespace ZallaRia.DataAccessLayer
 
         private Autodesk.Revit.DB.Architecture.Room GetRoomElement(ElementId elementId, long linkedModelElementId)
         {
+            // The linked rooms' cache is emptied when a view of another document is activated; a linked room read
+            // after that (from a group, a reload) fills it again, as linked picks do, instead of falling back to the host.
+            if (linkedModelElementId != -1 && RevitBaseDal.linkedModelRoomsById.HasNoElement())
+                GetAllRevitRooms(true);
             Autodesk.Revit.DB.Element element = GetComputableEntityElement(elementId, linkedModelElementId, RevitBaseDal.linkedModelRoomsById);
             if(element != null)
                 return element as Autodesk.Revit.DB.Architecture.Room;

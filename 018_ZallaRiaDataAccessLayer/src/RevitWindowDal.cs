@@ -1688,6 +1688,9 @@ namespace ZallaRia.DataAccessLayer
         }
         public Element GetWindowElement(ElementId elementId, long linkedModelElementId)
         {
+            // As for rooms: the linked windows' cache emptied by a view of another document is filled again.
+            if (linkedModelElementId != -1 && linkedModelWindowsById.HasNoElement())
+                GetAllRevitWindows(true);
             return GetComputableEntityElement(elementId, linkedModelElementId, linkedModelWindowsById);
         }
 

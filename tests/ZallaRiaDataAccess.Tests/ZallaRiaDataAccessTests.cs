@@ -426,6 +426,46 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(notes[0], notes[1]);
         }
 
+        // A registered room, window and amenity of a linked model kept in groups, read by their group (the reports' and the
+        // calculation's GetBy) after the plug-in emptied its entity caches, as it does when a view of another document is
+        // activated: each is looked up in its link, not in the host (the room was lost; the window and the amenity were read
+        // as the host's window and floor of the same ids).
+        [Fact]
+        public void LinkedEntitiesOfGroupsAreReadFromTheirLinkAfterTheEntityCachesAreEmptied()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "roomblock.txt"), house.Select(l => l.Replace("house.rvt", "roomblock.rvt").Replace("Room 30", "Room 31")));
+            File.WriteAllLines(Path.Combine(dir, "roomhost.txt"), house.Select(l => l.Replace("house.rvt", "roomhost.rvt")).Concat(new[] { "Link 60 file=roomblock.txt" }));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "roomhost.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            var detected = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms").Single(id => (id.NativeObject as Room).IsFromLinkedModel);
+            var window = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Windows").First(id => (id.NativeObject as Window).IsFromLinkedModel);
+            Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Amenities");
+            var room = new Room { Id = detected, IsFromLinkedModel = true, LinkedModelId = (detected.NativeObject as Room).LinkedModelId };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            Assert.True(Dal<IWindowDal>("Window").Insert(new Window { Id = window, IsFromLinkedModel = true, LinkedModelId = room.LinkedModelId }, conn));
+            Assert.True(Dal<IAmenityDal>("Amenity").Insert(new Amenity { Id = new ID(new ElementId(20)) { NativeObject = room.LinkedModelId }, IsFromLinkedModel = true, LinkedModelId = room.LinkedModelId, Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
+            new DrasaVan.BusinessLayer.GroupBll().Add("RG_Link", new List<ID> { Dal<IRoomDal>("Room").SelectAll().Single(r => r.IsFromLinkedModel).Id });
+            new DrasaVan.BusinessLayer.GroupBll().Add("WG_Link", new List<ID> { Dal<IWindowDal>("Window").SelectAll().Single(w => w.IsFromLinkedModel).Id });
+            new DrasaVan.BusinessLayer.GroupBll().Add("AG_Link", new List<ID> { Dal<IAmenityDal>("Amenity").SelectAll().Single(a => a.IsFromLinkedModel).Id });
+            conn.CommitTransaction();
+            Directory.Delete(dir, true);
+
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+
+            Assert.True(Assert.Single(new DrasaVan.BusinessLayer.RoomBll().GetBy("RG_Link")).IsFromLinkedModel);
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            Assert.True(Assert.Single(new DrasaVan.BusinessLayer.WindowBll().GetBy("WG_Link")).IsFromLinkedModel);
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            Assert.True(Assert.Single(new DrasaVan.BusinessLayer.AmenityBll().GetBy("AG_Link")).IsFromLinkedModel);
+        }
+
         // The export's and the calculation's window rooms (WindowBll.SetRoom -> SelectRoomBy) for a window of a linked model
         // placed 100 ft east whose room is not kept on the window (no from/to room): the room is looked for at the window
         // in the link's own document, so the registered linked room is found.
