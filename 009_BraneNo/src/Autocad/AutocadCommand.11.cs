@@ -210,6 +210,7 @@ namespace BraneNo.Autocad
                             pLine.AddVertexAt(1, new Point2d(X0 + prDistResLen.Value, Y0), 0, 0, 0);
                             pLine.AddVertexAt(2, new Point2d(X0 + prDistResLen.Value, Y0 + prDistResLen.Value), 0, 0, 0);
                             pLine.AddVertexAt(3, new Point2d(X0, Y0 + prDistResLen.Value), 0, 0, 0);
+                            pLine.Elevation = Z0;
                             Surface simpleSurface = Surface.CreateFrom(pLine);
 
                             Autodesk.AutoCAD.DatabaseServices.Face face = new Autodesk.AutoCAD.DatabaseServices.Face(point1,
