@@ -673,8 +673,8 @@ namespace ZallaRia.DataAccessLayer
                         Dictionary<ElementId, List<ElementId>> roomWinsId = RevitWindowHelper.WindowsWithRoomLink[linkedModelElementId];
                         Dictionary<string, List<ElementDetails>> windowsWithNoLinkByLevel = RevitWindowHelper.BuildingWindowsWithoutRoomLink[linkedModelElementId];
 
-                        // Window objects are cached per model, so a window seen by several rooms
-                        // is the same instance. Its Room ends up as the last room that claimed it.
+                        // Windows are listed per model; a window seen by several rooms is read again
+                        // for each, so each room moves and links its own copy.
                         if (!wrappedWindows.ContainsKey(linkedModelElementId)) wrappedWindows[linkedModelElementId] = new Dictionary<ElementId, Window>();
                         
                         Dictionary<ElementId, Window> winsIdsInLinkedModel = wrappedWindows[linkedModelElementId];
@@ -732,7 +732,7 @@ namespace ZallaRia.DataAccessLayer
                 }
                 else
                 {
-                    win = wrappedWindows[winId];
+                    win = winDal.SelectBy(new ID(winId) { NativeObject = room.LinkedModelId });
                 }
 
                 if (win != null)
@@ -771,7 +771,7 @@ namespace ZallaRia.DataAccessLayer
                             wrappedWindows.Add(ed.Element.Id, win);
                     }
                     else
-                        win = wrappedWindows[ed.Element.Id];
+                        win = winDal.SelectBy(new ID(ed.Element.Id) { NativeObject = room.LinkedModelId });
 
                     if (win != null)
                     {

@@ -263,6 +263,39 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Single(sides.Select(t => t.MaterialIndex).Distinct());
         }
 
+        // The calculation's rooms with their windows (RoomBll -> SelectWindows): a glazed partition between two rooms
+        // (from one, to the other) is a window of each, and each room's copy belongs to that room, so the preparations
+        // move it once per room with the model and the ADF rows take its own room's area.
+        [Fact]
+        public void AWindowBetweenTwoRoomsIsEachRoomsOwn()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, new[] { "Document title=\"two.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
+                "Material 3 name=\"Glass\" color=200,220,255 transparency=80", "Material 4 name=\"Brick\" color=150,80,60", "View 7 name=\"{3D}\" type=ThreeD active=1",
+                "Wall 10 name=\"Partition\" level=1 box=0,9.75,0,20,10.25,10 material=4 orientation=0,1,0",
+                "Room 30 name=\"South\" number=101 level=1 poly=0,0;20,0;20,9.75;0,9.75 height=9",
+                "Room 31 name=\"North\" number=102 level=1 poly=0,10.25;20,10.25;20,20;0,20 height=9",
+                "Window 40 level=1 host=10 from=30 to=31 family=\"Fixed\" type=\"1200x1200\" box=6,9.75,3,10,10.25,7 material=3 mark=W1" });
+            uiApp.OpenAndActivateDocument(file);
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            conn.StartTransaction();
+            foreach (var id in new[] { 30, 31 })
+            {
+                var room = new Room { Id = new ID(new ElementId(id)) };
+                room.LoadDefaultValues();
+                Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            }
+            Assert.True(Dal<IWindowDal>("Window").Insert(new Window { Id = new ID(new ElementId(40)) }, conn));
+            conn.CommitTransaction();
+            var rooms = Dal<IRoomDal>("Room").SelectAll();
+
+            Dal<IRoomDal>("Room").SelectWindows(rooms);
+
+            Assert.Equal(2, rooms.Count);
+            Assert.All(rooms, r => Assert.Same(r, Assert.Single(r.Windows).Room));
+        }
+
         // The calculation's model conversion (ConverterClient -> TriangulateBll, which always passes triangulateWindows
         // false; AutoCAD's data layer never reads it): a registered window of the group becomes glazing.
         [Fact]
