@@ -390,8 +390,10 @@ namespace Converter
                             if (!objIds[count].IsNull && !objIds[count].IsErased && objIds[count].IsValid)
                             {
                                 // The reference is opened for write because it is erased below
-                                // once its 3D polylines have been copied into model space.
-                                br = tr.GetObject(objIds[count], OpenMode.ForWrite) as BlockReference;
+                                // once its 3D polylines have been copied into model space; the fourth
+                                // argument opens it even on a locked layer (as xrefs often are), which
+                                // would otherwise throw and drop every block of the run.
+                                br = tr.GetObject(objIds[count], OpenMode.ForWrite, false, true) as BlockReference;
                                 try
                                 {
                                     //checking validation of block reference and starting text of its layer is window
@@ -959,9 +961,9 @@ namespace Converter
             {
                 foreach (ObjectId id in objIds)
                 {
-                    // Opening every polyline for write fails on locked layers, and there is no
-                    // catch here.
-                    Polyline poly = tr.GetObject(id, OpenMode.ForWrite) as Polyline;
+                    // Read only: the entity's layer is thawed, not the entity, and an entity on a
+                    // locked layer does not open for write.
+                    Polyline poly = tr.GetObject(id, OpenMode.ForRead) as Polyline;
                     if (poly == null)
                         continue;
                     string layer = poly.Layer;
@@ -994,7 +996,7 @@ namespace Converter
             {
                 foreach (ObjectId id in objIds)
                 {
-                    BlockReference blo = tr.GetObject(id, OpenMode.ForWrite) as BlockReference;
+                    BlockReference blo = tr.GetObject(id, OpenMode.ForRead) as BlockReference;
                     if (blo == null)
                         continue;
                     string layer = blo.Layer;
@@ -1023,7 +1025,7 @@ namespace Converter
             {
                 foreach (ObjectId id in objIds)
                 {
-                    DBPoint point = tr.GetObject(id, OpenMode.ForWrite) as DBPoint;
+                    DBPoint point = tr.GetObject(id, OpenMode.ForRead) as DBPoint;
                     if (point == null)
                         continue;
                     string layer = point.Layer;

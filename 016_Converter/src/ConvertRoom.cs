@@ -456,7 +456,9 @@ namespace Converter
                     winSearchTolerance = 1.00;
                     #endregion
 
-                    Polyline poly = (Polyline)tr.GetObject(objIds[i], OpenMode.ForWrite);
+                    // Opened even on a locked layer: a picked polyline there (a site plan's, an xref's layer) would
+                    // otherwise throw out of the command and drop every room of the run.
+                    Polyline poly = (Polyline)tr.GetObject(objIds[i], OpenMode.ForWrite, false, true);
                     if (poly != null)
                     {
                         string sll = ""; string Layer = "ROOM$"; short colorCode = 5;

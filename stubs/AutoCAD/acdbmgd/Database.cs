@@ -150,6 +150,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (id.IsNull) throw new Runtime.Exception(ErrorStatus.NullObjectId);
             var obj = id.Target ?? throw new Runtime.Exception(ErrorStatus.InvalidInput);
             if (obj.IsErased && !openErased) throw new Runtime.Exception(ErrorStatus.WasErased);
+            // As in the host, an entity on a locked layer opens for write only when forced.
+            if (mode == OpenMode.ForWrite && !forceOpenOnLockedLayer && obj is Entity e && !e.LayerId.IsNull && ((LayerTableRecord)e.LayerId.Target).IsLocked)
+                throw new Runtime.Exception(ErrorStatus.OnLockedLayer);
             Track(obj);
             obj.Opened(mode);
             return obj;

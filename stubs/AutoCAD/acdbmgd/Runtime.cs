@@ -50,7 +50,7 @@ namespace Autodesk.AutoCAD.Runtime
         OK = 0, InvalidInput = 5, NotApplicable = 3, KeyNotFound = 27, NullObjectId = 28, WasErased = 87,
         NotOpenForWrite = 80, DuplicateKey = 63, InvalidIndex = 125, UserBreak = 1, NotImplementedYet = 2,
         GeneralModelingFailure = 258, DegenerateGeometry = 139, InvalidDxfCode = 40, RegappIdNotFound = 199,
-        DuplicateRecordName = 76, ObjectToBeDeleted = 64, NoActiveTransactions = 85, InvalidKey = 56,
+        DuplicateRecordName = 76, ObjectToBeDeleted = 64, NoActiveTransactions = 85, InvalidKey = 56, OnLockedLayer = 174,
     }
 
     public class Exception : System.Exception
