@@ -392,5 +392,73 @@ namespace ZENVELOR.Tests
             using (var png = new System.Drawing.Bitmap(image.ImagePath))
                 Assert.Equal(frame.GetPixel(48, 48).ToArgb(), png.GetPixel(48, 48 + png.Height - frame.Height).ToArgb());
         }
+
+        // The render form with its shadow image type ticked: the shadow settings open and the render gets the shadow
+        // study renderer, also for proposed only and combined shadows.
+        [Fact]
+        public void Render_form_shadow_image_type_gets_the_shadow_renderer()
+        {
+            var ui = Ui();
+            using (var frm = LoadRenderForm(ui))
+            {
+                ((RadioButton)frm.Controls.Find("radioButton_FullShadow", true).Single()).Checked = true;
+                Assert.Equal("tabShadow", ((TabControl)frm.Controls.Find("tabControl_settings", true).Single()).SelectedTab.Name);
+                Assert.IsType<Client.RenderShadow>(Client.Render.GetInstance(frm.ImageType, ui));
+                ((CheckBox)frm.Controls.Find("chk_NewShadowOnly", true).Single()).Checked = true;
+                ((CheckBox)frm.Controls.Find("chk_combinedShadows", true).Single()).Checked = true;
+                Assert.IsType<Client.RenderShadow>(Client.Render.GetInstance(frm.ImageType, ui));
+            }
+        }
+
+        // The render form closed with no camera type picked (a new project's type is none the form
+        // lists) keeps a perspective camera, the one its next render can make.
+        [Fact]
+        public void Render_form_closed_without_a_camera_type_opens_with_a_perspective_camera()
+        {
+            var ui = Ui();
+            using (var frm = LoadRenderForm(ui))
+            {
+                ((ComboBox)frm.Controls.Find("comboBox_RenderGroup", true).Single()).SelectedIndex = 0;
+                ((ComboBox)frm.Controls.Find("cmb_CameraType", true).Single()).SelectedIndex = -1;
+                frm.GetType().GetMethod("OnFormClosed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frm, new object[] { new FormClosedEventArgs(CloseReason.UserClosing) });
+            }
+            using (var frm = LoadRenderForm(ui))
+                Assert.Equal(CameraType.Perspective, ((ComboBox)frm.Controls.Find("cmb_CameraType", true).Single()).SelectedValue);
+        }
+
+        // Each camera type the render form lists is one the render can make its camera of.
+        [Fact]
+        public void Render_form_camera_types_are_cameras_the_render_makes()
+        {
+            var ui = Ui();
+            var converter = new Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(false, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails);
+            var render = Client.Render.GetInstance(ImageMode.Image, ui);
+            var md = render.LoadModelInfo(RaytracingMethod.Path, GROUPS.EXISTING, SkyType.UNIFORM);
+            using (var frm = LoadRenderForm(ui))
+            {
+                var cameraTypes = (ComboBox)frm.Controls.Find("cmb_CameraType", true).Single();
+                for (int i = 0; i < cameraTypes.Items.Count; i++)
+                {
+                    cameraTypes.SelectedIndex = i;
+                    var image = new ImageDetails(md.ImageFolder, "cam", ".png", ImageMode.Image, true, false, 1, false, 0.5, false)
+                        { Width = 8, Height = 6, FOV = 40, Cameratype = (CameraType)cameraTypes.SelectedValue, Viewpoint = new LightVector(12, -20, 3), LookAt = new LightVector(12, 11.5, 3) };
+                    Assert.Equal(image.Cameratype, render.LoadModel(image, md, GROUPS.EXISTING, out _).Camera.CameraType);
+                }
+            }
+        }
+
+        // The render form loaded as the host shows it (Mono's null render group message closed).
+        private static RenderFrm LoadRenderForm(ZENVELORBase ui)
+        {
+            var frm = new RenderFrm(ui);
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { f.Close(); break; } };
+            timer.Start();
+            frm.GetType().GetMethod("OnLoad", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frm, new object[] { EventArgs.Empty });
+            timer.Dispose();
+            return frm;
+        }
     }
 }

@@ -59,7 +59,7 @@ namespace ZENVELOR.Client
         /// </summary>
         public static Render GetInstance(ImageMode imageMode, ZENVELORBase uiBase)
         {
-            if (imageMode == ImageMode.FullShadow || imageMode == ImageMode.CombineShadow)
+            if (imageMode.HasFlag(ImageMode.FullShadow) || imageMode.HasFlag(ImageMode.NewShadowOnly))
                 return new RenderShadow(uiBase);
             return new Render(uiBase);
         }

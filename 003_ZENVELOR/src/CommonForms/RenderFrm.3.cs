@@ -67,7 +67,7 @@ namespace ZENVELOR.CommonForms
 
                 #region Enums in Combo-Boxes
                 // Set Camera type enum            
-                UIHelper.AddBindingSourceToComboBoxForEnum<CameraType>(new List<CameraType> { CameraType.Parallel, CameraType.Perspective },
+                UIHelper.AddBindingSourceToComboBoxForEnum<CameraType>(new List<CameraType> { CameraType.Orthogonal, CameraType.Perspective },
                     cmb_CameraType, "Value", "Key");
 
                 UIHelper.AddBindingSourceToComboBoxForEnum<SkyType>(new List<SkyType>

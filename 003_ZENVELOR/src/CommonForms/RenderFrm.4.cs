@@ -443,7 +443,7 @@ namespace ZENVELOR.CommonForms
                 var currentcam = cmb_cadCams.SelectedValue as Camera;
                 string currentphtname = currentcam == null ? "" : currentcam.Name;
                 string cadviewangle = txt_viewAng.Text;
-                var camtype = cmb_CameraType.SelectedValue == null ? Helper.CameraType.PERSP : (Helper.CameraType)(cmb_CameraType.SelectedValue);
+                var camtype = cmb_CameraType.SelectedValue == null ? Helper.CameraType.Perspective : (Helper.CameraType)(cmb_CameraType.SelectedValue);
 
                 // With the glare recommended settings, the saved camera type and the project view
                 // angle are kept instead of the forced fisheye at 180.
@@ -498,20 +498,20 @@ namespace ZENVELOR.CommonForms
                 if (this.radioButton_Irradiance.Checked)
                     return Helper.ImageMode.Irradiance;
                 // Shadow modes are flags. For example, combined with proposed only and falsecolour
-                // gives ShadowCombined | ShadowProposedOnly | Irradiance.
+                // gives CombineShadow | NewShadowOnly | Irradiance.
                 if (this.radioButton_FullShadow.Checked)
                 {
                     if (chk_combinedShadows.Checked)
                     {
-                        var mode = Helper.ImageMode.ShadowCombined;
-                        mode |= chk_NewShadowOnly.Checked ? Helper.ImageMode.ShadowProposedOnly : Helper.ImageMode.ShadowAll;
+                        var mode = Helper.ImageMode.CombineShadow;
+                        mode |= chk_NewShadowOnly.Checked ? Helper.ImageMode.NewShadowOnly : Helper.ImageMode.FullShadow;
                         if (chk_shadowFalsecolor.Checked)
                         {
                             mode |= Helper.ImageMode.Irradiance;
                         }
                         return mode;
                     }
-                    return chk_NewShadowOnly.Checked ? Helper.ImageMode.ShadowProposedOnly : Helper.ImageMode.ShadowAll;
+                    return chk_NewShadowOnly.Checked ? Helper.ImageMode.NewShadowOnly : Helper.ImageMode.FullShadow;
                 }
                 if (this.radioButton_PotenialGlare.Checked)
                     return Helper.ImageMode.Potential_Glare;
@@ -525,7 +525,7 @@ namespace ZENVELOR.CommonForms
                 {
                     this.radioButton_Irradiance.Checked = true;
                 }
-                else if (value == Helper.ImageMode.ShadowAll || value == Helper.ImageMode.ShadowProposedOnly)
+                else if (value == Helper.ImageMode.FullShadow || value == Helper.ImageMode.NewShadowOnly)
                 {
                     this.radioButton_FullShadow.Checked = true;
                 }
@@ -612,7 +612,7 @@ namespace ZENVELOR.CommonForms
                 cmb_CameraType.SelectedValue = ProjectDetails.Instance.RenderCameraType;
                 // A perspective view cannot use 180 degrees, so the project angle is lowered to
                 // 160.
-                if (ProjectDetails.Instance.RenderCameraType == Helper.CameraType.PERSP && ProjectDetails.Instance.RenderViewAngle == 180)
+                if (ProjectDetails.Instance.RenderCameraType == Helper.CameraType.Perspective && ProjectDetails.Instance.RenderViewAngle == 180)
                     ProjectDetails.Instance.RenderViewAngle = 160;
 
                 txt_viewAng.Text = ProjectDetails.Instance.RenderViewAngle.ToString();
