@@ -393,6 +393,42 @@ namespace ZENVELOR.Tests
                 Assert.Equal(frame.GetPixel(48, 48).ToArgb(), png.GetPixel(48, 48 + png.Height - frame.Height).ToArgb());
         }
 
+        // Large coordinates: the render form hands the converter and Render the translation point (GetImageDetails
+        // puts it in the image details); the model is rendered moved near the origin by it, and the camera typed in
+        // drawing coordinates is moved with it, so the block is seen from where the camera stands.
+        [Fact]
+        public void Render_moves_the_camera_with_the_model_by_the_translation_point()
+        {
+            var ui = Ui();
+            var translation = new Point3D(-50000, 0, 0);
+            var converter = new Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(false, false, translation).ForEach(converter.SaveModelDetails);
+            try
+            {
+                var render = Client.Render.GetInstance(ImageMode.Image, ui);
+                var md = render.LoadModelInfo(RaytracingMethod.Path, GROUPS.EXISTING, SkyType.UNIFORM);
+                var image = new ImageDetails(md.ImageFolder, "2-tr", ".png", ImageMode.Image, true, false, 1, false, 0.5, false)
+                {
+                    Method = RaytracingMethod.Path, Iterations = 2, LocalDatetime = new DateTime(2026, 6, 21, 12, 0, 0), Skytype = SkyType.UNIFORM,
+                    ShadingMode = ShadingMode.LOCAL, Cameratype = CameraType.Perspective, FOV = 40, TranslationPoint = translation,
+                    Viewpoint = new LightVector(12, -20, 3), LookAt = new LightVector(12, 11.5, 3),
+                };
+                int width = 96, height = 64;
+                render.InitialiseHeaderImage(image, ref width, ref height);
+                image.Width = width; image.Height = height;
+                var scene = render.LoadModel(image, md, GROUPS.EXISTING, out bool octRecreated);
+                render.InitializeRender(scene, image, md, translation, octRecreated);
+                render.RenderImage(image, -1);
+                using (var png = new System.Drawing.Bitmap(image.ImagePath))
+                {
+                    double Mean(int x0, int x1) => Enumerable.Range(x0, x1 - x0).SelectMany(x => Enumerable.Range(26, 8).Select(y => (double)png.GetPixel(x, y).GetBrightness())).Average();
+                    Assert.InRange(Mean(44, 54) - Mean(2, 30), 0.25, 1);
+                }
+            }
+            finally { converter.ConvertModel(false, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails); }
+        }
+
         // The render form with its shadow image type ticked: the shadow settings open and the render gets the shadow
         // study renderer, also for proposed only and combined shadows.
         [Fact]

@@ -88,8 +88,12 @@ namespace ZENVELOR.Client
         {
             octRecreated = false;
             var scene = uiBase.LoadRenderModel(imageDetails.Method, modelInfo);
-            var lookAt = imageDetails.LookAt;
-            scene.Camera = Camera.Create(imageDetails.Cameratype, scene.BoundingBox, imageDetails.Viewpoint, lookAt,
+            // The typed camera is moved with the model by the translation point it was converted
+            // with; a camera picked from the model views (GetAllCameras) is moved already.
+            var shift = imageDetails.TranslationPoint?.ToLightVector() ?? LightVector.Zero;
+            var camera = imageDetails.SelectedCamera;
+            var lookAt = camera?.LookAt ?? imageDetails.LookAt - shift;
+            scene.Camera = Camera.Create(imageDetails.Cameratype, scene.BoundingBox, camera?.Position ?? imageDetails.Viewpoint - shift, lookAt,
                 imageDetails.Width, imageDetails.Height, imageDetails.FOV, Math.Max(0, imageDetails.LensApertureRadius));
             return scene;
         }
