@@ -256,6 +256,25 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void AmenityTurnedLShape_FullySunlitReadsItsWholeArea()
+        {
+            // An L-shaped garden (6 x 6 less a 3 x 3 corner) turned 30 degrees, registered with its grid and triangles;
+            // every point gets 150 minutes of sun, the engine contours at 120 minutes (RayAmenityCalc.CalcAmenities).
+            // The triangulation holds no triangle on an outline edge by the inner corner; the lit area is the 27 m2.
+            double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
+            var outline = new[] { (0.0, 0.0), (6.0, 0.0), (6.0, 3.0), (3.0, 3.0), (3.0, 6.0), (0.0, 6.0) }.Select(p => new Point3D(p.Item1 * c - p.Item2 * s, p.Item1 * s + p.Item2 * c, 0)).ToList();
+            var amenity = new Amenity { Face = new Face(outline) { Normal = new Vector(0, 0, 1) }, GridSpacing = 0.3 };
+            var bll = new AmenityBll(false);
+            bll.CreateGridPoints(amenity);
+            bll.CreateTriangles(amenity);
+            foreach (var gp in amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints)) gp.Results = new double[] { 150, 0 };
+            amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[2]);
+            amenity.ContourFaces = Enumerable.Range(0, 20).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray();
+            bll.CalculateContour(amenity, 119.999, CalculationType.AMENITY, GROUPS.EXISTING);
+            Assert.Equal(27, amenity.LitAreas[CalculationType.AMENITY].Result[0], 1);
+        }
+
+        [Fact]
         public void ResultImage_IsLaidOutInTheFrameTheImageIsPlacedIn()
         {
             // The climate writers set the texturing face's Transformation to the room's window-aligned frame, make the

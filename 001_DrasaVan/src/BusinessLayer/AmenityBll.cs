@@ -459,7 +459,7 @@ namespace DrasaVan.BusinessLayer
                             }
                             else
                             {
-                                // A boundary edge with no owning triangle stops the whole
+                                // A boundary point with no triangle at all stops the whole
                                 // calculation. The lit area is left at the partial total summed so
                                 // far.
                                 ErrorArg.ErrorMessage = "Error in triangle number";

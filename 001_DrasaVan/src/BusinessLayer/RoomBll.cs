@@ -626,12 +626,15 @@ namespace DrasaVan.BusinessLayer
         }
 
         /// <summary>
-        /// Index of the triangle having both perimeter points as corners, or -1.
+        /// Index of the triangle having both perimeter points as corners; where the triangulation holds
+        /// no such triangle (an outline edge by a reflex corner, or one a grid point lies a hair inside),
+        /// a triangle at the first point, whose inside the contour walk samples; -1 if none.
         /// </summary>
         protected int GetTriangleNumber(Room room, int p1_Index, int p2_Index)
         {
             if (room.TriangleValues == null) { return -1; }
-            return room.TriangleValues.FindIndex(t => (t.A == p1_Index || t.B == p1_Index || t.C == p1_Index) && (t.A == p2_Index || t.B == p2_Index || t.C == p2_Index));
+            int index = room.TriangleValues.FindIndex(t => (t.A == p1_Index || t.B == p1_Index || t.C == p1_Index) && (t.A == p2_Index || t.B == p2_Index || t.C == p2_Index));
+            return index >= 0 ? index : room.TriangleValues.FindIndex(t => t.A == p1_Index || t.B == p1_Index || t.C == p1_Index);
         }
 
         /// <summary>
