@@ -295,8 +295,11 @@ namespace ZallaRia.DataAccessLayer
 				var sfms = GetSFMs(meshes, layer, ref useActiveview);
 				foreach (var mesh in meshes)
 				{
-					var element = RevitHelper.GetElementFromId(document, mesh.Id);
-					// A room's mesh carries the room's id, so its results go on the room's floor face.
+					// A room's mesh carries the room's id and its link (-1 for the host), so its results go on
+					// the room's floor face, read in the link and placed by the link's transform.
+					long linkedModelId = mesh.Id.NativeObject is long link ? link : -1;
+					var element = GetComputableEntityElement(RevitHelper.ReloadId(mesh.Id), linkedModelId, linkedModelRoomsById);
+					var transform = GetLinkedModelTransform(element, linkedModelId, EntityType.Room);
 					var face = GetFaceFromElement(mesh.Id, element) ?? RevitRoomHelper.GetRoomFace(element as Autodesk.Revit.DB.Architecture.Room);
 					if (face == null || mesh.Vertices.HasNoElement())
 						continue;
@@ -311,7 +314,7 @@ namespace ZallaRia.DataAccessLayer
 					var values = new List<ValueAtPoint>();
 					foreach (var vertex in mesh.Vertices)
 					{
-						uvPoints.Add(face.Project(vertex.Point.ToLocal()).UVPoint);
+						uvPoints.Add(face.Project(transform == null ? vertex.Point.ToLocal() : transform.Inverse.OfPoint(vertex.Point.ToLocal())).UVPoint);
 						double value = vertex.Results != null && vertex.Results.Length > resultIndex ? vertex.Results[resultIndex] : 0;
 						values.Add(new ValueAtPoint(new List<double> { value }));
 					}
@@ -323,7 +326,7 @@ namespace ZallaRia.DataAccessLayer
 					{
 						if (sfmResult.schemaId == -1)
 							continue;
-						int index = sfmResult.sfm.AddSpatialFieldPrimitive(face.Reference);
+						int index = transform == null ? sfmResult.sfm.AddSpatialFieldPrimitive(face.Reference) : sfmResult.sfm.AddSpatialFieldPrimitive(face, transform);
 						sfmResult.sfm.UpdateSpatialFieldPrimitive(index, new FieldDomainPointsByUV(uvPoints), new FieldValues(values), sfmResult.schemaId);
 						_sfp_indices[hash].Add(new Tuple<SFMResult, int>(sfmResult, index));
 					}

@@ -531,6 +531,49 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal("101", Assert.Single(windows).Room?.Name);
         }
 
+        // Analysis results with texture results off (WriteResultsClimate -> FacadeBll.InsertMeshes) for a room of a linked
+        // model placed 100 ft east: the room's mesh, its id carrying the link as the writer sets it, goes on the linked room's
+        // floor face in its level's plan view, the value at the room's centre (the room was looked up in the host, which has
+        // no such element, and nothing was drawn).
+        [Fact]
+        public void ALinkedRoomsAnalysisResultsAreDrawnOnItsFloorInAMovedLink()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "meshblock.txt"), house.Select(l => l.Replace("house.rvt", "meshblock.rvt")));
+            File.WriteAllLines(Path.Combine(dir, "meshhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room"))
+                .Select(l => l.Replace("house.rvt", "meshhost.rvt")).Concat(new[] { "Link 60 file=meshblock.txt origin=100,0,0" }));
+            var hostDoc = uiApp.OpenAndActivateDocument(Path.Combine(dir, "meshhost.txt")).Document;
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            var roomId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms").Single();
+            var newRoom = new Room { Id = roomId, IsFromLinkedModel = true, LinkedModelId = (roomId.NativeObject as Room).LinkedModelId };
+            newRoom.LoadDefaultValues();
+            var view = new FilteredElementCollector(hostDoc).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1");
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(newRoom, conn));
+            // The DF legend's result schema, as InsertLegend registers it on the level's plan views.
+            Autodesk.Revit.DB.Analysis.SpatialFieldManager.CreateSpatialFieldManager(view, 1).RegisterResult(new Autodesk.Revit.DB.Analysis.AnalysisResultSchema("DF_EXISTING", "DF_EXISTING"));
+            conn.CommitTransaction();
+            var room = Dal<IRoomDal>("Room").SelectAll().Single();
+            var mesh = new DrasaVan.DataAccessLayer.Framework.Mesh { Id = room.Id, Tag = new object[] { "Level 1", 0.5 } };
+            mesh.Id.NativeObject = room.LinkedModelId;
+            mesh.Vertices.Add(new Vertex(room.Face.Centre.X, room.Face.Centre.Y, room.Face.Centre.Z) { Results = new[] { 2.0, 0 } });
+
+            conn.StartTransaction();
+            Dal<IFacadeDal>("Facade").InsertMeshes(new List<DrasaVan.DataAccessLayer.Framework.Mesh> { mesh }, "DF_EXISTING", conn, 0);
+            conn.CommitTransaction();
+
+            var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(view);
+            var drawn = sfm.GetPrimitiveData(Assert.Single(sfm.GetSpatialFieldPrimitives()));
+            Assert.Equal(2.0, drawn.Values.Single().Values.Single());
+            // On the linked room's floor, in the link's own feet: the room's centre.
+            Assert.Equal(10, drawn.Points.Single().X, 3);
+            Assert.Equal(7.5, drawn.Points.Single().Y, 3);
+        }
+
         // Window ADF Glazing Faces (WindowBelowAreaFace -> WindowBll.AddGlazingFaces) on a window of a linked model placed
         // 100 ft east and 10 ft up: the glazing (a material of the link's own) is found and its face inserted where the window
         // stands in the host, as its registered face, and the ADF below-area split (GetBelowArea) takes the working plane at
