@@ -371,12 +371,17 @@ namespace ZENVELOR.Tests
 
             // The requested size (header included); the block's face, lit by the sky, stands out
             // from the sky beside it.
-            using (var png = new System.Drawing.Bitmap(image.ImagePath))
+            double Contrast()
             {
-                Assert.Equal((96, 64), (png.Width, png.Height));
-                double Mean(int x0, int x1) => Enumerable.Range(x0, x1 - x0).SelectMany(x => Enumerable.Range(26, 8).Select(y => (double)png.GetPixel(x, y).GetBrightness())).Average();
-                Assert.InRange(Mean(44, 54) - Mean(2, 30), 0.25, 1);
+                using (var png = new System.Drawing.Bitmap(image.ImagePath))
+                {
+                    Assert.Equal((96, 64), (png.Width, png.Height));
+                    double Mean(int x0, int x1) => Enumerable.Range(x0, x1 - x0).SelectMany(x => Enumerable.Range(26, 8).Select(y => (double)png.GetPixel(x, y).GetBrightness())).Average();
+                    return Mean(44, 54) - Mean(2, 30);
+                }
             }
+            Assert.InRange(Contrast(), 0.25, 1);
+            var (tonemapping, exposure) = (image.Tonemapping, image.Exposure);
 
             // Stopped after its first pass (the form's Stop cancels the token the render reads),
             // a render (again with the renderer, as for each camera) saves that pass as it showed
@@ -391,40 +396,18 @@ namespace ZENVELOR.Tests
             finally { Client.Render.CancellationToken = default; }
             using (var png = new System.Drawing.Bitmap(image.ImagePath))
                 Assert.Equal(frame.GetPixel(48, 48).ToArgb(), png.GetPixel(48, 48 + png.Height - frame.Height).ToArgb());
-        }
 
-        // Large coordinates: the render form hands the converter and Render the translation point (GetImageDetails
-        // puts it in the image details); the model is rendered moved near the origin by it, and the camera typed in
-        // drawing coordinates is moved with it, so the block is seen from where the camera stands.
-        [Fact]
-        public void Render_moves_the_camera_with_the_model_by_the_translation_point()
-        {
-            var ui = Ui();
+            // Large coordinates: the form converts the model moved by the translation point and hands the point in the
+            // image details (GetImageDetails); the camera typed in drawing coordinates moves with the model.
             var translation = new Point3D(-50000, 0, 0);
-            var converter = new Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
-            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
             converter.ConvertModel(false, false, translation).ForEach(converter.SaveModelDetails);
             try
             {
-                var render = Client.Render.GetInstance(ImageMode.Image, ui);
-                var md = render.LoadModelInfo(RaytracingMethod.Path, GROUPS.EXISTING, SkyType.UNIFORM);
-                var image = new ImageDetails(md.ImageFolder, "2-tr", ".png", ImageMode.Image, true, false, 1, false, 0.5, false)
-                {
-                    Method = RaytracingMethod.Path, Iterations = 2, LocalDatetime = new DateTime(2026, 6, 21, 12, 0, 0), Skytype = SkyType.UNIFORM,
-                    ShadingMode = ShadingMode.LOCAL, Cameratype = CameraType.Perspective, FOV = 40, TranslationPoint = translation,
-                    Viewpoint = new LightVector(12, -20, 3), LookAt = new LightVector(12, 11.5, 3),
-                };
-                int width = 96, height = 64;
-                render.InitialiseHeaderImage(image, ref width, ref height);
-                image.Width = width; image.Height = height;
-                var scene = render.LoadModel(image, md, GROUPS.EXISTING, out bool octRecreated);
+                (image.TranslationPoint, image.Tonemapping, image.Exposure) = (translation, tonemapping, exposure);
+                scene = render.LoadModel(image, md, GROUPS.EXISTING, out octRecreated);
                 render.InitializeRender(scene, image, md, translation, octRecreated);
                 render.RenderImage(image, -1);
-                using (var png = new System.Drawing.Bitmap(image.ImagePath))
-                {
-                    double Mean(int x0, int x1) => Enumerable.Range(x0, x1 - x0).SelectMany(x => Enumerable.Range(26, 8).Select(y => (double)png.GetPixel(x, y).GetBrightness())).Average();
-                    Assert.InRange(Mean(44, 54) - Mean(2, 30), 0.25, 1);
-                }
+                Assert.InRange(Contrast(), 0.25, 1);
             }
             finally { converter.ConvertModel(false, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails); }
         }
