@@ -74,6 +74,10 @@ namespace BraneNo.Autocad
           {
             userInput = String.Format("\nJust ENTER to run <{0}> from {1} folder.Or {2}:", System.IO.Path.GetFileName(filePath), option, userInput);
           }
+          else
+          {
+            filePath = string.Empty;
+          }
           userInput = UIBase.EntityBll.GetUserOptions(userInput, null);
           if (!string.IsNullOrWhiteSpace(userInput))
           {
