@@ -410,6 +410,19 @@ namespace ZENVELOR.Tests
                 Assert.InRange(Contrast(), 0.25, 1);
             }
             finally { converter.ConvertModel(false, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails); }
+
+            // Each camera type the render form lists is one the render can make its camera of.
+            using (var frm = LoadRenderForm(ui))
+            {
+                var cameraTypes = (ComboBox)frm.Controls.Find("cmb_CameraType", true).Single();
+                for (int i = 0; i < cameraTypes.Items.Count; i++)
+                {
+                    cameraTypes.SelectedIndex = i;
+                    var cam = new ImageDetails(md.ImageFolder, "cam", ".png", ImageMode.Image, true, false, 1, false, 0.5, false)
+                        { Width = 8, Height = 6, FOV = 40, Cameratype = (CameraType)cameraTypes.SelectedValue, Viewpoint = new LightVector(12, -20, 3), LookAt = new LightVector(12, 11.5, 3) };
+                    Assert.Equal(cam.Cameratype, render.LoadModel(cam, md, GROUPS.EXISTING, out _).Camera.CameraType);
+                }
+            }
         }
 
         // The render form with its shadow image type ticked: the shadow settings open and the render gets the shadow
@@ -443,29 +456,6 @@ namespace ZENVELOR.Tests
             }
             using (var frm = LoadRenderForm(ui))
                 Assert.Equal(CameraType.Perspective, ((ComboBox)frm.Controls.Find("cmb_CameraType", true).Single()).SelectedValue);
-        }
-
-        // Each camera type the render form lists is one the render can make its camera of.
-        [Fact]
-        public void Render_form_camera_types_are_cameras_the_render_makes()
-        {
-            var ui = Ui();
-            var converter = new Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
-            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
-            converter.ConvertModel(false, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails);
-            var render = Client.Render.GetInstance(ImageMode.Image, ui);
-            var md = render.LoadModelInfo(RaytracingMethod.Path, GROUPS.EXISTING, SkyType.UNIFORM);
-            using (var frm = LoadRenderForm(ui))
-            {
-                var cameraTypes = (ComboBox)frm.Controls.Find("cmb_CameraType", true).Single();
-                for (int i = 0; i < cameraTypes.Items.Count; i++)
-                {
-                    cameraTypes.SelectedIndex = i;
-                    var image = new ImageDetails(md.ImageFolder, "cam", ".png", ImageMode.Image, true, false, 1, false, 0.5, false)
-                        { Width = 8, Height = 6, FOV = 40, Cameratype = (CameraType)cameraTypes.SelectedValue, Viewpoint = new LightVector(12, -20, 3), LookAt = new LightVector(12, 11.5, 3) };
-                    Assert.Equal(image.Cameratype, render.LoadModel(image, md, GROUPS.EXISTING, out _).Camera.CameraType);
-                }
-            }
         }
 
         // The render form loaded as the host shows it (Mono's null render group message closed).
