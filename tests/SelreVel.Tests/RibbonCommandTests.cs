@@ -495,6 +495,35 @@ namespace SelreVel.Tests
             }
         }
 
+        // A command's start (the UI base each ribbon command sets up) after a document switch to a job whose project
+        // settings predate 1.5 (their upgrade saves the material library): the annex keeps its own material library,
+        // not the house's (whose user materials map is chosen).
+        [Fact]
+        public void Command_InAnotherDocumentWithOldProjectSettings_KeepsThatDocumentsMaterials()
+        {
+            MaterialLibrary.Instance.UseUserMaterialsMap = true;
+            MaterialLibrary.Update();
+            try
+            {
+                InTheAnnex(() =>
+                {
+                    var job = Path.Combine(Dir, "annex_Brirolia");
+                    var details = Path.Combine(job, "ProjectDetails.xml");
+                    File.WriteAllText(details, System.Text.RegularExpressions.Regex.Replace(File.ReadAllText(details), "<FileVersion>[^<]*<", "<FileVersion>1.4.5.0<"));
+                    Directory.CreateDirectory(Path.Combine(job, "Assets", "Materials"));
+                    File.WriteAllText(Path.Combine(job, "Assets", "Materials", "MaterialLibrary.xml"), File.ReadAllText(MaterialLibrary.FilePath).Replace("<UseUserMaterialsMap>true<", "<UseUserMaterialsMap>false<"));
+                    Assert.False(InitilizeUiBase().InitializationError);
+                    MaterialLibrary.Load();
+                    Assert.False(MaterialLibrary.Instance.UseUserMaterialsMap);
+                });
+            }
+            finally
+            {
+                MaterialLibrary.Instance.UseUserMaterialsMap = false;
+                MaterialLibrary.Update();
+            }
+        }
+
         // Register (behind the licence check): the command loads the lists the register pane shows - the
         // building list the pane saves after registering, the model's levels, the registered rooms and windows,
         // the room and window descriptions stored in the model, and the amenity marks "Detect All" looks for

@@ -644,7 +644,9 @@ namespace SelreVel.Revit
                 // creates the project folder in the document asset folder.
                 ProjectSetupVM.CheckProjectFile(uiBase);    // this will first create the folder of the project in the document asset folder
 
-                // set the linked file settings (from this document's project settings: another document's stay loaded after a switch)
+                // set the linked file settings (from this document's project settings: another document's stay loaded after a switch;
+                // its material library first, which the project settings' upgrade saves)
+                DrasaVan.BusinessLayer.Settings.MaterialLibrary.Load();
                 DrasaVan.BusinessLayer.Settings.ProjectDetails.Load();
                 uiBase.EntityBll.SetLinkedModelOptions();
             }
