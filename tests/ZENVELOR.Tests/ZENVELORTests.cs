@@ -218,6 +218,41 @@ namespace ZENVELOR.Tests
                 Assert.Contains(zip.Entries, e => e.FullName.StartsWith("xl/worksheets/") && new StreamReader(e.Open()).ReadToEnd().Contains("<x:v>30</x:v>"));
         }
 
+        // Export after a calculation: a VSC task on the picked window ("Selected Items", recorded as a
+        // window selection) is written back, SaveTask records it and, with report export on, the
+        // service reports it on the window's room (it stored the window under the room key and the
+        // cast to Room failed, then printed "Report exported successfully").
+        [Fact]
+        public void A_VSC_calculation_on_picked_windows_is_exported_after_it_is_written()
+        {
+            var ui = Ui();
+            var sw = CaptureConsole();
+            Helper.CopyFilesRecursively(new DirectoryInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportTemplates")), new DirectoryInfo(Helper.GetReportTemplatesFolder()));
+            Settings.Instance.MessageSection.DisplayMessages[MessageSection.Functions.Report_MissingNamesFromList] = false;
+            Settings.Instance.ConfigSection.Calculation.ExportReport = true;
+            var report = Path.Combine(ui.EntityBll.DocumentJobFolder, "Reports", ui.EntityBll.ModelName + "-VSC-APSH.xlsx");
+            File.Delete(report);
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(false, false, ui.GetTranslationPoint());
+            var service = new Service(ui);
+            Console.SetIn(new StringReader(ui.WindowBll.GetAll().Single(w => w.Name == "W1").Id.HandleId + "\n"));
+            Assert.Equal(1, service.GetEntitiesFromCommand("window", Regulations.BRE));
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "Selected Items", true,
+                new CalculationInfo(CalculationType.VSC, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+            var sd = service.Sent;
+            // The window keeps the VSC it was registered with (30), which the export test reads too.
+            sd.Windows.Single().SkyComponents[0] = 30;
+            sd.IsComplete = true;
+            service.JobDone(sd);
+            // The export's continuations come back through the service's WinForms context.
+            for (int i = 0; i < 200 && !sw().Contains("Report exported"); i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(100); }
+            Settings.Instance.ConfigSection.Calculation.ExportReport = false;
+            Assert.True(File.Exists(report), sw());
+            using (var zip = System.IO.Compression.ZipFile.OpenRead(report))
+                Assert.Contains(zip.Entries, e => e.FullName.StartsWith("xl/worksheets/") && new StreamReader(e.Open()).ReadToEnd().Contains("<x:v>30</x:v>"));
+        }
+
         // DravoVan.exe is loaded from the installation folder (a link there to the test output); a
         // 2 m high wall 10 m to the south of the rooms in the EXISTING scene.
         static void InstallDravoVanBehindAWall()

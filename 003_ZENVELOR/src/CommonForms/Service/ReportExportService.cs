@@ -608,7 +608,9 @@ namespace ZENVELOR.CommonForms.Service
                     {
                         return rooms;
                     }
-                    rooms = selectedCalcEntities.Cast<Room>().ToList();
+                    // A calculation on picked windows (VSC, or APSH without room sunlight) is
+                    // reported on the rooms of those windows.
+                    rooms = selectedCalcEntities.OfType<Room>().Concat(uiBase.WindowBll.GetAllRooms(selectedCalcEntities.OfType<Window>().ToList())).ToList();
                     rooms = reLoadData ? uiBase.RoomBll.Reload(rooms, false) : rooms;
                 }
                 else
