@@ -196,7 +196,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                     throw new ArithmeticException("Room polyline is self-intersected. " + handleId);
 
                 // The cached mesh files are dropped because the grid is rebuilt; a new room can
-                // take the reference of an unregistered one whose files are still there.
+                // take the reference of an erased one whose files are still there.
                 DeleteMeshFiles(r.UniqueId);
 
                 CreateGridPoints(r);
@@ -662,6 +662,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
             txtBll.DeleteLabel(r, conn);
             solidBll.DeleteAllSolids(r, conn);
+            DeleteMeshFiles(r.UniqueId);
 
             return roomDal.Delete(r, conn);
         }
