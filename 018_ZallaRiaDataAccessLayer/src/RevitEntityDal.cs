@@ -801,10 +801,10 @@ namespace ZallaRia.DataAccessLayer
             name = name.ToLower();
             Entity ent = null;
 
-            // "element" only checks that the element exists. Other names test their own schema,
-            // and unknown names return false.
+            // "element" only checks that the element exists, in its link for a linked member. Other
+            // names test their own schema, and unknown names return false.
             if (name == "element")
-                return element != null;
+                return (id.NativeObject is long link && link != -1 ? (document.GetElement(RevitVersionHandler.CreateElementId(link)) as RevitLinkInstance)?.GetLinkDocument()?.GetElement((ElementId)id.SessionId) : element) != null;
             if (name == "window")
                 return HasSchema(element, winSchemaGuid, ref ent);
             if (name == "room")

@@ -499,6 +499,33 @@ namespace ZallaRiaDataAccess.Tests
             Assert.True(Assert.Single(new DrasaVan.BusinessLayer.AmenityBll().GetBy("AG_Link")).IsFromLinkedModel);
         }
 
+        // The Groups form's Purge (EntityBll.IsRegistered(id, "element") on each member) for a window group holding a registered
+        // window of a linked model: the window still stands in its link, so it is not taken as deleted (it was looked for in the
+        // host, which has no such element, and purged).
+        [Fact]
+        public void PurgeKeepsALinkedWindowOfAWindowGroup()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "purgeblock.txt"), house.Select(l => l.Replace("house.rvt", "purgeblock.rvt")));
+            File.WriteAllLines(Path.Combine(dir, "purgehost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room"))
+                .Select(l => l.Replace("house.rvt", "purgehost.rvt")).Concat(new[] { "Link 60 file=purgeblock.txt" }));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "purgehost.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            var winId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Windows").First(id => (id.NativeObject as Window).IsFromLinkedModel);
+            conn.StartTransaction();
+            Assert.True(Dal<IWindowDal>("Window").Insert(new Window { Id = winId, IsFromLinkedModel = true, LinkedModelId = (winId.NativeObject as Window).LinkedModelId }, conn));
+            new DrasaVan.BusinessLayer.GroupBll().Add("WG_Purge", new List<ID> { Dal<IWindowDal>("Window").SelectAll().Single(w => w.IsFromLinkedModel).Id });
+            conn.CommitTransaction();
+            Directory.Delete(dir, true);
+
+            var member = Assert.Single(new DrasaVan.BusinessLayer.GroupBll().GetEntities("WG_Purge"));
+            Assert.True(new DrasaVan.BusinessLayer.EntityBll().IsRegistered(member, "element"));
+        }
+
         // The export's and the calculation's window rooms (WindowBll.SetRoom -> SelectRoomBy) for a window of a linked model
         // placed 100 ft east whose room is not kept on the window (no from/to room): the room is looked for at the window
         // in the link's own document, so the registered linked room is found.
