@@ -152,8 +152,7 @@ namespace LicenseChecker
                 try
                 {
                     LicenseSettings.Instance.LicenseKey = licenseKey;
-                    LicenseSettings.Update();
-                    return 0;
+                    return LicenseSettings.Update() ? 0 : -1;
                 }
                 catch(Exception ex)
                 {

@@ -45,6 +45,14 @@ public class LanraNoTests
     }
 
     [Fact]
+    public void AMissingLicenceFileNamesTheButtonOfTheKey()
+    {
+        // The window's button reads Check for the trial key and Activate for any other key.
+        Assert.Equal("License file doesn't exist. Press Check to revalidate", LicenseValidationHelper.ValidateLicenseFile("NO-FILE", LicenseHelper.TrialLicenseKey).GetStatusMessage());
+        Assert.Equal("License file doesn't exist. Press Activate to revalidate", LicenseValidationHelper.ValidateLicenseFile("NO-FILE", "KEY").GetStatusMessage());
+    }
+
+    [Fact]
     public void ExpiredOrOverdueLicencesLoseValidityAndFeatures()
     {
         var features = new HashSet<string> { "ALRONEXEXPORT" };

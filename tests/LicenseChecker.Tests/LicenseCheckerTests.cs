@@ -19,11 +19,11 @@ public class LicenseCheckerTests : IDisposable
 
     // Writes the settings file pointing the client at the stand-in server, with the zero time-out an older
     // client's file holds (LicenseValidationHelper: "most often the time out setting is zero").
-    void WriteSettings()
+    void WriteSettings(int port = 0)
     {
         Directory.CreateDirectory(Folder);
         File.WriteAllText(Path.Combine(Folder, "LicenseSettings.xml"), "<LicenseSettings><TimeoutInSeconds>0</TimeoutInSeconds><LicenseKey>OLD-KEY</LicenseKey><MachineName>m</MachineName>" +
-            "<ServerAddress>localhost</ServerAddress><ServerPort>" + server.Ports.First().BoundPort + "</ServerPort></LicenseSettings>");
+            "<ServerAddress>localhost</ServerAddress><ServerPort>" + (port == 0 ? server.Ports.First().BoundPort : port) + "</ServerPort></LicenseSettings>");
     }
 
     int Run(params string[] args)
@@ -92,6 +92,26 @@ public class LicenseCheckerTests : IDisposable
         WriteSettings();
         Assert.Equal(255, Run("deActivateLicense", Path.Combine(root, "out.txt"), "unused"));
         Assert.StartsWith("The license de-activation failed.", Status);
+    }
+
+    [Fact]
+    public void DeactivationWithNoServerListeningSaysItFailedToConnect()
+    {
+        var gone = LicenseServer.Program.Start("localhost", 0);
+        int port = gone.Ports.First().BoundPort;
+        gone.ShutdownAsync().Wait();
+        WriteSettings(port);
+
+        Assert.Equal(255, Run("deActivateLicense", Path.Combine(root, "out.txt"), "unused"));
+        Assert.Equal("The license de-activation failed.\nFailed to connect to SELLARIO license server.\nPlease contact technical support.", Status);
+    }
+
+    [Fact]
+    public void UpdateLicenseKeyThatCannotBeSavedExitsMinusOne()
+    {
+        // A folder where the settings file goes: the settings cannot be written (even as root).
+        Directory.CreateDirectory(Path.Combine(Folder, "LicenseSettings.xml"));
+        Assert.Equal(255, Run("updateLicenseKey", Path.Combine(root, "out.txt"), "NEW-KEY"));
     }
 
     [Fact]

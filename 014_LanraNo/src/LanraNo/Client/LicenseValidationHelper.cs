@@ -124,7 +124,7 @@ namespace LanraNo.Client
             string licenseFilePath = Path.Combine(LicenseHelper.LanraNoFolder, licenseFilename);
             if (!File.Exists(licenseFilePath))
             {
-                return new LicenseDetail() { LicenseExpiryType = LicenseType.Invalid, StatusCode = LicenseCode.NoLicenseFile };
+                return new LicenseDetail() { LicenseKey = licenseKey, LicenseExpiryType = LicenseType.Invalid, StatusCode = LicenseCode.NoLicenseFile };
             }
 
             //Validate license file
@@ -252,6 +252,11 @@ namespace LanraNo.Client
                 {
                     result.StatusCode = LicenseCode.FailedToConnect;
                     LicenseHelper.LogErrorMessage("Failed to connect SELLARIO license server.\n" + we.Message);
+                }
+
+                if (string.IsNullOrWhiteSpace(serverLicense))
+                {
+                    return result;
                 }
 
                 try
