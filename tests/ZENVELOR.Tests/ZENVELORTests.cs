@@ -43,8 +43,8 @@ namespace ZENVELOR.Tests
             Assert.Throws<Exception>(() => entity.GetSelectionMode(null));
         }
 
-        // The calculation dialog's proposed group layers, edited before any conversion of the
-        // session, are the layers a later session's conversion makes the PROPOSED group from.
+        // The calculation dialog's proposed group layers are the layers the drawing's conversion makes
+        // the PROPOSED group from, also after another drawing's layers were loaded.
         [Fact]
         public void Layer_settings_view_model_saves_the_layers_the_conversion_makes_the_proposed_group_from()
         {
@@ -60,7 +60,9 @@ namespace ZENVELOR.Tests
             vm.RemoveSelectedLayer();
             vm.Save();
 
-            LayerGroupSettings.Instance = null;
+            // Another drawing's layers loaded since (its own settings folder).
+            LayerGroupSettings.FileDir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            LayerGroupSettings.Load();
             Settings.Instance.ConfigSection.Calculation.CreateProposedFromLayer = true;
             var entities = ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities();
             ui.GroupBll.Add("PROPOSED", new List<ID> { entities[2] }, false);

@@ -543,6 +543,7 @@ namespace ZENVELOR.Client
             string proposedGroup = "PROPOSED";
             string deFilename = "ProposedGroupLayer";
             LayerGroupSettings.FileDir = entityBll.DocumentSettingsFolder;
+            LayerGroupSettings.Load();
 
             var entlist = new List<ID>();
             var includeList = LayerGroupSettings.Instance.GetLayersForGroup(deFilename);
