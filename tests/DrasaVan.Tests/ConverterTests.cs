@@ -69,5 +69,25 @@ namespace DrasaVan.Tests
             Assert.True(converted);
             Assert.Equal(11, proposed.BoundingBox.TopRight.X, 2);
         }
+
+        [Fact]
+        public void ConvertModel_ACancelledGridConversionReachesTheCallerAsACancellation()
+        {
+            // The calculation dialog's Cancel Conversion (CalculationAssetVM.CancelConversion) sets Abort on the
+            // creators ConverterClient.ConvertModelGroups registered; the dialog skips saving the groups' model
+            // details (their conversion date) only when an OperationCanceledException comes back.
+            string dir = Path.Combine(Path.GetTempPath(), "DrasaVanTests-" + System.Guid.NewGuid());
+            var proposed = new ModelDetails(dir, GROUPS.PROPOSED) { DetectCubeSize = true };
+            Directory.CreateDirectory(proposed.AssetDir);
+            File.WriteAllLines(proposed.AssetFilePath, new[] { "0 0 0 1 0 0 0 1 1 0 1 Diffuse 0.5 0.5 0.5" });
+            var groups = new System.Collections.Generic.Dictionary<GROUPS, ModelDetails> { { GROUPS.PROPOSED, proposed } };
+            var creators = new System.Collections.Generic.List<IAcceleraterCreater> { new GridAcceleraterCreater() };
+            var converter = new DrasaVan.Converter.Converter();
+            converter.SetCancelConversionToken(creators);
+            converter.RequestConversionCancellation();
+
+            try { Assert.Throws<System.OperationCanceledException>(() => converter.ConvertModel(creators, groups)); }
+            finally { Directory.Delete(dir, true); }
+        }
     }
 }

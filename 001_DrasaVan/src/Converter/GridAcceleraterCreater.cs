@@ -251,9 +251,10 @@ namespace DrasaVan.Converter
             }
             catch (Exception ex)
             {
-                // Every failure, cancellation included, is logged and turned into a null result,
-                // so callers must check for null.
+                // Every other failure is logged and turned into a null result, so callers must
+                // check for null; a cancellation reaches the caller, as the octree creator's does.
                 Logger.Log(ex, "", LogCategory.Error);
+                if (Abort) throw new OperationCanceledException("Conversion cancellation requested by the user");
                 return null;
             }
 
