@@ -59,7 +59,7 @@ namespace ZallaRia.DataAccessLayer
         private static string groupName = string.Empty;
         private static Dictionary<string, Tuple<LayerMaterial, List<ID>>> layerEntities = new Dictionary<string, Tuple<LayerMaterial, List<ID>>>();
         private static Dictionary<TriangulationErrorType, List<ID>> failedIds;
-        private static CancellationTokenSource conversionCancellationToken;
+        private CancellationTokenSource conversionCancellationToken;
         private static Dictionary<string, RevitTriangulateDal> dalsByKind;
         #endregion
 

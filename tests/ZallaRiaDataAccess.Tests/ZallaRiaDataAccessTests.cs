@@ -297,7 +297,8 @@ namespace ZallaRiaDataAccess.Tests
         }
 
         // The calculation's model conversion (ConverterClient -> TriangulateBll, which always passes triangulateWindows
-        // false; AutoCAD's data layer never reads it): a registered window of the group becomes glazing.
+        // false; AutoCAD's data layer never reads it): a registered window of the group becomes glazing, also after
+        // a conversion cancelled earlier in the session (the calculation's auto-conversion sets no new token).
         [Fact]
         public void AGroupsRegisteredWindowIsConvertedToGlazing()
         {
@@ -305,6 +306,9 @@ namespace ZallaRiaDataAccess.Tests
             conn.StartTransaction();
             new DrasaVan.BusinessLayer.GroupBll().Add("EXISTING", new[] { 10, 40 }.Select(i => new ID(new ElementId(i))).ToList());
             conn.CommitTransaction();
+            var cancelled = Dal<ITriangulateDal>("Triangulate");
+            cancelled.SetCancelConversionToken();
+            cancelled.CancelConversion();
             var triDal = Dal<ITriangulateDal>("Triangulate");
             triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
 
