@@ -340,7 +340,7 @@ namespace SelteVel.Reports
                             }
                             // This must come before the 609 references below, and before the
                             // proposed row, which uses the same connection strings.
-                            AddRoomColumn(true, vscConnectStr, pshConnectStr, pshNoNorthConnectStr);
+                            AddRoomColumn(NeighbourTest, vscConnectStr, pshConnectStr, pshNoNorthConnectStr);
                             string roomVscBaseRatio = $"{columns[609].Letter}{excelGenerator.CurrentRowIndex}";
                             string roomVscProposedRatio = $"{columns[609].Letter}{excelGenerator.CurrentRowIndex + 1}";
 
