@@ -495,6 +495,54 @@ namespace ZENVELOR.Tests
                 Assert.Equal(CameraType.Perspective, ((ComboBox)frm.Controls.Find("cmb_CameraType", true).Single()).SelectedValue);
         }
 
+        // Settings (SELLARIOSettings): a climate file picked on the project tab and then cancelled
+        // leaves the project on the climate file it had (the one the climate calculations read).
+        [Fact]
+        public void Settings_cancelled_keep_the_project_climate_file()
+        {
+            WithClimateFiles(() =>
+            {
+                new AutocadCommand().SELLARIOSettings();
+                PickClimateFileAndCancel(System.Windows.Forms.Application.OpenForms["ProjectAndAppSettingsForm"]);
+                Assert.EndsWith("AAA_Kept.epw", ProjectDetails.Instance.WeatherFilePath);
+            });
+        }
+
+        // Two climate files in the settings folder, the project on the first; the settings' message boxes closed.
+        private static void WithClimateFiles(Action test)
+        {
+            Ui();
+            var folder = Path.Combine(Helper.GetConfigFolder(), "Climate Files");
+            Directory.CreateDirectory(folder);
+            var epws = new[] { "AAA_Kept.epw", "ZZZ_Cancelled.epw" }.Select(n => Path.Combine(folder, n)).ToArray();
+            foreach (var epw in epws)
+                File.WriteAllLines(epw, new[] { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" });
+            var old = ProjectDetails.Instance.WeatherFilePath;
+            ProjectDetails.Instance.WeatherFilePath = epws[0];
+            ProjectDetails.Update();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { f.Close(); break; } };
+            timer.Start();
+            try
+            {
+                test();
+            }
+            finally
+            {
+                timer.Dispose();
+                foreach (var epw in epws) File.Delete(epw);
+                ProjectDetails.Instance.WeatherFilePath = old;
+                ProjectDetails.Update();
+            }
+        }
+
+        private static void PickClimateFileAndCancel(Form frm)
+        {
+            var combo = (ComboBox)frm.Controls.Find("comboBox_ClimateFiles", true).Single();
+            combo.SelectedIndex = combo.FindString("ZZZ_Cancelled");
+            frm.Controls.OfType<FlowLayoutPanel>().Single().Controls.OfType<Button>().Single(b => b.Text == "Cancel").PerformClick();
+        }
+
         // The render form loaded as the host shows it (Mono's null render group message closed).
         private static RenderFrm LoadRenderForm(ZENVELORBase ui)
         {

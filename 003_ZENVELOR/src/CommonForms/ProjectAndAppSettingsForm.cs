@@ -9,7 +9,7 @@ namespace ZENVELOR.CommonForms
     /// <summary>
     /// The settings dialog: the product's project settings control (uiBase.ProjectSettingsForm)
     /// and application settings control (uiBase.UserSettingsForm) on two tabs. OK and Apply save
-    /// both; only one such form is open at a time (found by its Name).
+    /// both; closing reads back what was saved. Only one such form is open at a time (found by its Name).
     /// </summary>
     public class ProjectAndAppSettingsForm : Form
     {
@@ -72,9 +72,13 @@ namespace ZENVELOR.CommonForms
 
         protected override void OnFormClosed(FormClosedEventArgs e)
         {
-            // The settings controls belong to uiBase and are shown again next time.
+            // The settings controls belong to uiBase and are shown again next time, so they are not
+            // destroyed (the project settings control then reads back the saved project settings and
+            // material library): that is done here, so a cancelled change (a climate file picked) is dropped.
             foreach (TabPage page in tabControl_Settings.TabPages)
                 page.Controls.Clear();
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Load();
+            DrasaVan.BusinessLayer.Settings.MaterialLibrary.Load();
             base.OnFormClosed(e);
         }
     }
