@@ -403,6 +403,23 @@ namespace SelreVel.Tests
             Assert.False(ProjectDetails.Instance.IncludeEntitiesFromLinks);
         }
 
+        // A settings colour button (report colours, legend text colour) whose colour dialog is cancelled keeps its
+        // colour, the one the settings' OK saves: a Revit button holds it as its back colour, which the cancelled
+        // dialog's Empty colour turned to the default grey.
+        [Fact]
+        public void ColourDialog_Cancelled_KeepsTheSettingsButtonsColour()
+        {
+            var button = new System.Windows.Forms.Button();
+            Ui.SetButtonColor(button, System.Drawing.Color.Red.ToArgb());
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (s, e) => { foreach (System.Windows.Forms.Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { f.Close(); break; } };
+                timer.Start();
+                Ui.SetButtonColorFromDialog(button);
+            }
+            Assert.Equal(System.Drawing.Color.Red.ToArgb(), Ui.GetButtonColor(button));
+        }
+
         static readonly Type Command = typeof(EventHandlerObject).Assembly.GetType("SelreVel.Revit.RevitCommand");
         static ZENVELOR.UIBase.ZENVELORBase InitilizeUiBase() => (ZENVELOR.UIBase.ZENVELORBase)Command.GetMethod("InitilizeUiBase").Invoke(null, new object[] { new ExternalCommandData(App) });
 

@@ -384,7 +384,7 @@ namespace SelreVel.UIBase
 
         protected override void SetButtonColor(System.Windows.Forms.Button button, Tuple<Color, string> colorTuple)
         {
-            if (button == null)
+            if (button == null || colorTuple.Item1 == Color.Empty)
                 return;
             button.BackColor = colorTuple.Item1;
         }
