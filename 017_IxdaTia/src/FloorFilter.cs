@@ -1218,6 +1218,8 @@ namespace IxdaTia
             // defaults just restored.
             prevCategoryIndex = -1;  //simulate reload for current index
             FloorFilterSettings.Reset();
+            // The options shown are those restored, so Update Settings does not write the old ones back.
+            LoadSettings();
             comboBox_LayerCategory_SelectedIndexChanged(null, null);
         }
 

@@ -14,9 +14,9 @@ namespace IxdaTia
         private void button_PickColor_Click(object sender, EventArgs e)
         {
             Autodesk.AutoCAD.Windows.ColorDialog colorDialog1 = new Autodesk.AutoCAD.Windows.ColorDialog();
-            colorDialog1.ShowDialog();
-            // PenIndex is the AutoCAD colour index. The dialog result is not checked, so the box
-            // receives whatever colour the dialog holds when it closes.
+            // A cancelled pick leaves the box as it was.
+            if (colorDialog1.ShowDialog() != DialogResult.OK) return;
+            // PenIndex is the AutoCAD colour index.
             ExistingColorValue.Text = colorDialog1.Color.PenIndex.ToString();
         }
     }

@@ -84,6 +84,47 @@ namespace IxdaTia.Tests
             Assert.Equal(CalculationType.LitAREA, saved.Results);
         }
 
+        // FloorFilter's Reset Settings shows the options of the settings it restores, so an Update
+        // Settings after it keeps the reset (match full name off again, as the filter then applies it).
+        [Fact]
+        public void FloorFilter_ResetSettings_ShowsTheRestoredOptions()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+            File.WriteAllLines(file, new[] { "Layer B1_L01_WALL 1" });
+            Application.DocumentManager.CloseAll();
+            Application.DocumentManager.Open(file);
+            FloorFilterSettings.Reset();
+            FloorFilterSettings.Instance.MatchFullName = true;
+            FloorFilterSettings.Update();
+
+            new AutocadCommand().FloorFilter();
+            var form = System.Windows.Forms.Application.OpenForms["FloorFilter"];
+            Click(form, "button_ResetSettings");
+            Click(form, "button_UpdateSettings");
+            form.Close();
+            Assert.False(FloorFilterSettings.Instance.MatchFullName);
+        }
+
+        // SELLARIOSetColor: the picker shows the index of the colour picked; a later pick that is
+        // cancelled leaves it (not the dialog's own colour, 7).
+        [Fact]
+        public void SetColor_CancelledPick_KeepsThePickedIndex()
+        {
+            new AutocadCommand().SELLARIOSetColor();
+            var form = System.Windows.Forms.Application.OpenForms["Form2"];
+            Console.SetIn(new StringReader("3\n\n"));
+            Click(form, "button_PickColor");
+            Click(form, "button_PickColor");
+            var text = form.Controls.Find("ExistingColorValue", true).Single().Text;
+            form.Close();
+            Assert.Equal("3", text);
+        }
+
+        // A button of the form clicked, wherever its tab is.
+        private static void Click(System.Windows.Forms.Form form, string name) =>
+            typeof(System.Windows.Forms.Button).GetMethod("OnClick", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .Invoke(form.Controls.Find(name, true).Single(), new object[] { EventArgs.Empty });
+
         // A second FloorFilter in another drawing takes that drawing's project settings: B is a self test (no
         // neighbour analysis), so its proposed LitAREA shows the loss/gain layer that A's neighbour analysis hides.
         [Fact]
