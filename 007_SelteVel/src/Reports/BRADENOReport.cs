@@ -1481,7 +1481,7 @@ namespace SelteVel.Reports
 
                     var rms = rooms.ToComputableEntity();
                     totalRoomsHavingWindows = rooms.Count;
-                    roomsPassingApshTest = results.GetCount(rms, 1);
+                    roomsPassingApshTest = results.GetResultCounts(rms, 1, SelfTest);
 
                     // Windows are counted once per UniqueId, and windows tagged "ignore" are left
                     // out, so the count matches what the detail sheet lists.
@@ -1495,7 +1495,7 @@ namespace SelteVel.Reports
                         }
                     }
                     totalWindows = splWins.Count;
-                    passingApshWindows = results.GetCount(splWins, 1);
+                    passingApshWindows = results.GetResultCounts(splWins, 1, SelfTest);
                    
                     if (totalRoomsHavingWindows != 0 || totalWindows != 0)
                     {

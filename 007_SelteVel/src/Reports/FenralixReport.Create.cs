@@ -25,12 +25,13 @@ namespace SelteVel.Reports
 
             OpenReport(SelfTest, SelfTest ? "ADF-DD-APSH" : "VSC-DD-ADF-APSH");
 
+            Func<ComputableEntity, ResultDetails> Results(CalculationType type) { var results = CalculationResults.GetInstance(type, Regulations.BRE); return e => results.GetResultDetails(e, SelfTest); }
             var getResults = new Dictionary<CalculationType, Func<ComputableEntity, ResultDetails>>
             {
-                { CalculationType.DD, CalculationResults.GetInstance(CalculationType.DD, Regulations.BRE).GetResults },
-                { CalculationType.ADF, CalculationResults.GetInstance(CalculationType.ADF, Regulations.BRE).GetResults },
-                { CalculationType.APSH_Window, CalculationResults.GetInstance(CalculationType.APSH, Regulations.BRE).GetResults },
-                { CalculationType.WPSH_Window, CalculationResults.GetInstance(CalculationType.WPSH, Regulations.BRE).GetResults },
+                { CalculationType.DD, Results(CalculationType.DD) },
+                { CalculationType.ADF, Results(CalculationType.ADF) },
+                { CalculationType.APSH_Window, Results(CalculationType.APSH) },
+                { CalculationType.WPSH_Window, Results(CalculationType.WPSH) },
             };
             if (!SelfTest)
                 getResults.Add(CalculationType.VSC, CalculationResults.GetInstance(CalculationType.VSC, Regulations.BRE).GetResults);

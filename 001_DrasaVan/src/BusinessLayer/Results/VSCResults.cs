@@ -228,7 +228,7 @@ namespace DrasaVan.BusinessLayer.Results
             }
             if (ent is Room)
             {
-                return GetSelftestResults(ent as Room);
+                return GetResults(ent as Room);
             }
             return null;
         }
