@@ -343,9 +343,7 @@ namespace BrameRo.DataAccessLayer
                             cell.y * dim + stPoint.Y + shiftCoord.Y,
                             cell.z * dim + stPoint.Z + shiftCoord.Z);
 
-                        // Cells go into the current space, unlike the other insert methods, which
-                        // always use model space.
-                        var btr = (BlockTableRecord)trans.GetObject(acCurDb.CurrentSpaceId, OpenMode.ForWrite);
+                        var btr = (BlockTableRecord)trans.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(acCurDb), OpenMode.ForWrite);
 
                         // bottom face
                         using (var poly = new Polyline())

@@ -160,7 +160,7 @@ namespace BrameRo.DataAccessLayer
                         UpdateTextFont(txt, conn);
                         CreateXData(txt, acTxt);
 
-                        BlockTableRecord btr = (conn.CurrentTransaction as Transaction).GetObject(acCurDb.CurrentSpaceId, OpenMode.ForWrite) as BlockTableRecord;
+                        BlockTableRecord btr = (conn.CurrentTransaction as Transaction).GetObject(SymbolUtilityServices.GetBlockModelSpaceId(acCurDb), OpenMode.ForWrite) as BlockTableRecord;
                         txt.Id = Wrapper.WrapId(btr.AppendEntity(acTxt));
                         conn.InsertObject(acTxt);
                     }
@@ -269,7 +269,7 @@ namespace BrameRo.DataAccessLayer
                                 acTxt.Color = txt.Color == System.Drawing.Color.Empty ? Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByLayer, 256) : Autodesk.AutoCAD.Colors.Color.FromRgb(txt.Color.R, txt.Color.G, txt.Color.B);
                                 acTxt.Color = Autodesk.AutoCAD.Colors.Color.FromColorIndex(Autodesk.AutoCAD.Colors.ColorMethod.ByColor, acTxt.Color.ColorIndex);
 
-                                BlockTableRecord btr = (BlockTableRecord)acTrans.GetObject(acCurDb.CurrentSpaceId, OpenMode.ForWrite);
+                                BlockTableRecord btr = (BlockTableRecord)acTrans.GetObject(SymbolUtilityServices.GetBlockModelSpaceId(acCurDb), OpenMode.ForWrite);
                                 txt.Id = Wrapper.WrapId(btr.AppendEntity(acTxt));
 
                                 acTrans.AddNewlyCreatedDBObject(acTxt, true);
