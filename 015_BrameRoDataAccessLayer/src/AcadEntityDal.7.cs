@@ -114,11 +114,9 @@ namespace BrameRo.DataAccessLayer
                     // The matrix is built as displacement times rotation, so the rotation about
                     // the world origin applies first and the result is then moved to the origin.
                     Matrix3d wcsToCArchObjCoordSys = Matrix3d.Displacement(new Vector3d(origin.X, origin.Y, origin.Z));
-                    // Only the X axis direction projected onto the XY plane is used, as a rotation
-                    // about world Z; the Y and Z axes of the given system are ignored, so a tilted
-                    // system is flattened. For an X axis of (1,1,0) the angle is 45 degrees,
-                    // wherever the origin is.
-                    wcsToCArchObjCoordSys *= Matrix3d.Rotation(new Vector2d(x.X, x.Y).Angle, new Vector3d(0, 0, 1), Point3d.Origin);
+                    // The three axes are put back as GetUCS stores them, so a system tilted off
+                    // the plan (a facade's) comes back tilted, and a plan system turned about Z.
+                    wcsToCArchObjCoordSys *= Matrix3d.AlignCoordinateSystem(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis, Vector3d.ZAxis, Point3d.Origin, x.GetAsVector(), new Vector3d(ucs.YAxis.X, ucs.YAxis.Y, ucs.YAxis.Z), new Vector3d(ucs.ZAxis.X, ucs.ZAxis.Y, ucs.ZAxis.Z));
                     acCurDoc.Editor.CurrentUserCoordinateSystem = wcsToCArchObjCoordSys;
                 }
             }
