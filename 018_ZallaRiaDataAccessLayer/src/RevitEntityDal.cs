@@ -1237,10 +1237,11 @@ namespace ZallaRia.DataAccessLayer
 
         public string SelectEntityLayername(ID entid, IConnectionDal conn)
         {
-            // checking if this done for window family ot face...
-            if (document.GetElement((ElementId)entid.SessionId) is FamilyInstance)
+            // checking if this done for window family ot face... (a linked window in its link)
+            var element = entid.NativeObject is long link && link != -1 ? (document.GetElement(RevitVersionHandler.CreateElementId(link)) as RevitLinkInstance)?.GetLinkDocument()?.GetElement((ElementId)entid.SessionId) : document.GetElement((ElementId)entid.SessionId);
+            if (element is FamilyInstance)
             {
-                var winFamily = document.GetElement((ElementId)entid.SessionId) as FamilyInstance;
+                var winFamily = element as FamilyInstance;
 
                 // check first if this is a win..
                 if (winFamily == null)

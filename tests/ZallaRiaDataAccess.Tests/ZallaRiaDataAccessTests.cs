@@ -528,6 +528,9 @@ namespace ZallaRiaDataAccess.Tests
 
             var member = Assert.Single(new DrasaVan.BusinessLayer.GroupBll().GetEntities("WG_Purge"));
             Assert.True(new DrasaVan.BusinessLayer.EntityBll().IsRegistered(member, "element"));
+            // The calculation's glazed-area check (CalculationServiceRevit.CheckWindowsGlazingArea -> GetEntityLayername) reads the
+            // linked window's family in its link too (a null name stopped the run).
+            Assert.Equal("Fixed", new DrasaVan.BusinessLayer.EntityBll().GetEntityLayername(member));
         }
 
         // The export's and the calculation's window rooms (WindowBll.SetRoom -> SelectRoomBy) for a window of a linked model
