@@ -34,6 +34,16 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void SeWindows_TakeTheApshSunDiagramOfTheirFacing()
+        {
+            // An SE task runs on the APSH engines (CalculationFactory), whose window pass picks the sun-dot
+            // diagram by the task's type (RayAPSHCalc.CalcAPSH; the engine run itself stops earlier here, at
+            // EvdeFen's sun positions, which Mono cannot carry).
+            foreach (var n in new[] { new Vector(0, 1, 0), new Vector(0, 0, 1), new Vector(0, Math.Sqrt(0.5), Math.Sqrt(0.5)) })
+                Assert.Equal(SkyIlluminanceFactory.GetByCalcType(CalculationType.APSH, SkyType.Overcast, n), SkyIlluminanceFactory.GetByCalcType(CalculationType.SE, SkyType.Overcast, n));
+        }
+
+        [Fact]
         public void SunPosition_NoonAltitudeSymmetryAndNight()
         {
             var sun = new SunLocation("London", 0, 51.5, 0);

@@ -76,6 +76,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
                 case CalculationType.VIEWSUN:
                 case CalculationType.DEWPOINT:
                 case CalculationType.APSH:
+                case CalculationType.SE:
                 case CalculationType.SENSIBLETEMPERATURE:
                 case CalculationType.WINDSFORFACADE:
                 case CalculationType.SUNPATH:
