@@ -444,9 +444,11 @@ namespace DravoVan.Tests
             // Each group's model octree and the climate ones (direct sky, suns) the engines read.
             Assert.Equal(6, Directory.GetFiles(new ModelDetails(job, GROUPS.PROPOSED).AggregateFolder, "*.oct").Length);
             Scene.Weather();
-            // BREEAM sDA takes its room targets from the EN 17037 criterion, as SDABREEAMResults judges it.
+            // BREEAM sDA and glare take their room targets from the EN 17037 criteria, BREEAM ASE from the LEED one,
+            // as SDABREEAMResults, SGABREEAMResults and ASEBREEAMResults judge them.
             foreach (var (t, reg) in new[] { (CalculationType.SDA, Regulations.LEED), (CalculationType.SDA, Regulations.BREEAM), (CalculationType.DI, Regulations.BREEAM),
-                (CalculationType.UDI, Regulations.EFA), (CalculationType.ASE, Regulations.LEED), (CalculationType.SGA, Regulations.EN17037) })
+                (CalculationType.UDI, Regulations.EFA), (CalculationType.ASE, Regulations.LEED), (CalculationType.ASE, Regulations.BREEAM),
+                (CalculationType.SGA, Regulations.EN17037), (CalculationType.SGA, Regulations.BREEAM) })
             {
                 var room = Scene.Room(Scene.Window());
                 foreach (var r in new[] { Regulations.BREEAM, Regulations.EN17037, Regulations.LEED, Regulations.EFA })
@@ -463,7 +465,7 @@ namespace DravoVan.Tests
                 // SGA: dcglare reads the coefficients and the sky matrix; of the 18 hours a day from
                 // sunrise to sunset the file's sky is bright (about 13,000 lx at the eye) in 15, and
                 // each view keeps the share of hours over the glare limit.
-                if (t == CalculationType.SGA)
+                if (t == CalculationType.SGA && reg == Regulations.EN17037)
                     Assert.All(room.AreaGridPoints, gp => Assert.All(gp.Results, v => Assert.Equal(15 / 18.0, v, 6)));
             }
         }

@@ -299,9 +299,10 @@ namespace DrasaVan.BusinessLayer
 
         public void SetClimateDaylightCriteria(Room room, CalculationType calcType, Regulations regulation)
         {
-            // BREEAM sDA has no criterion of its own: SDABREEAMResults judges by the EN 17037 one,
-            // whose SetRoomCriterion writes the BREEAM targets too.
-            if (calcType == CalculationType.SDA && regulation == Regulations.BREEAM) { regulation = Regulations.EN17037; }
+            // BREEAM sDA and glare have no criterion of their own: SDABREEAMResults and SGABREEAMResults judge by
+            // the EN 17037 ones, whose SetRoomCriterion writes the BREEAM targets too; BREEAM ASE likewise by the LEED one.
+            if ((calcType == CalculationType.SDA || calcType == CalculationType.SGA) && regulation == Regulations.BREEAM) { regulation = Regulations.EN17037; }
+            if (calcType == CalculationType.ASE && regulation == Regulations.BREEAM) { regulation = Regulations.LEED; }
             var criterion = ProjectDetails.Instance.GetAssessmentCriteria(calcType, regulation) as ClimateCriterion;
             if (criterion != null)
             {
