@@ -260,7 +260,7 @@ namespace DrasaVan.BusinessLayer
                     double[] result = room.LitAreas[calcType].Result;
                     for (int i = 0; i < result.Length; i++)
                     {
-                        if (group == GROUPS.BOTH || i == arrIndex[4]) { result[i] = -1; }
+                        if (i == arrIndex[4] || (group == GROUPS.BOTH && i == 0)) { result[i] = -1; }
                     }
                 }
                 // The room's APSH is held in its sunlight hours, as APSHCalcHelper.SetRoomResults writes it.
@@ -486,6 +486,7 @@ namespace DrasaVan.BusinessLayer
             {
                 int resultIndex = Room.GetContourArrayIndex(calcType, group)[4];
                 string layer = GetContourLayerName(room.LayerId, calcType, group) + "Text";
+                CreateLayer(layer, Color.White);
                 var texts = room.AreaGridPoints.Where(gp => gp.Results != null && resultIndex < gp.Results.Length)
                     .Select(gp => new Text(gp.Results[resultIndex].ToString("F2"), Point3D.FromLightVector(gp.Point), room.Face.Normal) { LayerName = layer, Height = room.GridSpacing * 0.25 }).ToList();
                 txtBll.CreateTexts(texts);

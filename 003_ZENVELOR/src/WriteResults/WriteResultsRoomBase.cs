@@ -267,7 +267,7 @@ namespace ZENVELOR.WriteResults
 
                     if (clearHatch && hIndex < room.ContourIds.Length)
                     {
-                        var hatch = roomBll.GetResultTextureImageFilename(roomId, calcType, group, true);
+                        var hatch = roomBll.GetResultTextureImageFilename(roomId, calcType, GROUPS.EXISTING, true);
                         if (toDeleteImages.Add(hatch))
                         {
                             toDeleteImageNames.Add(Path.GetFileNameWithoutExtension(hatch));

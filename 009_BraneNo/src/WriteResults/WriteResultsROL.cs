@@ -310,7 +310,6 @@ namespace BraneNo.WriteResults
                                         lossGainId = uiBase.RoomBll.AddImageAndCrop(room, null, resultImg, 0, conn);
                                         if (lossGainId != null)
                                         {
-                                            room.ContourIds[groupAreaIdIndex].Ids.Add(lossGainId);
                                             ids.Add(lossGainId);
                                         }
                                     }
