@@ -48,7 +48,7 @@ namespace SelteVel.Reports
                     }
 
                     ReportName = $"APSH-Settings-{ModelName}-{dt2}";
-                    ApshSettings(srvcDtls.Windows, def + $"Location : {srvcDtls.SunLocation},");
+                    ApshSettings(srvcDtls.Windows, def + $",Location : {srvcDtls.SunLocation},");
                 }
                 else if (srvcDtls.Calc_Type == Helper.CalculationType.ADF)
                 {

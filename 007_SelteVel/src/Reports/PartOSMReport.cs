@@ -358,9 +358,8 @@ namespace SelteVel.Reports
                     double unitFloorArea = uInfo.UnitArea;
                     excelGenerator.SetCellValue("No", "H3"); //Results /Roof Window Exemption
                     excelGenerator.SetCellValue("No", "H4");  //Results /Cocentric Exemption
-                    // These three cells are always written as fixed values, whatever the unit data
-                    // says.
-                    excelGenerator.SetCellValue("South", "H5"); //Results /Nearest Orientation
+                    // The nearest orientation is that of the unit's most glazed facade.
+                    excelGenerator.SetCellValue(mainWindowCardinalDir, "H5"); //Results /Nearest Orientation
                     excelGenerator.SetCellValue(location, "D14"); //Results / Risk Locat
                     excelGenerator.SetCellValue(uInfo.ShadingProvided ? "Provided" : "None", "D15"); // Results / Shading
                 }
