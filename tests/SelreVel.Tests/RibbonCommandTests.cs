@@ -698,6 +698,44 @@ namespace SelreVel.Tests
             form.Close();
         }
 
+        // Filter results in the active view: a room image result shown, then image results unticked and another
+        // calculation type chosen (its analysis results): the image shown before is hidden in the view.
+        [Fact]
+        public void FilterResults_SwitchedToAnalysisResults_HidesTheImageShownBefore()
+        {
+            var doc = App.ActiveUIDocument.Document;
+            new EventHandlerObject().Raise(() =>
+            {
+                var room = Ui.RoomBll.GetAll().Single();
+                room.OffsetFace = Ui.RoomBll.GetRoomOffsetFace(room, 0.1);
+                Ui.RoomBll.AddImageAndCrop(room, null, Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, CalculationType.ILLUMINANCE, GROUPS.PROPOSED, false), 0);
+            }, true);
+            App.RaiseIdling();
+            var form = (System.Windows.Forms.Form)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.Controls.RevitFilterFrm"), Ui, "RealisticWithEdges", doc);
+            form.Show();
+            var images = (System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_ImageTextureResults");
+            try
+            {
+                images.Checked = true;
+                ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Name == "radioButton_AnalysisProposed")).Checked = true;
+                ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Text == "ILLUMINANCE")).Checked = true;
+                App.RaiseIdling();
+                images.Checked = false;
+                ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Text == "VIEW_FACTOR")).Checked = true;
+                App.RaiseIdling();
+                Assert.DoesNotContain(new FilteredElementCollector(doc, doc.ActiveView.Id).OfCategory(BuiltInCategory.OST_GenericModel).ToElements(), e => e.Name.EndsWith("_ILLUMINANCE_PROPOSED"));
+            }
+            finally
+            {
+                images.Checked = true;
+                form.Close();
+                var t = new Transaction(doc, "Clean");
+                t.Start();
+                foreach (var e in new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements().Where(e => e.Name.EndsWith("_ILLUMINANCE_PROPOSED")).ToList()) doc.Delete(e.Id);
+                t.Commit();
+            }
+        }
+
         // Groups (the form the command shows once the licence check lets it stay): with the window group
         // type chosen, Create takes the picked registered windows into the named group, which reads back.
         [Fact]

@@ -587,9 +587,9 @@ namespace SelreVel.Controls
                 return;
             }
 
-            // Same result type as before: the show step that follows writes every entry of that
-            // type, so nothing needs hiding first.
-            if (lastViewFilter.LastShownFilter == currentFilterType)
+            // Same result type (and, but for solids, image or analysis results) as before: the show
+            // step that follows writes every entry of that type, so nothing needs hiding first.
+            if (lastViewFilter.LastShownFilter == currentFilterType && (currentFilterType == ResultFilter.ResultFilterType.Solid || lastViewFilter.HasImageTexture == checkBox_ImageTextureResults.Checked))
             {
                 return;
             }
