@@ -201,6 +201,37 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void SkyComponent_ATreeHiddenBehindAWallLetsNoSkyPastTheWall()
+        {
+            // A half-transmitting tree 3.5 m in front of the window, hidden from it by a wall at 3 m,
+            // in the same grid cell and listed before it: the fast diagram's first hit may be the
+            // tree, but the wall nearer blocks as it does alone.
+            double Vsc(bool tree)
+            {
+                Scene.Load(2, 12, (m, t) =>
+                {
+                    m.Materials.Add(1, new DrasaVan.DataAccessLayer.Framework.Materials.TransTree(new LightVector(0.2), 0.5));
+                    foreach (var (y, x, z0, z1, mat) in new[] { (3.5, 1.0, 1.0, 4.0, 1), (3.0, 3.0, 0.0, 6.0, 0) })
+                    {
+                        if (mat == 1 && !tree) continue;
+                        int n = m.Vertices.Count;
+                        foreach (var (u, z) in new[] { (-x, z0), (x, z0), (x, z1), (-x, z1) })
+                            m.Vertices.Add(new LightVector(u, y, z));
+                        t.Add(new LightTriangle(n, n + 1, n + 2, m) { MaterialIndex = mat });
+                        t.Add(new LightTriangle(n, n + 2, n + 3, m) { MaterialIndex = mat });
+                    }
+                });
+                var w = Scene.Window();
+                var section = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
+                section.ShadingForRaycasting = false;
+                try { Create(CalculationType.VSC).CalcWindows(new List<Window> { w }, Both); }
+                finally { section.ShadingForRaycasting = true; }
+                return w.SkyComponents[0];
+            }
+            Assert.Equal(Vsc(false), Vsc(true), 6);
+        }
+
+        [Fact]
         public void SkyComponent_AColouredGlassLetsThroughTheLuminanceOfItsTransmittance()
         {
             // A green glass (a layer's Dielectric material, transmittance 0.2 0.9 0.2) 5 m in front of

@@ -83,6 +83,11 @@ namespace DravoVan.BusinessLayer.Calculation
             LightVector4 color = new LightVector4(0.0);
             double alpha;
 
+            // A first hit (TraceFirst) may be a see-through layer farther along than an opaque one:
+            // the walk starts from the nearest hit.
+            if (!ISect.IsNull(sect) && (sect.Material.IsDelta()) && sect.Thing.EntityType < -1)
+                sect = Scene.Trace(sect.Ray, false, false, false, RenderBackface, "-1");
+
             while (!ISect.IsNull(sect) && (sect.Material.IsDelta()) && sect.Thing.EntityType < -1)
             {
                 LightVector minray; double minBsdfPdf, irradiance;
