@@ -158,12 +158,16 @@ namespace ZENVELOR.Tests
             var palette = new ZENVELOR.WPFControls.ViewModel.WinResultViewModel();
             palette.InitializeData(ui.WindowBll.GetAll().Where(w => w.Name == "W1").ToList());
             Assert.Contains(palette.Images?.Values.AsEnumerable() ?? new string[0], p => Path.GetFileName(p).StartsWith("APSH-"));
-            // The EN 17037 DF result loaded again (as Load Results loads a single task) replaces
-            // the room's DF drawing: the earlier one is cleared first.
-            var load = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);
-            load.SetTaskDetails(new List<TaskDetails> { new TaskDetails { CalculationType = CalculationType.DF, IsComplete = true, ServiceDetails = sent[2] } });
-            Assert.Equal(1, load.LoadCalculatedResult(false));
-            Assert.Single(ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(room.LayerId, CalculationType.DF, GROUPS.EXISTING)));
+            // The EN 17037 DF result and the sDA, daylight illuminance, ASE, UDI, glare, view and
+            // rights-of-light DF results loaded again (as Load Results loads a single task) replace
+            // the room's drawing of their type: the earlier one is cleared first.
+            foreach (var sd in sent.Skip(2))
+            {
+                var load = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);
+                load.SetTaskDetails(new List<TaskDetails> { new TaskDetails { CalculationType = sd.Calc_Type, IsComplete = true, ServiceDetails = sd } });
+                Assert.Equal(1, load.LoadCalculatedResult(false));
+                Assert.Single(ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(room.LayerId, sd.Calc_Type, GROUPS.EXISTING)));
+            }
         }
 
         // Show results of a BREEAM DF and a rights-of-light DF task (AutoCAD, the default textured

@@ -554,6 +554,7 @@ namespace ZENVELOR.UIBase {
                     CalculationType.DaylightIntegrals,
                     CalculationType.DaylightFactor,
                     CalculationType.DF,
+                    CalculationType.ROL, CalculationType.DD, CalculationType.SDA, CalculationType.ASE, CalculationType.UDI, CalculationType.DI, CalculationType.View, CalculationType.SGA, CalculationType.ROLDF,
                     CalculationType.MeanDaylightFactor,
                     CalculationType.WindowFrameVisibleTransmission,
                     CalculationType.SunlightHours,
