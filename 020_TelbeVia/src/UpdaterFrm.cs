@@ -441,7 +441,7 @@ namespace TelbeVia
                 {
                     // mark current version
                     AssemblyName aName = AssemblyName.GetAssemblyName(uiDLL.FullPath);
-                    int index = releaseNotes.FindIndex(x => x.StartsWith($"*Release {aName.Version}"));
+                    int index = releaseNotes.FindIndex(x => x.StartsWith("*Release ") && x.Split()[1] == aName.Version.ToString());
                     if (index >= 0) releaseNotes[index] += "\t\t\t(Current Version)";
                 }
          

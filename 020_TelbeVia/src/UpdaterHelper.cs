@@ -926,7 +926,7 @@ namespace TelbeVia
                     if (ae != null && File.Exists(ae.FullPath))
                     {
                         AssemblyName assName = AssemblyName.GetAssemblyName(ae.FullPath);
-                        int index = notes.FindIndex(x => x.StartsWith(string.Format("*Release {0}", assName.Version)));
+                        int index = notes.FindIndex(x => x.StartsWith("*Release ") && x.Split()[1] == assName.Version.ToString());
                         if (index >= 0)
                             notes[index] += "\t\t\t(Current Version)";
 

@@ -64,9 +64,10 @@ public class UpdateHelperTests
         Directory.CreateDirectory(version);
         Directory.CreateDirectory(app);
         string target = @":%AppData%\Roaming\SELLARIO Software\DaylightForAutocad\{autocad version}";
-        File.WriteAllLines(Path.Combine(version, "dllnames.txt"), new[] { "SELLARIOA.txt" + target, "Pack.zip" + target });
+        File.WriteAllLines(Path.Combine(version, "dllnames.txt"), new[] { "SELLARIOA.txt" + target, "Pack.zip" + target, "ZENVELOR.dll" + target });
         File.WriteAllText(Path.Combine(version, "SELLARIOA.txt"), "A");
-        File.WriteAllText(Path.Combine(version, "Releasenotes.txt"), "*Release 1.0");
+        File.Copy(Path.Combine(Bin, "ZENVELOR.dll"), Path.Combine(version, "ZENVELOR.dll")); // 6.0.0.8
+        File.WriteAllLines(Path.Combine(version, "Releasenotes.txt"), new[] { "*Release 6.0.0.81", "*Release 6.0.0.8" });
         using (var zip = ZipFile.Open(Path.Combine(version, "Pack.zip"), ZipArchiveMode.Create))
         using (var writer = new StreamWriter(zip.CreateEntry("Sub/B.txt").Open()))
             writer.Write("B");
@@ -91,6 +92,8 @@ public class UpdateHelperTests
         Assert.Equal("A", File.ReadAllText(Path.Combine(installed, "2024", "SELLARIOA.txt")));
         Assert.Equal("B", File.ReadAllText(Path.Combine(installed, "2024", "Sub", "B.txt")));
         Assert.StartsWith("Software is now updated", File.ReadAllText(Path.Combine(installed, "Temp Files", "TempDlls", "telbeviar.txt")));
+        // The release notes mark the installed plug-in's release, not a later one its number prefixes.
+        Assert.Equal(new[] { "*Release 6.0.0.81", "*Release 6.0.0.8\t\t\t(Current Version)" }, File.ReadAllLines(Path.Combine(installed, "Temp Files", "TempDlls", "releasenotes.txt")));
     }
 
     [Fact]
