@@ -99,10 +99,10 @@ namespace SelreVel.Revit
             try
             {
                 // The culture is cloned because the current culture object may be read-only; only
-                // the decimal separator is forced to "." so numbers format and parse the same on
-                // every locale, e.g. 1.5 rather than 1,5.
+                // the decimal separators (numbers and percentages) are forced to "." so numbers format
+                // and parse the same on every locale, e.g. 1.5 rather than 1,5.
                 var currentCulture = (CultureInfo)System.Threading.Thread.CurrentThread.CurrentCulture.Clone();
-                currentCulture.NumberFormat.NumberDecimalSeparator = ".";
+                currentCulture.NumberFormat.NumberDecimalSeparator = currentCulture.NumberFormat.PercentDecimalSeparator = ".";
                 System.Threading.Thread.CurrentThread.CurrentCulture = currentCulture;
                 // Setting the default thread cultures makes threads created later use the same "."
                 // separator, not only this one.
