@@ -313,6 +313,39 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void SkyVisibility_PerimeterPointsByTheWallsOfAnAnticlockwiseRoomSeeTheSky()
+        {
+            // The room (its outline anticlockwise, as a Revit room boundary or an outline drawn so)
+            // between side walls, its window in a wall: a perimeter point by a side wall is traced
+            // from just inside the room, not from behind the wall, and sees sky past the low block.
+            Scene.Load(2, 12, (m, t) =>
+            {
+                foreach (var (a, b) in new[] { ((-1.5, 0.0, 0.0), (-0.5, 0.0, 3.0)), ((0.5, 0.0, 0.0), (1.5, 0.0, 3.0)), ((-0.5, 0.0, 0.0), (0.5, 0.0, 1.0)),
+                    ((-0.5, 0.0, 2.5), (0.5, 0.0, 3.0)), ((-1.5, -4.0, 0.0), (-1.5, 0.0, 3.0)), ((1.5, -4.0, 0.0), (1.5, 0.0, 3.0)) })
+                {
+                    int n = m.Vertices.Count;
+                    foreach (var (u, z) in new[] { (0, a.Item3), (1, a.Item3), (1, b.Item3), (0, b.Item3) })
+                        m.Vertices.Add(new LightVector(u == 0 ? a.Item1 : b.Item1, u == 0 ? a.Item2 : b.Item2, z));
+                    t.Add(new LightTriangle(n, n + 1, n + 2, m));
+                    t.Add(new LightTriangle(n, n + 2, n + 3, m));
+                }
+            });
+            foreach (var nz in new[] { 1, -1 }) // its normal up, or down as a mirrored outline's
+            {
+                var room = Scene.Room(Scene.Window());
+                room.Face.Normal = new Vector(0, 0, nz);
+                room.LitAreas[CalculationType.DD] = new DoubleArrayWrapper(new double[2]);
+                var calc = Create(CalculationType.DD);
+                calc.BllObject = new RoomBll();
+                calc.CalcRooms(new List<Room> { room }, Both);
+                var side = room.PerimeterGridPoints.Where(p => Math.Abs(Math.Abs(p.Point.X) - 1.5) < 0.01 && p.Point.Y < -0.5 && p.Point.Y > -2.5).ToList();
+                Assert.Equal(4, side.Count);
+                Assert.All(side, gp => Assert.InRange(gp.Results[0], 1, 100));
+                Assert.InRange(room.LitAreas[CalculationType.DD].Result[0], 11.5, 12); // and the room's lit area reaches its outline
+            }
+        }
+
+        [Fact]
         public void AWallAloneInItsGroupGivesTheSameResultsAsWithTheGroundUnderTheRoom()
         {
             // A flat 15 m high wall 3 m in front of the window is the whole existing group, so the

@@ -354,9 +354,10 @@ namespace DrasaVan.BusinessLayer
                         break;
                     }
                 }
-                // A single triangle segment cannot form a closed contour on its own. In that case
-                // faces are built only when the whole perimeter is at or above the level.
-                if ((segmentList.Count > 1 | allZeroSegments))
+                // A single triangle segment (a corner triangle) is closed by the perimeter pieces
+                // the walk adds. With none, faces are built only when the whole perimeter is at or
+                // above the level.
+                if ((segmentList.Count > 0 | allZeroSegments))
                 {
                     bool pointInZeroZone = true;
                     int p1_Index = 0;

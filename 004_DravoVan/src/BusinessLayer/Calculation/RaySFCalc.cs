@@ -203,9 +203,11 @@ namespace DravoVan.BusinessLayer.Calculation
             {
                 var gp = r.PerimeterGridPoints[i];
                 // Perimeter points are moved 0.015 inward from the room edge before tracing, so a
-                // point lying on a wall does not start its rays inside that wall. The stored grid
+                // point lying on a wall does not start its rays inside that wall. The offset's sign
+                // follows the outline's winding seen from above (IsClockWise is taken against the
+                // face's normal), as OffsetPointFromPrimeter asks. The stored grid
                 // point keeps its position.
-                var gpp = r.OffsetPointFromPrimeter(i, 0.015, null);
+                var gpp = r.OffsetPointFromPrimeter(i, r.Face.IsClockWise == r.Face.Normal.Z > 0 ? 0.015 : -0.015, null);
                 gpp.Z = z;
                 gp.Results[index] = 0;
                 imageHelper.ClearData(raycaster.Data, 0); //we need to clear the image because there might be more than 1 window
@@ -280,7 +282,7 @@ namespace DravoVan.BusinessLayer.Calculation
             for (int i = 0; i < r.PerimeterGridPoints.Count; i++)
             {
                 var gp = r.PerimeterGridPoints[i];
-                var gpp = r.OffsetPointFromPrimeter(i, 0.015, null);
+                var gpp = r.OffsetPointFromPrimeter(i, r.Face.IsClockWise == r.Face.Normal.Z > 0 ? 0.015 : -0.015, null);
                 gpp.Z = z; gp.Results[index] = 0;
                 imageHelper.ClearData(raycaster.Data, 0); //we need to clear the image because there might be more than 1 window
                 foreach (var window in r.Windows)
