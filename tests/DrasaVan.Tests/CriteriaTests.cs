@@ -95,6 +95,22 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void BreeamDi_ARoomIsJudgedByItsSelectedRowWhereTwoRowsShareTheHours()
+        {
+            // Higher education has a 60 % / 1 credit and an 80 % / 2 credit row, both 2000 h; the 80 % one is selected.
+            // The DI report (CsvReport/DefaultReport CreateDI_BREEAM) finds the row again by the hours the room stores;
+            // a room of another space type takes its property's Occupied Space rows.
+            foreach (var type in new[] { "Lecture Room", ClimateCriterion.DefaultSpaceType })
+            {
+                var room = NewRoom(type, "Higher Education");
+                new DrasaVan.BusinessLayer.RoomBll(false).SetClimateDaylightCriteria(room, CalculationType.DI, Regulations.BREEAM);
+                room.DaylightAutonomyResults[0] = room.DaylightAutonomyResults[2] = 2500;
+                var rd = Assert.IsType<DIBREEAMResultDetails>(CalculationResults.GetInstance(CalculationType.DI, Regulations.BREEAM).GetResults(room));
+                Assert.Equal(new[] { 0.8, 2 }, new[] { rd.AreaToComply, rd.AchievedCredit });
+            }
+        }
+
+        [Fact]
         public void En17037_LevelsAndUnknownSpace()
         {
             var sda = Crit<SDAEN17037Criterion>(CalculationType.SDA, Regulations.EN17037);

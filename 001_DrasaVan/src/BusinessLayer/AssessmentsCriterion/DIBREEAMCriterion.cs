@@ -116,7 +116,8 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
         public override ClimateCriterion GetCriterion(ClimateCriterion conditions)
         {
             // Selected requests match the flagged row. Unselected requests match the row with the
-            // exact TargetHours, and both pair comparisons ignore case.
+            // exact TargetHours (the selected one first where rows share them), and both pair
+            // comparisons ignore case.
             ClimateCriterion criterion = null;
             if (conditions.IsSelected)
             {
@@ -134,18 +135,18 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
                         c.PropertyType.Equals(conditions.PropertyType, StringComparison.OrdinalIgnoreCase)
                         && c.SpaceType.Equals(conditions.SpaceType, StringComparison.OrdinalIgnoreCase)
                         && c.TargetHours == conditions.TargetHours
-                    ).FirstOrDefault();
+                    ).OrderByDescending(c => c.IsSelected).FirstOrDefault();
 
             }
 
             // The fallbacks use case-sensitive Equals. They try the same property with the default
-            // space, then the default pair, then any default-property row.
+            // space (its selected row first), then the default pair, then any default-property row.
             if (criterion == null)
             {
                 criterion = Criteria.Where(
                     c =>
                         c.PropertyType.Equals(conditions.PropertyType) && c.SpaceType.Equals(DefaultSpaceType)
-                    ).FirstOrDefault();
+                    ).OrderByDescending(c => c.IsSelected).FirstOrDefault();
 
                 if (criterion == null)
                 {
