@@ -34,6 +34,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
   private bool isWindow;
   private int winId;
   private int entCount;
+  private int linesWritten;
   private StreamWriter writer = (StreamWriter) null;
   private AcadWorldDraw wDraw;
   private AcadViewportDraw vportDraw;
@@ -173,7 +174,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       this.LoadUniqueMaterials();
     this.writer = sw;
     // With no writer, triangles are collected in memory and returned; with one the list stays
-    // empty, as the per-entity count checks read it either way.
+    // empty, and the per-entity count checks add the lines written.
     this.tris = new List<LEntity>();
     this.uniqueWindowIdsInGroup = new Dictionary<string, string>();
     if (groupName == GROUPS.SURROUNDING.ToString())
@@ -300,7 +301,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       int savingMode = ent is RasterImage ? 1 : this.SetMaterial(layerName);
       // The triangle count is taken before triangulating, so that only entities that added
       // triangles update the material data.
-      int count = this.tris.Count;
+      int count = this.tris.Count + this.linesWritten;
       if (ent is BlockReference blockReference)
       {
         BlockTableRecord blockTableRecord = acTrans.GetObject(blockReference.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
@@ -326,7 +327,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
         this.TriangulateImage((RasterImage) ent, layerName, acTrans);
       else
         this.Triangulate(ent);
-      if (this.tris.Count > count)
+      if (this.tris.Count + this.linesWritten > count)
         this.UpdateMaterialDict(savingMode, groupName);
     }
     catch (Exception ex)
@@ -540,9 +541,9 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
             if ((DisposableWrapper) xref_db != (DisposableWrapper) null)
               num1 = this.SetMaterial(entity.Layer);
             this.performTransform = true;
-            int count = this.tris.Count;
+            int count = this.tris.Count + this.linesWritten;
             this.Triangulate(entity);
-            if (this.tris.Count > count)
+            if (this.tris.Count + this.linesWritten > count)
               this.UpdateMaterialDict(num1, groupname);
             this.performTransform = false;
           }
@@ -627,6 +628,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       this.v1 = vertices[3];
       this.v2 = vertices[2];
       this.writer.WriteLine(string.Format("{0:F6} {1:F6} {2:F6} {3:F6} {4:F6} {5:F6} {6:F6} {7:F6} {8:F6} {9} UV 0 0 0 1 0 0 1 1 0 {10} {11}", (object) (this.v0.X - this.shift.X), (object) (this.v0.Y - this.shift.Y), (object) (this.v0.Z - this.shift.Z), (object) (this.v1.X - this.shift.X), (object) (this.v1.Y - this.shift.Y), (object) (this.v1.Z - this.shift.Z), (object) (this.v2.X - this.shift.X), (object) (this.v2.Y - this.shift.Y), (object) (this.v2.Z - this.shift.Z), (object) this.entCount, (object) this.lyr_material.Item1.LayerID, (object) this.lyr_material.Item2.MaterialString));
+      this.linesWritten += 2;
     }
     else
     {
@@ -689,7 +691,10 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
             (this.v1, this.v2) = (this.v2, this.v1);
         }
         if (this.writer != null)
+        {
           this.writer.WriteLine(string.Format("{0:F6} {1:F6} {2:F6} {3:F6} {4:F6} {5:F6} {6:F6} {7:F6} {8:F6} {9} {10} {11} {12}", (object) (this.v0.X - this.shift.X), (object) (this.v0.Y - this.shift.Y), (object) (this.v0.Z - this.shift.Z), (object) (this.v1.X - this.shift.X), (object) (this.v1.Y - this.shift.Y), (object) (this.v1.Z - this.shift.Z), (object) (this.v2.X - this.shift.X), (object) (this.v2.Y - this.shift.Y), (object) (this.v2.Z - this.shift.Z), (object) this.entCount, (object) this.lyr_material.Item1.LayerID, (object) this.lyr_material.Item2.MaterialString, (object) this.tag));
+          ++this.linesWritten;
+        }
         else
           this.AddTriangle(this.v0, this.v1, this.v2, this.shift.X, this.shift.Y, this.shift.Z);
       }

@@ -508,6 +508,7 @@ namespace ZENVELOR.Client
             {
                 triBll.Triangulate(filename, assetfilepath, triangulateWindows,
                     Settings.MaterialLibrary.Instance, shiftCoord, Settings.ProjectDetails.Instance.ConversionExclusionTypes);
+                UpdateMaterialMaps(group, triBll.MaterialMaps);
             }
 
             md.BriroliaDir = jobDir;
