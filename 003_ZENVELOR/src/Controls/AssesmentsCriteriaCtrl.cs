@@ -41,6 +41,9 @@ namespace ZENVELOR.Controls
             {
                 foreach (var byReg in byCalc.Value)
                 {
+                    // The point-in-time target has its own box, which the project settings save first.
+                    if (byCalc.Key == BridaNex.Helper.CalculationType.PointInTime && byReg.Key == BridaNex.Helper.Regulations.BREEAM)
+                        continue;
                     var c = byReg.Value;
                     var row = dataGridView_Criteria.Rows.Add(byCalc.Key, byReg.Key, c.PassTarget, c.RatioTarget, c.PassTolerance);
                     dataGridView_Criteria.Rows[row].Tag = c;
