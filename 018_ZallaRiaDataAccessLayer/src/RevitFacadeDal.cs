@@ -240,7 +240,8 @@ namespace ZallaRia.DataAccessLayer
 				return null;
 
 			var wrappedFace = Wrapper.WrapEntity.WrapFace(face, element.Id, Transform.Identity);
-			if (excludedOrientations.HasElement() && excludedOrientations.Contains(GetFaceType(face.ComputeNormal(UV.Zero))))
+			// The orientations ticked to ignore, as AutoCAD reads them (Vector.Ignore).
+			if (face.ComputeNormal(UV.Zero).ToWorldVector().Ignore(excludedOrientations))
 				return null;
 
 			var gridPoints = CreateGridPoints(face, quadLength, out var gridNormals, null, false);
@@ -257,6 +258,9 @@ namespace ZallaRia.DataAccessLayer
 				SurfaceArea = face.Area * toMeter * toMeter,
 				Name = element.Name,
 				VertexBased = true,
+				// The highlight material the face is painted with: the register pane keeps the mesh by it, and
+				// GetIDsFromMesh paints the face with it again.
+				MaterialId = facadeMaterial == null ? null : Wrapper.WrapEntity.WrapId(facadeMaterial.Id),
 			};
 			for (int i = 0; i < gridPoints.Count; i++)
 			{
@@ -264,18 +268,6 @@ namespace ZallaRia.DataAccessLayer
 				mesh.Vertices.Add(new Vertex(gridPoints[i].ToWorldPoint(), new LightVector(normal.X, normal.Y, normal.Z)));
 			}
 			return mesh;
-		}
-
-		/// <summary>
-		/// The orientation class of a face normal: top or bottom when (almost) horizontal, vertical
-		/// when (almost) level, otherwise an upper or lower slope.
-		/// </summary>
-		private static FaceType GetFaceType(XYZ normal)
-		{
-			if (normal.Z >= 0.999) return FaceType.Top;
-			if (normal.Z <= -0.999) return FaceType.Bottom;
-			if (Math.Abs(normal.Z) <= 0.001) return FaceType.Vertical;
-			return normal.Z > 0 ? FaceType.Upper : FaceType.Lower;
 		}
 
 		/// <summary>

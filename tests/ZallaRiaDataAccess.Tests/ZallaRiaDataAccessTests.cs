@@ -778,5 +778,31 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(ElementId.InvalidElementId, handler.CreateElementId("12"));
             Assert.Equal(12, handler.GetElementIdAsLongValue(handler.CreateElementId(12L)));
         }
+
+        // Facade registration (FacadeBll.CreateMeshes, as the register pane's Facade tab calls it) with orientations ticked
+        // to ignore: they mean what Vector.Ignore says, as in AutoCAD - Lower drops a face looking up (the south wall's top),
+        // Upper one looking down; the wall's top was read as "Top", so Lower kept it and meshed it. A mesh kept carries the
+        // highlight material its face is painted with, by which the pane keeps the pick (RegisterFacadeRevitVM.GetNativebject)
+        // and GetIDsFromMesh paints it again (with none, every pick was dropped and nothing saved).
+        [Fact]
+        public void FacadeMeshesSkipTheOrientationsTickedToIgnoreAsInAutoCad()
+        {
+            var wall = doc.GetElement(new ElementId(10));
+            var faces = wall.get_Geometry(new Options()).OfType<Solid>().SelectMany(s => s.Faces.Cast<Autodesk.Revit.DB.Face>()).ToList();
+            ID FaceId(Func<XYZ, bool> normal) => new ID(new ElementId(10)) { NativeObject = faces.First(f => normal(f.ComputeNormal(UV.Zero))) };
+            var bll = new DrasaVan.BusinessLayer.FacadeBll();
+
+            conn.StartTransaction();
+            var topKept = bll.CreateMeshes(new[] { FaceId(n => n.Z > 0.9) }, 0.05, System.Drawing.Color.Empty, new List<FaceType> { FaceType.Upper }, conn);
+            var top = bll.CreateMeshes(new[] { FaceId(n => n.Z > 0.9) }, 0.05, System.Drawing.Color.Empty, new List<FaceType> { FaceType.Lower }, conn);
+            var side = bll.CreateMeshes(new[] { FaceId(n => n.Y < -0.9) }, 0.05, System.Drawing.Color.Red, new List<FaceType> { FaceType.Lower }, conn);
+            conn.CommitTransaction();
+
+            Assert.NotEmpty(Assert.Single(topKept).Vertices);
+            Assert.Empty(top);
+            Assert.NotEmpty(Assert.Single(side).Vertices);
+            var material = doc.GetElement((ElementId)Assert.IsType<ID>(side[0].MaterialId).SessionId) as Autodesk.Revit.DB.Material;
+            Assert.Equal("SELLARIO_Facade_Red_Material", material?.Name);
+        }
     }
 }
