@@ -285,6 +285,24 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void AmenitySlopedLShape_TrianglesOutsideTheOutlineAreDropped()
+        {
+            // A sloped L-shaped terrace (6 x 6 less a 3 x 3 corner, 30 degrees up) goes to the base grid and triangles
+            // (AcadAmenityRegisterBll); its sun falls off across it, and x < 3.3 reaches the contour: 18.9 m2 lit.
+            double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
+            var outline = new[] { (0.0, 0.0), (6.0, 0.0), (6.0, 3.0), (3.0, 3.0), (3.0, 6.0), (0.0, 6.0) }.Select(p => new Point3D(p.Item1, p.Item2 * c, p.Item2 * s)).ToList();
+            var amenity = new Amenity { Face = new Face(outline) { Normal = new Vector(0, -s, c) }, GridSpacing = 0.3001 };
+            var bll = new AmenityBll(false);
+            bll.CreateGridPoints(amenity);
+            bll.CreateTriangles(amenity);
+            foreach (var gp in amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints)) gp.Results = new double[] { 1 - gp.Point.X / 6, 0 };
+            amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[2]);
+            amenity.ContourFaces = Enumerable.Range(0, 20).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray();
+            bll.CalculateContour(amenity, 0.45, CalculationType.AMENITY, GROUPS.EXISTING);
+            Assert.Equal(18.9, amenity.LitAreas[CalculationType.AMENITY].Result[0], 1);
+        }
+
+        [Fact]
         public void ResultImage_IsLaidOutInTheFrameTheImageIsPlacedIn()
         {
             // The climate writers set the texturing face's Transformation to the room's window-aligned frame, make the

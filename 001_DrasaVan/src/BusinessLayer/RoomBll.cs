@@ -566,8 +566,8 @@ namespace DrasaVan.BusinessLayer
 
         /// <summary>
         /// Delaunay triangulation (Bowyer-Watson) of the perimeter grid points followed by the area
-        /// grid points; triangle corners index that combined list. On a horizontal face the
-        /// triangles whose centre lies outside the face are dropped.
+        /// grid points; triangle corners index that combined list. Triangles whose centre lies outside
+        /// the face (taken in its own plane when it is not horizontal) are dropped.
         /// </summary>
         protected void CreateMeshTriangles(Room room)
         {
@@ -601,9 +601,10 @@ namespace DrasaVan.BusinessLayer
                 tris.RemoveAll(bad.Contains);
                 tris.AddRange(edges.Select(e => new[] { e.Item1, e.Item2, i }));
             }
+            Face inPlane = cs == null ? room.Face : new Face(room.Face.Vertecies.Select(p => p.ToLocal(cs)).ToList());
             foreach (var t in tris.Where(t => t.All(v => v < n)))
             {
-                if (cs == null && !room.Face.IsWithin(new Point3D((pts[t[0]].X + pts[t[1]].X + pts[t[2]].X) / 3, (pts[t[0]].Y + pts[t[1]].Y + pts[t[2]].Y) / 3, pts[t[0]].Z)))
+                if (!inPlane.IsWithin(new Point3D((pts[t[0]].X + pts[t[1]].X + pts[t[2]].X) / 3, (pts[t[0]].Y + pts[t[1]].Y + pts[t[2]].Y) / 3, pts[t[0]].Z)))
                 {
                     continue;
                 }
