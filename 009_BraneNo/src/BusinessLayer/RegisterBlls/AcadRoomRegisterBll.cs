@@ -391,7 +391,8 @@ namespace BraneNo.BusinessLayer.RegisterBlls
             // Entries beyond this list are skipped.
             List<BridaNex.Helper.CalculationType> calcs = new List<BridaNex.Helper.CalculationType>() { BridaNex.Helper.CalculationType.ROL, BridaNex.Helper.CalculationType.ROL, BridaNex.Helper.CalculationType.DD,
                 BridaNex.Helper.CalculationType.DD,BridaNex.Helper.CalculationType.ROL, BridaNex.Helper.CalculationType.DD, BridaNex.Helper.CalculationType.DF, BridaNex.Helper.CalculationType.DF,
-                BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.CalculationType.UDI,  BridaNex.Helper.CalculationType.UDI };
+                BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.CalculationType.UDI,  BridaNex.Helper.CalculationType.UDI,
+                BridaNex.Helper.CalculationType.View, BridaNex.Helper.CalculationType.View };
 
             for (int i = 0; i < r.ContourIds.Length; i++)
             {
