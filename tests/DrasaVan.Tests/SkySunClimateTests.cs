@@ -266,40 +266,31 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
-        public void AmenityTurnedLShape_FullySunlitReadsItsWholeArea()
+        public void AmenityLShapes_LitAreaOfTheTurnedAndTheSlopedOne()
         {
-            // An L-shaped garden (6 x 6 less a 3 x 3 corner) turned 30 degrees, registered with its grid and triangles;
-            // every point gets 150 minutes of sun, the engine contours at 120 minutes (RayAmenityCalc.CalcAmenities).
-            // The triangulation holds no triangle on an outline edge by the inner corner; the lit area is the 27 m2.
+            // An L-shaped garden (6 x 6 less a 3 x 3 corner), registered with its grid and triangles (AcadAmenityRegisterBll).
+            // Turned 30 degrees, every point gets 150 minutes of sun and the engine contours at 120 minutes
+            // (RayAmenityCalc.CalcAmenities): the triangulation holds no triangle on an outline edge by the inner corner;
+            // the lit area is the 27 m2. Sloped 30 degrees up, triangles outside the outline are dropped in its own plane:
+            // its sun falls off across it and x < 3.3 reaches the contour, 18.9 m2 lit.
             double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
-            var outline = new[] { (0.0, 0.0), (6.0, 0.0), (6.0, 3.0), (3.0, 3.0), (3.0, 6.0), (0.0, 6.0) }.Select(p => new Point3D(p.Item1 * c - p.Item2 * s, p.Item1 * s + p.Item2 * c, 0)).ToList();
-            var amenity = new Amenity { Face = new Face(outline) { Normal = new Vector(0, 0, 1) }, GridSpacing = 0.3 };
-            var bll = new AmenityBll(false);
-            bll.CreateGridPoints(amenity);
-            bll.CreateTriangles(amenity);
-            foreach (var gp in amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints)) gp.Results = new double[] { 150, 0 };
-            amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[2]);
-            amenity.ContourFaces = Enumerable.Range(0, 20).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray();
-            bll.CalculateContour(amenity, 119.999, CalculationType.AMENITY, GROUPS.EXISTING);
-            Assert.Equal(27, amenity.LitAreas[CalculationType.AMENITY].Result[0], 1);
-        }
-
-        [Fact]
-        public void AmenitySlopedLShape_TrianglesOutsideTheOutlineAreDropped()
-        {
-            // A sloped L-shaped terrace (6 x 6 less a 3 x 3 corner, 30 degrees up) goes to the base grid and triangles
-            // (AcadAmenityRegisterBll); its sun falls off across it, and x < 3.3 reaches the contour: 18.9 m2 lit.
-            double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
-            var outline = new[] { (0.0, 0.0), (6.0, 0.0), (6.0, 3.0), (3.0, 3.0), (3.0, 6.0), (0.0, 6.0) }.Select(p => new Point3D(p.Item1, p.Item2 * c, p.Item2 * s)).ToList();
-            var amenity = new Amenity { Face = new Face(outline) { Normal = new Vector(0, -s, c) }, GridSpacing = 0.3001 };
-            var bll = new AmenityBll(false);
-            bll.CreateGridPoints(amenity);
-            bll.CreateTriangles(amenity);
-            foreach (var gp in amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints)) gp.Results = new double[] { 1 - gp.Point.X / 6, 0 };
-            amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[2]);
-            amenity.ContourFaces = Enumerable.Range(0, 20).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray();
-            bll.CalculateContour(amenity, 0.45, CalculationType.AMENITY, GROUPS.EXISTING);
-            Assert.Equal(18.9, amenity.LitAreas[CalculationType.AMENITY].Result[0], 1);
+            var l = new[] { (0.0, 0.0), (6.0, 0.0), (6.0, 3.0), (3.0, 3.0), (3.0, 6.0), (0.0, 6.0) };
+            double LitArea(Face face, double spacing, Func<GridPoint, double> result, double contour)
+            {
+                var amenity = new Amenity { Face = face, GridSpacing = spacing };
+                var bll = new AmenityBll(false);
+                bll.CreateGridPoints(amenity);
+                bll.CreateTriangles(amenity);
+                foreach (var gp in amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints)) gp.Results = new double[] { result(gp), 0 };
+                amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[2]);
+                amenity.ContourFaces = Enumerable.Range(0, 20).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray();
+                bll.CalculateContour(amenity, contour, CalculationType.AMENITY, GROUPS.EXISTING);
+                return amenity.LitAreas[CalculationType.AMENITY].Result[0];
+            }
+            var turned = new Face(l.Select(p => new Point3D(p.Item1 * c - p.Item2 * s, p.Item1 * s + p.Item2 * c, 0)).ToList()) { Normal = new Vector(0, 0, 1) };
+            Assert.Equal(27, LitArea(turned, 0.3, gp => 150, 119.999), 1);
+            var sloped = new Face(l.Select(p => new Point3D(p.Item1, p.Item2 * c, p.Item2 * s)).ToList()) { Normal = new Vector(0, -s, c) };
+            Assert.Equal(18.9, LitArea(sloped, 0.3001, gp => 1 - gp.Point.X / 6, 0.45), 1);
         }
 
         [Fact]
