@@ -354,12 +354,15 @@ namespace ZENVELOR.Tests
                 ((ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DF, Regulations.EN17037)).Criteria[0]);
         }
 
-        // Settings: the point-in-time target lux typed into its box on the project settings is the
-        // one saved (the criteria tab, saved after it, wrote back the value it showed when opened).
+        // Settings: the project's daylight factor sky (overcast, the one sky the DF write-back's sky
+        // factory and the converter's Radiance sky file both build) is kept when the settings are
+        // opened and saved; the DF write-back then builds its sky from it. The point-in-time target lux typed
+        // into its box is the one saved (the criteria tab, saved after it, wrote back the value it showed when opened).
         [Fact]
-        public void Project_settings_save_the_typed_point_in_time_target()
+        public void Project_settings_keep_the_overcast_daylight_factor_sky()
         {
             var ui = Ui();
+            ProjectDetails.Instance.DaylightFactorSkyType = SkyType.Overcast;
             ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTime, Regulations.BREEAM).PassTarget = 321;
             var climate = Path.Combine(Helper.GetConfigFolder(), "Climate Files", "GBR_London.epw");
             Directory.CreateDirectory(Path.GetDirectoryName(climate));
@@ -373,29 +376,8 @@ namespace ZENVELOR.Tests
             ctrl.Controls.Find("textBox_PointInTimeTargetLux", true)[0].Text = "400";
             Assert.True(ctrl.Save());
             timer.Dispose();
-            Assert.Equal(400, ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTime, Regulations.BREEAM).PassTarget);
-        }
-
-        // Settings: the project's daylight factor sky (overcast, the one sky the DF write-back's sky
-        // factory and the converter's Radiance sky file both build) is kept when the settings are
-        // opened and saved; the DF write-back then builds its sky from it.
-        [Fact]
-        public void Project_settings_keep_the_overcast_daylight_factor_sky()
-        {
-            var ui = Ui();
-            ProjectDetails.Instance.DaylightFactorSkyType = SkyType.Overcast;
-            var climate = Path.Combine(Helper.GetConfigFolder(), "Climate Files", "GBR_London.epw");
-            Directory.CreateDirectory(Path.GetDirectoryName(climate));
-            File.WriteAllText(climate, "");
-            ProjectDetails.Instance.WeatherFilePath = climate;
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { f.Close(); break; } };
-            timer.Start();
-            var ctrl = new ProjectSettingsCtrl(ui);
-            ctrl.Populate();
-            Assert.True(ctrl.Save());
-            timer.Dispose();
             Assert.Equal(SkyType.Overcast, ProjectDetails.Instance.DaylightFactorSkyType);
+            Assert.Equal(400, ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.PointInTime, Regulations.BREEAM).PassTarget);
             Assert.NotNull(DrasaVan.BusinessLayer.DiagramType.SkyIlluminanceFactory.CreateBySkyType(ProjectDetails.Instance.DaylightFactorSkyType, 0, 51.5, 0, new DateTime(2026, 3, 21, 12, 0, 0)));
         }
 
