@@ -97,13 +97,13 @@ namespace SelteVel.Reports
                 cells[8].Content = CreateCellValue(window.SunlightWinterExisting);
                 cells[9].Content = CreateCellValue(window.SunlightWinterProposed);
                 cells[10].Content = window.SunlightWinterExisting <= 0 ? "N/A" : (object)Helper.Ratio(window.SunlightWinterProposed, window.SunlightWinterExisting, RoundingPrecision);
-                cells[20].Content = window.SunlightAnnualProposed < 0 ? "N/A" : string.Format("=IF(OR(G{0}>={1},H{0}>=0.8),\"YES\",\"NO\")", currentRow, apsh);
-                cells[23].Content = window.SunlightWinterProposed < 0 ? "N/A" : string.Format("=IF(OR(J{0}>={1},K{0}>=0.8),\"YES\",\"NO\")", currentRow, wpsh);
+                cells[20].Content = window.SunlightAnnualProposed < 0 || window.SunlightAnnualExisting < 0 ? "N/A" : string.Format("=IF(OR(G{0}>={1},H{0}>=0.8),\"YES\",\"NO\")", currentRow, apsh);
+                cells[23].Content = window.SunlightWinterProposed < 0 || window.SunlightWinterExisting < 0 ? "N/A" : string.Format("=IF(OR(J{0}>={1},K{0}>=0.8),\"YES\",\"NO\")", currentRow, wpsh);
                 Room room = window.Room;
                 if (room != null && (i == wins.Count - 1 || wins[i + 1].Room == null || room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId)))
                 {
-                    cells[26].Content = room.SunlightAnnualPr < 0 ? "N/A" : (room.SunlightAnnualPr >= apsh || room.SunlightAnnualPr >= 0.8 * room.SunlightAnnualEx ? "YES" : "NO");
-                    cells[29].Content = room.SunlightWinterPr < 0 ? "N/A" : (room.SunlightWinterPr >= wpsh || room.SunlightWinterPr >= 0.8 * room.SunlightWinterEx ? "YES" : "NO");
+                    cells[26].Content = room.SunlightAnnualPr < 0 || room.SunlightAnnualEx < 0 ? "N/A" : (room.SunlightAnnualPr >= apsh || room.SunlightAnnualPr >= 0.8 * room.SunlightAnnualEx ? "YES" : "NO");
+                    cells[29].Content = room.SunlightWinterPr < 0 || room.SunlightWinterEx < 0 ? "N/A" : (room.SunlightWinterPr >= wpsh || room.SunlightWinterPr >= 0.8 * room.SunlightWinterEx ? "YES" : "NO");
                 }
                 rows.Add(row);
                 currentRow++;
