@@ -152,10 +152,11 @@ namespace ZallaRia.DataAccessLayer
 		{
 			layer = layer.ToUpper();
 
-			// Names are compared in upper case on both sides, so the layer match ignores case and
-			// matches on a substring. When no style matches, nothing is deleted.
+			// Names are compared whole in upper case on both sides, so the layer match ignores case
+			// (ROLDF_EXISTING, which holds DF_EXISTING, is another calculation's style). When no style
+			// matches, nothing is deleted.
 			var analysisDisplayStyles = new FilteredElementCollector(document).OfClass(typeof(AnalysisDisplayStyle))
-							.Cast<AnalysisDisplayStyle>().Where(ans => ans.Name.ToUpper().Contains(layer)).ToList();
+							.Cast<AnalysisDisplayStyle>().Where(ans => ans.Name.ToUpper() == layer).ToList();
 			if (analysisDisplayStyles.Count == 0) return;
 
 			// An empty HandleId on the first id means every id is resolved against the active
@@ -201,9 +202,7 @@ namespace ZallaRia.DataAccessLayer
                 for (int j = 0; j < analysisDisplayStyles.Count; ++j)
                 {
                     var analMatSet = analysisDisplayStyles[j];
-                    // The key combines the element id with the display style name. For this
-                    // reason, removal looks up every style whose name contains the layer, not just
-                    // one.
+                    // The key combines the element id with the display style name.
                     var hash = GetHashCode(elemId, analMatSet.Name);
                     if (_sfp_indices.ContainsKey(hash))
                     {

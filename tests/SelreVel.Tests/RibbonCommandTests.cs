@@ -266,6 +266,31 @@ namespace SelreVel.Tests
             finally { DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = true; }
         }
 
+        // Analysis results (texture results off) of a DF and a rights-of-light DF result on the room, drawn by their
+        // writers: clearing the room's DF results, as a DF task's preparation does, takes off the DF drawing only (the
+        // ROLDF drawing went too: its display style's name, ROLDF_EXISTING, holds DF_EXISTING).
+        [Fact]
+        public void ClearingTheRoomsDfAnalysisResults_KeepsItsRolDfAnalysisResults()
+        {
+            DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = false;
+            try
+            {
+                var room = Ui.RoomBll.GetAll().Single();
+                room.AreaGridPoints = new List<GridPoint> { new GridPoint(new LightVector(room.Face.Centre.X, room.Face.Centre.Y, room.CalculationHeight), new LightVector(0, 0, 1), new[] { 2.0, 0 }) };
+                Func<CalculationType, ServiceDetails> details = type => new ServiceDetails { Calc_Type = type, SkyDistrib = SkyType.NoSky, Rooms = new List<Room> { room }, RenderingGroups = new List<GROUPS> { GROUPS.EXISTING } };
+                new EventHandlerObject().Raise(() =>
+                {
+                    ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF).WriteResults(details(CalculationType.DF));
+                    ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.ROLDF).WriteResults(details(CalculationType.ROLDF));
+                    ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF).ClearResults(details(CalculationType.DF));
+                }, true);
+                App.RaiseIdling();
+                var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1"));
+                Assert.Equal(new[] { "ROLDF_EXISTING" }, sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).Select(p => sfm.GetResultSchema(p.ResultIndex).Name));
+            }
+            finally { DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = true; }
+        }
+
         // Amenity results: the floor picked in the register form's manual selection is registered as an
         // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. DravoVan takes the
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
