@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using DrasaVan.BusinessLayer.AssessmentsCriterion;
+using DrasaVan.BusinessLayer.Calculation;
+using DrasaVan.BusinessLayer.DiagramType;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
@@ -271,6 +273,22 @@ namespace DrasaVan.Tests
             room.LitAreas[CalculationType.SE] = new DoubleArrayWrapper(new double[] { 180, 240 });
             var rd = Assert.IsType<SEResultDetails>(CalculationResults.GetInstance(CalculationType.SE).GetResults(room));
             Assert.Equal(new[] { "Medium", "High" }, new[] { rd.ExistingRating, rd.ProposedRating });
+        }
+
+        [Fact]
+        public void SeRoomRun_PutsTheRoomsSunMinutesInItsSeSlotsAndKeepsItsApsh()
+        {
+            // An SE task runs on the rooms GetSE sends; RayAPSHCalc.CalcRoom ends each room with the helper's
+            // SetRoomResults over the sun dots its windows saw (one a minute on the SE test day).
+            var room = NewRoom();
+            room.SunlightSummer = new[] { 30f, 28f };
+            room.SunlightWinter = new[] { 6f, 5f };
+            room.LitAreas[CalculationType.SE] = new DoubleArrayWrapper(new double[] { -1, -1 });
+            var dots = Enumerable.Range(0, 150).Select(i => new SunDot { Season = "SummerDot", weightSummer = 1f }).ToList();
+            new SECalcHelper(null).SetRoomResults(dots, room, GROUPS.EXISTING);
+            // The SE sheet reads 2.5 hours for the room; its APSH stays as the APSH run left it.
+            Assert.Equal(2.5, Assert.IsType<SEResultDetails>(CalculationResults.GetInstance(CalculationType.SE).GetResults(room)).ExistingHours);
+            Assert.Equal(36, room.SunlightAnnualEx);
         }
 
         [Fact]

@@ -152,6 +152,15 @@ namespace DrasaVan.BusinessLayer.Calculation
             return this.imageHelper.DrawHeader(this.calcObj.ModelName, winId, strEx, strPr, $"{calcObj.CalcType}#{this.seDate}");
         }
 
+        public override void SetRoomResults(List<SunDot> sundots, Room room, GROUPS gr)
+        {
+            // The room's sunlit minutes go to its SE slots (0 existing, 1 proposed), as the windows'
+            // go to SunlightExposure; its sunlight hours keep the room's APSH.
+            double minutes = 0;
+            sundots.ForEach(sd => minutes += sd.weightSummer + sd.weightWinter);
+            room.LitAreas[CalculationType.SE].Result[gr == GROUPS.EXISTING ? 0 : 1] = minutes;
+        }
+
         public override void SetWindowResults(Window win, double [] results)
         {
             if (this.hasEx)
