@@ -304,6 +304,18 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void View_RoomDepthIsMeasuredFromAWallWindowWhenARoofLightComesFirst()
+        {
+            // The CSV View report's Room Depth column (CsvReport.CreateView); a roof light has no depth (Room.GetRoomDepth).
+            var room = NewRoom(); // 4 x 4 m
+            room.LitAreas[CalculationType.View] = new DoubleArrayWrapper(new double[21]);
+            room.Windows.Add(new Window { Face = new Face(new List<Point3D> { new Point3D(1, 1, 2.5), new Point3D(2, 1, 2.5), new Point3D(2, 2, 2.5), new Point3D(1, 2, 2.5) }) { Normal = new Vector(0, 0, 1) } });
+            room.Windows.Add(new Window { Face = new Face(new List<Point3D> { new Point3D(1, -0.1, 1), new Point3D(3, -0.1, 1), new Point3D(3, -0.1, 2), new Point3D(1, -0.1, 2) }) { Normal = new Vector(0, -1, 0) } });
+            var rd = Assert.IsType<ViewResultDetails>(CalculationResults.GetInstance(CalculationType.View).GetResults(room));
+            Assert.Equal(4.0, Math.Round(rd.RoomDepth, 6));
+        }
+
+        [Fact]
         public void PartO_UnitsGroupByFlatElseByBuilding()
         {
             var partO = Crit<PartOCriterion>(CalculationType.PartO, Regulations.PartO);

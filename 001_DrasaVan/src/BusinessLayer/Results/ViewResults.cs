@@ -281,8 +281,9 @@ namespace DrasaVan.BusinessLayer.Results
         }
 
         /// <summary>
-        /// Sums the areas of all windows, but measures depth only from the first window. With no
-        /// windows, RoomDepth keeps its default value.
+        /// Sums the areas of all windows, but measures depth only from the first window that is not
+        /// a roof light (a roof light has no depth; Room.GetAlignedCoordinateSystem picks the same
+        /// window). With no windows, RoomDepth keeps its default value.
         /// </summary>
         private void GetRoomDepth(Room r, ViewResultDetails rd)
         {
@@ -293,7 +294,7 @@ namespace DrasaVan.BusinessLayer.Results
                 {
                     rd.WinsArea += w.Face.Area;
                 }
-                rd.RoomDepth = r.GetRoomDepth(r.Windows[0]);
+                rd.RoomDepth = r.GetRoomDepth(r.Windows.Find(w => !w.IsRoofLight) ?? r.Windows[0]);
             }
         }
 
