@@ -102,11 +102,11 @@ namespace BraneNo.Autocad
 				uiBase.EntityBll.CreateLayer(layerName, Color.Cyan, false, false, false, this.conn, false, 0);
 
 				// The confirmation comes after the transaction has started and the old normals are
-				// deleted. Answering "No" returns without committing.
+				// deleted. Answering "No", or cancelling, returns without committing.
 				if (doSpin && notWindows > 0)
 				{
 					string message = $"\n{notWindows} faces are not window layers. Do you still want to Spin them?";
-					if (uiBase.EntityBll.GetUserOptions(message, new[] { "Yes", "No" }).ToLower().StartsWith("n"))
+					if (!uiBase.EntityBll.GetUserOptions(message, new[] { "Yes", "No" }).ToLower().StartsWith("y"))
 						return;
 				}
 
