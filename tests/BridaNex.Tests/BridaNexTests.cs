@@ -163,4 +163,20 @@ public class BridaNexTests
         // The register lays the grid out along the first edge; every point lies within the outline (y 0..5, x left of 30 - 0.8 y).
         Assert.All(amenity.AreaGridPoints, gp => Assert.True(gp.Point.Y < 5 && gp.Point.X < 30 - 0.8 * gp.Point.Y));
     }
+
+    [Fact]
+    public void NewProjectCalculatesWithTheCpuMethodTheApplicationSettingsSave()
+    {
+        // SELLARIOSettings' application tab saves its CPU entry as RenderingMethod.Radiance (and its GPU entry, the one
+        // that shows the TDR delay, as GpuCalculationMethod); a new drawing's project takes the saved method
+        // (ProjectDetails.LoadConvertOptions), and the calculation service looks for the CPU grid file when it is Standard.
+        var file = Path.Combine(Root, Guid.NewGuid() + ".txt");
+        Directory.CreateDirectory(Root);
+        File.WriteAllLines(file, new string[0]);
+        Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.CloseAll();
+        Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Open(file);
+        DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.RenderingMethod = Helper.RenderingMethod.Radiance;
+        DrasaVan.BusinessLayer.Settings.ProjectDetails.Load();
+        Assert.Equal(Helper.RenderingMethod.Standard, DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.RenderingMethod);
+    }
 }
