@@ -476,7 +476,9 @@ namespace BraneNo.Autocad
         var amenities = amenityBll.GetFromCommand("\nSelect amenities", true);
         // Amenities are added to a room list, so amenities are accepted wherever rooms are
         // expected here.
-        rooms.AddRange(amenities);
+        // A cancelled pick gives null; the empty room list then ends the command below.
+        if (amenities.HasElement())
+          rooms.AddRange(amenities);
       }
       else
       {
@@ -493,6 +495,9 @@ namespace BraneNo.Autocad
       {
         // Rooms are sorted only when the user declines pick order; otherwise they keep the order
         // they were selected in.
+        // Amenities compare by the amenity names, which only the amenity sort loads.
+        if (calcType == BridaNex.Helper.CalculationType.AMENITY)
+          ubase.AmenityBll.PrepareSortParameters();
         ubase.RoomBll.Sort(rooms, 0);
       }
       report.DrawDataTable(calcType, rooms);
