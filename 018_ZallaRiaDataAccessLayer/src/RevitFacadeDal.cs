@@ -286,11 +286,14 @@ namespace ZallaRia.DataAccessLayer
 				var sfms = GetSFMs(meshes, layer, ref useActiveview);
 				foreach (var mesh in meshes)
 				{
-					// A room's mesh carries the room's id and its link (-1 for the host), so its results go on
-					// the room's floor face, read in the link and placed by the link's transform.
+					// A room's mesh carries the room's id and its link (-1 for the host), an amenity face's mesh the
+					// amenity's, so its results go on the room's floor face or the amenity's face, read in the link
+					// and placed by the link's transform.
 					long linkedModelId = mesh.Id.NativeObject is long link ? link : -1;
-					var element = GetComputableEntityElement(RevitHelper.ReloadId(mesh.Id), linkedModelId, linkedModelRoomsById);
-					var transform = GetLinkedModelTransform(element, linkedModelId, EntityType.Room);
+					var id = RevitHelper.ReloadId(mesh.Id);
+					var isAmenity = linkedModelAmenitiesById.HasElement() && linkedModelAmenitiesById.TryGetValue(linkedModelId, out var amenities) && amenities.LinkedEntities.Contains(RevitVersionHandler.GetElementIdAsLongValue(id));
+					var element = GetComputableEntityElement(id, linkedModelId, isAmenity ? linkedModelAmenitiesById : linkedModelRoomsById);
+					var transform = GetLinkedModelTransform(element, linkedModelId, isAmenity ? EntityType.Amenity : EntityType.Room);
 					var face = GetFaceFromElement(mesh.Id, element) ?? RevitRoomHelper.GetRoomFace(element as Autodesk.Revit.DB.Architecture.Room);
 					if (face == null || mesh.Vertices.HasNoElement())
 						continue;

@@ -608,6 +608,49 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(7.5, drawn.Points.Single().Y, 3);
         }
 
+        // The same for an amenity of the moved link (WriteResultsAMENITY tags each face's mesh with the face's id and the
+        // amenity's link): the mesh goes on the linked floor's top face (it was looked up among the linked rooms, then in the
+        // host, which has no such element, and nothing was drawn).
+        [Fact]
+        public void ALinkedAmenitysAnalysisResultsAreDrawnOnItsFaceInAMovedLink()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "amnblock.txt"), house.Select(l => l.Replace("house.rvt", "amnblock.rvt")));
+            File.WriteAllLines(Path.Combine(dir, "amnhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room") && !l.StartsWith("Floor"))
+                .Select(l => l.Replace("house.rvt", "amnhost.rvt")).Concat(new[] { "Link 60 file=amnblock.txt origin=100,0,0" }));
+            var hostDoc = uiApp.OpenAndActivateDocument(Path.Combine(dir, "amnhost.txt")).Document;
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            var roomId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms").Single();
+            Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Amenities");
+            long link = (roomId.NativeObject as Room).LinkedModelId;
+            var view = new FilteredElementCollector(hostDoc).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1");
+            conn.StartTransaction();
+            Assert.True(Dal<IAmenityDal>("Amenity").Insert(new Amenity { Id = new ID(new ElementId(20)) { NativeObject = link }, IsFromLinkedModel = true, LinkedModelId = link, Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
+            Autodesk.Revit.DB.Analysis.SpatialFieldManager.CreateSpatialFieldManager(view, 1).RegisterResult(new Autodesk.Revit.DB.Analysis.AnalysisResultSchema("AMENITY_EXISTING", "AMENITY_EXISTING"));
+            conn.CommitTransaction();
+            var amenity = Dal<IAmenityDal>("Amenity").SelectAll().Single();
+            var face = amenity.Face.InnerFaces.Single();
+            var mesh = new DrasaVan.DataAccessLayer.Framework.Mesh { Id = face.Id, Tag = new object[] { "Level 1", 0d } };
+            mesh.Id.NativeObject = amenity.LinkedModelId;
+            mesh.Vertices.Add(new Vertex(face.Centre.X, face.Centre.Y, face.Centre.Z) { Results = new[] { 3.0, 0 } });
+
+            conn.StartTransaction();
+            Dal<IFacadeDal>("Facade").InsertMeshes(new List<DrasaVan.DataAccessLayer.Framework.Mesh> { mesh }, "AMENITY_EXISTING", conn, 0);
+            conn.CommitTransaction();
+            Directory.Delete(dir, true);
+
+            var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(view);
+            var drawn = sfm.GetPrimitiveData(Assert.Single(sfm.GetSpatialFieldPrimitives()));
+            Assert.Equal(3.0, drawn.Values.Single().Values.Single());
+            // On the linked floor's top, in the link's own feet: the floor's centre.
+            Assert.Equal(10, drawn.Points.Single().X, 3);
+            Assert.Equal(7.5, drawn.Points.Single().Y, 3);
+        }
+
         // Window ADF Glazing Faces (WindowBelowAreaFace -> WindowBll.AddGlazingFaces) on a window of a linked model placed
         // 100 ft east and 10 ft up: the glazing (a material of the link's own) is found and its face inserted where the window
         // stands in the host, as its registered face, and the ADF below-area split (GetBelowArea) takes the working plane at
