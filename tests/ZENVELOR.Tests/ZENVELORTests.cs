@@ -381,6 +381,45 @@ namespace ZENVELOR.Tests
             Assert.NotNull(DrasaVan.BusinessLayer.DiagramType.SkyIlluminanceFactory.CreateBySkyType(ProjectDetails.Instance.DaylightFactorSkyType, 0, 51.5, 0, new DateTime(2026, 3, 21, 12, 0, 0)));
         }
 
+        // Settings, LEED sDA criteria (the climate tab's LEED table): the Healthcare row added again with
+        // the new-row boxes keeps the Credit For Area 2 typed, the credit the LEED sDA results award
+        // above Area To Comply 2 (it was left 0, so a room over 90 % earned no credit).
+        [Fact]
+        public void LEED_sDA_row_added_keeps_the_second_credit_typed()
+        {
+            var ui = Ui();
+            var sda = (SDALEEDCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.LEED);
+            var before = sda.Criteria.ToList();
+            sda.Criteria.RemoveAll(c => c.PropertyType == "Healthcare");
+            var listed = ProjectDetails.Instance.ROLPassValues.ContainsKey("Healthcare");
+            ProjectDetails.Instance.ROLPassValues["Healthcare"] = 0.5;
+            var ctrl = new ClimateAssesmentsCriteriaCtrl(ui);
+            ctrl.SetActiveRegulation(Regulations.LEED);
+            using (var form = new Form())
+            {
+                try
+                {
+                    form.Controls.Add(ctrl);
+                    form.Show();
+                    T Find<T>(string name) where T : Control => (T)ctrl.Controls.Find(name, true).Single();
+                    Find<ComboBox>("cmb_CBDMProperty").SelectedItem = "Healthcare";
+                    foreach (var (box, text) in new[] { ("txt_TargetLux", "300"), ("txt_TargetHrs", "0.5"), ("txt_AreaToComply", "0.75"),
+                        ("txt_CreditForAreaToComply", "1"), ("txt_AreaToComply2", "0.9"), ("txt_CreditForAreaToComply2", "2") })
+                        Find<TextBox>(box).Text = text;
+                    // The Add button's handler (under Mono the table's column autosizing throws as the
+                    // table loads, which leaves the new-row box hidden).
+                    ctrl.GetType().GetMethod("btn_AddCBDMCriterion_Click", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(ctrl, new object[] { null, EventArgs.Empty });
+                    var healthcare = (SDALEEDCriterion)sda.GetCriterion(new ClimateCriterion { PropertyType = "Healthcare" });
+                    Assert.Equal((0.9, 2.0), (healthcare.AreaToComply2, healthcare.CreditForAreaToComply2));
+                }
+                finally
+                {
+                    sda.Criteria = before;
+                    if (!listed) ProjectDetails.Instance.ROLPassValues.Remove("Healthcare");
+                }
+            }
+        }
+
         // Render (the work RenderFrm's Render button starts once the licence check lets the form
         // open): the converted EXISTING group, a 6 m block, is rendered as the form asks Render for
         // it (LoadModelInfo, then GetImageDetails' details and header, LoadModel, InitializeRender,

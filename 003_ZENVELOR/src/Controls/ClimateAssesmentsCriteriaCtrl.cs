@@ -380,6 +380,7 @@ namespace ZENVELOR.Controls
                 if (sdaLEED.AreaToComply2 == -1)
                     return;
                 sdaLEED.CreditForAreaToComply = ZENVELORHelper.UIHelper.Parse<int>(this.txt_CreditForAreaToComply.Text, 1);
+                sdaLEED.CreditForAreaToComply2 = ZENVELORHelper.UIHelper.Parse<int>(this.txt_CreditForAreaToComply2.Text, 1);
                 // New SDA rows for LEED and EFA start selected, while new BREEAM rows start
                 // unselected.
                 sdaLEED.IsSelected = true;
