@@ -169,8 +169,8 @@ namespace BrameRo.DataAccessLayer
         };
 
         /// <summary>
-        /// Small subset of keys for a reduced load: lit areas, window links, UCS vectors, labels,
-        /// solids and calculation values, with no geometry.
+        /// Small subset of keys for a reduced load: lit areas, window links, UCS vectors, the ROL
+        /// contours that Write stores back, labels, solids and calculation values, with no geometry.
         /// </summary>
         public static readonly List<string> LightWeightKeys = new List<string>()
         {
@@ -178,6 +178,9 @@ namespace BrameRo.DataAccessLayer
             AttachedWindows,
             AttachedWindowsHandle,
             UCSVectors,
+            ROLContourEx,
+            ROLContourPr,
+            ROLHatch,
             TextsHandle,
             SolidHandle,
             CalcValues
