@@ -170,7 +170,8 @@ namespace BrameRo.DataAccessLayer
 
         /// <summary>
         /// Small subset of keys for a reduced load: lit areas, window links, UCS vectors, the ROL
-        /// contours that Write stores back, labels, solids and calculation values, with no geometry.
+        /// contours that Write stores back, the contours an update moves to the room's new layers,
+        /// labels, solids and calculation values, with no geometry.
         /// </summary>
         public static readonly List<string> LightWeightKeys = new List<string>()
         {
@@ -180,7 +181,20 @@ namespace BrameRo.DataAccessLayer
             UCSVectors,
             ROLContourEx,
             ROLContourPr,
+            DDContourEx,
+            DDContourPr,
             ROLHatch,
+            DDHatch,
+            DFContourEx,
+            DFContourPr,
+            SDAContourEx,
+            SDAContourPr,
+            ASEContourEx,
+            ASEContourPr,
+            UDIContourEx,
+            UDIContourPr,
+            ViewContourEx,
+            ViewContourPr,
             TextsHandle,
             SolidHandle,
             CalcValues
