@@ -847,6 +847,69 @@ namespace SelreVel.Tests
             Assert.Equal(before, lines());
         }
 
+        // Modify room pane's unit names (its view model's attribute update): the picked rooms come without their windows;
+        // a room whose attached windows and floor name were overridden keeps them after its unit name is stored.
+        [Fact]
+        public void ModifyRoomUnitNames_KeepsThePickedRoomsOverriddenWindowsAndFloorName()
+        {
+            var roomBll = (RoomRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
+            Func<Room> room = () => { var r = Ui.RoomBll.GetAll().Single(); Ui.RoomBll.GetWindows(r); return r; };
+            Action<Room> update = r => { using (var t = new Transaction(App.ActiveUIDocument.Document, "Room")) { t.Start(); roomBll.Update(r); t.Commit(); } };
+            var overridden = room();
+            var description = overridden.Description;
+            overridden.OverrideAttachedWindows = overridden.OverrideFloorName = true;
+            overridden.FloorName = "Mezzanine";
+            overridden.Windows.RemoveAll(w => w.Name != "W1");
+            update(overridden);
+            try
+            {
+                Console.SetIn(new StringReader("30\n"));
+                var picked = Ui.RoomBll.GetFromCommand("Select Rooms to Assign to Unit 1");
+                picked.ForEach(r => r.Description = "Unit 1");
+                new SelreVel.ViewModel.ModifyRoomRevitVM(Ui).UpdateRoomAttribute(picked);
+                App.RaiseIdling();
+                var updated = room();
+                Assert.Equal("Unit 1", updated.Description);
+                Assert.Equal(new[] { "W1" }, updated.Windows.Select(w => w.Name));
+                Assert.Equal("Mezzanine", updated.FloorName);
+            }
+            finally
+            {
+                var restored = room();
+                restored.Description = description;
+                restored.OverrideFloorName = false;
+                update(restored);
+            }
+        }
+
+        // Copy APSH Offset From VSC or SE: the picked window is stored again with its new offset; a floor name the modify
+        // pane overrode stays its floor name (it is stored only while overridden).
+        [Fact]
+        public void CopyAPSHOffsetCommand_KeepsThePickedWindowsOverriddenFloorName()
+        {
+            var windowBll = (WindowRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
+            Func<Window> window = () => Ui.WindowBll.GetAll().Single(w => w.Name == "W1");
+            Action<Window> update = w => { using (var t = new Transaction(App.ActiveUIDocument.Document, "Window")) { t.Start(); windowBll.Update(w); t.Commit(); } };
+            var overridden = window();
+            var sunOffset = overridden.SunOffset;
+            overridden.FloorName = "Mezzanine";
+            overridden.OverrideFloorName = true;
+            update(overridden);
+            try
+            {
+                Assert.Equal("Mezzanine", window().FloorName);
+                Assert.Equal(Result.Succeeded, Run("CopyAPSHOffsetCommand", "1\n40\n").Item1);
+                Assert.Equal("Mezzanine", window().FloorName);
+            }
+            finally
+            {
+                var restored = window();
+                restored.SunOffset = sunOffset;
+                restored.OverrideFloorName = false;
+                update(restored);
+            }
+        }
+
         // Modify amenity pane (its register business layer's update): an amenity whose reference is changed to the
         // building, floor and name a registered amenity holds is refused, as rooms and windows are.
         [Fact]

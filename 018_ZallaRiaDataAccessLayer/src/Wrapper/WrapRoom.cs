@@ -530,6 +530,8 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 			r.Name = stringMap["Name"];
 			r.FileVersion = stringMap["FileVersion"];
 			r.FloorName = stringMap.ContainsKey("FloorName") ? stringMap["FloorName"] : "";
+			// A stored floor name is an override, and stays one when the room is stored again.
+			r.OverrideFloorName = stringMap.ContainsKey("FloorName");
 
 			WrapWindowIds(r, stringMap);
 			WrapCalculationInfo(r, stringMap);
@@ -856,6 +858,9 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 
 				winIdsString = string.Join(",", ids);
 			}
+			// A room loaded without its windows (a pick, as the unit names take) keeps the overridden ids it was stored with.
+			else if (r.Windows.HasNoElement() && r.WinIds.HasElement())
+				winIdsString = string.Join(",", new HashSet<long>(r.WinIds.Select(id => RevitBaseDal.RevitVersionHandler.GetElementIdAsLongValue(id.SessionId as ElementId))));
 
 			stringMap.Add("WindowIds", winIdsString);
 		}

@@ -340,6 +340,8 @@ namespace ZallaRia.DataAccessLayer.Wrapper
             // FloorName is stored only when it is overridden, so it may be missing and falls back
             // to "".
             w.FloorName = stringMap.ContainsKey(nameof(w.FloorName)) ? stringMap[nameof(w.FloorName)] : "";
+            // A stored floor name is an override, and stays one when the window is stored again.
+            w.OverrideFloorName = stringMap.ContainsKey(nameof(w.FloorName));
 
             WrapCalculationInfo(w, stringMap);
 
