@@ -93,10 +93,10 @@ namespace SelteVel.Reports
                 cells[4].Content = window.Room?.RoomType ?? "";
                 cells[5].Content = CreateCellValue(window.SunlightAnnualExisting);
                 cells[6].Content = CreateCellValue(window.SunlightAnnualProposed);
-                cells[7].Content = window.SunlightAnnualExisting <= 0 ? "N/A" : (object)Helper.Ratio(window.SunlightAnnualProposed, window.SunlightAnnualExisting, RoundingPrecision);
+                cells[7].Content = window.SunlightAnnualExisting <= 0 || window.SunlightAnnualProposed < 0 ? "N/A" : (object)Helper.Ratio(window.SunlightAnnualProposed, window.SunlightAnnualExisting, RoundingPrecision);
                 cells[8].Content = CreateCellValue(window.SunlightWinterExisting);
                 cells[9].Content = CreateCellValue(window.SunlightWinterProposed);
-                cells[10].Content = window.SunlightWinterExisting <= 0 ? "N/A" : (object)Helper.Ratio(window.SunlightWinterProposed, window.SunlightWinterExisting, RoundingPrecision);
+                cells[10].Content = window.SunlightWinterExisting <= 0 || window.SunlightWinterProposed < 0 ? "N/A" : (object)Helper.Ratio(window.SunlightWinterProposed, window.SunlightWinterExisting, RoundingPrecision);
                 cells[20].Content = window.SunlightAnnualProposed < 0 || window.SunlightAnnualExisting < 0 ? "N/A" : string.Format("=IF(OR(G{0}>={1},H{0}>=0.8),\"YES\",\"NO\")", currentRow, apsh);
                 cells[23].Content = window.SunlightWinterProposed < 0 || window.SunlightWinterExisting < 0 ? "N/A" : string.Format("=IF(OR(J{0}>={1},K{0}>=0.8),\"YES\",\"NO\")", currentRow, wpsh);
                 Room room = window.Room;
