@@ -130,9 +130,12 @@ namespace SelteVel.Reports
             {
                 csvGenerator.HeaderRow.Remove(ColNum.APSH_Existing);
                 csvGenerator.HeaderRow.Remove(702);
+                csvGenerator.HeaderRow.Remove(705);
+                csvGenerator.HeaderRow.Remove(709);
                 csvGenerator.HeaderRow.Remove(ColNum.APSH_Ratio);
                 csvGenerator.HeaderRow.Remove(ColNum.WPSH_Existing);
                 csvGenerator.HeaderRow.Remove(1002);
+                csvGenerator.HeaderRow.Remove(1009);
                 csvGenerator.HeaderRow.Remove(ColNum.APSH_Existing_Room);
                 csvGenerator.HeaderRow.Remove(5002);
                 csvGenerator.HeaderRow.Remove(5005);
