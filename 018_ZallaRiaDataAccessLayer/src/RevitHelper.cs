@@ -416,7 +416,7 @@ namespace ZallaRia.DataAccessLayer
     {
       try
       {
-        View3D view = GetDefault3dView(document);
+        View3D view = GetDefault3dView(document, !document.IsLinked);
 
         if (view == null)
           return null;

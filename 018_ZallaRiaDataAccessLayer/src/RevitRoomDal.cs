@@ -226,7 +226,7 @@ namespace ZallaRia.DataAccessLayer
                 r.RoomType = RevitParamHelper.GetBuiltInParameterValue(revitRoom, BuiltInParameter.ROOM_DEPARTMENT, "Undefined");
                 r.RequiredADF = GetRequiredADFValue(r.RoomType);
 
-                double ceilingHeight = RevitRoomHelper.GetRoomCeilingHeightIntersect(RevitBaseDal.document, revitRoom, BuiltInCategory.OST_Ceilings);
+                double ceilingHeight = RevitRoomHelper.GetRoomCeilingHeightIntersect(revitRoom.Document, revitRoom, BuiltInCategory.OST_Ceilings);
                 // A ceiling found by intersection is accepted only between 0 and 10 m exclusive.
                 // Otherwise the room's own height is tried. If both are out of range,
                 // CeilingHeight keeps its previous value.

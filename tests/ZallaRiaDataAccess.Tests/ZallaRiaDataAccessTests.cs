@@ -749,6 +749,36 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(FootToMeter(8 - 0.001), Dal<IRoomDal>("Room").SelectAll().Single().CeilingHeight, 4);
         }
 
+        // The register pane on the host's room, then on a room of a linked model placed 100 ft east with the link's floor
+        // above it 8 ft up: the linked room's ceiling is looked for in the link, where the room stands, so the floor above
+        // gives its ceiling height (it was looked for in the host, or in the host's 3D view the host's room had left
+        // cached, at the room's point in the link, found nothing and took the room's 9 ft height).
+        [Fact]
+        public void ALinkedRoomTakesItsCeilingFromItsLink()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "ceilblock.txt"), house.Select(l => l.Replace("house.rvt", "ceilblock.rvt"))
+                .Concat(new[] { "Floor 21 name=\"First floor\" level=1 poly=0,0;20,0;20,15;0,15 z=8 height=0.5 material=5" }));
+            File.WriteAllLines(Path.Combine(dir, "ceilhost.txt"), house.Where(l => !l.StartsWith("Window"))
+                .Select(l => l.Replace("house.rvt", "ceilhost.rvt")).Concat(new[] { "Link 60 file=ceilblock.txt origin=100,0,0" }));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "ceilhost.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            conn.StartTransaction();
+            foreach (var roomId in Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms").OrderBy(id => (id.NativeObject as Room).IsFromLinkedModel))
+            {
+                var room = new Room { Id = roomId, IsFromLinkedModel = (roomId.NativeObject as Room).IsFromLinkedModel, LinkedModelId = (roomId.NativeObject as Room).LinkedModelId };
+                room.LoadDefaultValues();
+                Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            }
+            conn.CommitTransaction();
+
+            Assert.Equal(FootToMeter(8 - 0.001), Dal<IRoomDal>("Room").SelectAll().Single(r => r.IsFromLinkedModel).CeilingHeight, 4);
+        }
+
         // The register pane on a room raised 2 ft off its level (base offset; the plug-in adds it to the room's boundary
         // and location point, which lie on the level): the room's floor face, where its grids and working planes
         // start, is 2 ft up, and its ceiling height is taken from there to the floor 8 ft up.
