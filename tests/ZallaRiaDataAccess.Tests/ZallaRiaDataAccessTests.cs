@@ -565,90 +565,55 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal("101", Assert.Single(windows).Room?.Name);
         }
 
-        // Analysis results with texture results off (WriteResultsClimate -> FacadeBll.InsertMeshes) for a room of a linked
-        // model placed 100 ft east: the room's mesh, its id carrying the link as the writer sets it, goes on the linked room's
-        // floor face in its level's plan view, the value at the room's centre (the room was looked up in the host, which has
-        // no such element, and nothing was drawn).
+        // Analysis results with texture results off (WriteResultsClimate / WriteResultsAMENITY -> FacadeBll.InsertMeshes) for
+        // a room and an amenity (its floor) of a linked model placed 100 ft east: each mesh, its id carrying the link as the
+        // writers set it, goes on the linked room's floor face or the amenity's face in its level's plan view, the value at
+        // the centre (the room was looked up in the host, and the amenity among the linked rooms, and nothing was drawn).
         [Fact]
-        public void ALinkedRoomsAnalysisResultsAreDrawnOnItsFloorInAMovedLink()
+        public void LinkedRoomAndAmenityAnalysisResultsAreDrawnOnTheirFacesInAMovedLink()
         {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
             var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
             File.WriteAllLines(Path.Combine(dir, "meshblock.txt"), house.Select(l => l.Replace("house.rvt", "meshblock.rvt")));
-            File.WriteAllLines(Path.Combine(dir, "meshhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room"))
+            File.WriteAllLines(Path.Combine(dir, "meshhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room") && !l.StartsWith("Floor"))
                 .Select(l => l.Replace("house.rvt", "meshhost.rvt")).Concat(new[] { "Link 60 file=meshblock.txt origin=100,0,0" }));
             var hostDoc = uiApp.OpenAndActivateDocument(Path.Combine(dir, "meshhost.txt")).Document;
             Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
             DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
             new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
             var roomId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms").Single();
-            var newRoom = new Room { Id = roomId, IsFromLinkedModel = true, LinkedModelId = (roomId.NativeObject as Room).LinkedModelId };
+            Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Amenities");
+            long link = (roomId.NativeObject as Room).LinkedModelId;
+            var newRoom = new Room { Id = roomId, IsFromLinkedModel = true, LinkedModelId = link };
             newRoom.LoadDefaultValues();
             var view = new FilteredElementCollector(hostDoc).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1");
             conn.StartTransaction();
             Assert.True(Dal<IRoomDal>("Room").Insert(newRoom, conn));
-            // The DF legend's result schema, as InsertLegend registers it on the level's plan views.
-            Autodesk.Revit.DB.Analysis.SpatialFieldManager.CreateSpatialFieldManager(view, 1).RegisterResult(new Autodesk.Revit.DB.Analysis.AnalysisResultSchema("DF_EXISTING", "DF_EXISTING"));
+            Assert.True(Dal<IAmenityDal>("Amenity").Insert(new Amenity { Id = new ID(new ElementId(20)) { NativeObject = link }, IsFromLinkedModel = true, LinkedModelId = link, Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
+            // The legends' result schemas, as InsertLegend registers them on the level's plan views.
+            var manager = Autodesk.Revit.DB.Analysis.SpatialFieldManager.CreateSpatialFieldManager(view, 1);
+            foreach (var schema in new[] { "DF_EXISTING", "AMENITY_EXISTING" })
+                manager.RegisterResult(new Autodesk.Revit.DB.Analysis.AnalysisResultSchema(schema, schema));
             conn.CommitTransaction();
             var room = Dal<IRoomDal>("Room").SelectAll().Single();
-            var mesh = new DrasaVan.DataAccessLayer.Framework.Mesh { Id = room.Id, Tag = new object[] { "Level 1", 0.5 } };
-            mesh.Id.NativeObject = room.LinkedModelId;
-            mesh.Vertices.Add(new Vertex(room.Face.Centre.X, room.Face.Centre.Y, room.Face.Centre.Z) { Results = new[] { 2.0, 0 } });
-
-            conn.StartTransaction();
-            Dal<IFacadeDal>("Facade").InsertMeshes(new List<DrasaVan.DataAccessLayer.Framework.Mesh> { mesh }, "DF_EXISTING", conn, 0);
-            conn.CommitTransaction();
-
-            var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(view);
-            var drawn = sfm.GetPrimitiveData(Assert.Single(sfm.GetSpatialFieldPrimitives()));
-            Assert.Equal(2.0, drawn.Values.Single().Values.Single());
-            // On the linked room's floor, in the link's own feet: the room's centre.
-            Assert.Equal(10, drawn.Points.Single().X, 3);
-            Assert.Equal(7.5, drawn.Points.Single().Y, 3);
-        }
-
-        // The same for an amenity of the moved link (WriteResultsAMENITY tags each face's mesh with the face's id and the
-        // amenity's link): the mesh goes on the linked floor's top face (it was looked up among the linked rooms, then in the
-        // host, which has no such element, and nothing was drawn).
-        [Fact]
-        public void ALinkedAmenitysAnalysisResultsAreDrawnOnItsFaceInAMovedLink()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
-            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
-            File.WriteAllLines(Path.Combine(dir, "amnblock.txt"), house.Select(l => l.Replace("house.rvt", "amnblock.rvt")));
-            File.WriteAllLines(Path.Combine(dir, "amnhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room") && !l.StartsWith("Floor"))
-                .Select(l => l.Replace("house.rvt", "amnhost.rvt")).Concat(new[] { "Link 60 file=amnblock.txt origin=100,0,0" }));
-            var hostDoc = uiApp.OpenAndActivateDocument(Path.Combine(dir, "amnhost.txt")).Document;
-            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
-            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
-            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
-            var roomId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms").Single();
-            Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Amenities");
-            long link = (roomId.NativeObject as Room).LinkedModelId;
-            var view = new FilteredElementCollector(hostDoc).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1");
-            conn.StartTransaction();
-            Assert.True(Dal<IAmenityDal>("Amenity").Insert(new Amenity { Id = new ID(new ElementId(20)) { NativeObject = link }, IsFromLinkedModel = true, LinkedModelId = link, Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
-            Autodesk.Revit.DB.Analysis.SpatialFieldManager.CreateSpatialFieldManager(view, 1).RegisterResult(new Autodesk.Revit.DB.Analysis.AnalysisResultSchema("AMENITY_EXISTING", "AMENITY_EXISTING"));
-            conn.CommitTransaction();
-            var amenity = Dal<IAmenityDal>("Amenity").SelectAll().Single();
-            var face = amenity.Face.InnerFaces.Single();
-            var mesh = new DrasaVan.DataAccessLayer.Framework.Mesh { Id = face.Id, Tag = new object[] { "Level 1", 0d } };
-            mesh.Id.NativeObject = amenity.LinkedModelId;
-            mesh.Vertices.Add(new Vertex(face.Centre.X, face.Centre.Y, face.Centre.Z) { Results = new[] { 3.0, 0 } });
-
-            conn.StartTransaction();
-            Dal<IFacadeDal>("Facade").InsertMeshes(new List<DrasaVan.DataAccessLayer.Framework.Mesh> { mesh }, "AMENITY_EXISTING", conn, 0);
-            conn.CommitTransaction();
+            var face = Dal<IAmenityDal>("Amenity").SelectAll().Single().Face.InnerFaces.Single();
+            foreach (var (id, centre, layer, value) in new[] { (room.Id, room.Face.Centre, "DF_EXISTING", 2.0), (face.Id, face.Centre, "AMENITY_EXISTING", 3.0) })
+            {
+                var mesh = new DrasaVan.DataAccessLayer.Framework.Mesh { Id = id, Tag = new object[] { "Level 1", 0.5 } };
+                mesh.Id.NativeObject = link;
+                mesh.Vertices.Add(new Vertex(centre.X, centre.Y, centre.Z) { Results = new[] { value, 0 } });
+                conn.StartTransaction();
+                Dal<IFacadeDal>("Facade").InsertMeshes(new List<DrasaVan.DataAccessLayer.Framework.Mesh> { mesh }, layer, conn, 0);
+                conn.CommitTransaction();
+            }
             Directory.Delete(dir, true);
 
             var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(view);
-            var drawn = sfm.GetPrimitiveData(Assert.Single(sfm.GetSpatialFieldPrimitives()));
-            Assert.Equal(3.0, drawn.Values.Single().Values.Single());
-            // On the linked floor's top, in the link's own feet: the floor's centre.
-            Assert.Equal(10, drawn.Points.Single().X, 3);
-            Assert.Equal(7.5, drawn.Points.Single().Y, 3);
+            var drawn = sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).ToList();
+            Assert.Equal(new[] { 2.0, 3.0 }, drawn.Select(d => d.Values.Single().Values.Single()).OrderBy(v => v));
+            // On the linked room's floor and the linked floor's top, in the link's own feet: their centre.
+            Assert.All(drawn, d => Assert.Equal((10.0, 7.5), (Math.Round(d.Points.Single().X, 3), Math.Round(d.Points.Single().Y, 3))));
         }
 
         // Window ADF Glazing Faces (WindowBelowAreaFace -> WindowBll.AddGlazingFaces) on a window of a linked model placed
