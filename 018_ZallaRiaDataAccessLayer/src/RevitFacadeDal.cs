@@ -665,9 +665,10 @@ namespace ZallaRia.DataAccessLayer
 
 		long GetHashCode(ElementId id, string layer)
 		{
-			// A 17/31 hash of the element id and the layer name. The value depends on
+			// A 17/31 hash of the element id, the layer name and the document's path (another open
+			// document, a copy of this one, has the same ids). The value depends on
 			// string.GetHashCode, so keys only match within the same process run.
-			return (17 * 31 + RevitVersionHandler.GetElementIdAsLongValue(id)) * 31 + layer.GetHashCode();
+			return ((17 * 31 + RevitVersionHandler.GetElementIdAsLongValue(id)) * 31 + layer.GetHashCode()) * 31 + document.PathName.GetHashCode();
 		}
         private Dictionary<string, List<SFMResult>> GetSFMs(List<Mesh> meshes, string layer, ref bool useActiveview)
         {

@@ -291,6 +291,49 @@ namespace SelreVel.Tests
             finally { DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = true; }
         }
 
+        // Analysis results (texture results off) of the room's DF drawn in the house and in the annex (a copy of the
+        // house: the same element ids): clearing the annex's DF results, as a DF task's preparation there does, keeps
+        // the house's DF drawing (the drawn primitives were kept by element id and layer alone, across documents).
+        [Fact]
+        public void ClearingTheDfAnalysisResultsInAnotherDocument_KeepsTheHousesDfAnalysisResults()
+        {
+            DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = false;
+            try
+            {
+                var room = Ui.RoomBll.GetAll().Single();
+                room.AreaGridPoints = new List<GridPoint> { new GridPoint(new LightVector(room.Face.Centre.X, room.Face.Centre.Y, room.CalculationHeight), new LightVector(0, 0, 1), new[] { 2.0, 0 }) };
+                var details = new ServiceDetails { Calc_Type = CalculationType.DF, SkyDistrib = SkyType.NoSky, Rooms = new List<Room> { room }, RenderingGroups = new List<GROUPS> { GROUPS.EXISTING } };
+                Action<bool> draw = clear =>
+                {
+                    new EventHandlerObject().Raise(() =>
+                    {
+                        var writer = ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF);
+                        writer.WriteResults(details);
+                        if (clear) writer.ClearResults(details);
+                    }, true);
+                    App.RaiseIdling();
+                };
+                Func<IEnumerable<string>> drawn = () =>
+                {
+                    var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1"));
+                    return sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).Select(p => sfm.GetResultSchema(p.ResultIndex).Name).ToList();
+                };
+                draw(false);
+                InTheAnnex(() =>
+                {
+                    // The annex's command start loads the settings again.
+                    InitilizeUiBase();
+                    DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = false;
+                    draw(true);
+                    Assert.DoesNotContain("DF_EXISTING", drawn());
+                });
+                Assert.Contains("DF_EXISTING", drawn());
+                new EventHandlerObject().Raise(() => ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF).ClearResults(details), true);
+                App.RaiseIdling();
+            }
+            finally { DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = true; }
+        }
+
         // Amenity results: the floor picked in the register form's manual selection is registered as an
         // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. DravoVan takes the
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
