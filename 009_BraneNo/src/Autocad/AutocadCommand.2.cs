@@ -469,6 +469,7 @@ namespace BraneNo.Autocad
         ubase.EntityBll.DisplayMessage("Invalid report provider");
         return;
       }
+      LoadProjectParameters(ubase);
       List<Room> rooms = new List<Room>();
       if (calcType == BridaNex.Helper.CalculationType.AMENITY)
       {

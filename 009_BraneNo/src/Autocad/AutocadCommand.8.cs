@@ -275,6 +275,7 @@ namespace BraneNo.Autocad
 				writeResults.regulation = service.Regulation;
 				string imgDir = Path.Combine(braneNo.EntityBll.DocumentJobFolder, "Images", "DFResultLegend");
 				Directory.CreateDirectory(imgDir);
+                DrasaVan.BusinessLayer.Settings.LegendSettings.Load();
                 var legendMode = DrasaVan.BusinessLayer.Settings.LegendSettings.Instance.LegendMode;
                 writeResults.calcTypeLegendInfo = DrasaVan.BusinessLayer.Settings.LegendSettings.Instance.GetCalcTypeActiveLegendInfo(Helper.CalculationType.DF, ref legendMode);
                 
