@@ -170,6 +170,48 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // Write-back after a drawing switch: the BREEAM DF task of the drawing the service was opened on finishes
+        // while a copy of that drawing (same handles, same registered room) is active. WriteResult refuses it ("Wrong
+        // active document") rather than the writers, bound to the active drawing, drawing its result into the copy.
+        [Fact]
+        public void WriteResult_does_not_draw_a_drawings_results_into_the_active_other_drawing()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
+            ConvertToRadiance(ui);
+            InstallDravoVanBehindAWall();
+            UseOneDayWeatherFile();
+            // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            var service = new Service(ui);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "RG_R1", true,
+                new CalculationInfo(CalculationType.DF, Regulations.BREEAM, true, false, true), RenderingMethod.CPU, false, Regulations.BREEAM) });
+            timer.Dispose();
+            var sd = service.Sent;
+            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.DF, sd.Regulation, 90, 90);
+            calc.JobFolder = sd.BriroliaDir;
+            calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
+            sd.IsComplete = true;
+            var a = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
+            // The copy: the drawing as it stands saved under another name (the drawing saved back under its own).
+            var (original, copy) = (a.Database.Filename, Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg"));
+            a.Database.SaveAs(copy, Autodesk.AutoCAD.DatabaseServices.DwgVersion.Current);
+            a.Database.SaveAs(original, Autodesk.AutoCAD.DatabaseServices.DwgVersion.Current);
+            // The plug-in's activation handler (and the refusal's message box) name WPF, which is not here: the
+            // switch itself is done before it throws.
+            try { Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Open(copy); } catch (FileNotFoundException) { }
+            try
+            {
+                var before = ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities().Length;
+                try { service.JobDone(sd); } catch (FileNotFoundException) { }
+                Assert.Equal(before, ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities().Length);
+            }
+            finally { try { Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument = a; } catch (FileNotFoundException) { } }
+        }
+
         // Show results of a BREEAM DF and a rights-of-light DF task (AutoCAD, the default textured
         // image): the grid's DF, fractions after the post-process, is drawn against the legends'
         // percent bands, and the image, placed as AutoCAD places it (row 0 at its origin + v), has

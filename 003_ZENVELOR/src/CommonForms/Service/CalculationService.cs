@@ -1010,13 +1010,15 @@ namespace ZENVELOR.CommonForms.Service
         return;
       }
 
-      if(serviceDetails.BriroliaDir!=uiBase.WindowBll.DocumentJobFolder)
+      // The service's Blls stay bound to the drawing it was opened on; a new one reads the active drawing.
+      var activeJobFolder=new DrasaVan.BusinessLayer.EntityBll(true).DocumentJobFolder;
+      if(serviceDetails.BriroliaDir!=activeJobFolder)
       {
         this.SetTaskGridImageValue(serviceDetails.Id, "imgStatus", this.error_Symbol, "",_errorStatus);
         string resultFolder=$"\nResults are saved in {serviceDetails.OutputPath} folder";
         string msg=$"Cannot write the result. Wrong active document. {resultFolder} \nCheck log file for details";
         Logger.Log(msg);
-        Logger.Log($"Active document folder: {uiBase.WindowBll.DocumentJobFolder} \nResult document folder: {serviceDetails.BriroliaDir}");
+        Logger.Log($"Active document folder: {activeJobFolder} \nResult document folder: {serviceDetails.BriroliaDir}");
         ShowWriteResultError(msg);
         return;
       }
