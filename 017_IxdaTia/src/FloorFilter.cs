@@ -34,6 +34,8 @@ namespace IxdaTia
         private readonly string _xmlFile;
         private List<FloorFilterData> _filter;
         private string _currentLayout;
+        // The drawing the form filters; layout and viewport events come from every open drawing.
+        private readonly Document _document = Application.DocumentManager.MdiActiveDocument;
         private int prevCategoryIndex = -1;
         private CalculationType _currentCalcType;
         private bool populatingFilterData; //to supress control events when populating filter data. for performance
@@ -83,6 +85,7 @@ namespace IxdaTia
         private   void LayoutSwitched(object sender, Autodesk.AutoCAD.DatabaseServices.LayoutEventArgs e)
         {
             var dbDoc = Application.DocumentManager.MdiActiveDocument;
+            if (dbDoc != _document) return;
             Editor ed = dbDoc.Editor;
             Database db = dbDoc.Database;
             // This must run while _currentLayout still names the outgoing layout, or the choices
@@ -122,7 +125,7 @@ namespace IxdaTia
         {
 
 
-            if (e.Name == "CVPORT" && !Application.DocumentManager.MdiActiveDocument.Database.TileMode && IsLayoutVPActive())
+            if (e.Name == "CVPORT" && Application.DocumentManager.MdiActiveDocument == _document && !Application.DocumentManager.MdiActiveDocument.Database.TileMode && IsLayoutVPActive())
             {
                 var dbDoc = Application.DocumentManager.MdiActiveDocument;
                 Editor ed = dbDoc.Editor;

@@ -166,6 +166,54 @@ namespace IxdaTia.Tests
             }
         }
 
+        // FloorFilter left open on drawing A: switching layouts and viewports in drawing B leaves B's layers
+        // alone; A's saved choices (B1, floor L01) are not applied to B, whose floor L02 layer stays thawed.
+        [Fact]
+        public void FloorFilter_OpenOnOneDrawing_LeavesAnotherDrawingsLayersOnLayoutAndViewportSwitches()
+        {
+            Application.DocumentManager.CloseAll();
+            var fileA = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+            File.WriteAllLines(fileA, new[] { "Layer B1_L01_EXISTINGLITAREA 1" });
+            var a = Application.DocumentManager.Open(fileA);
+            FloorFilterSettings.Reset();
+            var entBll = new EntityBll(true);
+            entBll.UpdateParameterList(ParameterMapName.BuildingName, new List<string> { "B1" });
+            entBll.UpdateParameterList(ParameterMapName.FloorName, new List<string> { "L01", "L02" });
+            Directory.CreateDirectory(entBll.DocumentSettingsFolder);
+            Application.SetSystemVariable("TILEMODE", (short)0);
+            var layoutKey = "Layout1-" + a.Editor.ActiveViewportId.Handle;
+            Application.SetSystemVariable("TILEMODE", (short)1);
+            XMLSerializeHelper.Serialize<List<FloorFilterData>>(new[] { "Model", layoutKey }.Select(k => new FloorFilterData {
+                LayoutName = k, BuildingsName = new List<string> { "B1" }, FloorsName = new List<string> { "L01" },
+                Group = "Existing", Results = CalculationType.LitAREA }).ToList(), Path.Combine(entBll.DocumentSettingsFolder, "filter.xml"));
+            new AutocadCommand().FloorFilter();
+
+            var fileB = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+            File.WriteAllLines(fileB, new[] { "Layer B1_L02_EXISTINGLITAREA 1" });
+            var b = Application.DocumentManager.Open(fileB);
+            try
+            {
+                Application.SetSystemVariable("TILEMODE", (short)0);
+                Application.SetSystemVariable("CVPORT", (short)3);
+                Application.SetSystemVariable("CVPORT", (short)2);
+                Application.SetSystemVariable("TILEMODE", (short)1);
+            }
+            finally
+            {
+                Application.DocumentManager.MdiActiveDocument = a;
+                System.Windows.Forms.Application.OpenForms["FloorFilter"].Close();
+            }
+
+            using (var tr = b.Database.TransactionManager.StartTransaction())
+            {
+                var layer = ((LayerTable)tr.GetObject(b.Database.LayerTableId, OpenMode.ForRead))["B1_L02_EXISTINGLITAREA"];
+                var paper = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(b.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.PaperSpace], OpenMode.ForRead);
+                var viewport = paper.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<Viewport>().Single(v => v.Number == 2);
+                Assert.False(((LayerTableRecord)tr.GetObject(layer, OpenMode.ForRead)).IsFrozen);
+                Assert.False(viewport.IsLayerFrozenInViewport(layer));
+            }
+        }
+
         // H2L in a layout viewport labels the picked point with the secht block; in millimetres a height of
         // 1.001 m reads 1001, as the metres answer reads 1.00.
         [Fact]
