@@ -953,6 +953,18 @@ namespace SelreVel.Tests
             }
         }
 
+        // Copy APSH Offset and Window Faces (Insert): Esc at the window pick stops the command as an empty pick does, with
+        // no error reported.
+        [Theory]
+        [InlineData("CopyAPSHOffsetCommand")]
+        [InlineData("WindowFaceCommand")]
+        public void WindowPickCommands_EscAtTheWindowPickStopsQuietly(string command)
+        {
+            var (result, output) = Run(command, "1\nesc\n");
+            Assert.Equal(Result.Succeeded, result);
+            Assert.DoesNotContain("Error occurred", output);
+        }
+
         // Modify amenity pane (its register business layer's update): an amenity whose reference is changed to the
         // building, floor and name a registered amenity holds is refused, as rooms and windows are.
         [Fact]

@@ -120,7 +120,7 @@ namespace SelreVel.Revit
                 }
                 else if (options.StartsWith("i"))
                 {
-                    List<Window> windows = uiBase.WindowBll.GetFromCommand("Select windows", false);
+                    List<Window> windows = uiBase.WindowBll.GetFromCommand("Select windows", false) ?? new List<Window>();
                     foreach (Window win in windows)
                     {
                         // The layer name is what the delete branch later matches on, so faces
@@ -166,7 +166,7 @@ namespace SelreVel.Revit
                 transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
                 transaction.StartTransaction();
                 var calcType = uiBase.EntityBll.GetUserOptions("Select the calc type to copy the offset from.", new[] { "VSC", "SE" });
-                foreach (Window win in windowBll.GetFromCommand("Select Windows", false))
+                foreach (Window win in windowBll.GetFromCommand("Select Windows", false) ?? new List<Window>())
                 {
                     // The option text is compared against lower-case "vsc" while the choices are
                     // offered as "VSC" and "SE", so this relies on GetUserOptions returning
