@@ -216,7 +216,7 @@ namespace BraneNo.Autocad
 					if (faces.HasElement() && option.StartsWith("f"))
 						yesOrNo = uiBase.EntityBll.GetUserOptions("\nFix already selected polylines", new[] { "Yes", "No" });
 
-					if (yesOrNo.StartsWith("n"))
+					if (!yesOrNo.StartsWith("y"))
 					{
 						/* Note Because 'SessionID' is in-memeory,  the window ref must be fetch from the dwg session variable.
 						 * Database objects read up from external reference drawing under external transaction cannot be commited into an internal transaction
