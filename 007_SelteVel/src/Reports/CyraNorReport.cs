@@ -649,8 +649,8 @@ namespace SelteVel.Reports
                             #region -- Calculation Results
                             ResultDetails vscResultDetails = vscResults.GetResults(win);
                             resultDetailsList.Add(vscResultDetails);
-                            // Missing values are written as "N/R" through CreateCellValue. Those
-                            // cells then compare as text in the pass formula.
+                            // Missing values are written as "N/R" through CreateCellValue; such a
+                            // window gets no verdict ("N/A"), as the VSC results give.
                             excelGenerator.AddDataToColumn(600, CreateCellValue(vscResultDetails.Existing, 0, "N/R"));
                             excelGenerator.AddDataToColumn(601, CreateCellValue(vscResultDetails.Proposed, 0, "N/R"));
                             excelGenerator.AddDataToColumn(602, CreateCellValue(vscResultDetails.Ratio, 0, "N/R"));
@@ -658,7 +658,7 @@ namespace SelteVel.Reports
                             // ratio meets the ratio target. For example, with targets 27 and 0.8,
                             // a window at 20 with ratio 0.85 passes.
                             string passMarkFormular = $"=IF(OR({headerRow[601].Letter}{excelGenerator.CurrentRowIndex}>=$B$3,{headerRow[602].Letter}{excelGenerator.CurrentRowIndex}>=$B$4),\"YES\",\"NO\")";
-                            excelGenerator.AddDataToColumn(604, passMarkFormular);
+                            excelGenerator.AddDataToColumn(604, vscResultDetails.PassOrFail < 0 ? "N/A" : passMarkFormular);
 
                             if (windIdx == 0)
                             {
@@ -927,7 +927,7 @@ namespace SelteVel.Reports
                         // results and the sensitivity table take it; nothing writes a target into this
                         // sheet's B4). Neither the absolute value nor the loss column affects it.
                         string roomPassMarkFormular = $"=IF({headerRow[202].Letter}{excelGenerator.CurrentRowIndex}>={ddResults.Criterion.RatioTarget},\"YES\",\"NO\")";
-                        excelGenerator.AddDataToColumn(204, roomPassMarkFormular);
+                        excelGenerator.AddDataToColumn(204, ddReslutDetails.PassOrFail < 0 ? "N/A" : roomPassMarkFormular);
 
                         #endregion
                         excelGenerator.AppendCurrentDataRow();
@@ -1158,7 +1158,7 @@ namespace SelteVel.Reports
                             // as literal values. Changing B3 or B4 on this sheet does not affect
                             // the window verdict.
                             string passMarkFormular = $"=IF(OR({headerRow[601].Letter}{excelGenerator.CurrentRowIndex}>={vscResults.Criterion.PassTarget},{headerRow[602].Letter}{excelGenerator.CurrentRowIndex}>={vscResults.Criterion.RatioTarget}),\"YES\",\"NO\")";
-                            excelGenerator.AddDataToColumn(604, passMarkFormular);
+                            excelGenerator.AddDataToColumn(604, vscResultDetails.PassOrFail < 0 ? "N/A" : passMarkFormular);
                             #endregion
 
                             // DD is a per-room result, so it sits only on the room's first window
@@ -1174,7 +1174,7 @@ namespace SelteVel.Reports
                                 // The DD verdict compares the ratio with the criterion's RatioTarget,
                                 // as the DD results and the DD sheet do.
                                 string roomPassMarkFormular = $"=IF({headerRow[202].Letter}{excelGenerator.CurrentRowIndex}>={ddResults.Criterion.RatioTarget},\"YES\",\"NO\")";
-                                excelGenerator.AddDataToColumn(204, roomPassMarkFormular);
+                                excelGenerator.AddDataToColumn(204, ddReslutDetails.PassOrFail < 0 ? "N/A" : roomPassMarkFormular);
                                 #endregion
                             }
 
