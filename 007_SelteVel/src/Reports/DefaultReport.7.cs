@@ -352,7 +352,9 @@ namespace SelteVel.Reports
                                 , RoundingPrecision);
                             excelGenerator.AddDataToColumn(611, vscCriticalTargetFactor, numberFormatId: 2);
 
-                            excelGenerator.AddDataToColumn(612, vscCriticalFactor, numberFormatId: 0);
+                            // With no proposed window VSC the room's proposed 609 is "N/A" (AddRoomColumn), which
+                            // ">=" reads as above any number; such a room gets no verdict, as the VSC results give.
+                            excelGenerator.AddDataToColumn(612, string.IsNullOrWhiteSpace(pshConnectStr) ? "N/A" : vscCriticalFactor, numberFormatId: 0);
                             excelGenerator.AppendCurrentDataRow();
 
                             if (NeighbourTest)
