@@ -251,7 +251,8 @@ namespace SelteVel.Reports
                                 {
                                     vscConnectStr = $"{vscLetter}{firstRoomTestRowIndex}";
                                 }
-                                pshConnectStr = $"{vscLetter}{secondRoomTestRowIndex}";
+                                // A window whose VSC is -1 (N/R) is left out, as in the room sum below.
+                                pshConnectStr = vsc.Proposed != -1 ? $"{vscLetter}{secondRoomTestRowIndex}" : "";
 
                             }
                             else
