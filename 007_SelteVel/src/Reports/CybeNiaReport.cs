@@ -518,7 +518,8 @@ namespace SelteVel.Reports
                             if (roomWindows.Count == 1)
                             {
                                 vscEx_CalcStr = string.Format("{0}{1}", vscCol, calcStartRow);
-                                aspp_CalcStr = string.Format("{0}{1}", vscCol, winAPSH_WPSH_StartRow);
+                                // A window whose proposed VSC is -1 (N/R) is left out, as in the room sum below.
+                                aspp_CalcStr = roomWindows[j].SkyComponents[(int)RoomSegment.Proposed] != -1 ? string.Format("{0}{1}", vscCol, winAPSH_WPSH_StartRow) : "";
                             }
                             else
                             {
@@ -679,7 +680,9 @@ namespace SelteVel.Reports
                                         colHeaderDict[611].Letter, excelGenerator.CurrentRowIndex, vscResults.Criterion.RatioTarget);
 
                                     excelGenerator.AddDataToColumn(611, calcPassCF, null, CellBorder.None, 2);
-                                    excelGenerator.AddDataToColumn(612, resultPassCF, borderCFDict[612], CellBorder.None, 0);
+                                    // With no proposed window VSC the room's proposed 609 is "N/A", which ">=" reads as
+                                    // above any number; such a room gets no verdict, as the VSC results give.
+                                    excelGenerator.AddDataToColumn(612, string.IsNullOrWhiteSpace(aspp_CalcStr) ? "N/A" : resultPassCF, borderCFDict[612], CellBorder.None, 0);
 
                                     //room apsh data
                                     if (wasLightRoomNorth)

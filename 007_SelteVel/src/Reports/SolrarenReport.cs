@@ -507,7 +507,8 @@ namespace SelteVel.Reports
                             if (winsByRoomDict.Count == 1)
                             {
                                 roomApsxExConcat = $"{roomWinExorPrIndex}{exRowIndex}";
-                                roomApsxPrConcat = $"{roomWinExorPrIndex}{prRowIndex}";
+                                // A window whose proposed VSC is -1 (N/R) is left out, as in the room sum below.
+                                roomApsxPrConcat = winsByRoomDict[i].SkyComponents[1] != -1 ? $"{roomWinExorPrIndex}{prRowIndex}" : "";
                             }
                             else
                             {
@@ -663,7 +664,9 @@ namespace SelteVel.Reports
                                     // Pr/Ex reaches RatioTarget.
                                     var pass = $"=IF(OR({headerRow[609].Letter}{beginRowIndex + winsByRoomDict.Count} >={vscResults.Criterion.PassTarget}, {headerRow[611].Letter}{excelGenerator.CurrentRowIndex} >= {vscResults.Criterion.RatioTarget}), \"YES\", \"NO\")";
                                     excelGenerator.AddDataToColumn(611, roomPrEx, null, CellBorder.None, 2);
-                                    excelGenerator.AddDataToColumn(612, pass, rightBorderCFs[612], CellBorder.None, 0);
+                                    // With no proposed window VSC the room's proposed 609 is "N/A", which ">=" reads as
+                                    // above any number; such a room gets no verdict, as the VSC results give.
+                                    excelGenerator.AddDataToColumn(612, string.IsNullOrWhiteSpace(roomApsxPrConcat) ? "N/A" : pass, rightBorderCFs[612], CellBorder.None, 0);
 
                                     if (ignoreApsh)
                                     {
