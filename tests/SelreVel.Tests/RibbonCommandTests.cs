@@ -267,10 +267,12 @@ namespace SelreVel.Tests
         }
 
         // Analysis results (texture results off) of a DF and a rights-of-light DF result on the room, drawn by their
-        // writers: clearing the room's DF results, as a DF task's preparation does, takes off the DF drawing only (the
-        // ROLDF drawing went too: its display style's name, ROLDF_EXISTING, holds DF_EXISTING).
+        // writers: clearing the DF results of the annex (a copy of the house: the same element ids), as a DF task's
+        // preparation there does, leaves the house's drawing (the drawn primitives were kept by element id and layer
+        // alone, across documents); clearing the house's DF results takes off its DF drawing only (the ROLDF drawing
+        // went too: its display style's name, ROLDF_EXISTING, holds DF_EXISTING).
         [Fact]
-        public void ClearingTheRoomsDfAnalysisResults_KeepsItsRolDfAnalysisResults()
+        public void ClearingDfAnalysisResults_KeepsTheRolDfAndTheOtherDocumentsResults()
         {
             DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = false;
             try
@@ -278,58 +280,33 @@ namespace SelreVel.Tests
                 var room = Ui.RoomBll.GetAll().Single();
                 room.AreaGridPoints = new List<GridPoint> { new GridPoint(new LightVector(room.Face.Centre.X, room.Face.Centre.Y, room.CalculationHeight), new LightVector(0, 0, 1), new[] { 2.0, 0 }) };
                 Func<CalculationType, ServiceDetails> details = type => new ServiceDetails { Calc_Type = type, SkyDistrib = SkyType.NoSky, Rooms = new List<Room> { room }, RenderingGroups = new List<GROUPS> { GROUPS.EXISTING } };
-                new EventHandlerObject().Raise(() =>
-                {
-                    ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF).WriteResults(details(CalculationType.DF));
-                    ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.ROLDF).WriteResults(details(CalculationType.ROLDF));
-                    ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF).ClearResults(details(CalculationType.DF));
-                }, true);
-                App.RaiseIdling();
-                var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1"));
-                Assert.Equal(new[] { "ROLDF_EXISTING" }, sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).Select(p => sfm.GetResultSchema(p.ResultIndex).Name));
-            }
-            finally { DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = true; }
-        }
-
-        // Analysis results (texture results off) of the room's DF drawn in the house and in the annex (a copy of the
-        // house: the same element ids): clearing the annex's DF results, as a DF task's preparation there does, keeps
-        // the house's DF drawing (the drawn primitives were kept by element id and layer alone, across documents).
-        [Fact]
-        public void ClearingTheDfAnalysisResultsInAnotherDocument_KeepsTheHousesDfAnalysisResults()
-        {
-            DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = false;
-            try
-            {
-                var room = Ui.RoomBll.GetAll().Single();
-                room.AreaGridPoints = new List<GridPoint> { new GridPoint(new LightVector(room.Face.Centre.X, room.Face.Centre.Y, room.CalculationHeight), new LightVector(0, 0, 1), new[] { 2.0, 0 }) };
-                var details = new ServiceDetails { Calc_Type = CalculationType.DF, SkyDistrib = SkyType.NoSky, Rooms = new List<Room> { room }, RenderingGroups = new List<GROUPS> { GROUPS.EXISTING } };
-                Action<bool> draw = clear =>
+                Action<bool, CalculationType[]> draw = (clear, types) =>
                 {
                     new EventHandlerObject().Raise(() =>
                     {
-                        var writer = ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF);
-                        writer.WriteResults(details);
-                        if (clear) writer.ClearResults(details);
+                        foreach (var type in types)
+                            ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(type).WriteResults(details(type));
+                        if (clear) ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF).ClearResults(details(CalculationType.DF));
                     }, true);
                     App.RaiseIdling();
                 };
                 Func<IEnumerable<string>> drawn = () =>
                 {
                     var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1"));
-                    return sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).Select(p => sfm.GetResultSchema(p.ResultIndex).Name).ToList();
+                    return sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).Select(p => sfm.GetResultSchema(p.ResultIndex).Name).OrderBy(n => n).ToList();
                 };
-                draw(false);
+                draw(false, new[] { CalculationType.DF, CalculationType.ROLDF });
                 InTheAnnex(() =>
                 {
                     // The annex's command start loads the settings again.
                     InitilizeUiBase();
                     DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = false;
-                    draw(true);
+                    draw(true, new[] { CalculationType.DF });
                     Assert.DoesNotContain("DF_EXISTING", drawn());
                 });
-                Assert.Contains("DF_EXISTING", drawn());
-                new EventHandlerObject().Raise(() => ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF).ClearResults(details), true);
-                App.RaiseIdling();
+                Assert.Equal(new[] { "DF_EXISTING", "ROLDF_EXISTING" }, drawn());
+                draw(true, new CalculationType[0]);
+                Assert.Equal(new[] { "ROLDF_EXISTING" }, drawn());
             }
             finally { DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = true; }
         }
