@@ -665,9 +665,11 @@ namespace SelteVel.Reports
                                 // Despite the name, this is the mean of the room's proposed window
                                 // values over its contiguous rows. For example, three windows at
                                 // 20, 25 and 30 give (20+25+30)/3 = 25. The range relies on every
-                                // window of the room being written on consecutive rows.
-                                string maxProposedFormular = $"=SUM({headerRow[601].Letter}{roomStartRowIndex}:{headerRow[601].Letter}{roomStartRowIndex + roomWindows.Count - 1})/{roomWindows.Count}";
-                                string minRatioFormular = $"=SUM({headerRow[602].Letter}{roomStartRowIndex}:{headerRow[602].Letter}{roomStartRowIndex + roomWindows.Count - 1})/{roomWindows.Count}";
+                                // window of the room being written on consecutive rows. A window's
+                                // N/R, which SUM skips, is left out of the count too (MAX keeps a
+                                // room with no value at 0).
+                                string maxProposedFormular = $"=SUM({headerRow[601].Letter}{roomStartRowIndex}:{headerRow[601].Letter}{roomStartRowIndex + roomWindows.Count - 1})/MAX(COUNT({headerRow[601].Letter}{roomStartRowIndex}:{headerRow[601].Letter}{roomStartRowIndex + roomWindows.Count - 1}),1)";
+                                string minRatioFormular = $"=SUM({headerRow[602].Letter}{roomStartRowIndex}:{headerRow[602].Letter}{roomStartRowIndex + roomWindows.Count - 1})/MAX(COUNT({headerRow[602].Letter}{roomStartRowIndex}:{headerRow[602].Letter}{roomStartRowIndex + roomWindows.Count - 1}),1)";
                                 string roomVSCPasssFormular = $"=IF(OR({headerRow[610].Letter}{excelGenerator.CurrentRowIndex}>=$B$3,{headerRow[611].Letter}{excelGenerator.CurrentRowIndex}>=$B$4),\"YES\",\"NO\")";
 
                                 excelGenerator.AddDataToColumn(610, maxProposedFormular);
@@ -1251,9 +1253,10 @@ namespace SelteVel.Reports
                             {
                                 #region -- Multiwindow summary calculation
                                 // Mean of the room's proposed window VSC over its consecutive
-                                // rows. For example, 18 and 24 give 21.
-                                string maxProposedFormular = $"=SUM({headerRow[601].Letter}{roomFirstRow}:{headerRow[601].Letter}{roomFirstRow + windows.Count - 1})/{windows.Count}";
-                                string minRatioFormular = $"=SUM({headerRow[602].Letter}{roomFirstRow}:{headerRow[602].Letter}{roomFirstRow + windows.Count - 1})/{windows.Count}";
+                                // rows. For example, 18 and 24 give 21; an N/R window is left
+                                // out, as on the VSC sheet.
+                                string maxProposedFormular = $"=SUM({headerRow[601].Letter}{roomFirstRow}:{headerRow[601].Letter}{roomFirstRow + windows.Count - 1})/MAX(COUNT({headerRow[601].Letter}{roomFirstRow}:{headerRow[601].Letter}{roomFirstRow + windows.Count - 1}),1)";
+                                string minRatioFormular = $"=SUM({headerRow[602].Letter}{roomFirstRow}:{headerRow[602].Letter}{roomFirstRow + windows.Count - 1})/MAX(COUNT({headerRow[602].Letter}{roomFirstRow}:{headerRow[602].Letter}{roomFirstRow + windows.Count - 1}),1)";
                                 string roomVSCPasssFormular = $"=IF(OR({headerRow[610].Letter}{excelGenerator.CurrentRowIndex}>={vscResults.Criterion.PassTarget},{headerRow[611].Letter}{excelGenerator.CurrentRowIndex}>={vscResults.Criterion.RatioTarget}),\"YES\",\"NO\")";
 
                                 excelGenerator.AddDataToColumn(610, maxProposedFormular);
