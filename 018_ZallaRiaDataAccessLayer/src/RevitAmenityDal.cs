@@ -472,6 +472,10 @@ namespace ZallaRia.DataAccessLayer
             if (elementMap.HasNoElement())
                 return null;
 
+            // As the one-item pick does: the linked amenities are wrapped through the link cache.
+            if (EnableSelectEntitiesOnLinkedModels && null == linkedModelAmenitiesById)
+                GetAllAmenities(IncludeRegisteredEntitiesOnLinkedModels);
+
             List<string> exceptions = new List<string>();
             foreach (var kvp in elementMap)
             {

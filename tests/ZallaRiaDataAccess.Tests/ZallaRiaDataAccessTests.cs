@@ -503,6 +503,38 @@ namespace ZallaRiaDataAccess.Tests
             Assert.True(Assert.Single(new DrasaVan.BusinessLayer.AmenityBll().GetBy("AG_Link")).IsFromLinkedModel);
         }
 
+        // Registered amenities of a link placed 100 ft east picked with the several-item pick (the calculation dialog's,
+        // the label dialog's and the group form's "Select amenities") after the plug-in emptied its entity caches: each is
+        // the link's, as the one-item pick gives it, so the calculation's reload of the selection (GetAmenity) finds it
+        // (it was taken as a host amenity at the link's own coordinates, and the reload looked for it in the host).
+        [Fact]
+        public void LinkedAmenitiesPickedTogetherAreTheLinksAfterTheEntityCachesAreEmptied()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "amnblock.txt"), house.Select(l => l.Replace("house.rvt", "amnblock.rvt")));
+            File.WriteAllLines(Path.Combine(dir, "amnhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room") && !l.StartsWith("Floor"))
+                .Select(l => l.Replace("house.rvt", "amnhost.rvt")).Concat(new[] { "Link 60 file=amnblock.txt origin=100,0,0" }));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "amnhost.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            conn.StartTransaction();
+            Assert.True(Dal<IAmenityDal>("Amenity").Insert(new Amenity { Id = new ID(new ElementId(20)) { NativeObject = 60L }, IsFromLinkedModel = true, LinkedModelId = 60, Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
+            conn.CommitTransaction();
+            Directory.Delete(dir, true);
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+
+            Console.SetIn(new StringReader("60:20\n"));
+            var picked = new DrasaVan.BusinessLayer.AmenityBll().GetFromCommand("Select amenities", false);
+
+            var amenity = Assert.Single(new DrasaVan.BusinessLayer.AmenityBll().Reload(picked));
+            Assert.Equal(60, amenity.LinkedModelId);
+            // The floor's centre, 10 ft east in the link, stands 110 ft east in the host.
+            Assert.Equal(FootToMeter(110), amenity.Face.InnerFaces.Single().Centre.X, 3);
+        }
+
         // The Groups form's Purge (EntityBll.IsRegistered(id, "element") on each member) for a window group holding a registered
         // window of a linked model: the window still stands in its link, so it is not taken as deleted (it was looked for in the
         // host, which has no such element, and purged).
