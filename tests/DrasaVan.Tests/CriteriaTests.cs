@@ -76,6 +76,18 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void BreVsc_ARoomCountsAWindowTheProposalBlocksFully()
+        {
+            // A window whose proposed VSC is 0 fails on its own; the room mean takes it with the other window.
+            var room = NewRoom();
+            room.Windows.Add(Win(30, 29));
+            room.Windows.Add(Win(25, 0));
+            var result = CalculationResults.GetInstance(CalculationType.VSC).GetResults(room);
+            Assert.Equal(14.5, result.Proposed, 6);
+            Assert.Equal(0, result.PassOrFail);
+        }
+
+        [Fact]
         public void Breeam_DailyIlluminanceRowAndCredit()
         {
             var di = Crit<DIBREEAMCriterion>(CalculationType.DI, Regulations.BREEAM);

@@ -354,9 +354,10 @@ namespace DrasaVan.BusinessLayer.Results
         }
 
         /// <summary>
-        /// A room result is the plain mean over windows whose existing and proposed values are both
-        /// positive. Windows with zero or missing values are skipped rather than counted as
-        /// failures, and the room is -1 when none qualify. Existing is left unset.
+        /// A room result is the plain mean over windows with a positive existing value and a
+        /// proposed value (0 included, a failure as for the window itself). Windows with a missing
+        /// value or an existing value of 0 are skipped, and the room is -1 when none qualify.
+        /// Existing is left unset.
         /// </summary>
         private ResultDetails GetResults(Room r)
         {
@@ -370,7 +371,7 @@ namespace DrasaVan.BusinessLayer.Results
             int count = 0;
             foreach (Window w in r.Windows)
             {
-                if (w.SkyComponents[0] > 0 && w.SkyComponents[1] > 0)
+                if (w.SkyComponents[0] > 0 && w.SkyComponents[1] >= 0)
                 {
                     // Averages per-window ratios instead of dividing mean proposed by mean
                     // existing. For example, ratios 0.5 and 1.0 average to 0.75.
