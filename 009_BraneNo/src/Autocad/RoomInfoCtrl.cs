@@ -41,7 +41,9 @@ namespace BraneNo.Autocad
         {
             LinkedDocumentFullPath = uiBase.EntityBll.DocumentFilePath;
             listView.Items.Clear();
-            foreach (var room in uiBase.RoomBll.GetAll())
+            var rooms = uiBase.RoomBll.GetAll();
+            uiBase.RoomBll.GetWindows(rooms);
+            foreach (var room in rooms)
             {
                 var results = room.LitAreas == null ? "" : string.Join(",", room.LitAreas.Where(kv => kv.Value?.Result != null).Select(kv => kv.Key));
                 listView.Items.Add(new ListViewItem(new[] { room.Name, room.BuildingName, room.FloorName, room.Face?.Area.ToString("F2"),
