@@ -87,11 +87,15 @@ namespace SelteVel.Reports
         {
             // VSC and APSH share one sheet builder, CreateVSCAPSH. Only one of
             // them is registered, VSC taking precedence, so the shared sheet is built
-            // once even when both are selected.
+            // once even when both are selected; the APSH entities are then removed, so the
+            // export's default pass does not build the same workbook again over this one.
             if (calcTypes[(int)CalculationType.VSC] || calcTypes[(int)CalculationType.APSH])
             {
                 if (calcTypes[(int)CalculationType.VSC])
+                {
                     reportDelegatesDict.Add(CalculationType.VSC, new CreateReport(CreateVSCAPSH));
+                    entitiesByCalcType.Remove(CalculationType.APSH);
+                }
                 else
                     reportDelegatesDict.Add(CalculationType.APSH, new CreateReport(CreateVSCAPSH));
             }
