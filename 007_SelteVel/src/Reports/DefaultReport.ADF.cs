@@ -42,6 +42,14 @@ namespace SelteVel.Reports
                                 excelGenerator.StartCurrentDataRow(null);
                                 if (excelGenerator.CurrentRowIndex == floorStartRow)
                                     excelGenerator.AddDataToColumn(2, room.FloorName);
+                                // The room cells are merged down from the room's first row (this -L row for a split first window), which the merged cell shows.
+                                if (i == 0)
+                                {
+                                    excelGenerator.AddDataToColumn(3, room.Name);
+                                    excelGenerator.AddDataToColumn(4, room.Description);
+                                    excelGenerator.AddDataToColumn(5, room.PropertyType);
+                                    excelGenerator.AddDataToColumn(6, room.RoomType);
+                                }
                                 excelGenerator.AddDataToColumn(7, win.Name + "-L");
                                 excelGenerator.AddDataToColumn(431, rd.GlazedAreaBelow);
                                 excelGenerator.AddDataToColumn(432, CreateCellValue(rd.ClearSkyAngleExistingBelow, 0, "N/A"));
