@@ -1206,6 +1206,9 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
             bool anyNewIdAdded = false;
             WindowRegisterBll winRegBll = WindowRegisterBll.GetInstance();
             List<Window> sortedWindows = winBll.SortWindowsByRectangularPolyline(buildFace, windows);
+            // A window label names the window's room when the label settings ask for it, so the rooms
+            // are loaded before the windows are relabelled.
+            if (addLabels) winBll.SetRoom(new RoomBll(true), sortedWindows, conn, false);
             string token = WindowBll.WindowNamePrefix;
             foreach (Window win in sortedWindows)
             {

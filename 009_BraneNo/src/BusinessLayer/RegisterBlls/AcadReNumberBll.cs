@@ -26,6 +26,9 @@ namespace BraneNo.BusinessLayer.RegisterBlls
             var textBll = new TextBll();
             var registerBl = WindowRegisterBll.GetInstance();
             var sortedWindows = winBll.SortWindowsByRectangularPolyline(buildFace, windows);
+            // A window label names the window's room when the label settings ask for it, so the rooms
+            // are loaded before the windows are relabelled.
+            if (addLabels) winBll.SetRoom(new RoomBll(true), sortedWindows, conn, false);
 
             var prefix = WindowBll.WindowNamePrefix;
             foreach (var window in sortedWindows)
