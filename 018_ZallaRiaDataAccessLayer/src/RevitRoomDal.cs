@@ -914,7 +914,10 @@ namespace ZallaRia.DataAccessLayer
         public Room SelectByWindowID(string buildingId, string floorId, string windowId)
         {
             var winDal = DataLayerFactory.CreateDalInstance("Window") as IWindowDal;
-            return winDal?.SelectBy(buildingId, floorId, windowId)?.Room;
+            // A window is read without its room, so the room is looked up as for a window picked.
+            var win = winDal?.SelectBy(buildingId, floorId, windowId);
+            if (win != null) SelectRoomBy(new List<Window> { win });
+            return win?.Room;
         }
 
         /// <summary>

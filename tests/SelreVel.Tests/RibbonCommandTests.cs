@@ -847,6 +847,46 @@ namespace SelreVel.Tests
             Assert.Equal(0, faces());
         }
 
+        // The same on windows registered before 1.2.8.0 (WindowBll.SetRoom finds their room by the window's name, through
+        // RevitRoomDal.SelectByWindowID): the window is read without its room, which was taken as no room, so no faces.
+        [Fact]
+        public void WindowBelowAreaFace_FindsTheRoomOfWindowsRegisteredByAnOldVersion()
+        {
+            var doc = App.ActiveUIDocument.Document;
+            Func<int> faces = () => new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).Count(e => e.Name.EndsWith("GlazingFace"));
+            Func<string, string> setVersion = version =>
+            {
+                var old = "";
+                using (var t = new Transaction(doc, "Version"))
+                {
+                    t.Start();
+                    foreach (var element in new[] { 40, 41 }.Select(id => doc.GetElement(new ElementId(id))))
+                        foreach (var schema in element.GetEntitySchemaGuids().Select(Autodesk.Revit.DB.ExtensibleStorage.Schema.Lookup).Where(s => s.GetField("StringMap") != null))
+                        {
+                            var entity = element.GetEntity(schema);
+                            var map = entity.Get<IDictionary<string, string>>("StringMap");
+                            old = map["FileVersion"];
+                            map["FileVersion"] = version;
+                            entity.Set("StringMap", map);
+                            element.SetEntity(entity);
+                        }
+                    t.Commit();
+                }
+                return old;
+            };
+            var current = setVersion("1.2.0.0");
+            try
+            {
+                Assert.Equal(Result.Succeeded, Run("WindowBelowAreaFace", "1\n2\n40 41\n").Item1);
+                Assert.Equal(2, faces());
+            }
+            finally
+            {
+                setVersion(current);
+                Run("WindowBelowAreaFace", "2\n");
+            }
+        }
+
         // Modify window pane: the window normals shown twice (each show replaces the last) are all taken out
         // again by the pane's remove.
         [Fact]
