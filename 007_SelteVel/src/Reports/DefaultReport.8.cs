@@ -211,11 +211,11 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(10, room.Face.Area);
 
                         // data for Existing
-                        excelGenerator.AddDataToColumn(DayLightResultsColumns.EX_COL, resDetails.Existing);
+                        excelGenerator.AddDataToColumn(DayLightResultsColumns.EX_COL, CreateCellValue(resDetails.Existing, 0, "N/R"));
 
                         // data for Proposed
-                        excelGenerator.AddDataToColumn(DayLightResultsColumns.PR_COL, resDetails.Proposed);
-                        excelGenerator.AddDataToColumn(DayLightResultsColumns.RATIO_COL, resDetails.Ratio);
+                        excelGenerator.AddDataToColumn(DayLightResultsColumns.PR_COL, CreateCellValue(resDetails.Proposed, 0, "N/R"));
+                        excelGenerator.AddDataToColumn(DayLightResultsColumns.RATIO_COL, CreateCellValue(resDetails.Ratio, 0, "N/A"));
 
                         // data for Compliance
                         excelGenerator.AddDataToColumn(DayLightResultsColumns.COMPLIANCE_COL, resDetails.YesOrNoText);
