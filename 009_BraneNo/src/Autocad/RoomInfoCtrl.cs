@@ -45,7 +45,8 @@ namespace BraneNo.Autocad
             uiBase.RoomBll.GetWindows(rooms);
             foreach (var room in rooms)
             {
-                var results = room.LitAreas == null ? "" : string.Join(",", room.LitAreas.Where(kv => kv.Value?.Result != null).Select(kv => kv.Key));
+                // A room is loaded with every result slot, -1 where nothing was calculated: only calculated ones are listed.
+                var results = room.LitAreas == null ? "" : string.Join(",", room.LitAreas.Where(kv => kv.Value?.Result != null && kv.Value.Result.Any(v => v >= 0)).Select(kv => kv.Key));
                 listView.Items.Add(new ListViewItem(new[] { room.Name, room.BuildingName, room.FloorName, room.Face?.Area.ToString("F2"),
                     (room.Windows?.Count ?? 0).ToString(), results }));
             }
