@@ -447,12 +447,13 @@ namespace ZENVELOR.CommonForms.Service
                         windowBBFetchedGroup.Add(key);
                     }
                 }
-                if (calcType == CalculationType.SkylineMask)
+                if (calcType == CalculationType.SkylineMask || calcType == CalculationType.ADF)
                 {
-                    // Any window with no below area stops the whole export; the count is shown and
-                    // details go to the log.
+                    // For skyline mask any window with no below area stops the whole export; the count
+                    // is shown and details go to the log. ADF splits its windows at the working plane
+                    // as its labels and colours do, and a failed window counts as wholly above.
                     var count = uiBase.RoomBll.GetWindowsBelowArea(rooms, uiBase.WindowBll);
-                    if (count > 0)
+                    if (count > 0 && calcType == CalculationType.SkylineMask)
                     {
                         throw new Exception($"Could not get below area for {count} windows. See log file for details.");
                     }
