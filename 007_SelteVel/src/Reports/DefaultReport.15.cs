@@ -271,8 +271,8 @@ namespace SelteVel.Reports
                             // started above is then replaced by the next StartCurrentDataRow.
                             if (seDetails != null)
                             {
-                                excelGenerator.AddDataToColumn(1600, seDetails.ExistingHours, null, CellBorder.None, 164);
-                                excelGenerator.AddDataToColumn(1601, seDetails.ProposedHours, null, CellBorder.None, 164);
+                                excelGenerator.AddDataToColumn(1600, CreateCellValue(seDetails.ExistingHours, 0, "N/R"), null, CellBorder.None, 164);
+                                excelGenerator.AddDataToColumn(1601, CreateCellValue(seDetails.ProposedHours, 0, "N/R"), null, CellBorder.None, 164);
                                 excelGenerator.AppendCurrentDataRow();
                             }
                         }
@@ -281,8 +281,8 @@ namespace SelteVel.Reports
                         // The room row is written after its window rows and carries the rating,
                         // which the conditional format below checks.
                         excelGenerator.StartCurrentDataRow(contentStyles);
-                        excelGenerator.AddDataToColumn(1600, seData.ExistingHours, null, CellBorder.ALL, 164);
-                        excelGenerator.AddDataToColumn(1601, seData.ProposedHours, null, CellBorder.ALL, 164);
+                        excelGenerator.AddDataToColumn(1600, CreateCellValue(seData.ExistingHours, 0, "N/R"), null, CellBorder.ALL, 164);
+                        excelGenerator.AddDataToColumn(1601, CreateCellValue(seData.ProposedHours, 0, "N/R"), null, CellBorder.ALL, 164);
                         excelGenerator.AddDataToColumn(1604, seData.ProposedRating, cellBorder: CellBorder.ALL);
 
                         excelGenerator.AddDataToColumn(1606, seData.CalcDateTime);
