@@ -924,7 +924,7 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(202, CreateCellValue(ddReslutDetails.Ratio, 0, "N/R"), numberFormatId: 2);
                         // The lit-area fractions are turned into a percentage-point loss. For
                         // example, 0.85 − 0.70 = 0.15, written as 15.0.
-                        excelGenerator.AddDataToColumn(205, (ddReslutDetails.litAreaExPercent - ddReslutDetails.litAreaPrPercent) * 100, numberFormatId: 1);
+                        excelGenerator.AddDataToColumn(205, ddReslutDetails.litAreaExPercent < 0 || ddReslutDetails.litAreaPrPercent < 0 ? "N/A" : (object)((ddReslutDetails.litAreaExPercent - ddReslutDetails.litAreaPrPercent) * 100), numberFormatId: 1);
                         // The room verdict uses only the ratio against the DD ratio target (as the DD
                         // results and the sensitivity table take it; nothing writes a target into this
                         // sheet's B4). Neither the absolute value nor the loss column affects it.
@@ -1172,7 +1172,7 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(200, CreateCellValue(ddReslutDetails.Existing, 0, "N/R"));
                                 excelGenerator.AddDataToColumn(201, CreateCellValue(ddReslutDetails.Proposed, 0, "N/R"));
                                 excelGenerator.AddDataToColumn(202, CreateCellValue(ddReslutDetails.Ratio, 0, "N/R"), numberFormatId: 2);
-                                excelGenerator.AddDataToColumn(205, (ddReslutDetails.litAreaExPercent - ddReslutDetails.litAreaPrPercent) * 100, numberFormatId: 1);
+                                excelGenerator.AddDataToColumn(205, ddReslutDetails.litAreaExPercent < 0 || ddReslutDetails.litAreaPrPercent < 0 ? "N/A" : (object)((ddReslutDetails.litAreaExPercent - ddReslutDetails.litAreaPrPercent) * 100), numberFormatId: 1);
                                 // The DD verdict compares the ratio with the criterion's RatioTarget,
                                 // as the DD results and the DD sheet do.
                                 string roomPassMarkFormular = $"=IF({headerRow[202].Letter}{excelGenerator.CurrentRowIndex}>={ddResults.Criterion.RatioTarget},\"YES\",\"NO\")";
