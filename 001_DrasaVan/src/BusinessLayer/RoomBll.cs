@@ -480,7 +480,7 @@ namespace DrasaVan.BusinessLayer
             if (drawPoints)
             {
                 CreateLayer(GridPointLayer(calcType), Color.White);
-                InsertPoints(gridPoints.Select(gp => Point3D.FromLightVector(gp.Point)).ToList(), GridPointLayer(calcType));
+                InsertPoints(gridPoints.Select(gp => new Point3D(gp.Point.X, gp.Point.Y, room.CalculationHeight)).ToList(), GridPointLayer(calcType));
             }
             if (drawValues)
             {
