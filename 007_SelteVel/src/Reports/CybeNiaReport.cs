@@ -619,7 +619,7 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(1000, CreateCellValue(wpshResult.Existing, 0, "N/R"), null, CellBorder.None, -1, "FFFF0000");
                                 excelGenerator.AddDataToColumn(1002, CreateCellValue(wpshResult.Ratio, 0, "N/R"));
                                 excelGenerator.AddDataToColumn(1004, wpshResult.YesOrNoText, borderCFDict[1004]);
-                                excelGenerator.AddDataToColumn(705, apshResult.AnnualLoss, roomNameFormat);
+                                excelGenerator.AddDataToColumn(705, apshResult.Existing < 0 || apshResult.Proposed < 0 ? "N/A" : (object)apshResult.AnnualLoss, roomNameFormat);
                                 excelGenerator.AddDataToColumn(709, apshResult.PassingCriteria, roomNameFormat);
                                 excelGenerator.AddDataToColumn(1009, wpshResult.PassingCriteria, roomNameFormat);
 
@@ -710,7 +710,7 @@ namespace SelteVel.Reports
                                         excelGenerator.AddDataToColumn(5102,
                                             CreateCellValue(roomWpshResult.Ratio, 0, "N/R"));
                                         excelGenerator.AddDataToColumn(5104, roomWpshResult.YesOrNoText, borderCFDict[5104]);
-                                        excelGenerator.AddDataToColumn(5005, roomApshResult.AnnualLoss, roomNameFormat);
+                                        excelGenerator.AddDataToColumn(5005, roomApshResult.Existing < 0 || roomApshResult.Proposed < 0 ? "N/A" : (object)roomApshResult.AnnualLoss, roomNameFormat);
                                         excelGenerator.AddDataToColumn(5009, roomApshResult.PassingCriteria, roomNameFormat);
                                         excelGenerator.AddDataToColumn(5109, roomWpshResult.PassingCriteria, roomNameFormat);
 

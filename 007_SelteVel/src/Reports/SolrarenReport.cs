@@ -611,7 +611,7 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(1002, CreateCellValue(winApshResD.Ratio));
                                 excelGenerator.AddDataToColumn(1004, winApshResD.YesOrNoText, rightBorderCFs[1004]);
 
-                                excelGenerator.AddDataToColumn(705, apshResD.AnnualLoss, numberFormat);
+                                excelGenerator.AddDataToColumn(705, apshResD.Existing < 0 || apshResD.Proposed < 0 ? "N/A" : (object)apshResD.AnnualLoss, numberFormat);
                                 excelGenerator.AddDataToColumn(709, apshResD.PassingCriteria, numberFormat);
                                 excelGenerator.AddDataToColumn(1009, winApshResD.PassingCriteria, numberFormat);
                                 // A window meets both criteria only when its annual APSH and
@@ -690,7 +690,7 @@ namespace SelteVel.Reports
                                         excelGenerator.AddDataToColumn(5102, CreateCellValue(proposedWinHrRes.Ratio));
                                         excelGenerator.AddDataToColumn(5104, proposedWinHrRes.YesOrNoText, rightBorderCFs[5104]);
 
-                                        excelGenerator.AddDataToColumn(5005, existingWinHrRes.AnnualLoss, numberFormat);
+                                        excelGenerator.AddDataToColumn(5005, existingWinHrRes.Existing < 0 || existingWinHrRes.Proposed < 0 ? "N/A" : (object)existingWinHrRes.AnnualLoss, numberFormat);
                                         excelGenerator.AddDataToColumn(5009, existingWinHrRes.PassingCriteria, numberFormat);
                                         excelGenerator.AddDataToColumn(5109, proposedWinHrRes.PassingCriteria, numberFormat);
                                         var apshExEx_PrEx = $"=IF(AND({headerRow[5004].Letter}{excelGenerator.CurrentRowIndex}=\"YES\",{headerRow[5104].Letter}{excelGenerator.CurrentRowIndex}=\"YES\"),\"YES\",\"NO\")";
