@@ -480,7 +480,7 @@ namespace DrasaVan.BusinessLayer
             if (drawPoints)
             {
                 CreateLayer(GridPointLayer(calcType), Color.White);
-                InsertPoints(gridPoints.Select(gp => new Point3D(gp.Point.X, gp.Point.Y, room.CalculationHeight)).ToList(), GridPointLayer(calcType));
+                InsertPoints(gridPoints.Select(gp => new Point3D(gp.Point.X, gp.Point.Y, GetPointCalcHeight(room, gp.Point, room.CalculationHeight))).ToList(), GridPointLayer(calcType));
             }
             if (drawValues)
             {
@@ -499,7 +499,7 @@ namespace DrasaVan.BusinessLayer
             {
                 CreateTriangles(room);
             }
-            var gps = room.PerimeterGridPoints.Concat(room.AreaGridPoints).Select(gp => Point3D.FromLightVector(gp.Point)).ToList();
+            var gps = room.PerimeterGridPoints.Concat(room.AreaGridPoints).Select(gp => new Point3D(gp.Point.X, gp.Point.Y, GetPointCalcHeight(room, gp.Point, room.CalculationHeight))).ToList();
             var lines = new List<Line>();
             foreach (Triangle t in room.TriangleValues)
             {
