@@ -83,7 +83,7 @@ namespace SelteVel.Reports
 
                 rowCells[6].Content = seResultDetails.Count(rd => rd.ProposedHours < 1.5 && rd.ProposedHours >= 1);
                 rowCells[7].Content = seResultDetails.Count(rd => rd.ProposedHours < 1.0 && rd.ProposedHours >= 0.50);
-                rowCells[8].Content = seResultDetails.Count(rd => rd.ProposedHours < 0.5);
+                rowCells[8].Content = seResultDetails.Count(rd => rd.ProposedHours < 0.5 && rd.ProposedHours >= 0);
                 rowCells[9].Content = $"=SUM(G{lastRow}: I{lastRow})";
 
                 return;
