@@ -100,7 +100,7 @@ namespace ZallaRia.DataAccessLayer
                     if (hostWinId == null) continue;
 
                     long linkedModelElementId = w.LinkedModelId;
-                    Element elem = GetComputableEntityElement(hostWinId, linkedModelElementId, RevitBaseDal.linkedModelWindowsById);
+                    Element elem = revitWindowDal.GetWindowElement(hostWinId, linkedModelElementId);
 
                     if (elem == null)  continue;
 
