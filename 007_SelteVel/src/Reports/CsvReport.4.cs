@@ -129,7 +129,7 @@ namespace SelteVel.Reports
 						AddDataToColumn(707, resultAPSH!.Version);
 						AddDataToColumn(708, resultAPSH!.CalcMethod);
 
-						AddDataToColumn(705, CreateAPSHString(northFace, resultAPSH.AnnualLoss, -100, "N/A"));
+						AddDataToColumn(705, !northFace && (resultAPSH.Existing < 0 || resultAPSH.Proposed < 0) ? "N/A" : CreateAPSHString(northFace, resultAPSH.AnnualLoss, -100, "N/A"));
 
 						AddDataToColumn(709, northFace ? "" : resultAPSH.PassingCriteria);
 						AddDataToColumn(1009, northFace ? "" : resultAPSW.PassingCriteria);
@@ -174,7 +174,7 @@ namespace SelteVel.Reports
 								AddDataToColumn(5101, CreateAPSHString(northRoomFace, sunlightWinterPr, 0, "N/R", format));
 
 								AddDataToColumn(5002, CreateAPSHString(northRoomFace, resultRoomAPSH!.Ratio, 0, "N/A", ""));
-								AddDataToColumn(5005, CreateAPSHString(northRoomFace, resultRoomAPSH.AnnualLoss, -100, "N/A"));
+								AddDataToColumn(5005, !northRoomFace && (resultRoomAPSH.Existing < 0 || resultRoomAPSH.Proposed < 0) ? "N/A" : CreateAPSHString(northRoomFace, resultRoomAPSH.AnnualLoss, -100, "N/A"));
 								AddDataToColumn(5009, northRoomFace ? "" : resultRoomAPSH!.PassingCriteria);
 								AddDataToColumn(5004, northRoomFace ? "" : resultRoomAPSH!.YesOrNoText);
 
