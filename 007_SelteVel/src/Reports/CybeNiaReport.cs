@@ -517,8 +517,8 @@ namespace SelteVel.Reports
                             // plain reference.
                             if (roomWindows.Count == 1)
                             {
-                                vscEx_CalcStr = string.Format("{0}{1}", vscCol, calcStartRow);
-                                // A window whose proposed VSC is -1 (N/R) is left out, as in the room sum below.
+                                // A window whose existing or proposed VSC is -1 (N/R) is left out, as in the room sum below.
+                                vscEx_CalcStr = roomWindows[j].SkyComponents[(int)RoomSegment.Existing] != -1 ? string.Format("{0}{1}", vscCol, calcStartRow) : "";
                                 aspp_CalcStr = roomWindows[j].SkyComponents[(int)RoomSegment.Proposed] != -1 ? string.Format("{0}{1}", vscCol, winAPSH_WPSH_StartRow) : "";
                             }
                             else

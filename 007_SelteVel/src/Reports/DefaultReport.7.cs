@@ -247,11 +247,11 @@ namespace SelteVel.Reports
                             // no area weighting.
                             if (roomWindows.Count == 1)
                             {
+                                // A window whose VSC is -1 (N/R) is left out, as in the room sum below.
                                 if (NeighbourTest)
                                 {
-                                    vscConnectStr = $"{vscLetter}{firstRoomTestRowIndex}";
+                                    vscConnectStr = vsc.Existing != -1 ? $"{vscLetter}{firstRoomTestRowIndex}" : "";
                                 }
-                                // A window whose VSC is -1 (N/R) is left out, as in the room sum below.
                                 pshConnectStr = vsc.Proposed != -1 ? $"{vscLetter}{secondRoomTestRowIndex}" : "";
 
                             }

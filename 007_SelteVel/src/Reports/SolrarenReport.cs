@@ -506,8 +506,8 @@ namespace SelteVel.Reports
                             // "=cell".
                             if (winsByRoomDict.Count == 1)
                             {
-                                roomApsxExConcat = $"{roomWinExorPrIndex}{exRowIndex}";
-                                // A window whose proposed VSC is -1 (N/R) is left out, as in the room sum below.
+                                // A window whose existing or proposed VSC is -1 (N/R) is left out, as in the room sum below.
+                                roomApsxExConcat = winsByRoomDict[i].SkyComponents[0] != -1 ? $"{roomWinExorPrIndex}{exRowIndex}" : "";
                                 roomApsxPrConcat = winsByRoomDict[i].SkyComponents[1] != -1 ? $"{roomWinExorPrIndex}{prRowIndex}" : "";
                             }
                             else
