@@ -406,11 +406,11 @@ namespace SelteVel.Reports
                                 {
                                     // Total Existing hours
                                     excelGenerator.AddDataToColumn(1600,
-                                        resw.ExistingHours, null, CellBorder.None, 165);
+                                        CreateCellValue(resw.ExistingHours, 0, "N/R"), null, CellBorder.None, 165);
 
                                     // Total Proposed Hours
                                     excelGenerator.AddDataToColumn(1601,
-                                        resw.ProposedHours, null, CellBorder.None, 165);
+                                        CreateCellValue(resw.ProposedHours, 0, "N/R"), null, CellBorder.None, 165);
 
                                     excelGenerator.AppendCurrentDataRow();
                                 }

@@ -111,8 +111,8 @@ namespace SelteVel.Reports
                                 // A window without a result produces no appended row.
                                 if (winRes != null)
                                 {
-                                    excelGenerator.AddDataToColumn(1600, winRes.ExistingHours, null, CellBorder.None, 165, "", VerticalStyles.None, HorizontalStyles.None);                              // AE5: Existing Hours
-                                    excelGenerator.AddDataToColumn(1601, winRes.ProposedHours, null, CellBorder.None, 165, "", VerticalStyles.None, HorizontalStyles.None);                              // AF5: Proposed Hours
+                                    excelGenerator.AddDataToColumn(1600, CreateCellValue(winRes.ExistingHours, 0, "N/R"), null, CellBorder.None, 165, "", VerticalStyles.None, HorizontalStyles.None);                              // AE5: Existing Hours
+                                    excelGenerator.AddDataToColumn(1601, CreateCellValue(winRes.ProposedHours, 0, "N/R"), null, CellBorder.None, 165, "", VerticalStyles.None, HorizontalStyles.None);                              // AF5: Proposed Hours
 
                                     excelGenerator.AddDataToColumn(56, (object)win.GlazeMulitplier, yellowBGCF);                                      // Q5: Glaze multiplier
                                     excelGenerator.AddDataToColumn(57, (object)win.MaintenanceFactor, yellowBGCF);                                       // R5: Maintenance factor
@@ -160,7 +160,7 @@ namespace SelteVel.Reports
 
                             // Form room, get its result and display it in the last cell (AF)
                             excelGenerator.StartCurrentDataRow(dataRowCF);
-                            excelGenerator.AddDataToColumn(1601, res.ProposedHours, null, CellBorder.None, 165, "", VerticalStyles.None, HorizontalStyles.None); // AF
+                            excelGenerator.AddDataToColumn(1601, CreateCellValue(res.ProposedHours, 0, "N/R"), null, CellBorder.None, 165, "", VerticalStyles.None, HorizontalStyles.None); // AF
 
                             excelGenerator.AddDataToColumn(1604, res.ProposedRating, GetCriteriaCF(res.ProposedRating));
 
