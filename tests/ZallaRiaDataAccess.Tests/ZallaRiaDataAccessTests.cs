@@ -567,17 +567,23 @@ namespace ZallaRiaDataAccess.Tests
 
         // The export's and the calculation's window rooms (WindowBll.SetRoom -> SelectRoomBy) for a window of a linked model
         // placed 100 ft east whose room is not kept on the window (no from/to room): the room is looked for at the window
-        // in the link's own document, so the registered linked room is found.
-        [Fact]
-        public void ALinkedWindowWithoutARoomLinkFindsItsRegisteredRoomInAMovedLink()
+        // in the link's own document, so the registered linked room is found. The same for a window with its room link read
+        // without the window cache filled (the calculation dialog's Load Results sets the rooms of a saved service's windows;
+        // the label dialog's after another document's view emptied the caches): the linked window is looked up through the
+        // refilled link cache (it was looked for in the host, and had no room).
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public void ALinkedWindowFindsItsRegisteredRoomInAMovedLink(bool roomLinkReadAfterTheCachesAreEmptied)
         {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
             Directory.CreateDirectory(dir);
+            var name = roomLinkReadAfterTheCachesAreEmptied ? "cwin" : "win";
             var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
-            File.WriteAllLines(Path.Combine(dir, "winblock.txt"), house.Select(l => l.Replace("house.rvt", "winblock.rvt").Replace(" to=30", "")));
-            File.WriteAllLines(Path.Combine(dir, "winhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room"))
-                .Select(l => l.Replace("house.rvt", "winhost.rvt")).Concat(new[] { "Link 60 file=winblock.txt origin=100,0,0" }));
-            uiApp.OpenAndActivateDocument(Path.Combine(dir, "winhost.txt"));
+            File.WriteAllLines(Path.Combine(dir, name + "block.txt"), house.Select(l => l.Replace("house.rvt", name + "block.rvt")).Select(l => roomLinkReadAfterTheCachesAreEmptied ? l : l.Replace(" to=30", "")));
+            File.WriteAllLines(Path.Combine(dir, name + "host.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room"))
+                .Select(l => l.Replace("house.rvt", name + "host.rvt")).Concat(new[] { $"Link 60 file={name}block.txt origin=100,0,0" }));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, name + "host.txt"));
             Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
             DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
             new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
@@ -591,39 +597,8 @@ namespace ZallaRiaDataAccess.Tests
             Assert.True(Dal<IWindowDal>("Window").Insert(new Window { Id = winId, IsFromLinkedModel = true, LinkedModelId = (winId.NativeObject as Window).LinkedModelId }, conn));
             conn.CommitTransaction();
             var windows = Dal<IWindowDal>("Window").SelectAll();
-
-            new DrasaVan.BusinessLayer.WindowBll().SetRoom(new DrasaVan.BusinessLayer.RoomBll(), windows, null, false);
-
-            Assert.Equal("101", Assert.Single(windows).Room?.Name);
-        }
-
-        // The same for windows read without the window cache filled (the calculation dialog's Load Results sets the rooms of
-        // a saved service's windows; the label dialog's after another document's view emptied the caches): the linked window
-        // is looked up through the refilled link cache, so its room is found (it was looked for in the host, and had none).
-        [Fact]
-        public void ALinkedWindowFindsItsRoomAfterTheEntityCachesAreEmptied()
-        {
-            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            Directory.CreateDirectory(dir);
-            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
-            File.WriteAllLines(Path.Combine(dir, "cwinblock.txt"), house.Select(l => l.Replace("house.rvt", "cwinblock.rvt")));
-            File.WriteAllLines(Path.Combine(dir, "cwinhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room"))
-                .Select(l => l.Replace("house.rvt", "cwinhost.rvt")).Concat(new[] { "Link 60 file=cwinblock.txt origin=100,0,0" }));
-            uiApp.OpenAndActivateDocument(Path.Combine(dir, "cwinhost.txt"));
-            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
-            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
-            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
-            var roomId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms").Single();
-            var winId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Windows").Single(id => (id.NativeObject as Window).Name == "W1");
-            var room = new Room { Id = roomId, IsFromLinkedModel = true, LinkedModelId = (roomId.NativeObject as Room).LinkedModelId };
-            room.LoadDefaultValues();
-            conn.StartTransaction();
-            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
-            Assert.True(Dal<IWindowDal>("Window").Insert(new Window { Id = winId, IsFromLinkedModel = true, LinkedModelId = (winId.NativeObject as Window).LinkedModelId }, conn));
-            conn.CommitTransaction();
-            var windows = Dal<IWindowDal>("Window").SelectAll();
-            Directory.Delete(dir, true);
-            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            if (roomLinkReadAfterTheCachesAreEmptied)
+                ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
 
             new DrasaVan.BusinessLayer.WindowBll().SetRoom(new DrasaVan.BusinessLayer.RoomBll(), windows, null, false);
 
