@@ -488,6 +488,7 @@ namespace SelteVel.Reports
                         string vscEx_CalcStr = "";
                         string aspp_CalcStr = "";
                         string wspp_CalcStr = "";
+                        string wsex_CalcStr = "";
 
                         PSHResultDetails roomApshResult = winAPSHResults.GetResults(room) as PSHResultDetails;
                         PSHResultDetails roomWpshResult = winWPSHResults.GetResults(room) as PSHResultDetails;
@@ -528,12 +529,15 @@ namespace SelteVel.Reports
                                     if (j > 0)
                                     {
                                         vscEx_CalcStr += "+";
+                                        wsex_CalcStr += "+";
                                     }
                                     // Area-weighted VSC term. It only counts when the window's
                                     // "Use for Room VSC" cell is "yes". For example, VSC 20 on 2
                                     // m² plus VSC 30 on 1 m² gives (40 + 30) / 3 = 23.33.
                                     vscEx_CalcStr += string.Format("({0}{1} * {2}{3} * --({4}{5}=\"yes\"))", vscCol,
                                         calcStartRow, aaCol, calcStartRow, calcUseCol, calcStartRow);
+                                    // The existing sum's own weighted-area denominator.
+                                    wsex_CalcStr += string.Format("({0}{1} * --({2}{3}=\"yes\"))", aaCol, calcStartRow, calcUseCol, calcStartRow);
                                 }
                                 if (roomWindows[j].SkyComponents[(int)RoomSegment.Proposed] != -1)
                                 {
@@ -545,9 +549,8 @@ namespace SelteVel.Reports
                                     aspp_CalcStr += string.Format("({0}{1} * {2}{3} * --({4}{5}=\"yes\"))", vscCol,
                                         winAPSH_WPSH_StartRow, aaCol, calcStartRow, calcUseCol, calcStartRow);
 
-                                    // Weighted-area denominator shared by the existing and
-                                    // proposed room VSC. It is only built for rooms with more than
-                                    // one window.
+                                    // Weighted-area denominator of the proposed room VSC. It is
+                                    // only built for rooms with more than one window.
                                     wspp_CalcStr += string.Format("({0}{1} * --({2}{3}=\"yes\"))", aaCol, calcStartRow, calcUseCol, calcStartRow);
                                 }
 
@@ -651,13 +654,13 @@ namespace SelteVel.Reports
                                     {
                                         vscVal = "N/A";
                                     }
-                                    else if (string.IsNullOrWhiteSpace(wspp_CalcStr))
+                                    else if (string.IsNullOrWhiteSpace(wsex_CalcStr))
                                     {
                                         vscVal = "=" + vscVal;
                                     }
                                     else
                                     {
-                                        vscVal = string.Format("=ROUND(({0}) / ({1}), {2})", vscVal, wspp_CalcStr, RoundingPrecision);
+                                        vscVal = string.Format("=ROUND(({0}) / ({1}), {2})", vscVal, wsex_CalcStr, RoundingPrecision);
                                     }
 
                                     excelGenerator.AddDataToColumn(609, vscVal, null, CellBorder.None, 2, "FFFF0000");

@@ -95,6 +95,7 @@ namespace SelteVel.Reports
                         string vscConnectStr = "";
                         string pshConnectStr = "";
                         string pshNoNorthConnectStr = "";
+                        string vscNoNorthConnectStr = "";
                         for (int windowIndex = 0; windowIndex < roomWindows.Count; windowIndex++)
                         {
                             Window window = roomWindows[windowIndex];
@@ -263,12 +264,15 @@ namespace SelteVel.Reports
                                     if (windowIndex > 0)
                                     {
                                         vscConnectStr += "+";
+                                        vscNoNorthConnectStr += "+";
                                     }
                                     // This builds an area-weighted sum, VSC × area × 1 for each
                                     // included window. For example, 30% over 2 m² plus 20% over 3
                                     // m² gives 60+60=120. Area and the north flag always come from
                                     // the first row of the window.
                                     vscConnectStr += $"({vscLetter}{firstRoomTestRowIndex} * {areaLetter}{firstRoomTestRowIndex} * --({northLetter}{firstRoomTestRowIndex}=\"yes\"))";
+                                    // The existing sum's own area total, its divisor, as the proposed one below.
+                                    vscNoNorthConnectStr += $"({areaLetter}{firstRoomTestRowIndex} * --({northLetter}{firstRoomTestRowIndex}=\"yes\"))";
                                 }
                                 if (vsc.Proposed != -1)
                                 {
@@ -341,7 +345,7 @@ namespace SelteVel.Reports
                             }
                             // This must come before the 609 references below, and before the
                             // proposed row, which uses the same connection strings.
-                            AddRoomColumn(NeighbourTest, vscConnectStr, pshConnectStr, pshNoNorthConnectStr);
+                            AddRoomColumn(NeighbourTest, vscConnectStr, pshConnectStr, NeighbourTest ? vscNoNorthConnectStr : pshNoNorthConnectStr);
                             string roomVscBaseRatio = $"{columns[609].Letter}{excelGenerator.CurrentRowIndex}";
                             string roomVscProposedRatio = $"{columns[609].Letter}{excelGenerator.CurrentRowIndex + 1}";
 

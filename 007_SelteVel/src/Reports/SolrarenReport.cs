@@ -475,6 +475,7 @@ namespace SelteVel.Reports
                         string roomApsxExConcat = "";
                         string roomApsxPrConcat = "";
                         string apshClac = "";
+                        string apshExClac = "";
                         var existingWinHrRes = apshResults.GetResults(room) as PSHResultDetails;
                         var proposedWinHrRes = winAPSHResults.GetResults(room) as PSHResultDetails;
 
@@ -514,15 +515,20 @@ namespace SelteVel.Reports
                             {
                                 var tmpWin = winsByRoomDict.ElementAt(i);
                                 // A sky component of -1 leaves that window out of the existing sum
-                                // (index 0) or the proposed sum (index 1). apshClac, the weight
-                                // denominator, is only extended alongside the proposed sum.
+                                // (index 0) or the proposed sum (index 1). Each sum has its own weight
+                                // denominator: apshExClac the existing one, apshClac the proposed one.
                                 if (tmpWin.SkyComponents[0] != -1)
                                 {
                                     if (i > 0)
+                                    {
                                         roomApsxExConcat += "+";
+                                        apshExClac += "+";
+                                    }
                                     // Example: windows of area 2 and 3 with VSC 20 and 30 give
                                     // (20*2*1 + 30*3*1) / (2*1 + 3*1) = 130 / 5 = 26.
                                     roomApsxExConcat += $"({roomWinExorPrIndex}{exRowIndex} * {winApshExIndex}{exRowIndex} * --({roomUserForRoomVSCIndex}{exRowIndex}=\"yes\"))";
+                                    // The existing sum's own weight denominator, as apshClac is the proposed one.
+                                    apshExClac += $"({winApshExIndex}{exRowIndex} * --({roomUserForRoomVSCIndex}{exRowIndex}=\"yes\"))";
                                 }
                                 if (tmpWin.SkyComponents[1] != -1)
                                 {
@@ -644,10 +650,10 @@ namespace SelteVel.Reports
                                     // expression.
                                     if (string.IsNullOrWhiteSpace(roomVSCEx))
                                         roomVSCEx = "N/A";
-                                    else if (string.IsNullOrWhiteSpace(apshClac))
+                                    else if (string.IsNullOrWhiteSpace(apshExClac))
                                         roomVSCEx = $"={roomVSCEx}";
                                     else
-                                        roomVSCEx = $"=ROUND(({roomVSCEx}) / ({apshClac}), {RoundingPrecision})";
+                                        roomVSCEx = $"=ROUND(({roomVSCEx}) / ({apshExClac}), {RoundingPrecision})";
                                     excelGenerator.AddDataToColumn(609, roomVSCEx, null, CellBorder.None, 2, "FFFF0000");
                                     var aboveRowRatioConcat = $"{headerRow[609].Letter}{excelGenerator.CurrentRowIndex}";
                                     // passCriteria points at the proposed room VSC cell. That cell
