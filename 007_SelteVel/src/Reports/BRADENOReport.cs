@@ -1845,10 +1845,12 @@ namespace SelteVel.Reports
                         double exist = Math.Round(window.SkyComponents[0], 1);
                         double proposed = Math.Round(window.SkyComponents[1], 1);
                         var diff = Math.Round(exist - proposed, 1);
-                        var diffPercent = Math.Round(exist == 0 ? 0 : (diff / exist) * 100, 1);
+                        // A VSC never calculated (-1) is N/A on the test sheet: such a window has no
+                        // loss and is no pass, and a proposed -1 is in no proposed-VSC band.
+                        var diffPercent = Math.Round(exist <= 0 || proposed < 0 ? 0 : (diff / exist) * 100, 1);
                         // Passes unless proposed VSC is below 27 and the loss is above 20%.
                         // Example: 30 to 23 is a 23.3% loss below 27, so it fails.
-                        if (!(proposed < 27 && diffPercent > 20))
+                        if (exist >= 0 && proposed >= 0 && !(proposed < 27 && diffPercent > 20))
                             passCount++;
                         // Loss bands are above 20 to below 30, 30 to below 40, and 40 and over. A
                         // loss of exactly 20 or less is not counted in any band.
@@ -1859,8 +1861,8 @@ namespace SelteVel.Reports
                         else if (diffPercent >= 40)
                             loss40Plus++;
 
-                        // Every window falls into exactly one proposed-VSC band.
-                        if (proposed < 10)
+                        // Every window with a proposed VSC falls into exactly one proposed-VSC band.
+                        if (proposed >= 0 && proposed < 10)
                             below10++;
                         else if (proposed >= 10 && proposed < 15)
                             from10To15++;
