@@ -62,14 +62,14 @@ namespace SelteVel.Reports
                     detailsListForAllBuildings.AddRange(vscAllResultDetailsList);
                     
                     //Average VSC Existing
-                    excelGenerator.AddDataToColumn(6013, vscAllResultDetailsList.Average(rd => rd.Existing), numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6013, CalculatedAverage(vscAllResultDetailsList.Select(rd => rd.Existing)), numberFormatId: 2);
                     //Minimum VSC Existing
-                    excelGenerator.AddDataToColumn(6014, vscAllResultDetailsList.Min(rd => rd.Existing), numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6014, CalculatedMin(vscAllResultDetailsList.Select(rd => rd.Existing)), numberFormatId: 2);
 
                     //Average VSC Proposed
-                    excelGenerator.AddDataToColumn(6015, vscAllResultDetailsList.Average(rd => rd.Proposed), numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6015, CalculatedAverage(vscAllResultDetailsList.Select(rd => rd.Proposed)), numberFormatId: 2);
                     //Minimum VSC Proposed
-                    excelGenerator.AddDataToColumn(6016, vscAllResultDetailsList.Min(rd => rd.Proposed), numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6016, CalculatedMin(vscAllResultDetailsList.Select(rd => rd.Proposed)), numberFormatId: 2);
 
                     //Absolute Reduction
                     excelGenerator.AddDataToColumn(6017, $"=({headerRow[6013].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6015].Letter}{excelGenerator.CurrentRowIndex})", numberFormatId: 2);
@@ -82,7 +82,7 @@ namespace SelteVel.Reports
                     // For example, existing 25 and proposed 20 give 5 / 25, which is 20 percent.
                     excelGenerator.AddDataToColumn(6018, GetReductionFormula100(absoulteReductionCellReference, existingCellReference), numberFormatId: 1);
                     //Worsened VS
-                    excelGenerator.AddDataToColumn(6019, vscAllResultDetailsList.Count(rd => rd.Proposed > rd.Existing), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(6019, vscAllResultDetailsList.Count(rd => rd.Existing >= 0 && rd.Proposed > rd.Existing), numberFormatId: 1);
                 }
 
                 // adding north facing VSC data
@@ -109,14 +109,14 @@ namespace SelteVel.Reports
 
                     // There are no minimum columns for north-facing windows. Only averages go into
                     // 6063 and 6065.
-                    excelGenerator.AddDataToColumn(6063, northFaceVscAllResultDetailsList.Average(rd => rd.Existing), numberFormatId: 2);
-                    excelGenerator.AddDataToColumn(6065, northFaceVscAllResultDetailsList.Average(rd => rd.Proposed), numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6063, CalculatedAverage(northFaceVscAllResultDetailsList.Select(rd => rd.Existing)), numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6065, CalculatedAverage(northFaceVscAllResultDetailsList.Select(rd => rd.Proposed)), numberFormatId: 2);
                     excelGenerator.AddDataToColumn(6067, $"=({headerRow[6063].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6065].Letter}{excelGenerator.CurrentRowIndex})", numberFormatId: 2);
                     var apheExistingCellReference = $"{headerRow[6063].Letter}{excelGenerator.CurrentRowIndex}";
                     var apheAbsoulteReductionCellReference = $"{headerRow[6067].Letter}{excelGenerator.CurrentRowIndex}";
                     excelGenerator.AddDataToColumn(6068, GetReductionFormula100(apheAbsoulteReductionCellReference, apheExistingCellReference), numberFormatId: 1);
 
-                    excelGenerator.AddDataToColumn(6069, northFaceVscAllResultDetailsList.Count(rd => rd.Proposed > rd.Existing), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(6069, northFaceVscAllResultDetailsList.Count(rd => rd.Existing >= 0 && rd.Proposed > rd.Existing), numberFormatId: 1);
                 }
                 else
                 {
@@ -146,10 +146,10 @@ namespace SelteVel.Reports
             excelGenerator.AddDataToColumn(6012, getSumFormula(6012), numberFormatId: 1);
             // These values use the pooled list. They come from individual windows, not from the
             // per-building averages shown above.
-            excelGenerator.AddDataToColumn(6013, detailsListForAllBuildings.Average(rd => rd.Existing), numberFormatId: 2);
-            excelGenerator.AddDataToColumn(6014, detailsListForAllBuildings.Min(rd => rd.Existing), numberFormatId: 2);
-            excelGenerator.AddDataToColumn(6015, detailsListForAllBuildings.Average(rd => rd.Proposed), numberFormatId: 2);
-            excelGenerator.AddDataToColumn(6016, detailsListForAllBuildings.Min(rd => rd.Proposed), numberFormatId: 2);
+            excelGenerator.AddDataToColumn(6013, CalculatedAverage(detailsListForAllBuildings.Select(rd => rd.Existing)), numberFormatId: 2);
+            excelGenerator.AddDataToColumn(6014, CalculatedMin(detailsListForAllBuildings.Select(rd => rd.Existing)), numberFormatId: 2);
+            excelGenerator.AddDataToColumn(6015, CalculatedAverage(detailsListForAllBuildings.Select(rd => rd.Proposed)), numberFormatId: 2);
+            excelGenerator.AddDataToColumn(6016, CalculatedMin(detailsListForAllBuildings.Select(rd => rd.Proposed)), numberFormatId: 2);
             excelGenerator.AddDataToColumn(6017, $"=({headerRow[6013].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6015].Letter}{excelGenerator.CurrentRowIndex})", numberFormatId: 2);
             var vscTotalExistingCellReference = $"{headerRow[6013].Letter}{excelGenerator.CurrentRowIndex}";
             var vscTotalAbsoulteReductionCellReference = $"{headerRow[6017].Letter}{excelGenerator.CurrentRowIndex}";
@@ -171,8 +171,8 @@ namespace SelteVel.Reports
 
                 // This is non-empty here, because the flag is set only after some list added
                 // entries.
-                excelGenerator.AddDataToColumn(6063, detailsListForNorthFace.Average(rd => rd.Existing), numberFormatId: 2);
-                excelGenerator.AddDataToColumn(6065, detailsListForNorthFace.Average(rd => rd.Proposed), numberFormatId: 2);
+                excelGenerator.AddDataToColumn(6063, CalculatedAverage(detailsListForNorthFace.Select(rd => rd.Existing)), numberFormatId: 2);
+                excelGenerator.AddDataToColumn(6065, CalculatedAverage(detailsListForNorthFace.Select(rd => rd.Proposed)), numberFormatId: 2);
                 excelGenerator.AddDataToColumn(6067, $"=({headerRow[6063].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6065].Letter}{excelGenerator.CurrentRowIndex})", numberFormatId: 2);
                 var apheTotalExistingCellReference1 = $"{headerRow[6063].Letter}{excelGenerator.CurrentRowIndex}";
                 var apheTotalAbsoulteReductionCellReference1 = $"{headerRow[6067].Letter}{excelGenerator.CurrentRowIndex}";
@@ -194,5 +194,10 @@ namespace SelteVel.Reports
             // data row, the totals row included, and sets each one to height 18.
             excelGenerator.ChangeRowsHeight(Enumerable.Range(excelGenerator.StartRowIndex, excelGenerator.CurrentRowIndex - excelGenerator.StartRowIndex).ToList(), 18);
         }
+
+        // The mean and minimum of the values calculated: a -1 (never calculated, N/R on the window sheet, e.g. the
+        // existing VSC of a window new in the proposal) is left out, as the room means leave it out; N/R if none was.
+        private static object CalculatedAverage(IEnumerable<double> values) => values.Any(v => v >= 0) ? values.Where(v => v >= 0).Average() : "N/R";
+        private static object CalculatedMin(IEnumerable<double> values) => values.Any(v => v >= 0) ? values.Where(v => v >= 0).Min() : "N/R";
     }
 }

@@ -50,8 +50,8 @@ namespace SelteVel.Reports
                     if(resultDetails.HasElement()) 
                     {
                         allResultDetailsOverheating.AddRange(resultDetails);
-                        excelGenerator.AddDataToColumn(6010, resultDetails.Average(rd => rd.Existing), null, CellBorder.None, numberFormatId: 2);
-                        excelGenerator.AddDataToColumn(6011, resultDetails.Average(rd => rd.Proposed), null, CellBorder.None, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(6010, CalculatedAverage(resultDetails.Select(rd => rd.Existing)), null, CellBorder.None, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(6011, CalculatedAverage(resultDetails.Select(rd => rd.Proposed)), null, CellBorder.None, numberFormatId: 2);
                         // The difference is an Excel formula over this row's cells, so it uses
                         // CurrentRowIndex before AppendCurrentDataRow moves on to the next row.
                         excelGenerator.AddDataToColumn(6012, $"=({headerRow[6010].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6011].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, numberFormatId: 2);
@@ -67,8 +67,8 @@ namespace SelteVel.Reports
                     if (matchingApshResultDetails.HasElement())
                     {
                         allResultDetailsOverhanging.AddRange(matchingApshResultDetails);
-                        excelGenerator.AddDataToColumn(6060, matchingApshResultDetails.Average(rd => rd.Existing), null, CellBorder.None, numberFormatId: 2);
-                        excelGenerator.AddDataToColumn(6061, matchingApshResultDetails.Average(rd => rd.Proposed), null, CellBorder.None, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(6060, CalculatedAverage(matchingApshResultDetails.Select(rd => rd.Existing)), null, CellBorder.None, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(6061, CalculatedAverage(matchingApshResultDetails.Select(rd => rd.Proposed)), null, CellBorder.None, numberFormatId: 2);
                         excelGenerator.AddDataToColumn(6062, $"=({headerRow[6060].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6061].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, numberFormatId: 2);
                         var existingValueCellRef = $"{headerRow[6060].Letter}{excelGenerator.CurrentRowIndex}";
                         var differenceValueCellRef = $"{headerRow[6062].Letter}{excelGenerator.CurrentRowIndex}";
@@ -94,8 +94,8 @@ namespace SelteVel.Reports
                 // North Facing label, unlike the APSH side.
                 if (allResultDetailsOverheating.HasElement())
                 {
-                    excelGenerator.AddDataToColumn(6010, allResultDetailsOverheating.Average(rd => rd.Existing), null, CellBorder.None, numberFormatId: 2);
-                    excelGenerator.AddDataToColumn(6011, allResultDetailsOverheating.Average(rd => rd.Proposed), null, CellBorder.None, numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6010, CalculatedAverage(allResultDetailsOverheating.Select(rd => rd.Existing)), null, CellBorder.None, numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6011, CalculatedAverage(allResultDetailsOverheating.Select(rd => rd.Proposed)), null, CellBorder.None, numberFormatId: 2);
                     excelGenerator.AddDataToColumn(6012, $"=({headerRow[6010].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6011].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, numberFormatId: 2);
                     var existingValueCellRef = $"{headerRow[6010].Letter}{excelGenerator.CurrentRowIndex}";
                     var differenceValueCellRef = $"{headerRow[6012].Letter}{excelGenerator.CurrentRowIndex}";
@@ -104,8 +104,8 @@ namespace SelteVel.Reports
 
                 if (allResultDetailsOverhanging.HasElement())
                 {
-                    excelGenerator.AddDataToColumn(6060, allResultDetailsOverhanging.Average(rd => rd.Existing), null, CellBorder.None, numberFormatId: 2);
-                    excelGenerator.AddDataToColumn(6061, allResultDetailsOverhanging.Average(rd => rd.Proposed), null, CellBorder.None, numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6060, CalculatedAverage(allResultDetailsOverhanging.Select(rd => rd.Existing)), null, CellBorder.None, numberFormatId: 2);
+                    excelGenerator.AddDataToColumn(6061, CalculatedAverage(allResultDetailsOverhanging.Select(rd => rd.Proposed)), null, CellBorder.None, numberFormatId: 2);
                     excelGenerator.AddDataToColumn(6062, $"=({headerRow[6060].Letter}{excelGenerator.CurrentRowIndex} - {headerRow[6061].Letter}{excelGenerator.CurrentRowIndex})", null, CellBorder.None, numberFormatId: 2);
                     var existingValueCellRefOverhang = $"{headerRow[6060].Letter}{excelGenerator.CurrentRowIndex}";
                     var differenceValueCellRefOverhang = $"{headerRow[6062].Letter}{excelGenerator.CurrentRowIndex}";
