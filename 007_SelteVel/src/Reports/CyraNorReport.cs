@@ -406,7 +406,8 @@ namespace SelteVel.Reports
 
             excelGenerator.SetupNewSheet(vscSensitivitySheetIndex);
             DefineVSCSensitivityColumns();
-            CreateVSCSensitivityTable(vscResultDetailsList, vscResults);
+            // A window with no verdict (N/A on the VSC sheet: a VSC never calculated) is counted neither as a pass nor as a fail.
+            CreateVSCSensitivityTable(vscResultDetailsList.Where(rd => rd.PassOrFail >= 0).ToList(), vscResults);
 
             excelGenerator.SetupNewSheet(vscRoomUseSummarySheetIndex);
             DefineVSCSummaryColumns();
@@ -480,7 +481,8 @@ namespace SelteVel.Reports
 
             excelGenerator.SetupNewSheet(ddSensitivitySheetIndex);
             DefineDDSensitivityColumns();
-            CreateDDSensitivityTable(ddResultDetailsList, ddResults);
+            // As for VSC: a room with no verdict (N/A on the DD sheet) is left out of the counts.
+            CreateDDSensitivityTable(ddResultDetailsList.Where(rd => rd.PassOrFail >= 0).ToList(), ddResults);
 
             excelGenerator.SetupNewSheet(ddRoomUseSummarySheetIndex);
             DefineDDSummaryColumns();
