@@ -967,7 +967,8 @@ namespace SelteVel.Reports
                 rm.AddCellContent(8, apshWpshPassCount);
                 //6.	Ratio of number of rooms that meet the TALDETEC criteria for loss of daylight over the total number of project rooms
                 rm.AddCellContent(9, string.Format("=IF(B{0}=0,0,I{0}/B{0})", summarySheetRow), 9);
-                rm.AddCellContent(10, passResults.Count - apshWpshPassCount);
+                // Fails either, as E and H count fails (== 0): a window or room with no verdict (N/A) is no fail.
+                rm.AddCellContent(10, passResults.Where((rd, k) => rd.PassOrFail == 0 || wintPassResults[k].PassOrFail == 0).Count());
 
                 rows.Add(rm);
                 summarySheetRow++;

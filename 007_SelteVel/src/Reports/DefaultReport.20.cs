@@ -368,9 +368,9 @@ namespace SelteVel.Reports
                 cellMs[12].Content = passEitherTotal;
                 cellMs[13].Content = string.Format("=IF(B{0}=0,0,M{0}/B{0})", startingSummaryDataRow);
 
-                // This is the remainder of entries that do not pass in both lists. For example, 10
-                // entries with 7 passing both gives 3.
-                cellMs[14].Content = windowResult.Count - passEitherTotal;
+                // Entries failing in either list (as E and J count fails, == 0): one with no verdict (-1, N/A on
+                // its sheet) is counted neither as a pass nor as a fail.
+                cellMs[14].Content = windowResult.Where((rd, j) => rd.PassOrFail == 0 || roomResult[j].PassOrFail == 0).Count();
 
                 cellMs[15].Content = passBothTotal;
                 cellMs[16].Content = string.Format("=IF(B{0}=0,0,P{0}/B{0})", startingSummaryDataRow);

@@ -904,9 +904,9 @@ namespace SelteVel.Reports
                 }
                 row.AddCellContent(8, bothYes);
                 row.AddCellContent(9, $"=IF(B{startRowIndex}=0,0,I{startRowIndex}/B{startRowIndex})", 9);
-                // Fails-either is the tested count minus the windows that pass both. Example: 10
-                // tested with 7 passing both gives 3.
-                row.AddCellContent(10, calcResults.Count - bothYes);
+                // Fails-either counts the windows failing (== 0) annual or winter, as E and H do: one with no
+                // verdict (N/A) is no fail.
+                row.AddCellContent(10, calcResults.Where((rd, i) => rd.PassOrFail == 0 || wpCalcResults[i].PassOrFail == 0).Count());
                 rowList.Add(row);
                 ++startRowIndex;
             }
