@@ -1286,8 +1286,9 @@ namespace SelteVel.Reports
                                     roomAPSHPasssFormular = roomAPSHDetails.YesOrNoText;
 
                                     // The room PSH is YES only when both the annual and winter
-                                    // results report PassOrFail equal to 1.
-                                    roomPSHPasssFormular = roomAPSHDetails.PassOrFail == 1 && roomWPSHDetails.PassOrFail == 1 ? "YES" : "NO";
+                                    // results report PassOrFail equal to 1, NO when either fails
+                                    // (0), and N/A when neither fails but one has no verdict.
+                                    roomPSHPasssFormular = roomAPSHDetails.PassOrFail == 1 && roomWPSHDetails.PassOrFail == 1 ? "YES" : roomAPSHDetails.PassOrFail == 0 || roomWPSHDetails.PassOrFail == 0 ? "NO" : "N/A";
                                 }
                                 excelGenerator.AddDataToColumn(5104, roomWPSHPasssFormular, numberFormatId: 0);
                                 excelGenerator.AddDataToColumn(5004, roomAPSHPasssFormular, numberFormatId: 0);
