@@ -134,7 +134,7 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(1321, CreateCellValue(cr_results.MedianLux, 0), null, CellBorder.None, 0);
                                 excelGenerator.AddDataToColumn(1303, CreateCellValue(cr_results.Proposed, 0), null, CellBorder.None, 2);
                                 excelGenerator.AddDataToColumn(1304, CreateCellValue(cr_results.PercentOfAreaPr, 0), null, CellBorder.None, 9);
-                                excelGenerator.AddDataToColumn(1316, cr_results.AchievedCreditText, GetCriteriaCF(cr_results.AchievedCreditText), CellBorder.None, 0);
+                                excelGenerator.AddDataToColumn(1316, cr_results.YesOrNoText, GetCriteriaCF(cr_results.YesOrNoText), CellBorder.None, 0);
                                 excelGenerator.AddDataToColumn(1310, CreateCellValue(cr_results.TargetLux, 0), yellowBGCF, CellBorder.None, 1);
                                 excelGenerator.AddDataToColumn(1311, cr_results.AreaToComply, yellowBGCF, CellBorder.None, 9);
                                 excelGenerator.AddDataToColumn(1314, CreateCellValue(cr_results.HrPerYr, 0), yellowBGCF, CellBorder.None, 9);
