@@ -166,6 +166,22 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void En17037Sda_ANotRunRoomsCreditTextReadsNotRun()
+        {
+            // The default EN 17037 sDA sheet (DefaultReport.CreateSDA_EN) and Belrilin's CSV print AchievedCreditText; a room
+            // whose sDA lit areas are -1 was never run and reads "N/R" as the base and EFA texts do, a run room keeps its text.
+            var room = NewRoom();
+            room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 300, 100, 0.5, 0, 16 });
+            room.ClimateCalcFactors[Regulations.BS_EN17037] = new Dictionary<CalculationType, DoubleArrayWrapper> { { CalculationType.SDA, new DoubleArrayWrapper(new double[] { 300, 50, 16 }) } };
+            var en = CalculationResults.GetInstance(CalculationType.SDA, Regulations.EN17037);
+            var bs = CalculationResults.GetInstance(CalculationType.SDA, Regulations.BS_EN17037);
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { -1, -1, -1, -1, -1, -1 });
+            Assert.Equal(new[] { "N/R", "N/R" }, new[] { ((SDAResultDetails)en.GetResults(room)).AchievedCreditText, ((SDAResultDetails)bs.GetResults(room)).AchievedCreditText });
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 16, 16, 0, 0, 0 });
+            Assert.Equal(new[] { "YES", "NO" }, new[] { ((SDAResultDetails)en.GetResults(room)).AchievedCreditText, ((SDAResultDetails)bs.GetResults(room)).AchievedCreditText });
+        }
+
+        [Fact]
         public void En17037Df_RooflitRoomNeedsItsAreaShare()
         {
             // The DF EN 17037 report sheet (DefaultReport.CreateDF) reads each room through these results.

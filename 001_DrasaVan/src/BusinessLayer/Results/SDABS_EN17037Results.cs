@@ -101,7 +101,7 @@ namespace DrasaVan.BusinessLayer.Results
                 ClimateCriterion d = criterion.GetCriterion(new ClimateCriterion { SpaceType = room.RoomType });
                 ad.AreaToComply = Helper.Round(d.AreaToComply, RoundingPrecision);
 
-                // A not-run room gets AchievedCredit 0 here, but PassOrFail below keeps it at -1.
+                // A not-run room gets AchievedCredit 0 here; PassOrFail below and the credit text keep it not run.
                 ad.AchievedCredit = ad.PercentOfAreaPr >= ad.AreaToComply ? 1 : 0;
                 ad.PassOrFail = ad.PercentOfAreaPr < 0 ? -1 : (ad.AchievedCredit == 0 ? 0 : 1);
                 ad.WrapCalcInfo(room, Helper.CalculationType.SDA);

@@ -7,7 +7,7 @@ using DrasaVan.BusinessLayer.Results;
 namespace DrasaVan.BusinessLayer.Results
 {
     /// <summary>
-    /// Credit text for BS EN 17037; any value other than 0 or 1 shows "N/A".
+    /// Credit text for BS EN 17037; a not-run room shows "N/R", any other value than 0 or 1 "N/A".
     /// </summary>
     public class SDABS_EN17037ResultsDetails : SDAResultDetails
     {
@@ -15,6 +15,8 @@ namespace DrasaVan.BusinessLayer.Results
         {
             get
             {
+                if (PercentOfAreaPr < 0)
+                    return "N/R";
                 if (AchievedCredit == 1)
                     return "YES";
                 else if (AchievedCredit == 0)

@@ -24,6 +24,8 @@ namespace DrasaVan.BusinessLayer.Results
         {
             get
             {
+                if (PercentOfAreaPr < 0)
+                    return "N/R";
                 // Any credit of 1 or more counts as YES, allowing for more than one level.
                 if (AchievedCredit >= 1)
                     return "YES";
