@@ -166,19 +166,24 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
-        public void En17037Sda_ANotRunRoomsCreditTextReadsNotRun()
+        public void En17037AndLeedSda_ANotRunRoomsCreditTextReadsNotRun()
         {
-            // The default EN 17037 sDA sheet (DefaultReport.CreateSDA_EN) and Belrilin's CSV print AchievedCreditText; a room
-            // whose sDA lit areas are -1 was never run and reads "N/R" as the base and EFA texts do, a run room keeps its text.
+            // The default EN 17037 and LEED sDA sheets (DefaultReport.CreateSDA_EN / CreateSDA_LEED), the CSV report and Belrilin's
+            // CSV print AchievedCreditText; a room whose sDA lit areas are -1 was never run and reads "N/R" as the base and EFA texts
+            // do (not NO, nor LEED's 0 credits), a run room keeps its text.
             var room = NewRoom();
             room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 300, 100, 0.5, 0, 16 });
             room.ClimateCalcFactors[Regulations.BS_EN17037] = new Dictionary<CalculationType, DoubleArrayWrapper> { { CalculationType.SDA, new DoubleArrayWrapper(new double[] { 300, 50, 16 }) } };
-            var en = CalculationResults.GetInstance(CalculationType.SDA, Regulations.EN17037);
-            var bs = CalculationResults.GetInstance(CalculationType.SDA, Regulations.BS_EN17037);
+            room.ClimateCalcFactors[Regulations.LEED][CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 300, 0.5, 16 });
+            var results = new[] { CalculationResults.GetInstance(CalculationType.SDA, Regulations.EN17037), CalculationResults.GetInstance(CalculationType.SDA, Regulations.BS_EN17037),
+                CalculationResults.GetInstance(CalculationType.SDALEED, Regulations.LEED) };
+            string[] Texts() => results.Select(r => ((SDAResultDetails)r.GetResults(room)).AchievedCreditText).ToArray();
             room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { -1, -1, -1, -1, -1, -1 });
-            Assert.Equal(new[] { "N/R", "N/R" }, new[] { ((SDAResultDetails)en.GetResults(room)).AchievedCreditText, ((SDAResultDetails)bs.GetResults(room)).AchievedCreditText });
+            Assert.Equal(new[] { "N/R", "N/R", "N/R" }, Texts());
             room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 16, 16, 0, 0, 0 });
-            Assert.Equal(new[] { "YES", "NO" }, new[] { ((SDAResultDetails)en.GetResults(room)).AchievedCreditText, ((SDAResultDetails)bs.GetResults(room)).AchievedCreditText });
+            Assert.Equal(new[] { "YES", "NO" }, Texts().Take(2));
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 0, 0, 0, 0, 0 });
+            Assert.Equal("0", Texts()[2]);
         }
 
         [Fact]

@@ -17,7 +17,9 @@ namespace DrasaVan.BusinessLayer.Results
         {
             get
             {
-                // A negative credit value means no credit, and it is shown as N/A.
+                // A room not run (negative area percent) shows "N/R" as the base and EFA texts do;
+                // a negative credit value means no credit, and it is shown as N/A.
+                if (PercentOfAreaPr < 0) return "N/R";
                 if (AchievedCredit >= 0)
                 {
                     return AchievedCredit.ToString("F0");
