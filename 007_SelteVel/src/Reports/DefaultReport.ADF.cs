@@ -107,11 +107,12 @@ namespace SelteVel.Reports
                         if (windows.Count == 0)
                             excelGenerator.AddDataToColumn(3, room.Name);
                         // The room's ADF is the sum ADFResults keeps for a room; the ratio is taken from it as the CSV takes it.
+                        // A room none of whose windows was calculated (a negative sum, N/R) is judged N/A, as Fenralix judges it.
                         excelGenerator.AddDataToColumn(400, CreateCellValue(roomResult.RoomADFExisting));
                         excelGenerator.AddDataToColumn(adfColumn, CreateCellValue(roomResult.RoomADFProposed));
                         excelGenerator.AddDataToColumn(403, room.RequiredADF);
                         excelGenerator.AddDataToColumn(402, CreateCellValue(roomResult.RoomADFProposed.Ratio(roomResult.RoomADFExisting, calcResults.RoundingPrecision), 0, "N/A"));
-                        excelGenerator.AddDataToColumn(404, roomResult.YesOrNoText);
+                        excelGenerator.AddDataToColumn(404, roomResult.RoomADFProposed < 0 ? "N/A" : roomResult.YesOrNoText);
                         excelGenerator.AppendCurrentDataRow();
                     }
                     if (mergeFloorNameRows && excelGenerator.PreviousRowIndex > floorStartRow)
