@@ -625,11 +625,10 @@ namespace ZENVELOR.CommonForms.Service
                     rooms = uiBase.RoomBll.GetBy(groupName, true);
                     roomsFromGroup.Add(groupName, rooms);
                 }
-                uiBase.RoomBll.Sort(rooms,ReportSettings.Instance.SortByAttributeOrderIndex);
-
                 // Names found in the model but missing from the sort lists are appended so sorting
                 // still works; missing floor names are reported once per service instance.
                 WarnNamesMissingFromList(rooms.Cast<ComputableEntity>().ToList(), uiBase.RoomBll.RoomIdsSortRef, "Room");
+                uiBase.RoomBll.Sort(rooms,ReportSettings.Instance.SortByAttributeOrderIndex);
                 return rooms;
             }
             catch (Exception)
