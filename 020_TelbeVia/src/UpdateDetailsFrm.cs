@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Windows.Forms;
 
 namespace TelbeVia
@@ -52,6 +53,8 @@ namespace TelbeVia
                 lbl_Message.Text = string.Format("A New Update {0} is available to download.", latestVersion);
             else if (result == 1)
                 lbl_Message.Text = "Some files are missing from the plugin folder.\nPlease Update to get the missing files.";
+            else if (!File.Exists(Path.Combine(updateHelper.GlobalTempDllDir, "dllnames.txt"))) // the list was not downloaded
+                lbl_Message.Text = "Could not download the dll names. Please check the internet connection.";
             else
                 lbl_Message.Text = "Your Software is up to date.";
             buttonUpdate.Enabled = result >= 0;

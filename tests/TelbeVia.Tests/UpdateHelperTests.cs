@@ -5,6 +5,7 @@ using System.IO.Compression;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Windows.Forms;
 using TelbeVia;
 using Xunit;
 
@@ -126,5 +127,31 @@ public class UpdateHelperTests
         AppDomain.Unload(domain);
         Assert.Equal(1, exitCode);
         Assert.Equal("OLD", File.ReadAllText(loaded));
+    }
+
+    [Fact]
+    public void CheckUpdateWithTheUpdateServerUnreachableDoesNotSayUpToDate()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop(); // nothing listens there
+        string config = Path.Combine(NewDir(), "TelbeVia.exe.config");
+        File.WriteAllText(config, "<configuration><appSettings><add key=\"DownloadWebsiteUrl\" value=\"http://127.0.0.1:" + port + "/\" /></appSettings></configuration>");
+        var domain = AppDomain.CreateDomain("checkupdate", null, new AppDomainSetup { ApplicationBase = Bin, ConfigurationFile = config });
+        domain.DoCallBack(ShowCheckUpdate);
+        string message = (string)domain.GetData("message");
+        AppDomain.Unload(domain);
+        Assert.Equal("Could not download the dll names. Please check the internet connection.", message);
+    }
+
+    // What "TelbeVia checkupdate acad 2024" (the plug-ins' Update Software) shows once its window loads.
+    static void ShowCheckUpdate()
+    {
+        using (var form = new UpdateDetailsFrm("acad", "2024"))
+        {
+            form.Show();
+            AppDomain.CurrentDomain.SetData("message", form.Controls.OfType<Label>().Single().Text);
+        }
     }
 }
