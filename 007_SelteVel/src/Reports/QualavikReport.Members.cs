@@ -56,6 +56,8 @@ namespace SelteVel.Reports
             startRow = firstRow;
             var apsh = apshResults.Criterion.PassTarget;
             var wpsh = wpshResults.Criterion.PassTarget;
+            var apshRatio = apshResults.Criterion.RatioTarget;
+            var wpshRatio = wpshResults.Criterion.RatioTarget;
             var rows = new List<RowM>();
             TagNorthFacingWindowsinRooms(wins);
             wins = wins.FindAll(w => w.Tag == null || w.Tag.ToString() != "ignore");
@@ -97,13 +99,13 @@ namespace SelteVel.Reports
                 cells[8].Content = CreateCellValue(window.SunlightWinterExisting);
                 cells[9].Content = CreateCellValue(window.SunlightWinterProposed);
                 cells[10].Content = window.SunlightWinterExisting <= 0 || window.SunlightWinterProposed < 0 ? "N/A" : (object)Helper.Ratio(window.SunlightWinterProposed, window.SunlightWinterExisting, RoundingPrecision);
-                cells[20].Content = window.SunlightAnnualProposed < 0 || window.SunlightAnnualExisting < 0 ? "N/A" : string.Format("=IF(OR(G{0}>={1},H{0}>=0.8),\"YES\",\"NO\")", currentRow, apsh);
-                cells[23].Content = window.SunlightWinterProposed < 0 || window.SunlightWinterExisting < 0 ? "N/A" : string.Format("=IF(OR(J{0}>={1},K{0}>=0.8),\"YES\",\"NO\")", currentRow, wpsh);
+                cells[20].Content = window.SunlightAnnualProposed < 0 || window.SunlightAnnualExisting < 0 ? "N/A" : string.Format("=IF(OR(G{0}>={1},H{0}>={2}),\"YES\",\"NO\")", currentRow, apsh, apshRatio);
+                cells[23].Content = window.SunlightWinterProposed < 0 || window.SunlightWinterExisting < 0 ? "N/A" : string.Format("=IF(OR(J{0}>={1},K{0}>={2}),\"YES\",\"NO\")", currentRow, wpsh, wpshRatio);
                 Room room = window.Room;
                 if (room != null && (i == wins.Count - 1 || wins[i + 1].Room == null || room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId)))
                 {
-                    cells[26].Content = room.SunlightAnnualPr < 0 || room.SunlightAnnualEx < 0 ? "N/A" : (room.SunlightAnnualPr >= apsh || room.SunlightAnnualPr >= 0.8 * room.SunlightAnnualEx ? "YES" : "NO");
-                    cells[29].Content = room.SunlightWinterPr < 0 || room.SunlightWinterEx < 0 ? "N/A" : (room.SunlightWinterPr >= wpsh || room.SunlightWinterPr >= 0.8 * room.SunlightWinterEx ? "YES" : "NO");
+                    cells[26].Content = room.SunlightAnnualPr < 0 || room.SunlightAnnualEx < 0 ? "N/A" : (room.SunlightAnnualPr >= apsh || room.SunlightAnnualPr >= apshRatio * room.SunlightAnnualEx ? "YES" : "NO");
+                    cells[29].Content = room.SunlightWinterPr < 0 || room.SunlightWinterEx < 0 ? "N/A" : (room.SunlightWinterPr >= wpsh || room.SunlightWinterPr >= wpshRatio * room.SunlightWinterEx ? "YES" : "NO");
                 }
                 rows.Add(row);
                 currentRow++;
