@@ -818,10 +818,9 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
 				foreach (var layerName in Names)
 				{
-					// Only pre-reg layers of the given buildings are touched. The match is a plain
-					// substring, so a building name that is part of another building's name also
-					// matches that building's layers.
-					if (layerName.Contains("PreReg") && buildingNames.Any(layerName.Contains))
+					// Only pre-reg layers of the given buildings are touched: they start with the
+					// building name, as "<building>_<floor index>_PreReg_<layer>".
+					if (layerName.Contains("PreReg") && buildingNames.Any(b => layerName.StartsWith(b + "_")))
 					{
 						var ids = entityBll.GetEntitiesByLayer(layerName, conn);
 
