@@ -462,7 +462,9 @@ namespace SelteVel.Reports
                 // The target columns are taken from the first amenity's results. Every row assumes
                 // the same targets in the same order.
                 var amenityList = serviceDetails.Amenities.First().Tag as List<ResultDetails>;
-                if (hasBoth)
+                // A run of the existing group alone has its areas in the existing columns.
+                var existingOnly = !hasBoth && serviceDetails.RenderingGroups.Contains(Helper.GROUPS.EXISTING);
+                if (hasBoth || existingOnly)
                 {
                     foreach (var r in amenityList)
                     {
@@ -471,7 +473,7 @@ namespace SelteVel.Reports
                     }
                 }
 
-                foreach (var r in amenityList)
+                foreach (var r in amenityList.Where(r => !existingOnly))
                 {
                     headerFrmt += $",Proposed Area Meeting {r.TALDETECProposedOrRatio} Minutes";
                     headerFrmt += $",% of Proposed Area Meeting {r.TALDETECProposedOrRatio} Minutes";
@@ -496,7 +498,7 @@ namespace SelteVel.Reports
                         var k = -1;
                         rslt[++k] = amn.UniqueId;
                         rslt[++k] = amn.Face.Area.ToString("F2");
-                        if (hasBoth)
+                        if (hasBoth || existingOnly)
                         {
                             foreach (var r in resultDetailsList)
                             {
@@ -506,7 +508,7 @@ namespace SelteVel.Reports
                             }
                         }
 
-                        foreach (var r in resultDetailsList)
+                        foreach (var r in resultDetailsList.Where(r => !existingOnly))
                         {
                             rslt[++k] = r.Proposed.ToString("F2");
                             rslt[++k] = (Helper.Ratio(r.Proposed, amn.Face.Area) * 100.0).ToString("F2");

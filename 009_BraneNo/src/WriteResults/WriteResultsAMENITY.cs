@@ -71,6 +71,7 @@ namespace BraneNo.WriteResults
                 {
                     serviceDetailsForReport = new ServiceDetails();
                     serviceDetailsForReport.Amenities = new List<Amenity>();
+                    serviceDetailsForReport.RenderingGroups = serviceDetails.RenderingGroups;
                 }
 
                 base.WriteResults(serviceDetails);
