@@ -234,9 +234,10 @@ namespace ZallaRia.DataAccessLayer
                     r.CeilingHeight = ceilingHeight;
                 else
                 {
-                    // The room height is the upper limit offset minus the base offset, converted
-                    // from feet. For example, 9.84 ft minus 0 gives about 3.0 m.
-                    ceilingHeight = Helper.FootToMeter(revitRoom.LimitOffset - revitRoom.BaseOffset);
+                    // The room height is its unbounded height (base offset up to the upper limit
+                    // level plus its limit offset), converted from feet. For example, 9.84 ft gives
+                    // about 3.0 m.
+                    ceilingHeight = Helper.FootToMeter(revitRoom.UnboundedHeight);
                     if (ceilingHeight > 0 && ceilingHeight < 10)
                         r.CeilingHeight = ceilingHeight;
                 }

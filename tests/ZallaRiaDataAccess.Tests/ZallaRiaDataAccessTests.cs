@@ -806,6 +806,26 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(FootToMeter(6 - 0.001), read.CeilingHeight, 4);
         }
 
+        // The register pane on a room whose upper limit is Level 2 (10 ft up, limit offset 0) with nothing above it to
+        // hit: its ceiling height, which the ADF's room surfaces take, is its 10 ft height (the limit offset less the base
+        // offset gave 0 and the room kept the default 2.5 m).
+        [Fact]
+        public void ARoomBoundedByTheLevelAboveTakesItsHeightToThatLevel()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
+                .Select(l => l.StartsWith("Room 30") ? l.Replace("height=9", "height=10 upper=2") : l));
+            uiApp.OpenAndActivateDocument(file);
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            conn.CommitTransaction();
+
+            Assert.Equal(FootToMeter(10), Dal<IRoomDal>("Room").SelectAll().Single().CeilingHeight, 4);
+        }
+
         // A room whose east side is a curved wall (a half-round bay, 7 ft radius), with a 2 ft alcove in its north wall:
         // Revit bounds it by an arc, and the registered room's floor face, whose area the ADF and the reports take, holds
         // the bay, not its chord. Its calculation grid 1 ft off the walls (RevitRoomRegisterBll.CreateMeshFromRoom): Revit

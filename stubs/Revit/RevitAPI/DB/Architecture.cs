@@ -30,6 +30,7 @@ namespace Autodesk.Revit.DB
         internal Dictionary<int, XYZ> arcPoints = new Dictionary<int, XYZ>();
         internal double height = 8;
         internal ElementId phaseId = ElementId.InvalidElementId;
+        internal ElementId upperLimitId = ElementId.InvalidElementId;
 
         public string Number
         {
@@ -45,7 +46,10 @@ namespace Autodesk.Revit.DB
         public double Area => polygon.Count < 3 ? 0 : Polygon.Area(Outline);
         public double Perimeter => Enumerable.Range(0, polygon.Count).Sum(i => Edge(i, p => p).Length);
         public double BaseOffset { get; internal set; }
-        public double LimitOffset => BaseOffset + height;
+        /// <summary>The level the room's height is measured up to (its own level unless the document names another).</summary>
+        public Level UpperLimit => Document.GetElement(upperLimitId) as Level ?? Level;
+        /// <summary>As in the host, the offset of the room's top from its upper limit level.</summary>
+        public double LimitOffset => BaseZ + height - (UpperLimit?.Elevation ?? 0);
         public double UnboundedHeight => height;
         public double Volume => Area * height;
         internal double LevelZ => Level?.Elevation ?? 0;

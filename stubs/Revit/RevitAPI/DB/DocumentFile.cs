@@ -83,7 +83,7 @@ namespace Autodesk.Revit.DB
                 case "Ceiling": e = new Ceiling { Category = new Category(BuiltInCategory.OST_Ceilings) }; break;
                 case "Roof": e = new FootPrintRoof { Category = new Category(BuiltInCategory.OST_Roofs) }; break;
                 case "Room":
-                    var room = new Room { Category = new Category(BuiltInCategory.OST_Rooms), height = Num(k, "height", 8), BaseOffset = Num(k, "offset", 0), phaseId = Id(k, "phase") };
+                    var room = new Room { Category = new Category(BuiltInCategory.OST_Rooms), height = Num(k, "height", 8), BaseOffset = Num(k, "offset", 0), phaseId = Id(k, "phase"), upperLimitId = Id(k, "upper") };
                     room.polygon = Poly(k, "poly");
                     room.boundaryIds = (Str(k, "bounds", "")).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries).Select(s => new ElementId(long.Parse(s, Inv))).ToList();
                     foreach (var a in Str(k, "arcs", "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(s => s.Split(',').Select(n => double.Parse(n, Inv)).ToArray()))
