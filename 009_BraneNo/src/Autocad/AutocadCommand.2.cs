@@ -70,7 +70,7 @@ namespace BraneNo.Autocad
           // The last script is offered as the ENTER default only when it still exists and sits in
           // the folder chosen now, so a shared default is never run from the local branch or the
           // other way round.
-          if (System.IO.File.Exists(filePath) && System.IO.Path.GetDirectoryName(filePath).Equals(taskLogPath, StringComparison.OrdinalIgnoreCase))
+          if (System.IO.File.Exists(filePath) && System.IO.Path.Combine(taskLogPath, System.IO.Path.GetFileName(filePath)).Equals(filePath, StringComparison.OrdinalIgnoreCase))
           {
             userInput = String.Format("\nJust ENTER to run <{0}> from {1} folder.Or {2}:", System.IO.Path.GetFileName(filePath), option, userInput);
           }
