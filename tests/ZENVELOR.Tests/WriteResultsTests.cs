@@ -285,6 +285,36 @@ namespace ZENVELOR.Tests
             Assert.Equal((System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.Gray.ToArgb()), ResultImagePixels(ui, CalculationType.ASE, GROUPS.PROPOSED));
         }
 
+        // Show results of an EN 17037 view task: the View legend's default band is the view-out
+        // distance in metres (red under 6, green from 6, blue from 20, yellow from 50), which
+        // DravoVan leaves in slot 7 (EXISTING) of each grid point; slot 0 holds the horizontal
+        // sight angle in degrees. R1 looks out on the wall 10 m to the south (11 to 14 m from its
+        // grid points): green in both halves.
+        [Fact]
+        public void WriteResult_draws_the_view_image_in_the_view_out_distance()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
+            ConvertToRadiance(ui);
+            InstallDravoVanBehindAWall();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            var service = new Service(ui);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.View, GROUPS.EXISTING, "RG_R1", true,
+                new CalculationInfo(CalculationType.View, Regulations.EN17037, true, false, true), RenderingMethod.CPU, false, Regulations.EN17037) });
+            var sd = service.Sent;
+            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.View, sd.Regulation, 90, 90);
+            calc.JobFolder = sd.BriroliaDir;
+            calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
+            sd.IsComplete = true;
+            service.JobDone(sd);
+            timer.Dispose();
+
+            Assert.Equal((System.Drawing.Color.Green.ToArgb(), System.Drawing.Color.Green.ToArgb()), ResultImagePixels(ui, CalculationType.View, GROUPS.EXISTING));
+        }
+
         // Unregistered and registered again (SELLARIOModify, then SELLARIORegister or SOLMBS): a room drawn anew under
         // the reference of one that was unregistered gets its own grid for the DF/sDA/View/ROLDF calculations (GetDF and
         // its siblings read the room meshes cached under the room's reference): R8 4 x 3 m, then a 4 x 6 m R8, 24 m2.
