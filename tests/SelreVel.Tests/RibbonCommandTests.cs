@@ -360,6 +360,12 @@ namespace SelreVel.Tests
             Assert.Contains(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Material)).Cast<Material>(), m => m.Name == loss);
             var images = new[] { GROUPS.EXISTING, GROUPS.PROPOSED }.Select(g => Path.GetFileNameWithoutExtension(Ui.AmenityBll.GetResultTextureImageFilename(Ui.AmenityBll.GetAll().Single().UniqueId, CalculationType.AMENITY, g, false, "0"))).ToList();
             Assert.Equal(2, new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements().Count(e => images.Contains(e.Name)));
+            // Preparing a task of the proposed group alone clears the loss image too (kept under the existing group's name,
+            // it compared the proposed result the task replaces) and keeps the existing group's image.
+            Assert.Contains(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => e.Name == loss);
+            new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.PROPOSED, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
+            App.RaiseIdling();
+            Assert.Equal(new[] { images[0] }, new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements().Select(e => e.Name).Where(n => images.Contains(n) || n == loss));
             new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.BOTH, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
             App.RaiseIdling();
             Assert.DoesNotContain(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => images.Contains(e.Name) || e.Name == loss);

@@ -278,14 +278,14 @@ namespace SelreVel.WriteResults
         if (calcType == CalculationType.AMENITY)
         {
           // Amenity results get one image per inner face, named with the face index, and a loss
-          // image per face (hatch name, as WriteResultsROL.CreateLossImage saves it); their texts
-          // keep the amenity's name below.
+          // image per face (hatch name under the existing group, as WriteResultsROL.CreateLossImage
+          // saves it, cleared with either group); their texts keep the amenity's name below.
           for (var i = 0; i < room.Face.InnerFaces.Count; i++)
           {
             // "{0}" and "{1}" are placeholders filled later with the calculation type and group.
             var resImageExt = roomBll.GetResultTextureImageName(room.UniqueId, "{0}", "{1}", $"{i}");
             resImageExtensions.Add(resImageExt);
-            resImageExtensions.Add(roomBll.GetResultTextureImageName(room.UniqueId, "{0}", "{1}", $"_Hatch{i}"));
+            resImageExtensions.Add(roomBll.GetResultTextureImageName(room.UniqueId, "{0}", GROUPS.EXISTING.ToString(), $"_Hatch{i}"));
           }
         }
         resImageExtensions.Add(roomBll.GetResultTextureImageName(room.UniqueId, "{0}", "{1}"));
