@@ -115,7 +115,7 @@ namespace SelteVel.Reports
                 cells[2].Format.HorizontalAlign = HorizontalStyles.Left;
                 // Only the first image path returned is used. The window name becomes the link
                 // text of a HYPERLINK formula.
-                string filePath = winBll.GetImageFilePath(window, CalculationType.ShadingMask, base.BriroliaImageFolder, imageFormat)[0];
+                string filePath = winBll.GetImageFilePath(window, CalculationType.APSH, base.BriroliaImageFolder, imageFormat)[0];
                 cells[3].Content = string.Format("=HYPERLINK(\"{0}\", \"{1}\")", filePath, window.Name);
                 // This format replaces the alignment set on cells[2] a few lines above, so that
                 // cell ends up with the default centre alignment.

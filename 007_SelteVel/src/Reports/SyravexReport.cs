@@ -282,7 +282,7 @@ namespace SelteVel.Reports
                         {
                             Window win = roomWins[j];
 
-                            string[] imageFiles = winBll.GetImageFilePath(win, CalculationType.VSCValue, BriroliaImageFolder, imageFormat);
+                            string[] imageFiles = winBll.GetImageFilePath(win, CalculationType.VSC, BriroliaImageFolder, imageFormat);
                             bool isWinNorthfacing = ignoreNorthFacingWindows && win.IsNorthFacing;
                             // Sunlight values are blanked only for north-facing windows, and only
                             // when the room is all north-facing or room sunlight is off.
