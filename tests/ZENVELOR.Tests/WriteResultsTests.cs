@@ -315,6 +315,41 @@ namespace ZENVELOR.Tests
             Assert.Equal((System.Drawing.Color.Green.ToArgb(), System.Drawing.Color.Green.ToArgb()), ResultImagePixels(ui, CalculationType.View, GROUPS.EXISTING));
         }
 
+        // Show results of an EFA UDI and a BREEAM daylight illuminance task: the UDI legend's default
+        // band is the in-range hours (slot 1, a fraction after the post-process) in percent, 90 % in
+        // R1's northern half (red from 80) and 30 % in its southern (indigo from 20); the DI legend's
+        // default band is the criteria met (slot 5; slot 0 holds the room's mean hours), 2 (cyan).
+        [Theory]
+        [InlineData(CalculationType.UDI, Regulations.EFA, "Red", "Indigo")]
+        [InlineData(CalculationType.DI, Regulations.BREEAM, "Cyan", "Cyan")]
+        public void WriteResult_draws_the_UDI_and_DI_images_in_their_legends_units(CalculationType type, Regulations regulation, string north, string south)
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
+            ConvertToRadiance(ui);
+            InstallDravoVanBehindAWall();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            var service = new Service(ui);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
+                new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
+            var sd = service.Sent;
+            // The engine's counts over 10 occupied hours (UDI), or its DI grid (mean hours 1800 and
+            // 900, mean lux 250, annual hours 1800 and 900, the average criterion met).
+            var room = sd.Rooms.Single();
+            if (type == CalculationType.UDI)
+                room.LitAreas[type].Result[2] = 10;
+            room.AreaGridPoints.ForEach(gp => gp.Results = type == CalculationType.UDI ? (gp.Point.Y > 1.5 ? new double[] { 1, 9, 0 } : new double[] { 7, 3, 0 })
+                : new double[] { 1800, 900, 250, 1800, 900, 2, 0 });
+            sd.IsComplete = true;
+            service.JobDone(sd);
+            timer.Dispose();
+
+            Assert.Equal((System.Drawing.Color.FromName(north).ToArgb(), System.Drawing.Color.FromName(south).ToArgb()), ResultImagePixels(ui, type, GROUPS.EXISTING));
+        }
+
         // Unregistered and registered again (SELLARIOModify, then SELLARIORegister or SOLMBS): a room drawn anew under
         // the reference of one that was unregistered gets its own grid for the DF/sDA/View/ROLDF calculations (GetDF and
         // its siblings read the room meshes cached under the room's reference): R8 4 x 3 m, then a 4 x 6 m R8, 24 m2.
