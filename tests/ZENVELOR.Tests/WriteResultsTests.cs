@@ -318,10 +318,13 @@ namespace ZENVELOR.Tests
         // Show results of an EFA UDI and a BREEAM daylight illuminance task: the UDI legend's default
         // band is the in-range hours (slot 1, a fraction after the post-process) in percent, 90 % in
         // R1's northern half (red from 80) and 30 % in its southern (indigo from 20); the DI legend's
-        // default band is the criteria met (slot 5; slot 0 holds the room's mean hours), 2 (cyan).
+        // default band is the criteria met (slot 5; slot 0 holds the room's mean hours), 2 (cyan); the
+        // sDA legend's default band is the hours at the target lux (slot 0) in percent of the occupied
+        // hours, 75 % in the northern half (green from 50) and 25 % in the southern (gray).
         [Theory]
         [InlineData(CalculationType.UDI, Regulations.EFA, "Red", "Indigo")]
         [InlineData(CalculationType.DI, Regulations.BREEAM, "Cyan", "Cyan")]
+        [InlineData(CalculationType.SDA, Regulations.BREEAM, "Green", "Gray")]
         public void WriteResult_draws_the_UDI_and_DI_images_in_their_legends_units(CalculationType type, Regulations regulation, string north, string south)
         {
             var ui = Ui();
@@ -341,8 +344,10 @@ namespace ZENVELOR.Tests
             var room = sd.Rooms.Single();
             if (type == CalculationType.UDI)
                 room.LitAreas[type].Result[2] = 10;
+            if (type == CalculationType.SDA)
+                room.DaylightAutonomyResults[(int)BridaNex.Helper.Results.BREEAM_Total_annual_hours] = 4000;
             room.AreaGridPoints.ForEach(gp => gp.Results = type == CalculationType.UDI ? (gp.Point.Y > 1.5 ? new double[] { 1, 9, 0 } : new double[] { 7, 3, 0 })
-                : new double[] { 1800, 900, 250, 1800, 900, 2, 0 });
+                : type == CalculationType.SDA ? new double[] { gp.Point.Y > 1.5 ? 3000 : 1000, 0, 250 } : new double[] { 1800, 900, 250, 1800, 900, 2, 0 });
             sd.IsComplete = true;
             service.JobDone(sd);
             timer.Dispose();
