@@ -315,7 +315,7 @@ namespace ZENVELOR.Tests
             Assert.Equal((System.Drawing.Color.Green.ToArgb(), System.Drawing.Color.Green.ToArgb()), ResultImagePixels(ui, CalculationType.View, GROUPS.EXISTING));
         }
 
-        // Show results of an EFA UDI and a BREEAM daylight illuminance task: the UDI legend's default
+        // Show results of an EFA UDI, a BREEAM daylight illuminance and a BREEAM sDA task: the UDI legend's default
         // band is the in-range hours (slot 1, a fraction after the post-process) in percent, 90 % in
         // R1's northern half (red from 80) and 30 % in its southern (indigo from 20); the DI legend's
         // default band is the criteria met (slot 5; slot 0 holds the room's mean hours), 2 (cyan); the
@@ -325,7 +325,7 @@ namespace ZENVELOR.Tests
         [InlineData(CalculationType.UDI, Regulations.EFA, "Red", "Indigo")]
         [InlineData(CalculationType.DI, Regulations.BREEAM, "Cyan", "Cyan")]
         [InlineData(CalculationType.SDA, Regulations.BREEAM, "Green", "Gray")]
-        public void WriteResult_draws_the_UDI_and_DI_images_in_their_legends_units(CalculationType type, Regulations regulation, string north, string south)
+        public void WriteResult_draws_the_UDI_DI_and_sDA_images_in_their_legends_units(CalculationType type, Regulations regulation, string north, string south)
         {
             var ui = Ui();
             var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
