@@ -187,6 +187,22 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void SdaAndDfRunsClearOnlyTheirOwnRegulationsLitArea()
+        {
+            // Preparing a run (WriteResultsRoomBase.ClearResultsRoom: RoomBll.ClearResult, then the rooms are written back)
+            // clears the lit area of the regulation run; another regulation's result, in its own slots, still reads as run.
+            var room = NewRoom();
+            room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 300, 100, 0.5, 0, 16 });
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { -1, 16, 16, -1, -1, 8, -1, -1 });
+            room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { 8, 8, 4, 4, 0, 0, 0, 0, 16, 2 });
+            new DrasaVan.BusinessLayer.RoomBll(false).ClearResult(new List<Room> { room }, CalculationType.SDA, GROUPS.PROPOSED, Regulations.BS_EN17037, true, false);
+            new DrasaVan.BusinessLayer.RoomBll(false).ClearResult(new List<Room> { room }, CalculationType.DF, GROUPS.PROPOSED, Regulations.EN17037, true, false);
+            Assert.Equal("YES", ((SDAResultDetails)CalculationResults.GetInstance(CalculationType.SDA, Regulations.EN17037).GetResults(room)).AchievedCreditText);
+            Assert.Equal(-1, room.LitAreas[CalculationType.SDA].Result[5]);
+            Assert.Equal(new double[] { 8, 8, 4, -1 }, room.LitAreas[CalculationType.DF].Result.Take(4));
+        }
+
+        [Fact]
         public void En17037Df_RooflitRoomNeedsItsAreaShare()
         {
             // The DF EN 17037 report sheet (DefaultReport.CreateDF) reads each room through these results.

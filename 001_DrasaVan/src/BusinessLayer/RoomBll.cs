@@ -253,6 +253,11 @@ namespace DrasaVan.BusinessLayer
         public virtual void ClearResult(List<Room> rooms, CalculationType calcType, GROUPS group, Regulations regulation, bool clearHatch = true, bool clearPrev = true)
         {
             int[] arrIndex = Room.GetContourArrayIndex(calcType, group);
+            // sDA and DF keep each regulation's lit area in its own slots, where its post-process writes it and its results
+            // read it: sDA 1 EN 17037, 3 LEED, 4 EFA, 5 BS EN 17037, 6 BREEAM (whatever the group); DF per group from 0 BREEAM,
+            // 2 EN 17037, 4 BS EN 17037. A run clears its own regulation's, not another's.
+            int offset = calcType == CalculationType.DF ? (regulation == Regulations.EN17037 ? 2 : regulation == Regulations.BS_EN17037 ? 4 : 0) : 0;
+            int sdaSlot = regulation == Regulations.LEED ? 3 : regulation == Regulations.EFA ? 4 : regulation == Regulations.BS_EN17037 ? 5 : regulation == Regulations.BREEAM ? 6 : 1;
             foreach (Room room in rooms)
             {
                 if (room.LitAreas != null && room.LitAreas.ContainsKey(calcType))
@@ -260,7 +265,7 @@ namespace DrasaVan.BusinessLayer
                     double[] result = room.LitAreas[calcType].Result;
                     for (int i = 0; i < result.Length; i++)
                     {
-                        if (i == arrIndex[4] || (group == GROUPS.BOTH && i == 0)) { result[i] = -1; }
+                        if (calcType == CalculationType.SDA ? i == sdaSlot : (i == arrIndex[4] + offset || (group == GROUPS.BOTH && i == offset))) { result[i] = -1; }
                     }
                 }
                 // The room's APSH is held in its sunlight hours, as APSHCalcHelper.SetRoomResults writes it.
