@@ -331,6 +331,7 @@ namespace ZENVELOR.Tests
             var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
             ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
             ConvertToRadiance(ui);
+            UseOneDayWeatherFile();
             InstallDravoVanBehindAWall();
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
