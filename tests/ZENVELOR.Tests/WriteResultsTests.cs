@@ -489,11 +489,14 @@ namespace ZENVELOR.Tests
             var r1 = ui.RoomBll.GetAll().Single(x => x.Name == "R1");
             r1.SunlightSummer[0] = 40; r1.SunlightWinter[0] = 10;
             ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.APSH, Regulations.BRE);
+            // And its BREEAM average DF, which DFBREEAMResults takes as run.
+            r1.AverageDaylightFactor[Regulations.BREEAM].Result[0] = 0.03;
+            ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.DF, Regulations.BREEAM);
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
             timer.Start();
-            foreach (var (type, group, regulation) in new[] { (CalculationType.SE, "RG_R1", Regulations.LEED), (CalculationType.APSH, "RG_R1", Regulations.BRE), (CalculationType.ADF, "RG_R1", Regulations.BRE),
+            foreach (var (type, group, regulation) in new[] { (CalculationType.SE, "RG_R1", Regulations.LEED), (CalculationType.APSH, "RG_R1", Regulations.BRE), (CalculationType.ADF, "RG_R1", Regulations.BRE), (CalculationType.DF, "RG_R1", Regulations.BREEAM),
                 (CalculationType.VSC, "WG_W1", Regulations.BR209), (CalculationType.AMENITY, "AG_ALL", Regulations.BRE) })
             {
                 var service = new Service(ui);
@@ -508,6 +511,7 @@ namespace ZENVELOR.Tests
             Assert.Equal(-1, a.LitAreas[CalculationType.AMENITY].Result[0]);
             r1 = ui.RoomBll.GetAll().Single(x => x.Name == "R1");
             Assert.Equal(new[] { -1f, -1f }, new[] { r1.SunlightSummer[0], r1.SunlightWinter[0] });
+            Assert.Equal(-1, r1.AverageDaylightFactor[Regulations.BREEAM].Result[0]);
             // W1's VSC and ADF back and A2 gone for the other tests.
             w.SkyComponents = sky;
             foreach (var type in new[] { CalculationType.VSC, CalculationType.ADF }) ui.WindowBll.WriteResults(new List<Window> { w }, type, Regulations.BRE, false);

@@ -274,6 +274,13 @@ namespace DrasaVan.BusinessLayer
                     if (group == GROUPS.EXISTING || group == GROUPS.BOTH) { room.SunlightSummer[0] = room.SunlightWinter[0] = -1; }
                     if (group == GROUPS.PROPOSED || group == GROUPS.BOTH) { room.SunlightSummer[1] = room.SunlightWinter[1] = -1; }
                 }
+                // The room's average DF is held per regulation, as the DF post-processes write it (DFBREEAMResults takes a
+                // room as run by it).
+                if (calcType == CalculationType.DF && room.AverageDaylightFactor != null && room.AverageDaylightFactor.TryGetValue(regulation, out var adf))
+                {
+                    if (group == GROUPS.EXISTING || group == GROUPS.BOTH) { adf.Result[0] = -1; }
+                    if (group == GROUPS.PROPOSED || group == GROUPS.BOTH) { adf.Result[1] = -1; }
+                }
                 ClearContourIds(room.ContourIds, arrIndex, clearHatch);
                 if (clearPrev) { ClearContourIds(room.PreContourIds, arrIndex, clearHatch); }
                 room.CalculationsInfo[calcType] = new string[] { DateTime.Now.ToString(), Helper.GetAssemblyVersion(), "" };
