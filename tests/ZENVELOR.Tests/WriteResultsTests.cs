@@ -298,19 +298,21 @@ namespace ZENVELOR.Tests
             ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
             ConvertToRadiance(ui);
             InstallDravoVanBehindAWall();
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
-            var service = new Service(ui);
-            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.View, GROUPS.EXISTING, "RG_R1", true,
-                new CalculationInfo(CalculationType.View, Regulations.EN17037, true, false, true), RenderingMethod.CPU, false, Regulations.EN17037) });
-            var sd = service.Sent;
-            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.View, sd.Regulation, 90, 90);
-            calc.JobFolder = sd.BriroliaDir;
-            calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
-            sd.IsComplete = true;
-            service.JobDone(sd);
-            timer.Dispose();
+            // R1's window in the SURROUNDING group, so the run does not stop to warn that it is in no converted group.
+            ui.GroupBll.Add("SURROUNDING", new List<ID> { ui.WindowBll.GetAll().Single(w => w.Name == "W1").Face.Id }, false);
+            try
+            {
+                var service = new Service(ui);
+                service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.View, GROUPS.EXISTING, "RG_R1", true,
+                    new CalculationInfo(CalculationType.View, Regulations.EN17037, true, false, true), RenderingMethod.CPU, false, Regulations.EN17037) });
+                var sd = service.Sent;
+                var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.View, sd.Regulation, 90, 90);
+                calc.JobFolder = sd.BriroliaDir;
+                calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
+                sd.IsComplete = true;
+                service.JobDone(sd);
+            }
+            finally { ui.GroupBll.Delete("SURROUNDING"); }
 
             Assert.Equal((System.Drawing.Color.Green.ToArgb(), System.Drawing.Color.Green.ToArgb()), ResultImagePixels(ui, CalculationType.View, GROUPS.EXISTING));
         }
