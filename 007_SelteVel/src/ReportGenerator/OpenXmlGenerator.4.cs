@@ -411,7 +411,7 @@ namespace SelteVel.ReportGenerator
                 // LocalSheetId is a 0-based position, here taken from SheetId minus one. For
                 // example, SheetId 3 gives 2.
                 var sheetIndexVal = currentSheet.SheetId.Value - 1;
-                var definedName = new DefinedName { Name = "_xlnm.Print_Area", LocalSheetId = sheetIndexVal, Text = string.Format("'{0}'!{1}:{2}", currentSheet.Name, startCell, endCell) };
+                var definedName = new DefinedName { Name = "_xlnm.Print_Area", LocalSheetId = sheetIndexVal, Text = string.Format("'{0}'!{1}:{2}", currentSheet.Name.Value.Replace("'", "''"), startCell, endCell) };
 
                 var definedNames = wbPart.Workbook.Descendants<DefinedNames>().FirstOrDefault();
                 if (definedNames == null)

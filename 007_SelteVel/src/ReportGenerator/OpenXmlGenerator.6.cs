@@ -203,7 +203,7 @@ namespace SelteVel.ReportGenerator
             DefinedName definedName = new DefinedName
             {
                 Name = "_xlnm.Print_Titles",
-                Text = string.Format("'{0}'!${1}:${2}", currentSheet.Name, startRowIndex, endRowIndex),
+                Text = string.Format("'{0}'!${1}:${2}", currentSheet.Name.Value.Replace("'", "''"), startRowIndex, endRowIndex),
                 LocalSheetId = localSheetId
             };
 

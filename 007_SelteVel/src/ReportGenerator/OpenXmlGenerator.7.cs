@@ -111,7 +111,7 @@ namespace SelteVel.ReportGenerator
                     {
                         foreach (DefinedName definedName in defineNames)
                         {
-                            if (definedName.Text.Split('!').First().Replace("'", "") == concret_sht.Name.ToString())
+                            if (definedName.Text.Split('!').First().Replace("'", "") == concret_sht.Name.ToString().Replace("'", ""))
                                 definedName.LocalSheetId = newLocalSheetId;
                         }
                     }

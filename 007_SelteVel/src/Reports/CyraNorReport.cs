@@ -1307,8 +1307,9 @@ namespace SelteVel.Reports
                 }
 
                 // The charts count verdicts between the first table row and the current row, so
-                // they must be added after all of the building's rows are written.
-                CreatePieChartForProperty(buildingName, tableFirstRow, excelGenerator.CurrentRowIndex, headerRow);
+                // they must be added after all of the building's rows are written. A quote in the
+                // sheet name is doubled inside the quoted chart references.
+                CreatePieChartForProperty(buildingName.Replace("'", "''"), tableFirstRow, excelGenerator.CurrentRowIndex, headerRow);
                 excelGenerator.CreateSheet(excelGenerator.StartColumnLetter, excelGenerator.EndColumnLetter);
 
                 // Written after CreateSheet so that these template cells are set on the finished
