@@ -147,6 +147,10 @@ namespace BraneNo.WriteResults
                 // create each amenity faces
                 foreach (Room r in rooms)
                 {
+                    // The group's earlier ids are dropped, as DrawRoomContours drops them, so the
+                    // slot lists only the bands drawn now (the next clear deletes them).
+                    r.ContourIds[indx1].Ids.Clear();
+
                     // amenity could be a window - OR;E
                     List<ResultDetails> results = null;
                     // Each amenity is added to the report only once, matched by UniqueId, and its

@@ -452,6 +452,10 @@ namespace BraneNo.WriteResults
 
                 foreach (Room room in rooms)
                 {
+                    // The group's earlier ids are dropped, as DrawRoomContours drops them, so the
+                    // slot lists only the bands drawn now (the next clear deletes them).
+                    room.ContourIds[groupAreaIdIndex].Ids.Clear();
+
                     // decimal is used so repeated steps like 0.1 add exactly and the last
                     // threshold is still reached.
                     for (decimal n = colorGradientSmallThreshold; n <= colorGradientLargeThreshold; n += colorBandingStep)
