@@ -480,6 +480,27 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void View_OutsideDistanceIsThatOfTheNearMajorObstructionNotAMeanWithTheViewBehindIt()
+        {
+            // Existing: the 4 m block 10 m out fills the lower part of each point's view (a major
+            // obstruction, over 10 % of it) and a 40 m high block 60 m out the upper part. The outside
+            // distance (EN 17037) is the near block's, 10 m plus the point's depth (at most 14 m along the
+            // rays): 6 m band for every point, none in the 20 m band.
+            Scene.Load(4, 12, (m, t) =>
+            {
+                int n = m.Vertices.Count;
+                foreach (var (x, z) in new[] { (-100, 0), (100, 0), (100, 40), (-100, 40) })
+                    m.Vertices.Add(new LightVector(x, 60, z));
+                t.Add(new LightTriangle(n, n + 2, n + 1, m));
+                t.Add(new LightTriangle(n, n + 3, n + 2, m));
+            });
+            var room = Scene.Room(Scene.Window());
+            Create(CalculationType.View).CalcRooms(new List<Room> { room }, Both);
+            Assert.All(room.AreaGridPoints, gp => Assert.InRange(gp.Results[7], 10 - gp.Point.Y, 14));
+            Assert.Equal(new[] { 1.0, 0.0 }, new[] { room.LitAreas[CalculationType.View].Result[9], room.LitAreas[CalculationType.View].Result[11] });
+        }
+
+        [Fact]
         public void EveryEntityThatFailsInTheParallelEnginesIsListed()
         {
             // The VSC/ADF/ROL/View engines run windows or rooms in parallel; each one that fails (here a

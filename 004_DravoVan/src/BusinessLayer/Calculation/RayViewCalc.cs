@@ -892,22 +892,20 @@ namespace DravoVan.BusinessLayer.Calculation
             }
             else
             {
-                // Bins 1 to 3 are cumulative: a hit at or beyond OutsideDistMax is added to bins
-                // 1, 2 and 3. Bin 0 holds only hits nearer than OutsideDistMin, so bin 0 plus bin
-                // 1 covers every obstruction.
-                if (dist >= criteria.OutsideDistMin)
+                // Bins 1 to 3 are distance ranges, each hit in one of them: OutsideDistMin up to
+                // OutsideDistMid, up to OutsideDistMax, and beyond, so ShortestDistFinalResult
+                // finds the nearest range holding a major obstruction.
+                if (dist < criteria.OutsideDistMid)
                 {
                     cda.areas[1] += sang;
                     cda.shortestDists[1] += d;
                 }
-
-                if (dist >= criteria.OutsideDistMid)
+                else if (dist < criteria.OutsideDistMax)
                 {
                     cda.areas[2] += sang;
                     cda.shortestDists[2] += d;
                 }
-
-                if (dist >= criteria.OutsideDistMax)
+                else
                 {
                     cda.areas[3] += sang;
                     cda.shortestDists[3] += d;
