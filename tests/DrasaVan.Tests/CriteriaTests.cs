@@ -154,6 +154,30 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void BreeamAse_LitShareIsTakenOfTheGridInsideThePerimeterOffset()
+        {
+            // A BREEAM ASE run grids the 5 x 5 m room 0.5 m in from its walls: eight points of 2 m2 (16 m2). One sees
+            // 1200 lux for 300 of 300 hours, so 2 of the 16 m2 get ASE: 12.5 %, over the 10 % allowed.
+            var room = NewRoom(size: 5);
+            room.AreaGridPoints = Enumerable.Range(0, 8).Select(i => new GridPoint(new LightVector(1 + i % 4, 1 + i / 4 * 3, 0), new LightVector(0, 0, 1), null) { Area = 2 }).ToList();
+            room.LitAreas[CalculationType.ASE] = new DoubleArrayWrapper(new double[] { -1, -1 });
+            new DrasaVan.BusinessLayer.RoomBll(false).SetClimateDaylightCriteria(room, CalculationType.ASE, Regulations.BREEAM);
+            var post = DrasaVan.BusinessLayer.CBDM.CBDMPostProcess.GetInstance(CalculationType.ASE, Regulations.BREEAM);
+            post.SetTragetsBy(room, 300);
+            for (int g = 0; g < 8; g++)
+            {
+                double[] achieved = null;
+                for (int h = 0; h < 300; h++) post.UpdateAchievedTargets(g == 0 ? 1200 : 200, ref achieved);
+                room.AreaGridPoints[g].Results = achieved;
+            }
+            post.ProcessResults(room, GROUPS.PROPOSED, Tuple.Create(false, 0.5));
+            var rd = Assert.IsType<ASEResultDetails>(CalculationResults.GetInstance(CalculationType.ASE, Regulations.BREEAM).GetResults(room));
+            Assert.Equal(2, rd.LitAreaPr, 6);
+            Assert.Equal(16, rd.CalculationArea, 6);
+            Assert.Equal(0, rd.PassOrFail);
+        }
+
+        [Fact]
         public void EfaSda_HalfTheAreaPasses()
         {
             var efa = CalculationResults.GetInstance(CalculationType.SDA, Regulations.EFA);

@@ -92,8 +92,9 @@ namespace DrasaVan.BusinessLayer.CBDM
             }
             int grpIndx = group == GROUPS.EXISTING ? 0 : 1;
             room.LitAreas[CalcType].Result[grpIndx] = pixAchievedTarget;
-            // Total grid area is written to Result[2] for later percentage calculations.
-            room.ClimateCalcFactors[Regulation][CalcType].Result[2] = totalTopLevelArea;
+            // Total grid area is written to Result[2] for later percentage calculations, in the LEED
+            // slot that ASEResults reads under either regulation.
+            room.ClimateCalcFactors[Regulations.LEED][CalcType].Result[2] = totalTopLevelArea;
         }
         #endregion
     }
