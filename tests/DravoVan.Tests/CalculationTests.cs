@@ -501,6 +501,27 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void View_MajorObstructionAcrossTheTwentyMetreEdgeIsStillAMajorObstruction()
+        {
+            // Existing: a 3.6 m wall 18 m out (the block is flat). From the front points (1 m in) it
+            // fills about 13 % of the view (a major obstruction, over 10 %), partly nearer and partly
+            // farther than 20 m: their outside distance is the wall's, about 20 m, not "no
+            // obstruction", so no point reaches the 50 m band.
+            Scene.Load(0, 0, (m, t) =>
+            {
+                int n = m.Vertices.Count;
+                foreach (var (x, z) in new[] { (-200, 0.0), (200, 0.0), (200, 3.6), (-200, 3.6) })
+                    m.Vertices.Add(new LightVector(x, 18, z));
+                t.Add(new LightTriangle(n, n + 2, n + 1, m));
+                t.Add(new LightTriangle(n, n + 3, n + 2, m));
+            });
+            var room = Scene.Room(Scene.Window());
+            Create(CalculationType.View).CalcRooms(new List<Room> { room }, Both);
+            Assert.All(room.AreaGridPoints, gp => Assert.InRange(gp.Results[7], 18, 23));
+            Assert.Equal(0.0, room.LitAreas[CalculationType.View].Result[13]);
+        }
+
+        [Fact]
         public void EveryEntityThatFailsInTheParallelEnginesIsListed()
         {
             // The VSC/ADF/ROL/View engines run windows or rooms in parallel; each one that fails (here a

@@ -294,14 +294,19 @@ namespace DravoVan.BusinessLayer.Calculation
             }
 
             double dist = double.MaxValue;
+            double area = 0, sum = 0;
             // Bins are scanned from nearest upward (0 to 3; areas[4] and [5] are excluded). The
             // first bin whose share of the total view reaches MajorObstructThreshold decides the
-            // distance, so a near major obstruction takes priority over farther ones.
+            // distance, so a near major obstruction takes priority over farther ones. Bin 0 is
+            // judged alone; from bin 1 on, the nearer ranges beyond OutsideDistMin are taken with
+            // this one, so an obstruction lying across a range edge (19 to 21 m) is still found.
             for (int i = 0; i < cda.areas.Length - 2; i++)
             {
-                if ((cda.areas[i] > 0) && ((cda.areas[i] / cda.areas[5]) >= criteria.MajorObstructThreshold))
+                area = (i < 2 ? 0 : area) + cda.areas[i];
+                sum = (i < 2 ? 0 : sum) + cda.shortestDists[i];
+                if ((area > 0) && ((area / cda.areas[5]) >= criteria.MajorObstructThreshold))
                 {
-                    dist = cda.shortestDists[i] / cda.areas[i];
+                    dist = sum / area;
                     break;
                 }
             }
