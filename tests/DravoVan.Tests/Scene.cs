@@ -119,11 +119,11 @@ namespace DravoVan.Tests
             return r;
         }
     
-        /// <summary>A two-day weather file at 51.5 N, set as the project's climate file.</summary>
+        /// <summary>A two-day weather file at 51.5 N, set as the project's climate file (a place of its own: the sky files made from it sit in the profile the other test projects share).</summary>
         public static void Weather()
         {
-            var path = Path.Combine(Job, "Testville.epw");
-            var lines = new List<string> { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" };
+            var path = Path.Combine(Job, "DravoVille.epw");
+            var lines = new List<string> { "LOCATION,DravoVille,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" };
             for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
             for (int d = 21; d < 23; d++)
                 for (int h = 1; h <= 24; h++)
