@@ -145,7 +145,7 @@ namespace SelteVel.Reports
                         // sections, so this method relies on every room having a ViewResultDetails
                         // result.
                         AddDataToColumn(10, result.RoomArea.ToString(format));
-                        AddDataToColumn(1501, result.EffectiveArea.ToString(format));
+                        AddDataToColumn(1501, CreateString(result.EffectiveArea, 0d, "N/R", format));
                         AddDataToColumn(1503, result.RoomDepth.ToString(format));
                         AddDataToColumn(1504, result.WinsArea.ToString(format));
 
@@ -237,7 +237,7 @@ namespace SelteVel.Reports
                         ViewResultDetails result = results.GetResults(room) as ViewResultDetails;
 
                         AddDataToColumn(10, result.RoomArea.ToString(format));
-                        AddDataToColumn(1501, result.EffectiveArea.ToString(format));
+                        AddDataToColumn(1501, CreateString(result.EffectiveArea, 0d, "N/R", format));
                         AddDataToColumn(1503, result.RoomDepth.ToString(format));
                         AddDataToColumn(1504, result.WinsArea.ToString(format));
 

@@ -177,7 +177,7 @@ namespace SelteVel.Reports
                             excelGenerator.AddDataToColumn(5, room.PropertyType);
                             excelGenerator.AddDataToColumn(6, room.RoomType);
                             excelGenerator.AddDataToColumn(10, resultDetails.RoomArea);
-                            excelGenerator.AddDataToColumn(1501, resultDetails.EffectiveArea);
+                            excelGenerator.AddDataToColumn(1501, CreateCellValue(resultDetails.EffectiveArea, 0));
 
                             // Min
                             excelGenerator.AddDataToColumn(1502, "Min");

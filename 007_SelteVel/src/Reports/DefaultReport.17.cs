@@ -82,7 +82,7 @@ namespace SelteVel.Reports
 							excelGenerator.AddDataToColumn(5, room.PropertyType);  // 05-Type
 							excelGenerator.AddDataToColumn(6, room.RoomType);   // 06-Occupancy
 							excelGenerator.AddDataToColumn(10, rd.RoomArea);     // 10-RoomArea
-							excelGenerator.AddDataToColumn(1501, rd.EffectiveArea);      // 1501-EffectiveArea
+							excelGenerator.AddDataToColumn(1501, CreateCellValue(rd.EffectiveArea, 0));      // 1501-EffectiveArea
 							excelGenerator.AddDataToColumn(1516, rd.CalcDateTime);       // 1516 
 							excelGenerator.AddDataToColumn(1517, rd.Version);            // 1517 
 							excelGenerator.AddDataToColumn(1518, rd.CalcMethod);         // 1518
