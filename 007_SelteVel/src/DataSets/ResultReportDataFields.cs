@@ -89,7 +89,7 @@ namespace SelteVel.DataSets
         }
 
         public object RoomArea => df?.RoomArea;
-        public object CalculationArea => df?.CalculationArea;
+        public object CalculationArea => df == null || df.CalculationArea < 0 ? "N/R" : (object)df.CalculationArea;
         public object MedianDF => df == null || df.MedianDf < 0 ? "N/R" : (object)df.MedianDf;
         public override object Proposed => df == null || df.LitAreaPr < 0 ? "N/R" : (object)df.LitAreaPr;
         public object PercentOfRoomPr => df == null || df.PercentOfAreaPr < 0 ? "N/R" : (object)df.PercentOfAreaPr;

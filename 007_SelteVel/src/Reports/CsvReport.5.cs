@@ -385,9 +385,7 @@ namespace SelteVel.Reports
                             AddDataToColumn(5, room.PropertyType);
                             AddDataToColumn(6, room.RoomType);
                             AddDataToColumn(10, resultDetails.RoomArea.ToString(format));
-                            // The calculation area is formatted directly here, so a negative value
-                            // prints as a number rather than "N/R".
-                            AddDataToColumn(1123, resultDetails.CalculationArea.ToString(format));
+                            AddDataToColumn(1123, CreateString(resultDetails.CalculationArea, 0, "N/R", format));
                             AddDataToColumn(1140, CreateString(resultDetails.MedianDf, 0, "N/R", "P1"));
                             AddDataToColumn(1101, CreateString(resultDetails.LitAreaPr, 0, "N/R", format));
                             AddDataToColumn(1134, CreateString(resultDetails.PercentOfAreaPr, 0, "N/R", "P0"));
@@ -446,7 +444,7 @@ namespace SelteVel.Reports
                             AddDataToColumn(5, room.PropertyType);
                             AddDataToColumn(6, room.RoomType);
                             AddDataToColumn(10, resultDetails.RoomArea.ToString(format));
-                            AddDataToColumn(1123, resultDetails.CalculationArea.ToString(format));
+                            AddDataToColumn(1123, CreateString(resultDetails.CalculationArea, 0, "N/R", format));
                             AddDataToColumn(1140, CreateString(resultDetails.MedianDf, 0, "N/R", "P1"));
                             AddDataToColumn(1101, CreateString(resultDetails.LitAreaPr, 0, "N/R", format));
                             AddDataToColumn(1134, CreateString(resultDetails.PercentOfAreaPr, 0, "N/R", "P0"));

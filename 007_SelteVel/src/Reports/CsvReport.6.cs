@@ -396,10 +396,10 @@ namespace SelteVel.Reports
                             AddDataToColumn(4, room.Description);
                             AddDataToColumn(5, room.PropertyType);
                             AddDataToColumn(6, room.RoomType);
-                            // These two areas are formatted directly, with no placeholder text, so
-                            // a zero area is written as a number rather than "N/R".
+                            // The room area is formatted directly, with no placeholder text, so a
+                            // zero area is written as a number rather than "N/R".
                             AddDataToColumn(10, results.RoomArea.ToString(format));
-                            AddDataToColumn(1411, results.CalculationArea.ToString(format));
+                            AddDataToColumn(1411, CreateString(results.CalculationArea, 0, "N/R", format));
                             AddDataToColumn(1412, CreateString(results.AsePrPercent, 0, "N/R", "P0"));
                             // An empty format writes the required lux and hours exactly as their
                             // default ToString produces them.
