@@ -151,6 +151,10 @@ namespace DrasaVan.Tests
             Assert.Equal(0, ase.GetResults(room).PassOrFail);
             room.LitAreas[CalculationType.ASE] = new DoubleArrayWrapper(new double[] { 5, -1 });
             Assert.Equal(-1, ase.GetResults(room).PassOrFail);
+            // A room never run reads -1 for its lit areas and its LEED ASE factors: its share is N/R (-1), not 100 %.
+            room.LitAreas[CalculationType.ASE] = new DoubleArrayWrapper(new double[] { -1, -1 });
+            room.ClimateCalcFactors[Regulations.LEED][CalculationType.ASE] = new DoubleArrayWrapper(new double[] { -1, -1, -1 });
+            Assert.Equal(-1, ((ASEResultDetails)ase.GetResults(room)).AsePrPercent);
         }
 
         [Fact]

@@ -211,8 +211,8 @@ namespace DrasaVan.BusinessLayer.Results
                 r.LitAreaPr = room.LitAreas[CalculationType.ASE].Result[1];
                 // Lit area is divided by calculation area. For example, 12 m2 lit out of 40 m2
                 // gives 0.3, compared with AreaToComply as a fraction.
-                r.AseExPercent = Ratio(r.LitAreaEx, r.CalculationArea, RoundingPrecision);
-                r.AsePrPercent = Ratio(r.LitAreaPr, r.CalculationArea, RoundingPrecision);
+                r.AseExPercent = r.LitAreaEx < 0 ? -1 : Ratio(r.LitAreaEx, r.CalculationArea, RoundingPrecision);
+                r.AsePrPercent = r.LitAreaPr < 0 ? -1 : Ratio(r.LitAreaPr, r.CalculationArea, RoundingPrecision);
                 r.AseReqLux = ports[0];             // Illuminance level
                 r.AseHourPerYear = ports[1];        // Exceeds for number of hours
                 r.AreaToComply = Round(criterion.AreaToComply, RoundingPrecision);
