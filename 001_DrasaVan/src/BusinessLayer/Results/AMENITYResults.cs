@@ -213,7 +213,7 @@ namespace DrasaVan.BusinessLayer.Results
 				results.litAreaExPercent = Helper.Ratio(results.Existing, results.amenityArea, RoundingPrecision);
 				results.litAreaPrPercent = Helper.Ratio(results.Proposed, results.amenityArea, RoundingPrecision);
 				// Ratio is proposed over existing lit area. For example, 40 over 50 gives 0.8.
-				results.Ratio = Helper.Ratio(results.Proposed, results.Existing, RoundingPrecision);
+				results.Ratio = results.Proposed < 0 ? -1 : Helper.Ratio(results.Proposed, results.Existing, RoundingPrecision);
 				// A negative lit area marks the result as not rated (-1). Otherwise the space
 				// passes if the proposed percentage meets the pass target or the ratio meets the
 				// ratio target.
