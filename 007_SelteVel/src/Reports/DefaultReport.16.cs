@@ -70,10 +70,10 @@ namespace SelteVel.Reports
                             excelGenerator.AddDataToColumn(5, room.PropertyType);
                             excelGenerator.AddDataToColumn(6, room.RoomType);
                             excelGenerator.AddDataToColumn(10, resultDetails.RoomArea);
-                            excelGenerator.AddDataToColumn(1411, resultDetails.CalculationArea);
+                            excelGenerator.AddDataToColumn(1411, CreateCellValue(resultDetails.CalculationArea, 0));
                             // The results percentage uses number format 9, with no fill and no
                             // border. The criteria cells that follow use grey fills.
-                            excelGenerator.AddDataToColumn(1412, resultDetails.AsePrPercent, null, CellBorder.None, 9);
+                            excelGenerator.AddDataToColumn(1412, CreateCellValue(resultDetails.AsePrPercent, 0), null, CellBorder.None, 9);
                             excelGenerator.AddDataToColumn(1409, resultDetails.AseReqLux, greyBackGroundCF1);
                             excelGenerator.AddDataToColumn(1410, resultDetails.AseHourPerYear, greyBackGroundCF1);
                             excelGenerator.AddDataToColumn(1413, resultDetails.AreaToComply, greyBackGroundCF9);
