@@ -230,11 +230,11 @@ namespace SelteVel.Reports
             PSHResultDetails pshResultA, pshResultW;
             // The ADF, DD and APSH results are always read under TALDETECEnhance2011Form1 and SDA under
             // BS82062023, whatever the report's Regulation. Only SE follows Regulation, and DF
-            // uses the default regulation.
+            // is read under BREEAM, whose results fill the room depth and view of sky columns.
             var adfResults = CalculationResults.GetInstance(Helper.CalculationType.ADF, Helper.Regulations.TALDETECEnhance2011Form1);
             var ddResults = CalculationResults.GetInstance(Helper.CalculationType.DD, Helper.Regulations.TALDETECEnhance2011Form1);
             var sdaResults = CalculationResults.GetInstance(Helper.CalculationType.SDA, Helper.Regulations.BS82062023);
-            var dfResults = CalculationResults.GetInstance(Helper.CalculationType.DF, default(Helper.Regulations));
+            var dfResults = CalculationResults.GetInstance(Helper.CalculationType.DF, Helper.Regulations.BREEAM);
             var annapshResults = CalculationResults.GetInstance(Helper.CalculationType.APSH, Helper.Regulations.TALDETECEnhance2011Form1);
             var winapshResults = CalculationResults.GetInstance(Helper.CalculationType.WPSH, Helper.Regulations.TALDETECEnhance2011Form1);
             var seResults = CalculationResults.GetInstance(Helper.CalculationType.SE, Regulation);
