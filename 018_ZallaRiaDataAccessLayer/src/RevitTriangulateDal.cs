@@ -322,7 +322,8 @@ namespace ZallaRia.DataAccessLayer
                     TriangulateGeometry(instance.GetInstanceGeometry(), elementTriOptions);
                 else if (obj is Mesh m)
                 {
-                    if (elementTriOptions.LayerMaterial == null)
+                    // A mesh takes its own material, as a face does; one without keeps the element's layer.
+                    if (m.MaterialElementId != ElementId.InvalidElementId || elementTriOptions.LayerMaterial == null)
                         SetMaterial(hostDocument.GetElement(m.MaterialElementId) as Material, elementTriOptions);
                     GetTrianglesFromMesh(m, elementTriOptions);
                 }

@@ -210,6 +210,43 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal((wall + floor) * m2, tris.Sum(t => t.Area()), 4);
         }
 
+        // The calculation's model conversion of an element whose geometry comes as meshes (an IFC link's or another
+        // add-in's DirectShape: a frame mesh and a glass mesh): each mesh takes its own material, as each face does,
+        // so the glass lets light through and the frame does not.
+        [Fact]
+        public void EachMeshOfAnElementTakesItsOwnMaterial()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, new[] { "Document title=\"meshes.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
+                "Material 3 name=\"Glass\" color=200,220,255 transparency=80", "Material 4 name=\"Frame\" color=150,80,60", "View 7 name=\"{3D}\" type=ThreeD active=1" });
+            var meshDoc = uiApp.OpenAndActivateDocument(file).Document;
+            File.Delete(file);
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            Autodesk.Revit.DB.Mesh Square(double x, int material)
+            {
+                var m = new Autodesk.Revit.DB.Mesh();
+                foreach (var p in new[] { new XYZ(x, 0, 0), new XYZ(x + 5, 0, 0), new XYZ(x + 5, 0, 5), new XYZ(x, 0, 5) }) m.Vertices.Add(p);
+                var triangles = (List<int[]>)typeof(Autodesk.Revit.DB.Mesh).GetField("triangles", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(m);
+                triangles.Add(new[] { 0, 1, 2 });
+                triangles.Add(new[] { 0, 2, 3 });
+                typeof(Autodesk.Revit.DB.Mesh).GetField("materialId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(m, new ElementId(material));
+                return m;
+            }
+            conn.StartTransaction();
+            var shape = DirectShape.CreateElement(meshDoc, new ElementId(BuiltInCategory.OST_GenericModel));
+            shape.SetShape(new List<GeometryObject> { Square(0, 4), Square(10, 3) });
+            new DrasaVan.BusinessLayer.GroupBll().Add("EXISTING", new List<ID> { new ID(shape.Id) });
+            conn.CommitTransaction();
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
+
+            var tris = triDal.Triangulate("EXISTING", null, false).Cast<LightTriangle>().ToList();
+
+            Assert.Equal(4, tris.Count);
+            Assert.All(tris.Where(t => t.P0.X < 2), t => Assert.IsType<DrasaVan.DataAccessLayer.Framework.Materials.Diffuse>(t.Material));
+            Assert.All(tris.Where(t => t.P0.X > 2), t => Assert.IsType<DrasaVan.DataAccessLayer.Framework.Materials.ThinGlass>(t.Material));
+        }
+
         // The calculation's model conversion with interior surfaces detected: each wall's probes go its own width
         // through the wall, so a thin wall triangulated after a thick one still finds the room behind its outer
         // face's twin and keeps that face's own material (not the interior one).
