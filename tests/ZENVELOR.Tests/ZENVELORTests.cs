@@ -538,6 +538,26 @@ namespace ZENVELOR.Tests
                 Assert.Equal(CameraType.Perspective, ((ComboBox)frm.Controls.Find("cmb_CameraType", true).Single()).SelectedValue);
         }
 
+        // The render form reopened keeps the shadow study dates picked under the "21 March" option (10 April): the
+        // option restored with them no longer puts its 21 March over them, which the shadow render then took (a method
+        // and camera type picked, as closing saves the inputs only with both).
+        [Fact]
+        public void Render_form_reopened_keeps_the_picked_shadow_dates()
+        {
+            var ui = Ui();
+            T Find<T>(Form f, string name) where T : Control => (T)f.Controls.Find(name, true).Single();
+            var picked = new DateTime(2026, 4, 10);
+            using (var frm = LoadRenderForm(ui))
+            {
+                Find<ComboBox>(frm, "comboBox_RaytracingMethod").SelectedIndex = Find<ComboBox>(frm, "cmb_CameraType").SelectedIndex = 0;
+                Find<ComboBox>(frm, "comboBox_ShadowDates").SelectedIndex = 0;
+                Find<DateTimePicker>(frm, "datetime_SolarSt").Value = Find<DateTimePicker>(frm, "datetime_SolarEnd").Value = picked;
+                frm.GetType().GetMethod("OnFormClosing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frm, new object[] { new FormClosingEventArgs(CloseReason.UserClosing, false) });
+            }
+            using (var frm = LoadRenderForm(ui))
+                Assert.Equal(new[] { picked, picked }, new[] { Find<DateTimePicker>(frm, "datetime_SolarSt").Value.Date, Find<DateTimePicker>(frm, "datetime_SolarEnd").Value.Date });
+        }
+
         // Settings (SELLARIOSettings): a climate file picked on the project tab and then cancelled
         // leaves the project on the climate file it had (the one the climate calculations read).
         [Fact]

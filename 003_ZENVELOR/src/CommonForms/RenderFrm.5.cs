@@ -227,6 +227,7 @@ namespace ZENVELOR.CommonForms
 
         /// <summary>
         /// 21 March, 21 June, 21 December, or all three (the start and end dates are then unused).
+        /// The option restored by LoadUIData keeps the dates restored with it.
         /// </summary>
         private void comboBox_ShadowDates_SelectionIndexChanged(object sender, EventArgs e)
         {
@@ -234,7 +235,7 @@ namespace ZENVELOR.CommonForms
             var dates = new[] { new DateTime(year, 3, 21), new DateTime(year, 6, 21), new DateTime(year, 12, 21) };
             int index = comboBox_ShadowDates.SelectedIndex;
             datetime_SolarSt.Enabled = datetime_SolarEnd.Enabled = index != 3;
-            if (index >= 0 && index < dates.Length)
+            if (index >= 0 && index < dates.Length && !isLoadingUI)
                 datetime_SolarSt.Value = datetime_SolarEnd.Value = dates[index];
         }
 
