@@ -1849,8 +1849,9 @@ namespace SelteVel.Reports
                         // loss and is no pass, and a proposed -1 is in no proposed-VSC band.
                         var diffPercent = Math.Round(exist <= 0 || proposed < 0 ? 0 : (diff / exist) * 100, 1);
                         // Passes unless proposed VSC is below 27 and the loss is above 20%.
-                        // Example: 30 to 23 is a 23.3% loss below 27, so it fails.
-                        if (exist >= 0 && proposed >= 0 && !(proposed < 27 && diffPercent > 20))
+                        // Example: 30 to 23 is a 23.3% loss below 27, so it fails. A self test (no
+                        // existing VSC) passes on its proposed VSC alone, as its test sheet judges it.
+                        if (SelfTest ? proposed >= 27 : exist >= 0 && proposed >= 0 && !(proposed < 27 && diffPercent > 20))
                             passCount++;
                         // Loss bands are above 20 to below 30, 30 to below 40, and 40 and over. A
                         // loss of exactly 20 or less is not counted in any band.
