@@ -322,9 +322,8 @@ namespace ZallaRia.DataAccessLayer
                     TriangulateGeometry(instance.GetInstanceGeometry(), elementTriOptions);
                 else if (obj is Mesh m)
                 {
-                    // A mesh takes its own material, as a face does; one without keeps the element's layer.
-                    if (m.MaterialElementId != ElementId.InvalidElementId || elementTriOptions.LayerMaterial == null)
-                        SetMaterial(hostDocument.GetElement(m.MaterialElementId) as Material, elementTriOptions);
+                    // A mesh takes its own material, as a face does; one without takes the category's layer, as a face without does.
+                    SetMaterial(hostDocument.GetElement(m.MaterialElementId) as Material, elementTriOptions);
                     GetTrianglesFromMesh(m, elementTriOptions);
                 }
             }

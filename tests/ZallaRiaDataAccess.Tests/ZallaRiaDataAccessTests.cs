@@ -211,8 +211,9 @@ namespace ZallaRiaDataAccess.Tests
         }
 
         // The calculation's model conversion of an element whose geometry comes as meshes (an IFC link's or another
-        // add-in's DirectShape: a frame mesh and a glass mesh): each mesh takes its own material, as each face does,
-        // so the glass lets light through and the frame does not.
+        // add-in's DirectShape: a frame mesh, a glass mesh and a part with no material): each mesh takes its own material,
+        // as each face does, so the glass lets light through and the frame does not; the part with no material takes the
+        // category's opaque layer, as a face with none does, not the glass met before it.
         [Fact]
         public void EachMeshOfAnElementTakesItsOwnMaterial()
         {
@@ -234,7 +235,7 @@ namespace ZallaRiaDataAccess.Tests
             }
             conn.StartTransaction();
             var shape = DirectShape.CreateElement(meshDoc, new ElementId(BuiltInCategory.OST_GenericModel));
-            shape.SetShape(new List<GeometryObject> { Square(0, 4), Square(10, 3) });
+            shape.SetShape(new List<GeometryObject> { Square(0, 4), Square(10, 3), Square(20, -1) });
             new DrasaVan.BusinessLayer.GroupBll().Add("EXISTING", new List<ID> { new ID(shape.Id) });
             conn.CommitTransaction();
             var triDal = Dal<ITriangulateDal>("Triangulate");
@@ -242,9 +243,10 @@ namespace ZallaRiaDataAccess.Tests
 
             var tris = triDal.Triangulate("EXISTING", null, false).Cast<LightTriangle>().ToList();
 
-            Assert.Equal(4, tris.Count);
+            Assert.Equal(6, tris.Count);
             Assert.All(tris.Where(t => t.P0.X < 2), t => Assert.IsType<DrasaVan.DataAccessLayer.Framework.Materials.Diffuse>(t.Material));
-            Assert.All(tris.Where(t => t.P0.X > 2), t => Assert.IsType<DrasaVan.DataAccessLayer.Framework.Materials.ThinGlass>(t.Material));
+            Assert.All(tris.Where(t => t.P0.X > 2 && t.P0.X < 5), t => Assert.IsType<DrasaVan.DataAccessLayer.Framework.Materials.ThinGlass>(t.Material));
+            Assert.All(tris.Where(t => t.P0.X > 5), t => Assert.IsType<DrasaVan.DataAccessLayer.Framework.Materials.Diffuse>(t.Material));
         }
 
         // The calculation's model conversion with interior surfaces detected: each wall's probes go its own width
