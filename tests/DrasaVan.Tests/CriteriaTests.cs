@@ -231,6 +231,25 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void SelfTestUdiPointInTimeAndGlareRunsClearTheirResult()
+        {
+            // A self test runs PROPOSED alone. Preparing its UDI, point-in-time or glare run (WriteResultsRoomBase.ClearResultsRoom)
+            // clears the result these keep in slot 0 whatever the group, as a run of both groups does: a room whose trace then
+            // fails reads N/R, not the earlier run's result.
+            var room = NewRoom();
+            room.ClimateCalcFactors[Regulations.EFA][CalculationType.UDI] = new DoubleArrayWrapper(new double[] { 100, 3000, 2000, 16 });
+            room.LitAreas[CalculationType.UDI] = new DoubleArrayWrapper(new double[] { 0.8, 0.5, 2000, 0.1 });
+            room.LitAreas[CalculationType.PointInTime] = new DoubleArrayWrapper(new double[] { 12, 300 });
+            room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SGA] = new DoubleArrayWrapper(new double[] { 0.4, 0.05 });
+            room.LitAreas[CalculationType.SGA] = new DoubleArrayWrapper(new double[] { 0.02, 0.3, 2000, 8 });
+            foreach (var (type, reg) in new[] { (CalculationType.UDI, Regulations.EFA), (CalculationType.PointInTime, Regulations.NONE), (CalculationType.SGA, Regulations.EN17037) })
+                new DrasaVan.BusinessLayer.RoomBll(false).ClearResult(new List<Room> { room }, type, GROUPS.PROPOSED, reg, true, false);
+            Assert.Equal(-1, ((UDIEFAResultDetails)CalculationResults.GetInstance(CalculationType.UDI, Regulations.EFA).GetResults(room)).PassOrFail);
+            Assert.Equal(-1, ((PointInTimeResultsDetails)CalculationResults.GetInstance(CalculationType.PointInTime).GetResults(room)).LitAreaPr);
+            Assert.Equal(-1, ((SGAResultDetails)CalculationResults.GetInstance(CalculationType.SGA, Regulations.EN17037).GetResults(room)).Proposed);
+        }
+
+        [Fact]
         public void En17037Df_RooflitRoomNeedsItsAreaShare()
         {
             // The DF EN 17037 report sheet (DefaultReport.CreateDF) reads each room through these results.

@@ -255,8 +255,10 @@ namespace DrasaVan.BusinessLayer
             int[] arrIndex = Room.GetContourArrayIndex(calcType, group);
             // sDA and DF keep each regulation's lit area in its own slots, where its post-process writes it and its results
             // read it: sDA 1 EN 17037, 3 LEED, 4 EFA, 5 BS EN 17037, 6 BREEAM (whatever the group); DF per group from 0 BREEAM,
-            // 2 EN 17037, 4 BS EN 17037. A run clears its own regulation's, not another's.
+            // 2 EN 17037, 4 BS EN 17037. A run clears its own regulation's, not another's. UDI, point-in-time and glare keep
+            // their result in slot 0 whatever the group, so a PROPOSED run (a self test) clears it as a run of both groups does.
             int offset = calcType == CalculationType.DF ? (regulation == Regulations.EN17037 ? 2 : regulation == Regulations.BS_EN17037 ? 4 : 0) : 0;
+            bool anyGroup = group == GROUPS.BOTH || calcType == CalculationType.UDI || calcType == CalculationType.PointInTime || calcType == CalculationType.SGA;
             int sdaSlot = regulation == Regulations.LEED ? 3 : regulation == Regulations.EFA ? 4 : regulation == Regulations.BS_EN17037 ? 5 : regulation == Regulations.BREEAM ? 6 : 1;
             foreach (Room room in rooms)
             {
@@ -265,7 +267,7 @@ namespace DrasaVan.BusinessLayer
                     double[] result = room.LitAreas[calcType].Result;
                     for (int i = 0; i < result.Length; i++)
                     {
-                        if (calcType == CalculationType.SDA ? i == sdaSlot : (i == arrIndex[4] + offset || (group == GROUPS.BOTH && i == offset))) { result[i] = -1; }
+                        if (calcType == CalculationType.SDA ? i == sdaSlot : (i == arrIndex[4] + offset || (anyGroup && i == offset))) { result[i] = -1; }
                     }
                 }
                 // The room's APSH is held in its sunlight hours, as APSHCalcHelper.SetRoomResults writes it.
