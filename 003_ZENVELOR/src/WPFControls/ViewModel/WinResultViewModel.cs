@@ -272,21 +272,21 @@ namespace ZENVELOR.WPFControls.ViewModel
             VSCRatio = SelectedWindow.SkyComponents[0] <= 0 || SelectedWindow.SkyComponents[1] < 0 ? "n/a" : $"{SelectedWindow.SkyComponents[1] / SelectedWindow.SkyComponents[0] * 100:F2}%";
             // Green when the proposed value is at least 27, or when it keeps at least 80% of the
             // existing value. For example, existing 30 and proposed 24 passes, while 30 and 23
-            // fails.
-            VSCRatioBG = SelectedWindow.SkyComponents[1] >= 27 || SelectedWindow.SkyComponents[1] >= 0.8 * SelectedWindow.SkyComponents[0] ? "LightGreen" :
+            // fails. An existing value never calculated (-1, as in every self test) keeps nothing.
+            VSCRatioBG = SelectedWindow.SkyComponents[1] >= 27 || SelectedWindow.SkyComponents[0] >= 0 && SelectedWindow.SkyComponents[1] >= 0.8 * SelectedWindow.SkyComponents[0] ? "LightGreen" :
           "IndianRed";
             AnnualExisting = SelectedWindow.SunlightAnnualExisting < 0 ? "n/a" : $"{SelectedWindow.SunlightAnnualExisting:F2}";
             AnnualProposed = SelectedWindow.SunlightAnnualProposed < 0 ? "n/a" : $"{SelectedWindow.SunlightAnnualProposed:F2}";
             AnnualRatio = SelectedWindow.SunlightAnnualExisting <= 0 || SelectedWindow.SunlightAnnualProposed < 0 ? "n/a" : $"{SelectedWindow.SunlightAnnualProposed / SelectedWindow.SunlightAnnualExisting * 100:F2}%";
             // The same rule applies with an absolute floor of 25 instead of 27.
-            AnnualRatioBG = SelectedWindow.SunlightAnnualProposed >= 25 || SelectedWindow.SunlightAnnualProposed >= 0.8 * SelectedWindow.SunlightAnnualExisting ? "LightGreen" :
+            AnnualRatioBG = SelectedWindow.SunlightAnnualProposed >= 25 || SelectedWindow.SunlightAnnualExisting >= 0 && SelectedWindow.SunlightAnnualProposed >= 0.8 * SelectedWindow.SunlightAnnualExisting ? "LightGreen" :
           "IndianRed";
             WinterExisting = SelectedWindow.SunlightWinterExisting < 0 ? "n/a" : $"{SelectedWindow.SunlightWinterExisting:F2}";
             WinterProposed = SelectedWindow.SunlightWinterProposed < 0 ? "n/a" : $"{SelectedWindow.SunlightWinterProposed:F2}";
             WinterRatio = SelectedWindow.SunlightWinterExisting <= 0 || SelectedWindow.SunlightWinterProposed < 0 ? "n/a" : $"{SelectedWindow.SunlightWinterProposed / SelectedWindow.SunlightWinterExisting * 100:F2}%";
             // The winter floor is 5. For example, existing 4 and proposed 3.5 passes on the 80%
             // test (3.2).
-            WinterRatioBG = SelectedWindow.SunlightWinterProposed >= 5 || SelectedWindow.SunlightWinterProposed >= 0.8 * SelectedWindow.SunlightWinterExisting ? "LightGreen" :
+            WinterRatioBG = SelectedWindow.SunlightWinterProposed >= 5 || SelectedWindow.SunlightWinterExisting >= 0 && SelectedWindow.SunlightWinterProposed >= 0.8 * SelectedWindow.SunlightWinterExisting ? "LightGreen" :
           "IndianRed";
 
             //Images
