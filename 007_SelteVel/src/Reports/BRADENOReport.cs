@@ -1846,7 +1846,7 @@ namespace SelteVel.Reports
                         double proposed = Math.Round(window.SkyComponents[1], 1);
                         var diff = Math.Round(exist - proposed, 1);
                         // A VSC never calculated (-1) is N/A on the test sheet: such a window has no
-                        // loss and is no pass, and a proposed -1 is in no proposed-VSC band.
+                        // loss and, outside a self test, is no pass; a proposed -1 is in no proposed-VSC band.
                         var diffPercent = Math.Round(exist <= 0 || proposed < 0 ? 0 : (diff / exist) * 100, 1);
                         // Passes unless proposed VSC is below 27 and the loss is above 20%.
                         // Example: 30 to 23 is a 23.3% loss below 27, so it fails. A self test (no
