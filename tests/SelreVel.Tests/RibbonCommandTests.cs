@@ -1030,11 +1030,14 @@ namespace SelreVel.Tests
             }
         }
 
-        // Render: the render dialogs' cameras are made from the document's 3D views.
+        // Render: the render dialogs' cameras are made from the document's 3D views; the default 3D view looks down on
+        // the model (a view's direction points back toward the viewer).
         [Fact]
         public void GetAllCameras_MakesACameraOfThe3DView()
         {
-            Assert.Equal("{3D}", Assert.Single(Ui.EntityBll.GetAllCameras(64, 48)).Name);
+            var camera = Assert.Single(Ui.EntityBll.GetAllCameras(64, 48));
+            Assert.Equal("{3D}", camera.Name);
+            Assert.True(camera.LookAt.Z < camera.Position.Z);
         }
     }
 }

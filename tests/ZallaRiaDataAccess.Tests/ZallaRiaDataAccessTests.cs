@@ -335,6 +335,29 @@ namespace ZallaRiaDataAccess.Tests
             Assert.All(rooms, r => Assert.Same(r, Assert.Single(r.Windows).Room));
         }
 
+        // Register with "Auto Correct Window Orientation" ticked (RevitWindowHelper.GetWindowOrientation ->
+        // RevitRoomHelper.GetRoomFromPoint, which looks in the window's created phase first): a window whose family faces
+        // into its room is turned to face out of it, as every element of a Revit model has the phase it was created in.
+        [Fact]
+        public void AWindowFacingIntoItsRoomIsTurnedOutWhenOrientationIsAutoCorrected()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
+                .Select(l => l.StartsWith("Window 40 ") ? l + " facing=0,1,0" : l));
+            uiApp.OpenAndActivateDocument(file);
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var settings = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
+            settings.AutoCorrectWindowOrientation = true;
+            try
+            {
+                var w1 = RegisterWindows(Dal<IWindowDal>("Window")).Single(w => w.Name == "W1");
+
+                Assert.Equal(-1, w1.Face.Normal.Y, 6);
+            }
+            finally { settings.AutoCorrectWindowOrientation = false; File.Delete(file); }
+        }
+
         // The calculation's model conversion (ConverterClient -> TriangulateBll, which always passes triangulateWindows
         // false; AutoCAD's data layer never reads it): a registered window of the group becomes glazing, also after
         // a conversion cancelled earlier in the session (the calculation's auto-conversion sets no new token).
@@ -791,6 +814,30 @@ namespace ZallaRiaDataAccess.Tests
             conn.CommitTransaction();
 
             Assert.Equal(FootToMeter(8 - 0.001), Dal<IRoomDal>("Room").SelectAll().Single().CeilingHeight, 4);
+        }
+
+        // The model's sample point for the large-coordinate shift (GroupBll.GetModelSampleCoordinate, which the UI base takes
+        // when no window is registered) in a host whose EXISTING group holds only a linked model placed 100 ft east: the
+        // centre of the link's wall where the link places it (the link instance gave no box, so no point was found and the
+        // run stopped).
+        [Fact]
+        public void AGroupHoldingOnlyALinkGivesTheModelsSamplePointInTheLink()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            File.WriteAllLines(Path.Combine(dir, "siteblock.txt"), new[] { "Document title=\"siteblock.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
+                "Wall 10 name=\"Block wall\" level=1 box=0,0,0,20,0.5,10 orientation=0,-1,0" });
+            File.WriteAllLines(Path.Combine(dir, "sitehost.txt"), new[] { "Document title=\"sitehost.rvt\"", "Level 1 name=\"Level 1\" elevation=0", "Link 60 file=siteblock.txt origin=100,0,0" });
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "sitehost.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            conn.StartTransaction();
+            new DrasaVan.BusinessLayer.GroupBll().Add("EXISTING", new List<ID> { new ID(new ElementId(60)) });
+            conn.CommitTransaction();
+            var point = new DrasaVan.BusinessLayer.GroupBll().GetModelSampleCoordinate();
+            Directory.Delete(dir, true);
+
+            Assert.NotNull(point);
+            Assert.Equal((FootToMeter(110), FootToMeter(0.25), FootToMeter(5)), (Math.Round(point.X, 6), Math.Round(point.Y, 6), Math.Round(point.Z, 6)));
         }
 
         // The register pane on the host's room, then on a room of a linked model placed 100 ft east with the link's floor

@@ -71,7 +71,7 @@ namespace Autodesk.Revit.DB
                     v.ViewType = vt;
                     v.genLevelId = Id(k, "level");
                     v.Scale = (int)Num(k, "scale", 100);
-                    v.ViewDirection = Point(k, "direction") ?? (vt == ViewType.ThreeD ? new XYZ(-1, 1, -1).Normalize() : XYZ.BasisZ);
+                    v.ViewDirection = Point(k, "direction") ?? (vt == ViewType.ThreeD ? new XYZ(1, -1, 1).Normalize() : XYZ.BasisZ);
                     if (Num(k, "active", 0) != 0) doc.ActiveView = v;
                     e = v;
                     break;
@@ -186,9 +186,12 @@ namespace Autodesk.Revit.DB
             if (!doc.LiveElements.OfType<TextNoteType>().Any()) doc.Add(new TextNoteType { name = "2.5mm Arial" });
             if (!doc.LiveElements.OfType<Material>().Any(m => m.Name == "Default"))
                 doc.Add(new Material { name = "Default", Category = new Category(BuiltInCategory.OST_Materials), AppearanceAssetId = doc.Add(new AppearanceAssetElement { name = "Default", asset = Visual.Asset.Generic(), Category = new Category(BuiltInCategory.OST_AppearanceAssets) }).Id });
-            if (!doc.LiveElements.OfType<View3D>().Any()) doc.Add(new View3D { name = "{3D}", ViewType = ViewType.ThreeD, ViewDirection = new XYZ(-1, 1, -1).Normalize() });
+            if (!doc.LiveElements.OfType<View3D>().Any()) doc.Add(new View3D { name = "{3D}", ViewType = ViewType.ThreeD, ViewDirection = new XYZ(1, -1, 1).Normalize() });
             if (doc.ActiveView == null) doc.ActiveView = doc.LiveElements.OfType<View>().First();
             foreach (var v in doc.LiveElements.OfType<View>()) v.SetParameter(BuiltInParameterNames.NameOf(BuiltInParameter.VIEW_PHASE), doc.LiveElements.OfType<Phase>().Last().Id);
+            // Model elements lie in the phase they were made in, as in the host: a room's own (phase=), else the last phase.
+            foreach (var e in doc.LiveElements.Where(x => x is FamilyInstance || x is HostObject || x is SpatialElement || x is TopographySurface))
+                e.CreatedPhaseId = e is SpatialElement s && s.phaseId != ElementId.InvalidElementId ? s.phaseId : doc.LiveElements.OfType<Phase>().Last().Id;
         }
 
         /// <summary>Writes the elements read from the file (in their lines) back under the new path.</summary>

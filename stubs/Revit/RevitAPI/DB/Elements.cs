@@ -115,6 +115,13 @@ namespace Autodesk.Revit.DB
         public Document GetLinkDocument() => linkDocument;
         public Transform GetTransform() => new Transform(transform);
         public Transform GetTotalTransform() => new Transform(transform);
+        /// <summary>As in the host, the box of the linked model's elements where the link places them.</summary>
+        public override BoundingBoxXYZ get_BoundingBox(View view)
+        {
+            var pts = linkDocument?.LiveElements.SelectMany(e => e.get_Geometry(null).AllPoints()).Select(transform.OfPoint).ToList();
+            if (pts == null || pts.Count == 0) return null;
+            return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
+        }
     }
 
     public class Material : Element
