@@ -536,7 +536,8 @@ namespace Autodesk.AutoCAD.EditorInput
                 {
                     var k = options.Keywords.Match(tok);
                     if (k != null) { options.OnKeyword(k.GlobalName); continue; }
-                    if (tok.Equals("all", StringComparison.OrdinalIgnoreCase)) ms.ForEach(e => Add(e, null));
+                    // As the host's ALL (ssget "_A"), it takes the objects on thawed layers only.
+                    if (tok.Equals("all", StringComparison.OrdinalIgnoreCase)) ms.Where(e => (e.LayerId.Target as LayerTableRecord)?.IsFrozen != true).ToList().ForEach(e => Add(e, null));
                     else if (tok.Equals("last", StringComparison.OrdinalIgnoreCase)) Add(ms.LastOrDefault(), null);
                     else if (tok.Equals("previous", StringComparison.OrdinalIgnoreCase)) foreach (var id in previous) Add(ms.FirstOrDefault(e => e.ObjectId == id), null);
                     else if (tok.StartsWith("layer=", StringComparison.OrdinalIgnoreCase)) ms.Where(e => string.Equals(e.Layer, tok.Substring(6), StringComparison.OrdinalIgnoreCase)).ToList().ForEach(e => Add(e, null));

@@ -326,6 +326,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override void Transform(Matrix3d m)
         {
             var s = StartPoint.TransformBy(m); var e = EndPoint.TransformBy(m);
+            if (m.Determinant < 0) { var t = s; s = e; e = t; } // a mirror turns the arc round: it runs on counter-clockwise from the old end
             center = center.TransformBy(m); normal = normal.TransformBy(m).GetNormal(); radius = center.DistanceTo(s);
             var x = Matrix3d.PlaneToWorld(normal).CoordinateSystem3d.Xaxis;
             startAngle = x.GetAngleTo(s - center, normal); endAngle = x.GetAngleTo(e - center, normal);

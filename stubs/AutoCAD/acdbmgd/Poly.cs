@@ -223,7 +223,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             var f = new Facets();
             var p = profile.ToList();
-            if (p.Count > 1 && p[0].IsEqualTo(p[p.Count - 1])) p.RemoveAt(p.Count - 1);
+            bool closed = p.Count > 1 && p[0].IsEqualTo(p[p.Count - 1]);
+            if (closed) p.RemoveAt(p.Count - 1);
             if (Poly.Normal(p).DotProduct(dir) > 0) p.Reverse(); // bottom faces away from dir
             if (capped)
             {
@@ -233,7 +234,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             for (int i = 0; i < p.Count; i++)
             {
                 var a = p[i]; var b = p[(i + 1) % p.Count];
-                if (!capped && i == p.Count - 1) break;
+                if (!capped && !closed && i == p.Count - 1) break; // an open profile has no side back to its start
                 f.AddFace(new[] { b, a, a + dir, b + dir });
             }
             return f;
