@@ -471,6 +471,25 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(new[] { "", "Casement" }, panes.Select(f => f.GroupName ?? ""));
         }
 
+        // The windows offered for registration (the register pane's Windows layer, GetAllEntities): a window whose glass is
+        // two nested panes is one window; its panes, its dependent elements in the host, are not windows of their own.
+        [Fact]
+        public void ANestedGlassPaneIsNotOfferedAsAWindowOfItsOwn()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
+                .Select(l => l.StartsWith("Window 40") ? l.Replace("material=3", "material=5") : l)
+                .Concat(new[] { "GenericModel 42 level=1 parent=40 box=6,0,3,8,0.5,7 material=3", "GenericModel 43 level=1 parent=40 box=8,0,3,10,0.5,7 material=3" }));
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            uiApp.OpenAndActivateDocument(file);
+            File.Delete(file);
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+
+            var ids = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Windows");
+
+            Assert.Equal(new long[] { 40, 41 }, ids.Select(i => ((ElementId)i.SessionId).Value).OrderBy(v => v));
+        }
+
         // ADF with split windows (GetADF -> WindowBll.GetBelowUpperCenter hands sloped panes to the data layer): W1
         // (sill 3 ft, head 7 ft) cut at 5 ft has its lower and upper centres half way up each part, in metres.
         [Fact]
@@ -912,6 +931,28 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(FootToMeter(10), Dal<IRoomDal>("Room").SelectAll().Single().CeilingHeight, 4);
         }
 
+        // The register pane on an L-shaped room (its notch outdoors) under an L-shaped ceiling 8 ft up: the ceiling is found
+        // straight above the room's point, which lies in the room as in the host (the middle of its corners lies in the notch).
+        [Fact]
+        public void AnLShapedRoomTakesItsCeilingHeightFromAboveItsOwnPoint()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            const string outline = "0.5,0.5;19.5,0.5;19.5,7;7,7;7,14.5;0.5,14.5";
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
+                .Select(l => l.StartsWith("Room 30") ? l.Replace("0.5,0.5;19.5,0.5;19.5,14.5;0.5,14.5", outline) : l)
+                .Concat(new[] { "Ceiling 22 level=1 poly=" + outline + " z=8 height=0.5 material=5" }));
+            uiApp.OpenAndActivateDocument(file);
+            File.Delete(file);
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            conn.CommitTransaction();
+
+            Assert.Equal(FootToMeter(8 - 0.001), Dal<IRoomDal>("Room").SelectAll().Single().CeilingHeight, 4);
+        }
+
         // A room whose east side is a curved wall (a half-round bay, 7 ft radius), with a 2 ft alcove in its north wall:
         // Revit bounds it by an arc, and the registered room's floor face, whose area the ADF and the reports take, holds
         // the bay, not its chord. Its calculation grid 1 ft off the walls (RevitRoomRegisterBll.CreateMeshFromRoom): Revit
@@ -939,6 +980,31 @@ namespace ZallaRiaDataAccess.Tests
             var mesh = Dal<IRoomDal>("Room").CreateMeshByID(room, 0.5, conn, Point3D.Zero, false, FootToMeter(1), false).Single();
             // The bay reaches 7 ft east of the line x = 19.5 ft, its offset 6 ft: grid points past x = 24 ft (none by the chord).
             Assert.Contains(mesh.Vertices, v => v.Point.X > FootToMeter(24));
+        }
+
+        // Facade result images as WriteResultsFacade writes them (RoomBll.InsertResultImage: the faces first, then each
+        // face's texture): each face's material takes the Default material's appearance asset duplicated, so each keeps
+        // its own image; the duplicates shared the bitmap connected to the diffuse slot, so every face showed the last image.
+        [Fact]
+        public void EachResultFaceKeepsItsOwnResultImage()
+        {
+            var bll = new DrasaVan.BusinessLayer.RoomBll();
+            var faces = new[] { 0.0, 5.0 }.Select(x => new DrasaVan.DataAccessLayer.Framework.Face(new List<Point3D> { new Point3D(x, -20, 0), new Point3D(x + 2, -20, 0), new Point3D(x + 2, -20, 2), new Point3D(x, -20, 2) })
+                { Normal = new Vector(0, -1, 0) }).ToList();
+            var images = new[] { "/tmp/facade_a.png", "/tmp/facade_b.png" };
+            conn.StartTransaction();
+            for (int i = 0; i < 2; i++) faces[i].Id = bll.InsertResultImage(faces[i], null, images[i]);
+            conn.CommitTransaction();
+            conn.StartTransaction();
+            for (int i = 0; i < 2; i++) Assert.NotNull(bll.InsertResultImage(faces[i], faces[i].CoordinateSystem, images[i]));
+            conn.CommitTransaction();
+
+            foreach (var image in images)
+            {
+                var material = new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.Material)).Cast<Autodesk.Revit.DB.Material>().Single(m => m.Name == Path.GetFileNameWithoutExtension(image));
+                var diffuse = (doc.GetElement(material.AppearanceAssetId) as AppearanceAssetElement).GetRenderingAsset().FindByName("generic_diffuse");
+                Assert.Equal(image, ((Autodesk.Revit.DB.Visual.AssetPropertyString)((Autodesk.Revit.DB.Visual.Asset)diffuse.GetConnectedProperty(0)).FindByName("unifiedbitmap_Bitmap")).Value);
+            }
         }
 
         [Theory]

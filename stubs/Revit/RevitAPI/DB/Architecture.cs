@@ -69,6 +69,17 @@ namespace Autodesk.Revit.DB
         XYZ At(XYZ p) => new XYZ(p.X, p.Y, BaseZ);
         // As in the host, the boundary (and the location point) lie on the room's level; the base offset raises its solid.
         XYZ OnLevel(XYZ p) => new XYZ(p.X, p.Y, LevelZ);
+        /// <summary>Where the room is placed, inside it as in the host: the middle of its corners, else of its largest triangle (an L's corners centre on its notch).</summary>
+        internal XYZ PlacedPoint
+        {
+            get
+            {
+                var o = Outline; var c = new UV(polygon.Average(p => p.X), polygon.Average(p => p.Y));
+                if (!Polygon.Contains(o.Select(p => new UV(p.X, p.Y)).ToList(), c))
+                    c = Polygon.Triangulate(o).OrderByDescending(t => (o[t[1]] - o[t[0]]).CrossProduct(o[t[2]] - o[t[0]]).GetLength()).Select(t => new UV(t.Average(i => o[i].X), t.Average(i => o[i].Y))).DefaultIfEmpty(c).First();
+                return OnLevel(new XYZ(c.U, c.V, 0));
+            }
+        }
 
         public override GeometryElement get_Geometry(Options options)
         {

@@ -173,7 +173,7 @@ namespace Autodesk.Revit.DB
                 });
             }
             if (e is SpatialElement se && se.polygon.Count > 0)
-                se.Location = new LocationPoint(new XYZ(se.polygon.Average(p => p.X), se.polygon.Average(p => p.Y), se.LevelZ));
+                se.Location = new LocationPoint(se.PlacedPoint);
             return id;
         }
 

@@ -21,12 +21,12 @@ namespace Autodesk.Revit.DB.Visual
 
     public class AssetProperty
     {
-        internal readonly List<Asset> connected = new List<Asset>();
+        internal List<Asset> connected = new List<Asset>();
         public string Name { get; internal set; }
         public int NumberOfConnectedProperties => connected.Count;
         public AssetProperty GetConnectedProperty(int index) => connected[index];
         public void AddConnectedAsset(string schemaId) { connected.Add(schemaId == "UnifiedBitmapSchema" ? Asset.Bitmap() : new Asset { Name = schemaId }); }
-        internal virtual AssetProperty Clone() { var p = (AssetProperty)MemberwiseClone(); return p; }
+        internal virtual AssetProperty Clone() { var p = (AssetProperty)MemberwiseClone(); p.connected = connected.Select(a => a.Clone()).ToList(); return p; }
     }
     public class AssetPropertyDouble : AssetProperty
     {
