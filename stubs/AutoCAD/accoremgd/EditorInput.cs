@@ -454,6 +454,8 @@ namespace Autodesk.AutoCAD.EditorInput
                 if (Keyword(options, s, out var k)) return new PromptDoubleResult(PromptStatus.Keyword, k, 0);
                 if (double.TryParse(s, NumberStyles.Float, Inv, out double v) && (options.AllowNegative || v >= 0) && (options.AllowZero || v != 0))
                     return new PromptDoubleResult(PromptStatus.OK, s, v);
+                // With UseBasePoint a point answers as the second point: the distance from the base point to it.
+                if (options.UseBasePoint && TryPoint(s, out var p)) return new PromptDoubleResult(PromptStatus.OK, s, options.BasePoint.DistanceTo(p));
                 Console.Write("\nRequires numeric distance.");
             }
         }
