@@ -240,46 +240,49 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return f;
         }
 
-        /// <summary>The part of a convex body on the inner side of a plane (normal pointing out), with the cut capped.</summary>
+        /// <summary>The part of a body on the inner side of a plane (normal pointing out), with the cut capped.</summary>
         public Facets ClipConvex(Point3d o, Vector3d n)
         {
             var r = new Facets();
-            var cut = new List<Point3d>();
-            bool inPlane = false;
+            var cut = new List<(Point3d, Point3d)>(); // the kept faces' sides in the plane, reversed: the cap's sides
             foreach (var f in F)
             {
                 var pts = f.Select(k => V[k]).ToList();
-                // A face lying in the plane: facing along n it closes the cut itself (no cap); facing
-                // against n the convex body lies wholly on the far side and nothing is kept.
-                if (pts.All(p => Math.Abs((p - o).DotProduct(n)) <= 1e-10))
-                {
-                    if (Poly.Normal(pts).DotProduct(n) < 0) return new Facets();
-                    r.AddFace(pts); inPlane = true;
-                    continue;
-                }
-                var outPts = new List<Point3d>();
-                for (int i = 0; i < pts.Count; i++)
+                // A face lying in the plane: facing along n it bounds the kept part (the cap is only
+                // where the body goes on across the plane); facing against n the body lies beyond it.
+                bool inPlane = pts.All(p => Math.Abs((p - o).DotProduct(n)) <= 1e-10);
+                if (inPlane && Poly.Normal(pts).DotProduct(n) < 0) continue;
+                var outPts = inPlane ? pts : new List<Point3d>();
+                for (int i = 0; i < pts.Count && !inPlane; i++)
                 {
                     var a = pts[i]; var b = pts[(i + 1) % pts.Count];
                     double da = (a - o).DotProduct(n), db = (b - o).DotProduct(n);
                     if (da <= 1e-10) outPts.Add(a);
                     if ((da < -1e-10 && db > 1e-10) || (da > 1e-10 && db < -1e-10))
                     {
-                        var q = a + (b - a) * (da / (da - db));
-                        outPts.Add(q); cut.Add(q);
+                        outPts.Add(a + (b - a) * (da / (da - db)));
                     }
-                    else if (Math.Abs(da) <= 1e-10) cut.Add(a);
                 }
-                if (outPts.Count >= 3 && Poly.Area(outPts) > 1e-12) r.AddFace(outPts);
+                if (outPts.Count >= 3 && Poly.Area(outPts) > 1e-12)
+                {
+                    r.AddFace(outPts);
+                    for (int i = 0; i < outPts.Count; i++)
+                    {
+                        var a = outPts[i]; var b = outPts[(i + 1) % outPts.Count];
+                        if (Math.Abs((a - o).DotProduct(n)) <= 1e-9 && Math.Abs((b - o).DotProduct(n)) <= 1e-9 && a.DistanceTo(b) > 1e-9)
+                        {
+                            int k = cut.FindIndex(s => s.Item1.DistanceTo(a) < 1e-9 && s.Item2.DistanceTo(b) < 1e-9); // a side two kept faces share
+                            if (k >= 0) cut.RemoveAt(k); else cut.Add((b, a));
+                        }
+                    }
+                }
             }
-            cut = cut.Distinct(new PointComparer()).ToList();
-            if (cut.Count >= 3 && !inPlane)
+            // Chain the cap's sides into loops (a cross-section need not be convex, nor in one piece), each facing along n.
+            while (cut.Count > 0)
             {
-                // Order the cap's points around their centre, facing along n.
-                var c = new Point3d(cut.Average(p => p.X), cut.Average(p => p.Y), cut.Average(p => p.Z));
-                var x = (cut[0] - c).GetNormal(); var y = n.CrossProduct(x);
-                var cap = cut.OrderBy(p => Math.Atan2((p - c).DotProduct(y), (p - c).DotProduct(x))).ToList();
-                if (Poly.Area(cap) > 1e-12) r.AddFace(cap);
+                var cap = new List<Point3d> { cut[0].Item1 }; var end = cut[0].Item2; cut.RemoveAt(0);
+                for (int k; end.DistanceTo(cap[0]) > 1e-9 && (k = cut.FindIndex(s => s.Item1.DistanceTo(end) < 1e-9)) >= 0; cut.RemoveAt(k)) { cap.Add(end); end = cut[k].Item2; }
+                if (cap.Count >= 3 && Poly.Area(cap) > 1e-12) r.AddFace(cap);
             }
             return r;
         }
@@ -297,11 +300,5 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsEmpty => F.Count == 0;
 
         public Extents3d Extents => Extents3d.Of(V);
-
-        private sealed class PointComparer : IEqualityComparer<Point3d>
-        {
-            public bool Equals(Point3d a, Point3d b) => a.DistanceTo(b) < 1e-9;
-            public int GetHashCode(Point3d p) => 0;
-        }
     }
 }

@@ -410,7 +410,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         /// <summary>
         /// Unites, intersects or subtracts the other solid (which is emptied). One of the two
-        /// must be convex; a subtraction leaves convex pieces, one outside each face of the
+        /// must be convex; a subtraction leaves pieces, one outside each face of the
         /// convex operand.
         /// </summary>
         public void BooleanOperation(BooleanOperationType operation, Solid3d solid)
