@@ -215,14 +215,14 @@ namespace IxdaTia.Tests
         }
 
         // H2L in a layout viewport labels the picked point with the secht block; in millimetres a height of
-        // 1.001 m reads 1001, as the metres answer reads 1.00.
+        // 1.001 m reads 1001, as the metres answer reads 1.00. The block goes in at twice its size, its label text too.
         [Fact]
         public void H2L_LabelsThePickedPointsHeightInMillimetres()
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
             File.WriteAllLines(file, new[] { "Point Survey 2,3,1.001" });
             var secht = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
-            File.WriteAllLines(secht, new[] { "Attdef 0 0,0,0 0.25 HEIGHT 0.00" });
+            File.WriteAllLines(secht, new[] { "Attdef 0 0.5,0,0 0.25 HEIGHT 0.00" });
             Application.DocumentManager.CloseAll();
             var doc = Application.DocumentManager.Open(file);
             var block = new Database(false, true);
@@ -244,7 +244,8 @@ namespace IxdaTia.Tests
             {
                 var paper = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(doc.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.PaperSpace], OpenMode.ForRead);
                 var label = paper.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>().Single();
-                Assert.Equal(new[] { "1001" }, label.AttributeCollection.Cast<ObjectId>().Select(id => ((AttributeReference)tr.GetObject(id, OpenMode.ForRead)).TextString));
+                var att = (AttributeReference)tr.GetObject(Assert.Single(label.AttributeCollection.Cast<ObjectId>()), OpenMode.ForRead);
+                Assert.Equal(("1001", 0.5, Math.Round(label.Position.X + 1, 9)), (att.TextString, Math.Round(att.Height, 9), Math.Round(att.Position.X, 9)));
             }
         }
 

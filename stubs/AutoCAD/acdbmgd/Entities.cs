@@ -791,11 +791,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class AttributeReference : DBText
     {
         public string Tag { get; set; }
-        /// <summary>Takes the definition's tag, text and style, placed by the block transform.</summary>
+        /// <summary>Takes the definition's tag, text and style, then goes through the block transform (place, height, rotation), as AutoCAD's does.</summary>
         public void SetAttributeFromBlock(AttributeDefinition attDef, Matrix3d blockTransform)
         {
             Tag = attDef.Tag; TextString = attDef.TextString; Height = attDef.Height; Rotation = attDef.Rotation;
-            Position = attDef.Position.TransformBy(blockTransform); attDef.CopyPropertiesTo(this);
+            Position = attDef.Position; attDef.CopyPropertiesTo(this); Transform(blockTransform);
         }
     }
 
