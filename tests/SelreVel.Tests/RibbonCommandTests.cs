@@ -118,15 +118,27 @@ namespace SelreVel.Tests
         }
 
         // Reports: the export dialog's service writes the CSV report of the EXISTING group's rooms (its
-        // generator runs on a worker thread, the rest on the host's message loop).
+        // generator runs on a worker thread, the rest on the host's message loop); W1's row carries the
+        // building, level, room number and window mark read back from the model and the VSC results the
+        // calculation wrote onto the window (rounded to 2 places, written with 6), facing south.
         [Fact]
         public void ReportExportService_WritesTheGroupsCsvReport()
         {
+            Convert(false);
+            var calc = new Service();
+            var info = new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true);
+            calc.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { calc.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BR209) });
+            App.RaiseIdling();
+            calc.Sent.Windows.Single(w => w.Name == "W1").SkyComponents = new[] { 38.886, 15.599, -1, -1, -1, -1, -1, -1 };
+            calc.Sent.IsComplete = true;
+            calc.JobDone(calc.Sent);
+            App.RaiseIdling();
             var service = new ZENVELOR.CommonForms.Service.ReportExportService(Ui);
             service.ExportReport(false, true, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true, true) { GroupName = "EXISTING" } });
             var file = Path.Combine(service.reportDir, "house-VSC.csv");
             for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains("Window Ref")); i++) { System.Threading.Thread.Sleep(200); System.Windows.Forms.Application.DoEvents(); }
             Assert.Contains("Room Ref,Room Attribute,Property Type,Room Use,Window Ref,Window Attribute,VSC Existing,VSC Proposed", File.ReadAllText(file));
+            Assert.Contains("\nCurrent,Level 1,101,,,,W1,,38.890000,15.600000,0.4,NO,180° ,", File.ReadAllText(file));
         }
 
         class Service : CalculationServiceRevit
