@@ -214,6 +214,46 @@ namespace IxdaTia.Tests
             }
         }
 
+        // FloorFilter open on a layout's paper space: "cvport" typed at the command line (the host reports the
+        // variable as CVPORT) makes the model viewport active, and its saved choice (floor L01) freezes L02 in it.
+        [Fact]
+        public void FloorFilter_CvportTypedInLowerCase_AppliesTheViewportsSavedFilter()
+        {
+            Application.DocumentManager.CloseAll();
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+            File.WriteAllLines(file, new[] { "Layer B1_L01_EXISTINGLITAREA 1", "Layer B1_L02_EXISTINGLITAREA 1" });
+            var doc = Application.DocumentManager.Open(file);
+            FloorFilterSettings.Reset();
+            var entBll = new EntityBll(true);
+            entBll.UpdateParameterList(ParameterMapName.BuildingName, new List<string> { "B1" });
+            entBll.UpdateParameterList(ParameterMapName.FloorName, new List<string> { "L01", "L02" });
+            Directory.CreateDirectory(entBll.DocumentSettingsFolder);
+            Application.SetSystemVariable("TILEMODE", (short)0);
+            var viewportId = doc.Editor.ActiveViewportId;
+            XMLSerializeHelper.Serialize<List<FloorFilterData>>(new List<FloorFilterData> { new FloorFilterData {
+                LayoutName = "Layout1-" + viewportId.Handle, BuildingsName = new List<string> { "B1" }, FloorsName = new List<string> { "L01" },
+                Group = "Existing", Results = CalculationType.LitAREA } }, Path.Combine(entBll.DocumentSettingsFolder, "filter.xml"));
+            try
+            {
+                Application.SetSystemVariable("CVPORT", (short)1);
+                new AutocadCommand().FloorFilter();
+                Application.SetSystemVariable("cvport", (short)2);
+            }
+            finally
+            {
+                System.Windows.Forms.Application.OpenForms["FloorFilter"]?.Close();
+                Application.SetSystemVariable("CVPORT", (short)2);
+                Application.SetSystemVariable("TILEMODE", (short)1);
+            }
+
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var table = (LayerTable)tr.GetObject(doc.Database.LayerTableId, OpenMode.ForRead);
+                var viewport = (Viewport)tr.GetObject(viewportId, OpenMode.ForRead);
+                Assert.Equal((false, true), (viewport.IsLayerFrozenInViewport(table["B1_L01_EXISTINGLITAREA"]), viewport.IsLayerFrozenInViewport(table["B1_L02_EXISTINGLITAREA"])));
+            }
+        }
+
         // H2L in a layout viewport labels the picked point with the secht block; in millimetres a height of
         // 1.001 m reads 1001, as the metres answer reads 1.00. The block goes in at twice its size, its label text too.
         [Fact]

@@ -182,7 +182,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
                 LayoutManager.Current.CurrentLayout = Convert.ToInt32(value) == 1 ? LayoutManager.ModelName : LayoutManager.LayoutName;
             var old = sysvars.TryGetValue(name, out var o) ? o : null;
             sysvars[name] = value is int i && old is short ? (short)i : value;
-            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name, true));
+            // As the host does, the variable is reported by its own (upper-case) name, however it was typed.
+            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name.ToUpperInvariant(), true));
         }
 
         public static void UpdateScreen() { }
