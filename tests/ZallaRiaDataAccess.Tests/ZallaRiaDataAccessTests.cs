@@ -490,6 +490,35 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(new long[] { 40, 41 }, ids.Select(i => ((ElementId)i.SessionId).Value).OrderBy(v => v));
         }
 
+        // Register a sliding window (two nested panes at different depths) in a wall at 30° to the axes
+        // (RevitWindowHelper.GetSingleFaceVerticesFromFaces boxes the panes in the window's own frame, GetTransform): its
+        // glazing face lies on the outer pane, the side its normal points to.
+        [Fact]
+        public void ASlidingWindowInAWallAt30DegreesIsRegisteredOnItsOuterPane()
+        {
+            double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
+            Func<double, double, string> at = (x, y) => FormattableString.Invariant($"{x * c - y * s + 40},{x * s + y * c}");
+            Func<double, double, double, double, string> rect = (x0, y0, x1, y1) => at(x0, y0) + ";" + at(x1, y0) + ";" + at(x1, y1) + ";" + at(x0, y1);
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt")).Concat(new[] {
+                "Wall 14 level=1 z=0 height=10 material=4 poly=" + rect(0, 0, 8, 0.5) + FormattableString.Invariant($" orientation={s},{-c},0"),
+                "Window 44 level=1 host=14 material=5 z=3 height=4 mark=W3 poly=" + rect(2, 0, 6, 0.5),
+                "GenericModel 45 level=1 parent=44 material=3 z=3 height=4 poly=" + rect(2, 0, 4, 0.2) + FormattableString.Invariant($" facing={s},{-c},0"),
+                "GenericModel 46 level=1 parent=44 material=3 z=3 height=4 poly=" + rect(4, 0.3, 6, 0.5) + FormattableString.Invariant($" facing={s},{-c},0") }));
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            uiApp.OpenAndActivateDocument(file);
+            File.Delete(file);
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var winDal = Dal<IWindowDal>("Window");
+            conn.StartTransaction();
+            Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(44)) }, conn));
+            conn.CommitTransaction();
+
+            var face = winDal.SelectAll().Single().Face;
+            // Each corner's depth (feet) from the outer pane's plane, through the wall's start at (40, 0), along the wall's outward normal.
+            Assert.All(face.Vertecies, v => Assert.Equal(0, (v.X / 0.3048 - 40) * s - v.Y / 0.3048 * c, 6));
+        }
+
         // ADF with split windows (GetADF -> WindowBll.GetBelowUpperCenter hands sloped panes to the data layer): W1
         // (sill 3 ft, head 7 ft) cut at 5 ft has its lower and upper centres half way up each part, in metres.
         [Fact]

@@ -170,6 +170,10 @@ namespace Autodesk.Revit.DB
                     if (f.superComponentId != ElementId.InvalidElementId && doc.GetElement(f.superComponentId) is FamilyInstance parent) parent.subComponents.Add(f.Id);
                     f.FacingOrientation = Point(k, "facing") ?? (f.Host as Wall)?.Orientation ?? XYZ.BasisY;
                     f.HandOrientation = f.FacingOrientation.CrossProduct(XYZ.BasisZ);
+                    // The placement frame, as in the host: origin at the location, X along the hand, Y along the facing; the symbol's geometry lies in it.
+                    f.transform = Transform.CreateTranslation((f.Location as LocationPoint)?.Point ?? XYZ.Zero);
+                    f.transform.BasisX = f.HandOrientation; f.transform.BasisY = f.FacingOrientation;
+                    foreach (var gi in f.extraGeometry.OfType<GeometryInstance>()) { gi.symbol = gi.symbol.GetTransformed(f.transform.Inverse); gi.Transform = f.transform; }
                 });
             }
             if (e is SpatialElement se && se.polygon.Count > 0)
