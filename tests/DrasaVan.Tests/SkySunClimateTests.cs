@@ -38,9 +38,11 @@ namespace DrasaVan.Tests
         {
             // An SE task runs on the APSH engines (CalculationFactory), whose window pass picks the sun-dot
             // diagram by the task's type (RayAPSHCalc.CalcAPSH; the engine run itself stops earlier here, at
-            // EvdeFen's sun positions, which Mono cannot carry).
-            foreach (var n in new[] { new Vector(0, 1, 0), new Vector(0, 0, 1), new Vector(0, Math.Sqrt(0.5), Math.Sqrt(0.5)) })
-                Assert.Equal(SkyIlluminanceFactory.GetByCalcType(CalculationType.APSH, SkyType.Overcast, n), SkyIlluminanceFactory.GetByCalcType(CalculationType.SE, SkyType.Overcast, n));
+            // EvdeFen's sun positions, which Mono cannot carry): a wall window's the vertical one, a roof light's the
+            // horizontal one, a sloped window's the oblique one.
+            foreach (var (n, diagram) in new[] { (new Vector(0, 1, 0), Diagram_Type.VERTICAL_OVERCAST), (new Vector(0, 0, 1), Diagram_Type.HORIZONTAL_OVERCAST),
+                (new Vector(0, Math.Sqrt(0.5), Math.Sqrt(0.5)), Diagram_Type.OBLIQUE_OVERCAST) })
+                Assert.Equal((diagram, diagram), (SkyIlluminanceFactory.GetByCalcType(CalculationType.APSH, SkyType.Overcast, n), SkyIlluminanceFactory.GetByCalcType(CalculationType.SE, SkyType.Overcast, n)));
         }
 
         [Fact]

@@ -568,6 +568,11 @@ namespace DravoVan.Tests
                 Assert.Empty(calc.EntityErrorList);
                 calc.ProcessResult(room, GROUPS.PROPOSED, 6);
                 Assert.NotEqual(0, room.LitAreas[t].Result.Sum() + room.DaylightAutonomyResults.Sum());
+                // LEED sDA: every sky patch of an hour carries the file's diffuse 150 W/m2 / pi and each of a horizontal
+                // sensor's patch coefficients is pi / patches, 150 W/m2 in all: 179 x 150 = 26,850 lx at each grid point
+                // in each occupied hour (all in daylight), which is the point's mean over the occupied hours.
+                if (t == CalculationType.SDA && reg == Regulations.LEED)
+                    Assert.All(room.AreaGridPoints, gp => Assert.Equal(26850, gp.Results[1], 6));
                 // SGA: dcglare reads the coefficients and the sky matrix; of the 18 hours a day from
                 // sunrise to sunset the file's sky is bright (about 13,000 lx at the eye) in 15, and
                 // each view keeps the share of hours over the glare limit.
