@@ -1011,7 +1011,7 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Contains(mesh.Vertices, v => v.Point.X > FootToMeter(24));
         }
 
-        // Facade result images as WriteResultsFacade writes them (RoomBll.InsertResultImage: the faces first, then each
+        // Result images as the amenity and facade writers write them (RoomBll.InsertResultImage: the faces first, then each
         // face's texture): each face's material takes the Default material's appearance asset duplicated, so each keeps
         // its own image; the duplicates shared the bitmap connected to the diffuse slot, so every face showed the last image.
         [Fact]

@@ -791,7 +791,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class AttributeReference : DBText
     {
         public string Tag { get; set; }
-        /// <summary>Takes the definition's tag, text and style, then goes through the block transform (place, height, rotation), as AutoCAD's does.</summary>
+        /// <summary>Takes the definition's tag, text, height, rotation and entity properties, then goes through the block transform (place, height, rotation), as AutoCAD's does.</summary>
         public void SetAttributeFromBlock(AttributeDefinition attDef, Matrix3d blockTransform)
         {
             Tag = attDef.Tag; TextString = attDef.TextString; Height = attDef.Height; Rotation = attDef.Rotation;

@@ -172,7 +172,8 @@ namespace Autodesk.Revit.DB
                     f.HandOrientation = f.FacingOrientation.CrossProduct(XYZ.BasisZ);
                     // The placement frame, as in the host: origin at the location, X along the hand, Y along the facing; the symbol's geometry lies in it.
                     f.transform = Transform.CreateTranslation((f.Location as LocationPoint)?.Point ?? XYZ.Zero);
-                    f.transform.BasisX = f.HandOrientation; f.transform.BasisY = f.FacingOrientation;
+                    var hand = f.HandOrientation.IsZeroLength() ? XYZ.BasisX : f.HandOrientation.Normalize(); // a facing straight up keeps X
+                    f.transform.BasisX = hand; f.transform.BasisY = f.FacingOrientation; f.transform.BasisZ = hand.CrossProduct(f.FacingOrientation);
                     foreach (var gi in f.extraGeometry.OfType<GeometryInstance>()) { gi.symbol = gi.symbol.GetTransformed(f.transform.Inverse); gi.Transform = f.transform; }
                 });
             }
