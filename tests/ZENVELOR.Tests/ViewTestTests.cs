@@ -28,6 +28,12 @@ namespace ZENVELOR.Tests
                     controls.OfType<Button>().Single(b => b.Text == "Draw Sight Angles").PerformClick();
                 }
                 Assert.Equal(7, ui.GroupBll.GetEntities("viewHrSightAng").Count());
+                // The field's east edge, 30 degrees off the view north: 20 m from 2,2 at 60 degrees from east, at (12, 2 + 20 sin 60).
+                var db = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database;
+                using (var tr = db.TransactionManager.StartTransaction())
+                    Assert.Contains(ui.GroupBll.GetEntities("viewHrSightAng"), id => ((Autodesk.AutoCAD.DatabaseServices.Line)tr.GetObject(db.GetObjectId(false,
+                        new Autodesk.AutoCAD.DatabaseServices.Handle(Convert.ToInt64(id.HandleId, 16)), 0), Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead)).EndPoint
+                        .DistanceTo(new Autodesk.AutoCAD.Geometry.Point3d(12, 2 + 20 * Math.Sqrt(3) / 2, 0)) < 1e-6);
             }
         }
     }

@@ -302,7 +302,10 @@ namespace ZENVELOR.Tests
             service.JobDone(sd);
             var vsc = ui.WindowBll.GetAll().Single(w => w.Name == "W2").SkyComponents[0];
             Assert.Equal(sd.Windows[0].SkyComponents[0], vsc, 6);
-            Assert.InRange(vsc, 30, 39);
+            // W2 (registered without the pane's defaults: VSC height 0 above its sill, not centred) is traced from its
+            // sill, 0.9 m at x 6; the wall top 1.1 m above it 10 m away: the CIE overcast sky integrated over the open
+            // part of the window's half gives 37.06 % (39.62 % unobstructed; 38.51 % from its centre).
+            Assert.Equal(37.06, vsc, 0.3);
         }
 
         // The calculation script's rights-of-light task is sized as TaskFrm sizes it: the settings' ROL image
