@@ -92,6 +92,8 @@ namespace SelreVel.Tests
             Assert.Equal(Result.Succeeded, result);
             var exported = SerializationHelper.ProtoBufHelper.DeSerialize<ServiceDetails>(Path.Combine(Dir, "house_Brirolia", "registeredEntities.ent"));
             Assert.Equal(new[] { "101" }, exported.Rooms.Select(r => r.Name));
+            // Room 101's floor inside the walls: 19 ft x 14 ft.
+            Assert.Equal(19 * 14 * 0.3048 * 0.3048, exported.Rooms.Single().Face.Area, 6);
             Assert.Equal(2, exported.Windows.Count);
             Assert.Contains("1 Rooms and 2 Windows have been exported", output);
         }
@@ -428,7 +430,8 @@ namespace SelreVel.Tests
                 Assert.Equal(Result.Succeeded, Run("TriCommand", "1\n1\n").Item1);
                 var drawn = new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements().Where(e => e.Name == "SELLARIO_Triangles").Select(e => e.get_BoundingBox(null)).ToList();
                 Assert.NotEmpty(drawn);
-                Assert.All(drawn, b => Assert.InRange(b.Min.X, -1, 31));
+                // The group's extent in feet: room 101 starts at x = 0.5, W2's outer pane (the east wall's face) lies at x = 20.
+                Assert.Equal((0.5, 20.0), (Math.Round(drawn.Min(b => b.Min.X), 3), Math.Round(drawn.Max(b => b.Max.X), 3)));
                 Run("TriCommand", "2\n");
             }
             finally

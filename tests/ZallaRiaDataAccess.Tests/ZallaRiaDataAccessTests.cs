@@ -378,6 +378,8 @@ namespace ZallaRiaDataAccess.Tests
 
             Assert.NotEmpty(glazing);
             Assert.All(glazing, t => Assert.EndsWith("W1", (string)t.Tag));
+            // W1's outer pane only (box 6..10 x 3..7 ft in the south wall's face y = 0): 4 ft x 4 ft.
+            Assert.Equal(4 * 4 * 0.3048 * 0.3048, glazing.Sum(t => t.Area()), 6);
         }
 
         // The calculation's conversion of both groups: each group's glazing takes its own window material ids, in the
