@@ -324,6 +324,7 @@ namespace DrasaVan.Tests
             // is a 90 degree clear-sky angle (1.6 m2 glazed x 0.7 x 90 / (72 m2 x 0.75) = 1.87), and split flux (1.92).
             var adf = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BRE, "meter");
             var room = NewRoom(); // 4 x 4 m, 2.5 m high
+            room.FileVersion = "1.5.0.0"; // its floor at its face, as the data layers store rooms now
             var face = new Face(new List<Point3D> { new Point3D(1, 0, 1), new Point3D(3, 0, 1), new Point3D(3, 0, 2), new Point3D(1, 0, 2) }) { Normal = new Vector(0, -1, 0) };
             room.Windows.Add(new Window { Room = room, Face = face, Area = 2, GlazingTransmitance = 0.7, SkyComponents = new double[] { 0, 0, 0, 0, 0, 0, 40, 40 } });
             var calc = Settings.Instance.ConfigSection.Calculation;
@@ -342,7 +343,7 @@ namespace DrasaVan.Tests
         public void Adf_SplitFlux_ARoomSavedBefore1230CountsTheGlazingBelowItsWorkingPlane()
         {
             // A drawing saved before 1.2.3.0 keeps the room face at its working plane (ROL height, WrapRoom slot 15);
-            // the report export's split-flux ADF measures the glazing below it from the floor.
+            // the report export's split-flux ADF measures its windows from the floor.
             var adf = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BRE, "meter");
             var room = NewRoom();
             room.FileVersion = "1.2.2.0";
@@ -356,7 +357,20 @@ namespace DrasaVan.Tests
             {
                 calc.ADFCalcMethod = ADFCalculationMethod.Brirolia;
                 adf.GetResults(room);
-                Assert.Equal(2.0017, room.Windows[0].AdfPr, 4); // the upper and the below part
+                // The upper and the below part, each centre measured from the floor (0.85 below the face): walls 12 m long
+                // off the window's wall, 2.5 m high, ceiling/floor 16 m2, R 0.5 over 72 m2, SC 40 (over the sky's 39.62: no
+                // boost). Below (centre 0.675, glazed 0.56): Rcw = (11.2 + 0.5 x 21.9) / 37.9, Rfw = (4.8 + 0.5 x 8.1) / 24.1,
+                // ADF = 0.56 x 0.7 x (Rfw Rcw 40 / 24.1 + (Rfw Rcw 40 Rfw + 5 Rcw) / 36) = 0.2058; upper (centre 1.175, glazed
+                // 1.04, walls 14.1 below and 15.9 above): 1.04 x 0.7 x (40 / 30.1 + (40 Rfw + 5 Rcw) / 36) = 1.3466, with
+                // Rcw = (11.2 + 0.5 x 15.9) / 31.9, Rfw = (4.8 + 0.5 x 14.1) / 30.1. The sum is 1.5524 (the upper part measured from
+                // the working plane instead gave 2.0017, and the same room after its update to the floor gives 1.5524).
+                Assert.Equal(1.5524, room.Windows[0].AdfPr, 4);
+                // A whole window 1 to 2 m above the floor: its centre 1.5 m up, as in a room saved now (1.92, not the
+                // 2.43 of a centre 0.65 m above the working plane).
+                room.Windows[0] = new Window { Room = room, Face = new Face(new List<Point3D> { new Point3D(1, 0, 1), new Point3D(3, 0, 1), new Point3D(3, 0, 2), new Point3D(1, 0, 2) }) { Normal = new Vector(0, -1, 0) },
+                    Area = 2, GlazingTransmitance = 0.7, SkyComponents = new double[] { 0, 0, 0, 0, 0, 0, 40, 40 } };
+                adf.GetResults(room);
+                Assert.Equal(1.92, room.Windows[0].AdfPr, 2);
             }
             finally { calc.ADFCalcMethod = stored; }
         }

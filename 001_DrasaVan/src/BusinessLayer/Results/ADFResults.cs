@@ -462,13 +462,13 @@ namespace DrasaVan.BusinessLayer.Results
                         else
                         {
                             r.GlazedArea = (win.Area - win.BelowArea) * win.GlazeMulitplier;
-                            H = win.UpperCenter.Z - room.Face.Elevation;
+                            H = win.UpperCenter.Z - (Helper.CompareVer(room.FileVersion, "1.2.3.0") >= 0 ? room.Face.Elevation : room.Face.Elevation - room.WorkingPlaneHeights[Helper.CalculationType.ROL]); //from the floor, as HCB: an old room's face lies at the ROL working plane
                         }
                     }
                     else
                     {
                         r.GlazedArea = win.Area * win.GlazeMulitplier;
-                        H = win.Face.Centre.Z - room.Face.Elevation;
+                        H = win.Face.Centre.Z - (Helper.CompareVer(room.FileVersion, "1.2.3.0") >= 0 ? room.Face.Elevation : room.Face.Elevation - room.WorkingPlaneHeights[Helper.CalculationType.ROL]);
                     }
 
                     if (r.GlazedArea <= 0)
