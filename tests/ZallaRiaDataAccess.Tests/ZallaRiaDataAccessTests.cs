@@ -443,10 +443,8 @@ namespace ZallaRiaDataAccess.Tests
             finally { System.Threading.Thread.CurrentThread.CurrentCulture = culture; }
         }
 
-        // Modify's Part O pane info (WindowPartOControl.SavePaneInfo saves the selected pane, then the window is updated):
-        // a window of two glass panes given info for its second pane only reads that info back on the second pane.
-        [Fact]
-        public void PaneInfoSavedForTheSecondPaneIsReadBackOnTheSecondPane()
+        // The house with W1 a frame (material 5) whose glass is two nested panes (material 3).
+        void OpenHouseWithW1InTwoNestedPanes()
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
             File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
@@ -454,7 +452,16 @@ namespace ZallaRiaDataAccess.Tests
                 .Concat(new[] { "GenericModel 42 level=1 parent=40 box=6,0,3,8,0.5,7 material=3", "GenericModel 43 level=1 parent=40 box=8,0,3,10,0.5,7 material=3" }));
             ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
             uiApp.OpenAndActivateDocument(file);
+            File.Delete(file);
             Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+        }
+
+        // Modify's Part O pane info (WindowPartOControl.SavePaneInfo saves the selected pane, then the window is updated):
+        // a window of two glass panes given info for its second pane only reads that info back on the second pane.
+        [Fact]
+        public void PaneInfoSavedForTheSecondPaneIsReadBackOnTheSecondPane()
+        {
+            OpenHouseWithW1InTwoNestedPanes();
             var winDal = Dal<IWindowDal>("Window");
             conn.StartTransaction();
             Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(40)) }, conn));
@@ -478,14 +485,7 @@ namespace ZallaRiaDataAccess.Tests
         [Fact]
         public void ANestedGlassPaneIsNotOfferedAsAWindowOfItsOwn()
         {
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
-                .Select(l => l.StartsWith("Window 40") ? l.Replace("material=3", "material=5") : l)
-                .Concat(new[] { "GenericModel 42 level=1 parent=40 box=6,0,3,8,0.5,7 material=3", "GenericModel 43 level=1 parent=40 box=8,0,3,10,0.5,7 material=3" }));
-            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
-            uiApp.OpenAndActivateDocument(file);
-            File.Delete(file);
-            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            OpenHouseWithW1InTwoNestedPanes();
 
             var ids = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Windows");
 
