@@ -282,6 +282,25 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void BreeamDf_ARoomSavedBefore1230MeasuresItsWindowHeadFromTheFloor()
+        {
+            // A drawing saved before 1.2.3.0 keeps the room face at its ROL working plane (0.85 above the floor); the
+            // limiting depth 2WH / ((W + H)(1 - R)) takes the window head above the floor, as for the same room after its
+            // update: W 4, H 2.1, R 0.5 give 5.51 (the head measured from the face, 1.25, gave 3.81 and failed the 4 m depth).
+            var df = CalculationResults.GetInstance(CalculationType.DF, Regulations.BREEAM);
+            var room = NewRoom(property: "School");
+            room.FileVersion = "1.2.2.0";
+            room.Face = new Face(new List<Point3D> { new Point3D(0, 0, 0.85), new Point3D(4, 0, 0.85), new Point3D(4, 4, 0.85), new Point3D(0, 4, 0.85) }) { Elevation = 0.85 };
+            room.Face.CalculateArea();
+            room.WorkingPlaneHeights[CalculationType.ROL] = room.WorkingPlaneHeights[CalculationType.DD] = 0.85;
+            room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { 8, 8, 0, 0, 0, 0, 0, 0, 16, 2 });
+            room.AverageDaylightFactor = room.MinDaylightFactor = room.MaxDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.BREEAM] = new DoubleArrayWrapper(new double[] { 0.02, 0.02 }) };
+            room.Windows.Add(new Window { Face = new Face(new List<Point3D> { new Point3D(1.5, -0.1, 0.5), new Point3D(2.5, -0.1, 0.5), new Point3D(2.5, -0.1, 2.1), new Point3D(1.5, -0.1, 2.1) }) { Normal = new Vector(0, -1, 0) } });
+            var rd = Assert.IsType<DFResultDetails>(df.GetResults(room));
+            Assert.Equal((2.1, 5.51, true), (Math.Round(rd.WindowHeadHeight, 6), Math.Round(rd.MaxRoomDepth, 2), rd.MeetsRoomDepth));
+        }
+
+        [Fact]
         public void BreeamDf_AnAdfOnItsTargetPasses()
         {
             // CsvReport.CreateDF_BREEAM prints ADF, target and verdict; slot 9 holds the row's target ADF in percent (here 1.8).

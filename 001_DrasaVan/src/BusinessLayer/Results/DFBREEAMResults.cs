@@ -203,7 +203,7 @@ namespace DrasaVan.BusinessLayer.Results
                                     DFRD.MaxRoomDepthComment = "Irregular shape room. ";
                                 }
 
-                                DFRD.WindowHeadHeight = refWindow.Face.BoundingBox.TopRight.Z - r.Face.Elevation;
+                                DFRD.WindowHeadHeight = refWindow.Face.BoundingBox.TopRight.Z - (CompareVer(r.FileVersion, "1.2.3.0") >= 0 ? r.Face.Elevation : r.Face.Elevation - r.WorkingPlaneHeights[CalculationType.ROL]); //above the floor: an old room's face lies at the ROL working plane (as ADFResults)
                                 const double lightShelf = 0;
                                 const double beamsDepth = 0;
 
