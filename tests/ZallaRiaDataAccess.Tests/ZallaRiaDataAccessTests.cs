@@ -273,6 +273,33 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Single(thin.Select(t => t.MaterialIndex).Distinct());
         }
 
+        // The same two walls and room turned 30 degrees (walls drawn by their outlines): the thin wall's probe through
+        // it still goes its own thickness (0.5 ft), not the width of its turned outline's extent.
+        [Fact]
+        public void ATurnedWallProbesForRoomsWithItsOwnWidth()
+        {
+            double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
+            Func<double, double, string> at = (x, y) => FormattableString.Invariant($"{x * c - y * s},{x * s + y * c}");
+            Func<double, double, double, double, string> rect = (x0, y0, x1, y1) => at(x0, y0) + ";" + at(x1, y0) + ";" + at(x1, y1) + ";" + at(x0, y1);
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, new[] { "Document title=\"walls.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
+                "Material 4 name=\"Brick\" color=150,80,60", "View 7 name=\"{3D}\" type=ThreeD active=1",
+                "Wall 10 name=\"Thick\" level=1 z=0 height=10 material=4 poly=" + rect(0, 50, 20, 54) + FormattableString.Invariant($" orientation={-s},{c},0"),
+                "Wall 11 name=\"Thin\" level=1 z=0 height=10 material=4 poly=" + rect(0, 0, 20, 0.5) + FormattableString.Invariant($" orientation={s},{-c},0"),
+                "Room 30 name=\"Behind\" number=101 level=1 poly=" + rect(0, -5, 20, -4) + " height=9" });
+            uiApp.OpenAndActivateDocument(file);
+            File.Delete(file);
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            (DataLayerFactory.CreateDalInstance("Entity") as IDALBase).SetApplicationObject(new ExternalCommandData(uiApp));
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, null, false, true, false, 0);
+
+            var thin = triDal.Triangulate(new[] { 10, 11 }.Select(i => new ID(new ElementId(i))).ToArray(), false).Cast<LightTriangle>()
+                .Where(t => new[] { t.P0, t.P1, t.P2 }.All(p => p.Y * c - p.X * s < 1) && Math.Abs(t.Normal.Z) < 0.5).ToList();
+
+            Assert.Single(thin.Select(t => t.MaterialIndex).Distinct());
+        }
+
         // The calculation's conversion with interior surfaces detected, of a linked model placed 100 ft east (the link in
         // the group): a partition wall between two of the link's rooms faces a room on both sides, so both its faces take
         // the interior material, as with the link in place; the rooms are looked for in the link's own coordinates.

@@ -143,7 +143,8 @@ namespace Autodesk.Revit.DB
                 var bb = w.get_BoundingBox(null);
                 var thinInX = bb != null && bb.Max.X - bb.Min.X < bb.Max.Y - bb.Min.Y;
                 w.Orientation = Point(k, "orientation") ?? (thinInX ? XYZ.BasisX : XYZ.BasisY);
-                w.Width = bb == null ? 0 : thinInX ? bb.Max.X - bb.Min.X : bb.Max.Y - bb.Min.Y;
+                // The thickness across the wall (along its orientation), also for a wall drawn by a turned outline.
+                w.Width = bb == null ? 0 : k.ContainsKey("poly") ? Poly(k, "poly").Max(p => p.DotProduct(w.Orientation)) - Poly(k, "poly").Min(p => p.DotProduct(w.Orientation)) : thinInX ? bb.Max.X - bb.Min.X : bb.Max.Y - bb.Min.Y;
             }
             if (e is FamilyInstance f)
             {
