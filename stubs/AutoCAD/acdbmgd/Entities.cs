@@ -230,7 +230,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var r = new DBObjectCollection();
             var pts = Tessellate();
             var n = Poly.Normal(pts); if (n.IsZeroLength()) n = Normal;
-            var off = Poly.Offset(pts, n, offsetDist, Closed);
+            // As in AutoCAD, a positive distance offsets to the right of the path seen along the entity's normal
+            // (outward on a counter-clockwise outline): a mirrored, clockwise outline offsets the other way.
+            var off = Poly.Offset(pts, n.DotProduct(Normal) < 0 ? -n : n, offsetDist, Closed);
             // A closed outline whose offset crosses itself (a neck narrower than twice the distance) gives, as in
             // AutoCAD, one curve per loop that turns like the outline; the turned-over loops are dropped.
             foreach (var loop in Closed ? Poly.SplitLoops(off).Where(l => Poly.Normal(l).DotProduct(n) > 0).ToList() : new List<List<Point3d>> { off })
