@@ -273,20 +273,26 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Single(thin.Select(t => t.MaterialIndex).Distinct());
         }
 
+        // A rectangle's outline (x0..x1 by y0..y1 ft) turned 30 degrees about the origin and moved dx east, in the document's poly= form.
+        static string Turned30(double x0, double y0, double x1, double y1, double dx = 0)
+        {
+            double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
+            string at(double x, double y) => FormattableString.Invariant($"{x * c - y * s + dx},{x * s + y * c}");
+            return at(x0, y0) + ";" + at(x1, y0) + ";" + at(x1, y1) + ";" + at(x0, y1);
+        }
+
         // The same two walls and room turned 30 degrees (walls drawn by their outlines): the thin wall's probe through
         // it still goes its own thickness (0.5 ft), not the width of its turned outline's extent.
         [Fact]
         public void ATurnedWallProbesForRoomsWithItsOwnWidth()
         {
             double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
-            Func<double, double, string> at = (x, y) => FormattableString.Invariant($"{x * c - y * s},{x * s + y * c}");
-            Func<double, double, double, double, string> rect = (x0, y0, x1, y1) => at(x0, y0) + ";" + at(x1, y0) + ";" + at(x1, y1) + ";" + at(x0, y1);
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
             File.WriteAllLines(file, new[] { "Document title=\"walls.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
                 "Material 4 name=\"Brick\" color=150,80,60", "View 7 name=\"{3D}\" type=ThreeD active=1",
-                "Wall 10 name=\"Thick\" level=1 z=0 height=10 material=4 poly=" + rect(0, 50, 20, 54) + FormattableString.Invariant($" orientation={-s},{c},0"),
-                "Wall 11 name=\"Thin\" level=1 z=0 height=10 material=4 poly=" + rect(0, 0, 20, 0.5) + FormattableString.Invariant($" orientation={s},{-c},0"),
-                "Room 30 name=\"Behind\" number=101 level=1 poly=" + rect(0, -5, 20, -4) + " height=9" });
+                "Wall 10 name=\"Thick\" level=1 z=0 height=10 material=4 poly=" + Turned30(0, 50, 20, 54) + FormattableString.Invariant($" orientation={-s},{c},0"),
+                "Wall 11 name=\"Thin\" level=1 z=0 height=10 material=4 poly=" + Turned30(0, 0, 20, 0.5) + FormattableString.Invariant($" orientation={s},{-c},0"),
+                "Room 30 name=\"Behind\" number=101 level=1 poly=" + Turned30(0, -5, 20, -4) + " height=9" });
             uiApp.OpenAndActivateDocument(file);
             File.Delete(file);
             ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
@@ -526,14 +532,12 @@ namespace ZallaRiaDataAccess.Tests
         public void ASlidingWindowInAWallAt30DegreesIsRegisteredOnItsOuterPane()
         {
             double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
-            Func<double, double, string> at = (x, y) => FormattableString.Invariant($"{x * c - y * s + 40},{x * s + y * c}");
-            Func<double, double, double, double, string> rect = (x0, y0, x1, y1) => at(x0, y0) + ";" + at(x1, y0) + ";" + at(x1, y1) + ";" + at(x0, y1);
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
             File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt")).Concat(new[] {
-                "Wall 14 level=1 z=0 height=10 material=4 poly=" + rect(0, 0, 8, 0.5) + FormattableString.Invariant($" orientation={s},{-c},0"),
-                "Window 44 level=1 host=14 material=5 z=3 height=4 mark=W3 poly=" + rect(2, 0, 6, 0.5),
-                "GenericModel 45 level=1 parent=44 material=3 z=3 height=4 poly=" + rect(2, 0, 4, 0.2) + FormattableString.Invariant($" facing={s},{-c},0"),
-                "GenericModel 46 level=1 parent=44 material=3 z=3 height=4 poly=" + rect(4, 0.3, 6, 0.5) + FormattableString.Invariant($" facing={s},{-c},0") }));
+                "Wall 14 level=1 z=0 height=10 material=4 poly=" + Turned30(0, 0, 8, 0.5, 40) + FormattableString.Invariant($" orientation={s},{-c},0"),
+                "Window 44 level=1 host=14 material=5 z=3 height=4 mark=W3 poly=" + Turned30(2, 0, 6, 0.5, 40),
+                "GenericModel 45 level=1 parent=44 material=3 z=3 height=4 poly=" + Turned30(2, 0, 4, 0.2, 40) + FormattableString.Invariant($" facing={s},{-c},0"),
+                "GenericModel 46 level=1 parent=44 material=3 z=3 height=4 poly=" + Turned30(4, 0.3, 6, 0.5, 40) + FormattableString.Invariant($" facing={s},{-c},0") }));
             ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
             uiApp.OpenAndActivateDocument(file);
             File.Delete(file);
