@@ -20,6 +20,17 @@ namespace IxdaTia.Tests
         // settings save shows a message box that waits for a click).
         public FloorFilterTests() => Directory.CreateDirectory(GetConfigFolder());
 
+        // Default filter settings and a drawing whose project lists building B1 with floors L01 and L02 (its settings folder made).
+        static EntityBll NewFilterProject()
+        {
+            FloorFilterSettings.Reset();
+            var entBll = new EntityBll(true);
+            entBll.UpdateParameterList(ParameterMapName.BuildingName, new List<string> { "B1" });
+            entBll.UpdateParameterList(ParameterMapName.FloorName, new List<string> { "L01", "L02" });
+            Directory.CreateDirectory(entBll.DocumentSettingsFolder);
+            return entBll;
+        }
+
         [Fact]
         public void Settings_SavedAndLoadedBack_UnreadableFileGivesDefaults()
         {
@@ -53,11 +64,7 @@ namespace IxdaTia.Tests
             var doc = Application.DocumentManager.Open(file);
             using (var tr = doc.Database.TransactionManager.StartTransaction())
                 doc.Database.Clayer = ((LayerTable)tr.GetObject(doc.Database.LayerTableId, OpenMode.ForRead))["3D_EXISTING_BUILDING"];
-            FloorFilterSettings.Reset();
-            var entBll = new EntityBll(true);
-            entBll.UpdateParameterList(ParameterMapName.BuildingName, new List<string> { "B1" });
-            entBll.UpdateParameterList(ParameterMapName.FloorName, new List<string> { "L01", "L02" });
-            Directory.CreateDirectory(entBll.DocumentSettingsFolder);
+            var entBll = NewFilterProject();
             var xml = Path.Combine(entBll.DocumentSettingsFolder, "filter.xml");
             XMLSerializeHelper.Serialize<List<FloorFilterData>>(new List<FloorFilterData> { new FloorFilterData {
                 LayoutName = "Model", BuildingsName = new List<string> { "B1" }, FloorsName = new List<string> { "L01" },
@@ -175,11 +182,7 @@ namespace IxdaTia.Tests
             var fileA = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
             File.WriteAllLines(fileA, new[] { "Layer B1_L01_EXISTINGLITAREA 1" });
             var a = Application.DocumentManager.Open(fileA);
-            FloorFilterSettings.Reset();
-            var entBll = new EntityBll(true);
-            entBll.UpdateParameterList(ParameterMapName.BuildingName, new List<string> { "B1" });
-            entBll.UpdateParameterList(ParameterMapName.FloorName, new List<string> { "L01", "L02" });
-            Directory.CreateDirectory(entBll.DocumentSettingsFolder);
+            var entBll = NewFilterProject();
             Application.SetSystemVariable("TILEMODE", (short)0);
             var layoutKey = "Layout1-" + a.Editor.ActiveViewportId.Handle;
             Application.SetSystemVariable("TILEMODE", (short)1);
@@ -223,11 +226,7 @@ namespace IxdaTia.Tests
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
             File.WriteAllLines(file, new[] { "Layer B1_L01_EXISTINGLITAREA 1", "Layer B1_L02_EXISTINGLITAREA 1" });
             var doc = Application.DocumentManager.Open(file);
-            FloorFilterSettings.Reset();
-            var entBll = new EntityBll(true);
-            entBll.UpdateParameterList(ParameterMapName.BuildingName, new List<string> { "B1" });
-            entBll.UpdateParameterList(ParameterMapName.FloorName, new List<string> { "L01", "L02" });
-            Directory.CreateDirectory(entBll.DocumentSettingsFolder);
+            var entBll = NewFilterProject();
             Application.SetSystemVariable("TILEMODE", (short)0);
             var viewportId = doc.Editor.ActiveViewportId;
             XMLSerializeHelper.Serialize<List<FloorFilterData>>(new List<FloorFilterData> { new FloorFilterData {

@@ -249,30 +249,6 @@ namespace ZallaRiaDataAccess.Tests
             Assert.All(tris.Where(t => t.P0.X > 5), t => Assert.IsType<DrasaVan.DataAccessLayer.Framework.Materials.Diffuse>(t.Material));
         }
 
-        // The calculation's model conversion with interior surfaces detected: each wall's probes go its own width
-        // through the wall, so a thin wall triangulated after a thick one still finds the room behind its outer
-        // face's twin and keeps that face's own material (not the interior one).
-        [Fact]
-        public void EachWallProbesForRoomsWithItsOwnWidth()
-        {
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-            File.WriteAllLines(file, new[] { "Document title=\"walls.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
-                "Material 4 name=\"Brick\" color=150,80,60", "View 7 name=\"{3D}\" type=ThreeD active=1",
-                "Wall 10 name=\"Thick\" level=1 box=0,50,0,20,54,10 material=4 orientation=0,1,0",
-                "Wall 11 name=\"Thin\" level=1 box=0,0,0,20,0.5,10 material=4 orientation=0,-1,0",
-                "Room 30 name=\"Behind\" number=101 level=1 poly=0,-5;20,-5;20,-4;0,-4 height=9" });
-            uiApp.OpenAndActivateDocument(file);
-            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
-            (DataLayerFactory.CreateDalInstance("Entity") as IDALBase).SetApplicationObject(new ExternalCommandData(uiApp));
-            var triDal = Dal<ITriangulateDal>("Triangulate");
-            triDal.Initialize(Point3D.Zero, null, false, true, false, 0);
-
-            var thin = triDal.Triangulate(new[] { 10, 11 }.Select(i => new ID(new ElementId(i))).ToArray(), false).Cast<LightTriangle>()
-                .Where(t => t.P0.Y < 1 && t.P1.Y < 1 && t.P2.Y < 1 && Math.Abs(t.Normal.Z) < 0.5).ToList();
-
-            Assert.Single(thin.Select(t => t.MaterialIndex).Distinct());
-        }
-
         // A rectangle's outline (x0..x1 by y0..y1 ft) turned 30 degrees about the origin and moved dx east, in the document's poly= form.
         static string Turned30(double x0, double y0, double x1, double y1, double dx = 0)
         {
@@ -281,30 +257,41 @@ namespace ZallaRiaDataAccess.Tests
             return at(x0, y0) + ";" + at(x1, y0) + ";" + at(x1, y1) + ";" + at(x0, y1);
         }
 
-        // The same two walls and room turned 30 degrees (walls drawn by their outlines): the thin wall's probe through
-        // it still goes its own thickness (0.5 ft), not the width of its turned outline's extent.
+        // The calculation's model conversion with interior surfaces detected: each wall's probes go its own width
+        // through the wall, so a thin wall triangulated after a thick one still finds the room behind its outer
+        // face's twin and keeps that face's own material (not the interior one); so too with the walls and room
+        // turned 30 degrees (walls drawn by their outlines: a wall's width is its thickness, not its outline's extent).
         [Fact]
-        public void ATurnedWallProbesForRoomsWithItsOwnWidth()
+        public void EachWallProbesForRoomsWithItsOwnWidth()
         {
             double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-            File.WriteAllLines(file, new[] { "Document title=\"walls.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
-                "Material 4 name=\"Brick\" color=150,80,60", "View 7 name=\"{3D}\" type=ThreeD active=1",
-                "Wall 10 name=\"Thick\" level=1 z=0 height=10 material=4 poly=" + Turned30(0, 50, 20, 54) + FormattableString.Invariant($" orientation={-s},{c},0"),
-                "Wall 11 name=\"Thin\" level=1 z=0 height=10 material=4 poly=" + Turned30(0, 0, 20, 0.5) + FormattableString.Invariant($" orientation={s},{-c},0"),
-                "Room 30 name=\"Behind\" number=101 level=1 poly=" + Turned30(0, -5, 20, -4) + " height=9" });
-            uiApp.OpenAndActivateDocument(file);
-            File.Delete(file);
-            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
-            (DataLayerFactory.CreateDalInstance("Entity") as IDALBase).SetApplicationObject(new ExternalCommandData(uiApp));
-            var triDal = Dal<ITriangulateDal>("Triangulate");
-            triDal.Initialize(Point3D.Zero, null, false, true, false, 0);
+            var head = new[] { "Document title=\"walls.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
+                "Material 4 name=\"Brick\" color=150,80,60", "View 7 name=\"{3D}\" type=ThreeD active=1" };
+            var models = new (string[] Lines, Func<LightVector, bool> OnThinSide)[] {
+                (head.Concat(new[] { "Wall 10 name=\"Thick\" level=1 box=0,50,0,20,54,10 material=4 orientation=0,1,0",
+                    "Wall 11 name=\"Thin\" level=1 box=0,0,0,20,0.5,10 material=4 orientation=0,-1,0",
+                    "Room 30 name=\"Behind\" number=101 level=1 poly=0,-5;20,-5;20,-4;0,-4 height=9" }).ToArray(), p => p.Y < 1),
+                (head.Concat(new[] { "Wall 10 name=\"Thick\" level=1 z=0 height=10 material=4 poly=" + Turned30(0, 50, 20, 54) + FormattableString.Invariant($" orientation={-s},{c},0"),
+                    "Wall 11 name=\"Thin\" level=1 z=0 height=10 material=4 poly=" + Turned30(0, 0, 20, 0.5) + FormattableString.Invariant($" orientation={s},{-c},0"),
+                    "Room 30 name=\"Behind\" number=101 level=1 poly=" + Turned30(0, -5, 20, -4) + " height=9" }).ToArray(), p => p.Y * c - p.X * s < 1) };
+            foreach (var model in models)
+            {
+                var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+                File.WriteAllLines(file, model.Lines);
+                uiApp.OpenAndActivateDocument(file);
+                File.Delete(file);
+                ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+                (DataLayerFactory.CreateDalInstance("Entity") as IDALBase).SetApplicationObject(new ExternalCommandData(uiApp));
+                var triDal = Dal<ITriangulateDal>("Triangulate");
+                triDal.Initialize(Point3D.Zero, null, false, true, false, 0);
 
-            var thin = triDal.Triangulate(new[] { 10, 11 }.Select(i => new ID(new ElementId(i))).ToArray(), false).Cast<LightTriangle>()
-                .Where(t => new[] { t.P0, t.P1, t.P2 }.All(p => p.Y * c - p.X * s < 1) && Math.Abs(t.Normal.Z) < 0.5).ToList();
+                var thin = triDal.Triangulate(new[] { 10, 11 }.Select(i => new ID(new ElementId(i))).ToArray(), false).Cast<LightTriangle>()
+                    .Where(t => new[] { t.P0, t.P1, t.P2 }.All(model.OnThinSide) && Math.Abs(t.Normal.Z) < 0.5).ToList();
 
-            Assert.Single(thin.Select(t => t.MaterialIndex).Distinct());
+                Assert.Single(thin.Select(t => t.MaterialIndex).Distinct());
+            }
         }
+
 
         // The calculation's conversion with interior surfaces detected, of a linked model placed 100 ft east (the link in
         // the group): a partition wall between two of the link's rooms faces a room on both sides, so both its faces take
