@@ -853,6 +853,16 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal("R1", Assert.Single(room.Windows).Name);
         }
 
+        // The register pane's insert of the open document's room 30, with the pane's defaults.
+        void InsertHouseRoom()
+        {
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            conn.CommitTransaction();
+        }
+
         // The calculation's conversion of a group holding a linked model (its elements are taken in the link's phase, read
         // from the link's own 3D view), then a room registered in the register pane: the room's ceiling is looked for in the
         // host's 3D view, so the floor above it gives its ceiling height.
@@ -874,12 +884,7 @@ namespace ZallaRiaDataAccess.Tests
             triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
             // The link's wall, 100 ft east.
             Assert.Contains(triDal.Triangulate("EXISTING", null, false).Cast<LightTriangle>(), t => t.P0.X > 30);
-            var room = new Room { Id = new ID(new ElementId(30)) };
-            room.LoadDefaultValues();
-
-            conn.StartTransaction();
-            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
-            conn.CommitTransaction();
+            InsertHouseRoom();
 
             Assert.Equal(FootToMeter(8 - 0.001), Dal<IRoomDal>("Room").SelectAll().Single().CeilingHeight, 4);
         }
@@ -949,11 +954,7 @@ namespace ZallaRiaDataAccess.Tests
                 .Select(l => l.StartsWith("Room 30") ? l + " offset=2" : l).Concat(new[] { "Floor 21 level=1 poly=0,0;20,0;20,15;0,15 z=8 height=0.5 material=5" }));
             uiApp.OpenAndActivateDocument(file);
             Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
-            var room = new Room { Id = new ID(new ElementId(30)) };
-            room.LoadDefaultValues();
-            conn.StartTransaction();
-            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
-            conn.CommitTransaction();
+            InsertHouseRoom();
 
             var read = Dal<IRoomDal>("Room").SelectAll().Single();
             Assert.All(read.Face.Vertecies, v => Assert.Equal(FootToMeter(2), v.Z, 6));
@@ -971,11 +972,7 @@ namespace ZallaRiaDataAccess.Tests
                 .Select(l => l.StartsWith("Room 30") ? l.Replace("height=9", "height=10 upper=2") : l));
             uiApp.OpenAndActivateDocument(file);
             Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
-            var room = new Room { Id = new ID(new ElementId(30)) };
-            room.LoadDefaultValues();
-            conn.StartTransaction();
-            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
-            conn.CommitTransaction();
+            InsertHouseRoom();
 
             Assert.Equal(FootToMeter(10), Dal<IRoomDal>("Room").SelectAll().Single().CeilingHeight, 4);
         }
@@ -993,11 +990,7 @@ namespace ZallaRiaDataAccess.Tests
             uiApp.OpenAndActivateDocument(file);
             File.Delete(file);
             Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
-            var room = new Room { Id = new ID(new ElementId(30)) };
-            room.LoadDefaultValues();
-            conn.StartTransaction();
-            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
-            conn.CommitTransaction();
+            InsertHouseRoom();
 
             Assert.Equal(FootToMeter(8 - 0.001), Dal<IRoomDal>("Room").SelectAll().Single().CeilingHeight, 4);
         }
