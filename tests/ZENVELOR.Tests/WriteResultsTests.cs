@@ -120,29 +120,32 @@ namespace ZENVELOR.Tests
             // The APSH of the room's window, computed with the room's (preparing cleared it), too.
             Assert.InRange(computed[0].Windows.Single().SunlightSummerExisting, 0, 100);
             Assert.Equal(computed[0].Windows.Single().SunlightSummerExisting, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SunlightSummerExisting, 6);
-            // The BREEAM DF post-process ran on the writer's sky: the room's DF is a number and its
-            // calculation area is the 4 x 3 m room less the 0.5 m BREEAM band from the walls.
-            Assert.InRange(room.AverageDaylightFactor[Regulations.BREEAM].Result[0], 0.5, 1);
+            // The BREEAM DF post-process ran on the writer's sky: the Radiance stand-in's unobstructed sky gives 100 on a
+            // level point, a DF of 1 (fraction), and the calculation area is the 4 x 3 m room less the 0.5 m BREEAM band from the walls.
+            Assert.Equal(1, room.AverageDaylightFactor[Regulations.BREEAM].Result[0], 6);
             Assert.Equal(6, room.LitAreas[CalculationType.DF].Result[8], 6);
             Assert.Equal(computed[1].LitAreas[CalculationType.DF].Result[8], room.LitAreas[CalculationType.DF].Result[8], 6);
             // The EN 17037 DF goes through the EN post-process onto the room's EN slots, over the
             // room's area.
-            Assert.InRange(room.AverageDaylightFactor[Regulations.EN17037].Result[0], 0.5, 1);
+            Assert.Equal(1, room.AverageDaylightFactor[Regulations.EN17037].Result[0], 6);
             Assert.Equal(12, computed[2].ClimateCalcFactors[Regulations.EN17037][CalculationType.DF].Result[3], 6);
             // The sDA (raytracing-based too) goes through the EN sDA post-process: a median lux and
-            // the area meeting the target summed over the grid points of the whole room.
-            Assert.InRange(room.DaylightAutonomyResults[(int)Results.Median_lux], 1, 100000);
+            // the area meeting the target summed over the grid points of the whole room. The stand-in's
+            // unobstructed sky puts the file's 150 W/m2 diffuse horizontal on every point at every daylit
+            // hour: 179 lm/W x 150 = 26850 lux.
+            Assert.Equal(26850, room.DaylightAutonomyResults[(int)Results.Median_lux], 6);
             Assert.Equal(12, room.LitAreas[CalculationType.SDA].Result[1], 6);
             // The BREEAM daylight illuminance (raytracing-based too) leaves the room's average annual
-            // lux where DIBREEAMResults reads it (slot 12).
-            Assert.InRange(room.DaylightAutonomyResults[12], 1, 100000);
+            // lux where DIBREEAMResults reads it (slot 12): 26850 lux at every occupied hour, as for sDA.
+            Assert.Equal(26850, room.DaylightAutonomyResults[12], 6);
             // ASE and UDI (prepared as sDA is, on its mesh grid) go through the LEED ASE and EFA
             // UDI post-processes over the room's area; a one-day weather file gives no point 250 h
-            // over 1000 lux.
+            // over 1000 lux. 26850 lux is over UDI's 3000 lux every hour: no point has the 80 % useful
+            // hours, the whole area falls short (share 1).
             Assert.Equal(12, room.ClimateCalcFactors[Regulations.LEED][CalculationType.ASE].Result[2], 6);
             Assert.Equal(0, room.LitAreas[CalculationType.ASE].Result[0]);
             Assert.Equal(12, room.ClimateCalcFactors[Regulations.EFA][CalculationType.UDI].Result[3], 6);
-            Assert.InRange(room.LitAreas[CalculationType.UDI].Result[3], 0, 1);
+            Assert.Equal(1, room.LitAreas[CalculationType.UDI].Result[3]);
             // The EN 17037 glare post-process counts the views of every grid point (six each) and
             // averages their DGP, on the mesh grid kept 0.5 m off the walls (3 x 2 m); the view's
             // effective area is the room's.
@@ -454,14 +457,17 @@ namespace ZENVELOR.Tests
             // sunlit area, about its northern half.
             Assert.Equal(12, ui.RoomBll.GetAll().Single(r => r.Name == "R1").LitAreas[CalculationType.DD].Result[0], 6);
             // The window's sky component the ADF is made of (upper slot, existing), traced from the window's centre
-            // (0.9 to 2.1 m) whatever its VSC height, is on the drawing's window.
+            // (0.9 to 2.1 m) whatever its VSC height, is on the drawing's window: the CIE overcast sky over the wall
+            // top 0.5 m above the centre, 10 m away, integrated over the window's half gives 38.51 % (as W2 from its centre).
             Assert.Equal(1.5, adfWindow.CalcPoint.Z, 6);
-            Assert.InRange(adf, 30, 39);
+            Assert.Equal(38.51, adf, 0.3);
             Assert.Equal(adf, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SkyComponents[6], 6);
             Assert.Equal(90, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SunlightExposure[0]);
             var lit = ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result[0];
             Assert.Equal(sent.Amenities.Single().LitAreas[CalculationType.AMENITY].Result[0], lit, 6);
-            Assert.InRange(lit, 7, 9);
+            // The 120 min contour lies between the grid rows at y -6.2 (60) and -5.9 (300): -6.2 + 0.3 x 60 / 240 = -6.125,
+            // 4 x 2.125 = 8.5 m2 (to 0.1: the open outline's west side has no edge points, so its strip is interpolated coarser).
+            Assert.Equal(8.5, lit, 0.1);
         }
 
         // Preparing a task (the work the calculation dialog and scripts start) clears, through the
