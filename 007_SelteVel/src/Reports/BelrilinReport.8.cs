@@ -279,10 +279,10 @@ namespace SelteVel.Reports
                 data[i + 1, 1] = string.Format("%<\\AcExpr ({0}) \\f  \"%lu2%pr2\">%", amenities[i].Face.Area);
                 data[i + 1, 2] = string.Format("%<\\AcExpr ({0} / {1}) \\f  \"%lu2%pr2\">%", amenities[i].Face.Area, 2);
                 data[i + 1, 3] = string.Format("%<\\AcExpr ({0}) \\f  \"%lu2%pr2\">%", space[0]);
-                data[i + 1, 4] = string.Format("%<\\AcExpr ((D{0} / B{0}) * {1}) \\f  \"%lu2%pr0%ps[,%]\">%", (i + row), 100);
+                data[i + 1, 4] = string.Format("%<\\AcExpr ((D{0} / B{0}) * {1}) \\f  \"%lu2%pr0%ps[,%]\">%", row, 100);
                 data[i + 1, 5] = string.Format("%<\\AcExpr ({0}) \\f  \"%lu2%pr2\">%", space[1]);
-                data[i + 1, 6] = string.Format("%<\\AcExpr ((F{0} / B{0}) * {1}) \\f  \"%lu2%pr0%ps[,%]\">%", (i + row), 100);
-                data[i + 1, 7] = string.Format("%<\\AcExpr ((F{0} / D{0}) * {1}) \\f  \"%lu2%pr0%ps[,%]\">%", (i + row), 100);
+                data[i + 1, 6] = string.Format("%<\\AcExpr ((F{0} / B{0}) * {1}) \\f  \"%lu2%pr0%ps[,%]\">%", row, 100);
+                data[i + 1, 7] = string.Format("%<\\AcExpr ((F{0} / D{0}) * {1}) \\f  \"%lu2%pr0%ps[,%]\">%", row, 100);
                 // An area passes if the proposed lit area reaches half the amenity area, or keeps
                 // at least 80% of the existing lit area.
                 if ((space[1] >= amenities[i].Face.Area / 2) || (space[1] >= 0.8 * space[0]))
