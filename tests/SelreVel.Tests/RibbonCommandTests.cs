@@ -319,6 +319,8 @@ namespace SelreVel.Tests
                     Assert.DoesNotContain("DF_EXISTING", drawn());
                 });
                 Assert.Equal(new[] { "DF_EXISTING", "ROLDF_EXISTING" }, drawn());
+                // Each legend drawn since takes the one legend text type, found again by its type name.
+                Assert.Single(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(TextNoteType)).ToElements(), e => e.Name == "SELLARIO_Legend_Text");
                 draw(true, new CalculationType[0]);
                 Assert.Equal(new[] { "ROLDF_EXISTING" }, drawn());
             }
