@@ -77,12 +77,17 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     {
                         var kh = tok[0].Split('@');
                         string kind = kh[0];
-                        if (kind == "Layer") { Layer(db, tr, Uri.UnescapeDataString(tok[1]), tok.Length > 2 ? short.Parse(tok[2], Inv) : (short?)null); continue; }
-                        if (kind == "XData") { if (!((RegAppTable)db.RegAppTableId.Target).Has(tok[1])) { var rt = (RegAppTable)tr.GetObject(db.RegAppTableId, OpenMode.ForWrite); var ra = new RegAppTableRecord { Name = tok[1] }; rt.Add(ra); tr.AddNewlyCreatedDBObject(ra, true); } last.XData = new ResultBuffer(new[] { new TypedValue(1001, tok[1]) }.Concat(Values(tok.Skip(2))).ToArray()); continue; }
-                        if (kind == "Dict")
+                        if (kind == "Layer")
                         {
-                            last.CreateExtensionDictionary();
-                            var d = (DBDictionary)tr.GetObject(last.ExtensionDictionary, OpenMode.ForWrite);
+                            var l = (LayerTableRecord)tr.GetObject(Layer(db, tr, Uri.UnescapeDataString(tok[1]), tok.Length > 2 ? short.Parse(tok[2], Inv) : (short?)null), OpenMode.ForWrite);
+                            (l.IsOff, l.IsFrozen, l.IsLocked) = (tok.Skip(3).Contains("off"), tok.Skip(3).Contains("frozen"), tok.Skip(3).Contains("locked"));
+                            continue;
+                        }
+                        if (kind == "XData") { if (!((RegAppTable)db.RegAppTableId.Target).Has(tok[1])) { var rt = (RegAppTable)tr.GetObject(db.RegAppTableId, OpenMode.ForWrite); var ra = new RegAppTableRecord { Name = tok[1] }; rt.Add(ra); tr.AddNewlyCreatedDBObject(ra, true); } last.XData = new ResultBuffer(new[] { new TypedValue(1001, tok[1]) }.Concat(Values(tok.Skip(2))).ToArray()); continue; }
+                        if (kind == "Dict" || kind == "Nod")
+                        {
+                            if (kind == "Dict") last.CreateExtensionDictionary();
+                            var d = (DBDictionary)tr.GetObject(kind == "Dict" ? last.ExtensionDictionary : db.NamedObjectsDictionaryId, OpenMode.ForWrite);
                             var x = new Xrecord { Data = new ResultBuffer(Values(tok.Skip(2))) };
                             d.SetAt(Uri.UnescapeDataString(tok[1]), x); tr.AddNewlyCreatedDBObject(x, true);
                             continue;
@@ -126,7 +131,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             bool closed = a.Count > 0 && a[0] == "closed";
             List<Point3d> pts = null;
-            if (kind != "Text" && kind != "MText" && kind != "Solid3d" && kind != "Attdef") pts = a.Where(t => t != "closed" && t != "/").Select(P).ToList();
+            if (kind != "Text" && kind != "MText" && kind != "Solid3d" && kind != "Attdef") pts = a.Where(t => t != "closed" && t != "/" && !t.StartsWith("normal=")).Select(P).ToList();
             switch (kind)
             {
                 case "Line": return new Line(pts[0], pts[1]);
@@ -135,7 +140,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 {
                     var pl = new Polyline();
                     var raw = a.Where(t => t != "closed").ToList();
-                    var n = Poly.Normal(pts); if (n.IsZeroLength()) n = Vector3d.ZAxis;
+                    // A saved normal that differs from the outline's winding (a mirrored outline keeps +Z running clockwise).
+                    var n = a.Where(t => t.StartsWith("normal=")).Select(t => P(t.Substring(7)).GetAsVector()).DefaultIfEmpty(Poly.Normal(pts)).First(); if (n.IsZeroLength()) n = Vector3d.ZAxis;
                     pl.SetFrom3d(pts, n);
                     for (int i = 0; i < raw.Count; i++) { var v = raw[i].Split(','); if (v.Length > 3) pl.SetBulgeAt(i, double.Parse(v[3], Inv)); }
                     pl.Closed = closed;
@@ -182,14 +188,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
             throw new InvalidDataException("Unknown entity: " + kind);
         }
 
-        /// <summary>Writes layers, model-space entities (with their handles, XData and extension-dictionary records) and groups.</summary>
+        /// <summary>Writes layers, model-space entities (with their handles, XData and extension-dictionary records), groups and the named-object dictionary's records.</summary>
         public static void Write(Database db, string fileName)
         {
             var w = new List<string> { "# AutoCAD stand-in drawing" };
             foreach (ObjectId id in (LayerTable)db.LayerTableId.Target)
             {
                 var l = (LayerTableRecord)id.Target;
-                w.Add($"Layer {Uri.EscapeDataString(l.Name)} {l.Color.ColorIndex}");
+                w.Add($"Layer {Uri.EscapeDataString(l.Name)} {l.Color.ColorIndex}" + (l.IsOff ? " off" : "") + (l.IsFrozen ? " frozen" : "") + (l.IsLocked ? " locked" : ""));
             }
             var index = new Dictionary<ObjectId, int>();
             foreach (ObjectId id in (BlockTableRecord)db.GetModelSpaceId().Target)
@@ -220,6 +226,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 var g = (Group)entry.Value.Target;
                 w.Add("Group " + Uri.EscapeDataString(entry.Key) + string.Concat(g.GetAllEntityIds().Where(index.ContainsKey).Select(i => " " + index[i])));
             }
+            foreach (var entry in (DBDictionary)db.NamedObjectsDictionaryId.Target)
+                if (entry.Value.Target is Xrecord x)
+                    w.Add("Nod " + Uri.EscapeDataString(entry.Key) + string.Concat((x.Data?.AsArray() ?? new TypedValue[0]).Select(v => " " + Text(v))));
             File.WriteAllLines(fileName, w);
         }
 
@@ -232,7 +241,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 case Line l: return "Line " + Pts(new[] { l.StartPoint, l.EndPoint });
                 case DBPoint p: return "Point " + S(p.Position);
                 case Polyline pl:
-                    return "Polyline" + (pl.Closed ? " closed " : " ") + string.Join(" ", Enumerable.Range(0, pl.NumberOfVertices).Select(i => S(pl.GetPoint3dAt(i)) + (pl.GetBulgeAt(i) != 0 ? "," + pl.GetBulgeAt(i).ToString("R", Inv) : "")));
+                    return "Polyline" + (pl.Closed ? " closed " : " ") + string.Join(" ", Enumerable.Range(0, pl.NumberOfVertices).Select(i => S(pl.GetPoint3dAt(i)) + (pl.GetBulgeAt(i) != 0 ? "," + pl.GetBulgeAt(i).ToString("R", Inv) : "")))
+                        + (pl.Normal.IsEqualTo(Poly.Normal(Enumerable.Range(0, pl.NumberOfVertices).Select(pl.GetPoint3dAt).ToList())) ? "" : " normal=" + S(Point3d.Origin + pl.Normal));
                 case Polyline3d p3:
                     var t = p3.Tessellate(); if (p3.Closed) t.RemoveAt(t.Count - 1);
                     return "Polyline3d" + (p3.Closed ? " closed " : " ") + Pts(t);
