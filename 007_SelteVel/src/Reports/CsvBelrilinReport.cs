@@ -385,7 +385,7 @@ namespace SelteVel.Reports
 
                 ddResult = ddResults.GetSelftestResults(r) as DDResultDetails;
                 AddDataToColumn((int)Helper.DDColumns.RoomArea, ddResult.RoomArea.ToString(format));
-                AddDataToColumn((int)Helper.DDColumns.LitAreaPr, ddResult.Proposed.ToString(format));
+                AddDataToColumn((int)Helper.DDColumns.LitAreaPr, CreateString(ddResult.Proposed, 0, "N/R", format));
                 AddDataToColumn((int)Helper.DDColumns.LitAreaPrPercent, CreateString(ddResult.litAreaPrPercent, 0f, "N/A", pFormat));
                 AddDataToColumn((int)Helper.DDColumns.MeetsTALDETEC, ddResult.YesOrNoText);
                 AddCalculationInfo(ddResult, (int)Helper.DDColumns.CalculationDate, (int)Helper.DDColumns.CalculationVersion, (int)Helper.DDColumns.CalculationMethod);
