@@ -864,10 +864,12 @@ namespace SelreVel.Tests
         public void WindowBelowAreaFace_InsertsTheGlazingFacesOfThePickedWindowsAndDeletesThem()
         {
             Func<int> faces = () => new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).Count(e => e.Name.EndsWith("GlazingFace"));
+            // W1 and W2 each give one face (wholly above the working plane) and its area label, a text note of the type SELLARIO_GlazingArea.
+            Func<int> labels = () => new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(TextNote)).Cast<TextNote>().Count(t => t.Symbol.Name.EndsWith("GlazingArea"));
             Assert.Equal(Result.Succeeded, Run("WindowBelowAreaFace", "1\n2\n40 41\n").Item1);
-            Assert.Equal(2, faces());
+            Assert.Equal(new[] { 2, 2 }, new[] { faces(), labels() });
             Assert.Equal(Result.Succeeded, Run("WindowBelowAreaFace", "2\n").Item1);
-            Assert.Equal(0, faces());
+            Assert.Equal(new[] { 0, 0 }, new[] { faces(), labels() });
         }
 
         // The same on windows registered before 1.2.8.0 (WindowBll.SetRoom finds their room by the window's name, through

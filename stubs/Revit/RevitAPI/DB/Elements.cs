@@ -233,6 +233,8 @@ namespace Autodesk.Revit.DB
     }
     public class TextNote : TextElement
     {
+        /// <summary>A text note is named by its type, as in Revit (the plug-in deletes and hides its texts by their type's name).</summary>
+        public override string Name { get => Symbol?.Name ?? base.Name; set => base.Name = value; }
         public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, TextNoteOptions options)
         {
             var n = document.AddNew(new TextNote { Text = text, Coord = position, OwnerViewId = viewId, Category = new Category(BuiltInCategory.OST_TextNotes) });
