@@ -7,6 +7,7 @@ using BridaNex;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.RegisterBlls;
+using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
@@ -33,7 +34,7 @@ namespace ZENVELOR.Tests
         {
             var epw = Path.Combine(Path.GetTempPath(), "zenvelor_tests.epw");
             File.WriteAllLines(epw, new[] { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" }.Concat(Enumerable.Range(1, 7).Select(i => "HEADER" + i))
-                .Concat(Enumerable.Range(1, 24).Select(h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,0,0,1,2")));
+                .Concat(Enumerable.Range(1, 24).Select(h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,{(h > 5 && h < 21 ? 30000 : 0)},0,1,2")));
             ProjectDetails.Instance.WeatherFilePath = epw;
             ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(epw);
         }
@@ -80,6 +81,7 @@ namespace ZENVELOR.Tests
             ConvertToRadiance(ui);
             InstallDravoVanBehindAWall();
             UseOneDayWeatherFile();
+            Directory.CreateDirectory(Helper.GetTempFolder()); // where the EN 17037 DF keeps the weather file's median (the updater makes it)
             ProjectDetails.Instance.ApshWeatherData = true;
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
             var timer = new Timer { Interval = 100 };
@@ -90,7 +92,7 @@ namespace ZENVELOR.Tests
             var sent = new List<ServiceDetails>();
             ProjectDetails.Instance.ROLDFBounces = 3;
             foreach (var (type, regulation) in new[] { (CalculationType.APSH, Regulations.BRE), (CalculationType.DF, Regulations.BREEAM), (CalculationType.DF, Regulations.EN17037), (CalculationType.SDA, Regulations.EN17037), (CalculationType.DI, Regulations.BREEAM),
-                (CalculationType.ASE, Regulations.LEED), (CalculationType.UDI, Regulations.EFA), (CalculationType.SGA, Regulations.EN17037), (CalculationType.View, Regulations.EN17037), (CalculationType.ROLDF, Regulations.RightsOfLight) })
+                (CalculationType.ASE, Regulations.LEED), (CalculationType.UDI, Regulations.EFA), (CalculationType.SGA, Regulations.EN17037), (CalculationType.View, Regulations.EN17037), (CalculationType.ROLDF, Regulations.RightsOfLight), (CalculationType.DF, Regulations.BS_EN17037) })
             {
                 // The glare task keeps its grid 0.5 m off the walls (the EN 17037 offset set to 0.5).
                 ProjectDetails.Instance.ClimateDaylighting.SetRegulationOffset(Regulations.EN17037, type == CalculationType.SGA ? 0.5 : 0);
@@ -129,6 +131,11 @@ namespace ZENVELOR.Tests
             // room's area.
             Assert.Equal(1, room.AverageDaylightFactor[Regulations.EN17037].Result[0], 6);
             Assert.Equal(12, computed[2].ClimateCalcFactors[Regulations.EN17037][CalculationType.DF].Result[3], 6);
+            // Each DF is judged by the target its criterion sets on the room: BREEAM's 2 % (R1, Residential with no room type,
+            // takes the default entry), EN 17037's 300 lux and BS EN 17037's 200 lux (default room type) over the weather file's
+            // median diffuse illuminance (30000 lux: its brightest 12 of 24 hours are all daylit ones): 1 % and 0.667 % (0.007 at 3 places).
+            foreach (var (regulation, target) in new[] { (Regulations.BREEAM, 0.02), (Regulations.EN17037, 0.01), (Regulations.BS_EN17037, 0.007) })
+                Assert.Equal(target, ((DFResultDetails)CalculationResults.GetInstance(CalculationType.DF, regulation).GetResults(room)).ReqADF);
             // The sDA (raytracing-based too) goes through the EN sDA post-process: a median lux and
             // the area meeting the target summed over the grid points of the whole room. The stand-in's
             // unobstructed sky puts the file's 150 W/m2 diffuse horizontal on every point at every daylit

@@ -46,7 +46,7 @@ namespace ZENVELOR.GetEntity
                     );
                 }
 
-                if (serviceDetails.Regulation == Regulations.LPILA || serviceDetails.Regulation == Regulations.Section5_4Preveiw)
+                if (serviceDetails.Regulation == Regulations.EN17037 || serviceDetails.Regulation == Regulations.BS_EN17037)
                 {
                     foreach (Room item in serviceDetails.Rooms)
                     {
@@ -54,8 +54,8 @@ namespace ZENVELOR.GetEntity
                     }
                     var epwImporter = new EpwImporter();
                     // The slot index into the result buffer depends on the regulation: 4 for
-                    // LPILA, 2 otherwise.
-                    int privateViewIndex = serviceDetails.Regulation == Regulations.LPILA ? 4 : 2;
+                    // EN17037, 2 otherwise.
+                    int privateViewIndex = serviceDetails.Regulation == Regulations.EN17037 ? 4 : 2;
                     // The median is computed once from the weather file and shared by every room.
                     var median = epwImporter.CalcMedianDiffuseHorizontalIlluminance(ProjectDetails.Instance.WeatherFilePath);
                     foreach (Room item in serviceDetails.Rooms)
@@ -63,7 +63,7 @@ namespace ZENVELOR.GetEntity
                         item.ClimateCalcFactors[serviceDetails.Regulation][serviceDetails.Calc_Type].Result[privateViewIndex] = median;
                     }
                 }
-                else if (serviceDetails.Regulation == Regulations.IESNA)
+                else if (serviceDetails.Regulation == Regulations.BREEAM)
                 {
                     foreach (Room item in serviceDetails.Rooms)
                     {
