@@ -188,7 +188,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             throw new InvalidDataException("Unknown entity: " + kind);
         }
 
-        /// <summary>Writes layers, model-space entities (with their handles, XData and extension-dictionary records), groups and the named-object dictionary's records.</summary>
+        /// <summary>Writes layers, model-space entities (with their handles, the properties jobs read, XData and extension-dictionary records), groups and the named-object dictionary's records.</summary>
         public static void Write(Database db, string fileName)
         {
             var w = new List<string> { "# AutoCAD stand-in drawing" };
@@ -207,6 +207,9 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 int sp = (body + " ").IndexOf(' ');
                 w.Add(body.Substring(0, sp) + "@" + e.Handle + " " + layer + body.Substring(sp));
                 index[id] = index.Count + 1;
+                // The "Prop" properties the jobs read (a 2.5D outline's height, a room outline's width, a label's alignment point), when not 0.
+                foreach (var pi in new[] { "Thickness", "ConstantWidth", "AlignmentPoint" }.Select(n => e.GetType().GetProperty(n)).Where(p => p != null && !p.GetValue(e).Equals(Activator.CreateInstance(p.PropertyType))))
+                    w.Add("Prop " + pi.Name + " " + (pi.GetValue(e) is Point3d p ? S(p) : ((double)pi.GetValue(e)).ToString("R", Inv)));
                 var xd = e.XData?.AsArray();
                 if (xd != null)
                     for (int i = 0; i < xd.Length;)
