@@ -197,17 +197,21 @@ namespace ZallaRiaDataAccess.Tests
         [Fact]
         public void TriangulationGivesTheFacesOfWallsAndFloors()
         {
+            OpenHouseWithASlidingWindowInAWallAt30Degrees();
             var triDal = Dal<ITriangulateDal>("Triangulate");
             triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
-            var ids = new[] { 10, 20 }.Select(i => new ID(new ElementId(i))).ToArray();
+            var ids = new[] { 10, 14, 20 }.Select(i => new ID(new ElementId(i))).ToArray();
 
             var tris = triDal.Triangulate(ids, false).Cast<LightTriangle>().ToList();
 
-            // A box wall and a rectangular floor slab: 6 faces of 2 triangles each.
-            Assert.Equal(24, tris.Count);
-            double m2 = 0.3048 * 0.3048;
-            double wall = 2 * (20 * 0.5 + 20 * 10 + 0.5 * 10), floor = 2 * (20 * 15 + 20 * 1 + 15 * 1);
-            Assert.Equal((wall + floor) * m2, tris.Sum(t => t.Area()), 4);
+            // The outside of the box wall (facing -y) and of the wall turned 30 degrees (facing sin 30, -cos 30): each 20 x 10 ft
+            // and 8 x 10 ft face less the 4 x 4 ft opening its window (W1, W3) cuts through it; the rectangular floor slab (1 ft
+            // thick under z 0) has its underside and four sides below z 0.
+            double m2 = 0.3048 * 0.3048, c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
+            double Outside(double x, double y) => tris.Where(t => t.Normal.X * x + t.Normal.Y * y > 0.999 && new[] { t.P0, t.P1, t.P2 }.All(p => p.Z >= 0)).Sum(t => t.Area());
+            Assert.Equal((20 * 10 - 4 * 4) * m2, Outside(0, -1), 4);
+            Assert.Equal((8 * 10 - 4 * 4) * m2, Outside(s, -c), 4);
+            Assert.Equal((20 * 15 + 2 * (20 * 1 + 15 * 1)) * m2, tris.Where(t => new[] { t.P0, t.P1, t.P2 }.All(p => p.Z <= 0) && new[] { t.P0, t.P1, t.P2 }.Any(p => p.Z < 0)).Sum(t => t.Area()), 4);
         }
 
         // The calculation's model conversion of an element whose geometry comes as meshes (an IFC link's or another
@@ -512,11 +516,9 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(new long[] { 40, 41 }, ids.Select(i => ((ElementId)i.SessionId).Value).OrderBy(v => v));
         }
 
-        // Register a sliding window (two nested panes at different depths) in a wall at 30° to the axes
-        // (RevitWindowHelper.GetSingleFaceVerticesFromFaces boxes the panes in the window's own frame, GetTransform): its
-        // glazing face lies on the outer pane, the side its normal points to.
-        [Fact]
-        public void ASlidingWindowInAWallAt30DegreesIsRegisteredOnItsOuterPane()
+        // The house with wall 14 (8 x 0.5 x 10 ft, drawn by its outline turned 30 degrees and moved 40 ft east) holding W3, a 4 x 4 ft
+        // sliding window: a frame (material 5) whose glass is two nested panes (material 3) at different depths.
+        void OpenHouseWithASlidingWindowInAWallAt30Degrees()
         {
             double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
@@ -529,6 +531,16 @@ namespace ZallaRiaDataAccess.Tests
             uiApp.OpenAndActivateDocument(file);
             File.Delete(file);
             Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+        }
+
+        // Register a sliding window (two nested panes at different depths) in a wall at 30° to the axes
+        // (RevitWindowHelper.GetSingleFaceVerticesFromFaces boxes the panes in the window's own frame, GetTransform): its
+        // glazing face lies on the outer pane, the side its normal points to.
+        [Fact]
+        public void ASlidingWindowInAWallAt30DegreesIsRegisteredOnItsOuterPane()
+        {
+            double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
+            OpenHouseWithASlidingWindowInAWallAt30Degrees();
             var winDal = Dal<IWindowDal>("Window");
             conn.StartTransaction();
             Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(44)) }, conn));

@@ -176,6 +176,8 @@ namespace Autodesk.Revit.DB
                     var hand = f.HandOrientation.IsZeroLength() ? XYZ.BasisX : f.HandOrientation.Normalize(); // a facing straight up keeps X
                     f.transform.BasisX = hand; f.transform.BasisY = f.FacingOrientation; f.transform.BasisZ = hand.CrossProduct(f.FacingOrientation);
                     foreach (var gi in f.extraGeometry.OfType<GeometryInstance>()) { gi.symbol = gi.symbol.GetTransformed(f.transform.Inverse); gi.Transform = f.transform; }
+                    // The insert cuts its opening through its wall, as in the host.
+                    if (f.Host is Wall hw && hw.solid != null && f.get_BoundingBox(null) != null) hw.solid = Solid.Cut(hw.solid, hw.Orientation, f.get_Geometry(null).AllPoints(), hw);
                 });
             }
             if (e is SpatialElement se && se.polygon.Count > 0)
