@@ -551,6 +551,33 @@ namespace ZallaRiaDataAccess.Tests
             Assert.All(face.Vertecies, v => Assert.Equal(0, (v.X / 0.3048 - 40) * s - v.Y / 0.3048 * c, 6));
         }
 
+        // Register a rooflight hosted in the house's flat roof (1 ft thick, z 10..11 ft): its frame spans the roof, its glass (a nested
+        // pane) sits at z 10.4..10.6 ft. RevitWindowHelper takes a roof window's face from the opening it cuts in its roof
+        // (GetHostOpeningPlanarFaces), on the side its upward normal points to: the roof's top, z 11 ft. The calculation's conversion
+        // of the roof has the 4 x 4 ft hole, so its underside is 20 x 15 - 4 x 4 = 284 ft2.
+        [Fact]
+        public void ARooflightIsRegisteredOnTheOpeningItCutsThroughItsRoof()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt")).Concat(new[] {
+                "Roof 25 level=1 box=0,0,10,20,15,11 material=5",
+                "Window 42 level=1 host=25 family=\"Rooflight\" box=8,6,10,12,10,11 material=5 mark=R1",
+                "GenericModel 43 level=1 parent=42 material=3 box=8,6,10.4,12,10,10.6" }));
+            uiApp.OpenAndActivateDocument(file);
+            File.Delete(file);
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var winDal = Dal<IWindowDal>("Window");
+            conn.StartTransaction();
+            Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(42)) }, conn));
+            conn.CommitTransaction();
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
+            var tris = triDal.Triangulate(new[] { new ID(new ElementId(25)) }, false).Cast<LightTriangle>();
+
+            Assert.All(winDal.SelectAll().Single().Face.Vertecies, v => Assert.Equal(11 * 0.3048, v.Z, 6));
+            Assert.Equal(284 * 0.3048 * 0.3048, tris.Where(t => t.Normal.Z < -0.999).Sum(t => t.Area()), 4);
+        }
+
         // ADF with split windows (GetADF -> WindowBll.GetBelowUpperCenter hands sloped panes to the data layer): W1
         // (sill 3 ft, head 7 ft) cut at 5 ft has its lower and upper centres half way up each part, in metres.
         [Fact]

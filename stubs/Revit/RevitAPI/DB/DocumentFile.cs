@@ -176,8 +176,9 @@ namespace Autodesk.Revit.DB
                     var hand = f.HandOrientation.IsZeroLength() ? XYZ.BasisX : f.HandOrientation.Normalize(); // a facing straight up keeps X
                     f.transform.BasisX = hand; f.transform.BasisY = f.FacingOrientation; f.transform.BasisZ = hand.CrossProduct(f.FacingOrientation);
                     foreach (var gi in f.extraGeometry.OfType<GeometryInstance>()) { gi.symbol = gi.symbol.GetTransformed(f.transform.Inverse); gi.Transform = f.transform; }
-                    // The insert cuts its opening through its wall, as in the host.
+                    // The insert cuts its opening through its wall or roof, as in the host.
                     if (f.Host is Wall hw && hw.solid != null && f.get_BoundingBox(null) != null) hw.solid = Solid.Cut(hw.solid, hw.Orientation, f.get_Geometry(null).AllPoints(), hw);
+                    if (f.Host is RoofBase hr && hr.solid != null && f.get_BoundingBox(null) != null) hr.solid = Solid.Cut(hr.solid, XYZ.BasisZ, f.get_Geometry(null).AllPoints(), hr, f.FacingOrientation);
                 });
             }
             if (e is SpatialElement se && se.polygon.Count > 0)

@@ -537,16 +537,17 @@ namespace Autodesk.Revit.DB
         }
         internal static Solid Box(XYZ min, XYZ max, Element owner, ElementId materialId) =>
             Extrude(new List<XYZ> { min, new XYZ(max.X, min.Y, min.Z), new XYZ(max.X, max.Y, min.Z), new XYZ(min.X, max.Y, min.Z) }, XYZ.BasisZ, max.Z - min.Z, owner, materialId);
-        /// <summary>The boxes a wall cut by its inserts is made of, in the wall's own frame (null: not cut).</summary>
+        /// <summary>The boxes a wall or roof cut by its inserts is made of, in the host's own frame, boxesFrame (null: not cut).</summary>
         internal List<XYZ[]> boxes;
-        /// <summary>A wall less the opening a hosted insert cuts through it, as in the host: in the wall's own frame (X along it, Y to its
-        /// exterior, Z up), where a wall drawn as a box or by a turned rectangle is a box, the insert's extent along and up the wall is cut
-        /// through the whole thickness; the pieces round the opening are left. A wall of another shape is left uncut.</summary>
-        internal static Solid Cut(Solid s, XYZ exterior, IEnumerable<XYZ> insert, Element owner)
+        internal Transform boxesFrame;
+        /// <summary>A wall (or flat roof) less the opening a hosted insert cuts through it, as in the host: in the host's own frame (X along
+        /// it, Y to its exterior, Z up the wall: for a roof, Y up and Z along its first insert's facing), where a host drawn as a box or by a turned
+        /// rectangle is a box, the insert's extent along and up the host is cut through the whole thickness; the pieces round the opening
+        /// are left, each side of the opening a face of its own (the faces the insert generates). A host of another shape is left uncut.</summary>
+        internal static Solid Cut(Solid s, XYZ exterior, IEnumerable<XYZ> insert, Element owner, XYZ up = null)
         {
-            var frame = Transform.Identity;
-            frame.BasisY = exterior.Normalize();
-            frame.BasisX = frame.BasisY.CrossProduct(XYZ.BasisZ);
+            var frame = s.boxesFrame ?? Transform.Identity;
+            if (s.boxesFrame == null) { frame.BasisY = exterior.Normalize(); frame.BasisZ = up?.Normalize() ?? XYZ.BasisZ; frame.BasisX = frame.BasisY.CrossProduct(frame.BasisZ); }
             XYZ[] Bounds(IEnumerable<XYZ> pts) { var l = pts.Select(frame.Inverse.OfPoint).ToList(); return new[] { new XYZ(l.Min(p => p.X), l.Min(p => p.Y), l.Min(p => p.Z)), new XYZ(l.Max(p => p.X), l.Max(p => p.Y), l.Max(p => p.Z)) }; }
             var boxes = s.boxes ?? new List<XYZ[]> { Bounds(s.Points()) };
             var size = boxes[0][1] - boxes[0][0];
@@ -558,10 +559,11 @@ namespace Autodesk.Revit.DB
                 XYZ a = b[0], c = b[1];
                 double x0 = Math.Max(a.X, cut[0].X), x1 = Math.Min(c.X, cut[1].X), z0 = Math.Max(a.Z, cut[0].Z), z1 = Math.Min(c.Z, cut[1].Z);
                 if (x1 <= x0 || z1 <= z0) { pieces.Add(b); continue; }
-                pieces.AddRange(new[] { new[] { a, new XYZ(x0, c.Y, c.Z) }, new[] { new XYZ(x1, a.Y, a.Z), c }, new[] { new XYZ(x0, a.Y, a.Z), new XYZ(x1, c.Y, z0) }, new[] { new XYZ(x0, a.Y, z1), new XYZ(x1, c.Y, c.Z) } }
+                double[] xs = { a.X, x0, x1, c.X }, zs = { a.Z, z0, z1, c.Z };
+                pieces.AddRange(Enumerable.Range(0, 9).Where(i => i != 4).Select(i => new[] { new XYZ(xs[i % 3], a.Y, zs[i / 3]), new XYZ(xs[i % 3 + 1], c.Y, zs[i / 3 + 1]) })
                     .Where(p => p[1].X - p[0].X > 1e-9 && p[1].Z - p[0].Z > 1e-9));
             }
-            var r = new Solid { boxes = pieces };
+            var r = new Solid { boxes = pieces, boxesFrame = frame };
             var material = s.faces.items.FirstOrDefault()?.materialId ?? ElementId.InvalidElementId;
             foreach (var p in pieces) r.faces.items.AddRange(((Solid)Box(p[0], p[1], owner, material).Transformed(frame)).faces.items);
             return r;
