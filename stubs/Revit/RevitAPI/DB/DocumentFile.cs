@@ -178,7 +178,7 @@ namespace Autodesk.Revit.DB
                     foreach (var gi in f.extraGeometry.OfType<GeometryInstance>()) { gi.symbol = gi.symbol.GetTransformed(f.transform.Inverse); gi.Transform = f.transform; }
                     // The insert cuts its opening through its wall or roof, as in the host.
                     if (f.Host is Wall hw && hw.solid != null && f.get_BoundingBox(null) != null) hw.solid = Solid.Cut(hw.solid, hw.Orientation, f.get_Geometry(null).AllPoints(), hw);
-                    if (f.Host is RoofBase hr && hr.solid != null && f.get_BoundingBox(null) != null) hr.solid = Solid.Cut(hr.solid, XYZ.BasisZ, f.get_Geometry(null).AllPoints(), hr, f.FacingOrientation);
+                    if (f.Host is RoofBase hr && hr.solid != null && f.get_BoundingBox(null) != null) hr.solid = Solid.Cut(hr.solid, XYZ.BasisZ, f.get_Geometry(null).AllPoints(), hr, hand);
                 });
             }
             if (e is SpatialElement se && se.polygon.Count > 0)

@@ -541,13 +541,13 @@ namespace Autodesk.Revit.DB
         internal List<XYZ[]> boxes;
         internal Transform boxesFrame;
         /// <summary>A wall (or flat roof) less the opening a hosted insert cuts through it, as in the host: in the host's own frame (X along
-        /// it, Y to its exterior, Z up the wall: for a roof, Y up and Z along its first insert's facing), where a host drawn as a box or by a turned
+        /// it, Y to its exterior, Z up the wall: for a roof, Y up and Z along its first insert's hand), where a host drawn as a box or by a turned
         /// rectangle is a box, the insert's extent along and up the host is cut through the whole thickness; the pieces round the opening
         /// are left, each side of the opening a face of its own (the faces the insert generates). A host of another shape is left uncut.</summary>
-        internal static Solid Cut(Solid s, XYZ exterior, IEnumerable<XYZ> insert, Element owner, XYZ up = null)
+        internal static Solid Cut(Solid s, XYZ exterior, IEnumerable<XYZ> insert, Element owner, XYZ along = null)
         {
             var frame = s.boxesFrame ?? Transform.Identity;
-            if (s.boxesFrame == null) { frame.BasisY = exterior.Normalize(); frame.BasisZ = up?.Normalize() ?? XYZ.BasisZ; frame.BasisX = frame.BasisY.CrossProduct(frame.BasisZ); }
+            if (s.boxesFrame == null) { frame.BasisY = exterior.Normalize(); frame.BasisZ = along?.Normalize() ?? XYZ.BasisZ; frame.BasisX = frame.BasisY.CrossProduct(frame.BasisZ); }
             XYZ[] Bounds(IEnumerable<XYZ> pts) { var l = pts.Select(frame.Inverse.OfPoint).ToList(); return new[] { new XYZ(l.Min(p => p.X), l.Min(p => p.Y), l.Min(p => p.Z)), new XYZ(l.Max(p => p.X), l.Max(p => p.Y), l.Max(p => p.Z)) }; }
             var boxes = s.boxes ?? new List<XYZ[]> { Bounds(s.Points()) };
             var size = boxes[0][1] - boxes[0][0];
