@@ -783,8 +783,8 @@ namespace ZENVELOR.Controls
             scene = new NoAccelStructure(null);
             scene.SkyColor = new LightVector(0.53, 0.81, 0.92);
             scene.Mesh = mesh;
-            SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(SkyType.CIE_CLEAR, 0, 0, 0, DateTime.Now, null);
-            intg = DravoVan.Integrator.IntegratorFactory.Create(RaytracingMethod.BDPT, 1, ImageMode.COLOR, ShadingMode.TOBLER, 1, default(DateTime), default(DateTime), 60, null);
+            SkyIlluminance.SkyDistribution = SkyIlluminanceFactory.CreateBySkyType(SkyType.Clear, 0, 0, 0, DateTime.Now, null);
+            intg = DravoVan.Integrator.IntegratorFactory.Create(RaytracingMethod.Bidirectional, 1, ImageMode.COLOR, ShadingMode.TOBLER, 1, default(DateTime), default(DateTime), 60, null);
             intg.PathLength = 2;
             intg.MaxPathLength = 10;
             intg.PixelSamples = 100;
