@@ -387,29 +387,32 @@ namespace SelreVel.Tests
             Assert.DoesNotContain(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => images.Contains(e.Name) || e.Name == loss);
         }
 
-        // Rights of light: the ROL task carries no sky; the next idle turn draws the room's existing sky visibility
-        // (set by hand: lit in the room's northern half, away from its south windows) as the room's result image,
-        // the room's north in the image's top rows, coloured as the ROL legend colours lit and unlit.
+        // Rights of light and daylight distribution: the ROL and DD tasks carry no sky; the next idle turn draws the room's
+        // existing sky visibility (set by hand: lit in the room's northern half, away from its south windows) as the
+        // room's result image, the room's north in the image's top rows, coloured as the task's legend colours lit and unlit.
         [Fact]
         public void CalculationServiceRevit_DrawsTheRoomsRolImageWithItsNorthAtTheTop()
         {
             Convert(false);
-            var service = new Service();
-            var info = new CalculationInfo(CalculationType.ROL, Regulations.BRE, true, false, true);
-            service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.ROL, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
-            App.RaiseIdling();
-            var room = service.Sent.Rooms.Single();
-            room.AreaGridPoints.Concat(room.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Y > 2.2 ? 1 : 0);
-            service.Sent.IsComplete = true;
-            service.JobDone(service.Sent);
-            App.RaiseIdling();
-            var mode = LegendSettings.Instance.LegendMode;
-            var legend = LegendSettings.Instance.GetCalcTypeActiveLegendInfo(CalculationType.ROL, ref mode);
-            legend.InitializeLegendResults(mode, GROUPS.EXISTING);
-            using (var bmp = new System.Drawing.Bitmap(Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, CalculationType.ROL, GROUPS.EXISTING, false)))
+            foreach (var type in new[] { CalculationType.ROL, CalculationType.DD })
             {
-                Assert.Equal(LegendSettings.InterpolateColor(legend.LegendResults, mode, 1).ToArgb(), bmp.GetPixel(bmp.Width / 2, bmp.Height / 10).ToArgb());
-                Assert.Equal(LegendSettings.InterpolateColor(legend.LegendResults, mode, 0).ToArgb(), bmp.GetPixel(bmp.Width / 2, bmp.Height * 9 / 10).ToArgb());
+                var service = new Service();
+                var info = new CalculationInfo(type, Regulations.BRE, true, false, true);
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
+                App.RaiseIdling();
+                var room = service.Sent.Rooms.Single();
+                room.AreaGridPoints.Concat(room.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Y > 2.2 ? 1 : 0);
+                service.Sent.IsComplete = true;
+                service.JobDone(service.Sent);
+                App.RaiseIdling();
+                var mode = LegendSettings.Instance.LegendMode;
+                var legend = LegendSettings.Instance.GetCalcTypeActiveLegendInfo(type, ref mode);
+                legend.InitializeLegendResults(mode, GROUPS.EXISTING);
+                using (var bmp = new System.Drawing.Bitmap(Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, type, GROUPS.EXISTING, false)))
+                {
+                    Assert.Equal(LegendSettings.InterpolateColor(legend.LegendResults, mode, 1).ToArgb(), bmp.GetPixel(bmp.Width / 2, bmp.Height / 10).ToArgb());
+                    Assert.Equal(LegendSettings.InterpolateColor(legend.LegendResults, mode, 0).ToArgb(), bmp.GetPixel(bmp.Width / 2, bmp.Height * 9 / 10).ToArgb());
+                }
             }
         }
 

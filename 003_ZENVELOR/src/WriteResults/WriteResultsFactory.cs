@@ -83,6 +83,7 @@ namespace ZENVELOR.WriteResults
                 HashSet<CalculationType> revitCalcTypes = new HashSet<CalculationType>()
                 {
                     CalculationType.ROL,
+                    CalculationType.DD,
                     CalculationType.AMENITY,
                     CalculationType.EU14351Whole
                 };
