@@ -416,6 +416,26 @@ namespace SelreVel.Tests
             }
         }
 
+        // Daylight distribution: the engine traces a Revit room's DD lit area over its grid (every point sees sky here) and
+        // the write-back stores it; the room as read for the task carries the contour slots the trace fills.
+        [Fact]
+        public void CalculationServiceRevit_WritesTheDdLitAreaTheEngineTracedOverTheRoom()
+        {
+            Convert(false);
+            var service = new Service();
+            service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DD, GROUPS.EXISTING, "EXISTING", false, new CalculationInfo(CalculationType.DD, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+            App.RaiseIdling();
+            var room = service.Sent.Rooms.Single();
+            room.AreaGridPoints.Concat(room.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = 1);
+            var roomBll = new DrasaVan.BusinessLayer.RoomBll();
+            roomBll.CalculateContour(room, roomBll.GetCalculationFactor(CalculationType.DD), CalculationType.DD, GROUPS.EXISTING);
+            service.Sent.IsComplete = true;
+            service.JobDone(service.Sent);
+            App.RaiseIdling();
+            // Room 101 is 19 x 14 ft: 266 ft2 x 0.09290304 m2/ft2 = 24.7122 m2, all of it lit.
+            Assert.Equal(24.7122, Math.Round(Ui.RoomBll.GetAll().Single(r => r.Name == room.Name).LitAreas[CalculationType.DD].Result[0], 4));
+        }
+
         // Model tools: TriCommand draws the converted EXISTING model's triangles. In a project placed at large shared
         // coordinates (the stand-in has no file key for it) the conversion moves the model near the origin by the
         // translation point; the triangles are drawn back where the walls stand.

@@ -622,6 +622,8 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 			{
 				doubleResultMap.GetValueOrDefault(RoomResultKey.DDEx, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.DDPr, -1)
 			});
+			// The DD contour traces its lit area into these slots (ROL and DD, existing and proposed, as the AutoCAD room has).
+			r.ContourFaces = Enumerable.Range(0, 4).Select(i => new ContourFacesWrapper()).ToArray();
 
 			// BREEAM has no median value, and its third slot is always -1 to keep the same length
 			// as EN and BSEN.
