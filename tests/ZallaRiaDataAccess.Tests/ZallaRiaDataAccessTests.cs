@@ -521,12 +521,18 @@ namespace ZallaRiaDataAccess.Tests
         void OpenHouseWithASlidingWindowInAWallAt30Degrees()
         {
             double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt")).Concat(new[] {
+            OpenHouseWith(
                 "Wall 14 level=1 z=0 height=10 material=4 poly=" + Turned30(0, 0, 8, 0.5, 40) + FormattableString.Invariant($" orientation={s},{-c},0"),
                 "Window 44 level=1 host=14 material=5 z=3 height=4 mark=W3 poly=" + Turned30(2, 0, 6, 0.5, 40),
                 "GenericModel 45 level=1 parent=44 material=3 z=3 height=4 poly=" + Turned30(2, 0, 4, 0.2, 40) + FormattableString.Invariant($" facing={s},{-c},0"),
-                "GenericModel 46 level=1 parent=44 material=3 z=3 height=4 poly=" + Turned30(4, 0.3, 6, 0.5, 40) + FormattableString.Invariant($" facing={s},{-c},0") }));
+                "GenericModel 46 level=1 parent=44 material=3 z=3 height=4 poly=" + Turned30(4, 0.3, 6, 0.5, 40) + FormattableString.Invariant($" facing={s},{-c},0"));
+        }
+
+        // Opens the sample house with the given elements added, as the register pane finds it.
+        void OpenHouseWith(params string[] lines)
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt")).Concat(lines));
             ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
             uiApp.OpenAndActivateDocument(file);
             File.Delete(file);
@@ -558,14 +564,9 @@ namespace ZallaRiaDataAccess.Tests
         [Fact]
         public void ARooflightIsRegisteredOnTheOpeningItCutsThroughItsRoof()
         {
-            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
-            File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt")).Concat(new[] {
-                "Roof 25 level=1 box=0,0,10,20,15,11 material=5",
+            OpenHouseWith("Roof 25 level=1 box=0,0,10,20,15,11 material=5",
                 "Window 42 level=1 host=25 family=\"Rooflight\" box=8,6,10,12,10,11 material=5 mark=R1",
-                "GenericModel 43 level=1 parent=42 material=3 box=8,6,10.4,12,10,10.6" }));
-            uiApp.OpenAndActivateDocument(file);
-            File.Delete(file);
-            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+                "GenericModel 43 level=1 parent=42 material=3 box=8,6,10.4,12,10,10.6");
             var winDal = Dal<IWindowDal>("Window");
             conn.StartTransaction();
             Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(42)) }, conn));
