@@ -195,6 +195,8 @@ namespace BrameRo.DataAccessLayer
             UDIContourPr,
             ViewContourEx,
             ViewContourPr,
+            ROLDFContourEx,
+            ROLDFContourPr,
             TextsHandle,
             SolidHandle,
             CalcValues

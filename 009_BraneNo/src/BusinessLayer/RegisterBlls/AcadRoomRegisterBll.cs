@@ -386,21 +386,23 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
         private void UpdateContourLayers(Room r, string oldid, IConnectionDal conn)
         {
-            // Indexed by position in ContourIds (RoomDictionaryKeys.ContourKeys): even indexes are
-            // existing and odd are proposed, and 4 and 5 are the ROL and DD loss/gain hatches.
-            // Entries beyond this list are skipped.
+            // Indexed by position in ContourIds (RoomDictionaryKeys.ContourKeys): a slot is the
+            // existing group's when the writers put that group's result there (Room.GetContourArrayIndex),
+            // and 4 and 5 are the ROL and DD loss/gain hatches. Slots 16 to 18 (point in time, glare,
+            // DI) take either group's result and are skipped, as are entries beyond this list.
             List<BridaNex.Helper.CalculationType> calcs = new List<BridaNex.Helper.CalculationType>() { BridaNex.Helper.CalculationType.ROL, BridaNex.Helper.CalculationType.ROL, BridaNex.Helper.CalculationType.DD,
                 BridaNex.Helper.CalculationType.DD,BridaNex.Helper.CalculationType.ROL, BridaNex.Helper.CalculationType.DD, BridaNex.Helper.CalculationType.DF, BridaNex.Helper.CalculationType.DF,
                 BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.CalculationType.ASE, BridaNex.Helper.CalculationType.UDI,  BridaNex.Helper.CalculationType.UDI,
-                BridaNex.Helper.CalculationType.View, BridaNex.Helper.CalculationType.View };
+                BridaNex.Helper.CalculationType.View, BridaNex.Helper.CalculationType.View, BridaNex.Helper.CalculationType.None, BridaNex.Helper.CalculationType.None,
+                BridaNex.Helper.CalculationType.None, BridaNex.Helper.CalculationType.ROLDF, BridaNex.Helper.CalculationType.ROLDF };
 
             for (int i = 0; i < r.ContourIds.Length; i++)
             {
                 var cids = r.ContourIds[i];
-                if (cids != null && cids.Ids.Count > 0 && i < calcs.Count)
+                if (cids != null && cids.Ids.Count > 0 && i < calcs.Count && calcs[i] != BridaNex.Helper.CalculationType.None)
                 {
                     bool includeFloorName = i == 4 || i == 5;
-                    var wp = i % 2 == 0 ? BridaNex.Helper.GROUPS.EXISTING : BridaNex.Helper.GROUPS.PROPOSED;
+                    var wp = i == Room.GetContourArrayIndex(calcs[i], BridaNex.Helper.GROUPS.EXISTING)[1] ? BridaNex.Helper.GROUPS.EXISTING : BridaNex.Helper.GROUPS.PROPOSED;
                     var calc = calcs[i];
 
                     // Only the first six contour slots may hold the -1 placeholder handle, which
