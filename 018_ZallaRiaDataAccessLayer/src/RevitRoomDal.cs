@@ -625,12 +625,12 @@ namespace ZallaRia.DataAccessLayer
                         if (!revitWindowDal.IsWindowRegistered(win, wrapWindow.Schema, ref schemaEntity, linkedModelElementId, linkedModelSchemaEntities)) continue;
 
                         string[] bf = wrapper.WrapName(win, schemaEntity, EntityType.Win);
-                        // At least a building and a floor are needed. The floor is lowercased here
-                        // and the building is kept as it is.
+                        // At least a building and a floor are needed. The floor (the window's level, by which rooms look
+                        // windows up, not an overridden floor name) is lowercased here and the building is kept as it is.
                         if (bf == null || bf.Length < 2) continue;
 
                         string building = bf[0];
-                        string floor = bf[1].ToLower();
+                        string floor = win.GetWindowLevelName().ToLower();
                         tupledRevitWins.Add(Tuple.Create<Element, string, string>(win, building, floor));
                     }
                     catch { }

@@ -69,8 +69,11 @@ namespace SelreVel.Tests
             }
             foreach (var id in ui.EntityBll.GetEntitiesByLayer("Windows"))
                 Assert.True(windowBll.Add(new Window { Id = id, Name = ((Window)id.NativeObject).Name, FloorName = ((Window)id.NativeObject).FloorName, BuildingName = "Current" }, false, transaction));
-            // The group form makes the EXISTING group of the registered rooms and windows.
-            ui.GroupBll.Add("EXISTING", ui.WindowBll.GetAll().Select(w => w.Id).Concat(ui.RoomBll.GetAll().Select(r => r.Id)).ToList(), false);
+            // The register pane makes RG_ALL of its (one) room; the group form makes the EXISTING group of the model picked
+            // through its filter, which refuses the room: the walls, floor, windows and the neighbouring block.
+            ui.GroupBll.Add("RG_ALL", ui.RoomBll.GetAll().Select(r => r.Id).ToList(), false);
+            Console.SetIn(new StringReader("10 11 12 13 20 30 40 41 50\n"));
+            ui.GroupBll.Add("EXISTING", ui.EntityBll.GetEntitiesFromCommand("Select entities for group EXISTING", FilterType.Group, new HashSet<string> { "Rooms" }).ToList(), false);
             transaction.CommitTransaction();
         }
 
@@ -119,7 +122,7 @@ namespace SelreVel.Tests
             Assert.Equal("D1", App.ActiveUIDocument.Document.GetElement(new ElementId(42)).get_Parameter(BuiltInParameter.ALL_MODEL_MARK).AsString());
         }
 
-        // Reports: the export dialog's service writes the CSV report of the EXISTING group's rooms (its
+        // Reports: the export dialog's service writes the CSV report of the RG_ALL group's rooms (its
         // generator runs on a worker thread, the rest on the host's message loop); W1's row carries the
         // building, level, room number and window mark read back from the model and the VSC results the
         // calculation wrote onto the window (rounded to 2 places, written with 6), facing south.
@@ -136,7 +139,7 @@ namespace SelreVel.Tests
             calc.JobDone(calc.Sent);
             App.RaiseIdling();
             var service = new ZENVELOR.CommonForms.Service.ReportExportService(Ui);
-            service.ExportReport(false, true, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true, true) { GroupName = "EXISTING" } });
+            service.ExportReport(false, true, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true, true) { GroupName = "RG_ALL" } });
             var file = Path.Combine(service.reportDir, "house-VSC.csv");
             for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains("Window Ref")); i++) { System.Threading.Thread.Sleep(200); System.Windows.Forms.Application.DoEvents(); }
             Assert.Contains("Room Ref,Room Attribute,Property Type,Room Use,Window Ref,Window Attribute,VSC Existing,VSC Proposed", File.ReadAllText(file));
@@ -198,8 +201,8 @@ namespace SelreVel.Tests
             ReportSettings.Instance.CalcRoomSunlights = true;
         }
 
-        // Room results: BREEAM DF, EN 17037 sDA, BREEAM daylight illuminance and view tasks on the EXISTING
-        // group, computed by DravoVan through the Radiance stand-in (on PATH and as the Radiance bin folder;
+        // Room results: BREEAM DF, EN 17037 sDA, BREEAM daylight illuminance and view tasks on the RG_ALL rooms
+        // in the EXISTING model, computed by DravoVan through the Radiance stand-in (on PATH and as the Radiance bin folder;
         // DF tasks need epw2wea) on the model as the calculation dialog's Convert leaves it (the Radiance sky
         // patches sDA and DI read, the grid scene the view engine traces, loaded as the service loads it) and
         // a one-day weather file, are written back by the next idle turn: each result goes on the room and its
@@ -227,7 +230,7 @@ namespace SelreVel.Tests
             {
                 var service = new Service();
                 var info = new CalculationInfo(type, regulation, true, false, true);
-                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, regulation) });
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_ALL", false, info, RenderingMethod.CPU, false, regulation) });
                 App.RaiseIdling();
                 var sent = service.Sent;
                 var calc = DrasaVan.BusinessLayer.Calculation.CalculationFactory.CreateCalculation(RenderingMethod.CPU, type, sent.Regulation, 90, 90);
@@ -250,7 +253,7 @@ namespace SelreVel.Tests
                 Func<string, double> texture = n => ((Autodesk.Revit.DB.Visual.AssetPropertyDouble)((Autodesk.Revit.DB.Visual.Asset)diffuse.GetConnectedProperty(0)).FindByName(n)).Value;
                 Assert.Equal(-texture("texture_RealWorldScaleX") / 2, texture("texture_RealWorldOffsetX"), 3);
                 Assert.Equal(-texture("texture_RealWorldScaleY") / 2, texture("texture_RealWorldOffsetY"), 3);
-                new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, regulation) });
+                new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_ALL", false, info, RenderingMethod.CPU, false, regulation) });
                 App.RaiseIdling();
                 Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements(), e => e.Name == material.Name);
             }
@@ -262,7 +265,7 @@ namespace SelreVel.Tests
             {
                 var service = new Service();
                 var info = new CalculationInfo(CalculationType.DF, Regulations.BREEAM, true, false, true);
-                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BREEAM) });
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "RG_ALL", false, info, RenderingMethod.CPU, false, Regulations.BREEAM) });
                 App.RaiseIdling();
                 var sent = service.Sent;
                 sent.Rooms.Single().AreaGridPoints.ForEach(p => p.Results[0] = 2);
@@ -273,7 +276,7 @@ namespace SelreVel.Tests
                 var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1"));
                 var drawn = sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).Where(p => sfm.GetResultSchema(p.ResultIndex).Name == "DF_EXISTING").ToList();
                 Assert.Equal(sent.Rooms.Single().AreaGridPoints.Count, drawn.Single().Values.Count);
-                new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BREEAM) });
+                new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "RG_ALL", false, info, RenderingMethod.CPU, false, Regulations.BREEAM) });
                 App.RaiseIdling();
                 Assert.DoesNotContain(sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData), p => sfm.GetResultSchema(p.ResultIndex).Name == "DF_EXISTING");
             }
@@ -398,7 +401,7 @@ namespace SelreVel.Tests
             {
                 var service = new Service();
                 var info = new CalculationInfo(type, Regulations.BRE, true, false, true);
-                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_ALL", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
                 App.RaiseIdling();
                 var room = service.Sent.Rooms.Single();
                 room.AreaGridPoints.Concat(room.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Y > 2.2 ? 1 : 0);
@@ -423,7 +426,7 @@ namespace SelreVel.Tests
         {
             Convert(false);
             var service = new Service();
-            service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DD, GROUPS.EXISTING, "EXISTING", false, new CalculationInfo(CalculationType.DD, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+            service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DD, GROUPS.EXISTING, "RG_ALL", false, new CalculationInfo(CalculationType.DD, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
             App.RaiseIdling();
             var room = service.Sent.Rooms.Single();
             room.AreaGridPoints.Concat(room.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = 1);
@@ -455,8 +458,8 @@ namespace SelreVel.Tests
                 Assert.Equal(Result.Succeeded, Run("TriCommand", "1\n1\n").Item1);
                 var drawn = new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements().Where(e => e.Name == "SELLARIO_Triangles").Select(e => e.get_BoundingBox(null)).ToList();
                 Assert.NotEmpty(drawn);
-                // The group's extent in feet: room 101 starts at x = 0.5, W2's outer pane (the east wall's face) lies at x = 20.
-                Assert.Equal((0.5, 20.0), (Math.Round(drawn.Min(b => b.Min.X), 3), Math.Round(drawn.Max(b => b.Max.X), 3)));
+                // The group's extent in feet: the west wall's outer face and the neighbouring block start at x = 0, the block ends at x = 30.
+                Assert.Equal((0.0, 30.0), (Math.Round(drawn.Min(b => b.Min.X), 3), Math.Round(drawn.Max(b => b.Max.X), 3)));
                 Run("TriCommand", "2\n");
             }
             finally
@@ -987,6 +990,40 @@ namespace SelreVel.Tests
                 restored.Description = description;
                 restored.OverrideFloorName = false;
                 update(restored);
+            }
+        }
+
+        // Modify window pane: a window without a room link (as a curtain panel's: its room finds it by its level) whose floor
+        // name the pane overrode is still its room's window in the room's ADF task, prepared after the next command's start.
+        [Fact]
+        public void ModifyWindowFloorName_KeepsTheUnlinkedWindowInItsRoomsAdfTask()
+        {
+            var windowBll = (WindowRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
+            var doc = App.ActiveUIDocument.Document;
+            var toRoom = typeof(FamilyInstance).GetField("toRoomId", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            Func<Window> window = () => Ui.WindowBll.GetAll().Single(w => w.Name == "W2");
+            Action<Window> update = w => { using (var t = new Transaction(doc, "Window")) { t.Start(); windowBll.Update(w); t.Commit(); } };
+            toRoom.SetValue(doc.GetElement(new ElementId(41)), ElementId.InvalidElementId);
+            var overridden = window();
+            overridden.FloorName = "Mezzanine";
+            overridden.OverrideFloorName = true;
+            update(overridden);
+            try
+            {
+                Convert(false);
+                InitilizeUiBase();
+                var service = new Service();
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.ADF, GROUPS.EXISTING, "RG_ALL", false, new CalculationInfo(CalculationType.ADF, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+                App.RaiseIdling();
+                Assert.Equal(new[] { "W1", "W2" }, service.Sent.Rooms.Single().Windows.Select(w => w.Name).OrderBy(n => n));
+            }
+            finally
+            {
+                toRoom.SetValue(doc.GetElement(new ElementId(41)), new ElementId(30));
+                var restored = window();
+                restored.OverrideFloorName = false;
+                update(restored);
+                InitilizeUiBase();
             }
         }
 
