@@ -192,7 +192,7 @@ namespace SelteVel.Reports
             TagsToReplaceByValue["<Date>"] = cDate.ToString("MMMM/yyyy");
             var roomsCast = rooms.OfType<Room>().ToList();
             {
-                var calcType = "ROL";
+                var calcType = AddGroupName(ROL, "ROL");
                 OpenReport(calcType, false);
                 var rolSheetIndex = ExcelSheetIndicesByCalcType["ROL"];
                 var summarySheetIndex = ExcelSheetIndicesByCalcType["ROL-Summary"];

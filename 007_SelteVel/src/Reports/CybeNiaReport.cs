@@ -304,7 +304,7 @@ namespace SelteVel.Reports
 
             bool calcRoomSunlights = ReportSettings.Instance.CalcRoomSunlights;
 
-            OpenReport($"VSC-APSH", SelfTest);
+            OpenReport(AddGroupName(reportDelegatesDict.ContainsKey(CalculationType.VSC) ? CalculationType.VSC : CalculationType.APSH, "VSC-APSH"), SelfTest);
 
             // The room summary sheets are copied from the summary templates before any sheet is
             // filled, so the copies start from the untouched layout.
@@ -351,7 +351,7 @@ namespace SelteVel.Reports
             List<Room> roomEnts = rooms.OfType<Room>().ToList();
 
 
-            string name = "ROL";
+            string name = AddGroupName(CalculationType.ROL, "ROL");
             OpenReport(name, false);
             int sheetIndex = ExcelSheetIndicesByCalcType["ROL"];
             int summarySheetIndex = ExcelSheetIndicesByCalcType["ROL-Summary"];
@@ -378,7 +378,7 @@ namespace SelteVel.Reports
             bool tempSelfTest = SelfTest;
             SelfTest = false;
             List<Room> roomEnts = rooms.OfType<Room>().ToList();
-            OpenReport($"DD", SelfTest);
+            OpenReport(AddGroupName(CalculationType.DD, "DD"), SelfTest);
 
             var ddResults = CalculationResults.GetInstance(CalculationType.DD, Regulations.BREEAMTRA, "meter");
 
