@@ -196,7 +196,7 @@ namespace SelteVel.Reports
         #endregion
 
         #region DefineColumnHeaders Methods
-        private void DefineAmenityColumnHeaders()
+        protected void DefineAmenityColumnHeaders()
         {
             List<ColumnInfo> headers = new List<ColumnInfo>();
 

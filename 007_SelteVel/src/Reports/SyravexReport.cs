@@ -519,7 +519,8 @@ namespace SelteVel.Reports
             OpenReport("AMENITY", SelfTest);
             // Amenity results are written to the template's own ADF_CALC sheet rather than to a
             // new sheet.
-            excelGenerator.GetSheet(SheetNumber.ADF_CALC); //using the sheet already in the template instead.
+            excelGenerator.SetupNewSheet(SheetNumber.ADF_CALC); //using the sheet already in the template instead.
+            DefineAmenityColumnHeaders();
             CreateAmenity(damenAdf);
             excelGenerator.DeleteUnusedSheets(SheetNumber.ADF_CALC);
             excelGenerator.SaveReport(ReportPath);
