@@ -406,7 +406,7 @@ namespace ZENVELOR.Tests
         // Write-back of the sun writers: CalculationService prepares a DD, an ADF and an SE task on the room
         // group RG_R1 and an AMENITY task on an amenity registered as the register palette registers
         // it (or picked in the dialog), and WriteResult, as on the service's JobDone, puts the results on the drawing's room,
-        // window and amenity. DravoVan computes the DD and ADF (2 m wall 10 m to the south). SE and amenity
+        // window and amenity. DravoVan computes the DD and ADF (2 m wall 10 m to the south, R1's west wall). SE and amenity
         // sunlight take their sun positions from the EvdeFen service, whose named pipe Mono does not
         // carry: the window's SE minutes and the amenity's sun counts are set where SECalcHelper and
         // RayAmenityCalc put them, and AmenityBll draws the amenity's contour as RayAmenityCalc does.
@@ -420,7 +420,7 @@ namespace ZENVELOR.Tests
             var id = ui.EntityBll.InsertEntity(ui.EntityBll.CreatePolyline(new List<Point3D> { new Point3D(0, -8, 0), new Point3D(4, -8, 0), new Point3D(4, -4, 0), new Point3D(0, -4, 0) }), "Model");
             var amenity = new Amenity { Face = entity.SelectFaceBy(id, null), Name = "A1", FloorName = "L00", BuildingName = "B1" };
             Assert.True(AmenityRegisterBll.GetInstance().Add(amenity, ui.GetTranslationPoint(amenity.Face.Vertecies[0]), false));
-            InstallDravoVanBehindAWall();
+            InstallDravoVanBehindAWall(true);
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
@@ -446,7 +446,7 @@ namespace ZENVELOR.Tests
             }
 
             // The room logic the engine draws the DD contours with, as the DravoVan tests hand it.
-            Run(CalculationType.DD, "RG_R1", Regulations.BRE, (c, s) => { c.BllObject = new RoomBll(); c.CalcRooms(s.Rooms, s.RenderingGroups); });
+            var dd = Run(CalculationType.DD, "RG_R1", Regulations.BRE, (c, s) => { c.BllObject = new RoomBll(); c.CalcRooms(s.Rooms, s.RenderingGroups); }).Rooms.Single();
             var adfWindow = Run(CalculationType.ADF, "RG_R1", Regulations.BRE, (c, s) => c.CalcRooms(s.Rooms, s.RenderingGroups)).Rooms.Single().Windows.Single();
             var adf = adfWindow.SkyComponents[6];
             Run(CalculationType.SE, "RG_R1", Regulations.LEED, (c, s) => s.Rooms.Single().Windows.Single().SunlightExposure[0] = 90);
@@ -460,9 +460,11 @@ namespace ZENVELOR.Tests
             });
             timer.Dispose();
 
-            // The whole 4 x 3 m room sees the sky over the wall; the window's SE minutes; the amenity's
-            // sunlit area, about its northern half.
+            // The whole 4 x 3 m room sees the sky over the wall, also along its west wall (behind the window's
+            // plane), whose perimeter points are traced from inside the room; the window's SE minutes; the
+            // amenity's sunlit area, about its northern half.
             Assert.Equal(12, ui.RoomBll.GetAll().Single(r => r.Name == "R1").LitAreas[CalculationType.DD].Result[0], 6);
+            Assert.All(dd.PerimeterGridPoints.Where(p => p.Point.X == 0), p => Assert.True(p.Results[0] > 0));
             // The window's sky component the ADF is made of (upper slot, existing), traced from the window's centre
             // (0.9 to 2.1 m) whatever its VSC height, is on the drawing's window: the CIE overcast sky over the wall
             // top 0.5 m above the centre, 10 m away, integrated over the window's half gives 38.51 % (as W2 from its centre).

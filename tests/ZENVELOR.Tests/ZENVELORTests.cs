@@ -257,7 +257,8 @@ namespace ZENVELOR.Tests
 
         // DravoVan.exe is loaded from the installation folder (a link there to the test output); a
         // 2 m high wall 10 m to the south of the rooms in the EXISTING scene.
-        static void InstallDravoVanBehindAWall()
+        // westWall: R1's west wall (x 0, y 0 to 3, 2.7 m high) as well.
+        static void InstallDravoVanBehindAWall(bool westWall = false)
         {
             var pf = Path.Combine(Path.GetTempPath(), "zenvelor_pf");
             Directory.CreateDirectory(Path.Combine(pf, "Autodesk", "ApplicationPlugins", "Brirolia.bundle"));
@@ -266,7 +267,10 @@ namespace ZENVELOR.Tests
             var mesh = new LightMesh();
             mesh.Materials.Add(0, new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(0.2)));
             foreach (var (x, z) in new[] { (-50, 0), (50, 0), (50, 2), (-50, 2) }) mesh.Vertices.Add(new LightVector(x, -10, z));
-            AccelerateBll.AssignSceneToCalculationObj(AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { "existing", new List<LEntity> { new LightTriangle(0, 1, 2, mesh), new LightTriangle(0, 2, 3, mesh) } } }, GROUPS.EXISTING, null), GROUPS.EXISTING, 0.2);
+            foreach (var (y, z) in new[] { (0, 0.0), (3, 0), (3, 2.7), (0, 2.7) }) mesh.Vertices.Add(new LightVector(0, y, z));
+            var triangles = new List<LEntity> { new LightTriangle(0, 1, 2, mesh), new LightTriangle(0, 2, 3, mesh) };
+            if (westWall) triangles.AddRange(new[] { new LightTriangle(4, 5, 6, mesh), new LightTriangle(4, 6, 7, mesh) });
+            AccelerateBll.AssignSceneToCalculationObj(AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { "existing", triangles } }, GROUPS.EXISTING, null), GROUPS.EXISTING, 0.2);
         }
 
         class Service : CalculationService

@@ -204,10 +204,9 @@ namespace DravoVan.BusinessLayer.Calculation
                 var gp = r.PerimeterGridPoints[i];
                 // Perimeter points are moved 0.015 inward from the room edge before tracing, so a
                 // point lying on a wall does not start its rays inside that wall. The offset's sign
-                // follows the outline's winding seen from above (IsClockWise is taken against the
-                // face's normal), as OffsetPointFromPrimeter asks. The stored grid
-                // point keeps its position.
-                var gpp = r.OffsetPointFromPrimeter(i, r.Face.IsClockWise == r.Face.Normal.Z > 0 ? 0.015 : -0.015, null);
+                // follows the winding of the perimeter points seen from above, as OffsetPointFromPrimeter
+                // asks. The stored grid point keeps its position.
+                var gpp = r.OffsetPointFromPrimeter(i, InwardOffset(r), null);
                 gpp.Z = z;
                 gp.Results[index] = 0;
                 imageHelper.ClearData(raycaster.Data, 0); //we need to clear the image because there might be more than 1 window
@@ -282,7 +281,7 @@ namespace DravoVan.BusinessLayer.Calculation
             for (int i = 0; i < r.PerimeterGridPoints.Count; i++)
             {
                 var gp = r.PerimeterGridPoints[i];
-                var gpp = r.OffsetPointFromPrimeter(i, r.Face.IsClockWise == r.Face.Normal.Z > 0 ? 0.015 : -0.015, null);
+                var gpp = r.OffsetPointFromPrimeter(i, InwardOffset(r), null);
                 gpp.Z = z; gp.Results[index] = 0;
                 imageHelper.ClearData(raycaster.Data, 0); //we need to clear the image because there might be more than 1 window
                 foreach (var window in r.Windows)
@@ -392,6 +391,19 @@ namespace DravoVan.BusinessLayer.Calculation
             }
             gp.Results[index] += raycaster.GetResult(raycaster.Data);
             
+        }
+
+        /// <summary>
+        /// The 0.015 offset that moves a perimeter point into the room: positive along a clockwise list of
+        /// perimeter points seen from above (their signed area), negative along an anticlockwise one. The list
+        /// need not wind as the room's face does (AutoCAD stores it clockwise at registration).
+        /// </summary>
+        private static double InwardOffset(Room r)
+        {
+            double a = 0;
+            for (int i = 0, n = r.PerimeterGridPoints.Count; i < n; i++)
+                a += r.PerimeterGridPoints[i].Point.X * r.PerimeterGridPoints[(i + 1) % n].Point.Y - r.PerimeterGridPoints[(i + 1) % n].Point.X * r.PerimeterGridPoints[i].Point.Y;
+            return a < 0 ? 0.015 : -0.015;
         }
 
         /// <summary>
