@@ -99,6 +99,18 @@ namespace SelreVel.Tests
             Assert.Equal(19 * 14 * 0.3048 * 0.3048, exported.Rooms.Single().Face.Area, 6);
             Assert.Equal(2, exported.Windows.Count);
             Assert.Contains("1 Rooms and 2 Windows have been exported", output);
+            // W2 deleted in the model (as the user deletes it): the next export leaves it out.
+            var doc = App.ActiveUIDocument.Document;
+            var w2 = doc.GetElement(new ElementId(41));
+            using (var t = new Transaction(doc, "Delete")) { t.Start(); doc.Delete(w2.Id); t.Commit(); }
+            try { Assert.Contains("1 Rooms and 1 Windows have been exported", Run("ExportRoomsWindows").Item2); }
+            finally
+            {
+                // W2 back, and the plug-in's window cache filled again from the house.
+                typeof(Element).GetField("deleted", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(w2, false);
+                ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+                Ui.WindowBll.GetAll();
+            }
         }
 
         [Fact]
