@@ -299,7 +299,9 @@ namespace ZENVELOR.Tests
         // distance in metres (red under 6, green from 6, blue from 20, yellow from 50), which
         // DravoVan leaves in slot 7 (EXISTING) of each grid point; slot 0 holds the horizontal
         // sight angle in degrees. R1 looks out on the wall 10 m to the south (11 to 14 m from its
-        // grid points): green in both halves.
+        // grid points): green in both halves. In the legends' gradient mode (as the legends dialog
+        // saves it) the default SELLARIO colours run over the legend's 6 to 50 m: 50 m takes the
+        // last colour (yellow), 6 m the first, (0, 51, 102).
         [Fact]
         public void WriteResult_draws_the_view_image_in_the_view_out_distance()
         {
@@ -310,21 +312,36 @@ namespace ZENVELOR.Tests
             InstallDravoVanBehindAWall();
             // R1's window in the SURROUNDING group, so the run does not stop to warn that it is in no converted group.
             ui.GroupBll.Add("SURROUNDING", new List<ID> { ui.WindowBll.GetAll().Single(w => w.Name == "W1").Face.Id }, false);
-            try
+            void Run(Action<ServiceDetails> calculate)
             {
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.View, GROUPS.EXISTING, "RG_R1", true,
                     new CalculationInfo(CalculationType.View, Regulations.EN17037, true, false, true), RenderingMethod.CPU, false, Regulations.EN17037) });
-                var sd = service.Sent;
-                var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.View, sd.Regulation, 90, 90);
-                calc.JobFolder = sd.BriroliaDir;
-                calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
-                sd.IsComplete = true;
-                service.JobDone(sd);
+                calculate(service.Sent);
+                service.Sent.IsComplete = true;
+                service.JobDone(service.Sent);
             }
-            finally { ui.GroupBll.Delete("SURROUNDING"); }
+            try
+            {
+                Run(sd =>
+                {
+                    var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.View, sd.Regulation, 90, 90);
+                    calc.JobFolder = sd.BriroliaDir;
+                    calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
+                });
+                Assert.Equal((System.Drawing.Color.Green.ToArgb(), System.Drawing.Color.Green.ToArgb()), ResultImagePixels(ui, CalculationType.View, GROUPS.EXISTING));
 
-            Assert.Equal((System.Drawing.Color.Green.ToArgb(), System.Drawing.Color.Green.ToArgb()), ResultImagePixels(ui, CalculationType.View, GROUPS.EXISTING));
+                LegendSettings.Instance.LegendMode = LegendMode.Gradient;
+                LegendSettings.Update();
+                Run(sd => sd.Rooms.Single().AreaGridPoints.ForEach(gp => { gp.Results = new double[13]; gp.Results[7] = gp.Point.Y > 1.5 ? 50 : 6; }));
+                Assert.Equal((System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.FromArgb(0, 51, 102).ToArgb()), ResultImagePixels(ui, CalculationType.View, GROUPS.EXISTING));
+            }
+            finally
+            {
+                ui.GroupBll.Delete("SURROUNDING");
+                LegendSettings.Instance.LegendMode = LegendMode.Band;
+                LegendSettings.Update();
+            }
         }
 
         // Show results of an EFA UDI, a BREEAM daylight illuminance and a BREEAM sDA task: the UDI legend's default

@@ -41,7 +41,7 @@ namespace BraneNo.WriteResults
         }
 
         /// <summary>
-        /// Pass/fail legend mode is downgraded to Default before the base setup runs, so the checks
+        /// Pass/fail legend mode is downgraded to Band before the base setup runs, so the checks
         /// further down for PassFail never match in this class.
         /// </summary>
         protected override void SetupLegend(ServiceDetails serviceDetails)
@@ -49,7 +49,7 @@ namespace BraneNo.WriteResults
             legendMode = LegendSettings.Instance.LegendMode;
             if (legendMode == Helper.LegendMode.PassFail)
             {
-                legendMode = Helper.LegendMode.Default;
+                legendMode = Helper.LegendMode.Band;
             }
 
             base.SetupLegend(serviceDetails);

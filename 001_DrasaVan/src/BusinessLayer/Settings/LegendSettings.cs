@@ -520,9 +520,9 @@ namespace DrasaVan.BusinessLayer.Settings
                 // Max, stores only the gradient target. Every other case also stores a ratio
                 // target.
                 if (ratioStep == 0.0)
-                    colorsInfo.Add(new LegendColors(argb, (i * gradientStep)));
+                    colorsInfo.Add(new LegendColors(argb, minMaxRange.Min + (i * gradientStep)));
                 else
-                    colorsInfo.Add(new LegendColors(argb, (i * gradientStep), argb, (i * ratioStep)));
+                    colorsInfo.Add(new LegendColors(argb, minMaxRange.Min + (i * gradientStep), argb, (i * ratioStep)));
             }
             return new LegendInfo(calcType, colorsInfo);
         }
