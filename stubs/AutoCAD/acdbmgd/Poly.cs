@@ -10,13 +10,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     internal static class Poly
     {
-        /// <summary>Newell's normal of a polygon (zero for a degenerate one); a repeated closing point is harmless.</summary>
+        /// <summary>Newell's normal of a polygon (zero for a degenerate one); a repeated closing point is harmless.
+        /// Taken about the first point, so an outline drawn flat in a plane of the axes has that axis exactly.</summary>
         public static Vector3d Normal(IList<Point3d> p)
         {
             double x = 0, y = 0, z = 0;
             for (int i = 0; i < p.Count; i++)
             {
-                var a = p[i]; var b = p[(i + 1) % p.Count];
+                var a = p[i] - p[0]; var b = p[(i + 1) % p.Count] - p[0];
                 x += (a.Y - b.Y) * (a.Z + b.Z); y += (a.Z - b.Z) * (a.X + b.X); z += (a.X - b.X) * (a.Y + b.Y);
             }
             var n = new Vector3d(x, y, z);
