@@ -512,6 +512,56 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // The render form of a drawing at large coordinates (a 4 x 3 x 6 m block at 500010,200010): the camera
+        // picked from the model views ("Current View", the stand-in's plan view of the extents, target at their
+        // centre 500012,200011.5,3 and the eye 1 above it) is shown in the typed view boxes, in drawing
+        // coordinates as the form reads them, so the engine gets the view's eye moved by the translation point
+        // (the block's first corner, its Z under 200 kept at 0: 500010,200010,0): 2,1.5,4 (eye 0.001 toward the
+        // target, rounded). It was moved twice, to -500008,-200008.5,4, a camera far off the model.
+        [Fact]
+        public void Render_form_camera_picked_from_the_model_views_reaches_the_engine_where_the_view_is()
+        {
+            Ui();
+            var manager = Application.DocumentManager;
+            var handlers = typeof(Autodesk.AutoCAD.ApplicationServices.DocumentCollection).GetField("DocumentActivated", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            T Activate<T>(Func<T> open) { var saved = handlers.GetValue(manager); handlers.SetValue(manager, null); try { return open(); } finally { handlers.SetValue(manager, saved); } }
+            var first = manager.MdiActiveDocument;
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
+            File.WriteAllLines(file, new[] { "Solid3d Block box 500010,200010,0 500014,200013,6", "Group EXISTING 1" });
+            Activate(() => manager.Open(file));
+            try
+            {
+                new ProjectSetupVM(new AutocadCommand().InitializeUIBase()).SaveCommand.Execute(null);
+                var far = new AutocadCommand().InitializeUIBase();
+                Directory.CreateDirectory(far.EntityBll.DocumentAssetsFolder);
+                var converter = new Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+                converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+                converter.ConvertModel(false, false, far.GetTranslationPoint()).ForEach(converter.SaveModelDetails);
+                using (var frm = LoadRenderForm(far))
+                {
+                    T Find<T>(string name) where T : Control => (T)frm.Controls.Find(name, true).Single();
+                    Find<ComboBox>("cmb_CameraType").SelectedValue = CameraType.Perspective;
+                    Find<CheckBox>("chk_PickCamFromModel").Checked = true;
+                    var cams = Find<ComboBox>("cmb_cadCams");
+                    cams.SelectedIndex = -1;
+                    cams.SelectedIndex = 0;
+                    var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                    var translation = (Point3D)frm.GetType().GetField("_translationP", flags).GetValue(frm);
+                    var render = (Client.Render)frm.GetType().GetField("renderer", flags).GetValue(frm);
+                    var md = render.LoadModelInfo(RaytracingMethod.Path, GROUPS.EXISTING, SkyType.UNIFORM);
+                    // What the Render button's RenderImage does: the form's image details, then the scene with its camera.
+                    var image = (ImageDetails)frm.GetType().GetMethod("GetImageDetails", flags).Invoke(frm, new object[] { RaytracingMethod.Path, ImageMode.Image, GROUPS.EXISTING, md.ImageFolder, translation });
+                    var eye = render.LoadModel(image, md, GROUPS.EXISTING, out _).Camera.Position;
+                    Assert.Equal((2.0, 1.5, 4.0), (Math.Round(eye.X, 2), Math.Round(eye.Y, 2), Math.Round(eye.Z, 2)));
+                }
+            }
+            finally
+            {
+                Activate(() => manager.MdiActiveDocument = first);
+                ProjectDetails.Load();
+            }
+        }
+
         // The render form with its shadow image type ticked: the shadow settings open and the render gets the shadow
         // study renderer, also for proposed only and combined shadows.
         [Fact]

@@ -182,8 +182,11 @@ namespace ZENVELOR.CommonForms
         {
             if (!(cmb_cadCams.SelectedValue is Camera cam))
                 return;
-            txt_Viewpos.Text = cam.Position.ToString(2, ',');
-            txt_Viewdir.Text = cam.LookAt.ToString(2, ',');
+            // The boxes hold drawing coordinates, which the render moves by the translation point;
+            // the model views' cameras are moved already (GetAllCameras).
+            var shift = _translationP?.ToLightVector() ?? LightVector.Zero;
+            txt_Viewpos.Text = (cam.Position + shift).ToString(2, ',');
+            txt_Viewdir.Text = (cam.LookAt + shift).ToString(2, ',');
             txt_viewAng.Text = cam.HorizontalFoV.ToString();
         }
 
