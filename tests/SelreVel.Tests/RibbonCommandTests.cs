@@ -346,9 +346,10 @@ namespace SelreVel.Tests
         // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. DravoVan takes the
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
         // them with sun hours filled in by hand (existing: 3 hours on every other point, 1 hour on the rest;
-        // proposed: 1 hour everywhere; the BRE target is 2); the next idle turn puts the area meeting the target,
-        // and the whole area, on the amenity, colours its result images in the legends' mode (gradient), and
-        // gives its face the loss image of the two groups' result images; preparing the task again clears both
+        // proposed the same; the BRE target is 2); the next idle turn puts the area meeting the target,
+        // and the whole area, on the amenity, colours its result images in the legends' mode (pass/fail), and
+        // gives its face the loss image of the two groups' result images (passing in both groups in the legend's
+        // pass colour, failing in both in its fail colour); preparing the task again clears both
         // groups' result images and the loss image of each of the amenity's faces.
         [Fact]
         public void CalculationServiceRevit_WritesTheAmenitysLitAreaBack()
@@ -371,19 +372,25 @@ namespace SelreVel.Tests
             service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { task });
             App.RaiseIdling();
             var points = service.Sent.Amenities.Single().AreaGridPoints;
-            for (int i = 0; i < points.Count; i++) { points[i].Results[0] = i % 2 == 0 ? 180 : 60; points[i].Results[1] = 60; }
+            for (int i = 0; i < points.Count; i++) { points[i].Results[0] = i % 2 == 0 ? 180 : 60; points[i].Results[1] = points[i].Results[0]; }
             service.Sent.IsComplete = true;
-            // The legends dialog's mode (gradient here) colours the result images.
-            LegendSettings.Instance.LegendMode = LegendMode.Gradient;
+            // The legends dialog's mode (pass/fail here) colours the result images.
+            LegendSettings.Instance.LegendMode = LegendMode.PassFail;
             LegendSettings.Update();
             service.JobDone(service.Sent);
             App.RaiseIdling();
             LegendSettings.Instance.LegendMode = LegendMode.Band;
             LegendSettings.Update();
-            var band = LegendMode.Band;
-            using (var bmp = new System.Drawing.Bitmap(Ui.AmenityBll.GetResultTextureImageFilename(Ui.AmenityBll.GetAll().Single().UniqueId, CalculationType.AMENITY, GROUPS.EXISTING, false, "0")))
-                Assert.True(Enumerable.Range(0, bmp.Width * bmp.Height).Select(i => bmp.GetPixel(i % bmp.Width, i / bmp.Width).ToArgb()).Distinct().Count()
-                    > LegendSettings.Instance.GetCalcTypeActiveLegendInfo(CalculationType.AMENITY, ref band).Values.Count + 1);
+            // The pass/fail legend: fail at 0, near pass at 119, pass at the 120 minute (2 hour) target.
+            var passFail = LegendMode.PassFail;
+            var legend = LegendSettings.Instance.GetCalcTypeActiveLegendInfo(CalculationType.AMENITY, ref passFail).Values;
+            Func<bool, IEnumerable<int>> colours = loss =>
+            {
+                using (var bmp = new System.Drawing.Bitmap(Ui.AmenityBll.GetResultTextureImageFilename(Ui.AmenityBll.GetAll().Single().UniqueId, CalculationType.AMENITY, GROUPS.EXISTING, loss, "0")))
+                    return Enumerable.Range(0, bmp.Width * bmp.Height).Select(i => bmp.GetPixel(i % bmp.Width, i / bmp.Width).ToArgb()).Distinct().OrderBy(c => c).ToList();
+            };
+            Assert.Equal(legend.Select(v => v.ExPrColor).OrderBy(c => c), colours(false));
+            Assert.Equal(new[] { legend.First().ExPrColor, legend.Last().ExPrColor }.OrderBy(c => c), colours(true));
             var lit = Ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result;
             Assert.InRange(lit[2], 1, 1000);
             Assert.Equal(lit[2] * ((points.Count + 1) / 2) / points.Count, lit[0], 6);

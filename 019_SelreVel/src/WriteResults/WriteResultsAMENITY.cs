@@ -71,10 +71,10 @@ namespace SelreVel.WriteResults
                 // Slot 0 of each point's results holds the existing scheme; every other group
                 // reads slot 1.
                 int resultIndex = group == Helper.GROUPS.EXISTING ? 0 : 1;
-                // The threshold sits 0.001 below the calculation factor so that results equal to
-                // the factor, give or take rounding, count as passing. For example, a factor of 2
-                // gives a threshold of 1.999, so a point scoring 2.0 passes.
-                passFactor = uiBase.AmenityBll.GetCalculationFactor(serviceDetails.Calc_Type) - 0.001;
+                // The pass factor is the legend's entry at the target (SetupLegend takes the pass colour
+                // from it); the lit area counts from 0.001 below it, so results equal to the factor,
+                // give or take rounding, count as passing (a factor of 2: a point scoring 2.0 passes).
+                passFactor = uiBase.AmenityBll.GetCalculationFactor(serviceDetails.Calc_Type);
                 legendMode = LegendSettings.Instance.LegendMode;
                 SetupLegend(serviceDetails);
                 string units = LegendSettings.Instance.GetCalcTypeLegend(calculationType).LegendValues.GetUnit(legendMode);
@@ -99,7 +99,7 @@ namespace SelreVel.WriteResults
                     string basePointTextTag = base.ResultsState.CreateResultText
                         ? roomBll.GetResultTextureImageName(amenity.UniqueId, calculationType.ToString(), group.ToString(), "_Text")
                         : "";
-                    ProcessResult(amenity, resultIndex, passFactor);
+                    ProcessResult(amenity, resultIndex, passFactor - 0.001);
                     int innerFaceIndex = 0;
                     int faceGridPointCount = 0;
                     
