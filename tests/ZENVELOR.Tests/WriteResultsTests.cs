@@ -481,7 +481,9 @@ namespace ZENVELOR.Tests
             // plane), whose perimeter points are traced from inside the room; the window's SE minutes; the
             // amenity's sunlit area, about its northern half.
             Assert.Equal(12, ui.RoomBll.GetAll().Single(r => r.Name == "R1").LitAreas[CalculationType.DD].Result[0], 6);
-            Assert.All(dd.PerimeterGridPoints.Where(p => p.Point.X == 0), p => Assert.True(p.Results[0] > 0));
+            var west = dd.PerimeterGridPoints.Where(p => p.Point.X == 0).ToList();
+            Assert.NotEmpty(west);
+            Assert.All(west, p => Assert.True(p.Results[0] > 0));
             // The window's sky component the ADF is made of (upper slot, existing), traced from the window's centre
             // (0.9 to 2.1 m) whatever its VSC height, is on the drawing's window: the CIE overcast sky over the wall
             // top 0.5 m above the centre, 10 m away, integrated over the window's half gives 38.51 % (as W2 from its centre).

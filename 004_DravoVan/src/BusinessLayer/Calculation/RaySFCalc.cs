@@ -199,6 +199,7 @@ namespace DravoVan.BusinessLayer.Calculation
                 }
                 gp.Results[index] = raycaster.GetResult(raycaster.Data);
             }
+            var inward = InwardOffset(r);
             for (int i = 0; i < r.PerimeterGridPoints.Count; i++)
             {
                 var gp = r.PerimeterGridPoints[i];
@@ -206,7 +207,7 @@ namespace DravoVan.BusinessLayer.Calculation
                 // point lying on a wall does not start its rays inside that wall. The offset's sign
                 // follows the winding of the perimeter points seen from above, as OffsetPointFromPrimeter
                 // asks. The stored grid point keeps its position.
-                var gpp = r.OffsetPointFromPrimeter(i, InwardOffset(r), null);
+                var gpp = r.OffsetPointFromPrimeter(i, inward, null);
                 gpp.Z = z;
                 gp.Results[index] = 0;
                 imageHelper.ClearData(raycaster.Data, 0); //we need to clear the image because there might be more than 1 window
@@ -278,10 +279,11 @@ namespace DravoVan.BusinessLayer.Calculation
                 // Results[index] was set to 0 at the top of the loop.
                 gp.Results[index] += raycaster.GetResult(raycaster.Data);
             }
+            var inward = InwardOffset(r);
             for (int i = 0; i < r.PerimeterGridPoints.Count; i++)
             {
                 var gp = r.PerimeterGridPoints[i];
-                var gpp = r.OffsetPointFromPrimeter(i, InwardOffset(r), null);
+                var gpp = r.OffsetPointFromPrimeter(i, inward, null);
                 gpp.Z = z; gp.Results[index] = 0;
                 imageHelper.ClearData(raycaster.Data, 0); //we need to clear the image because there might be more than 1 window
                 foreach (var window in r.Windows)
