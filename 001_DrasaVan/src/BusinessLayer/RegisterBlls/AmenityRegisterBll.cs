@@ -134,12 +134,12 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
                 UpdateLabelLayers(a, "Amenity", a.LayerId,
                     new List<Helper.CalculationType> { Helper.CalculationType.E_AMENITY }, conn);
                 CreateLayer(layerName, RegLayerColor, false, false, false, conn, false);
-                // Its written contours go to the new floor's contour layers, as a moved room's do.
-                foreach (var group in new[] { Helper.GROUPS.EXISTING, Helper.GROUPS.PROPOSED })
+                // Its written contours and loss image go to the new floor's contour layers, as a moved room's do.
+                foreach (var (group, hatch) in new[] { (Helper.GROUPS.EXISTING, false), (Helper.GROUPS.PROPOSED, false), (Helper.GROUPS.EXISTING, true) })
                 {
-                    var cids = a.ContourIds?[Room.GetContourArrayIndex(Helper.CalculationType.AMENITY, group)[1]];
+                    var cids = a.ContourIds?[Room.GetContourArrayIndex(Helper.CalculationType.AMENITY, group)[hatch ? 2 : 1]];
                     if (cids != null && cids.Ids.Count > 0 && cids.Ids[0].HandleId != (-1).ToString("X"))
-                        cids.Ids.ForEach(id => UpdateEntityLayer(id, CreateContourLayer(a.LayerId, Helper.CalculationType.AMENITY, group, conn), conn));
+                        cids.Ids.ForEach(id => UpdateEntityLayer(id, CreateContourLayer(a.LayerId, Helper.CalculationType.AMENITY, group, conn, hatch), conn));
                 }
             }
 
