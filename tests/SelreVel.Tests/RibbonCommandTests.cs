@@ -47,6 +47,8 @@ namespace SelreVel.Tests
             // The settings templates where the installer leaves them (the plug-in copies them to the user's settings).
             var lists = Directory.CreateDirectory(Path.Combine(Dir, "ProgramData", "SELLARIO Software", "DaylightForRevit", "Model Lists")).FullName;
             foreach (var file in Directory.GetFiles(Path.Combine(bin, "Settings", "Model Lists"))) File.Copy(file, Path.Combine(lists, Path.GetFileName(file)), true);
+            var tags = Directory.CreateDirectory(Path.Combine(Dir, "ProgramData", "SELLARIO Software", "DaylightForRevit", "References", "Parameters")).FullName;
+            foreach (var file in Directory.GetFiles(Path.Combine(bin, "References", "Parameters"))) File.Copy(file, Path.Combine(tags, Path.GetFileName(file)), true);
             // The sample house, with a level name and a door mark the plug-in does not accept; its job folder holds the project details.
             var samples = Path.Combine(bin, "..", "stubs", "Revit", "samples");
             File.WriteAllText(Path.Combine(Dir, "house.txt"), File.ReadAllText(Path.Combine(samples, "house.txt")).Replace("\"Level 2\"", "\"Level|2\"") + "\nDoor 42 level=1 host=13 mark=\"D|1\"\n");
@@ -1136,6 +1138,36 @@ namespace SelreVel.Tests
             var camera = Assert.Single(Ui.EntityBll.GetAllCameras(64, 48));
             Assert.Equal("{3D}", camera.Name);
             Assert.True(camera.LookAt.Z < camera.Position.Z);
+        }
+
+        // Labels (the dialog the command shows once the licence check lets it stay): Add Labels with the rooms of Select
+        // All and their windows tags room 101 and W1 with the SELLARIO tag families (this Revit's copies of the shipped
+        // References/Parameters files; without them nothing was placed, yet the dialog said the labels were added).
+        [Fact]
+        public void LabelForm_AddLabelsTagsTheRoomAndItsWindows()
+        {
+            var doc = App.ActiveUIDocument.Document;
+            var form = (System.Windows.Forms.Form)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.Controls.RevitLabelFrm"), Ui);
+            void Raise(object o, string on) => o.GetType().GetMethod(on, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { typeof(EventArgs) }, null).Invoke(o, new object[] { EventArgs.Empty });
+            T Find<T>(string name) => (T)(object)Controls(form).Single(c => c.Name == name);
+            Raise(form, "OnLoad");
+            try
+            {
+                Find<System.Windows.Forms.CheckBox>("checkBox_EntityRef").Checked = true;
+                Find<System.Windows.Forms.CheckBox>("checkBox_AddWindowLabels").Checked = true;
+                Raise(Find<System.Windows.Forms.Button>("button_SelectAll"), "OnClick");
+                Raise(Find<System.Windows.Forms.Button>("button_AddLabels"), "OnClick");
+                App.RaiseIdling();
+            }
+            finally { form.Dispose(); }
+            string Family(Element tag) => ((FamilySymbol)doc.GetElement(tag.GetTypeId())).FamilyName;
+            var room = Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.Architecture.RoomTag)).Cast<Autodesk.Revit.DB.Architecture.RoomTag>());
+            Assert.Equal(("101", "SELLARIO_RoomTag2024"), (room.Room.Number, Family(room)));
+            Assert.True(new XYZ(10, 7.5, 0).IsAlmostEqualTo(((LocationPoint)room.Location).Point)); // the middle of the room's 0.5..19.5 x 0.5..14.5 ft floor
+            var w1 = new FilteredElementCollector(doc).OfClass(typeof(IndependentTag)).Cast<IndependentTag>().Single(t => t.GetTaggedLocalElementIds().Contains(new ElementId(40)));
+            Assert.Equal("SELLARIO_WindowTag2024", Family(w1));
+            // W1's middle on the wall's outer face (x 6..10, y 0, z 3..7), then 2.5 ft and the dialog's 0.5 m (1.6404 ft) out to the south.
+            Assert.True(new XYZ(8, -2.5 - 0.5 / 0.3048, 5).IsAlmostEqualTo(w1.TagHeadPosition));
         }
     }
 }
