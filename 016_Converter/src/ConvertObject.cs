@@ -807,8 +807,11 @@ namespace Converter
                 for (int b = 0; b < possibleBpoly.Count; b++)
                 {
                     Polyline buildingPoly = tr.GetObject(possibleBpoly[b], OpenMode.ForRead, true, true) as Polyline;
-                    double bElev = buildingPoly.Elevation;
-                    double bThick = bElev + buildingPoly.Thickness;
+                    // The outline's Elevation and Thickness run along its normal, which may point down (e.g. after a
+                    // MIRROR3D); the room or window Z is a world Z, so the building's span is taken in world Z too.
+                    double bEnd = buildingPoly.StartPoint.Z + buildingPoly.Thickness * buildingPoly.Normal.Z;
+                    double bElev = Math.Min(buildingPoly.StartPoint.Z, bEnd);
+                    double bThick = Math.Max(buildingPoly.StartPoint.Z, bEnd);
 
                     //if true, we are assigning based on from floor elevation to ceiling elevation
                     if (valWithin >= bElev && valWithin < bThick)
