@@ -670,15 +670,13 @@ namespace ZENVELOR.GetEntity
                         // calculation.
                         MakeRoomLighter(r);
 
-                        // roomArea is the total surface area over all of the room's meshes.
-                        // SetRoomGridpoints uses it when it spreads area over vertices.
-                        var roomArea = meshes.Sum(m => m.SurfaceArea);
                         foreach (Mesh mesh in meshes)
                         {
                             // The bitwise | evaluates both flags and gives the same result as a
                             // logical OR. Vertex-based grid points are used when the register
-                            // requests them or when high plot contours are on.
-                            SetRoomGridpoints(mesh, r.AreaGridPoints, calcType, heightBackup, roomRgstBll.VertexBasedCalculation | highPlot, roomArea);
+                            // requests them or when high plot contours are on. Each mesh spreads its own area (a room
+                            // the perimeter offset splits gives one mesh per loop).
+                            SetRoomGridpoints(mesh, r.AreaGridPoints, calcType, heightBackup, roomRgstBll.VertexBasedCalculation | highPlot, mesh.SurfaceArea);
                         }
                     }
                     else
