@@ -445,7 +445,8 @@ namespace SelteVel.Reports
 
             excelGenerator.SetupNewSheet(pshSensitivitySheetIndex);
             DefineAPSHSensitivityColumns();
-            CreateAPSHSensitivityTable(resultDetails, apshResults, wpshResults);
+            // As for VSC: a window with no annual or winter verdict (its sunlight never calculated) is left out of that season's counts.
+            CreateAPSHSensitivityTable(Tuple.Create(resultDetails.Item1.Where(rd => rd.PassOrFail >= 0).ToList(), resultDetails.Item2.Where(rd => rd.PassOrFail >= 0).ToList()), apshResults, wpshResults);
 
             excelGenerator.SetupNewSheet(pshRoomUseSummarySheetIndex);
             DefineAPSHSummaryColumns();

@@ -66,9 +66,9 @@ namespace SelteVel.Reports
                 excelGenerator.AddDataToColumn(7002, lessThanNd10NorthFacingDdSum);
                 excelGenerator.AddDataToColumn(7004, GetExcelSafeRatio100(lessThanNd10NorthFacingDdSum, vscNd45Results.Count, -1));
 
-                excelGenerator.AddDataToColumn(7010, vscNd45Results.Count(rd => rd.Ratio >= 0.7 && rd.Ratio < 0.8));
-                excelGenerator.AddDataToColumn(7011, vscNd45Results.Count(rd => rd.Ratio >= 0.6 && rd.Ratio < 0.7));
-                excelGenerator.AddDataToColumn(7012, vscNd45Results.Count(rd => rd.Ratio < 0.6));
+                excelGenerator.AddDataToColumn(7010, vscNd45Results.Count(rd => rd.PassOrFail == 0 && rd.Ratio >= 0.7 && rd.Ratio < 0.8));
+                excelGenerator.AddDataToColumn(7011, vscNd45Results.Count(rd => rd.PassOrFail == 0 && rd.Ratio >= 0.6 && rd.Ratio < 0.7));
+                excelGenerator.AddDataToColumn(7012, vscNd45Results.Count(rd => rd.PassOrFail == 0 && rd.Ratio < 0.6));
 
                 int lessThanNd10_1_1_NorthFacingDd = ddResults.Count(rd => rd.PassOrFail == 1);
                 excelGenerator.AddDataToColumn(7052, lessThanNd10_1_1_NorthFacingDd);
