@@ -130,7 +130,7 @@ namespace BraneNo.Autocad
                 // Only the first selected object is used. If it is not a polyline, the command
                 // ends without a message.
                 PromptSelectionResult psr = acCurEd.GetSelection(new PromptSelectionOptions());
-                if (psr.Status == PromptStatus.Cancel)
+                if (psr.Status != PromptStatus.OK)
                 {
                     return;
                 }
