@@ -822,8 +822,9 @@ namespace ZallaRiaDataAccess.Tests
             var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(view);
             var drawn = sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).ToList();
             Assert.Equal(new[] { 2.0, 3.0 }, drawn.Select(d => d.Values.Single().Values.Single()).OrderBy(v => v));
-            // On the linked room's floor and the linked floor's top, in the link's own feet: their centre.
-            Assert.All(drawn, d => Assert.Equal((10.0, 7.5), (Math.Round(d.Points.Single().X, 3), Math.Round(d.Points.Single().Y, 3))));
+            // On the linked room's floor and the linked floor's top where the link places them: their centre (10, 7.5 in the
+            // link's own feet) 100 ft east.
+            Assert.All(drawn, d => Assert.Equal((110.0, 7.5), (Math.Round(d.Points.Single().X, 3), Math.Round(d.Points.Single().Y, 3))));
         }
 
         // Window ADF Glazing Faces (WindowBelowAreaFace -> WindowBll.AddGlazingFaces) on a window of a linked model placed

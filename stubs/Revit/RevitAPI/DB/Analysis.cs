@@ -141,20 +141,23 @@ namespace Autodesk.Revit.DB.Analysis
         public bool IsResultSchemaNameUnique(string name, int resultIndexToSkip) => !results.Where((r, i) => i != resultIndexToSkip).Any(r => r.Name == name);
 
         public int AddSpatialFieldPrimitive(Reference reference) { primitives[nextPrimitive] = new SpatialFieldPrimitiveData { Reference = reference }; return nextPrimitive++; }
-        public int AddSpatialFieldPrimitive(Face face, Transform transform) { primitives[nextPrimitive] = new SpatialFieldPrimitiveData { Reference = face.Reference }; faces[nextPrimitive] = face; return nextPrimitive++; }
+        /// <summary>A face with the transform that places it (a linked model's face where its link puts it), as in the host.</summary>
+        public int AddSpatialFieldPrimitive(Face face, Transform transform) { primitives[nextPrimitive] = new SpatialFieldPrimitiveData { Reference = face.Reference }; faces[nextPrimitive] = face; transforms[nextPrimitive] = transform; return nextPrimitive++; }
         public int AddSpatialFieldPrimitive() { primitives[nextPrimitive] = new SpatialFieldPrimitiveData(); return nextPrimitive++; }
         readonly Dictionary<int, Face> faces = new Dictionary<int, Face>();
+        readonly Dictionary<int, Transform> transforms = new Dictionary<int, Transform>();
         public void UpdateSpatialFieldPrimitive(int index, FieldDomainPoints points, FieldValues values, int resultIndex)
         {
             if (!primitives.TryGetValue(index, out var p)) throw new Exceptions.ArgumentException("No primitive with this index.");
             if (resultIndex < 0 || resultIndex >= results.Count) throw new Exceptions.ArgumentException("The result index is not registered.");
             faces.TryGetValue(index, out var face);
             var pts = points.At(face ?? (p.Reference?.geometry as Face));
+            if (transforms.TryGetValue(index, out var t) && t != null) pts = pts.Select(t.OfPoint).ToList();
             if (pts.Count != values.Values.Count) throw new Exceptions.ArgumentException("The number of points and values differ.");
             p.Points = pts; p.Values = values.Values; p.ResultIndex = resultIndex;
         }
-        public void RemoveSpatialFieldPrimitive(int index) { primitives.Remove(index); faces.Remove(index); }
-        public void Clear() { primitives.Clear(); faces.Clear(); }
+        public void RemoveSpatialFieldPrimitive(int index) { primitives.Remove(index); faces.Remove(index); transforms.Remove(index); }
+        public void Clear() { primitives.Clear(); faces.Clear(); transforms.Clear(); }
         public IList<int> GetSpatialFieldPrimitives() => primitives.Keys.ToList();
         /// <summary>Stand-in only: what was written on a primitive, so a run can be checked.</summary>
         public SpatialFieldPrimitiveData GetPrimitiveData(int index) => primitives.TryGetValue(index, out var p) ? p : null;
