@@ -193,7 +193,8 @@ namespace BraneNo.Autocad
                     PromptPointResult prPoint1 = acCurEd.GetPoint("Enter left corner of SubDMesh:");
                     if (prPoint1.Status == PromptStatus.OK)
                     {
-                        Autodesk.AutoCAD.Geometry.Point3d point1 = prPoint1.Value;
+                        // The picked corner is in UCS; the square is built at its world position.
+                        Autodesk.AutoCAD.Geometry.Point3d point1 = prPoint1.Value.TransformBy(acCurEd.CurrentUserCoordinateSystem);
                         PromptDistanceOptions prDistOptsLen = new PromptDistanceOptions("\nEnter SubDMesh length:");
                         prDistOptsLen.UseBasePoint = true;
                         prDistOptsLen.BasePoint = prPoint1.Value;
@@ -205,7 +206,7 @@ namespace BraneNo.Autocad
                             // (2,2) and (0,2).
                             Polyline pLine = new Polyline(4);
                             pLine.Closed = true;
-                            double X0 = prPoint1.Value.X, Y0 = prPoint1.Value.Y, Z0 = prPoint1.Value.Z;
+                            double X0 = point1.X, Y0 = point1.Y, Z0 = point1.Z;
                             pLine.AddVertexAt(0, new Point2d(X0, Y0), 0, 0, 0);
                             pLine.AddVertexAt(1, new Point2d(X0 + prDistResLen.Value, Y0), 0, 0, 0);
                             pLine.AddVertexAt(2, new Point2d(X0 + prDistResLen.Value, Y0 + prDistResLen.Value), 0, 0, 0);
