@@ -50,9 +50,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
             if (echoCommand) Console.WriteLine(command.TrimEnd());
             SentCommands.Enqueue(command);
         }
-
-        public void CloseAndDiscard() => Application.DocumentManager.Close(this);
-        public void CloseAndSave(string fileName) { Database.SaveAs(fileName, DwgVersion.Current); Application.DocumentManager.Close(this); }
     }
 
     public class DocumentCollectionEventArgs : EventArgs
@@ -82,7 +79,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public int Count => docs.Count;
         public Document CurrentDocument => active;
-        public bool IsApplicationContext => false;
 
         public Document MdiActiveDocument
         {
@@ -128,7 +124,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public void CloseAll() { foreach (var d in docs.ToList()) Close(d); }
 
-        public Document GetDocument(Database db) => docs.FirstOrDefault(d => d.Database == db);
         public IEnumerator GetEnumerator() => docs.GetEnumerator();
     }
 
@@ -162,8 +157,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static MainWindowInfo MainWindow { get; } = new MainWindowInfo();
         public static string Version => "24.3";
         public static event SystemVariableChangedEventHandler SystemVariableChanged;
-        public static event EventHandler Idle;
-        public static event EventHandler QuitWillStart;
 
         /// <summary>TILEMODE and DBMOD follow the active drawing (setting it switches between Model and the layout); the rest are kept here.</summary>
         public static object GetSystemVariable(string name)

@@ -80,7 +80,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool AllowNone { get; set; }
         public bool UseBasePoint { get; set; }
         public Point3d BasePoint { get; set; }
-        public bool UseDashedLine { get; set; }
         public bool AllowArbitraryInput { get; set; }
     }
 
@@ -94,7 +93,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool UseDefaultValue { get; set; }
         public bool UseBasePoint { get; set; }
         public Point3d BasePoint { get; set; }
-        public bool Only2d { get; set; }
     }
 
     public class PromptIntegerOptions : PromptOptions
@@ -116,10 +114,8 @@ namespace Autodesk.AutoCAD.EditorInput
         internal string RejectMessage = "\nInvalid object.";
         public PromptEntityOptions(string message) : base(message) { }
         public bool AllowNone { get; set; }
-        public bool AllowObjectOnLockedLayer { get; set; }
         public void SetRejectMessage(string message) { RejectMessage = message; }
         public void AddAllowedClass(Type type, bool match) { allowed.Add(type); }
-        public void RemoveAllowedClass(Type type) { allowed.Remove(type); }
         internal bool Allows(Type t) => allowed.Count == 0 || allowed.Any(a => a.IsAssignableFrom(t));
     }
 
@@ -132,15 +128,11 @@ namespace Autodesk.AutoCAD.EditorInput
     public class PromptSelectionOptions
     {
         public string MessageForAdding { get; set; } = "Select objects: ";
-        public string MessageForRemoval { get; set; } = "Remove objects: ";
         public KeywordCollection Keywords { get; } = new KeywordCollection();
         public bool SingleOnly { get; set; }
         public bool SinglePickInSpace { get; set; }
         public bool ForceSubSelections { get; set; }
         public bool AllowDuplicates { get; set; }
-        public bool RejectObjectsOnLockedLayers { get; set; }
-        public bool AllowSubSelections { get; set; }
-        public bool RejectObjectsFromNonCurrentSpace { get; set; }
         public event SelectionTextInputEventHandler KeywordInput;
         internal void OnKeyword(string k) => KeywordInput?.Invoke(this, new SelectionTextInputEventArgs(k));
     }
@@ -149,7 +141,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public string Input { get; }
         public SelectionTextInputEventArgs(string input) { Input = input; }
-        public void AddObjects(ObjectId[] ids) { }
     }
 
     public delegate void SelectionTextInputEventHandler(object sender, SelectionTextInputEventArgs e);
@@ -225,7 +216,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         private readonly TypedValue[] values;
         public SelectionFilter(TypedValue[] value) { values = value ?? new TypedValue[0]; }
-        public TypedValue[] GetFilter() => values;
 
         internal bool Matches(Entity e)
         {
@@ -339,14 +329,11 @@ namespace Autodesk.AutoCAD.EditorInput
         public ObjectId ActiveViewportId => CurrentViewportObjectId;
         public bool IsQuiescent => true;
         public bool IsDragging => false;
-        public bool UseCommandLineInterface => true;
 
         public void WriteMessage(string message) => Console.Write(message);
         public void WriteMessage(string message, params object[] parameter) => Console.Write(parameter == null || parameter.Length == 0 ? message : string.Format(message, parameter));
         public void Regen() { }
         public void UpdateScreen() { }
-        public void UpdateTiledViewportsFromDatabase() { }
-        public void SwitchToModelSpace() { document.Database.TileMode = true; }
         public void SwitchToPaperSpace() { document.Database.TileMode = false; }
         /// <summary>The view the command line works in: the plan view of the drawing's extents.</summary>
         public ViewTableRecord GetCurrentView()

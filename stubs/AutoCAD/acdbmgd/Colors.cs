@@ -20,7 +20,6 @@ namespace Autodesk.AutoCAD.Colors
         public bool IsByLayer => ColorMethod == ColorMethod.ByLayer;
         public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
         public bool IsByAci => ColorMethod == ColorMethod.ByAci;
-        public bool IsByColor => ColorMethod == ColorMethod.ByColor;
         public short PenIndex => ColorIndex;
         public EntityColor EntityColor => new EntityColor(ColorMethod, ColorIndex, ColorValue);
         public string ColorNameForDisplay => IsByLayer ? "ByLayer" : IsByBlock ? "ByBlock" : IsByAci ? ColorIndex.ToString() : $"{Red},{Green},{Blue}";
@@ -34,9 +33,6 @@ namespace Autodesk.AutoCAD.Colors
 
         public static Color FromRgb(byte r, byte g, byte b) => new Color(ColorMethod.ByColor, NearestAci(r, g, b), System.Drawing.Color.FromArgb(r, g, b));
         public static Color FromColor(System.Drawing.Color c) => FromRgb(c.R, c.G, c.B);
-
-        public static Color FromEntityColor(EntityColor c) =>
-            c.ColorMethod == ColorMethod.ByColor ? FromRgb(c.Red, c.Green, c.Blue) : FromColorIndex(c.ColorMethod, c.ColorIndex);
 
         public override bool Equals(object obj) => obj is Color c && c.ColorMethod == ColorMethod && c.ColorIndex == ColorIndex && c.ColorValue.ToArgb() == ColorValue.ToArgb();
         public override int GetHashCode() => ColorValue.ToArgb() ^ ColorIndex;
@@ -118,8 +114,6 @@ namespace Autodesk.AutoCAD.Colors
         public bool IsByLayer => method == TransparencyMethod.ByLayer;
         public bool IsByBlock => method == TransparencyMethod.ByBlock;
         public bool IsInvalid => method == TransparencyMethod.ErrorValue;
-        public bool IsClear => IsByAlpha && alpha == 0;
-        public bool IsSolid => IsByAlpha && alpha == 255;
         public TransparencyMethod TransparencyMethod => method;
     }
 

@@ -52,12 +52,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal DBObject Target => IsNull ? null : Db.Find(H);
         public bool IsValid => Target != null;
         public bool IsErased => Target?.IsErased ?? false;
-        public bool IsEffectivelyErased => IsErased || (Target != null && Target.OwnerId.IsErased);
-        public bool IsResident => IsValid;
-        public bool IsWellBehaved => IsValid;
         public Handle Handle => new Handle(H);
         public Database Database => Db;
-        public Database OriginalDatabase => Db;
         /// <summary>Unique over every database of the session: the database's serial in the high bits.</summary>
         public IntPtr OldIdPtr => IsNull ? IntPtr.Zero : new IntPtr(((long)Db.Serial << 40) | H);
         public long OldId => OldIdPtr.ToInt64();
@@ -172,13 +168,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal void NoteAdded(DBObject obj) { if (!added.Contains(obj)) added.Add(obj); }
 
-        public DBObjectCollection GetAllObjects()
-        {
-            var c = new DBObjectCollection();
-            c.AddRange(saved.Keys); c.AddRange(added);
-            return c;
-        }
-
         public void Commit()
         {
             if (finished) return;
@@ -211,7 +200,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Database Database { get; }
         internal TransactionManager(Database db) { Database = db; }
         public Transaction TopTransaction => stack.Count == 0 ? null : stack[stack.Count - 1];
-        public int NumberOfActiveTransactions => stack.Count;
         public Transaction StartTransaction() { var t = new Transaction(this); stack.Add(t); return t; }
         public Transaction StartOpenCloseTransaction() => StartTransaction();
         public void AddNewlyCreatedDBObject(DBObject obj, bool add) => TopTransaction?.AddNewlyCreatedDBObject(obj, add);
@@ -219,8 +207,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => id.GetObject(mode, openErased);
         public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => id.GetObject(mode, openErased, forceOpenOnLockedLayer);
         public void QueueForGraphicsFlush() { }
-        public void FlushGraphics() { }
-        public void EnableGraphicsFlush(bool enable) { }
 
         internal Transaction Pop(Transaction t)
         {
@@ -291,9 +277,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3d Extmin { get; private set; } = new Point3d(1e20, 1e20, 1e20);
         public Point3d Extmax { get; private set; } = new Point3d(-1e20, -1e20, -1e20);
         public string Filename { get; private set; } = string.Empty;
-        public string OriginalFileName => Filename;
         public LayerManager.LayerFilterTree LayerFilters { get; set; } = new LayerManager.LayerFilterTree();
-        public double Insunits { get; set; }
 
 
         public Database() : this(true, false) { }
@@ -418,8 +402,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             Modified = false;
         }
 
-        public void CloseInput(bool closeFile) { }
-
         /// <summary>Copies the model space of another drawing into a block definition of this one named blockName.</summary>
         public ObjectId Insert(string blockName, Database dataBase, bool preserveSourceDatabase)
         {
@@ -450,7 +432,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static HostApplicationServices Current { get; } = new HostApplicationServices();
         public static Database WorkingDatabase { get; set; }
         public string UserRegistryProductRootKey => @"Software\Autodesk\AutoCAD\StandIn";
-        public string MachineRegistryProductRootKey => @"Software\Autodesk\AutoCAD\StandIn";
         public string Product => "AutoCAD stand-in";
         public string Program => "acad";
 
@@ -469,9 +450,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public static class SymbolUtilityServices
     {
-        public const string BlockModelSpaceName = "*Model_Space";
-        public const string BlockPaperSpaceName = "*Paper_Space";
-        public const string LayerZeroName = "0";
         private static readonly char[] Invalid = { '<', '>', '/', '\\', '"', ':', ';', '?', '*', '|', ',', '=', '`' };
 
         /// <summary>Throws for an empty name or one holding a character a symbol name may not have.</summary>
@@ -480,9 +458,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (string.IsNullOrWhiteSpace(name) || name.Any(c => Invalid.Contains(c) && !(allowVerticalBar && c == '|')))
                 throw new Runtime.Exception(ErrorStatus.InvalidInput, "Invalid symbol name: " + name);
         }
-
-        public static string RepairSymbolName(string name, bool allowVerticalBar) =>
-            new string(name.Select(c => Invalid.Contains(c) && !(allowVerticalBar && c == '|') ? '_' : c).ToArray());
 
         public static ObjectId GetBlockModelSpaceId(Database db) => db.GetModelSpaceId();
     }

@@ -47,13 +47,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int ColorIndex { get => color.ColorIndex; set { TrackChange(); color = Color.FromColorIndex(value == 256 ? ColorMethod.ByLayer : value == 0 ? ColorMethod.ByBlock : ColorMethod.ByAci, (short)value); } }
         public EntityColor EntityColor => color.EntityColor;
         public bool Visible { get => visible; set { TrackChange(); visible = value; } }
-        public string Linetype { get => linetype; set { TrackChange(); linetype = value; } }
-        public double LinetypeScale { get; set; } = 1;
         public Transparency Transparency { get => transparency; set { TrackChange(); transparency = value; } }
         public LineWeight LineWeight { get => lineWeight; set { TrackChange(); lineWeight = value; } }
         public ObjectId MaterialId { get => materialId; set { TrackChange(); materialId = value; } }
         public string Material { get; set; } = "ByLayer";
-        public ObjectId BlockId => OwnerId;
         public string BlockName => (OwnerId.Target as BlockTableRecord)?.Name ?? string.Empty;
         public bool IsPlanar => this is Curve c ? c.IsPlanarCurve : false;
 
@@ -61,7 +58,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void SetDatabaseDefaults() { }
         public void SetDatabaseDefaults(Database db) { }
         public void Highlight() { }
-        public void Unhighlight() { }
         public void RecordGraphicsModified(bool setModified) { }
         public void Draw() { }
 
@@ -109,9 +105,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public virtual bool Closed { get => false; set { } }
         public virtual double Area => 0;
         public virtual Vector3d Normal { get => Vector3d.ZAxis; set { } }
-        public virtual double StartParam => 0;
-        public virtual double EndParam => 1;
-        public virtual bool IsPeriodic => false;
 
         /// <summary>The curve as a chain of points (arcs in short chords).</summary>
         internal abstract List<Point3d> Tessellate();
@@ -139,14 +132,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return new Plane(pts[0], n);
         }
 
-        public double GetDistanceAtParameter(double param)
-        {
-            var pts = Tessellate();
-            double total = 0, target = param - StartParam;
-            for (int i = 1; i < pts.Count && target > 0; i++) { double step = Math.Min(1, target); total += pts[i - 1].DistanceTo(pts[i]) * step; target -= 1; }
-            return total;
-        }
-
         public virtual double Length => Poly.Length(Tessellate());
 
         public Point3d GetClosestPointTo(Point3d givenPoint, bool extend)
@@ -165,46 +150,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public Point3d GetClosestPointTo(Point3d givenPoint, Vector3d direction, bool extend) => GetClosestPointTo(givenPoint, extend);
-
-        public double GetDistAtPoint(Point3d point)
-        {
-            var pts = Tessellate();
-            double s = 0;
-            for (int i = 1; i < pts.Count; i++)
-            {
-                var q = Poly.ClosestOnSegment(pts[i - 1], pts[i], point, false);
-                if (q.DistanceTo(point) < 1e-8) return s + pts[i - 1].DistanceTo(q);
-                s += pts[i - 1].DistanceTo(pts[i]);
-            }
-            throw new Runtime.Exception(ErrorStatus.InvalidInput, "Point is not on the curve.");
-        }
-
-        public Point3d GetPointAtDist(double dist)
-        {
-            var pts = Tessellate();
-            for (int i = 1; i < pts.Count; i++)
-            {
-                double l = pts[i - 1].DistanceTo(pts[i]);
-                if (dist <= l + 1e-12) return pts[i - 1] + (pts[i] - pts[i - 1]) * (l == 0 ? 0 : dist / l);
-                dist -= l;
-            }
-            return pts[pts.Count - 1];
-        }
-
-        public virtual Point3d GetPointAtParameter(double value)
-        {
-            var pts = Tessellate();
-            int i = Math.Max(0, Math.Min(pts.Count - 2, (int)Math.Floor(value)));
-            return pts[i] + (pts[i + 1] - pts[i]) * (value - i);
-        }
-
-        public Vector3d GetFirstDerivative(Point3d point)
-        {
-            var pts = Tessellate();
-            for (int i = 1; i < pts.Count; i++)
-                if (Poly.ClosestOnSegment(pts[i - 1], pts[i], point, false).DistanceTo(point) < 1e-8) return pts[i] - pts[i - 1];
-            return EndPoint - StartPoint;
-        }
 
         /// <summary>Points where this curve meets the other entity's curves (in 3D, within 1e-8).</summary>
         public void IntersectWith(Entity entityPointer, Intersect intersectType, Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker)
@@ -243,15 +188,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return r;
         }
 
-        public static Curve CreateFromGeCurve(Curve3d geCurve)
-        {
-            if (geCurve is LineSegment3d l) return new Line(l.StartPoint, l.EndPoint);
-            if (geCurve is CircularArc3d a) return new Arc(a.Center, a.Normal, a.Radius, a.StartAngle, a.EndAngle);
-            throw new Runtime.Exception(ErrorStatus.NotApplicable);
-        }
-
-        public virtual Curve3d GetGeCurve() => new LineSegment3d(StartPoint, EndPoint);
-
         public void ReverseCurve() { TrackChange(); Reverse(); }
         internal virtual void Reverse() => throw new Runtime.Exception(ErrorStatus.NotApplicable);
     }
@@ -274,7 +210,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         internal override List<Point3d> Tessellate() => new List<Point3d> { start, end };
         internal override void Transform(Matrix3d m) { start = start.TransformBy(m); end = end.TransformBy(m); normal = normal.TransformBy(m).GetNormal(); }
         internal override void Reverse() { var t = start; start = end; end = t; }
-        public override Curve3d GetGeCurve() => new LineSegment3d(start, end);
     }
 
     public class Circle : Curve
@@ -286,7 +221,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Circle(Point3d center, Vector3d normal, double radius) { this.center = center; this.normal = normal.GetNormal(); this.radius = radius; }
         public Point3d Center { get => center; set { TrackChange(); center = value; } }
         public double Radius { get => radius; set { TrackChange(); radius = value; } }
-        public double Diameter => 2 * radius;
         public double Circumference => 2 * Math.PI * radius;
         public override Vector3d Normal { get => normal; set { TrackChange(); normal = value.GetNormal(); } }
         public double Thickness { get => thickness; set { TrackChange(); thickness = value; } }
@@ -333,7 +267,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             var x = Matrix3d.PlaneToWorld(normal).CoordinateSystem3d.Xaxis;
             startAngle = x.GetAngleTo(s - center, normal); endAngle = x.GetAngleTo(e - center, normal);
         }
-        public override Curve3d GetGeCurve() => new CircularArc3d(center, normal, Matrix3d.PlaneToWorld(normal).CoordinateSystem3d.Xaxis, radius, startAngle, startAngle + TotalAngle);
     }
 
     public enum SegmentType { Line = 0, Arc = 1, Coincident = 2, Point = 3, Empty = 4 }
@@ -357,10 +290,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Thickness { get => thickness; set { TrackChange(); thickness = value; } }
         public double ConstantWidth { get => constantWidth; set { TrackChange(); constantWidth = value; } }
         public bool HasBulges => vertices.Any(v => v.Bulge != 0);
-        public bool IsOnlyLines => !HasBulges;
         public override Matrix3d Ecs => Matrix3d.PlaneToWorld(normal);
-        public override double StartParam => 0;
-        public override double EndParam => closed ? vertices.Count : Math.Max(0, vertices.Count - 1);
 
         public void AddVertexAt(int index, Point2d pt, double bulge, double startWidth, double endWidth)
         {
@@ -371,13 +301,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void RemoveVertexAt(int index) { TrackChange(); vertices.RemoveAt(index); }
         public Point2d GetPoint2dAt(int index) => vertices[index].Point;
         public Point3d GetPoint3dAt(int index) => new Point3d(vertices[index].Point.X, vertices[index].Point.Y, elevation).TransformBy(Ecs);
-        public void SetPointAt(int index, Point2d pt) { TrackChange(); var v = vertices[index]; v.Point = pt; vertices[index] = v; }
         public double GetBulgeAt(int index) => vertices[index].Bulge;
         public void SetBulgeAt(int index, double bulge) { TrackChange(); var v = vertices[index]; v.Bulge = bulge; vertices[index] = v; }
-        public double GetStartWidthAt(int index) => vertices[index].StartWidth;
-        public double GetEndWidthAt(int index) => vertices[index].EndWidth;
-        public void SetStartWidthAt(int index, double w) { TrackChange(); var v = vertices[index]; v.StartWidth = w; vertices[index] = v; }
-        public void SetEndWidthAt(int index, double w) { TrackChange(); var v = vertices[index]; v.EndWidth = w; vertices[index] = v; }
 
         public override Point3d StartPoint { get => GetPoint3dAt(0); set { } }
         public override Point3d EndPoint { get => closed ? GetPoint3dAt(0) : GetPoint3dAt(vertices.Count - 1); set { } }
@@ -397,8 +322,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (GetSegmentType(index) != SegmentType.Line) throw new Runtime.Exception(ErrorStatus.InvalidInput, "Segment is not a line.");
             return new LineSegment3d(GetPoint3dAt(index), GetPoint3dAt((index + 1) % vertices.Count));
         }
-
-        public LineSegment2d GetLineSegment2dAt(int index) => new LineSegment2d(vertices[index].Point, vertices[(index + 1) % vertices.Count].Point);
 
         /// <summary>The arc of a bulged segment: bulge = tan(θ/4), positive counter-clockwise.</summary>
         public CircularArc3d GetArcSegmentAt(int index)
@@ -543,8 +466,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
         }
 
-        public override Curve3d GetGeCurve() => new LineSegment3d(StartPoint, EndPoint);
-
         /// <summary>The polyline moved onto a plane along a direction (bulges kept).</summary>
         public Curve GetProjectedCurve(Plane planeToProjectOn, Vector3d projectDirection)
         {
@@ -607,7 +528,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public override Point3d StartPoint { get => Vertices[0].Position; set { } }
         public override Point3d EndPoint { get { var v = Vertices; return closed ? v[0].Position : v[v.Count - 1].Position; } set { } }
-        public override double EndParam => closed ? Vertices.Count : Vertices.Count - 1;
 
         internal override List<Point3d> Tessellate()
         {
@@ -684,7 +604,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private Point3d position, alignmentPoint;
         private string text = string.Empty;
-        private double height = 1, rotation, widthFactor = 1, oblique;
+        private double height = 1, rotation, widthFactor = 1;
         private TextHorizontalMode hmode;
         private TextVerticalMode vmode;
         private AttachmentPoint justify = AttachmentPoint.BaseLeft;
@@ -694,10 +614,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string TextString { get => text; set { TrackChange(); text = value ?? string.Empty; } }
         public double Height { get => height; set { TrackChange(); height = value; } }
         public double Rotation { get => rotation; set { TrackChange(); rotation = value; } }
-        public double WidthFactor { get => widthFactor; set { TrackChange(); widthFactor = value; } }
-        public double Oblique { get => oblique; set { TrackChange(); oblique = value; } }
-        public TextHorizontalMode HorizontalMode { get => hmode; set { TrackChange(); hmode = value; } }
-        public TextVerticalMode VerticalMode { get => vmode; set { TrackChange(); vmode = value; } }
         public AttachmentPoint Justify { get => justify; set { TrackChange(); justify = value; } }
         public ObjectId TextStyleId { get; set; }
         public string TextStyleName => (TextStyleId.Target as TextStyleTableRecord)?.Name ?? "Standard";
@@ -705,7 +621,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Thickness { get; set; }
         public AnnotativeStates Annotative { get; set; } = AnnotativeStates.False;
         public bool IsDefaultAlignment => hmode == TextHorizontalMode.TextLeft && vmode == TextVerticalMode.TextBase;
-        public void AdjustAlignment(Database db) { }
 
         internal override IEnumerable<Point3d> ExtentPoints()
         {
@@ -748,9 +663,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public AnnotativeStates Annotative { get; set; } = AnnotativeStates.False;
         public void SetPaperOrientation(bool isPaperOrientation) { }
         public bool BackgroundFill { get; set; }
-        public bool UseBackgroundColor { get; set; }
-        public Color BackgroundFillColor { get; set; }
-        public double BackgroundScaleFactor { get; set; } = 1.5;
         public double ActualWidth => Text.Split('\n').Max(l => l.Length) * textHeight * 0.8;
         public double ActualHeight => Text.Split('\n').Length * textHeight * 1.66 * LineSpacingFactor;
 
@@ -833,12 +745,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public UnitsValue BlockUnit { get; set; }
         public Point3d Position { get => position; set { TrackChange(); position = value; } }
         public ObjectId BlockTableRecord => blockId;
-        public ObjectId DynamicBlockTableRecord => blockId;
         public string Name => (blockId.Target as BlockTableRecord)?.Name ?? string.Empty;
         public Scale3d ScaleFactors { get => scale; set { TrackChange(); scale = value; } }
         public double Rotation { get => rotation; set { TrackChange(); rotation = value; } }
         public Vector3d Normal { get => normal; set { TrackChange(); normal = value.GetNormal(); } }
-        public bool IsDynamicBlock => false;
         public AttributeCollection AttributeCollection { get; }
 
         public Matrix3d BlockTransform

@@ -68,7 +68,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d Add(Vector3d v) => this + v;
         public Point3d Subtract(Vector3d v) => this - v;
         public Point3d MultiplyBy(double s) => new Point3d(X * s, Y * s, Z * s);
-        public Point3d DivideBy(double s) => new Point3d(X / s, Y / s, Z / s);
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
         public bool IsEqualTo(Point3d p) => IsEqualTo(p, Tolerance.Global);
         public bool IsEqualTo(Point3d p, Tolerance t) => DistanceTo(p) <= t.EqualPoint;
@@ -99,7 +98,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
         public double LengthSqrd => X * X + Y * Y + Z * Z;
         public bool IsZeroLength() => Length <= Tolerance.Global.EqualVector;
-        public bool IsUnitLength() => Math.Abs(Length - 1) <= Tolerance.Global.EqualVector;
         public Vector3d GetNormal() => Length == 0 ? this : this / Length;
         public Vector3d Negate() => -this;
         public Vector3d MultiplyBy(double s) => this * s;
@@ -117,11 +115,8 @@ namespace Autodesk.AutoCAD.Geometry
         }
         public bool IsParallelTo(Vector3d v) => IsParallelTo(v, Tolerance.Global);
         public bool IsParallelTo(Vector3d v, Tolerance t) => GetNormal().CrossProduct(v.GetNormal()).Length <= Math.Max(t.EqualVector, 1e-9);
-        public bool IsCodirectionalTo(Vector3d v) => IsParallelTo(v) && DotProduct(v) > 0;
-        public bool IsPerpendicularTo(Vector3d v) => Math.Abs(GetNormal().DotProduct(v.GetNormal())) <= 1e-9;
         public bool IsEqualTo(Vector3d v) => IsEqualTo(v, Tolerance.Global);
         public bool IsEqualTo(Vector3d v, Tolerance t) => (this - v).Length <= Math.Max(t.EqualVector, 1e-12);
-        public Vector3d GetPerpendicularVector() => Math.Abs(X) < 1.0 / 64 && Math.Abs(Y) < 1.0 / 64 ? YAxis.CrossProduct(this).GetNormal() : ZAxis.CrossProduct(this).GetNormal();
         public Vector3d TransformBy(Matrix3d m) => m.ApplyVector(this);
         public Vector3d RotateBy(double angle, Vector3d axis) => TransformBy(Matrix3d.Rotation(angle, axis, Point3d.Origin));
         public double[] ToArray() => new[] { X, Y, Z };
@@ -203,13 +198,6 @@ namespace Autodesk.AutoCAD.Geometry
         /// <summary>PreMultiplyBy(l) gives l × this; PostMultiplyBy(r) gives this × r.</summary>
         public Matrix3d PreMultiplyBy(Matrix3d left) => left * this;
         public Matrix3d PostMultiplyBy(Matrix3d right) => this * right;
-
-        public Matrix3d Transpose()
-        {
-            var r = new double[16];
-            for (int i = 0; i < 4; i++) for (int j = 0; j < 4; j++) r[i * 4 + j] = M[j * 4 + i];
-            return new Matrix3d(r);
-        }
 
         public double Determinant => Det(M);
 
@@ -430,14 +418,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Point3d MidPoint => s + (e - s) * 0.5;
         public Vector3d Direction => (e - s).GetNormal();
         public override Point3d EvaluatePoint(double t) => s + (e - s) * t;
-    }
-
-    public class LineSegment2d
-    {
-        public Point2d StartPoint { get; }
-        public Point2d EndPoint { get; }
-        public LineSegment2d(Point2d s, Point2d e) { StartPoint = s; EndPoint = e; }
-        public double Length => StartPoint.DistanceTo(EndPoint);
     }
 
     /// <summary>An arc about Center in the plane of Normal, from StartAngle to EndAngle measured from ReferenceVector.</summary>

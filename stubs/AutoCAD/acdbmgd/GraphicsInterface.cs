@@ -13,7 +13,6 @@ namespace Autodesk.AutoCAD.GraphicsInterface
     public abstract class Drawable : RXObject
     {
         public virtual ObjectId Id => ObjectId.Null;
-        public virtual bool IsPersistent => !Id.IsNull;
         public virtual bool WorldDraw(WorldDraw wd) => true;
         public virtual void ViewportDraw(ViewportDraw vd) { }
     }

@@ -25,7 +25,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Associative { get; set; }
         public string PatternName { get; private set; } = "SOLID";
         public HatchPatternType PatternType { get; private set; }
-        public int NumberOfLoops => loops.Count;
         public double Area => loops.Sum(l => Poly.Area(l));
 
         public void SetHatchPattern(HatchPatternType patType, string patName) { TrackChange(); PatternType = patType; PatternName = patName; }

@@ -40,8 +40,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 LayoutSwitched?.Invoke(this, new LayoutEventArgs(tile ? db.GetModelSpaceId() : db.PaperSpaceVportId, CurrentLayout));
             }
         }
-
-        public int LayoutCount => 2;
     }
 
     /// <summary>A viewport on a layout: the paper area it covers and the model view it shows.</summary>
@@ -58,7 +56,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point2d ViewCenter { get; set; }
         public double ViewHeight { get; set; } = 210;
         public double TwistAngle { get; set; }
-        public double CustomScale { get => Height / ViewHeight; set => ViewHeight = Height / value; }
 
         public bool IsLayerFrozenInViewport(ObjectId layerId) => frozen.Contains(layerId);
         public void FreezeLayersInViewport(IEnumerator layerIds) { TrackChange(); while (layerIds.MoveNext()) { var id = (ObjectId)layerIds.Current; if (!frozen.Contains(id)) frozen.Add(id); } }

@@ -41,9 +41,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId OwnerId => ownerId;
         public Handle Handle => objectId.Handle;
         public bool IsErased => erased;
-        public bool IsNewObject => objectId.IsNull;
-        public bool IsWriteEnabled => writeEnabled;
-        public bool IsReadEnabled => true;
         public ObjectId ExtensionDictionary => extensionDictionary;
 
         public void UpgradeOpen() { writeEnabled = true; Overrule.NotifyOpen(this, OpenMode.ForWrite); }
@@ -65,12 +62,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             TrackChange();
             var d = new DBDictionary();
             extensionDictionary = database.AddObject(d, objectId);
-        }
-
-        public void ReleaseExtensionDictionary()
-        {
-            TrackChange();
-            extensionDictionary = ObjectId.Null;
         }
 
         /// <summary>
@@ -128,8 +119,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             StateCopier.Restore(this, StateCopier.Save(this));
         }
-
-        public void SwapIdWith(ObjectId otherId, bool swapXdata, bool swapExtDict) { throw new Runtime.Exception(ErrorStatus.NotImplementedYet); }
     }
 
     public struct DBDictionaryEntry
@@ -137,7 +126,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Key { get; }
         public ObjectId Value { get; }
         public DBDictionaryEntry(string key, ObjectId value) { Key = key; Value = value; }
-        public ObjectId m_value => Value;
     }
 
     public class DbDictionaryEnumerator : IEnumerator<DBDictionaryEntry>, IDictionaryEnumerator
@@ -238,7 +226,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             set { TrackChange(); if (!OwnerId.IsNull && OwnerId.Target is DBDictionary d) { var id = d.Remove(Name); d.SetAt(value, this); } name = null; }
         }
         public bool Selectable { get => selectable; set { TrackChange(); selectable = value; } }
-        public bool IsAnonymous => Name.StartsWith("*");
         public int NumEntities => items.Count(i => i.IsValid && !i.IsErased);
         public ObjectId[] GetAllEntityIds() => items.Where(i => i.IsValid && !i.IsErased).ToArray();
         public bool Has(Entity ent) => items.Contains(ent.ObjectId);
@@ -261,11 +248,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         {
             foreach (var id in GetAllEntityIds()) if (id.Target is Entity e) { e.TrackChange(); e.Color = color; }
         }
-
-        public void SetLayer(ObjectId layerId)
-        {
-            foreach (var id in GetAllEntityIds()) if (id.Target is Entity e) { e.TrackChange(); e.LayerId = layerId; }
-        }
     }
 
     public abstract class SymbolTableRecord : DBObject
@@ -276,8 +258,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             get => name;
             set { TrackChange(); name = value; }
         }
-        public bool IsDependent => name.Contains("|");
-        public bool IsResolved => true;
     }
 
     /// <summary>A table of named records; names compare without case.</summary>
@@ -312,7 +292,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public IEnumerator<ObjectId> GetEnumerator() => Live.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public SymbolTable IncludingErased => this;
     }
 
     public class BlockTable : SymbolTable { }
@@ -343,7 +322,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class TextStyleTableRecord : SymbolTableRecord
     {
         public FontDescriptor Font { get; set; } = new FontDescriptor("txt", false, false, 0, 0);
-        public double TextSize { get; set; }
         public string FileName { get; set; } = "txt";
     }
 
@@ -364,14 +342,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsFrozen { get; set; }
         public bool IsLocked { get; set; }
         public bool IsHidden { get; set; }
-        public bool IsPlottable { get; set; } = true;
-        public bool IsUsed => Database != null && Database.AllObjects.OfType<Entity>().Any(e => !e.IsErased && e.LayerId == ObjectId);
         public string Description { get; set; }
-        public ObjectId LinetypeObjectId { get; set; }
         public ObjectId MaterialId { get; set; }
         public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
         public Colors.Transparency Transparency { get; set; }
-        public void GenerateUsageData() { }
     }
 
     /// <summary>A block definition: the entities it owns, in order.</summary>
@@ -386,10 +360,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsLayout => Name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase) || Name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
         public bool IsAnonymous => Name.StartsWith("*") && !IsLayout;
         public bool IsFromExternalReference => false;
-        public bool IsFromOverlayReference => false;
         public XrefStatus XrefStatus => XrefStatus.NotAnXref;
         public string PathName { get; set; } = string.Empty;
-        public bool HasAttributeDefinitions => false;
         public Database GetXrefDatabase(bool incrementCount) => null;
 
         public ObjectIdCollection GetBlockReferenceIds(bool directOnly, bool forceValidity) =>
@@ -449,7 +421,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public virtual bool WorldDraw(Drawable drawable, WorldDraw wd) => drawable.WorldDraw(wd);
         public virtual void ViewportDraw(Drawable drawable, ViewportDraw vd) => drawable.ViewportDraw(vd);
         public virtual bool IsApplicable(RXObject overruledSubject) => true;
-        public void SetIdFilter(ObjectId[] ids) { }
     }
 
     public class ObjectOverrule : Overrule

@@ -7,7 +7,6 @@ namespace Autodesk.AutoCAD.Runtime
     public abstract class DisposableWrapper : IDisposable
     {
         public bool IsDisposed { get; internal set; }
-        public IntPtr UnmanagedObject => IntPtr.Zero;
         /// <summary>Disposing a wrapper keeps a database object in its database: it only closes this handle.</summary>
         public void Dispose() { if (IsDisposed) return; IsDisposed = true; OnDispose(); }
         protected virtual void OnDispose() { }
@@ -20,7 +19,6 @@ namespace Autodesk.AutoCAD.Runtime
     public abstract class RXObject : DisposableWrapper
     {
         public static RXClass GetClass(Type t) => new RXClass(t);
-        public virtual RXClass GetRXClass() => new RXClass(GetType());
         /// <summary>A copy of the object; database objects copy outside any database.</summary>
         public virtual object Clone() => MemberwiseClone();
     }

@@ -32,9 +32,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class SweepOptions : DisposableWrapper
     {
-        public double DraftAngle { get; set; }
         public double TwistAngle { get; set; }
-        public double ScaleFactor { get; set; } = 1;
     }
 
     /// <summary>A loft section: a point or a curve.</summary>
@@ -451,12 +449,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             if (i >= 0 && i < faceColors.Count) faceColors[i] = color;
         }
 
-        public Colors.Color GetSubentityColor(SubentityId subentityId)
-        {
-            int i = subentityId.IndexPtr.ToInt32();
-            return i < faceColors.Count && faceColors[i] != null ? faceColors[i] : Color;
-        }
-
         /// <summary>The face as a region (the host hands back the face's surface; a region carries the same outline).</summary>
         public Entity GetSubentity(FullSubentityPath id)
         {
@@ -488,8 +480,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private Facets body = new Facets();
         internal Facets Body { get => body; set => body = value; }
-
-        public double GetArea() => body.Area;
 
         /// <summary>A surface from a 3D face, a region or a closed planar curve.</summary>
         public static Surface CreateFrom(Entity fromEntity)
@@ -540,8 +530,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             : this(pointer1, pointer2, pointer3, pointer3, edge1visibility, edge2visibility, edge3visibility, edge4visibility) { }
 
         public Point3d GetVertexAt(short vertexIndex) => corners[vertexIndex];
-        public void SetVertexAt(short vertexIndex, Point3d point) { TrackChange(); corners = (Point3d[])corners.Clone(); corners[vertexIndex] = point; }
-        public bool IsEdgeVisibleAt(short index) => visible[index];
         internal List<Point3d> Corners() => corners[2].IsEqualTo(corners[3]) ? corners.Take(3).ToList() : corners.ToList();
         public Plane GetPlane() => new Plane(corners[0], Poly.Normal(Corners()));
 
@@ -590,8 +578,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public PolyFaceMesh() { }
 
         private IEnumerable<Entity> Items => pending.Concat(items.Select(i => i.Target as Entity).Where(e => e != null && !e.IsErased));
-        public int NumVertices => Items.OfType<PolyFaceMeshVertex>().Count();
-        public int NumFaces => Items.OfType<FaceRecord>().Count();
 
         public ObjectId AppendVertex(PolyFaceMeshVertex vertex) => Append(vertex);
         public ObjectId AppendFaceRecord(FaceRecord face) => Append(face);
@@ -670,11 +656,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public PolygonMesh(PolyMeshType type, int mSize, int nSize, Point3dCollection vertices, bool isMClosed, bool isNClosed)
         { m = mSize; n = nSize; grid = vertices.Cast<Point3d>().ToList(); mClosed = isMClosed; nClosed = isNClosed; }
 
-        public int MSize => m;
-        public int NSize => n;
-        public bool IsMClosed => mClosed;
-        public bool IsNClosed => nClosed;
-
         internal List<Point3d[]> Quads()
         {
             var r = new List<Point3d[]>();
@@ -722,8 +703,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double FaceterGridRatio { get; set; }
         public int FaceterMeshType { get; set; }
         public int FaceterMaxGrid { get; set; }
-        public int FaceterMinUGrid { get; set; }
-        public int FaceterMinVGrid { get; set; }
         public MeshFaceterData() { }
         public MeshFaceterData(double maxEdgeLength, double devSurface, double devNormal, double gridRatio, int meshType, int maxGrid, int minUGrid, int minVGrid)
         { FaceterMaxEdgeLength = maxEdgeLength; FaceterDevSurface = devSurface; FaceterDevNormal = devNormal; FaceterGridRatio = gridRatio; FaceterMeshType = meshType; FaceterMaxGrid = maxGrid; }
@@ -739,7 +718,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3dCollection Vertices => vertices;
         public Int32Collection FaceArray => faces;
         public int NumberOfVertices => vertices.Count;
-        public int NumberOfFaces { get { int k = 0; for (int i = 0; i < faces.Count; i += faces[i] + 1) k++; return k; } }
         public int SmoothLevel { get; set; }
 
         /// <summary>Each vertex's normal: the normalised sum of the normals of the faces around it.</summary>

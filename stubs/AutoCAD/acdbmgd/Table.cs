@@ -22,9 +22,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void SetTextHeight(double height, int rowTypes) { textHeight[rowTypes] = height; }
         public double TextHeight(RowType rowType) => textHeight.TryGetValue((int)rowType, out var h) ? h : 0.18;
         public void SetFormat(string format, RowType rowTypes) { Format = format; }
-        public void SetTextStyle(ObjectId id, int rowTypes) { }
         public void SetColor(Color color, int rowTypes) { }
-        public void SetBackgroundColor(Color color, int rowTypes) { }
     }
 
     public class CellBorder
@@ -48,7 +46,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public string TextString { get; set; } = string.Empty;
         public Color BackgroundColor { get; set; }
-        public Color ContentColor { get; set; }
         public double TextHeight { get; set; }
         public CellAlignment Alignment { get; set; }
         public CellBorders Borders { get; } = new CellBorders();
@@ -82,8 +79,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public IList<Row> Rows => rows;
         public IList<Column> Columns => columns;
         public CellGrid Cells => new CellGrid(cells);
-        public int NumRows => rows.Count;
-        public int NumColumns => columns.Count;
         /// <summary>Setting the width or height scales the columns or rows to it.</summary>
         public double Width { get => columns.Sum(c => c.Width); set { double w = Width; if (w > 0) foreach (var c in columns) c.Width *= value / w; } }
         public double Height { get => rows.Sum(r => r.Height); set { double h = Height; if (h > 0) foreach (var r in rows) r.Height *= value / h; } }

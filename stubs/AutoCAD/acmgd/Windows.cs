@@ -12,7 +12,6 @@ namespace Autodesk.AutoCAD.Windows
     public class ColorDialog
     {
         public Color Color { get; set; } = Color.FromColorIndex(ColorMethod.ByAci, 7);
-        public bool IncludeByBlockByLayer { get; set; }
 
         public DialogResult ShowDialog()
         {

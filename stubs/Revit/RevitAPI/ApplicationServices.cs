@@ -24,7 +24,5 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionNumber => app.VersionNumber;
         public string SubVersionNumber => app.SubVersionNumber;
         public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
-        /// <summary>Stand-in host hook: tells the add-ins a document is closing.</summary>
-        public void RaiseDocumentClosing(Document document) => DocumentClosing?.Invoke(this, new DocumentClosingEventArgs(document));
     }
 }

@@ -31,7 +31,6 @@ namespace Autodesk.Revit.UI
         public ExternalCommandData(UIApplication application) { Application = application; }
         public UIApplication Application { get; }
         public View View => Application.ActiveUIDocument?.ActiveView;
-        public IDictionary<string, string> JournalData { get; set; } = new Dictionary<string, string>();
     }
 
     /// <summary>The running host: the open documents, the ribbon and the idle loop.</summary>
@@ -161,21 +160,10 @@ namespace Autodesk.Revit.UI
                 app?.OnViewActivated(this, previous);
             }
         }
-        public View ActiveGraphicalView => activeView;
-        public void RequestViewChange(View view) => ActiveView = view;
         public void RefreshActiveView() { }
         public bool SaveAndClose() { if (!string.IsNullOrEmpty(Document.PathName)) Document.SaveAs(Document.PathName); return true; }
-        public void ShowElements(ICollection<ElementId> ids) { }
         public void ShowElements(ElementId id) { }
         public void ShowElements(Element e) { }
-        public IList<UIView> GetOpenUIViews() => new List<UIView> { new UIView(activeView) };
-    }
-    public class UIView
-    {
-        internal UIView(View v) { ViewId = v.Id; }
-        public ElementId ViewId { get; }
-        public void ZoomToFit() { }
-        public void ZoomAndCenterRectangle(XYZ a, XYZ b) { }
     }
 
     public class ExternalEvent : IDisposable
@@ -184,7 +172,6 @@ namespace Autodesk.Revit.UI
         internal bool pending;
         ExternalEvent(IExternalEventHandler h) { handler = h; }
         public static ExternalEvent Create(IExternalEventHandler handler) => new ExternalEvent(handler);
-        public bool IsPending => pending;
         /// <summary>Queues the handler; the host runs it on its next idle turn (UIApplication.RaiseIdling).</summary>
         public ExternalEventRequest Raise()
         {
@@ -210,7 +197,6 @@ namespace Autodesk.Revit.UI.Events
     using Autodesk.Revit.DB;
     public class IdlingEventArgs : EventArgs
     {
-        public void SetRaiseWithoutDelay() { }
     }
     public class ViewActivatedEventArgs : EventArgs
     {

@@ -31,7 +31,6 @@ namespace Autodesk.Revit.UI
         public PushButtonData(string name, string text, string assemblyName, string className) : base(name, text) { AssemblyName = assemblyName; ClassName = className; }
         public string AssemblyName { get; set; }
         public string ClassName { get; set; }
-        public string AvailabilityClassName { get; set; }
     }
     public class PulldownButtonData : ButtonData
     {
@@ -98,8 +97,6 @@ namespace Autodesk.Revit.UI
     public class DockablePaneState
     {
         public DockPosition DockPosition { get; set; } = DockPosition.Floating;
-        public DockablePaneId TabBehind { get; set; }
-        public System.Windows.Rect FloatingRectangle { get; set; }
         public int MinimumWidth { get; set; }
     }
     public class DockablePaneProviderData
@@ -124,9 +121,6 @@ namespace Autodesk.Revit.UI
         public DockablePaneId Id { get; }
         internal DockablePaneProviderData Data { get; }
         public static bool PaneIsRegistered(DockablePaneId id) => registered.Contains(id.Guid);
-        public static bool PaneExists(DockablePaneId id) => PaneIsRegistered(id);
-        public string GetTitle() => title0;
-        public bool IsShown() => shown;
         public void Show() { if (!shown) { shown = true; app.OnFrameVisibility(this, true); } }
         public void Hide() { if (shown) { shown = false; app.OnFrameVisibility(this, false); } }
     }

@@ -46,8 +46,6 @@ namespace Autodesk.Revit.UI.Selection
         public IList<Reference> PickObjects(ObjectType type, string prompt) => PickObjects(type, null, prompt);
         public IList<Reference> PickObjects(ObjectType type, ISelectionFilter filter) => PickObjects(type, filter, "Pick objects");
         public IList<Reference> PickObjects(ObjectType type, ISelectionFilter filter, string prompt) => Pick(type, filter, prompt);
-        public IList<Element> PickElementsByRectangle(ISelectionFilter filter, string prompt) =>
-            Pick(ObjectType.Element, filter, prompt).Select(r => uidoc.Document.GetElement(r)).ToList();
         public XYZ PickPoint(string prompt)
         {
             var line = Ask(prompt + " (x,y,z)");

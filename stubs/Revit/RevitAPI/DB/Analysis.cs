@@ -20,7 +20,6 @@ namespace Autodesk.Revit.DB.Analysis
         public Color MinColor { get; set; } = new Color(0, 0, 0);
         public Color MaxColor { get; set; } = new Color(255, 255, 255);
         public void SetIntermediateColors(IList<AnalysisDisplayColorEntry> map) { entries = map.ToList(); }
-        public IList<AnalysisDisplayColorEntry> GetIntermediateColors() => entries.ToList();
     }
     public class AnalysisDisplayColoredSurfaceSettings
     {
@@ -32,11 +31,7 @@ namespace Autodesk.Revit.DB.Analysis
     {
         public bool ShowLegend { get; set; } = true;
         public bool ShowDataDescription { get; set; } = true;
-        public bool ShowDataName { get; set; } = true;
-        public bool ShowUnits { get; set; } = true;
         public int NumberOfSteps { get; set; } = 10;
-        public double ColorRangeWidth { get; set; }
-        public double ColorRangeHeight { get; set; }
         public int TextSize { get; set; }
         public ElementId TextTypeId { get; set; } = ElementId.InvalidElementId;
         public ElementId HeadingTextTypeId { get; set; } = ElementId.InvalidElementId;
@@ -47,11 +42,8 @@ namespace Autodesk.Revit.DB.Analysis
         public AnalysisDisplayColoredSurfaceSettings ColoredSurfaceSettings { get; internal set; }
         public AnalysisDisplayColorSettings ColorSettings { get; internal set; }
         public AnalysisDisplayLegendSettings LegendSettings { get; internal set; }
-        public AnalysisDisplayColoredSurfaceSettings GetColoredSurfaceSettings() => ColoredSurfaceSettings;
         public void SetColoredSurfaceSettings(AnalysisDisplayColoredSurfaceSettings s) { ColoredSurfaceSettings = s; }
-        public AnalysisDisplayColorSettings GetColorSettings() => ColorSettings;
         public void SetColorSettings(AnalysisDisplayColorSettings s) { ColorSettings = s; }
-        public AnalysisDisplayLegendSettings GetLegendSettings() => LegendSettings;
         public void SetLegendSettings(AnalysisDisplayLegendSettings s) { LegendSettings = s; }
         public static ElementId FindByName(Document document, string name) =>
             document.LiveElements.OfType<AnalysisDisplayStyle>().FirstOrDefault(s => s.Name == name)?.Id ?? ElementId.InvalidElementId;
@@ -69,7 +61,6 @@ namespace Autodesk.Revit.DB.Analysis
         public string Description { get; set; }
         public ElementId AnalysisDisplayStyleId { get; set; } = ElementId.InvalidElementId;
         public bool IsVisible { get; set; } = true;
-        public int CurrentUnits { get; set; }
         public IList<string> unitNames = new List<string>();
         public void SetUnits(IList<string> names, IList<double> multipliers) { unitNames = names.ToList(); }
     }
@@ -116,8 +107,6 @@ namespace Autodesk.Revit.DB.Analysis
         int nextPrimitive;
         public int NumberOfMeasurements { get; private set; }
         public bool LegendShowConfigurationName { get; set; } = true;
-        public bool LegendShowDescription { get; set; } = true;
-        public int CurrentMeasurement { get; set; }
         public View View { get; private set; }
 
         public static SpatialFieldManager GetSpatialFieldManager(View view) => view != null && byView.TryGetValue(view, out var m) && !m.deleted ? m : null;

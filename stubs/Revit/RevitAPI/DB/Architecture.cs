@@ -9,7 +9,6 @@ namespace Autodesk.Revit.DB
     public class SpatialElementBoundaryOptions
     {
         public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; }
-        public bool StoreFreeBoundaryFaces { get; set; }
     }
 
     public class BoundarySegment
@@ -48,8 +47,6 @@ namespace Autodesk.Revit.DB
         public double BaseOffset { get; internal set; }
         /// <summary>The level the room's height is measured up to (its own level unless the document names another).</summary>
         public Level UpperLimit => Document.GetElement(upperLimitId) as Level ?? Level;
-        /// <summary>As in the host, the offset of the room's top from its upper limit level.</summary>
-        public double LimitOffset => BaseZ + height - (UpperLimit?.Elevation ?? 0);
         public double UnboundedHeight => height;
         public double Volume => Area * height;
         internal double LevelZ => Level?.Elevation ?? 0;
@@ -118,9 +115,7 @@ namespace Autodesk.Revit.DB.Architecture
     {
         internal ElementId roomId = ElementId.InvalidElementId;
         public Room Room => Document.GetElement(roomId) as Room;
-        public LinkElementId TaggedRoomId => new LinkElementId(roomId);
         public ElementId TaggedLocalRoomId => roomId;
-        public bool IsInRoom => Room != null;
     }
 
     public class TopographySurface : Element

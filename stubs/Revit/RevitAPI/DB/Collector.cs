@@ -31,18 +31,12 @@ namespace Autodesk.Revit.DB
 
         public FilteredElementCollector OfClass(Type type) { query = query.Where(e => type.IsInstanceOfType(e)).ToList(); return this; }
         public FilteredElementCollector OfCategory(BuiltInCategory category) { query = query.Where(e => e.Category?.BuiltInCategory == category).ToList(); return this; }
-        public FilteredElementCollector OfCategoryId(ElementId categoryId) { query = query.Where(e => e.Category?.Id == categoryId).ToList(); return this; }
         public FilteredElementCollector WhereElementIsNotElementType() { query = query.Where(e => !(e is ElementType)).ToList(); return this; }
-        public FilteredElementCollector WhereElementIsElementType() { query = query.Where(e => e is ElementType).ToList(); return this; }
         public FilteredElementCollector WherePasses(ElementFilter filter) { query = query.Where(filter.PassesFilter).ToList(); return this; }
         public FilteredElementCollector Excluding(ICollection<ElementId> ids) { query = query.Where(e => !ids.Contains(e.Id)).ToList(); return this; }
         public FilteredElementCollector IntersectWith(FilteredElementCollector other) { var o = new HashSet<Element>(other.query); query = query.Where(o.Contains).ToList(); return this; }
         public FilteredElementCollector UnionWith(FilteredElementCollector other) { query = query.Union(other.query).OrderBy(e => e.Id.Value).ToList(); return this; }
         public IList<Element> ToElements() => query.ToList();
-        public ICollection<ElementId> ToElementIds() => query.Select(e => e.Id).ToList();
-        public Element FirstElement() => query.FirstOrDefault();
-        public ElementId FirstElementId() => query.FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
-        public int GetElementCount() => query.Count();
         public void Dispose() { }
         public IEnumerator<Element> GetEnumerator() => query.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();

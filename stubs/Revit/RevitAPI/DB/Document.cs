@@ -32,8 +32,6 @@ namespace Autodesk.Revit.DB
         public string Title { get; internal set; } = "Untitled";
         public string PathName { get; internal set; } = "";
         public bool IsLinked { get; internal set; }
-        public bool IsFamilyDocument => false;
-        public bool IsModifiable => openTransaction != null;
         public bool IsReadOnly => false;
         public ApplicationServices.Application Application { get; internal set; }
         public Creation.Document Create { get; }
@@ -81,7 +79,6 @@ namespace Autodesk.Revit.DB
 
         public void Paint(ElementId elementId, Face face, ElementId materialId) { CheckModifiable(); face.paintMaterialId = materialId; }
         public void RemovePaint(ElementId elementId, Face face) { CheckModifiable(); face.paintMaterialId = null; }
-        public bool IsPainted(ElementId elementId, Face face) => face.paintMaterialId != null;
         public void Regenerate() { }
 
         public void SaveAs(string path)
@@ -151,9 +148,6 @@ namespace Autodesk.Revit.DB
         public Transaction(Document document, string name) { doc = document; Name = name; }
         public string Name { get; set; }
         public bool IsValidObject => true;
-        public TransactionStatus GetStatus() => status;
-        public bool HasStarted() => status == TransactionStatus.Started;
-        public bool HasEnded() => status == TransactionStatus.Committed || status == TransactionStatus.RolledBack;
         public TransactionStatus Start(string name) { Name = name; return Start(); }
         public TransactionStatus Start()
         {
@@ -221,7 +215,6 @@ namespace Autodesk.Revit.Creation
         public CategorySet NewCategorySet() => new CategorySet();
         public InstanceBinding NewInstanceBinding(CategorySet categories) => new InstanceBinding(categories);
         public TypeBinding NewTypeBinding(CategorySet categories) => new TypeBinding(categories);
-        public XYZ NewXYZ(double x, double y, double z) => new XYZ(x, y, z);
     }
 }
 
@@ -235,8 +228,6 @@ namespace Autodesk.Revit.ApplicationServices
         public Application() { Create = new Creation.Application(); }
         public string VersionNumber { get; set; } = "2024";
         public string SubVersionNumber { get; set; } = "2024.0";
-        public string VersionName => "Autodesk Revit " + VersionNumber;
-        public string Username { get; set; } = Environment.UserName;
         public Creation.Application Create { get; }
         public string SharedParametersFilename { get; set; } = "";
         public double ShortCurveTolerance => 0.00256026455729167;

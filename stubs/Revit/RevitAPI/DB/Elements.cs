@@ -15,8 +15,6 @@ namespace Autodesk.Revit.DB
 
     public class HostObject : Element
     {
-        public IList<ElementId> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts) =>
-            Document.LiveElements.OfType<FamilyInstance>().Where(f => f.hostId == Id).Select(f => f.Id).ToList();
     }
     public class Wall : HostObject
     {
@@ -40,7 +38,6 @@ namespace Autodesk.Revit.DB
     public class Family : Element
     {
         public Category FamilyCategory { get; internal set; }
-        public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(Document.LiveElements.OfType<FamilySymbol>().Where(s => s.familyId == Id).Select(s => s.Id));
     }
     public class FamilySymbol : ElementType
     {
@@ -62,16 +59,10 @@ namespace Autodesk.Revit.DB
         public FamilySymbol Symbol => Document.GetElement(typeId) as FamilySymbol;
         public Architecture.Room FromRoom => Document.GetElement(fromRoomId) as Architecture.Room;
         public Architecture.Room ToRoom => Document.GetElement(toRoomId) as Architecture.Room;
-        public Architecture.Room get_FromRoom(Phase phase) => FromRoom;
-        public Architecture.Room get_ToRoom(Phase phase) => ToRoom;
         public Architecture.Room Room => FromRoom ?? ToRoom;
         public XYZ FacingOrientation { get; internal set; } = XYZ.BasisY;
         public XYZ HandOrientation { get; internal set; } = XYZ.BasisX;
-        public bool FacingFlipped { get; internal set; }
-        public bool HandFlipped { get; internal set; }
-        public bool Mirrored => false;
         public bool Invisible { get; internal set; }
-        public Element SuperComponent => Document.GetElement(superComponentId);
         public ICollection<ElementId> GetSubComponentIds() => subComponents.ToList();
         public Transform GetTransform() => new Transform(transform);
         public Transform GetTotalTransform() => new Transform(transform);
@@ -129,10 +120,7 @@ namespace Autodesk.Revit.DB
         public Color Color { get; set; } = new Color(128, 128, 128);
         public int Transparency { get; set; }
         public int Shininess { get; set; }
-        public int Smoothness { get; set; }
         public ElementId AppearanceAssetId { get; set; } = ElementId.InvalidElementId;
-        public string MaterialClass { get; set; } = "";
-        public string MaterialCategory { get; set; } = "";
         public bool UseRenderAppearanceForShading { get; set; }
         public static ElementId Create(Document document, string name)
         {
@@ -150,7 +138,6 @@ namespace Autodesk.Revit.DB
         public byte Green { get; set; }
         public byte Blue { get; set; }
         public bool IsValid { get; }
-        public static Color InvalidColorValue => new Color(0, 0, 0);
     }
 
     public class Phase : Element { }
@@ -166,7 +153,6 @@ namespace Autodesk.Revit.DB
     public class DesignOption : Element
     {
         public bool IsPrimary { get; internal set; } = true;
-        public static ElementId GetActiveDesignOptionId(Document document) => ElementId.InvalidElementId;
     }
 
     public class CurveElement : Element
@@ -205,7 +191,6 @@ namespace Autodesk.Revit.DB
         public double Width { get; set; }
         public double Height => Symbol?.LookupParameter("Text Size")?.AsDouble() ?? 0.0082;
         public XYZ UpDirection => XYZ.BasisY;
-        public XYZ BaseDirection => XYZ.BasisX;
         public FormattedText GetFormattedText() => new FormattedText(Text);
         public void SetFormattedText(FormattedText formattedText) { Document.CheckModifiable(); Text = formattedText.GetPlainText(); }
     }
@@ -217,8 +202,6 @@ namespace Autodesk.Revit.DB
         public FormattedText(string text) { this.text = text ?? ""; }
         public string GetPlainText() => text;
         public void SetPlainText(string t) { text = t; }
-        public void SetBoldStatus(bool bold) { }
-        public void SetAllCapsStatus(bool caps) { }
     }
     public class TextNoteType : TextElementType { }
     public class TextNoteOptions
@@ -229,7 +212,6 @@ namespace Autodesk.Revit.DB
         public HorizontalTextAlignment HorizontalAlignment { get; set; }
         public VerticalTextAlignment VerticalAlignment { get; set; }
         public double Rotation { get; set; }
-        public bool KeepRotatedTextReadable { get; set; }
     }
     public class TextNote : TextElement
     {
@@ -318,7 +300,6 @@ namespace Autodesk.Revit.DB
         readonly Reference reference;
         public double Proximity { get; }
         public Reference GetReference() => reference;
-        public Transform GetInstanceTransform() => Transform.Identity;
     }
 
     /// <summary>Casts a ray against the faces of the chosen elements in the document.</summary>
@@ -329,7 +310,6 @@ namespace Autodesk.Revit.DB
         public ReferenceIntersector(ElementFilter filter, FindReferenceTarget target, View3D view3d) { this.filter = filter; TargetType = target; view = view3d; }
         readonly ElementFilter filter;
         public FindReferenceTarget TargetType { get; set; }
-        public bool FindReferencesInRevitLinks { get; set; }
         public IList<ReferenceWithContext> Find(XYZ origin, XYZ direction)
         {
             var res = new List<ReferenceWithContext>();

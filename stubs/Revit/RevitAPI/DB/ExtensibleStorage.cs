@@ -19,9 +19,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Guid SubSchemaGUID { get; internal set; }
         public Schema Schema { get; internal set; }
         internal bool hasUnit;
-        public ForgeTypeId GetSpecTypeId() => hasUnit ? SpecTypeId.Custom : new ForgeTypeId();
         public UnitType UnitType => hasUnit ? UnitType.UT_Custom : UnitType.UT_Undefined;
-        public Schema SubSchema => Schema.Lookup(SubSchemaGUID);
     }
 
     public class FieldBuilder
@@ -31,7 +29,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public FieldBuilder SetUnitType(UnitType unitType) { field.hasUnit = unitType != UnitType.UT_Undefined; return this; }
         public FieldBuilder SetSpec(ForgeTypeId spec) { field.hasUnit = spec != null && !spec.Empty(); return this; }
         public FieldBuilder SetSubSchemaGUID(Guid guid) { field.SubSchemaGUID = guid; return this; }
-        public FieldBuilder SetDocumentation(string text) { return this; }
     }
 
     public class SchemaBuilder
@@ -74,13 +71,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public AccessLevel ReadAccessLevel { get; internal set; }
         public AccessLevel WriteAccessLevel { get; internal set; }
         public bool IsValidObject => true;
-        public bool ReadAccessGranted() => true;
-        public bool WriteAccessGranted() => true;
         public static Schema Lookup(Guid guid) => registry.TryGetValue(guid, out var s) ? s : null;
-        public static IList<Schema> ListSchemas() => registry.Values.ToList();
-        public static void EraseSchemaAndAllEntities(Schema schema, bool overrideWriteAccessWithUserPermission) => registry.Remove(schema.GUID);
         public Field GetField(string name) => fields.FirstOrDefault(f => f.FieldName == name);
-        public IList<Field> ListFields() => fields.ToList();
     }
 
     /// <summary>The values of one schema on one element; a copy is handed out and stored, as in the host.</summary>
@@ -92,7 +84,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Entity(Guid schemaGuid) { Schema = Schema.Lookup(schemaGuid) ?? throw new Exceptions.ArgumentException("No schema is registered under this GUID."); }
         public Entity(Entity other) { Schema = other.Schema; foreach (var kv in other.values) values[kv.Key] = Clone(kv.Value); }
         public Schema Schema { get; }
-        public Guid SchemaGUID => Schema?.GUID ?? Guid.Empty;
         public bool IsValid() => Schema != null;
         public bool IsValidObject => true;
         public bool ReadAccessGranted() => true;

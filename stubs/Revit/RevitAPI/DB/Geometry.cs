@@ -32,11 +32,6 @@ namespace Autodesk.Revit.DB
         public bool IsUnitLength() => Math.Abs(GetLength() - 1) < 1e-9;
         public bool IsAlmostEqualTo(XYZ o) => IsAlmostEqualTo(o, 1e-9);
         public bool IsAlmostEqualTo(XYZ o, double tolerance) => DistanceTo(o) <= tolerance;
-        public double AngleTo(XYZ o)
-        {
-            var d = DotProduct(o) / (GetLength() * o.GetLength());
-            return Math.Acos(Math.Max(-1, Math.Min(1, d)));
-        }
         public static XYZ operator +(XYZ a, XYZ b) => a.Add(b);
         public static XYZ operator -(XYZ a, XYZ b) => a.Subtract(b);
         public static XYZ operator -(XYZ a) => a.Negate();
@@ -65,15 +60,6 @@ namespace Autodesk.Revit.DB
         Transform() { }
         public static Transform Identity => new Transform { Origin = XYZ.Zero, BasisX = XYZ.BasisX, BasisY = XYZ.BasisY, BasisZ = XYZ.BasisZ };
         public static Transform CreateTranslation(XYZ v) { var t = Identity; t.Origin = v; return t; }
-        public static Transform CreateRotation(XYZ axis, double angle) => CreateRotationAtPoint(axis, angle, XYZ.Zero);
-        public static Transform CreateRotationAtPoint(XYZ axis, double angle, XYZ origin)
-        {
-            var a = axis.Normalize();
-            Func<XYZ, XYZ> rot = v => v * Math.Cos(angle) + a.CrossProduct(v) * Math.Sin(angle) + a * (a.DotProduct(v) * (1 - Math.Cos(angle)));
-            var t = new Transform { BasisX = rot(XYZ.BasisX), BasisY = rot(XYZ.BasisY), BasisZ = rot(XYZ.BasisZ) };
-            t.Origin = origin - t.OfVector(origin);
-            return t;
-        }
         public XYZ Origin { get; set; }
         public XYZ BasisX { get; set; }
         public XYZ BasisY { get; set; }
@@ -121,7 +107,6 @@ namespace Autodesk.Revit.DB
     public class Options
     {
         public bool ComputeReferences { get; set; }
-        public bool IncludeNonVisibleObjects { get; set; }
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
         public View View { get; set; }
     }
@@ -129,7 +114,6 @@ namespace Autodesk.Revit.DB
     public abstract class GeometryObject
     {
         public ElementId GraphicsStyleId { get; internal set; } = ElementId.InvalidElementId;
-        public bool IsElementGeometry => true;
         internal abstract GeometryObject Transformed(Transform t);
         internal abstract IEnumerable<XYZ> Points();
     }
@@ -155,7 +139,6 @@ namespace Autodesk.Revit.DB
     {
         internal GeometryElement symbol = new GeometryElement();
         public Transform Transform { get; internal set; } = Transform.Identity;
-        public GeometryElement GetSymbolGeometry() => symbol;
         public GeometryElement SymbolGeometry => symbol;
         public GeometryElement GetInstanceGeometry() => symbol.GetTransformed(Transform);
         public GeometryElement GetInstanceGeometry(Transform t) => symbol.GetTransformed(t.Multiply(Transform));
@@ -168,7 +151,6 @@ namespace Autodesk.Revit.DB
     {
         public abstract XYZ GetEndPoint(int index);
         public abstract double Length { get; }
-        public double ApproximateLength => Length;
         public bool IsBound => true;
         public abstract XYZ Evaluate(double parameter, bool normalized);
         public virtual IList<XYZ> Tessellate() => new List<XYZ> { GetEndPoint(0), GetEndPoint(1) };
@@ -185,7 +167,6 @@ namespace Autodesk.Revit.DB
             if (a.DistanceTo(b) < 1e-9) throw new Exceptions.ArgumentsInconsistentException("Curve length is too small.");
             return new Line { p0 = a, p1 = b };
         }
-        public static Line CreateUnbound(XYZ origin, XYZ direction) => new Line { p0 = origin, p1 = origin + direction };
         public XYZ Origin => p0;
         public XYZ Direction => (p1 - p0).Normalize();
         public override XYZ GetEndPoint(int i) => i == 0 ? p0 : p1;
@@ -222,8 +203,6 @@ namespace Autodesk.Revit.DB
         public XYZ Center => center;
         public double Radius => radius;
         public XYZ Normal => xAxis.CrossProduct(yAxis);
-        public XYZ XDirection => xAxis;
-        public XYZ YDirection => yAxis;
         XYZ At(double ang) => center + xAxis * (radius * Math.Cos(ang)) + yAxis * (radius * Math.Sin(ang));
         public override XYZ GetEndPoint(int i) => At(i == 0 ? a0 : a1);
         public override double Length => radius * (a1 - a0);
@@ -237,8 +216,6 @@ namespace Autodesk.Revit.DB
     public class Ellipse : Curve
     {
         XYZ center, xAxis, yAxis; double rx, ry, a0, a1;
-        public static Ellipse CreateCurve(XYZ center, double xRadius, double yRadius, XYZ xAxis, XYZ yAxis, double startParameter, double endParameter) =>
-            new Ellipse { center = center, rx = xRadius, ry = yRadius, xAxis = xAxis.Normalize(), yAxis = yAxis.Normalize(), a0 = startParameter, a1 = endParameter };
         public XYZ Center => center;
         public XYZ Normal => xAxis.CrossProduct(yAxis);
         XYZ At(double t) => center + xAxis * (rx * Math.Cos(t)) + yAxis * (ry * Math.Sin(t));
@@ -277,10 +254,7 @@ namespace Autodesk.Revit.DB
             return loop;
         }
         public void Append(Curve c) => curves.Add(c);
-        public int NumberOfCurves() => curves.Count;
         public bool IsOpen() => curves.Count == 0 || !curves[0].GetEndPoint(0).IsAlmostEqualTo(curves[curves.Count - 1].GetEndPoint(1), 1e-6);
-        public double GetExactLength() => curves.Sum(c => c.Length);
-        public bool HasPlane() => true;
         public Plane GetPlane()
         {
             var pts = curves.Select(c => c.GetEndPoint(0)).ToList();
@@ -307,7 +281,6 @@ namespace Autodesk.Revit.DB
             var x = Math.Abs(n.Z) < 0.9 ? XYZ.BasisZ.CrossProduct(n).Normalize() : n.CrossProduct(XYZ.BasisX).CrossProduct(n).Normalize();
             return new Plane { Normal = n, Origin = origin, XVec = x, YVec = n.CrossProduct(x) };
         }
-        public static Plane CreateByThreePoints(XYZ a, XYZ b, XYZ c) => CreateByNormalAndOrigin((b - a).CrossProduct(c - a), a);
         public XYZ Normal { get; private set; }
         public XYZ Origin { get; private set; }
         public XYZ XVec { get; private set; }
@@ -320,11 +293,9 @@ namespace Autodesk.Revit.DB
     {
         internal Curve curve;
         internal Face face;
-        public Curve AsCurve() => curve;
         public IList<XYZ> Tessellate() => curve.Tessellate();
         public double ApproximateLength => curve.Length;
         public XYZ Evaluate(double t) => curve.Evaluate(t, true);
-        public Face GetFace(int i) => face;
         internal override GeometryObject Transformed(Transform t) => new Edge { curve = curve.CreateTransformed(t) };
         internal override IEnumerable<XYZ> Points() => curve.Tessellate();
     }
@@ -359,7 +330,6 @@ namespace Autodesk.Revit.DB
 
         public double Area => Polygon.Area(loops[0]) - loops.Skip(1).Sum(Polygon.Area);
         public ElementId MaterialElementId => paintMaterialId ?? materialId;
-        public bool IsTwoSided => false;
         public Reference Reference => owner == null ? null : new Reference(owner) { geometry = this };
         public XYZ ComputeNormal(UV point) => Polygon.Normal(loops[0]);
         public Transform ComputeDerivatives(UV point) { var p = Plane; var t = Transform.Identity; t.Origin = Evaluate(point); t.BasisX = p.XVec; t.BasisY = p.YVec; t.BasisZ = p.Normal; return t; }
@@ -444,8 +414,6 @@ namespace Autodesk.Revit.DB
         internal PlanarFace() { }
         public XYZ FaceNormal => Polygon.Normal(loops[0]);
         public XYZ Origin => loops[0][0];
-        public XYZ XVector => Plane.XVec;
-        public XYZ YVector => Plane.YVec;
     }
 
     public class FaceArray : IEnumerable
@@ -495,11 +463,6 @@ namespace Autodesk.Revit.DB
                 }
                 return Math.Abs(v);
             }
-        }
-        public XYZ ComputeCentroid()
-        {
-            var pts = Points().ToList();
-            return new XYZ(pts.Average(p => p.X), pts.Average(p => p.Y), pts.Average(p => p.Z));
         }
         public BoundingBoxXYZ GetBoundingBox()
         {
@@ -574,7 +537,6 @@ namespace Autodesk.Revit.DB
     {
         internal Mesh mesh; internal int[] idx;
         public XYZ get_Vertex(int i) => mesh.vertices[idx[i]];
-        public int get_Index(int i) => idx[i];
     }
 
     public class Mesh : GeometryObject
@@ -586,7 +548,6 @@ namespace Autodesk.Revit.DB
         public IList<XYZ> Vertices => vertices;
         public ElementId MaterialElementId => materialId;
         public MeshTriangle get_Triangle(int i) => new MeshTriangle { mesh = this, idx = triangles[i] };
-        public Mesh get_Transformed(Transform t) => (Mesh)Transformed(t);
         internal override GeometryObject Transformed(Transform t)
         {
             var m = new Mesh { materialId = materialId };

@@ -62,8 +62,6 @@ namespace Autodesk.Revit.DB
             Document.CheckModifiable();
             extraGeometry = shape.Select(o => o is Solid s ? s.Owned(this) : o).ToList();
         }
-        public string ApplicationId { get; set; }
-        public string ApplicationDataId { get; set; }
     }
 
     public enum ShellLayerType { Exterior, Interior }
@@ -135,7 +133,6 @@ namespace Autodesk.Revit.DB
         internal readonly Dictionary<PlanViewPlane, double> offsets = new Dictionary<PlanViewPlane, double>
         { { PlanViewPlane.TopClipPlane, 7.5 }, { PlanViewPlane.CutPlane, 4 }, { PlanViewPlane.BottomClipPlane, 0 }, { PlanViewPlane.ViewDepthPlane, 0 } };
         public double GetOffset(PlanViewPlane plane) => offsets.TryGetValue(plane, out var v) ? v : 0;
-        public void SetOffset(PlanViewPlane plane, double offset) { offsets[plane] = offset; }
     }
 
     public class ProjectLocation : Element

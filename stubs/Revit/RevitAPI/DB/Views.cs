@@ -22,7 +22,6 @@ namespace Autodesk.Revit.DB
         public Level GenLevel => Document.GetElement(genLevelId) as Level;
         public XYZ ViewDirection { get; internal set; } = new XYZ(0, 0, 1);
         public XYZ UpDirection { get; internal set; } = XYZ.BasisY;
-        public XYZ RightDirection { get; internal set; } = XYZ.BasisX;
         public XYZ Origin { get; internal set; } = XYZ.Zero;
         public DisplayStyle DisplayStyle
         {
@@ -39,23 +38,18 @@ namespace Autodesk.Revit.DB
         public void HideElements(ICollection<ElementId> ids) { Document.CheckModifiable(); foreach (var i in ids) hiddenElements.Add(i.Value); }
         public void UnhideElements(ICollection<ElementId> ids) { Document.CheckModifiable(); foreach (var i in ids) hiddenElements.Remove(i.Value); }
         public void SetElementOverrides(ElementId id, OverrideGraphicSettings settings) { Document.CheckModifiable(); overrides[id.Value] = settings; }
-        public OverrideGraphicSettings GetElementOverrides(ElementId id) => overrides.TryGetValue(id.Value, out var o) ? o : new OverrideGraphicSettings();
     }
 
     public class View3D : View
     {
         public bool IsPerspective => false;
-        public bool IsSectionBoxActive { get; set; }
         public bool HasBeenLocked() => false;
-        public static View3D CreateIsometric(Document document, ElementId viewFamilyTypeId) =>
-            document.AddNew(new View3D { name = "{3D}", ViewType = ViewType.ThreeD, typeId = viewFamilyTypeId });
     }
 
     public class ViewPlan : View
     {
         readonly PlanViewRange viewRange = new PlanViewRange();
         public PlanViewRange GetViewRange() => viewRange;
-        public void SetViewRange(PlanViewRange range) { }
         public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
         {
             var level = document.GetElement(levelId) as Level;
@@ -77,16 +71,9 @@ namespace Autodesk.Revit.DB
     public class OverrideGraphicSettings
     {
         public Color ProjectionLineColor { get; private set; }
-        public Color SurfaceForegroundPatternColor { get; private set; }
-        public ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
         public int Transparency { get; private set; }
         public int ProjectionLineWeight { get; private set; } = -1;
         public OverrideGraphicSettings SetProjectionLineWeight(int w) { ProjectionLineWeight = w; return this; }
-        public bool Halftone { get; private set; }
         public OverrideGraphicSettings SetProjectionLineColor(Color c) { ProjectionLineColor = c; return this; }
-        public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color c) { SurfaceForegroundPatternColor = c; return this; }
-        public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId id) { SurfaceForegroundPatternId = id; return this; }
-        public OverrideGraphicSettings SetSurfaceTransparency(int t) { Transparency = t; return this; }
-        public OverrideGraphicSettings SetHalftone(bool h) { Halftone = h; return this; }
     }
 }
