@@ -301,7 +301,7 @@ namespace ZENVELOR.Tests
         // sight angle in degrees. R1 looks out on the wall 10 m to the south (11 to 14 m from its
         // grid points): green in both halves. In the legends' gradient mode (as the legends dialog
         // saves it) the default SELLARIO colours run over the legend's 6 to 50 m: 50 m takes the
-        // last colour (yellow), 6 m the first, (0, 51, 102).
+        // last colour (yellow), 6 m the first, (0, 51, 102); over its 0 to 3 with layers seen picked.
         [Fact]
         public void WriteResult_draws_the_view_image_in_the_view_out_distance()
         {
@@ -335,11 +335,24 @@ namespace ZENVELOR.Tests
                 LegendSettings.Update();
                 Run(sd => sd.Rooms.Single().AreaGridPoints.ForEach(gp => { gp.Results = new double[13]; gp.Results[7] = gp.Point.Y > 1.5 ? 50 : 6; }));
                 Assert.Equal((System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.FromArgb(0, 51, 102).ToArgb()), ResultImagePixels(ui, CalculationType.View, GROUPS.EXISTING));
+
+                // "Layers Seen" picked for View on the dialog's gradient tab: the legend shows layers seen (0 to 3) and
+                // the image the layers seen of slot 11 (3 north, 0 south), not the criteria met of slot 9 (0 and 3).
+                var tab = new ZENVELOR.Controls.LegendsControls.GradientCtrl(ui);
+                var list = (System.Windows.Forms.ListBox)tab.Controls.Find("listBox1", true).Single();
+                list.SelectedIndex = Enumerable.Range(0, list.Items.Count).First(i => list.Items[i].ToString().StartsWith("[View,"));
+                ((System.Windows.Forms.RadioButton)tab.Controls.Find("radioButton_LayersSeen", true).Single()).Checked = true;
+                tab.SaveSettings();
+                LegendSettings.Update();
+                Run(sd => sd.Rooms.Single().AreaGridPoints.ForEach(gp => { gp.Results = new double[13]; gp.Results[11] = gp.Point.Y > 1.5 ? 3 : 0; gp.Results[9] = 3 - gp.Results[11]; }));
+                Assert.Equal((System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.FromArgb(0, 51, 102).ToArgb()), ResultImagePixels(ui, CalculationType.View, GROUPS.EXISTING));
+                Assert.Equal("layers seen", LegendSettings.Instance.GetCalcTypeLegend(CalculationType.View).LegendValues.GetUnit(LegendMode.Gradient));
             }
             finally
             {
                 ui.GroupBll.Delete("SURROUNDING");
                 LegendSettings.Instance.LegendMode = LegendMode.Band;
+                LegendSettings.Instance.GetCalcTypeLegend(CalculationType.View).LegendValues.ModeGradient = 0;
                 LegendSettings.Update();
             }
         }

@@ -33,11 +33,11 @@ namespace ZENVELOR.Controls
             }
             else if (mode == 2)
             {
-                this.radioButton_AllThree.Checked = true;
+                this.radioButton_LayersSeen.Checked = true;
             }
             else if (mode == 3)
             {
-                this.radioButton_LayersSeen.Checked = true;
+                this.radioButton_AllThree.Checked = true;
             }
         }
         public override void Save()
@@ -86,11 +86,11 @@ namespace ZENVELOR.Controls
             {
                 iMode = 1;
             }
-            else if (this.radioButton_AllThree.Checked)
+            else if (this.radioButton_LayersSeen.Checked)
             {
                 iMode = 2;
             }
-            else if (this.radioButton_LayersSeen.Checked)
+            else if (this.radioButton_AllThree.Checked)
             {
                 iMode = 3;
             }
@@ -105,11 +105,11 @@ namespace ZENVELOR.Controls
             // the gradient setting rather than the radio just chosen.
             if (LegendValues.ModeGradient == 2)
             {
-                this.label_All.Visible = true;
+                this.label_LayersSeen.Visible = true;
             }
             else if (LegendValues.ModeGradient == 3)
             {
-                this.label_LayersSeen.Visible = true;
+                this.label_All.Visible = true;
             }
 
             // The base Populate runs after the preset range is copied in, so the min and max boxes
