@@ -440,24 +440,39 @@ namespace SelreVel.Tests
             }
         }
 
-        // Daylight distribution: the engine traces a Revit room's DD lit area over its grid (every point sees sky here) and
-        // the write-back stores it; the room as read for the task carries the contour slots the trace fills.
+        // Rights of light and daylight distribution: the engine traces a Revit room's ROL and DD lit areas over its grid and
+        // the write-back stores them, each group in its own slot; the room as read for the task carries the slots the trace
+        // fills. Existing: a value rising with Y that meets the pass factor on the room's east-west centre line, so the
+        // northern half is lit; proposed: every point sees sky.
         [Fact]
-        public void CalculationServiceRevit_WritesTheDdLitAreaTheEngineTracedOverTheRoom()
+        public void CalculationServiceRevit_WritesTheRolAndDdLitAreasTheEngineTracedOverTheRoom()
         {
+            // The group form makes the PROPOSED group as well; both groups are converted for a BOTH task.
+            var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+            transaction.StartTransaction();
+            if (!Ui.GroupBll.Exist("PROPOSED")) Ui.GroupBll.Add("PROPOSED", Ui.GroupBll.GetEntities("EXISTING").ToList(), false);
+            transaction.CommitTransaction();
             Convert(false);
-            var service = new Service();
-            service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DD, GROUPS.EXISTING, "RG_ALL", false, new CalculationInfo(CalculationType.DD, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
-            App.RaiseIdling();
-            var room = service.Sent.Rooms.Single();
-            room.AreaGridPoints.Concat(room.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = 1);
-            var roomBll = new DrasaVan.BusinessLayer.RoomBll();
-            roomBll.CalculateContour(room, roomBll.GetCalculationFactor(CalculationType.DD), CalculationType.DD, GROUPS.EXISTING);
-            service.Sent.IsComplete = true;
-            service.JobDone(service.Sent);
-            App.RaiseIdling();
-            // Room 101 is 19 x 14 ft: 266 ft2 x 0.09290304 m2/ft2 = 24.7122 m2, all of it lit.
-            Assert.Equal(24.7122, Math.Round(Ui.RoomBll.GetAll().Single(r => r.Name == room.Name).LitAreas[CalculationType.DD].Result[0], 4));
+            foreach (var type in new[] { CalculationType.ROL, CalculationType.DD })
+            {
+                var service = new Service();
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.BOTH, "RG_ALL", false, new CalculationInfo(type, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+                App.RaiseIdling();
+                var room = service.Sent.Rooms.Single();
+                var roomBll = new DrasaVan.BusinessLayer.RoomBll();
+                var factor = roomBll.GetCalculationFactor(type);
+                var points = room.AreaGridPoints.Concat(room.PerimeterGridPoints).ToList();
+                var centreY = (points.Min(gp => gp.Point.Y) + points.Max(gp => gp.Point.Y)) / 2;
+                points.ForEach(gp => { gp.Results[0] = factor + gp.Point.Y - centreY; gp.Results[1] = 1; });
+                roomBll.CalculateContour(room, factor, type, GROUPS.EXISTING);
+                roomBll.CalculateContour(room, factor, type, GROUPS.PROPOSED);
+                service.Sent.IsComplete = true;
+                service.JobDone(service.Sent);
+                App.RaiseIdling();
+                // Room 101 is 19 x 14 ft: 266 ft2 x 0.09290304 m2/ft2 = 24.7122 m2, all of it lit in the proposed scheme and
+                // its northern half, 12.3561 m2, in the existing one.
+                Assert.Equal(new[] { 12.3561, 24.7122 }, Ui.RoomBll.GetAll().Single(r => r.Name == room.Name).LitAreas[type].Result.Select(a => Math.Round(a, 4)));
+            }
         }
 
         // Model tools: TriCommand draws the converted EXISTING model's triangles. In a project placed at large shared

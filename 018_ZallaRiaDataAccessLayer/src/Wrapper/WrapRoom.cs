@@ -74,6 +74,12 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					map[RoomResultKey.WPSHPr] = room.SunlightWinter[1];
 				}
 
+				if (calcType == CalculationType.ROL || calcType == CalculationType.None)
+				{
+					map[RoomResultKey.ROLEx] = room.LitAreas[CalculationType.ROL].Result[0];
+					map[RoomResultKey.ROLPr] = room.LitAreas[CalculationType.ROL].Result[1];
+				}
+
 				if (calcType == CalculationType.DD || calcType == CalculationType.None)
 				{
 					// The index of each Result slot must match the slot WrapResults rebuilds from
@@ -618,6 +624,10 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 				(float)doubleResultMap.GetValueOrDefault(RoomResultKey.WPSHEx, -1), (float)doubleResultMap.GetValueOrDefault(RoomResultKey.WPSHPr, -1)
 			};
 
+			r.LitAreas[CalculationType.ROL] = new DoubleArrayWrapper(new[]
+			{
+				doubleResultMap.GetValueOrDefault(RoomResultKey.ROLEx, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.ROLPr, -1)
+			});
 			r.LitAreas[CalculationType.DD] = new DoubleArrayWrapper(new[]
 			{
 				doubleResultMap.GetValueOrDefault(RoomResultKey.DDEx, -1), doubleResultMap.GetValueOrDefault(RoomResultKey.DDPr, -1)
