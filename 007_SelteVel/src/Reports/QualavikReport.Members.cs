@@ -104,8 +104,9 @@ namespace SelteVel.Reports
                 Room room = window.Room;
                 if (room != null && (i == wins.Count - 1 || wins[i + 1].Room == null || room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId)))
                 {
-                    cells[26].Content = room.SunlightAnnualPr < 0 || room.SunlightAnnualEx < 0 ? "N/A" : (room.SunlightAnnualPr >= apsh || room.SunlightAnnualPr >= apshRatio * room.SunlightAnnualEx ? "YES" : "NO");
-                    cells[29].Content = room.SunlightWinterPr < 0 || room.SunlightWinterEx < 0 ? "N/A" : (room.SunlightWinterPr >= wpsh || room.SunlightWinterPr >= wpshRatio * room.SunlightWinterEx ? "YES" : "NO");
+                    // The room's Pr/Ex is rounded as H and K and the APSH/WPSH results round it (4.2 of 5.25 is 0.8, not under 0.8 * 5.25).
+                    cells[26].Content = room.SunlightAnnualPr < 0 || room.SunlightAnnualEx < 0 ? "N/A" : (room.SunlightAnnualPr >= apsh || !(Helper.Ratio(room.SunlightAnnualPr, room.SunlightAnnualEx, RoundingPrecision) < apshRatio) ? "YES" : "NO");
+                    cells[29].Content = room.SunlightWinterPr < 0 || room.SunlightWinterEx < 0 ? "N/A" : (room.SunlightWinterPr >= wpsh || !(Helper.Ratio(room.SunlightWinterPr, room.SunlightWinterEx, RoundingPrecision) < wpshRatio) ? "YES" : "NO");
                 }
                 rows.Add(row);
                 currentRow++;
