@@ -597,6 +597,7 @@ namespace BrameRo.DataAccessLayer
                                                     });
                                 quads.Vertices.AddRange(mesh.Vertices);
                                 quads.Quads.AddRange(mesh.Quads);                                
+                                quads.SurfaceArea += mesh.SurfaceArea;
                             }
                         }
                     }
@@ -658,6 +659,7 @@ namespace BrameRo.DataAccessLayer
                         });
                         quads.Vertices.AddRange(singleQuads.Vertices);
                         quads.Quads.AddRange(singleQuads.Quads);
+                        quads.SurfaceArea += singleQuads.SurfaceArea;
                         ent.Dispose();
                     }
                 }
