@@ -41,9 +41,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         }
 
         public DocumentLock LockDocument() => new DocumentLock(this);
-        public DocumentLock LockDocument(DocumentLockMode lockMode, string globalCommandName, string localCommandName, bool promptIfFails) => new DocumentLock(this);
         public DocumentLockMode LockMode() => Locks > 0 ? DocumentLockMode.Write : DocumentLockMode.NotLocked;
-        public DocumentLockMode LockMode(bool includeMyLocks) => LockMode();
 
         public void SendStringToExecute(string command, bool activate, bool wrapUpInactiveDoc, bool echoCommand)
         {
@@ -183,13 +181,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public static void DoEvents() => System.Windows.Forms.Application.DoEvents();
 
         public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.Form formToShow) => formToShow.ShowDialog();
-        public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.IWin32Window owner, System.Windows.Forms.Form formToShow) => formToShow.ShowDialog(owner);
-        public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.IWin32Window owner, System.Windows.Forms.Form formToShow, bool persistSizeAndPosition) => formToShow.ShowDialog(owner);
         public static void ShowModelessDialog(System.Windows.Forms.Form formToShow) => formToShow.Show();
-        public static void ShowModelessDialog(System.Windows.Forms.IWin32Window owner, System.Windows.Forms.Form formToShow) => formToShow.Show(owner);
-        public static void ShowModelessDialog(System.Windows.Forms.IWin32Window owner, System.Windows.Forms.Form formToShow, bool persistSizeAndPosition) => formToShow.Show(owner);
         public static void ShowModelessWindow(System.Windows.Window window) => window.Show();
-        public static void ShowAlertDialog(string message) => Console.WriteLine(message);
     }
 }
 
@@ -203,7 +196,6 @@ namespace Autodesk.AutoCAD.ApplicationServices.Core
         public static object GetSystemVariable(string name) => ApplicationServices.Application.GetSystemVariable(name);
         public static void SetSystemVariable(string name, object value) => ApplicationServices.Application.SetSystemVariable(name, value);
         public static void UpdateScreen() => ApplicationServices.Application.UpdateScreen();
-        public static void ShowAlertDialog(string message) => ApplicationServices.Application.ShowAlertDialog(message);
         public static void ShowModelessWindow(System.Windows.Window window) => ApplicationServices.Application.ShowModelessWindow(window);
         public static event SystemVariableChangedEventHandler SystemVariableChanged
         {

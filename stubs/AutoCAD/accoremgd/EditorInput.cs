@@ -15,7 +15,6 @@ using Autodesk.AutoCAD.Runtime;
 namespace Autodesk.AutoCAD.EditorInput
 {
     public enum PromptStatus { None = 5000, Modeless = 5027, Other = 5028, OK = 5100, Keyword = -5005, Cancel = -5002, Error = -5001 }
-    public enum SelectionMethod { NonGraphical = 0, PickPoint = 1, Window = 2, Crossing = 3, Fence = 4, Unavailable = -1, SubEntity = 5 }
     public enum SamplerStatus { OK = 0, NoChange = 1, Cancel = -1 }
 
     public class Keyword
@@ -50,11 +49,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public string Message { get; set; }
         public KeywordCollection Keywords { get; } = new KeywordCollection();
         public bool AppendKeywordsToMessage { get; set; } = true;
-        public void SetMessageAndKeywords(string messageAndKeywords, string globalKeywords)
-        {
-            Message = messageAndKeywords;
-            foreach (var k in globalKeywords.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)) Keywords.Add(k);
-        }
         internal string Text => Message + (Keywords.Count > 0 && AppendKeywordsToMessage && !Message.Contains("[") ? " " + Keywords.GetDisplayString(false) : "");
     }
 
@@ -69,7 +63,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public class PromptKeywordOptions : PromptOptions
     {
         public PromptKeywordOptions(string message) : base(message) { }
-        public PromptKeywordOptions(string messageAndKeywords, string globalKeywords) : base(messageAndKeywords) { SetMessageAndKeywords(messageAndKeywords, globalKeywords); }
         public bool AllowNone { get; set; }
         public bool AllowArbitraryInput { get; set; }
     }
@@ -117,12 +110,6 @@ namespace Autodesk.AutoCAD.EditorInput
         public void SetRejectMessage(string message) { RejectMessage = message; }
         public void AddAllowedClass(Type type, bool match) { allowed.Add(type); }
         internal bool Allows(Type t) => allowed.Count == 0 || allowed.Any(a => a.IsAssignableFrom(t));
-    }
-
-    public class PromptNestedEntityOptions : PromptOptions
-    {
-        public PromptNestedEntityOptions(string message) : base(message) { }
-        public bool AllowNone { get; set; }
     }
 
     public class PromptSelectionOptions
@@ -173,9 +160,8 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptEntityResult : PromptResult
     {
-        internal PromptEntityResult(PromptStatus s, string text, ObjectId id, Point3d picked) : base(s, text) { ObjectId = id; PickedPoint = picked; }
+        internal PromptEntityResult(PromptStatus s, string text, ObjectId id, Point3d picked) : base(s, text) { ObjectId = id; }
         public ObjectId ObjectId { get; }
-        public Point3d PickedPoint { get; }
     }
 
     public class SelectedSubObject
@@ -189,7 +175,6 @@ namespace Autodesk.AutoCAD.EditorInput
         private readonly SelectedSubObject[] subs;
         public SelectedObject(ObjectId id, SelectedSubObject[] subentities) { ObjectId = id; subs = subentities ?? new SelectedSubObject[0]; }
         public ObjectId ObjectId { get; }
-        public SelectionMethod SelectionMethod => subs.Length > 0 ? SelectionMethod.SubEntity : SelectionMethod.NonGraphical;
         public SelectedSubObject[] GetSubentities() => subs;
     }
 

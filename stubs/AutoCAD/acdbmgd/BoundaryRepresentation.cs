@@ -24,9 +24,7 @@ namespace Autodesk.AutoCAD.BoundaryRepresentation
     /// <summary>One straight side of a loop, with the loop it bounds.</summary>
     public class Edge
     {
-        internal Edge(Point3d a, Point3d b, BoundaryLoop loop) { Vertex1 = new Vertex(a); Vertex2 = new Vertex(b); Loops = new[] { loop }; }
-        public Vertex Vertex1 { get; }
-        public Vertex Vertex2 { get; }
+        internal Edge(Point3d a, Point3d b, BoundaryLoop loop) { Loops = new[] { loop }; }
         public IEnumerable<BoundaryLoop> Loops { get; }
     }
 

@@ -95,7 +95,6 @@ namespace Autodesk.AutoCAD.Colors
         private readonly System.Drawing.Color value;
         internal EntityColor(ColorMethod m, short i, System.Drawing.Color v) { ColorMethod = m; ColorIndex = i; value = v; }
         public EntityColor(byte r, byte g, byte b) : this(ColorMethod.ByColor, 0, System.Drawing.Color.FromArgb(r, g, b)) { }
-        public EntityColor(ColorMethod m) : this(m, 0, System.Drawing.Color.White) { }
         public byte Red => value.R;
         public byte Green => value.G;
         public byte Blue => value.B;

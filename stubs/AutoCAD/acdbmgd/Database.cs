@@ -94,7 +94,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public short TypeCode { get; }
         public object Value { get; }
-        public TypedValue(int typeCode) : this(typeCode, null) { }
         public TypedValue(int typeCode, object value) { TypeCode = (short)typeCode; Value = value; }
         public override string ToString() => $"({TypeCode},{Value})";
 
@@ -263,7 +262,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId LayerTableId { get; private set; }
         public ObjectId RegAppTableId { get; private set; }
         public ObjectId TextStyleTableId { get; private set; }
-        public ObjectId LinetypeTableId { get; private set; }
         public ObjectId ViewTableId { get; private set; }
         public ObjectId NamedObjectsDictionaryId { get; private set; }
         public ObjectId GroupDictionaryId { get; private set; }
@@ -271,7 +269,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId PaperSpaceVportId { get; private set; }
         public ObjectId Clayer { get; set; }
         public ObjectId Textstyle { get; set; }
-        public ObjectId Tablestyle { get; set; }
         public bool TileMode { get; set; } = true;
         public ObjectId CurrentSpaceId => TileMode ? GetModelSpaceId() : ((BlockTable)Find(BlockTableId.H))[BlockTableRecord.PaperSpace];
         public Point3d Extmin { get; private set; } = new Point3d(1e20, 1e20, 1e20);
@@ -280,7 +277,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public LayerManager.LayerFilterTree LayerFilters { get; set; } = new LayerManager.LayerFilterTree();
 
 
-        public Database() : this(true, false) { }
 
         public Database(bool buildDefaultDrawing, bool noDocument)
         {
@@ -297,13 +293,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
             ra.Add(new RegAppTableRecord { Name = "ACAD" });
             var ts = new TextStyleTable(); TextStyleTableId = AddObject(ts, ObjectId.Null);
             var st = new TextStyleTableRecord { Name = "Standard" }; ts.Add(st); Textstyle = st.ObjectId;
-            var ltt = new LinetypeTable(); LinetypeTableId = AddObject(ltt, ObjectId.Null);
+            var ltt = new LinetypeTable(); AddObject(ltt, ObjectId.Null);
             ltt.Add(new LinetypeTableRecord { Name = "ByLayer" }); ltt.Add(new LinetypeTableRecord { Name = "Continuous" });
             ViewTableId = AddObject(new ViewTable(), ObjectId.Null);
             var nod = new DBDictionary(); NamedObjectsDictionaryId = AddObject(nod, ObjectId.Null);
             var groups = new DBDictionary(); nod.SetAt("ACAD_GROUP", groups); GroupDictionaryId = groups.ObjectId;
             var tstyles = new DBDictionary(); nod.SetAt("ACAD_TABLESTYLE", tstyles); TableStyleDictionaryId = tstyles.ObjectId;
-            var stdStyle = new TableStyle { Name = "Standard" }; tstyles.SetAt("Standard", stdStyle); Tablestyle = stdStyle.ObjectId;
+            var stdStyle = new TableStyle { Name = "Standard" }; tstyles.SetAt("Standard", stdStyle);
             nod.SetAt("ACAD_LAYOUT", new DBDictionary());
         }
 

@@ -17,7 +17,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private string layer = "0";
         private Color color = Color.FromColorIndex(ColorMethod.ByLayer, 256);
         private bool visible = true;
-        private string linetype = "ByLayer";
         private Transparency transparency;
         private LineWeight lineWeight = LineWeight.ByLayer;
         private ObjectId materialId;
@@ -56,10 +55,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public void SetPropertiesFrom(Entity entity) { TrackChange(); entity.CopyPropertiesTo(this); }
         public void SetDatabaseDefaults() { }
-        public void SetDatabaseDefaults(Database db) { }
         public void Highlight() { }
         public void RecordGraphicsModified(bool setModified) { }
-        public void Draw() { }
 
         /// <summary>The entity's own coordinate system (identity for 3D entities).</summary>
         public virtual Matrix3d Ecs => Matrix3d.Identity;
@@ -89,7 +86,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal Entity CopyPropertiesTo(Entity e)
         {
-            e.layer = layer; e.color = color; e.visible = visible; e.linetype = linetype; e.transparency = transparency; e.lineWeight = lineWeight;
+            e.layer = layer; e.color = color; e.visible = visible; e.transparency = transparency; e.lineWeight = lineWeight;
             return e;
         }
 
@@ -166,9 +163,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
                     if (p.HasValue && !points.Any(q => q.IsEqualTo(p.Value))) points.Add(p.Value);
                 }
         }
-
-        public void IntersectWith(Entity entityPointer, Intersect intersectType, Plane projectionPlane, Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker) =>
-            IntersectWith(entityPointer, intersectType, points, thisGraphicSystemMarker, otherGraphicSystemMarker);
 
         public DBObjectCollection GetOffsetCurves(double offsetDist)
         {

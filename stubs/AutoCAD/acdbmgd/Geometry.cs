@@ -59,7 +59,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
         public double Z { get; }
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-        public Point3d(double[] xyz) { X = xyz[0]; Y = xyz[1]; Z = xyz[2]; }
         public static Point3d Origin => new Point3d(0, 0, 0);
         public double this[int i] => i == 0 ? X : i == 1 ? Y : Z;
         public double DistanceTo(Point3d p) => (p - this).Length;
@@ -90,7 +89,6 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
         public double Z { get; }
         public Vector3d(double x, double y, double z) { X = x; Y = y; Z = z; }
-        public Vector3d(double[] xyz) { X = xyz[0]; Y = xyz[1]; Z = xyz[2]; }
         public static Vector3d XAxis => new Vector3d(1, 0, 0);
         public static Vector3d YAxis => new Vector3d(0, 1, 0);
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
@@ -101,7 +99,6 @@ namespace Autodesk.AutoCAD.Geometry
         public Vector3d GetNormal() => Length == 0 ? this : this / Length;
         public Vector3d Negate() => -this;
         public Vector3d MultiplyBy(double s) => this * s;
-        public Vector3d DivideBy(double s) => this / s;
         public Vector3d Add(Vector3d v) => this + v;
         public Vector3d Subtract(Vector3d v) => this - v;
         public double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
@@ -360,9 +357,7 @@ namespace Autodesk.AutoCAD.Geometry
     {
         public Point3d PointOnPlane { get; }
         public Vector3d Normal { get; }
-        public Plane() : this(Point3d.Origin, Vector3d.ZAxis) { }
         public Plane(Point3d origin, Vector3d normal) { PointOnPlane = origin; Normal = normal.GetNormal(); }
-        public Plane(Point3d origin, Vector3d uAxis, Vector3d vAxis) : this(origin, uAxis.CrossProduct(vAxis)) { }
         public CoordinateSystem3d GetCoordinateSystem()
         {
             var x = Matrix3d.ArbitraryXAxis(Normal);
@@ -385,13 +380,6 @@ namespace Autodesk.AutoCAD.Geometry
         public abstract Point3d StartPoint { get; }
         public abstract Point3d EndPoint { get; }
         public abstract Point3d EvaluatePoint(double t);
-        public double GetLength(double from, double to) => GetLength(from, to, 1e-9);
-        public double GetLength(double from, double to, double tol)
-        {
-            double s = 0; var a = EvaluatePoint(from);
-            for (int i = 1; i <= 64; i++) { var b = EvaluatePoint(from + (to - from) * i / 64); s += a.DistanceTo(b); a = b; }
-            return s;
-        }
         /// <summary>Points spaced evenly over the curve's parameter range, both ends included.</summary>
         public PointOnCurve3d[] GetSamplePoints(int n)
         {
@@ -440,13 +428,6 @@ namespace Autodesk.AutoCAD.Geometry
         public override Point3d EvaluatePoint(double t) => At(StartAngle + (EndAngle - StartAngle) * t);
     }
 
-    public class CircularArc2d
-    {
-        public Point2d Center { get; }
-        public double Radius { get; }
-        public CircularArc2d(Point2d center, double radius) { Center = center; Radius = radius; }
-    }
-
     public class Curve2dCollection : List<object> { }
 
     public class Point3dCollection : List<Point3d>
@@ -459,20 +440,17 @@ namespace Autodesk.AutoCAD.Geometry
     public class Point2dCollection : List<Point2d>
     {
         public Point2dCollection() { }
-        public Point2dCollection(Point2d[] pts) : base(pts) { }
     }
 
     public class Vector3dCollection : List<Vector3d> { }
     public class IntegerCollection : List<int>
     {
         public IntegerCollection() { }
-        public IntegerCollection(int[] v) : base(v) { }
     }
     public class UInt32Collection : List<uint> { }
     public class IntPtrCollection : List<IntPtr> { }
     public class DoubleCollection : List<double>
     {
         public DoubleCollection() { }
-        public DoubleCollection(double[] v) : base(v) { }
     }
 }

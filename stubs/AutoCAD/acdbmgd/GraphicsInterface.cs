@@ -45,11 +45,9 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 
     public struct FrontAndBackClipping
     {
-        public bool ClipFront { get; }
-        public bool ClipBack { get; }
         public double Front { get; }
         public double Back { get; }
-        public FrontAndBackClipping(bool clipBack, bool clipFront, double back, double front) { ClipBack = clipBack; ClipFront = clipFront; Back = back; Front = front; }
+        public FrontAndBackClipping(bool clipBack, bool clipFront, double back, double front) { Back = back; Front = front; }
     }
 
     public abstract class Context : RXObject

@@ -23,11 +23,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double PatternAngle { get; set; }
         public bool PatternDouble { get; set; }
         public bool Associative { get; set; }
-        public string PatternName { get; private set; } = "SOLID";
         public HatchPatternType PatternType { get; private set; }
         public double Area => loops.Sum(l => Poly.Area(l));
 
-        public void SetHatchPattern(HatchPatternType patType, string patName) { TrackChange(); PatternType = patType; PatternName = patName; }
+        public void SetHatchPattern(HatchPatternType patType, string patName) { TrackChange(); PatternType = patType; }
 
         public void AppendLoop(HatchLoopTypes loopType, ObjectIdCollection dbObjIds)
         {

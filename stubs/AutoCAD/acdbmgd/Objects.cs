@@ -310,13 +310,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class LinetypeTableRecord : SymbolTableRecord { }
     public struct FontDescriptor
     {
-        public string TypeFace { get; }
         public bool Bold { get; }
         public bool Italic { get; }
         public int CharacterSet { get; }
         public int PitchAndFamily { get; }
         public FontDescriptor(string typeFace, bool bold, bool italic, int characterSet, int pitchAndFamily)
-        { TypeFace = typeFace; Bold = bold; Italic = italic; CharacterSet = characterSet; PitchAndFamily = pitchAndFamily; }
+        { Bold = bold; Italic = italic; CharacterSet = characterSet; PitchAndFamily = pitchAndFamily; }
     }
 
     public class TextStyleTableRecord : SymbolTableRecord
@@ -357,8 +356,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3d Origin { get; set; }
         public UnitsValue Units { get; set; }
-        public bool IsLayout => Name.StartsWith("*Model_Space", StringComparison.OrdinalIgnoreCase) || Name.StartsWith("*Paper_Space", StringComparison.OrdinalIgnoreCase);
-        public bool IsAnonymous => Name.StartsWith("*") && !IsLayout;
         public bool IsFromExternalReference => false;
         public XrefStatus XrefStatus => XrefStatus.NotAnXref;
         public string PathName { get; set; } = string.Empty;
@@ -381,7 +378,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private IEnumerable<ObjectId> Live => entities.Where(e => e.IsValid && !e.IsErased);
         public IEnumerator<ObjectId> GetEnumerator() => Live.ToList().GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
-        public BlockTableRecord IncludingErased => this;
     }
 
     public enum XrefStatus { NotAnXref = 0, Resolved = 1, Unloaded = 2, Unreferenced = 3, FileNotFound = 4, Unresolved = 5 }
@@ -419,7 +415,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class DrawableOverrule : Overrule
     {
         public virtual bool WorldDraw(Drawable drawable, WorldDraw wd) => drawable.WorldDraw(wd);
-        public virtual void ViewportDraw(Drawable drawable, ViewportDraw vd) => drawable.ViewportDraw(vd);
         public virtual bool IsApplicable(RXObject overruledSubject) => true;
     }
 

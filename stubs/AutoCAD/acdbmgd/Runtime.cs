@@ -64,20 +64,11 @@ namespace Autodesk.AutoCAD.Runtime
         void Terminate();
     }
 
-    [Flags]
-    public enum CommandFlags { Modal = 0, Transparent = 1, UsePickSet = 2, Redraw = 4, NoPaperSpace = 64, Session = 0x200000, NoHistory = 0x40000, NoUndoMarker = 0x100000 }
-
     [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public sealed class CommandMethodAttribute : Attribute
     {
-        public string GroupName { get; }
         public string GlobalName { get; }
-        public string LocalizedNameId { get; }
-        public CommandFlags Flags { get; }
         public CommandMethodAttribute(string globalName) { GlobalName = globalName; }
-        public CommandMethodAttribute(string globalName, CommandFlags flags) { GlobalName = globalName; Flags = flags; }
-        public CommandMethodAttribute(string groupName, string globalName, CommandFlags flags) { GroupName = groupName; GlobalName = globalName; Flags = flags; }
-        public CommandMethodAttribute(string groupName, string globalName, string localizedNameId, CommandFlags flags) { GroupName = groupName; GlobalName = globalName; LocalizedNameId = localizedNameId; Flags = flags; }
     }
 
     [AttributeUsage(AttributeTargets.Assembly)]
@@ -85,13 +76,6 @@ namespace Autodesk.AutoCAD.Runtime
     {
         public Type Type { get; }
         public ExtensionApplicationAttribute(Type type) { Type = type; }
-    }
-
-    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
-    public sealed class CommandClassAttribute : Attribute
-    {
-        public Type Type { get; }
-        public CommandClassAttribute(Type type) { Type = type; }
     }
 
     /// <summary>The host's status-bar progress meter: here it reports its steps on standard output.</summary>

@@ -518,13 +518,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class Face : Entity
     {
         private Point3d[] corners = new Point3d[4];
-        private bool[] visible = { true, true, true, true };
 
         public Face() { }
         public Face(Point3d pointer1, Point3d pointer2, Point3d pointer3, Point3d pointer4, bool edge1visibility, bool edge2visibility, bool edge3visibility, bool edge4visibility)
         {
             corners = new[] { pointer1, pointer2, pointer3, pointer4 };
-            visible = new[] { edge1visibility, edge2visibility, edge3visibility, edge4visibility };
         }
         public Face(Point3d pointer1, Point3d pointer2, Point3d pointer3, bool edge1visibility, bool edge2visibility, bool edge3visibility, bool edge4visibility)
             : this(pointer1, pointer2, pointer3, pointer3, edge1visibility, edge2visibility, edge3visibility, edge4visibility) { }
@@ -535,7 +533,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         internal override IEnumerable<Point3d> ExtentPoints() => corners;
         internal override void Transform(Matrix3d m) { corners = corners.Select(p => p.TransformBy(m)).ToArray(); }
-        protected override void CloneLists() { corners = (Point3d[])corners.Clone(); visible = (bool[])visible.Clone(); }
+        protected override void CloneLists() { corners = (Point3d[])corners.Clone(); }
 
         public override bool WorldDraw(WorldDraw wd)
         {
@@ -562,8 +560,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public FaceRecord() { }
         public FaceRecord(short vertexIndex1, short vertexIndex2, short vertexIndex3, short vertexIndex4) { idx = new[] { vertexIndex1, vertexIndex2, vertexIndex3, vertexIndex4 }; }
         public short GetVertexAt(short faceIndex) => idx[faceIndex];
-        public void SetVertexAt(short faceIndex, short vertexIndex) { TrackChange(); idx = (short[])idx.Clone(); idx[faceIndex] = vertexIndex; }
-        public bool IsEdgeVisibleAt(short index) => idx[index] > 0;
         internal override IEnumerable<Point3d> ExtentPoints() => new Point3d[0];
         internal override void Transform(Matrix3d m) { }
         protected override void CloneLists() { idx = (short[])idx.Clone(); }
@@ -635,16 +631,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public enum PolyMeshType { SimpleMesh = 0, QuadSurfaceMesh = 5, CubicSurfaceMesh = 6, BezierSurfaceMesh = 8 }
 
-    public class PolygonMeshVertex : Entity
-    {
-        private Point3d position;
-        public PolygonMeshVertex() { }
-        public PolygonMeshVertex(Point3d position) { this.position = position; }
-        public Point3d Position { get => position; set { TrackChange(); position = value; } }
-        internal override IEnumerable<Point3d> ExtentPoints() => new[] { position };
-        internal override void Transform(Matrix3d m) { position = position.TransformBy(m); }
-    }
-
     /// <summary>An M × N grid of vertices (row by row), each cell a quad.</summary>
     public class PolygonMesh : Entity
     {
@@ -692,20 +678,14 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3dCollection VertexArray { get; set; }
         public Int32Collection FaceArray { get; set; }
         public Int32Collection EdgeArray { get; set; }
-        public DoubleCollection EdgeCreaseArray { get; set; }
     }
 
     public class MeshFaceterData
     {
         public double FaceterMaxEdgeLength { get; set; }
-        public double FaceterDevSurface { get; set; }
-        public double FaceterDevNormal { get; set; }
-        public double FaceterGridRatio { get; set; }
-        public int FaceterMeshType { get; set; }
-        public int FaceterMaxGrid { get; set; }
         public MeshFaceterData() { }
         public MeshFaceterData(double maxEdgeLength, double devSurface, double devNormal, double gridRatio, int meshType, int maxGrid, int minUGrid, int minVGrid)
-        { FaceterMaxEdgeLength = maxEdgeLength; FaceterDevSurface = devSurface; FaceterDevNormal = devNormal; FaceterGridRatio = gridRatio; FaceterMeshType = meshType; FaceterMaxGrid = maxGrid; }
+        { FaceterMaxEdgeLength = maxEdgeLength; }
     }
 
     /// <summary>A subdivision mesh at level 0: vertices and polygon faces (count then indices), a colour per face.</summary>
@@ -718,7 +698,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Point3dCollection Vertices => vertices;
         public Int32Collection FaceArray => faces;
         public int NumberOfVertices => vertices.Count;
-        public int SmoothLevel { get; set; }
 
         /// <summary>Each vertex's normal: the normalised sum of the normals of the faces around it.</summary>
         public Vector3dCollection NormalArray
@@ -741,7 +720,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public void SetSubDMesh(Point3dCollection vertexArray, Int32Collection indexArray, int smoothLevel)
         {
             TrackChange();
-            vertices = new Point3dCollection(vertexArray.ToArray()); faces = new Int32Collection(); faces.AddRange(indexArray); SmoothLevel = smoothLevel;
+            vertices = new Point3dCollection(vertexArray.ToArray()); faces = new Int32Collection(); faces.AddRange(indexArray);
             faceColors = new List<Colors.Color>();
         }
 
@@ -790,7 +769,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             var v = new Point3dCollection(); var fa = new Int32Collection();
             foreach (var t in tris) { fa.Add(3); foreach (var p in t) { fa.Add(v.Count); v.Add(p); } }
-            return new MeshDataCollection { VertexArray = v, FaceArray = fa, EdgeArray = new Int32Collection(), EdgeCreaseArray = new DoubleCollection() };
+            return new MeshDataCollection { VertexArray = v, FaceArray = fa, EdgeArray = new Int32Collection() };
         }
 
         private static List<Point3d[]> Tri(List<Point3d[]> polys, double max)

@@ -60,7 +60,6 @@ namespace Autodesk.AutoCAD.Windows
         public string Name { get; set; }
         public PaletteSetStyles Style { get; set; }
         public System.Drawing.Size Size { get => form.Size; set => form.Size = value; }
-        public System.Drawing.Size MinimumSize { get => form.MinimumSize; set => form.MinimumSize = value; }
         public int Count => tabs.TabPages.Count;
         public event PaletteSetStateEventHandler StateChanged;
 

@@ -5,7 +5,6 @@ namespace Autodesk.Revit.Attributes
 {
     public enum TransactionMode { Automatic, Manual, ReadOnly }
     public enum RegenerationOption { Automatic, Manual }
-    public enum JournalingMode { UsingCommandData, NoCommandData }
 
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class TransactionAttribute : Attribute
@@ -18,11 +17,5 @@ namespace Autodesk.Revit.Attributes
     {
         public RegenerationAttribute(RegenerationOption option) { Option = option; }
         public RegenerationOption Option { get; }
-    }
-    [AttributeUsage(AttributeTargets.Class, Inherited = false)]
-    public class JournalingAttribute : Attribute
-    {
-        public JournalingAttribute(JournalingMode mode) { Mode = mode; }
-        public JournalingMode Mode { get; }
     }
 }

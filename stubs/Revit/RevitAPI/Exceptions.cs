@@ -1,7 +1,6 @@
 // Stand-in for the Revit host's Autodesk.Revit.Exceptions.
 namespace Autodesk.Revit.Exceptions
 {
-    public class ApplicationException : System.ApplicationException { public ApplicationException(string message) : base(message) { } }
     public class ArgumentException : System.ArgumentException { public ArgumentException(string message) : base(message) { } }
     public class ArgumentNullException : System.ArgumentNullException { public ArgumentNullException(string paramName) : base(paramName) { } }
     public class ArgumentsInconsistentException : ArgumentException { public ArgumentsInconsistentException(string message) : base(message) { } }

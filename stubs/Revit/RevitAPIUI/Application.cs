@@ -79,7 +79,6 @@ namespace Autodesk.Revit.UI
             panels.Add(p);
             return p;
         }
-        public RibbonPanel CreateRibbonPanel(string panelName) => CreateRibbonPanel("Add-Ins", panelName);
         public List<RibbonPanel> GetRibbonPanels(string tabName) => tabs.TryGetValue(tabName, out var p) ? p.ToList() : new List<RibbonPanel>();
         public List<RibbonPanel> GetRibbonPanels() => tabs.Values.SelectMany(p => p).ToList();
 
@@ -145,7 +144,6 @@ namespace Autodesk.Revit.UI
             Document = document; app = application; Selection = new Selection.Selection(this);
             activeView = document.ActiveView;
         }
-        public UIDocument(Document document) : this(document, UIApplication.current) { }
         public Document Document { get; }
         public UIApplication Application => app;
         public Selection.Selection Selection { get; }
@@ -162,8 +160,6 @@ namespace Autodesk.Revit.UI
         }
         public void RefreshActiveView() { }
         public bool SaveAndClose() { if (!string.IsNullOrEmpty(Document.PathName)) Document.SaveAs(Document.PathName); return true; }
-        public void ShowElements(ElementId id) { }
-        public void ShowElements(Element e) { }
     }
 
     public class ExternalEvent : IDisposable
@@ -200,10 +196,8 @@ namespace Autodesk.Revit.UI.Events
     }
     public class ViewActivatedEventArgs : EventArgs
     {
-        public ViewActivatedEventArgs(Document document, View current, View previous) { Document = document; CurrentActiveView = current; PreviousActiveView = previous; }
+        public ViewActivatedEventArgs(Document document, View current, View previous) { Document = document; }
         public Document Document { get; }
-        public View CurrentActiveView { get; }
-        public View PreviousActiveView { get; }
     }
     public class DockableFrameVisibilityChangedEventArgs : EventArgs
     {

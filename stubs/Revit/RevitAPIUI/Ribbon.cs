@@ -8,9 +8,7 @@ namespace Autodesk.Revit.UI
     public enum ContextualHelpType { None, Url, Chm, ContextId }
     public class ContextualHelp
     {
-        public ContextualHelp(ContextualHelpType type, string helpPath) { HelpType = type; HelpPath = helpPath; }
-        public ContextualHelpType HelpType { get; }
-        public string HelpPath { get; }
+        public ContextualHelp(ContextualHelpType type, string helpPath) { }
     }
 
     public abstract class RibbonItemData
@@ -41,7 +39,6 @@ namespace Autodesk.Revit.UI
     {
         protected RibbonItem(RibbonItemData d) { Name = d.Name; ToolTip = d.ToolTip; }
         public string Name { get; }
-        public string ItemText { get; set; }
         public string ToolTip { get; set; }
         public bool Enabled { get; set; } = true;
         public bool Visible { get; set; } = true;
@@ -50,7 +47,7 @@ namespace Autodesk.Revit.UI
     }
     public class RibbonButton : RibbonItem
     {
-        protected RibbonButton(ButtonData d) : base(d) { ItemText = d.Text; LargeImage = d.LargeImage; Image = d.Image; }
+        protected RibbonButton(ButtonData d) : base(d) { LargeImage = d.LargeImage; Image = d.Image; }
         public object LargeImage { get; set; }
         public object Image { get; set; }
     }
@@ -116,8 +113,7 @@ namespace Autodesk.Revit.UI
         readonly UIApplication app;
         bool shown;
         internal DockablePane(DockablePaneId id, string title, DockablePaneProviderData data, UIApplication application)
-        { Id = id; title0 = title; Data = data; app = application; shown = data.VisibleByDefault; }
-        readonly string title0;
+        { Id = id; Data = data; app = application; shown = data.VisibleByDefault; }
         public DockablePaneId Id { get; }
         internal DockablePaneProviderData Data { get; }
         public static bool PaneIsRegistered(DockablePaneId id) => registered.Contains(id.Guid);

@@ -30,9 +30,7 @@ namespace Autodesk.Revit.UI.Selection
         public void SetElementIds(ICollection<ElementId> ids) { selected = ids.ToList(); }
         public IList<Reference> GetReferences() => selected.Select(i => new Reference(uidoc.Document.GetElement(i))).ToList();
 
-        public Reference PickObject(ObjectType type) => PickObject(type, null, "Pick an object");
         public Reference PickObject(ObjectType type, string prompt) => PickObject(type, null, prompt);
-        public Reference PickObject(ObjectType type, ISelectionFilter filter) => PickObject(type, filter, "Pick an object");
         public Reference PickObject(ObjectType type, ISelectionFilter filter, string prompt)
         {
             while (true)
@@ -42,9 +40,7 @@ namespace Autodesk.Revit.UI.Selection
                 Console.WriteLine("Nothing picked.");
             }
         }
-        public IList<Reference> PickObjects(ObjectType type) => PickObjects(type, null, "Pick objects");
         public IList<Reference> PickObjects(ObjectType type, string prompt) => PickObjects(type, null, prompt);
-        public IList<Reference> PickObjects(ObjectType type, ISelectionFilter filter) => PickObjects(type, filter, "Pick objects");
         public IList<Reference> PickObjects(ObjectType type, ISelectionFilter filter, string prompt) => Pick(type, filter, prompt);
         public XYZ PickPoint(string prompt)
         {

@@ -8,18 +8,16 @@ namespace Autodesk.Revit.DB.Analysis
     public enum AnalysisDisplayStyleColorSettingsType { GradientColor, SolidColorRanges }
     public class AnalysisDisplayColorEntry
     {
-        public AnalysisDisplayColorEntry(Color color) { Color = color; }
         public AnalysisDisplayColorEntry(Color color, double value) { Color = color; Value = value; }
         public Color Color { get; set; }
         public double Value { get; set; }
     }
     public class AnalysisDisplayColorSettings
     {
-        internal IList<AnalysisDisplayColorEntry> entries = new List<AnalysisDisplayColorEntry>();
         public AnalysisDisplayStyleColorSettingsType ColorSettingsType { get; set; }
         public Color MinColor { get; set; } = new Color(0, 0, 0);
         public Color MaxColor { get; set; } = new Color(255, 255, 255);
-        public void SetIntermediateColors(IList<AnalysisDisplayColorEntry> map) { entries = map.ToList(); }
+        public void SetIntermediateColors(IList<AnalysisDisplayColorEntry> map) { }
     }
     public class AnalysisDisplayColoredSurfaceSettings
     {
@@ -32,7 +30,6 @@ namespace Autodesk.Revit.DB.Analysis
         public bool ShowLegend { get; set; } = true;
         public bool ShowDataDescription { get; set; } = true;
         public int NumberOfSteps { get; set; } = 10;
-        public int TextSize { get; set; }
         public ElementId TextTypeId { get; set; } = ElementId.InvalidElementId;
         public ElementId HeadingTextTypeId { get; set; } = ElementId.InvalidElementId;
         public double Rounding { get; set; }
@@ -61,8 +58,7 @@ namespace Autodesk.Revit.DB.Analysis
         public string Description { get; set; }
         public ElementId AnalysisDisplayStyleId { get; set; } = ElementId.InvalidElementId;
         public bool IsVisible { get; set; } = true;
-        public IList<string> unitNames = new List<string>();
-        public void SetUnits(IList<string> names, IList<double> multipliers) { unitNames = names.ToList(); }
+        public void SetUnits(IList<string> names, IList<double> multipliers) { }
     }
 
     public abstract class FieldDomainPoints { internal abstract IList<XYZ> At(Face face); }
@@ -71,12 +67,6 @@ namespace Autodesk.Revit.DB.Analysis
         internal readonly IList<UV> points;
         public FieldDomainPointsByUV(IList<UV> points) { this.points = points.ToList(); }
         internal override IList<XYZ> At(Face face) => points.Select(p => face?.Evaluate(p) ?? new XYZ(p.U, p.V, 0)).ToList();
-    }
-    public class FieldDomainPointsByXYZ : FieldDomainPoints
-    {
-        internal readonly IList<XYZ> points;
-        public FieldDomainPointsByXYZ(IList<XYZ> points) { this.points = points.ToList(); }
-        internal override IList<XYZ> At(Face face) => points;
     }
     public class ValueAtPoint
     {
@@ -105,7 +95,6 @@ namespace Autodesk.Revit.DB.Analysis
         readonly List<AnalysisResultSchema> results = new List<AnalysisResultSchema>();
         readonly Dictionary<int, SpatialFieldPrimitiveData> primitives = new Dictionary<int, SpatialFieldPrimitiveData>();
         int nextPrimitive;
-        public int NumberOfMeasurements { get; private set; }
         public bool LegendShowConfigurationName { get; set; } = true;
         public View View { get; private set; }
 
@@ -113,7 +102,7 @@ namespace Autodesk.Revit.DB.Analysis
         public static SpatialFieldManager CreateSpatialFieldManager(View view, int numberOfMeasurements)
         {
             if (GetSpatialFieldManager(view) != null) throw new Exceptions.InvalidOperationException("The view already has a spatial field manager.");
-            var m = view.Document.Add(new SpatialFieldManager { NumberOfMeasurements = numberOfMeasurements, View = view });
+            var m = view.Document.Add(new SpatialFieldManager { View = view });
             byView[view] = m;
             return m;
         }
@@ -132,7 +121,6 @@ namespace Autodesk.Revit.DB.Analysis
         public int AddSpatialFieldPrimitive(Reference reference) { primitives[nextPrimitive] = new SpatialFieldPrimitiveData { Reference = reference }; return nextPrimitive++; }
         /// <summary>A face with the transform that places it (a linked model's face where its link puts it), as in the host.</summary>
         public int AddSpatialFieldPrimitive(Face face, Transform transform) { primitives[nextPrimitive] = new SpatialFieldPrimitiveData { Reference = face.Reference }; faces[nextPrimitive] = face; transforms[nextPrimitive] = transform; return nextPrimitive++; }
-        public int AddSpatialFieldPrimitive() { primitives[nextPrimitive] = new SpatialFieldPrimitiveData(); return nextPrimitive++; }
         readonly Dictionary<int, Face> faces = new Dictionary<int, Face>();
         readonly Dictionary<int, Transform> transforms = new Dictionary<int, Transform>();
         public void UpdateSpatialFieldPrimitive(int index, FieldDomainPoints points, FieldValues values, int resultIndex)

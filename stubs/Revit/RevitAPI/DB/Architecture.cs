@@ -5,10 +5,8 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public enum SpatialElementBoundaryLocation { Finish, Center, CoreBoundary, CoreCenter }
     public class SpatialElementBoundaryOptions
     {
-        public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; }
     }
 
     public class BoundarySegment

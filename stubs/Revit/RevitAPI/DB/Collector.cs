@@ -47,56 +47,36 @@ namespace Autodesk.Revit.DB
         public bool Inverted { get; protected set; }
         internal abstract bool Test(Element e);
         public bool PassesFilter(Element e) => Test(e) != Inverted;
-        public bool PassesFilter(Document document, ElementId id) => PassesFilter(document.GetElement(id));
     }
     public class ElementClassFilter : ElementFilter
     {
         readonly Type type;
         public ElementClassFilter(Type type) { this.type = type; }
-        public ElementClassFilter(Type type, bool inverted) { this.type = type; Inverted = inverted; }
         internal override bool Test(Element e) => type.IsInstanceOfType(e);
     }
     public class ElementCategoryFilter : ElementFilter
     {
         readonly BuiltInCategory cat;
         public ElementCategoryFilter(BuiltInCategory category) { cat = category; }
-        public ElementCategoryFilter(BuiltInCategory category, bool inverted) { cat = category; Inverted = inverted; }
-        public ElementCategoryFilter(ElementId categoryId) { cat = (BuiltInCategory)categoryId.IntegerValue; }
         internal override bool Test(Element e) => e.Category?.BuiltInCategory == cat;
     }
     public class ElementMulticategoryFilter : ElementFilter
     {
         readonly HashSet<BuiltInCategory> cats;
         public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories) { cats = new HashSet<BuiltInCategory>(categories); }
-        public ElementMulticategoryFilter(ICollection<BuiltInCategory> categories, bool inverted) : this(categories) { Inverted = inverted; }
-        public ElementMulticategoryFilter(ICollection<ElementId> categoryIds) { cats = new HashSet<BuiltInCategory>(categoryIds.Select(i => (BuiltInCategory)i.IntegerValue)); }
         internal override bool Test(Element e) => e.Category != null && cats.Contains(e.Category.BuiltInCategory);
     }
     public class ElementDesignOptionFilter : ElementFilter
     {
         readonly ElementId option;
         public ElementDesignOptionFilter(ElementId designOptionId) { option = designOptionId; }
-        public ElementDesignOptionFilter(ElementId designOptionId, bool inverted) { option = designOptionId; Inverted = inverted; }
         internal override bool Test(Element e) => e.DesignOptionId == option;
-    }
-    public class LogicalOrFilter : ElementFilter
-    {
-        readonly ElementFilter a, b;
-        public LogicalOrFilter(ElementFilter a, ElementFilter b) { this.a = a; this.b = b; }
-        internal override bool Test(Element e) => a.PassesFilter(e) || b.PassesFilter(e);
-    }
-    public class LogicalAndFilter : ElementFilter
-    {
-        readonly ElementFilter a, b;
-        public LogicalAndFilter(ElementFilter a, ElementFilter b) { this.a = a; this.b = b; }
-        internal override bool Test(Element e) => a.PassesFilter(e) && b.PassesFilter(e);
     }
 
     public class ElementParameterFilter : ElementFilter
     {
         readonly FilterRule rule;
         public ElementParameterFilter(FilterRule rule) { this.rule = rule; }
-        public ElementParameterFilter(FilterRule rule, bool inverted) { this.rule = rule; Inverted = inverted; }
         internal override bool Test(Element e) => rule.Passes(e);
     }
 
@@ -111,10 +91,6 @@ namespace Autodesk.Revit.DB
     public class FilterStringEquals : FilterStringRuleEvaluator
     {
         internal override bool Eval(string v, string r, bool cs) => string.Equals(v, r, cs ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
-    }
-    public class FilterStringContains : FilterStringRuleEvaluator
-    {
-        internal override bool Eval(string v, string r, bool cs) => v != null && v.IndexOf(r, cs ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase) >= 0;
     }
     public class FilterStringRule : FilterRule
     {

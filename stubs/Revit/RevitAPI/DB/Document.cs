@@ -68,7 +68,6 @@ namespace Autodesk.Revit.DB
             return removed;
         }
 
-        public Room GetRoomAtPoint(XYZ point) => GetRoomAtPoint(point, null);
         public Room GetRoomAtPoint(XYZ point, Phase phase) =>
             elements.Values.OfType<Room>().FirstOrDefault(r => !r.deleted && (phase == null || r.phaseId == ElementId.InvalidElementId || r.phaseId == phase.Id) && r.IsPointInRoom(point));
 

@@ -32,8 +32,6 @@ namespace Autodesk.Revit.DB
     public class Ceiling : HostObject { }
     public class RoofBase : HostObject { }
     public class FootPrintRoof : RoofBase { }
-    public class ExtrusionRoof : RoofBase { }
-    public class CeilingAndFloor : HostObject { }
 
     public class Family : Element
     {
@@ -232,10 +230,8 @@ namespace Autodesk.Revit.DB
 
     public class LinkElementId
     {
-        public LinkElementId(ElementId hostElementId) { HostElementId = hostElementId; LinkInstanceId = ElementId.InvalidElementId; LinkedElementId = ElementId.InvalidElementId; }
-        public LinkElementId(ElementId linkInstanceId, ElementId linkedElementId) { HostElementId = ElementId.InvalidElementId; LinkInstanceId = linkInstanceId; LinkedElementId = linkedElementId; }
+        public LinkElementId(ElementId hostElementId) { HostElementId = hostElementId; LinkedElementId = ElementId.InvalidElementId; }
         public ElementId HostElementId { get; }
-        public ElementId LinkInstanceId { get; }
         public ElementId LinkedElementId { get; }
     }
 
@@ -259,8 +255,6 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> GetTaggedLocalElementIds() => new List<ElementId> { taggedId };
         public XYZ TagHeadPosition { get; set; } = XYZ.Zero;
     }
-
-    public enum ElementReferenceType { REFERENCE_TYPE_NONE, REFERENCE_TYPE_LINEAR, REFERENCE_TYPE_SURFACE, REFERENCE_TYPE_FOREIGN, REFERENCE_TYPE_INSTANCE, REFERENCE_TYPE_CUT_EDGE, REFERENCE_TYPE_MESH }
 
     public class Reference
     {
@@ -288,7 +282,6 @@ namespace Autodesk.Revit.DB
             return r;
         }
         class XYZComparer : IEqualityComparer<XYZ> { public bool Equals(XYZ a, XYZ b) => a.IsAlmostEqualTo(b, 1e-9); public int GetHashCode(XYZ p) => 0; }
-        public ElementReferenceType ElementReferenceType => geometry is Face ? ElementReferenceType.REFERENCE_TYPE_SURFACE : ElementReferenceType.REFERENCE_TYPE_NONE;
         public Reference CreateLinkReference(RevitLinkInstance link) => new Reference(link.Id, ElementId) { geometry = geometry, GlobalPoint = GlobalPoint };
     }
 

@@ -16,7 +16,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Type ValueType { get; internal set; }
         public Type KeyType { get; internal set; }
         public ContainerType ContainerType { get; internal set; }
-        public Guid SubSchemaGUID { get; internal set; }
         public Schema Schema { get; internal set; }
         internal bool hasUnit;
         public UnitType UnitType => hasUnit ? UnitType.UT_Custom : UnitType.UT_Undefined;
@@ -28,18 +27,17 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal FieldBuilder(Field f) { field = f; }
         public FieldBuilder SetUnitType(UnitType unitType) { field.hasUnit = unitType != UnitType.UT_Undefined; return this; }
         public FieldBuilder SetSpec(ForgeTypeId spec) { field.hasUnit = spec != null && !spec.Empty(); return this; }
-        public FieldBuilder SetSubSchemaGUID(Guid guid) { field.SubSchemaGUID = guid; return this; }
+        public FieldBuilder SetSubSchemaGUID(Guid guid) { return this; }
     }
 
     public class SchemaBuilder
     {
         readonly Schema schema;
         public SchemaBuilder(Guid guid) { schema = new Schema(guid); }
-        public SchemaBuilder SetReadAccessLevel(AccessLevel level) { schema.ReadAccessLevel = level; return this; }
-        public SchemaBuilder SetWriteAccessLevel(AccessLevel level) { schema.WriteAccessLevel = level; return this; }
-        public SchemaBuilder SetVendorId(string vendorId) { schema.VendorId = vendorId; return this; }
+        public SchemaBuilder SetReadAccessLevel(AccessLevel level) { return this; }
+        public SchemaBuilder SetWriteAccessLevel(AccessLevel level) { return this; }
+        public SchemaBuilder SetVendorId(string vendorId) { return this; }
         public SchemaBuilder SetSchemaName(string name) { schema.SchemaName = name; return this; }
-        public SchemaBuilder SetDocumentation(string text) { schema.Documentation = text; return this; }
         public FieldBuilder AddSimpleField(string name, Type type) => Add(name, ContainerType.Simple, null, type);
         public FieldBuilder AddArrayField(string name, Type type) => Add(name, ContainerType.Array, null, type);
         public FieldBuilder AddMapField(string name, Type keyType, Type valueType) => Add(name, ContainerType.Map, keyType, valueType);
@@ -66,10 +64,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal Schema(Guid guid) { GUID = guid; }
         public Guid GUID { get; }
         public string SchemaName { get; internal set; }
-        public string VendorId { get; internal set; }
-        public string Documentation { get; internal set; }
-        public AccessLevel ReadAccessLevel { get; internal set; }
-        public AccessLevel WriteAccessLevel { get; internal set; }
         public bool IsValidObject => true;
         public static Schema Lookup(Guid guid) => registry.TryGetValue(guid, out var s) ? s : null;
         public Field GetField(string name) => fields.FirstOrDefault(f => f.FieldName == name);
@@ -86,8 +80,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public Schema Schema { get; }
         public bool IsValid() => Schema != null;
         public bool IsValidObject => true;
-        public bool ReadAccessGranted() => true;
-        public bool WriteAccessGranted() => true;
 
         public T Get<T>(string fieldName) => Get<T>(FieldOf(fieldName), false);
         public T Get<T>(Field field) => Get<T>(field, false);

@@ -29,7 +29,6 @@ namespace Autodesk.Revit.DB
         public XYZ Normalize() { var l = GetLength(); return l < 1e-12 ? new XYZ(X, Y, Z) : Divide(l); }
         public double DistanceTo(XYZ o) => Subtract(o).GetLength();
         public bool IsZeroLength() => GetLength() < 1e-9;
-        public bool IsUnitLength() => Math.Abs(GetLength() - 1) < 1e-9;
         public bool IsAlmostEqualTo(XYZ o) => IsAlmostEqualTo(o, 1e-9);
         public bool IsAlmostEqualTo(XYZ o, double tolerance) => DistanceTo(o) <= tolerance;
         public static XYZ operator +(XYZ a, XYZ b) => a.Add(b);
@@ -95,13 +94,6 @@ namespace Autodesk.Revit.DB
         public bool Enabled { get; set; } = true;
     }
 
-    public class Outline
-    {
-        public Outline(XYZ min, XYZ max) { MinimumPoint = min; MaximumPoint = max; }
-        public XYZ MinimumPoint { get; set; }
-        public XYZ MaximumPoint { get; set; }
-    }
-
     public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }
 
     public class Options
@@ -141,7 +133,6 @@ namespace Autodesk.Revit.DB
         public Transform Transform { get; internal set; } = Transform.Identity;
         public GeometryElement SymbolGeometry => symbol;
         public GeometryElement GetInstanceGeometry() => symbol.GetTransformed(Transform);
-        public GeometryElement GetInstanceGeometry(Transform t) => symbol.GetTransformed(t.Multiply(Transform));
         public Element Symbol { get; internal set; }
         internal override GeometryObject Transformed(Transform t) => new GeometryInstance { symbol = symbol, Transform = t.Multiply(Transform), Symbol = Symbol };
         internal override IEnumerable<XYZ> Points() => GetInstanceGeometry().Points();
@@ -198,8 +189,6 @@ namespace Autodesk.Revit.DB
         }
         public static Arc Create(Plane plane, double radius, double startAngle, double endAngle) =>
             new Arc { center = plane.Origin, xAxis = plane.XVec, yAxis = plane.YVec, radius = radius, a0 = startAngle, a1 = endAngle };
-        public static Arc Create(XYZ center, double radius, double startAngle, double endAngle, XYZ xAxis, XYZ yAxis) =>
-            new Arc { center = center, xAxis = xAxis.Normalize(), yAxis = yAxis.Normalize(), radius = radius, a0 = startAngle, a1 = endAngle };
         public XYZ Center => center;
         public double Radius => radius;
         public XYZ Normal => xAxis.CrossProduct(yAxis);
@@ -294,7 +283,6 @@ namespace Autodesk.Revit.DB
         internal Curve curve;
         internal Face face;
         public IList<XYZ> Tessellate() => curve.Tessellate();
-        public double ApproximateLength => curve.Length;
         public XYZ Evaluate(double t) => curve.Evaluate(t, true);
         internal override GeometryObject Transformed(Transform t) => new Edge { curve = curve.CreateTransformed(t) };
         internal override IEnumerable<XYZ> Points() => curve.Tessellate();

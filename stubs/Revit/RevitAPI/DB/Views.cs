@@ -13,7 +13,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly HashSet<long> hiddenCategories = new HashSet<long>();
         internal readonly HashSet<long> hiddenElements = new HashSet<long>();
-        internal readonly Dictionary<long, OverrideGraphicSettings> overrides = new Dictionary<long, OverrideGraphicSettings>();
         internal ElementId genLevelId = ElementId.InvalidElementId;
 
         public ViewType ViewType { get; internal set; } = ViewType.ThreeD;
@@ -37,7 +36,7 @@ namespace Autodesk.Revit.DB
         public void SetCategoryHidden(ElementId categoryId, bool hide) { Document.CheckModifiable(); if (hide) hiddenCategories.Add(categoryId.Value); else hiddenCategories.Remove(categoryId.Value); }
         public void HideElements(ICollection<ElementId> ids) { Document.CheckModifiable(); foreach (var i in ids) hiddenElements.Add(i.Value); }
         public void UnhideElements(ICollection<ElementId> ids) { Document.CheckModifiable(); foreach (var i in ids) hiddenElements.Remove(i.Value); }
-        public void SetElementOverrides(ElementId id, OverrideGraphicSettings settings) { Document.CheckModifiable(); overrides[id.Value] = settings; }
+        public void SetElementOverrides(ElementId id, OverrideGraphicSettings settings) { Document.CheckModifiable(); }
     }
 
     public class View3D : View
@@ -70,10 +69,7 @@ namespace Autodesk.Revit.DB
 
     public class OverrideGraphicSettings
     {
-        public Color ProjectionLineColor { get; private set; }
-        public int Transparency { get; private set; }
-        public int ProjectionLineWeight { get; private set; } = -1;
-        public OverrideGraphicSettings SetProjectionLineWeight(int w) { ProjectionLineWeight = w; return this; }
-        public OverrideGraphicSettings SetProjectionLineColor(Color c) { ProjectionLineColor = c; return this; }
+        public OverrideGraphicSettings SetProjectionLineWeight(int w) { return this; }
+        public OverrideGraphicSettings SetProjectionLineColor(Color c) { return this; }
     }
 }
