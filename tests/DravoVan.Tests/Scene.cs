@@ -24,6 +24,10 @@ namespace DravoVan.Tests
 
         static Scene()
         {
+            // A user profile of its own (Mono reads XDG_CONFIG_HOME on each call): the climate engines run
+            // epw2wea and gendaymtx through scripts of one name in the profile's Climate Files folder, which
+            // the other test projects running side by side in the same HOME rewrite for their own files.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Job, "config"));
             // For AutoCAD the installation folder is $ProgramFiles/Autodesk/ApplicationPlugins/
             // Brirolia.bundle/Contents: a link there to the test output (where DravoVan.exe is).
             var bundle = Path.Combine(Job, "ProgramFiles", "Autodesk", "ApplicationPlugins", "Brirolia.bundle");
@@ -119,7 +123,7 @@ namespace DravoVan.Tests
             return r;
         }
     
-        /// <summary>A two-day weather file at 51.5 N, set as the project's climate file (a place of its own: the sky files made from it sit in the profile the other test projects share).</summary>
+        /// <summary>A two-day weather file at 51.5 N, set as the project's climate file.</summary>
         public static void Weather()
         {
             var path = Path.Combine(Job, "DravoVille.epw");
