@@ -160,7 +160,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptEntityResult : PromptResult
     {
-        internal PromptEntityResult(PromptStatus s, string text, ObjectId id, Point3d picked) : base(s, text) { ObjectId = id; }
+        internal PromptEntityResult(PromptStatus s, string text, ObjectId id) : base(s, text) { ObjectId = id; }
         public ObjectId ObjectId { get; }
     }
 
@@ -557,14 +557,13 @@ namespace Autodesk.AutoCAD.EditorInput
             while (true)
             {
                 var s = Ask(options.Text);
-                if (s == null) return new PromptEntityResult(PromptStatus.Cancel, null, ObjectId.Null, Point3d.Origin);
-                if (s.Length == 0) { if (options.AllowNone) return new PromptEntityResult(PromptStatus.None, s, ObjectId.Null, Point3d.Origin); continue; }
-                if (Keyword(options, s, out var k)) return new PromptEntityResult(PromptStatus.Keyword, k, ObjectId.Null, Point3d.Origin);
+                if (s == null) return new PromptEntityResult(PromptStatus.Cancel, null, ObjectId.Null);
+                if (s.Length == 0) { if (options.AllowNone) return new PromptEntityResult(PromptStatus.None, s, ObjectId.Null); continue; }
+                if (Keyword(options, s, out var k)) return new PromptEntityResult(PromptStatus.Keyword, k, ObjectId.Null);
                 var e = s.Equals("last", StringComparison.OrdinalIgnoreCase) ? ModelSpace.LastOrDefault() : ByHandle(s);
                 if (e == null) { Console.Write("\n*Invalid selection*"); continue; }
                 if (!options.Allows(e.GetType())) { Console.Write(options.RejectMessage); continue; }
-                var b = e.Bounds;
-                return new PromptEntityResult(PromptStatus.OK, s, e.ObjectId, b.HasValue ? b.Value.MinPoint : Point3d.Origin);
+                return new PromptEntityResult(PromptStatus.OK, s, e.ObjectId);
             }
         }
 

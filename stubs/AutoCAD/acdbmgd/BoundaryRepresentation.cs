@@ -24,7 +24,7 @@ namespace Autodesk.AutoCAD.BoundaryRepresentation
     /// <summary>One straight side of a loop, with the loop it bounds.</summary>
     public class Edge
     {
-        internal Edge(Point3d a, Point3d b, BoundaryLoop loop) { Loops = new[] { loop }; }
+        internal Edge(BoundaryLoop loop) { Loops = new[] { loop }; }
         public IEnumerable<BoundaryLoop> Loops { get; }
     }
 
@@ -41,7 +41,7 @@ namespace Autodesk.AutoCAD.BoundaryRepresentation
             foreach (var l in loops)
             {
                 var loop = new BoundaryLoop(l);
-                for (int i = 0; i < l.Count; i++) edges.Add(new Edge(l[i], l[(i + 1) % l.Count], loop));
+                for (int i = 0; i < l.Count; i++) edges.Add(new Edge(loop));
             }
         }
 

@@ -61,9 +61,8 @@ namespace Autodesk.Revit.UI
         public UIDocument OpenAndActivateDocument(string path)
         {
             var doc = Application.OpenDocumentFile(path);
-            var previous = active?.ActiveView;
             active = new UIDocument(doc, this);
-            OnViewActivated(active, previous);
+            OnViewActivated(active);
             return active;
         }
 
@@ -104,9 +103,9 @@ namespace Autodesk.Revit.UI
         }
         internal void OnFrameVisibility(DockablePane pane, bool shown) =>
             DockableFrameVisibilityChanged?.Invoke(this, new DockableFrameVisibilityChangedEventArgs(pane.Id, shown));
-        internal void OnViewActivated(UIDocument doc, View previous)
+        internal void OnViewActivated(UIDocument doc)
         {
-            Reported("ViewActivated", () => ViewActivated?.Invoke(this, new ViewActivatedEventArgs(doc.Document, doc.ActiveView, previous)));
+            Reported("ViewActivated", () => ViewActivated?.Invoke(this, new ViewActivatedEventArgs(doc.Document)));
         }
     }
 
@@ -152,10 +151,9 @@ namespace Autodesk.Revit.UI
             get => activeView;
             set
             {
-                var previous = activeView;
                 activeView = value;
                 Document.ActiveView = value;
-                app?.OnViewActivated(this, previous);
+                app?.OnViewActivated(this);
             }
         }
         public void RefreshActiveView() { }
@@ -196,7 +194,7 @@ namespace Autodesk.Revit.UI.Events
     }
     public class ViewActivatedEventArgs : EventArgs
     {
-        public ViewActivatedEventArgs(Document document, View current, View previous) { Document = document; }
+        public ViewActivatedEventArgs(Document document) { Document = document; }
         public Document Document { get; }
     }
     public class DockableFrameVisibilityChangedEventArgs : EventArgs
