@@ -202,8 +202,8 @@ namespace ZallaRia.DataAccessLayer
                 for (int j = 0; j < analysisDisplayStyles.Count; ++j)
                 {
                     var analMatSet = analysisDisplayStyles[j];
-                    // The key combines the element id with the display style name.
-                    var hash = GetHashCode(elemId, analMatSet.Name);
+                    // The key combines the element id and its link with the display style name.
+                    var hash = GetHashCode(elemId, id.NativeObject is long link ? link : -1, analMatSet.Name);
                     if (_sfp_indices.ContainsKey(hash))
                     {
                         var allIndices = _sfp_indices[hash];
@@ -313,7 +313,7 @@ namespace ZallaRia.DataAccessLayer
 						values.Add(new ValueAtPoint(new List<double> { value }));
 					}
 
-					var hash = GetHashCode(element.Id, layer);
+					var hash = GetHashCode(element.Id, linkedModelId, layer);
 					if (!_sfp_indices.ContainsKey(hash))
 						_sfp_indices[hash] = new List<Tuple<SFMResult, int>>();
 					foreach (var sfmResult in sfmResults)
@@ -663,12 +663,12 @@ namespace ZallaRia.DataAccessLayer
 			return -1;
 		}
 
-		long GetHashCode(ElementId id, string layer)
+		long GetHashCode(ElementId id, long linkedModelId, string layer)
 		{
-			// A 17/31 hash of the element id, the layer name and the document's path (another open
-			// document, a copy of this one, has the same ids). The value depends on
-			// string.GetHashCode, so keys only match within the same process run.
-			return ((17 * 31 + RevitVersionHandler.GetElementIdAsLongValue(id)) * 31 + layer.GetHashCode()) * 31 + document.PathName.GetHashCode();
+			// A 17/31 hash of the element id, its link (-1 for the host), the layer name and the document's
+			// path (a link, or another open document that is a copy of this one, has the same ids). The value
+			// depends on string.GetHashCode, so keys only match within the same process run.
+			return (((17 * 31 + RevitVersionHandler.GetElementIdAsLongValue(id)) * 31 + linkedModelId) * 31 + layer.GetHashCode()) * 31 + document.PathName.GetHashCode();
 		}
         private Dictionary<string, List<SFMResult>> GetSFMs(List<Mesh> meshes, string layer, ref bool useActiveview)
         {

@@ -344,6 +344,63 @@ namespace SelreVel.Tests
             finally { DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = true; }
         }
 
+        // Analysis results (texture results off) of a room and of a linked room with the same element id (a link is
+        // another document, whose ids repeat the host's): clearing the host room's DF results, as a DF task's
+        // preparation on it does, leaves the linked room's drawing (the drawn primitives were kept by element id,
+        // layer and document, not by link, so the linked room's went too).
+        [Fact]
+        public void ClearingDfAnalysisResults_KeepsTheLinkedRoomWithTheSameElementId()
+        {
+            var house = App.ActiveUIDocument;
+            File.WriteAllText(Path.Combine(Dir, "twinblock.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "twinblock.rvt").Replace("number=101", "number=201"));
+            File.WriteAllText(Path.Combine(Dir, "twin.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "twin.rvt") + "\nLink 60 file=twinblock.txt origin=0,40,0\n");
+            var job = Path.Combine(Dir, "twin_Brirolia");
+            if (Directory.Exists(job)) Directory.Delete(job, true);
+            Directory.CreateDirectory(job);
+            File.Copy(Path.Combine(Dir, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
+            try
+            {
+                App.OpenAndActivateDocument(Path.Combine(Dir, "twin.txt"));
+                var ui = InitilizeUiBase();
+                DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = false;
+                ProjectDetails.Instance.IncludeEntitiesFromLinks = ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+                ui.EntityBll.SetLinkedModelOptions();
+                var roomBll = (RoomRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                foreach (var id in ui.EntityBll.GetEntitiesByLayer("Rooms"))
+                {
+                    var detected = (Room)id.NativeObject;
+                    var room = new Room { Id = id, Name = detected.Name, FloorName = detected.FloorName, BuildingName = "Current", IsFromLinkedModel = detected.IsFromLinkedModel, LinkedModelId = detected.LinkedModelId };
+                    new RoomWorkingPlaneVM(new Room()).GetDetail(room);
+                    Assert.True(roomBll.Add(room, null, -1, false, transaction));
+                }
+                transaction.CommitTransaction();
+                var rooms = ui.RoomBll.GetAll().OrderBy(r => r.Name).ToList();
+                Assert.Equal(new[] { ("101", 30L), ("201", 30L) }, rooms.Select(r => (r.Name, r.Id.SerializableId)));
+                // One grid point at each floor's middle: (10, 7.5) ft in the host, (10, 47.5) ft for the link placed 40 ft north.
+                rooms.ForEach(r => r.AreaGridPoints = new List<GridPoint> { new GridPoint(new LightVector(r.Face.Centre.X, r.Face.Centre.Y, r.CalculationHeight), new LightVector(0, 0, 1), new[] { 2.0, 0 }) });
+                Func<List<Room>, ServiceDetails> details = list => new ServiceDetails { Calc_Type = CalculationType.DF, SkyDistrib = SkyType.NoSky, Rooms = list, RenderingGroups = new List<GROUPS> { GROUPS.EXISTING } };
+                new EventHandlerObject().Raise(() =>
+                {
+                    ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF).WriteResults(details(rooms));
+                    ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.DF).ClearResults(details(rooms.Take(1).ToList()));
+                }, true);
+                App.RaiseIdling();
+                var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1"));
+                var drawn = sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).Where(p => sfm.GetResultSchema(p.ResultIndex).Name == "DF_EXISTING").ToList();
+                var point = Assert.Single(Assert.Single(drawn).Points);
+                Assert.Equal((10.0, 47.5), (Math.Round(point.X, 3), Math.Round(point.Y, 3)));
+            }
+            finally
+            {
+                DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = true;
+                typeof(UIApplication).GetField("active", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(App, house);
+                house.ActiveView = house.ActiveView;
+                Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { InitilizeUiBase() });
+            }
+        }
+
         // Amenity results: the floor picked in the register form's manual selection is registered as an
         // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. DravoVan takes the
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
