@@ -2075,8 +2075,8 @@ namespace SelteVel.Reports
             {
                 excelGenerator.CreateRows(rowsM, $"{GetLetterFor(row)}{startingRowNum}");
                 excelGenerator.SetProjectInformationTags(TagsToReplaceByValue);
-                // The print area stops at count - 2, one row above the last written row.
-                excelGenerator.SetPagePrintArea("$A$1", $"$S${count - 2}");
+                // The print area stops at count - 1, the last written row.
+                excelGenerator.SetPagePrintArea("$A$1", $"$S${count - 1}");
             }
         }
 
