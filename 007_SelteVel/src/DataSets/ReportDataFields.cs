@@ -25,7 +25,7 @@ namespace SelteVel.DataSets
             resultDetails = rd;
         }
 
-        public string RoomType => resultDetails?.RoomType;
+        public virtual string RoomType => resultDetails?.RoomType;
 
         /// <summary>Negative results are not required (not calculated), written "N/R".</summary>
         public virtual object Existing => resultDetails == null || resultDetails.Existing < 0 ? "N/R" : (object)resultDetails.Existing;

@@ -27,10 +27,12 @@ namespace SelteVel.DataSets
         public override object YesOrNoText2 => IsNorthFacing ? "" : base.YesOrNoText2;
     }
 
-    /// <summary>A room row: the room's names go with the results.</summary>
+    /// <summary>A room row: the room's names and use go with the results.</summary>
     public abstract class RoomReportDataFields : ReportDataFields
     {
         protected Room room;
+
+        public override string RoomType => room?.RoomType ?? base.RoomType;
 
         protected RoomReportDataFields(ResultDetails rd, Room r, int rowIndex) : base(rd)
         {
