@@ -579,6 +579,24 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // The render form opens where it was closed (BaseFrm: FormHelper's dialogue locations), also against the
+        // screen's left edge, where a window's X is negative (-7: Windows keeps the border of a window snapped there
+        // outside the screen; a monitor left of the main one is all negative); only a location never stored (-1 in
+        // every component) leaves the form where it is.
+        [Fact]
+        public void Render_form_opens_where_it_was_closed_against_the_left_edge_of_the_screen()
+        {
+            var ui = Ui();
+            using (var frm = LoadRenderForm(ui))
+            {
+                frm.Location = new System.Drawing.Point(-7, 40);
+                typeof(Form).GetMethod("OnFormClosing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(frm, new object[] { new FormClosingEventArgs(CloseReason.UserClosing, false) });
+            }
+            using (var frm = LoadRenderForm(ui))
+                Assert.Equal(new System.Drawing.Point(-7, 40), frm.Location);
+        }
+
         // The render form closed with no camera type picked (a new project's type is none the form
         // lists) keeps a perspective camera, the one its next render can make.
         [Fact]

@@ -96,12 +96,12 @@ namespace ZENVELOR
         }
 
         /// <summary>
-        /// Puts form where its kind of dialog was last saved; a location never stored (-1) or no
+        /// Puts form where its kind of dialog was last saved; a location never stored (width -1) or no
         /// longer on any screen leaves the form where it is.
         /// </summary>
         public static void LoadDialogueLocation(Form form, FormType formType)
         {
-            if (form == null || !Locations.TryGetValue(formType, out var location) || location.RectBounds.W < 0)
+            if (form == null || !Locations.TryGetValue(formType, out var location) || location.RectBounds.Y < 0)
                 return;
             var rect = new Rectangle((int)location.RectBounds.W, (int)location.RectBounds.X, (int)location.RectBounds.Y, (int)location.RectBounds.Z);
             if (!Screen.AllScreens.Any(s => s.WorkingArea.IntersectsWith(rect)))
