@@ -1720,8 +1720,9 @@ namespace BrameRo.DataAccessLayer
 
 						var height = 0.0;
 						// The height comes from the working plane for the current calculation
-						// type. If that type has none, ROLDF uses the ROL height and other
-						// types use the DD height, and these keys must exist or the lookup
+						// type. If that type has none, ROLDF uses the ROL height, an amenity
+						// (a sloped one: it has no working planes) its own calculation height and
+						// other types the DD height, and these keys must exist or the lookup
 						// throws.
 						if (room.WorkingPlaneHeights.ContainsKey(room.CalculationType))
 						{
@@ -1732,6 +1733,10 @@ namespace BrameRo.DataAccessLayer
 							if (room.CalculationType == CalculationType.ROLDF)
 							{
 								height += room.WorkingPlaneHeights[CalculationType.ROL];
+							}
+							else if (room is Amenity)
+							{
+								height += room.CalculationHeight - room.Face.Vertecies[0].Z;
 							}
 							else if (room.CalculationType != CalculationType.None)
 							{

@@ -511,6 +511,72 @@ namespace ZENVELOR.Tests
             Assert.Equal(8.5, lit, 0.1);
         }
 
+        // Write-back of an AMENITY task (texture images on, the default) on a sloped amenity: a 6 x 3 m garden rising 1.5 m to
+        // the north (30 degrees), which has no working planes, gets its image laid out and placed in its own plane, 1 mm above it
+        // as a level amenity's (the image's height was looked up among working planes, which threw: no image was placed). Sun minutes as
+        // RayAmenityCalc leaves them, 300 on the upper half and 60 on the lower: the legend's top band (yellow) 2.2 m up the slope
+        // and its 60 min band (cyan) 0.8 m up, at either end.
+        [Fact]
+        public void WriteResult_places_a_sloped_amenitys_image_in_its_own_plane()
+        {
+            var ui = Ui();
+            ConvertToRadiance(ui);
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
+            Point3D Slope(double x, double up) => new Point3D(500 + x, up * c, up * s);
+            var id = ui.EntityBll.InsertEntity(ui.EntityBll.CreatePolyline(new Face(new List<Point3D> { Slope(0, 0), Slope(6, 0), Slope(6, 3), Slope(0, 3) }) { Normal = new Vector(0, -s, c), Closed = true }), "Model");
+            var amenity = new Amenity { Face = entity.SelectFaceBy(id, null), Name = "A5", FloorName = "L50", BuildingName = "B1" };
+            Assert.True(AmenityRegisterBll.GetInstance().Add(amenity, ui.GetTranslationPoint(amenity.Face.Vertecies[0]), false));
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (o, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            try
+            {
+                var service = new Service(ui);
+                Console.SetIn(new StringReader(id.HandleId + "\n"));
+                service.GetEntitiesFromCommand("amenity", Regulations.BRE);
+                service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.EXISTING, "Selected Items", true,
+                    new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+                var sd = service.Sent;
+                var bll = new AmenityBll();
+                var a = sd.Amenities.Single();
+                a.AreaGridPoints.Concat(a.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Z > 1.5 * s ? 300 : 60);
+                bll.CalculateContour(a, bll.GetCalculationFactor(CalculationType.AMENITY) - 0.001, CalculationType.AMENITY, GROUPS.EXISTING);
+                sd.IsComplete = true;
+                service.JobDone(sd);
+
+                var placed = ui.AmenityBll.GetAll().Single(x => x.Name == "A5");
+                var image = ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(placed.LayerId, CalculationType.AMENITY, GROUPS.EXISTING)).Single();
+                using (var tr = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument.Database.TransactionManager.StartTransaction())
+                {
+                    var raster = (Autodesk.AutoCAD.DatabaseServices.RasterImage)tr.GetObject((Autodesk.AutoCAD.DatabaseServices.ObjectId)image.SessionId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                    // Its lower edge along the garden's foot (x 500 to 506), its side up the slope (2.598 m north, 1.5 m up).
+                    Assert.True(raster.Orientation.Origin.IsEqualTo(new Autodesk.AutoCAD.Geometry.Point3d(500, 0, 0.001)));
+                    Assert.True(raster.Orientation.Xaxis.IsEqualTo(new Autodesk.AutoCAD.Geometry.Vector3d(6, 0, 0)));
+                    Assert.True(raster.Orientation.Yaxis.IsEqualTo(new Autodesk.AutoCAD.Geometry.Vector3d(0, 3 * c, 3 * s)));
+                    var def = (Autodesk.AutoCAD.DatabaseServices.RasterImageDef)tr.GetObject(raster.ImageDefId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForRead);
+                    var toPixel = raster.PixelToModelTransform.Inverse();
+                    using (var png = new System.Drawing.Bitmap(def.ActiveFileName))
+                    {
+                        int At(double x, double up)
+                        {
+                            var p = Slope(x, up);
+                            var q = new Autodesk.AutoCAD.Geometry.Point3d(p.X, p.Y, p.Z + 0.001).TransformBy(toPixel);
+                            return png.GetPixel((int)(q.X * png.Width / def.Size.X), (int)(q.Y * png.Height / def.Size.Y)).ToArgb();
+                        }
+                        Assert.Equal(new[] { System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.Cyan.ToArgb(), System.Drawing.Color.Cyan.ToArgb() },
+                            new[] { At(0.8, 2.2), At(5.2, 2.2), At(0.8, 0.8), At(5.2, 0.8) });
+                    }
+                }
+            }
+            finally
+            {
+                timer.Dispose();
+                // A5 taken off again for the tests that run on every amenity.
+                AmenityRegisterBll.GetInstance().Delete(ui.AmenityBll.GetAll().Single(x => x.Name == "A5"));
+            }
+        }
+
         // Preparing a task (the work the calculation dialog and scripts start) clears, through the
         // calculation's writer, the earlier results of the entities it sends for the group it runs,
         // so a result the new run does not give back does not stay on the drawing: the window's SE,
