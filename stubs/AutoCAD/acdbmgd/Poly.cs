@@ -78,7 +78,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         /// <summary>Offsets a planar chain sideways by dist (positive to the right of travel seen from n).</summary>
         public static List<Point3d> Offset(List<Point3d> pts, Vector3d n, double dist, bool closed)
         {
-            var p = new List<Point3d>(pts);
+            // A repeated vertex (a closing point drawn on the start point) is a zero-length segment, with no side to offset to.
+            var p = pts.Where((q, i) => i == 0 || !q.IsEqualTo(pts[i - 1])).ToList();
             if (closed && p.Count > 1 && p[0].IsEqualTo(p[p.Count - 1])) p.RemoveAt(p.Count - 1);
             int cnt = p.Count;
             var r = new List<Point3d>();
