@@ -1044,11 +1044,35 @@ namespace ZallaRiaDataAccess.Tests
         [Fact]
         public void ARoomBoundedByAnArcKeepsItsCurvedSideInItsAreaAndGrid()
         {
+            var room = RegisterHouseRoomWithAlcove(11, " arcs=1,26.5,7.5", out var revitRoom);
+
+            // 19 x 14 ft, the alcove and the half round (the chord would leave out about 77 square feet).
+            Assert.Equal(revitRoom.Area * 0.3048 * 0.3048, room.Face.Area, 3);
+            var mesh = Dal<IRoomDal>("Room").CreateMeshByID(room, 0.5, conn, Point3D.Zero, false, FootToMeter(1), false).Single();
+            // The bay reaches 7 ft east of the line x = 19.5 ft, its offset 6 ft: grid points past x = 24 ft (none by the chord).
+            Assert.Contains(mesh.Vertices, v => v.Point.X > FootToMeter(24));
+        }
+
+        // An alcove narrower than twice the offset (1.5 ft for 1 ft off the walls): Revit cannot offset the outline (the
+        // alcove's sides cross), so the plug-in offsets the floor face itself and the alcove drops out: the grid's area is
+        // the 17 x 12 ft inner rectangle, 204 sq ft (18.9522 m2), not less a 0.5 x 1 ft lobe turned back.
+        [Fact]
+        public void ARoomWithAnAlcoveNarrowerThanTwiceTheOffsetGridsItsInnerRectangle()
+        {
+            var room = RegisterHouseRoomWithAlcove(10.5, "", out _);
+            var mesh = Dal<IRoomDal>("Room").CreateMeshByID(room, 0.5, conn, Point3D.Zero, false, FootToMeter(1), false).Single();
+            Assert.Equal(17 * 12 * 0.3048 * 0.3048, mesh.SurfaceArea, 3);
+        }
+
+        /// <summary>The sample house with a 1 ft deep alcove from x = 9 ft to alcoveEnd in its room's north wall, registered.</summary>
+        Room RegisterHouseRoomWithAlcove(double alcoveEnd, string roomKeys, out Autodesk.Revit.DB.Architecture.Room revitRoom)
+        {
             var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-            var file = Path.Combine(Directory.CreateDirectory(dir).FullName, "bay.txt");
+            var file = Path.Combine(Directory.CreateDirectory(dir).FullName, "alcove.txt");
+            var alcove = FormattableString.Invariant($"19.5,14.5;{alcoveEnd},14.5;{alcoveEnd},15.5;9,15.5;9,14.5;0.5,14.5");
             File.WriteAllLines(file, File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
-                .Select(l => l.StartsWith("Room 30") ? l.Replace("19.5,14.5;0.5,14.5", "19.5,14.5;11,14.5;11,15.5;9,15.5;9,14.5;0.5,14.5") + " arcs=1,26.5,7.5" : l));
-            var revitRoom = (Autodesk.Revit.DB.Architecture.Room)uiApp.OpenAndActivateDocument(file).Document.GetElement(new ElementId(30));
+                .Select(l => l.StartsWith("Room 30") ? l.Replace("19.5,14.5;0.5,14.5", alcove) + roomKeys : l));
+            revitRoom = (Autodesk.Revit.DB.Architecture.Room)uiApp.OpenAndActivateDocument(file).Document.GetElement(new ElementId(30));
             Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
             var room = new Room { Id = new ID(new ElementId(30)) };
             room.LoadDefaultValues();
@@ -1056,13 +1080,7 @@ namespace ZallaRiaDataAccess.Tests
             Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
             conn.CommitTransaction();
             Directory.Delete(dir, true);
-
-            // 19 x 14 ft, the alcove and the half round (the chord would leave out about 77 square feet).
-            room = Dal<IRoomDal>("Room").SelectAll().Single();
-            Assert.Equal(revitRoom.Area * 0.3048 * 0.3048, room.Face.Area, 3);
-            var mesh = Dal<IRoomDal>("Room").CreateMeshByID(room, 0.5, conn, Point3D.Zero, false, FootToMeter(1), false).Single();
-            // The bay reaches 7 ft east of the line x = 19.5 ft, its offset 6 ft: grid points past x = 24 ft (none by the chord).
-            Assert.Contains(mesh.Vertices, v => v.Point.X > FootToMeter(24));
+            return Dal<IRoomDal>("Room").SelectAll().Single();
         }
 
         // Result images as the amenity and facade writers write them (RoomBll.InsertResultImage: the faces first, then each

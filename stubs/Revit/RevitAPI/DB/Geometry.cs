@@ -224,7 +224,8 @@ namespace Autodesk.Revit.DB
         public static CurveLoop CreateViaOffset(CurveLoop original, double offsetDist, XYZ normal)
         {
             // Each edge moves sideways (normal x direction) by the offset; corners are joined where
-            // neighbouring offset edges meet.
+            // neighbouring offset edges meet; as in the host, an edge the offset turns back (a notch narrower than twice
+            // the offset) cannot be trimmed.
             var pts = original.curves.SelectMany(c => { var t = c.Tessellate(); return t.Take(t.Count - 1); }).ToList();
             int n = pts.Count;
             var res = new List<XYZ>();
@@ -239,7 +240,8 @@ namespace Autodesk.Revit.DB
                 res.Add(bis.IsZeroLength() ? cur + o0 : cur + bis.Normalize() * (offsetDist / Math.Max(cos, 1e-6)));
             }
             var loop = new CurveLoop();
-            for (int i = 0; i < n; i++) loop.curves.Add(Line.CreateBound(res[i], res[(i + 1) % n]));
+            for (int i = 0; i < n; i++) loop.curves.Add((res[(i + 1) % n] - res[i]).DotProduct(pts[(i + 1) % n] - pts[i]) < 0
+                ? throw new Exceptions.InvalidOperationException("Curve loop couldn't be properly trimmed.") : Line.CreateBound(res[i], res[(i + 1) % n]));
             return loop;
         }
         public void Append(Curve c) => curves.Add(c);
