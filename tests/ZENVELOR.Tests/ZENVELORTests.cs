@@ -509,6 +509,20 @@ namespace ZENVELOR.Tests
                         { Width = 8, Height = 6, FOV = 40, Cameratype = (CameraType)cameraTypes.SelectedValue, Viewpoint = new LightVector(12, -20, 3), LookAt = new LightVector(12, 11.5, 3) };
                     Assert.Equal(cam.Cameratype, render.LoadModel(cam, md, GROUPS.EXISTING, out _).Camera.CameraType);
                 }
+
+                // The form's image for its parallel camera is square, the picture's height both ways (no header; the parallel camera
+                // spans the same 2 units across the width and the height, so 96 x 64 pixels would stretch its view 1.5
+                // times); the perspective camera takes the picture's width and height.
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                frm.GetType().GetField("_width", flags).SetValue(frm, 96);
+                frm.GetType().GetField("_height", flags).SetValue(frm, 64);
+                ((CheckBox)frm.Controls.Find("chk_AddHeader", true).Single()).Checked = false;
+                foreach (var (type, size) in new[] { (CameraType.Orthogonal, (64, 64)), (CameraType.Perspective, (96, 64)) })
+                {
+                    cameraTypes.SelectedValue = type;
+                    var formImage = (ImageDetails)frm.GetType().GetMethod("GetImageDetails", flags).Invoke(frm, new object[] { RaytracingMethod.Path, ImageMode.Image, GROUPS.EXISTING, md.ImageFolder, ui.GetTranslationPoint() });
+                    Assert.Equal(size, (formImage.Width, formImage.Height));
+                }
             }
         }
 

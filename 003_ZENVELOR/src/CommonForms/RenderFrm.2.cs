@@ -189,7 +189,7 @@ namespace ZENVELOR.CommonForms
 
             int height = _width;
             int width = _height;
-            if (camType == CameraType.Orthographic)
+            if (camType == CameraType.Orthogonal)
                 height = _height;
 
             // The renderer can change both values by reference to make room for the header. Width
