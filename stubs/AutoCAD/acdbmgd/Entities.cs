@@ -343,7 +343,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
             endAngle = startAngle + theta;
         }
 
-        /// <summary>The outline in plane coordinates, arcs cut into chords of at most 10°.</summary>
+        /// <summary>The outline in plane coordinates, arcs cut into chords of at most 1°.</summary>
         internal List<Point2d> Outline2d()
         {
             var r = new List<Point2d>();
@@ -356,7 +356,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (bulge != 0 && !a.IsEqualTo(b))
                 {
                     ArcFromBulge(a, b, bulge, out var c, out double rad, out double sa, out double ea);
-                    int k = Math.Max(2, (int)Math.Ceiling(Math.Abs(ea - sa) / (Math.PI / 18)));
+                    int k = Math.Max(2, (int)Math.Ceiling(Math.Abs(ea - sa) / (Math.PI / 180)));
                     for (int j = 1; j < k; j++) { double t = sa + (ea - sa) * j / k; r.Add(new Point2d(c.X + rad * Math.Cos(t), c.Y + rad * Math.Sin(t))); }
                 }
                 r.Add(b);

@@ -45,7 +45,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static List<Point3d> ArcPoints(Point3d c, Vector3d n, double r, double a0, double a1)
         {
             var cs = Matrix3d.PlaneToWorld(n).CoordinateSystem3d;
-            int k = Math.Max(2, (int)Math.Ceiling(Math.Abs(a1 - a0) / (Math.PI / 18)));
+            int k = Math.Max(2, (int)Math.Ceiling(Math.Abs(a1 - a0) / (Math.PI / 180)));
             var r2 = new List<Point3d>();
             for (int i = 0; i <= k; i++) { double t = a0 + (a1 - a0) * i / k; r2.Add(c + (cs.Xaxis * Math.Cos(t) + cs.Yaxis * Math.Sin(t)) * r); }
             return r2;
@@ -97,6 +97,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 else if (hasNext) r.Add(p[i] + off(p[i], p[i + 1]));
                 else r.Add(p[i] + off(p[i - 1], p[i]));
             }
+            // As AutoCAD trims, a side whose offset runs backwards (eaten at a sharp corner, as an arc's short chords next
+            // to one are) is left out: its neighbours' offsets meet instead, at the offset of their lines' meeting point.
+            for (int i = 0; closed && cnt > 3 && i < cnt; i++)
+                if ((r[(i + 1) % cnt] - r[i]).DotProduct(p[(i + 1) % cnt] - p[i]) < 0 && SegmentIntersection(p[(i - 1 + cnt) % cnt], p[i], p[(i + 1) % cnt], p[(i + 2) % cnt], true, true) is Point3d x)
+                { p[i] = x; p.RemoveAt((i + 1) % cnt); return Offset(p, n, dist, closed); }
             return r;
         }
 
