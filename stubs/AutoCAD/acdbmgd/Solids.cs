@@ -137,7 +137,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Plane GetPlane() => new Plane(loops[0][0], Normal);
 
         internal override IEnumerable<Point3d> ExtentPoints() => loops.SelectMany(l => l);
-        internal override void Transform(Matrix3d m) { loops = loops.Select(l => l.Select(p => p.TransformBy(m)).ToList()).ToList(); }
+        /// <summary>A mirror turns the normal as a vector (a plan region stays facing up), so the loops run the other way round.</summary>
+        internal override void Transform(Matrix3d m) { loops = loops.Select(l => l.Select(p => p.TransformBy(m)).ToList()).ToList(); if (m.Determinant < 0) loops.ForEach(l => l.Reverse()); }
         protected override void CloneLists() { loops = loops.Select(l => new List<Point3d>(l)).ToList(); signs = new List<int>(signs); }
 
         /// <summary>Triangles covering the region: outer loops less the taken-out loops inside them.</summary>
