@@ -580,11 +580,15 @@ namespace ZENVELOR.Tests
         // Preparing a task (the work the calculation dialog and scripts start) clears, through the
         // calculation's writer, the earlier results of the entities it sends for the group it runs,
         // so a result the new run does not give back does not stay on the drawing: the window's SE,
-        // APSH, ADF and VSC, its room's APSH hours and an amenity's sunlit area, each for EXISTING.
+        // APSH, ADF and VSC, its room's APSH hours, DF and daylight illuminance and an amenity's sunlit area,
+        // each for EXISTING, and the room's view self test for PROPOSED.
         [Fact]
         public void Preparing_a_task_clears_the_earlier_results_of_the_entities_it_sends()
         {
             var ui = Ui();
+            // The EXISTING scene's block as the PROPOSED scene too (the view self test runs PROPOSED), for this test only.
+            var existing = ui.GroupBll.GetEntities("EXISTING").ToList();
+            ui.GroupBll.Add("PROPOSED", existing, false);
             ConvertToRadiance(ui);
             var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
             ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
@@ -607,15 +611,25 @@ namespace ZENVELOR.Tests
             // And its BREEAM average DF, which DFBREEAMResults takes as run.
             r1.AverageDaylightFactor[Regulations.BREEAM].Result[0] = 0.03;
             ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.DF, Regulations.BREEAM);
+            // And a passing view self test (PROPOSED), whose mid criteria share (slot 16) ViewResults takes as run.
+            r1.LitAreas[CalculationType.View].Result[1] = r1.LitAreas[CalculationType.View].Result[16] = r1.LitAreas[CalculationType.View].Result[18] = 1;
+            ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.View, Regulations.EN17037);
+            Assert.Equal(1, CalculationResults.GetInstance(CalculationType.View, Regulations.EN17037).GetResults(r1).PassOrFail);
+            // And its BREEAM daylight illuminance hours, which DIBREEAMResults takes as run (a weather file is needed to prepare it).
+            UseOneDayWeatherFile();
+            r1.DaylightAutonomyResults[0] = 2700;
+            ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.DI, Regulations.BREEAM);
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
             var timer = new Timer { Interval = 100 };
             timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
             timer.Start();
-            foreach (var (type, group, regulation) in new[] { (CalculationType.SE, "RG_R1", Regulations.LEED), (CalculationType.APSH, "RG_R1", Regulations.BRE), (CalculationType.ADF, "RG_R1", Regulations.BRE), (CalculationType.DF, "RG_R1", Regulations.BREEAM),
-                (CalculationType.VSC, "WG_W1", Regulations.BR209), (CalculationType.AMENITY, "AG_ALL", Regulations.BRE) })
+            foreach (var (type, group, regulation, run) in new[] { (CalculationType.SE, "RG_R1", Regulations.LEED, GROUPS.EXISTING), (CalculationType.APSH, "RG_R1", Regulations.BRE, GROUPS.EXISTING),
+                (CalculationType.ADF, "RG_R1", Regulations.BRE, GROUPS.EXISTING), (CalculationType.DF, "RG_R1", Regulations.BREEAM, GROUPS.EXISTING), (CalculationType.View, "RG_R1", Regulations.EN17037, GROUPS.PROPOSED),
+                (CalculationType.DI, "RG_R1", Regulations.BREEAM, GROUPS.EXISTING),
+                (CalculationType.VSC, "WG_W1", Regulations.BR209, GROUPS.EXISTING), (CalculationType.AMENITY, "AG_ALL", Regulations.BRE, GROUPS.EXISTING) })
             {
                 var service = new Service(ui);
-                service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, group, true,
+                service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, run, group, true,
                     new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
             }
             timer.Dispose();
@@ -627,10 +641,15 @@ namespace ZENVELOR.Tests
             r1 = ui.RoomBll.GetAll().Single(x => x.Name == "R1");
             Assert.Equal(new[] { -1f, -1f }, new[] { r1.SunlightSummer[0], r1.SunlightWinter[0] });
             Assert.Equal(-1, r1.AverageDaylightFactor[Regulations.BREEAM].Result[0]);
+            Assert.Equal(-1, CalculationResults.GetInstance(CalculationType.View, Regulations.EN17037).GetResults(r1).PassOrFail);
+            Assert.False(((DIBREEAMResultDetails)CalculationResults.GetInstance(CalculationType.DI, Regulations.BREEAM).GetResults(r1)).HasBeenRun);
             // W1's VSC and ADF back and A2 gone for the other tests.
             w.SkyComponents = sky;
             foreach (var type in new[] { CalculationType.VSC, CalculationType.ADF }) ui.WindowBll.WriteResults(new List<Window> { w }, type, Regulations.BRE, false);
             Assert.True(AmenityRegisterBll.GetInstance().Delete(a));
+            ui.GroupBll.Delete("PROPOSED");
+            ui.GroupBll.Update("EXISTING", existing, false);
+            ConvertToRadiance(ui);
         }
 
         // The run's check that the rooms' windows are in a converted group (the conversion takes a window in either

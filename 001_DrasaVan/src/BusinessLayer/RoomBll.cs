@@ -257,6 +257,7 @@ namespace DrasaVan.BusinessLayer
             // read it: sDA 1 EN 17037, 3 LEED, 4 EFA, 5 BS EN 17037, 6 BREEAM (whatever the group); DF per group from 0 BREEAM,
             // 2 EN 17037, 4 BS EN 17037. A run clears its own regulation's, not another's. UDI, point-in-time and glare keep
             // their result in slot 0 whatever the group, so a PROPOSED run (a self test) clears it as a run of both groups does.
+            // A view run's proposed group also clears slot 16, the share ViewResults reads as run (written by that group only).
             int offset = calcType == CalculationType.DF ? (regulation == Regulations.EN17037 ? 2 : regulation == Regulations.BS_EN17037 ? 4 : 0) : 0;
             bool anyGroup = group == GROUPS.BOTH || calcType == CalculationType.UDI || calcType == CalculationType.PointInTime || calcType == CalculationType.SGA;
             int sdaSlot = regulation == Regulations.LEED ? 3 : regulation == Regulations.EFA ? 4 : regulation == Regulations.BS_EN17037 ? 5 : regulation == Regulations.BREEAM ? 6 : 1;
@@ -267,7 +268,7 @@ namespace DrasaVan.BusinessLayer
                     double[] result = room.LitAreas[calcType].Result;
                     for (int i = 0; i < result.Length; i++)
                     {
-                        if (calcType == CalculationType.SDA ? i == sdaSlot : (i == arrIndex[4] + offset || (anyGroup && i == offset))) { result[i] = -1; }
+                        if (calcType == CalculationType.SDA ? i == sdaSlot : (i == arrIndex[4] + offset || (anyGroup && i == offset) || (calcType == CalculationType.View && group != GROUPS.EXISTING && i == 16))) { result[i] = -1; }
                     }
                 }
                 // The room's APSH is held in its sunlight hours, as APSHCalcHelper.SetRoomResults writes it.
@@ -283,6 +284,8 @@ namespace DrasaVan.BusinessLayer
                     if (group == GROUPS.EXISTING || group == GROUPS.BOTH) { adf.Result[0] = -1; }
                     if (group == GROUPS.PROPOSED || group == GROUPS.BOTH) { adf.Result[1] = -1; }
                 }
+                // Its daylight illuminance hours are held in its daylight autonomy results (DIBREEAMResults takes slot 0 as run).
+                if (calcType == CalculationType.DI && room.DaylightAutonomyResults != null) { room.DaylightAutonomyResults[0] = -1; }
                 ClearContourIds(room.ContourIds, arrIndex, clearHatch);
                 if (clearPrev) { ClearContourIds(room.PreContourIds, arrIndex, clearHatch); }
                 room.CalculationsInfo[calcType] = new string[] { DateTime.Now.ToString(), Helper.GetAssemblyVersion(), "" };
