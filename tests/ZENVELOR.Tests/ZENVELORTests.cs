@@ -593,6 +593,27 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // The render form with a glare image type ticked opens that type's settings tab, and the potential glare image
+        // goes beside the image folder, under GlareTest\Potential, where the form's glare folder button looks.
+        [Fact]
+        public void Render_form_glare_image_types_open_their_settings_and_folder()
+        {
+            var ui = Ui();
+            using (var frm = LoadRenderForm(ui))
+            {
+                T Find<T>(string name) where T : Control => (T)frm.Controls.Find(name, true).Single();
+                Find<RadioButton>("radioButton_GlareDGP").Checked = true;
+                Assert.Equal("tabGlareDGP", Find<TabControl>("tabControl_settings").SelectedTab.Name);
+                Find<RadioButton>("radioButton_PotenialGlare").Checked = true;
+                Assert.Equal("tabPotentialGlare", Find<TabControl>("tabControl_settings").SelectedTab.Name);
+                Find<ComboBox>("cmb_CameraType").SelectedValue = CameraType.Perspective;
+                var folder = Path.Combine(Path.GetTempPath(), "P", "Images");
+                var image = (ImageDetails)frm.GetType().GetMethod("GetImageDetails", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                    .Invoke(frm, new object[] { RaytracingMethod.Irradiance, frm.ImageType, GROUPS.EXISTING, folder, new Point3D(0, 0, 0) });
+                Assert.Equal(Path.Combine(Path.GetTempPath(), "P", "GlareTest", "Potential"), image.Folder);
+            }
+        }
+
         // The render form opens where it was closed (BaseFrm: FormHelper's dialogue locations), also against the
         // screen's left edge, where a window's X is negative (-7: Windows keeps the border of a window snapped there
         // outside the screen; a monitor left of the main one is all negative); only a location never stored (-1 in

@@ -463,12 +463,12 @@ namespace ZENVELOR.CommonForms
                 groupBox_ShadowMainOptions.Visible = true;
                 tabControl_settings.SelectedTab = tabShadow;
             }
-            else if (ImageType == ImageMode.PotenialGlare)
+            else if (ImageType == ImageMode.Potential_Glare)
             {
                 groupBox_PotentialGlareMainOptions.Visible = true;
                 tabControl_settings.SelectedTab = tabPotentialGlare;
             }
-            else if (ImageType == ImageMode.GlareTestDGP)
+            else if (ImageType == ImageMode.DGP)
             {
                 tabControl_settings.SelectedTab = tabGlareDGP;
                 groupBox_DgpMainOptions.Visible = true;

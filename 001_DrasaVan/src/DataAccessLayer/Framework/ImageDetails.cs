@@ -92,7 +92,7 @@ namespace DrasaVan.DataAccessLayer.Framework
                         imagePath = System.IO.Path.Combine(Directory.GetParent(folder).FullName, "GlareTest", "DGP");
                     }
                 }
-                else if (Imagemode == Helper.ImageMode.POTENTIAL)
+                else if (Imagemode == Helper.ImageMode.Potential_Glare)
                     imagePath = System.IO.Path.Combine(Directory.GetParent(folder).FullName, "GlareTest", "Potential");
                 else if (Imagemode.HasFlag(Helper.ImageMode.SHADOW) || Imagemode.HasFlag(Helper.ImageMode.SUNSHINE) ||
                          Imagemode.HasFlag(Helper.ImageMode.INSOLATION))
