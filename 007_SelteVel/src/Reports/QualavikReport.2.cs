@@ -28,7 +28,7 @@ namespace SelteVel.Reports
 
             if (NeighbourTest)
             {
-                OpenReport("DD", SelfTest);
+                OpenReport("DD" + GetGroupName(CalculationType.DD), SelfTest);
 
                 excelGenerator.GetSheet(ddsheetIndex);
                 List<RowM> dDRows = CreateDD(rms, out int startRow, out int lastRow);
@@ -63,7 +63,7 @@ namespace SelteVel.Reports
 
             if (SelfTest)
             {
-                OpenReport("ADF", SelfTest);
+                OpenReport("ADF" + GetGroupName(CalculationType.ADF), SelfTest);
 
                 excelGenerator.GetSheet(adfsheetIndex);
                 List<RowM> adfRows = CreateADF(rms, out int startRow, out int lastRow, out List<string> reflectanceVals);
@@ -96,7 +96,7 @@ namespace SelteVel.Reports
 
             if (NeighbourTest)
             {
-                OpenReport("ROL", SelfTest);
+                OpenReport("ROL" + GetGroupName(CalculationType.ROL), SelfTest);
                 excelGenerator.GetSheet(rolsheetIndex);
                 CreateROL(rms, out int startRow);
                 excelGenerator.GetSheet(rolsummarysheetIndex);

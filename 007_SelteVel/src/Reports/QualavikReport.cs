@@ -484,7 +484,7 @@ namespace SelteVel.Reports
             }
             // The report must be opened before any GetSheet call, because every sheet below is
             // selected from the opened workbook.
-            this.OpenReport("APSH", this.SelfTest);
+            this.OpenReport("APSH" + this.GetGroupName(CalculationType.APSH), this.SelfTest);
 
             // A neighbour test writes the existing-versus-proposed sheets, and any other test
             // writes the within-development sheets.
@@ -593,7 +593,7 @@ namespace SelteVel.Reports
             // writes nothing and opens no report.
             if (this.NeighbourTest)
             {
-                this.OpenReport("VSC", this.SelfTest);
+                this.OpenReport("VSC" + this.GetGroupName(CalculationType.VSC), this.SelfTest);
 
                 this.excelGenerator.GetSheet(sheetIndex);
                 var results = this.CreateVSC(windowList, out int highestRow, out int highestColumn);
