@@ -180,6 +180,35 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // The report preview's window palette lists the ADF diagram DravoVan drew for a room's window: an ADF task
+        // on RG_R1 draws W1's diagram (ADFVSC-<window>-C, the name the ADF reports link) into BriroliaDiagrams/ADF.
+        [Fact]
+        public void Report_preview_palette_lists_the_ADF_diagram_DravoVan_drew_for_the_rooms_window()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
+            ConvertToRadiance(ui);
+            InstallDravoVanBehindAWall();
+            // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            var service = new Service(ui);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.ADF, GROUPS.EXISTING, "RG_R1", true,
+                new CalculationInfo(CalculationType.ADF, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+            timer.Dispose();
+            var sd = service.Sent;
+            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ADF, sd.Regulation, 90, 90);
+            calc.JobFolder = sd.BriroliaDir;
+            calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
+            var w1 = ui.WindowBll.GetAll().Single(w => w.Name == "W1");
+            Assert.True(File.Exists(Path.Combine(sd.BriroliaDir, "BriroliaDiagrams", "ADF", $"ADFVSC-{w1.UniqueId}-C.Png")));
+            var palette = new ZENVELOR.WPFControls.ViewModel.WinResultViewModel();
+            palette.InitializeData(new List<Window> { w1 });
+            Assert.Contains(palette.Images?.Values.AsEnumerable() ?? new string[0], p => Path.GetFileName(p) == $"ADFVSC-{w1.UniqueId}-C.Png");
+        }
+
         // Write-back after a drawing switch: the BREEAM DF task of the drawing the service was opened on finishes
         // while a copy of that drawing (same handles, same registered room) is active. WriteResult refuses it ("Wrong
         // active document") rather than the writers, bound to the active drawing, drawing its result into the copy.

@@ -297,7 +297,7 @@ namespace ZENVELOR.WPFControls.ViewModel
             if (winDiagrams != null) imgs.AddRange(winDiagrams);
             winDiagrams = GetWindowImages(_waldImgsDir, "HSC", SelectedWindow.UniqueId);
             if (winDiagrams != null) imgs.AddRange(winDiagrams);
-            winDiagrams = GetWindowImages(_waldImgsDir, CalculationType.DaylightFactorExisting.ToString(), SelectedWindow.UniqueId);
+            winDiagrams = GetWindowImages(_waldImgsDir, CalculationType.ADF.ToString(), SelectedWindow.UniqueId);
             if (winDiagrams != null) imgs.AddRange(winDiagrams);
             winDiagrams = GetWindowImages(_waldImgsDir, CalculationType.Winter.ToString(), SelectedWindow.UniqueId);
             if (winDiagrams != null) imgs.AddRange(winDiagrams);
@@ -329,10 +329,10 @@ namespace ZENVELOR.WPFControls.ViewModel
 
             if (Directory.Exists(winDiagramFolder))
             {
-                // Daylight factor files are matched with "-{id}-" followed by more text. Every
+                // ADF files are matched with "-{id}-" followed by more text. Every
                 // other folder needs "-{id}." directly before the extension. For id 12, "a-12.png"
                 // matches the second pattern and "a-12-3.png" matches the first.
-                return diagramName != CalculationType.DaylightFactorExisting.ToString()
+                return diagramName != CalculationType.ADF.ToString()
                     ? Directory.GetFiles(winDiagramFolder, $"*-{id}.*")
                     : Directory.GetFiles(winDiagramFolder, $"*-{id}-*");
             }
