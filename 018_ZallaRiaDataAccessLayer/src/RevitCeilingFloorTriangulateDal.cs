@@ -25,9 +25,9 @@ namespace ZallaRia.DataAccessLayer
 
         /// <summary>
         /// Passed as the tolerance to IsAlmostEqualTo when testing face normals against the
-        /// vertical axis; sin(1.5) is about 0.997.
+        /// vertical axis; sin(1.5 degrees) is about 0.026.
         /// </summary>
-        double tol = Math.Sin(1.5);
+        double tol = Math.Sin(Helper.ToRadian(1.5));
 
         public RevitCeilingFloorTriangulateDal(bool isRoof)
         {

@@ -138,16 +138,35 @@ namespace ZallaRiaDataAccess.Tests
 
         // An amenity registered on a floor (20 x 15 ft, 1 ft thick) is its upward face only: the underside is not a
         // second face of the same area (the amenity writer's images and the lit-area report are per face and area).
-        [Fact]
-        public void AnAmenityOnAFloorIsItsTopFaceOnly()
+        // So too on a slab sloped 30 degrees (6 x 3 m in plan rising to the north, 1 ft thick): its top, tilted 30 degrees
+        // to the south, is 18 / cos 30 = 20.78 m2, and its sloped underside does not count.
+        [Theory]
+        [InlineData(0)]
+        [InlineData(30)]
+        public void AnAmenityOnAFloorIsItsTopFaceOnly(double slope)
         {
+            if (slope > 0)
+            {
+                double a = 6 / 0.3048, b = 3 / 0.3048, rise = b * Math.Tan(slope * Math.PI / 180);
+                var floor = doc.GetElement(new ElementId(20));
+                var extrude = typeof(Solid).GetMethod("Extrude", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+                typeof(Element).GetField("solid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(floor,
+                    extrude.Invoke(null, new object[] { new List<XYZ> { new XYZ(0, 0, 0), new XYZ(a, 0, 0), new XYZ(a, b, rise), new XYZ(0, b, rise) }, XYZ.BasisZ, 1.0, floor, new ElementId(5) }));
+            }
             var amenityDal = Dal<IAmenityDal>("Amenity");
             conn.StartTransaction();
             Assert.True(amenityDal.Insert(new Amenity { Id = new ID(new ElementId(20)), Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
             conn.CommitTransaction();
 
             var face = amenityDal.SelectAll().Single().Face;
-            Assert.Equal(0.0, Assert.Single(face.InnerFaces).Vertecies[0].Z, 6);
+            var top = Assert.Single(face.InnerFaces);
+            if (slope > 0)
+            {
+                Assert.Equal(-0.5, top.Normal.Y, 6);
+                Assert.Equal(18 / Math.Cos(Math.PI / 6), face.Area, 6);
+                return;
+            }
+            Assert.Equal(0.0, top.Vertecies[0].Z, 6);
             Assert.Equal(20 * 15 * 0.3048 * 0.3048, face.Area, 6);
         }
 
@@ -296,6 +315,43 @@ namespace ZallaRiaDataAccess.Tests
             }
         }
 
+
+        // The calculation's model conversion with interior surfaces detected and the material table in use: a level
+        // structural floor's top and underside take the interior floor (0.2) and ceiling (0.7) reflectances; a structural
+        // slab sloped 30 degrees is no floor or ceiling (level within 1.5 degrees), so its top and underside keep the
+        // concrete's own reflectance, as its sides do.
+        [Fact]
+        public void OnlyLevelFacesOfAStructuralFloorTakeTheInteriorFloorAndCeiling()
+        {
+            var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".txt");
+            File.WriteAllLines(file, new[] { "Document title=\"slabs.rvt\"", "Level 1 name=\"Level 1\" elevation=0",
+                "Material 5 name=\"Concrete\" color=180,180,180", "View 7 name=\"{3D}\" type=ThreeD active=1",
+                "Floor 20 name=\"Level\" level=1 poly=0,0;20,0;20,10;0,10 z=-1 height=1 material=5 p.Structural=1",
+                "Floor 21 name=\"Sloped\" level=1 poly=30,0;50,0;50,10;30,10 z=-1 height=1 material=5 p.Structural=1" });
+            var slabs = uiApp.OpenAndActivateDocument(file).Document;
+            File.Delete(file);
+            // Floor 21 rises 30 degrees to the north over its 10 ft.
+            var sloped = slabs.GetElement(new ElementId(21));
+            var rise = 10 * Math.Tan(Math.PI / 6);
+            typeof(Element).GetField("solid", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(sloped,
+                typeof(Solid).GetMethod("Extrude", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).Invoke(null, new object[] {
+                    new List<XYZ> { new XYZ(30, 0, 0), new XYZ(50, 0, 0), new XYZ(50, 10, rise), new XYZ(30, 10, rise) }, XYZ.BasisZ, 1.0, sloped, new ElementId(5) }));
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, new Dictionary<string, Tuple<DrasaVan.DataAccessLayer.Framework.Materials.LayerMaterial, DrasaVan.DataAccessLayer.Framework.Materials.MaterialDetails>>(), true, true, false, 0);
+
+            var tris = triDal.Triangulate(new[] { new ID(new ElementId(20)), new ID(new ElementId(21)) }, false).Cast<LightTriangle>().ToList();
+
+            string Reflectance(double r) => new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(new LightVector(r)).ToString();
+            Assert.Equal(new[] { Reflectance(0.2), Reflectance(0.2) }, tris.Where(t => t.Normal.Z > 0.999).Select(t => t.Material.ToString()));
+            Assert.Equal(new[] { Reflectance(0.7), Reflectance(0.7) }, tris.Where(t => t.Normal.Z < -0.999).Select(t => t.Material.ToString()));
+            // Floor 21 starts 30 ft (9.14 m) east.
+            var own = tris.First(t => t.P0.X > 8 && Math.Abs(t.Normal.Z) < 1e-6).Material.ToString();
+            var slopes = tris.Where(t => Math.Abs(t.Normal.Z) > 0.5 && Math.Abs(t.Normal.Z) < 0.9).ToList();
+            Assert.Equal(4, slopes.Count);
+            Assert.All(slopes, t => Assert.Equal(own, t.Material.ToString()));
+        }
 
         // The calculation's conversion with interior surfaces detected, of a linked model placed 100 ft east (the link in
         // the group): a partition wall between two of the link's rooms faces a room on both sides, so both its faces take

@@ -82,9 +82,10 @@ namespace ZallaRia.DataAccessLayer.Wrapper
         {
             var faces = new List<Face>();
 
-            // Faces whose world normal falls into these types are skipped (Vector.Ignore: Upper
-            // skips the downward underside, Vertical the sides), so the upward faces are kept.
-            var ignoreFaceTypes = new List<FaceType> {FaceType.Top, FaceType.Upper, FaceType.Vertical};
+            // Faces whose world normal falls into these types are skipped (Vector.Ignore: Left
+            // skips a sloped underside, Upper a level one, Vertical the sides), so the upward
+            // faces are kept.
+            var ignoreFaceTypes = new List<FaceType> {FaceType.Left, FaceType.Upper, FaceType.Vertical};
 
             // The normal is sampled at the middle of the face's parameter range.
             var uv = new UV(0.5, 0.5);
