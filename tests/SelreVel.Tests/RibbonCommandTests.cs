@@ -886,7 +886,8 @@ namespace SelreVel.Tests
         }
 
         // Filter results in the active view: a room image result shown, then image results unticked and another
-        // calculation type chosen (its analysis results): the image shown before is hidden in the view.
+        // calculation type chosen (its analysis results): the image shown before is hidden in the view. Image
+        // results ticked again and the Existing group chosen: the chosen type's existing image is shown.
         [Fact]
         public void FilterResults_SwitchedToAnalysisResults_HidesTheImageShownBefore()
         {
@@ -896,6 +897,8 @@ namespace SelreVel.Tests
                 var room = Ui.RoomBll.GetAll().Single();
                 room.OffsetFace = Ui.RoomBll.GetRoomOffsetFace(room, 0.1);
                 Ui.RoomBll.AddImageAndCrop(room, null, Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, CalculationType.ILLUMINANCE, GROUPS.PROPOSED, false), 0);
+                room.OffsetFace = Ui.RoomBll.GetRoomOffsetFace(room, 0.1);
+                Ui.RoomBll.AddImageAndCrop(room, null, Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, CalculationType.VIEW_FACTOR, GROUPS.EXISTING, false), 0);
             }, true);
             App.RaiseIdling();
             var form = (System.Windows.Forms.Form)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.Controls.RevitFilterFrm"), Ui, "RealisticWithEdges", doc);
@@ -911,6 +914,10 @@ namespace SelreVel.Tests
                 ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Text == "VIEW_FACTOR")).Checked = true;
                 App.RaiseIdling();
                 Assert.DoesNotContain(new FilteredElementCollector(doc, doc.ActiveView.Id).OfCategory(BuiltInCategory.OST_GenericModel).ToElements(), e => e.Name.EndsWith("_ILLUMINANCE_PROPOSED"));
+                images.Checked = true;
+                ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Name == "radioButton_AnalysisExisting")).Checked = true;
+                App.RaiseIdling();
+                Assert.EndsWith("_VIEW_FACTOR_EXISTING", Assert.Single(new FilteredElementCollector(doc, doc.ActiveView.Id).OfCategory(BuiltInCategory.OST_GenericModel).ToElements(), e => e.Name.Contains("_ILLUMINANCE_") || e.Name.Contains("_VIEW_FACTOR_")).Name);
             }
             finally
             {
@@ -918,7 +925,7 @@ namespace SelreVel.Tests
                 form.Close();
                 var t = new Transaction(doc, "Clean");
                 t.Start();
-                foreach (var e in new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements().Where(e => e.Name.EndsWith("_ILLUMINANCE_PROPOSED")).ToList()) doc.Delete(e.Id);
+                foreach (var e in new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements().Where(e => e.Name.EndsWith("_ILLUMINANCE_PROPOSED") || e.Name.EndsWith("_VIEW_FACTOR_EXISTING")).ToList()) doc.Delete(e.Id);
                 t.Commit();
             }
         }

@@ -587,10 +587,13 @@ namespace SelreVel.Controls
                 return;
             }
 
-            // Same result type (and, but for solids, image or analysis results) as before: the show
-            // step that follows writes every entry of that type, so nothing needs hiding first.
-            if (lastViewFilter.LastShownFilter == currentFilterType && (currentFilterType == ResultFilter.ResultFilterType.Solid || lastViewFilter.HasImageTexture == checkBox_ImageTextureResults.Checked))
+            // Same result type as before: the show step that follows writes every entry of that type. Only the
+            // other mode's image or analysis results (not for solids), switched since, are hidden first, as for a
+            // view with no record: the HidePrev methods would untick the calc type just chosen.
+            if (lastViewFilter.LastShownFilter == currentFilterType)
             {
+                if (currentFilterType != ResultFilter.ResultFilterType.Solid && lastViewFilter.HasImageTexture != checkBox_ImageTextureResults.Checked)
+                    HideAllResults();
                 return;
             }
 
