@@ -223,7 +223,7 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(10, drfr.RoomArea, null, CellBorder.None, 2);
                         excelGenerator.AddDataToColumn(1123, drfr.CalculationArea, null, CellBorder.None, 2);
 
-                        excelGenerator.AddDataToColumn(1140, CreateCellValue(drfr.MedianDf, 0, "N/R"), null, CellBorder.None, 0);
+                        excelGenerator.AddDataToColumn(1140, CreateCellValue(drfr.MedianDf, 0, "N/R"), null, CellBorder.None, 10);
 
                         excelGenerator.AddDataToColumn(1101, CreateCellValue(drfr.LitAreaPr, 0, "N/R"), null, CellBorder.None, 2);
 

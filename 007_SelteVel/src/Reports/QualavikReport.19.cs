@@ -133,7 +133,7 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(6, room.RoomType);
                                 excelGenerator.AddDataToColumn(10, result_df.RoomArea, numberFormatId: 2);
                                 excelGenerator.AddDataToColumn(1123, result_df.CalculationArea, numberFormatId: 2);
-                                excelGenerator.AddDataToColumn(1140, CreateCellValue(result_df.MedianDf, 0), numberFormatId: 0);
+                                excelGenerator.AddDataToColumn(1140, CreateCellValue(result_df.MedianDf, 0), numberFormatId: 10);
                                 excelGenerator.AddDataToColumn(1101, CreateCellValue(result_df.LitAreaPr, 0), numberFormatId: 2);
                                 excelGenerator.AddDataToColumn(1134, CreateCellValue(result_df.PercentOfAreaPr, 0), numberFormatId: 9);
                                 excelGenerator.AddDataToColumn(1104, result_df.YesOrNoText, GetCriteriaCF(result_df.YesOrNoText), numberFormatId: 0);
