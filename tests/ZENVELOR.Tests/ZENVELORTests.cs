@@ -310,6 +310,14 @@ namespace ZENVELOR.Tests
             // sill, 0.9 m at x 6; the wall top 1.1 m above it 10 m away: the CIE overcast sky integrated over the open
             // part of the window's half gives 37.06 % (39.62 % unobstructed; 38.51 % from its centre).
             Assert.Equal(37.06, vsc, 0.3);
+            // The report preview's window palette lists W2's diagram (VSC-<id>, DravoVan's name) and, with a window that
+            // nothing calculated picked next (W3: no results, no diagram), lists none of W2's.
+            var w2 = ui.WindowBll.GetAll().Single(w => w.Name == "W2");
+            var palette = new WinResultViewModel();
+            palette.InitializeData(new List<Window> { w2, new Window { Name = "W3", FloorName = "L01", BuildingName = "B1", SkyComponents = new double[] { -1, -1, -1, -1, -1, -1, -1, -1 } } });
+            Assert.Contains(palette.Images.Values, p => Path.GetFileName(p) == $"VSC-{w2.UniqueId}.Png");
+            palette.SelectedWindow = palette.Windows[1];
+            Assert.Empty(palette.Images);
         }
 
         // The calculation script's rights-of-light task is sized as TaskFrm sizes it: the settings' ROL image

@@ -321,6 +321,7 @@ namespace ZENVELOR.WPFControls.ViewModel
                 }
                 Images = imgsDic;
             }
+            else Images = new Dictionary<string, string>();
         }
 
         private string[] GetWindowImages(string imageFolder, string diagramName, string id)
