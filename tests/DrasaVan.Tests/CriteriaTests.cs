@@ -340,12 +340,13 @@ namespace DrasaVan.Tests
         public void Adf_ARoomGetsItsWindowsAdfUnderEachMethodTheSettingsStore()
         {
             // A room's ADF after a run (labels, reports) under the settings dialog's two choices: TALDETEC, where VSC 40
-            // is a 90 degree clear-sky angle (1.6 m2 glazed x 0.7 x 90 / (72 m2 x 0.75) = 1.87), and split flux (1.92).
+            // is a 90 degree clear-sky angle (1.6 m2 glazed x 0.7 x maintenance (1 - loss 0.5) x 90 / (72 m2 x 0.75) = 0.93),
+            // and split flux (1.92 with maintenance 1, so 0.96).
             var adf = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BRE, "meter");
             var room = NewRoom(); // 4 x 4 m, 2.5 m high
             room.FileVersion = "1.5.0.0"; // its floor at its face, as the data layers store rooms now
             var face = new Face(new List<Point3D> { new Point3D(1, 0, 1), new Point3D(3, 0, 1), new Point3D(3, 0, 2), new Point3D(1, 0, 2) }) { Normal = new Vector(0, -1, 0) };
-            room.Windows.Add(new Window { Room = room, Face = face, Area = 2, GlazingTransmitance = 0.7, SkyComponents = new double[] { 0, 0, 0, 0, 0, 0, 40, 40 } });
+            room.Windows.Add(new Window { Room = room, Face = face, Area = 2, GlazingTransmitance = 0.7, FileVersion = "1.5.0.0", DaylightLoss = 0.5, SkyComponents = new double[] { 0, 0, 0, 0, 0, 0, 40, 40 } });
             var calc = Settings.Instance.ConfigSection.Calculation;
             var stored = calc.ADFCalcMethod;
             try
@@ -353,7 +354,7 @@ namespace DrasaVan.Tests
                 calc.ADFCalcMethod = ADFCalculationMethod.SELLARIOCalculations;
                 var taldetec = ((ADFResultDetails)adf.GetResults(room)).RoomADFProposed;
                 calc.ADFCalcMethod = ADFCalculationMethod.Brirolia;
-                Assert.Equal((1.87, 1.92), (taldetec, ((ADFResultDetails)adf.GetResults(room)).RoomADFProposed));
+                Assert.Equal((0.93, 0.96), (taldetec, ((ADFResultDetails)adf.GetResults(room)).RoomADFProposed));
             }
             finally { calc.ADFCalcMethod = stored; }
         }

@@ -582,12 +582,15 @@ namespace SelreVel.Tests
             var form = System.Windows.Forms.Application.OpenForms["ProjectAndAppSettingsForm"];
             var settings = Controls(form).OfType<ZENVELOR.Controls.ProjectSettingsBaseControl>().Single();
             var links = (System.Windows.Forms.CheckBox)Controls(settings).Single(c => c.Name == "checkBox_AllowEntitiesFromLinks");
+            var select = (System.Windows.Forms.CheckBox)Controls(settings).Single(c => c.Name == "checkBox_EnableSelectEntitiesFromLinks");
             Assert.True(links.Checked);
-            links.Checked = false;
+            (links.Checked, select.Checked) = (false, true); // each option is saved from its own box
             Assert.True(settings.Save());
             form.Close();
             ProjectDetails.Load();
-            Assert.False(ProjectDetails.Instance.IncludeEntitiesFromLinks);
+            Assert.Equal((false, true), (ProjectDetails.Instance.IncludeEntitiesFromLinks, ProjectDetails.Instance.SelectEntitiesFromLinks));
+            ProjectDetails.Instance.SelectEntitiesFromLinks = false;
+            ProjectDetails.Update();
         }
 
         // A settings colour button (report colours, legend text colour) whose colour dialog is cancelled keeps its
