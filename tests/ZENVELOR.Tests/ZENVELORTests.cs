@@ -255,6 +255,44 @@ namespace ZENVELOR.Tests
                 Assert.Contains(zip.Entries, e => e.FullName.StartsWith("xl/worksheets/") && new StreamReader(e.Open()).ReadToEnd().Contains("<x:v>30</x:v>"));
         }
 
+        // With room sunlight off in the report settings, VSC and APSH run on the picked window (as the
+        // calculation dialog and GetAPSH prepare them) and the export hands the CSV writers that window,
+        // which they take as given (they gather a room's windows only with room sunlight on, so the room
+        // the export handed them left the report with its headers only): W1's existing VSC (30) and
+        // annual APSH (40 summer + 7 winter hours = 47).
+        [Theory]
+        [InlineData(CalculationType.VSC, "VSC", "30.000000")]
+        [InlineData(CalculationType.APSH, "APSH", "47.000000")]
+        public void Without_room_sunlight_a_calculation_on_picked_windows_is_exported_on_them(CalculationType type, string name, string expected)
+        {
+            var ui = Ui();
+            var sw = CaptureConsole();
+            ReportSettings.Instance.CalcRoomSunlights = false;
+            ReportSettings.Instance.CsvReport = true;
+            Settings.Instance.MessageSection.DisplayMessages[MessageSection.Functions.Report_MissingNamesFromList] = false;
+            Settings.Instance.ConfigSection.Calculation.ExportReport = true;
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(false, false, ui.GetTranslationPoint());
+            var service = new Service(ui);
+            Console.SetIn(new StringReader(ui.WindowBll.GetAll().Single(w => w.Name == "W1").Id.HandleId + "\n"));
+            Assert.Equal(1, service.GetEntitiesFromCommand("window", Regulations.BRE));
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "Selected Items", true,
+                new CalculationInfo(type, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+            var sd = service.Sent;
+            sd.Windows.Single().SkyComponents[0] = 30;
+            sd.Windows.Single().SunlightSummerExisting = 40;
+            sd.Windows.Single().SunlightWinterExisting = 7;
+            sd.IsComplete = true;
+            service.JobDone(sd);
+            for (int i = 0; i < 200 && !sw().Contains("Report exported"); i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(100); }
+            Settings.Instance.ConfigSection.Calculation.ExportReport = false;
+            ReportSettings.Instance.CsvReport = false;
+            ReportSettings.Instance.CalcRoomSunlights = true;
+            var csv = File.ReadAllText(Path.Combine(ui.EntityBll.DocumentJobFolder, "Reports", $"{ui.EntityBll.ModelName}-{name}.csv"));
+            Assert.Matches($",W1,[^\\n]*,{expected},", csv);
+        }
+
         // DravoVan.exe is loaded from the installation folder (a link there to the test output); a
         // 2 m high wall 10 m to the south of the rooms in the EXISTING scene.
         // westWall: R1's west wall (x 0, y 0 to 3, 2.7 m high) as well.

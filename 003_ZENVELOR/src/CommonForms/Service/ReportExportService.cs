@@ -366,21 +366,21 @@ namespace ZENVELOR.CommonForms.Service
         void AddEntitiesToDict(Dictionary<CalculationType, List<ComputableEntity>> entitiesDict, List<CalculationInfo> selectedRegulationCalculations, Helper.Regulations regulation)
         {
             var calcs = selectedRegulationCalculations.Select(x => x.CalculationType).ToList();
-            // Calculation types that report per room. Sunlight is added to the room list or the
-            // window list according to the CalcRoomSunlights setting.
-            var roomCalcsTypes = new List<CalculationType>() { CalculationType.ROOM, CalculationType.VSC_QV_FP, CalculationType.VSC, CalculationType.VSC_EQ,
+            // Calculation types that report per room. Sunlight, VSC and APSH are added to the room
+            // list or the window list according to the CalcRoomSunlights setting.
+            var roomCalcsTypes = new List<CalculationType>() { CalculationType.ROOM, CalculationType.VSC_QV_FP, CalculationType.VSC_EQ,
             CalculationType.VSC_EQ_FP, CalculationType.VSC_Median, CalculationType.VSC_QV, CalculationType.SVFI_CurrentMethod, CalculationType.SVFI_AverageWindowsMethod,
             CalculationType.NoSkyLine, CalculationType.SkylineMask, CalculationType.SVFI_FullMethod, CalculationType.PartO,
-            CalculationType.APSH, CalculationType.DD, CalculationType.ADF, CalculationType.DF, CalculationType.DI, CalculationType.SDA, CalculationType.ASE,
+            CalculationType.DD, CalculationType.ADF, CalculationType.DF, CalculationType.DI, CalculationType.SDA, CalculationType.ASE,
             CalculationType.SE, CalculationType.View, CalculationType.UDI, CalculationType.ROL, CalculationType.SGA, CalculationType.ROLDF};
             var windowCalsTypes = new List<CalculationType>() { CalculationType.Window };
             if (ReportSettings.Instance.CalcRoomSunlights)
             {
-                roomCalcsTypes.Add(CalculationType.Sunlight);
+                roomCalcsTypes.AddRange(new[] { CalculationType.Sunlight, CalculationType.VSC, CalculationType.APSH });
             }
             else
             {
-                windowCalsTypes.Add(CalculationType.Sunlight);
+                windowCalsTypes.AddRange(new[] { CalculationType.Sunlight, CalculationType.VSC, CalculationType.APSH });
             }
             var roomCalTypes = roomCalcsTypes.Intersect(calcs);
             foreach (var roomCalcType in roomCalTypes)
@@ -609,8 +609,8 @@ namespace ZENVELOR.CommonForms.Service
                     {
                         return rooms;
                     }
-                    // A calculation on picked windows (VSC, or APSH without room sunlight) is
-                    // reported on the rooms of those windows.
+                    // A calculation on picked windows (VSC with room sunlight) is reported on the
+                    // rooms of those windows.
                     rooms = selectedCalcEntities.OfType<Room>().Concat(uiBase.WindowBll.GetAllRooms(selectedCalcEntities.OfType<Window>().ToList())).ToList();
                     rooms = reLoadData ? uiBase.RoomBll.Reload(rooms, false) : rooms;
                 }
