@@ -318,14 +318,17 @@ namespace ZENVELOR.Tests
             public void JobDone(ServiceDetails sd) => WriteResult(sd);
         }
 
-        // Write-back: CalculationService prepares a VSC task on the EXISTING group (as the calculation
-        // script does; the run stops at the licence check before sending it), DravoVan computes the
-        // window's sky component behind a 2 m high wall 10 m away, and WriteResult, as on the
-        // service's JobDone, puts it on the drawing's window.
+        // Write-back: on the converted model (a task needs its groups' grids), CalculationService prepares
+        // a VSC task on the EXISTING group (as the calculation script does; the run stops at the licence
+        // check before sending it), DravoVan computes the window's sky component behind a 2 m high wall
+        // 10 m away, and WriteResult, as on the service's JobDone, puts it on the drawing's window.
         [Fact]
         public void WriteResult_puts_the_VSC_DravoVan_computed_on_the_drawings_window()
         {
             var ui = Ui();
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(false, false, ui.GetTranslationPoint());
             var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
             var id = entity.SelectAllEntities()[2];
             Console.SetIn(new StringReader(id.HandleId + "\n"));
