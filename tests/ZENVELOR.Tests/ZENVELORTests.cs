@@ -221,11 +221,15 @@ namespace ZENVELOR.Tests
         }
 
         // Export after a calculation: a VSC task on the picked window ("Selected Items", recorded as a
-        // window selection) is written back, SaveTask records it and, with report export on, the
-        // service reports it on the window's room (it stored the window under the room key and the
-        // cast to Room failed, then printed "Report exported successfully").
-        [Fact]
-        public void A_VSC_calculation_on_picked_windows_is_exported_after_it_is_written()
+        // window selection) or on a window group (the groups the calculation dialog offers VSC) is
+        // written back, SaveTask records it and, with report export on, the service reports it on the
+        // window's room (it stored the window under the room key and the cast to Room failed; the
+        // group's rooms were read, a window group has none: "No window or room to create report";
+        // each then printed "Report exported successfully").
+        [Theory]
+        [InlineData("Selected Items")]
+        [InlineData("WG_W1")]
+        public void A_VSC_calculation_on_picked_windows_is_exported_after_it_is_written(string group)
         {
             var ui = Ui();
             var sw = CaptureConsole();
@@ -238,9 +242,13 @@ namespace ZENVELOR.Tests
             converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
             converter.ConvertModel(false, false, ui.GetTranslationPoint());
             var service = new Service(ui);
-            Console.SetIn(new StringReader(ui.WindowBll.GetAll().Single(w => w.Name == "W1").Id.HandleId + "\n"));
-            Assert.Equal(1, service.GetEntitiesFromCommand("window", Regulations.BRE));
-            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "Selected Items", true,
+            var w1 = ui.WindowBll.GetAll().Single(w => w.Name == "W1").Id;
+            Console.SetIn(new StringReader(w1.HandleId + "\n"));
+            if (group == "Selected Items")
+                Assert.Equal(1, service.GetEntitiesFromCommand("window", Regulations.BRE));
+            else
+                ui.GroupBll.Add(group, new List<ID> { w1 }, false);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, group, true,
                 new CalculationInfo(CalculationType.VSC, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
             var sd = service.Sent;
             // The window keeps the VSC it was registered with (30), which the export test reads too.

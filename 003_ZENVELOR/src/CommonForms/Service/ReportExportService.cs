@@ -622,7 +622,9 @@ namespace ZENVELOR.CommonForms.Service
                     {
                         return roomsFromGroup[key];
                     }
-                    rooms = uiBase.RoomBll.GetBy(groupName, true);
+                    // A calculation on a window group (VSC with room sunlight) is reported on the
+                    // rooms of its windows, as on picked windows.
+                    rooms = uiBase.RoomBll.GetBy(groupName, true).Concat(uiBase.WindowBll.GetAllRooms(uiBase.WindowBll.GetBy(groupName))).ToList();
                     roomsFromGroup.Add(groupName, rooms);
                 }
                 // Names found in the model but missing from the sort lists are appended so sorting
