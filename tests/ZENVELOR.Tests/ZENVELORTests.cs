@@ -267,7 +267,9 @@ namespace ZENVELOR.Tests
         // calculation dialog and GetAPSH prepare them) and the export hands the CSV writers that window,
         // which they take as given (they gather a room's windows only with room sunlight on, so the room
         // the export handed them left the report with its headers only): W1's existing VSC (30) and
-        // annual APSH (40 summer + 7 winter hours = 47).
+        // annual APSH (40 summer + 7 winter hours = 47). A DD run on a picked room (R1, 4 x 3 = 12 m2) in the same run
+        // and regulation keeps its own pick: stored under the room key as the windows were, it replaced them, the
+        // window export cast R1 to a window and threw, and neither report was written.
         [Theory]
         [InlineData(CalculationType.VSC, "VSC", "30.000000")]
         [InlineData(CalculationType.APSH, "APSH", "47.000000")]
@@ -285,20 +287,34 @@ namespace ZENVELOR.Tests
             var service = new Service(ui);
             Console.SetIn(new StringReader(ui.WindowBll.GetAll().Single(w => w.Name == "W1").Id.HandleId + "\n"));
             Assert.Equal(1, service.GetEntitiesFromCommand("window", Regulations.BRE));
+            Console.SetIn(new StringReader(ui.RoomBll.GetAll().Single(r => r.Name == "R1").Id.HandleId + "\n"));
+            Assert.Equal(1, service.GetEntitiesFromCommand("room", Regulations.BRE));
+            var dd = Path.Combine(ui.EntityBll.DocumentJobFolder, "Reports", $"{ui.EntityBll.ModelName}-DD.csv");
+            File.Delete(dd);
+            // The run's warning that R1's window is in no converted group is answered Ignore and Continue.
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
             service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "Selected Items", true,
-                new CalculationInfo(type, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
-            var sd = service.Sent;
+                new CalculationInfo(type, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE),
+                service.CreateTaskDetails(CalculationType.DD, GROUPS.EXISTING, "Selected Items", true,
+                new CalculationInfo(CalculationType.DD, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+            timer.Dispose();
+            var sd = service.SentAll[0];
             sd.Windows.Single().SkyComponents[0] = 30;
             sd.Windows.Single().SunlightSummerExisting = 40;
             sd.Windows.Single().SunlightWinterExisting = 7;
             sd.IsComplete = true;
             service.JobDone(sd);
+            service.SentAll[1].IsComplete = true;
+            service.JobDone(service.SentAll[1]);
             for (int i = 0; i < 200 && !sw().Contains("Report exported"); i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(100); }
             Settings.Instance.ConfigSection.Calculation.ExportReport = false;
             ReportSettings.Instance.CsvReport = false;
             ReportSettings.Instance.CalcRoomSunlights = true;
             var csv = File.ReadAllText(Path.Combine(ui.EntityBll.DocumentJobFolder, "Reports", $"{ui.EntityBll.ModelName}-{name}.csv"));
             Assert.Matches($",W1,[^\\n]*,{expected},", csv);
+            Assert.Contains(",R1,,Residential,,12.000000,", File.ReadAllText(dd));
         }
 
         // DravoVan.exe is loaded from the installation folder (a link there to the test output); a
@@ -323,6 +339,7 @@ namespace ZENVELOR.Tests
         {
             public Service(ZENVELORBase ui) : base(ui, true) { }
             public ServiceDetails Sent => serviceDetailsList.Single();
+            public List<ServiceDetails> SentAll => serviceDetailsList;
             public void JobDone(ServiceDetails sd) => WriteResult(sd);
         }
 
