@@ -401,6 +401,70 @@ namespace SelreVel.Tests
             }
         }
 
+        // ADF report of an upper storey: the house's room and its south window W1 on Level 2 (10 ft up), the window's
+        // proposed sky component written back by the ADF writer (30), then the export service's ADF CSV. The split-flux ADF
+        // measures the window's centre from the room's floor (1.524 m), as on the ground floor; from the project's zero
+        // (4.572 m, above the 2.743 m ceiling) the wall above it went negative and W1 read 0.497 for 0.783.
+        [Fact]
+        public void AdfReport_MeasuresAnUpperStoreyWindowFromItsRoomsFloor()
+        {
+            var house = App.ActiveUIDocument;
+            File.WriteAllText(Path.Combine(Dir, "upper.txt"), string.Join("\n", "Document title=\"upper.rvt\"", "Level 1 name=\"Level 1\" elevation=0", "Level 2 name=\"Level 2\" elevation=10",
+                "Material 3 name=\"Glass\" color=200,220,255 transparency=80", "Material 4 name=\"Brick\" color=150,80,60", "View 7 name=\"{3D}\" type=ThreeD active=1",
+                "Wall 10 level=2 box=0,0,10,20,0.5,20 material=4 orientation=0,-1,0", "Wall 11 level=2 box=19.5,0,10,20,15,20 material=4 orientation=1,0,0",
+                "Wall 12 level=2 box=0,14.5,10,20,15,20 material=4 orientation=0,1,0", "Wall 13 level=2 box=0,0,10,0.5,15,20 material=4 orientation=-1,0,0",
+                "Room 30 number=201 level=2 poly=0.5,0.5;19.5,0.5;19.5,14.5;0.5,14.5 height=9 bounds=10,11,12,13",
+                "Window 40 level=2 host=10 to=30 family=\"Fixed\" type=\"1200x1200\" box=6,0,13,10,0.5,17 material=3 mark=W1") + "\n");
+            var job = Path.Combine(Dir, "upper_Brirolia");
+            if (Directory.Exists(job)) Directory.Delete(job, true);
+            Directory.CreateDirectory(job);
+            File.Copy(Path.Combine(Dir, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
+            try
+            {
+                App.OpenAndActivateDocument(Path.Combine(Dir, "upper.txt"));
+                var ui = InitilizeUiBase();
+                var roomBll = (RoomRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
+                var windowBll = (WindowRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                var id = ui.EntityBll.GetEntitiesByLayer("Rooms").Single();
+                var room = new Room { Id = id, Name = ((Room)id.NativeObject).Name, FloorName = ((Room)id.NativeObject).FloorName, BuildingName = "Current" };
+                new RoomWorkingPlaneVM(new Room()).GetDetail(room);
+                Assert.True(roomBll.Add(room, null, -1, false, transaction));
+                // The register pane's glazing defaults (transmittance 0.68, frame factor 0.8).
+                id = ui.EntityBll.GetEntitiesByLayer("Windows").Single();
+                Assert.True(windowBll.Add(new Window { Id = id, Name = "W1", FloorName = "Level 2", BuildingName = "Current", GlazingTransmitance = 0.68, GlazeMulitplier = 0.8 }, false, transaction));
+                ui.GroupBll.Add("RG_ALL", ui.RoomBll.GetAll().Select(r => r.Id).ToList(), false);
+                transaction.CommitTransaction();
+                var rooms = ui.RoomBll.GetAll().ToList();
+                ui.RoomBll.GetWindows(rooms);
+                rooms.Single().Windows.Single().SkyComponents = new double[] { -1, -1, -1, -1, -1, -1, -1, 30 };
+                new EventHandlerObject().Raise(() => ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.ADF).WriteResults(
+                    new ServiceDetails { Calc_Type = CalculationType.ADF, Regulation = Regulations.BRE, Rooms = rooms, RenderingGroups = new List<GROUPS> { GROUPS.PROPOSED } }), true);
+                App.RaiseIdling();
+                var service = new ZENVELOR.CommonForms.Service.ReportExportService(ui);
+                var file = Path.Combine(service.reportDir, "upper-ADF.csv");
+                File.Delete(file);
+                service.ExportReport(false, true, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.ADF, Regulations.BRE, true, false, true, true) { GroupName = "RG_ALL" } });
+                for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains(",W1,")); i++) { System.Threading.Thread.Sleep(200); System.Windows.Forms.Application.DoEvents(); }
+                var row = File.ReadAllLines(file).Single(l => l.Contains(",W1,")).Split(',');
+                // W1 4 x 4 ft glazed 0.8 (1.1892 m2), T 0.68; room 19 x 14 ft, 9 ft high: floor 24.712 m2, surfaces 104.608 m2
+                // (reflectance 0.5), walls off W1's wall 14.326 m long, 21.832 m2 below W1's centre and 17.466 m2 above it;
+                // floor/walls 0.394, ceiling/walls 0.617; SC 30 raised for the glass to 31.35:
+                // 1.1892 x 0.68 x (31.35 / 46.544 + (31.35 x 0.394 + 5 x 0.617) / 52.304) = 0.783.
+                Assert.Equal(0.783, double.Parse(row[15], System.Globalization.CultureInfo.InvariantCulture), 3);
+            }
+            finally
+            {
+                typeof(UIApplication).GetField("active", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(App, house);
+                house.ActiveView = house.ActiveView;
+                Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { InitilizeUiBase() });
+                // The house's windows again (the window cache is kept across documents).
+                ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+                Ui.WindowBll.GetAll();
+            }
+        }
+
         // Amenity results: the floor picked in the register form's manual selection is registered as an
         // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. DravoVan takes the
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns

@@ -377,8 +377,9 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 
 				var sellarioFace = new Face(sellarioPointList);
 				// Floor outlines are treated as horizontal, so the normal is always +Z rather than
-				// computed from the points.
+				// computed from the points, and the elevation is the floor's Z (as an AutoCAD room's).
 				sellarioFace.Normal = new Vector(0, 0, 1);
+				sellarioFace.Elevation = sellarioPointList[0].Z;
 
 				// Holes are only looked for when the room has more loops than the outer one.
 				if (allFaceVerts.Count > 1)
