@@ -160,10 +160,82 @@ namespace SelreVel.Tests
             Assert.Contains("\nCurrent,Level 1,101,,,,W1,,38.890000,15.600000,0.4,NO,180° ,", File.ReadAllText(file));
         }
 
+        // Export after a run on picked entities: a VSC task on the picked window W1 and a DD task on the picked room of a
+        // second flat (one regulation, one run, report export on) are each reported on their own picks: the VSC report
+        // holds W1 (VSC 31 written back) in room 101 (the export kept the VSC task's windows under the key of the DD
+        // task's rooms, which replaced them, so the VSC report showed room 102's window W3, not calculated, for W1).
+        [Fact]
+        public void ReportExport_AfterARunOnPickedWindowsAndRooms_ReportsEachTasksOwnPicks()
+        {
+            var house = App.ActiveUIDocument;
+            File.WriteAllText(Path.Combine(Dir, "flats.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "flats.rvt") +
+                "\nWall 14 level=1 box=30,0,0,50,0.5,10 material=4 orientation=0,-1,0\nWall 15 level=1 box=49.5,0,0,50,15,10 material=4 orientation=1,0,0\n" +
+                "Wall 16 level=1 box=30,14.5,0,50,15,10 material=4 orientation=0,1,0\nWall 17 level=1 box=30,0,0,30.5,15,10 material=4 orientation=-1,0,0\n" +
+                "Room 31 name=\"Bed\" number=102 level=1 poly=30.5,0.5;49.5,0.5;49.5,14.5;30.5,14.5 height=9 bounds=14,15,16,17\n" +
+                "Window 43 level=1 host=14 to=31 family=\"Fixed\" type=\"1200x1200\" box=36,0,3,40,0.5,7 material=3 mark=W3\n");
+            var job = Path.Combine(Dir, "flats_Brirolia");
+            if (Directory.Exists(job)) Directory.Delete(job, true);
+            Directory.CreateDirectory(job);
+            File.Copy(Path.Combine(Dir, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
+            try
+            {
+                App.OpenAndActivateDocument(Path.Combine(Dir, "flats.txt"));
+                var ui = InitilizeUiBase();
+                DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ExportReport = ReportSettings.Instance.CsvReport = true;
+                var roomBll = (RoomRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
+                var windowBll = (WindowRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                foreach (var id in ui.EntityBll.GetEntitiesByLayer("Rooms"))
+                {
+                    var room = new Room { Id = id, Name = ((Room)id.NativeObject).Name, FloorName = ((Room)id.NativeObject).FloorName, BuildingName = "Current" };
+                    new RoomWorkingPlaneVM(new Room()).GetDetail(room);
+                    Assert.True(roomBll.Add(room, null, -1, false, transaction));
+                }
+                foreach (var id in ui.EntityBll.GetEntitiesByLayer("Windows"))
+                    Assert.True(windowBll.Add(new Window { Id = id, Name = ((Window)id.NativeObject).Name, FloorName = ((Window)id.NativeObject).FloorName, BuildingName = "Current" }, false, transaction));
+                Console.SetIn(new StringReader("10 11 12 13 14 15 16 17 20 40 41 43 50\n"));
+                ui.GroupBll.Add("EXISTING", ui.EntityBll.GetEntitiesFromCommand("Select entities for group EXISTING", FilterType.Group, new HashSet<string> { "Rooms" }).ToList(), false);
+                transaction.CommitTransaction();
+                Convert(false);
+                var service = new Service(ui);
+                Console.SetIn(new StringReader("40\n"));
+                Assert.Equal(1, service.GetEntitiesFromCommand("window", Regulations.BRE));
+                Console.SetIn(new StringReader("31\n"));
+                Assert.Equal(1, service.GetEntitiesFromCommand("room", Regulations.BRE));
+                var tasks = new[] { CalculationType.VSC, CalculationType.DD }.Select(type => service.CreateTaskDetails(type, GROUPS.EXISTING, "Selected Items", false,
+                    new CalculationInfo(type, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE)).ToList();
+                tasks[1].Id = 1;
+                var file = Path.Combine(job, "Reports", "flats-VSC.csv");
+                service.RunTasks(tasks);
+                App.RaiseIdling();
+                foreach (var sent in service.AllSent.ToList())
+                {
+                    if (sent.Windows != null) sent.Windows.Single(w => w.Name == "W1").SkyComponents = new[] { 31.0, -1, -1, -1, -1, -1, -1, -1 };
+                    sent.IsComplete = true;
+                    service.JobDone(sent);
+                    App.RaiseIdling();
+                }
+                for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains("Window Ref")); i++) { System.Threading.Thread.Sleep(200); System.Windows.Forms.Application.DoEvents(); }
+                Assert.Contains("\nCurrent,Level 1,101,,,,W1,,31.000000,", File.ReadAllText(file));
+                Assert.DoesNotContain("W3", File.ReadAllText(file));
+            }
+            finally
+            {
+                DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ExportReport = ReportSettings.Instance.CsvReport = false;
+                typeof(UIApplication).GetField("active", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(App, house);
+                house.ActiveView = house.ActiveView;
+                // The plug-in's window cache filled again from the house.
+                ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+                Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { InitilizeUiBase() });
+            }
+        }
+
         class Service : CalculationServiceRevit
         {
-            public Service() : base(Ui) { }
+            public Service(ZENVELOR.UIBase.ZENVELORBase ui = null) : base(ui ?? Ui) { }
             public ServiceDetails Sent => serviceDetailsList.Single();
+            public List<ServiceDetails> AllSent => serviceDetailsList;
             public void JobDone(ServiceDetails returned) => WriteResult(returned);
         }
 

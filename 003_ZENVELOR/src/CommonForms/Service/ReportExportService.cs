@@ -822,13 +822,13 @@ namespace ZENVELOR.CommonForms.Service
 
         public string GetKey(CalculationType calType, Helper.Regulations regulation, string groupName)
         {
-            // The key tells which stored selection a calculation uses: window and window-based
-            // sunlight, VSC and APSH (room sunlight off) share the window key, amenity has its
-            // own, and every other type uses the room key.
+            // The key tells which stored selection a calculation uses: window, VSC and window-based
+            // sunlight and APSH share the window key (as the calculation dialog keeps their picks),
+            // amenity has its own, and every other type uses the room key.
             if (groupName == SelectedItem)
             {
-                if (calType == CalculationType.Window || 
-                    ((calType == CalculationType.Sunlight || calType == CalculationType.VSC || calType == CalculationType.APSH) && !ReportSettings.Instance.CalcRoomSunlights))
+                if (calType == CalculationType.Window || calType == CalculationType.VSC ||
+                    ((calType == CalculationType.Sunlight || calType == CalculationType.APSH) && !ReportSettings.Instance.CalcRoomSunlights))
                     return regulation + _selectedWindowKey;
                 else if (calType == CalculationType.AMENITY)
                     return regulation + _selectedAmentityKey;
