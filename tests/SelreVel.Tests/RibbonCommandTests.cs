@@ -537,6 +537,90 @@ namespace SelreVel.Tests
             }
         }
 
+        // Load Results of an amenity task on a floor and on a linked floor with the same element id (a link is another
+        // document, whose ids repeat the host's), after a later task coloured their solids the other way round: each solid
+        // takes its own amenity's colour again (the host's floor fails, 60 of the 120 minutes the pass/fail legend asks;
+        // the linked floor passes with 180). The reloaded amenities were paired with the task's by element id alone, so
+        // the linked floor's solid took the host's colour and the host's solid kept the later task's.
+        [Fact]
+        public void LoadResults_ColoursEachAmenitysSolidWhenALinkedFloorHasTheSameElementId()
+        {
+            var house = App.ActiveUIDocument;
+            File.WriteAllText(Path.Combine(Dir, "twinblock.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "twinblock.rvt"));
+            File.WriteAllText(Path.Combine(Dir, "twin.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "twin.rvt") + "\nLink 60 file=twinblock.txt origin=0,40,0\n");
+            var job = Path.Combine(Dir, "twin_Brirolia");
+            if (Directory.Exists(job)) Directory.Delete(job, true);
+            Directory.CreateDirectory(job);
+            File.Copy(Path.Combine(Dir, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
+            var labels = Path.Combine(Helper.GetTempFolder(), "UserInput", "Labels", "AmenityLbl.UIN");
+            try
+            {
+                App.OpenAndActivateDocument(Path.Combine(Dir, "twin.txt"));
+                var ui = InitilizeUiBase();
+                ProjectDetails.Instance.IncludeEntitiesFromLinks = true;
+                ui.EntityBll.SetLinkedModelOptions();
+                var plugin = typeof(EventHandlerObject).Assembly;
+                var amenityBll = (AmenityRegisterBll)Activator.CreateInstance(plugin.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitAmenityRegisterBll"), true);
+                Console.SetIn(new StringReader("20\n"));
+                var picked = ui.EntityBll.GetEntitiesFromCommand("Select Floor or Mass for Amenity Registration.", FilterType.Amenity).Single();
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                Assert.True(amenityBll.Add(new Amenity { Id = picked, Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, null, false, transaction));
+                Assert.True(amenityBll.Add(new Amenity { Id = new ID(new ElementId(20)) { NativeObject = 60L }, IsFromLinkedModel = true, LinkedModelId = 60, Name = "A2", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, null, false, transaction));
+                ui.GroupBll.Add("AG_1", ui.AmenityBll.GetAll().Select(a => a.Id).ToList(), false);
+                Console.SetIn(new StringReader("10 11 12 13 40 41 50\n"));
+                ui.GroupBll.Add("EXISTING", ui.EntityBll.GetEntitiesFromCommand("Select entities for group EXISTING", FilterType.Group, new HashSet<string> { "Rooms" }).ToList(), false);
+                transaction.CommitTransaction();
+                Convert(false);
+                LegendSettings.Instance.LegendMode = LegendMode.PassFail;
+                LegendSettings.Update();
+                Func<double, double, ServiceDetails> run = (host, link) =>
+                {
+                    var service = new Service();
+                    service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.EXISTING, "AG_1", false, new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+                    App.RaiseIdling();
+                    foreach (var a in service.Sent.Amenities) a.AreaGridPoints.ForEach(p => p.Results[0] = a.IsFromLinkedModel ? link : host);
+                    service.Sent.IsComplete = true;
+                    service.JobDone(service.Sent);
+                    App.RaiseIdling();
+                    return service.Sent;
+                };
+                var first = run(60, 180);
+                // The label form's amenity solids (Existing, AMENITY), coloured as the results stand.
+                var form = (System.Windows.Forms.Form)Activator.CreateInstance(plugin.GetType("SelreVel.Controls.RevitLabelFrm"), ui);
+                void Raise(object control, string on, EventArgs args) => control.GetType().GetMethod(on, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { args.GetType() }, null).Invoke(control, new object[] { args });
+                Raise(form, "OnLoad", EventArgs.Empty);
+                ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Name == "rdbtn_Amnt")).Checked = true;
+                ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_Existing")).Checked = true;
+                ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Text == "AMENITY")).Checked = true;
+                Raise(Controls(form).Single(c => c.Name == "button_SelectAll"), "OnClick", EventArgs.Empty);
+                Raise(Controls(form).Single(c => c.Name == "button_AddSolids"), "OnClick", EventArgs.Empty);
+                Raise(form, "OnFormClosing", new System.Windows.Forms.FormClosingEventArgs(System.Windows.Forms.CloseReason.UserClosing, false));
+                form.Dispose();
+                var doc = App.ActiveUIDocument.Document;
+                Func<string[]> colours = () => ui.AmenityBll.GetAll().OrderBy(a => a.Name).Select(a => doc.GetElement(new ElementId((int)a.SolidId["AMN"].SerializableId)).GetMaterialIds(true).Select(m => doc.GetElement(m).Name).SingleOrDefault()).ToArray();
+                run(180, 60);
+                Assert.Equal(new[] { "SELLARIO_ff008000_Material", "SELLARIO_ffffff_Material" }, colours());
+                // As the calculation dialog's Load Results runs it: in the Revit context, on a transaction the tasks share, with
+                // the task as the service returned it (the amenity writer gives it its Rooms only when it writes).
+                var load = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);
+                first.Rooms = null;
+                load.SetTaskDetails(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { new DrasaVan.DataAccessLayer.Framework.TaskDetails { CalculationType = CalculationType.AMENITY, IsComplete = true, ServiceDetails = first } });
+                new EventHandlerObject().Raise(new ServiceDetails { Tag = "PiggyBackConnection" }, sd => { first.ConnectionDal = ((ServiceDetails)sd).ConnectionDal; Assert.Equal(1, load.LoadCalculatedResult(false)); }, true);
+                App.RaiseIdling();
+                Assert.Equal(new[] { "SELLARIO_ffffff_Material", "SELLARIO_ff008000_Material" }, colours());
+            }
+            finally
+            {
+                File.Delete(labels);
+                LegendSettings.Instance.LegendMode = LegendMode.Band;
+                LegendSettings.Update();
+                typeof(UIApplication).GetField("active", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(App, house);
+                house.ActiveView = house.ActiveView;
+                Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { InitilizeUiBase() });
+            }
+        }
+
         // Amenity results: the floor picked in the register form's manual selection is registered as an
         // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. DravoVan takes the
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns

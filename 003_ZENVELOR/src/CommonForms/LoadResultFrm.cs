@@ -347,7 +347,7 @@ namespace ZENVELOR.CommonForms
                         {
                             foreach (var amenity in service.Amenities)
                             {
-                                var am = originalAmenities.Where(a => uiBase.EntityBll.AreIdsSame(a.Face.Id, amenity.Face.Id)).FirstOrDefault();
+                                var am = originalAmenities.Where(a => a.LinkedModelId == amenity.LinkedModelId && uiBase.EntityBll.AreIdsSame(a.Face.Id, amenity.Face.Id)).FirstOrDefault();
                                 if (am != null)
                                 {
                                     am.TextsId = amenity.TextsId;
