@@ -653,9 +653,10 @@ namespace ZallaRia.DataAccessLayer
                 }
 
                 // If the threshold removes too many corners, the front of the box along the
-                // orientation is used instead.
+                // orientation is used instead (GetBoundingBoxFront takes the side at the minimum
+                // depth along its direction, so it is handed the reversed orientation).
                 if (tentativeRect.Count < 4)
-                    tentativeRect = vertices.GetBoundingBoxFront(orientationLocal);
+                    tentativeRect = vertices.GetBoundingBoxFront(-orientationLocal);
             }
             else
             {

@@ -573,7 +573,8 @@ namespace ZallaRiaDataAccess.Tests
         }
 
         // The house with wall 14 (8 x 0.5 x 10 ft, drawn by its outline turned 30 degrees and moved 40 ft east) holding W3, a 4 x 4 ft
-        // sliding window: a frame (material 5) whose glass is two nested panes (material 3) at different depths.
+        // sliding window: a frame (material 5) whose glass is two nested panes (material 3) at different depths; W4 its twin in
+        // the north wall 12 (y 14.5..15 ft, facing +y), panes' outer faces at y 14.7 and 15 ft.
         void OpenHouseWithASlidingWindowInAWallAt30Degrees()
         {
             double c = Math.Cos(Math.PI / 6), s = Math.Sin(Math.PI / 6);
@@ -581,7 +582,9 @@ namespace ZallaRiaDataAccess.Tests
                 "Wall 14 level=1 z=0 height=10 material=4 poly=" + Turned30(0, 0, 8, 0.5, 40) + FormattableString.Invariant($" orientation={s},{-c},0"),
                 "Window 44 level=1 host=14 material=5 z=3 height=4 mark=W3 poly=" + Turned30(2, 0, 6, 0.5, 40),
                 "GenericModel 45 level=1 parent=44 material=3 z=3 height=4 poly=" + Turned30(2, 0, 4, 0.2, 40) + FormattableString.Invariant($" facing={s},{-c},0"),
-                "GenericModel 46 level=1 parent=44 material=3 z=3 height=4 poly=" + Turned30(4, 0.3, 6, 0.5, 40) + FormattableString.Invariant($" facing={s},{-c},0"));
+                "GenericModel 46 level=1 parent=44 material=3 z=3 height=4 poly=" + Turned30(4, 0.3, 6, 0.5, 40) + FormattableString.Invariant($" facing={s},{-c},0"),
+                "Window 47 level=1 host=12 to=30 material=5 box=6,14.5,3,10,15,7 mark=W4",
+                "GenericModel 48 level=1 parent=47 material=3 box=6,14.5,3,8,14.7,7", "GenericModel 49 level=1 parent=47 material=3 box=8,14.8,3,10,15,7");
         }
 
         // Opens the sample house with the given elements added, as the register pane finds it.
@@ -597,7 +600,8 @@ namespace ZallaRiaDataAccess.Tests
 
         // Register a sliding window (two nested panes at different depths) in a wall at 30° to the axes
         // (RevitWindowHelper.GetSingleFaceVerticesFromFaces boxes the panes in the window's own frame, GetTransform): its
-        // glazing face lies on the outer pane, the side its normal points to.
+        // glazing face lies on the outer pane, the side its normal points to; so does W4's in the north wall, whose placement is
+        // not turned (its panes' box is then taken by its front, GetBoundingBoxFront), not on its inner pane at y 14.7 ft.
         [Fact]
         public void ASlidingWindowInAWallAt30DegreesIsRegisteredOnItsOuterPane()
         {
@@ -606,11 +610,13 @@ namespace ZallaRiaDataAccess.Tests
             var winDal = Dal<IWindowDal>("Window");
             conn.StartTransaction();
             Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(44)) }, conn));
+            Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(47)) }, conn));
             conn.CommitTransaction();
 
-            var face = winDal.SelectAll().Single().Face;
+            var face = winDal.SelectAll().Single(w => w.Name == "W3").Face;
             // Each corner's depth (feet) from the outer pane's plane, through the wall's start at (40, 0), along the wall's outward normal.
             Assert.All(face.Vertecies, v => Assert.Equal(0, (v.X / 0.3048 - 40) * s - v.Y / 0.3048 * c, 6));
+            Assert.All(winDal.SelectAll().Single(w => w.Name == "W4").Face.Vertecies, v => Assert.Equal(15 * 0.3048, v.Y, 6));
         }
 
         // Register a rooflight hosted in the house's flat roof (1 ft thick, z 10..11 ft): its frame spans the roof, its glass (a nested
