@@ -1154,7 +1154,8 @@ namespace SelreVel.Tests
         }
 
         // Groups (the form the command shows once the licence check lets it stay): with the window group
-        // type chosen, Create takes the picked registered windows into the named group, which reads back.
+        // type chosen, Create takes the picked registered windows into the named group, which reads back; a wall
+        // picked with them (10) is no registered window and stays out.
         [Fact]
         public void GroupForm_CreatesTheWindowGroupOfThePickedWindow()
         {
@@ -1162,7 +1163,7 @@ namespace SelreVel.Tests
             form.Show();
             ((System.Windows.Forms.ComboBox)Controls(form).Single(c => c.Name == "groupNameComboBox")).SelectedItem = "New Window Group";
             Controls(form).Single(c => c.Name == "textBox_GroupName").Text = "WG_South";
-            Console.SetIn(new StringReader("40\n"));
+            Console.SetIn(new StringReader("40 10\n"));
             ((System.Windows.Forms.Button)Controls(form).Single(c => c.Name == "button_CreateGroup")).PerformClick();
             App.RaiseIdling();
             form.Close();

@@ -49,8 +49,9 @@ namespace ZallaRiaDataAccess.Tests
             var windows = RegisterWindows(Dal<IWindowDal>("Window")).OrderBy(w => w.Name).ToList();
 
             Assert.Equal(new[] { "W1", "W2" }, windows.Select(w => w.Name));
-            // 4 ft x 4 ft of glazing, in square metres.
+            // 4 ft x 4 ft of glazing, in square metres: the face and the glazed area the ADF takes.
             Assert.Equal(4 * 4 * 0.3048 * 0.3048, windows[0].Face.Area, 6);
+            Assert.Equal(4 * 4 * 0.3048 * 0.3048, windows[0].Area, 6);
             Assert.NotEmpty(doc.GetElement(new ElementId(40)).GetEntitySchemaGuids());
             Assert.Empty(doc.GetElement(new ElementId(30)).GetEntitySchemaGuids());
         }
