@@ -58,19 +58,9 @@ namespace SelreVel.Tests
             // As the Register command: the UI base, then the pane's register business layers (internal to the plug-in).
             var plugin = typeof(EventHandlerObject).Assembly;
             var ui = Ui = (ZENVELOR.UIBase.ZENVELORBase)plugin.GetType("SelreVel.Revit.RevitCommand").GetMethod("InitilizeUiBase").Invoke(null, new object[] { new ExternalCommandData(App) });
-            var roomBll = (RoomRegisterBll)Activator.CreateInstance(plugin.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
-            var windowBll = (WindowRegisterBll)Activator.CreateInstance(plugin.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
             var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
             transaction.StartTransaction();
-            foreach (var id in ui.EntityBll.GetEntitiesByLayer("Rooms"))
-            {
-                // The pane's room settings (its working plane control) go on each detected room.
-                var room = new Room { Id = id, Name = ((Room)id.NativeObject).Name, FloorName = ((Room)id.NativeObject).FloorName, BuildingName = "Current" };
-                new RoomWorkingPlaneVM(new Room()).GetDetail(room);
-                Assert.True(roomBll.Add(room, null, -1, false, transaction));
-            }
-            foreach (var id in ui.EntityBll.GetEntitiesByLayer("Windows"))
-                Assert.True(windowBll.Add(new Window { Id = id, Name = ((Window)id.NativeObject).Name, FloorName = ((Window)id.NativeObject).FloorName, BuildingName = "Current" }, false, transaction));
+            RegisterAll(ui, transaction);
             // The register pane makes RG_ALL of its (one) room; the group form makes the EXISTING group of the model picked
             // through its filter, which refuses the room: the walls, floor, windows and the neighbouring block.
             ui.GroupBll.Add("RG_ALL", ui.RoomBll.GetAll().Select(r => r.Id).ToList(), false);
@@ -182,18 +172,9 @@ namespace SelreVel.Tests
                 App.OpenAndActivateDocument(Path.Combine(Dir, "flats.txt"));
                 var ui = InitilizeUiBase();
                 DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ExportReport = ReportSettings.Instance.CsvReport = true;
-                var roomBll = (RoomRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
-                var windowBll = (WindowRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
                 var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
                 transaction.StartTransaction();
-                foreach (var id in ui.EntityBll.GetEntitiesByLayer("Rooms"))
-                {
-                    var room = new Room { Id = id, Name = ((Room)id.NativeObject).Name, FloorName = ((Room)id.NativeObject).FloorName, BuildingName = "Current" };
-                    new RoomWorkingPlaneVM(new Room()).GetDetail(room);
-                    Assert.True(roomBll.Add(room, null, -1, false, transaction));
-                }
-                foreach (var id in ui.EntityBll.GetEntitiesByLayer("Windows"))
-                    Assert.True(windowBll.Add(new Window { Id = id, Name = ((Window)id.NativeObject).Name, FloorName = ((Window)id.NativeObject).FloorName, BuildingName = "Current" }, false, transaction));
+                RegisterAll(ui, transaction);
                 Console.SetIn(new StringReader("10 11 12 13 14 15 16 17 20 40 41 43 50\n"));
                 ui.GroupBll.Add("EXISTING", ui.EntityBll.GetEntitiesFromCommand("Select entities for group EXISTING", FilterType.Group, new HashSet<string> { "Rooms" }).ToList(), false);
                 transaction.CommitTransaction();
@@ -229,6 +210,22 @@ namespace SelreVel.Tests
                 ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
                 Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { InitilizeUiBase() });
             }
+        }
+
+        // As the register pane: every room of the active document with the pane's room settings (its working plane
+        // control), and every window.
+        static void RegisterAll(ZENVELOR.UIBase.ZENVELORBase ui, IConnectionDal transaction)
+        {
+            var roomBll = (RoomRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
+            var windowBll = (WindowRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
+            foreach (var id in ui.EntityBll.GetEntitiesByLayer("Rooms"))
+            {
+                var room = new Room { Id = id, Name = ((Room)id.NativeObject).Name, FloorName = ((Room)id.NativeObject).FloorName, BuildingName = "Current" };
+                new RoomWorkingPlaneVM(new Room()).GetDetail(room);
+                Assert.True(roomBll.Add(room, null, -1, false, transaction));
+            }
+            foreach (var id in ui.EntityBll.GetEntitiesByLayer("Windows"))
+                Assert.True(windowBll.Add(new Window { Id = id, Name = ((Window)id.NativeObject).Name, FloorName = ((Window)id.NativeObject).FloorName, BuildingName = "Current" }, false, transaction));
         }
 
         class Service : CalculationServiceRevit
