@@ -437,10 +437,10 @@ namespace ZENVELOR.CommonForms.Service
                 if (!windowBBFetchedGroup.Exists(x => x == key))
                 {
                     // Minimum bounding boxes are needed only for skyline mask, full SVFI, and for
-                    // the VSC_EQ, VSC_EQ_FP, VSC_Median, sDA and DF types with "qualavik" providers; each
+                    // the VSC_EQ, VSC_EQ_FP, VSC_Median, sDA, DF and SE types with "qualavik" providers; each
                     // key is computed once per run.
                     if ((CurrentReportProvider.StartsWith("qualavik") && (calcType == CalculationType.VSC_EQ_FP || calcType == CalculationType.VSC_Median ||
-                            calcType == CalculationType.VSC_EQ || calcType == CalculationType.SDA || calcType == CalculationType.DF)) || calcType == CalculationType.SVFI_FullMethod ||
+                            calcType == CalculationType.VSC_EQ || calcType == CalculationType.SDA || calcType == CalculationType.DF || calcType == CalculationType.SE)) || calcType == CalculationType.SVFI_FullMethod ||
                             calcType == CalculationType.SkylineMask)
                     {
                         rooms.ForEach(r => uiBase.WindowBll.GetMinBoundingBox(r.Windows));
