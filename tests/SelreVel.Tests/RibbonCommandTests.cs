@@ -163,10 +163,7 @@ namespace SelreVel.Tests
                 "Wall 16 level=1 box=30,14.5,0,50,15,10 material=4 orientation=0,1,0\nWall 17 level=1 box=30,0,0,30.5,15,10 material=4 orientation=-1,0,0\n" +
                 "Room 31 name=\"Bed\" number=102 level=1 poly=30.5,0.5;49.5,0.5;49.5,14.5;30.5,14.5 height=9 bounds=14,15,16,17\n" +
                 "Window 43 level=1 host=14 to=31 family=\"Fixed\" type=\"1200x1200\" box=36,0,3,40,0.5,7 material=3 mark=W3\n");
-            var job = Path.Combine(Dir, "flats_Brirolia");
-            if (Directory.Exists(job)) Directory.Delete(job, true);
-            Directory.CreateDirectory(job);
-            File.Copy(Path.Combine(Dir, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
+            var job = NewJobFolder("flats");
             try
             {
                 App.OpenAndActivateDocument(Path.Combine(Dir, "flats.txt"));
@@ -210,6 +207,16 @@ namespace SelreVel.Tests
                 ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
                 Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { InitilizeUiBase() });
             }
+        }
+
+        // A new job folder for the model, with the house's project details.
+        static string NewJobFolder(string model)
+        {
+            var job = Path.Combine(Dir, model + "_Brirolia");
+            if (Directory.Exists(job)) Directory.Delete(job, true);
+            Directory.CreateDirectory(job);
+            File.Copy(Path.Combine(Dir, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
+            return job;
         }
 
         // As the register pane: every room of the active document with the pane's room settings (its working plane
@@ -423,10 +430,7 @@ namespace SelreVel.Tests
             var house = App.ActiveUIDocument;
             File.WriteAllText(Path.Combine(Dir, "twinblock.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "twinblock.rvt").Replace("number=101", "number=201"));
             File.WriteAllText(Path.Combine(Dir, "twin.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "twin.rvt") + "\nLink 60 file=twinblock.txt origin=0,40,0\n");
-            var job = Path.Combine(Dir, "twin_Brirolia");
-            if (Directory.Exists(job)) Directory.Delete(job, true);
-            Directory.CreateDirectory(job);
-            File.Copy(Path.Combine(Dir, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
+            var job = NewJobFolder("twin");
             try
             {
                 App.OpenAndActivateDocument(Path.Combine(Dir, "twin.txt"));
@@ -484,10 +488,7 @@ namespace SelreVel.Tests
                 "Wall 12 level=2 box=0,14.5,10,20,15,20 material=4 orientation=0,1,0", "Wall 13 level=2 box=0,0,10,0.5,15,20 material=4 orientation=-1,0,0",
                 "Room 30 number=201 level=2 poly=0.5,0.5;19.5,0.5;19.5,14.5;0.5,14.5 height=9 bounds=10,11,12,13",
                 "Window 40 level=2 host=10 to=30 family=\"Fixed\" type=\"1200x1200\" box=6,0,13,10,0.5,17 material=3 mark=W1") + "\n");
-            var job = Path.Combine(Dir, "upper_Brirolia");
-            if (Directory.Exists(job)) Directory.Delete(job, true);
-            Directory.CreateDirectory(job);
-            File.Copy(Path.Combine(Dir, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
+            var job = NewJobFolder("upper");
             try
             {
                 App.OpenAndActivateDocument(Path.Combine(Dir, "upper.txt"));
@@ -545,10 +546,7 @@ namespace SelreVel.Tests
             var house = App.ActiveUIDocument;
             File.WriteAllText(Path.Combine(Dir, "twinblock.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "twinblock.rvt"));
             File.WriteAllText(Path.Combine(Dir, "twin.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "twin.rvt") + "\nLink 60 file=twinblock.txt origin=0,40,0\n");
-            var job = Path.Combine(Dir, "twin_Brirolia");
-            if (Directory.Exists(job)) Directory.Delete(job, true);
-            Directory.CreateDirectory(job);
-            File.Copy(Path.Combine(Dir, "house_Brirolia", "ProjectDetails.xml"), Path.Combine(job, "ProjectDetails.xml"));
+            var job = NewJobFolder("twin");
             var labels = Path.Combine(Helper.GetTempFolder(), "UserInput", "Labels", "AmenityLbl.UIN");
             try
             {
