@@ -57,9 +57,17 @@ namespace DrasaVan.Tests
 
             sun.CalcSolarPositionAndIrradiance(0, 51.5, 0, new DateTime(2021, 6, 21, 10, 1, 27), SkyType.Clear);
             double morningAlt = sun.SolarAltitude, morningAz = sun.SolarAzimuth;
+            // The morning sun stands east of south (azimuth from south, west positive) and its ray points east.
+            Assert.True(morningAz < 0 && sun.SolarPosition.X > 0);
             sun.CalcSolarPositionAndIrradiance(0, 51.5, 0, new DateTime(2021, 6, 21, 14, 1, 27), SkyType.Clear);
             Assert.Equal(morningAlt, sun.SolarAltitude, 3);
             Assert.Equal(-morningAz, sun.SolarAzimuth, 3);
+
+            // New York (74.0 W, time zone -5), 21 June 15:00: solar time 15:02.6 (+4 min for the degree east of the zone's
+            // meridian, -1.4 min equation of time), hour angle 45.6 degrees: altitude 48.22, azimuth 79.91 west of south.
+            sun.CalcSolarPositionAndIrradiance(-74.0, 40.71, -5, new DateTime(2021, 6, 21, 15, 0, 0), SkyType.Clear);
+            Assert.Equal(48.22, sun.SolarAltitude.ToDegree(), 0.05);
+            Assert.Equal(79.91, sun.SolarAzimuth.ToDegree(), 0.05);
 
             sun.CalcSolarPositionAndIrradiance(0, 51.5, 0, new DateTime(2021, 12, 21, 0, 0, 0), SkyType.Clear);
             Assert.True(sun.SolarAltitude < 0);
