@@ -616,7 +616,7 @@ namespace SelteVel.Reports
                 if (r.Windows.HasNoElement())
                     angle_1 = 0;
                 else
-                    angle_1 = r.Windows[0].British2DAngle;
+                    angle_1 = Helper.ToRadian(r.Windows[0].British2DAngle);
                 // Each room is handled in its own try block, so a failure is reported and the
                 // remaining rooms are still processed.
                 try
