@@ -563,7 +563,7 @@ namespace ZallaRia.DataAccessLayer
             Entity se = null;
             if (!IsRoomRegistered(element, wrapper.Schema, ref se, linkedModelElementId, linkedModelSchemaEntities)) return null;
 
-            return wrapper.Wrap(element, linkedModelElementId, se) as Room;
+            return SelectBy(element, linkedModelElementId, se);
         }
 
         public Room SelectLucky()

@@ -209,6 +209,43 @@ namespace SelreVel.Tests
             }
         }
 
+        // Report export of a room group: room 102, deleted from its plan (Revit keeps it, not placed: no location, no
+        // boundary), is left out of RG_ALL's VSC report, as the room lists leave it out; reading the group stopped at it
+        // ("Could not determine face for room"), so no report was written, not even room 101's windows.
+        [Fact]
+        public void ReportExport_OfARoomGroupLeavesOutARoomDeletedFromItsPlan()
+        {
+            var house = App.ActiveUIDocument;
+            File.WriteAllText(Path.Combine(Dir, "pair.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "pair.rvt") +
+                "\nRoom 31 name=\"Bed\" number=102 level=1 poly=30.5,0.5;49.5,0.5;49.5,14.5;30.5,14.5 height=9\n");
+            var job = NewJobFolder("pair");
+            try
+            {
+                App.OpenAndActivateDocument(Path.Combine(Dir, "pair.txt"));
+                var ui = InitilizeUiBase();
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                RegisterAll(ui, transaction);
+                ui.GroupBll.Add("RG_ALL", ui.RoomBll.GetAll().Select(r => r.Id).ToList(), false);
+                transaction.CommitTransaction();
+                var room = App.ActiveUIDocument.Document.GetElement(new ElementId(31));
+                typeof(Element).GetProperty("Location").SetValue(room, null);
+                ((System.Collections.IList)typeof(SpatialElement).GetField("polygon", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(room)).Clear();
+                var service = new ZENVELOR.CommonForms.Service.ReportExportService(ui);
+                service.ExportReport(true, true, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true, true) { GroupName = "RG_ALL" } });
+                var file = Path.Combine(job, "Reports", "pair-VSC.csv");
+                for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains("Window Ref")); i++) { System.Threading.Thread.Sleep(200); System.Windows.Forms.Application.DoEvents(); }
+                Assert.Contains("\nCurrent,Level 1,101,,,,W1,", File.Exists(file) ? File.ReadAllText(file) : "no report");
+            }
+            finally
+            {
+                typeof(UIApplication).GetField("active", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(App, house);
+                house.ActiveView = house.ActiveView;
+                ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+                Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { InitilizeUiBase() });
+            }
+        }
+
         // A new job folder for the model, with the house's project details.
         static string NewJobFolder(string model)
         {
