@@ -452,9 +452,9 @@ namespace DravoVan.Tests
         public void View_APointUnderARoofLightSeesTheSkyThroughItAndNoGround()
         {
             // A room under a flat roof (2.5 m) with a 2 x 2 m roof light over its grid. A point under the
-            // roof light has its crop of the view image stretched to the image's top edge, the sky (the image's
-            // rows run upwards); stretched to its bottom edge, the room's own floor would count as the
-            // ground layer of its view out.
+            // roof light has its crop of the view image stretched to the image's top edge, row 0, the sky;
+            // stretched to its bottom edge, the room's own floor would count as the ground layer of its view
+            // out. The points at y -2 have the roof light wholly above the cameras' 45 degree half view.
             var pts = new List<Point3D> { new Point3D(-1, -3, 2.5), new Point3D(1, -3, 2.5), new Point3D(1, -1, 2.5), new Point3D(-1, -1, 2.5) };
             var w = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D>(pts)) } };
             w.LoadDefaultValues();
@@ -474,7 +474,7 @@ namespace DravoVan.Tests
             Create(CalculationType.View).CalcRooms(new List<Room> { room }, Both);
             Assert.All(room.AreaGridPoints, gp =>
             {
-                Assert.InRange(gp.Results[1], 0.01, 2 * Math.PI);
+                if (gp.Point.Y != -2) Assert.InRange(gp.Results[1], 0.01, 2 * Math.PI);
                 Assert.Equal(new[] { 0.0, 0.0 }, new[] { gp.Results[5], gp.Results[6] });
             });
         }

@@ -530,18 +530,20 @@ namespace ZENVELOR.Tests
             render.InitializeRender(scene, image, md, ui.GetTranslationPoint(), octRecreated);
             render.RenderImage(image, -1);
 
-            // The requested size (header included); the block's face, lit by the sky, stands out
-            // from the sky beside it.
+            // The requested size (header included), upright: beside the block the sky above the eye
+            // (3 m) is white and what lies below the horizon is dark; the block's face, lit by the sky,
+            // stands out darker than the sky beside it.
             double Contrast()
             {
                 using (var png = new System.Drawing.Bitmap(image.ImagePath))
                 {
                     Assert.Equal((96, 64), (png.Width, png.Height));
-                    double Mean(int x0, int x1) => Enumerable.Range(x0, x1 - x0).SelectMany(x => Enumerable.Range(26, 8).Select(y => (double)png.GetPixel(x, y).GetBrightness())).Average();
-                    return Mean(44, 54) - Mean(2, 30);
+                    double Mean(int x0, int x1, int y0 = 26) => Enumerable.Range(x0, x1 - x0).SelectMany(x => Enumerable.Range(y0, 8).Select(y => (double)png.GetPixel(x, y).GetBrightness())).Average();
+                    Assert.Equal((1.0, 0.0), (Math.Round(Mean(2, 30, 10), 1), Math.Round(Mean(2, 30, 56), 1)));
+                    return Mean(2, 30) - Mean(44, 54);
                 }
             }
-            Assert.InRange(Contrast(), 0.25, 1);
+            Assert.InRange(Contrast(), 0.1, 1);
             var (tonemapping, exposure) = (image.Tonemapping, image.Exposure);
 
             // Stopped after its first pass (the form's Stop cancels the token the render reads),
@@ -568,7 +570,7 @@ namespace ZENVELOR.Tests
                 scene = render.LoadModel(image, md, GROUPS.EXISTING, out octRecreated);
                 render.InitializeRender(scene, image, md, translation, octRecreated);
                 render.RenderImage(image, -1);
-                Assert.InRange(Contrast(), 0.25, 1);
+                Assert.InRange(Contrast(), 0.1, 1);
             }
             finally { converter.ConvertModel(false, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails); }
 

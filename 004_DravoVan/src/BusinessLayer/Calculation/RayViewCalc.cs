@@ -679,7 +679,7 @@ namespace DravoVan.BusinessLayer.Calculation
                         {
                             // checks if camera is within the upward extension of the window
                             // ensures that the sky region is also generated
-                            bb.Extends[1].Y = cam.Height;
+                            bb.Extends[0].Y = 0;
                         }
                     }
                 }

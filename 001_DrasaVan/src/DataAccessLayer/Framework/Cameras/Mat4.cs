@@ -61,7 +61,8 @@ namespace DrasaVan.DataAccessLayer.Framework
 
         /// <summary>
         /// Perspective projection for a camera looking down -Z; fov is the full horizontal angle
-        /// in degrees. Depths -near..-far map to -1..1 after the division by w.
+        /// in degrees. Depths -near..-far map to -1..1 after the division by w; Y is turned over, so
+        /// raster row 0 is the top of the view, as the image film, the fisheye and the view crop lay it.
         /// </summary>
         public static Mat4 Perspective(double fov, double near, double far)
         {
@@ -69,7 +70,7 @@ namespace DrasaVan.DataAccessLayer.Framework
             double d = 1.0 / (near - far);
             var r = new Mat4();
             r.m[0, 0] = f;
-            r.m[1, 1] = f;
+            r.m[1, 1] = -f;
             r.m[2, 2] = (near + far) * d;
             r.m[2, 3] = 2.0 * near * far * d;
             r.m[3, 2] = -1.0;
