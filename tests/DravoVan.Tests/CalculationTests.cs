@@ -614,6 +614,14 @@ namespace DravoVan.Tests
                 rad.ModelInfo.AggregateFilePathRelative, "", 1, 0, 0, 0.3, 16, 0.002, 0.67, 0.05, 0.25, 0.65, 0.25, 0.05, 0.5, 0.3, 1, 0.15);
             rad.RenderSequential(new Random());
             Assert.StartsWith("rpict -vtv ", rad.CommandsToRun.Single().ToString());
+            // The glare image (EvalGlare) writes the camera's view file, which vwrays and evalglare (-vf)
+            // read: a perspective view too, else evalglare takes the picture for an angular fisheye.
+            var eg = (DravoVan.Integrator.Radiance)DravoVan.Integrator.IntegratorFactory.Create(RaytracingMethod.Radiance, 1, ImageMode.EvalGlare);
+            (eg.ModelInfo, eg.DeleteResources) = (rad.ModelInfo, false);
+            eg.CommandsOptions[DravoVan.Integrator.RadianceInterface.RpictCommand.Name] = rad.CommandsOptions[DravoVan.Integrator.RadianceInterface.RpictCommand.Name];
+            eg.CommandsOptions[DravoVan.Integrator.RadianceInterface.EvalglareCommand.Name] = new DravoVan.Integrator.RadianceInterface.EvalglareCommand("", "image.txt", LightVector.One, DateTime.Today);
+            eg.RenderSequential(new Random());
+            Assert.StartsWith("rvu -vtv ", File.ReadAllText(Path.Combine(rad.ModelInfo.BriroliaDir, "image.vf")));
         }
 
         [Fact]

@@ -29,7 +29,7 @@ namespace DravoVan.Integrator.RadianceInterface
             {
                 this.Camera = camera;
                 // A perspective camera maps to -vtv. Every other camera type maps to -vta.
-                var projStr = camera.CameraType == Helper.CameraType.PERSP ? "v" : "a";
+                var projStr = camera.CameraType == Helper.CameraType.Perspective ? "v" : "a";
                 Parameters["nokey#cam"] =
                                     string.Format("-vt{0} -vp {1} -vd {2} -vu 0 0 1 -vh {3:F4} -vv {4:F4} -vs 0 -vl 0",
                                     projStr,
