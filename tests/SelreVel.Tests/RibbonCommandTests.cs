@@ -658,9 +658,9 @@ namespace SelreVel.Tests
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
         // them with sun hours filled in by hand (existing: 3 hours on every other point, 1 hour on the rest;
         // proposed the same; the BRE target is 2); the next idle turn puts the area meeting the target,
-        // and the whole area, on the amenity, colours its result images in the legends' mode (pass/fail), and
-        // gives its face the loss image of the two groups' result images (passing in both groups in the legend's
-        // pass colour, failing in both in its fail colour); preparing the task again clears both
+        // and the whole area, on the amenity, colours its result images in the legends' band colours, in pass/fail
+        // mode too (as on AutoCAD), and gives its face the loss image of the two groups' result images (passing
+        // in both groups in the legend's pass colour, failing in both in its fail colour); preparing the task again clears both
         // groups' result images and the loss image of each of the amenity's faces.
         [Fact]
         public void CalculationServiceRevit_WritesTheAmenitysLitAreaBack()
@@ -685,22 +685,23 @@ namespace SelreVel.Tests
             var points = service.Sent.Amenities.Single().AreaGridPoints;
             for (int i = 0; i < points.Count; i++) { points[i].Results[0] = i % 2 == 0 ? 180 : 60; points[i].Results[1] = points[i].Results[0]; }
             service.Sent.IsComplete = true;
-            // The legends dialog's mode (pass/fail here) colours the result images.
+            // The legends dialog's pass/fail mode draws the result images in the band colours.
             LegendSettings.Instance.LegendMode = LegendMode.PassFail;
             LegendSettings.Update();
             service.JobDone(service.Sent);
             App.RaiseIdling();
             LegendSettings.Instance.LegendMode = LegendMode.Band;
             LegendSettings.Update();
-            // The pass/fail legend: fail at 0, near pass at 119, pass at the 120 minute (2 hour) target.
-            var passFail = LegendMode.PassFail;
-            var legend = LegendSettings.Instance.GetCalcTypeActiveLegendInfo(CalculationType.AMENITY, ref passFail).Values;
+            // The band legend: 0, 30, 60, 90 and 120 minutes (the 2 hour target); the points' 60 and 180 minutes and
+            // between them take the 60, 90 and 120 minute colours.
+            var band = LegendMode.Band;
+            var legend = LegendSettings.Instance.GetCalcTypeActiveLegendInfo(CalculationType.AMENITY, ref band).Values;
             Func<bool, IEnumerable<int>> colours = loss =>
             {
                 using (var bmp = new System.Drawing.Bitmap(Ui.AmenityBll.GetResultTextureImageFilename(Ui.AmenityBll.GetAll().Single().UniqueId, CalculationType.AMENITY, GROUPS.EXISTING, loss, "0")))
                     return Enumerable.Range(0, bmp.Width * bmp.Height).Select(i => bmp.GetPixel(i % bmp.Width, i / bmp.Width).ToArgb()).Distinct().OrderBy(c => c).ToList();
             };
-            Assert.Equal(legend.Select(v => v.ExPrColor).OrderBy(c => c), colours(false));
+            Assert.Equal(legend.Skip(2).Select(v => v.ExPrColor).OrderBy(c => c), colours(false));
             Assert.Equal(new[] { legend.First().ExPrColor, legend.Last().ExPrColor }.OrderBy(c => c), colours(true));
             var lit = Ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result;
             Assert.InRange(lit[2], 1, 1000);
@@ -723,10 +724,16 @@ namespace SelreVel.Tests
         // Rights of light and daylight distribution: the ROL and DD tasks carry no sky; the next idle turn draws the room's
         // existing sky visibility (set by hand: lit in the room's northern half, away from its south windows) as the
         // room's result image, the room's north in the image's top rows, coloured as the task's legend colours lit and unlit.
+        // The legends' pass/fail mode draws them in the band colours, as on AutoCAD (DD's pass/fail legend has its fail and
+        // near pass both at 0, so the unlit half was "Nearly Pass" orange).
         [Fact]
         public void CalculationServiceRevit_DrawsTheRoomsRolImageWithItsNorthAtTheTop()
         {
             Convert(false);
+            LegendSettings.Instance.LegendMode = LegendMode.PassFail;
+            LegendSettings.Update();
+            try
+            {
             foreach (var type in new[] { CalculationType.ROL, CalculationType.DD })
             {
                 var service = new Service();
@@ -738,7 +745,7 @@ namespace SelreVel.Tests
                 service.Sent.IsComplete = true;
                 service.JobDone(service.Sent);
                 App.RaiseIdling();
-                var mode = LegendSettings.Instance.LegendMode;
+                var mode = LegendMode.Band;
                 var legend = LegendSettings.Instance.GetCalcTypeActiveLegendInfo(type, ref mode);
                 legend.InitializeLegendResults(mode, GROUPS.EXISTING);
                 using (var bmp = new System.Drawing.Bitmap(Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, type, GROUPS.EXISTING, false)))
@@ -747,6 +754,8 @@ namespace SelreVel.Tests
                     Assert.Equal(LegendSettings.InterpolateColor(legend.LegendResults, mode, 0).ToArgb(), bmp.GetPixel(bmp.Width / 2, bmp.Height * 9 / 10).ToArgb());
                 }
             }
+            }
+            finally { LegendSettings.Instance.LegendMode = LegendMode.Band; LegendSettings.Update(); }
         }
 
         // Rights of light and daylight distribution: the engine traces a Revit room's ROL and DD lit areas over its grid and

@@ -25,11 +25,14 @@ namespace SelreVel.WriteResults
         private Dictionary<int, double> color_factorMap = new Dictionary<int, double>();
 
         /// <summary>
-        /// Takes the pass colour from the legend entry equal to passFactor (set before this runs) and the
-        /// fail colour from the entry at zero; loss and gain from the calculation type's legend when it has them.
+        /// Pass/fail legend mode is drawn in the band colours, as the AutoCAD ROL writer draws it. Takes the
+        /// pass colour from the legend entry equal to passFactor (set before this runs) and the fail colour
+        /// from the entry at zero; loss and gain from the calculation type's legend when it has them.
         /// </summary>
         protected override void SetupLegend(ServiceDetails serviceDetails)
         {
+            if (legendMode == Helper.LegendMode.PassFail)
+                legendMode = Helper.LegendMode.Band;
             base.SetupLegend(serviceDetails);
             color_factorMap.Clear();
             lossColor = Color.Red.ToArgb();
