@@ -91,13 +91,32 @@ namespace DravoVan.Tests
         [Fact]
         public void Apsh_FewerHoursWhenTheWindowTurnsNorthOrTheBlockRises()
         {
-            Scene.Load(2, 12);
+            // A fin 30 m high 1 m east of the windows, 6 m out on their north side; run with sky diagrams (the default) and without.
+            Scene.Load(2, 12, (m, t) =>
+            {
+                int n = m.Vertices.Count;
+                foreach (var (y, z) in new[] { (0.0, 0.0), (6.0, 0.0), (6.0, 30.0), (0.0, 30.0) })
+                    m.Vertices.Add(new LightVector(1, y, z));
+                t.Add(new LightTriangle(n, n + 1, n + 2, m));
+                t.Add(new LightTriangle(n, n + 2, n + 3, m));
+            });
             Scene.Weather();
             DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.ApshWeatherData = true;
-            var (south, north) = (Scene.Window(0, -1), Scene.Window());
-            Create(CalculationType.APSH).CalcWindows(new List<Window> { south, north }, Both);
-            Assert.InRange(north.SunlightSummerExisting, 1, south.SunlightSummerExisting - 1);
-            Assert.InRange(north.SunlightSummerProposed, 1, north.SunlightSummerExisting - 1);
+            var section = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
+            foreach (var image in new[] { true, false })
+            {
+                section.CreateAPSHImage = image;
+                var (south, north) = (Scene.Window(0, -1), Scene.Window());
+                try { Create(CalculationType.APSH).CalcWindows(new List<Window> { south, north }, Both); }
+                finally { section.CreateAPSHImage = true; }
+                Assert.InRange(north.SunlightSummerExisting, 1, south.SunlightSummerExisting - 1);
+                // The sun stands at 5:30 to 19:30 on 21 and 22 June at 51.5 N, 15 positions a day. The north window faces
+                // those north of east and west: 5:30 and 6:30 (111 and 100 degrees east of south), behind the fin, and 17:30,
+                // 18:30 and 19:30 (99, 110 and 121 degrees west, 23, 14 and 6 degrees up): 3 of 15, 20 %. The 12 m block
+                // 10 m to the north hides the two lowest (8.9 and 3.6 m up where they reach its face): 1 of 15.
+                Assert.Equal(20, north.SunlightSummerExisting, 3);
+                Assert.Equal(100 / 15.0, north.SunlightSummerProposed, 3);
+            }
         }
 
         [Fact]

@@ -543,8 +543,8 @@ namespace ZENVELOR.Tests
         // Write-back of an AMENITY task (texture images on, the default) on a sloped amenity: a 6 x 3 m garden rising 1.5 m to
         // the north (30 degrees), which has no working planes, gets its image laid out and placed in its own plane, 1 mm above it
         // as a level amenity's (the image's height was looked up among working planes, which threw: no image was placed). Sun minutes as
-        // RayAmenityCalc leaves them, 300 on the upper half and 60 on the lower: the legend's top band (yellow) 2.2 m up the slope
-        // and its 60 min band (cyan) 0.8 m up, at either end.
+        // RayAmenityCalc leaves them, 300 on the upper half and the eastern half of the lower (x over 3 m) and 60 on the rest: the
+        // legend's top band (yellow) 2.2 m up the slope at either end and 0.8 m up at the east end, its 60 min band (cyan) at the west.
         [Fact]
         public void WriteResult_places_a_sloped_amenitys_image_in_its_own_plane()
         {
@@ -569,7 +569,7 @@ namespace ZENVELOR.Tests
                 var sd = service.Sent;
                 var bll = new AmenityBll();
                 var a = sd.Amenities.Single();
-                a.AreaGridPoints.Concat(a.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Z > 1.5 * s ? 300 : 60);
+                a.AreaGridPoints.Concat(a.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Z > 1.5 * s || gp.Point.X > 503 ? 300 : 60);
                 bll.CalculateContour(a, bll.GetCalculationFactor(CalculationType.AMENITY) - 0.001, CalculationType.AMENITY, GROUPS.EXISTING);
                 sd.IsComplete = true;
                 service.JobDone(sd);
@@ -593,7 +593,7 @@ namespace ZENVELOR.Tests
                             var q = new Autodesk.AutoCAD.Geometry.Point3d(p.X, p.Y, p.Z + 0.001).TransformBy(toPixel);
                             return png.GetPixel((int)(q.X * png.Width / def.Size.X), (int)(q.Y * png.Height / def.Size.Y)).ToArgb();
                         }
-                        Assert.Equal(new[] { System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.Cyan.ToArgb(), System.Drawing.Color.Cyan.ToArgb() },
+                        Assert.Equal(new[] { System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.Cyan.ToArgb(), System.Drawing.Color.Yellow.ToArgb() },
                             new[] { At(0.8, 2.2), At(5.2, 2.2), At(0.8, 0.8), At(5.2, 0.8) });
                     }
                 }
