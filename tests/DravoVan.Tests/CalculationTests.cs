@@ -149,6 +149,39 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void AmenityAndShadow_CountTheAfternoonSunTheBlocksEastEndHidesOnlyWhenRaised()
+        {
+            // A 2 m square amenity 5 to 7 m north of the block, its east edge over the block's end (x 50). At 51.5 N, 0 E, GMT,
+            // on 21 March 13:00-14:59 the sun stands 16 to 50 degrees west of south, 37 to 27 up: from each point its ray meets
+            // the block's north face 1.5 to 8.2 m further west, 3.9 to 5.5 m up (a profile angle of 38 degrees), over the
+            // 2 m block and into the 12 m one: 120 minutes of sun existing, none proposed (the shadow engine counts the
+            // minutes blocked). A sun as far east of south would pass the block's end from the east edge.
+            Scene.Load(2, 12);
+            Scene.Weather();
+            var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
+            project.ApshWeatherData = true;
+            foreach (var (type, minutes) in new[] { (CalculationType.AMENITY, new[] { 120.0, 0 }), (CalculationType.SHADOW, new[] { 0.0, 120 }) })
+            {
+                var crit = project.GetAssessmentCriteria(type, Regulations.BRE);
+                crit.GetType().GetField("CalcDateMin").SetValue(crit, new DateTime(2010, 3, 21, 13, 0, 0));
+                crit.GetType().GetField("CalcDateMax").SetValue(crit, new DateTime(2010, 3, 21, 14, 59, 0));
+                // Gridded as the register grids it, at the height the calculation dialog's preparation (GetAmenity) sets.
+                var amenity = new Amenity { Face = new Face(new[] { (48, 16), (50, 16), (50, 18), (48, 18) }.Select(p => new Point3D(p.Item1, p.Item2, 0)).ToList()) { Normal = new Vector(0, 0, 1) }, FileVersion = GetFileVersion() };
+                var calc = Create(type);
+                calc.BllObject = new AmenityBll();
+                ((AmenityBll)calc.BllObject).CreateGridPoints(amenity);
+                var points = amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints).ToList();
+                points.ForEach(gp => (gp.Point.Z, gp.Results) = (amenity.CalculationHeight, new double[] { -1, -1 }));
+                // With colour banding (a project setting) the engines draw no pass contour, which has no slot for SHADOW.
+                var banding = project.AmenityColorBanding;
+                project.AmenityColorBanding = true;
+                try { Scene.Academic(() => calc.CalcAmenities(new List<Amenity> { amenity }, Both)); }
+                finally { project.AmenityColorBanding = banding; crit.LoadDefaults(); }
+                Assert.All(points, gp => Assert.Equal(minutes, gp.Results));
+            }
+        }
+
+        [Fact]
         public void SkyComponent_ARayPassesOnThroughTwoTreesFacingEachOther()
         {
             // Half-transmitting trees 5 m in front of the window and 1.5 m behind it: a ray through

@@ -123,6 +123,27 @@ namespace DravoVan.Tests
             return r;
         }
     
+        /// <summary>Runs <paramref name="run"/> as the Academic product, which positions the sun itself (SunLocation.LoadSunPathDots)
+        /// where the AutoCAD and Revit products ask EvdeFen's named pipe, which Mono cannot carry.</summary>
+        public static void Academic(Action run)
+        {
+            var current = typeof(BridaNex.Helper).GetField("current", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var host = current.GetValue(null);
+            current.SetValue(null, new AcademicAcad());
+            try { run(); }
+            finally { current.SetValue(null, host); }
+        }
+
+        /// <summary>The AutoCAD host's settings, as the Academic product.</summary>
+        class AcademicAcad : BridaNex.Helper
+        {
+            protected override string ProviderConfigFolder => "DaylightForAutocad";
+            protected override string GetDalProvider1() => "Acad";
+            protected override Product GetProductName1() => Product.Academic;
+            protected override string GetProductNameStr() => "Autocad";
+            protected override string GetInstallationFolder1() => Path.Combine(ProgramFilesFolder, "Autodesk", "ApplicationPlugins", "Brirolia.bundle", "Contents");
+        }
+
         /// <summary>A two-day weather file at 51.5 N, set as the project's climate file.</summary>
         public static void Weather()
         {
