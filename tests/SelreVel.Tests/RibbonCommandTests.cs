@@ -657,10 +657,11 @@ namespace SelreVel.Tests
         // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. DravoVan takes the
         // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
         // them with sun hours filled in by hand (existing: 3 hours on every other point, 1 hour on the rest;
-        // proposed the same; the BRE target is 2); the next idle turn puts the area meeting the target,
+        // proposed the same on the first half of the points and 1 hour on the rest; the BRE target is 2); the next idle turn puts the area meeting the target,
         // and the whole area, on the amenity, colours its result images in the legends' band colours, in pass/fail
         // mode too (as on AutoCAD), and gives its face the loss image of the two groups' result images (passing
-        // in both groups in the legend's pass colour, failing in both in its fail colour); preparing the task again clears both
+        // in both groups in the legend's pass colour, failing in both in its fail colour, passing in the existing group
+        // alone in the loss colour); preparing the task again clears both
         // groups' result images and the loss image of each of the amenity's faces.
         [Fact]
         public void CalculationServiceRevit_WritesTheAmenitysLitAreaBack()
@@ -683,7 +684,7 @@ namespace SelreVel.Tests
             service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { task });
             App.RaiseIdling();
             var points = service.Sent.Amenities.Single().AreaGridPoints;
-            for (int i = 0; i < points.Count; i++) { points[i].Results[0] = i % 2 == 0 ? 180 : 60; points[i].Results[1] = points[i].Results[0]; }
+            for (int i = 0; i < points.Count; i++) { points[i].Results[0] = i % 2 == 0 ? 180 : 60; points[i].Results[1] = i < points.Count / 2 ? points[i].Results[0] : 60; }
             service.Sent.IsComplete = true;
             // The legends dialog's pass/fail mode draws the result images in the band colours.
             LegendSettings.Instance.LegendMode = LegendMode.PassFail;
@@ -702,7 +703,8 @@ namespace SelreVel.Tests
                     return Enumerable.Range(0, bmp.Width * bmp.Height).Select(i => bmp.GetPixel(i % bmp.Width, i / bmp.Width).ToArgb()).Distinct().OrderBy(c => c).ToList();
             };
             Assert.Equal(legend.Skip(2).Select(v => v.ExPrColor).OrderBy(c => c), colours(false));
-            Assert.Equal(new[] { legend.First().ExPrColor, legend.Last().ExPrColor }.OrderBy(c => c), colours(true));
+            var lossColour = LegendSettings.Instance.GetCalcTypeLegend(CalculationType.AMENITY).LegendValues.LossGainColors?.LossColor.ArgbColor ?? System.Drawing.Color.Red.ToArgb();
+            Assert.Equal(new[] { legend.First().ExPrColor, legend.Last().ExPrColor, lossColour }.OrderBy(c => c), colours(true));
             var lit = Ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result;
             Assert.InRange(lit[2], 1, 1000);
             Assert.Equal(lit[2] * ((points.Count + 1) / 2) / points.Count, lit[0], 6);

@@ -103,6 +103,28 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal("1.5.0.0", amenityDal.SelectAll().Single().CalculationsInfo[CalculationType.AMENITY][1]);
         }
 
+        // A room's DF and sDA results to EN 17037 written back (kept on the room element) and read again: each lit area
+        // comes back in its own slot (DF minimum-target existing/proposed 6/7, sDA target/minimum-target 1/2).
+        [Fact]
+        public void RoomResultsOfDfAndSdaToEn17037AreReadBackInTheirOwnSlots()
+        {
+            var roomDal = Dal<IRoomDal>("Room");
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(roomDal.Insert(room, conn));
+            room = roomDal.SelectAll().Single();
+            foreach (var type in new[] { CalculationType.DF, CalculationType.SDA })
+            {
+                for (int i = 0; i < room.LitAreas[type].Result.Length; i++) room.LitAreas[type].Result[i] = i;
+                roomDal.WriteResults(new List<Room> { room }, type, Regulations.EN17037);
+            }
+            conn.CommitTransaction();
+
+            var read = roomDal.SelectAll().Single().LitAreas;
+            Assert.Equal((6.0, 7.0, 1.0, 2.0), (read[CalculationType.DF].Result[6], read[CalculationType.DF].Result[7], read[CalculationType.SDA].Result[1], read[CalculationType.SDA].Result[2]));
+        }
+
         [Fact]
         public void ATransactionLeftUncommittedTakesItsRegistrationsBack()
         {
@@ -486,12 +508,16 @@ namespace ZallaRiaDataAccess.Tests
         }
 
         // The calculation's model conversion in a document placed at shared coordinates (the stand-in has no file
-        // key for it): the wall's triangles lie where the window registered in it is, as the engine reads both.
+        // key for it), moved and turned 90 degrees anticlockwise: the wall's triangles lie where the window registered
+        // in it is, as the engine reads both, and W1 in the south wall (facing 0,-1,0 in the model) faces +X, east.
         [Fact]
         public void TriangulatedWallsLieAroundTheirRegisteredWindowsInAMovedProjectLocation()
         {
+            var location = Transform.CreateTranslation(new XYZ(100, 0, 0));
+            location.BasisX = XYZ.BasisY;
+            location.BasisY = new XYZ(-1, 0, 0);
             typeof(ProjectLocation).GetField("transform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
-                .SetValue(doc.ActiveProjectLocation, Transform.CreateTranslation(new XYZ(100, 0, 0)));
+                .SetValue(doc.ActiveProjectLocation, location);
             Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
             var window = RegisterWindows(Dal<IWindowDal>("Window")).Single(w => w.Name == "W1");
             var triDal = Dal<ITriangulateDal>("Triangulate");
@@ -500,6 +526,7 @@ namespace ZallaRiaDataAccess.Tests
             var wall = triDal.Triangulate(new[] { new ID(new ElementId(10)) }, false).Cast<LightTriangle>().SelectMany(t => new[] { t.P0, t.P1, t.P2 }).ToList();
 
             Assert.All(window.Face.Vertecies, v => Assert.InRange(v.X, wall.Min(p => p.X), wall.Max(p => p.X)));
+            Assert.Equal((1.0, 0.0, 0.0), (Math.Round(window.Face.Normal.X, 6), Math.Round(window.Face.Normal.Y, 6), Math.Round(window.Face.Normal.Z, 6)));
         }
 
         // The calculation's translation point for a model in large coordinates (EntityBll.GetTranslationPoint, each
