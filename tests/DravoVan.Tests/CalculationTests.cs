@@ -182,6 +182,87 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void SunlightExposure_CountsTheMinutesOfSunAboveTheSitesLowestAltitudeOnTheTestDay()
+        {
+            // On 21 March 2020 (the project's test day; declination 0) at 51.5 N, 0 E, GMT the sun is at least 12 degrees up (the
+            // table's lowest sun for 51.5 N) from 07:26 to 16:49, 564 one-minute positions, all south of east-west: the south window
+            // has them all, the north one none; sunrise to sunset, 06:08 to 18:07, is 720. At 33.9 S it stands north, 23 degrees up
+            // (the table's first row) from 08:00 to 16:15, 56 degrees up across the block: 496 for the north window over the 2 m block,
+            // none behind a 30 m one (71 degrees), whose ends it passes only below 17 degrees.
+            Scene.Load(2, 30);
+            Scene.Weather();
+            var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
+            var site = project.WeatherInfo.LocationInfo;
+            foreach (var (latitude, lowest, minutes) in new[] { (51.5, true, new[] { 564.0, 564, 0, 0, 564, 564 }), (51.5, false, new[] { 720.0, 720, 0, 0, 720, 720 }), (-33.9, true, new[] { 0.0, 0, 496, 0, 496, 0 }) })
+            {
+                var (s, n) = (Scene.Window(0, -1), Scene.Window());
+                var room = Scene.Room(s);
+                (n.Room, s.SunlightExposure, n.SunlightExposure) = (room, new double[2], new double[2]);
+                room.Windows.Add(n);
+                room.LitAreas[CalculationType.SE] = new DoubleArrayWrapper(new double[2]);
+                var at = site;
+                at.Latitude = latitude;
+                (project.WeatherInfo.LocationInfo, project.ClimateDaylighting.IgnoreBelowMinSolarAltitude) = (at, lowest);
+                try { Scene.Academic(() => Create(CalculationType.SE, Regulations.EN17037).CalcRooms(new List<Room> { room }, Both)); }
+                finally { (project.WeatherInfo.LocationInfo, project.ClimateDaylighting.IgnoreBelowMinSolarAltitude) = (site, true); }
+                Assert.Equal(minutes, s.SunlightExposure.Concat(n.SunlightExposure).Concat(room.LitAreas[CalculationType.SE].Result));
+            }
+        }
+
+        [Fact]
+        public void Apsh_ARoomFacingEastAndWestHasItsWindowsSunInEachSeason()
+        {
+            // 22 sun hours at 51.5 N: 21 June 05:30 to 19:30 (summer) and 21 December 08:30 to 14:30 (winter), each 4.55 %. The
+            // east window sees those before noon, 7 summer and 4 winter, the west one the other 8 and 3, the room (with sky diagrams)
+            // all: 68.18 and 31.82 %. The 12 m block 10 m north hides 05:30, 18:30 and 19:30 (111, 110 and 121 degrees from south,
+            // 14, 14 and 6 up), the 2 m one none.
+            Scene.Load(2, 12);
+            Scene.Weather((6, 21, 6, 20), (12, 21, 9, 15));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.ApshWeatherData = true;
+            var (east, west) = (Scene.Window(1, 0), Scene.Window(-1, 0));
+            var room = Scene.Room(east);
+            (west.Room, room.SunlightSummer, room.SunlightWinter) = (room, new float[2], new float[2]);
+            room.Windows.Add(west);
+            Create(CalculationType.APSH).CalcRooms(new List<Room> { room }, Both);
+            Assert.Equal(new[] { 7, 4, 6, 4, 8, 3, 6, 3, 22, 15, 12, 7 }.Select(d => Math.Round(d / 0.22, 2)),
+                new[] { east, west }.SelectMany(w => new[] { w.SunlightSummerExisting, w.SunlightWinterExisting, w.SunlightSummerProposed, w.SunlightWinterProposed })
+                .Concat(new[] { room.SunlightAnnualEx, room.SunlightSummerEx, room.SunlightSummerPr, room.SunlightWinterPr }).Select(v => Math.Round(v, 2)));
+        }
+
+        [Fact]
+        public void Amenity_OnASouthernSiteTheBlockNorthOfItHidesTheDaysSun()
+        {
+            // A 2 m square amenity 2 to 4 m south of the block's middle, on 21 March 2010 (the criterion's day, 03:00 to 21:00) with the
+            // sun at least 10 degrees up (the project's lowest): at 51.5 N, 586 minutes (07:15 to 17:00), all from the south, existing
+            // and proposed. At 33.9 S, 625 (06:56 to 17:20), from the north, about 56 degrees up across the block (90 - 33.9) and no more
+            // than 7 degrees off east or west at 10 up: over the 2 m block (27 to 45 degrees), behind the 12 m one (72 to 81), past
+            // neither end (50 m off). The pass contour (2 hours) takes in all 4 m2 where the points have them, none where they do not.
+            Scene.Load(2, 12);
+            Scene.Weather();
+            var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
+            project.ApshWeatherData = true;
+            var site = project.WeatherInfo.LocationInfo;
+            foreach (var (latitude, minutes, lit) in new[] { (51.5, new[] { 586.0, 586 }, new[] { 4.0, 4 }), (-33.9, new[] { 625.0, 0 }, new[] { 4.0, 0 }) })
+            {
+                var amenity = new Amenity { Face = new Face(new[] { (-1, 6), (1, 6), (1, 8), (-1, 8) }.Select(p => new Point3D(p.Item1, p.Item2, 0)).ToList()) { Normal = new Vector(0, 0, 1) }, FileVersion = GetFileVersion() };
+                var calc = Create(CalculationType.AMENITY);
+                calc.BllObject = new AmenityBll();
+                ((AmenityBll)calc.BllObject).CreateGridPoints(amenity);
+                ((AmenityBll)calc.BllObject).CreateTriangles(amenity);
+                (amenity.LitAreas[CalculationType.AMENITY], amenity.ContourFaces) = (new DoubleArrayWrapper(new double[3]), Enumerable.Range(0, 21).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray());
+                var points = amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints).ToList();
+                points.ForEach(gp => (gp.Point.Z, gp.Results) = (amenity.CalculationHeight, new double[] { -1, -1 }));
+                var at = site;
+                at.Latitude = latitude;
+                project.WeatherInfo.LocationInfo = at;
+                try { Scene.Academic(() => calc.CalcAmenities(new List<Amenity> { amenity }, Both)); }
+                finally { project.WeatherInfo.LocationInfo = site; }
+                Assert.All(points, gp => Assert.Equal(minutes, gp.Results));
+                Assert.Equal(lit, amenity.LitAreas[CalculationType.AMENITY].Result.Take(2).Select(a => Math.Round(a, 6)));
+            }
+        }
+
+        [Fact]
         public void SkyComponent_ARayPassesOnThroughTwoTreesFacingEachOther()
         {
             // Half-transmitting trees 5 m in front of the window and 1.5 m behind it: a ray through

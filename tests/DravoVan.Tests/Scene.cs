@@ -144,15 +144,16 @@ namespace DravoVan.Tests
             protected override string GetInstallationFolder1() => Path.Combine(ProgramFilesFolder, "Autodesk", "ApplicationPlugins", "Brirolia.bundle", "Contents");
         }
 
-        /// <summary>A two-day weather file at 51.5 N, set as the project's climate file.</summary>
-        public static void Weather()
+        /// <summary>A weather file at 51.5 N, set as the project's climate file: sun in the records (hours ending) first to last
+        /// of each day given, by default 6 to 20 on 21 and 22 June.</summary>
+        public static void Weather(params (int Month, int Day, int First, int Last)[] days)
         {
             var path = Path.Combine(Job, "DravoVille.epw");
             var lines = new List<string> { "LOCATION,DravoVille,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" };
             for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
-            for (int d = 21; d < 23; d++)
+            foreach (var (m, d, a, b) in days.Length > 0 ? days : new[] { (6, 21, 6, 20), (6, 22, 6, 20) })
                 for (int h = 1; h <= 24; h++)
-                    lines.Add($"2021,6,{d},{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,0,0,1,2");
+                    lines.Add($"2021,{m},{d},{h},60,?,15,10,80,100000,0,0,300,{(h >= a && h <= b ? 400 : 0)},{(h >= a && h <= b ? 300 : 0)},{(h >= a && h <= b ? 150 : 0)},0,0,0,0,1,2");
             File.WriteAllLines(path, lines);
             DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.WeatherFilePath = path;
             DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(path);
