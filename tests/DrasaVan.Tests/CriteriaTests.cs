@@ -66,8 +66,9 @@ namespace DrasaVan.Tests
         [Fact]
         public void BreVsc_PassesOnTargetOrRatio_AndCountsRoll()
         {
+            // On a target is a pass: 27 of 40 (ratio 0.68), and 20 of 25 (0.8).
             var vsc = CalculationResults.GetInstance(CalculationType.VSC);
-            var wins = new List<ComputableEntity> { Win(30, 28), Win(30, 25), Win(30, 20), Win(-1, 20) };
+            var wins = new List<ComputableEntity> { Win(40, 27), Win(25, 20), Win(30, 20), Win(-1, 20) };
             Assert.Equal(new[] { 1, 1, 0, -1 }, wins.Select(w => vsc.GetResults(w).PassOrFail));
             Assert.Equal("NO", vsc.GetResults(wins[2]).YesOrNoText);
             Assert.Equal(2, vsc.GetResultCounts(wins, 1, false));
@@ -208,7 +209,8 @@ namespace DrasaVan.Tests
             string[] Texts() => results.Select(r => ((SDAResultDetails)r.GetResults(room)).AchievedCreditText).ToArray();
             room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { -1, -1, -1, -1, -1, -1 });
             Assert.Equal(new[] { "N/R", "N/R", "N/R" }, Texts());
-            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 16, 16, 0, 0, 0 });
+            // EN 17037's targets met exactly (300 lux over 8 of 16 m2, 100 lux over 15.2, 95 %) pass.
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 8, 15.2, 0, 0, 0 });
             Assert.Equal(new[] { "YES", "NO" }, Texts().Take(2));
             room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 0, 0, 0, 0, 0 });
             Assert.Equal("0", Texts()[2]);
@@ -260,9 +262,9 @@ namespace DrasaVan.Tests
             room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { 0, 0, 50, 50, 0, 0, 100, 100 });
             room.AverageDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 2, 2, 2 }) };
             room.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 1, 1 }) };
-            // A rooflit room takes the "Lit With Rooflights" row: the target over 95 % of the plane.
+            // A rooflit room takes the "Lit With Rooflights" row: the target over 95 % of the plane, met exactly here.
             Assert.Equal(0, df.GetResults(room).PassOrFail);
-            room.LitAreas[CalculationType.DF].Result[3] = 96;
+            room.LitAreas[CalculationType.DF].Result[3] = 95;
             Assert.Equal(1, df.GetResults(room).PassOrFail);
         }
 

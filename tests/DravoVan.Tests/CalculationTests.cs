@@ -172,12 +172,16 @@ namespace DravoVan.Tests
                 ((AmenityBll)calc.BllObject).CreateGridPoints(amenity);
                 var points = amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints).ToList();
                 points.ForEach(gp => (gp.Point.Z, gp.Results) = (amenity.CalculationHeight, new double[] { -1, -1 }));
-                // With colour banding (a project setting) the engines draw no pass contour, which has no slot for SHADOW.
+                // With colour banding (a project setting) the engines draw no pass contour, which has no slot for SHADOW. The
+                // amenity's contour counts its points on exactly 2 hours as lit ("at least two hours"): all 4 m2, then none.
                 var banding = project.AmenityColorBanding;
-                project.AmenityColorBanding = true;
+                project.AmenityColorBanding = type == CalculationType.SHADOW;
+                amenity.LitAreas[type] = new DoubleArrayWrapper(new double[3]);
+                amenity.ContourFaces = Enumerable.Range(0, 20).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray();
                 try { Scene.Academic(() => calc.CalcAmenities(new List<Amenity> { amenity }, Both)); }
                 finally { project.AmenityColorBanding = banding; crit.LoadDefaults(); }
                 Assert.All(points, gp => Assert.Equal(minutes, gp.Results));
+                if (type == CalculationType.AMENITY) Assert.Equal(new[] { 4.0, 0 }, amenity.LitAreas[type].Result.Take(2).Select(a => Math.Round(a, 3)));
             }
         }
 
