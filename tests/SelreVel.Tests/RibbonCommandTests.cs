@@ -796,14 +796,14 @@ namespace SelreVel.Tests
         }
 
         // Model tools: TriCommand draws the converted EXISTING model's triangles. In a project placed at large shared
-        // coordinates (the stand-in has no file key for it) the conversion moves the model near the origin by the
-        // translation point; the triangles are drawn back where the walls stand.
+        // coordinates, raised 1000 ft (the stand-in has no file key for it), the conversion moves the model near the origin by
+        // the translation point; the triangles are drawn back where the walls stand.
         [Fact]
         public void TriCommand_DrawsTheConvertedModelWhereItStandsInLargeCoordinates()
         {
             var doc = App.ActiveUIDocument.Document;
             var transform = typeof(ProjectLocation).GetField("transform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
-            transform.SetValue(doc.ActiveProjectLocation, Transform.CreateTranslation(new XYZ(50000, 0, 0)));
+            transform.SetValue(doc.ActiveProjectLocation, Transform.CreateTranslation(new XYZ(50000, 0, 1000)));
             try
             {
                 ZallaRia.DataAccessLayer.PointVectorExtensions.SetProjectTransformation(doc);
@@ -816,6 +816,8 @@ namespace SelreVel.Tests
                 Assert.NotEmpty(drawn);
                 // The group's extent in feet: the west wall's outer face and the neighbouring block start at x = 0, the block ends at x = 30.
                 Assert.Equal((0.0, 30.0), (Math.Round(drawn.Min(b => b.Min.X), 3), Math.Round(drawn.Max(b => b.Max.X), 3)));
+                // Up, from the floor's underside (z = -1) to the block's top (30): the translation point (W1's corner) keeps its 1003 ft height.
+                Assert.Equal((-1.0, 30.0), (Math.Round(drawn.Min(b => b.Min.Z), 3), Math.Round(drawn.Max(b => b.Max.Z), 3)));
                 Run("TriCommand", "2\n");
             }
             finally

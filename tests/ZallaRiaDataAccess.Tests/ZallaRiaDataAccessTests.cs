@@ -485,6 +485,43 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(4 * 4 * 0.3048 * 0.3048, glazing.Sum(t => t.Area()), 6);
         }
 
+        // The calculation's conversion of the EXISTING group holding W1 registered in a link placed 100 ft east, 50 ft north
+        // and 10 ft up and turned 90 degrees anticlockwise: W1's glass is placed by the link's transform, where its registered
+        // face stands (W1, x 6..10 ft and z 3..7 ft in the link's south wall y = 0, faces east at x = 100, y 56..60, z 13..17).
+        [Fact]
+        public void AGroupsWindowRegisteredInATurnedLinkIsGlazedWhereItsFaceStands()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "turnblock.txt"), house.Select(l => l.Replace("house.rvt", "turnblock.rvt")));
+            File.WriteAllLines(Path.Combine(dir, "turnhost.txt"), new[] { "Document title=\"turnhost.rvt\"", "Level 1 name=\"Level 1\" elevation=0", "Link 60 file=turnblock.txt" });
+            var hostDoc = uiApp.OpenAndActivateDocument(Path.Combine(dir, "turnhost.txt")).Document;
+            var turn = Transform.CreateTranslation(new XYZ(100, 50, 10));
+            turn.BasisX = XYZ.BasisY;
+            turn.BasisY = new XYZ(-1, 0, 0);
+            typeof(RevitLinkInstance).GetField("transform", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(hostDoc.GetElement(new ElementId(60)), turn);
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            var winId = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Windows").Single(id => (id.NativeObject as Window).Name == "W1");
+            conn.StartTransaction();
+            Assert.True(Dal<IWindowDal>("Window").Insert(new Window { Id = winId, IsFromLinkedModel = true, LinkedModelId = 60 }, conn));
+            var window = Dal<IWindowDal>("Window").SelectAll().Single();
+            new DrasaVan.BusinessLayer.GroupBll().Add("EXISTING", new List<ID> { window.Id, new ID(new ElementId(10)) { NativeObject = 60L } });
+            conn.CommitTransaction();
+            var triDal = Dal<ITriangulateDal>("Triangulate");
+            triDal.Initialize(Point3D.Zero, null, false, false, false, 0);
+
+            var tris = triDal.Triangulate("EXISTING", null, false).Cast<LightTriangle>().ToList();
+            Directory.Delete(dir, true);
+
+            var glass = tris.Where(t => t.EntityType == -1).SelectMany(t => new[] { t.P0, t.P1, t.P2 }).ToList();
+            Func<IEnumerable<(double X, double Y, double Z)>, double[]> box = ps => new[] { ps.Min(p => p.X), ps.Max(p => p.X), ps.Min(p => p.Y), ps.Max(p => p.Y), ps.Min(p => p.Z), ps.Max(p => p.Z) }.Select(v => Math.Round(v / 0.3048, 3)).ToArray();
+            Assert.Equal(new[] { 100.0, 100, 56, 60, 13, 17 }, box(window.Face.Vertecies.Select(v => (v.X, v.Y, v.Z))));
+            Assert.Equal(new[] { 100.0, 100, 56, 60, 13, 17 }, box(glass.Select(v => (v.X, v.Y, v.Z))));
+        }
+
         // The calculation's conversion of both groups: each group's glazing takes its own window material ids, in the
         // block ConverterClient.UpdateMaterialMaps replaces for that group (id / 100000 == group + 1), so the groups'
         // window materials (keyed GLASS<id> in the shared window section) neither clash nor go stale.
