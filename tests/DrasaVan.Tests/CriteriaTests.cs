@@ -311,6 +311,9 @@ namespace DrasaVan.Tests
             room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { 8, 8, 0, 0, 0, 0, 0, 0, 16, 1.8 });
             room.AverageDaylightFactor = room.MinDaylightFactor = room.MaxDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.BREEAM] = new DoubleArrayWrapper(new double[] { 0.018, 0.018 }) };
             Assert.Equal(1, df.GetResults(room).PassOrFail);
+            // The room's label after the run (TextBll) gives its proposed ADF.
+            typeof(CalculationResults).GetField("textDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(df, new Text().GetTransparentProxy());
+            Assert.Equal("DF ADF: 1.80 %|", df.GetResultLabel(room, new LabelDetails { proposed = true }));
         }
 
         [Fact]

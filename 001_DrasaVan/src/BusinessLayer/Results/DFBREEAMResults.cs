@@ -25,12 +25,12 @@ namespace DrasaVan.BusinessLayer.Results
 
         public override string GetResultToShow(DFResultDetails dfRD, GROUPS group)
         {
-            if (group == GROUPS.GROUP1)
+            if (group == GROUPS.EXISTING)
             {
                 return CreateLabel(dfRD.ADFEx, 0.0, "P2", "N/R") ?? "";
             }
 
-            if (group == GROUPS.GROUP2)
+            if (group == GROUPS.PROPOSED)
             {
                 return CreateLabel(dfRD.ADFPr, 0.0, "P2", "N/R") ?? "";
             }
