@@ -28,7 +28,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 
 		public Events Events { get; set; }
 
-		public bool WaldImgSaveLockNeeded;
+		public bool WaldImgSaveLockNeeded = true;
 
         public bool Abort { get; set; }
 
