@@ -661,7 +661,6 @@ namespace ZENVELOR.CommonForms.Service
                         // sorting and reporting.
                         uiBase.WindowBll.SetRoom(uiBase.RoomBll, windows, null, true);
                     }
-                    uiBase.WindowBll.Sort(windows, sortIndex);
                 }
                 else
                 {
@@ -687,7 +686,12 @@ namespace ZENVELOR.CommonForms.Service
                     WarnWindowWithNoRoomAttached(windows);
                 }
 
+                // Picked windows are sorted after the names missing from the sort lists are appended, as rooms are.
                 WarnNamesMissingFromList(windows.Cast<ComputableEntity>().ToList(), uiBase.WindowBll.WinIdsSortRef, "Window");
+                if (groupName == SelectedItem)
+                {
+                    uiBase.WindowBll.Sort(windows, sortIndex);
+                }
                 return windows;
             }
             catch (Exception ex)
