@@ -621,9 +621,9 @@ namespace SelteVel.Reports
                 // remaining rooms are still processed.
                 try
                 {
-                    RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.WorkingPlane, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.EXISTING, angle_1);
                     RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.NoSkyLine, angle_1);
-                    RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.WorkingPlane, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.EXISTING, angle_1);
                     RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.NoSkyLine, angle_1);
                 }
                 catch (Exception)

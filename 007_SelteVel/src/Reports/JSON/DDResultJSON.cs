@@ -68,8 +68,8 @@ namespace SelteVel.Reports.JSON
                     {
                         if (tempgroups.HasElement())
                         {
-                            if (tempgroups.Contains(GROUPS.RESIDENTIAL)) groups.Add(GROUPS.RESIDENTIAL);
-                            if (tempgroups.Contains(GROUPS.SLEEPING_ROOM)) groups.Add(GROUPS.SLEEPING_ROOM);
+                            if (tempgroups.Contains(GROUPS.NeighborOrPossible)) groups.Add(GROUPS.RESIDENTIAL);
+                            if (tempgroups.Contains(GROUPS.Designer)) groups.Add(GROUPS.SLEEPING_ROOM);
                         }
                     }
                 }
@@ -124,7 +124,7 @@ namespace SelteVel.Reports.JSON
                     {
                         // Element [1] of the index pair selects the slot in ContourIds; the count
                         // check that follows guards against rooms holding fewer contour slots.
-                        int existingContourIndex = Room.GetContourArrayIndex(CalculationType.DD, GROUPS.RESIDENTIAL)[1];
+                        int existingContourIndex = Room.GetContourArrayIndex(CalculationType.DD, GROUPS.EXISTING)[1];
                         if (room.ContourIds.HasElement() && room.ContourIds.Count() > existingContourIndex)
                         {
                             if (room.ContourIds[existingContourIndex].Ids.HasElement())

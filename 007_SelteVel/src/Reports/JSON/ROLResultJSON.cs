@@ -73,12 +73,12 @@ namespace SelteVel.Reports.JSON
                     List<GROUPS> groups = rooms[0].Tag as List<GROUPS>;
                     if (groups.HasElement())
                     {
-                        if (groups.Contains(GROUPS.CALC_GROUP_A))
+                        if (groups.Contains(GROUPS.NeighborOrPossible))
                         {
                             calcGroups.Add(GROUPS.CALC_GROUP_A);
                         }
 
-                        if (groups.Contains(GROUPS.CALC_GROUP_B))
+                        if (groups.Contains(GROUPS.Designer))
                         {
                             calcGroups.Add(GROUPS.CALC_GROUP_B);
                         }
@@ -170,7 +170,7 @@ namespace SelteVel.Reports.JSON
                         // Element [1] of the contour index array picks the slot in
                         // room.ContourIds; the bounds check below keeps rooms with fewer slots
                         // from throwing.
-                        int gAIndex = Room.GetContourArrayIndex(CalculationType.ROL, GROUPS.CALC_GROUP_A)[1];
+                        int gAIndex = Room.GetContourArrayIndex(CalculationType.ROL, GROUPS.EXISTING)[1];
                         if (room.ContourIds.HasElement() && room.ContourIds.Count() > gAIndex &&
                             room.ContourIds[gAIndex].Ids.HasElement())
                         {
