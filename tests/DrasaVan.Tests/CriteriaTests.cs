@@ -439,6 +439,18 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void Rol_LabelNamesRolAndWeighsTheLostZones()
+        {
+            // TextBll's label after a ROL run: a 4 x 4 m room lit whole, 4 m2 left lit. In sq ft (quarter 43.06):
+            // first and second zones lost whole, the remainder folded into the second (half or less lit): 43.06 + 86.11 / 2.
+            var room = NewRoom();
+            room.LitAreas[CalculationType.ROL] = new DoubleArrayWrapper(new double[] { 16, 4 });
+            var rol = CalculationResults.GetInstance(CalculationType.ROL);
+            typeof(CalculationResults).GetField("textDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(rol, new Text().GetTransparentProxy());
+            Assert.Equal("ROL Ex: 100 %|ROL Pr: 25 %|EFZ: 86.11 sq ft|", rol.GetResultLabel(room, new LabelDetails { existing = true, proposed = true }));
+        }
+
+        [Fact]
         public void View_RoomDepthIsMeasuredFromAWallWindowWhenARoofLightComesFirst()
         {
             // The CSV View report's Room Depth column (CsvReport.CreateView); a roof light has no depth (Room.GetRoomDepth).

@@ -80,7 +80,7 @@ namespace DrasaVan.BusinessLayer.Results
             bool showFailures = ld.showFailures;
             bool hidePrefixes = ld.hidePrefixes;
             string ret = "";
-            string resultType = (calcType == CalculationType.ROLBRE ? "ROL" : "ROL DF");
+            string resultType = (calcType == CalculationType.ROL ? "ROL" : "ROL DF");
             var r = ent as Room;
             // This forces square feet before GetResults runs, so the areas in the label match the
             // "sq ft" suffix.
