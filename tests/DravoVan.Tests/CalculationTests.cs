@@ -546,6 +546,9 @@ namespace DravoVan.Tests
             calc.CalcRooms(new List<Room> { room }, Both);
             Assert.Empty(calc.EntityErrorList);
             Assert.All(room.AreaGridPoints, gp => Assert.InRange(gp.Results[8], 11, 15));
+            // Nothing lies near the window, so each point's view through it (sky + obstruction + ground,
+            // added up by image rows run in parallel) totals the same solid angle in both groups.
+            Assert.All(room.AreaGridPoints, gp => Assert.Equal(gp.Results[1] + gp.Results[3] + gp.Results[5], gp.Results[2] + gp.Results[4] + gp.Results[6], 9));
         }
 
         [Fact]

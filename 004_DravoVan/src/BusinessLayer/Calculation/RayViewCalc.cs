@@ -357,8 +357,8 @@ namespace DravoVan.BusinessLayer.Calculation
             LightVector oclr = isFalseColor ? new LightVector(-1) : new LightVector(1.0f, 0.75f, 0.0f);
             object lockObj = new object();
             // Each worker thread accumulates into its own AreaDistances, which is merged into cda
-            // under the lock once per thread, so no lock is taken per pixel. Writes to gp.Results
-            // inside the loop are not covered by this lock.
+            // under the lock once per thread; the point's solid-angle sums in gp.Results, shared by
+            // all rows, are added under the same lock.
             Parallel.For(0, Height, () => new AreaDistances(true), (int j, ParallelLoopState loopState, AreaDistances subResults) =>
             {
                 int ofs = j * Width;
@@ -409,7 +409,7 @@ namespace DravoVan.BusinessLayer.Calculation
                         subResults.areas[5] += sa;
                         // A miss is sky: its solid angle goes into areas[4] (sky) and areas[5]
                         // (total view) and into the result slot exOrPr + 1.
-                        gp.Results[exOrPr + 1] += sa;
+                        lock (lockObj) gp.Results[exOrPr + 1] += sa;
 
                         if (withImg)
                         {
@@ -436,7 +436,7 @@ namespace DravoVan.BusinessLayer.Calculation
                             if (sect.Thing.Tag == "GROUND")
                             {
                                 // nothing between ground and viewer...
-                                gp.Results[exOrPr + 5] += sa;   // out view for both foot and eye
+                                lock (lockObj) gp.Results[exOrPr + 5] += sa;   // out view for both foot and eye
 
                                 if (withImg)
                                 {
@@ -462,7 +462,7 @@ namespace DravoVan.BusinessLayer.Calculation
 
                                 // The solid angle of an obstruction goes to exOrPr + 3 (eye) and
                                 // is binned by distance. Sky and ground go to +1 and +5 instead.
-                                gp.Results[exOrPr + 3] += sa;   // out view for eye
+                                lock (lockObj) gp.Results[exOrPr + 3] += sa;   // out view for eye
 
                                 SetAngleDist(dst, sa, subResults);
 
