@@ -380,6 +380,8 @@ namespace SelreVel.Tests
                 Func<string, double> texture = n => ((Autodesk.Revit.DB.Visual.AssetPropertyDouble)((Autodesk.Revit.DB.Visual.Asset)diffuse.GetConnectedProperty(0)).FindByName(n)).Value;
                 Assert.Equal(-texture("texture_RealWorldScaleX") / 2, texture("texture_RealWorldOffsetX"), 3);
                 Assert.Equal(-texture("texture_RealWorldScaleY") / 2, texture("texture_RealWorldOffsetY"), 3);
+                // It covers the 19 ft (228 in) room less the regulation's perimeter offset each side (DF, DI: 0.5 m, 188.63 in).
+                Assert.Equal(228 - 2 * sent.GridpointMinDistFromRoomPerimeter / 0.0254, texture("texture_RealWorldScaleX"), 2);
                 new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_ALL", false, info, RenderingMethod.CPU, false, regulation) });
                 App.RaiseIdling();
                 Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements(), e => e.Name == material.Name);

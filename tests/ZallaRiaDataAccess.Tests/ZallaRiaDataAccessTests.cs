@@ -717,6 +717,9 @@ namespace ZallaRiaDataAccess.Tests
             Assert.True(winDal.GetBelowUpperCenter(w1, 5 * 0.3048));
             Assert.Equal(4 * 0.3048, w1.BelowCenter.Z, 6);
             Assert.Equal(6 * 0.3048, w1.UpperCenter.Z, 6);
+            // Its minimum box (Qualavik's cill and size) starts at the cill, 3 ft, and goes up to the head: 4 ft high.
+            winDal.CalcMinBoundingBox(new List<Window> { w1 });
+            Assert.Equal((0.9144, 1.2192), (Math.Round(w1.Face.BoundingBoxMin.BottomLeft.Z, 6), Math.Round(w1.Height, 6)));
         }
 
         // SELLARIOLabel on a room of a linked model, run again (TextBll.CreateRoomLabel -> Insert, then Update): the
