@@ -725,6 +725,76 @@ namespace SelreVel.Tests
             Assert.DoesNotContain(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => images.Contains(e.Name) || e.Name == loss);
         }
 
+        // A pitched mass (its ridge east-west, 45 degree slopes, away from the model) as a Revit amenity: on 21 March 11:00-12:59 at
+        // 51.5 N, 0 E, GMT the sun stands 37 to 38.5 degrees up, no more than 20 degrees off south, above the south slope's plane and
+        // below the north slope's: the amenity engine (on the program's sun positions, as the Academic product) gives each point
+        // of the south slope 120 minutes and each of the north slope none; a point without its face's normal counted every sun.
+        [Fact]
+        public void AmenityEngine_OnAPitchedRevitAmenityLightsOnlyTheSouthSlope()
+        {
+            var doc = App.ActiveUIDocument.Document;
+            DirectShape mass;
+            using (var t = new Transaction(doc, "Mass"))
+            {
+                t.Start();
+                var (a, b, c) = (new XYZ(0, 40, 0), new XYZ(0, 60, 0), new XYZ(0, 50, 10));
+                mass = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_Mass));
+                mass.SetShape(new List<GeometryObject> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(new List<Autodesk.Revit.DB.Curve> { Autodesk.Revit.DB.Line.CreateBound(a, b), Autodesk.Revit.DB.Line.CreateBound(b, c), Autodesk.Revit.DB.Line.CreateBound(c, a) }) }, XYZ.BasisX, 20) });
+                t.Commit();
+            }
+            var crit = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.AMENITY, Regulations.BRE);
+            var current = typeof(Helper).GetField("current", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var host = current.GetValue(null);
+            try
+            {
+                var amenityBll = (AmenityRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitAmenityRegisterBll"), true);
+                Console.SetIn(new StringReader(mass.Id + "\n"));
+                var picked = Ui.EntityBll.GetEntitiesFromCommand("Select Floor or Mass for Amenity Registration.", FilterType.Amenity).Single();
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                Assert.True(amenityBll.Add(new Amenity { Id = picked, Name = "Pitch", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, null, false, transaction));
+                Ui.GroupBll.Add("AG_P", new List<ID> { picked }, false);
+                transaction.CommitTransaction();
+                var models = Convert(false);
+                var service = new Service();
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.EXISTING, "AG_P", false, new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+                App.RaiseIdling();
+                var amenity = service.Sent.Amenities.Single();
+                crit.GetType().GetField("CalcDateMin").SetValue(crit, new DateTime(2010, 3, 21, 11, 0, 0));
+                crit.GetType().GetField("CalcDateMax").SetValue(crit, new DateTime(2010, 3, 21, 12, 59, 0));
+                var calc = DrasaVan.BusinessLayer.Calculation.CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.AMENITY, Regulations.BRE, 90, 90);
+                calc.JobFolder = service.Sent.BriroliaDir;
+                models.ForEach(calc.LoadScene);
+                calc.BllObject = new DrasaVan.BusinessLayer.AmenityBll();
+                current.SetValue(null, new Academic());
+                calc.CalcAmenities(service.Sent.Amenities, service.Sent.RenderingGroups);
+                current.SetValue(null, host);
+                var ridge = (amenity.AreaGridPoints.Min(p => p.Point.Y) + amenity.AreaGridPoints.Max(p => p.Point.Y)) / 2;
+                Assert.All(amenity.AreaGridPoints, p => Assert.Equal(p.Point.Y < ridge ? 120 : 0, p.Results[0]));
+                // The next idle turn puts the passing share of the whole area on the amenity: the south slope, 20 ft by 10 ft x sqrt 2.
+                service.Sent.IsComplete = true;
+                service.JobDone(service.Sent);
+                App.RaiseIdling();
+                Assert.Equal(200 * Math.Sqrt(2) * 0.3048 * 0.3048, Ui.AmenityBll.GetAll().Single(x => x.Id.SerializableId == picked.SerializableId).LitAreas[CalculationType.AMENITY].Result[0], 6);
+            }
+            finally
+            {
+                current.SetValue(null, host);
+                crit.LoadDefaults();
+                using (var t = new Transaction(doc, "Delete")) { t.Start(); Ui.GroupBll.Delete("AG_P"); doc.Delete(mass.Id); t.Commit(); }
+            }
+        }
+
+        /// <summary>The Revit helper as the Academic product, which positions the sun itself where the Revit product asks EvdeFen's pipe.</summary>
+        class Academic : Helper
+        {
+            protected override string ProviderConfigFolder => "DaylightForRevit";
+            protected override string GetDalProvider1() => "Revit";
+            protected override Product GetProductName1() => Product.Academic;
+            protected override string GetProductNameStr() => "Revit";
+            protected override string GetInstallationFolder1() => Path.Combine(ProgramDataFolder, "Autodesk", "ApplicationPlugins", "ZallaRiaBrirolia.bundle", "Contents", "Brirolia");
+        }
+
         // Rights of light and daylight distribution: the ROL and DD tasks carry no sky; the next idle turn draws the room's
         // existing sky visibility (set by hand: lit in the room's northern half, away from its south windows) as the
         // room's result image, the room's north in the image's top rows, coloured as the task's legend colours lit and unlit.
