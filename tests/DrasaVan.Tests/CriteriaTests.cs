@@ -212,6 +212,9 @@ namespace DrasaVan.Tests
             // EN 17037's targets met exactly (300 lux over 8 of 16 m2, 100 lux over 15.2, 95 %) pass.
             room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 8, 15.2, 0, 0, 0 });
             Assert.Equal(new[] { "YES", "NO" }, Texts().Take(2));
+            // 100 lux over 15.1 m2 (94 %) misses the minimum target: NO though the 300 lux target is met.
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 8, 15.1, 0, 0, 0 });
+            Assert.Equal("NO", Texts()[0]);
             room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 0, 0, 0, 0, 0 });
             Assert.Equal("0", Texts()[2]);
         }
@@ -389,7 +392,7 @@ namespace DrasaVan.Tests
                 // 1.04, walls 14.1 below and 15.9 above): 1.04 x 0.7 x (40 / 30.1 + (40 Rfw + 5 Rcw) / 36) = 1.3466, with
                 // Rcw = (11.2 + 0.5 x 15.9) / 31.9, Rfw = (4.8 + 0.5 x 14.1) / 30.1. The sum is 1.5524 (the upper part measured from
                 // the working plane instead gave 2.0017, and the same room after its update to the floor gives 1.5524).
-                Assert.Equal(1.5524, room.Windows[0].AdfPr, 4);
+                Assert.Equal((1.5524, 1.5524), (Math.Round(room.Windows[0].AdfEx, 4), Math.Round(room.Windows[0].AdfPr, 4)));
                 // A whole window 1 to 2 m above the floor: its centre 1.5 m up, as in a room saved now (1.92, not the
                 // 2.43 of a centre 0.65 m above the working plane).
                 room.Windows[0] = new Window { Room = room, Face = new Face(new List<Point3D> { new Point3D(1, 0, 1), new Point3D(3, 0, 1), new Point3D(3, 0, 2), new Point3D(1, 0, 2) }) { Normal = new Vector(0, -1, 0) },
@@ -531,6 +534,9 @@ namespace DrasaVan.Tests
             var amenity = new Amenity { Face = NewRoom(size: 10).Face };
             amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[] { 60, 55, 100 });
             Assert.Equal("Pass", SolidResultsFactory.GetInstance(CalculationType.AMENITY, Regulations.NOREG).GetSolidColor(GROUPS.BOTH, amenity, null, LegendMode.PassFail).DisplayName);
+            // 49 of 100 m2 lit (under half) keeps 0.82 of the existing 60: the ratio alone passes.
+            amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[] { 60, 49, 100 });
+            Assert.Equal(1, CalculationResults.GetInstance(CalculationType.AMENITY, Regulations.SELLARIO).GetResultDetails(amenity, false).PassOrFail);
             // An amenity never run reads -1 for both lit areas: its P/E ratio (the reports' ratio cell) is N/A (-1), not 1.
             amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[] { -1, -1, 100 });
             Assert.Equal(-1, CalculationResults.GetInstance(CalculationType.AMENITY, Regulations.SELLARIO).GetResultDetails(amenity, false).Ratio);
