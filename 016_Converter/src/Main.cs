@@ -16,6 +16,7 @@ namespace Converter
         [CommandMethod("SOLMBS")]
         public void StrtConvert()
         {
+            BridaNex.Helper.SetDefaultThreadNumberDecimalSeparator();
             Autodesk.AutoCAD.ApplicationServices.Document doc = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
             Autodesk.AutoCAD.EditorInput.Editor ed = doc.Editor;
           
