@@ -63,7 +63,7 @@ namespace SelteVel.Reports
                     {
                         this.projNo = value;
                     }
-                    if (key.Contains("date") && DateTime.TryParse(value, out var date))
+                    if (key.Contains("date") && (DateTime.TryParseExact(value, ReportSettings.Instance.TagDateFormat, null, System.Globalization.DateTimeStyles.None, out var date) || DateTime.TryParse(value, out date)))
                     {
                         this.projectDate = date;
                     }
