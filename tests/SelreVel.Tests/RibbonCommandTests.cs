@@ -1434,6 +1434,34 @@ namespace SelreVel.Tests
             }
         }
 
+        // Modify room pane (opened, which stops at the licence check; then the register business layer's update its view model
+        // calls, as the view model names WPF types): room 101 moved from building Current to Annex takes its windows W1 and W2
+        // with it, as the export of the registered entities lists them.
+        [Fact]
+        public void ModifyRoom_MovedToAnotherBuildingTakesItsWindowsWithIt()
+        {
+            void Move(string building)
+            {
+                var room = Ui.RoomBll.GetAll().Single();
+                Ui.RoomBll.GetWindows(room);
+                var old = room.UniqueId;
+                room.BuildingName = building;
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                RoomRegisterBll.GetInstance().Update(room, old, Ui.GetTranslationPoint(room.Face.Vertecies[0]), false, false, transaction);
+                transaction.CommitTransaction();
+            }
+            Run("OpenModifyDialogCommand");
+            Move("Annex");
+            try
+            {
+                Run("ExportRoomsWindows");
+                var exported = SerializationHelper.ProtoBufHelper.DeSerialize<ServiceDetails>(Path.Combine(Dir, "house_Brirolia", "registeredEntities.ent"));
+                Assert.Equal(new[] { "Annex", "Annex", "Annex" }, exported.Rooms.Select(r => r.BuildingName).Concat(exported.Windows.Select(w => w.BuildingName)));
+            }
+            finally { Move("Current"); }
+        }
+
         // Modify window pane: a window without a room link (as a curtain panel's: its room finds it by its level) whose floor
         // name the pane overrode is still its room's window in the room's ADF task, prepared after the next command's start.
         [Fact]

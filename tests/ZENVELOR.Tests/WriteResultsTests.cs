@@ -178,6 +178,19 @@ namespace ZENVELOR.Tests
                 Assert.Equal(1, load.LoadCalculatedResult(false));
                 Assert.Single(ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(room.LayerId, sd.Calc_Type, GROUPS.EXISTING)));
             }
+            // A proposed BREEAM DF written after the existing one (ADF 3 %, maximum 5 %), then the existing task (run with no
+            // proposed DF) loaded again: its proposed maximum comes back with its proposed ADF, both N/R in the DF report.
+            var later = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
+            (later.AverageDaylightFactor[Regulations.BREEAM].Result[1], later.MaxDaylightFactor[Regulations.BREEAM].Result[1]) = (0.03, 0.05);
+            ui.RoomBll.WriteResults(new List<Room> { later }, CalculationType.DF, Regulations.BREEAM);
+            var loadDf = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);
+            loadDf.SetTaskDetails(new List<TaskDetails> { new TaskDetails { CalculationType = CalculationType.DF, IsComplete = true, ServiceDetails = sent[1] } });
+            Assert.Equal(1, loadDf.LoadCalculatedResult(false));
+            var export = new ZENVELOR.CommonForms.Service.ReportExportService(ui);
+            Export(ui, export, true, (CalculationType.DF, Regulations.BREEAM));
+            var rows = File.ReadAllLines(Path.Combine(export.reportDir, $"{ui.EntityBll.ModelName}-DF-BREEAM.csv")).Select(l => l.Split(',')).ToList();
+            var (head, r1) = (rows[0], rows.Single(r => r.Length > 2 && r[2] == "R1"));
+            Assert.Equal(("N/R", "N/R"), (r1[Array.IndexOf(head, "Avg DF Proposed")], r1[Array.IndexOf(head, "Max DF Proposed")]));
         }
 
         // The report preview's window palette lists the ADF diagram DravoVan drew for a room's window: an ADF task
