@@ -901,6 +901,46 @@ namespace SelreVel.Tests
             }
         }
 
+        // Labels in two views: an amenity labelled in the 3D view, then in the Level 1 plan, has one label in each view (the
+        // 3D view's stored label was loaded as one to add, so each later label run or run's label update copied it again).
+        [Fact]
+        public void LabelForm_LabelsTheAmenityInASecondViewWithoutCopyingTheFirstViewsLabel()
+        {
+            var doc = App.ActiveUIDocument.Document;
+            var v3d = App.ActiveUIDocument.ActiveView;
+            var amenityBll = (AmenityRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitAmenityRegisterBll"), true);
+            Console.SetIn(new StringReader("20\n"));
+            var picked = Ui.EntityBll.GetEntitiesFromCommand("Select Floor or Mass for Amenity Registration.", FilterType.Amenity).Single();
+            // The floor, unless the amenity results test has registered it already.
+            Func<Amenity> amenity = () => Ui.AmenityBll.GetAll().SingleOrDefault(a => a.Id.SerializableId == picked.SerializableId);
+            var mine = amenity() == null;
+            if (mine)
+                using (var t = new Transaction(doc, "Amenity")) { t.Start(); Assert.True(amenityBll.Add(new Amenity { Id = picked, FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, null, false)); t.Commit(); }
+            void Raise(object o, string on) => o.GetType().GetMethod(on, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { typeof(EventArgs) }, null).Invoke(o, new object[] { EventArgs.Empty });
+            try
+            {
+                foreach (var view in new[] { v3d, (Autodesk.Revit.DB.View)doc.GetElement(new ElementId(6)) })
+                {
+                    App.ActiveUIDocument.ActiveView = view;
+                    var form = (System.Windows.Forms.Form)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.Controls.RevitLabelFrm"), Ui);
+                    Raise(form, "OnLoad");
+                    ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Name == "rdbtn_Amnt")).Checked = true;
+                    ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_EntityRef")).Checked = ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Text == "AMENITY")).Checked = true;
+                    Raise(Controls(form).Single(c => c.Name == "button_SelectAll"), "OnClick");
+                    Raise(Controls(form).Single(c => c.Name == "button_AddLabels"), "OnClick");
+                    App.RaiseIdling();
+                    form.Dispose();
+                }
+                Assert.Equal(new[] { 6L, 7L }, new FilteredElementCollector(doc).OfClass(typeof(TextNote)).Cast<TextNote>().Where(n => n.Text.StartsWith(amenity().Name + "\u000B")).Select(n => (long)n.OwnerViewId.Value).OrderBy(v => v));
+            }
+            finally
+            {
+                App.ActiveUIDocument.ActiveView = v3d;
+                if (mine)
+                    using (var t = new Transaction(doc, "Unregister")) { t.Start(); amenityBll.Delete(amenity()); t.Commit(); }
+            }
+        }
+
         static IEnumerable<System.Windows.Forms.Control> Controls(System.Windows.Forms.Control control) =>
             control.Controls.Cast<System.Windows.Forms.Control>().SelectMany(c => new[] { c }.Concat(Controls(c)));
 
@@ -1616,6 +1656,14 @@ namespace SelreVel.Tests
             Assert.Equal("SELLARIO_WindowTag2024", Family(w1));
             // W1's middle on the wall's outer face (x 6..10, y 0, z 3..7), then 2.5 ft and the dialog's 0.5 m (1.6404 ft) out to the south.
             Assert.True(new XYZ(8, -2.5 - 0.5 / 0.3048, 5).IsAlmostEqualTo(w1.TagHeadPosition));
+            // Clear Labels' window and room items take the tags off again (they find them by their tag types' names).
+            form = (System.Windows.Forms.Form)Activator.CreateInstance(form.GetType(), Ui);
+            Raise(form, "OnLoad");
+            foreach (var item in new[] { "tsmItem_ClearWinLabels_Click", "tsmItem_ClearRoomLabels_Click" })
+                form.GetType().GetMethod(item, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { null, EventArgs.Empty });
+            App.RaiseIdling();
+            form.Dispose();
+            Assert.Empty(new[] { typeof(IndependentTag), typeof(Autodesk.Revit.DB.Architecture.RoomTag) }.SelectMany(t => new FilteredElementCollector(doc).OfClass(t).ToElements()));
         }
     }
 }

@@ -112,6 +112,7 @@ namespace Autodesk.Revit.DB.Architecture
     public class RoomTag : SpatialElementTag
     {
         internal ElementId roomId = ElementId.InvalidElementId;
+        public override string Name { get => Document?.GetElement(typeId)?.Name ?? base.Name; set => base.Name = value; }
         public Room Room => Document.GetElement(roomId) as Room;
         public ElementId TaggedLocalRoomId => roomId;
     }

@@ -251,6 +251,8 @@ namespace Autodesk.Revit.DB
             return t;
         }
         internal ElementId taggedId = ElementId.InvalidElementId;
+        /// <summary>A tag is named by its type, as in Revit (the plug-in clears its labels by their tag types' names).</summary>
+        public override string Name { get => Document?.GetElement(typeId)?.Name ?? base.Name; set => base.Name = value; }
         public ElementId TaggedLocalElementId => taggedId;
         public ICollection<ElementId> GetTaggedLocalElementIds() => new List<ElementId> { taggedId };
         public XYZ TagHeadPosition { get; set; } = XYZ.Zero;
