@@ -809,6 +809,9 @@ namespace ZallaRia.DataAccessLayer
                         var sellarioText = SelectBy(sellarioTextId.Value, conn);
                         if (sellarioText != null)
                         {
+                            // The stored label stands in the document already: a label run that does
+                            // not rebuild it (another view's "Ref-" key) modifies it, not adds a copy.
+                            sellarioText.CreateMode = OperationMode.Modify;
                             entity.Texts.Add(sellarioTextId.Key, sellarioText);
                         }
                         else
