@@ -328,6 +328,46 @@ namespace SelreVel.Tests
             ReportSettings.Instance.CalcRoomSunlights = true;
         }
 
+        // Convert: the glass of a registered window in the Radiance model (winsmaterial.rad, which oconv and the engines read)
+        // is its transmittance back to the normal one (/ 0.91), times its frame factor and its maintenance factor: W1 with
+        // T 0.68, frame 0.8 and loss 0.1 (exposure 0.5, vertical) is 0.68 / 0.91 x 0.8 x 0.95 = 0.567912, Radiance glass
+        // transmissivity 0.619119. Dropping the / 0.91 or the maintenance factor passed every test.
+        [Fact]
+        public void Convert_GivesARegisteredWindowsGlassItsTransmittanceFrameFactorAndLoss()
+        {
+            var windowBll = (WindowRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
+            void Set(double t, double gm, double loss, int type)
+            {
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                var w1 = Ui.WindowBll.GetAll().Single(w => w.Name == "W1");
+                (w1.GlazingTransmitance, w1.GlazeMulitplier, w1.DaylightLoss, w1.ExposureMultiplierType) = (t, gm, loss, type);
+                windowBll.Update(w1, w1.UniqueId, false, transaction);
+                transaction.CommitTransaction();
+                ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+            }
+            var before = Ui.WindowBll.GetAll().Single(w => w.Name == "W1");
+            var (t0, gm0, loss0, type0) = (before.GlazingTransmitance, before.GlazeMulitplier, before.DaylightLoss, before.ExposureMultiplierType);
+            Set(0.68, 0.8, 0.1, 1);
+            try
+            {
+                Convert(true);
+                var glass = File.ReadAllText(Directory.GetFiles(Path.Combine(Dir, "house_Brirolia"), "winsmaterial.rad", SearchOption.AllDirectories).Single());
+                Assert.Contains("void glass m200001\n0\n0\n4 0.619119 0.619119 0.619119 1.520000", glass.Replace("\r", ""));
+            }
+            finally { Set(t0, gm0, loss0, type0); }
+        }
+
+        // Query Revit Material For Face: the picked face's material, its element's category and the reflectance the
+        // conversion gives it (the colour 150, 80, 60 decoded by gamma 1 / 0.45: 0.308, 0.076, 0.04); no test ran the command.
+        [Fact]
+        public void QueryMaterialCommand_ShowsThePickedFacesMaterialCategoryAndReflectance()
+        {
+            var (result, output) = Run("QueryMaterialCommand", "10/0\n");
+            Assert.Equal(Result.Succeeded, result);
+            Assert.Contains("Material: Brick\nCategory: Walls\nReflectance: 0.308, 0.076, 0.04", output.Replace("\r", ""));
+        }
+
         // Room results: BREEAM DF, EN 17037 sDA, BREEAM daylight illuminance and view tasks on the RG_ALL rooms
         // in the EXISTING model, computed by DravoVan through the Radiance stand-in (on PATH and as the Radiance bin folder;
         // DF tasks need epw2wea) on the model as the calculation dialog's Convert leaves it (the Radiance sky
