@@ -549,6 +549,7 @@ namespace BraneNo.Autocad
                 var modelDetails = ProtoBufHelper.DeSerializeX<ModelDetails>(modelFilePath);
                 if(modelDetails == null)
                     return;
+                modelDetails.AssetDir = docAssetFolder;
 
                 // The cast yields null if the scene is not a Grid, and then Initialize throws into
                 // the catch.

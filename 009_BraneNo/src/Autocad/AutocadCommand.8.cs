@@ -39,6 +39,7 @@ namespace BraneNo.Autocad
                     return;
                 }
 
+                scene.AssetDir = braneNo.EntityBll.DocumentAssetsFolder;
                 var acc = new AccelerateBll();
                 // The loaded scene is cast to Grid, so any other acceleration structure gives null
                 // and ends up at the failure message below. A Grid with no filled cells is treated
