@@ -55,6 +55,11 @@ namespace DravoVan.Tests
             // The ADF engine takes the sky component of each window of the room.
             Create(CalculationType.ADF).CalcRooms(new List<Room> { Scene.Room(w) }, Both);
             Assert.Equal(new[] { w.SkyComponents[0], w.SkyComponents[1] }, new[] { w.SkyComponents[6], w.SkyComponents[7] });
+            // Cut by a working plane 1.5 m up (split-window ADF), the part below (centre 1.25 m up) has its existing and
+            // proposed sky in slots 4 and 5, the part above (2 m) in 6 and 7: by hand 37.92, 14.26, 39.62 and 15.45.
+            new WindowBll().GetBelowUpperCenter(w, 1.5);
+            Create(CalculationType.ADF).CalcRooms(new List<Room> { Scene.Room(w) }, Both);
+            Assert.All(new[] { 37.92, 14.26, 39.62, 15.45 }.Zip(w.SkyComponents.Skip(4), (h, sc) => sc - h), d => Assert.InRange(d, -1, 1));
         }
 
         [Fact]
@@ -71,21 +76,26 @@ namespace DravoVan.Tests
         }
 
         [Fact]
-        public void Adf_RoofLightRunForOneGroupKeepsTheOtherGroupsStoredValue()
+        public void RoofLight_AnAdfRunForOneGroupKeepsTheOtherGroupsStoredValueAndAVscRunAddsEachGroupsHalves()
         {
             // A roof light (horizontal, 3 m up) is traced facing +Y and -Y and the halves summed;
             // a task for the proposed group only must leave the existing slot the drawing stored.
             Scene.Load(2, 12);
-            var pts = new List<Point3D> { new Point3D(-0.5, -2, 3), new Point3D(0.5, -2, 3), new Point3D(0.5, -1, 3), new Point3D(-0.5, -1, 3) };
-            var roof = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D> { pts[0], pts[3], pts[2], pts[1] }) } };
-            roof.LoadDefaultValues();
-            roof.Face.Normal = new Vector(0, 0, 1);
-            roof.CalcCalculationPoint();
+            var roof = Scene.RoofLight();
             roof.SkyComponents = new double[] { -1, -1, -1, -1, -1, -1, 5, -1 };
             var room = Scene.Room(roof);
             Create(CalculationType.ADF).CalcRooms(new List<Room> { room }, new List<GROUPS> { GROUPS.PROPOSED });
             Assert.Equal(5, roof.SkyComponents[6]);
-            Assert.InRange(roof.SkyComponents[7], 1, 200);
+            // Proposed 50 (facing -Y, open) + 42.24 (facing +Y, the 12 m block stands 9 m above the roof light 11.5 m out).
+            Assert.InRange(roof.SkyComponents[7] - 92.24, -1, 1);
+            // So must a VSC task (slots 0 and 1); one of both groups adds each group's two halves in its own slot: existing
+            // 50 + 50 (open sky), proposed 92.24.
+            roof.SkyComponents[0] = 5;
+            Create(CalculationType.VSC).CalcWindows(new List<Window> { roof }, new List<GROUPS> { GROUPS.PROPOSED });
+            Assert.Equal(5, roof.SkyComponents[0]);
+            Create(CalculationType.VSC).CalcWindows(new List<Window> { roof }, Both);
+            Assert.InRange(roof.SkyComponents[0] - 100, -1, 1);
+            Assert.InRange(roof.SkyComponents[1] - 92.24, -1, 1);
         }
 
         [Fact]
@@ -106,9 +116,12 @@ namespace DravoVan.Tests
             foreach (var image in new[] { true, false })
             {
                 section.CreateAPSHImage = image;
-                var (south, north) = (Scene.Window(0, -1), Scene.Window());
-                try { Create(CalculationType.APSH).CalcWindows(new List<Window> { south, north }, Both); }
+                var (south, north, roof) = (Scene.Window(0, -1), Scene.Window(), Scene.RoofLight());
+                try { Create(CalculationType.APSH).CalcWindows(new List<Window> { south, north, roof }, Both); }
                 finally { section.CreateAPSHImage = true; }
+                // The roof light 3 m up (traced facing north and south, the halves added) has all 15 past the fin and over the
+                // 2 m block; the 12 m block hides 5:30, 18:30 and 19:30 (10.8, 11.2 and 5.1 m up where they reach its face): 12, 80 %.
+                Assert.Equal((100, 80), (roof.SunlightSummerExisting, roof.SunlightSummerProposed));
                 Assert.InRange(north.SunlightSummerExisting, 1, south.SunlightSummerExisting - 1);
                 // The sun stands at 5:30 to 19:30 on 21 and 22 June at 51.5 N, 15 positions a day. The north window faces
                 // those north of east and west: 5:30 and 6:30 (111 and 100 degrees east of south), behind the fin, and 17:30,
@@ -518,6 +531,31 @@ namespace DravoVan.Tests
             var view = Scene.Room(Scene.Window());
             Create(CalculationType.View).CalcRooms(new List<Room> { view }, Both);
             Assert.All(view.AreaGridPoints, gp => Assert.Equal(gp.Results[8], gp.Results[7], 2)); // distance to the wall
+        }
+
+        [Fact]
+        public void SkyVisibility_ADualAspectRoomAddsTheSkyOfItsWindowsOnEachSide()
+        {
+            // A room with windows facing north and south (dual aspect, as the register marks it): each point adds the sky seen
+            // through the windows north of it and through those south of it. The south one faces a 10 m wall 0.5 m out, so
+            // the existing lit area is still all 12 m2, from the sky the north window shows over the 2 m block.
+            Scene.Load(2, 12, (m, t) =>
+            {
+                int n = m.Vertices.Count;
+                foreach (var (x, z) in new[] { (-5.0, 0.0), (5.0, 0.0), (5.0, 10.0), (-5.0, 10.0) })
+                    m.Vertices.Add(new LightVector(x, -4.5, z));
+                t.Add(new LightTriangle(n, n + 1, n + 2, m));
+                t.Add(new LightTriangle(n, n + 2, n + 3, m));
+            });
+            var (room, south) = (Scene.Room(Scene.Window()), Scene.Window(0, -1, wallY: -4));
+            (south.Room, room.LitAreas[CalculationType.DD]) = (room, new DoubleArrayWrapper(new double[2]));
+            room.Windows.Add(south);
+            room.SetDualAspect();
+            var calc = Create(CalculationType.DD);
+            calc.BllObject = new RoomBll();
+            calc.CalcRooms(new List<Room> { room }, Both);
+            Assert.True(room.GeoAspect);
+            Assert.Equal(12, room.LitAreas[CalculationType.DD].Result[0], 1);
         }
 
         [Fact]

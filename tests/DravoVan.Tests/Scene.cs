@@ -79,14 +79,14 @@ namespace DravoVan.Tests
             }
         }
 
-        /// <summary>A window 1 m wide, 1.5 m high, on a vertical wall, facing the direction (x, y), its centre moved along the wall by shift (to its left seen from outside).</summary>
-        public static Window Window(double x = 0, double y = 1, double width = 1, double shift = 0)
+        /// <summary>A window 1 m wide, 1.5 m high, on a vertical wall (through y = wallY), facing the direction (x, y), its centre moved along the wall by shift (to its left seen from outside).</summary>
+        public static Window Window(double x = 0, double y = 1, double width = 1, double shift = 0, double wallY = 0)
         {
             var n = new Vector(x, y, 0);
             var side = new Vector(y, -x, 0);
             var pts = new List<Point3D>();
             foreach (var (s, z) in new[] { (-0.5, 1.0), (0.5, 1.0), (0.5, 2.5), (-0.5, 2.5) })
-                pts.Add(new Point3D(side.X * (s * width + shift), side.Y * (s * width + shift), z));
+                pts.Add(new Point3D(side.X * (s * width + shift), side.Y * (s * width + shift) + wallY, z));
             // The data layer lays the minimum box corners out as bottom-left, top-left, top-right, bottom-right.
             var w = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D> { pts[0], pts[3], pts[2], pts[1] }) } };
             w.LoadDefaultValues();
@@ -97,6 +97,17 @@ namespace DravoVan.Tests
             return w;
         }
     
+        /// <summary>A 1 m square roof light 3 m up over (0, -1.5), facing up.</summary>
+        public static Window RoofLight()
+        {
+            var pts = new List<Point3D> { new Point3D(-0.5, -2, 3), new Point3D(0.5, -2, 3), new Point3D(0.5, -1, 3), new Point3D(-0.5, -1, 3) };
+            var roof = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D> { pts[0], pts[3], pts[2], pts[1] }) } };
+            roof.LoadDefaultValues();
+            roof.Face.Normal = new Vector(0, 0, 1);
+            roof.CalcCalculationPoint();
+            return roof;
+        }
+
         /// <summary>A 3 x 4 m room behind the window (y &lt; 0, turned by rotation radians about the origin), gridded at 1 m as the register command grids it.</summary>
         public static Room Room(Window w, double rotation = 0)
         {
