@@ -1696,6 +1696,10 @@ namespace SelreVel.Tests
             Assert.Equal("SELLARIO_WindowTag2024", Family(w1));
             // W1's middle on the wall's outer face (x 6..10, y 0, z 3..7), then 2.5 ft and the dialog's 0.5 m (1.6404 ft) out to the south.
             Assert.True(new XYZ(8, -2.5 - 0.5 / 0.3048, 5).IsAlmostEqualTo(w1.TagHeadPosition));
+            // Register room with Add Labels then gives the rooms it registered their reference labels (AddRoomRefOnly): room
+            // 101's stays, under its view's own key ("Ref-<view>" on Revit, which it deleted as not "Ref").
+            using (var t = new Transaction(doc, "Register")) { t.Start(); new DrasaVan.BusinessLayer.TextBll().AddRoomRefOnly(Ui.RoomBll.GetAll().ToList()); t.Commit(); }
+            Assert.Equal("101", Assert.Single(new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.Architecture.RoomTag)).Cast<Autodesk.Revit.DB.Architecture.RoomTag>()).Room.Number);
             // Clear Labels' window and room items take the tags off again (they find them by their tag types' names).
             form = (System.Windows.Forms.Form)Activator.CreateInstance(form.GetType(), Ui);
             Raise(form, "OnLoad");

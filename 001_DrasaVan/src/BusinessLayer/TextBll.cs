@@ -535,7 +535,7 @@ namespace DrasaVan.BusinessLayer
 
                 foreach (var item in room.Texts)
                 {
-                    if (item.Key != "Ref")
+                    if (!item.Key.StartsWith("Ref"))
                     {
                         toDelete.Add(item.Key);
                     }
