@@ -199,6 +199,35 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void Shadow_CountsEveryMinuteOfAWinterDayTheSunIsUpBehindTheBlockAndNoneOfTheNight()
+        {
+            // At 33.9 S, 0 E, GMT on 21 June the sun is up from 07:10 to 16:53, 584 of the criterion's 1081 minutes (03:00 to
+            // 21:00), rising 61 degrees east of north and 32.65 degrees up at noon, due north: from a 2 x 1 m amenity on the ground
+            // 1 to 2 m south of the block each ray meets the block's south face at most 2 x tan 32.65 = 1.28 m up (3.6 m east of the
+            // point at sunrise), under both blocks: 584 minutes of shadow on every point, existing and proposed, 132 of them under
+            // 11.5 degrees (07:10-08:15, 15:48-16:53). The 497 night minutes are no shadow, though their rays meet the ground.
+            Scene.Load(2, 12);
+            Scene.Weather();
+            var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
+            var (site, banding) = (project.WeatherInfo.LocationInfo, project.AmenityColorBanding);
+            var at = site;
+            at.Latitude = -33.9;
+            (project.WeatherInfo.LocationInfo, project.ApshWeatherData, project.AmenityColorBanding) = (at, true, true);
+            var crit = project.GetAssessmentCriteria(CalculationType.SHADOW, Regulations.BRE);
+            crit.GetType().GetField("CalcDateMin").SetValue(crit, new DateTime(2010, 6, 21, 3, 0, 0));
+            crit.GetType().GetField("CalcDateMax").SetValue(crit, new DateTime(2010, 6, 21, 21, 0, 0));
+            var amenity = new Amenity { Face = new Face(new[] { (-1, 8), (1, 8), (1, 9), (-1, 9) }.Select(p => new Point3D(p.Item1, p.Item2, 0)).ToList()) { Normal = new Vector(0, 0, 1) }, FileVersion = GetFileVersion() };
+            var calc = Create(CalculationType.SHADOW);
+            calc.BllObject = new AmenityBll();
+            ((AmenityBll)calc.BllObject).CreateGridPoints(amenity);
+            var points = amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints).ToList();
+            points.ForEach(gp => (gp.Point.Z, gp.Results) = (amenity.CalculationHeight, new double[] { -1, -1 }));
+            try { Scene.Academic(() => calc.CalcAmenities(new List<Amenity> { amenity }, Both)); }
+            finally { (project.WeatherInfo.LocationInfo, project.AmenityColorBanding) = (site, banding); crit.LoadDefaults(); }
+            Assert.All(points, gp => Assert.Equal(new[] { 584.0, 584 }, gp.Results));
+        }
+
+        [Fact]
         public void SunlightExposure_CountsTheMinutesOfSunAboveTheSitesLowestAltitudeOnTheTestDay()
         {
             // On 21 March 2020 (the project's test day; declination 0) at 51.5 N, 0 E, GMT the sun is at least 12 degrees up (the
