@@ -129,6 +129,7 @@ public class BridaNexTests
         var tri = Dal<DrasaVan.DataAccessLayer.ITriangulateDal>("Triangulate");
         tri.Initialize(DrasaVan.DataAccessLayer.Framework.Point3D.Zero, null, false, false, false, 0);
         var tris = tri.Triangulate(Helper.GROUPS.PROPOSED.ToString(), null, true);
+        Assert.Equal(2, tris.Count(t => t.MaterialIndex == 300001)); // PROPOSED is 2: its first window is (2 + 1) x 100000 + 1
 
         var shadow = (ZENVELOR.Client.RenderShadow)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(ZENVELOR.Client.RenderShadow));
         shadow.ApplyProposedColor(tris.ToArray(), 300000);

@@ -25,6 +25,7 @@ public class TdrDelayTests
     [Theory]
     [InlineData("8", 8)]
     [InlineData("0", 2)]
+    [InlineData("1", 2)]
     [InlineData("abc", 20)]
     [InlineData("", 20)]
     public void TdrSetsTheDelayUnderTheGraphicsDriversKey(string number, int expected)

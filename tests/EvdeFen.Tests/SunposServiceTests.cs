@@ -26,6 +26,7 @@ namespace EvdeFen.Tests
                 ref zenith, ref azimuth180, ref azimuth, ref incidence, ref transit, ref sunrise, ref sunset);
             Assert.Equal(50.1116, zenith, 0.01);
             Assert.Equal(194.3402, azimuth, 0.01);
+            Assert.Equal(14.3402, azimuth180, 0.01); // westward from south: SunLocation's sun dots take this one
             Assert.Equal(25.187, incidence, 0.01);
             Assert.InRange(sunrise, 6.19, 6.23);
 

@@ -53,12 +53,16 @@ namespace IxdaTia.Tests
 
         // FloorFilter opens on the saved choice of the layout (B1, floor L01, existing LitAREA): the
         // layers of that building, floor, group and result stay thawed, the others are frozen, the
-        // one the user left current too (layer 0 is made current, as the form's 3D view buttons do).
-        [Fact]
-        public void FloorFilter_AppliesTheSavedFilterOfTheLayout()
+        // one the user left current too (layer 0 is made current, as the form's 3D view buttons do). The no-sky
+        // line's contours are drawn on ..._EXISTINGNoSkyLine (RoomBll.ContourLayerSuffix for DD). Match Full Names
+        // off (the default), an xref's layer holding the name (SITE|B1_L01_...) stays thawed too.
+        [Theory]
+        [InlineData(CalculationType.LitAREA, "LITAREA")]
+        [InlineData(CalculationType.NSLitAREA, "NOSKYLINE")]
+        public void FloorFilter_AppliesTheSavedFilterOfTheLayout(CalculationType results, string suffix)
         {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
-            var layers = new[] { "B1_L01_EXISTINGLITAREA", "B1_L01_WALL", "B1_L01_PROPOSEDLITAREA", "B1_L02_EXISTINGLITAREA", "3D_EXISTING_BUILDING" };
+            var layers = new[] { "B1_L01_EXISTING" + suffix, "B1_L01_WALL", "B1_L01_PROPOSED" + suffix, "B1_L02_EXISTING" + suffix, "3D_EXISTING_BUILDING", "SITE|B1_L01_EXISTING" + suffix };
             File.WriteAllLines(file, layers.Select(l => "Layer " + l + " 1"));
             Application.DocumentManager.CloseAll();
             var doc = Application.DocumentManager.Open(file);
@@ -68,7 +72,7 @@ namespace IxdaTia.Tests
             var xml = Path.Combine(entBll.DocumentSettingsFolder, "filter.xml");
             XMLSerializeHelper.Serialize<List<FloorFilterData>>(new List<FloorFilterData> { new FloorFilterData {
                 LayoutName = "Model", BuildingsName = new List<string> { "B1" }, FloorsName = new List<string> { "L01" },
-                Group = "Existing", Results = CalculationType.LitAREA } }, xml);
+                Group = "Existing", Results = results } }, xml);
 
             new AutocadCommand().FloorFilter();
             var form = System.Windows.Forms.Application.OpenForms["FloorFilter"];
@@ -77,7 +81,7 @@ namespace IxdaTia.Tests
             {
                 var table = (LayerTable)tr.GetObject(doc.Database.LayerTableId, OpenMode.ForRead);
                 var frozen = layers.Prepend("0").Select(l => ((LayerTableRecord)tr.GetObject(table[l], OpenMode.ForRead)).IsFrozen);
-                Assert.Equal(new[] { false, false, false, true, true, true }, frozen);
+                Assert.Equal(new[] { false, false, false, true, true, true, false }, frozen);
             }
 
             // Another tiled viewport in model space keeps the model's entry: floor L02 picked next is saved under "Model".
@@ -88,7 +92,7 @@ namespace IxdaTia.Tests
             Application.SetSystemVariable("CVPORT", (short)2);
             var saved = XMLSerializeHelper.Deserialize<List<FloorFilterData>>(xml).Single(f => f.LayoutName == "Model");
             Assert.Equal(new[] { "L02" }, saved.FloorsName);
-            Assert.Equal(CalculationType.LitAREA, saved.Results);
+            Assert.Equal(results, saved.Results);
         }
 
         // FloorFilter's Reset Settings shows the options of the settings it restores, so an Update

@@ -46,6 +46,7 @@ public class UpdateHelperTests
             new DLLDetails("TelbeVia.exe", folder, "", false, true) { Version = version, NewVersionAvailable = newer });
         Assert.True(isNew(self, "0.1", true));
         Assert.False(isNew(self, "0.1", false));
+        Assert.False(isNew(self, "0.0", true));
         Assert.False(isNew("/elsewhere", "0.1", true));
         Assert.True(isNew("/elsewhere", "1.0", false));
     }
@@ -73,6 +74,9 @@ public class UpdateHelperTests
         using (var writer = new StreamWriter(zip.CreateEntry("Sub/B.txt").Open()))
             writer.Write("B");
 
+        string installed = Path.Combine(root, "Library", "Application Support", "SELLARIO Software", "DaylightForAutocad");
+        Directory.CreateDirectory(Path.Combine(installed, "2024"));
+        File.WriteAllText(Path.Combine(installed, "2024", "SELLARIOA.txt"), "old"); // replaced, its backup removed
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
@@ -89,8 +93,8 @@ public class UpdateHelperTests
             server.Kill();
             Assert.Equal(0, update.ExitCode);
         }
-        string installed = Path.Combine(root, "Library", "Application Support", "SELLARIO Software", "DaylightForAutocad");
         Assert.Equal("A", File.ReadAllText(Path.Combine(installed, "2024", "SELLARIOA.txt")));
+        Assert.False(File.Exists(Path.Combine(installed, "2024", "SELLARIOA.txt.bak")));
         Assert.Equal("B", File.ReadAllText(Path.Combine(installed, "2024", "Sub", "B.txt")));
         Assert.StartsWith("Software is now updated", File.ReadAllText(Path.Combine(installed, "Temp Files", "TempDlls", "telbeviar.txt")));
         // The release notes mark the installed plug-in's release, not a later one its number prefixes.

@@ -63,13 +63,16 @@ namespace ZallaRiaDataAccess.Tests
             var w1 = RegisterWindows(winDal).Single(w => w.Name == "W1");
             w1.SkyComponents[0] = 12.5;
             w1.SkyComponents[1] = 20.25;
+            w1.SunlightExposure = new[] { 7.5, 2.5 };
 
             conn.StartTransaction();
-            winDal.WriteResults(new List<Window> { w1 }, CalculationType.VSC, Regulations.NONE, false);
+            foreach (var type in new[] { CalculationType.VSC, CalculationType.SE })
+                winDal.WriteResults(new List<Window> { w1 }, type, Regulations.NONE, false);
             conn.CommitTransaction();
 
             var read = winDal.SelectAll().Single(w => w.Name == "W1");
             Assert.Equal(new[] { 12.5, 20.25 }, read.SkyComponents.Take(2));
+            Assert.Equal(new[] { 7.5, 2.5 }, read.SunlightExposure);
         }
 
         // A modify pane's update after the results were written (the whole window, room and amenity written again): each keeps
@@ -104,9 +107,10 @@ namespace ZallaRiaDataAccess.Tests
         }
 
         // A room's DF and sDA results to EN 17037 written back (kept on the room element) and read again: each lit area
-        // comes back in its own slot (DF minimum-target existing/proposed 6/7, sDA target/minimum-target 1/2).
+        // comes back in its own slot (DF minimum-target existing/proposed 6/7, sDA target/minimum-target 1/2); so do DF to
+        // BS EN 17037's existing lit area (4), BREEAM's calculation area (8) and ASE's existing (0).
         [Fact]
-        public void RoomResultsOfDfAndSdaToEn17037AreReadBackInTheirOwnSlots()
+        public void RoomLitAreaResultsWrittenBackAreReadInTheirOwnSlots()
         {
             var roomDal = Dal<IRoomDal>("Room");
             var room = new Room { Id = new ID(new ElementId(30)) };
@@ -114,15 +118,17 @@ namespace ZallaRiaDataAccess.Tests
             conn.StartTransaction();
             Assert.True(roomDal.Insert(room, conn));
             room = roomDal.SelectAll().Single();
-            foreach (var type in new[] { CalculationType.DF, CalculationType.SDA })
+            foreach (var (type, regulation) in new[] { (CalculationType.DF, Regulations.EN17037), (CalculationType.SDA, Regulations.EN17037),
+                (CalculationType.DF, Regulations.BS_EN17037), (CalculationType.DF, Regulations.BREEAM), (CalculationType.ASE, Regulations.LEED) })
             {
                 for (int i = 0; i < room.LitAreas[type].Result.Length; i++) room.LitAreas[type].Result[i] = i;
-                roomDal.WriteResults(new List<Room> { room }, type, Regulations.EN17037);
+                roomDal.WriteResults(new List<Room> { room }, type, regulation);
             }
             conn.CommitTransaction();
 
             var read = roomDal.SelectAll().Single().LitAreas;
             Assert.Equal((6.0, 7.0, 1.0, 2.0), (read[CalculationType.DF].Result[6], read[CalculationType.DF].Result[7], read[CalculationType.SDA].Result[1], read[CalculationType.SDA].Result[2]));
+            Assert.Equal((4.0, 8.0, 0.0), (read[CalculationType.DF].Result[4], read[CalculationType.DF].Result[8], read[CalculationType.ASE].Result[0]));
         }
 
         [Fact]
