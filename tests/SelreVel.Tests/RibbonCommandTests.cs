@@ -942,7 +942,9 @@ namespace SelreVel.Tests
         }
 
         // Labels in two views: an amenity labelled in the 3D view, then in the Level 1 plan, has one label in each view (the
-        // 3D view's stored label was loaded as one to add, so each later label run or run's label update copied it again).
+        // 3D view's stored label was loaded as one to add, so each later label run or run's label update copied it again),
+        // its result in it: the dialog's first use (nothing saved yet) kept its hidden Annotative box unticked, so the result
+        // went to a note of its own under one key for every view, in the 3D view.
         [Fact]
         public void LabelForm_LabelsTheAmenityInASecondViewWithoutCopyingTheFirstViewsLabel()
         {
@@ -965,13 +967,13 @@ namespace SelreVel.Tests
                     var form = (System.Windows.Forms.Form)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.Controls.RevitLabelFrm"), Ui);
                     Raise(form, "OnLoad");
                     ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Name == "rdbtn_Amnt")).Checked = true;
-                    ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_EntityRef")).Checked = ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Text == "AMENITY")).Checked = true;
+                    ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_EntityRef")).Checked = ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_Proposed")).Checked = ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Text == "AMENITY")).Checked = true;
                     Raise(Controls(form).Single(c => c.Name == "button_SelectAll"), "OnClick");
                     Raise(Controls(form).Single(c => c.Name == "button_AddLabels"), "OnClick");
                     App.RaiseIdling();
                     form.Dispose();
                 }
-                Assert.Equal(new[] { 6L, 7L }, new FilteredElementCollector(doc).OfClass(typeof(TextNote)).Cast<TextNote>().Where(n => n.Text.StartsWith(amenity().Name + "\u000B")).Select(n => (long)n.OwnerViewId.Value).OrderBy(v => v));
+                Assert.Equal(new[] { 6L, 7L }, new FilteredElementCollector(doc).OfClass(typeof(TextNote)).Cast<TextNote>().Where(n => n.Text.StartsWith(amenity().Name + "\u000BAmn: ")).Select(n => (long)n.OwnerViewId.Value).OrderBy(v => v));
             }
             finally
             {

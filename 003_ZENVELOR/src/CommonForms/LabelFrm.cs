@@ -1037,10 +1037,6 @@ namespace ZENVELOR.CommonForms
                     checkBox_HorizontalText.Checked = labelDetails.horizontal;
                     checkBox_ShowMedianDFSDA.Checked = labelDetails.showDFSDAMedian;
                     checkBox_ShowAreaDFSDA.Checked = labelDetails.showDFSDAArea;
-
-                    // Subclasses can override options after loading, for example to hide ones they
-                    // do not support.
-                    OnLoadDetailsFixOptions();
                 }
                 else if (entityType == EntityType.Room)
                 {
@@ -1052,6 +1048,10 @@ namespace ZENVELOR.CommonForms
                 {
                     textBox_Offset.Text = windowLabelOffset.ToString();
                 }
+
+                // Subclasses can override options after loading, saved or not, for example to hide
+                // ones they do not support.
+                OnLoadDetailsFixOptions();
             }
             catch (Exception ex)
             {
