@@ -40,12 +40,14 @@ namespace ZallaRiaDataAccess.Tests
             read.CalculationType = CalculationType.DD;
             Assert.Equal(read.Face.Vertecies[0].Z + 0.7, read.CalculationHeight, 6);
 
-            // Modify saves the room type on the room's Department; the room is read back with it.
+            // Modify saves the room type on the room's Department, and its ADF values; the room is read back with them.
             read.RoomType = "Bedroom";
+            (read.CeilingReflectance, read.WallReflectance, read.FloorReflectance, read.BelowWPFactor, read.CeilingHeight) = (0.81, 0.57, 0.22, 0.18, 2.77);
             conn.StartTransaction();
             roomDal.Update(read, conn);
             conn.CommitTransaction();
-            Assert.Equal("Bedroom", roomDal.SelectAll().Single().RoomType);
+            var back = roomDal.SelectAll().Single();
+            Assert.Equal(("Bedroom", 0.81, 0.57, 0.22, 0.18, 2.77), (back.RoomType, back.CeilingReflectance, back.WallReflectance, back.FloorReflectance, back.BelowWPFactor, back.CeilingHeight));
         }
     }
 }

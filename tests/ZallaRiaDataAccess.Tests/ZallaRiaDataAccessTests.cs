@@ -54,6 +54,14 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(4 * 4 * 0.3048 * 0.3048, windows[0].Area, 6);
             Assert.NotEmpty(doc.GetElement(new ElementId(40)).GetEntitySchemaGuids());
             Assert.Empty(doc.GetElement(new ElementId(30)).GetEntitySchemaGuids());
+
+            // The glazing, factors and offsets the modify pane sets are stored on W1 and read back.
+            (windows[0].GlazingTransmitance, windows[0].ADFOffset, windows[0].VSCHeightAboveFL, windows[0].SpecialExposureMultiplier, windows[0].DaylightLoss) = (0.61, 0.234, 1.37, 1.9, 0.07);
+            conn.StartTransaction();
+            Dal<IWindowDal>("Window").Update(windows[0], conn);
+            conn.CommitTransaction();
+            var w1 = Dal<IWindowDal>("Window").SelectAll().Single(w => w.Name == "W1");
+            Assert.Equal((0.61, 0.234, 1.37, 1.9, 0.07), (w1.GlazingTransmitance, w1.ADFOffset, w1.VSCHeightAboveFL, w1.SpecialExposureMultiplier, w1.DaylightLoss));
         }
 
         [Fact]
