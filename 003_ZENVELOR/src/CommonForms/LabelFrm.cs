@@ -958,6 +958,7 @@ namespace ZENVELOR.CommonForms
                     proposed = checkBox_Proposed.Checked,
                     font = comboBox_Font.Text,
                     showFailures = checkBox_ShowFailures.Checked,
+                    hidePrefixes = checkBox_HidePrefixes.Checked,
                     room_hz = checkBox_RoomSolids.Checked,
                     extraRoomRefLabel = checkBox_ExtraRoomRefLabel.Checked,
                     roomRef = checkBox_WinRoomRef.Checked,
@@ -1033,6 +1034,7 @@ namespace ZENVELOR.CommonForms
 
                     checkBox_Annotative.Checked = labelDetails.annotative;
                     checkBox_ShowFailures.Checked = labelDetails.showFailures;
+                    checkBox_HidePrefixes.Checked = labelDetails.hidePrefixes;
 
                     checkBox_HorizontalText.Checked = labelDetails.horizontal;
                     checkBox_ShowMedianDFSDA.Checked = labelDetails.showDFSDAMedian;
