@@ -124,7 +124,11 @@ namespace ZENVELOR.GetEntity
                     typeName = "GetSDA";
                     break;
                 case CalculationType.DD:
+                case CalculationType.Depravity:
                     typeName = string.Format("Get{0}", CalculationType.ROL);
+                    break;
+                case CalculationType.Visualisation:
+                    typeName = string.Format("Get{0}", CalculationType.VSC);
                     break;
                 case CalculationType.RoomSunlight:
                 case CalculationType.RoomSunlight2014:

@@ -19,14 +19,14 @@ namespace BraneNo.Autocad
 	{
 		/// <summary>
 		/// Writes the triangles of a model group to {model}_{group}.obj in the export folder, shifted
-		/// like the JSON results, one object per source entity (its tag). Entities whose tag is the
+		/// like the JSON results, one object per source entity (its tag). Entities whose handle is the
 		/// handle of a window exported with its results are left out, as the viewer draws those.
 		/// </summary>
 		private void AlroNexExportGroupToObj(GROUPS group, HashSet<string> windowHandleIds, Point3D shiftCoordinate)
 		{
 			try
 			{
-				var ents = new TriangulateBll().Triangulate(group.ToString(), null, true, MaterialLibrary.Instance, shiftCoordinate);
+				var ents = new TriangulateBll().Triangulate(uiBase.GroupBll.GetEntities(group.ToString()).Where(id => !windowHandleIds.Contains(id.HandleId)).ToArray(), null, MaterialLibrary.Instance, shiftCoordinate, true);
 				if (ents == null || ents.Count == 0)
 					return;
 				var obj = new StringBuilder();
