@@ -724,6 +724,32 @@ namespace ZENVELOR.Tests
                 Assert.Equal(CameraType.Perspective, ((ComboBox)frm.Controls.Find("cmb_CameraType", true).Single()).SelectedValue);
         }
 
+        // The render form reopened on a neighbourhood study shows the group it was closed on (Existing, the second of
+        // Neighbourhood, Existing), the one its Render button renders: closing stores it, the form read it nowhere.
+        [Fact]
+        public void Render_form_reopened_keeps_the_render_group()
+        {
+            var ui = Ui();
+            ui.GroupBll.Add("NEIGHBOURHOOD", new List<ID> { ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities()[3] }, false);
+            ProjectDetails.Instance.NeighbourAnalysis = true;
+            try
+            {
+                using (var frm = LoadRenderForm(ui))
+                {
+                    ((ComboBox)frm.Controls.Find("comboBox_RenderGroup", true).Single()).SelectedItem = GROUPS.EXISTING;
+                    frm.GetType().GetMethod("OnFormClosed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frm, new object[] { new FormClosedEventArgs(CloseReason.UserClosing) });
+                }
+                using (var frm = LoadRenderForm(ui))
+                    Assert.Equal(GROUPS.EXISTING, ((ComboBox)frm.Controls.Find("comboBox_RenderGroup", true).Single()).SelectedItem);
+            }
+            finally
+            {
+                ProjectDetails.Instance.NeighbourAnalysis = false;
+                ProjectDetails.Update();
+                ui.GroupBll.Delete("NEIGHBOURHOOD");
+            }
+        }
+
         // The render form reopened keeps the shadow study dates picked under the "21 March" option (10 April): the
         // option restored with them no longer puts its 21 March over them, which the shadow render then took (a method
         // and camera type picked, as closing saves the inputs only with both).

@@ -36,7 +36,7 @@ namespace ZENVELOR.CommonForms
                 if (!Initialize())
                     return;
 
-                uiBase.PopulateRenderingGroups(comboBox_RenderGroup, GROUPS.NONE);
+                uiBase.PopulateRenderingGroups(comboBox_RenderGroup, Settings.Instance.ConfigSection.Raytracing.RenderingGroup);
 
                 if (comboBox_RenderGroup.Items.Count == 0)
                 {
