@@ -196,9 +196,14 @@ namespace ZENVELOR.Tests
 
         // Export (the work behind the export dialog): the rooms picked with Select go to the
         // service, which reads their registered windows (with the VSC results they hold) from the
-        // drawing and has SelteVel write the default Excel VSC/APSH report into the job's Reports.
-        [Fact]
-        public void Export_service_writes_the_VSC_report_of_the_selected_rooms()
+        // drawing and has SelteVel write the default Excel VSC/APSH report into the job's Reports; Lumina's,
+        // Qualavik's and CybeNia's VSC writers read the rooms' windows too (their sheets had no window rows).
+        [Theory]
+        [InlineData("default")]
+        [InlineData("lumina")]
+        [InlineData("qualavik solsaren")]
+        [InlineData("cybenia")]
+        public void Export_service_writes_the_VSC_report_of_the_selected_rooms(string provider)
         {
             var ui = Ui();
             var sw = CaptureConsole();
@@ -207,14 +212,14 @@ namespace ZENVELOR.Tests
             Helper.CopyFilesRecursively(new DirectoryInfo(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ReportTemplates")), new DirectoryInfo(Helper.GetReportTemplatesFolder()));
             // Names missing from the sort lists are warned about, unless the user turned that off.
             Settings.Instance.MessageSection.DisplayMessages[MessageSection.Functions.Report_MissingNamesFromList] = false;
-            var service = new ReportExportService(ui);
+            var service = new ReportExportService(ui) { CurrentReportProvider = provider };
+            Array.ForEach(Directory.GetFiles(service.reportDir), File.Delete);
             service.AddEntitiesToDictionary(service.GetKey(CalculationType.VSC, Regulations.BRE, service.SelectedItem), ui.RoomBll.GetAll().ToComputableEntity());
             // Started off the test's synchronisation context, as from the dialog's command, so the
             // export's continuations run while the test waits for its closing message.
             System.Threading.Tasks.Task.Run(() => service.ExportReport(true, false, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.VSC, Regulations.BRE) { GroupName = service.SelectedItem } }));
-            var report = Path.Combine(service.reportDir, ui.EntityBll.ModelName + "-VSC-APSH.xlsx");
             for (int i = 0; i < 200 && !sw().Contains("Report exported"); i++) System.Threading.Thread.Sleep(100);
-            Assert.True(File.Exists(report), sw());
+            var report = Directory.GetFiles(service.reportDir, "*VSC*.xlsx").Single();
             // The window's existing VSC (30) is on the report's sheet.
             using (var zip = System.IO.Compression.ZipFile.OpenRead(report))
                 Assert.Contains(zip.Entries, e => e.FullName.StartsWith("xl/worksheets/") && new StreamReader(e.Open()).ReadToEnd().Contains("<x:v>30</x:v>"));

@@ -303,6 +303,9 @@ namespace SelteVel.Reports
             List<Window> windows = ents.OfType<Window>().ToList();
 
             bool calcRoomSunlights = ReportSettings.Instance.CalcRoomSunlights;
+            // Rooms handed in (the export hands the VSC rooms with their windows loaded) report their windows.
+            if (calcRoomSunlights && windows.HasNoElement())
+                windows = ents.OfType<Room>().SelectMany(r => r.Windows).ToList();
 
             OpenReport(AddGroupName(reportDelegatesDict.ContainsKey(CalculationType.VSC) ? CalculationType.VSC : CalculationType.APSH, "VSC-APSH"), SelfTest);
 

@@ -93,6 +93,10 @@ namespace SelteVel.Reports
             // We don't care about self tests for VSC
             // because there is no other source of VSC state available
             var windows = wins.OfType<Window>().ToList();
+            // Rooms handed in (the export hands the VSC rooms with their windows loaded) report
+            // their windows, as CreateAPSH does.
+            if (ReportSettings.Instance.CalcRoomSunlights && windows.HasNoElement())
+                windows = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
 
             if (NeighbourTest)
             {

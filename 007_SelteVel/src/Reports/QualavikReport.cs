@@ -579,11 +579,14 @@ namespace SelteVel.Reports
         #region VSC
 
         /// <summary>
-        /// Only Window entities are used here. Anything else in the list is dropped by OfType.
+        /// Rooms handed in (the export hands the VSC rooms with their windows loaded) report their
+        /// windows, as CreateAPSH does.
         /// </summary>
         private void CreateVSC(List<ComputableEntity> windows)
         {
             List<Window> windowList = windows.OfType<Window>().ToList();
+            if (ReportSettings.Instance.CalcRoomSunlights && windowList.HasNoElement())
+                windowList = windows.OfType<Room>().SelectMany(r => r.Windows).ToList();
             int sheetIndex = this.ExcelSheetIndicesByCalcType["VSC"];
             int sheetColourCodedIndex = this.ExcelSheetIndicesByCalcType["VSC-ColorCoded"];
             int summaryIndex = this.ExcelSheetIndicesByCalcType["VSC-Summary-EXvsPR"];
