@@ -26,7 +26,7 @@ namespace BraneNo.Autocad
 		{
 			try
 			{
-				var ents = new TriangulateBll().Triangulate(uiBase.GroupBll.GetEntities(group.ToString()).Where(id => !windowHandleIds.Contains(id.HandleId)).ToArray(), null, MaterialLibrary.Instance, shiftCoordinate, true);
+				var ents = new TriangulateBll().Triangulate(uiBase.GroupBll.GetEntities(group.ToString()).Where(id => !windowHandleIds.Contains(id.HandleId)).ToArray(), null, MaterialLibrary.Instance, shiftCoordinate);
 				if (ents == null || ents.Count == 0)
 					return;
 				var obj = new StringBuilder();
