@@ -475,6 +475,38 @@ namespace ZENVELOR.Tests
             ui.GroupBll.Delete("RG_R8");
         }
 
+        // Rights of light, existing only: CalculationService prepares the ROL task on RG_R1, DravoVan traces it with the room
+        // logic it draws the contours with and WriteResult, as on JobDone, stores the existing lit area: all of the 4 x 3 m room
+        // (its back corner sees sky between the 2 m wall 10 m away, 5 deg up, and W1's head, 25 deg up: far over 0.2 %), and the
+        // proposed slot as stored (5).
+        [Fact]
+        public void WriteResult_stores_an_existing_only_ROL_run_and_keeps_the_proposed_lit_area()
+        {
+            var ui = Ui();
+            ConvertToRadiance(ui);
+            ui.GroupBll.Add("RG_R1", new List<ID> { ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities()[0] }, false);
+            InstallDravoVanBehindAWall();
+            var r1 = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
+            r1.LitAreas[CalculationType.ROL].Result[1] = 5;
+            ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.ROL, Regulations.BRE);
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            var service = new Service(ui);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.ROL, GROUPS.EXISTING, "RG_R1", true,
+                new CalculationInfo(CalculationType.ROL, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+            timer.Dispose();
+            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ROL, Regulations.BRE, 90, 90);
+            calc.BllObject = new RoomBll();
+            calc.CalcRooms(service.Sent.Rooms, service.Sent.RenderingGroups);
+            service.Sent.IsComplete = true;
+            service.JobDone(service.Sent);
+            r1 = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
+            Assert.Equal(new[] { 12d, 5d }, r1.LitAreas[CalculationType.ROL].Result.Select(v => Math.Round(v, 6)));
+            r1.LitAreas[CalculationType.ROL].Result = new double[] { -1, -1 };
+            ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.ROL, Regulations.BRE);
+        }
+
         // Write-back of the sun writers: CalculationService prepares a DD, an ADF and an SE task on the room
         // group RG_R1 and an AMENITY task on an amenity registered as the register palette registers
         // it (or picked in the dialog), and WriteResult, as on the service's JobDone, puts the results on the drawing's room,
