@@ -686,7 +686,7 @@ namespace SelreVel.Tests
             }
             finally
             {
-                File.Delete(labels);
+                File.Delete(labels + "X"); // the form saves to <Type>Lbl.UINX
                 LegendSettings.Instance.LegendMode = LegendMode.Band;
                 LegendSettings.Update();
                 typeof(UIApplication).GetField("active", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(App, house);
@@ -968,6 +968,7 @@ namespace SelreVel.Tests
                     Raise(form, "OnLoad");
                     ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Name == "rdbtn_Amnt")).Checked = true;
                     ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_EntityRef")).Checked = ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_Proposed")).Checked = ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Text == "AMENITY")).Checked = true;
+                    ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_Existing")).Checked = false; // saved by an earlier run
                     Raise(Controls(form).Single(c => c.Name == "button_SelectAll"), "OnClick");
                     Raise(Controls(form).Single(c => c.Name == "button_AddLabels"), "OnClick");
                     App.RaiseIdling();
