@@ -197,13 +197,22 @@ namespace ZENVELOR.Tests
         // Export (the work behind the export dialog): the rooms picked with Select go to the
         // service, which reads their registered windows (with the VSC results they hold) from the
         // drawing and has SelteVel write the default Excel VSC/APSH report into the job's Reports; Lumina's,
-        // Qualavik's and CybeNia's VSC writers read the rooms' windows too (their sheets had no window rows).
+        // Qualavik's, CybeNia's, CyraNor's, Solraren's, Syravex's and Sketchup's VSC writers read the rooms' windows too
+        // (their sheets had no window rows). An APSH export of the rooms reads their windows as well: CybeNia's, CyraNor's
+        // and Sketchup's APSH workbooks list W1 (the service loaded windows for the VSC alone).
         [Theory]
         [InlineData("default")]
         [InlineData("lumina")]
         [InlineData("qualavik solsaren")]
         [InlineData("cybenia")]
-        public void Export_service_writes_the_VSC_report_of_the_selected_rooms(string provider)
+        [InlineData("cyranor")]
+        [InlineData("solraren")]
+        [InlineData("syravex partnership llp")]
+        [InlineData("sketchup")]
+        [InlineData("cybenia", CalculationType.APSH, "W1")]
+        [InlineData("cyranor", CalculationType.APSH, "W1")]
+        [InlineData("sketchup", CalculationType.APSH, "W1")]
+        public void Export_service_writes_the_VSC_report_of_the_selected_rooms(string provider, CalculationType type = CalculationType.VSC, string cell = "<x:v>30</x:v>")
         {
             var ui = Ui();
             var sw = CaptureConsole();
@@ -214,15 +223,15 @@ namespace ZENVELOR.Tests
             Settings.Instance.MessageSection.DisplayMessages[MessageSection.Functions.Report_MissingNamesFromList] = false;
             var service = new ReportExportService(ui) { CurrentReportProvider = provider };
             Array.ForEach(Directory.GetFiles(service.reportDir), File.Delete);
-            service.AddEntitiesToDictionary(service.GetKey(CalculationType.VSC, Regulations.BRE, service.SelectedItem), ui.RoomBll.GetAll().ToComputableEntity());
+            service.AddEntitiesToDictionary(service.GetKey(type, Regulations.BRE, service.SelectedItem), ui.RoomBll.GetAll().ToComputableEntity());
             // Started off the test's synchronisation context, as from the dialog's command, so the
             // export's continuations run while the test waits for its closing message.
-            System.Threading.Tasks.Task.Run(() => service.ExportReport(true, false, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.VSC, Regulations.BRE) { GroupName = service.SelectedItem } }));
+            System.Threading.Tasks.Task.Run(() => service.ExportReport(true, false, false, new List<CalculationInfo> { new CalculationInfo(type, Regulations.BRE) { GroupName = service.SelectedItem } }));
             for (int i = 0; i < 200 && !sw().Contains("Report exported"); i++) System.Threading.Thread.Sleep(100);
-            var report = Directory.GetFiles(service.reportDir, "*VSC*.xlsx").Single();
-            // The window's existing VSC (30) is on the report's sheet.
+            var report = Directory.GetFiles(service.reportDir, $"*{type}*.xlsx").Single();
+            // The window's existing VSC (30), or its name, is on the report's sheets.
             using (var zip = System.IO.Compression.ZipFile.OpenRead(report))
-                Assert.Contains(zip.Entries, e => e.FullName.StartsWith("xl/worksheets/") && new StreamReader(e.Open()).ReadToEnd().Contains("<x:v>30</x:v>"));
+                Assert.Contains(zip.Entries, e => (e.FullName.StartsWith("xl/worksheets/") || e.FullName.StartsWith("xl/sharedStrings")) && new StreamReader(e.Open()).ReadToEnd().Contains(cell));
         }
 
         // Export after a calculation: a VSC task on the picked window ("Selected Items", recorded as a

@@ -164,6 +164,9 @@ namespace SelteVel.Reports
         void CreateVSC(List<ComputableEntity> wins)
         {
             var windows = wins.OfType<Window>().ToList();
+            // Rooms handed in (the export hands the VSC rooms with their windows loaded) report their windows.
+            if (ReportSettings.Instance.CalcRoomSunlights && windows.HasNoElement())
+                windows = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
             OpenReport("VSC");
             excelGenerator.GetSheet(11);
             CreateVSC(windows);

@@ -383,8 +383,10 @@ namespace SelteVel.Reports
         #region -- cyraNor
         private void CreateVSC(List<ComputableEntity> wins)
         {
-            // Only Window entities are reported; any other entity types in the list are dropped.
+            // Rooms handed in (the export hands the VSC rooms with their windows loaded) report their windows.
             List<Window> windows = wins.OfType<Window>().ToList();
+            if (ReportSettings.Instance.CalcRoomSunlights && windows.HasNoElement())
+                windows = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
             OpenReport("VSC");
 
             int vscSheetIndex = ExcelSheetIndicesByCalcType["VSC"];
@@ -421,6 +423,8 @@ namespace SelteVel.Reports
         private void CreateAPSH(List<ComputableEntity> wins)
         {
             List<Window> windows = wins.OfType<Window>().ToList();
+            if (ReportSettings.Instance.CalcRoomSunlights && windows.HasNoElement())
+                windows = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
             OpenReport("APSH");
 
             // The APSH workbook uses the template sheets keyed "PSH". The summary formulas refer

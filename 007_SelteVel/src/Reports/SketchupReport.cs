@@ -39,11 +39,13 @@ namespace SelteVel.Reports
 
         protected void CreateVSC(List<ComputableEntity> ents)
         {
-            // Only Window entities are reported; other entity types in the list are skipped.
+            // Rooms handed in (the export hands the VSC rooms with their windows loaded) report their windows.
             List<Window> windows = ents.OfType<Window>().ToList();
             int apshSheet = ExcelSheetIndicesByCalcType["VSC-APSH"];
             int summarySheet = ExcelSheetIndicesByCalcType["VSC-Summary"];
             bool calcRoomSunlights = ReportSettings.Instance.CalcRoomSunlights;
+            if (calcRoomSunlights && windows.HasNoElement())
+                windows = ents.OfType<Room>().SelectMany(r => r.Windows).ToList();
             List<int> sheets = new List<int> { apshSheet, summarySheet };
             string calcType = "VSC";
 
@@ -81,6 +83,8 @@ namespace SelteVel.Reports
             int apshSheet = ExcelSheetIndicesByCalcType["VSC-APSH"];
             int summarySheet = ExcelSheetIndicesByCalcType["APSH-Summary"];
             bool calcRoomSunlights = ReportSettings.Instance.CalcRoomSunlights;
+            if (calcRoomSunlights && windows.HasNoElement())
+                windows = ents.OfType<Room>().SelectMany(r => r.Windows).ToList();
             List<int> sheets = new List<int> { apshSheet, summarySheet };
             string calcType = "APSH";
 

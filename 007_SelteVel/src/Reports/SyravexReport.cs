@@ -133,13 +133,16 @@ namespace SelteVel.Reports
         }
 
         /// <summary>
-        /// Entry point for the VSC/APSH report. Non-window entities are dropped. The headers must
+        /// Entry point for the VSC/APSH report. Rooms handed in (the export hands the VSC rooms with
+        /// their windows loaded) report their windows. The headers must
         /// be defined before the rows, because row filling looks up columns in the header row.
         /// </summary>
         protected override void CreateVSCAPSH(List<ComputableEntity> wins)
         {
             var windows = wins.OfType<Window>().ToList();
             bool calcRoomApsh = ReportSettings.Instance.CalcRoomSunlights;
+            if (calcRoomApsh && windows.HasNoElement())
+                windows = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
             OpenReport("VSC-APSH", SelfTest);
             excelGenerator.SetupNewSheet(SheetNumber.VSC_APSH);
             DefineVSCAPSHColumnHeaders(calcRoomApsh);

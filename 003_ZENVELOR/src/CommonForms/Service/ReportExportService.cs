@@ -415,7 +415,7 @@ namespace ZENVELOR.CommonForms.Service
                 if (rooms.HasNoElement())
                     return;
 
-                if (calcType == CalculationType.VSC || calcType == CalculationType.VSC_EQ_FP ||
+                if (calcType == CalculationType.VSC || calcType == CalculationType.APSH || calcType == CalculationType.VSC_EQ_FP ||
                     calcType == CalculationType.SkylineMask || calcType == CalculationType.SVFI_FullMethod ||
                     calcType == CalculationType.VSC_Median || calcType == CalculationType.VSC_EQ || calcType == CalculationType.PartO ||
                     calcType == CalculationType.SE || calcType == CalculationType.ADF || calcType == CalculationType.DF ||
