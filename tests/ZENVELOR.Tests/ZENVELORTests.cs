@@ -199,7 +199,8 @@ namespace ZENVELOR.Tests
         // drawing and has SelteVel write the default Excel VSC/APSH report into the job's Reports; Lumina's,
         // Qualavik's, CybeNia's, CyraNor's, Solraren's, Syravex's and Sketchup's VSC writers read the rooms' windows too
         // (their sheets had no window rows). An APSH export of the rooms reads their windows as well: CybeNia's, CyraNor's
-        // and Sketchup's APSH workbooks list W1 (the service loaded windows for the VSC alone).
+        // and Sketchup's APSH workbooks list W1 (the service loaded windows for the VSC alone). Galvevio's DD workbook (DSPR)
+        // lists the rooms by their windows: R1's row was missing (the service loaded no windows for a DD export).
         [Theory]
         [InlineData("default")]
         [InlineData("lumina")]
@@ -212,7 +213,8 @@ namespace ZENVELOR.Tests
         [InlineData("cybenia", CalculationType.APSH, "W1")]
         [InlineData("cyranor", CalculationType.APSH, "W1")]
         [InlineData("sketchup", CalculationType.APSH, "W1")]
-        public void Export_service_writes_the_VSC_report_of_the_selected_rooms(string provider, CalculationType type = CalculationType.VSC, string cell = "<x:v>30</x:v>")
+        [InlineData("galvevio", CalculationType.DD, "R1<", "*DSPR*")]
+        public void Export_service_writes_the_report_of_the_selected_rooms(string provider, CalculationType type = CalculationType.VSC, string cell = "<x:v>30</x:v>", string file = null)
         {
             var ui = Ui();
             var sw = CaptureConsole();
@@ -228,7 +230,7 @@ namespace ZENVELOR.Tests
             // export's continuations run while the test waits for its closing message.
             System.Threading.Tasks.Task.Run(() => service.ExportReport(true, false, false, new List<CalculationInfo> { new CalculationInfo(type, Regulations.BRE) { GroupName = service.SelectedItem } }));
             for (int i = 0; i < 200 && !sw().Contains("Report exported"); i++) System.Threading.Thread.Sleep(100);
-            var report = Directory.GetFiles(service.reportDir, $"*{type}*.xlsx").Single();
+            var report = Directory.GetFiles(service.reportDir, (file ?? $"*{type}*") + ".xlsx").Single();
             // The window's existing VSC (30), or its name, is on the report's sheets.
             using (var zip = System.IO.Compression.ZipFile.OpenRead(report))
                 Assert.Contains(zip.Entries, e => (e.FullName.StartsWith("xl/worksheets/") || e.FullName.StartsWith("xl/sharedStrings")) && new StreamReader(e.Open()).ReadToEnd().Contains(cell));

@@ -418,7 +418,7 @@ namespace ZENVELOR.CommonForms.Service
                 if (calcType == CalculationType.VSC || calcType == CalculationType.APSH || calcType == CalculationType.VSC_EQ_FP ||
                     calcType == CalculationType.SkylineMask || calcType == CalculationType.SVFI_FullMethod ||
                     calcType == CalculationType.VSC_Median || calcType == CalculationType.VSC_EQ || calcType == CalculationType.PartO ||
-                    calcType == CalculationType.SE || calcType == CalculationType.ADF || calcType == CalculationType.DF ||
+                    calcType == CalculationType.SE || calcType == CalculationType.ADF || calcType == CalculationType.DF || calcType == CalculationType.DD ||
                     calcType == CalculationType.View || calcType == CalculationType.SDA)
                 {
                     // Windows for a room set are loaded and sorted only once per key per export
