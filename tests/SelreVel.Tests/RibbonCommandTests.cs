@@ -959,6 +959,8 @@ namespace SelreVel.Tests
             if (mine)
                 using (var t = new Transaction(doc, "Amenity")) { t.Start(); Assert.True(amenityBll.Add(new Amenity { Id = picked, FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, null, false)); t.Commit(); }
             void Raise(object o, string on) => o.GetType().GetMethod(on, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance, null, new[] { typeof(EventArgs) }, null).Invoke(o, new object[] { EventArgs.Empty });
+            foreach (var saved in new[] { "RoomLbl.UINX", "AmenityLbl.UINX" }) // the dialog's first use: neither tab it opens saved
+                File.Delete(Path.Combine(Helper.GetTempFolder(), "UserInput", "Labels", saved));
             try
             {
                 foreach (var view in new[] { v3d, (Autodesk.Revit.DB.View)doc.GetElement(new ElementId(6)) })
@@ -968,7 +970,6 @@ namespace SelreVel.Tests
                     Raise(form, "OnLoad");
                     ((System.Windows.Forms.RadioButton)Controls(form).Single(c => c.Name == "rdbtn_Amnt")).Checked = true;
                     ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_EntityRef")).Checked = ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_Proposed")).Checked = ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Text == "AMENITY")).Checked = true;
-                    ((System.Windows.Forms.CheckBox)Controls(form).Single(c => c.Name == "checkBox_Existing")).Checked = false; // saved by an earlier run
                     Raise(Controls(form).Single(c => c.Name == "button_SelectAll"), "OnClick");
                     Raise(Controls(form).Single(c => c.Name == "button_AddLabels"), "OnClick");
                     App.RaiseIdling();
