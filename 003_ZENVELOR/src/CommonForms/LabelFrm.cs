@@ -588,14 +588,14 @@ namespace ZENVELOR.CommonForms
             
             button_AddLabels.Enabled = false;
             uiBase.EntityBll.SetUCSToWorld();
-            // Label layer colours and cached room results are reset so each run starts fresh.
+            // Label layer colours and cached results are reset so each run starts fresh.
             txtBll.ResetLabelLayerColors();
+            txtBll.ResetCalcTypeResultObjects();
 
             if (rdbtn_Win.Checked)
                 AddWindowLabels();
             else if (rdbtn_Room.Checked)
             {
-                txtBll.ResetCalcTypeResultObjects();
                 AddRoomLabels();
 
                 // tmpRooms is checked after AddRoomLabels, while Room is still checked, so the

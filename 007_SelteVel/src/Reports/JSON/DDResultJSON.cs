@@ -22,7 +22,7 @@ namespace SelteVel.Reports.JSON
     /// </summary>
     public class DDResultJSON
     {
-        public static int decimalPlaces = ReportSettings.Instance.decimalPlaces;
+        public static int decimalPlaces => ReportSettings.Instance.decimalPlaces;
         public string Address { get; set; }
         public string Floor { get; set; }
         public string RoomCode { get; set; }

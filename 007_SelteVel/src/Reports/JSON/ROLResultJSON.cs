@@ -43,11 +43,7 @@ namespace SelteVel.Reports.JSON
         public List<string> WindowTriangles { get; set; }
         public List<int> WindowTrianglesIndexLimit { get; set; }
 
-        /// <summary>
-        /// Read once when the type initialises, so a later change to the report setting is not
-        /// picked up by this class.
-        /// </summary>
-        private static int decimalPlaces = ReportSettings.Instance.decimalPlaces;
+        private static int decimalPlaces => ReportSettings.Instance.decimalPlaces;
 
         /// <summary>
         /// Writes every room that triangulates to filePath as an object holding a ROLResults array.

@@ -17,11 +17,7 @@ namespace SelteVel.Reports.JSON
     /// </summary>
     public class SDAResultJSON
     {
-        /// <summary>
-        /// This is read once when the class is first used, so later changes to the report setting
-        /// do not affect rounding here.
-        /// </summary>
-        private static int decimalPlaces = ReportSettings.Instance.decimalPlaces;
+        private static int decimalPlaces => ReportSettings.Instance.decimalPlaces;
         public string Address { get; set; }
         public string Floor { get; set; }
         public string RoomCode { get; set; }
