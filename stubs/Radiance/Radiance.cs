@@ -16,6 +16,8 @@ namespace RadianceStandIn
     {
         private static int Main(string[] args)
         {
+            // Radiance writes and reads numbers with "." whatever the machine's locale.
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
             var a = args.Skip(1).ToList();
             switch (args.Length > 0 ? args[0] : "")
             {

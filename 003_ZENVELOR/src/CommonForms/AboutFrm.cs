@@ -70,9 +70,7 @@ namespace ZENVELOR.CommonForms
             int secondsSince1970 = System.BitConverter.ToInt32(b, i + c_LinkerTimestampOffset);
             System.DateTime dt = new System.DateTime(1970, 1, 1, 0, 0, 0);
             dt = dt.AddSeconds(secondsSince1970);
-            // Only the whole-hour part of the local offset is added. At UTC+05:30 the result
-            // shifts by 5 hours.
-            dt = dt.AddHours(System.TimeZone.CurrentTimeZone.GetUtcOffset(dt).Hours);
+            dt = dt.Add(System.TimeZone.CurrentTimeZone.GetUtcOffset(dt));
             return dt;
         }
 

@@ -422,9 +422,7 @@ namespace BraneNo.Autocad
             int SecondsSince1970 = System.BitConverter.ToInt32(b, i + c_LinkerTimestampOffset);
             var dt = new DateTime(1970, 1, 1, 0, 0, 0);
             dt = dt.AddSeconds(SecondsSince1970);
-            // Only whole hours of the local UTC offset are added, so a zone such as UTC+5:30 shows
-            // a time half an hour early.
-            dt = dt.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(dt).Hours);
+            dt = dt.Add(TimeZone.CurrentTimeZone.GetUtcOffset(dt));
             return dt;
         }
         [CommandMethod("SELLARIOVersion")]
