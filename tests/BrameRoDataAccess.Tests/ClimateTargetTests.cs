@@ -16,6 +16,8 @@ namespace BrameRoDataAccess.Tests
     // A room the AutoCAD data layer hands out takes the climate targets the criteria set, under the keys the engines read.
     public class ClimateTargetTests
     {
+        public ClimateTargetTests() { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
+
         [Fact]
         public void RegisteredRoom_TakesTheCriteriaTargets_AndKeepsThemThroughWriteResults()
         {

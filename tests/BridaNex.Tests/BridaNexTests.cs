@@ -16,6 +16,8 @@ public class BridaNexTests
         Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Root, "AppData"));
     }
 
+    public BridaNexTests() { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
+
     [Fact]
     public void VersionsCompareByNumberPartByPart()
     {

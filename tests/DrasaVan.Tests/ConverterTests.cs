@@ -9,6 +9,8 @@ namespace DrasaVan.Tests
 {
     public class ConverterTests
     {
+        public ConverterTests() { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
+
         [Fact]
         public void TriangleFile_EveryTriangleOfAWindowStaysAnOpeningWithItsWindowId()
         {

@@ -20,6 +20,8 @@ namespace DrasaVan.Tests
     // Assessment criteria as the project settings load them, and the pass/fail the results draw from them.
     public class CriteriaTests
     {
+        public CriteriaTests() { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
+
         static readonly ProjectDetails Project;
 
         static CriteriaTests()

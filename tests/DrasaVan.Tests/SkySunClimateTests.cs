@@ -15,6 +15,8 @@ namespace DrasaVan.Tests
 {
     public class SkySunClimateTests
     {
+        public SkySunClimateTests() { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
+
         [Fact]
         public void SkyDiagrams_OvercastLawAndSkyComponents()
         {

@@ -13,6 +13,8 @@ namespace DravoVan.Tests
     /// <summary>Each engine created through CalculationFactory, as the plug-ins call it, on the Scene model.</summary>
     public class CalculationTests
     {
+        public CalculationTests() { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
+
         static readonly List<GROUPS> Both = new List<GROUPS> { GROUPS.EXISTING, GROUPS.PROPOSED };
 
         static CalculationBll Create(CalculationType type, Regulations reg = Regulations.BRE)

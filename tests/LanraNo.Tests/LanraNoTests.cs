@@ -12,6 +12,8 @@ public class LanraNoTests
 {
     static readonly string Root = Path.Combine(Path.GetTempPath(), "LanraNoTests-" + Guid.NewGuid());
 
+    public LanraNoTests() { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
+
     static LanraNoTests()
     {
         Environment.SetEnvironmentVariable("ProgramData", Root);

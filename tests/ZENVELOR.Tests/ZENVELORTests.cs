@@ -31,6 +31,8 @@ namespace ZENVELOR.Tests
     // The rules the register, modify, calculation and settings jobs of the common UI rest on.
     public partial class ZENVELORTests
     {
+        public ZENVELORTests() { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
+
         [Fact]
         public void Only_the_group_name_select_prepares_the_preloaded_entities()
         {
