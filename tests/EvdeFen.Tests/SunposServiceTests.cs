@@ -18,6 +18,9 @@ namespace EvdeFen.Tests
             Assert.True(host.IsOpen);
             host.Close();
             Assert.True(host.IsClosed);
+            // Mono's pipe listener keeps a pool thread in WaitForConnection past Close; connect once so it ends before the
+            // runner unloads the test domain (aborting it there crashes Mono).
+            using (var client = new System.IO.Pipes.NamedPipeClientStream(".", @"7\PipeSunPosition")) client.Connect(10000);
 
             ISunPosService service = new SunposService();
             double zenith = 0, azimuth180 = 0, azimuth = 0, incidence = 0, transit = 0, sunrise = 0, sunset = 0;
