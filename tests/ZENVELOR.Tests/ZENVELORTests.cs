@@ -243,7 +243,8 @@ namespace ZENVELOR.Tests
         // written back, SaveTask records it and, with report export on, the service reports it on the
         // window's room (it stored the window under the room key and the cast to Room failed; the
         // group's rooms were read, a window group has none: "No window or room to create report";
-        // each then printed "Report exported successfully").
+        // each then printed "Report exported successfully"). A task on Existing and one on Proposed in the run are
+        // one report (both were handed to the export, which takes one calculation per type: none was written).
         [Theory]
         [InlineData("Selected Items")]
         [InlineData("WG_W1")]
@@ -256,6 +257,7 @@ namespace ZENVELOR.Tests
             Settings.Instance.ConfigSection.Calculation.ExportReport = true;
             var report = Path.Combine(ui.EntityBll.DocumentJobFolder, "Reports", ui.EntityBll.ModelName + "-VSC-APSH.xlsx");
             File.Delete(report);
+            ui.GroupBll.Add("PROPOSED", new List<ID> { ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities()[3] }, false);
             var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
             converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
             converter.ConvertModel(false, false, ui.GetTranslationPoint());
@@ -266,13 +268,18 @@ namespace ZENVELOR.Tests
                 Assert.Equal(1, service.GetEntitiesFromCommand("window", Regulations.BRE));
             else
                 ui.GroupBll.Add(group, new List<ID> { w1 }, false);
-            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, group, true,
-                new CalculationInfo(CalculationType.VSC, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
-            var sd = service.Sent;
-            // The window keeps the VSC it was registered with (30), which the export test reads too.
-            sd.Windows.Single().SkyComponents[0] = 30;
-            sd.IsComplete = true;
-            service.JobDone(sd);
+            var tasks = new[] { GROUPS.EXISTING, GROUPS.PROPOSED }.Select(g => service.CreateTaskDetails(CalculationType.VSC, g, group, true,
+                new CalculationInfo(CalculationType.VSC, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE)).ToList();
+            tasks[1].Id = 1;
+            service.RunTasks(tasks);
+            ui.GroupBll.Delete("PROPOSED");
+            // The window keeps the VSC it was registered with (30 / 20), which the export test reads too.
+            foreach (var sd in service.SentAll.ToList())
+            {
+                sd.Windows.Single().SkyComponents = new double[] { 30, 20, 0, 0, 0, 0, 0, 0 };
+                sd.IsComplete = true;
+                service.JobDone(sd);
+            }
             // The export's continuations come back through the service's WinForms context.
             for (int i = 0; i < 200 && !sw().Contains("Report exported"); i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(100); }
             Settings.Instance.ConfigSection.Calculation.ExportReport = false;

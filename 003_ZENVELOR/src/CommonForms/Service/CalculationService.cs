@@ -990,7 +990,8 @@ namespace ZENVELOR.CommonForms.Service
       if(tasks.HasElement())
       {
         ReportExportService reportService=new ReportExportService(this.uiBase, progressBarVM);
-        var filteredInfo=reportService.SetEntitiesFromScript(tasks);
+        // One calculation per type, regulation and group, as the export dialog lists a run's tasks (the export takes one per type).
+        var filteredInfo=reportService.SetEntitiesFromScript(tasks).GroupBy(c => new { c.CalculationType, c.Regulation, c.GroupName }).Select(g => g.First()).ToList();
         var isCSVReport=ReportSettings.Instance.CsvReport;
         var selfTest=ProjectDetails.Instance.SelfTest;
 
