@@ -166,7 +166,7 @@ namespace SelteVel.Reports
             var windows = wins.OfType<Window>().ToList();
             // Rooms handed in (the export hands the VSC rooms with their windows loaded) report their windows.
             if (ReportSettings.Instance.CalcRoomSunlights && windows.HasNoElement())
-                windows = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                windows = GetAllWindows(wins.OfType<Room>().ToList());
             OpenReport("VSC");
             excelGenerator.GetSheet(11);
             CreateVSC(windows);

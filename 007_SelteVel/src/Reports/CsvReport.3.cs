@@ -283,7 +283,7 @@ namespace SelteVel.Reports
             // Rooms handed in (the export hands the VSC rooms with their windows loaded) report
             // their windows, as CreateAPSH does.
             if (ReportSettings.Instance.CalcRoomSunlights && wWins.HasNoElement())
-                wWins = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                wWins = GetAllWindows(wins.OfType<Room>().ToList());
 
             var srName = AddGroupName(CalculationType.VSC, "VSC");
             OpenReport(srName, SelfTest);

@@ -305,7 +305,7 @@ namespace SelteVel.Reports
             bool calcRoomSunlights = ReportSettings.Instance.CalcRoomSunlights;
             // Rooms handed in (the export hands the VSC rooms with their windows loaded) report their windows.
             if (calcRoomSunlights && windows.HasNoElement())
-                windows = ents.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                windows = GetAllWindows(ents.OfType<Room>().ToList());
 
             OpenReport(AddGroupName(reportDelegatesDict.ContainsKey(CalculationType.VSC) ? CalculationType.VSC : CalculationType.APSH, "VSC-APSH"), SelfTest);
 

@@ -386,7 +386,7 @@ namespace SelteVel.Reports
             // Rooms handed in (the export hands the VSC rooms with their windows loaded) report their windows.
             List<Window> windows = wins.OfType<Window>().ToList();
             if (ReportSettings.Instance.CalcRoomSunlights && windows.HasNoElement())
-                windows = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                windows = GetAllWindows(wins.OfType<Room>().ToList());
             OpenReport("VSC");
 
             int vscSheetIndex = ExcelSheetIndicesByCalcType["VSC"];
@@ -424,7 +424,7 @@ namespace SelteVel.Reports
         {
             List<Window> windows = wins.OfType<Window>().ToList();
             if (ReportSettings.Instance.CalcRoomSunlights && windows.HasNoElement())
-                windows = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                windows = GetAllWindows(wins.OfType<Room>().ToList());
             OpenReport("APSH");
 
             // The APSH workbook uses the template sheets keyed "PSH". The summary formulas refer

@@ -96,7 +96,7 @@ namespace SelteVel.Reports
             // Rooms handed in (the export hands the VSC rooms with their windows loaded) report
             // their windows, as CreateAPSH does.
             if (ReportSettings.Instance.CalcRoomSunlights && windows.HasNoElement())
-                windows = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                windows = GetAllWindows(wins.OfType<Room>().ToList());
 
             if (NeighbourTest)
             {

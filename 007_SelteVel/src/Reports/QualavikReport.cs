@@ -586,7 +586,7 @@ namespace SelteVel.Reports
         {
             List<Window> windowList = windows.OfType<Window>().ToList();
             if (ReportSettings.Instance.CalcRoomSunlights && windowList.HasNoElement())
-                windowList = windows.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                windowList = GetAllWindows(windows.OfType<Room>().ToList());
             int sheetIndex = this.ExcelSheetIndicesByCalcType["VSC"];
             int sheetColourCodedIndex = this.ExcelSheetIndicesByCalcType["VSC-ColorCoded"];
             int summaryIndex = this.ExcelSheetIndicesByCalcType["VSC-Summary-EXvsPR"];

@@ -45,7 +45,7 @@ namespace SelteVel.Reports
             int summarySheet = ExcelSheetIndicesByCalcType["VSC-Summary"];
             bool calcRoomSunlights = ReportSettings.Instance.CalcRoomSunlights;
             if (calcRoomSunlights && windows.HasNoElement())
-                windows = ents.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                windows = GetAllWindows(ents.OfType<Room>().ToList());
             List<int> sheets = new List<int> { apshSheet, summarySheet };
             string calcType = "VSC";
 
@@ -84,7 +84,7 @@ namespace SelteVel.Reports
             int summarySheet = ExcelSheetIndicesByCalcType["APSH-Summary"];
             bool calcRoomSunlights = ReportSettings.Instance.CalcRoomSunlights;
             if (calcRoomSunlights && windows.HasNoElement())
-                windows = ents.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                windows = GetAllWindows(ents.OfType<Room>().ToList());
             List<int> sheets = new List<int> { apshSheet, summarySheet };
             string calcType = "APSH";
 

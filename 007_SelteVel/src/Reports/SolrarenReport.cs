@@ -308,7 +308,7 @@ namespace SelteVel.Reports
             var calcRoomSunlights = ReportSettings.Instance.CalcRoomSunlights;
             // Rooms handed in (the export hands the VSC rooms with their windows loaded) report their windows.
             if (calcRoomSunlights && allWindows.HasNoElement())
-                allWindows = ents.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                allWindows = GetAllWindows(ents.OfType<Room>().ToList());
             OpenReport("VSC-APSH", SelfTest);
 
             // The room summary sheets are copies of template sheets 2 and 3. They must be

@@ -142,7 +142,7 @@ namespace SelteVel.Reports
             var windows = wins.OfType<Window>().ToList();
             bool calcRoomApsh = ReportSettings.Instance.CalcRoomSunlights;
             if (calcRoomApsh && windows.HasNoElement())
-                windows = wins.OfType<Room>().SelectMany(r => r.Windows).ToList();
+                windows = GetAllWindows(wins.OfType<Room>().ToList());
             OpenReport("VSC-APSH", SelfTest);
             excelGenerator.SetupNewSheet(SheetNumber.VSC_APSH);
             DefineVSCAPSHColumnHeaders(calcRoomApsh);
