@@ -29,8 +29,6 @@ namespace ClipperLib
             offset.AddPath(p, ToJoin(joinType), ToEnd(endType));
         }
 
-        public void Clear() { offset.Clear(); }
-
         /// <summary>Offsets the added paths by delta (integer units); solution is replaced.</summary>
         public void Execute(ref List<List<IntPoint>> solution, double delta)
         {

@@ -38,7 +38,6 @@ namespace Microsoft.Office.Interop.Excel
 
     public interface Sheets : IEnumerable
     {
-        int Count { get; }
         /// <summary>A sheet by its 1-based position or its name.</summary>
         object this[object Index] { get; }
     }
@@ -69,7 +68,6 @@ namespace Microsoft.Office.Interop.Excel
         Range Resize { get; }
         int Count { get; }
         int Column { get; }
-        int Row { get; }
         dynamic Value { get; set; }
         dynamic Value2 { get; set; }
         object Formula { get; set; }
@@ -96,12 +94,10 @@ namespace Microsoft.Office.Interop.Excel
     public interface Border
     {
         object Weight { get; set; }
-        object LineStyle { get; set; }
     }
 
     public interface Style
     {
-        string Name { get; }
         Font Font { get; }
     }
 

@@ -26,7 +26,6 @@ namespace TriangleNet.Geometry
     public class Polygon : IPolygon
     {
         public List<Vertex> Points { get; }
-        public Polygon() : this(3) { }
         public Polygon(int capacity) { Points = new List<Vertex>(capacity); }
         public void Add(Vertex vertex) { Points.Add(vertex); }
     }
@@ -37,7 +36,7 @@ namespace TriangleNet.Geometry
         {
             var pts = polygon.Points;
             for (int i = 0; i < pts.Count; i++) pts[i].ID = i;
-            var mesh = new Mesh(pts);
+            var mesh = new Mesh();
             if (pts.Count < 3) return mesh;
 
             var idx = new List<int>();
@@ -105,13 +104,10 @@ namespace TriangleNet.Meshing
     public interface IMesh
     {
         ICollection<Topology.Triangle> Triangles { get; }
-        ICollection<Geometry.Vertex> Vertices { get; }
     }
 
     internal class Mesh : IMesh
     {
         public ICollection<Topology.Triangle> Triangles { get; } = new List<Topology.Triangle>();
-        public ICollection<Geometry.Vertex> Vertices { get; }
-        public Mesh(List<Geometry.Vertex> vertices) { Vertices = vertices; }
     }
 }

@@ -26,17 +26,14 @@ namespace Autodesk.AutoCAD.ApplicationServices
         public Database Database { get; }
         public Editor Editor { get; }
         public string Name { get; }
-        public bool IsReadOnly { get; }
-        public bool IsActive => Application.DocumentManager.MdiActiveDocument == this;
-        public Hashtable UserData { get; } = new Hashtable();
         public Autodesk.AutoCAD.DatabaseServices.TransactionManager TransactionManager => Database.TransactionManager;
 
         /// <summary>Command strings sent with SendStringToExecute, for the host to run after the current command.</summary>
         public Queue<string> SentCommands { get; } = new Queue<string>();
 
-        internal Document(Database db, string name, bool readOnly)
+        internal Document(Database db, string name)
         {
-            Database = db; Name = name; IsReadOnly = readOnly;
+            Database = db; Name = name;
             Editor = new Editor(this);
         }
 
@@ -52,14 +49,12 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentCollectionEventArgs : EventArgs
     {
-        public Document Document { get; }
-        public DocumentCollectionEventArgs(Document doc) { Document = doc; }
+        public DocumentCollectionEventArgs() { }
     }
 
     public class DocumentDestroyedEventArgs : EventArgs
     {
-        public string FileName { get; }
-        public DocumentDestroyedEventArgs(string fileName) { FileName = fileName; }
+        public DocumentDestroyedEventArgs() { }
     }
 
     public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
@@ -71,11 +66,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
         private Document active;
 
         public event DocumentCollectionEventHandler DocumentActivated;
-        public event DocumentCollectionEventHandler DocumentCreated;
-        public event DocumentCollectionEventHandler DocumentToBeDestroyed;
         public event DocumentDestroyedEventHandler DocumentDestroyed;
 
-        public int Count => docs.Count;
         public Document CurrentDocument => active;
 
         public Document MdiActiveDocument
@@ -85,7 +77,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
             {
                 active = value;
                 HostApplicationServices.WorkingDatabase = value?.Database;
-                if (value != null) DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs(value));
+                if (value != null) DocumentActivated?.Invoke(this, new DocumentCollectionEventArgs());
             }
         }
 
@@ -96,28 +88,21 @@ namespace Autodesk.AutoCAD.ApplicationServices
         {
             var db = new Database(true, false);
             db.ReadDwgFile(fileName, FileShare.Read, true, string.Empty);
-            return Add(new Document(db, Path.GetFullPath(fileName), forReadOnly));
+            return Add(new Document(db, Path.GetFullPath(fileName)));
         }
-
-        public Document Open(string fileName, bool forReadOnly, string password) => Open(fileName, forReadOnly);
-
-        /// <summary>A new empty drawing (the template is not read).</summary>
-        public Document Add(string templateFileName) => Add(new Document(new Database(true, false), "Drawing" + (docs.Count + 1) + ".dwg", false));
 
         private Document Add(Document d)
         {
             docs.Add(d);
-            DocumentCreated?.Invoke(this, new DocumentCollectionEventArgs(d));
             MdiActiveDocument = d;
             return d;
         }
 
         internal void Close(Document d)
         {
-            DocumentToBeDestroyed?.Invoke(this, new DocumentCollectionEventArgs(d));
             docs.Remove(d);
             if (active == d) MdiActiveDocument = docs.LastOrDefault();
-            DocumentDestroyed?.Invoke(this, new DocumentDestroyedEventArgs(d.Name));
+            DocumentDestroyed?.Invoke(this, new DocumentDestroyedEventArgs());
         }
 
         public void CloseAll() { foreach (var d in docs.ToList()) Close(d); }
@@ -128,8 +113,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public class SystemVariableChangedEventArgs : EventArgs
     {
         public string Name { get; }
-        public bool Changed { get; }
-        public SystemVariableChangedEventArgs(string name, bool changed) { Name = name; Changed = changed; }
+        public SystemVariableChangedEventArgs(string name) { Name = name; }
     }
 
     public delegate void SystemVariableChangedEventHandler(object sender, SystemVariableChangedEventArgs e);
@@ -137,7 +121,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
     public class MainWindowInfo
     {
         public IntPtr Handle => IntPtr.Zero;
-        public string Text { get; set; } = "AutoCAD";
     }
 
     /// <summary>The host application: documents, system variables, dialogs shown the Windows Forms way.</summary>
@@ -153,7 +136,6 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
         public static DocumentCollection DocumentManager { get; } = new DocumentCollection();
         public static MainWindowInfo MainWindow { get; } = new MainWindowInfo();
-        public static string Version => "24.3";
         public static event SystemVariableChangedEventHandler SystemVariableChanged;
 
         /// <summary>TILEMODE and DBMOD follow the active drawing (setting it switches between Model and the layout); the rest are kept here.</summary>
@@ -174,11 +156,10 @@ namespace Autodesk.AutoCAD.ApplicationServices
             var old = sysvars.TryGetValue(name, out var o) ? o : null;
             sysvars[name] = value is int i && old is short ? (short)i : value;
             // As the host does, the variable is reported by its own (upper-case) name, however it was typed.
-            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name.ToUpperInvariant(), true));
+            SystemVariableChanged?.Invoke(null, new SystemVariableChangedEventArgs(name.ToUpperInvariant()));
         }
 
         public static void UpdateScreen() { }
-        public static void DoEvents() => System.Windows.Forms.Application.DoEvents();
 
         public static System.Windows.Forms.DialogResult ShowModalDialog(System.Windows.Forms.Form formToShow) => formToShow.ShowDialog();
         public static void ShowModelessDialog(System.Windows.Forms.Form formToShow) => formToShow.Show();

@@ -30,12 +30,8 @@ namespace Autodesk.AutoCAD.EditorInput
         private readonly List<Keyword> list = new List<Keyword>();
         public string Default { get; set; }
         public int Count => list.Count;
-        public Keyword this[int i] => list[i];
         public void Add(string globalName) => Add(globalName, globalName, globalName);
-        public void Add(string globalName, string localName) => Add(globalName, localName, localName);
         public void Add(string globalName, string localName, string displayName) { list.Add(new Keyword(globalName, localName, displayName)); }
-        public void Add(string globalName, string localName, string displayName, bool visible, bool enabled) => Add(globalName, localName, displayName);
-        public void Clear() => list.Clear();
         public string GetDisplayString(bool showNoDefault) => "[" + string.Join("/", list.Select(k => k.DisplayName)) + "]";
         internal Keyword Match(string text) => list.FirstOrDefault(k => string.Equals(k.LocalName, text, StringComparison.OrdinalIgnoreCase) || string.Equals(k.GlobalName, text, StringComparison.OrdinalIgnoreCase))
             ?? list.FirstOrDefault(k => text.Length > 0 && k.LocalName.StartsWith(text, StringComparison.OrdinalIgnoreCase));
@@ -71,8 +67,6 @@ namespace Autodesk.AutoCAD.EditorInput
     {
         public PromptPointOptions(string message) : base(message) { }
         public bool AllowNone { get; set; }
-        public bool UseBasePoint { get; set; }
-        public Point3d BasePoint { get; set; }
         public bool AllowArbitraryInput { get; set; }
     }
 
@@ -120,17 +114,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public bool SinglePickInSpace { get; set; }
         public bool ForceSubSelections { get; set; }
         public bool AllowDuplicates { get; set; }
-        public event SelectionTextInputEventHandler KeywordInput;
-        internal void OnKeyword(string k) => KeywordInput?.Invoke(this, new SelectionTextInputEventArgs(k));
     }
-
-    public class SelectionTextInputEventArgs : EventArgs
-    {
-        public string Input { get; }
-        public SelectionTextInputEventArgs(string input) { Input = input; }
-    }
-
-    public delegate void SelectionTextInputEventHandler(object sender, SelectionTextInputEventArgs e);
 
     public class PromptResult
     {
@@ -154,8 +138,7 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptIntegerResult : PromptResult
     {
-        internal PromptIntegerResult(PromptStatus s, string text, int value) : base(s, text) { Value = value; }
-        public int Value { get; }
+        internal PromptIntegerResult(PromptStatus s, string text) : base(s, text) { }
     }
 
     public class PromptEntityResult : PromptResult
@@ -260,14 +243,12 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class PromptSelectionOptionsEventArgs : EventArgs
     {
-        public PromptSelectionOptions Options { get; }
-        public PromptSelectionOptionsEventArgs(PromptSelectionOptions options) { Options = options; }
+        public PromptSelectionOptionsEventArgs() { }
     }
 
     public class PromptSelectionResultEventArgs : EventArgs
     {
-        public PromptSelectionResult Result { get; }
-        public PromptSelectionResultEventArgs(PromptSelectionResult result) { Result = result; }
+        public PromptSelectionResultEventArgs() { }
     }
 
     public delegate void PromptSelectionOptionsEventHandler(object sender, PromptSelectionOptionsEventArgs e);
@@ -288,7 +269,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         internal Editor(Document doc) { document = doc; }
 
-        public Document Document => document;
         public event PromptSelectionOptionsEventHandler PromptingForSelection;
         public event PromptSelectionResultEventHandler PromptedForSelection;
         public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
@@ -313,7 +293,6 @@ namespace Autodesk.AutoCAD.EditorInput
 
         public ObjectId ActiveViewportId => CurrentViewportObjectId;
         public bool IsQuiescent => true;
-        public bool IsDragging => false;
 
         public void WriteMessage(string message) => Console.Write(message);
         public void WriteMessage(string message, params object[] parameter) => Console.Write(parameter == null || parameter.Length == 0 ? message : string.Format(message, parameter));
@@ -327,7 +306,6 @@ namespace Autodesk.AutoCAD.EditorInput
             var c = db.Extmin.X <= db.Extmax.X ? db.Extmin + (db.Extmax - db.Extmin) * 0.5 : Point3d.Origin;
             return new ViewTableRecord { Target = c, ViewDirection = Vector3d.ZAxis };
         }
-        public void SetImpliedSelection(ObjectId[] selectedObjects) { implied = selectedObjects ?? new ObjectId[0]; }
         public void SetImpliedSelection(SelectionSet selectionSet) { implied = selectionSet?.GetObjectIds() ?? new ObjectId[0]; }
 
         /// <summary>Writes the prompt and reads its answer; null means cancelled (end of input or *Cancel*).</summary>
@@ -363,13 +341,6 @@ namespace Autodesk.AutoCAD.EditorInput
             return new PromptResult(PromptStatus.OK, s);
         }
 
-        public PromptResult GetKeywords(string message, params string[] globalKeywords)
-        {
-            var o = new PromptKeywordOptions(message);
-            foreach (var k in globalKeywords) o.Keywords.Add(k);
-            return GetKeywords(o);
-        }
-
         public PromptResult GetKeywords(PromptKeywordOptions options)
         {
             while (true)
@@ -387,29 +358,25 @@ namespace Autodesk.AutoCAD.EditorInput
             }
         }
 
-        public PromptIntegerResult GetInteger(string message) => GetInteger(new PromptIntegerOptions(message));
-
         public PromptIntegerResult GetInteger(PromptIntegerOptions options)
         {
             while (true)
             {
                 var s = Ask(options.Text + (options.UseDefaultValue ? $" <{options.DefaultValue}>" : ""));
-                if (s == null) return new PromptIntegerResult(PromptStatus.Cancel, null, 0);
+                if (s == null) return new PromptIntegerResult(PromptStatus.Cancel, null);
                 if (s.Length == 0)
                 {
-                    if (options.UseDefaultValue) return new PromptIntegerResult(PromptStatus.OK, s, options.DefaultValue);
-                    if (options.AllowNone) return new PromptIntegerResult(PromptStatus.None, s, 0);
+                    if (options.UseDefaultValue) return new PromptIntegerResult(PromptStatus.OK, s);
+                    if (options.AllowNone) return new PromptIntegerResult(PromptStatus.None, s);
                     continue;
                 }
-                if (Keyword(options, s, out var k)) return new PromptIntegerResult(PromptStatus.Keyword, k, 0);
+                if (Keyword(options, s, out var k)) return new PromptIntegerResult(PromptStatus.Keyword, k);
                 if (int.TryParse(s, NumberStyles.Integer, Inv, out int v) && v >= options.LowerLimit && v <= options.UpperLimit && (options.AllowNegative || v >= 0) && (options.AllowZero || v != 0))
-                    return new PromptIntegerResult(PromptStatus.OK, s, v);
-                if (options.AllowArbitraryInput) return new PromptIntegerResult(PromptStatus.Other, s, 0);
+                    return new PromptIntegerResult(PromptStatus.OK, s);
+                if (options.AllowArbitraryInput) return new PromptIntegerResult(PromptStatus.Other, s);
                 Console.Write("\nRequires an integer value.");
             }
         }
-
-        public PromptDoubleResult GetDistance(string message) => GetDistance(new PromptDistanceOptions(message));
 
         public PromptDoubleResult GetDistance(PromptDistanceOptions options)
         {
@@ -489,7 +456,7 @@ namespace Autodesk.AutoCAD.EditorInput
         public PromptSelectionResult GetSelection(PromptSelectionOptions options, SelectionFilter filter)
         {
             options = options ?? new PromptSelectionOptions();
-            PromptingForSelection?.Invoke(this, new PromptSelectionOptionsEventArgs(options));
+            PromptingForSelection?.Invoke(this, new PromptSelectionOptionsEventArgs());
             PromptSelectionResult result;
             var s = Ask(options.MessageForAdding + (options.Keywords.Count > 0 ? " " + options.Keywords.GetDisplayString(false) : ""));
             if (s == null) result = new PromptSelectionResult(PromptStatus.Cancel, null);
@@ -509,7 +476,7 @@ namespace Autodesk.AutoCAD.EditorInput
                 foreach (var tok in s.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     var k = options.Keywords.Match(tok);
-                    if (k != null) { options.OnKeyword(k.GlobalName); continue; }
+                    if (k != null) continue;
                     // As the host's ALL (ssget "_A"), it takes the objects on thawed layers only.
                     if (tok.Equals("all", StringComparison.OrdinalIgnoreCase)) ms.Where(e => (e.LayerId.Target as LayerTableRecord)?.IsFrozen != true).ToList().ForEach(e => Add(e, null));
                     else if (tok.Equals("last", StringComparison.OrdinalIgnoreCase)) Add(ms.LastOrDefault(), null);
@@ -530,12 +497,11 @@ namespace Autodesk.AutoCAD.EditorInput
                 result = chosen.Count == 0 ? new PromptSelectionResult(PromptStatus.Error, null) : new PromptSelectionResult(PromptStatus.OK, new SelectionSet(chosen));
                 if (chosen.Count > 0) { previous = chosen.Select(c => c.ObjectId).ToArray(); Console.Write($"{chosen.Count} found"); }
             }
-            PromptedForSelection?.Invoke(this, new PromptSelectionResultEventArgs(result));
+            PromptedForSelection?.Invoke(this, new PromptSelectionResultEventArgs());
             return result;
         }
 
         public PromptSelectionResult GetSelection(PromptSelectionOptions options) => GetSelection(options, null);
-        public PromptSelectionResult GetSelection(SelectionFilter filter) => GetSelection(null, filter);
         public PromptSelectionResult GetSelection() => GetSelection(null, null);
 
         private PromptSelectionResult Of(IEnumerable<Entity> entities, SelectionFilter filter)

@@ -21,7 +21,6 @@ namespace Autodesk.AutoCAD.Colors
         public bool IsByBlock => ColorMethod == ColorMethod.ByBlock;
         public bool IsByAci => ColorMethod == ColorMethod.ByAci;
         public short PenIndex => ColorIndex;
-        public EntityColor EntityColor => new EntityColor(ColorMethod, ColorIndex, ColorValue);
         public string ColorNameForDisplay => IsByLayer ? "ByLayer" : IsByBlock ? "ByBlock" : IsByAci ? ColorIndex.ToString() : $"{Red},{Green},{Blue}";
 
         public static Color FromColorIndex(ColorMethod method, short index)
@@ -90,14 +89,6 @@ namespace Autodesk.AutoCAD.Colors
 
     public struct EntityColor
     {
-        public ColorMethod ColorMethod { get; }
-        public short ColorIndex { get; }
-        private readonly System.Drawing.Color value;
-        internal EntityColor(ColorMethod m, short i, System.Drawing.Color v) { ColorMethod = m; ColorIndex = i; value = v; }
-        public EntityColor(byte r, byte g, byte b) : this(ColorMethod.ByColor, 0, System.Drawing.Color.FromArgb(r, g, b)) { }
-        public byte Red => value.R;
-        public byte Green => value.G;
-        public byte Blue => value.B;
     }
 
     public enum TransparencyMethod { ByLayer = 0, ByBlock = 1, ByAlpha = 2, ErrorValue = 3 }
@@ -107,13 +98,9 @@ namespace Autodesk.AutoCAD.Colors
         private readonly byte alpha;
         private readonly TransparencyMethod method;
         public Transparency(byte alpha) { this.alpha = alpha; method = TransparencyMethod.ByAlpha; }
-        public Transparency(TransparencyMethod method) { alpha = 255; this.method = method; }
         public byte Alpha => alpha;
         public bool IsByAlpha => method == TransparencyMethod.ByAlpha;
-        public bool IsByLayer => method == TransparencyMethod.ByLayer;
-        public bool IsByBlock => method == TransparencyMethod.ByBlock;
         public bool IsInvalid => method == TransparencyMethod.ErrorValue;
-        public TransparencyMethod TransparencyMethod => method;
     }
 
     public class EntityColorCollection : List<EntityColor> { }

@@ -35,8 +35,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public long Value { get; }
         public Handle(long value) { Value = value; }
         public override string ToString() => Value.ToString("X");
-        public static bool operator ==(Handle a, Handle b) => a.Value == b.Value;
-        public static bool operator !=(Handle a, Handle b) => a.Value != b.Value;
         public override bool Equals(object o) => o is Handle h && h.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
     }
@@ -53,14 +51,12 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsValid => Target != null;
         public bool IsErased => Target?.IsErased ?? false;
         public Handle Handle => new Handle(H);
-        public Database Database => Db;
         /// <summary>Unique over every database of the session: the database's serial in the high bits.</summary>
         public IntPtr OldIdPtr => IsNull ? IntPtr.Zero : new IntPtr(((long)Db.Serial << 40) | H);
         public long OldId => OldIdPtr.ToInt64();
         public RXClass ObjectClass => Target == null ? null : RXObject.GetClass(Target.GetType());
 
         public DBObject GetObject(OpenMode mode) => GetObject(mode, false, false);
-        public DBObject GetObject(OpenMode mode, bool openErased) => GetObject(mode, openErased, false);
         public DBObject GetObject(OpenMode mode, bool openErased, bool forceOpenOnLockedLayer)
         {
             var t = Db?.TransactionManager.TopTransaction;
@@ -71,8 +67,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public int CompareTo(ObjectId other) => OldId.CompareTo(other.OldId);
         public static bool operator ==(ObjectId a, ObjectId b) => a.IsNull && b.IsNull || a.Db == b.Db && a.H == b.H;
         public static bool operator !=(ObjectId a, ObjectId b) => !(a == b);
-        public static bool operator <(ObjectId a, ObjectId b) => a.OldId < b.OldId;
-        public static bool operator >(ObjectId a, ObjectId b) => a.OldId > b.OldId;
         public override bool Equals(object o) => o is ObjectId id && id == this;
         public override int GetHashCode() => IsNull ? 0 : H.GetHashCode() ^ Db.Serial;
         public override string ToString() => $"({OldId})";
@@ -119,7 +113,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ResultBuffer() { }
         public ResultBuffer(params TypedValue[] values) { if (values != null) this.values.AddRange(values); }
         public void Add(TypedValue value) { values.Add(value); }
-        public void Add(object value) { values.Add((TypedValue)value); }
         public TypedValue[] AsArray() => values.ToArray();
         public IEnumerator<TypedValue> GetEnumerator() => values.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => values.GetEnumerator();
@@ -201,10 +194,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Transaction TopTransaction => stack.Count == 0 ? null : stack[stack.Count - 1];
         public Transaction StartTransaction() { var t = new Transaction(this); stack.Add(t); return t; }
         public Transaction StartOpenCloseTransaction() => StartTransaction();
-        public void AddNewlyCreatedDBObject(DBObject obj, bool add) => TopTransaction?.AddNewlyCreatedDBObject(obj, add);
-        public DBObject GetObject(ObjectId id, OpenMode mode) => id.GetObject(mode);
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased) => id.GetObject(mode, openErased);
-        public DBObject GetObject(ObjectId id, OpenMode mode, bool openErased, bool forceOpenOnLockedLayer) => id.GetObject(mode, openErased, forceOpenOnLockedLayer);
         public void QueueForGraphicsFlush() { }
 
         internal Transaction Pop(Transaction t)
@@ -428,8 +417,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public static HostApplicationServices Current { get; } = new HostApplicationServices();
         public static Database WorkingDatabase { get; set; }
         public string UserRegistryProductRootKey => @"Software\Autodesk\AutoCAD\StandIn";
-        public string Product => "AutoCAD stand-in";
-        public string Program => "acad";
 
         /// <summary>The full path of a file named relative to the drawing's folder or the working folder; throws when missing.</summary>
         public string FindFile(string fileName, Database database, FindFileHint hint)

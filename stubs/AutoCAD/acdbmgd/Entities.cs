@@ -19,7 +19,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private bool visible = true;
         private Transparency transparency;
         private LineWeight lineWeight = LineWeight.ByLayer;
-        private ObjectId materialId;
 
         public string Layer
         {
@@ -44,18 +43,13 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Color Color { get => color; set { TrackChange(); color = value; } }
         public int ColorIndex { get => color.ColorIndex; set { TrackChange(); color = Color.FromColorIndex(value == 256 ? ColorMethod.ByLayer : value == 0 ? ColorMethod.ByBlock : ColorMethod.ByAci, (short)value); } }
-        public EntityColor EntityColor => color.EntityColor;
         public bool Visible { get => visible; set { TrackChange(); visible = value; } }
         public Transparency Transparency { get => transparency; set { TrackChange(); transparency = value; } }
-        public LineWeight LineWeight { get => lineWeight; set { TrackChange(); lineWeight = value; } }
-        public ObjectId MaterialId { get => materialId; set { TrackChange(); materialId = value; } }
         public string Material { get; set; } = "ByLayer";
         public string BlockName => (OwnerId.Target as BlockTableRecord)?.Name ?? string.Empty;
-        public bool IsPlanar => this is Curve c ? c.IsPlanarCurve : false;
 
         public void SetPropertiesFrom(Entity entity) { TrackChange(); entity.CopyPropertiesTo(this); }
         public void SetDatabaseDefaults() { }
-        public void Highlight() { }
         public void RecordGraphicsModified(bool setModified) { }
 
         /// <summary>The entity's own coordinate system (identity for 3D entities).</summary>
@@ -131,23 +125,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public virtual double Length => Poly.Length(Tessellate());
 
-        public Point3d GetClosestPointTo(Point3d givenPoint, bool extend)
-        {
-            var pts = Tessellate();
-            if (pts.Count == 1) return pts[0];
-            Point3d best = pts[0]; double bd = double.MaxValue;
-            for (int i = 1; i < pts.Count; i++)
-            {
-                bool ext = extend && this is Line;
-                var q = Poly.ClosestOnSegment(pts[i - 1], pts[i], givenPoint, ext);
-                double d = q.DistanceTo(givenPoint);
-                if (d < bd) { bd = d; best = q; }
-            }
-            return best;
-        }
-
-        public Point3d GetClosestPointTo(Point3d givenPoint, Vector3d direction, bool extend) => GetClosestPointTo(givenPoint, extend);
-
         /// <summary>Points where this curve meets the other entity's curves (in 3D, within 1e-8).</summary>
         public void IntersectWith(Entity entityPointer, Intersect intersectType, Point3dCollection points, IntPtr thisGraphicSystemMarker, IntPtr otherGraphicSystemMarker)
         {
@@ -197,8 +174,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public override Point3d EndPoint { get => end; set { TrackChange(); end = value; } }
         public override Vector3d Normal { get => normal; set { TrackChange(); normal = value; } }
         public double Thickness { get => thickness; set { TrackChange(); thickness = value; } }
-        public Vector3d Delta => end - start;
-        public double Angle => new Vector2d(end.X - start.X, end.Y - start.Y).Angle;
         public override double Length => start.DistanceTo(end);
         public override Matrix3d Ecs => Matrix3d.PlaneToWorld(normal);
         internal override List<Point3d> Tessellate() => new List<Point3d> { start, end };
@@ -237,12 +212,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private Point3d center;
         private Vector3d normal = Vector3d.ZAxis;
         private double radius, startAngle, endAngle, thickness;
-        public Arc() { }
         public Arc(Point3d center, double radius, double startAngle, double endAngle) : this(center, Vector3d.ZAxis, radius, startAngle, endAngle) { }
         public Arc(Point3d center, Vector3d normal, double radius, double startAngle, double endAngle)
         { this.center = center; this.normal = normal.GetNormal(); this.radius = radius; this.startAngle = startAngle; this.endAngle = endAngle; }
         public Point3d Center { get => center; set { TrackChange(); center = value; } }
-        public double Radius { get => radius; set { TrackChange(); radius = value; } }
         public double StartAngle { get => startAngle; set { TrackChange(); startAngle = value; } }
         public double EndAngle { get => endAngle; set { TrackChange(); endAngle = value; } }
         public double TotalAngle { get { double a = endAngle - startAngle; while (a <= 0) a += 2 * Math.PI; return a; } }
@@ -478,7 +451,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class PolylineVertex3d : Entity
     {
         private Point3d position;
-        public PolylineVertex3d() { }
         public PolylineVertex3d(Point3d position) { this.position = position; }
         public Point3d Position { get => position; set { TrackChange(); position = value; } }
         internal override IEnumerable<Point3d> ExtentPoints() => new[] { position };
@@ -573,11 +545,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class DBPoint : Entity
     {
         private Point3d position;
-        public DBPoint() { }
         public DBPoint(Point3d position) { this.position = position; }
         public Point3d Position { get => position; set { TrackChange(); position = value; } }
-        public Vector3d Normal { get; set; } = Vector3d.ZAxis;
-        public double Thickness { get; set; }
         internal override IEnumerable<Point3d> ExtentPoints() => new[] { position };
         internal override void Transform(Matrix3d m) { position = position.TransformBy(m); }
     }
@@ -609,10 +578,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Height { get => height; set { TrackChange(); height = value; } }
         public double Rotation { get => rotation; set { TrackChange(); rotation = value; } }
         public AttachmentPoint Justify { get => justify; set { TrackChange(); justify = value; } }
-        public ObjectId TextStyleId { get; set; }
-        public string TextStyleName => (TextStyleId.Target as TextStyleTableRecord)?.Name ?? "Standard";
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
-        public double Thickness { get; set; }
         public AnnotativeStates Annotative { get; set; } = AnnotativeStates.False;
         public bool IsDefaultAlignment => hmode == TextHorizontalMode.TextLeft && vmode == TextVerticalMode.TextBase;
 
@@ -638,19 +604,15 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private Point3d location;
         private string contents = string.Empty;
-        private double textHeight = 1, rotation, width;
+        private double textHeight = 1, rotation;
         private AttachmentPoint attachment = AttachmentPoint.TopLeft;
 
         public Point3d Location { get => location; set { TrackChange(); location = value; } }
         public string Contents { get => contents; set { TrackChange(); contents = value ?? string.Empty; } }
         public string Text => System.Text.RegularExpressions.Regex.Replace(contents.Replace("\\P", "\n"), @"\\[A-Za-z][^;]*;|[{}]", "");
         public double TextHeight { get => textHeight; set { TrackChange(); textHeight = value; } }
-        public double Height { get => textHeight; set => TextHeight = value; }
         public double Rotation { get => rotation; set { TrackChange(); rotation = value; } }
-        public double Width { get => width; set { TrackChange(); width = value; } }
         public AttachmentPoint Attachment { get => attachment; set { TrackChange(); attachment = value; } }
-        public ObjectId TextStyleId { get; set; }
-        public string TextStyleName => (TextStyleId.Target as TextStyleTableRecord)?.Name ?? "Standard";
         public Vector3d Normal { get; set; } = Vector3d.ZAxis;
         public Vector3d Direction => new Vector3d(Math.Cos(rotation), Math.Sin(rotation), 0);
         public double LineSpacingFactor { get; set; } = 1;
@@ -691,9 +653,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class AttributeDefinition : DBText
     {
         public string Tag { get; set; }
-        public string Prompt { get; set; }
         public bool Constant { get; set; }
-        public bool Invisible { get; set; }
     }
 
     public class AttributeReference : DBText
@@ -713,8 +673,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private readonly BlockReference owner;
         private readonly List<ObjectId> ids = new List<ObjectId>();
         internal AttributeCollection(BlockReference owner) { this.owner = owner; }
-        public int Count => ids.Count;
-        public ObjectId this[int index] => ids[index];
         public ObjectId AppendAttribute(AttributeReference attributeToAdd)
         {
             if (owner.Database == null) throw new Runtime.Exception(ErrorStatus.NotApplicable, "Block reference is not in a database.");
@@ -741,8 +699,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public ObjectId BlockTableRecord => blockId;
         public string Name => (blockId.Target as BlockTableRecord)?.Name ?? string.Empty;
         public Scale3d ScaleFactors { get => scale; set { TrackChange(); scale = value; } }
-        public double Rotation { get => rotation; set { TrackChange(); rotation = value; } }
-        public Vector3d Normal { get => normal; set { TrackChange(); normal = value.GetNormal(); } }
         public AttributeCollection AttributeCollection { get; }
 
         public Matrix3d BlockTransform

@@ -19,16 +19,11 @@ namespace Autodesk.AutoCAD.Geometry
         public double X { get; }
         public double Y { get; }
         public Point2d(double x, double y) { X = x; Y = y; }
-        public static Point2d Origin => new Point2d(0, 0);
         public double DistanceTo(Point2d p) => (p - this).Length;
-        public Vector2d GetVectorTo(Point2d p) => p - this;
         public bool IsEqualTo(Point2d p) => IsEqualTo(p, Tolerance.Global);
         public bool IsEqualTo(Point2d p, Tolerance t) => DistanceTo(p) <= t.EqualPoint;
-        public Point2d Add(Vector2d v) => this + v;
-        public double[] ToArray() => new[] { X, Y };
         public static Vector2d operator -(Point2d a, Point2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
         public static Point2d operator +(Point2d a, Vector2d b) => new Point2d(a.X + b.X, a.Y + b.Y);
-        public static Point2d operator -(Point2d a, Vector2d b) => new Point2d(a.X - b.X, a.Y - b.Y);
         public static bool operator ==(Point2d a, Point2d b) => a.IsEqualTo(b);
         public static bool operator !=(Point2d a, Point2d b) => !a.IsEqualTo(b);
         public override bool Equals(object o) => o is Point2d p && p == this;
@@ -42,15 +37,9 @@ namespace Autodesk.AutoCAD.Geometry
         public double Y { get; }
         public Vector2d(double x, double y) { X = x; Y = y; }
         public double Length => Math.Sqrt(X * X + Y * Y);
-        public double Angle => Math.Atan2(Y, X) < 0 ? Math.Atan2(Y, X) + 2 * Math.PI : Math.Atan2(Y, X);
         public Vector2d GetNormal() => Length == 0 ? this : this / Length;
-        public double DotProduct(Vector2d v) => X * v.X + Y * v.Y;
-        public double GetAngleTo(Vector2d v) => Math.Acos(Math.Max(-1, Math.Min(1, GetNormal().DotProduct(v.GetNormal()))));
         public static Vector2d operator *(Vector2d a, double s) => new Vector2d(a.X * s, a.Y * s);
         public static Vector2d operator /(Vector2d a, double s) => new Vector2d(a.X / s, a.Y / s);
-        public static Vector2d operator +(Vector2d a, Vector2d b) => new Vector2d(a.X + b.X, a.Y + b.Y);
-        public static Vector2d operator -(Vector2d a, Vector2d b) => new Vector2d(a.X - b.X, a.Y - b.Y);
-        public static Vector2d operator -(Vector2d a) => new Vector2d(-a.X, -a.Y);
     }
 
     public struct Point3d
@@ -60,18 +49,14 @@ namespace Autodesk.AutoCAD.Geometry
         public double Z { get; }
         public Point3d(double x, double y, double z) { X = x; Y = y; Z = z; }
         public static Point3d Origin => new Point3d(0, 0, 0);
-        public double this[int i] => i == 0 ? X : i == 1 ? Y : Z;
         public double DistanceTo(Point3d p) => (p - this).Length;
         public Vector3d GetVectorTo(Point3d p) => p - this;
         public Vector3d GetAsVector() => new Vector3d(X, Y, Z);
         public Point3d Add(Vector3d v) => this + v;
-        public Point3d Subtract(Vector3d v) => this - v;
-        public Point3d MultiplyBy(double s) => new Point3d(X * s, Y * s, Z * s);
         public Point3d TransformBy(Matrix3d m) => m.Apply(this);
         public bool IsEqualTo(Point3d p) => IsEqualTo(p, Tolerance.Global);
         public bool IsEqualTo(Point3d p, Tolerance t) => DistanceTo(p) <= t.EqualPoint;
         public Point2d Convert2d(Plane plane) { var q = TransformBy(Matrix3d.WorldToPlane(plane)); return new Point2d(q.X, q.Y); }
-        public double[] ToArray() => new[] { X, Y, Z };
         public static Vector3d operator -(Point3d a, Point3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static Point3d operator +(Point3d a, Vector3d b) => new Point3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Point3d operator -(Point3d a, Vector3d b) => new Point3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
@@ -92,15 +77,11 @@ namespace Autodesk.AutoCAD.Geometry
         public static Vector3d XAxis => new Vector3d(1, 0, 0);
         public static Vector3d YAxis => new Vector3d(0, 1, 0);
         public static Vector3d ZAxis => new Vector3d(0, 0, 1);
-        public double this[int i] => i == 0 ? X : i == 1 ? Y : Z;
         public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
-        public double LengthSqrd => X * X + Y * Y + Z * Z;
         public bool IsZeroLength() => Length <= Tolerance.Global.EqualVector;
         public Vector3d GetNormal() => Length == 0 ? this : this / Length;
-        public Vector3d Negate() => -this;
         public Vector3d MultiplyBy(double s) => this * s;
         public Vector3d Add(Vector3d v) => this + v;
-        public Vector3d Subtract(Vector3d v) => this - v;
         public double DotProduct(Vector3d v) => X * v.X + Y * v.Y + Z * v.Z;
         public Vector3d CrossProduct(Vector3d v) => new Vector3d(Y * v.Z - Z * v.Y, Z * v.X - X * v.Z, X * v.Y - Y * v.X);
         public double GetAngleTo(Vector3d v) => Math.Acos(Math.Max(-1, Math.Min(1, GetNormal().DotProduct(v.GetNormal()))));
@@ -116,10 +97,7 @@ namespace Autodesk.AutoCAD.Geometry
         public bool IsEqualTo(Vector3d v, Tolerance t) => (this - v).Length <= Math.Max(t.EqualVector, 1e-12);
         public Vector3d TransformBy(Matrix3d m) => m.ApplyVector(this);
         public Vector3d RotateBy(double angle, Vector3d axis) => TransformBy(Matrix3d.Rotation(angle, axis, Point3d.Origin));
-        public double[] ToArray() => new[] { X, Y, Z };
         public static Vector3d operator *(Vector3d a, double s) => new Vector3d(a.X * s, a.Y * s, a.Z * s);
-        public static Vector3d operator *(double s, Vector3d a) => a * s;
-        public static Vector3d operator *(Matrix3d m, Vector3d v) => v.TransformBy(m);
         public static Vector3d operator /(Vector3d a, double s) => new Vector3d(a.X / s, a.Y / s, a.Z / s);
         public static Vector3d operator +(Vector3d a, Vector3d b) => new Vector3d(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static Vector3d operator -(Vector3d a, Vector3d b) => new Vector3d(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
@@ -160,7 +138,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public Matrix3d(double[] data) { m = (double[])data.Clone(); }
         public static Matrix3d Identity => new Matrix3d(new double[] { 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1, 0, 0, 0, 0, 1 });
-        public double this[int row, int col] => M[row * 4 + col];
         public double[] ToArray() => (double[])M.Clone();
 
         internal Point3d Apply(Point3d p)
@@ -234,8 +211,6 @@ namespace Autodesk.AutoCAD.Geometry
             }
             return new Matrix3d(inv);
         }
-
-        public Vector3d Translation => new Vector3d(M[3], M[7], M[11]);
 
         public CoordinateSystem3d CoordinateSystem3d =>
             new CoordinateSystem3d(new Point3d(M[3], M[7], M[11]), new Vector3d(M[0], M[4], M[8]), new Vector3d(M[1], M[5], M[9]));
@@ -327,15 +302,6 @@ namespace Autodesk.AutoCAD.Geometry
 
         public void AddExtents(Extents3d e) { AddPoint(e.MinPoint); AddPoint(e.MaxPoint); }
 
-        public void TransformBy(Matrix3d m)
-        {
-            var a = MinPoint; var b = MaxPoint;
-            var pts = new[] { new Point3d(a.X, a.Y, a.Z), new Point3d(b.X, a.Y, a.Z), new Point3d(a.X, b.Y, a.Z), new Point3d(b.X, b.Y, a.Z),
-                new Point3d(a.X, a.Y, b.Z), new Point3d(b.X, a.Y, b.Z), new Point3d(a.X, b.Y, b.Z), new Point3d(b.X, b.Y, b.Z) }.Select(p => p.TransformBy(m)).ToList();
-            MinPoint = MaxPoint = pts[0];
-            foreach (var p in pts) AddPoint(p);
-        }
-
         internal static Extents3d Of(IEnumerable<Point3d> points)
         {
             var list = points.ToList();
@@ -345,7 +311,6 @@ namespace Autodesk.AutoCAD.Geometry
             return e;
         }
 
-        public bool IsEqualTo(Extents3d o) => MinPoint.IsEqualTo(o.MinPoint) && MaxPoint.IsEqualTo(o.MaxPoint);
         public override string ToString() => $"({MinPoint},{MaxPoint})";
     }
 
@@ -364,7 +329,6 @@ namespace Autodesk.AutoCAD.Geometry
             return new CoordinateSystem3d(PointOnPlane, x, Normal.CrossProduct(x));
         }
         public double DistanceTo(Point3d p) => Math.Abs((p - PointOnPlane).DotProduct(Normal));
-        public double SignedDistanceTo(Point3d p) => (p - PointOnPlane).DotProduct(Normal);
         public bool IsOn(Point3d p) => DistanceTo(p) <= 1e-8;
         public bool IsParallelTo(Plane other) => Normal.IsParallelTo(other.Normal);
         public bool IsCoplanarTo(Plane other) => IsParallelTo(other) && other.IsOn(PointOnPlane);
@@ -384,7 +348,7 @@ namespace Autodesk.AutoCAD.Geometry
         public PointOnCurve3d[] GetSamplePoints(int n)
         {
             var r = new PointOnCurve3d[Math.Max(n, 2)];
-            for (int i = 0; i < r.Length; i++) { double t = (double)i / (r.Length - 1); r[i] = new PointOnCurve3d(EvaluatePoint(t), t); }
+            for (int i = 0; i < r.Length; i++) { double t = (double)i / (r.Length - 1); r[i] = new PointOnCurve3d(EvaluatePoint(t)); }
             return r;
         }
     }
@@ -392,8 +356,7 @@ namespace Autodesk.AutoCAD.Geometry
     public class PointOnCurve3d
     {
         public Point3d Point { get; }
-        public double Parameter { get; }
-        public PointOnCurve3d(Point3d p, double t) { Point = p; Parameter = t; }
+        public PointOnCurve3d(Point3d p) { Point = p; }
     }
 
     public class LineSegment3d : Curve3d
@@ -403,7 +366,6 @@ namespace Autodesk.AutoCAD.Geometry
         public override Point3d StartPoint => s;
         public override Point3d EndPoint => e;
         public double Length => s.DistanceTo(e);
-        public Point3d MidPoint => s + (e - s) * 0.5;
         public Vector3d Direction => (e - s).GetNormal();
         public override Point3d EvaluatePoint(double t) => s + (e - s) * t;
     }
@@ -423,7 +385,6 @@ namespace Autodesk.AutoCAD.Geometry
         }
         public override Point3d StartPoint => At(StartAngle);
         public override Point3d EndPoint => At(EndAngle);
-        public double Length => Radius * Math.Abs(EndAngle - StartAngle);
         private Point3d At(double a) => Center + (ReferenceVector * Math.Cos(a) + Normal.CrossProduct(ReferenceVector) * Math.Sin(a)) * Radius;
         public override Point3d EvaluatePoint(double t) => At(StartAngle + (EndAngle - StartAngle) * t);
     }
@@ -449,8 +410,4 @@ namespace Autodesk.AutoCAD.Geometry
     }
     public class UInt32Collection : List<uint> { }
     public class IntPtrCollection : List<IntPtr> { }
-    public class DoubleCollection : List<double>
-    {
-        public DoubleCollection() { }
-    }
 }

@@ -45,9 +45,7 @@ namespace Autodesk.AutoCAD.GraphicsInterface
 
     public struct FrontAndBackClipping
     {
-        public double Front { get; }
-        public double Back { get; }
-        public FrontAndBackClipping(bool clipBack, bool clipFront, double back, double front) { Back = back; Front = front; }
+        public FrontAndBackClipping(bool clipBack, bool clipFront, double back, double front) { }
     }
 
     public abstract class Context : RXObject

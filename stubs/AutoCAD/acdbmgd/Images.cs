@@ -24,7 +24,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool PatternDouble { get; set; }
         public bool Associative { get; set; }
         public HatchPatternType PatternType { get; private set; }
-        public double Area => loops.Sum(l => Poly.Area(l));
 
         public void SetHatchPattern(HatchPatternType patType, string patName) { TrackChange(); PatternType = patType; }
 
@@ -74,8 +73,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             using (var img = System.Drawing.Image.FromFile(f)) Size = new Vector2d(img.Width, img.Height);
             IsLoaded = true;
         }
-
-        public void Unload(bool modifyDatabase) { IsLoaded = false; }
 
         public static ObjectId GetImageDictionary(Database database)
         {

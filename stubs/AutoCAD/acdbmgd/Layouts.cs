@@ -11,9 +11,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 {
     public class LayoutEventArgs : EventArgs
     {
-        public string Name { get; }
-        public ObjectId Id { get; }
-        public LayoutEventArgs(ObjectId id, string name) { Id = id; Name = name; }
     }
 
     public delegate void LayoutEventHandler(object sender, LayoutEventArgs e);
@@ -37,7 +34,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
                 if (!tile && !string.Equals(value, LayoutName, StringComparison.OrdinalIgnoreCase)) throw new Runtime.Exception(Runtime.ErrorStatus.KeyNotFound, "No layout " + value);
                 if (db.TileMode == tile) return;
                 db.TileMode = tile;
-                LayoutSwitched?.Invoke(this, new LayoutEventArgs(tile ? db.GetModelSpaceId() : db.PaperSpaceVportId, CurrentLayout));
+                LayoutSwitched?.Invoke(this, new LayoutEventArgs());
             }
         }
     }
@@ -50,7 +47,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public double Width { get; set; } = 297;
         public double Height { get; set; } = 210;
         public int Number { get; internal set; }
-        public bool On { get; set; } = true;
         public Vector3d ViewDirection { get; set; } = Vector3d.ZAxis;
         public Point3d ViewTarget { get; set; }
         public Point2d ViewCenter { get; set; }

@@ -152,9 +152,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         private int IndexOf(string key) => entries.FindIndex(e => string.Equals(e.Key, key, StringComparison.OrdinalIgnoreCase));
 
-        public int Count => entries.Count(e => !e.Value.IsErased);
         public bool Contains(string key) { int i = IndexOf(key); return i >= 0 && !entries[i].Value.IsErased; }
-        public bool Contains(ObjectId id) => entries.Any(e => e.Value == id);
 
         public ObjectId GetAt(string key)
         {
@@ -216,7 +214,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private bool selectable = true;
         private List<ObjectId> items = new List<ObjectId>();
 
-        public Group() { }
         public Group(string grpDesc, bool selectable) { Description = grpDesc; this.selectable = selectable; }
 
         public string Description { get; set; }
@@ -228,14 +225,11 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool Selectable { get => selectable; set { TrackChange(); selectable = value; } }
         public int NumEntities => items.Count(i => i.IsValid && !i.IsErased);
         public ObjectId[] GetAllEntityIds() => items.Where(i => i.IsValid && !i.IsErased).ToArray();
-        public bool Has(Entity ent) => items.Contains(ent.ObjectId);
 
         public void Append(ObjectId id) { TrackChange(); if (!items.Contains(id)) items.Add(id); }
         public void Append(ObjectIdCollection ids) { foreach (ObjectId id in ids) Append(id); }
         public void InsertAt(int index, ObjectId id) { TrackChange(); if (!items.Contains(id)) items.Insert(Math.Min(index, items.Count), id); }
         public void InsertAt(int index, ObjectIdCollection ids) { foreach (ObjectId id in ids.Cast<ObjectId>().Reverse()) InsertAt(index, id); }
-        public void Remove(ObjectId id) { TrackChange(); items.Remove(id); }
-        public void Remove(ObjectIdCollection ids) { foreach (ObjectId id in ids) Remove(id); }
         public void Clear() { TrackChange(); items.Clear(); }
 
         /// <summary>Shows or hides every entity of the group.</summary>
@@ -244,10 +238,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             foreach (var id in GetAllEntityIds()) if (id.Target is Entity e) { e.TrackChange(); e.Visible = visible; }
         }
 
-        public void SetColor(Colors.Color color)
-        {
-            foreach (var id in GetAllEntityIds()) if (id.Target is Entity e) { e.TrackChange(); e.Color = color; }
-        }
     }
 
     public abstract class SymbolTableRecord : DBObject
@@ -268,7 +258,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private IEnumerable<ObjectId> Live => records.Where(r => r.IsValid && !r.IsErased);
 
         public bool Has(string key) => Live.Any(r => string.Equals(((SymbolTableRecord)r.Target).Name, key, StringComparison.OrdinalIgnoreCase));
-        public bool Has(ObjectId id) => Live.Contains(id);
 
         public ObjectId this[string key]
         {
@@ -321,7 +310,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class TextStyleTableRecord : SymbolTableRecord
     {
         public FontDescriptor Font { get; set; } = new FontDescriptor("txt", false, false, 0, 0);
-        public string FileName { get; set; } = "txt";
     }
 
     public enum LineWeight
@@ -341,9 +329,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public bool IsFrozen { get; set; }
         public bool IsLocked { get; set; }
         public bool IsHidden { get; set; }
-        public string Description { get; set; }
-        public ObjectId MaterialId { get; set; }
-        public LineWeight LineWeight { get; set; } = LineWeight.ByLineWeightDefault;
         public Colors.Transparency Transparency { get; set; }
     }
 
@@ -358,7 +343,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public UnitsValue Units { get; set; }
         public bool IsFromExternalReference => false;
         public XrefStatus XrefStatus => XrefStatus.NotAnXref;
-        public string PathName { get; set; } = string.Empty;
         public Database GetXrefDatabase(bool incrementCount) => null;
 
         public ObjectIdCollection GetBlockReferenceIds(bool directOnly, bool forceValidity) =>
@@ -384,10 +368,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public struct Extents2d
     {
-        public Point2d MinPoint { get; }
-        public Point2d MaxPoint { get; }
-        public Extents2d(Point2d min, Point2d max) { MinPoint = min; MaxPoint = max; }
-        public Extents2d(double minX, double minY, double maxX, double maxY) : this(new Point2d(minX, minY), new Point2d(maxX, maxY)) { }
+        public Extents2d(double minX, double minY, double maxX, double maxY) { }
     }
 
     /// <summary>Overrules the project registers: object overrules hear of each open and close.</summary>

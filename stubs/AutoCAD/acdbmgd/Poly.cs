@@ -51,15 +51,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return r2;
         }
 
-        public static Point3d ClosestOnSegment(Point3d a, Point3d b, Point3d p, bool extend)
-        {
-            var d = b - a; double l2 = d.LengthSqrd;
-            if (l2 == 0) return a;
-            double t = (p - a).DotProduct(d) / l2;
-            if (!extend) t = Math.Max(0, Math.Min(1, t));
-            return a + d * t;
-        }
-
         /// <summary>The meeting point of two segments (or their lines when extended), if they meet within 1e-8.</summary>
         public static Point3d? SegmentIntersection(Point3d a, Point3d b, Point3d c, Point3d d, bool extAB, bool extCD)
         {
@@ -208,8 +199,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             }
             return r;
         }
-
-        public double Area => F.Sum(f => Poly.Area(f.Select(k => V[k]).ToList()));
 
         /// <summary>Volume and centroid by the divergence theorem over the triangulated faces.</summary>
         public double Volume(out Point3d centroid)

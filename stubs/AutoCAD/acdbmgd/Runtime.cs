@@ -27,7 +27,6 @@ namespace Autodesk.AutoCAD.Runtime
     {
         internal Type Type { get; }
         internal RXClass(Type t) { Type = t; }
-        public string Name => "AcDb" + Type.Name;
         private static readonly System.Collections.Generic.Dictionary<string, string> dxf = new System.Collections.Generic.Dictionary<string, string>
         {
             { "Polyline", "LWPOLYLINE" }, { "Polyline3d", "POLYLINE" }, { "PolyFaceMesh", "POLYLINE" }, { "PolygonMesh", "POLYLINE" },
@@ -53,9 +52,8 @@ namespace Autodesk.AutoCAD.Runtime
 
     public class Exception : System.Exception
     {
-        public ErrorStatus ErrorStatus { get; }
-        public Exception(ErrorStatus status) : base(status.ToString()) { ErrorStatus = status; }
-        public Exception(ErrorStatus status, string message) : base(message) { ErrorStatus = status; }
+        public Exception(ErrorStatus status) : base(status.ToString()) { }
+        public Exception(ErrorStatus status, string message) : base(message) { }
     }
 
     public interface IExtensionApplication
@@ -74,8 +72,7 @@ namespace Autodesk.AutoCAD.Runtime
     [AttributeUsage(AttributeTargets.Assembly)]
     public sealed class ExtensionApplicationAttribute : Attribute
     {
-        public Type Type { get; }
-        public ExtensionApplicationAttribute(Type type) { Type = type; }
+        public ExtensionApplicationAttribute(Type type) { }
     }
 
     /// <summary>The host's status-bar progress meter: here it reports its steps on standard output.</summary>
@@ -84,7 +81,6 @@ namespace Autodesk.AutoCAD.Runtime
         private int limit, pos;
         private string text;
         public void SetLimit(int max) { limit = max; }
-        public void Start() { Start(string.Empty); }
         public void Start(string displayString) { text = displayString; pos = 0; Console.WriteLine(displayString); }
         public void MeterProgress() { pos++; }
         public void Stop() { Console.WriteLine($"{text} {pos}/{limit}"); }

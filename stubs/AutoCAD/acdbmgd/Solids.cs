@@ -19,12 +19,10 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public SubentityType Type { get; }
         public IntPtr IndexPtr { get; }
         public SubentityId(SubentityType type, IntPtr index) { Type = type; IndexPtr = index; }
-        public static SubentityId Null => new SubentityId(SubentityType.Null, IntPtr.Zero);
     }
 
     public class FullSubentityPath
     {
-        public ObjectId[] GetObjectIds() => ids;
         private readonly ObjectId[] ids;
         public SubentityId SubentId { get; }
         public FullSubentityPath(ObjectId[] objectIds, SubentityId subentId) { ids = objectIds; SubentId = subentId; }
@@ -32,7 +30,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
     public class SweepOptions : DisposableWrapper
     {
-        public double TwistAngle { get; set; }
     }
 
     /// <summary>A loft section: a point or a curve.</summary>
@@ -43,7 +40,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public LoftProfile() { }
         public LoftProfile(Point3d point) { Point = point; }
         public LoftProfile(Entity entity) { Curve = entity as Curve; }
-        public Entity Entity => Curve;
     }
 
     public class LoftOptions : Runtime.DisposableWrapper
@@ -80,8 +76,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private List<int> signs = new List<int>();
 
         internal IEnumerable<List<Point3d>> Loops => loops;
-
-        public Region() { }
 
         internal Region(List<Point3d> loop)
         {
@@ -131,10 +125,8 @@ namespace Autodesk.AutoCAD.DatabaseServices
         }
 
         public double Area => Math.Abs(loops.Select((l, i) => signs[i] * Poly.Area(l)).Sum());
-        public double Perimeter => loops.Where((l, i) => signs[i] > 0).Sum(l => Poly.Length(l.Concat(new[] { l[0] }).ToList()));
         public Vector3d Normal => loops.Count == 0 ? Vector3d.ZAxis : Poly.Normal(loops[0]);
         public bool IsNull => loops.Count == 0;
-        public Plane GetPlane() => new Plane(loops[0][0], Normal);
 
         internal override IEnumerable<Point3d> ExtentPoints() => loops.SelectMany(l => l);
         /// <summary>A mirror turns the normal as a vector (a plan region stays facing up), so the loops run the other way round.</summary>
@@ -267,25 +259,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public override bool WorldDraw(WorldDraw wd) { ShellDrawer.Draw(wd, Triangles(0)); return true; }
 
-        public AreaProperties AreaProperties(ref Point3d origin, ref Vector3d xAxis, ref Vector3d yAxis)
-        {
-            var tris = Triangles(0);
-            double a = 0, cx = 0, cy = 0;
-            foreach (var t in tris)
-            {
-                double ta = Poly.Area(t);
-                var c = new Point3d((t[0].X + t[1].X + t[2].X) / 3, (t[0].Y + t[1].Y + t[2].Y) / 3, (t[0].Z + t[1].Z + t[2].Z) / 3);
-                a += ta; cx += ta * (c - origin).DotProduct(xAxis); cy += ta * (c - origin).DotProduct(yAxis);
-            }
-            return new AreaProperties { Area = a, Perimeter = Perimeter, Centroid = a == 0 ? Point2d.Origin : new Point2d(cx / a, cy / a) };
-        }
-    }
-
-    public struct AreaProperties
-    {
-        public double Area { get; set; }
-        public double Perimeter { get; set; }
-        public Point2d Centroid { get; set; }
     }
 
     public struct Solid3dMassProperties
@@ -306,8 +279,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public Solid3d() { }
         internal Solid3d(Facets f) { body = f; }
 
-        public bool IsNull => body.IsEmpty;
-        public double Area => body.Area;
 
         public void CreateBox(double xLen, double yLen, double zLen)
         {
@@ -458,11 +429,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
             return CopyPropertiesTo(new Region(body.Face(i)));
         }
 
-        public FullSubentityPath[] GetSubentPath(int gsMarker, SubentityType type) =>
-            new[] { new FullSubentityPath(new[] { ObjectId }, new SubentityId(type, new IntPtr(gsMarker))) };
-
-        internal int FaceCount => body.F.Count;
-
         internal override IEnumerable<Point3d> ExtentPoints() => body.V;
         internal override void Transform(Matrix3d m) { body.Transform(m); }
         protected override void CloneLists() { body = body.Copy(); faceColors = new List<Colors.Color>(faceColors); }
@@ -520,7 +486,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         private Point3d[] corners = new Point3d[4];
 
-        public Face() { }
         public Face(Point3d pointer1, Point3d pointer2, Point3d pointer3, Point3d pointer4, bool edge1visibility, bool edge2visibility, bool edge3visibility, bool edge4visibility)
         {
             corners = new[] { pointer1, pointer2, pointer3, pointer4 };
@@ -547,7 +512,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class PolyFaceMeshVertex : Entity
     {
         private Point3d position;
-        public PolyFaceMeshVertex() { }
         public PolyFaceMeshVertex(Point3d position) { this.position = position; }
         public Point3d Position { get => position; set { TrackChange(); position = value; } }
         internal override IEnumerable<Point3d> ExtentPoints() => new[] { position };
@@ -558,7 +522,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     public class FaceRecord : Entity
     {
         private short[] idx = new short[4];
-        public FaceRecord() { }
         public FaceRecord(short vertexIndex1, short vertexIndex2, short vertexIndex3, short vertexIndex4) { idx = new[] { vertexIndex1, vertexIndex2, vertexIndex3, vertexIndex4 }; }
         public short GetVertexAt(short faceIndex) => idx[faceIndex];
         internal override IEnumerable<Point3d> ExtentPoints() => new Point3d[0];
@@ -639,7 +602,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         private int m, n;
         private bool mClosed, nClosed;
 
-        public PolygonMesh() { }
         public PolygonMesh(PolyMeshType type, int mSize, int nSize, Point3dCollection vertices, bool isMClosed, bool isNClosed)
         { m = mSize; n = nSize; grid = vertices.Cast<Point3d>().ToList(); mClosed = isMClosed; nClosed = isNClosed; }
 
@@ -685,8 +647,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public double FaceterMaxEdgeLength { get; set; }
         public MeshFaceterData() { }
-        public MeshFaceterData(double maxEdgeLength, double devSurface, double devNormal, double gridRatio, int meshType, int maxGrid, int minUGrid, int minVGrid)
-        { FaceterMaxEdgeLength = maxEdgeLength; }
     }
 
     /// <summary>A subdivision mesh at level 0: vertices and polygon faces (count then indices), a colour per face.</summary>
@@ -698,7 +658,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
 
         public Point3dCollection Vertices => vertices;
         public Int32Collection FaceArray => faces;
-        public int NumberOfVertices => vertices.Count;
 
         /// <summary>Each vertex's normal: the normalised sum of the normals of the faces around it.</summary>
         public Vector3dCollection NormalArray

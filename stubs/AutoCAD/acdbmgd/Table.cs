@@ -20,9 +20,7 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public string Format { get; private set; }
         public void SetAlignment(CellAlignment align, int rowTypes) { alignment[rowTypes] = align; }
         public void SetTextHeight(double height, int rowTypes) { textHeight[rowTypes] = height; }
-        public double TextHeight(RowType rowType) => textHeight.TryGetValue((int)rowType, out var h) ? h : 0.18;
         public void SetFormat(string format, RowType rowTypes) { Format = format; }
-        public void SetColor(Color color, int rowTypes) { }
     }
 
     public class CellBorder
@@ -31,7 +29,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
         public GridLineStyle LineStyle { get; set; } = GridLineStyle.Single;
         public double DoubleLineSpacing { get; set; }
         public double Margin { get; set; }
-        public Color Color { get; set; }
     }
 
     public class CellBorders
@@ -46,8 +43,6 @@ namespace Autodesk.AutoCAD.DatabaseServices
     {
         public string TextString { get; set; } = string.Empty;
         public Color BackgroundColor { get; set; }
-        public double TextHeight { get; set; }
-        public CellAlignment Alignment { get; set; }
         public CellBorders Borders { get; } = new CellBorders();
         public bool IsMerged { get; internal set; }
     }

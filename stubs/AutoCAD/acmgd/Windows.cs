@@ -83,8 +83,6 @@ namespace Autodesk.AutoCAD.Windows
         }
 
         public void Remove(int index) => tabs.TabPages.RemoveAt(index);
-        public void Activate(int index) => tabs.SelectedIndex = index;
-        public void Close() { Visible = false; }
     }
 }
 
@@ -93,8 +91,7 @@ namespace Autodesk.AutoCAD.Customization
     /// <summary>The host's menu customization file: the stand-in has no menu, so it lists no partial files.</summary>
     public class CustomizationSection
     {
-        public CustomizationSection(string fileName) { FileName = fileName; }
-        public string FileName { get; }
+        public CustomizationSection(string fileName) { }
         public System.Collections.Generic.List<string> PartialCuiFiles { get; } = new System.Collections.Generic.List<string>();
     }
 }

@@ -6,7 +6,6 @@ namespace Autodesk.Revit.DB.Events
     public class RevitAPIEventArgs : EventArgs { }
     public class DocumentClosingEventArgs : RevitAPIEventArgs
     {
-        public DocumentClosingEventArgs(Document document) { Document = document; }
         public Document Document { get; }
     }
 }
@@ -21,8 +20,6 @@ namespace Autodesk.Revit.ApplicationServices
     {
         readonly Application app;
         public ControlledApplication(Application application) { app = application; }
-        public string VersionNumber => app.VersionNumber;
-        public string SubVersionNumber => app.SubVersionNumber;
         public event EventHandler<DocumentClosingEventArgs> DocumentClosing;
     }
 }

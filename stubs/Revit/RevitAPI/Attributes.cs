@@ -9,13 +9,11 @@ namespace Autodesk.Revit.Attributes
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class TransactionAttribute : Attribute
     {
-        public TransactionAttribute(TransactionMode mode) { Mode = mode; }
-        public TransactionMode Mode { get; }
+        public TransactionAttribute(TransactionMode mode) { }
     }
     [AttributeUsage(AttributeTargets.Class, Inherited = false)]
     public class RegenerationAttribute : Attribute
     {
-        public RegenerationAttribute(RegenerationOption option) { Option = option; }
-        public RegenerationOption Option { get; }
+        public RegenerationAttribute(RegenerationOption option) { }
     }
 }

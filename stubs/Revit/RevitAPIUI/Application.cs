@@ -19,18 +19,12 @@ namespace Autodesk.Revit.UI
         Result OnStartup(UIControlledApplication application);
         Result OnShutdown(UIControlledApplication application);
     }
-    public interface IExternalCommandAvailability
-    {
-        bool IsCommandAvailable(UIApplication applicationData, CategorySet selectedCategories);
-    }
-    public class CategorySet { }
 
     public class ExternalCommandData
     {
         /// <summary>Made by the host for each command run.</summary>
         public ExternalCommandData(UIApplication application) { Application = application; }
         public UIApplication Application { get; }
-        public View View => Application.ActiveUIDocument?.ActiveView;
     }
 
     /// <summary>The running host: the open documents, the ribbon and the idle loop.</summary>
@@ -74,11 +68,10 @@ namespace Autodesk.Revit.UI
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
         {
             if (!tabs.TryGetValue(tabName, out var panels)) throw new Exceptions.ArgumentException("No tab named " + tabName + ".");
-            var p = new RibbonPanel(panelName);
+            var p = new RibbonPanel();
             panels.Add(p);
             return p;
         }
-        public List<RibbonPanel> GetRibbonPanels(string tabName) => tabs.TryGetValue(tabName, out var p) ? p.ToList() : new List<RibbonPanel>();
         public List<RibbonPanel> GetRibbonPanels() => tabs.Values.SelectMany(p => p).ToList();
 
         public DockablePane GetDockablePane(DockablePaneId id) =>
@@ -119,9 +112,6 @@ namespace Autodesk.Revit.UI
         public event EventHandler<IdlingEventArgs> Idling { add => app.Idling += value; remove => app.Idling -= value; }
         public event EventHandler<ViewActivatedEventArgs> ViewActivated { add => app.ViewActivated += value; remove => app.ViewActivated -= value; }
         public event EventHandler<DockableFrameVisibilityChangedEventArgs> DockableFrameVisibilityChanged { add => app.DockableFrameVisibilityChanged += value; remove => app.DockableFrameVisibilityChanged -= value; }
-        public void CreateRibbonTab(string tabName) => app.CreateRibbonTab(tabName);
-        public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => app.CreateRibbonPanel(tabName, panelName);
-        public List<RibbonPanel> GetRibbonPanels(string tabName) => app.GetRibbonPanels(tabName);
         public void RegisterDockablePane(DockablePaneId id, string title, IDockablePaneProvider provider)
         {
             if (DockablePane.PaneIsRegistered(id)) throw new Exceptions.InvalidOperationException("A pane with this id is already registered.");
@@ -144,7 +134,6 @@ namespace Autodesk.Revit.UI
             activeView = document.ActiveView;
         }
         public Document Document { get; }
-        public UIApplication Application => app;
         public Selection.Selection Selection { get; }
         public View ActiveView
         {

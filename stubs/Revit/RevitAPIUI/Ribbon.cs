@@ -40,8 +40,6 @@ namespace Autodesk.Revit.UI
         protected RibbonItem(RibbonItemData d) { Name = d.Name; ToolTip = d.ToolTip; }
         public string Name { get; }
         public string ToolTip { get; set; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
         public ContextualHelp ContextualHelp { get; private set; }
         public void SetContextualHelp(ContextualHelp help) { ContextualHelp = help; }
     }
@@ -69,11 +67,7 @@ namespace Autodesk.Revit.UI
     public class RibbonPanel
     {
         readonly List<RibbonItem> items = new List<RibbonItem>();
-        internal RibbonPanel(string name) { Name = name; }
-        public string Name { get; }
-        public string Title { get; set; }
-        public bool Enabled { get; set; } = true;
-        public bool Visible { get; set; } = true;
+        internal RibbonPanel() { }
         public RibbonItem AddItem(RibbonItemData data)
         {
             if (items.Any(i => i.Name == data.Name)) throw new Exceptions.ArgumentException("An item named " + data.Name + " is already on the panel.");
@@ -113,9 +107,8 @@ namespace Autodesk.Revit.UI
         readonly UIApplication app;
         bool shown;
         internal DockablePane(DockablePaneId id, string title, DockablePaneProviderData data, UIApplication application)
-        { Id = id; Data = data; app = application; shown = data.VisibleByDefault; }
+        { Id = id; app = application; shown = data.VisibleByDefault; }
         public DockablePaneId Id { get; }
-        internal DockablePaneProviderData Data { get; }
         public static bool PaneIsRegistered(DockablePaneId id) => registered.Contains(id.Guid);
         public void Show() { if (!shown) { shown = true; app.OnFrameVisibility(this, true); } }
         public void Hide() { if (shown) { shown = false; app.OnFrameVisibility(this, false); } }

@@ -28,7 +28,6 @@ namespace Autodesk.Revit.UI.Selection
 
         public ICollection<ElementId> GetElementIds() => selected.ToList();
         public void SetElementIds(ICollection<ElementId> ids) { selected = ids.ToList(); }
-        public IList<Reference> GetReferences() => selected.Select(i => new Reference(uidoc.Document.GetElement(i))).ToList();
 
         public Reference PickObject(ObjectType type, string prompt) => PickObject(type, null, prompt);
         public Reference PickObject(ObjectType type, ISelectionFilter filter, string prompt)
@@ -48,7 +47,6 @@ namespace Autodesk.Revit.UI.Selection
             var n = line.Split(new[] { ',', ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => double.Parse(s, CultureInfo.InvariantCulture)).ToArray();
             return new XYZ(n[0], n[1], n[2]);
         }
-        public XYZ PickPoint() => PickPoint("Pick a point");
 
         static string Ask(string prompt)
         {

@@ -21,7 +21,6 @@ namespace Autodesk.Revit.UI
         public void AddCommandLink(TaskDialogCommandLinkId id, string text) { links[id] = text; }
 
         public static TaskDialogResult Show(string title, string mainInstruction) => new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = TaskDialogCommonButtons.Close }.Show();
-        public static TaskDialogResult Show(string title, string mainInstruction, TaskDialogCommonButtons buttons) => new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = buttons }.Show();
 
         /// <summary>With command links or more than one button an answer is read: a link number, or a button name.</summary>
         public TaskDialogResult Show()

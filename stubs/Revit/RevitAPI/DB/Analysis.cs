@@ -72,7 +72,6 @@ namespace Autodesk.Revit.DB.Analysis
     {
         public ValueAtPoint(IList<double> values) { Values = values.ToList(); }
         public IList<double> Values { get; }
-        public IList<double> GetValues() => Values.ToList();
     }
     public class FieldValues
     {
@@ -134,7 +133,6 @@ namespace Autodesk.Revit.DB.Analysis
             p.Points = pts; p.Values = values.Values; p.ResultIndex = resultIndex;
         }
         public void RemoveSpatialFieldPrimitive(int index) { primitives.Remove(index); faces.Remove(index); transforms.Remove(index); }
-        public void Clear() { primitives.Clear(); faces.Clear(); transforms.Clear(); }
         public IList<int> GetSpatialFieldPrimitives() => primitives.Keys.ToList();
         /// <summary>Stand-in only: what was written on a primitive, so a run can be checked.</summary>
         public SpatialFieldPrimitiveData GetPrimitiveData(int index) => primitives.TryGetValue(index, out var p) ? p : null;

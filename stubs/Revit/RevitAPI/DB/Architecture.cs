@@ -15,7 +15,6 @@ namespace Autodesk.Revit.DB
         internal BoundarySegment(Curve c, ElementId id) { curve = c; ElementId = id; }
         public Curve GetCurve() => curve;
         public ElementId ElementId { get; }
-        public ElementId LinkElementId => ElementId.InvalidElementId;
     }
 
     /// <summary>A room-like element: a floor polygon at its level, extruded to its height.</summary>
@@ -41,12 +40,8 @@ namespace Autodesk.Revit.DB
         }
         public Level Level => Document.GetElement(LevelId) as Level;
         public double Area => polygon.Count < 3 ? 0 : Polygon.Area(Outline);
-        public double Perimeter => Enumerable.Range(0, polygon.Count).Sum(i => Edge(i, p => p).Length);
         public double BaseOffset { get; internal set; }
-        /// <summary>The level the room's height is measured up to (its own level unless the document names another).</summary>
-        public Level UpperLimit => Document.GetElement(upperLimitId) as Level ?? Level;
         public double UnboundedHeight => height;
-        public double Volume => Area * height;
         internal double LevelZ => Level?.Elevation ?? 0;
         internal double BaseZ => LevelZ + BaseOffset;
 
@@ -106,7 +101,6 @@ namespace Autodesk.Revit.DB.Architecture
             if (polygon.Count < 3 || point.Z < BaseZ - 1e-9 || point.Z > BaseZ + height + 1e-9) return false;
             return Polygon.Contains(Outline.Select(p => new UV(p.X, p.Y)).ToList(), new UV(point.X, point.Y));
         }
-        public Phase Phase => Document.GetElement(phaseId) as Phase;
     }
 
     public class RoomTag : SpatialElementTag

@@ -12,8 +12,6 @@ namespace Autodesk.Revit.DB
         internal readonly List<Category> items = new List<Category>();
         public bool Insert(Category c) { if (Contains(c)) return false; items.Add(c); return true; }
         public bool Contains(Category c) => c != null && items.Any(i => i.Id == c.Id);
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -31,9 +29,7 @@ namespace Autodesk.Revit.DB
         readonly List<KeyValuePair<Definition, Binding>> items; int i = -1;
         internal DefinitionBindingMapIterator(List<KeyValuePair<Definition, Binding>> items) { this.items = items; }
         public bool MoveNext() => ++i < items.Count;
-        public void Reset() { i = -1; }
         public Definition Key => items[i].Key;
-        public object Current => items[i].Value;
     }
 
     /// <summary>The document's shared parameter bindings; a bound definition gives its elements the parameter.</summary>
@@ -42,7 +38,6 @@ namespace Autodesk.Revit.DB
         readonly Document doc;
         internal readonly List<KeyValuePair<Definition, Binding>> items = new List<KeyValuePair<Definition, Binding>>();
         internal BindingMap(Document d) { doc = d; }
-        public int Size => items.Count;
         public bool Contains(Definition d) => d != null && items.Any(i => i.Key == d);
         public Binding get_Item(Definition d) => items.FirstOrDefault(i => i.Key == d).Value;
         public bool Insert(Definition d, Binding b) => Insert(d, b, null);
@@ -91,7 +86,6 @@ namespace Autodesk.Revit.DB
         readonly DefinitionFile file; readonly string group;
         internal readonly List<ExternalDefinition> items = new List<ExternalDefinition>();
         internal Definitions(DefinitionFile f, string g) { file = f; group = g; }
-        public int Size => items.Count;
         public Definition get_Item(string name) => items.FirstOrDefault(d => d.Name == name);
         public Definition Create(ExternalDefinitionCreationOptions options)
         {
@@ -119,7 +113,6 @@ namespace Autodesk.Revit.DB
         internal DefinitionGroups(DefinitionFile f) { file = f; }
         public DefinitionGroup get_Item(string name) => items.FirstOrDefault(g => g.Name == name);
         public DefinitionGroup Create(string name) { var g = new DefinitionGroup(file, name); items.Add(g); return g; }
-        public int Size => items.Count;
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 

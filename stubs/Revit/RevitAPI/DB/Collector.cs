@@ -23,19 +23,11 @@ namespace Autodesk.Revit.DB
             query = query.Where(e => !(e is ElementType) && !(e is View) && (e.OwnerViewId == ElementId.InvalidElementId || e.OwnerViewId == viewId)
                 && (view == null || ((e.Category == null || !view.hiddenCategories.Contains(e.Category.Id.Value)) && !view.hiddenElements.Contains(e.Id.Value)))).ToList();
         }
-        public FilteredElementCollector(Document document, ICollection<ElementId> ids) : this(document)
-        {
-            var set = new HashSet<long>(ids.Select(i => i.Value));
-            query = query.Where(e => set.Contains(e.Id.Value)).ToList();
-        }
 
         public FilteredElementCollector OfClass(Type type) { query = query.Where(e => type.IsInstanceOfType(e)).ToList(); return this; }
         public FilteredElementCollector OfCategory(BuiltInCategory category) { query = query.Where(e => e.Category?.BuiltInCategory == category).ToList(); return this; }
         public FilteredElementCollector WhereElementIsNotElementType() { query = query.Where(e => !(e is ElementType)).ToList(); return this; }
         public FilteredElementCollector WherePasses(ElementFilter filter) { query = query.Where(filter.PassesFilter).ToList(); return this; }
-        public FilteredElementCollector Excluding(ICollection<ElementId> ids) { query = query.Where(e => !ids.Contains(e.Id)).ToList(); return this; }
-        public FilteredElementCollector IntersectWith(FilteredElementCollector other) { var o = new HashSet<Element>(other.query); query = query.Where(o.Contains).ToList(); return this; }
-        public FilteredElementCollector UnionWith(FilteredElementCollector other) { query = query.Union(other.query).OrderBy(e => e.Id.Value).ToList(); return this; }
         public IList<Element> ToElements() => query.ToList();
         public void Dispose() { }
         public IEnumerator<Element> GetEnumerator() => query.GetEnumerator();

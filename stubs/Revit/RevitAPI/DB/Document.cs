@@ -32,12 +32,10 @@ namespace Autodesk.Revit.DB
         public string Title { get; internal set; } = "Untitled";
         public string PathName { get; internal set; } = "";
         public bool IsLinked { get; internal set; }
-        public bool IsReadOnly => false;
         public ApplicationServices.Application Application { get; internal set; }
         public Creation.Document Create { get; }
         public Settings Settings { get; }
         public View ActiveView { get; internal set; }
-        public bool IsValidObject => true;
 
         public PhaseArray Phases
         {
@@ -87,7 +85,6 @@ namespace Autodesk.Revit.DB
             Title = System.IO.Path.GetFileName(path);
         }
         public bool Close(bool saveModified) { return true; }
-        public bool Close() => Close(false);
         public void Dispose() { }
 
         // ---- stand-in internals ----
@@ -126,8 +123,6 @@ namespace Autodesk.Revit.DB
     public class Categories : System.Collections.IEnumerable
     {
         internal readonly List<Category> items = new List<Category>();
-        public int Size => items.Count;
-        public Category get_Item(BuiltInCategory c) => items.FirstOrDefault(x => x.BuiltInCategory == c) ?? new Category(c);
         public System.Collections.IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -143,11 +138,8 @@ namespace Autodesk.Revit.DB
         HashSet<long> ids;
         TransactionStatus status = TransactionStatus.Uninitialized;
 
-        public Transaction(Document document) : this(document, "") { }
         public Transaction(Document document, string name) { doc = document; Name = name; }
         public string Name { get; set; }
-        public bool IsValidObject => true;
-        public TransactionStatus Start(string name) { Name = name; return Start(); }
         public TransactionStatus Start()
         {
             if (doc.openTransaction != null)

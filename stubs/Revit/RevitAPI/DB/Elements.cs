@@ -26,7 +26,6 @@ namespace Autodesk.Revit.DB
         /// <summary>The exterior side: the horizontal normal of the wall's largest vertical face.</summary>
         public XYZ Orientation { get; internal set; } = XYZ.BasisY;
         public double Width { get; internal set; }
-        public bool Flipped { get; internal set; }
     }
     public class Floor : HostObject { }
     public class Ceiling : HostObject { }
@@ -41,8 +40,6 @@ namespace Autodesk.Revit.DB
     {
         internal ElementId familyId = ElementId.InvalidElementId;
         public Family Family => Document.GetElement(familyId) as Family;
-        public bool IsActive { get; private set; } = true;
-        public void Activate() { IsActive = true; }
     }
 
     public class FamilyInstance : Element
@@ -57,7 +54,6 @@ namespace Autodesk.Revit.DB
         public FamilySymbol Symbol => Document.GetElement(typeId) as FamilySymbol;
         public Architecture.Room FromRoom => Document.GetElement(fromRoomId) as Architecture.Room;
         public Architecture.Room ToRoom => Document.GetElement(toRoomId) as Architecture.Room;
-        public Architecture.Room Room => FromRoom ?? ToRoom;
         public XYZ FacingOrientation { get; internal set; } = XYZ.BasisY;
         public XYZ HandOrientation { get; internal set; } = XYZ.BasisX;
         public bool Invisible { get; internal set; }
@@ -69,7 +65,6 @@ namespace Autodesk.Revit.DB
     public class Opening : Element
     {
         internal ElementId hostId = ElementId.InvalidElementId;
-        public Element Host => Document.GetElement(hostId);
         public bool IsRectBoundary => boundary == null;
         internal CurveArray boundary;
         /// <summary>The corners of the rectangle, taken from the opening's box.</summary>
@@ -85,9 +80,6 @@ namespace Autodesk.Revit.DB
 
     public class ImportInstance : Element
     {
-        public bool IsLinked { get; internal set; }
-        public Transform GetTransform() => Transform.Identity;
-        public Transform GetTotalTransform() => Transform.Identity;
     }
 
     public class RevitLinkType : ElementType
@@ -126,7 +118,6 @@ namespace Autodesk.Revit.DB
                 throw new Exceptions.ArgumentException("The name is already in use for a material.");
             return document.AddNew(new Material { name = name, Category = new Category(BuiltInCategory.OST_Materials) }).Id;
         }
-        public Material Duplicate(string name) => Document.AddNew(new Material { name = name, Color = Color, Transparency = Transparency, Category = Category, AppearanceAssetId = AppearanceAssetId });
     }
 
     public class Color
@@ -143,8 +134,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<Phase> items = new List<Phase>();
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
-        public Phase get_Item(int i) => items[i];
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -169,11 +158,8 @@ namespace Autodesk.Revit.DB
 
     public class SketchPlane : Element
     {
-        public Plane GetPlane() => plane;
         internal Plane plane;
         public static SketchPlane Create(Document document, Plane plane) => document.AddNew(new SketchPlane { plane = plane });
-        public static SketchPlane Create(Document document, ElementId levelId) =>
-            document.AddNew(new SketchPlane { plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, new XYZ(0, 0, (document.GetElement(levelId) as Level)?.Elevation ?? 0)), LevelId = levelId });
     }
 
     public enum HorizontalTextAlignment { Left, Center, Right }
@@ -186,7 +172,6 @@ namespace Autodesk.Revit.DB
         public HorizontalTextAlignment HorizontalAlignment { get; set; }
         public VerticalTextAlignment VerticalAlignment { get; set; }
         public TextElementType Symbol => Document.GetElement(typeId) as TextElementType;
-        public double Width { get; set; }
         public double Height => Symbol?.LookupParameter("Text Size")?.AsDouble() ?? 0.0082;
         public XYZ UpDirection => XYZ.BasisY;
         public FormattedText GetFormattedText() => new FormattedText(Text);
@@ -196,7 +181,6 @@ namespace Autodesk.Revit.DB
     public class FormattedText
     {
         string text;
-        public FormattedText() { text = ""; }
         public FormattedText(string text) { this.text = text ?? ""; }
         public string GetPlainText() => text;
         public void SetPlainText(string t) { text = t; }
@@ -205,7 +189,6 @@ namespace Autodesk.Revit.DB
     public class TextNoteOptions
     {
         public TextNoteOptions() { }
-        public TextNoteOptions(ElementId typeId) { TypeId = typeId; }
         public ElementId TypeId { get; set; } = ElementId.InvalidElementId;
         public HorizontalTextAlignment HorizontalAlignment { get; set; }
         public VerticalTextAlignment VerticalAlignment { get; set; }
@@ -224,8 +207,6 @@ namespace Autodesk.Revit.DB
             n.Location = new LocationPoint(position);
             return n;
         }
-        public static TextNote Create(Document document, ElementId viewId, XYZ position, string text, ElementId typeId) =>
-            Create(document, viewId, position, text, new TextNoteOptions(typeId));
     }
 
     public class LinkElementId
@@ -301,7 +282,6 @@ namespace Autodesk.Revit.DB
     public class ReferenceIntersector
     {
         readonly ICollection<ElementId> ids; readonly View3D view;
-        public ReferenceIntersector(ICollection<ElementId> elementIds, FindReferenceTarget target, View3D view3d) { ids = elementIds; TargetType = target; view = view3d; }
         public ReferenceIntersector(ElementFilter filter, FindReferenceTarget target, View3D view3d) { this.filter = filter; TargetType = target; view = view3d; }
         readonly ElementFilter filter;
         public FindReferenceTarget TargetType { get; set; }
@@ -333,6 +313,5 @@ namespace Autodesk.Revit.DB
         internal Visual.Asset asset = new Visual.Asset { Name = "Generic" };
         public Visual.Asset GetRenderingAsset() => asset;
         public AppearanceAssetElement Duplicate(string name) => Document.AddNew(new AppearanceAssetElement { name = name, asset = asset.Clone(), Category = Category });
-        public static AppearanceAssetElement Create(Document document, string name, Visual.Asset asset) => document.AddNew(new AppearanceAssetElement { name = name, asset = asset });
     }
 }

@@ -18,7 +18,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public ContainerType ContainerType { get; internal set; }
         public Schema Schema { get; internal set; }
         internal bool hasUnit;
-        public UnitType UnitType => hasUnit ? UnitType.UT_Custom : UnitType.UT_Undefined;
     }
 
     public class FieldBuilder
@@ -64,7 +63,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         internal Schema(Guid guid) { GUID = guid; }
         public Guid GUID { get; }
         public string SchemaName { get; internal set; }
-        public bool IsValidObject => true;
         public static Schema Lookup(Guid guid) => registry.TryGetValue(guid, out var s) ? s : null;
         public Field GetField(string name) => fields.FirstOrDefault(f => f.FieldName == name);
     }
@@ -75,23 +73,18 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
         public Entity() { }
         public Entity(Schema schema) { Schema = schema; }
-        public Entity(Guid schemaGuid) { Schema = Schema.Lookup(schemaGuid) ?? throw new Exceptions.ArgumentException("No schema is registered under this GUID."); }
         public Entity(Entity other) { Schema = other.Schema; foreach (var kv in other.values) values[kv.Key] = Clone(kv.Value); }
         public Schema Schema { get; }
         public bool IsValid() => Schema != null;
-        public bool IsValidObject => true;
 
         public T Get<T>(string fieldName) => Get<T>(FieldOf(fieldName), false);
         public T Get<T>(Field field) => Get<T>(field, false);
         public T Get<T>(string fieldName, DisplayUnitType unit) => Get<T>(FieldOf(fieldName), true);
         public T Get<T>(string fieldName, ForgeTypeId unit) => Get<T>(FieldOf(fieldName), true);
-        public T Get<T>(Field field, ForgeTypeId unit) => Get<T>(field, true);
         public void Set<T>(string fieldName, T value) => Set(FieldOf(fieldName), value, false);
         public void Set<T>(Field field, T value) => Set(field, value, false);
         public void Set<T>(string fieldName, T value, DisplayUnitType unit) => Set(FieldOf(fieldName), value, true);
         public void Set<T>(string fieldName, T value, ForgeTypeId unit) => Set(FieldOf(fieldName), value, true);
-        public void Set<T>(Field field, T value, ForgeTypeId unit) => Set(field, value, true);
-        public void Clear(string fieldName) => values.Remove(FieldOf(fieldName).FieldName);
 
         Field FieldOf(string name)
         {

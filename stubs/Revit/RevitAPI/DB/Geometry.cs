@@ -17,7 +17,6 @@ namespace Autodesk.Revit.DB
         public double X { get; }
         public double Y { get; }
         public double Z { get; }
-        public double this[int i] => i == 0 ? X : i == 1 ? Y : Z;
         public XYZ Add(XYZ o) => new XYZ(X + o.X, Y + o.Y, Z + o.Z);
         public XYZ Subtract(XYZ o) => new XYZ(X - o.X, Y - o.Y, Z - o.Z);
         public XYZ Multiply(double d) => new XYZ(X * d, Y * d, Z * d);
@@ -43,7 +42,6 @@ namespace Autodesk.Revit.DB
     public class UV
     {
         public static readonly UV Zero = new UV(0, 0);
-        public UV() { }
         public UV(double u, double v) { U = u; V = v; }
         public double U { get; }
         public double V { get; }
@@ -64,7 +62,6 @@ namespace Autodesk.Revit.DB
         public XYZ BasisY { get; set; }
         public XYZ BasisZ { get; set; }
         public bool IsIdentity => Origin.IsZeroLength() && BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
-        public double Scale => BasisX.GetLength();
         public XYZ OfVector(XYZ v) => BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;
         public XYZ OfPoint(XYZ p) => Origin + OfVector(p);
         public Transform Multiply(Transform right) => new Transform { Origin = OfPoint(right.Origin), BasisX = OfVector(right.BasisX), BasisY = OfVector(right.BasisY), BasisZ = OfVector(right.BasisZ) };
@@ -90,8 +87,6 @@ namespace Autodesk.Revit.DB
     {
         public XYZ Min { get; set; } = XYZ.Zero;
         public XYZ Max { get; set; } = XYZ.Zero;
-        public Transform Transform { get; set; } = Transform.Identity;
-        public bool Enabled { get; set; } = true;
     }
 
     public enum ViewDetailLevel { Undefined, Coarse, Medium, Fine }
@@ -100,7 +95,6 @@ namespace Autodesk.Revit.DB
     {
         public bool ComputeReferences { get; set; }
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
-        public View View { get; set; }
     }
 
     public abstract class GeometryObject
@@ -158,8 +152,6 @@ namespace Autodesk.Revit.DB
             if (a.DistanceTo(b) < 1e-9) throw new Exceptions.ArgumentsInconsistentException("Curve length is too small.");
             return new Line { p0 = a, p1 = b };
         }
-        public XYZ Origin => p0;
-        public XYZ Direction => (p1 - p0).Normalize();
         public override XYZ GetEndPoint(int i) => i == 0 ? p0 : p1;
         public override double Length => p0.DistanceTo(p1);
         public override XYZ Evaluate(double t, bool normalized) => p0 + (p1 - p0) * (normalized ? t : t / Length);
@@ -190,7 +182,6 @@ namespace Autodesk.Revit.DB
         public static Arc Create(Plane plane, double radius, double startAngle, double endAngle) =>
             new Arc { center = plane.Origin, xAxis = plane.XVec, yAxis = plane.YVec, radius = radius, a0 = startAngle, a1 = endAngle };
         public XYZ Center => center;
-        public double Radius => radius;
         public XYZ Normal => xAxis.CrossProduct(yAxis);
         XYZ At(double ang) => center + xAxis * (radius * Math.Cos(ang)) + yAxis * (radius * Math.Sin(ang));
         public override XYZ GetEndPoint(int i) => At(i == 0 ? a0 : a1);
@@ -245,12 +236,6 @@ namespace Autodesk.Revit.DB
             return loop;
         }
         public void Append(Curve c) => curves.Add(c);
-        public bool IsOpen() => curves.Count == 0 || !curves[0].GetEndPoint(0).IsAlmostEqualTo(curves[curves.Count - 1].GetEndPoint(1), 1e-6);
-        public Plane GetPlane()
-        {
-            var pts = curves.Select(c => c.GetEndPoint(0)).ToList();
-            return Plane.CreateByNormalAndOrigin(Polygon.Normal(pts), pts[0]);
-        }
         public IEnumerator<Curve> GetEnumerator() => curves.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => curves.GetEnumerator();
     }
@@ -258,7 +243,6 @@ namespace Autodesk.Revit.DB
     public class CurveArray : IEnumerable
     {
         internal readonly List<Curve> items = new List<Curve>();
-        public void Append(Curve c) => items.Add(c);
         public int Size => items.Count;
         public Curve this[int i] => items[i];
         public IEnumerator GetEnumerator() => items.GetEnumerator();
@@ -285,24 +269,18 @@ namespace Autodesk.Revit.DB
         internal Curve curve;
         internal Face face;
         public IList<XYZ> Tessellate() => curve.Tessellate();
-        public XYZ Evaluate(double t) => curve.Evaluate(t, true);
         internal override GeometryObject Transformed(Transform t) => new Edge { curve = curve.CreateTransformed(t) };
         internal override IEnumerable<XYZ> Points() => curve.Tessellate();
     }
     public class EdgeArray : IEnumerable
     {
         internal readonly List<Edge> items = new List<Edge>();
-        public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
-        public Edge this[int i] => items[i];
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
     public class EdgeArrayArray : IEnumerable
     {
         internal readonly List<EdgeArray> items = new List<EdgeArray>();
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
-        public EdgeArray this[int i] => items[i];
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
 
@@ -403,14 +381,12 @@ namespace Autodesk.Revit.DB
     {
         internal PlanarFace() { }
         public XYZ FaceNormal => Polygon.Normal(loops[0]);
-        public XYZ Origin => loops[0][0];
     }
 
     public class FaceArray : IEnumerable
     {
         internal readonly List<Face> items = new List<Face>();
         public int Size => items.Count;
-        public bool IsEmpty => items.Count == 0;
         public Face this[int i] => items[i];
         public IEnumerator GetEnumerator() => items.GetEnumerator();
     }
@@ -427,17 +403,12 @@ namespace Autodesk.Revit.DB
         public XYZ XYZPoint { get; internal set; }
         public UV UVPoint { get; internal set; }
         public double Distance { get; internal set; }
-        public double Parameter { get; internal set; }
     }
 
     public class Solid : GeometryObject
     {
         internal readonly FaceArray faces = new FaceArray();
         public FaceArray Faces => faces;
-        public EdgeArray Edges
-        {
-            get { var a = new EdgeArray(); foreach (Face f in faces) foreach (EdgeArray l in f.EdgeLoops) a.items.AddRange(l.items); return a; }
-        }
         public double SurfaceArea => faces.items.Sum(f => f.Area);
         public double Volume
         {
@@ -453,11 +424,6 @@ namespace Autodesk.Revit.DB
                 }
                 return Math.Abs(v);
             }
-        }
-        public BoundingBoxXYZ GetBoundingBox()
-        {
-            var pts = Points().ToList();
-            return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
         }
         internal override GeometryObject Transformed(Transform t)
         {

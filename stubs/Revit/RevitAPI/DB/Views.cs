@@ -20,14 +20,12 @@ namespace Autodesk.Revit.DB
         public int Scale { get; set; } = 100;
         public Level GenLevel => Document.GetElement(genLevelId) as Level;
         public XYZ ViewDirection { get; internal set; } = new XYZ(0, 0, 1);
-        public XYZ UpDirection { get; internal set; } = XYZ.BasisY;
         public XYZ Origin { get; internal set; } = XYZ.Zero;
         public DisplayStyle DisplayStyle
         {
             get => (DisplayStyle)(get_Parameter(BuiltInParameter.MODEL_GRAPHICS_STYLE)?.AsInteger() ?? 0);
             set => get_Parameter(BuiltInParameter.MODEL_GRAPHICS_STYLE).Set((int)value);
         }
-        public SketchPlane SketchPlane { get; set; }
         public bool CropBoxActive { get; set; }
         public bool CropBoxVisible { get; set; }
         public BoundingBoxXYZ CropBox { get; set; }
@@ -41,7 +39,6 @@ namespace Autodesk.Revit.DB
 
     public class View3D : View
     {
-        public bool IsPerspective => false;
         public bool HasBeenLocked() => false;
     }
 

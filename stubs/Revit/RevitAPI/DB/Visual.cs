@@ -90,8 +90,6 @@ namespace Autodesk.Revit.DB.Visual
             return editing = element.asset.Clone();
         }
         public void Commit(bool updateRenderingAsset) { element.asset = editing; editing = null; }
-        public void Cancel() { editing = null; }
-        public bool IsActive => editing != null;
         public void Dispose() { editing = null; }
     }
 }
