@@ -63,8 +63,6 @@ namespace ZallaRia.DataAccessLayer
 
         public static LightVector ToLightVector(this XYZ p) => new LightVector(p.X, p.Y, p.Z);
 
-        public static LightVector ToLightVector(this Point3D p) => new LightVector(p.X, p.Y, p.Z);
-
         public static XYZ ToXYZ(this Point3D p) => new XYZ(p.X, p.Y, p.Z);
 
         public static XYZ ToXYZ(this LightVector p) => new XYZ(p.X, p.Y, p.Z);

@@ -100,7 +100,7 @@ namespace CLI
 
         protected virtual void PostProcessImages(List<Window> wins) { }
 
-        protected abstract unsafe void UpdateResultsWithImage(std.WindowAllocatorBp* cppWins, List<Window> wins, GROUPS renderGroup);
+        protected virtual unsafe void UpdateResultsWithImage(std.WindowAllocatorBp* cppWins, List<Window> wins, GROUPS renderGroup) { }
 
         public override int CalcWindows(List<Window> wins, List<GROUPS> renderGroups)
         {

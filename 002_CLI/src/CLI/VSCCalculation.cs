@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using DrasaVan.DataAccessLayer.Framework;
 using static BridaNex.Helper;
 
 namespace CLI
@@ -28,11 +25,6 @@ namespace CLI
                 if (!appConstructed)
                     Module1.delete(appMemory, 768ul);
             }
-        }
-
-        protected override unsafe void UpdateResultsWithImage(std.WindowAllocatorBp* cppWins, List<Window> wins, GROUPS renderGroup)
-        {
-            throw new NotSupportedException(NativeCalculationMissing);
         }
     }
 }

@@ -38,7 +38,7 @@ namespace SelteVel.Reports
     /// <summary>ResultDetails.PassOrFail values.</summary>
     internal static class PassOrFailValue
     {
-        public const int Fail = 0, Pass = 1;
+        public const int Pass = 1;
     }
 
     /// <summary>Percentage cell formats (built-in number formats 9 "0%" and 10 "0.00%").</summary>

@@ -70,8 +70,6 @@ namespace ZENVELOR.WPFControls.ViewModel
         public string SelectedGroupToUpdate { get { return model.SelectedGroupToUpdate; } set { model.SelectedGroupToUpdate = value; Changed(); } }
         public bool IsModelOpen { get { return model.IsModelOpen; } set { model.IsModelOpen = value; Changed(); } }
         public bool IsRunButtonEnabled { get { return model.IsRunButtonEnabled; } set { model.IsRunButtonEnabled = value; Changed(); } }
-
-        public CommandHandler RunCommand => new CommandHandler(Run);
         #endregion
 
         private void LoadGroups()
@@ -217,11 +215,6 @@ namespace ZENVELOR.WPFControls.ViewModel
         public void OnUpdateCalcRoomSunlights()
         {
             LoadGroups();
-        }
-
-        private void Run()
-        {
-            calculationService.RunTasks(TaskList.ToList());
         }
     }
 }

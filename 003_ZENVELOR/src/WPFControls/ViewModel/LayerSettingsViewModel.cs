@@ -29,13 +29,7 @@ namespace ZENVELOR.WPFControls.ViewModel
         }
 
         public ObservableCollection<string> Layers { get { return model.Layers; } set { model.Layers = value; Changed(); } }
-        public string DisplayTitle { get { return model.DisplayTitle; } set { model.DisplayTitle = value; Changed(); } }
         public string SelectedLayer { get { return model.SelectedLayer; } set { model.SelectedLayer = value; Changed(); } }
-        public int SelectedLayerIndex { get { return model.SelectedLayerIndex; } set { model.SelectedLayerIndex = value; Changed(); } }
-
-        public RelayCommand AddLayerCommand => new RelayCommand(name => AddLayer(name as string));
-        public CommandHandler RemoveLayerCommand => new CommandHandler(RemoveSelectedLayer);
-        public CommandHandler SaveCommand => new CommandHandler(Save);
 
         /// <summary>Adds a layer name once; blank names are ignored.</summary>
         public void AddLayer(string layerName)

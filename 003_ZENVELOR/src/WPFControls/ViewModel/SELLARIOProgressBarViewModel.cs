@@ -20,7 +20,6 @@ namespace ZENVELOR.WPFControls.ViewModel
         public string StatusMessage { get { return model.StatusMessage; } set { model.StatusMessage = value; Changed(); } }
         public double ProgressValue { get { return model.ProgressValue; } set { model.ProgressValue = value; Changed(); } }
         public string ProgressText { get { return model.ProgressText; } set { model.ProgressText = value; Changed(); } }
-        public Visibility StatusVisibility { get { return model.StatusVisibility; } set { model.StatusVisibility = value; Changed(); } }
         public Visibility BarVisibility { get { return model.BarVisibility; } set { model.BarVisibility = value; Changed(); } }
         public bool IsIndeterminate { get { return model.IsIndeterminate; } set { model.IsIndeterminate = value; Changed(); } }
 

@@ -118,7 +118,7 @@ namespace SelteVel.Reports
 namespace SelteVel.Reports
 {
     /// <summary>Length units CalculationResults.GetInstance takes by name.</summary>
-    internal enum EDistanceUnits { meter, feet }
+    internal enum EDistanceUnits { meter }
 
     internal enum Units { meter, feet }
 

@@ -10,12 +10,6 @@ namespace DrasaVan.DataAccessLayer.Framework
     {
         private readonly double[,] m = new double[4, 4];
 
-        public double this[int row, int col]
-        {
-            get { return m[row, col]; }
-            set { m[row, col] = value; }
-        }
-
         public static Mat4 Identity()
         {
             var r = new Mat4();
