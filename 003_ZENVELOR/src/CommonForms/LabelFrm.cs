@@ -605,7 +605,7 @@ namespace ZENVELOR.CommonForms
                     uiBase.EntityBll.UnHighLight();
                     // Room labels unhighlight first, and tmpWins is rebuilt only from the windows
                     // of the selected rooms. Any earlier window selection is dropped.
-                    tmpWins.Clear();
+                    tmpWins = new List<Window>();
 
                     // When APSH is selected, AddRoomLabels has already loaded each room's windows,
                     // so loading them again is skipped.
