@@ -264,6 +264,7 @@ namespace SelteVel.ReportGenerator
             {
                 // A null value leaves the cell with an empty value and no data type.
                 theCell.CellValue = new CellValue();
+                theCell.DataType = null;
                 return;
             }
 
