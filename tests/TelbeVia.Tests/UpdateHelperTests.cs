@@ -77,6 +77,8 @@ public class UpdateHelperTests
         string installed = Path.Combine(root, "Library", "Application Support", "SELLARIO Software", "DaylightForAutocad");
         Directory.CreateDirectory(Path.Combine(installed, "2024"));
         File.WriteAllText(Path.Combine(installed, "2024", "SELLARIOA.txt"), "old"); // replaced, its backup removed
+        // The updater reads the last update's company code from the all-users folder (/Library/Application Support, outside HOME): none, as on a new install.
+        new UpdateHelper("acad").SaveCompanyCode(string.Empty);
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;

@@ -31,6 +31,8 @@ namespace ZENVELOR.Tests
     // The rules the register, modify, calculation and settings jobs of the common UI rest on.
     public partial class ZENVELORTests
     {
+        // A shared settings folder (ProgramData, /usr/share under Mono) of its own: the report templates copied there are kept by later runs.
+        static ZENVELORTests() => Environment.SetEnvironmentVariable("ProgramData", Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()));
         public ZENVELORTests() { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
 
         [Fact]
