@@ -35,6 +35,9 @@ public class TdrDelayTests
         string values = File.ReadAllText(Path.Combine(registry, "LocalMachine", "system", "currentcontrolset", "control", "graphicsdrivers", "values.xml"));
         Assert.Contains(">" + expected + "<", values);
         Assert.Contains("TdrDelay value is already set to " + expected, Run(registry, "-TDR", expected.ToString()));
+        // A delay already set is changed to another one.
+        Run(registry, "-tdr", "10");
+        Assert.Contains(">10<", File.ReadAllText(Path.Combine(registry, "LocalMachine", "system", "currentcontrolset", "control", "graphicsdrivers", "values.xml")));
     }
 
     [Fact]

@@ -80,6 +80,77 @@ namespace SelreVel.Tests
             finally { Console.SetOut(stdout); }
         }
 
+        // Start-up: OnStartup defers the ribbon to the host's first idle turn, which makes the plug-in's tab and panel
+        // (its buttons stop at the first icon, a WPF image, here).
+        [Fact]
+        public void Startup_BuildsThePluginsRibbonPanelOnTheFirstIdleTurn()
+        {
+            Assert.Single(App.GetRibbonPanels());
+        }
+
+        // Model tools: Highlight Registered Windows Not in Groups selects the registered windows that neither the
+        // PROPOSED nor the SURROUNDING group holds (W1 is proposed, W2 in EXISTING only). The PROPOSED group other
+        // tests make (of the EXISTING group's members) is put back after.
+        [Fact]
+        public void HighlightWindowsNotInGroups_SelectsTheRegisteredWindowOutsideTheProposedGroup()
+        {
+            var ui = InitilizeUiBase();
+            var proposed = ui.GroupBll.GetEntities("PROPOSED");
+            var w1 = ui.WindowBll.GetAll().Single(w => w.Name == "W1").Id;
+            new EventHandlerObject().Raise(() => { if (proposed != null) ui.GroupBll.Delete("PROPOSED"); ui.GroupBll.Add("PROPOSED", new List<ID> { w1 }, false); }, true);
+            App.RaiseIdling();
+            try
+            {
+                Assert.Equal(Result.Succeeded, Run("HighlightWindwowsNotInGroupsCommand").Item1);
+                Assert.Equal(new[] { 41L }, App.ActiveUIDocument.Selection.GetElementIds().Select(id => id.Value));
+            }
+            finally
+            {
+                App.ActiveUIDocument.Selection.SetElementIds(new List<ElementId>());
+                new EventHandlerObject().Raise(() => { ui.GroupBll.Delete("PROPOSED"); if (proposed != null) ui.GroupBll.Add("PROPOSED", proposed.ToList(), false); }, true);
+                App.RaiseIdling();
+            }
+        }
+
+        // Model tools: Purge Orphaned Linked Model Registrations deletes the registration data a linked model leaves
+        // behind once its link is deleted (the room registered in the block linked as 60).
+        [Fact]
+        public void PurgeLinkedModelRegs_DeletesTheRegistrationsOfADeletedLink()
+        {
+            var house = App.ActiveUIDocument;
+            File.WriteAllText(Path.Combine(Dir, "purgeblock.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "purgeblock.rvt").Replace("number=101", "number=201"));
+            File.WriteAllText(Path.Combine(Dir, "purge.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "purge.rvt") + "\nLink 60 file=purgeblock.txt origin=0,40,0\n");
+            NewJobFolder("purge");
+            try
+            {
+                var doc = App.OpenAndActivateDocument(Path.Combine(Dir, "purge.txt")).Document;
+                var ui = InitilizeUiBase();
+                ProjectDetails.Instance.IncludeEntitiesFromLinks = ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+                ui.EntityBll.SetLinkedModelOptions();
+                var roomBll = (RoomRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitRoomRegisterBll"), true);
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                var id = ui.EntityBll.GetEntitiesByLayer("Rooms").Single(i => ((Room)i.NativeObject).IsFromLinkedModel);
+                var linked = (Room)id.NativeObject;
+                var room = new Room { Id = id, Name = linked.Name, FloorName = linked.FloorName, BuildingName = "Current", IsFromLinkedModel = true, LinkedModelId = linked.LinkedModelId };
+                new RoomWorkingPlaneVM(new Room()).GetDetail(room);
+                Assert.True(roomBll.Add(room, null, -1, false, transaction));
+                transaction.CommitTransaction();
+                Func<bool> stored = () => new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.ExtensibleStorage.DataStorage)).Any(d => d.Name == "60");
+                Assert.True(stored());
+                using (var t = new Transaction(doc, "Delete link")) { t.Start(); doc.Delete(new ElementId(60)); t.Commit(); }
+
+                Assert.Equal(Result.Succeeded, Run("PurgeLinkedModelRegs").Item1);
+                Assert.False(stored());
+            }
+            finally
+            {
+                typeof(UIApplication).GetField("active", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(App, house);
+                house.ActiveView = house.ActiveView;
+                Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { InitilizeUiBase() });
+            }
+        }
+
         [Fact]
         public void RegisteredRoomsAndWindows_AreExported()
         {
@@ -1367,9 +1438,17 @@ namespace SelreVel.Tests
             Console.SetIn(new StringReader("40 10\n"));
             ((System.Windows.Forms.Button)Controls(form).Single(c => c.Name == "button_CreateGroup")).PerformClick();
             App.RaiseIdling();
-            form.Close();
             var member = Assert.Single(Ui.GroupBll.GetEntities("WG_South"));
             Assert.Equal("W1", Ui.WindowBll.GetAll().Single(w => w.Id.SerializableId == member.SerializableId).Name);
+            // Add takes the next picked window into the chosen group.
+            var grid = (System.Windows.Forms.DataGridView)Controls(form).Single(c => c.Name == "dataGridView_RevitGroups");
+            grid.ClearSelection();
+            grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "WG_South").Selected = true;
+            Console.SetIn(new StringReader("41\n"));
+            ((System.Windows.Forms.Button)Controls(form).Single(c => c.Name == "button_Add")).PerformClick();
+            App.RaiseIdling();
+            form.Close();
+            Assert.Equal(2, Ui.GroupBll.GetEntitiesCount("WG_South"));
         }
 
         // Groups: Purge takes the objects deleted from the model out of the chosen group and keeps the model
