@@ -782,6 +782,10 @@ namespace DravoVan.Tests
                 // in each occupied hour (all in daylight), which is the point's mean over the occupied hours.
                 if (t == CalculationType.SDA && reg == Regulations.LEED)
                     Assert.All(room.AreaGridPoints, gp => Assert.Equal(26850, gp.Results[1], 6));
+                // ASE: each grid point counts the occupied hours its direct light reaches the 1000 lx limit: all 24 of the
+                // file's (a mean of 53,700 lx).
+                if (t == CalculationType.ASE)
+                    Assert.All(room.AreaGridPoints, gp => Assert.Equal(new[] { 24, 53700.0 }, gp.Results.Select(v => Math.Round(v, 6))));
                 // SGA: dcglare reads the coefficients and the sky matrix; of the 18 hours a day from
                 // sunrise to sunset the file's sky is bright (about 13,000 lx at the eye) in 15, and
                 // each view keeps the share of hours over the glare limit.

@@ -151,6 +151,14 @@ namespace ZENVELOR.Tests
             Assert.Equal(1, room.LitAreas[CalculationType.SDA].Result[6] / room.ClimateCalcFactors[Regulations.BREEAM][CalculationType.SDA].Result[4], 6);
         }
 
+        // Licence: the check a calculation run and every licensed dialog make refuses when the machine has no licence
+        // (the trial key, which the licence server does not confirm: the stand-in refuses it, or none listens).
+        [Fact]
+        public void The_licence_check_refuses_without_a_licence()
+        {
+            Assert.False(ZENVELOR.Client.LicenseValidationClient.ValidateLicense(null));
+        }
+
         [Fact]
         public void A_message_turned_off_by_the_user_is_not_shown_again()
         {
