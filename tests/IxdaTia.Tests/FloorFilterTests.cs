@@ -258,7 +258,8 @@ namespace IxdaTia.Tests
         }
 
         // H2L in a layout viewport labels the picked point with the secht block; in millimetres a height of
-        // 1.001 m reads 1001, as the metres answer reads 1.00. The block goes in at twice its size, its label text too.
+        // 1.001 m reads 1001, as the metres answer reads 1.00. The block goes in at twice its size, its label text too, where
+        // the point shows in the viewport (1:1, its view centre 0,0 at the sheet's centre 148.5,105).
         [Fact]
         public void H2L_LabelsThePickedPointsHeightInMillimetres()
         {
@@ -289,6 +290,7 @@ namespace IxdaTia.Tests
                 var label = paper.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>().Single();
                 var att = (AttributeReference)tr.GetObject(Assert.Single(label.AttributeCollection.Cast<ObjectId>()), OpenMode.ForRead);
                 Assert.Equal(("1001", 0.5, Math.Round(label.Position.X + 1, 9)), (att.TextString, Math.Round(att.Height, 9), Math.Round(att.Position.X, 9)));
+                Assert.Equal((150.5, 108.0), (Math.Round(label.Position.X, 9), Math.Round(label.Position.Y, 9)));
             }
         }
 

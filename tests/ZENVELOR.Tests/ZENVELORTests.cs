@@ -280,6 +280,8 @@ namespace ZENVELOR.Tests
                 ui.GroupBll.Add(group, new List<ID> { w1 }, false);
             var tasks = new[] { GROUPS.EXISTING, GROUPS.PROPOSED }.Select(g => service.CreateTaskDetails(CalculationType.VSC, g, group, true,
                 new CalculationInfo(CalculationType.VSC, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE)).ToList();
+            // The task list counts the picked window; a group's windows are counted when the task runs.
+            Assert.Equal(group == "Selected Items" ? 1 : 0, tasks[0].Count);
             tasks[1].Id = 1;
             service.RunTasks(tasks);
             ui.GroupBll.Delete("PROPOSED");
