@@ -96,7 +96,7 @@ namespace SelteVel.ReportGenerator
                 {
                     throw new Exception("Report template " + System.IO.Path.GetFileName(TemplatePath) + " could not be found");
                 }
-                    SpreadsheetDocument templateDocument = SpreadsheetDocument.Open(TemplatePath, true);
+                    SpreadsheetDocument templateDocument = SpreadsheetDocument.Open(TemplatePath, false);
 
                     try
                     {
