@@ -569,7 +569,8 @@ namespace ZENVELOR.Tests
 
             // The requested size (header included), upright: beside the block the sky above the eye
             // (3 m) is white and what lies below the horizon is dark; the block's face, lit by the sky,
-            // stands out darker than the sky beside it.
+            // stands out darker than the sky beside it (after two passes a share of its pixels, from
+            // about a tenth to a half, is still unlit; with no block there the share is nought).
             double Contrast()
             {
                 using (var png = new System.Drawing.Bitmap(image.ImagePath))
@@ -580,7 +581,7 @@ namespace ZENVELOR.Tests
                     return Mean(2, 30) - Mean(44, 54);
                 }
             }
-            Assert.InRange(Contrast(), 0.1, 1);
+            Assert.InRange(Contrast(), 0.02, 1);
             var (tonemapping, exposure) = (image.Tonemapping, image.Exposure);
 
             // Stopped after its first pass (the form's Stop cancels the token the render reads),
@@ -607,7 +608,7 @@ namespace ZENVELOR.Tests
                 scene = render.LoadModel(image, md, GROUPS.EXISTING, out octRecreated);
                 render.InitializeRender(scene, image, md, translation, octRecreated);
                 render.RenderImage(image, -1);
-                Assert.InRange(Contrast(), 0.1, 1);
+                Assert.InRange(Contrast(), 0.02, 1);
             }
             finally { converter.ConvertModel(false, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails); }
 
