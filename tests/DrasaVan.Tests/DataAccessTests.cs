@@ -43,6 +43,19 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void RenderGlareOptions_UntickedDefaultsSurviveTheRenderFile()
+        {
+            // RenderFrm.SaveUIData writes the glare tab's boxes to Render.UIN and LoadUIData ticks them from it again;
+            // the glare image draws the five degree visor line when ShowFiveDegreeVisorLine is set (ImageHelper).
+            var file = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "DrasaVanTests-" + Guid.NewGuid() + "-Render.UIN");
+            ProtoBufHelper.SerializeX(new ImageDetails { DisplayGlareHours = false, ShowFiveDegreeVisorLine = false, GlareDirSun = true }, file);
+            var back = ProtoBufHelper.DeSerializeX<ImageDetails>(file);
+            System.IO.File.Delete(file + "X");
+            Assert.True(back.GlareDirSun);
+            Assert.False(back.DisplayGlareHours || back.ShowFiveDegreeVisorLine);
+        }
+
+        [Fact]
         public void MaterialStrings_ParseBackToTheirMaterials()
         {
             int i = 0;

@@ -218,7 +218,7 @@ namespace DrasaVan.DataAccessLayer.Framework
 
         [ProtoMember(26)] public bool GlareTALDETECWeights { get; set; }
 
-        [ProtoMember(27)] public bool DisplayGlareHours { get; set; } = true;
+        [ProtoMember(27, IsRequired = true)] public bool DisplayGlareHours { get; set; } = true;
 
         [ProtoMember(28)] public float GlareAge { get; set; } = 65.0f;
 
@@ -261,7 +261,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         /// </summary>
         [ProtoMember(38)] public string GlareImageToShow { get; set; } = "Month";
 
-        [ProtoMember(39)] public bool ShowFiveDegreeVisorLine { get; set; } = true;
+        [ProtoMember(39, IsRequired = true)] public bool ShowFiveDegreeVisorLine { get; set; } = true;
 
         [ProtoMember(40)] public bool ShowVeilingByMinute { get; set; }
         [ProtoMember(41)] public DateTime ShadowTestStartTime { get; set; } = new DateTime(2019, 3, 21, 12, 0, 0);
