@@ -160,7 +160,7 @@ namespace DrasaVan.BusinessLayer.Settings
         /// </summary>
         public void UpdateAnnualTreeMaterial(int materialId)
         {
-            var allAnnualTreeMats = library.Where(md => md.Type == Helper.Material_Types.AnnualTreeMaterial).ToList();
+            var allAnnualTreeMats = library.Where(md => md.Type == Helper.Material_Types.AnnualTree).ToList();
             if (allAnnualTreeMats.HasNoElement()) { return; } // nothing to update
 
             int i = 0; // position of current token in the material string
@@ -416,7 +416,7 @@ namespace DrasaVan.BusinessLayer.Settings
                             // materials, which UpdateAnnualTreeMaterial uses later to find the
                             // trees to refresh.
                             Material treeMat = new AnnualTree("Summer", summerMd.ID, summerMat, winterMd.ID, winterMat);
-                            MaterialDetails treeMd = new MaterialDetails(taldetecMaterial + " Annual", Helper.Material_Types.AnnualTreeMaterial, treeMat.ToString(), "Trees");
+                            MaterialDetails treeMd = new MaterialDetails(taldetecMaterial + " Annual", Helper.Material_Types.AnnualTree, treeMat.ToString(), "Trees");
                             instance.AddToLibrary(treeMd);
 
                             needsUpdate = true;
