@@ -659,7 +659,7 @@ namespace ZENVELOR.Controls.MaterialControls
                 info.Add(Environment.NewLine);
                 info.Add($"Refractive Index: {mp.RefractiveIndex:F2}");
             }
-            else if (mp.Type == BridaNex.Helper.Material_Types.MATERIAL_TREEFOLIAGE)
+            else if (mp.Type == BridaNex.Helper.Material_Types.TransTree)
             {
                 // The mean of the three channels is squared. For example, transmittance (0.5, 0.5,
                 // 0.5) gives a mean of 0.5 and a displayed 0.25.
@@ -670,7 +670,7 @@ namespace ZENVELOR.Controls.MaterialControls
                 info.Add(Environment.NewLine);
                 info.Add($"Reflectance : {BridaNex.Helper.Truncate(mp.Reflectance.X, 4) * 100}% {BridaNex.Helper.Truncate(mp.Reflectance.Y, 4) * 100}% {BridaNex.Helper.Truncate(mp.Reflectance.Z, 4) * 100}%");
             }
-            else if (mp.Type == BridaNex.Helper.Material_Types.MATERIAL_ANNUAL_TREE)
+            else if (mp.Type == BridaNex.Helper.Material_Types.AnnualTree)
             {
                 int idxAnnual = 0;
                 // Annual trees are parsed again from space-split tokens, because the summer and

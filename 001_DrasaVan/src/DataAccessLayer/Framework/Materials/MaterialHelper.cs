@@ -168,7 +168,6 @@ namespace DrasaVan.DataAccessLayer.Framework.Materials
                 case "DIELECTRIC":
                     return new Dielectric(trans, refl, p.RefractiveIndex, p.RoughnessU);
                 case "TRANSTREE":
-                case "MATERIAL_TREEFOLIAGE":
                     return new TransTree(refl, trans.X);
                 case "BSDFRADIANCE":
                 case "BSDF_RADIANCE":
