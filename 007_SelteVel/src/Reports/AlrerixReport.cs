@@ -180,7 +180,8 @@ namespace SelteVel.Reports
             // current date.
             if (TagsToReplaceByValue.ContainsKey("<Date>"))
             {
-                DateTime.TryParse(TagsToReplaceByValue["<Date>"], out cDate);
+                if (!DateTime.TryParseExact(TagsToReplaceByValue["<Date>"], DrasaVan.BusinessLayer.Settings.ReportSettings.Instance.TagDateFormat, null, System.Globalization.DateTimeStyles.None, out cDate))
+                    DateTime.TryParse(TagsToReplaceByValue["<Date>"], out cDate);
             }
 
             if (cDate == DateTime.MinValue)

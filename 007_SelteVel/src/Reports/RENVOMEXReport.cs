@@ -72,7 +72,8 @@ namespace SelteVel.Reports
             System.DateTime selectedCreationDate = System.DateTime.MinValue;
             if (TagsToReplaceByValue.ContainsKey("<Date>"))
             {
-                System.DateTime.TryParse(TagsToReplaceByValue["<Date>"], out selectedCreationDate);
+                if (!System.DateTime.TryParseExact(TagsToReplaceByValue["<Date>"], DrasaVan.BusinessLayer.Settings.ReportSettings.Instance.TagDateFormat, null, System.Globalization.DateTimeStyles.None, out selectedCreationDate))
+                    System.DateTime.TryParse(TagsToReplaceByValue["<Date>"], out selectedCreationDate);
             }
 
             if (selectedCreationDate == System.DateTime.MinValue)

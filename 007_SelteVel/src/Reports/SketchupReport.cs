@@ -47,7 +47,7 @@ namespace SelteVel.Reports
             if (calcRoomSunlights && windows.HasNoElement())
                 windows = GetAllWindows(ents.OfType<Room>().ToList());
             List<int> sheets = new List<int> { apshSheet, summarySheet };
-            string calcType = "VSC";
+            string calcType = AddGroupName(CalculationType.VSC, "VSC");
 
             this.OpenReport(calcType, SelfTest);
             this.excelGenerator.SetupNewSheet(apshSheet);
@@ -86,7 +86,7 @@ namespace SelteVel.Reports
             if (calcRoomSunlights && windows.HasNoElement())
                 windows = GetAllWindows(ents.OfType<Room>().ToList());
             List<int> sheets = new List<int> { apshSheet, summarySheet };
-            string calcType = "APSH";
+            string calcType = AddGroupName(CalculationType.APSH, "APSH");
 
             this.OpenReport(calcType, SelfTest);
             this.excelGenerator.SetupNewSheet(apshSheet);
