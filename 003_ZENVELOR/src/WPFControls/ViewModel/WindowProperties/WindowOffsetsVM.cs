@@ -212,6 +212,10 @@ namespace ZENVELOR.WPFControls.ViewModel.WindowProperties
             {
                 SeCentreName = SeCentreDefaultName + " *VARIES*";
             }
+            if (!currentWindow.VSCHeightAboveFL.IsEqual(referenceWindow.VSCHeightAboveFL))
+            {
+                CalculationHeight = "*VARIES*";
+            }
             if (!currentWindow.VSCOffset.IsEqual(referenceWindow.VSCOffset))
             {
                 VSCOffset = "*VARIES*";
