@@ -208,7 +208,7 @@ namespace ZENVELOR.Controls
             {
                 matDetails = new MaterialDetails(matName, matType, new Diffuse(refl).ToString(), groupName);
             }
-            else if ((matType == Material_Types.Reflective) && this.ValidateMaterialVectorString(textBox_Reflectivity.Text, "Reflectance", ref refl))
+            else if ((matType == Material_Types.Mirror) && this.ValidateMaterialVectorString(textBox_Reflectivity.Text, "Reflectance", ref refl))
             {
                 matDetails = new MaterialDetails(matName, matType, new Mirror(refl).ToString(), groupName);
             }
@@ -560,7 +560,7 @@ namespace ZENVELOR.Controls
             switch (selectedMaterial)
             {
                 case Material_Types.Diffuse:
-                case Material_Types.Reflective:
+                case Material_Types.Mirror:
                     ShowMaterialProperties(true, false, false, false, false, false, false, false);
                     break;
                 case Material_Types.TRANSLUCENT:

@@ -149,7 +149,6 @@ namespace DrasaVan.DataAccessLayer.Framework.Materials
                 case "DIFFUSE":
                     return new Diffuse(refl);
                 case "MIRROR":
-                case "REFLECTIVE":
                     return new Mirror(refl);
                 case "METAL":
                 case "MATERIAL_METAL":
