@@ -47,6 +47,26 @@ namespace ZENVELOR.Tests
             Assert.Throws<Exception>(() => entity.GetSelectionMode(null));
         }
 
+        // Conversion for the GPU: with the GPU creator among the conversion's creators (ConverterClient.ConvertModelGroups),
+        // the converter hands the PROPOSED and EXISTING triangles to it for the combined model, which spans both groups.
+        [Fact]
+        public void Gpu_conversion_makes_the_combined_model_of_the_proposed_and_existing_groups()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "ZENVELORTests-" + Guid.NewGuid());
+            var proposed = new ModelDetails(dir, GROUPS.PROPOSED) { DetectCubeSize = true };
+            var existing = new ModelDetails(dir, GROUPS.EXISTING) { DetectCubeSize = true };
+            Directory.CreateDirectory(proposed.AssetDir);
+            File.WriteAllLines(proposed.AssetFilePath, new[] { "0 0 0 1 0 0 0 1 1 0 1 Diffuse 0.5 0.5 0.5" });
+            File.WriteAllLines(existing.AssetFilePath, new[] { "10 10 0 11 10 0 10 11 2 0 2 Diffuse 0.2 0.2 0.2" });
+            var groups = new Dictionary<GROUPS, ModelDetails> { { GROUPS.PROPOSED, proposed }, { GROUPS.EXISTING, existing } };
+            try
+            {
+                new DrasaVan.Converter.Converter().ConvertModel(new List<DrasaVan.Converter.IAcceleraterCreater> { new DrasaVan.Converter.GridAcceleraterCreater(), new Client.BVHAcceleraterCreater() }, groups, true);
+                Assert.Equal(11, groups[GROUPS.COMBINED].BoundingBox.TopRight.X, 2);
+            }
+            finally { Directory.Delete(dir, true); }
+        }
+
         // The calculation dialog's proposed group layers are the layers the drawing's conversion makes
         // the PROPOSED group from, also after another drawing's layers were loaded.
         [Fact]

@@ -24,7 +24,7 @@ namespace ZENVELOR.Client
 
         public bool Abort { get; set; }
 
-        public AggregateMethod AggregateType => AggregateMethod.intelligent;
+        public AggregateMethod AggregateType => AggregateMethod.BVH;
 
         /// <summary>
         /// Converts a copy of the model details to a BVH; returns null when conversion reports
