@@ -543,5 +543,24 @@ namespace DrasaVan.Tests
             amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[] { -1, -1, 100 });
             Assert.Equal(-1, CalculationResults.GetInstance(CalculationType.AMENITY, Regulations.SELLARIO).GetResultDetails(amenity, false).Ratio);
         }
+
+        [Fact]
+        public void SdaLeedRoomSolid_InBandMode_TakesTheBandOfAFailingRoom()
+        {
+            // SolidBll colours an sDA room under the project's LEED regulation in the legends dialog's band mode (lux bands):
+            // a room short of LEED's area share takes the band of its average lux, as the other regulations' sDA rooms do.
+            var legends = new LegendSettings();
+            legends.PassFailSourceColors.LoadDefault();
+            LegendSettings.Instance = legends;
+            var room = NewRoom();
+            room.ClimateCalcFactors[Regulations.LEED][CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 300, 0.5, 16 });
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 0, 0, 0, 4, 0, 0 }); // 4 of 16 m2
+            room.DaylightAutonomyResults[6] = 120; // average lux
+            var sda = legends.GetCalcTypeLegend(CalculationType.SDA);
+            sda.LegendValues.ModeBand = 1;
+            var legend = sda.GetActiveLegendColors(LegendMode.Band);
+            legend.InitializeLegendResults(LegendMode.Band, GROUPS.PROPOSED);
+            Assert.Equal("100", SolidResultsFactory.GetInstance(CalculationType.SDA, Regulations.LEED).GetSolidColor(GROUPS.PROPOSED, room, legend, LegendMode.Band).DisplayName);
+        }
     }
 }

@@ -104,10 +104,9 @@ namespace DrasaVan.BusinessLayer.Results
 
             if (!passFail)
             {
-                // Only failing rooms are banded, and only when the mode is banded or when an
-                // automatic legend has more than two values; passing rooms always take the pass
-                // colour.
-                if (((legendMode == Helper.LegendMode.AUTO) && (calcTypeLegendInfo != null && calcTypeLegendInfo.Values.Count > 2)) || (legendMode == Helper.LegendMode.BANDED))
+                // Only failing rooms are banded, and only in gradient mode or when a band legend
+                // has more than two values; passing rooms always take the pass colour.
+                if (((legendMode == Helper.LegendMode.Band) && (calcTypeLegendInfo != null && calcTypeLegendInfo.Values.Count > 2)) || (legendMode == Helper.LegendMode.Gradient))
                 {
                     var resultVal = result.AvgLux;
                     var maxAvgArea = 100.0;
