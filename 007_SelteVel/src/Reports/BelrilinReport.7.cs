@@ -622,9 +622,9 @@ namespace SelteVel.Reports
                 try
                 {
                     RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.EXISTING, angle_1);
-                    RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.NoSkyLine, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.PROPOSED, angle_1);
                     RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.EXISTING, angle_1);
-                    RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.NoSkyLine, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.PROPOSED, angle_1);
                 }
                 catch (Exception)
                 {
