@@ -782,29 +782,55 @@ namespace ZENVELOR.Tests
                 Assert.Equal(CameraType.Perspective, ((ComboBox)frm.Controls.Find("cmb_CameraType", true).Single()).SelectedValue);
         }
 
-        // The render form reopened on a neighbourhood study shows the group it was closed on (Existing, the second of
-        // Neighbourhood, Existing), the one its Render button renders: closing stores it, the form read it nowhere.
+        // The render form reopened on a neighbour study shows the group it was closed on (Proposed, the second of
+        // Existing, Proposed), the one its Render button renders: closing stores it, the form read it nowhere.
         [Fact]
         public void Render_form_reopened_keeps_the_render_group()
         {
             var ui = Ui();
-            ui.GroupBll.Add("NEIGHBOURHOOD", new List<ID> { ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities()[3] }, false);
-            ProjectDetails.Instance.NeighbourAnalysis = true;
+            var existing = ui.GroupBll.GetEntities("EXISTING").ToList();
+            ui.GroupBll.Add("PROPOSED", existing, false);
             try
             {
                 using (var frm = LoadRenderForm(ui))
                 {
-                    ((ComboBox)frm.Controls.Find("comboBox_RenderGroup", true).Single()).SelectedItem = GROUPS.EXISTING;
+                    ((ComboBox)frm.Controls.Find("comboBox_RenderGroup", true).Single()).SelectedItem = GROUPS.PROPOSED;
                     frm.GetType().GetMethod("OnFormClosed", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frm, new object[] { new FormClosedEventArgs(CloseReason.UserClosing) });
                 }
                 using (var frm = LoadRenderForm(ui))
-                    Assert.Equal(GROUPS.EXISTING, ((ComboBox)frm.Controls.Find("comboBox_RenderGroup", true).Single()).SelectedItem);
+                    Assert.Equal(GROUPS.PROPOSED, ((ComboBox)frm.Controls.Find("comboBox_RenderGroup", true).Single()).SelectedItem);
             }
             finally
             {
-                ProjectDetails.Instance.NeighbourAnalysis = false;
-                ProjectDetails.Update();
-                ui.GroupBll.Delete("NEIGHBOURHOOD");
+                ui.GroupBll.Delete("PROPOSED");
+                ui.GroupBll.Update("EXISTING", existing, false);
+            }
+        }
+
+        // The GPU render's general pane on a neighbour study of a drawing with existing and proposed groups lists Both,
+        // Existing and Proposed and shows the saved Both, on which the shadow study renders each group in turn (the list
+        // looked for a NEIGHBOURHOOD group nothing makes and named Proposed and Both otherwise than the render and the
+        // calculation service read them, so it offered the existing model alone).
+        [Fact]
+        public void Gpu_render_pane_of_a_neighbour_study_offers_both_groups()
+        {
+            var ui = Ui();
+            var existing = ui.GroupBll.GetEntities("EXISTING").ToList();
+            ui.GroupBll.Add("PROPOSED", existing, false);
+            try
+            {
+                using (var pane = new ZENVELOR.Controls.GPUControls.GPUGeneralCtrl(null, ui))
+                {
+                    pane.LoadUI(new ImageDetails { RenderingGroup = GROUPS.BOTH, Bounces = 2 });
+                    var groups = (ComboBox)pane.Controls.Find("cmb_group", true).Single();
+                    Assert.Equal(new[] { GROUPS.BOTH, GROUPS.EXISTING, GROUPS.PROPOSED }, groups.Items.Cast<GROUPS>().ToArray());
+                    Assert.Equal(GROUPS.BOTH, groups.SelectedItem);
+                }
+            }
+            finally
+            {
+                ui.GroupBll.Delete("PROPOSED");
+                ui.GroupBll.Update("EXISTING", existing, false);
             }
         }
 

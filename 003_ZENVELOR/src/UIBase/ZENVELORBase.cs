@@ -683,16 +683,16 @@ namespace ZENVELOR.UIBase {
         public List<GROUPS> GetRenderingGroups(bool addBoth) {
             var groups = new List<GROUPS>();
 
-            if (ProjectDetails.Instance.NeighbourAnalysis && GroupBll.Exist(GROUPS.NEIGHBOURHOOD))
-                groups.Add(GROUPS.NEIGHBOURHOOD);
-
-            if (GroupBll.Exist(GROUPS.EXISTING))
+            if (ProjectDetails.Instance.NeighbourAnalysis && GroupBll.Exist(GROUPS.EXISTING))
                 groups.Add(GROUPS.EXISTING);
 
-            // The combined entry is added only when both the neighbourhood and existing groups
+            if (GroupBll.Exist(GROUPS.PROPOSED))
+                groups.Add(GROUPS.PROPOSED);
+
+            // The combined entry is added only when both the existing and proposed groups
             // exist. It goes at index 0 so it shows first in the list.
             if (addBoth && groups.Count == 2)
-                groups.Insert(0, GROUPS.EXISTING_NEIGHBOURHOOD); //Both
+                groups.Insert(0, GROUPS.BOTH); //Both
 
             return groups;
         }
