@@ -613,15 +613,15 @@ namespace BraneNo.Autocad
 				// before it is printed.
 				LoadModel(calc, uiBase.EntityBll.DocumentJobFolder, out LightVector shiftcoord, out ModelDetails detail, uiBase, false, Helper.GROUPS.NOMASK);
 
-				SkyIlluminance sky = SkyIlluminanceFactory.CreateByDiagramType(Helper.Diagram_Type.Overcast, 180, 640);
+				SkyIlluminance sky = SkyIlluminanceFactory.CreateByDiagramType(Helper.Diagram_Type.HORIZONTAL_OVERCAST, 180, 640);
 				// An empty answer keeps the Overcast sky created above.
 				var input = uiBase.EntityBll.GetUserOptions("Sky?", new[] {"Uniform", "Overcast"});
 				if (input != string.Empty)
 				{
 					if (input.StartsWith("u"))
-						sky = SkyIlluminanceFactory.CreateByDiagramType(Helper.Diagram_Type.FullyUniformSky, 180, 640);
+						sky = SkyIlluminanceFactory.CreateByDiagramType(Helper.Diagram_Type.HORIZONTAL_UNIFORM, 180, 640);
 					if (input.StartsWith("o"))
-						sky = SkyIlluminanceFactory.CreateByDiagramType(Helper.Diagram_Type.Overcast, 180, 640);
+						sky = SkyIlluminanceFactory.CreateByDiagramType(Helper.Diagram_Type.HORIZONTAL_OVERCAST, 180, 640);
 				}
 
 				calc.Raytracer.SkyIllum = sky;
@@ -646,9 +646,9 @@ namespace BraneNo.Autocad
 				// still in drawing coordinates.
 				uiBase.WindowBll.GetMinBoundingBox(room.Windows);
 				room.Transfer(-shiftcoord.X, -shiftcoord.Y, -shiftcoord.Z);
-				// Results hold two slots. With the NOMASK group the value is read from index 0,
+				// Results hold two slots. With the EXISTING group the value is read from index 0,
 				// otherwise from index 1. A slot that was not computed keeps its -1 default.
-				int solarIndex = detail.GroupName == Helper.GROUPS.NOMASK ? 0 : 1;
+				int solarIndex = detail.GroupName == Helper.GROUPS.EXISTING ? 0 : 1;
 				foreach (var p in points)
 				{
 					// The picked Z is ignored. Every point is evaluated at the room calculation

@@ -80,7 +80,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 					calc = Activator.CreateInstance(calcType2, new object[] { width, height }) as CalculationBll;
 					break;
 				case CalculationType.Daylight:
-				case CalculationType.SKYVISIBILITY:
+				case CalculationType.SkyView:
 				case CalculationType.CostFunction:
 				case CalculationType.ROL:
 				case CalculationType.DD:
