@@ -436,16 +436,16 @@ namespace ZENVELOR.CommonForms.View
 			// Switching from proposed to neighbour analysis moves the selection to neighbour
 			// rooms. While neighbour analysis stays on, the user's choice is left alone.
 			if (!lastAnalysisWasNeighbour && Settings.ProjectDetails.Instance.NeighbourAnalysis && 
-				groups != Helper.GROUPS.GROUP_NEIGHBOUR_ROOMS)
+				groups != Helper.GROUPS.BOTH)
 			{
-				calculationTaskVM.SelectedRenderingGroup = Helper.GROUPS.GROUP_NEIGHBOUR_ROOMS;
+				calculationTaskVM.SelectedRenderingGroup = Helper.GROUPS.BOTH;
 			}
 
 			// When the previous mode was neighbour and SelfTest is set, the selection moves back
 			// to proposed rooms.
-			if (lastAnalysisWasNeighbour && Settings.ProjectDetails.Instance.SelfTest && groups != Helper.GROUPS.GROUP_PROPOSED_ROOMS)
+			if (lastAnalysisWasNeighbour && Settings.ProjectDetails.Instance.SelfTest && groups != Helper.GROUPS.PROPOSED)
 			{
-				calculationTaskVM.SelectedRenderingGroup = Helper.GROUPS.GROUP_PROPOSED_ROOMS;
+				calculationTaskVM.SelectedRenderingGroup = Helper.GROUPS.PROPOSED;
 			}
 
 			if (lastAnalysisWasNeighbour != Settings.ProjectDetails.Instance.NeighbourAnalysis)
