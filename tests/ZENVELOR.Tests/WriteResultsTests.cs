@@ -96,6 +96,7 @@ namespace ZENVELOR.Tests
             {
                 // The glare task keeps its grid 0.5 m off the walls (the EN 17037 offset set to 0.5).
                 ProjectDetails.Instance.ClimateDaylighting.SetRegulationOffset(Regulations.EN17037, type == CalculationType.SGA ? 0.5 : 0);
+                ProjectDetails.Instance.ClimateDaylighting.SetRegulationOffset(Regulations.LEED, 0); // the LEED ASE over the whole room too
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
                     new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });

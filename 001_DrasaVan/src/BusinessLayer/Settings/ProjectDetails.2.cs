@@ -168,7 +168,7 @@ namespace DrasaVan.BusinessLayer.Settings
 
         [ProtoMember(1)] public int TregenzaSkySubDivision = 2;
 
-        [ProtoMember(2)] public Regulations Regulation = Regulations.LEEDv4;
+        [ProtoMember(2)] public Regulations Regulation = Regulations.LEED;
 
         [ProtoMember(3)] public List<ClimateHour> ClimateHours = new List<ClimateHour>();
 
@@ -276,7 +276,7 @@ namespace DrasaVan.BusinessLayer.Settings
             var defRegulationOffsets = new List<SerializableRegulationOffset>
             {
                 new SerializableRegulationOffset(Regulations.CBSRA, 0),
-                new SerializableRegulationOffset(Regulations.LEEDv4, 0.3),
+                new SerializableRegulationOffset(Regulations.LEED, 0.3),
                 new SerializableRegulationOffset(Regulations.BREEAM, 0.5),
                 new SerializableRegulationOffset(Regulations.EN17037_Spring, 0.5),
                 new SerializableRegulationOffset(Regulations.EN17037_Autumn, 0.5),
