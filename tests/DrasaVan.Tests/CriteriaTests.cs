@@ -274,6 +274,23 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void En17037DfLabel_AFailingRoomsAreaLinesAreMarkedWithTheMedianHidden()
+        {
+            // TextBll's DF label under EN 17037 with the label dialog's median box unticked: a side-lit room
+            // with half its plane over the minimum target (95 % needed) fails, and its area lines are marked,
+            // as the BS EN 17037 DF and the sDA labels mark theirs.
+            var df = CalculationResults.GetInstance(CalculationType.DF, Regulations.EN17037);
+            var room = NewRoom();
+            Crit<DFEN17037Criterion>(CalculationType.DF, Regulations.EN17037).SetRoomCriterion(room);
+            room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { 0, 0, 16, 16, 0, 0, 8, 8 });
+            room.AverageDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 2, 2, 2 }) };
+            room.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 1, 1 }) };
+            typeof(CalculationResults).GetField("textDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(df, new Text().GetTransparentProxy());
+            Assert.Equal("[DF % of Area: 100 %|DF % of Area Min: 50 %|]",
+                df.GetResultLabel(room, new LabelDetails { proposed = true, showFailures = true, showDFSDAMedian = false }));
+        }
+
+        [Fact]
         public void BreeamDf_RoomDepthFallsBackToTheLastWindow()
         {
             // The DF BREEAM report sheet (CsvReport.CreateDF_BREEAM) reads each room through these results.

@@ -70,14 +70,12 @@ namespace DrasaVan.BusinessLayer.Results
                 string resultToShow = GetResultToShow(pRD, Helper.GROUPS.GroupB);
                 string minResultToShow = GetMinResultToShow(pRD, Helper.GROUPS.GroupB);
                 bool shouldColourText = false;
-                // The area text is built here, but its failure colouring is set only inside the
-                // median branch below. With the median hidden, a failing area line stays
-                // uncoloured.
                 if (showDFArea)
                 {
                     string prefix = !hidePrefixes ? $"DF {ResultType}: " : "";
                     string minPrefix = !hidePrefixes ? $"DF {ResultType} Min: " : "";
                     TextString = prefix + resultToShow + TextDal.NewLine + minPrefix + minResultToShow + TextDal.NewLine;
+                    shouldColourText = (showFailures && pRD.PassOrFail != 1);
                 }
 
 
@@ -87,7 +85,6 @@ namespace DrasaVan.BusinessLayer.Results
                 {
                     mdfLabel = (!hidePrefixes ? "MDF " : "") + CreateLabel(pRD.MedianDf, 0, "P1", "N/R") + TextDal.NewLine;
 
-                    shouldColourText = (showFailures && pRD.PassOrFail != 1);
                     shouldColourMDFLabel = (showFailures && pRD.MedianDf < pRD.ReqADF);
                 }
 
