@@ -544,6 +544,19 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void ApshRoomLabel_ProposedOnlyWithPrefixesHidden_ShowsNoPrefix()
+        {
+            // The label dialog's hide-prefixes box: the proposed-only room label drops its prefix, as the window
+            // and existing-only labels do.
+            var apsh = (CalculationResults)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CalculationResults).Assembly.GetType("DrasaVan.BusinessLayer.Results.APSHResults"));
+            typeof(CalculationResults).GetField("textDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(apsh, new Text().GetTransparentProxy());
+            var room = NewRoom();
+            room.SunlightSummer = new float[] { 27, 27 };
+            room.SunlightWinter = new float[] { 3, 3 };
+            Assert.Equal("30.00 / 3.00|", apsh.GetResultLabel(room, new LabelDetails { proposed = true, hidePrefixes = true }));
+        }
+
+        [Fact]
         public void AmenitySolid_WithBothGroupsShown_TakesThePassFailColour()
         {
             // SELLARIOLabel: the label dialog's SolidBll.AddAmenitySolid asks for BOTH when existing and proposed are shown.

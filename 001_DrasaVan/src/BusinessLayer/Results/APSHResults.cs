@@ -241,8 +241,7 @@ namespace DrasaVan.BusinessLayer.Results
                 {
                     prWiStr = TextDal.ColourText(prWiStr, 1);
                 }
-                // Unlike the window label, this prefix is shown even when hidePrefixes is set.
-                sb.Append("APSH Pr: " + prAnStr + " / " + prWiStr + nl);
+                sb.Append((hidePrefixes ? "" : "APSH Pr: ") + prAnStr + " / " + prWiStr + nl);
             }
             else if (existing & proposed)
             {
