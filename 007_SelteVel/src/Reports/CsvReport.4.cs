@@ -188,12 +188,9 @@ namespace SelteVel.Reports
 								AppendCurrentDataRow();
 
 							}
-
-							// The counters only advance while room sunlight rows are enabled. With
-							// that setting off, b and f stay 0 for every window.
-							f++;
-							b++;
 						}
+						f++;
+						b++;
 					}
 				}
 			}
