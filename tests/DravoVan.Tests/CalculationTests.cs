@@ -311,6 +311,42 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void Amenity_APointOnTheSunnyFaceOfAWallHasItsSun()
+        {
+            // A 2 m square amenity drawn against the south face of a 3 m wall (its north edge on the wall's face), open to
+            // the south: on 21 March 10:00-12:59 at 51.5 N the sun stands 38 degrees east to 16 degrees west of south, in
+            // front of the wall, so every point has its 180 minutes, those on the wall's face too (traced from just inside
+            // the amenity, as the ROL engine traces a room's perimeter points), and the pass contour takes in all 4 m2.
+            Scene.Load(0, 0, (m, t) =>
+            {
+                int n = m.Vertices.Count;
+                foreach (var (x, z) in new[] { (-5.0, 0.0), (5.0, 0.0), (5.0, 3.0), (-5.0, 3.0) })
+                    m.Vertices.Add(new LightVector(x, 8, z));
+                t.Add(new LightTriangle(n, n + 1, n + 2, m));
+                t.Add(new LightTriangle(n, n + 2, n + 3, m));
+            });
+            Scene.Weather();
+            var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
+            project.ApshWeatherData = true;
+            var crit = project.GetAssessmentCriteria(CalculationType.AMENITY, Regulations.BRE);
+            crit.GetType().GetField("CalcDateMin").SetValue(crit, new DateTime(2010, 3, 21, 10, 0, 0));
+            crit.GetType().GetField("CalcDateMax").SetValue(crit, new DateTime(2010, 3, 21, 12, 59, 0));
+            var amenity = new Amenity { Face = new Face(new[] { (-1, 6), (1, 6), (1, 8), (-1, 8) }.Select(p => new Point3D(p.Item1, p.Item2, 0)).ToList()) { Normal = new Vector(0, 0, 1) }, FileVersion = GetFileVersion() };
+            var calc = Create(CalculationType.AMENITY);
+            calc.BllObject = new AmenityBll();
+            ((AmenityBll)calc.BllObject).CreateGridPoints(amenity);
+            ((AmenityBll)calc.BllObject).CreateTriangles(amenity);
+            (amenity.LitAreas[CalculationType.AMENITY], amenity.ContourFaces) = (new DoubleArrayWrapper(new double[3]), Enumerable.Range(0, 21).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray());
+            var points = amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints).ToList();
+            points.ForEach(gp => (gp.Point.Z, gp.Results) = (amenity.CalculationHeight, new double[] { -1, -1 }));
+            try { Scene.Academic(() => calc.CalcAmenities(new List<Amenity> { amenity }, Both)); }
+            finally { crit.LoadDefaults(); }
+            Assert.Contains(points, gp => gp.Point.Y == 8);
+            Assert.All(points, gp => Assert.Equal(new[] { 180.0, 180 }, gp.Results));
+            Assert.Equal(new[] { 4.0, 4 }, amenity.LitAreas[CalculationType.AMENITY].Result.Take(2).Select(a => Math.Round(a, 6)));
+        }
+
+        [Fact]
         public void SkyComponent_ARayPassesOnThroughTwoTreesFacingEachOther()
         {
             // Half-transmitting trees 5 m in front of the window and 1.5 m behind it: a ray through

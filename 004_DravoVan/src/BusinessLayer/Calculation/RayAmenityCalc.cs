@@ -86,7 +86,11 @@ namespace DravoVan.BusinessLayer.Calculation
 
             if (amnt.PerimeterGridPoints.HasElement())
             {
-                Parallel.ForEach(amnt.PerimeterGridPoints, (gp) => gp.Results[index] = Calc(gp.Point, gp.Normal, Raytracer));
+                // A flat amenity's perimeter points are moved 0.015 inward before tracing, as the ROL engine moves a
+                // room's, so a point lying on a wall does not start its rays inside that wall (a sloped amenity's are
+                // nudged off its face along the normal by the preparation, and moved in plan they would leave it).
+                var inward = amnt.Face.IsHorizontal() ? RaySFCalc.InwardOffset(amnt) : 0;
+                Parallel.For(0, amnt.PerimeterGridPoints.Count, (i) => amnt.PerimeterGridPoints[i].Results[index] = Calc(amnt.OffsetPointFromPrimeter(i, inward, null), amnt.PerimeterGridPoints[i].Normal, Raytracer));
             }
         }
 

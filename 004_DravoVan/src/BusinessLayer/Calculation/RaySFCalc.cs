@@ -400,7 +400,7 @@ namespace DravoVan.BusinessLayer.Calculation
         /// perimeter points seen from above (their signed area), negative along an anticlockwise one. The list
         /// need not wind as the room's face does (AutoCAD stores it clockwise at registration).
         /// </summary>
-        private static double InwardOffset(Room r)
+        internal static double InwardOffset(Room r)
         {
             double a = 0;
             for (int i = 0, n = r.PerimeterGridPoints.Count; i < n; i++)
