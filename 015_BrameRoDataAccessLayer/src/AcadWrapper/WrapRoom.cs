@@ -1206,9 +1206,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             #endregion
 
             #region contours
-            // writeAllCalcs is true here, but the dispatcher takes its first branch for it, so
-            // this call writes contour indices 0, 1 and 4.
-            WriteRoomContourHandles(room.ContourIds, ref extDict, RoomDictionaryKeys.ContourKeys, CalculationType.None, true);
+            if (room.ContourIds != null) WriteRoomContourHandles(room.ContourIds, ref extDict, RoomDictionaryKeys.ContourKeys, Enumerable.Range(0, room.ContourIds.Length).ToArray());
             #endregion
         }
 
