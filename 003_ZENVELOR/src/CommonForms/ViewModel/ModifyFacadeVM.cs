@@ -299,9 +299,8 @@ namespace ZENVELOR.CommonForms.ViewModel
                 var meshLength = MeshLength;
 
                 _conn.StartTransaction();
-                // Color.Empty and an empty ignore-face list are passed, unlike SelectFacades,
-                // which passes the highlight colour and the configured ignored faces.
-                var newMeshes = facadeBll.CreateMeshes(ids, meshLength, System.Drawing.Color.Empty, new List<BridaNex.Helper.FaceType>(), _conn);
+                // Color.Empty is passed, unlike SelectFacades, which passes the highlight colour.
+                var newMeshes = facadeBll.CreateMeshes(ids, meshLength, System.Drawing.Color.Empty, Settings.Instance.ConfigSection.Facade.IgnoreFaces, _conn);
                 //update mesh on file
                 if (newMeshes.HasElement())
                 {
