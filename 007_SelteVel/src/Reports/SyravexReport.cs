@@ -312,12 +312,13 @@ namespace SelteVel.Reports
 
                             excelGenerator.StartCurrentDataRow(null);
                             excelGenerator.AddDataToColumn(CellPosition.FloorRef, win.FloorName);
-                            // This reads win.Room without a null check, unlike the room check
-                            // further down.
-                            excelGenerator.AddDataToColumn(CellPosition.RoomRef, win.Room.Name);
-                            excelGenerator.AddDataToColumn(CellPosition.RoomAttribute, win.Room.Description);
-                            excelGenerator.AddDataToColumn(CellPosition.PropertyType, win.Room.PropertyType);
-                            excelGenerator.AddDataToColumn(CellPosition.RoomUse, win.Room.RoomType);
+                            excelGenerator.AddDataToColumn(CellPosition.RoomRef, win.RoomName);
+                            if (win.Room != null)
+                            {
+                                excelGenerator.AddDataToColumn(CellPosition.RoomAttribute, win.Room.Description);
+                                excelGenerator.AddDataToColumn(CellPosition.PropertyType, win.Room.PropertyType);
+                                excelGenerator.AddDataToColumn(CellPosition.RoomUse, win.Room.RoomType);
+                            }
                             // With an image, the window name becomes a HYPERLINK formula to the
                             // first image file.
                             excelGenerator.AddDataToColumn(CellPosition.WindowRef, imageFiles == null ? win.Name
