@@ -325,6 +325,16 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void DdSelfTest_ARoomWithNoDdResultIsNeitherPassNorFail()
+        {
+            // The Belrilin CSV report writes the DD self-test verdict of every room; a room the DD run never reached has
+            // no lit area and reads "N/A", as a room with no proposed result does, not "NO".
+            var dd = CalculationResults.GetInstance(CalculationType.DD, Regulations.TALDETECEnhance2011Form1);
+            var room = NewRoom();
+            Assert.Equal("N/A", dd.GetSelftestResults(room).YesOrNoText);
+        }
+
+        [Fact]
         public void BreeamDf_AnAdfOnItsTargetPasses()
         {
             // CsvReport.CreateDF_BREEAM prints ADF, target and verdict; slot 9 holds the row's target ADF in percent (here 1.8).

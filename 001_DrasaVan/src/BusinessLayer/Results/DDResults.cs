@@ -275,9 +275,7 @@ namespace DrasaVan.BusinessLayer.Results
             catch (Exception e)
             {
                 Logger.Log(e.Message);
-                // Unlike the normal path, a failure here marks the room 0, so it counts as a fail
-                // in self-test counts.
-                result.PassOrFail = 0;
+                result.PassOrFail = -1;
             }
             return result;
         }
