@@ -335,6 +335,26 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void DdLabel_ExistingOnlyIsMarkedAgainstThePassTarget()
+        {
+            // TextBll's DD room label with only existing results shown: a project whose DD pass target is 50 % (its
+            // P/E ratio target stays 0.8) does not mark a room with 62.5 % of its plane lit, as the existing group's
+            // solid colour and the proposed-only label judge a share of the plane against the pass target.
+            var crit = Crit<DDBRECriterion>(CalculationType.DD, Regulations.BRE);
+            var passTarget = crit.PassTarget;
+            crit.PassTarget = 0.5;
+            try
+            {
+                var dd = CalculationResults.GetInstance(CalculationType.DD, Regulations.TALDETECEnhance2011Form1);
+                typeof(CalculationResults).GetField("textDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dd, new Text().GetTransparentProxy());
+                var room = NewRoom();
+                room.LitAreas[CalculationType.DD] = new DoubleArrayWrapper(new double[] { 10, 10 });
+                Assert.Equal("DD: 62.50 %|", dd.GetResultLabel(room, new LabelDetails { existing = true, showFailures = true }));
+            }
+            finally { crit.PassTarget = passTarget; }
+        }
+
+        [Fact]
         public void BreeamDf_AnAdfOnItsTargetPasses()
         {
             // CsvReport.CreateDF_BREEAM prints ADF, target and verdict; slot 9 holds the row's target ADF in percent (here 1.8).

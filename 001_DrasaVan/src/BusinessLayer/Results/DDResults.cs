@@ -70,9 +70,7 @@ namespace DrasaVan.BusinessLayer.Results
             if (existing && !proposed)
             {
                 labeltext = (hidePrefixes ? "" : "DD: ") + litAreExStr + textNewLine;
-                // In existing-only mode the existing percentage is checked against ratioTarget,
-                // not passTarget.
-                showFail = showFailures && df < this.ratioTarget;
+                showFail = showFailures && df < this.passTarget;
             }
             else if (proposed && !existing)
             {
