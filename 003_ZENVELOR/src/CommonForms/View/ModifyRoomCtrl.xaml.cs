@@ -848,7 +848,7 @@ namespace ZENVELOR.CommonForms.View
                 (floorFilterInfo.FilterNotApplied || floorFilterInfo.FilteredItemNames.Contains(x.FloorName)) &&
                 (propTypeFilterInfo.FilterNotApplied || propTypeFilterInfo.FilteredItemNames.Contains(x.PropertyType)) &&
                 (roomTypeFilterInfo.FilterNotApplied || roomTypeFilterInfo.FilteredItemNames.Contains(x.RoomType)) &&
-                (roomAttributeFilterInfo.FilterNotApplied || roomAttributeFilterInfo.FilteredItemNames.Contains(x.Description)) &&
+                (roomAttributeFilterInfo.FilterNotApplied || roomAttributeFilterInfo.FilteredItemNames.Contains(string.IsNullOrWhiteSpace(x.Description) ? "None" : x.Description)) &&
                 (hasWindowsFilterInfo.FilterNotApplied ||
                     (hasWindowsFilterInfo.FilteredItemNames.Contains("Yes") && x.Windows.HasElement()) ||
                     (hasWindowsFilterInfo.FilteredItemNames.Contains("No") && !x.Windows.HasElement()))
@@ -929,9 +929,7 @@ namespace ZENVELOR.CommonForms.View
 
                 if (windows != null && windows.Count > 0)
                 {
-                    // DetachedWindows is replaced on every detach, so it holds only the windows
-                    // removed in the latest click.
-                    room.DetachedWindows = new List<Window>();
+                    room.DetachedWindows = room.DetachedWindows ?? new List<Window>();
                     foreach (var windowobj in windowGrid.SelectedItems)
                     {
                         var win = windowobj as Window;
