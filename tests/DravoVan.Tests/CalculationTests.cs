@@ -347,6 +347,45 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void Amenity_PointsAtExactlyTwoHoursBesideShadedOnesAreContoured()
+        {
+            // The 2 m amenity under a canopy 5 cm up over its north-west corner (north-west of y = x + 7.1), on 21 March
+            // 10:00-11:59: the points south-east of the canopy's edge have exactly the 2 hours (120 minutes), those under it
+            // none. The pass contour (2 hours less 0.001) passes within 1e-5 m of the 2-hour points; it takes in the amenity
+            // south-east of the edge (the 2.2 m2 there, to a grid cell) and the amenity is not put on the error list.
+            Scene.Load(0, 0, (m, t) =>
+            {
+                int n = m.Vertices.Count;
+                foreach (var (x, y) in new[] { (-3.0, 4.1), (2.9, 10.0), (-3.0, 10.0) })
+                    m.Vertices.Add(new LightVector(x, y, 0.05));
+                t.Add(new LightTriangle(n, n + 1, n + 2, m));
+            });
+            Scene.Weather();
+            var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
+            project.ApshWeatherData = true;
+            var crit = project.GetAssessmentCriteria(CalculationType.AMENITY, Regulations.BRE);
+            crit.GetType().GetField("CalcDateMin").SetValue(crit, new DateTime(2010, 3, 21, 10, 0, 0));
+            crit.GetType().GetField("CalcDateMax").SetValue(crit, new DateTime(2010, 3, 21, 11, 59, 0));
+            var amenity = new Amenity { Face = new Face(new[] { (-1, 6), (1, 6), (1, 8), (-1, 8) }.Select(p => new Point3D(p.Item1, p.Item2, 0)).ToList()) { Normal = new Vector(0, 0, 1) }, FileVersion = GetFileVersion() };
+            var calc = Create(CalculationType.AMENITY);
+            calc.BllObject = new AmenityBll();
+            ((AmenityBll)calc.BllObject).CreateGridPoints(amenity);
+            ((AmenityBll)calc.BllObject).CreateTriangles(amenity);
+            (amenity.LitAreas[CalculationType.AMENITY], amenity.ContourFaces) = (new DoubleArrayWrapper(new double[3]), Enumerable.Range(0, 21).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray());
+            var points = amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints).ToList();
+            points.ForEach(gp => (gp.Point.Z, gp.Results) = (amenity.CalculationHeight, new double[] { -1, -1 }));
+            try { Scene.Academic(() => calc.CalcAmenities(new List<Amenity> { amenity }, Both)); }
+            finally { crit.LoadDefaults(); }
+            Assert.Contains(points, gp => gp.Results[0] == 120);
+            Assert.Empty(calc.EntityErrorList);
+            // Both groups take in the triangles whose three points have the 2 hours (the slivers beside them add under 1e-4 m2).
+            double Area(Triangle t) => Math.Abs((points[(int)t.B].Point.X - points[(int)t.A].Point.X) * (points[(int)t.C].Point.Y - points[(int)t.A].Point.Y) - (points[(int)t.C].Point.X - points[(int)t.A].Point.X) * (points[(int)t.B].Point.Y - points[(int)t.A].Point.Y)) / 2;
+            double lit = amenity.TriangleValues.Where(t => new[] { t.A, t.B, t.C }.All(i => points[(int)i].Results[0] == 120)).Sum(Area);
+            Assert.InRange(lit, 1.8, 2.6);
+            Assert.All(amenity.LitAreas[CalculationType.AMENITY].Result.Take(2), a => Assert.Equal(lit, a, 3));
+        }
+
+        [Fact]
         public void SkyComponent_ARayPassesOnThroughTwoTreesFacingEachOther()
         {
             // Half-transmitting trees 5 m in front of the window and 1.5 m behind it: a ray through

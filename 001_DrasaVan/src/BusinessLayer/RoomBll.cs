@@ -671,7 +671,7 @@ namespace DrasaVan.BusinessLayer
         /// </summary>
         protected void GetNextVertex(Point3D nextPoint, List<Segment> segmentList, List<Point3D> ordPoints, ref int finalIndex)
         {
-            const double tol = 0.00001;
+            double tol = Entity.Tolerance;
             Func<Point3D, bool> isNext = p => Math.Abs(p.X - nextPoint.X) < tol && Math.Abs(p.Y - nextPoint.Y) < tol;
             while (true)
             {
