@@ -173,6 +173,8 @@ namespace SelreVel.View
 
 		private void DetectUnRegisteredAmenity(ID[] amenityIds)
 		{
+			_selectedAmenityFilters = null;
+			unfilteredComputableEntities = null;
 			if (amenityIds.HasNoElement()) { return; }
 			HashSet<string> hsNamesInTheStack = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 			int counter = 0;
