@@ -40,9 +40,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 ent.BuildingName = xData[2].Value.ToString();
                 ent.FloorName = xData[3].Value.ToString();
                 ent.Name = xData[4].Value.ToString();
-                // The float cast rounds spacing to single precision, so a stored 0.1 reads back as
-                // 0.100000001490116 rather than 0.1.
-                ent.GridSpacing = (double)(float)Convert.ToDouble(xData[5].Value);
+                ent.GridSpacing = Convert.ToDouble(xData[5].Value);
 
                 // Older records may stop after slot 5, so version and reregister flag are read
                 // only when present.
