@@ -279,12 +279,8 @@ namespace BraneNo.ViewModel
                 // The rooms renumbered here are those linked to the windows returned by
                 // ReNumberSelectedWindows.
                 var allroom = uiBase.WindowBll.GetAllRooms(allWin);
-                if (allroom.HasElement())
+                if (allroom.HasElement() && uiBase.EntityBll.GetUserOptions(string.Format("\nDo you wish to re number the rooms linked with the renumbered windows?"), new[] { "Yes", "No" }).StartsWith("y"))
                 {
-                    // Answering No returns without committing, so the window renumbering above is
-                    // not kept either.
-                    if (!uiBase.EntityBll.GetUserOptions(string.Format("\nDo you wish to re number the rooms linked with the renumbered windows?"), new[] { "Yes", "No" }).StartsWith("y"))
-                        return;
                     var index = int.Parse(uiBase.EntityBll.GetUserOptions(string.Format("\nEnter the starting index for room name. e.g. 1 for R1")));
                     existing = string.Empty;
                     var roomprefix = RoomBll.RoomNamePrefix;
