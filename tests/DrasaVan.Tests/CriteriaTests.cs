@@ -622,5 +622,23 @@ namespace DrasaVan.Tests
             legend.InitializeLegendResults(LegendMode.Band, GROUPS.PROPOSED);
             Assert.Equal("100", SolidResultsFactory.GetInstance(CalculationType.SDA, Regulations.LEED).GetSolidColor(GROUPS.PROPOSED, room, legend, LegendMode.Band).DisplayName);
         }
+
+        [Fact]
+        public void BreAdfRoom_AWindowWithNoSkyComponentAddsNothing()
+        {
+            // A room's ADF (its pass or fail, solid colour and counts) sums its windows' ADFs; a window whose sky component
+            // is missing (-1) counts as zero, as the room label takes it, and does not lower the sum by 1.
+            var room = NewRoom();
+            room.RequiredADF = 1; room.WorkingPlaneHeights[CalculationType.ROL] = 0.85;
+            Window Wall(string name, double[] sky) => new Window { Name = name, SkyComponents = sky, Area = 2, GlazingTransmitance = 0.7, Room = room,
+                Face = new Face(new List<Point3D> { new Point3D(1, 0, 1), new Point3D(3, 0, 1), new Point3D(3, 0, 2), new Point3D(1, 0, 2) }) { Normal = new Vector(0, -1, 0) } };
+            room.Windows.Add(Wall("W1", new[] { 30.0, 30, 30, 30, -1, -1, 30, 30 }));
+            var adf = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BRE);
+            var alone = (ADFResultDetails)adf.GetResults(room);
+            Assert.True(alone.RoomADFProposed > 0);
+            room.Windows.Add(Wall("W2", new[] { 30.0, -1, 30, -1, -1, -1, 30, -1 }));
+            var both = (ADFResultDetails)adf.GetResults(room);
+            Assert.Equal((alone.RoomADFProposed, alone.PassOrFail), (both.RoomADFProposed, both.PassOrFail));
+        }
     }
 }

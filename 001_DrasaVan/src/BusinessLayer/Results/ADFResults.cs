@@ -198,6 +198,9 @@ namespace DrasaVan.BusinessLayer.Results
                 r.RoomADFExisting += win.AdfEx;
                 r.RoomADFProposed += win.AdfPr;
             }
+            // As in the room label, a room none of whose windows has a sky component reads -1 (N/R).
+            if (room.Windows.HasElement() && room.Windows.All(w => w.SkyComponents[6] < 0)) r.RoomADFExisting = -1;
+            if (room.Windows.HasElement() && room.Windows.All(w => w.SkyComponents[7] < 0)) r.RoomADFProposed = -1;
 
             r.RoomADFExisting = Helper.Round(r.RoomADFExisting, RoundingPrecision);
             r.RoomADFProposed = Helper.Round(r.RoomADFProposed, RoundingPrecision);
@@ -539,10 +542,10 @@ namespace DrasaVan.BusinessLayer.Results
                         }
                     }
                 }
-                // Window totals add the below part only when one exists; a -1 part can make the
-                // total negative, and the sums that read AdfEx and AdfPr add it as it is.
-                win.AdfEx = win.BelowArea > 0 ? r.ADFExistingBelow + r.Existing : r.Existing;
-                win.AdfPr = win.BelowArea > 0 ? r.ADFProposedBelow + r.Proposed : r.Proposed;
+                // Window totals add the below part only when one exists; a part with a negative sky
+                // component counts as zero, as in the room label.
+                win.AdfEx = (win.BelowArea > 0 && r.SCExistingBelow >= 0 ? r.ADFExistingBelow : 0) + (r.SCExisting < 0 ? 0 : r.Existing);
+                win.AdfPr = (win.BelowArea > 0 && r.SCProposedBelow >= 0 ? r.ADFProposedBelow : 0) + (r.SCProposed < 0 ? 0 : r.Proposed);
                 r.WrapCalcInfo(win, Helper.CalculationType.ADF);
             }
             catch (Exception ex)
