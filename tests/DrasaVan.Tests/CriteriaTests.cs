@@ -355,6 +355,17 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void VscLabel_ExistingOnlyIsMarkedOnTheRoundedValue()
+        {
+            // TextBll's VSC window label with only existing results shown: an existing VSC of 26.996 reads 27.00 and
+            // is not marked, as the existing group's solid colour and the proposed-only label judge values rounded to
+            // the calculation precision against the 27 target.
+            var vsc = CalculationResults.GetInstance(CalculationType.VSC);
+            typeof(CalculationResults).GetField("textDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vsc, new Text().GetTransparentProxy());
+            Assert.Equal("VSC: 27.00|", vsc.GetResultLabel(Win(26.996, 26.996), new LabelDetails { existing = true, showFailures = true }));
+        }
+
+        [Fact]
         public void BreeamDf_AnAdfOnItsTargetPasses()
         {
             // CsvReport.CreateDF_BREEAM prints ADF, target and verdict; slot 9 holds the row's target ADF in percent (here 1.8).

@@ -69,9 +69,7 @@ namespace DrasaVan.BusinessLayer.Results
             if (existing && !proposed)
             {
                 txt = (hidePrefixes ? "" : "VSC: ") + cExisting + br;
-                // Compares the unrounded existing value, so a value just under the target can fail
-                // even when its two-decimal label reads as the target.
-                isLabelFailed = showFailures && w.SkyComponents[0] < passTarget;
+                isLabelFailed = showFailures && Helper.Round(w.SkyComponents[0], RoundingPrecision) < passTarget;
             }
             else if (proposed && !existing)
             {
