@@ -616,6 +616,27 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void WindowAndRoomSolids_WithBothGroupsShown_TakeThePassFailColour()
+        {
+            // The write-back's SolidBll asks the VSC and APSH window solids and the DD room solid for BOTH when existing
+            // and proposed are shown; each passes. The APSH window faces south, as north faces are passed unseen by default.
+            var legends = new LegendSettings();
+            legends.PassFailSourceColors.LoadDefault();
+            LegendSettings.Instance = legends;
+            Assert.Equal("Pass", SolidResultsFactory.GetInstance(CalculationType.VSC, Regulations.BRE).GetSolidColor(GROUPS.BOTH, Win(30, 30), null, LegendMode.PassFail).DisplayName);
+            // Its constructor's FacadeBll needs the host's facade data layer, so the targets are set as the constructor sets them.
+            var apsh = System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(CalculationResults).Assembly.GetType("DrasaVan.BusinessLayer.Results.APSHResults"));
+            var crit = Crit<APSHBRECriterion>(CalculationType.APSH, Regulations.BRE);
+            foreach (var (name, value) in new (string, object)[] { ("criterion", crit), ("passTarget", crit.PassTarget), ("ratioTarget", crit.RatioTarget), ("annualLossTarget", crit.DifferenceTarget) })
+                apsh.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(apsh, value);
+            var win = new Window { Face = new Face { Normal = new Vector(0, -1, 0) }, SunlightSummerExisting = 25, SunlightWinterExisting = 5, SunlightSummerProposed = 25, SunlightWinterProposed = 5 };
+            Assert.Equal("Pass", ((ISolidResults)apsh).GetSolidColor(GROUPS.BOTH, win, null, LegendMode.PassFail).DisplayName);
+            var room = NewRoom();
+            room.LitAreas[CalculationType.DD] = new DoubleArrayWrapper(new double[] { 16, 16 });
+            Assert.Equal("Pass", SolidResultsFactory.GetInstance(CalculationType.DD, Regulations.BRE).GetSolidColor(GROUPS.BOTH, room, null, LegendMode.PassFail).DisplayName);
+        }
+
+        [Fact]
         public void SdaLeedRoomSolid_InBandMode_TakesTheBandOfAFailingRoom()
         {
             // SolidBll colours an sDA room under the project's LEED regulation in the legends dialog's band mode (lux bands):

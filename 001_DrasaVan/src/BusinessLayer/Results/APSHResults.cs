@@ -47,7 +47,7 @@ namespace DrasaVan.BusinessLayer.Results
             // by 100 before use. For example, a 0.8 target with a tolerance of 2 gives 0.78.
             double ratioPassValue = ratioTarget - criterion.PassTolerance / 100;
             double lossPassValue = annualLossTarget - criterion.PassTolerance;
-            if (group == GROUPS.EXTRA_RESULT2)
+            if (group == GROUPS.BOTH)
             {
                 ResultDetails result = GetResults(win);
                 solidValue = result.Ratio;
@@ -62,13 +62,13 @@ namespace DrasaVan.BusinessLayer.Results
                     return GainSolidColor;
                 }
             }
-            else if (group == GROUPS.EXISTING_RESULT)
+            else if (group == GROUPS.EXISTING)
             {
                 solidValue = exValue;
                 passOrFail = exValue >= passTarget;
                 proposedIsGreater = exValue >= passValue;
             }
-            else if (group == GROUPS.PROPOSED_RESULT)
+            else if (group == GROUPS.PROPOSED)
             {
                 solidValue = prValue;
                 passOrFail = prValue >= passTarget;

@@ -362,17 +362,17 @@ namespace DrasaVan.BusinessLayer.Results
             // group.
             var nearPassTarget = this.passTarget - criterion.PassTolerance;
 
-            if (group == GROUPS.Third) // ratio
+            if (group == GROUPS.BOTH) // ratio
             {
                 meetsPassCommdition = results.PassOrFail == 1;
                 meetsNearPassCondition = results.Ratio >= nearPassTarget;
             }
-            else if (group == GROUPS.First) // experienced
+            else if (group == GROUPS.EXISTING) // experienced
             {
                 meetsPassCommdition = results.litAreaExPercent >= passTarget;
                 meetsNearPassCondition = results.litAreaExPercent >= nearPassTarget;
             }
-            else if (group == GROUPS.Second) // proposed
+            else if (group == GROUPS.PROPOSED) // proposed
             {
                 meetsPassCommdition = results.litAreaPrPercent >= passTarget;
                 meetsNearPassCondition = results.litAreaPrPercent >= nearPassTarget;

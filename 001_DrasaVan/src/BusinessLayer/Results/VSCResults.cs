@@ -448,10 +448,8 @@ namespace DrasaVan.BusinessLayer.Results
             double passTarget2 = passTarget - criterion.PassTolerance;
             double ratioTarget2 = ratioTarget - criterion.PassTolerance / 100;
 
-            if (group == Helper.GROUPS.ROOM)
+            if (group == Helper.GROUPS.BOTH)
             {
-                // Despite the ROOM group, this colours a single window using its own
-                // proposed/existing result.
                 ResultDetails results = GetResults(window);
                 groupResultValue = results.Ratio;
                 isResultPass = results.PassOrFail == 1;
