@@ -310,6 +310,29 @@ namespace DravoVan.Tests
             }
         }
 
+        // The 2 m amenity at (-1..1, 6..8) in the loaded scene, its sunlight calculated from 10:00 to lastHour:59 on 21
+        // March (weather-data hours) as the calculation service runs it; the criterion's dates go back to their defaults.
+        static (Amenity, List<GridPoint>, CalculationBll) AmenityOn21March(int lastHour)
+        {
+            Scene.Weather();
+            var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
+            project.ApshWeatherData = true;
+            var crit = project.GetAssessmentCriteria(CalculationType.AMENITY, Regulations.BRE);
+            crit.GetType().GetField("CalcDateMin").SetValue(crit, new DateTime(2010, 3, 21, 10, 0, 0));
+            crit.GetType().GetField("CalcDateMax").SetValue(crit, new DateTime(2010, 3, 21, lastHour, 59, 0));
+            var amenity = new Amenity { Face = new Face(new[] { (-1, 6), (1, 6), (1, 8), (-1, 8) }.Select(p => new Point3D(p.Item1, p.Item2, 0)).ToList()) { Normal = new Vector(0, 0, 1) }, FileVersion = GetFileVersion() };
+            var calc = Create(CalculationType.AMENITY);
+            calc.BllObject = new AmenityBll();
+            ((AmenityBll)calc.BllObject).CreateGridPoints(amenity);
+            ((AmenityBll)calc.BllObject).CreateTriangles(amenity);
+            (amenity.LitAreas[CalculationType.AMENITY], amenity.ContourFaces) = (new DoubleArrayWrapper(new double[3]), Enumerable.Range(0, 21).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray());
+            var points = amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints).ToList();
+            points.ForEach(gp => (gp.Point.Z, gp.Results) = (amenity.CalculationHeight, new double[] { -1, -1 }));
+            try { Scene.Academic(() => calc.CalcAmenities(new List<Amenity> { amenity }, Both)); }
+            finally { crit.LoadDefaults(); }
+            return (amenity, points, calc);
+        }
+
         [Fact]
         public void Amenity_APointOnTheSunnyFaceOfAWallHasItsSun()
         {
@@ -325,22 +348,7 @@ namespace DravoVan.Tests
                 t.Add(new LightTriangle(n, n + 1, n + 2, m));
                 t.Add(new LightTriangle(n, n + 2, n + 3, m));
             });
-            Scene.Weather();
-            var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
-            project.ApshWeatherData = true;
-            var crit = project.GetAssessmentCriteria(CalculationType.AMENITY, Regulations.BRE);
-            crit.GetType().GetField("CalcDateMin").SetValue(crit, new DateTime(2010, 3, 21, 10, 0, 0));
-            crit.GetType().GetField("CalcDateMax").SetValue(crit, new DateTime(2010, 3, 21, 12, 59, 0));
-            var amenity = new Amenity { Face = new Face(new[] { (-1, 6), (1, 6), (1, 8), (-1, 8) }.Select(p => new Point3D(p.Item1, p.Item2, 0)).ToList()) { Normal = new Vector(0, 0, 1) }, FileVersion = GetFileVersion() };
-            var calc = Create(CalculationType.AMENITY);
-            calc.BllObject = new AmenityBll();
-            ((AmenityBll)calc.BllObject).CreateGridPoints(amenity);
-            ((AmenityBll)calc.BllObject).CreateTriangles(amenity);
-            (amenity.LitAreas[CalculationType.AMENITY], amenity.ContourFaces) = (new DoubleArrayWrapper(new double[3]), Enumerable.Range(0, 21).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray());
-            var points = amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints).ToList();
-            points.ForEach(gp => (gp.Point.Z, gp.Results) = (amenity.CalculationHeight, new double[] { -1, -1 }));
-            try { Scene.Academic(() => calc.CalcAmenities(new List<Amenity> { amenity }, Both)); }
-            finally { crit.LoadDefaults(); }
+            var (amenity, points, _) = AmenityOn21March(12);
             Assert.Contains(points, gp => gp.Point.Y == 8);
             Assert.All(points, gp => Assert.Equal(new[] { 180.0, 180 }, gp.Results));
             Assert.Equal(new[] { 4.0, 4 }, amenity.LitAreas[CalculationType.AMENITY].Result.Take(2).Select(a => Math.Round(a, 6)));
@@ -360,22 +368,7 @@ namespace DravoVan.Tests
                     m.Vertices.Add(new LightVector(x, y, 0.05));
                 t.Add(new LightTriangle(n, n + 1, n + 2, m));
             });
-            Scene.Weather();
-            var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
-            project.ApshWeatherData = true;
-            var crit = project.GetAssessmentCriteria(CalculationType.AMENITY, Regulations.BRE);
-            crit.GetType().GetField("CalcDateMin").SetValue(crit, new DateTime(2010, 3, 21, 10, 0, 0));
-            crit.GetType().GetField("CalcDateMax").SetValue(crit, new DateTime(2010, 3, 21, 11, 59, 0));
-            var amenity = new Amenity { Face = new Face(new[] { (-1, 6), (1, 6), (1, 8), (-1, 8) }.Select(p => new Point3D(p.Item1, p.Item2, 0)).ToList()) { Normal = new Vector(0, 0, 1) }, FileVersion = GetFileVersion() };
-            var calc = Create(CalculationType.AMENITY);
-            calc.BllObject = new AmenityBll();
-            ((AmenityBll)calc.BllObject).CreateGridPoints(amenity);
-            ((AmenityBll)calc.BllObject).CreateTriangles(amenity);
-            (amenity.LitAreas[CalculationType.AMENITY], amenity.ContourFaces) = (new DoubleArrayWrapper(new double[3]), Enumerable.Range(0, 21).Select(i => new ContourFacesWrapper(new List<Face>())).ToArray());
-            var points = amenity.PerimeterGridPoints.Concat(amenity.AreaGridPoints).ToList();
-            points.ForEach(gp => (gp.Point.Z, gp.Results) = (amenity.CalculationHeight, new double[] { -1, -1 }));
-            try { Scene.Academic(() => calc.CalcAmenities(new List<Amenity> { amenity }, Both)); }
-            finally { crit.LoadDefaults(); }
+            var (amenity, points, calc) = AmenityOn21March(11);
             Assert.Contains(points, gp => gp.Results[0] == 120);
             Assert.Empty(calc.EntityErrorList);
             // Both groups take in the triangles whose three points have the 2 hours (the slivers beside them add under 1e-4 m2).
