@@ -76,10 +76,10 @@ namespace SelteVel.Reports
             int totalNortFacingHabitableRooms = 0;
             foreach (var building in buildingResults)
             {
-                var dataKitchenResults = building.GetAllResultDetails(Helper.CalculationType.DataKitchen);
+                var dataKitchenResults = building.GetAllResultDetails(Helper.CalculationType.DD);
                 var adfResults = building.GetAllResultDetails(Helper.CalculationType.ADF).Cast<ADFResultDetails>().ToList();
-                var jusiSampleDwellingResults = building.GetAllResultDetails(Helper.CalculationType.JusivSampleDwelling);
-                var sapResults = building.GetAllResultDetails(Helper.CalculationType.SAP);
+                var jusiSampleDwellingResults = building.GetAllResultDetails(Helper.CalculationType.APSH_ROOM);
+                var sapResults = building.GetAllResultDetails(Helper.CalculationType.WPSH_Room);
 
                 // Everything added between here and AppendCurrentDataRow lands in the same row, so
                 // CurrentRowIndex refers to this building's row throughout the loop body.
@@ -219,12 +219,12 @@ namespace SelteVel.Reports
                 excelGenerator.AddDataToColumn(6154, Helper.GetExcelSafeRatio100(numberOfBedroomMetricRPassingWhereNoWindowWithin45North, nonNorthFacingHabitableRoomCount));
 
                 // No of LKDs passing with no windows in North
-                int numberOfMetricUPassingWhereNoWindowWithin45North = jusiSampleDwellingResults.Count(rd => rd.PassOrFail == 1 && rd.NorthFacing == false && LKDs.Contains(rd.RoomType));
+                int numberOfMetricUPassingWhereNoWindowWithin45North = sapResults.Count(rd => rd.PassOrFail == 1 && rd.NorthFacing == false && LKDs.Contains(rd.RoomType));
                 excelGenerator.AddDataToColumn(6202, numberOfMetricUPassingWhereNoWindowWithin45North);
                 excelGenerator.AddDataToColumn(6204, Helper.GetExcelSafeRatio100(numberOfMetricUPassingWhereNoWindowWithin45North, numberOfNonNorthFacingRoomType));
 
                 // No of bedrooms passing with no windows in North
-                int numberOfMetricVPassingWhereNoWindowWithin45North = jusiSampleDwellingResults.Count(rd => rd.PassOrFail == 1 && rd.NorthFacing == false && Bedrooms.Contains(rd.RoomType));
+                int numberOfMetricVPassingWhereNoWindowWithin45North = sapResults.Count(rd => rd.PassOrFail == 1 && rd.NorthFacing == false && Bedrooms.Contains(rd.RoomType));
                 excelGenerator.AddDataToColumn(6252, numberOfMetricVPassingWhereNoWindowWithin45North);
                 excelGenerator.AddDataToColumn(6254, Helper.GetExcelSafeRatio100(numberOfMetricVPassingWhereNoWindowWithin45North, numberOfNonNorthFacingBedRoomType));
 
