@@ -477,6 +477,8 @@ namespace BrameRo.DataAccessLayer
                     {
                         try
                         {
+                            // Each amenity starts from an empty dictionary, as each room and window reload does.
+                            exdictVal.Clear();
                             ObjectId id = AcadHelper.LoadId(acCurDb, amnt.Face.Id);
 
                             if (id.IsNull)
@@ -508,15 +510,10 @@ namespace BrameRo.DataAccessLayer
 
                             GetExtensionDictionary(poly, selectedKeys, acTrans, exdictVal);
 
-                            // The shared dictionary is cleared only after a successful wrap; if
-                            // wrapping throws, its old keys stay and the next Add of "Area" for
-                            // another amenity throws a duplicate-key exception.
                             if (exdictVal.Count > 0)
                             {
                                 var amnt2 = (Amenity)Wrapper.Wrap(exdictVal, poly);
                                 reloadedAmnts.Add(amnt2);
-
-                                exdictVal.Clear();
                             }
                         }
                         catch (Exception ex)
