@@ -82,6 +82,7 @@ namespace DrasaVan.BusinessLayer.CBDM
             // Result[1] is used as the hour threshold, compared against each point's achieved
             // hours in Results[0].
             double target = room.ClimateCalcFactors[Regulation][CalcType].Result[1];
+            room.WorstLitPointGridIndex = -1;
             for (int i = 0; i < room.AreaGridPoints.Count; i++)
             {
                 var point = room.AreaGridPoints[i];

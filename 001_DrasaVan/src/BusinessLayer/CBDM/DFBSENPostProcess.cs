@@ -237,6 +237,7 @@ namespace DrasaVan.BusinessLayer.CBDM
                 throw new Exception("Max hr irrad is not 100.");
             double pixAchievedTarget = 0d;
             double max = double.MinValue;
+            room.WorstLitPointGridIndex = -1;
             for (int i = 0; i < room.AreaGridPoints.Count; i++)
             {
                 var point = room.AreaGridPoints[i];
