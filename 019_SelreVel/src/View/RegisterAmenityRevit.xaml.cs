@@ -533,10 +533,8 @@ namespace SelreVel.View
 
 		private void SetProperties(DrasaVan.DataAccessLayer.Framework.Amenity amenity)
 		{
-			double width = 0.3;
-			// If TryParse fails, width becomes 0 and the 0.3 initial value is overwritten. An
-			// empty or invalid text therefore saves a grid spacing of 0.
-			double.TryParse(this.amenity_GridSpacing.Text, out width);
+			// An empty or invalid text falls back to 0.3, as the AutoCAD register pane does.
+			double width = ZENVELORHelper.UIHelper.Parse(this.amenity_GridSpacing.Text, 0.3);
 
 			amenity.BuildingName = this.buildingNamesControl.CurrentName;
 			amenity.GridSpacing = width;
