@@ -184,12 +184,14 @@ namespace SelteVel.Reports
         }
 
         /// <summary>
-        /// Entry point registered in InitialiseReport. Only Room entities are reported; every other
-        /// entity type in the list is ignored.
+        /// Entry point registered in InitialiseReport. Rooms are reported; windows (APSH hands its
+        /// windows with room sunlight off) stand for their rooms.
         /// </summary>
         private void CreateSummary(List<ComputableEntity> entities)
         {
             var rooms = entities.OfType<Room>().ToList();
+            if (rooms.HasNoElement())
+                rooms = GetAllRooms(entities.OfType<Window>().ToList());
 
             foreach (var r in rooms)
             {
