@@ -137,7 +137,8 @@ namespace SelteVel.Reports
                 row[7].Content = string.Format(string.Format("=IF(ISNUMBER(L{{0}}),IF(K{{0}}=0,1,(ROUND(L{{0}}/K{{0}},{0}))),\"\")", RoundingPrecision), initialRow);
                 row[9].Content = result.RoomArea;
                 row[10].Content = result.Existing;
-                row[11].Content = result.Proposed;
+                // A proposed lit area never calculated (-1) reads N/R, which the ISNUMBER(L) guards above leave blank.
+                row[11].Content = CreateCellValue(result.Proposed, 0, "N/R");
                 // M and N show existing and proposed as fractions of the room area in column J,
                 // formatted as a percentage by format id 9.
                 row[12].Content = string.Format("=IF(ISNUMBER(J{0}),K{0}/J{0},\"\")", initialRow);
