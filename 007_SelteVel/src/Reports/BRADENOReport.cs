@@ -1270,10 +1270,7 @@ namespace SelteVel.Reports
                         cellsM[19].Content = $"=IF(TRIM(P{count - 1})<>\"\",IF(P{count-1}<>0,100*(P{count-1}-R{count-1})/P{count-1},0),\"\")";
                         cellsM[19].Format.NumberFormatId = 1;
 
-                        // The room verdict uses fixed limits: 5 winter hours, 25 annual hours, a
-                        // 0.8 ratio and an annual loss of more than 4. It does not use the
-                        // criterion values used for windows.
-                        cellsM[20].Content = string.Format("=IF(TRIM($O{0})<>\"\",IF(AND(OR(AND($Q{0}<5,$Q{0}<0.8*$O{0}),AND($R{0}<25,$R{0}<0.8*$P{0})),$P{0}-$R{0}>4),\"FAIL\",\"PASS\"),\"\")", count - 1);
+                        cellsM[20].Content = $"=IF(TRIM($O{count - 1})<>\"\",IF(AND(OR(AND($Q{count - 1}<{resultsWinter.Criterion.PassTarget},$Q{count - 1}<{results.Criterion.RatioTarget}*$O{count - 1}),AND($R{count - 1}<{results.Criterion.PassTarget},$R{count - 1}<{results.Criterion.RatioTarget}*$P{count - 1})),$P{count - 1}-$R{count - 1}>{apshCriterion.DifferenceTarget}),\"FAIL\",\"PASS\"),\"\")";
                     }
                 }
             }
