@@ -281,7 +281,7 @@ namespace ZENVELOR.CommonForms
                     parametersMap[floorName] = counter++;
                 }
             }
-            else if(parameterName == ParameterMapName.SpaceBaseUseList)
+            else if(parameterName == ParameterMapName.RoomType)
             {
                 var roomTypes = entities.OfType<Room>().ToList();
                 foreach(Room room in roomTypes)
@@ -315,7 +315,7 @@ namespace ZENVELOR.CommonForms
                     parametersMap[key] = counter++;
                 }
             }
-            else if (parameterName == ParameterMapName.SpaceBaseUseList)
+            else if (parameterName == ParameterMapName.RoomType)
             {
                 var map = uiBase.EntityBll.GetDefaultParameterMap(parameterName);
                 foreach (var kvp in map)
