@@ -184,9 +184,9 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(6, room.RoomType);
 
                         excelGenerator.AddDataToColumn(10, diResultDetails.RoomArea, null, CellBorder.None, 2, "");
-                        excelGenerator.AddDataToColumn(1902, diResultDetails.CalculationArea, null, CellBorder.None, 2, "");
-                        excelGenerator.AddDataToColumn(1904, diResultDetails.ReqLuxAchievedHours, null, CellBorder.None, 1, "");
-                        excelGenerator.AddDataToColumn(1905, diResultDetails.WLPAchievedHours, null, CellBorder.None, 1, "");
+                        excelGenerator.AddDataToColumn(1902, CreateCellValue(diResultDetails.CalculationArea, 0, "N/R"), null, CellBorder.None, 2, "");
+                        excelGenerator.AddDataToColumn(1904, CreateCellValue(diResultDetails.ReqLuxAchievedHours, 0, "N/R"), null, CellBorder.None, 1, "");
+                        excelGenerator.AddDataToColumn(1905, CreateCellValue(diResultDetails.WLPAchievedHours, 0, "N/R"), null, CellBorder.None, 1, "");
 
                         excelGenerator.AddDataToColumn(1906, diResultDetails.ReqLuxBREEAM, greyBackGroundCF1);
                         excelGenerator.AddDataToColumn(1907, diResultDetails.WLPReqLuxBREEAM, greyBackGroundCF1);

@@ -91,7 +91,7 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(6, room.RoomType);
 
                         excelGenerator.AddDataToColumn(10, result.RoomArea, null, CellBorder.None, 2);
-                        excelGenerator.AddDataToColumn(1302, result.CalculationArea, null, CellBorder.None, 2);
+                        excelGenerator.AddDataToColumn(1302, CreateCellValue(result.CalculationArea, 0, "N/R"), null, CellBorder.None, 2);
 
                         // CreateCellValue puts the given text in place of a missing value. Its
                         // second argument is 0 on every call here, while the trailing argument
@@ -225,7 +225,7 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(6, room.RoomType);
 
                         excelGenerator.AddDataToColumn(10, result.RoomArea, null, CellBorder.None, 2);
-                        excelGenerator.AddDataToColumn(1302, result.CalculationArea, null, CellBorder.None, 2);
+                        excelGenerator.AddDataToColumn(1302, CreateCellValue(result.CalculationArea, 0, "N/R"), null, CellBorder.None, 2);
 
                         excelGenerator.AddDataToColumn(1321, CreateCellValue(result.MedianLux, 0, "N/R"), null, CellBorder.None, 0);
                         excelGenerator.AddDataToColumn(1303, CreateCellValue(result.Proposed, 0, "N/R"), null, CellBorder.None, 2);

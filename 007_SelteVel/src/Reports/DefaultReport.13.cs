@@ -101,7 +101,7 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(Col.UseType, r.RoomType);
 
                         excelGenerator.AddDataToColumn(Col.RoomArea, res.RoomArea, numberFormatId: 2);
-                        excelGenerator.AddDataToColumn(Col.CalcArea, res.CalculationArea, numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(Col.CalcArea, CreateCellValue(res.CalculationArea, 0d, "N/R"), numberFormatId: 2);
                         // A zero median lux is written as the text "N/R" instead of 0, so a zero
                         // shows as not relevant rather than as a failed value; the same holds for
                         // the other CreateCellValue columns.
@@ -148,8 +148,8 @@ namespace SelteVel.Reports
 
         /// <summary>
         /// Fills the LEED sheet with the same grouping, merging and border layout as the BS EN
-        /// 17037 sheet, but writes average lux and a second area figure, and writes raw values with
-        /// no "N/R" text.
+        /// 17037 sheet, but writes average lux and a second area figure; only the areas and the
+        /// share take "N/R" for a room not run, the other values are written raw.
         /// </summary>
         private List<BuildingResult> CreateSDA_LEED(List<Room> rooms)
         {
@@ -219,9 +219,9 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(Col.UseType, r.RoomType);
 
                         excelGenerator.AddDataToColumn(Col.RoomArea, res.RoomArea, numberFormatId: 2);
-                        excelGenerator.AddDataToColumn(Col.CalcArea, res.CalculationArea, numberFormatId: 2);
-                        excelGenerator.AddDataToColumn(Col.Proposed, res.Proposed, numberFormatId: 2);
-                        excelGenerator.AddDataToColumn(Col.Percentage, res.PercentOfAreaPr, numberFormatId: 9);
+                        excelGenerator.AddDataToColumn(Col.CalcArea, CreateCellValue(res.CalculationArea, 0d, "N/R"), numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(Col.Proposed, CreateCellValue(res.Proposed, 0d, "N/R"), numberFormatId: 2);
+                        excelGenerator.AddDataToColumn(Col.Percentage, CreateCellValue(res.PercentOfAreaPr, 0d, "N/R"), numberFormatId: 9);
                         excelGenerator.AddDataToColumn(Col.AvgLux, res.AvgLux, numberFormatId: 1);
                         excelGenerator.AddDataToColumn(Col.TargetLux, res.TargetLux, greyBackGroundCF1);
                         excelGenerator.AddDataToColumn(Col.Area, res.AreaToComply, greyBackGroundCF9);

@@ -80,9 +80,9 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(5, room.PropertyType);
                         excelGenerator.AddDataToColumn(6, room.RoomType);
                         excelGenerator.AddDataToColumn((int)ColumnKey.RoomArea, results.RoomArea, null, CellBorder.None, 2);
-                        excelGenerator.AddDataToColumn((int)ColumnKey.CalcArea, results.CalculationArea, null, CellBorder.None, 2);
-                        excelGenerator.AddDataToColumn((int)ColumnKey.SDAProposed, results.Proposed, null, CellBorder.None, 2);
-                        excelGenerator.AddDataToColumn((int)ColumnKey.PercentOfAreaPr, results.PercentOfAreaPr, null, CellBorder.None, 9);
+                        excelGenerator.AddDataToColumn((int)ColumnKey.CalcArea, CreateCellValue(results.CalculationArea, 0, "N/R"), null, CellBorder.None, 2);
+                        excelGenerator.AddDataToColumn((int)ColumnKey.SDAProposed, CreateCellValue(results.Proposed, 0, "N/R"), null, CellBorder.None, 2);
+                        excelGenerator.AddDataToColumn((int)ColumnKey.PercentOfAreaPr, CreateCellValue(results.PercentOfAreaPr, 0, "N/R"), null, CellBorder.None, 9);
                         excelGenerator.AddDataToColumn((int)ColumnKey.AvgLux, results.AvgLux, null, CellBorder.None, 1);
                         excelGenerator.AddDataToColumn((int)ColumnKey.TargetLux, results.TargetLux, greyBackGroundCF1);
                         excelGenerator.AddDataToColumn((int)ColumnKey.AreaToComply, results.AreaToComply, greyBackGroundCF9);
@@ -171,10 +171,10 @@ namespace SelteVel.Reports
                         // Column 10 holds room area, and the first outline block below starts at
                         // this column.
                         excelGenerator.AddDataToColumn(10, results.RoomArea, null, CellBorder.None, 2);
-                        excelGenerator.AddDataToColumn((int)ColumnKey.CalcArea_UDIeEFA, results.CalculationArea, null, CellBorder.None, 2);
-                        excelGenerator.AddDataToColumn((int)ColumnKey.UDIaEFA, results.UDIaEFA, null, CellBorder.None, 9);
-                        excelGenerator.AddDataToColumn((int)ColumnKey.MinUDIaEFA, results.MinUDIaEFA, null, CellBorder.None, 9);
-                        excelGenerator.AddDataToColumn((int)ColumnKey.SpacePercentBelowTargetUDIa, results.SpacePercentBelowTargetUDIa, null, CellBorder.None, 9);
+                        excelGenerator.AddDataToColumn((int)ColumnKey.CalcArea_UDIeEFA, CreateCellValue(results.CalculationArea, 0, "N/R"), null, CellBorder.None, 2);
+                        excelGenerator.AddDataToColumn((int)ColumnKey.UDIaEFA, CreateCellValue(results.UDIaEFA, 0, "N/R"), null, CellBorder.None, 9);
+                        excelGenerator.AddDataToColumn((int)ColumnKey.MinUDIaEFA, CreateCellValue(results.MinUDIaEFA, 0, "N/R"), null, CellBorder.None, 9);
+                        excelGenerator.AddDataToColumn((int)ColumnKey.SpacePercentBelowTargetUDIa, CreateCellValue(results.SpacePercentBelowTargetUDIa, 0, "N/R"), null, CellBorder.None, 9);
                         excelGenerator.AddDataToColumn((int)ColumnKey.TargetLuxMinEFA, results.TargetLuxMinEFA, greyBackGroundCF1);
                         excelGenerator.AddDataToColumn((int)ColumnKey.TargetLuxMaxEFA, results.TargetLuxMaxEFA, greyBackGroundCF1);
                         excelGenerator.AddDataToColumn((int)ColumnKey.TargetAvgUDIaEFA, results.TargetAvgUDIaEFA, greyBackGroundCF9);

@@ -336,8 +336,8 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(SGAReportColumns.ROOM_TYPE_COL, room.RoomType);
 
                         excelGenerator.AddDataToColumn(SGAReportColumns.TOTAL_VIEWS_COL, resDetails.TotalViews, null, CellBorder.None, 1);
-                        excelGenerator.AddDataToColumn(SGAReportColumns.OVERALL_SGA_PROPOSED_COL, resDetails.Proposed, null, CellBorder.None, 9);
-                        excelGenerator.AddDataToColumn(SGAReportColumns.AVERAGE_DGP_COL, resDetails.AvgDGPs, null, CellBorder.None, 9);
+                        excelGenerator.AddDataToColumn(SGAReportColumns.OVERALL_SGA_PROPOSED_COL, CreateCellValue(resDetails.Proposed, 0, "N/R"), null, CellBorder.None, 9);
+                        excelGenerator.AddDataToColumn(SGAReportColumns.AVERAGE_DGP_COL, CreateCellValue(resDetails.AvgDGPs, 0, "N/R"), null, CellBorder.None, 9);
 
                         // The target and occupied-hours cells take the grey background styles as
                         // working information, apart from the results.
