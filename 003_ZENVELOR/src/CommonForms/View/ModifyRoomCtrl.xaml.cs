@@ -128,6 +128,9 @@ namespace ZENVELOR.CommonForms.View
 
             this.roomADFTaldetecControl = new RoomADFTaldetecControl(roomState);
             expander_adf.Content = this.roomADFTaldetecControl;
+
+            buildingNamesControl.SubscribeToDropDownClosed(BuildingOrFloorNameChanged);
+            floorNamesControl.SubscribeToDropDownClosed(BuildingOrFloorNameChanged);
         }
 
         public void ChangeGridHeight(double dialogHeight, double reservedHeight)

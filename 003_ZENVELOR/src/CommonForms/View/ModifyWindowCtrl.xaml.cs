@@ -131,6 +131,8 @@ namespace ZENVELOR.CommonForms.View
 			grid_EntityInfoFloorNameRow.Children.Add(floorNamesControl);
 			grid_EntityInfoWindowNameRow.Children.Add(entityNamesControl);
 			grid_EntityInfoAttributeNameRow.Children.Add(attributeNamesControl);
+			buildingNamesControl.SubscribeToDropDownClosed(BuildingOrFloorNameChanged);
+			floorNamesControl.SubscribeToDropDownClosed(BuildingOrFloorNameChanged);
 
 			windowOffsetsControl = new WindowOffsetsControl(windowState);
 			OverrideFloorNamePanel.Visibility = this.modifyWindowVM.GetControlVisibility("OverrideFloorNamePanel");

@@ -549,7 +549,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 				{
 					entityBll.UpdateParameterList(Helper.ParameterMapName.WindowName, windowBll.WinIdsSortRef);
 					if (SelectEntitiesControl.ParameterListChangedEvent != null)
-						SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.Window, Helper.ParameterMapName.WINDOW);
+						SelectEntitiesControl.ParameterListChangedEvent(Helper.EntityType.Window, Helper.ParameterMapName.WindowName);
 				}
 
 				var logText = string.Format("\n{0} Window(s) registered in the building : {1}", totalregisteredwindows, buildingName);

@@ -446,8 +446,8 @@ namespace BraneNo.View.Registration
                 if (result > 0)
                 {
                     uiBase.EntityBll.UpdateParameterList(Helper.ParameterMapName.BuildingName, uiBase.EntityBll.BuildingIdsSortRef);
-                    ZENVELOR.WPFControls.View.SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Room, Helper.ParameterMapName.Building);
-                    ZENVELOR.WPFControls.View.SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Window, Helper.ParameterMapName.Building);
+                    ZENVELOR.WPFControls.View.SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Room, Helper.ParameterMapName.BuildingName);
+                    ZENVELOR.WPFControls.View.SelectEntitiesControl.ParameterListChangedEvent?.Invoke(Helper.EntityType.Window, Helper.ParameterMapName.BuildingName);
                     richTextBox.AppendText($" {result} building name(s) added. The text file is also updated\n");
                 }
                 else
