@@ -218,7 +218,8 @@ namespace SelteVel.DataSets
                 if (null != CellFormula)
                     return string.Format(CellFormula, this.RoomStartIndex, this.RoomEndIndex);
 
-                return adfRD.RoomADFExisting;
+                // A room none of whose windows was calculated (-1) reads "N/R", as its window cells do.
+                return adfRD.RoomADFExisting < 0 ? (object)"N/R" : adfRD.RoomADFExisting;
             }
         }
         public object RoomADFProposed
@@ -228,7 +229,7 @@ namespace SelteVel.DataSets
                 if (null != CellFormula)
                     return string.Format(CellFormula, this.RoomStartIndex, this.RoomEndIndex);
 
-                return adfRD.RoomADFProposed;
+                return adfRD.RoomADFProposed < 0 ? (object)"N/R" : adfRD.RoomADFProposed;
             }
         }
         public override object Ratio

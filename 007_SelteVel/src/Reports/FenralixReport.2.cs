@@ -89,8 +89,8 @@ namespace SelteVel.Reports
             // The formula is a template: {0} becomes the sheet row number, so C and D must stay
             // the proposed and target ADF columns, which holds only while those two are the third
             // and fourth entries added above. A target of -1 means no target, and the cell then
-            // shows "No" even if the proposed value is higher.
-            Cols_In_Row.Add(new ReportGenerator.TemplateCell(tADF.GetProperty("YesOrNoText"), HeaderRow[404], -1, "", drawCellBorders, "=IF(AND(D{0}<>-1,C{0}>=D{0}),\"Yes\",\"No\")", ReportGenerator.HorizontalStyles.None, ReportGenerator.VerticalStyles.Top, normalRowCF));
+            // shows "No" even if the proposed value is higher, as it does for a proposed ADF of "N/R".
+            Cols_In_Row.Add(new ReportGenerator.TemplateCell(tADF.GetProperty("YesOrNoText"), HeaderRow[404], -1, "", drawCellBorders, "=IF(AND(D{0}<>-1,ISNUMBER(C{0}),C{0}>=D{0}),\"Yes\",\"No\")", ReportGenerator.HorizontalStyles.None, ReportGenerator.VerticalStyles.Top, normalRowCF));
 
             // This is the only cell that passes 1 as its fourth argument; the other non-formula
             // cells pass -1 or wSCount.
