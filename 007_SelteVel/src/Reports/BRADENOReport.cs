@@ -891,7 +891,7 @@ namespace SelteVel.Reports
                         cellsM[3].Content = string.Format("=ROUND('Details'!C{0},1)", (count - index));
                         cellsM[3].Format.NumberFormatId = 164;
                         cellsM[4].Content = string.Format("=ROUND('Details'!D{0},1)", (count - index));
-                        cellsM[5].Content = string.Format("=ROUND(D{0}-E{0},1)", count);
+                        cellsM[5].Content = window.SkyComponents[0] < 0 || window.SkyComponents[1] < 0 ? "N/A" : string.Format("=ROUND(D{0}-E{0},1)", count);
                         cellsM[5].Format.NumberFormatId = 164;
                         cellsM[6].Content = string.Format("=IF(TRIM(F{0})<>\"N/A\",IF(D{0}<>\"\",IF(D{0}<>0,ROUND(F{0}/D{0}*100,1),0),\"\"),\"N/A\")", count);
                         // FAIL when proposed VSC (E) is below PassTarget and the percentage loss
@@ -1772,7 +1772,7 @@ namespace SelteVel.Reports
                 cellsM[4].Content = string.Format("=ROUND({0},1)", win.SkyComponents[1]);
                 cellsM[4].Format = new CellFormatM() { Borders = new[] { false, false, true, false },HorizontalAlign = HorizontalStyles.Center };
                 cellsM[4].Format.NumberFormatId = 164;
-                cellsM[5].Content = string.Format("=ROUND(D{0}-E{0},1)", count);
+                cellsM[5].Content = win.SkyComponents[0] < 0 || win.SkyComponents[1] < 0 ? "N/A" : string.Format("=ROUND(D{0}-E{0},1)", count);
                 cellsM[5].Format.NumberFormatId = 164;
 
                 cellsM[6].Content = string.Format("=IF(TRIM(F{0})<>\"N/A\",IF(D{0}<>\"\",IF(D{0}<>0,ROUND(F{0}/D{0}*100,1),0),\"\"),\"N/A\")", count);

@@ -794,13 +794,13 @@ namespace SelteVel.Reports
                                 // The reduction is in absolute percentage points. For example,
                                 // existing 30 and proposed 27 gives 3, which is YES.
                                 string AnnualReductionMarkFormula = $"=IF({headerRow[700].Letter}{excelGenerator.CurrentRowIndex}-{headerRow[701].Letter}{excelGenerator.CurrentRowIndex} <= 4,\"YES\",\"NO\")";
-                                excelGenerator.AddDataToColumn(705, AnnualReductionMarkFormula);
+                                excelGenerator.AddDataToColumn(705, apshReslutDetails.PassOrFail < 0 ? "N/A" : AnnualReductionMarkFormula);
                                 // A window passes if the winter check (proposed ≥ B3 or ratio ≥
                                 // B4) and the annual check (proposed ≥ B2 or ratio ≥ B4) both
                                 // hold. It also passes on a reduction of 4 points or less, even if
                                 // both checks fail.
                                 string passMarkFormular = $"=IF(OR(AND(OR({headerRow[1001].Letter}{excelGenerator.CurrentRowIndex}>=$B$3,{headerRow[1002].Letter}{excelGenerator.CurrentRowIndex}>=$B$4), OR({headerRow[701].Letter}{excelGenerator.CurrentRowIndex}>=$B$2,{headerRow[702].Letter}{excelGenerator.CurrentRowIndex}>=$B$4)), {headerRow[705].Letter}{excelGenerator.CurrentRowIndex}=\"YES\"),\"YES\",\"NO\")";
-                                excelGenerator.AddDataToColumn(710, passMarkFormular);
+                                excelGenerator.AddDataToColumn(710, apshReslutDetails.PassOrFail < 0 ? "N/A" : passMarkFormular);
                             }
 
                             // Room-level figures are written once per room, on its first window
@@ -845,19 +845,19 @@ namespace SelteVel.Reports
                                         // the proposed winter value and ratio appear.
                                         excelGenerator.AddDataToColumn(5101, CreateCellValue(roomWPSHDetails.Proposed, 0, "N/R"));
                                         excelGenerator.AddDataToColumn(5102, CreateCellValue(roomWPSHDetails.Ratio, 0, "N/R"));
-                                        excelGenerator.AddDataToColumn(5104, roomWPSHPasssFormular, numberFormatId: 0);
+                                        excelGenerator.AddDataToColumn(5104, roomWPSHDetails.PassOrFail < 0 ? "N/A" : roomWPSHPasssFormular, numberFormatId: 0);
                                         excelGenerator.AddDataToColumn(5000, CreateCellValue(roomAPSHDetails.Existing, 0, "N/R"));
                                         excelGenerator.AddDataToColumn(5001, CreateCellValue(roomAPSHDetails.Proposed, 0, "N/R"));
                                         excelGenerator.AddDataToColumn(5002, CreateCellValue(roomAPSHDetails.Ratio, 0, "N/R"));
-                                        excelGenerator.AddDataToColumn(5005, roomAnnualReductionMarkFormula);
-                                        excelGenerator.AddDataToColumn(5004, roomAPSHPasssFormular, numberFormatId: 0);
+                                        excelGenerator.AddDataToColumn(5005, roomAPSHDetails.PassOrFail < 0 ? "N/A" : roomAnnualReductionMarkFormula);
+                                        excelGenerator.AddDataToColumn(5004, roomAPSHDetails.PassOrFail < 0 ? "N/A" : roomAPSHPasssFormular, numberFormatId: 0);
 
                                         // The room passes on sunlight when both the room winter
                                         // and room annual verdicts are YES, or when the room's
                                         // annual reduction is 4 points or less.
                                         string roomPSHPasssFormular = $"=IF(OR(AND({headerRow[5104].Letter}{excelGenerator.CurrentRowIndex}=\"YES\", {headerRow[5004].Letter}{excelGenerator.CurrentRowIndex}=\"YES\"), {headerRow[5005].Letter}{excelGenerator.CurrentRowIndex}=\"YES\"),\"YES\",\"NO\")";
 
-                                        excelGenerator.AddDataToColumn(5010, roomPSHPasssFormular);
+                                        excelGenerator.AddDataToColumn(5010, roomAPSHDetails.PassOrFail < 0 ? "N/A" : roomPSHPasssFormular);
                                     }
                                 }
                                 #endregion
@@ -1211,11 +1211,11 @@ namespace SelteVel.Reports
                                 excelGenerator.AddDataToColumn(701, CreateCellValue(apshResultDetails.Proposed, 0, "N/R"));
                                 excelGenerator.AddDataToColumn(702, CreateCellValue(apshResultDetails.Ratio, 0, "N/R"));
                                 string AnnualReductionMarkFormula = $"=IF({headerRow[700].Letter}{excelGenerator.CurrentRowIndex}-{headerRow[701].Letter}{excelGenerator.CurrentRowIndex} <= 4,\"YES\",\"NO\")";
-                                excelGenerator.AddDataToColumn(705, AnnualReductionMarkFormula);
+                                excelGenerator.AddDataToColumn(705, apshResultDetails.PassOrFail < 0 ? "N/A" : AnnualReductionMarkFormula);
                                 // The targets the PSH sheet holds in B2, B3 and B4 (this sheet's B2 and B3
                                 // hold the building and floor names), written in as the VSC and DD verdicts are.
                                 string passMarkFormulaShort = $"=IF(OR(AND(OR({headerRow[1001].Letter}{excelGenerator.CurrentRowIndex}>={wpshResults.Criterion.PassTarget},{headerRow[1002].Letter}{excelGenerator.CurrentRowIndex}>={apshResults.Criterion.RatioTarget}), OR({headerRow[701].Letter}{excelGenerator.CurrentRowIndex}>={apshResults.Criterion.PassTarget},{headerRow[702].Letter}{excelGenerator.CurrentRowIndex}>={apshResults.Criterion.RatioTarget})), {headerRow[705].Letter}{excelGenerator.CurrentRowIndex}=\"YES\"),\"YES\",\"NO\")";
-                                excelGenerator.AddDataToColumn(710, passMarkFormulaShort);
+                                excelGenerator.AddDataToColumn(710, apshResultDetails.PassOrFail < 0 ? "N/A" : passMarkFormulaShort);
                             }
                             #endregion
 

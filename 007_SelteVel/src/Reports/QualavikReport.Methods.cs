@@ -204,8 +204,8 @@ namespace SelteVel.Reports
                     rowWin[4].Content = $"=HYPERLINK(\"{link}\", \"{window.Name}\")";
                     rowWin[4].Format.HorizontalAlign = HorizontalStyles.Left;
 
-                    rowWin[5].Content = details.Existing;
-                    rowWin[6].Content = details.Proposed;
+                    rowWin[5].Content = CreateCellValue(details.Existing);
+                    rowWin[6].Content = CreateCellValue(details.Proposed);
                     // The formula is built in two passes. The inner string.Format injects only the
                     // rounding precision, and each doubled brace survives as a placeholder for the
                     // outer call. With precision 2, row 8 and pass target 27, the result reads
@@ -213,21 +213,21 @@ namespace SelteVel.Reports
                     // the ratio is shown only when the proposed value is below the target or more
                     // than 0.5% above the existing value. If the existing value is zero, the cell
                     // shows N/A.
-                    rowWin[7].Content = string.Format(string.Format(@"=IF(ISNUMBER(F{{0}}),IF(OR(G{{0}}<{{1}},G{{0}}>1.005*F{{0}}), IF(F{{0}}<>0,ROUND(G{{0}}/F{{0}},{0}),""N/A""),""N/A""),"""")", this.RoundingPrecision), windowRowNumber, criteria.PassTarget);
+                    rowWin[7].Content = details.PassOrFail < 0 ? "N/A" : string.Format(string.Format(@"=IF(ISNUMBER(F{{0}}),IF(OR(G{{0}}<{{1}},G{{0}}>1.005*F{{0}}), IF(F{{0}}<>0,ROUND(G{{0}}/F{{0}},{0}),""N/A""),""N/A""),"""")", this.RoundingPrecision), windowRowNumber, criteria.PassTarget);
                     rowWin[7].Format.NumberFormatId = 2;
                     // The height is the vertical extent of the window's bounding box, converted
                     // from metres to millimetres. A window 1.2 m tall shows 1200.
                     rowWin[9].Content = Math.Abs(window.Face.BoundingBox.TopRight.Z - window.Face.BoundingBox.BottomLeft.Z) * 1000;   // The height is stored in meters this is why it is multiplied by 1000
-                    rowWin[10].Content = string.Format("=IF(ISNUMBER(F{0}),F{0}-G{0},\"\")", windowRowNumber);
+                    rowWin[10].Content = details.PassOrFail < 0 ? "N/A" : string.Format("=IF(ISNUMBER(F{0}),F{0}-G{0},\"\")", windowRowNumber);
                     // This is the proposed-to-existing ratio. An existing value of zero gives 1,
                     // so those windows are never flagged by the ratio test.
-                    rowWin[11].Content = string.Format(string.Format("=IF(ISNUMBER(F{{0}}),IF(F{{0}}<>0,ROUND(G{{0}}/F{{0}}, {0}),1),\"\")", this.RoundingPrecision), windowRowNumber);
+                    rowWin[11].Content = details.PassOrFail < 0 ? "N/A" : string.Format(string.Format("=IF(ISNUMBER(F{{0}}),IF(F{{0}}<>0,ROUND(G{{0}}/F{{0}}, {0}),1),\"\")", this.RoundingPrecision), windowRowNumber);
                     rowWin[11].Format.NumberFormatId = 2;
 
                     // The result is NO only when the proposed value is below the pass target and
                     // the ratio in column L is also below the ratio target; otherwise it is YES.
                     // Rows with an empty window name in column E stay blank.
-                    rowWin[12].Content = string.Format("=IF(E{0}<>\"\",IF(AND(G{0}<{1}, L{0} < {2}),\"NO\",\"YES\"),\"\")", windowRowNumber, criteria.PassTarget, criteria.RatioTarget);
+                    rowWin[12].Content = details.PassOrFail < 0 ? "N/A" : string.Format("=IF(E{0}<>\"\",IF(AND(G{0}<{1}, L{0} < {2}),\"NO\",\"YES\"),\"\")", windowRowNumber, criteria.PassTarget, criteria.RatioTarget);
 
                     rows.Add(rowWin);
 
