@@ -531,11 +531,13 @@ namespace Converter
                                 // Unlabelled rooms go to RoomErrors.
                                 if (roomFloorID != "" || roomID != "")
                                 {
+                                    string solLayer = poly.Layer;
                                     try { RegisterRoom(roomBuildingID, roomFloorID, roomID, propertType, roomType, solH, fSolH, workingPlaneHeight,
                                                        gridstep, reqADF, averageSurfReflec, belowWPFactor, autoWinSearch, winSearchTolerance, poly, shiftcoord, tr);
-                                    // The layer is frozen only after a successful RegisterRoom. On
+                                    // The sol layer the room was drawn on is frozen only after a successful RegisterRoom
+                                    // (the registration has moved the room to its registered layer, which stays thawed). On
                                     // failure the room is moved to the thawed error layer instead.
-                                    helper.FreezeLayer(poly.Layer, db, tr); }
+                                    helper.FreezeLayer(solLayer, db, tr); }
                                     catch (Exception ex) 
                                     { 
                                         poly.Layer = eLayerName;
