@@ -850,9 +850,9 @@ namespace Converter
         /// <returns></returns>
         protected string GetBuildAddress()
         {
-            // This depends on GetBuildId having run first and on its id containing a colon.
-            // Otherwise addresses is null or has a single element.
-            return addresses[1].Trim();
+            // This depends on GetBuildId having run first (addresses is null before). A label without
+            // the "number:" prefix is the address itself, as the building list takes it.
+            return (addresses.Length > 1 ? addresses[1] : addresses[0]).Trim();
         }
 
         /// <summary>
