@@ -1597,6 +1597,45 @@ namespace SelreVel.Tests
             }
         }
 
+        // Modify room pane (its Update, through the register business layer as its view model calls it): a room whose
+        // attached windows were overridden (W1 only) is listed with them, its override box showing the override; its
+        // description changed and updated, it keeps W1 alone (the load did not mark the stored ids as an override, so
+        // the update stored none and the room took W1 and W2 again).
+        [Fact]
+        public void ModifyRoom_UpdatedKeepsItsOverriddenWindows()
+        {
+            Func<Room> room = () => { var r = Ui.RoomBll.GetAll().Single(); Ui.RoomBll.GetWindows(r); return r; };
+            void Update(Room r)
+            {
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                RoomRegisterBll.GetInstance().Update(r, r.UniqueId, Ui.GetTranslationPoint(r.Face.Vertecies[0]), false, false, transaction);
+                transaction.CommitTransaction();
+                App.RaiseIdling();
+            }
+            var overridden = room();
+            var description = overridden.Description;
+            overridden.OverrideAttachedWindows = true;
+            overridden.Windows.RemoveAll(w => w.Name != "W1");
+            Update(overridden);
+            try
+            {
+                var listed = room();
+                listed.Description = "Unit 2";
+                Update(listed);
+                var updated = room();
+                Assert.Equal("Unit 2", updated.Description);
+                Assert.Equal(new[] { "W1" }, updated.Windows.Select(w => w.Name));
+            }
+            finally
+            {
+                var restored = room();
+                restored.Description = description;
+                restored.OverrideAttachedWindows = false;
+                Update(restored);
+            }
+        }
+
         // Modify room pane (opened, which stops at the licence check; then the register business layer's update its view model
         // calls, as the view model names WPF types): room 101 moved from building Current to Annex takes its windows W1 and W2
         // with it, as the export of the registered entities lists them.

@@ -541,6 +541,8 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 			r.OverrideFloorName = stringMap.ContainsKey("FloorName");
 
 			WrapWindowIds(r, stringMap);
+			// Stored window ids are an override, and stay one when the room is stored again.
+			r.OverrideAttachedWindows = r.WinIds.HasElement();
 			WrapCalculationInfo(r, stringMap);
 
 			var doubleMap = RevitBaseDal.RevitVersionHandler.GetEntityDoubleMap(schemaEntity);

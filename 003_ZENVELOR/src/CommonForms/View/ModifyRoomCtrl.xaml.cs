@@ -602,14 +602,14 @@ namespace ZENVELOR.CommonForms.View
             {
                 this.uiBase.EntityBll.UnHighLight();
 
-                // When the override panel is hidden, window editing is always allowed; otherwise
-                // it follows the override check box.
-                bool canEdit = this.OverrideRoomWindowsPanel.Visibility != Visibility.Collapsed ? this.checkBox_OverrideRoomWindows.IsChecked.Value : true;
                 Button_Attach.IsEnabled = Button_Detach.IsEnabled = false;
                 RefreshRoomWindowsListBox();
                 if (rooms.HasElement())
                 {
                     PopulateRoomDetails(rooms);
+                    // When the override panel is hidden, window editing is always allowed; otherwise
+                    // it follows the override check box, which shows the first room's override.
+                    bool canEdit = this.OverrideRoomWindowsPanel.Visibility != Visibility.Collapsed ? this.checkBox_OverrideRoomWindows.IsChecked.Value : true;
                     // Windows are listed, and Attach/Detach enabled, only for a single selected
                     // room; with several rooms the window grid stays empty but all their windows
                     // are still highlighted.
@@ -671,6 +671,8 @@ namespace ZENVELOR.CommonForms.View
 
                 this.roomWorkingPlaneControl.SetDetail(r);
                 this.roomADFTaldetecControl.SetDetail(r);
+                this.checkBox_OverrideFloorName.IsChecked = r.OverrideFloorName;
+                this.checkBox_OverrideRoomWindows.IsChecked = r.OverrideAttachedWindows;
 
                 this.label_RoomArea.Content = $"{r.Face.Area:F3}";
                 // A room with an overridden surface area shows the stored value; otherwise the

@@ -1009,6 +1009,7 @@ namespace ZENVELOR.CommonForms.View
 				floorNamesControl.SetCurrentEntry(win0.FloorName);
 				entityNamesControl.SetCurrentEntry(win0.Name);
 				attributeNamesControl.SetCurrentEntry(string.IsNullOrWhiteSpace(win0.Description) ? "None" : win0.Description);
+				checkBox_OverrideFloorName.IsChecked = win0.OverrideFloorName;
 				label_StructuralArea.Content = $"{win0.Face.Area:F2}";
 				label_GlazedArea.Content = $"{(win0.Area * win0.GlazeMulitplier):F2}";
 
