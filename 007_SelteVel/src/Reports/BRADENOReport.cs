@@ -344,19 +344,19 @@ namespace SelteVel.Reports
                 // holds the rounded number and not the full double.
                 cellsM[3].Content = Convert.ToDouble(string.Format("{0:F2}", amnts[r].Face.Area));
                 cellsM[3].Format.NumberFormatId = 2;
-                cellsM[4].Content = Convert.ToDouble(string.Format("{0:F2}", amnts[r].LitAreas[CalculationType.AMENITY].Result[0]));
+                cellsM[4].Content = CreateCellValue(Convert.ToDouble(string.Format("{0:F2}", amnts[r].LitAreas[CalculationType.AMENITY].Result[0])), 0, "N/R");
                 cellsM[4].Format.NumberFormatId = 2;
-                cellsM[5].Content = Convert.ToDouble(string.Format("{0:F2}", amnts[r].LitAreas[CalculationType.AMENITY].Result[1]));
+                cellsM[5].Content = CreateCellValue(Convert.ToDouble(string.Format("{0:F2}", amnts[r].LitAreas[CalculationType.AMENITY].Result[1])), 0, "N/R");
                 cellsM[5].Format.NumberFormatId = 2;
                 // Ratio of proposed to existing lit area. Existing zero gives 0, not a divide
                 // error. Example: E=40, F=30 gives 0.75.
-                cellsM[6].Content = string.Format("=IF((E{0}=0), 0, F{0}/E{0})", count);
+                cellsM[6].Content = amnts[r].LitAreas[CalculationType.AMENITY].Result[0] < 0 || amnts[r].LitAreas[CalculationType.AMENITY].Result[1] < 0 ? "N/A" : string.Format("=IF((E{0}=0), 0, F{0}/E{0})", count);
                 cellsM[6].Format.NumberFormatId = 2;
                 // YES when the proposed lit area F is at least PassTarget times the total area D,
                 // or at least RatioTarget times the existing lit area E. Example with D=100,
                 // PassTarget 0.5, RatioTarget 0.8, E=40: F=35 passes on the ratio test (35 >= 32)
                 // even though 35 < 50.
-                cellsM[7].Content = string.Format("=IF(OR(F{0}>=D{0}*{1},F{0}>={2}*E{0}),\"YES\",\"NO\")", count, results.Criterion.PassTarget, results.Criterion.RatioTarget);
+                cellsM[7].Content = amnts[r].LitAreas[CalculationType.AMENITY].Result[0] < 0 || amnts[r].LitAreas[CalculationType.AMENITY].Result[1] < 0 ? "N/A" : string.Format("=IF(OR(F{0}>=D{0}*{1},F{0}>={2}*E{0}),\"YES\",\"NO\")", count, results.Criterion.PassTarget, results.Criterion.RatioTarget);
 
                 rowsM.Add(row1M);
 
@@ -375,10 +375,10 @@ namespace SelteVel.Reports
                 // The second row of the pair shows the existing and proposed lit areas as
                 // fractions of the total area in the row above. Format 9 shows them as whole
                 // percentages, so 30/100 shows as 30%.
-                cellsM[4].Content = string.Format("=SUM(E{0}/D{0})", count);
+                cellsM[4].Content = amnts[r].LitAreas[CalculationType.AMENITY].Result[0] < 0 ? "N/A" : string.Format("=SUM(E{0}/D{0})", count);
                 cellsM[4].Format.SetFonts("Calibri", 11, false, false, "FF00B050");
                 cellsM[4].Format.NumberFormatId = 9;
-                cellsM[5].Content = string.Format("=SUM(F{0}/D{0})", count);
+                cellsM[5].Content = amnts[r].LitAreas[CalculationType.AMENITY].Result[1] < 0 ? "N/A" : string.Format("=SUM(F{0}/D{0})", count);
                 cellsM[5].Format.SetFonts("Calibri", 11, false, false, "FFFF0000");
                 cellsM[5].Format.NumberFormatId = 9;
 

@@ -166,7 +166,7 @@ namespace SelteVel.Reports
                                     CreateCellValue(res.Existing, 0, "N/R"), amenityRestEER);
 
                                 //Proposed Amenity total perc val
-                                excelGenerator.AddDataToColumn(302,
+                                excelGenerator.AddDataToColumn(302, res.PassOrFail < 0 ? "N/A" :
                                     $"=IF(E{excelGenerator.CurrentRowIndex} = 0, 0, (F{excelGenerator.CurrentRowIndex}/E{excelGenerator.CurrentRowIndex}))",
                                     null, CellBorder.None, 2);
 
@@ -201,7 +201,7 @@ namespace SelteVel.Reports
                                 CreateCellValue(res.Proposed, 0, "N/R"), NeighbourTest ? amenityRestEER : amenityRestNoEER);
 
                             //Percentage Yes or No column
-                            excelGenerator.AddDataToColumn(304, yesOrNoValueFormula, yesCF);
+                            excelGenerator.AddDataToColumn(304, res.PassOrFail < 0 ? "N/A" : yesOrNoValueFormula, yesCF);
 
                             excelGenerator.AppendCurrentDataRow();
 
@@ -218,7 +218,7 @@ namespace SelteVel.Reports
                             if (NeighbourTest)
                             {
                                 // Amenity Existing total val
-                                excelGenerator.AddDataToColumn(300,
+                                excelGenerator.AddDataToColumn(300, res.Existing < 0 ? "N/A" :
                                     $"=(E{excelGenerator.PreviousRowIndex}/D{excelGenerator.PreviousRowIndex})", amenityPercEER,
                                     CellBorder.None, 10);
                             }
@@ -229,7 +229,7 @@ namespace SelteVel.Reports
 
                             // The column letter comes from the header row, so the formula follows
                             // column 301 wherever it sits on the sheet.
-                            excelGenerator.AddDataToColumn(301,
+                            excelGenerator.AddDataToColumn(301, res.Proposed < 0 ? "N/A" :
                                 $"=({headerColProposedValLetter}{excelGenerator.PreviousRowIndex}/D{excelGenerator.PreviousRowIndex})",
                                 amenityPercNoEER, CellBorder.None, 10);
 
