@@ -641,9 +641,11 @@ namespace BraneNo.Autocad
             }
             else
             {
-              // Only the first window for a room is added through win.Room; later windows for the
-              // same room go to the copy already in the list, since each window may hold a
-              // different Room instance.
+              // Only the first window for a room is added through win.Room, after the windows the
+              // room already lists (as Attach Window loads them), so the update keeps them; later
+              // windows for the same room go to the copy already in the list, since each window may
+              // hold a different Room instance.
+              ubase.RoomBll.GetWindows(win.Room);
               win.Room.Windows.Add(win);
               roomToReset.Add(win.Room);
             }
@@ -654,7 +656,7 @@ namespace BraneNo.Autocad
         foreach (var roomTmp in roomToReset)
         {
           // Rooms are written back only after all windows are linked, so each update carries the
-          // room's complete set of selected windows.
+          // room's windows with all its selected ones.
           roomRegisterBll.Update(roomTmp);
         }
         ubase.EntityBll.DisplayMessage(roomToReset.Count.ToString() + " Room(s) have been fixed \n");
