@@ -128,6 +128,40 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // Project setup reopened (SELLARIOSetup on a set-up project, to rename it): the location and climate file
+        // the project keeps are shown and saved again, as its rendering method, analysis type and TALDETEC tick are; the
+        // APSH, amenity and sun path calculations read them. The dialog showed the first location and the London file
+        // and saved those over the project's Manchester and Paris.
+        [Fact]
+        public void Project_setup_reopened_keeps_the_projects_location_and_climate_file()
+        {
+            var ui = Ui();
+            var paris = Path.Combine(Helper.GetConfigFolder(), "Climate Files", "FRA_Paris.epw");
+            Directory.CreateDirectory(Path.GetDirectoryName(paris));
+            File.WriteAllText(paris, "");
+            File.WriteAllText(Path.Combine(Path.GetDirectoryName(paris), "GBR_London.epw"), "");
+            var file = Path.Combine(ui.EntityBll.DocumentJobFolder, "ProjectDetails.xml");
+            var (kept, saved) = (ProjectDetails.Instance, File.ReadAllText(file));
+            var (location, weather) = (kept.TALDETECLocationInfo, kept.WeatherFilePath);
+            ProjectDetails.Instance.TALDETECLocationInfo = LocationDetails.CreateTALDETECLocation("MANCHESTER");
+            ProjectDetails.Instance.WeatherFilePath = paris;
+            ProjectDetails.Update();
+            try
+            {
+                var setup = new ProjectSetupVM(ui) { ProjectName = "Renamed" };
+                setup.SaveCommand.Execute(null);
+                ProjectDetails.Load();
+                Assert.Equal(("MANCHESTER", paris), (ProjectDetails.Instance.TALDETECLocationInfo.Location.ToUpperInvariant(), ProjectDetails.Instance.WeatherFilePath));
+            }
+            finally
+            {
+                File.WriteAllText(file, saved);
+                File.Delete(paris);
+                (kept.TALDETECLocationInfo, kept.WeatherFilePath) = (location, weather);
+                ProjectDetails.Instance = kept;
+            }
+        }
+
         [Fact]
         public void The_register_and_modify_views_find_their_XAML_under_the_URIs_they_load()
         {

@@ -56,6 +56,10 @@ namespace ZENVELOR.CommonForms.ViewModel
             // UseTaldetecLocation is the inverse of ApshWeatherData. The save writes it back the same
             // inverted way.
             _model.UseTaldetecLocation = !this._projectDetails.ApshWeatherData;
+            if (Enum.TryParse(this._projectDetails.TALDETECLocationInfo.Location, true, out TALDETECLocation location))
+                _model.SelectedLocation = location;
+            if (_model.ClimateFiles?.ContainsValue(this._projectDetails.WeatherFilePath ?? "") == true)
+                _model.SelectedClimateFile = this._projectDetails.WeatherFilePath;
         }
 
         public Helper.RenderingMethod SelectedRenderingMethod
