@@ -1072,7 +1072,7 @@ namespace SelteVel.Reports
                         cellsM[6].Content = "-";
                         // Proposed VSC below PassTarget fails. Rows without a room or window name
                         // get an empty verdict.
-                        cellsM[7].Content = string.Format("=IF(AND(A{0}<>\"\",B{0}<>\"\"),IF(E{0}<{1},\"FAIL\",\"PASS\"),\"\")", count, results.Criterion.PassTarget);
+                        cellsM[7].Content = window.SkyComponents[1] < 0 ? "N/A" : string.Format("=IF(AND(A{0}<>\"\",B{0}<>\"\"),IF(E{0}<{1},\"FAIL\",\"PASS\"),\"\")", count, results.Criterion.PassTarget);
                     }
                     cellsM[4].Format = new CellFormatM() { Borders = new[] { false, false, true, false }, HorizontalAlign = HorizontalStyles.Center };
                     cellsM[4].Format.NumberFormatId = 164;
@@ -1255,13 +1255,13 @@ namespace SelteVel.Reports
                     // by room. The checks room != null come before the reads of room.
                     if ((win.Tag == null || win.Tag.ToString() != "ignore") && (i == wins.Count - 1 && room != null || (room != null && wins[i + 1].Room != null && room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId))))
                     {
-                        cellsM[14].Content = (int)room.SunlightWinterEx;
+                        cellsM[14].Content = room.SunlightSummerEx < 0 || room.SunlightWinterEx < 0 ? "" : (object)(int)room.SunlightWinterEx;
                         cellsM[14].Format.NumberFormatId = 1;
-                        cellsM[15].Content = (int)room.SunlightAnnualEx;
+                        cellsM[15].Content = room.SunlightSummerEx < 0 || room.SunlightWinterEx < 0 ? "" : (object)(int)room.SunlightAnnualEx;
                         cellsM[15].Format.NumberFormatId = 1;
-                        cellsM[16].Content = (int)room.SunlightWinterPr;
+                        cellsM[16].Content = room.SunlightSummerPr < 0 || room.SunlightWinterPr < 0 ? "" : (object)(int)room.SunlightWinterPr;
                         cellsM[16].Format.NumberFormatId = 1;
-                        cellsM[17].Content = (int)room.SunlightAnnualPr;
+                        cellsM[17].Content = room.SunlightSummerPr < 0 || room.SunlightWinterPr < 0 ? "" : (object)(int)room.SunlightAnnualPr;
                         cellsM[17].Format.NumberFormatId = 1;
                         // These refer to count - 1 because count was already moved past the row
                         // just added, which is the row these cells are in.
@@ -1367,7 +1367,7 @@ namespace SelteVel.Reports
                 cellsM[12].Content = "-";
                 // Winter hours use the APSHWinter criterion target and annual hours the APSH
                 // target. Failing either one fails the row.
-                cellsM[13].Content = $"=IF(OR($H{count}<{resultsWinter.Criterion.PassTarget},$I{count}<{results.Criterion.PassTarget}),\"FAIL\",\"PASS\")";
+                cellsM[13].Content = win.SunlightSummerProposed < 0 || win.SunlightWinterProposed < 0 ? "N/A" : $"=IF(OR($H{count}<{resultsWinter.Criterion.PassTarget},$I{count}<{results.Criterion.PassTarget}),\"FAIL\",\"PASS\")";
                 cellsM[13].Format = new CellFormatM() { Borders = new[] { false, false, true, false }, HorizontalAlign = HorizontalStyles.Center };
 
                 rowsM.Add(rowM); count++;
@@ -1377,13 +1377,13 @@ namespace SelteVel.Reports
                     {
                         cellsM[14].Content = $"-";
                         cellsM[15].Content = $"-"; 
-                        cellsM[16].Content = (int)room.SunlightWinterPr;
+                        cellsM[16].Content = room.SunlightSummerPr < 0 || room.SunlightWinterPr < 0 ? "" : (object)(int)room.SunlightWinterPr;
                         cellsM[16].Format.NumberFormatId = 1;
-                        cellsM[17].Content = (int)room.SunlightAnnualPr;
+                        cellsM[17].Content = room.SunlightSummerPr < 0 || room.SunlightWinterPr < 0 ? "" : (object)(int)room.SunlightAnnualPr;
                         cellsM[17].Format.NumberFormatId = 1;
                         cellsM[18].Content = $"-";
                         cellsM[19].Content = $"-";
-                        cellsM[20].Content = $"=IF(OR($Q{count-1}<{resultsWinter.Criterion.PassTarget},$R{count - 1}<{results.Criterion.PassTarget}),\"FAIL\",\"PASS\")";                        
+                        cellsM[20].Content = room.SunlightSummerPr < 0 || room.SunlightWinterPr < 0 ? "N/A" : $"=IF(OR($Q{count-1}<{resultsWinter.Criterion.PassTarget},$R{count - 1}<{results.Criterion.PassTarget}),\"FAIL\",\"PASS\")";                        
                     }
                 }
             }
@@ -2045,13 +2045,13 @@ namespace SelteVel.Reports
                             }
                             else
                             {
-                                cellsM[13].Content = (int)room.SunlightWinterEx;
+                                cellsM[13].Content = room.SunlightSummerEx < 0 || room.SunlightWinterEx < 0 ? "" : (object)(int)room.SunlightWinterEx;
                                 cellsM[13].Format.NumberFormatId = 1;
-                                cellsM[14].Content = (int)room.SunlightAnnualEx;
+                                cellsM[14].Content = room.SunlightSummerEx < 0 || room.SunlightWinterEx < 0 ? "" : (object)(int)room.SunlightAnnualEx;
                                 cellsM[14].Format.NumberFormatId = 1;
-                                cellsM[15].Content = (int)room.SunlightWinterPr;
+                                cellsM[15].Content = room.SunlightSummerPr < 0 || room.SunlightWinterPr < 0 ? "" : (object)(int)room.SunlightWinterPr;
                                 cellsM[15].Format.NumberFormatId = 1;
-                                cellsM[16].Content = (int)room.SunlightAnnualPr;
+                                cellsM[16].Content = room.SunlightSummerPr < 0 || room.SunlightWinterPr < 0 ? "" : (object)(int)room.SunlightAnnualPr;
                                 cellsM[16].Format.NumberFormatId = 1;
                                 cellsM[17].Content = string.Format("=IF(TRIM(N{0})<>\"\",IF(N{0}<>0,100*(N{0}-P{0})/N{0},0),\"\")", count - 1);
                                 cellsM[17].Format.NumberFormatId = 164;

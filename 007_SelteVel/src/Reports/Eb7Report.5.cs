@@ -304,7 +304,7 @@ namespace SelteVel.Reports
                                 cells[18].Content = string.Format(string.Format("=ROUND(R{{0}}/Q{{0}}, {0})", RoundingPrecision), rowIndex - 1);
                                 cells[18].Format.NumberFormatId = 9;
                             }
-                            cells[19].Content = string.Format("=IF(S{0}=\"\",\"\",IF(S{0}>=50%,\"Yes\",\"No\"))", rowIndex - 1);
+                            cells[19].Content = ddresults.Proposed < 0 ? "N/A" : string.Format("=IF(S{0}=\"\",\"\",IF(S{0}>=50%,\"Yes\",\"No\"))", rowIndex - 1);
                         }
 
                         if (reportSunLights && calcTypes[(int)Helper.CalculationType.APSH])

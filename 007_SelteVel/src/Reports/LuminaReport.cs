@@ -1108,12 +1108,13 @@ namespace SelteVel.Reports
                 }
                 row[5].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "Calibri", 11, false, false,
                     "FFFF0000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
-                // Columns E and G divide the lit area by the room area. A zero area in C yields a
-                // spreadsheet error in the cell, not an exception here.
-                row[4].Content = $"=D{currentRow}/C{currentRow}";
+                // Columns E and G divide the lit area by the room area (N/A for a lit area not
+                // calculated). A zero area in C yields a spreadsheet error in the cell, not an
+                // exception here.
+                row[4].Content = results.Existing < 0 ? "N/A" : $"=D{currentRow}/C{currentRow}";
                 row[4].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "Calibri", 11, false, false,
                     "FF00B050", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0, 10);
-                row[6].Content = $"=F{currentRow}/C{currentRow}";
+                row[6].Content = results.Proposed < 0 ? "N/A" : $"=F{currentRow}/C{currentRow}";
                 row[6].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "Calibri", 11, false, false,
                     "FFFF0000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0, 10);
                 for (int j = 7; j < 13; j++)
