@@ -225,7 +225,8 @@ namespace DrasaVan.BusinessLayer.Results
                 // the P/E ratio is rounded to match ratioTarget.
                 result.litAreaExPercent = Ratio(result.Existing, result.RoomArea, -1);
                 result.litAreaPrPercent = Ratio(result.Proposed, result.RoomArea, -1);
-                result.Ratio = Ratio(result.Proposed, result.Existing, RoundingPrecision);
+                // Both lit areas missing give no ratio (-1), as the label shows N/R for them.
+                result.Ratio = result.Existing < 0 && result.Proposed < 0 ? -1 : Ratio(result.Proposed, result.Existing, RoundingPrecision);
 
                 // PassOrFail is -1 when either result is negative, otherwise 1 or 0 from P/E
                 // against ratioTarget. For example, existing 8 and proposed 6 give 0.75, which

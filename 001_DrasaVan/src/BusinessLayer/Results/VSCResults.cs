@@ -290,7 +290,8 @@ namespace DrasaVan.BusinessLayer.Results
             ResultDetails r = new ResultDetails();
             r.Existing = Helper.Round(w.SkyComponents[0], RoundingPrecision);
             r.Proposed = Helper.Round(w.SkyComponents[1], RoundingPrecision);
-            r.Ratio = Helper.Ratio(r.Proposed, r.Existing, RoundingPrecision);
+            // Both values missing give no ratio (-1), as the label shows N/R for them.
+            r.Ratio = r.Existing < 0 && r.Proposed < 0 ? -1 : Helper.Ratio(r.Proposed, r.Existing, RoundingPrecision);
             // A negative sky component marks a value not reported and gives -1 (not assessed).
             // Otherwise the window passes when the proposed value reaches the target or the ratio
             // reaches the ratio target.
