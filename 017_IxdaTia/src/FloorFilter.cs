@@ -574,8 +574,8 @@ namespace IxdaTia
             }
             else if (rdBtn_ContourBoth.Checked && !CalcTypeIsProposedOnly(calcType))
             {
-                //if taken as image...it will be single layer(hatched area with image texture
-                if (!checkBox_ImageTextureResults.Checked)
+                //if taken as image...it will be single layer(hatched area with image texture; a type without one shows both groups)
+                if (!checkBox_ImageTextureResults.Checked || string.IsNullOrWhiteSpace(hatchAreaSuffix))
                 { 
                     //thaw existing and proposed contour/hatch line layer seperatelu
                     layerNamesToThaw.Add(floorFilterId + "_EXISTING" + contourAreaSuffix);
