@@ -56,9 +56,9 @@ namespace ZENVELOR.CommonForms.ViewModel
             // UseTaldetecLocation is the inverse of ApshWeatherData. The save writes it back the same
             // inverted way.
             _model.UseTaldetecLocation = !this._projectDetails.ApshWeatherData;
-            if (Enum.TryParse(this._projectDetails.TALDETECLocationInfo.Location, true, out TALDETECLocation location))
-                _model.SelectedLocation = location;
-            if (_model.ClimateFiles?.ContainsValue(this._projectDetails.WeatherFilePath ?? "") == true)
+            // Read as the Import branch reads them (Load sets an empty location to london).
+            _model.SelectedLocation = Helper.ParseEnum<TALDETECLocation>(this._projectDetails.TALDETECLocationInfo.Location, true);
+            if (_model.ClimateFiles?.ContainsValue(this._projectDetails.WeatherFilePath) == true)
                 _model.SelectedClimateFile = this._projectDetails.WeatherFilePath;
         }
 
