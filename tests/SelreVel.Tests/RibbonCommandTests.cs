@@ -112,6 +112,51 @@ namespace SelreVel.Tests
             }
         }
 
+        // The same with a linked building: its windows are grouped through their link instance, as the calculation's
+        // check counts them (GroupBll.GetMissingWindowsCount). PROPOSED holds the house's W1 and the link; only the
+        // house's W2 is highlighted, not the link's W2 (element 41 too).
+        [Fact]
+        public void HighlightWindowsNotInGroups_TakesTheLinkedWindowsOfAGroupedLinkAsGrouped()
+        {
+            var house = App.ActiveUIDocument;
+            File.WriteAllText(Path.Combine(Dir, "groupblock.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "groupblock.rvt").Replace("number=101", "number=201"));
+            File.WriteAllText(Path.Combine(Dir, "grouplink.txt"), File.ReadAllText(Path.Combine(Dir, "house.txt")).Replace("house.rvt", "grouplink.rvt") + "\nLink 60 file=groupblock.txt origin=0,40,0\n");
+            NewJobFolder("grouplink");
+            try
+            {
+                App.OpenAndActivateDocument(Path.Combine(Dir, "grouplink.txt"));
+                var ui = InitilizeUiBase();
+                ProjectDetails.Instance.IncludeEntitiesFromLinks = ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+                ui.EntityBll.SetLinkedModelOptions();
+                var windowBll = (WindowRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitWindowRegisterBll"), true);
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                foreach (var id in ui.EntityBll.GetEntitiesByLayer("Windows"))
+                {
+                    var w = (Window)id.NativeObject;
+                    Assert.True(windowBll.Add(new Window { Id = id, Name = w.Name, FloorName = w.FloorName, BuildingName = w.IsFromLinkedModel ? "Block" : "Current", IsFromLinkedModel = w.IsFromLinkedModel, LinkedModelId = w.LinkedModelId }, false, transaction));
+                }
+                Console.SetIn(new StringReader("40 60\n"));
+                ui.GroupBll.Add("PROPOSED", ui.EntityBll.GetEntitiesFromCommand("Select entities for group PROPOSED", FilterType.Group, new HashSet<string> { "Rooms" }).ToList(), false);
+                transaction.CommitTransaction();
+                Assert.Equal(4, ui.WindowBll.GetAll().Count);
+
+                var (result, output) = Run("HighlightWindwowsNotInGroupsCommand");
+                Assert.Equal(Result.Succeeded, result);
+                Assert.Contains("1 Windows are not in Proposed or Surrounding Group", output);
+                Assert.Equal(new[] { 41L }, App.ActiveUIDocument.Selection.GetElementIds().Select(id => id.Value));
+            }
+            finally
+            {
+                typeof(UIApplication).GetField("active", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(App, house);
+                house.ActiveView = house.ActiveView;
+                Command.GetMethod("LoadProjectParameters").Invoke(null, new object[] { InitilizeUiBase() });
+                // The plug-in's window cache filled again from the house.
+                ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+                Ui.WindowBll.GetAll();
+            }
+        }
+
         // Model tools: Purge Orphaned Linked Model Registrations deletes the registration data a linked model leaves
         // behind once its link is deleted (the room registered in the block linked as 60).
         [Fact]

@@ -234,18 +234,20 @@ namespace SelreVel.Revit
                         propSerialIds.Add(suroundingGroups[i].SerializableId);
                     }
                 }
+                // A window counts as grouped when a group holds its SerializableId, a linked window
+                // when a group holds its link instance (the id's NativeObject), as the calculation's
+                // check (GroupBll.GetMissingWindowsCount) takes them.
+                Func<Window, long> groupKey = win => win.Id.NativeObject is long link && link != -1 ? link : win.Id.SerializableId;
                 var windowSerialisableIds = new HashSet<long>();
-                windows.ForEach(win => windowSerialisableIds.Add(win.Id.SerializableId));
-                // Windows are matched to groups purely by SerializableId; a window counts as
-                // grouped when a group with the same id exists.
+                windows.ForEach(win => windowSerialisableIds.Add(groupKey(win)));
                 var inCommon = propSerialIds.Intersect(windowSerialisableIds).ToHashSet();
                 // When every window id is in common there is nothing to highlight and no message
                 // is shown.
                 if (windowSerialisableIds.Count > inCommon.Count)
                 {
                     var windowsNotInGroups = windowSerialisableIds.Except(inCommon).ToHashSet();
-                    var idsToHighlight = windows.Where(win => windowsNotInGroups.Contains(win.Id.SerializableId)).Select(win => win.Id).ToArray();
-                    MessageBox.Show($"{windowsNotInGroups.Count()} Windows are not in Proposed or Surrounding Group.\nThey will be highlighted.");
+                    var idsToHighlight = windows.Where(win => windowsNotInGroups.Contains(groupKey(win))).Select(win => win.Id).ToArray();
+                    MessageBox.Show($"{idsToHighlight.Length} Windows are not in Proposed or Surrounding Group.\nThey will be highlighted.");
                     // The previous highlight is cleared first so only windows found in this run
                     // stay highlighted.
                     uiBase.EntityBll.UnHighLight();
