@@ -153,6 +153,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             // and missing SCHEME_1 entries keep it.
             window.SkyComponents = new double[] { -1, -1, -1, -1, -1, -1, -1, -1 };
             window.SunlightExposure = new double[] { -1, -1 };
+            window.SunlightSummerExisting = window.SunlightWinterExisting = window.SunlightSummerProposed = window.SunlightWinterProposed = -1;
 
             if (exData.ContainsKey(WindowDictionaryKeys.SCHEME_1))
             {
