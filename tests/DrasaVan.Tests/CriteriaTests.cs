@@ -238,6 +238,27 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void SdaAndDfRunsClearTheMinimumTargetsLitAreaToo()
+        {
+            // The EN 17037 sDA and DF post-processes and BREEAM's sDA write the lit area over the minimum target beside the
+            // lit area over the target, and the DF ones the minimum DF beside the average. Preparing their run clears both: a
+            // room whose run then fails reads N/R for both, not the earlier run's minimum share or DF (label, CSV) beside an N/R.
+            var room = NewRoom();
+            room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 300, 100, 0.5, 0, 16 });
+            room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { -1, 16, 15, -1, -1, -1, 12, 10 });
+            room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { -1, -1, 8, 8, -1, -1, 6, 6, 16, 2 });
+            room.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 1, 1 }) };
+            var bll = new DrasaVan.BusinessLayer.RoomBll(false);
+            bll.ClearResult(new List<Room> { room }, CalculationType.SDA, GROUPS.PROPOSED, Regulations.EN17037, true, false);
+            bll.ClearResult(new List<Room> { room }, CalculationType.SDA, GROUPS.PROPOSED, Regulations.BREEAM, true, false);
+            bll.ClearResult(new List<Room> { room }, CalculationType.DF, GROUPS.BOTH, Regulations.EN17037, true, false);
+            Assert.Equal(-1, ((SDAEN17037ResultDetails)CalculationResults.GetInstance(CalculationType.SDA, Regulations.EN17037).GetResults(room)).PercentOfMinAreaPr);
+            Assert.Equal(new double[] { -1, -1 }, room.LitAreas[CalculationType.SDA].Result.Skip(6));
+            Assert.Equal(new double[] { -1, -1 }, room.LitAreas[CalculationType.DF].Result.Skip(6).Take(2));
+            Assert.Equal(new double[] { -1, -1 }, room.MinDaylightFactor[Regulations.EN17037].Result);
+        }
+
+        [Fact]
         public void SelfTestUdiPointInTimeAndGlareRunsClearTheirResult()
         {
             // A self test runs PROPOSED alone. Preparing its UDI, point-in-time or glare run (WriteResultsRoomBase.ClearResultsRoom)

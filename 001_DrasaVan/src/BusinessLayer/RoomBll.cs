@@ -261,6 +261,10 @@ namespace DrasaVan.BusinessLayer
             int offset = calcType == CalculationType.DF ? (regulation == Regulations.EN17037 ? 2 : regulation == Regulations.BS_EN17037 ? 4 : 0) : 0;
             bool anyGroup = group == GROUPS.BOTH || calcType == CalculationType.UDI || calcType == CalculationType.PointInTime || calcType == CalculationType.SGA;
             int sdaSlot = regulation == Regulations.LEED ? 3 : regulation == Regulations.EFA ? 4 : regulation == Regulations.BS_EN17037 ? 5 : regulation == Regulations.BREEAM ? 6 : 1;
+            // EN 17037's sDA and DF and BREEAM's sDA write the lit area over the minimum target beside it in the same run
+            // (sDA slots 2 and 7, DF 6 per group), so it is cleared with it.
+            int sdaMinSlot = sdaSlot == 1 || sdaSlot == 6 ? sdaSlot + 1 : -1;
+            int minOffset = calcType == CalculationType.DF && regulation == Regulations.EN17037 ? 6 : -1;
             foreach (Room room in rooms)
             {
                 if (room.LitAreas != null && room.LitAreas.ContainsKey(calcType))
@@ -268,7 +272,7 @@ namespace DrasaVan.BusinessLayer
                     double[] result = room.LitAreas[calcType].Result;
                     for (int i = 0; i < result.Length; i++)
                     {
-                        if (calcType == CalculationType.SDA ? i == sdaSlot : (i == arrIndex[4] + offset || (anyGroup && i == offset) || (calcType == CalculationType.View && group != GROUPS.EXISTING && i == 16))) { result[i] = -1; }
+                        if (calcType == CalculationType.SDA ? i == sdaSlot || i == sdaMinSlot : (i == arrIndex[4] + offset || (anyGroup && i == offset) || (minOffset > 0 && (i == arrIndex[4] + minOffset || (anyGroup && i == minOffset))) || (calcType == CalculationType.View && group != GROUPS.EXISTING && i == 16))) { result[i] = -1; }
                     }
                 }
                 // The room's APSH is held in its sunlight hours, as APSHCalcHelper.SetRoomResults writes it.
@@ -277,10 +281,11 @@ namespace DrasaVan.BusinessLayer
                     if (group == GROUPS.EXISTING || group == GROUPS.BOTH) { room.SunlightSummer[0] = room.SunlightWinter[0] = -1; }
                     if (group == GROUPS.PROPOSED || group == GROUPS.BOTH) { room.SunlightSummer[1] = room.SunlightWinter[1] = -1; }
                 }
-                // The room's average DF is held per regulation, as the DF post-processes write it (DFBREEAMResults takes a
-                // room as run by it).
-                if (calcType == CalculationType.DF && room.AverageDaylightFactor != null && room.AverageDaylightFactor.TryGetValue(regulation, out var adf))
+                // The room's average, minimum and maximum DF are held per regulation, as the DF post-processes write them
+                // (DFBREEAMResults takes a room as run by its average).
+                foreach (var dfs in calcType == CalculationType.DF ? new[] { room.AverageDaylightFactor, room.MinDaylightFactor, room.MaxDaylightFactor } : new Dictionary<Regulations, DoubleArrayWrapper>[0])
                 {
+                    if (dfs == null || !dfs.TryGetValue(regulation, out var adf)) { continue; }
                     if (group == GROUPS.EXISTING || group == GROUPS.BOTH) { adf.Result[0] = -1; }
                     if (group == GROUPS.PROPOSED || group == GROUPS.BOTH) { adf.Result[1] = -1; }
                 }
