@@ -419,7 +419,7 @@ namespace SelteVel.Reports
                 AddDataToColumn((int)ColumnIdId.DFUni1Pr, dfResult.MinDFPr < 0 ? "N/R" : dfResult.Uni1Pr.ToString("P2"));
                 AddDataToColumn((int)ColumnIdId.DFMeetsRoomDepth, dfResult.MeetsRoomDepth ? "Yes" : "No");
                 AddDataToColumn((int)ColumnIdId.DFMeetsViewOfSky, dfResult.MeetsViewOfSkyText);
-                AddDataToColumn((int)ColumnIdId.DFReqd, r.RequiredADF.ToString(format));
+                AddDataToColumn((int)ColumnIdId.DFReqd, CreateString(dfResult.ReqADF, 0, "N/R", pFormat));
                 AddDataToColumn((int)ColumnIdId.DFMeetsTALDETEC, dfResult.YesOrNoText);
                 // When the room depth is not available, the explanatory comment is written instead
                 // of the number.
