@@ -83,7 +83,7 @@ namespace BraneNo.Autocad
                 if (skyType == string.Empty)
                     return;
 
-                hemisphere = SkyIlluminanceFactory.CreateBySkyType(skyType.StartsWith("o") ? SkyType.CIE06_Overcast : SkyType.CIE00_Uniform,
+                hemisphere = SkyIlluminanceFactory.CreateBySkyType(skyType.StartsWith("o") ? SkyType.Overcast : SkyType.UNIFORM,
                                             ProjectDetails.Instance.WeatherInfo.LocationInfo.Longitude,
                                             ProjectDetails.Instance.WeatherInfo.LocationInfo.Latitude,
                                             ProjectDetails.Instance.WeatherInfo.LocationInfo.Timezone, DateTime.Now);

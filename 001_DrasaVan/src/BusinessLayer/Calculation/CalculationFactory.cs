@@ -98,6 +98,8 @@ namespace DrasaVan.BusinessLayer.Calculation
 				case CalculationType.SUNATPOINT_AREA:
 				case CalculationType.VIEWSUN:
 				case CalculationType.VSC:
+				case CalculationType.Radiance:
+				case CalculationType.ManualCalculationPoint:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.VSCCalculation");
