@@ -36,10 +36,10 @@ namespace SelteVel.Reports
             };
             foreach (BuildingResult buildingResult in results)
             {
-                // The name is split on each '#' character, not on the whole "###" string, so
-                // "A###Flat 1" gives "A" as the root and "Flat 1" as the last part.
-                string buildingNameRoot = buildingResult.Name.Split("###".ToCharArray()).First();
-                string buildingName = buildingResult.Name.Split("###".ToCharArray()).Last();
+                // The name is split on the whole "###" string, so "A###Flat 1" gives "A" as the
+                // root and "Flat 1" as the last part.
+                string buildingNameRoot = buildingResult.Name.Split(new[] { "###" }, StringSplitOptions.None).First();
+                string buildingName = buildingResult.Name.Split(new[] { "###" }, StringSplitOptions.None).Last();
                 List<SEResultDetails> buildingResultDetails = buildingResult.EntitiesResults[CalculationType.SE]
                     .Cast<SEResultDetails>().ToList();
                 Dictionary<string, List<ResultDetails>> floorResults = buildingResult.FloorsResults[CalculationType.SE];
