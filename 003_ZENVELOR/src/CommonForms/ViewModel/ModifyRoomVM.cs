@@ -75,11 +75,10 @@ namespace ZENVELOR.CommonForms.ViewModel
                         // newRoom is the main room to update. 
                         this.roomRgstBll.Update(room, newRoom.UniqueId, uiBase.GetTranslationPoint(room.Face.Vertecies[0]), RegisterSettings.Instance.AddLabels, RegisterSettings.Instance.AutoUpdateWindowsFloorName, conn);
 
-                        string buildingName = newRoom.UniqueId.Split('_').FirstOrDefault();
-                        // The building name is the text before the first underscore of the new id.
-                        // For example, "B1_F02_R07" gives "B1". If it differs from the room's
-                        // current building for any room, the user is warned after commit that the
-                        // model must be converted again.
+                        string buildingName = newRoom.BuildingName;
+                        // newRoom holds the room's values before the edit. If its building differs
+                        // from the room's current building for any room, the user is warned after
+                        // commit that the model must be converted again.
                         windowIdChanged |= buildingName.IsNotSameAs(room.BuildingName);
 
                         // Layers left behind by each room are gathered across the loop and deleted
