@@ -820,7 +820,8 @@ namespace SelreVel.Tests
         // mode too (as on AutoCAD), and gives its face the loss image of the two groups' result images (passing
         // in both groups in the legend's pass colour, failing in both in its fail colour, passing in the existing group
         // alone in the loss colour); preparing the task again clears both
-        // groups' result images and the loss image of each of the amenity's faces.
+        // groups' result images and the loss image of each of the amenity's faces; an amenity the engine failed on
+        // keeps its lit areas not calculated.
         [Fact]
         public void CalculationServiceRevit_WritesTheAmenitysLitAreaBack()
         {
@@ -876,9 +877,17 @@ namespace SelreVel.Tests
             new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.PROPOSED, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
             App.RaiseIdling();
             Assert.Equal(new[] { images[0] }, new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements().Select(e => e.Name).Where(n => images.Contains(n) || n == loss));
-            new Service().RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.BOTH, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
+            var failed = new Service();
+            failed.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.BOTH, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
             App.RaiseIdling();
             Assert.DoesNotContain(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => images.Contains(e.Name) || e.Name == loss);
+            // Returned with its points as prepared (-1), as the engine returns an amenity it lists as failed: its lit
+            // areas stay not calculated (N/R), as on AutoCAD, not 0 m2 (a fail).
+            failed.Sent.EntityErrorList = new List<DrasaVan.DataAccessLayer.Framework.ComputableEntity> { failed.Sent.Amenities.Single() };
+            failed.Sent.IsComplete = true;
+            failed.JobDone(failed.Sent);
+            App.RaiseIdling();
+            Assert.Equal(new[] { -1d, -1d }, Ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result.Take(2));
         }
 
         // A pitched mass (its ridge east-west, 45 degree slopes, away from the model) as a Revit amenity: on 21 March 11:00-12:59 at

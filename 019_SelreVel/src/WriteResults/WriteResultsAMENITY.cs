@@ -411,8 +411,10 @@ namespace SelreVel.WriteResults
             int effectiveAreaKey = AmenityResultKey.EffectiveArea;
 
             // The group's slot receives the passing area, and the EffectiveArea key slot receives
-            // the total area.
-            amenity.LitAreas[Helper.CalculationType.AMENITY].Result[resultIndex] = effectiveArea;
+            // the total area. An amenity none of whose points was calculated (the preparation's -1)
+            // keeps its cleared -1, as the AutoCAD writer keeps the engine's.
+            if (amenity.AreaGridPoints.Any(p => p.Results[resultIndex] >= 0))
+                amenity.LitAreas[Helper.CalculationType.AMENITY].Result[resultIndex] = effectiveArea;
             amenity.LitAreas[Helper.CalculationType.AMENITY].Result[effectiveAreaKey] = totalArea;
         }
 
