@@ -950,6 +950,52 @@ namespace SelreVel.Tests
             }
         }
 
+        // A mass with a courtyard (a 20 ft square with a 10 ft square hole) as a Revit amenity: the task prepares its grid
+        // round the hole, and with the same sun hours on every point of both groups the next idle turn puts the face's
+        // 300 sq ft, not the 400 sq ft outline, in both groups' lit areas and as the whole area.
+        [Fact]
+        public void CalculationServiceRevit_ACourtyardsHoleIsLeftOutOfBothGroupsAreas()
+        {
+            var doc = App.ActiveUIDocument.Document;
+            DirectShape mass;
+            using (var t = new Transaction(doc, "Mass"))
+            {
+                t.Start();
+                Func<double, double, double, CurveLoop> square = (x, y, d) => CurveLoop.Create(new List<Autodesk.Revit.DB.Curve> { Autodesk.Revit.DB.Line.CreateBound(new XYZ(x, y, 0), new XYZ(x + d, y, 0)), Autodesk.Revit.DB.Line.CreateBound(new XYZ(x + d, y, 0), new XYZ(x + d, y + d, 0)), Autodesk.Revit.DB.Line.CreateBound(new XYZ(x + d, y + d, 0), new XYZ(x, y + d, 0)), Autodesk.Revit.DB.Line.CreateBound(new XYZ(x, y + d, 0), new XYZ(x, y, 0)) });
+                mass = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_Mass));
+                mass.SetShape(new List<GeometryObject> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { square(0, 40, 20), square(5, 45, 10) }, XYZ.BasisZ, 1) });
+                t.Commit();
+            }
+            var madeProposed = false;
+            try
+            {
+                var amenityBll = (AmenityRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitAmenityRegisterBll"), true);
+                Console.SetIn(new StringReader(mass.Id + "\n"));
+                var picked = Ui.EntityBll.GetEntitiesFromCommand("Select Floor or Mass for Amenity Registration.", FilterType.Amenity).Single();
+                var transaction = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
+                transaction.StartTransaction();
+                Assert.True(amenityBll.Add(new Amenity { Id = picked, Name = "Court", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, null, false, transaction));
+                Ui.GroupBll.Add("AG_H", new List<ID> { picked }, false);
+                if (!Ui.GroupBll.Exist("PROPOSED")) { Ui.GroupBll.Add("PROPOSED", Ui.GroupBll.GetEntities("EXISTING").ToList(), false); madeProposed = true; }
+                transaction.CommitTransaction();
+                Convert(false);
+                var service = new Service();
+                new EventHandlerObject().Raise(() => { Ui.GetTranslationPoint(); }, true);
+                service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.BOTH, "AG_H", false, new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+                App.RaiseIdling();
+                service.Sent.Amenities.Single().AreaGridPoints.ForEach(p => { p.Results[0] = 180; p.Results[1] = 180; });
+                service.Sent.IsComplete = true;
+                service.JobDone(service.Sent);
+                App.RaiseIdling();
+                var lit = Ui.AmenityBll.GetAll().Single(x => x.Id.SerializableId == picked.SerializableId).LitAreas[CalculationType.AMENITY].Result;
+                Assert.Equal(new[] { 300, 300, 300 }.Select(a => Math.Round(a * 0.3048 * 0.3048, 6)), lit.Select(a => Math.Round(a, 6)));
+            }
+            finally
+            {
+                using (var t = new Transaction(doc, "Delete")) { t.Start(); Ui.GroupBll.Delete("AG_H"); if (madeProposed) Ui.GroupBll.Delete("PROPOSED"); doc.Delete(mass.Id); t.Commit(); }
+            }
+        }
+
         /// <summary>The Revit helper as the Academic product, which positions the sun itself where the Revit product asks EvdeFen's pipe.</summary>
         class Academic : Helper
         {

@@ -110,7 +110,10 @@ namespace ZallaRia.DataAccessLayer.Wrapper
                             if (extFace == null || extFace.Area < 0.3) continue;
 
                             extFace.Normal = wn;
+                            // The winding test measures the outline alone; the face keeps Revit's area, holes left out.
+                            var revitArea = extFace.Area;
                             extFace.MakeAntiClockWise();
+                            extFace.Area = revitArea;
 
                             // The stable reference string lets the face be found again in the
                             // document later.

@@ -184,7 +184,6 @@ namespace SelreVel.WriteResults
                         for (int i = 0; i < amenity.Face.InnerFaces.Count; i++)
                         {
                             var face = amenity.Face.InnerFaces[i];
-                            face.CalculateArea(false);
                             face.CalculateBoundingBox();
                             CoordinateSystem coordinateSystem = face.CoordinateSystem;
                             face.Transformation = coordinateSystem.Matrix;

@@ -134,7 +134,7 @@ namespace SelreVel.BusinessLayer.RegisterBlls
                         pts.Add(pt.ToLocal(cs));
                     }
                     Face inner = new Face(pts);
-                    inner.Normal = (Vector)innerFace.Normal.Clone();
+                    inner.Normal = (Vector)face.Normal.Clone();
                     inner.RemoveRedundantVertices();
                     inner.JoinEnds();
                     process_f.InnerFaces.Add(inner);
