@@ -194,6 +194,47 @@ namespace ZENVELOR.Tests
             Assert.Equal(("N/R", "N/R"), (r1[Array.IndexOf(head, "Avg DF Proposed")], r1[Array.IndexOf(head, "Max DF Proposed")]));
         }
 
+        // Glare under EN 17037, then under BS EN 17037, on RG_R1 (DravoVan computes each, WriteResult puts it on the room):
+        // each CSV report shows its own run (the BS EN 17037 post-process writes its own slots, which SGABS_EN17037Results
+        // reads), and the second run keeps the first one's share.
+        [Fact]
+        public void Glare_runs_of_two_regulations_are_each_reported_under_their_own()
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
+            ConvertToRadiance(ui);
+            InstallDravoVanBehindAWall();
+            UseOneDayWeatherFile();
+            // R1's window in the SURROUNDING group (added after the conversion): the run does not warn of it.
+            ui.GroupBll.Add("SURROUNDING", new List<ID> { ui.WindowBll.GetAll().Single(w => w.Name == "W1").Face.Id }, false);
+            try
+            {
+                foreach (var regulation in new[] { Regulations.EN17037, Regulations.BS_EN17037 })
+                {
+                    var service = new Service(ui);
+                    service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.SGA, GROUPS.EXISTING, "RG_R1", true,
+                        new CalculationInfo(CalculationType.SGA, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
+                    var sd = service.Sent;
+                    var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.SGA, sd.Regulation, 90, 90);
+                    calc.JobFolder = sd.BriroliaDir;
+                    calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
+                    sd.IsComplete = true;
+                    service.JobDone(sd);
+                }
+            }
+            finally { ui.GroupBll.Delete("SURROUNDING"); }
+            // Every view is over the target in both; the occupied hours are each regulation's (its climate hours).
+            foreach (var (regulation, hours) in new[] { (Regulations.EN17037, "18"), (Regulations.BS_EN17037, "12") })
+            {
+                var export = new ZENVELOR.CommonForms.Service.ReportExportService(ui);
+                Export(ui, export, true, (CalculationType.SGA, regulation));
+                var rows = File.ReadAllLines(Path.Combine(export.reportDir, $"{ui.EntityBll.ModelName}-SGA-{regulation}.csv")).Select(l => l.Split(',')).ToList();
+                var r1 = rows.Single(r => r.Length > 2 && r[2] == "R1");
+                Assert.Equal(("100 %", hours), (r1[Array.IndexOf(rows[0], "SGA % of Views")], r1[Array.IndexOf(rows[0], "Occupied Hours")]));
+            }
+        }
+
         // The report preview's window palette lists the ADF diagram DravoVan drew for a room's window: an ADF task
         // on RG_R1 draws W1's diagram (ADFVSC-<window>-C, the name the ADF reports link) into BriroliaDiagrams/ADF.
         [Fact]

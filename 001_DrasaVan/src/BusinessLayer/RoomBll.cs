@@ -256,9 +256,10 @@ namespace DrasaVan.BusinessLayer
             // sDA and DF keep each regulation's lit area in its own slots, where its post-process writes it and its results
             // read it: sDA 1 EN 17037, 3 LEED, 4 EFA, 5 BS EN 17037, 6 BREEAM (whatever the group); DF per group from 0 BREEAM,
             // 2 EN 17037, 4 BS EN 17037. A run clears its own regulation's, not another's. UDI, point-in-time and glare keep
-            // their result in slot 0 whatever the group, so a PROPOSED run (a self test) clears it as a run of both groups does.
+            // their result in slot 0 (BS EN 17037 glare in 4) whatever the group, so a PROPOSED run (a self test) clears it as
+            // a run of both groups does.
             // A view run's proposed group also clears slot 16, the share ViewResults reads as run (written by that group only).
-            int offset = calcType == CalculationType.DF ? (regulation == Regulations.EN17037 ? 2 : regulation == Regulations.BS_EN17037 ? 4 : 0) : 0;
+            int offset = calcType == CalculationType.DF ? (regulation == Regulations.EN17037 ? 2 : regulation == Regulations.BS_EN17037 ? 4 : 0) : calcType == CalculationType.SGA && regulation == Regulations.BS_EN17037 ? 4 : 0;
             bool anyGroup = group == GROUPS.BOTH || calcType == CalculationType.UDI || calcType == CalculationType.PointInTime || calcType == CalculationType.SGA;
             int sdaSlot = regulation == Regulations.LEED ? 3 : regulation == Regulations.EFA ? 4 : regulation == Regulations.BS_EN17037 ? 5 : regulation == Regulations.BREEAM ? 6 : 1;
             // EN 17037's sDA and DF and BREEAM's sDA write the lit area over the minimum target beside it in the same run

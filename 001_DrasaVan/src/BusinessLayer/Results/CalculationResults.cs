@@ -344,7 +344,10 @@ namespace DrasaVan.BusinessLayer.Results
                     // allowed set.
                     if (calcType == CalculationType.SGA)
                     {
-                        regulation = Regulations.EN17037;
+                        if (!new HashSet<Regulations> { Regulations.EN17037, Regulations.BS_EN17037, Regulations.BREEAM }.Contains(regulation))
+                        {
+                            regulation = Regulations.EN17037;
+                        }
                     }
                     else if (calcType == CalculationType.DF)
                     {
