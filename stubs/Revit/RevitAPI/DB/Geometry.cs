@@ -520,12 +520,17 @@ namespace Autodesk.Revit.DB
         {
             List<XYZ> Points(CurveLoop l) => l.curves.SelectMany(c => { var t = c.Tessellate(); return t.Take(t.Count - 1); }).ToList();
             var s = Solid.Extrude(Points(profileLoops[0]), extrusionDir, extrusionDist, null, null);
-            // Further loops are holes through the prism: each is a hole in both end faces and brings its own sides.
+            // Further loops are holes through the prism: each is a hole in both end faces, wound against their outline,
+            // and brings its own sides.
             foreach (var hole in profileLoops.Skip(1).Select(Points))
             {
                 var sides = Solid.Extrude(hole, extrusionDir, extrusionDist, null, null).faces.items;
-                s.faces.items[0].loops.Add(sides[0].loops[0]);
-                s.faces.items[1].loops.Add(sides[1].loops[0]);
+                for (int k = 0; k < 2; k++)
+                {
+                    var outline = s.faces.items[k].loops[0];
+                    if (Polygon.Normal(sides[k].loops[0]).DotProduct(Polygon.Normal(outline)) > 0) sides[k].loops[0].Reverse();
+                    s.faces.items[k].loops.Add(sides[k].loops[0]);
+                }
                 foreach (var side in sides.Skip(2)) { side.loops[0].Reverse(); s.faces.items.Add(side); }
             }
             return s;
