@@ -459,7 +459,7 @@ namespace SelteVel.Reports
 
                 // A window that shows up more than once in a building is added to the summary
                 // results only once. The id falls back to SerializableId when there is no handle
-                // id.
+                // id, taken with the link for a linked window, as ids are per document.
                 HashSet<string> processedWindowIdSet = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
                 BuildingResult windowResults = new BuildingResult(bldgWindows[0].BuildingName, new List<CalculationType>() {
@@ -583,7 +583,7 @@ namespace SelteVel.Reports
                             ResultDetails vscResult = vscResults.GetResults(window);
                             PSHResultDetails apshResult = winAPSHResults.GetResults(window) as PSHResultDetails;
                             PSHResultDetails wpshResult = winWPSHResults.GetResults(window) as PSHResultDetails;
-                            var windowEntId = string.IsNullOrWhiteSpace(window.Id.HandleId) ? window.Id.SerializableId.ToString() : window.Id.HandleId;
+                            var windowEntId = string.IsNullOrWhiteSpace(window.Id.HandleId) ? (window.IsFromLinkedModel ? window.LinkedModelId + ":" : "") + window.Id.SerializableId : window.Id.HandleId;
                             if (!processedWindowIdSet.Contains(windowEntId))
                             {
                                 windowResults.EntitiesResults[CalculationType.VerticalSkyComponent].Add(vscResult);

@@ -119,10 +119,11 @@ namespace SelteVel.Reports
 
                             string id;
                             // HandleId is the key when present. Otherwise SerializableId is used,
-                            // so windows without a handle still get an id for the duplicate check.
+                            // so windows without a handle still get an id for the duplicate check;
+                            // a linked window's is taken with its link, as ids are per document.
                             if (String.IsNullOrWhiteSpace(window.Id.HandleId))
                             {
-                                id = window.Id.SerializableId.ToString();
+                                id = (window.IsFromLinkedModel ? window.LinkedModelId + ":" : "") + window.Id.SerializableId;
                             }
                             else
                             {

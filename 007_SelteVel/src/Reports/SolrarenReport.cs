@@ -577,8 +577,8 @@ namespace SelteVel.Reports
                             var winApshResD = winAPSHResults.GetResults(currWin) as PSHResultDetails;
 
                             // HandleId is the duplicate key. When it is blank, SerializableId is
-                            // used instead.
-                            var windowIdKey = string.IsNullOrWhiteSpace(currWin.Id.HandleId) ? currWin.Id.SerializableId.ToString() : currWin.Id.HandleId;
+                            // used instead, taken with the link for a linked window (ids are per document).
+                            var windowIdKey = string.IsNullOrWhiteSpace(currWin.Id.HandleId) ? (currWin.IsFromLinkedModel ? currWin.LinkedModelId + ":" : "") + currWin.Id.SerializableId : currWin.Id.HandleId;
                             if (!winIds.Contains(windowIdKey))
                             {
                                 cRes.EntitiesResults[CalculationType.VSC].Add(vscResD);
