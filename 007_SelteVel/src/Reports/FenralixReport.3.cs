@@ -138,8 +138,9 @@ namespace SelteVel.Reports
                             PSHReportDataFields WinWPSH = new PSHReportDataFields(wPSHWindowResults, window, isCurrentWindowNorthFacing, beforeAddingRow);
 
                             // avoid repeating window values if two floors from the same building contains the
-                            // same room
-                            if (!roomIds.Contains(window.Id.HandleId))
+                            // same room; a window without a handle (Revit) is keyed by its element id, with its link
+                            var windowKey = string.IsNullOrWhiteSpace(window.Id.HandleId) ? (window.IsFromLinkedModel ? window.LinkedModelId + ":" : "") + window.Id.SerializableId : window.Id.HandleId;
+                            if (!roomIds.Contains(windowKey))
                             {
                                 if (getVSC)
                                 {
@@ -153,7 +154,7 @@ namespace SelteVel.Reports
                                     buildingResult.AddResults(currentFloorName, CalculationType.APSH_Window, aPSHWindowResults);
                                     buildingResult.AddResults(currentFloorName, CalculationType.WPSH_Window, wPSHWindowResults);
                                 }
-                                roomIds.Add(window.Id.HandleId);
+                                roomIds.Add(windowKey);
                             }
 
                             // Every template row is written once per window, so a room takes
