@@ -35,15 +35,21 @@ namespace BraneNo.ViewModel
         }
 
         /// <summary>
-        /// When a room stops being a stair type and its ADF working plane height still equals the
-        /// stair setting, it gets a fixed working plane height and grid spacing. A height the user
-        /// changed by hand is left alone.
+        /// When a room becomes a stair type it gets the stair working plane height and grid spacing,
+        /// as registration gives it. When it stops being a stair type and its ADF working plane
+        /// height still equals the stair setting, it gets a fixed working plane height and grid
+        /// spacing. A height the user changed by hand is left alone.
         /// </summary>
         protected override void SetUnsetStairWPH(Room room, string oldRoomType)
         {
+            if (StringExtensions.IsNotSameAs(room.RoomType, oldRoomType) && RegisterSettings.IsAStairRoomType(room.RoomType))
+            {
+                room.WorkingPlaneHeights[Helper.CalculationType.ROL] = RegisterSettings.Instance.StairWorkingPlaneHeight;
+                room.GridSpacing = RegisterSettings.Instance.StairGridSpacing;
+            }
             // All three conditions must hold: the type changed, the old type was a stair type, and
             // the height still matches the stair value.
-            if ((StringExtensions.IsNotSameAs(room.RoomType, oldRoomType) &&
+            else if ((StringExtensions.IsNotSameAs(room.RoomType, oldRoomType) &&
                  RegisterSettings.IsAStairRoomType(oldRoomType)) &&
                 (room.WorkingPlaneHeights[Helper.CalculationType.ROL] == RegisterSettings.Instance.StairWorkingPlaneHeight))
             {
