@@ -681,7 +681,8 @@ namespace SelteVel.Reports
 
                                 excelGenerator.AddDataToColumn(610, maxProposedFormular);
                                 excelGenerator.AddDataToColumn(611, minRatioFormular);
-                                excelGenerator.AddDataToColumn(612, roomVSCPasssFormular, numberFormatId: 0);
+                                // A room none of whose windows has a proposed VSC gets no verdict, as the VSC results give.
+                                excelGenerator.AddDataToColumn(612, roomWindows.All(w => w.SkyComponents[1] < 0) ? "N/A" : roomVSCPasssFormular, numberFormatId: 0);
                             }
                             #endregion
 
@@ -1268,7 +1269,7 @@ namespace SelteVel.Reports
 
                                 excelGenerator.AddDataToColumn(610, maxProposedFormular);
                                 excelGenerator.AddDataToColumn(611, minRatioFormular);
-                                excelGenerator.AddDataToColumn(612, roomVSCPasssFormular, numberFormatId: 0);
+                                excelGenerator.AddDataToColumn(612, windows.All(w => w.SkyComponents[1] < 0) ? "N/A" : roomVSCPasssFormular, numberFormatId: 0);
 
                                 // Unlike the PSH sheet, the room sunlight verdicts here are fixed
                                 // texts computed in code, not formulas.
