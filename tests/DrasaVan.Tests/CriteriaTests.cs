@@ -241,13 +241,15 @@ namespace DrasaVan.Tests
         public void SdaAndDfRunsClearTheMinimumTargetsLitAreaToo()
         {
             // The EN 17037 sDA and DF post-processes and BREEAM's sDA write the lit area over the minimum target beside the
-            // lit area over the target, and the DF ones the minimum DF beside the average. Preparing their run clears both: a
-            // room whose run then fails reads N/R for both, not the earlier run's minimum share or DF (label, CSV) beside an N/R.
+            // lit area over the target, and the DF ones the minimum DF beside the average (and the median DF, whatever the
+            // group). Preparing their run clears both: a room whose run then fails reads N/R for both, not the earlier run's
+            // minimum share, minimum or median DF (label, CSV) beside an N/R.
             var room = NewRoom();
             room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 300, 100, 0.5, 0, 16 });
             room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { -1, 16, 15, -1, -1, -1, 12, 10 });
             room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { -1, -1, 8, 8, -1, -1, 6, 6, 16, 2 });
             room.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 1, 1 }) };
+            room.AverageDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 2, 2, 1.5 }) };
             var bll = new DrasaVan.BusinessLayer.RoomBll(false);
             bll.ClearResult(new List<Room> { room }, CalculationType.SDA, GROUPS.PROPOSED, Regulations.EN17037, true, false);
             bll.ClearResult(new List<Room> { room }, CalculationType.SDA, GROUPS.PROPOSED, Regulations.BREEAM, true, false);
@@ -256,6 +258,7 @@ namespace DrasaVan.Tests
             Assert.Equal(new double[] { -1, -1 }, room.LitAreas[CalculationType.SDA].Result.Skip(6));
             Assert.Equal(new double[] { -1, -1 }, room.LitAreas[CalculationType.DF].Result.Skip(6).Take(2));
             Assert.Equal(new double[] { -1, -1 }, room.MinDaylightFactor[Regulations.EN17037].Result);
+            Assert.Equal(new double[] { -1, -1, -1 }, room.AverageDaylightFactor[Regulations.EN17037].Result);
         }
 
         [Fact]

@@ -283,12 +283,14 @@ namespace DrasaVan.BusinessLayer
                     if (group == GROUPS.PROPOSED || group == GROUPS.BOTH) { room.SunlightSummer[1] = room.SunlightWinter[1] = -1; }
                 }
                 // The room's average, minimum and maximum DF are held per regulation, as the DF post-processes write them
-                // (DFBREEAMResults takes a room as run by its average).
+                // (DFBREEAMResults takes a room as run by its average); the average's third slot is the median DF, which the
+                // EN 17037 and BS EN 17037 post-processes write whatever the group (BREEAM's stays -1).
                 foreach (var dfs in calcType == CalculationType.DF ? new[] { room.AverageDaylightFactor, room.MinDaylightFactor, room.MaxDaylightFactor } : new Dictionary<Regulations, DoubleArrayWrapper>[0])
                 {
                     if (dfs == null || !dfs.TryGetValue(regulation, out var adf)) { continue; }
                     if (group == GROUPS.EXISTING || group == GROUPS.BOTH) { adf.Result[0] = -1; }
                     if (group == GROUPS.PROPOSED || group == GROUPS.BOTH) { adf.Result[1] = -1; }
+                    if (dfs == room.AverageDaylightFactor) { adf.Result[2] = -1; }
                 }
                 // Its daylight illuminance hours are held in its daylight autonomy results (DIBREEAMResults takes slot 0 as run).
                 if (calcType == CalculationType.DI && room.DaylightAutonomyResults != null) { room.DaylightAutonomyResults[0] = -1; }
