@@ -73,10 +73,10 @@ namespace SelteVel.Reports
                 // failures in G; rowIndex is the sheet row this entry will land on, because rows
                 // are written from startRowIndex in the same order.
                 cells[7].Content = string.Format("=SUM(D{0}, E{0}, F{0})", rowIndex);
-                // A unit passes when at least one of its rooms is not Failed or No, for example 3
-                // rooms with 2 failed counts as passing. A unit with no rooms fails, since 0 < 0
-                // is false.
-                if (failedUnits < bResults.Count)
+                // A unit passes when at least one of its rooms has a passing rating (the row's H),
+                // for example 3 rooms with 2 failed counts as passing; rooms never calculated (N/R)
+                // pass no unit.
+                if (bResults.Count - failedUnits - bResults.Count(rd => rd.ProposedRating == "N/R") > 0)
                 {
                     passingUnitsCount++;
                 }
