@@ -242,19 +242,24 @@ namespace DrasaVan.Tests
         {
             // The EN 17037 sDA and DF post-processes and BREEAM's sDA write the lit area over the minimum target beside the
             // lit area over the target, and the DF ones the minimum DF beside the average (and the median DF, whatever the
-            // group). Preparing their run clears both: a room whose run then fails reads N/R for both, not the earlier run's
-            // minimum share, minimum or median DF (label, CSV) beside an N/R.
+            // group), and the sDA ones the median lux into the daylight autonomy results (EN 17037 4, BREEAM 18), where DI
+            // writes its WLP hours (2) beside its lux hours (0). Preparing their run clears both: a room whose run then fails
+            // reads N/R for both, not the earlier run's minimum share, minimum or median DF, median lux or WLP hours (label,
+            // CSV) beside an N/R.
             var room = NewRoom();
             room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SDA] = new DoubleArrayWrapper(new double[] { 300, 100, 0.5, 0, 16 });
             room.LitAreas[CalculationType.SDA] = new DoubleArrayWrapper(new double[] { -1, 16, 15, -1, -1, -1, 12, 10 });
             room.LitAreas[CalculationType.DF] = new DoubleArrayWrapper(new double[] { -1, -1, 8, 8, -1, -1, 6, 6, 16, 2 });
             room.MinDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 1, 1 }) };
             room.AverageDaylightFactor = new Dictionary<Regulations, DoubleArrayWrapper> { [Regulations.EN17037] = new DoubleArrayWrapper(new double[] { 2, 2, 1.5 }) };
+            room.DaylightAutonomyResults[2] = 2600; room.DaylightAutonomyResults[4] = 250; room.DaylightAutonomyResults[18] = 230;
             var bll = new DrasaVan.BusinessLayer.RoomBll(false);
             bll.ClearResult(new List<Room> { room }, CalculationType.SDA, GROUPS.PROPOSED, Regulations.EN17037, true, false);
             bll.ClearResult(new List<Room> { room }, CalculationType.SDA, GROUPS.PROPOSED, Regulations.BREEAM, true, false);
             bll.ClearResult(new List<Room> { room }, CalculationType.DF, GROUPS.BOTH, Regulations.EN17037, true, false);
+            bll.ClearResult(new List<Room> { room }, CalculationType.DI, GROUPS.EXISTING, Regulations.BREEAM, true, false);
             Assert.Equal(-1, ((SDAEN17037ResultDetails)CalculationResults.GetInstance(CalculationType.SDA, Regulations.EN17037).GetResults(room)).PercentOfMinAreaPr);
+            Assert.Equal(new double[] { -1, -1, -1 }, new[] { 2, 4, 18 }.Select(i => room.DaylightAutonomyResults[i]));
             Assert.Equal(new double[] { -1, -1 }, room.LitAreas[CalculationType.SDA].Result.Skip(6));
             Assert.Equal(new double[] { -1, -1 }, room.LitAreas[CalculationType.DF].Result.Skip(6).Take(2));
             Assert.Equal(new double[] { -1, -1 }, room.MinDaylightFactor[Regulations.EN17037].Result);
@@ -265,7 +270,8 @@ namespace DrasaVan.Tests
         public void SelfTestUdiPointInTimeAndGlareRunsClearTheirResult()
         {
             // A self test runs PROPOSED alone. Preparing its UDI, point-in-time or glare run (WriteResultsRoomBase.ClearResultsRoom)
-            // clears the result these keep in slot 0 whatever the group, as a run of both groups does: a room whose trace then
+            // clears the result these keep in slot 0 whatever the group, as a run of both groups does (and UDI's share below the
+            // target beside it); its view self test the horizontal angle shares and the proposed shares: a room whose trace then
             // fails reads N/R, not the earlier run's result.
             var room = NewRoom();
             room.ClimateCalcFactors[Regulations.EFA][CalculationType.UDI] = new DoubleArrayWrapper(new double[] { 100, 3000, 2000, 16 });
@@ -273,11 +279,16 @@ namespace DrasaVan.Tests
             room.LitAreas[CalculationType.PointInTime] = new DoubleArrayWrapper(new double[] { 12, 300 });
             room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SGA] = new DoubleArrayWrapper(new double[] { 0.4, 0.05 });
             room.LitAreas[CalculationType.SGA] = new DoubleArrayWrapper(new double[] { 0.02, 0.3, 2000, 8 });
-            foreach (var (type, reg) in new[] { (CalculationType.UDI, Regulations.EFA), (CalculationType.PointInTime, Regulations.NONE), (CalculationType.SGA, Regulations.EN17037) })
+            room.LitAreas[CalculationType.View] = new DoubleArrayWrapper(Enumerable.Range(1, 21).Select(i => i / 100.0).ToArray());
+            foreach (var (type, reg) in new[] { (CalculationType.UDI, Regulations.EFA), (CalculationType.PointInTime, Regulations.NONE), (CalculationType.SGA, Regulations.EN17037), (CalculationType.View, Regulations.EN17037) })
                 new DrasaVan.BusinessLayer.RoomBll(false).ClearResult(new List<Room> { room }, type, GROUPS.PROPOSED, reg, true, false);
-            Assert.Equal(-1, ((UDIEFAResultDetails)CalculationResults.GetInstance(CalculationType.UDI, Regulations.EFA).GetResults(room)).PassOrFail);
+            var udi = (UDIEFAResultDetails)CalculationResults.GetInstance(CalculationType.UDI, Regulations.EFA).GetResults(room);
+            Assert.Equal(new double[] { -1, -1 }, new double[] { udi.PassOrFail, udi.SpacePercentBelowTargetUDIa });
             Assert.Equal(-1, ((PointInTimeResultsDetails)CalculationResults.GetInstance(CalculationType.PointInTime).GetResults(room)).LitAreaPr);
             Assert.Equal(-1, ((SGAResultDetails)CalculationResults.GetInstance(CalculationType.SGA, Regulations.EN17037).GetResults(room)).Proposed);
+            var view = CalculationResults.GetInstance(CalculationType.View);
+            typeof(CalculationResults).GetField("textDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(view, new Text().GetTransparentProxy());
+            Assert.Equal("View HZA: Min:N/R Mid:N/R Max:N/R|OD: Min:N/R Mid:N/R Max:N/R|LS: Ground:N/R Landscape:N/R Sky:N/R|", view.GetResultLabel(room, new LabelDetails { proposed = true }));
         }
 
         [Fact]

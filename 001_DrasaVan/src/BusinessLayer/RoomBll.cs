@@ -258,7 +258,10 @@ namespace DrasaVan.BusinessLayer
             // 2 EN 17037, 4 BS EN 17037. A run clears its own regulation's, not another's. UDI, point-in-time and glare keep
             // their result in slot 0 (BS EN 17037 glare in 4) whatever the group, so a PROPOSED run (a self test) clears it as
             // a run of both groups does.
-            // A view run's proposed group also clears slot 16, the share ViewResults reads as run (written by that group only).
+            // A view run writes the horizontal angle shares (0 to 2) whatever the group, its group's layer and distance shares
+            // (odd slots 3 to 13 existing, even 4 to 14 proposed) and, for the proposed group only, the shares 15 to 19 (16 is
+            // the one ViewResults reads as run), as RayViewCalc lays them; they are cleared so (the area in 20 stays).
+            // UDI's slot 3, the share of the area below the target, is written with slot 0.
             int offset = calcType == CalculationType.DF ? (regulation == Regulations.EN17037 ? 2 : regulation == Regulations.BS_EN17037 ? 4 : 0) : calcType == CalculationType.SGA && regulation == Regulations.BS_EN17037 ? 4 : 0;
             bool anyGroup = group == GROUPS.BOTH || calcType == CalculationType.UDI || calcType == CalculationType.PointInTime || calcType == CalculationType.SGA;
             int sdaSlot = regulation == Regulations.LEED ? 3 : regulation == Regulations.EFA ? 4 : regulation == Regulations.BS_EN17037 ? 5 : regulation == Regulations.BREEAM ? 6 : 1;
@@ -266,6 +269,12 @@ namespace DrasaVan.BusinessLayer
             // (sDA slots 2 and 7, DF 6 per group), so it is cleared with it.
             int sdaMinSlot = sdaSlot == 1 || sdaSlot == 6 ? sdaSlot + 1 : -1;
             int minOffset = calcType == CalculationType.DF && regulation == Regulations.EN17037 ? 6 : -1;
+            // Into the daylight autonomy results (Helper.Results) the sDA post-processes write the median lux (EN 17037 4,
+            // BS EN 17037 11, BREEAM 18) or average lux (LEED 6, EFA 8) beside the lit area, and DI's the lux hours that
+            // DIBREEAMResults takes as run (0), the WLP hours (2) and the area averages and shares (12 to 17); the occupied
+            // hours and area stay, as in the climate factors.
+            int[] daSlots = calcType == CalculationType.DI ? new[] { 0, 2, 12, 13, 14, 15, 16, 17 } : calcType != CalculationType.SDA ? new int[0]
+                : new[] { regulation == Regulations.LEED ? 6 : regulation == Regulations.EFA ? 8 : regulation == Regulations.BS_EN17037 ? 11 : regulation == Regulations.BREEAM ? 18 : 4 };
             foreach (Room room in rooms)
             {
                 if (room.LitAreas != null && room.LitAreas.ContainsKey(calcType))
@@ -273,7 +282,7 @@ namespace DrasaVan.BusinessLayer
                     double[] result = room.LitAreas[calcType].Result;
                     for (int i = 0; i < result.Length; i++)
                     {
-                        if (calcType == CalculationType.SDA ? i == sdaSlot || i == sdaMinSlot : (i == arrIndex[4] + offset || (anyGroup && i == offset) || (minOffset > 0 && (i == arrIndex[4] + minOffset || (anyGroup && i == minOffset))) || (calcType == CalculationType.View && group != GROUPS.EXISTING && i == 16))) { result[i] = -1; }
+                        if (calcType == CalculationType.SDA ? i == sdaSlot || i == sdaMinSlot : (i == arrIndex[4] + offset || (anyGroup && i == offset) || (minOffset > 0 && (i == arrIndex[4] + minOffset || (anyGroup && i == minOffset))) || (calcType == CalculationType.View && (i < 3 || (i < 15 ? group == GROUPS.BOTH || i % 2 == (group == GROUPS.EXISTING ? 1 : 0) : group != GROUPS.EXISTING && i < 20))) || (calcType == CalculationType.UDI && i == 3))) { result[i] = -1; }
                     }
                 }
                 // The room's APSH is held in its sunlight hours, as APSHCalcHelper.SetRoomResults writes it.
@@ -292,8 +301,7 @@ namespace DrasaVan.BusinessLayer
                     if (group == GROUPS.PROPOSED || group == GROUPS.BOTH) { adf.Result[1] = -1; }
                     if (dfs == room.AverageDaylightFactor) { adf.Result[2] = -1; }
                 }
-                // Its daylight illuminance hours are held in its daylight autonomy results (DIBREEAMResults takes slot 0 as run).
-                if (calcType == CalculationType.DI && room.DaylightAutonomyResults != null) { room.DaylightAutonomyResults[0] = -1; }
+                foreach (int i in daSlots.Where(i => room.DaylightAutonomyResults != null && i < room.DaylightAutonomyResults.Length)) { room.DaylightAutonomyResults[i] = -1; }
                 ClearContourIds(room.ContourIds, arrIndex, clearHatch);
                 if (clearPrev) { ClearContourIds(room.PreContourIds, arrIndex, clearHatch); }
                 room.CalculationsInfo[calcType] = new string[] { DateTime.Now.ToString(), Helper.GetAssemblyVersion(), "" };
