@@ -5,6 +5,7 @@ using BridaNex;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.BusinessLayer.DiagramType;
+using DrasaVan.BusinessLayer.Settings;
 using System.ServiceModel.Channels;
 using System.IO;
 using System.Drawing;
@@ -209,6 +210,12 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
                 {
                     r.RoomType = kvp.Key;
                     r.RequiredADF = kvp.Value;
+                    // A stair type takes the stair working plane height and grid spacing, as the register pane gives it.
+                    if (RegisterSettings.IsAStairRoomType(r.RoomType))
+                    {
+                        r.WorkingPlaneHeights[Helper.CalculationType.ROL] = RegisterSettings.Instance.StairWorkingPlaneHeight;
+                        r.GridSpacing = RegisterSettings.Instance.StairGridSpacing;
+                    }
                     break;
                 }
             }
