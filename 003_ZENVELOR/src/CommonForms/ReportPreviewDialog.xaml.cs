@@ -170,7 +170,8 @@ namespace ZENVELOR.CommonForms
                     {
                         if (child is RadioButton radioButton)
                         {
-                            if (radioButton.Content.ToString().Equals(details.Calculation.ToString()))
+                            // The button's Tag holds its type; its Content is the display name ("Amenity", "PartO SM").
+                            if ((CalculationType)radioButton.Tag == details.Calculation)
                             {
                                 radioButton.IsChecked = true;
                                 found = true;
@@ -451,9 +452,13 @@ namespace ZENVELOR.CommonForms
                     case CalculationType.IDF_Sunlight:
                     case CalculationType.ADF:
                     case CalculationType.IADDb:
+                    case CalculationType.DF:
+                    case CalculationType.SE:
+                    case CalculationType.View:
+                    case CalculationType.PartO:
                     {
                         // These calculations need each room's windows loaded and sorted before the
-                        // report is created.
+                        // report is created, as the export loads them.
                         uiBase.RoomBll.GetWindows(rooms);
                         uiBase.RoomBll.Sort(rooms, ReportSettings.Instance.SortByAttributeOrderIndex);
 
@@ -470,12 +475,13 @@ namespace ZENVELOR.CommonForms
                     rooms.ForEach(r => uiBase.WindowBll.GetMinBoundingBox(r.Windows));
                 }
 
-                if (calcType == CalculationType.IDF_Daylight)
+                if (calcType == CalculationType.IDF_Daylight || calcType == CalculationType.ADF)
                 {
                     var c = uiBase.RoomBll.GetWindowsBelowArea(rooms, uiBase.WindowBll);
 
-                    // Any window whose below area fails stops the whole report.
-                    if (c > 0)
+                    // Any window whose below area fails stops the whole report; an ADF window that
+                    // fails counts as wholly above the working plane, as in the export.
+                    if (c > 0 && calcType == CalculationType.IDF_Daylight)
                         throw new Exception($"Could not get below area for {c} windows. See log file for details.");
 
                     foreach (var r in rooms)
@@ -700,8 +706,7 @@ namespace ZENVELOR.CommonForms
             ZENVELORBase otherUIBase = null;
             try
             {
-                // Read before the branch because the room-group check below uses it in both modes;
-                // a null group name in selection mode would throw there.
+                // Read before the branch because the room-group check below uses it.
                 string groupName = _reportVM.SelectedCalculationTypeGroup;
                 List<Window> wins;
 
@@ -729,17 +734,22 @@ namespace ZENVELOR.CommonForms
                     {
                         ToggleUIBaseEvent(otherUIBase, true);
                     }
-                    wins = getEntityObj.GetWindows(groupName, calcType, DrasaVan.DataAccessLayer.Framework.Point3D.Zero, false, false, sortByAttributeOrderIndex: ReportSettings.Instance.SortByAttributeOrderIndex);
+                    wins = getEntityObj.GetWindows(groupName, calcType, DrasaVan.DataAccessLayer.Framework.Point3D.Zero, false, false, true, ReportSettings.Instance.SortByAttributeOrderIndex);
                 }
 
-                // Windows from room groups are not linked to rooms again here.
-                if (!groupName.StartsWith("RG_"))
+                // Windows from room groups are not linked to rooms again here; picked windows come
+                // without rooms, so they are linked whatever group the list shows (the export links
+                // them with room sunlight on, the default).
+                if (_reportVM.SelectedEntityTypeModeIndex == 1 || !groupName.StartsWith("RG_"))
                 {
                     uiBase.WindowBll.SetRoom(uiBase.RoomBll, wins);
                     WarnWindowWithNoRoomAttached(wins);
                 }
                 
                 WarnNamesMissingFromList(wins.ToList().Cast<ComputableEntity>().ToList(), uiBase.WindowBll.WinIdsSortRef, nameof(Window));
+                // Picked windows are sorted as the export sorts them; a group's come sorted from GetWindows.
+                if (_reportVM.SelectedEntityTypeModeIndex == 1)
+                    uiBase.WindowBll.Sort(wins, ReportSettings.Instance.SortByAttributeOrderIndex);
 
                 return wins;
             }

@@ -280,6 +280,14 @@ namespace SelteVel.Reports
             HideColumns(curReportColumns);
         }
 
+        protected override void DefineVIEW_BREEAMColumnHeaders()
+        {
+            ReportColumnVisibility curReportColumns = ReportSettings.Instance.ColumnsVisibility.Where(x => x.Regulations == Helper.Regulations.BREEAM &&
+                x.CalculationType == Helper.CalculationType.View).FirstOrDefault();
+            base.DefineVIEW_BREEAMColumnHeaders();
+            HideColumns(curReportColumns);
+        }
+
         /// <summary>
         /// Point in Time has no base definition. It always uses the BS EN 17037 header set and the
         /// IESNA visibility entry.
