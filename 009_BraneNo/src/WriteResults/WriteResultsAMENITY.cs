@@ -150,6 +150,7 @@ namespace BraneNo.WriteResults
                     // The group's earlier ids are dropped, as DrawRoomContours drops them, so the
                     // slot lists only the bands drawn now (the next clear deletes them).
                     r.ContourIds[indx1].Ids.Clear();
+                    double litArea = r.LitAreas[calcType].Result[indx[4]];
 
                     // amenity could be a window - OR;E
                     List<ResultDetails> results = null;
@@ -268,6 +269,11 @@ namespace BraneNo.WriteResults
                             Events.OnBLLError(null, errorLog);
                         }
                     }
+                    // Each band's walk writes its area into the group's lit-area slot; an amenity none of whose
+                    // points was calculated (the engine's error list) keeps its cleared -1, as the writer without
+                    // banding and the Revit writer keep it.
+                    if (r.AreaGridPoints.All(p => p.Results[indx[4]] < 0))
+                        r.LitAreas[calcType].Result[indx[4]] = litArea;
 
                     // really slow program down
                     Events.OnReportProgress(this, null);
