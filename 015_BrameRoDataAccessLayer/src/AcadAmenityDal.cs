@@ -130,8 +130,9 @@ namespace BrameRo.DataAccessLayer
                         }
                     }
 
-                    // After the XData is gone, the four stored value records are removed from the
-                    // extension dictionary, leaving the dictionary itself in place.
+                    // After the XData is gone, the four stored value records and the calculation
+                    // info are removed from the extension dictionary, leaving the dictionary itself
+                    // in place.
                     var dicId = ent.ExtensionDictionary;
                     if (!dicId.IsNull)
                     {
@@ -161,6 +162,12 @@ namespace BrameRo.DataAccessLayer
                             {
                                 extDic.UpgradeOpen();
                                 extDic.Remove(RoomDictionaryKeys.PolyValues);
+                            }
+
+                            if (extDic.Contains(RoomDictionaryKeys.CalcValues))
+                            {
+                                extDic.UpgradeOpen();
+                                extDic.Remove(RoomDictionaryKeys.CalcValues);
                             }
 
                             extDic.Dispose();

@@ -517,9 +517,8 @@ namespace ZENVELOR.CommonForms.ViewModel
         }
 
         /// <summary>
-        /// Layers are matched by substring. A layer is removed when it contains "_Facade" and any
-        /// given facade name. For example, the name "A1" also matches a layer that contains
-        /// "A10_Facade".
+        /// A layer is removed when it contains "_Facade" and starts with a given facade name and
+        /// "_", as the writer names its layers ("<facade>_<type>_<group>_Facade").
         /// </summary>
         protected virtual void ClearResult(List<string> facadeNames)
         {
@@ -532,7 +531,7 @@ namespace ZENVELOR.CommonForms.ViewModel
                 var layerNames = _uiBase.EntityBll.GetAllLayerNames(_conn);
                 foreach (var layer in layerNames)
                 {
-                    if (facadeNames.Any(layer.Contains) && layer.Contains("_Facade"))
+                    if (facadeNames.Any(name => layer.StartsWith(name + "_")) && layer.Contains("_Facade"))
                     {
                         var tmp = _uiBase.EntityBll.GetEntitiesByLayer(layer, _conn);
                         if (tmp.HasElement())
