@@ -223,6 +223,10 @@ namespace BraneNo.WriteResults
                                     }
                                 }
                             }
+                            // After the last band, the group's lit area is walked at the criterion's minutes, as the engine's
+                            // contour without banding gives it, not left at the last band's.
+                            if (resultVal + increment > max)
+                                roomBll.CalculateContourWithoutRefinment(r, roomBll.GetCalculationFactor(calcType) - 0.001, calcType, group);
 
                             // When banding is not reported, faces are still drawn but no area is
                             // recorded.
@@ -269,7 +273,7 @@ namespace BraneNo.WriteResults
                             Events.OnBLLError(null, errorLog);
                         }
                     }
-                    // Each band's walk writes its area into the group's lit-area slot; an amenity none of whose
+                    // The walks write their areas into the group's lit-area slot; an amenity none of whose
                     // points was calculated (the engine's error list) keeps its cleared -1, as the writer without
                     // banding and the Revit writer keep it.
                     if (r.AreaGridPoints.All(p => p.Results[indx[4]] < 0))

@@ -455,6 +455,9 @@ namespace BraneNo.WriteResults
                     // The group's earlier ids are dropped, as DrawRoomContours drops them, so the
                     // slot lists only the bands drawn now (the next clear deletes them).
                     room.ContourIds[groupAreaIdIndex].Ids.Clear();
+                    // Each band's walk writes its area into the group's lit-area slot; the room keeps the engine's, walked
+                    // at the criterion's factor, as it does without banding.
+                    double litArea = room.LitAreas[calcType].Result[Room.GetContourArrayIndex(calcType, group)[4]];
 
                     // decimal is used so repeated steps like 0.1 add exactly and the last
                     // threshold is still reached.
@@ -509,6 +512,7 @@ namespace BraneNo.WriteResults
                         }
 
                     }
+                    room.LitAreas[calcType].Result[Room.GetContourArrayIndex(calcType, group)[4]] = litArea;
 
                     Events.OnReportProgress(this, null);
                 }
