@@ -292,6 +292,23 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void ExistingUdiAndGlareRunsClearTheValueBesideTheirResult()
+        {
+            // The UDI and glare post-processes write the minimum UDI and the mean DGP beside the result whatever the group
+            // (slot 1). Preparing a run of the existing group alone cleared the result but not these (slot 1 is the proposed
+            // group's): a room whose run then fails read the earlier run's Min UDI and Avg DGP beside N/R (CSV, Excel).
+            var room = NewRoom();
+            room.ClimateCalcFactors[Regulations.EFA][CalculationType.UDI] = new DoubleArrayWrapper(new double[] { 100, 3000, 2000, 16 });
+            room.LitAreas[CalculationType.UDI] = new DoubleArrayWrapper(new double[] { 0.8, 0.5, 2000, 0.1 });
+            room.ClimateCalcFactors[Regulations.EN17037][CalculationType.SGA] = new DoubleArrayWrapper(new double[] { 0.4, 0.05 });
+            room.LitAreas[CalculationType.SGA] = new DoubleArrayWrapper(new double[] { 0.02, 0.3, 2000, 8 });
+            foreach (var (type, reg) in new[] { (CalculationType.UDI, Regulations.EFA), (CalculationType.SGA, Regulations.EN17037) })
+                new DrasaVan.BusinessLayer.RoomBll(false).ClearResult(new List<Room> { room }, type, GROUPS.EXISTING, reg, true, false);
+            Assert.Equal(-1, ((UDIEFAResultDetails)CalculationResults.GetInstance(CalculationType.UDI, Regulations.EFA).GetResults(room)).MinUDIaEFA);
+            Assert.Equal(-1, ((SGAResultDetails)CalculationResults.GetInstance(CalculationType.SGA, Regulations.EN17037).GetResults(room)).AvgDGPs);
+        }
+
+        [Fact]
         public void En17037Df_RooflitRoomNeedsItsAreaShare()
         {
             // The DF EN 17037 report sheet (DefaultReport.CreateDF) reads each room through these results.

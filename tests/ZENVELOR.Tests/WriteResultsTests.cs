@@ -482,6 +482,45 @@ namespace ZENVELOR.Tests
             Assert.Equal((System.Drawing.Color.FromName(north).ToArgb(), System.Drawing.Color.FromName(south).ToArgb()), ResultImagePixels(ui, type, GROUPS.EXISTING));
         }
 
+        // A run of both groups (the EXISTING scene's block as the PROPOSED scene too) stores the UDI and sDA of a run of one:
+        // the grid's one set of values, which the post-process and the scaling change in place, was drawn again for the
+        // proposed group after the existing one (UDI 600 % for 60 %, sDA 0 % of the area for 50 %).
+        [Theory]
+        [InlineData(CalculationType.UDI, Regulations.EFA, 0, 0.6)]
+        [InlineData(CalculationType.SDA, Regulations.EN17037, 1, 6)]
+        public void WriteResult_stores_the_UDI_and_sDA_of_a_run_of_both_groups_as_of_one(CalculationType type, Regulations regulation, int slot, double expected)
+        {
+            var ui = Ui();
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
+            var existing = ui.GroupBll.GetEntities("EXISTING").ToList();
+            ui.GroupBll.Add("PROPOSED", existing, false);
+            ConvertToRadiance(ui);
+            UseOneDayWeatherFile();
+            InstallDravoVanBehindAWall();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            var service = new Service(ui);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.BOTH, "RG_R1", true,
+                new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
+            var sd = service.Sent;
+            // The engine's counts over 10 occupied hours (UDI: in range 9 and 3) or 4000 (sDA: at the target 3000 and 1000).
+            var room = sd.Rooms.Single();
+            if (type == CalculationType.UDI) room.LitAreas[type].Result[2] = 10;
+            else room.DaylightAutonomyResults[(int)BridaNex.Helper.Results.Total_annual_hours] = 4000;
+            room.AreaGridPoints.ForEach(gp => gp.Results = type == CalculationType.UDI ? (gp.Point.Y > 1.5 ? new double[] { 1, 9, 0 } : new double[] { 7, 3, 0 })
+                : new double[] { gp.Point.Y > 1.5 ? 3000 : 1000, 0, 250 });
+            sd.IsComplete = true;
+            service.JobDone(sd);
+            timer.Dispose();
+            ui.GroupBll.Delete("PROPOSED");
+            ui.GroupBll.Update("EXISTING", existing, false);
+            ConvertToRadiance(ui);
+
+            Assert.Equal(expected, ui.RoomBll.GetAll().Single(r => r.Name == "R1").LitAreas[type].Result[slot], 6);
+        }
+
         // Unregistered and registered again (SELLARIOModify, then SELLARIORegister or SOLMBS): a room drawn anew under
         // the reference of one that was unregistered gets its own grid for the DF/sDA/View/ROLDF calculations (GetDF and
         // its siblings read the room meshes cached under the room's reference): R8 4 x 3 m, then a 4 x 6 m R8, 24 m2.

@@ -261,7 +261,8 @@ namespace DrasaVan.BusinessLayer
             // A view run writes the horizontal angle shares (0 to 2) whatever the group, its group's layer and distance shares
             // (odd slots 3 to 13 existing, even 4 to 14 proposed) and, for the proposed group only, the shares 15 to 19 (16 is
             // the one ViewResults reads as run), as RayViewCalc lays them; they are cleared so (the area in 20 stays).
-            // UDI's slot 3, the share of the area below the target, is written with slot 0.
+            // UDI's slot 3, the share of the area below the target, is written with slot 0, and UDI's minimum and glare's mean
+            // DGP beside the result (slot 1, BS EN 17037 glare 5) whatever the group.
             int offset = calcType == CalculationType.DF ? (regulation == Regulations.EN17037 ? 2 : regulation == Regulations.BS_EN17037 ? 4 : 0) : calcType == CalculationType.SGA && regulation == Regulations.BS_EN17037 ? 4 : 0;
             bool anyGroup = group == GROUPS.BOTH || calcType == CalculationType.UDI || calcType == CalculationType.PointInTime || calcType == CalculationType.SGA;
             int sdaSlot = regulation == Regulations.LEED ? 3 : regulation == Regulations.EFA ? 4 : regulation == Regulations.BS_EN17037 ? 5 : regulation == Regulations.BREEAM ? 6 : 1;
@@ -282,7 +283,7 @@ namespace DrasaVan.BusinessLayer
                     double[] result = room.LitAreas[calcType].Result;
                     for (int i = 0; i < result.Length; i++)
                     {
-                        if (calcType == CalculationType.SDA ? i == sdaSlot || i == sdaMinSlot : (i == arrIndex[4] + offset || (anyGroup && i == offset) || (minOffset > 0 && (i == arrIndex[4] + minOffset || (anyGroup && i == minOffset))) || (calcType == CalculationType.View && (i < 3 || (i < 15 ? group == GROUPS.BOTH || i % 2 == (group == GROUPS.EXISTING ? 1 : 0) : group != GROUPS.EXISTING && i < 20))) || (calcType == CalculationType.UDI && i == 3))) { result[i] = -1; }
+                        if (calcType == CalculationType.SDA ? i == sdaSlot || i == sdaMinSlot : (i == arrIndex[4] + offset || (anyGroup && i == offset) || (minOffset > 0 && (i == arrIndex[4] + minOffset || (anyGroup && i == minOffset))) || (calcType == CalculationType.View && (i < 3 || (i < 15 ? group == GROUPS.BOTH || i % 2 == (group == GROUPS.EXISTING ? 1 : 0) : group != GROUPS.EXISTING && i < 20))) || (calcType == CalculationType.UDI && (i == 1 || i == 3)) || (calcType == CalculationType.SGA && i == offset + 1))) { result[i] = -1; }
                     }
                 }
                 // The room's APSH is held in its sunlight hours, as APSHCalcHelper.SetRoomResults writes it.

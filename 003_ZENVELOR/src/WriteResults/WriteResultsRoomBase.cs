@@ -466,7 +466,14 @@ namespace ZENVELOR.WriteResults
                 serviceDetails.RenderingGroups.Contains(GROUPS.PROPOSED))
             {
                 this.hasBoth = true;
+                // The sDA and UDI grids hold one set of values for either group, which their post-processes and the scaling
+                // change in place as a group is drawn: the proposed group starts from the engine's values, as a run of it
+                // alone does.
+                bool oneSet = serviceDetails.Calc_Type == CalculationType.SDA || serviceDetails.Calc_Type == CalculationType.UDI;
+                var gridPoints = oneSet ? serviceDetails.Rooms.SelectMany(r => r.AreaGridPoints).ToList() : new List<GridPoint>();
+                var engineResults = gridPoints.Select(gp => (double[])gp.Results?.Clone()).ToList();
                 this.DrawResults(serviceDetails, GROUPS.EXISTING);
+                for (int i = 0; i < gridPoints.Count; i++) { gridPoints[i].Results = engineResults[i]; }
                 this.DrawResults(serviceDetails, GROUPS.PROPOSED);
             }
             else if (serviceDetails.RenderingGroups.Contains(GROUPS.PROPOSED))
