@@ -185,10 +185,9 @@ namespace ZallaRia.DataAccessLayer
                             // DateTime.MinValue instead of failing the read.
                             DateTime.TryParseExact(transformData[i + 1], dateTimeFormat, System.Globalization.CultureInfo.InvariantCulture, System.Globalization.DateTimeStyles.None, out DateTime dateTime);
                             string[] points = transformData[i + 2].Split(' ');
-                            // double.Parse uses the current culture, so the point text must use
-                            // the same decimal separator that Point3D.ToString produced when it
-                            // was written.
-                            var transPoint = new Point3D(double.Parse(points[0]), double.Parse(points[1]), double.Parse(points[2]));
+                            // The point is written in the invariant culture: a decimal comma would
+                            // split it at the commas that join the fields.
+                            var transPoint = new Point3D(double.Parse(points[0], System.Globalization.CultureInfo.InvariantCulture), double.Parse(points[1], System.Globalization.CultureInfo.InvariantCulture), double.Parse(points[2], System.Globalization.CultureInfo.InvariantCulture));
                             bool AddedByUser = bool.Parse(transformData[i + 3]);
                             acaduserData.TranslationsHistory.Add(new TranslationDetails(transPoint, Version, dateTime, AddedByUser));
                         }
@@ -223,7 +222,7 @@ namespace ZallaRia.DataAccessLayer
                 {
                     listData.Add(item.Version);
                     listData.Add(item.Datetime.ToString(dateTimeFormat, System.Globalization.CultureInfo.InvariantCulture));
-                    listData.Add(item.TranslationPoint.ToString());
+                    listData.Add(string.Format(System.Globalization.CultureInfo.InvariantCulture, "{0} {1} {2}", item.TranslationPoint.X, item.TranslationPoint.Y, item.TranslationPoint.Z));
                     listData.Add(item.AddedByUser.ToString());
                 }
                 stringList = new Dictionary<string, string>();

@@ -1185,6 +1185,31 @@ namespace SelreVel.Tests
             ProjectDetails.Update();
         }
 
+        // A model in large coordinates: the shift its first conversion stores against the document (the translation
+        // history the project settings show, one text in the Revit data storage) is read back by the next one. In a
+        // culture writing decimal commas the point's commas split the stored text, so the next read threw and every
+        // later conversion and calculation of the document failed (AutoCAD keeps each value apart).
+        [Fact]
+        public void TranslationPoint_StoredInACommaDecimalCulture_ReadsBack()
+        {
+            var (culture, kept) = (System.Globalization.CultureInfo.CurrentCulture, Ui.EntityBll.DocumentUserData);
+            var sample = new Point3D(512000.5, 186000.25, 3);
+            Point3D stored = null, readBack = null;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                new EventHandlerObject().Raise(() => { stored = Ui.GetTranslationPoint(sample); readBack = Ui.GetTranslationPoint(sample); }, true);
+                App.RaiseIdling();
+                Assert.Equal((512000.5, 186000.25, stored.Z), (readBack.X, readBack.Y, readBack.Z));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+                new EventHandlerObject().Raise(() => { Ui.EntityBll.DocumentUserData = kept ?? new ModelUserData(); }, true);
+                App.RaiseIdling();
+            }
+        }
+
         // A settings colour button (report colours, legend text colour) whose colour dialog is cancelled keeps its
         // colour, the one the settings' OK saves: a Revit button holds it as its back colour, which the cancelled
         // dialog's Empty colour turned to the default grey.
