@@ -358,7 +358,8 @@ namespace ZENVELOR.Tests
         // calculation dialog and GetAPSH prepare them) and the export hands the CSV writers that window,
         // which they take as given (they gather a room's windows only with room sunlight on, so the room
         // the export handed them left the report with its headers only): W1's existing VSC (30) and
-        // annual APSH (40 summer + 7 winter hours = 47). A DD run on a picked room (R1, 4 x 3 = 12 m2) in the same run
+        // annual APSH (40 summer + 7 winter hours = 47), on its room R1 as a window group's row gives it
+        // (the picked window was linked to its room only with room sunlight on: "No Room"). A DD run on a picked room (R1, 4 x 3 = 12 m2) in the same run
         // and regulation keeps its own pick: stored under the room key as the windows were, it replaced them, the
         // window export cast R1 to a window and threw, and neither report was written.
         [Theory]
@@ -404,7 +405,7 @@ namespace ZENVELOR.Tests
             ReportSettings.Instance.CsvReport = false;
             ReportSettings.Instance.CalcRoomSunlights = true;
             var csv = File.ReadAllText(Path.Combine(ui.EntityBll.DocumentJobFolder, "Reports", $"{ui.EntityBll.ModelName}-{name}.csv"));
-            Assert.Matches($",W1,[^\\n]*,{expected},", csv);
+            Assert.Matches($",R1,,Residential,,W1,[^\\n]*,{expected},", csv);
             Assert.Contains(",R1,,Residential,,12.000000,", File.ReadAllText(dd));
         }
 

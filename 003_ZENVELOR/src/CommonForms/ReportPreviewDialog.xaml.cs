@@ -738,8 +738,8 @@ namespace ZENVELOR.CommonForms
                 }
 
                 // Windows from room groups are not linked to rooms again here; picked windows come
-                // without rooms, so they are linked whatever group the list shows (the export links
-                // them with room sunlight on, the default).
+                // without rooms, so they are linked whatever group the list shows (as the export
+                // links them).
                 if (_reportVM.SelectedEntityTypeModeIndex == 1 || !groupName.StartsWith("RG_"))
                 {
                     uiBase.WindowBll.SetRoom(uiBase.RoomBll, wins);

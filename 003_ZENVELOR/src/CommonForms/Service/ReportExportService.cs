@@ -691,6 +691,12 @@ namespace ZENVELOR.CommonForms.Service
                 if (groupName == SelectedItem)
                 {
                     uiBase.WindowBll.Sort(windows, sortIndex);
+                    // Without room sunlight they are linked to their rooms after sorting, as a
+                    // group's windows are (GetEntityBase.GetWindows).
+                    if (!ReportSettings.Instance.CalcRoomSunlights)
+                    {
+                        uiBase.WindowBll.SetRoom(uiBase.RoomBll, windows, null, true);
+                    }
                 }
                 return windows;
             }
