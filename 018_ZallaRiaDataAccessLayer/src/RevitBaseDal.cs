@@ -785,8 +785,9 @@ namespace ZallaRia.DataAccessLayer
             return returnEnt;
         }
         /// <summary>
-        /// Falls back to the host document when the id is not registered under the given link, so a
-        /// linked id not found in the map resolves against the host model.
+        /// A host id (no link: -1, or 0 when unset) is read in the host document, a linked id in its
+        /// link; one whose link is not loaded (or no longer holds it) gives null, not the host's
+        /// element of the same id.
         /// </summary>
         public Element GetComputableEntityElement(ElementId elementId, long linkedModelElementId, Dictionary<long, LinkedModelInfo> linkedModelEntitiesById)
         {
@@ -800,7 +801,7 @@ namespace ZallaRia.DataAccessLayer
                 if (value.LinkedEntities.Contains(elementLongId))
                     return value.Document.GetElement(elementId);
             }
-            return document.GetElement(elementId);
+            return linkedModelElementId > 0 ? null : document.GetElement(elementId);
         }
         /// <summary>
         /// Only rooms with a non-blank department value count, compared without regard to case. The

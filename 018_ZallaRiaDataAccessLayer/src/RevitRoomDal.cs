@@ -796,8 +796,10 @@ namespace ZallaRia.DataAccessLayer
                 try
                 {
                     // This sets the linked-model id on the room's own ID objects, so the stored
-                    // WinIds carry it afterwards.
-                    winId.NativeObject = room.LinkedModelId;
+                    // WinIds carry it afterwards; an id stored with its link (a window of another
+                    // document) keeps it.
+                    if (!(winId.NativeObject is long))
+                        winId.NativeObject = room.LinkedModelId;
                     Window win = winDal.SelectBy(winId);
                     if (win != null)
                     {

@@ -919,6 +919,74 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal("101", Assert.Single(windows).Room?.Name);
         }
 
+        // Modify rooms pane, Attach Window (windows overridden) with a window picked in a link placed 100 ft east: the house's
+        // room 101 stored with the link's W1 reads it back from the link, where the house's own W1 has the same element id (the
+        // stored id lost its link, so the room came back with the house's W1 in its window list and calculations).
+        [Fact]
+        public void ARoomsAttachedWindowOfALinkIsReadBackFromTheLink()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "attblock.txt"), house.Select(l => l.Replace("house.rvt", "attblock.rvt")));
+            File.WriteAllLines(Path.Combine(dir, "atthost.txt"), house.Select(l => l.Replace("house.rvt", "atthost.rvt")).Concat(new[] { "Link 60 file=attblock.txt origin=100,0,0" }));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "atthost.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            var room = new Room { Id = Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms").Single(id => !(id.NativeObject as Room).IsFromLinkedModel) };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            foreach (var id in Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Windows").Where(id => (id.NativeObject as Window).Name == "W1"))
+                Assert.True(Dal<IWindowDal>("Window").Insert(new Window { Id = id, IsFromLinkedModel = (id.NativeObject as Window).IsFromLinkedModel, LinkedModelId = (id.NativeObject as Window).LinkedModelId }, conn));
+            conn.CommitTransaction();
+            Directory.Delete(dir, true);
+            var rooms = new DrasaVan.BusinessLayer.RoomBll();
+            var attached = rooms.GetAll().Single();
+            attached.OverrideAttachedWindows = true;
+            attached.Windows = new DrasaVan.BusinessLayer.WindowBll().GetAll().Where(w => w.IsFromLinkedModel).ToList();
+            conn.StartTransaction();
+            Dal<IRoomDal>("Room").Update(attached, conn);
+            conn.CommitTransaction();
+
+            var read = rooms.GetAll().Single();
+            rooms.GetWindows(read);
+            Assert.Equal(60, Assert.Single(read.Windows).LinkedModelId);
+        }
+
+        // A room group of the house's room 101 and a link's room 201 (element 30 in both documents) read, as the calculation and
+        // the reports read it, while the link is unloaded (Revit keeps its instance, without its document): the group gives
+        // room 101 once (the linked room was looked for in the host, so the house's room came twice, with the linked room's
+        // stored results, and was calculated and reported twice).
+        [Fact]
+        public void ARoomGroupLeavesOutTheRoomOfAnUnloadedLink()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "unlblock.txt"), house.Select(l => l.Replace("house.rvt", "unlblock.rvt").Replace("number=101", "number=201")));
+            File.WriteAllLines(Path.Combine(dir, "unlhost.txt"), house.Select(l => l.Replace("house.rvt", "unlhost.rvt")).Concat(new[] { "Link 60 file=unlblock.txt origin=100,0,0" }));
+            var hostDoc = uiApp.OpenAndActivateDocument(Path.Combine(dir, "unlhost.txt")).Document;
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            conn.StartTransaction();
+            foreach (var id in Dal<IEntityDal>("Entity").SelectEntitiesByLayer("Rooms"))
+            {
+                var room = new Room { Id = id, IsFromLinkedModel = (id.NativeObject as Room).IsFromLinkedModel, LinkedModelId = (id.NativeObject as Room).LinkedModelId };
+                room.LoadDefaultValues();
+                Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            }
+            new DrasaVan.BusinessLayer.GroupBll().Add("RG_Unl", Dal<IRoomDal>("Room").SelectAll().Select(r => r.Id).ToList());
+            conn.CommitTransaction();
+            Directory.Delete(dir, true);
+            typeof(RevitLinkInstance).GetField("linkDocument", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(hostDoc.GetElement(new ElementId(60)), null);
+            ZallaRia.DataAccessLayer.RevitHelper.ResetEntityCachedValues();
+
+            Assert.Equal(new[] { "101" }, new DrasaVan.BusinessLayer.RoomBll().GetBy("RG_Unl").Select(r => r.Name));
+        }
+
         // Analysis results with texture results off (WriteResultsClimate / WriteResultsAMENITY -> FacadeBll.InsertMeshes) for
         // a room and an amenity (its floor) of a linked model placed 100 ft east: each mesh, its id carrying the link as the
         // writers set it, goes on the linked room's floor face or the amenity's face in its level's plan view, the value at

@@ -577,7 +577,8 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 
 		/// <summary>
 		/// WinIds is null when no ids are stored or the string is blank, and a list otherwise.
-		/// Blank and non-numeric entries are skipped, and the HashSet drops duplicate ids.
+		/// Blank and non-numeric entries are skipped, and the HashSet drops duplicate ids. An id
+		/// stored with its link ("60:1234") keeps the link in its NativeObject.
 		/// </summary>
 		private void WrapWindowIds(Room r, IDictionary<string,string> stringMap)
 		{
@@ -599,10 +600,13 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					if(string.IsNullOrWhiteSpace(winId))
 						continue;
 
-					if(!long.TryParse(winId, out var id))
+					var linkAndId = winId.Split(':');
+					if(!long.TryParse(linkAndId[linkAndId.Length - 1], out var id))
 						continue;
 
 					var sellarioWinId = WrapId(RevitBaseDal.RevitVersionHandler.CreateElementId(id));
+					if (linkAndId.Length == 2 && long.TryParse(linkAndId[0], out var link))
+						sellarioWinId.NativeObject = link;
 					ids.Add(sellarioWinId);
 				}
 
@@ -867,17 +871,29 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 				r.Windows.ForEach(w => { r.WinIds.Add(w.Id); });
 
 				// The ids are stored as element id numbers joined by commas, and duplicates are
-				// removed, e.g. "1234,5678".
-				HashSet<long> ids = new HashSet<long>();
-				r.WinIds.ForEach(id => { ids.Add(RevitBaseDal.RevitVersionHandler.GetElementIdAsLongValue(id.SessionId as ElementId)); });
+				// removed, e.g. "1234,5678"; a window of another document than the room's (a link,
+				// or the host for a linked room) takes its link before its id, e.g. "60:1234".
+				HashSet<string> ids = new HashSet<string>();
+				r.Windows.ForEach(w => { ids.Add(WriteWindowId(r, w.Id, w.IsFromLinkedModel ? w.LinkedModelId : -1)); });
 
 				winIdsString = string.Join(",", ids);
 			}
 			// A room loaded without its windows (a pick, as the unit names take) keeps the overridden ids it was stored with.
 			else if (r.Windows.HasNoElement() && r.WinIds.HasElement())
-				winIdsString = string.Join(",", new HashSet<long>(r.WinIds.Select(id => RevitBaseDal.RevitVersionHandler.GetElementIdAsLongValue(id.SessionId as ElementId))));
+				winIdsString = string.Join(",", new HashSet<string>(r.WinIds.Select(id => WriteWindowId(r, id, id.NativeObject as long?))));
 
 			stringMap.Add("WindowIds", winIdsString);
+		}
+
+		/// <summary>
+		/// An attached window's stored id: its element id, after its link ("60:1234") when the
+		/// window is of another document than the room's (-1 for the host; null for the room's).
+		/// </summary>
+		private static string WriteWindowId(Room r, ID id, long? windowLinkedModelId)
+		{
+			var elementId = RevitBaseDal.RevitVersionHandler.GetElementIdAsLongValue(id.SessionId as ElementId);
+			var roomLinkedModelId = r.IsFromLinkedModel ? r.LinkedModelId : -1;
+			return windowLinkedModelId == null || windowLinkedModelId == roomLinkedModelId ? $"{elementId}" : $"{windowLinkedModelId}:{elementId}";
 		}
 
 		/// <summary>
