@@ -1104,10 +1104,10 @@ namespace SelteVel.Reports
             {
                 List<Room> buildingRoomList = buildingRooms.ToList();
 
-                string buildingName = buildingRoomList[0].BuildingName;
+                string buildingName = new string(buildingRoomList[0].BuildingName.Take(31).ToArray());
 
-                // The copy is named after the building. The chart ranges later quote this name as
-                // the sheet name.
+                // The copy is named after the building, cut to the 31 characters a sheet name holds.
+                // The chart ranges later quote this name as the sheet name.
                 int sheetIndex = excelGenerator.DuplicateSheet("Room by Room Report", buildingName);
                 excelGenerator.SetupNewSheet(sheetIndex, 1);
                 validSheetIndex.Add(sheetIndex);

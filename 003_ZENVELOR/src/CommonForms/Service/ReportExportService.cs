@@ -715,9 +715,9 @@ namespace ZENVELOR.CommonForms.Service
 
         void WarnNamesMissingFromList(List<ComputableEntity> entities, List<string> idSortRef, string entityType)
         {
-            // After the first floor warning, checkMissingNames stays false, so later lists are
-            // neither checked nor added to the sort lists.
-            if (!checkMissingNames || entities.HasNoElement())
+            // After the first floor warning, checkMissingNames stays false, so later lists still
+            // add their missing names to the sort lists but warn no more.
+            if (entities.HasNoElement())
             {
                 return;
             }
@@ -755,7 +755,7 @@ namespace ZENVELOR.CommonForms.Service
                     }
                 }
 
-                if (autocadFloorNames.Count > 0)
+                if (autocadFloorNames.Count > 0 && checkMissingNames)
                 {
                     autocadFloorNames.ToList().ForEach(n => Helper.Logger.Log($"Floor name {n} is missing from the list"));
                     var message = string.Empty;
