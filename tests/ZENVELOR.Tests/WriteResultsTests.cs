@@ -807,6 +807,30 @@ namespace ZENVELOR.Tests
             ConvertToRadiance(ui);
         }
 
+        // Calculation errors of two tasks of one type in a run (two VSC tasks on WG_W1, as a script may hold): the service
+        // lists W1 as failed for the first task and nothing for the second; the type's error group, which the first
+        // task's status names, still holds W1 (each write rebuilt it from its own task's errors, so it was gone).
+        [Fact]
+        public void The_error_group_keeps_the_errors_of_an_earlier_task_of_the_type_in_the_run()
+        {
+            var ui = Ui();
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
+            converter.ConvertModel(false, false, ui.GetTranslationPoint());
+            ui.GroupBll.Add("WG_W1", new List<ID> { ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities()[1] }, false);
+            var w = ui.WindowBll.GetAll().Single(x => x.Name == "W1");
+            var sky = w.SkyComponents.ToArray();
+            var service = new Service(ui);
+            var info = new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true);
+            service.RunTasks(new[] { 0, 1 }.Select(i => service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "WG_W1", true, info, RenderingMethod.CPU, false, Regulations.BR209)).ToList());
+            service.SentAll[0].EntityErrorList = service.SentAll[0].Windows.ToList<ComputableEntity>();
+            foreach (var sd in service.SentAll.ToList()) { sd.Windows.Single().SkyComponents[0] = 31; sd.IsComplete = true; service.JobDone(sd); }
+            Assert.Equal(w.Face.Id.HandleId, Assert.Single(ui.GroupBll.GetEntities("VSC_CalculationErrors")).HandleId);
+            // W1's VSC back for the other tests.
+            w.SkyComponents = sky;
+            ui.WindowBll.WriteResults(new List<Window> { w }, CalculationType.VSC, Regulations.BRE, false);
+        }
+
         // The run's check that the rooms' windows are in a converted group (the conversion takes a window in either
         // the PROPOSED or the SURROUNDING group): an SE task on R1, whose window W1 is in the SURROUNDING group, runs
         // without the "not in Proposed or Surrounding group" warning.

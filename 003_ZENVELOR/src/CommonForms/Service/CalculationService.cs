@@ -1029,8 +1029,8 @@ namespace ZENVELOR.CommonForms.Service
       {
         var taskdetailsRow=this.tasksList[serviceDetails.Id];
         var errorEntitiesGroup=$"{taskdetailsRow.CalculationType}_CalculationErrors";
-        // The error group from an earlier run of this calculation type is removed before it is
-        // rebuilt.
+        // The error group is rebuilt from the errors of this run's tasks of the calculation type,
+        // so an earlier run's are dropped and an earlier task's of this run are kept.
         uiBase.GroupBll.Delete(errorEntitiesGroup);
         if(serviceDetails.EntityErrorList.HasElement())
         {
@@ -1040,8 +1040,8 @@ namespace ZENVELOR.CommonForms.Service
                   errorEntitiesGroup} group and log file for details.";
           serviceDetails.EntityErrorList.ForEach(e =>
               Logger.Log($"Calculation error: {e.UniqueId}"));
-          CreateErrorEntitiesGroup(taskdetailsRow, errorEntitiesGroup);
         }
+        CreateErrorEntitiesGroup(taskdetailsRow, errorEntitiesGroup);
       }
       
       LegendSettings.Load();
@@ -1143,7 +1143,7 @@ namespace ZENVELOR.CommonForms.Service
     {
       // Face ids are remapped through ReloadId before grouping, so the group refers to current
       // drawing ids.
-      List<ID> mappedEntityID=taskDetail.EntityErrorList.Select(ce => ce.Face.Id).ToList();
+      List<ID> mappedEntityID=this.tasksList.Where(t => t.CalculationType==taskDetail.CalculationType).SelectMany(t => t.EntityErrorList).Select(ce => ce.Face.Id).ToList();
       mappedEntityID=uiBase.EntityBll.ReloadId(mappedEntityID);
       uiBase.GroupBll.Add(errorEntitiesGroup, mappedEntityID, false);
     }
