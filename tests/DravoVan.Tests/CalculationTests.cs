@@ -236,12 +236,13 @@ namespace DravoVan.Tests
             // table's lowest sun for 51.5 N) from 07:26 to 16:49, 564 one-minute positions, all south of east-west: the south window
             // has them all, the north one none; sunrise to sunset, 06:08 to 18:07, is 720. At 33.9 S it stands north, 23 degrees up
             // (the table's first row) from 08:00 to 16:15, 56 degrees up across the block: 496 for the north window over the 2 m block,
-            // none behind a 30 m one (71 degrees), whose ends it passes only below 17 degrees.
+            // none behind a 30 m one (71 degrees), whose ends it passes only below 17 degrees. At 51.5 S the table's lowest sun
+            // is 51.5 N's, 12 degrees: the north window's 564 minutes mirror the south one's.
             Scene.Load(2, 30);
             Scene.Weather();
             var project = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance;
             var site = project.WeatherInfo.LocationInfo;
-            foreach (var (latitude, lowest, minutes) in new[] { (51.5, true, new[] { 564.0, 564, 0, 0, 564, 564 }), (51.5, false, new[] { 720.0, 720, 0, 0, 720, 720 }), (-33.9, true, new[] { 0.0, 0, 496, 0, 496, 0 }) })
+            foreach (var (latitude, lowest, minutes) in new[] { (51.5, true, new[] { 564.0, 564, 0, 0, 564, 564 }), (51.5, false, new[] { 720.0, 720, 0, 0, 720, 720 }), (-33.9, true, new[] { 0.0, 0, 496, 0, 496, 0 }), (-51.5, true, new[] { 0.0, 0, 564, 0, 564, 0 }) })
             {
                 var (s, n) = (Scene.Window(0, -1), Scene.Window());
                 var room = Scene.Room(s);

@@ -44,7 +44,8 @@ namespace DrasaVan.BusinessLayer.Calculation
 				double minSunAlt = 0.0;
 				if (ProjectDetails.Instance.ClimateDaylighting.IgnoreBelowMinSolarAltitude)
 				{
-					minSunAlt = this.GetMinSunAltitude(this.SunLocation.Latitude);
+					// The table is by distance from the equator, so a southern site reads it as its northern mirror.
+					minSunAlt = this.GetMinSunAltitude(Math.Abs(this.SunLocation.Latitude));
 					Logger.Log(string.Format("Minimum Sun altitude for {0}: {1} deg", this.SunLocation.Location, minSunAlt));
 				}
 				else
