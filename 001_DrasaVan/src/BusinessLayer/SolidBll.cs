@@ -176,8 +176,14 @@ namespace DrasaVan.BusinessLayer
                     var targetV = calcTypeLegendInfo.LegendResults[i].Target;
                     // Under BOTH, a target is a retained fraction, so the label shows loss as (1 -
                     // target) * 100. The upper bound of each band becomes the lower bound of the
-                    // next band down.
-                    if (group == GROUPS.BOTH)
+                    // next band down. A pass/fail legend's rows are named by their keys (Nearly Pass, Fail),
+                    // as LegendInfo's legend images name them: its targets need not be what the solid is
+                    // coloured by (an amenity's are minutes, its solid takes the lit share).
+                    if (legendMode == LegendMode.PassFail)
+                    {
+                        label = calcTypeLegendInfo.LegendResults[i].Key;
+                    }
+                    else if (group == GROUPS.BOTH)
                     {
                         if (i == 0)
                         {
