@@ -2509,6 +2509,7 @@ namespace BrameRo.DataAccessLayer
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.FloorReflectance));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.AreaWeightedAvgReflectance));
 				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataReal, r.WorkingPlaneHeights[CalculationType.View]));
+				resBuff.Add(new TypedValue((int)DxfCode.ExtendedDataAsciiString, WrapRoom.WriteFaceInfoAtReg(r.Face)));
 
 				poly.XData = resBuff;
 			}

@@ -318,6 +318,15 @@ namespace DrasaVan.BusinessLayer
                     for (int i = 0; i < litArea.Result.Length; i++) { litArea.Result[i] = -1; }
                 }
             }
+            // The sunlight hours, the daylight factors per regulation and the daylight autonomy results are results too
+            // (the APSH, DF and DI results take a room as run by them).
+            room.SunlightSummer = new float[] { -1, -1 };
+            room.SunlightWinter = new float[] { -1, -1 };
+            foreach (var df in new[] { room.AverageDaylightFactor, room.MinDaylightFactor, room.MaxDaylightFactor }.Where(dfs => dfs != null).SelectMany(dfs => dfs.Values))
+            {
+                for (int i = 0; i < df.Result.Length; i++) { df.Result[i] = -1; }
+            }
+            for (int i = 0; i < (room.DaylightAutonomyResults?.Length ?? 0); i++) { room.DaylightAutonomyResults[i] = -1; }
             foreach (var ids in (room.ContourIds ?? new ContourIdsWrapper[0]).Concat(room.PreContourIds ?? new ContourIdsWrapper[0]))
             {
                 ids.Ids = new List<ID>() { new ID("0") };

@@ -163,7 +163,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
         /// which reads back as area -1 and no centre. A face without a centre gives only three
         /// fields, so its centre also reads back as null.
         /// </summary>
-        private string WriteFaceInfoAtReg(Face roomFace)
+        internal static string WriteFaceInfoAtReg(Face roomFace)
         {
             string retval = ",,,";
             if (roomFace != null)
