@@ -588,6 +588,41 @@ namespace ZENVELOR.Tests
             ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.ROL, Regulations.BRE);
         }
 
+        // Rights of light on a room that keeps its contours (SELLARIOConvert registers rooms so): a run drawn, a run prepared
+        // and cancelled (never written), then a run prepared again: that preparation deleted the drawn run's retained
+        // contours and retained the cancelled run's cleared ones, none, in their place.
+        [Fact]
+        public void A_ROL_run_cancelled_after_preparing_leaves_the_retained_contours_of_the_last_drawn_run()
+        {
+            var ui = Ui();
+            ConvertToRadiance(ui);
+            ui.GroupBll.Add("RG_R1", new List<ID> { ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities()[0] }, false);
+            InstallDravoVanBehindAWall();
+            var r1 = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
+            r1.RetainContours = true;
+            RoomRegisterBll.GetInstance().Update(r1);
+            // R1's window in the SURROUNDING group: no warning that it is in no converted group.
+            ui.GroupBll.Add("SURROUNDING", new List<ID> { ui.WindowBll.GetAll().Single(w => w.Name == "W1").Face.Id }, false);
+            for (int run = 0; run < 3; run++)
+            {
+                var service = new Service(ui);
+                service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.ROL, GROUPS.EXISTING, "RG_R1", true,
+                    new CalculationInfo(CalculationType.ROL, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+                if (run > 0) continue;
+                var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ROL, Regulations.BRE, 90, 90);
+                calc.BllObject = new RoomBll();
+                calc.CalcRooms(service.Sent.Rooms, service.Sent.RenderingGroups);
+                service.Sent.IsComplete = true;
+                service.JobDone(service.Sent);
+            }
+            ui.GroupBll.Delete("SURROUNDING");
+            r1 = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
+            r1.RetainContours = false;
+            RoomRegisterBll.GetInstance().Update(r1);
+
+            Assert.NotNull(ui.EntityBll.GetEntitiesByLayer("RetainedContours"));
+        }
+
         // Write-back of the sun writers: CalculationService prepares a DD, an ADF and an SE task on the room
         // group RG_R1 and an AMENITY task on an amenity registered as the register palette registers
         // it (or picked in the dialog), and WriteResult, as on the service's JobDone, puts the results on the drawing's room,

@@ -244,9 +244,13 @@ namespace ZENVELOR.WriteResults
                         else if (this.RetainOldResults && room.RetainContours)
                         {
                             // Retaining keeps the current result as the previous one and moves the
-                            // entities to RetainedContours instead of deleting them.
-                            room.PreLitAreas[calcType].Result[rIndex] = room.LitAreas[calcType].Result[rIndex];
-                            SaveContours(room.ContourIds[cIndex], room.PreContourIds[cIndex], this.conn);
+                            // entities to RetainedContours instead of deleting them. A result cleared
+                            // by a run prepared but never written has none: the retained ones stay.
+                            if (room.ContourIds[cIndex].Ids[0].HandleId != "0")
+                            {
+                                room.PreLitAreas[calcType].Result[rIndex] = room.LitAreas[calcType].Result[rIndex];
+                                SaveContours(room.ContourIds[cIndex], room.PreContourIds[cIndex], this.conn);
+                            }
                         }
                         else
                         {
@@ -279,7 +283,10 @@ namespace ZENVELOR.WriteResults
                         }
                         else if (this.RetainOldResults && room.RetainContours)
                         {
-                            SaveContours(room.ContourIds[hIndex], room.PreContourIds[hIndex], this.conn);
+                            if (room.ContourIds[hIndex].Ids[0].HandleId != "0")
+                            {
+                                SaveContours(room.ContourIds[hIndex], room.PreContourIds[hIndex], this.conn);
+                            }
                         }
                         else
                         {
