@@ -48,7 +48,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         [ProtoMember(8)]
         public string PropertyType { get; set; }
 
-        [ProtoMember(9)]
+        [ProtoMember(9, IsRequired = true)]
         public double RequiredADF { get; set; }
 
         [ProtoMember(10)]
