@@ -340,9 +340,8 @@ namespace SelteVel.Reports
             // thrown if it was missing.
             string location = criterion.RiskLocation + " Risk";
 
-            // Every group writes the same fixed cells, so when there is more than one unit, the
-            // last unit with matching info sets what remains on the sheet.
-            foreach (IGrouping<string, Room> unitGroup in roomsGroup)
+            // The fixed cells describe the unit Data-Input holds, its first group.
+            foreach (IGrouping<string, Room> unitGroup in roomsGroup.Take(1))
             {
                 int row = excelGenerator.CurrentRowIndex;
 
