@@ -407,6 +407,19 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void DdLabel_ProposedOnlyIsMarkedAsTheSelfTestJudges()
+        {
+            // TextBll's DD room label with only proposed results shown: 12.79 of 16 m2 lit reads 80 % and the CSV report's
+            // self-test passes it on the share rounded to the calculation precision; it is not marked.
+            var dd = CalculationResults.GetInstance(CalculationType.DD, Regulations.TALDETECEnhance2011Form1);
+            typeof(CalculationResults).GetField("textDal", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(dd, new Text().GetTransparentProxy());
+            var room = NewRoom();
+            room.LitAreas[CalculationType.DD] = new DoubleArrayWrapper(new double[] { -1, 12.79 });
+            Assert.Equal("YES", dd.GetSelftestResults(room).YesOrNoText);
+            Assert.Equal("DD: 80 %|", dd.GetResultLabel(room, new LabelDetails { proposed = true, showFailures = true }));
+        }
+
+        [Fact]
         public void VscLabel_ExistingOnlyIsMarkedOnTheRoundedValue()
         {
             // TextBll's VSC window label with only existing results shown: an existing VSC of 26.996 reads 27.00 and

@@ -58,7 +58,6 @@ namespace DrasaVan.BusinessLayer.Results
             var room = ent as Room;
             var results = GetResults(room);
             var df = results.litAreaExPercent;
-            var dfp = results.litAreaPrPercent;
             bool showFail = false;
             string textNewLine = TextDal.NewLine;
             // Proposed-only labels use whole percentages; every other mode shows two decimals.
@@ -75,7 +74,7 @@ namespace DrasaVan.BusinessLayer.Results
             else if (proposed && !existing)
             {
                 labeltext = (hidePrefixes ? "" : "DD: ") + litArePrStr + textNewLine;
-                showFail = showFailures && dfp < this.passTarget;
+                showFail = showFailures && GetSelfTestResults(room).PassOrFail != 1;
             }
             else if (existing & proposed)
             {
