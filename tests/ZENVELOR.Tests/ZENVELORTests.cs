@@ -478,6 +478,27 @@ namespace ZENVELOR.Tests
             Assert.Empty(palette.Images);
         }
 
+        // The report preview's window palette lists a roof light's VSC diagrams: DravoVan draws its two halves
+        // (ROL-<window>-North/South, the names the VSC reports link) into BriroliaDiagrams/VSC; the palette looked
+        // only for <type>-<window>.<ext> there and listed none.
+        [Fact]
+        public void Report_preview_palette_lists_the_VSC_diagrams_DravoVan_drew_for_a_roof_light()
+        {
+            var ui = Ui();
+            InstallDravoVanBehindAWall();
+            var pts = new List<Point3D> { new Point3D(1, 1, 3), new Point3D(2, 1, 3), new Point3D(2, 2, 3), new Point3D(1, 2, 3) };
+            var roof = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D> { pts[0], pts[3], pts[2], pts[1] }), Normal = new Vector(0, 0, 1) } };
+            roof.LoadDefaultValues();
+            roof.SkyComponents = new double[8];
+            roof.CalcCalculationPoint();
+            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.VSC, Regulations.BRE, 90, 90);
+            calc.JobFolder = ui.EntityBll.DocumentJobFolder;
+            calc.CalcWindows(new List<Window> { roof }, new List<GROUPS> { GROUPS.EXISTING });
+            var palette = new WinResultViewModel();
+            palette.InitializeData(new List<Window> { roof });
+            Assert.Equal(new[] { $"ROL-{roof.UniqueId}-North.Png", $"ROL-{roof.UniqueId}-South.Png" }, palette.Images.Values.Select(Path.GetFileName).OrderBy(n => n));
+        }
+
         // The calculation script's rights-of-light task is sized as TaskFrm sizes it: the settings' ROL image
         // (ROLWidth x ROLHeight, the sky grid the ROL engine renders per grid point); a DD task the diagram size.
         [Fact]

@@ -330,11 +330,11 @@ namespace ZENVELOR.WPFControls.ViewModel
 
             if (Directory.Exists(winDiagramFolder))
             {
-                // ADF files are matched with "-{id}-" followed by more text. Every
-                // other folder needs "-{id}." directly before the extension. For id 12, "a-12.png"
-                // matches the second pattern and "a-12-3.png" matches the first.
+                // ADF files are matched with "-{id}-" followed by more text. Every other folder
+                // takes "-{id}." directly before the extension and, for a roof light's two halves,
+                // "-{id}-" too. For id 12, "a-12.png" and "a-12-North.png" match.
                 return diagramName != CalculationType.ADF.ToString()
-                    ? Directory.GetFiles(winDiagramFolder, $"*-{id}.*")
+                    ? Directory.GetFiles(winDiagramFolder, $"*-{id}.*").Concat(Directory.GetFiles(winDiagramFolder, $"*-{id}-*")).ToArray()
                     : Directory.GetFiles(winDiagramFolder, $"*-{id}-*");
             }
             // A missing diagram folder yields null rather than an empty array, and callers skip
