@@ -73,6 +73,8 @@ namespace ZENVELOR.CommonForms
             // When Initialize fails the rest of the setup is skipped, and initError stops options
             // being saved later.
             if(!Initialize()) return;
+            // The solids and their legend images take the drawing's legend settings, not another drawing's left loaded.
+            LegendSettings.Load();
             txtBll = new TextBll();
             solidBll = new SolidBll();
             winRgstBll = WindowRegisterBll.GetInstance();

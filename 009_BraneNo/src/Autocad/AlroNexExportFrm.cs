@@ -214,6 +214,7 @@ namespace BraneNo.Autocad
 				// Settings are reloaded here because the user may have changed them while the form
 				// was open. NeighbourAnalysis, used below, comes from them.
 				ProjectDetails.Load(); //Setting can be changed by user. Must refresh before export
+				LegendSettings.Load(); // the project info's legend colours are the drawing's, not another drawing's left loaded
 				JsonResultHelper.SetTriangleBll(); //Gives issue otherwise
 
 				//Export JSON Result Files
