@@ -668,7 +668,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
             #region DF grid values
             // PreAreaValues is {ROL existing, ROL proposed, DD existing, DD proposed}. Records
-            // with only two slots leave DD unset here.
+            // with only two slots read DD as -1.
             if (extDict.ContainsKey(RoomDictionaryKeys.PreAreaValues))
             {
                 xData = (TypedValue[])extDict[RoomDictionaryKeys.PreAreaValues];
@@ -677,14 +677,11 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     ParseXData<double>(xData, 0, -1),
                     ParseXData<double>(xData, 1, -1)
                     });
-                if (xData.Length > 2)
-                {
-                    room.PreLitAreas[CalculationType.DD] = new DoubleArrayWrapper(new double[2]
-                        {
-                        ParseXData<double>(xData, 2, -1),
-                        ParseXData<double>(xData, 3, -1)
-                        });
-                }
+                room.PreLitAreas[CalculationType.DD] = new DoubleArrayWrapper(new double[2]
+                    {
+                    ParseXData<double>(xData, 2, -1),
+                    ParseXData<double>(xData, 3, -1)
+                    });
             }
             else
             {
@@ -1414,12 +1411,16 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             if (extDict.ContainsKey(RoomDictionaryKeys.PreAreaValues))
             {
                 xData = (TypedValue[])extDict[RoomDictionaryKeys.PreAreaValues];
+                // An older record of two slots (ROL only) is resized, as AreaValues above, so DD can be written.
+                if (xData.GetLength(0) < 4)
+                {
+                    Array.Resize(ref xData, 4);
+                    extDict[RoomDictionaryKeys.PreAreaValues] = xData;
+                }
             }
             else
             {
-                // A new PreAreaValues array has the four slots {ROL Ex, ROL Pr, DD Ex, DD Pr}. An
-                // existing one is used as is, so it must already have four slots when DD is
-                // written.
+                // A new PreAreaValues array has the four slots {ROL Ex, ROL Pr, DD Ex, DD Pr}.
                 xData = new TypedValue[4];
             }
 
