@@ -629,7 +629,8 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                     {
                         winRgstBll.Delete(win, true, conn);
                     }
-                    else
+                    // A window also attached to this room keeps the other room its link names.
+                    else if (win.RoomId == null || win.RoomId.HandleId == r.Face.Id.HandleId || win.RoomId.HandleId == (-1).ToString("X"))
                     {
                         win.RoomId = null;
 
