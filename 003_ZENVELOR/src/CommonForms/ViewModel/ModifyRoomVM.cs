@@ -166,6 +166,9 @@ namespace ZENVELOR.CommonForms.ViewModel
 
             foreach (Window window in room.DetachedWindows)
             {
+                // A window also attached to this room keeps the other room its link names.
+                if (window.RoomId != null && window.RoomId.HandleId != room.Face.Id.HandleId && window.RoomId.HandleId != (-1).ToString("X"))
+                    continue;
                 // Clearing RoomId detaches the window from the room. It is then rewritten on the
                 // registered-window layer so that it stays a registered window without a room.
                 window.RoomId = null;
