@@ -39,6 +39,34 @@ namespace ZENVELOR.Tests
             ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(epw);
         }
 
+        // A task of one type on RG_R1, prepared by the service as the calculation dialog hands it (a timer accepts its
+        // messages), with the EXISTING scene's block as the PROPOSED scene too for the run only; engine gives the grid's
+        // results, then the service writes them back (JobDone).
+        static void RunOnTheExistingSceneAsProposed(UIBase.ZENVELORBase ui, CalculationType type, GROUPS group, Regulations regulation, Action<ServiceDetails> engine)
+        {
+            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
+            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
+            var existing = ui.GroupBll.GetEntities("EXISTING").ToList();
+            ui.GroupBll.Add("PROPOSED", existing, false);
+            ConvertToRadiance(ui);
+            InstallDravoVanBehindAWall();
+            UseOneDayWeatherFile();
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            var service = new Service(ui);
+            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, group, "RG_R1", true,
+                new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
+            var sd = service.Sent;
+            engine(sd);
+            ui.GroupBll.Delete("PROPOSED");
+            ui.GroupBll.Update("EXISTING", existing, false);
+            ConvertToRadiance(ui);
+            sd.IsComplete = true;
+            service.JobDone(sd);
+            timer.Dispose();
+        }
+
         // The colours of R1's drawn result image in its northern (y 2.3) and southern (y 0.8) half, read as AutoCAD
         // shows the image: row 0 at its top edge (origin + v), the pixel under a model point.
         static (int, int) ResultImagePixels(UIBase.ZENVELORBase ui, CalculationType type, GROUPS group)
@@ -350,31 +378,13 @@ namespace ZENVELOR.Tests
         public void WriteResult_draws_the_proposed_ASE_image_in_hours()
         {
             var ui = Ui();
-            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
-            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
-            // The EXISTING scene's block as the PROPOSED scene too, for the run only.
-            var existing = ui.GroupBll.GetEntities("EXISTING").ToList();
-            ui.GroupBll.Add("PROPOSED", existing, false);
-            ConvertToRadiance(ui);
-            InstallDravoVanBehindAWall();
-            UseOneDayWeatherFile();
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
-            var service = new Service(ui);
-            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.ASE, GROUPS.PROPOSED, "RG_R1", true,
-                new CalculationInfo(CalculationType.ASE, Regulations.LEED, true, false, true), RenderingMethod.CPU, false, Regulations.LEED) });
-            var sd = service.Sent;
-            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ASE, sd.Regulation, 90, 90);
-            calc.JobFolder = sd.BriroliaDir;
-            calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
-            ui.GroupBll.Delete("PROPOSED");
-            ui.GroupBll.Update("EXISTING", existing, false);
-            ConvertToRadiance(ui);
-            sd.Rooms.Single().AreaGridPoints.ForEach(gp => gp.Results = gp.Point.Y > 1.5 ? new double[] { 300, 100 } : new double[] { 100, 2000 });
-            sd.IsComplete = true;
-            service.JobDone(sd);
-            timer.Dispose();
+            RunOnTheExistingSceneAsProposed(ui, CalculationType.ASE, GROUPS.PROPOSED, Regulations.LEED, sd =>
+            {
+                var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ASE, sd.Regulation, 90, 90);
+                calc.JobFolder = sd.BriroliaDir;
+                calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
+                sd.Rooms.Single().AreaGridPoints.ForEach(gp => gp.Results = gp.Point.Y > 1.5 ? new double[] { 300, 100 } : new double[] { 100, 2000 });
+            });
 
             Assert.Equal((System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.Gray.ToArgb()), ResultImagePixels(ui, CalculationType.ASE, GROUPS.PROPOSED));
         }
@@ -491,32 +501,15 @@ namespace ZENVELOR.Tests
         public void WriteResult_stores_the_UDI_and_sDA_of_a_run_of_both_groups_as_of_one(CalculationType type, Regulations regulation, int slot, double expected)
         {
             var ui = Ui();
-            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
-            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
-            var existing = ui.GroupBll.GetEntities("EXISTING").ToList();
-            ui.GroupBll.Add("PROPOSED", existing, false);
-            ConvertToRadiance(ui);
-            UseOneDayWeatherFile();
-            InstallDravoVanBehindAWall();
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
-            var service = new Service(ui);
-            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.BOTH, "RG_R1", true,
-                new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
-            var sd = service.Sent;
-            // The engine's counts over 10 occupied hours (UDI: in range 9 and 3) or 4000 (sDA: at the target 3000 and 1000).
-            var room = sd.Rooms.Single();
-            if (type == CalculationType.UDI) room.LitAreas[type].Result[2] = 10;
-            else room.DaylightAutonomyResults[(int)BridaNex.Helper.Results.Total_annual_hours] = 4000;
-            room.AreaGridPoints.ForEach(gp => gp.Results = type == CalculationType.UDI ? (gp.Point.Y > 1.5 ? new double[] { 1, 9, 0 } : new double[] { 7, 3, 0 })
-                : new double[] { gp.Point.Y > 1.5 ? 3000 : 1000, 0, 250 });
-            sd.IsComplete = true;
-            service.JobDone(sd);
-            timer.Dispose();
-            ui.GroupBll.Delete("PROPOSED");
-            ui.GroupBll.Update("EXISTING", existing, false);
-            ConvertToRadiance(ui);
+            RunOnTheExistingSceneAsProposed(ui, type, GROUPS.BOTH, regulation, sd =>
+            {
+                // The engine's counts over 10 occupied hours (UDI: in range 9 and 3) or 4000 (sDA: at the target 3000 and 1000).
+                var room = sd.Rooms.Single();
+                if (type == CalculationType.UDI) room.LitAreas[type].Result[2] = 10;
+                else room.DaylightAutonomyResults[(int)BridaNex.Helper.Results.Total_annual_hours] = 4000;
+                room.AreaGridPoints.ForEach(gp => gp.Results = type == CalculationType.UDI ? (gp.Point.Y > 1.5 ? new double[] { 1, 9, 0 } : new double[] { 7, 3, 0 })
+                    : new double[] { gp.Point.Y > 1.5 ? 3000 : 1000, 0, 250 });
+            });
 
             Assert.Equal(expected, ui.RoomBll.GetAll().Single(r => r.Name == "R1").LitAreas[type].Result[slot], 6);
         }
