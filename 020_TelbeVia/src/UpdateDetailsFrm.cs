@@ -48,7 +48,16 @@ namespace TelbeVia
         private void UpdateDetailsFrm_Load(object sender, EventArgs e)
         {
             string latestVersion;
-            int result = updateHelper.CheckForUpdates(productVersion, companyCode, out latestVersion);
+            int result;
+            try
+            {
+                result = updateHelper.CheckForUpdates(productVersion, companyCode, out latestVersion);
+            }
+            catch (Exception) // with no version given, the product names could not be downloaded
+            {
+                lbl_Message.Text = "Could not download the dll names. Please check the internet connection.";
+                return;
+            }
             if (result == 0)
                 lbl_Message.Text = string.Format("A New Update {0} is available to download.", latestVersion);
             else if (result == 1)

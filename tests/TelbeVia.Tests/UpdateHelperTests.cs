@@ -135,8 +135,10 @@ public class UpdateHelperTests
         Assert.Equal("OLD", File.ReadAllText(loaded));
     }
 
-    [Fact]
-    public void CheckUpdateWithTheUpdateServerUnreachableDoesNotSayUpToDate()
+    [Theory]
+    [InlineData("2024")]
+    [InlineData("")] // the plug-ins' product version below 2025: the updater first asks for the product names
+    public void CheckUpdateWithTheUpdateServerUnreachableDoesNotSayUpToDate(string productVersion)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
@@ -145,16 +147,17 @@ public class UpdateHelperTests
         string config = Path.Combine(NewDir(), "TelbeVia.exe.config");
         File.WriteAllText(config, "<configuration><appSettings><add key=\"DownloadWebsiteUrl\" value=\"http://127.0.0.1:" + port + "/\" /></appSettings></configuration>");
         var domain = AppDomain.CreateDomain("checkupdate", null, new AppDomainSetup { ApplicationBase = Bin, ConfigurationFile = config });
+        domain.SetData("productVersion", productVersion);
         domain.DoCallBack(ShowCheckUpdate);
         string message = (string)domain.GetData("message");
         AppDomain.Unload(domain);
         Assert.Equal("Could not download the dll names. Please check the internet connection.", message);
     }
 
-    // What "TelbeVia checkupdate acad 2024" (the plug-ins' Update Software) shows once its window loads.
+    // What "TelbeVia checkupdate acad <version>" (the plug-ins' Update Software) shows once its window loads.
     static void ShowCheckUpdate()
     {
-        using (var form = new UpdateDetailsFrm("acad", "2024"))
+        using (var form = new UpdateDetailsFrm("acad", (string)AppDomain.CurrentDomain.GetData("productVersion")))
         {
             form.Show();
             AppDomain.CurrentDomain.SetData("message", form.Controls.OfType<Label>().Single().Text);
