@@ -339,9 +339,9 @@ namespace BraneNo.Autocad
                         }
                         else if (n.X > -tol && n.X < tol && n.Y > -tol && n.Y < tol)
                         {
-                            // An upward-facing horizontal surface seen from inside the room is a
-                            // floor, and a downward-facing one is a ceiling.
-                            var t = n.Z > 0;
+                            // A horizontal surface below the room's sample point (the ray heads
+                            // down) is a floor, and one above it is a ceiling, whichever way it faces.
+                            var t = ray.Dir.Z < 0;
                             sect.Thing.Tag = string.Format("{0}#{1}", sect.Thing.Tag, t ? suffix + "_Floors" : suffix + "_Ceilings");
                         }
                         else
