@@ -76,6 +76,16 @@ namespace DrasaVan.Tests
             Assert.Equal(0.05, sun.SunNormalIrradiance);
         }
 
+        // Sun and sky studies: the clear sky SkyScanner asks the factory for carries the sun's direct normal irradiance, its
+        // 1380 W/m2 times the earth-sun distance factor 1 + 0.033 cos(360 n / 365 degrees), less the air mass loss: 21 June
+        // (day 172) lies near the farthest point, 0.968 (the angle was taken in radians: 1.033, 7 % more sun, 1124 W/m2).
+        [Fact]
+        public void ClearSky_TheSunsNormalIrradianceTakesTheEarthSunDistanceOfItsDay()
+        {
+            var sun = SkyIlluminanceFactory.CreateBySkyType(SkyType.Clear, 0, 51.5, 0, new DateTime(2021, 6, 21, 12, 1, 27)).SolarDetails;
+            Assert.Equal(1380 * (1 + 0.033 * Math.Cos(169.64.ToRadian())) * Math.Exp(-0.21 / Math.Sin(sun.SolarAltitude)), sun.SunNormalIrradiance, 0);
+        }
+
         [Fact]
         public void ApshWeatherSuns_StandAtTheMiddleOfTheHourEachRecordCovers()
         {

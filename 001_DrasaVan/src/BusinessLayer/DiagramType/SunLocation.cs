@@ -192,7 +192,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
             {
                 // The exponential uses 1/sin(altitude), so this is only evaluated while the
                 // altitude is above zero.
-                SunNormalIrradiance = 1380 * (1 + 0.033 * Math.Cos(360 * n / 365.0)) * Math.Exp(-0.21 / Math.Sin(Altitude));
+                SunNormalIrradiance = 1380 * (1 + 0.033 * Math.Cos((360 * n / 365.0).ToRadian())) * Math.Exp(-0.21 / Math.Sin(Altitude));
                 SunRadiance = GetSolarRadiance(SolarPosition);
 
                 double sunAngularDiameter = 0.2665.ToRadian();
