@@ -311,7 +311,7 @@ namespace BraneNo.Autocad
                 vecNormal = new LightVector(window.Face.Normal.X, window.Face.Normal.Y, window.Face.Normal.Z);
                 vecNormal.Normalize();
 
-                window.CalculationType = CalculationType.SunEnvironment;
+                window.CalculationType = CalculationType.APSH;
                 window.CalcCalculationPoint();
                 window.ApplyOffsetToCalcPoint();
 
