@@ -1643,27 +1643,11 @@ namespace BrameRo.DataAccessLayer
 
 
                             Point3d center = new Point3d(f.Centre.X, f.Centre.Y, f.Centre.Z);
-                            Matrix3d cs = Matrix3d.Identity;
-                            CoordinateSystem3d ucs = cs.CoordinateSystem3d;//active coordinate system
 
-
-                            if (f.IsHorizontal())
-                            {
-                                // The axis is the first edge, from vertex 0 to vertex 1, so a face
-                                // needs at least two vertices.
-                                Vector vec = new Vector(f.Vertecies[0], f.Vertecies[1]);
-                                vec.Normalize();
-
-                                Vector3d vec3d = new Vector3d(vec.X, vec.Y, vec.Z);
-
-                                pol.TransformBy(Matrix3d.Rotation(Math.PI, vec3d, center));
-                            }
-                            else
-                            {
-                                // About the face's own upward direction (world Z for a vertical
-                                // face), so a sloped face turns over in its plane.
-                                pol.TransformBy(Matrix3d.Rotation(Math.PI, ucs.Zaxis - pol.Normal * pol.Normal.Z, center));
-                            }
+                            // Mirrored in its own plane: the normal is reversed and every corner
+                            // stays where it is, whatever the outline (a half turn about an axis in
+                            // its plane also mirrored an outline not symmetric about that axis).
+                            pol.TransformBy(Matrix3d.Mirroring(new Plane(center, pol.Normal)));
 
                         }
                         // Any exception skips the commit, so no window in the batch is turned.

@@ -120,23 +120,11 @@ namespace BraneNo.Autocad
 					if (doSpin)
 					{
 						Point3d ptCenterOfFace = new Point3d(face.Centre.X, face.Centre.Y, face.Centre.Z);
-						Matrix3d ucsMatrix = Matrix3d.Identity;
-						CoordinateSystem3d wcsSystem = ucsMatrix.CoordinateSystem3d;
-						// A horizontal face is turned half a turn about its first edge, which
-						// reverses its normal. A face that is not horizontal is turned about its
-						// upward direction in its plane (world Z for a vertical face) through its
-						// centre instead, which points it the other way in its own place.
-						if (face.IsHorizontal())
-						{
-							Vector v = new Vector(face.Vertecies[0], face.Vertecies[1]);
-							v.Normalize();
-							var axis = new Autodesk.AutoCAD.Geometry.Vector3d(v.X, v.Y, v.Z);
-							pL.TransformBy(Matrix3d.Rotation(Math.PI, axis, ptCenterOfFace));
-						}
-						else
-						{
-							pL.TransformBy(Matrix3d.Rotation(Math.PI, wcsSystem.Zaxis - pL.Normal * pL.Normal.Z, ptCenterOfFace));
-						}
+						// The face is mirrored in its own plane, which reverses its normal and keeps
+						// every corner where it is, so it points the other way in its own place
+						// whatever its outline (a half turn about an axis in its plane also mirrored
+						// an outline that is not symmetric about that axis, such as a stair window).
+						pL.TransformBy(Matrix3d.Mirroring(new Autodesk.AutoCAD.Geometry.Plane(ptCenterOfFace, pL.Normal)));
 					}
 
 					// The normal line is taken from the polyline after any spin, so it shows the
