@@ -100,6 +100,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 				case CalculationType.VSC:
 				case CalculationType.Radiance:
 				case CalculationType.ManualCalculationPoint:
+				case CalculationType.UTSI:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.VSCCalculation");
