@@ -46,6 +46,17 @@ namespace DrasaVan.DataAccessLayer.Framework
         public bool VertexBased { get; set; }
 
         /// <summary>
+        /// The colour of the entity the mesh was made from (Color.Empty: by layer), which the facade
+        /// panes give back after highlighting a facade read from its file.
+        /// </summary>
+        [ProtoMember(11)]
+        private int EntityColor
+        {
+            get { return Color.IsEmpty ? 0 : Color.ToArgb(); }
+            set { Color = value == 0 ? System.Drawing.Color.Empty : System.Drawing.Color.FromArgb(value); }
+        }
+
+        /// <summary>
         /// The normals the calculation uses: one per vertex for a vertex based mesh, else one per
         /// quad.
         /// </summary>
