@@ -171,8 +171,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
         #region Registering
         private void Register(Room r, Point3D shiftCoord, bool newMode, string handleId, IConnectionDal conn = null)
         {
-            // A room without windows is silently skipped: nothing is registered or inserted and no
-            // error is raised.
+            // A room without windows is skipped: nothing is registered or inserted, and Add reports it as not added.
             if (r.Windows.Count == 0)
                 return;
 
@@ -370,7 +369,8 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                     winRgstBll.UpdateWindowAndFace(win, null, null, win.Face.Elevation, windowLayer, winRgstBll.RegLayerColor, win.Face.Closed, conn);
                 }
 
-                return true;
+                // Register skips a room that found no window, so such a room is not reported as added.
+                return r.Windows.Count > 0;
             }
             catch (Exception ex)
             {
