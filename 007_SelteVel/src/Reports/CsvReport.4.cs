@@ -329,8 +329,9 @@ namespace SelteVel.Reports
             // Dividing by a zero existing total is avoided by writing 0 instead.
             var percentIncrease = existingSum == 0 ? 0 : Ratio(proposedSum, existingSum, Settings.Instance.ConfigSection.Calculation.RoundingPrecision);
             AddDataToColumn(402, percentIncrease.ToString());
-            // A required value of -1 always gives "NO", whatever the proposed total is.
-            AddDataToColumn(404, requiredADF != -1 && proposedSum >= requiredADF ? "YES" : "NO");
+            // A required value of -1 always gives "NO", whatever the proposed total is. A room none of whose windows was
+            // calculated (the room's ADF N/R) is judged N/A, as the default sheet judges it.
+            AddDataToColumn(404, ((ADFResultDetails)calcResults.GetResults(room2)).RoomADFProposed < 0 ? "N/A" : requiredADF != -1 && proposedSum >= requiredADF ? "YES" : "NO");
 
             AppendCurrentDataRow();
 

@@ -169,10 +169,8 @@ namespace SelteVel.Reports
                         {                            
                             double tol = chk.Criterion.PassTolerance;
                             // This is the same test that writes "NO" in column 104, so the preview
-                            // group holds the faces of exactly the rooms reported as failing. The
-                            // difference is that this test also runs when Existing or Proposed is
-                            // negative, where column 104 shows "N/A".
-                            if ( resultDetails.litAreaPrPercent < passValue && resultDetails.lossPercent > tol )
+                            // group holds the faces of exactly the rooms reported as failing.
+                            if ( resultDetails.Existing >= 0 && resultDetails.Proposed >= 0 && resultDetails.litAreaPrPercent < passValue && resultDetails.lossPercent > tol )
                             {
                                 // The group stores the room's face id, not the room id. Two rooms
                                 // that share a face therefore add the same id twice.

@@ -209,7 +209,8 @@ namespace SelteVel.Reports
                             meetsCriteria = string.Format("=IF(AND({1}{4}<{2},({0}{4}-{1}{4})>{3}),\"NO\",\"YES\")",
                                 h[121].Letter, h[122].Letter, passValue, passTolerance, excelGenerator.CurrentRowIndex);
                         }
-                        excelGenerator.AddDataToColumn(104, meetsCriteria, null, CellBorder.None, -1, "", VerticalStyles.None, HorizontalStyles.None);
+                        // A room without an existing or a proposed lit area has no verdict (N/A), as the CSV gives it.
+                        excelGenerator.AddDataToColumn(104, oResults.Existing < 0 || oResults.Proposed < 0 ? "N/A" : meetsCriteria, null, CellBorder.None, -1, "", VerticalStyles.None, HorizontalStyles.None);
 
                         excelGenerator.AddDataToColumn(106, oResults.CalcDateTime, null, CellBorder.None, -1, "", VerticalStyles.None, HorizontalStyles.None);
                         excelGenerator.AddDataToColumn(107, oResults.Version, null, CellBorder.None, -1, "", VerticalStyles.None, HorizontalStyles.None);
