@@ -659,6 +659,32 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void SkyVisibility_APointOnTheLineOfADualAspectRoomsWindowJambsSeesTheirSky()
+        {
+            // The room turned a quarter turn (x 0 to 4), its windows facing west (x 0) and east (x 4), both y -0.5 to 0.5
+            // (dual aspect): the grid points at y 0.5, on the line of the windows' northern jambs, see both windows in the
+            // southern half of their view, and as much sky as with the windows a hair (1e-9 m) further north.
+            Scene.Load(0, 0);
+            List<double> Sky(double north)
+            {
+                var (west, east) = (Scene.Window(-1, 0), Scene.Window(1, 0));
+                east.Face.Vertecies.ForEach(p => p.X += 4);
+                west.Face.Vertecies.Concat(east.Face.Vertecies).ToList().ForEach(p => p.Y += north);
+                var room = Scene.Room(west, Math.PI / 2);
+                (east.Room, room.LitAreas[CalculationType.DD]) = (room, new DoubleArrayWrapper(new double[2]));
+                room.Windows.Add(east);
+                room.SetDualAspect();
+                var calc = Create(CalculationType.DD);
+                calc.BllObject = new RoomBll();
+                calc.CalcRooms(new List<Room> { room }, Both);
+                return room.AreaGridPoints.Where(p => Math.Abs(p.Point.Y - 0.5) < 1e-6).Select(p => Math.Round(p.Results[0], 2)).ToList();
+            }
+            var onTheLine = Sky(0);
+            Assert.Equal(3, onTheLine.Count);
+            Assert.Equal(Sky(1e-9), onTheLine);
+        }
+
+        [Fact]
         public void SkyVisibility_LitAreaCoversATurnedRoomToItsOutline()
         {
             // Turned 30 degrees, the grid points are only nearly cocircular: the mesh must still hold a triangle

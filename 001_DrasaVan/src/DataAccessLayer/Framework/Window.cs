@@ -512,7 +512,7 @@ namespace DrasaVan.DataAccessLayer.Framework
             // A corner behind the view point (negative atan2) is pushed to a boundary. The X where
             // the 0-3 edge crosses vp.Y decides it: if that X is left of vp.X the angle becomes
             // PI, otherwise 0. If corners 0 and 3 share the same Y, this divides by zero.
-            if(Ha1 > -Math.PI && Ha1 < 0)
+            if(Ha1 >= -Math.PI && Ha1 < 0)
             {
                 double bb0x = minBB[0].X;
                 double bb3x = minBB[3].X;
@@ -526,7 +526,7 @@ namespace DrasaVan.DataAccessLayer.Framework
             Ha1 = Math.PI / 2.0 - Ha1;
 
             double Ha2 = Math.Atan2((minBB[2].Y - vp.Y), (minBB[2].X - vp.X));
-            if(Ha2 > -Math.PI && Ha2 < 0)
+            if(Ha2 >= -Math.PI && Ha2 < 0)
             {
                 double bb0x = minBB[0].X;
                 double bb3x = minBB[3].X;
