@@ -890,10 +890,11 @@ namespace SelreVel.Tests
             Assert.Equal(new[] { -1d, -1d }, Ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result.Take(2));
         }
 
-        // A pitched mass (its ridge east-west, 45 degree slopes, away from the model) as a Revit amenity: on 21 March 11:00-12:59 at
-        // 51.5 N, 0 E, GMT the sun stands 37 to 38.5 degrees up, no more than 20 degrees off south, above the south slope's plane and
-        // below the north slope's: the amenity engine (on the program's sun positions, as the Academic product) gives each point
-        // of the south slope 120 minutes and each of the north slope none; a point without its face's normal counted every sun.
+        // A pitched mass (its ridge east-west, a 45 degree south slope and a steeper, smaller north one, away from the model) as a Revit
+        // amenity: on 21 March 11:00-12:59 at 51.5 N, 0 E, GMT the sun stands 37 to 38.5 degrees up, no more than 20 degrees off south,
+        // above the south slope's plane and below the north slope's: the amenity engine (on the program's sun positions, as the Academic
+        // product) gives each point of the south slope 120 minutes and each of the north slope none; a point without its face's normal
+        // counted every sun. The lit area is the south slope's: the whole area shared out over both slopes' points gave less.
         [Fact]
         public void AmenityEngine_OnAPitchedRevitAmenityLightsOnlyTheSouthSlope()
         {
@@ -902,7 +903,7 @@ namespace SelreVel.Tests
             using (var t = new Transaction(doc, "Mass"))
             {
                 t.Start();
-                var (a, b, c) = (new XYZ(0, 40, 0), new XYZ(0, 60, 0), new XYZ(0, 50, 10));
+                var (a, b, c) = (new XYZ(0, 40, 0), new XYZ(0, 55, 0), new XYZ(0, 50, 10));
                 mass = DirectShape.CreateElement(doc, new ElementId(BuiltInCategory.OST_Mass));
                 mass.SetShape(new List<GeometryObject> { GeometryCreationUtilities.CreateExtrusionGeometry(new List<CurveLoop> { CurveLoop.Create(new List<Autodesk.Revit.DB.Curve> { Autodesk.Revit.DB.Line.CreateBound(a, b), Autodesk.Revit.DB.Line.CreateBound(b, c), Autodesk.Revit.DB.Line.CreateBound(c, a) }) }, XYZ.BasisX, 20) });
                 t.Commit();
@@ -934,9 +935,8 @@ namespace SelreVel.Tests
                 current.SetValue(null, new Academic());
                 calc.CalcAmenities(service.Sent.Amenities, service.Sent.RenderingGroups);
                 current.SetValue(null, host);
-                var ridge = (amenity.AreaGridPoints.Min(p => p.Point.Y) + amenity.AreaGridPoints.Max(p => p.Point.Y)) / 2;
-                Assert.All(amenity.AreaGridPoints, p => Assert.Equal(p.Point.Y < ridge ? 120 : 0, p.Results[0]));
-                // The next idle turn puts the passing share of the whole area on the amenity: the south slope, 20 ft by 10 ft x sqrt 2.
+                Assert.All(amenity.AreaGridPoints, p => Assert.Equal(p.Normal.Y < 0 ? 120 : 0, p.Results[0]));
+                // The next idle turn puts each slope's passing share of its area on the amenity: the south slope, 20 ft by 10 ft x sqrt 2.
                 service.Sent.IsComplete = true;
                 service.JobDone(service.Sent);
                 App.RaiseIdling();

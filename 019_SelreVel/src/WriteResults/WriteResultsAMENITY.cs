@@ -337,8 +337,7 @@ namespace SelreVel.WriteResults
         {
             List<Face> faces = amenity.Face.InnerFaces;
             double totalArea = 0;
-            int totalGridPoint = 0;
-            int totalGridPointInPass = 0;
+            double effectiveArea = 0;
 
             int gridPointIndex = 0;
             foreach (Face face in faces)
@@ -394,16 +393,11 @@ namespace SelreVel.WriteResults
 
                     
                     totalArea += face.Area;
-                    totalGridPoint += totalResGridPtsCount;
-                    totalGridPoint += totalOffsetGridPtsCount;
-
-                    totalGridPointInPass += gridPointInPass;
+                    // A face's area is split evenly over its points, area and perimeter alike. For
+                    // example, 100 m² with 50 points of which 30 pass gives 60 m².
+                    effectiveArea += face.Area / (totalResGridPtsCount + totalOffsetGridPtsCount) * gridPointInPass;
                 }
             }
-            // The area is split evenly over all points, area and perimeter alike. For example, 100
-            // m² with 50 points of which 30 pass gives 60 m². If no face has points, this is 0/0,
-            // which yields NaN in double arithmetic and does not throw.
-            double effectiveArea = totalArea / totalGridPoint * totalGridPointInPass;
 
             amenity.Face.Area = totalArea;
 
