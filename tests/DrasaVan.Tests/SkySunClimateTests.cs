@@ -186,6 +186,32 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void ClimateSky_TakesTheTwentyNinthOfFebruaryOfALeapYearsWeatherFile()
+        {
+            Environment.SetEnvironmentVariable("RADIANCE_BIN", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs")));
+            // A weather file of a leap year (8784 hours) holds 29 February; here its 24 hours alone.
+            var name = "drasavan_leapday_" + Guid.NewGuid().ToString("N");
+            var epw = Path.Combine(Path.GetTempPath(), name + ".epw");
+            var lines = new List<string> { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" };
+            for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
+            for (int h = 1; h <= 24; h++)
+                lines.Add($"2020,2,29,{h},60,?,15,10,80,100000,0,0,300,400,300,150,0,0,0,0,1,2");
+            File.WriteAllLines(epw, lines);
+            try
+            {
+                var sky = CBDMPostProcess.GetInstance(CalculationType.SDA, Regulations.LEED)
+                    .CreateSkyDistributions(new ClimateHour { SunriseToSunset = false }, epw, 1, ClimateFileDateFilter.Whole_Year, false, true);
+                var hours = File.ReadAllLines(sky.WeaFilepath).Skip(6).ToList();
+                Assert.Equal(24, hours.Count);
+                Assert.All(hours, l => Assert.StartsWith("2 29 ", l));
+            }
+            finally
+            {
+                foreach (var f in Directory.GetFiles(WEAImporter.GetRadianceFolder(), name + "*").Append(epw)) File.Delete(f);
+            }
+        }
+
+        [Fact]
         public void ClimateSky_StepsWithinTheHourKeepEachHoursValueAtItsMiddle()
         {
             Environment.SetEnvironmentVariable("RADIANCE_BIN", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs")));

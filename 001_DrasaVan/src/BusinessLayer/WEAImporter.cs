@@ -133,7 +133,8 @@ namespace DrasaVan.BusinessLayer
         {
             //For backward compatibility - speed up simulation.
             //Works well for buildings for daylighting purposes.
-            int nowYear = DateTime.Now.Year;
+            // The last leap year, so the 29 February of a leap year's weather file has a date.
+            int nowYear = DateTime.Now.Year / 4 * 4;
             var lines = new List<string>();
             var lux = new List<double>();
             using (StreamReader streamReader = new StreamReader(weafilepath))
@@ -170,7 +171,7 @@ namespace DrasaVan.BusinessLayer
                         string[] details = line.Split(' ');
                         var lux4 = double.Parse(details[4]);
                         // Minute is fixed at 30, so each record sits mid-hour; the year is the
-                        // current year, which only sets leap-year day numbering and weekdays.
+                        // last leap year, which only sets day numbering and weekdays.
                         DateTime recordTime = new DateTime(nowYear, int.Parse(details[0]), int.Parse(details[1]), (int)double.Parse(details[2]), 30, 0);
                         records.Records.Add(new WeatherDataRecord()
                         {
@@ -313,7 +314,8 @@ namespace DrasaVan.BusinessLayer
                 minuteStep = 1;
             }
 
-            int nowYear = DateTime.Now.Year;
+            // The last leap year, so the 29 February of a leap year's weather file has a date.
+            int nowYear = DateTime.Now.Year / 4 * 4;
             if (filterHours.SunriseToSunset)
             {
                 Console.Write(" Sunrise to Sunset.");
@@ -410,7 +412,7 @@ namespace DrasaVan.BusinessLayer
                     {
                         if (filterHours.ExcludeWeekends)
                         {
-                            // Weekdays come from the current year, so which dates count as
+                            // Weekdays come from the last leap year, so which dates count as
                             // weekends depends on the run year.
                             DateTime dt = new DateTime(nowYear, int.Parse(tokens[0]), int.Parse(tokens[1])); //0=month, 1=day
                             if (dt.DayOfWeek == DayOfWeek.Saturday || dt.DayOfWeek == DayOfWeek.Sunday)
