@@ -298,6 +298,12 @@ namespace SelteVel.ReportGenerator
             }
             else if (theType == "System.Double")
             {
+                // A cell cannot hold NaN (a ratio of 0 over 0): it reads "N/A", as Helper.GetExcelSafeRatio gives.
+                if (double.IsNaN((double)val))
+                {
+                    InsertCellValue(theCell, "N/A");
+                    return;
+                }
                 theCell.CellValue = new CellValue(val.ToString());
                 theCell.DataType = new EnumValue<CellValues>(CellValues.Number);
             }

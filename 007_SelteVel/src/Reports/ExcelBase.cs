@@ -53,7 +53,7 @@ namespace SelteVel.Reports
         protected object CreateCellValue(double value, double threshold = 0, string belowThresholdText = "N/R")
         {
             // A value under the threshold is replaced by the given text; infinity is written as
-            // text, while NaN fails the comparison and passes through as a number.
+            // text, while NaN fails the comparison and passes through (the generator writes it as "N/A").
             if(value < threshold)
             {
                 return belowThresholdText;
