@@ -101,6 +101,30 @@ namespace DravoVan.Tests
         }
 
         [Fact]
+        public void RoofLight_AdfDiagramsAreHeadedAsHorizontalSkyComponents()
+        {
+            // The roof light's North diagram: its header names the horizontal sky component ("ADF HSC"), not "ADF VSC"
+            // (compared where the two headers differ, laid out by the product's own header and combine steps).
+            Scene.Load(2, 12);
+            var roof = Scene.RoofLight();
+            roof.SkyComponents = new double[8];
+            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ADF, Regulations.BRE, 400, 320, RaytracingMethod.Radiance);
+            calc.JobFolder = Scene.Job;
+            calc.CalcRooms(new List<Room> { Scene.Room(roof) }, Both);
+            var header = new ImageHelper(400, 320);
+            header.LoadHeader(true);
+            System.Drawing.Bitmap Expected(string type) => ImageHelper.Combine(new List<System.Drawing.Bitmap> { new System.Drawing.Bitmap(400, 320), header.DrawHeader(calc.ModelName, roof.UniqueId, "", "", type) });
+            using (var hsc = Expected("ADF HSC"))
+            using (var vsc = Expected("ADF VSC"))
+            using (var saved = new System.Drawing.Bitmap(Path.Combine(Scene.Job, "BriroliaDiagrams", "ADF", roof.GetBriroliaImageNames(CalculationType.ADF)[0] + ".Png")))
+            {
+                var differ = Enumerable.Range(0, hsc.Width * hsc.Height).Where(i => hsc.GetPixel(i % hsc.Width, i / hsc.Width) != vsc.GetPixel(i % hsc.Width, i / hsc.Width)).ToList();
+                Assert.NotEmpty(differ);
+                Assert.All(differ, i => Assert.Equal(hsc.GetPixel(i % hsc.Width, i / hsc.Width), saved.GetPixel(i % hsc.Width, i / hsc.Width)));
+            }
+        }
+
+        [Fact]
         public void Apsh_FewerHoursWhenTheWindowTurnsNorthOrTheBlockRises()
         {
             // A fin 30 m high 1 m east of the windows, 6 m out on their north side; run with sky diagrams (the default) and without.

@@ -148,7 +148,8 @@ namespace DravoVan.BusinessLayer.Calculation
                     bitmap = exBitmap;
 
                 bitmap = calcHelper.DrawDrooplinesAndMergeBackground(bitmap, raycaster.SkyIllum.DiagramType);
-                calcHelper.SaveDiagramImage(bitmap, ModelName, win.UniqueId, diagramName, exPercent, prPercent, win.IsRoofLight ? "ADF HSC" : "ADF VSC", true);
+                // A roof light's normal is turned level while it is traced; its horizontal diagram tells it apart.
+                calcHelper.SaveDiagramImage(bitmap, ModelName, win.UniqueId, diagramName, exPercent, prPercent, raycaster.SkyIllum.DiagramType == Diagram_Type.HORIZONTAL_OVERCAST ? "ADF HSC" : "ADF VSC", true);
             }
         }
     }
