@@ -185,18 +185,25 @@ namespace DrasaVan.Tests
             }
         }
 
-        [Fact]
-        public void ClimateSky_TakesTheTwentyNinthOfFebruaryOfALeapYearsWeatherFile()
+        // The sky programs of stubs/Radiance, and a weather file (London) of one day's 24 hours, each hour's line given.
+        static (string name, string epw) OneDayWeatherFile(string prefix, Func<int, string> hour)
         {
             Environment.SetEnvironmentVariable("RADIANCE_BIN", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs")));
-            // A weather file of a leap year (8784 hours) holds 29 February; here its 24 hours alone.
-            var name = "drasavan_leapday_" + Guid.NewGuid().ToString("N");
+            var name = prefix + Guid.NewGuid().ToString("N");
             var epw = Path.Combine(Path.GetTempPath(), name + ".epw");
             var lines = new List<string> { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" };
             for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
             for (int h = 1; h <= 24; h++)
-                lines.Add($"2020,2,29,{h},60,?,15,10,80,100000,0,0,300,400,300,150,0,0,0,0,1,2");
+                lines.Add(hour(h));
             File.WriteAllLines(epw, lines);
+            return (name, epw);
+        }
+
+        [Fact]
+        public void ClimateSky_TakesTheTwentyNinthOfFebruaryOfALeapYearsWeatherFile()
+        {
+            // A weather file of a leap year (8784 hours) holds 29 February; here its 24 hours alone.
+            var (name, epw) = OneDayWeatherFile("drasavan_leapday_", h => $"2020,2,29,{h},60,?,15,10,80,100000,0,0,300,400,300,150,0,0,0,0,1,2");
             try
             {
                 var sky = CBDMPostProcess.GetInstance(CalculationType.SDA, Regulations.LEED)
@@ -214,15 +221,8 @@ namespace DrasaVan.Tests
         [Fact]
         public void ClimateSky_StepsWithinTheHourKeepEachHoursValueAtItsMiddle()
         {
-            Environment.SetEnvironmentVariable("RADIANCE_BIN", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs")));
             // Direct normal 100 W/m2 per hour of the day: hour 9 of the file (8:00-9:00) holds 900, stamped 8.5 in the sky file.
-            var name = "drasavan_steps_" + Guid.NewGuid().ToString("N");
-            var epw = Path.Combine(Path.GetTempPath(), name + ".epw");
-            var lines = new List<string> { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" };
-            for (int i = 1; i < 8; i++) lines.Add("HEADER" + i);
-            for (int h = 1; h <= 24; h++)
-                lines.Add($"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,400,{100 * h},150,0,0,0,0,1,2");
-            File.WriteAllLines(epw, lines);
+            var (name, epw) = OneDayWeatherFile("drasavan_steps_", h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,400,{100 * h},150,0,0,0,0,1,2");
             var project = ProjectDetails.Instance;
             var saved = project.WeatherInfo;
             project.WeatherInfo = new EpwImporter().Import(epw);
