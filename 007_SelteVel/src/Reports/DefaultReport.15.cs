@@ -309,8 +309,8 @@ namespace SelteVel.Reports
                 var formatRange = $"{columnLetter}{excelGenerator.StartRowIndex + 1}:{columnLetter}{MaxRowsCount}";
                 var dfIndex = excelGenerator.CreateDifferentialFormats("FFA6A6A6", "", true, false, 0u, "General");
                 // The relative row in the formula matches the first row of formatRange, so each
-                // cell in the range tests its own row for Failed.
-                var formula = $"${columnLetter}{excelGenerator.StartRowIndex + 1}=\"Failed\"";
+                // cell in the range tests its own row for Failed (No under BREEAM, its failing rating).
+                var formula = $"${columnLetter}{excelGenerator.StartRowIndex + 1}=\"{(Regulation == Regulations.BREEAM ? "No" : "Failed")}\"";
                 excelGenerator.SetConditionalFormatting(formatRange, ConditionalFormatValues.Expression, dfIndex, formulaText: formula);
                 #endregion Conditional Formatting
 
