@@ -39,6 +39,15 @@ namespace ZENVELOR.Tests
             ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(epw);
         }
 
+        // A started timer that answers each modal message (a run's warnings) with its accept button.
+        static Timer AcceptModalDialogs()
+        {
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
+            timer.Start();
+            return timer;
+        }
+
         // A task of one type on RG_R1, prepared by the service as the calculation dialog hands it (a timer accepts its
         // messages), with the EXISTING scene's block as the PROPOSED scene too for the run only; engine gives the grid's
         // results, then the service writes them back (JobDone).
@@ -51,9 +60,7 @@ namespace ZENVELOR.Tests
             ConvertToRadiance(ui);
             InstallDravoVanBehindAWall();
             UseOneDayWeatherFile();
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
             var service = new Service(ui);
             service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, group, "RG_R1", true,
                 new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
@@ -112,9 +119,7 @@ namespace ZENVELOR.Tests
             Directory.CreateDirectory(Helper.GetTempFolder()); // where the EN 17037 DF keeps the weather file's median (the updater makes it)
             ProjectDetails.Instance.ApshWeatherData = true;
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
 
             var computed = new List<Room>();
             var sent = new List<ServiceDetails>();
@@ -274,9 +279,7 @@ namespace ZENVELOR.Tests
             ConvertToRadiance(ui);
             InstallDravoVanBehindAWall();
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
             var service = new Service(ui);
             service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.ADF, GROUPS.EXISTING, "RG_R1", true,
                 new CalculationInfo(CalculationType.ADF, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
@@ -305,9 +308,7 @@ namespace ZENVELOR.Tests
             InstallDravoVanBehindAWall();
             UseOneDayWeatherFile();
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
             var service = new Service(ui);
             service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "RG_R1", true,
                 new CalculationInfo(CalculationType.DF, Regulations.BREEAM, true, false, true), RenderingMethod.CPU, false, Regulations.BREEAM) });
@@ -352,9 +353,7 @@ namespace ZENVELOR.Tests
                 (CalculationType.DF, Regulations.BREEAM, 3.5, 0.5, System.Drawing.Color.FromArgb(238, 240, 43), System.Drawing.Color.FromArgb(102, 102, 52)),
                 (CalculationType.ROLDF, Regulations.RightsOfLight, 0.3, 0.1, System.Drawing.Color.FromArgb(242, 232, 104), System.Drawing.Color.Blue) })
             {
-                var timer = new Timer { Interval = 100 };
-                timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-                timer.Start();
+                var timer = AcceptModalDialogs();
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
                     new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
@@ -469,9 +468,7 @@ namespace ZENVELOR.Tests
             ConvertToRadiance(ui);
             UseOneDayWeatherFile();
             InstallDravoVanBehindAWall();
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
             var service = new Service(ui);
             service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
                 new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
@@ -563,9 +560,7 @@ namespace ZENVELOR.Tests
             var r1 = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
             r1.LitAreas[CalculationType.ROL].Result[1] = 5;
             ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.ROL, Regulations.BRE);
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
             var service = new Service(ui);
             service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.ROL, GROUPS.EXISTING, "RG_R1", true,
                 new CalculationInfo(CalculationType.ROL, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
@@ -635,9 +630,7 @@ namespace ZENVELOR.Tests
             Assert.True(AmenityRegisterBll.GetInstance().Add(amenity, ui.GetTranslationPoint(amenity.Face.Vertecies[0]), false));
             InstallDravoVanBehindAWall(true);
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
             // The amenity picked in the calculation dialog (Select) is the AMENITY task's on "Selected Items".
             var picking = new Service(ui);
             Console.SetIn(new StringReader(id.HandleId + "\n"));
@@ -710,9 +703,7 @@ namespace ZENVELOR.Tests
             var id = ui.EntityBll.InsertEntity(ui.EntityBll.CreatePolyline(new Face(new List<Point3D> { Slope(0, 0), Slope(6, 0), Slope(6, 3), Slope(0, 3) }) { Normal = new Vector(0, -s, c), Closed = true }), "Model");
             var amenity = new Amenity { Face = entity.SelectFaceBy(id, null), Name = "A5", FloorName = "L50", BuildingName = "B1" };
             Assert.True(AmenityRegisterBll.GetInstance().Add(amenity, ui.GetTranslationPoint(amenity.Face.Vertecies[0]), false));
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (o, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
             try
             {
                 var service = new Service(ui);
@@ -803,9 +794,7 @@ namespace ZENVELOR.Tests
             r1.DaylightAutonomyResults[0] = 2700;
             ui.RoomBll.WriteResults(new List<Room> { r1 }, CalculationType.DI, Regulations.BREEAM);
             // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
             foreach (var (type, group, regulation, run) in new[] { (CalculationType.SE, "RG_R1", Regulations.LEED, GROUPS.EXISTING), (CalculationType.APSH, "RG_R1", Regulations.BRE, GROUPS.EXISTING),
                 (CalculationType.ADF, "RG_R1", Regulations.BRE, GROUPS.EXISTING), (CalculationType.DF, "RG_R1", Regulations.BREEAM, GROUPS.EXISTING), (CalculationType.View, "RG_R1", Regulations.EN17037, GROUPS.PROPOSED),
                 (CalculationType.DI, "RG_R1", Regulations.BREEAM, GROUPS.EXISTING),
@@ -914,9 +903,7 @@ namespace ZENVELOR.Tests
             converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
             converter.ConvertModel(false, false, ui.GetTranslationPoint());
             // The rooms' windows are in no model group: the run's warning is answered "Ignore and Continue".
-            var timer = new Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
             foreach (var (type, regulation) in new[] { (CalculationType.SE, Regulations.LEED), (CalculationType.ADF, Regulations.BRE) })
             {
                 ui.GroupBll.Delete("RG_ALL");

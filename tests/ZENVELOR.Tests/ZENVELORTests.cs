@@ -384,9 +384,7 @@ namespace ZENVELOR.Tests
             var dd = Path.Combine(ui.EntityBll.DocumentJobFolder, "Reports", $"{ui.EntityBll.ModelName}-DD.csv");
             File.Delete(dd);
             // The run's warning that R1's window is in no converted group is answered Ignore and Continue.
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { ((Button)f.AcceptButton).PerformClick(); break; } };
-            timer.Start();
+            var timer = AcceptModalDialogs();
             service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "Selected Items", true,
                 new CalculationInfo(type, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE),
                 service.CreateTaskDetails(CalculationType.DD, GROUPS.EXISTING, "Selected Items", true,
