@@ -141,6 +141,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 				case CalculationType.DF_FACADE:
 				case CalculationType.DF:
 				case CalculationType.ROLDF:
+				case CalculationType.ILLUMINANCE:
 					if (useMBSGPUNative)
 					{
 						calcType2 = dllCLI.GetType("CLI.DFCalculation");
