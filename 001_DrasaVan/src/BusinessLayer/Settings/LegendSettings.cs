@@ -289,7 +289,10 @@ namespace DrasaVan.BusinessLayer.Settings
 
         private CalculationTypeLegend GetCalcTypeDefaultLegend(CalculationType calcType)
         {
-            var calcResult = CalculationResults.GetInstance(calcType, Regulations.EnergyPerformance_EMR, "meter");
+            CalculationResults calcResult;
+            // A calculation type without a results class has no legend.
+            try { calcResult = CalculationResults.GetInstance(calcType, Regulations.EnergyPerformance_EMR, "meter"); }
+            catch (Exception ex) when (ex.Message == $"Failed to create instance for {calcType}Results") { return null; }
             var calcTypeLegend = calcResult.GetDefaultLegend();
             return calcTypeLegend;
         }

@@ -48,6 +48,11 @@ namespace ZENVELOR.Controls.LegendsControls
             // numericUpDownTransparency
             // 
             this.numericUpDownTransparency.Location = new System.Drawing.Point(304, 9);
+            this.numericUpDownTransparency.Maximum = new decimal(new int[] {
+            255,
+            0,
+            0,
+            0});
             this.numericUpDownTransparency.Name = "numericUpDownTransparency";
             this.numericUpDownTransparency.Size = new System.Drawing.Size(46, 20);
             this.numericUpDownTransparency.TabIndex = 36;

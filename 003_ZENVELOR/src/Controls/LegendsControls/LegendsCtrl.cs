@@ -95,8 +95,7 @@ namespace ZENVELOR.Controls.LegendsControls
             radioButton_Gradient.Checked = gradientCtrl.Visible = ls.LegendMode == Helper.LegendMode.Gradient;
             radioButton_PassFail.Checked = passFailCtrl.Visible = ls.LegendMode == Helper.LegendMode.PassFail;
 
-            // NumericUpDown throws ArgumentOutOfRangeException if the stored value is outside
-            // Minimum..Maximum. The designer sets no range, so the default 0 to 100 applies.
+            // The stored transparency is an alpha value, 0 to 255, the designer's range.
             numericUpDownTransparency.Value = (decimal)ls.ResultImageTransparency;
             checkBox_ApplyTransparency.Checked = ls.ApplyResultImageTransparency;
             checkBox_ApplyRatioVals.Checked = ls.ShowRatioWithSteps;
