@@ -244,19 +244,15 @@ namespace SelreVel.Tests
 
         // Reports: the export dialog's service writes the CSV report of the RG_ALL group's rooms (its
         // generator runs on a worker thread, the rest on the host's message loop); W1's row carries the
-        // building, level, room number and window mark read back from the model and the VSC results the
-        // calculation wrote onto the window (rounded to 2 places, written with 6), facing south.
+        // building, level, room number and window mark read back from the model and the VSC results the VSC
+        // writer put on the window (38.886 existing, 15.599 proposed; rounded to 2 places, written with 6), facing south.
         [Fact]
         public void ReportExportService_WritesTheGroupsCsvReport()
         {
-            Convert(false);
-            var calc = new Service();
-            var info = new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true);
-            calc.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { calc.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "EXISTING", false, info, RenderingMethod.CPU, false, Regulations.BR209) });
-            App.RaiseIdling();
-            calc.Sent.Windows.Single(w => w.Name == "W1").SkyComponents = new[] { 38.886, 15.599, -1, -1, -1, -1, -1, -1 };
-            calc.Sent.IsComplete = true;
-            calc.JobDone(calc.Sent);
+            var w1 = Ui.WindowBll.GetAll().Single(w => w.Name == "W1");
+            w1.SkyComponents = new[] { 38.886, 15.599, -1, -1, -1, -1, -1, -1 };
+            new EventHandlerObject().Raise(() => ZENVELOR.WriteResults.WriteResultsFactory.CreateInstance(CalculationType.VSC).WriteResults(
+                new ServiceDetails { Calc_Type = CalculationType.VSC, Regulation = Regulations.BR209, Windows = new List<Window> { w1 }, RenderingGroups = new List<GROUPS> { GROUPS.EXISTING } }), true);
             App.RaiseIdling();
             var service = new ZENVELOR.CommonForms.Service.ReportExportService(Ui);
             service.ExportReport(false, true, false, new List<CalculationInfo> { new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true, true) { GroupName = "RG_ALL" } });
@@ -267,9 +263,10 @@ namespace SelreVel.Tests
         }
 
         // Export after a run on picked entities: a VSC task on the picked window W1 and a DD task on the picked room of a
-        // second flat (one regulation, one run, report export on) are each reported on their own picks: the VSC report
-        // holds W1 (VSC 31 written back) in room 101 (the export kept the VSC task's windows under the key of the DD
-        // task's rooms, which replaced them, so the VSC report showed room 102's window W3, not calculated, for W1).
+        // second flat (one regulation, one run, report export on), both calculated by the calculation service, are each
+        // reported on their own picks: the VSC report holds W1 (its VSC written back) in room 101 (the export kept the VSC
+        // task's windows under the key of the DD task's rooms, which replaced them, so the VSC report showed room 102's
+        // window W3, not calculated, for W1).
         [Fact]
         public void ReportExport_AfterARunOnPickedWindowsAndRooms_ReportsEachTasksOwnPicks()
         {
@@ -303,15 +300,9 @@ namespace SelreVel.Tests
                 var file = Path.Combine(job, "Reports", "flats-VSC.csv");
                 service.RunTasks(tasks);
                 App.RaiseIdling();
-                foreach (var sent in service.AllSent.ToList())
-                {
-                    if (sent.Windows != null) sent.Windows.Single(w => w.Name == "W1").SkyComponents = new[] { 31.0, -1, -1, -1, -1, -1, -1, -1 };
-                    sent.IsComplete = true;
-                    service.JobDone(sent);
-                    App.RaiseIdling();
-                }
+                var vsc = service.AllSent.ToList().Select(sent => Calculate(service, sent)).ToList()[0].Windows.Single().SkyComponents[0];
                 for (int i = 0; i < 50 && !(File.Exists(file) && File.ReadAllText(file).Contains("Window Ref")); i++) { System.Threading.Thread.Sleep(200); System.Windows.Forms.Application.DoEvents(); }
-                Assert.Contains("\nCurrent,Level 1,101,,,,W1,,31.000000,", File.ReadAllText(file));
+                Assert.Contains("\nCurrent,Level 1,101,,,,W1,," + Math.Round(vsc, 2).ToString("F6", System.Globalization.CultureInfo.InvariantCulture) + ",", File.ReadAllText(file));
                 Assert.DoesNotContain("W3", File.ReadAllText(file));
             }
             finally
@@ -406,25 +397,61 @@ namespace SelreVel.Tests
                 var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
                 converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
                 models = converter.ConvertModel(radiance, false, Ui.GetTranslationPoint());
+                models.ForEach(converter.SaveModelDetails);
             }, true);
             App.RaiseIdling();
             return models;
         }
 
+        // The project's weather file: one midsummer day at 51.5 N, the sun out from 6:00 to 21:00.
+        static void UseOneDayWeatherFile()
+        {
+            var epw = Path.Combine(Dir, "house.epw");
+            File.WriteAllLines(epw, new[] { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" }.Concat(Enumerable.Range(1, 7).Select(i => "HEADER" + i))
+                .Concat(Enumerable.Range(1, 24).Select(h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,0,0,1,2")));
+            ProjectDetails.Instance.WeatherFilePath = epw;
+            ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(epw);
+        }
+
+        // As LocalTask runs the sent task: the calculation service (as the given product, where one is given) is given the
+        // models RunTasks loads for the task's groups and the run's settings, then calculates the task; the details it
+        // returns, complete, go to JobDone, which the next idle turn writes back.
+        static ServiceDetails Calculate(Service service, ServiceDetails sent, Helper product = null)
+        {
+            var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            var calculation = new BriroliaService.RasterizeService();
+            calculation.BeginModelCalc(sent.RenderingGroups.ToDictionary(g => g, g => converter.LoadModelDetails(g, true)), ProjectDetails.Instance, DrasaVan.BusinessLayer.Settings.Settings.Instance, MaterialLibrary.Instance);
+            var current = typeof(Helper).GetField("current", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var host = current.GetValue(null);
+            ServiceDetails returned;
+            try
+            {
+                current.SetValue(null, product ?? host);
+                returned = calculation.EndEntityCalc(calculation.BeginEntityCalc(sent, null, null));
+            }
+            finally { current.SetValue(null, host); }
+            Assert.True(returned.IsComplete, returned.Tag);
+            service.JobDone(returned);
+            App.RaiseIdling();
+            return returned;
+        }
+
         // Calculation: with the EXISTING group made (as the group form makes it) and the translation point
         // recorded (as the calculation dialog does on opening), CalculationServiceRevit hands a VSC task and
         // an APSH task (windows chosen over rooms in the report settings) to the host's next idle turn, where
-        // the group's registered windows are prepared for it. The service (behind the licence check) returns
-        // them with their slots filled (VSC values of a DravoVan VSC run: 38.886 existing, 15.599 proposed;
-        // APSH: 60 summer and 5 winter hours existing); the next idle turn writes them onto the window elements.
+        // the group's registered windows are prepared for it. The calculation service computes them (VSC: at
+        // most 40 for a vertical window; APSH: the existing annual hours' share, in per cent) and the next idle
+        // turn writes what it computed onto the window elements.
         [Fact]
         public void CalculationServiceRevit_PreparesTheGroupsWindowsAndWritesTheirResultsBack()
         {
             ReportSettings.Instance.CalcRoomSunlights = false;
+            UseOneDayWeatherFile();
+            ProjectDetails.Instance.ApshWeatherData = true;
             Convert(false);
-            foreach (var (type, regulation, fill, read, expected) in new (CalculationType, Regulations, Action<Window>, Func<Window, double[]>, double[])[] {
-                (CalculationType.VSC, Regulations.BR209, w => w.SkyComponents = new[] { 38.886, 15.599, -1, -1, -1, -1, -1, -1 }, w => w.SkyComponents.Take(2).ToArray(), new[] { 38.886, 15.599 }),
-                (CalculationType.APSH, Regulations.BRE, w => { w.SunlightSummerExisting = 60; w.SunlightWinterExisting = 5; }, w => new double[] { w.SunlightSummerExisting, w.SunlightWinterExisting }, new[] { 60d, 5 }) })
+            foreach (var (type, regulation, read, max) in new (CalculationType, Regulations, Func<Window, double>, double)[] {
+                (CalculationType.VSC, Regulations.BR209, w => w.SkyComponents[0], 40),
+                (CalculationType.APSH, Regulations.BRE, w => w.SunlightSummerExisting, 100) })
             {
                 var service = new Service();
                 var info = new CalculationInfo(type, regulation, true, false, true);
@@ -434,14 +461,13 @@ namespace SelreVel.Tests
                 Assert.Equal(0, task.Count);
                 App.RaiseIdling();
                 Assert.Equal(2, task.Count);
-                var returned = service.Sent;
-                fill(returned.Windows[0]);
-                returned.IsComplete = true;
-                service.JobDone(returned);
-                App.RaiseIdling();
-                Assert.Equal(expected, read(Ui.WindowBll.GetAll().Single(w => w.Name == returned.Windows[0].Name)));
+                var returned = Calculate(service, service.Sent);
+                var written = read(Ui.WindowBll.GetAll().Single(w => w.Name == returned.Windows[0].Name));
+                Assert.InRange(written, 1, max);
+                Assert.Equal(read(returned.Windows[0]), written);
             }
             ReportSettings.Instance.CalcRoomSunlights = true;
+            ProjectDetails.Instance.ApshWeatherData = false;
         }
 
         // Convert: the glass of a registered window in the Radiance model (winsmaterial.rad, which oconv and the engines read)
@@ -485,12 +511,12 @@ namespace SelreVel.Tests
         }
 
         // Room results: BREEAM DF, EN 17037 sDA, BREEAM daylight illuminance and view tasks on the RG_ALL rooms
-        // in the EXISTING model, computed by DravoVan through the Radiance stand-in (on PATH and as the Radiance bin folder;
-        // DF tasks need epw2wea) on the model as the calculation dialog's Convert leaves it (the Radiance sky
-        // patches sDA and DI read, the grid scene the view engine traces, loaded as the service loads it) and
-        // a one-day weather file, are written back by the next idle turn: each result goes on the room and its
-        // result image becomes the texture of the room's result face (the Default material's appearance asset
-        // duplicated, as in a Revit template); preparing the task again clears that result face.
+        // in the EXISTING model, computed by the calculation service's DravoVan engines through the Radiance stand-in (on
+        // PATH and as the Radiance bin folder; DF tasks need epw2wea) on the model as the calculation dialog's Convert leaves
+        // it (the Radiance sky patches sDA and DI read, the grid scene the view engine traces) and a one-day weather file,
+        // are written back by the next idle turn: each result goes on the room and its result image becomes the texture of
+        // the room's result face (the Default material's appearance asset duplicated, as in a Revit template); preparing
+        // the task again clears that result face.
         [Fact]
         public void CalculationServiceRevit_WritesTheRoomsResultsAndResultImagesBack()
         {
@@ -499,12 +525,8 @@ namespace SelreVel.Tests
             Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
             // The sample project's DF sky (the settings test's save leaves a CIE sky the writer's sky factory has no branch for).
             ProjectDetails.Instance.DaylightFactorSkyType = SkyType.Overcast;
-            var epw = Path.Combine(Dir, "house.epw");
-            File.WriteAllLines(epw, new[] { "LOCATION,Testville,-,GBR,SRC,037760,51.5,0.0,0.0,10.0" }.Concat(Enumerable.Range(1, 7).Select(i => "HEADER" + i))
-                .Concat(Enumerable.Range(1, 24).Select(h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,{(h > 5 && h < 21 ? 400 : 0)},{(h > 5 && h < 21 ? 300 : 0)},{(h > 5 && h < 21 ? 150 : 0)},0,0,0,0,1,2")));
-            ProjectDetails.Instance.WeatherFilePath = epw;
-            ProjectDetails.Instance.WeatherInfo = new DrasaVan.BusinessLayer.EpwImporter().Import(epw);
-            var models = Convert(true);
+            UseOneDayWeatherFile();
+            Convert(true);
             foreach (var (type, regulation, result, min, max) in new (CalculationType, Regulations, Func<Room, double>, double, double)[] {
                 (CalculationType.DF, Regulations.BREEAM, r => r.AverageDaylightFactor[Regulations.BREEAM].Result[0], 0.5, 1),
                 (CalculationType.SDA, Regulations.EN17037, r => r.DaylightAutonomyResults[(int)Results.Median_lux], 1, 100000),
@@ -515,14 +537,7 @@ namespace SelreVel.Tests
                 var info = new CalculationInfo(type, regulation, true, false, true);
                 service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_ALL", false, info, RenderingMethod.CPU, false, regulation) });
                 App.RaiseIdling();
-                var sent = service.Sent;
-                var calc = DrasaVan.BusinessLayer.Calculation.CalculationFactory.CreateCalculation(RenderingMethod.CPU, type, sent.Regulation, 90, 90);
-                calc.JobFolder = sent.BriroliaDir;
-                models.ForEach(calc.LoadScene);
-                calc.CalcRooms(sent.Rooms, sent.RenderingGroups);
-                sent.IsComplete = true;
-                service.JobDone(sent);
-                App.RaiseIdling();
+                var sent = Calculate(service, service.Sent);
                 var room = Ui.RoomBll.GetAll().Single();
                 Assert.InRange(result(room), min, max);
                 var image = Ui.RoomBll.GetResultTextureImageFilename(room.UniqueId, type, GROUPS.EXISTING, false);
@@ -542,7 +557,7 @@ namespace SelreVel.Tests
                 App.RaiseIdling();
                 Assert.DoesNotContain(new FilteredElementCollector(doc).OfClass(typeof(DirectShape)).ToElements(), e => e.Name == material.Name);
             }
-            // With texture results off in the settings, a DF task (the grid points given DF values by hand) is drawn
+            // With texture results off in the settings, a DF task (computed as above) is drawn
             // as an analysis mesh on the room's floor face in its level's plan view under the DF_EXISTING result
             // schema; preparing the task again takes the drawing off.
             DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation.ResultAsTextureImage = false;
@@ -552,11 +567,7 @@ namespace SelreVel.Tests
                 var info = new CalculationInfo(CalculationType.DF, Regulations.BREEAM, true, false, true);
                 service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "RG_ALL", false, info, RenderingMethod.CPU, false, Regulations.BREEAM) });
                 App.RaiseIdling();
-                var sent = service.Sent;
-                sent.Rooms.Single().AreaGridPoints.ForEach(p => p.Results[0] = 2);
-                sent.IsComplete = true;
-                service.JobDone(sent);
-                App.RaiseIdling();
+                var sent = Calculate(service, service.Sent);
                 var doc = App.ActiveUIDocument.Document;
                 var sfm = Autodesk.Revit.DB.Analysis.SpatialFieldManager.GetSpatialFieldManager(new FilteredElementCollector(doc).OfClass(typeof(Autodesk.Revit.DB.View)).Cast<Autodesk.Revit.DB.View>().Single(v => v.Name == "Level 1"));
                 var drawn = sfm.GetSpatialFieldPrimitives().Select(sfm.GetPrimitiveData).Where(p => sfm.GetResultSchema(p.ResultIndex).Name == "DF_EXISTING").ToList();
@@ -770,7 +781,6 @@ namespace SelreVel.Tests
                     service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.EXISTING, "AG_1", false, new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
                     App.RaiseIdling();
                     foreach (var a in service.Sent.Amenities) a.AreaGridPoints.ForEach(p => p.Results[0] = a.IsFromLinkedModel ? link : host);
-                    service.Sent.IsComplete = true;
                     service.JobDone(service.Sent);
                     App.RaiseIdling();
                     return service.Sent;
@@ -792,7 +802,7 @@ namespace SelreVel.Tests
                 run(180, 60);
                 Assert.Equal(new[] { "SELLARIO_ff008000_Material", "SELLARIO_ffffff_Material" }, colours());
                 // As the calculation dialog's Load Results runs it: in the Revit context, on a transaction the tasks share, with
-                // the task as the service returned it (the amenity writer gives it its Rooms only when it writes).
+                // the task as the run saved it, complete (the amenity writer gives it its Rooms only when it writes).
                 var load = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);
                 first.Rooms = null;
                 load.SetTaskDetails(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { new DrasaVan.DataAccessLayer.Framework.TaskDetails { CalculationType = CalculationType.AMENITY, IsComplete = true, ServiceDetails = first } });
@@ -812,10 +822,10 @@ namespace SelreVel.Tests
         }
 
         // Amenity results: the floor picked in the register form's manual selection is registered as an
-        // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. DravoVan takes the
-        // amenity's sun positions from EvdeFen's named pipe, which Mono cannot carry, so the service returns
-        // them with sun hours filled in by hand (existing: 3 hours on every other point, 1 hour on the rest;
-        // proposed the same on the first half of the points and 1 hour on the rest; the BRE target is 2); the next idle turn puts the area meeting the target,
+        // amenity of the group AG_1, and an AMENITY task on it prepares its grid points. The write-back is given
+        // them with sun hours chosen by hand (the pitched amenity test below runs an amenity through the calculation
+        // service; existing: 3 hours on every other point, 1 hour on the rest; proposed the same on the first half of the points
+        // and 1 hour on the rest; the BRE target is 2); the next idle turn puts the area meeting the target,
         // and the whole area, on the amenity, colours its result images in the legends' band colours, in pass/fail
         // mode too (as on AutoCAD), and gives its face the loss image of the two groups' result images (passing
         // in both groups in the legend's pass colour, failing in both in its fail colour, passing in the existing group
@@ -844,7 +854,6 @@ namespace SelreVel.Tests
             App.RaiseIdling();
             var points = service.Sent.Amenities.Single().AreaGridPoints;
             for (int i = 0; i < points.Count; i++) { points[i].Results[0] = i % 2 == 0 ? 180 : 60; points[i].Results[1] = i < points.Count / 2 ? points[i].Results[0] : 60; }
-            service.Sent.IsComplete = true;
             // The legends dialog's pass/fail mode draws the result images in the band colours.
             LegendSettings.Instance.LegendMode = LegendMode.PassFail;
             LegendSettings.Update();
@@ -881,10 +890,9 @@ namespace SelreVel.Tests
             failed.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.BOTH, "AG_1", false, info, RenderingMethod.CPU, false, Regulations.BRE) });
             App.RaiseIdling();
             Assert.DoesNotContain(new FilteredElementCollector(App.ActiveUIDocument.Document).OfClass(typeof(DirectShape)).ToElements(), e => images.Contains(e.Name) || e.Name == loss);
-            // Returned with its points as prepared (-1), as the engine returns an amenity it lists as failed: its lit
-            // areas stay not calculated (N/R), as on AutoCAD, not 0 m2 (a fail).
+            // Written with its points as prepared (-1) and listed as failed, as the engine returns an amenity it fails on: its
+            // lit areas stay not calculated (N/R), as on AutoCAD, not 0 m2 (a fail).
             failed.Sent.EntityErrorList = new List<DrasaVan.DataAccessLayer.Framework.ComputableEntity> { failed.Sent.Amenities.Single() };
-            failed.Sent.IsComplete = true;
             failed.JobDone(failed.Sent);
             App.RaiseIdling();
             Assert.Equal(new[] { -1d, -1d }, Ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result.Take(2));
@@ -892,9 +900,10 @@ namespace SelreVel.Tests
 
         // A pitched mass (its ridge east-west, a 45 degree south slope and a steeper, smaller north one, away from the model) as a Revit
         // amenity: on 21 March 11:00-12:59 at 51.5 N, 0 E, GMT the sun stands 37 to 38.5 degrees up, no more than 20 degrees off south,
-        // above the south slope's plane and below the north slope's: the amenity engine (on the program's sun positions, as the Academic
-        // product) gives each point of the south slope 120 minutes and each of the north slope none; a point without its face's normal
-        // counted every sun. The lit area is the south slope's: the whole area shared out over both slopes' points gave less.
+        // above the south slope's plane and below the north slope's: the calculation service's amenity engine (on the program's
+        // sun positions, as the Academic product) gives each point of the south slope 120 minutes and each of the north slope none;
+        // a point without its face's normal counted every sun. The lit area is the south slope's: the whole area shared out over
+        // both slopes' points gave less.
         [Fact]
         public void AmenityEngine_OnAPitchedRevitAmenityLightsOnlyTheSouthSlope()
         {
@@ -909,8 +918,6 @@ namespace SelreVel.Tests
                 t.Commit();
             }
             var crit = ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.AMENITY, Regulations.BRE);
-            var current = typeof(Helper).GetField("current", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
-            var host = current.GetValue(null);
             try
             {
                 var amenityBll = (AmenityRegisterBll)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.BusinessLayer.RegisterBlls.RevitAmenityRegisterBll"), true);
@@ -921,38 +928,27 @@ namespace SelreVel.Tests
                 Assert.True(amenityBll.Add(new Amenity { Id = picked, Name = "Pitch", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, null, false, transaction));
                 Ui.GroupBll.Add("AG_P", new List<ID> { picked }, false);
                 transaction.CommitTransaction();
-                var models = Convert(false);
+                Convert(false);
                 var service = new Service();
                 service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.EXISTING, "AG_P", false, new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
                 App.RaiseIdling();
-                var amenity = service.Sent.Amenities.Single();
                 crit.GetType().GetField("CalcDateMin").SetValue(crit, new DateTime(2010, 3, 21, 11, 0, 0));
                 crit.GetType().GetField("CalcDateMax").SetValue(crit, new DateTime(2010, 3, 21, 12, 59, 0));
-                var calc = DrasaVan.BusinessLayer.Calculation.CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.AMENITY, Regulations.BRE, 90, 90);
-                calc.JobFolder = service.Sent.BriroliaDir;
-                models.ForEach(calc.LoadScene);
-                calc.BllObject = new DrasaVan.BusinessLayer.AmenityBll();
-                current.SetValue(null, new Academic());
-                calc.CalcAmenities(service.Sent.Amenities, service.Sent.RenderingGroups);
-                current.SetValue(null, host);
+                var amenity = Calculate(service, service.Sent, new Academic()).Amenities.Single();
                 Assert.All(amenity.AreaGridPoints, p => Assert.Equal(p.Normal.Y < 0 ? 120 : 0, p.Results[0]));
-                // The next idle turn puts each slope's passing share of its area on the amenity: the south slope, 20 ft by 10 ft x sqrt 2.
-                service.Sent.IsComplete = true;
-                service.JobDone(service.Sent);
-                App.RaiseIdling();
+                // The next idle turn put each slope's passing share of its area on the amenity: the south slope, 20 ft by 10 ft x sqrt 2.
                 Assert.Equal(200 * Math.Sqrt(2) * 0.3048 * 0.3048, Ui.AmenityBll.GetAll().Single(x => x.Id.SerializableId == picked.SerializableId).LitAreas[CalculationType.AMENITY].Result[0], 6);
             }
             finally
             {
-                current.SetValue(null, host);
                 crit.LoadDefaults();
                 using (var t = new Transaction(doc, "Delete")) { t.Start(); Ui.GroupBll.Delete("AG_P"); doc.Delete(mass.Id); t.Commit(); }
             }
         }
 
         // A mass with a courtyard (a 20 ft square with a 10 ft square hole) as a Revit amenity: the task prepares its grid
-        // round the hole, and with the same sun hours on every point of both groups the next idle turn puts the face's
-        // 300 sq ft, not the 400 sq ft outline, in both groups' lit areas and as the whole area.
+        // round the hole, and with the same sun hours (set by hand) on every point of both groups the next idle turn puts the
+        // face's 300 sq ft, not the 400 sq ft outline, in both groups' lit areas and as the whole area.
         [Fact]
         public void CalculationServiceRevit_ACourtyardsHoleIsLeftOutOfBothGroupsAreas()
         {
@@ -984,7 +980,6 @@ namespace SelreVel.Tests
                 service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(CalculationType.AMENITY, GROUPS.BOTH, "AG_H", false, new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
                 App.RaiseIdling();
                 service.Sent.Amenities.Single().AreaGridPoints.ForEach(p => { p.Results[0] = 180; p.Results[1] = 180; });
-                service.Sent.IsComplete = true;
                 service.JobDone(service.Sent);
                 App.RaiseIdling();
                 var lit = Ui.AmenityBll.GetAll().Single(x => x.Id.SerializableId == picked.SerializableId).LitAreas[CalculationType.AMENITY].Result;
@@ -1027,7 +1022,6 @@ namespace SelreVel.Tests
                 App.RaiseIdling();
                 var room = service.Sent.Rooms.Single();
                 room.AreaGridPoints.Concat(room.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Y > 2.2 ? 1 : 0);
-                service.Sent.IsComplete = true;
                 service.JobDone(service.Sent);
                 App.RaiseIdling();
                 var mode = LegendMode.Band;
@@ -1043,10 +1037,9 @@ namespace SelreVel.Tests
             finally { LegendSettings.Instance.LegendMode = LegendMode.Band; LegendSettings.Update(); }
         }
 
-        // Rights of light and daylight distribution: the engine traces a Revit room's ROL and DD lit areas over its grid and
-        // the write-back stores them, each group in its own slot; the room as read for the task carries the slots the trace
-        // fills. Existing: a value rising with Y that meets the pass factor on the room's east-west centre line, so the
-        // northern half is lit; proposed: every point sees sky.
+        // Rights of light and daylight distribution: the calculation service's engine traces a Revit room's ROL and DD lit
+        // areas over its grid (on sky diagrams of the settings' size, 90 x 90 for DD here) and the write-back stores both
+        // groups' areas; the room as read for the task carries the slots the trace fills.
         [Fact]
         public void CalculationServiceRevit_WritesTheRolAndDdLitAreasTheEngineTracedOverTheRoom()
         {
@@ -1056,26 +1049,21 @@ namespace SelreVel.Tests
             if (!Ui.GroupBll.Exist("PROPOSED")) Ui.GroupBll.Add("PROPOSED", Ui.GroupBll.GetEntities("EXISTING").ToList(), false);
             transaction.CommitTransaction();
             Convert(false);
+            var calculation = DrasaVan.BusinessLayer.Settings.Settings.Instance.ConfigSection.Calculation;
+            var size = (calculation.DiagramWidth, calculation.DiagramHeight);
+            (calculation.DiagramWidth, calculation.DiagramHeight) = (90, 90);
             foreach (var type in new[] { CalculationType.ROL, CalculationType.DD })
             {
                 var service = new Service();
                 service.RunTasks(new List<DrasaVan.DataAccessLayer.Framework.TaskDetails> { service.CreateTaskDetails(type, GROUPS.BOTH, "RG_ALL", false, new CalculationInfo(type, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
                 App.RaiseIdling();
-                var room = service.Sent.Rooms.Single();
-                var roomBll = new DrasaVan.BusinessLayer.RoomBll();
-                var factor = roomBll.GetCalculationFactor(type);
-                var points = room.AreaGridPoints.Concat(room.PerimeterGridPoints).ToList();
-                var centreY = (points.Min(gp => gp.Point.Y) + points.Max(gp => gp.Point.Y)) / 2;
-                points.ForEach(gp => { gp.Results[0] = factor + gp.Point.Y - centreY; gp.Results[1] = 1; });
-                roomBll.CalculateContour(room, factor, type, GROUPS.EXISTING);
-                roomBll.CalculateContour(room, factor, type, GROUPS.PROPOSED);
-                service.Sent.IsComplete = true;
-                service.JobDone(service.Sent);
-                App.RaiseIdling();
-                // Room 101 is 19 x 14 ft: 266 ft2 x 0.09290304 m2/ft2 = 24.7122 m2, all of it lit in the proposed scheme and
-                // its northern half, 12.3561 m2, in the existing one.
-                Assert.Equal(new[] { 12.3561, 24.7122 }, Ui.RoomBll.GetAll().Single(r => r.Name == room.Name).LitAreas[type].Result.Select(a => Math.Round(a, 4)));
+                var room = Calculate(service, service.Sent).Rooms.Single();
+                // Room 101 is 19 x 14 ft: 266 ft2 x 0.09290304 m2/ft2 = 24.7122 m2, part of it lit in each scheme.
+                var lit = Ui.RoomBll.GetAll().Single(r => r.Name == room.Name).LitAreas[type].Result;
+                Assert.All(lit.Take(2), a => Assert.InRange(a, 0.1, 24.7122));
+                Assert.Equal(room.LitAreas[type].Result.Take(2), lit.Take(2));
             }
+            (calculation.DiagramWidth, calculation.DiagramHeight) = size;
         }
 
         // Model tools: TriCommand draws the converted EXISTING model's triangles. In a project placed at large shared

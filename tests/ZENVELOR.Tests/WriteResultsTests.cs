@@ -18,7 +18,8 @@ namespace ZENVELOR.Tests
 {
     public partial class ZENVELORTests
     {
-        // The model converted to Radiance, with the Radiance stand-in on PATH and as the Radiance bin folder.
+        // The model converted to Radiance (and its groups' details saved, as SELLARIOConvert saves them), with the
+        // Radiance stand-in on PATH and as the Radiance bin folder.
         static void ConvertToRadiance(UIBase.ZENVELORBase ui)
         {
             var radiance = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "stubs", "Radiance", "programs"));
@@ -26,7 +27,7 @@ namespace ZENVELOR.Tests
             Environment.SetEnvironmentVariable("RADIANCE_BIN", radiance);
             var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
             converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
-            converter.ConvertModel(true, false, ui.GetTranslationPoint());
+            converter.ConvertModel(true, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails);
         }
 
         // A one-day weather file (21 June, sun from 6 to 20 h) as the project's.
@@ -69,7 +70,6 @@ namespace ZENVELOR.Tests
             ui.GroupBll.Delete("PROPOSED");
             ui.GroupBll.Update("EXISTING", existing, false);
             ConvertToRadiance(ui);
-            sd.IsComplete = true;
             service.JobDone(sd);
             timer.Dispose();
         }
@@ -101,8 +101,8 @@ namespace ZENVELOR.Tests
         // default CalcRoomSunlights setting sends them), BREEAM and EN 17037 DF tasks, an EN 17037 sDA
         // and a BREEAM daylight illuminance task, LEED ASE, EFA UDI, EN 17037 glare, view and
         // rights-of-light DF tasks (BraneNo's Climate and SGA writers) on the room group RG_R1,
-        // DravoVan computes them (APSH from the project's weather file, the others through the
-        // Radiance stand-in) and WriteResult puts them on the drawing's room.
+        // the calculation service computes them with DravoVan (APSH from the project's weather file, the
+        // others through the Radiance stand-in) and WriteResult puts them on the drawing's room.
         [Fact]
         public void WriteResult_puts_the_APSH_and_DF_DravoVan_computed_on_the_drawings_room()
         {
@@ -133,18 +133,11 @@ namespace ZENVELOR.Tests
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "RG_R1", true,
                     new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
-                var sd = service.Sent;
-                var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, type, sd.Regulation, 90, 90);
-                calc.JobFolder = sd.BriroliaDir;
-                calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
-                // The rights-of-light DF traces with the project's own bounce count.
+                var output = CaptureConsole();
+                var sd = CalculateOnTheService(service).Single();
+                // The rights-of-light DF traces with the project's own bounce count (the engine prints it).
                 if (type == CalculationType.ROLDF)
-                {
-                    var integrator = calc.GetType().GetProperty("Integrator").GetValue(calc);
-                    Assert.Equal(ProjectDetails.Instance.ROLDFBounces, integrator.GetType().GetField("PathLength").GetValue(integrator));
-                }
-                sd.IsComplete = true;
-                service.JobDone(sd);
+                    Assert.Contains($" Bounces: {ProjectDetails.Instance.ROLDFBounces} ", output());
                 computed.Add(sd.Rooms.Single());
                 sent.Add(sd);
             }
@@ -208,7 +201,7 @@ namespace ZENVELOR.Tests
             foreach (var sd in sent.Skip(2))
             {
                 var load = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);
-                load.SetTaskDetails(new List<TaskDetails> { new TaskDetails { CalculationType = sd.Calc_Type, IsComplete = true, ServiceDetails = sd } });
+                load.SetTaskDetails(new List<TaskDetails> { new TaskDetails { CalculationType = sd.Calc_Type, IsComplete = sd.IsComplete, ServiceDetails = sd } });
                 Assert.Equal(1, load.LoadCalculatedResult(false));
                 Assert.Single(ui.EntityBll.GetEntitiesByLayer(ui.RoomBll.GetContourLayerName(room.LayerId, sd.Calc_Type, GROUPS.EXISTING)));
             }
@@ -218,7 +211,7 @@ namespace ZENVELOR.Tests
             (later.AverageDaylightFactor[Regulations.BREEAM].Result[1], later.MaxDaylightFactor[Regulations.BREEAM].Result[1]) = (0.03, 0.05);
             ui.RoomBll.WriteResults(new List<Room> { later }, CalculationType.DF, Regulations.BREEAM);
             var loadDf = new ZENVELOR.CommonForms.LoadResultFrm(ui, false);
-            loadDf.SetTaskDetails(new List<TaskDetails> { new TaskDetails { CalculationType = CalculationType.DF, IsComplete = true, ServiceDetails = sent[1] } });
+            loadDf.SetTaskDetails(new List<TaskDetails> { new TaskDetails { CalculationType = CalculationType.DF, IsComplete = sent[1].IsComplete, ServiceDetails = sent[1] } });
             Assert.Equal(1, loadDf.LoadCalculatedResult(false));
             var export = new ZENVELOR.CommonForms.Service.ReportExportService(ui);
             Export(ui, export, true, (CalculationType.DF, Regulations.BREEAM));
@@ -227,7 +220,7 @@ namespace ZENVELOR.Tests
             Assert.Equal(("N/R", "N/R"), (r1[Array.IndexOf(head, "Avg DF Proposed")], r1[Array.IndexOf(head, "Max DF Proposed")]));
         }
 
-        // Glare under EN 17037, then under BS EN 17037, on RG_R1 (DravoVan computes each, WriteResult puts it on the room):
+        // Glare under EN 17037, then under BS EN 17037, on RG_R1 (the calculation service computes each, WriteResult puts it on the room):
         // each CSV report shows its own run (the BS EN 17037 post-process writes its own slots, which SGABS_EN17037Results
         // reads), and the second run keeps the first one's share.
         [Fact]
@@ -248,12 +241,7 @@ namespace ZENVELOR.Tests
                     var service = new Service(ui);
                     service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.SGA, GROUPS.EXISTING, "RG_R1", true,
                         new CalculationInfo(CalculationType.SGA, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
-                    var sd = service.Sent;
-                    var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.SGA, sd.Regulation, 90, 90);
-                    calc.JobFolder = sd.BriroliaDir;
-                    calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
-                    sd.IsComplete = true;
-                    service.JobDone(sd);
+                    CalculateOnTheService(service);
                 }
             }
             finally { ui.GroupBll.Delete("SURROUNDING"); }
@@ -266,33 +254,6 @@ namespace ZENVELOR.Tests
                 var r1 = rows.Single(r => r.Length > 2 && r[2] == "R1");
                 Assert.Equal(("100 %", hours), (r1[Array.IndexOf(rows[0], "SGA % of Views")], r1[Array.IndexOf(rows[0], "Occupied Hours")]));
             }
-        }
-
-        // The report preview's window palette lists the ADF diagram DravoVan drew for a room's window: an ADF task
-        // on RG_R1 draws W1's diagram (ADFVSC-<window>-C, the name the ADF reports link) into BriroliaDiagrams/ADF.
-        [Fact]
-        public void Report_preview_palette_lists_the_ADF_diagram_DravoVan_drew_for_the_rooms_window()
-        {
-            var ui = Ui();
-            var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
-            ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
-            ConvertToRadiance(ui);
-            InstallDravoVanBehindAWall();
-            // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
-            var timer = AcceptModalDialogs();
-            var service = new Service(ui);
-            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.ADF, GROUPS.EXISTING, "RG_R1", true,
-                new CalculationInfo(CalculationType.ADF, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
-            timer.Dispose();
-            var sd = service.Sent;
-            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ADF, sd.Regulation, 90, 90);
-            calc.JobFolder = sd.BriroliaDir;
-            calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
-            var w1 = ui.WindowBll.GetAll().Single(w => w.Name == "W1");
-            Assert.True(File.Exists(Path.Combine(sd.BriroliaDir, "BriroliaDiagrams", "ADF", $"ADFVSC-{w1.UniqueId}-C.Png")));
-            var palette = new ZENVELOR.WPFControls.ViewModel.WinResultViewModel();
-            palette.InitializeData(new List<Window> { w1 });
-            Assert.Contains(palette.Images?.Values.AsEnumerable() ?? new string[0], p => Path.GetFileName(p) == $"ADFVSC-{w1.UniqueId}-C.Png");
         }
 
         // Write-back after a drawing switch: the BREEAM DF task of the drawing the service was opened on finishes
@@ -313,26 +274,24 @@ namespace ZENVELOR.Tests
             service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.DF, GROUPS.EXISTING, "RG_R1", true,
                 new CalculationInfo(CalculationType.DF, Regulations.BREEAM, true, false, true), RenderingMethod.CPU, false, Regulations.BREEAM) });
             timer.Dispose();
-            var sd = service.Sent;
-            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.DF, sd.Regulation, 90, 90);
-            calc.JobFolder = sd.BriroliaDir;
-            calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
-            sd.IsComplete = true;
             var a = Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument;
             // The copy: the drawing as it stands saved under another name (the drawing saved back under its own).
             var (original, copy) = (a.Database.Filename, Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg"));
             a.Database.SaveAs(copy, Autodesk.AutoCAD.DatabaseServices.DwgVersion.Current);
             a.Database.SaveAs(original, Autodesk.AutoCAD.DatabaseServices.DwgVersion.Current);
-            // The plug-in's activation handler (and the refusal's message box) name WPF, which is not here: the
-            // switch itself is done before it throws.
-            try { Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Open(copy); } catch (FileNotFoundException) { }
-            try
+            // The copy is made active before the service's result comes back. The plug-in's activation handler (and the
+            // refusal's message box) name WPF, which is not here: the switch itself is done before it throws.
+            CalculateOnTheService(service, sd =>
             {
-                var before = ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities().Length;
-                try { service.JobDone(sd); } catch (FileNotFoundException) { }
-                Assert.Equal(before, ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities().Length);
-            }
-            finally { try { Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument = a; } catch (FileNotFoundException) { } }
+                try { Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.Open(copy); } catch (FileNotFoundException) { }
+                try
+                {
+                    var before = ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities().Length;
+                    try { service.JobDone(sd); } catch (FileNotFoundException) { }
+                    Assert.Equal(before, ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities().Length);
+                }
+                finally { try { Autodesk.AutoCAD.ApplicationServices.Application.DocumentManager.MdiActiveDocument = a; } catch (FileNotFoundException) { } }
+            });
         }
 
         // Show results of a BREEAM DF and a rights-of-light DF task (AutoCAD, the default textured
@@ -360,7 +319,6 @@ namespace ZENVELOR.Tests
                 var sd = service.Sent;
                 // The engine's DF on the sky of 100 the post-process divides by.
                 sd.Rooms.Single().AreaGridPoints.ForEach(gp => gp.Results[0] = gp.Point.Y > 1.5 ? north : south);
-                sd.IsComplete = true;
                 service.JobDone(sd);
                 timer.Dispose();
 
@@ -378,12 +336,7 @@ namespace ZENVELOR.Tests
         {
             var ui = Ui();
             RunOnTheExistingSceneAsProposed(ui, CalculationType.ASE, GROUPS.PROPOSED, Regulations.LEED, sd =>
-            {
-                var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ASE, sd.Regulation, 90, 90);
-                calc.JobFolder = sd.BriroliaDir;
-                calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
-                sd.Rooms.Single().AreaGridPoints.ForEach(gp => gp.Results = gp.Point.Y > 1.5 ? new double[] { 300, 100 } : new double[] { 100, 2000 });
-            });
+                sd.Rooms.Single().AreaGridPoints.ForEach(gp => gp.Results = gp.Point.Y > 1.5 ? new double[] { 300, 100 } : new double[] { 100, 2000 }));
 
             Assert.Equal((System.Drawing.Color.Yellow.ToArgb(), System.Drawing.Color.Gray.ToArgb()), ResultImagePixels(ui, CalculationType.ASE, GROUPS.PROPOSED));
         }
@@ -405,23 +358,23 @@ namespace ZENVELOR.Tests
             InstallDravoVanBehindAWall();
             // R1's window in the SURROUNDING group, so the run does not stop to warn that it is in no converted group.
             ui.GroupBll.Add("SURROUNDING", new List<ID> { ui.WindowBll.GetAll().Single(w => w.Name == "W1").Face.Id }, false);
-            void Run(Action<ServiceDetails> calculate)
+            // The task calculated by the service, or written with the grid's results given as the engine leaves them.
+            void Run(Action<ServiceDetails> results = null)
             {
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.View, GROUPS.EXISTING, "RG_R1", true,
                     new CalculationInfo(CalculationType.View, Regulations.EN17037, true, false, true), RenderingMethod.CPU, false, Regulations.EN17037) });
-                calculate(service.Sent);
-                service.Sent.IsComplete = true;
-                service.JobDone(service.Sent);
+                if (results == null)
+                    CalculateOnTheService(service);
+                else
+                {
+                    results(service.Sent);
+                    service.JobDone(service.Sent);
+                }
             }
             try
             {
-                Run(sd =>
-                {
-                    var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.View, sd.Regulation, 90, 90);
-                    calc.JobFolder = sd.BriroliaDir;
-                    calc.CalcRooms(sd.Rooms, sd.RenderingGroups);
-                });
+                Run();
                 Assert.Equal((System.Drawing.Color.Green.ToArgb(), System.Drawing.Color.Green.ToArgb()), ResultImagePixels(ui, CalculationType.View, GROUPS.EXISTING));
 
                 LegendSettings.Instance.LegendMode = LegendMode.Gradient;
@@ -482,7 +435,6 @@ namespace ZENVELOR.Tests
                 room.DaylightAutonomyResults[(int)BridaNex.Helper.Results.BREEAM_Total_annual_hours] = 4000;
             room.AreaGridPoints.ForEach(gp => gp.Results = type == CalculationType.UDI ? (gp.Point.Y > 1.5 ? new double[] { 1, 9, 0 } : new double[] { 7, 3, 0 })
                 : type == CalculationType.SDA ? new double[] { gp.Point.Y > 1.5 ? 3000 : 1000, 0, 250 } : new double[] { 1800, 900, 250, 1800, 900, 2, 0 });
-            sd.IsComplete = true;
             service.JobDone(sd);
             timer.Dispose();
 
@@ -546,10 +498,10 @@ namespace ZENVELOR.Tests
             ui.GroupBll.Delete("RG_R8");
         }
 
-        // Rights of light, existing only: CalculationService prepares the ROL task on RG_R1, DravoVan traces it with the room
-        // logic it draws the contours with and WriteResult, as on JobDone, stores the existing lit area: all of the 4 x 3 m room
-        // (its back corner sees sky between the 2 m wall 10 m away, 5 deg up, and W1's head, 25 deg up: far over 0.2 %), and the
-        // proposed slot as stored (5).
+        // Rights of light, existing only: CalculationService prepares the ROL task on RG_R1, the calculation service has DravoVan
+        // trace it with the room logic it draws the contours with (the service gave the engine none: it traced nothing) and
+        // WriteResult, as on JobDone, stores the existing lit area: all of the 4 x 3 m room (its back corner sees sky between
+        // the 2 m wall 10 m away, 5 deg up, and W1's head, 25 deg up: far over 0.2 %), and the proposed slot as stored (5).
         [Fact]
         public void WriteResult_stores_an_existing_only_ROL_run_and_keeps_the_proposed_lit_area()
         {
@@ -565,11 +517,7 @@ namespace ZENVELOR.Tests
             service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.ROL, GROUPS.EXISTING, "RG_R1", true,
                 new CalculationInfo(CalculationType.ROL, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
             timer.Dispose();
-            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ROL, Regulations.BRE, 90, 90);
-            calc.BllObject = new RoomBll();
-            calc.CalcRooms(service.Sent.Rooms, service.Sent.RenderingGroups);
-            service.Sent.IsComplete = true;
-            service.JobDone(service.Sent);
+            CalculateOnTheService(service);
             r1 = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
             Assert.Equal(new[] { 12d, 5d }, r1.LitAreas[CalculationType.ROL].Result.Select(v => Math.Round(v, 6)));
             r1.LitAreas[CalculationType.ROL].Result = new double[] { -1, -1 };
@@ -596,12 +544,8 @@ namespace ZENVELOR.Tests
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.ROL, GROUPS.EXISTING, "RG_R1", true,
                     new CalculationInfo(CalculationType.ROL, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
-                if (run > 0) continue;
-                var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.ROL, Regulations.BRE, 90, 90);
-                calc.BllObject = new RoomBll();
-                calc.CalcRooms(service.Sent.Rooms, service.Sent.RenderingGroups);
-                service.Sent.IsComplete = true;
-                service.JobDone(service.Sent);
+                if (run == 0)
+                    CalculateOnTheService(service);
             }
             ui.GroupBll.Delete("SURROUNDING");
             r1 = ui.RoomBll.GetAll().Single(r => r.Name == "R1");
@@ -614,7 +558,8 @@ namespace ZENVELOR.Tests
         // Write-back of the sun writers: CalculationService prepares a DD, an ADF and an SE task on the room
         // group RG_R1 and an AMENITY task on an amenity registered as the register palette registers
         // it (or picked in the dialog), and WriteResult, as on the service's JobDone, puts the results on the drawing's room,
-        // window and amenity. DravoVan computes the DD and ADF (2 m wall 10 m to the south, R1's west wall). SE and amenity
+        // window and amenity. The calculation service computes the DD and ADF with DravoVan (on the converted 2 m wall 10 m to
+        // the south and R1's west wall); the report preview's palette lists the ADF diagram it drew for R1's window. SE and amenity
         // sunlight take their sun positions from the EvdeFen service, whose named pipe Mono does not
         // carry: the window's SE minutes and the amenity's sun counts are set where SECalcHelper and
         // RayAmenityCalc put them, and AmenityBll draws the amenity's contour as RayAmenityCalc does.
@@ -637,26 +582,24 @@ namespace ZENVELOR.Tests
             picking.GetEntitiesFromCommand("amenity", Regulations.BRE);
             Assert.Equal("A1", picking.CreateTaskDetails(CalculationType.AMENITY, GROUPS.EXISTING, "Selected Items", true,
                 new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE).SelectedAmnts.Single().Name);
-            ServiceDetails Run(CalculationType type, string group, Regulations regulation, Action<CalculationBll, ServiceDetails> calc)
+            // The task calculated by the service, or written with the results given where the engine leaves them.
+            ServiceDetails Run(CalculationType type, string group, Regulations regulation, Action<ServiceDetails> results = null)
             {
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, group, true,
                     new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
-                var sd = service.Sent;
-                var bll = CalculationFactory.CreateCalculation(RenderingMethod.CPU, type, sd.Regulation, 90, 90);
-                bll.JobFolder = sd.BriroliaDir;
-                calc(bll, sd);
-                sd.IsComplete = true;
-                service.JobDone(sd);
-                return sd;
+                if (results == null)
+                    return CalculateOnTheService(service).Single();
+                results(service.Sent);
+                service.JobDone(service.Sent);
+                return service.Sent;
             }
 
-            // The room logic the engine draws the DD contours with, as the DravoVan tests hand it.
-            var dd = Run(CalculationType.DD, "RG_R1", Regulations.BRE, (c, s) => { c.BllObject = new RoomBll(); c.CalcRooms(s.Rooms, s.RenderingGroups); }).Rooms.Single();
-            var adfWindow = Run(CalculationType.ADF, "RG_R1", Regulations.BRE, (c, s) => c.CalcRooms(s.Rooms, s.RenderingGroups)).Rooms.Single().Windows.Single();
+            var dd = Run(CalculationType.DD, "RG_R1", Regulations.BRE).Rooms.Single();
+            var adfWindow = Run(CalculationType.ADF, "RG_R1", Regulations.BRE).Rooms.Single().Windows.Single();
             var adf = adfWindow.SkyComponents[6];
-            Run(CalculationType.SE, "RG_R1", Regulations.LEED, (c, s) => s.Rooms.Single().Windows.Single().SunlightExposure[0] = 90);
-            var sent = Run(CalculationType.AMENITY, "AG_ALL", Regulations.BRE, (c, s) =>
+            Run(CalculationType.SE, "RG_R1", Regulations.LEED, s => s.Rooms.Single().Windows.Single().SunlightExposure[0] = 90);
+            var sent = Run(CalculationType.AMENITY, "AG_ALL", Regulations.BRE, s =>
             {
                 var bll = new AmenityBll();
                 var a = s.Amenities.Single();
@@ -678,8 +621,14 @@ namespace ZENVELOR.Tests
             // top 0.5 m above the centre, 10 m away, integrated over the window's half gives 38.51 % (as W2 from its centre).
             Assert.Equal(1.5, adfWindow.CalcPoint.Z, 6);
             Assert.Equal(38.51, adf, 0.3);
-            Assert.Equal(adf, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SkyComponents[6], 6);
-            Assert.Equal(90, ui.WindowBll.GetAll().Single(w => w.Name == "W1").SunlightExposure[0]);
+            var w1 = ui.WindowBll.GetAll().Single(w => w.Name == "W1");
+            Assert.Equal(adf, w1.SkyComponents[6], 6);
+            // The diagram (ADFVSC-<window>-C, the name the ADF reports link) is in BriroliaDiagrams/ADF, and the palette lists it.
+            Assert.True(File.Exists(Path.Combine(ui.EntityBll.DocumentJobFolder, "BriroliaDiagrams", "ADF", $"ADFVSC-{w1.UniqueId}-C.Png")));
+            var palette = new ZENVELOR.WPFControls.ViewModel.WinResultViewModel();
+            palette.InitializeData(new List<Window> { w1 });
+            Assert.Contains(palette.Images?.Values.AsEnumerable() ?? new string[0], p => Path.GetFileName(p) == $"ADFVSC-{w1.UniqueId}-C.Png");
+            Assert.Equal(90, w1.SunlightExposure[0]);
             var lit = ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result[0];
             Assert.Equal(sent.Amenities.Single().LitAreas[CalculationType.AMENITY].Result[0], lit, 6);
             // The 120 min contour lies between the grid rows at y -6.2 (60) and -5.9 (300): -6.2 + 0.3 x 60 / 240 = -6.125,
@@ -716,7 +665,6 @@ namespace ZENVELOR.Tests
                 var a = sd.Amenities.Single();
                 a.AreaGridPoints.Concat(a.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Z > 1.5 * s || gp.Point.X > 503 ? 300 : 60);
                 bll.CalculateContour(a, bll.GetCalculationFactor(CalculationType.AMENITY) - 0.001, CalculationType.AMENITY, GROUPS.EXISTING);
-                sd.IsComplete = true;
                 service.JobDone(sd);
 
                 var placed = ui.AmenityBll.GetAll().Single(x => x.Name == "A5");
@@ -841,7 +789,7 @@ namespace ZENVELOR.Tests
             var info = new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true);
             service.RunTasks(new[] { 0, 1 }.Select(i => service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "WG_W1", true, info, RenderingMethod.CPU, false, Regulations.BR209)).ToList());
             service.SentAll[0].EntityErrorList = service.SentAll[0].Windows.ToList<ComputableEntity>();
-            foreach (var sd in service.SentAll.ToList()) { sd.Windows.Single().SkyComponents[0] = 31; sd.IsComplete = true; service.JobDone(sd); }
+            foreach (var sd in service.SentAll.ToList()) { sd.Windows.Single().SkyComponents[0] = 31; service.JobDone(sd); }
             Assert.Equal(w.Face.Id.HandleId, Assert.Single(ui.GroupBll.GetEntities("VSC_CalculationErrors")).HandleId);
             // W1's VSC back for the other tests.
             w.SkyComponents = sky;

@@ -338,12 +338,14 @@ namespace ZENVELOR.Tests
             Assert.Equal(group == "Selected Items" ? 1 : 0, tasks[0].Count);
             tasks[1].Id = 1;
             service.RunTasks(tasks);
+            // The results come as from a calculation service that took the run: its tasks still running (with the
+            // groups' models saved, the client's licence check, which refuses here, has failed them).
+            tasks.ForEach(t => t.IsFinished = false);
             ui.GroupBll.Delete("PROPOSED");
             // The window keeps the VSC it was registered with (30 / 20), which the export test reads too.
             foreach (var sd in service.SentAll.ToList())
             {
                 sd.Windows.Single().SkyComponents = new double[] { 30, 20, 0, 0, 0, 0, 0, 0 };
-                sd.IsComplete = true;
                 service.JobDone(sd);
             }
             // The export's continuations come back through the service's WinForms context.
@@ -385,18 +387,19 @@ namespace ZENVELOR.Tests
             File.Delete(dd);
             // The run's warning that R1's window is in no converted group is answered Ignore and Continue.
             var timer = AcceptModalDialogs();
-            service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "Selected Items", true,
+            var tasks = new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, "Selected Items", true,
                 new CalculationInfo(type, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE),
                 service.CreateTaskDetails(CalculationType.DD, GROUPS.EXISTING, "Selected Items", true,
-                new CalculationInfo(CalculationType.DD, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) });
+                new CalculationInfo(CalculationType.DD, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) };
+            service.RunTasks(tasks);
             timer.Dispose();
+            // As from a service that took the run (see the test above).
+            tasks.ForEach(t => t.IsFinished = false);
             var sd = service.SentAll[0];
             sd.Windows.Single().SkyComponents[0] = 30;
             sd.Windows.Single().SunlightSummerExisting = 40;
             sd.Windows.Single().SunlightWinterExisting = 7;
-            sd.IsComplete = true;
             service.JobDone(sd);
-            service.SentAll[1].IsComplete = true;
             service.JobDone(service.SentAll[1]);
             for (int i = 0; i < 200 && !sw().Contains("Report exported"); i++) { System.Windows.Forms.Application.DoEvents(); System.Threading.Thread.Sleep(100); }
             Settings.Instance.ConfigSection.Calculation.ExportReport = false;
@@ -407,8 +410,9 @@ namespace ZENVELOR.Tests
             Assert.Contains(",R1,,Residential,,12.000000,", File.ReadAllText(dd));
         }
 
-        // DravoVan.exe is loaded from the installation folder (a link there to the test output); a
-        // 2 m high wall 10 m to the south of the rooms in the EXISTING scene.
+        // DravoVan.exe is loaded from the installation folder (a link there to the test output); the
+        // converted EXISTING model (its grid in the drawing's Assets/content, which the calculation
+        // service loads) is a 2 m high wall 10 m to the south of the rooms.
         // westWall: R1's west wall (x 0, y 0 to 3, 2.7 m high) as well.
         static void InstallDravoVanBehindAWall(bool westWall = false)
         {
@@ -422,7 +426,7 @@ namespace ZENVELOR.Tests
             foreach (var (y, z) in new[] { (0, 0.0), (3, 0), (3, 2.7), (0, 2.7) }) mesh.Vertices.Add(new LightVector(0, y, z));
             var triangles = new List<LEntity> { new LightTriangle(0, 1, 2, mesh), new LightTriangle(0, 2, 3, mesh) };
             if (westWall) triangles.AddRange(new[] { new LightTriangle(4, 5, 6, mesh), new LightTriangle(4, 6, 7, mesh) });
-            AccelerateBll.AssignSceneToCalculationObj(AccelerateBll.CreateModelGrid(null, new Dictionary<string, List<LEntity>> { { "existing", triangles } }, GROUPS.EXISTING, null), GROUPS.EXISTING, 0.2);
+            AccelerateBll.CreateModelGrid(Ui().EntityBll.DocumentAssetsFolder, new Dictionary<string, List<LEntity>> { { "existing", triangles } }, GROUPS.EXISTING, null);
         }
 
         class Service : CalculationService
@@ -431,37 +435,58 @@ namespace ZENVELOR.Tests
             public ServiceDetails Sent => serviceDetailsList.Single();
             public List<ServiceDetails> SentAll => serviceDetailsList;
             public void JobDone(ServiceDetails sd) => WriteResult(sd);
+            // The task's result as the client hands it on (LocalTask's Events.OnJobDone), to the run's TaskEvents_JobDone.
+            public void RaiseJobDone(ServiceDetails sd) => ((Client.TaskHelper)typeof(CalculationService).GetField("taskHelper", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .GetValue(this)).Events.OnJobDone(null, new DrasaVan.Notification.JobArgs { Data = sd });
+        }
+
+        // The run's tasks calculated as the client has the calculation service calculate them: the service is sent the
+        // models of the tasks' groups (loaded as RunTasks loads them) and the settings, then each task; what it gives
+        // back goes to JobDone (the written result, or jobDone).
+        static List<ServiceDetails> CalculateOnTheService(Service service, Action<ServiceDetails> jobDone = null)
+        {
+            var converter = new Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
+            var models = new Dictionary<GROUPS, ModelDetails>();
+            foreach (var group in service.SentAll.SelectMany(sd => sd.RenderingGroups).Distinct())
+                if (converter.LoadModelDetails(group, true) is ModelDetails md) models.Add(group, md);
+            var calculation = new BriroliaService.RasterizeService();
+            calculation.BeginModelCalc(models, ProjectDetails.Instance, Settings.Instance, MaterialLibrary.Instance);
+            var done = service.SentAll.Select(sd => calculation.EndEntityCalc(calculation.BeginEntityCalc(sd, null, null))).ToList();
+            done.ForEach(jobDone ?? service.JobDone);
+            return done;
         }
 
         // Write-back: on the converted model (a task needs its groups' grids), CalculationService prepares
         // a VSC task on the EXISTING group (as the calculation script does; the run stops at the licence
-        // check before sending it), DravoVan computes the window's sky component behind a 2 m high wall
-        // 10 m away, and WriteResult, as on the service's JobDone, puts it on the drawing's window.
+        // check before sending it), the calculation service computes the window's sky component (DravoVan)
+        // behind the converted 2 m high wall 10 m away, and WriteResult, as on the service's JobDone, puts it
+        // on the drawing's window.
         [Fact]
         public void WriteResult_puts_the_VSC_DravoVan_computed_on_the_drawings_window()
         {
             var ui = Ui();
             var converter = new ZENVELOR.Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
             converter.ConvertDetailsList.ForEach(cd => cd.Convert = true);
-            converter.ConvertModel(false, false, ui.GetTranslationPoint());
+            converter.ConvertModel(false, false, ui.GetTranslationPoint()).ForEach(converter.SaveModelDetails);
+            InstallDravoVanBehindAWall();
             var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
             var id = entity.SelectAllEntities()[2];
             Console.SetIn(new StringReader(id.HandleId + "\n"));
             Assert.True(WindowRegisterBll.GetInstance().Add(new Window { Id = id, Face = entity.SelectFaceBy(id, null), Name = "W2", FloorName = "L01", BuildingName = "B1" }, false));
+            // And a roof light (W4, 1 m square, 3 m up) in the group for this task.
+            var roofId = ui.EntityBll.InsertEntity(ui.EntityBll.CreatePolyline(new List<Point3D> { new Point3D(40, 1, 3), new Point3D(41, 1, 3), new Point3D(41, 2, 3), new Point3D(40, 2, 3) }), "Model");
+            Console.SetIn(new StringReader(roofId.HandleId + "\n"));
+            Assert.True(WindowRegisterBll.GetInstance().Add(new Window { Id = roofId, Face = entity.SelectFaceBy(roofId, null), Name = "W4", FloorName = "L01", BuildingName = "B1" }, false));
+            var existing = ui.GroupBll.GetEntities("EXISTING").ToList();
+            ui.GroupBll.Update("EXISTING", existing.Concat(new[] { roofId }).ToList(), false);
             var service = new Service(ui);
             service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(CalculationType.VSC, GROUPS.EXISTING, "EXISTING", true,
                 new CalculationInfo(CalculationType.VSC, Regulations.BR209, true, false, true), RenderingMethod.CPU, false, Regulations.BR209) });
-            var sd = service.Sent;
+            ui.GroupBll.Update("EXISTING", existing, false);
+            var sd = CalculateOnTheService(service).Single();
 
-            InstallDravoVanBehindAWall();
-            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.VSC, Regulations.BRE, 90, 90);
-            calc.JobFolder = sd.BriroliaDir;
-            calc.CalcWindows(sd.Windows, sd.RenderingGroups);
-
-            sd.IsComplete = true;
-            service.JobDone(sd);
             var vsc = ui.WindowBll.GetAll().Single(w => w.Name == "W2").SkyComponents[0];
-            Assert.Equal(sd.Windows[0].SkyComponents[0], vsc, 6);
+            Assert.Equal(sd.Windows.Single(w => w.Name == "W2").SkyComponents[0], vsc, 6);
             // W2 (registered without the pane's defaults: VSC height 0 above its sill, not centred) is traced from its
             // sill, 0.9 m at x 6; the wall top 1.1 m above it 10 m away: the CIE overcast sky integrated over the open
             // part of the window's half gives 37.06 % (39.62 % unobstructed; 38.51 % from its centre).
@@ -474,27 +499,40 @@ namespace ZENVELOR.Tests
             Assert.Contains(palette.Images.Values, p => Path.GetFileName(p) == $"VSC-{w2.UniqueId}.Png");
             palette.SelectedWindow = palette.Windows[1];
             Assert.Empty(palette.Images);
+            // It lists the roof light's VSC diagrams: DravoVan draws its two halves (ROL-<window>-North/South, the names the
+            // VSC reports link) into BriroliaDiagrams/VSC; the palette looked only for <type>-<window>.<ext> there and listed none.
+            var w4 = ui.WindowBll.GetAll().Single(w => w.Name == "W4");
+            palette.InitializeData(new List<Window> { w4 });
+            Assert.Equal(new[] { $"ROL-{w4.UniqueId}-North.Png", $"ROL-{w4.UniqueId}-South.Png" }, palette.Images.Values.Select(Path.GetFileName).OrderBy(n => n));
+            Assert.True(WindowRegisterBll.GetInstance().Delete(w4, false));
         }
 
-        // The report preview's window palette lists a roof light's VSC diagrams: DravoVan draws its two halves
-        // (ROL-<window>-North/South, the names the VSC reports link) into BriroliaDiagrams/VSC; the palette looked
-        // only for <type>-<window>.<ext> there and listed none.
+        // A task whose engine fails (the group's converted grid it loads gone since the run was prepared) comes back from
+        // the calculation service cancelled with the engine's error, and the run's JobDone (TaskEvents_JobDone) shows that
+        // error on the task and writes no result (a written one would mark the task Success).
         [Fact]
-        public void Report_preview_palette_lists_the_VSC_diagrams_DravoVan_drew_for_a_roof_light()
+        public void A_task_whose_engine_fails_comes_back_cancelled_with_its_error_and_is_not_written()
         {
             var ui = Ui();
+            ConvertToRadiance(ui);
+            ui.GroupBll.Add("RG_R1", new List<ID> { ((IEntityDal)DataLayerFactory.CreateDalInstance("Entity")).SelectAllEntities()[0] }, false);
             InstallDravoVanBehindAWall();
-            var pts = new List<Point3D> { new Point3D(1, 1, 3), new Point3D(2, 1, 3), new Point3D(2, 2, 3), new Point3D(1, 2, 3) };
-            var roof = new Window { Face = new Face(pts) { BoundingBoxMin = new BoundingBox(new List<Point3D> { pts[0], pts[3], pts[2], pts[1] }), Normal = new Vector(0, 0, 1) } };
-            roof.LoadDefaultValues();
-            roof.SkyComponents = new double[8];
-            roof.CalcCalculationPoint();
-            var calc = CalculationFactory.CreateCalculation(RenderingMethod.CPU, CalculationType.VSC, Regulations.BRE, 90, 90);
-            calc.JobFolder = ui.EntityBll.DocumentJobFolder;
-            calc.CalcWindows(new List<Window> { roof }, new List<GROUPS> { GROUPS.EXISTING });
-            var palette = new WinResultViewModel();
-            palette.InitializeData(new List<Window> { roof });
-            Assert.Equal(new[] { $"ROL-{roof.UniqueId}-North.Png", $"ROL-{roof.UniqueId}-South.Png" }, palette.Images.Values.Select(Path.GetFileName).OrderBy(n => n));
+            // R1's window is in no model group: the run's warning is answered "Ignore and Continue".
+            var timer = AcceptModalDialogs();
+            var service = new Service(ui);
+            var tasks = new List<TaskDetails> { service.CreateTaskDetails(CalculationType.DD, GROUPS.EXISTING, "RG_R1", true,
+                new CalculationInfo(CalculationType.DD, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE) };
+            service.RunTasks(tasks);
+            timer.Dispose();
+            var grid = Path.Combine(ui.EntityBll.DocumentAssetsFolder, "content", "EXISTING.grd");
+            File.Move(grid, grid + ".gone");
+            try
+            {
+                var sd = CalculateOnTheService(service, service.RaiseJobDone).Single();
+                Assert.Equal((true, $"Cannot load the EXISTING grid from {grid}."), (sd.IsCanceled, sd.Tag));
+                Assert.Equal(("Failed", "Error occurred on Calculation service side. " + sd.Tag), (tasks[0].Status, tasks[0].StatusImageToolTip));
+            }
+            finally { File.Move(grid + ".gone", grid); }
         }
 
         // The calculation script's rights-of-light task is sized as TaskFrm sizes it: the settings' ROL image

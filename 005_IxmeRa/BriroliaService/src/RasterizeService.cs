@@ -5,6 +5,7 @@ using System.ServiceModel;
 using System.Threading.Tasks;
 using BridaNex;
 using static BridaNex.Helper;
+using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
@@ -62,6 +63,8 @@ namespace BriroliaService
                         false, sd.NewShadowOnly, sd.LocationInfo, sd.LocalTime, sd.GlareViewDivs);
                     calc.JobFolder = sd.BriroliaDir;
                     calc.ModelName = sd.AcadModelName;
+                    // The engines that contour their entities (DD, ROL, AMENITY) do it with the entity logic, here without a drawing.
+                    calc.BllObject = sd.Amenities != null ? new AmenityBll(false) : new RoomBll(false);
                     foreach (var group in sd.RenderingGroups)
                     {
                         if (models.ContainsKey(group))
