@@ -557,17 +557,17 @@ namespace ZENVELOR.Tests
 
         // Write-back of the sun writers: CalculationService prepares a DD, an ADF and an SE task on the room
         // group RG_R1 and an AMENITY task on an amenity registered as the register palette registers
-        // it (or picked in the dialog), and WriteResult, as on the service's JobDone, puts the results on the drawing's room,
-        // window and amenity. The calculation service computes the DD and ADF with DravoVan (on the converted 2 m wall 10 m to
-        // the south and R1's west wall); the report preview's palette lists the ADF diagram it drew for R1's window. SE and amenity
-        // sunlight take their sun positions from the EvdeFen service, whose named pipe Mono does not
-        // carry: the window's SE minutes and the amenity's sun counts are set where SECalcHelper and
-        // RayAmenityCalc put them, and AmenityBll draws the amenity's contour as RayAmenityCalc does.
+        // it (or picked in the dialog), the calculation service computes them with DravoVan (on the converted 2 m wall 10 m to
+        // the south and R1's west wall) and WriteResult, as on the service's JobDone, puts the results on the drawing's room,
+        // window and amenity; the report preview's palette lists the ADF diagram it drew for R1's window. SE and amenity
+        // sunlight are computed as the Academic product computes them: it positions the sun itself (at the one-day weather
+        // file's location) where the others ask the EvdeFen service, whose named pipe Mono does not carry.
         [Fact]
         public void WriteResult_puts_the_DD_SE_and_amenity_results_on_the_drawings_entities()
         {
             var ui = Ui();
             ConvertToRadiance(ui);
+            UseOneDayWeatherFile();
             var entity = (IEntityDal)DataLayerFactory.CreateDalInstance("Entity");
             ui.GroupBll.Add("RG_R1", new List<ID> { entity.SelectAllEntities()[0] }, false);
             var id = ui.EntityBll.InsertEntity(ui.EntityBll.CreatePolyline(new List<Point3D> { new Point3D(0, -8, 0), new Point3D(4, -8, 0), new Point3D(4, -4, 0), new Point3D(0, -4, 0) }), "Model");
@@ -582,36 +582,25 @@ namespace ZENVELOR.Tests
             picking.GetEntitiesFromCommand("amenity", Regulations.BRE);
             Assert.Equal("A1", picking.CreateTaskDetails(CalculationType.AMENITY, GROUPS.EXISTING, "Selected Items", true,
                 new CalculationInfo(CalculationType.AMENITY, Regulations.BRE, true, false, true), RenderingMethod.CPU, false, Regulations.BRE).SelectedAmnts.Single().Name);
-            // The task calculated by the service, or written with the results given where the engine leaves them.
-            ServiceDetails Run(CalculationType type, string group, Regulations regulation, Action<ServiceDetails> results = null)
+            // The task calculated by the service (as the given product, where one is given).
+            ServiceDetails Run(CalculationType type, string group, Regulations regulation, Helper product = null)
             {
                 var service = new Service(ui);
                 service.RunTasks(new List<TaskDetails> { service.CreateTaskDetails(type, GROUPS.EXISTING, group, true,
                     new CalculationInfo(type, regulation, true, false, true), RenderingMethod.CPU, false, regulation) });
-                if (results == null)
-                    return CalculateOnTheService(service).Single();
-                results(service.Sent);
-                service.JobDone(service.Sent);
-                return service.Sent;
+                return CalculateOnTheService(service, null, product).Single();
             }
 
             var dd = Run(CalculationType.DD, "RG_R1", Regulations.BRE).Rooms.Single();
             var adfWindow = Run(CalculationType.ADF, "RG_R1", Regulations.BRE).Rooms.Single().Windows.Single();
             var adf = adfWindow.SkyComponents[6];
-            Run(CalculationType.SE, "RG_R1", Regulations.LEED, s => s.Rooms.Single().Windows.Single().SunlightExposure[0] = 90);
-            var sent = Run(CalculationType.AMENITY, "AG_ALL", Regulations.BRE, s =>
-            {
-                var bll = new AmenityBll();
-                var a = s.Amenities.Single();
-                // 300 sun minutes on the northern half, 60 on the southern.
-                a.AreaGridPoints.Concat(a.PerimeterGridPoints).ToList().ForEach(gp => gp.Results[0] = gp.Point.Y > -6 ? 300 : 60);
-                bll.CalculateContour(a, bll.GetCalculationFactor(CalculationType.AMENITY) - 0.001, CalculationType.AMENITY, GROUPS.EXISTING);
-            });
+            var se = Run(CalculationType.SE, "RG_R1", Regulations.LEED, new AcademicAcad()).Rooms.Single().Windows.Single().SunlightExposure[0];
+            var sent = Run(CalculationType.AMENITY, "AG_ALL", Regulations.BRE, new AcademicAcad());
             timer.Dispose();
 
             // The whole 4 x 3 m room sees the sky over the wall, also along its west wall (behind the window's
             // plane), whose perimeter points are traced from inside the room; the window's SE minutes; the
-            // amenity's sunlit area, about its northern half.
+            // amenity's sunlit area.
             Assert.Equal(12, ui.RoomBll.GetAll().Single(r => r.Name == "R1").LitAreas[CalculationType.DD].Result[0], 6);
             var west = dd.PerimeterGridPoints.Where(p => p.Point.X == 0).ToList();
             Assert.NotEmpty(west);
@@ -628,12 +617,15 @@ namespace ZENVELOR.Tests
             var palette = new ZENVELOR.WPFControls.ViewModel.WinResultViewModel();
             palette.InitializeData(new List<Window> { w1 });
             Assert.Contains(palette.Images?.Values.AsEnumerable() ?? new string[0], p => Path.GetFileName(p) == $"ADFVSC-{w1.UniqueId}-C.Png");
-            Assert.Equal(90, w1.SunlightExposure[0]);
+            // The window's SE minutes on 21 March at 51.5 N: the sun is over the 12 deg minimum altitude for 4.7 h either side
+            // of noon, 564 min, and the wall top 10 m away, at most 6 deg up from the window, takes none of them.
+            Assert.Equal(se, w1.SunlightExposure[0], 6);
+            Assert.InRange(se, 554, 574);
+            // The amenity's sunlit area (2 h on 21 March): on the equinox the wall's shadow reaches 2.5 m north of it all day
+            // (2 m x tan 51.5 deg), over the amenity's southern 0.5 m; the rest has the sun for hours: about 14 of its 16 m2.
             var lit = ui.AmenityBll.GetAll().Single().LitAreas[CalculationType.AMENITY].Result[0];
             Assert.Equal(sent.Amenities.Single().LitAreas[CalculationType.AMENITY].Result[0], lit, 6);
-            // The 120 min contour lies between the grid rows at y -6.2 (60) and -5.9 (300): -6.2 + 0.3 x 60 / 240 = -6.125,
-            // 4 x 2.125 = 8.5 m2 (to 0.1: the open outline's west side has no edge points, so its strip is interpolated coarser).
-            Assert.Equal(8.5, lit, 0.1);
+            Assert.InRange(lit, 13, 15);
         }
 
         // Write-back of an AMENITY task (texture images on, the default) on a sloped amenity: a 6 x 3 m garden rising 1.5 m to

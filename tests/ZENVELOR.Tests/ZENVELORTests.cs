@@ -441,9 +441,9 @@ namespace ZENVELOR.Tests
         }
 
         // The run's tasks calculated as the client has the calculation service calculate them: the service is sent the
-        // models of the tasks' groups (loaded as RunTasks loads them) and the settings, then each task; what it gives
-        // back goes to JobDone (the written result, or jobDone).
-        static List<ServiceDetails> CalculateOnTheService(Service service, Action<ServiceDetails> jobDone = null)
+        // models of the tasks' groups (loaded as RunTasks loads them) and the settings, then each task (as the given product,
+        // where one is given); what it gives back goes to JobDone (the written result, or jobDone).
+        static List<ServiceDetails> CalculateOnTheService(Service service, Action<ServiceDetails> jobDone = null, Helper product = null)
         {
             var converter = new Client.ConverterClient(ProjectDetails.Instance.NeighbourAnalysis);
             var models = new Dictionary<GROUPS, ModelDetails>();
@@ -451,9 +451,24 @@ namespace ZENVELOR.Tests
                 if (converter.LoadModelDetails(group, true) is ModelDetails md) models.Add(group, md);
             var calculation = new BriroliaService.RasterizeService();
             calculation.BeginModelCalc(models, ProjectDetails.Instance, Settings.Instance, MaterialLibrary.Instance);
-            var done = service.SentAll.Select(sd => calculation.EndEntityCalc(calculation.BeginEntityCalc(sd, null, null))).ToList();
+            var current = typeof(Helper).GetField("current", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static);
+            var host = current.GetValue(null);
+            current.SetValue(null, product ?? host);
+            List<ServiceDetails> done;
+            try { done = service.SentAll.Select(sd => calculation.EndEntityCalc(calculation.BeginEntityCalc(sd, null, null))).ToList(); }
+            finally { current.SetValue(null, host); }
             done.ForEach(jobDone ?? service.JobDone);
             return done;
+        }
+
+        /// <summary>The AutoCAD host's settings, as the Academic product, which positions the sun itself where the others ask EvdeFen's pipe.</summary>
+        class AcademicAcad : Helper
+        {
+            protected override string ProviderConfigFolder => "DaylightForAutocad";
+            protected override string GetDalProvider1() => "Acad";
+            protected override Product GetProductName1() => Product.Academic;
+            protected override string GetProductNameStr() => "Autocad";
+            protected override string GetInstallationFolder1() => Path.Combine(ProgramFilesFolder, "Autodesk", "ApplicationPlugins", "Brirolia.bundle", "Contents");
         }
 
         // Write-back: on the converted model (a task needs its groups' grids), CalculationService prepares
