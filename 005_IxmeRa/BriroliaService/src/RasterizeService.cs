@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.ServiceModel;
 using System.Threading.Tasks;
-using BridaNex;
 using static BridaNex.Helper;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Calculation;
