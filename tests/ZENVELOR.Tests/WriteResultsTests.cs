@@ -138,6 +138,9 @@ namespace ZENVELOR.Tests
                 // The rights-of-light DF traces with the project's own bounce count (the engine prints it).
                 if (type == CalculationType.ROLDF)
                     Assert.Contains($" Bounces: {ProjectDetails.Instance.ROLDFBounces} ", output());
+                // A DF traces under the project's DF sky (CIE overcast by default), which the task carries to the engine.
+                if (type == CalculationType.DF)
+                    Assert.Contains($" Sky: {ProjectDetails.Instance.DaylightFactorSkyType}", output());
                 computed.Add(sd.Rooms.Single());
                 sent.Add(sd);
             }

@@ -62,6 +62,7 @@ namespace BriroliaService
                         false, sd.NewShadowOnly, sd.LocationInfo, sd.LocalTime, sd.GlareViewDivs);
                     calc.JobFolder = sd.BriroliaDir;
                     calc.ModelName = sd.AcadModelName;
+                    calc.SkyDistribution = sd.SkyDistrib;
                     // The engines that contour their entities (DD, ROL, AMENITY) do it with the entity logic, here without a drawing.
                     calc.BllObject = sd.Amenities != null ? new AmenityBll(false) : new RoomBll(false);
                     foreach (var group in sd.RenderingGroups)
