@@ -117,10 +117,11 @@ namespace DrasaVan.BusinessLayer
             ReportArgs.TotalJobs = GetAllCount();
             OnReportStarted(ReportArgs);
 
-            // The progress start has already been reported here, but with no data layer the method
-            // returns without reporting completion.
+            // The progress start has already been reported here, so with no data layer the method
+            // reports completion and returns an empty list.
             if (this.amenityDal == null)
             {
+                OnReportCreated(null);
                 return new List<Amenity>();
             }
             
@@ -611,7 +612,7 @@ namespace DrasaVan.BusinessLayer
                                 // and an error message is set, but tracing carries on.
                                 if (Math.Abs(tempList[0].X - tempList[finalIndexNextPoint].X) > 0.00001 | Math.Abs(tempList[0].Y - tempList[finalIndexNextPoint].Y) > 0.00001)
                                 {
-                                    face3d.Closed = true;
+                                    face3d.Closed = false;
                                     ErrorArg.ErrorMessage = "Contour closing Error";
                                 }
 
