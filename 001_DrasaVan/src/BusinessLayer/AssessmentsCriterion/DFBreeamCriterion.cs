@@ -124,7 +124,7 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
                 if (criteria != null && criteria.Count() > 0)
                     return criteria.ToList();
             }
-            catch { return null; }
+            catch { throw; }
             return null;
         }
     }
