@@ -60,8 +60,6 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
     /// </summary>
     [System.Serializable]
     [ProtoBuf.ProtoContract(AsReferenceDefault = true)]
-    [ProtoBuf.ProtoInclude(160, typeof(PartOUnitInfo))]
-    [ProtoBuf.ProtoInclude(161, typeof(PartOFreeArea))]
     public class PartOCriterion : AssessmentCriterion
     {
         [ProtoBuf.ProtoMember(1)]
