@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -398,7 +399,7 @@ namespace DrasaVan.BusinessLayer
                 }
                 else //was not in large coordinates and user data was not saved on document
                 {
-                    userData = new ModelUserData();
+                    userData = userData ?? new ModelUserData();
                     // A shift file in the Assets folder takes priority over the sample point. Its
                     // first line must hold three comma-separated numbers as "x,y,z". An empty file
                     // throws, and fewer than three values will also throw while the line is
@@ -414,7 +415,7 @@ namespace DrasaVan.BusinessLayer
                             throw new Exception("No shift coordinate is available on file:" + offSetFile);
                         }
                         var offVals = lines[0].Split(',');
-                        offVector = new Point3D(Convert.ToDouble(offVals[0]), Convert.ToDouble(offVals[1]), Convert.ToDouble(offVals[2]));
+                        offVector = new Point3D(Convert.ToDouble(offVals[0], CultureInfo.InvariantCulture), Convert.ToDouble(offVals[1], CultureInfo.InvariantCulture), Convert.ToDouble(offVals[2], CultureInfo.InvariantCulture));
                     }
                     else
                     {
