@@ -234,7 +234,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 
             scene.Lights[1] = new DirectionalLight(new LightVector(0.7198464, 0.6040227, 0.3420201),
                                                    new LightVector(0.9, 0.9, 0.9) * diffIntensity,
-                                                   new LightVector(0.4, 0.4, 0.4));
+                                                   new LightVector(0.4, 0.4, 0.4) * specularIntensity);
 
             scene.Lights[2] = new DirectionalLight(new LightVector(0.4545195, 0.4545195, -0.7660444),
                                                    new LightVector(0.3, 0.3, 0.3) * diffIntensity,
