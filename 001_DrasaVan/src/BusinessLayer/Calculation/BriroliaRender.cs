@@ -44,7 +44,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 
 		protected double powerSpecular = 8.0;
 
-		protected double normafact;
+		protected double normafact = (8.0 + 8) / (8.0 * Math.PI);
 
 
 		public abstract LightVector4 RenderTriangleWithTransparency(ref ISect sect);
