@@ -975,16 +975,22 @@ namespace DrasaVan.BusinessLayer.Calculation
                         {
                             // The shared path keeps accumulating strings, so every DrawPath call
                             // repaints all labels added so far.
-                            gp.AddString(prevPair.Key.ToString(frmt.TimeFormat), new FontFamily(frmt.FontName), (int)fontStyle,
-                                gh.DpiY * frmt.FontSize / 72, new Point(glareForTextVeiling.PX, glareForTextVeiling.PY), af);
+                            using (var prevFontFamily = new FontFamily(frmt.FontName))
+                            {
+                                gp.AddString(prevPair.Key.ToString(frmt.TimeFormat), prevFontFamily, (int)fontStyle,
+                                    gh.DpiY * frmt.FontSize / 72, new Point(glareForTextVeiling.PX, glareForTextVeiling.PY), af);
+                            }
                             gh.SmoothingMode = SmoothingMode.HighQuality;
                             gh.DrawPath(p, gp);
                             gh.FillPath(br, gp);
                         }
                     }
 
-                    gp.AddString(dtPair.Key.ToString(frmt.TimeFormat), new FontFamily(frmt.FontName), (int)fontStyle,
-                        gh.DpiY * frmt.FontSize / 72, new Point(dtPair.Value.PX, dtPair.Value.PY), af);
+                    using (var fontFamily = new FontFamily(frmt.FontName))
+                    {
+                        gp.AddString(dtPair.Key.ToString(frmt.TimeFormat), fontFamily, (int)fontStyle,
+                            gh.DpiY * frmt.FontSize / 72, new Point(dtPair.Value.PX, dtPair.Value.PY), af);
+                    }
                     gh.SmoothingMode = SmoothingMode.HighQuality;
                     gh.DrawPath(p, gp);
                     gh.FillPath(br, gp);
@@ -997,6 +1003,7 @@ namespace DrasaVan.BusinessLayer.Calculation
                 solidBrush.Dispose();
                 p.Dispose();
                 br.Dispose();
+                font.Dispose();
             }
 
             return monthImage;
@@ -1218,6 +1225,7 @@ namespace DrasaVan.BusinessLayer.Calculation
                     var radius = hl;
                     var rect = new Rectangle(gradientX, gradientY, rectWidth, lbWidth);
                     g.FillRoundedRectangle(sc, rect, radius);
+                    sc.Dispose();
 
                     var text = colorKeyVeiling.Entries[i].Key;
                     g.DrawString(text, valueFont, Brushes.Black, new PointF(gradientX + hl, gradientY + lbWidth / 2 - hl));
