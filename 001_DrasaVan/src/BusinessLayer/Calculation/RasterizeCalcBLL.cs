@@ -91,13 +91,12 @@ namespace DrasaVan.BusinessLayer.Calculation
                         else if (m == 5)
                             xH -= 60f * Helper.deg2rad;
 
-                        // Only angles within ±90° fit on the diagram. This clear writes at the wx
-                        // and wy left over from the previous mapped pixel, which start at 0, and
-                        // not at this pixel's own position.
+                        // Only angles within ±90° fit on the diagram. This clear resets this
+                        // screen pixel's own entry and leaves the diagram map untouched.
                         if (xH < -(float)Math.PI / 2 || xH > (float)Math.PI / 2)
                         {
-                            SkyIllumn.BriroliaToScreenPixels[wx * 2, wy] = 0;
-                            SkyIllumn.BriroliaToScreenPixels[wx * 2 + 1, wy] = 0;
+                            SkyIllumn.ScreenToBriroliaPixels[m, x * 2, y] = 0;
+                            SkyIllumn.ScreenToBriroliaPixels[m, x * 2 + 1, y] = 0;
                             continue;
                         }
 
