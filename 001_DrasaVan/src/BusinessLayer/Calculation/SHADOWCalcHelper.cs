@@ -55,7 +55,7 @@ namespace DrasaVan.BusinessLayer.Calculation
 				catch (Exception e)
 				{
 					Console.WriteLine("Error on loading calculation date time: " + e.Message);
-					return;
+					throw;
 				}
 
 				var useApsh = ProjectDetails.Instance.ApshWeatherData;
