@@ -86,11 +86,12 @@ namespace DrasaVan.BusinessLayer.Calculation
             int reply = 0;
 
             int attempt = 0;
-            // Each attempt starts the service process again and waits one second, so a failing
+            // Each attempt starts the service process if it is not running and waits one second, so a failing
             // service costs up to 30 seconds.
             while (attempt < 30)
             {
-                RunSunPosService();
+                if (process == null || process.HasExited)
+                    RunSunPosService();
                 Thread.Sleep(1000);
                 try
                 {
@@ -120,6 +121,8 @@ namespace DrasaVan.BusinessLayer.Calculation
                     Logger.Log(ex, "Exception on running sunpos service.");
                 }
 
+                if (pipeFactory != null)
+                    pipeFactory.Abort();
                 Logger.Log("failed to connect to service. Trying again {0}", ++attempt);
             }
 
