@@ -13,13 +13,12 @@ namespace DrasaVan.BusinessLayer.DaeImporters
     {
         protected override XElement GetMatrixElement(string groupName, IEnumerable<XElement> nodes, string groupId)
         {
-            // The url is lowercased but groupId is not, so an id containing capitals never
-            // matches.
+            // The url and groupId are both lowercased, so the match ignores case.
             var matrixElements = daeDoc.Descendants(nameSpace + "library_visual_scenes")
                 .Descendants(nameSpace + "visual_scene")
                 .Descendants(nameSpace + "node")
                 .Descendants(nameSpace + "instance_node")
-                .Where(node => node.Attribute("url").Value.ToLower() == "#" + groupId)
+                .Where(node => node.Attribute("url").Value.ToLower() == ("#" + groupId).ToLower())
                 .Select(node => node.Parent);
 
 
