@@ -66,7 +66,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
 			obstructionAngsToSkyComps = new double[90];
 			for(int i = 0; i< 90; i++)
 			{
-				obstructionAngsToSkyComps[i] = CalcSkyComponent(Math.PI /2 , -Math.PI /2 , (double)i, 0);
+				obstructionAngsToSkyComps[i] = CalcSkyComponent(Math.PI /2 , -Math.PI /2 , (double)i * Math.PI / 180d, 0);
 			}
 		}
 
