@@ -4,6 +4,7 @@ using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Runtime.Serialization;
 
@@ -307,12 +308,12 @@ namespace DrasaVan.BusinessLayer.DiagramType
                 if (l == -1)
                 {
                     // For a row with no hit, search down for the last sample below it. Reaching
-                    // row 0 instead leaves m holding a pixel value, not a sample index.
+                    // row 0 instead uses the first sample index.
                     for (int j = i; l == -1; )
                     {
                         if (j == 0)
                         {
-                            m = map[0];
+                            l = 0;
                             break;
                         }
                         j--;
@@ -546,7 +547,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
                 string searchSolarDiscSize = "-c 1 1 1";   //used for epw weather files by default
                 // A solarDiscSize of -1 means use the program's default sun.
                 if (directOnly)
-                    searchSolarDiscSize = (solarDiscSize == -1) ? "-d" : string.Format("-5 {0} -d", solarDiscSize);
+                    searchSolarDiscSize = (solarDiscSize == -1) ? "-d" : string.Format(CultureInfo.InvariantCulture, "-5 {0} -d", solarDiscSize);
 
                 //MERGE SKY DISTRIBUTIONS
                 var argument = string.Format("gendaymtx {0} -m {1} \"{2}\" > \"{3}\"", searchSolarDiscSize, skySubDiv, weatherfilepath, smxfilepath);
@@ -628,9 +629,8 @@ namespace DrasaVan.BusinessLayer.DiagramType
                         {
 
                             line = smxreader.ReadLine();
-                            // The check comes after the read, so the final data line is never
-                            // stored, and the count check below then fails.
-                            if (smxreader.EndOfStream)
+                            // Stops when the stream has no more lines.
+                            if (line == null)
                             {
                                 moreLines = true;
                                 break;
@@ -649,7 +649,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
                             // totalcount catches them.
                             if (tv.Length == 3)
                             {
-                                LightVector skypatch = new LightVector(double.Parse(tv[0]), double.Parse(tv[1]), double.Parse(tv[2]));
+                                LightVector skypatch = new LightVector(double.Parse(tv[0], CultureInfo.InvariantCulture), double.Parse(tv[1], CultureInfo.InvariantCulture), double.Parse(tv[2], CultureInfo.InvariantCulture));
                                 SkyVectors[i, j] = Helper.ToScalarRadiation(skypatch.X, skypatch.Y, skypatch.Z, false);
                                 totalcount++;
                             }
