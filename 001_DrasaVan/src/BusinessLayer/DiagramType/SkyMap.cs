@@ -29,7 +29,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
             double phi = Math.Atan2(skyelement.Y, skyelement.X);
             if (phi < 0)
             {
-                phi *= -1;
+                phi += 2 * Math.PI;
             }
 
             double longitude = phi / (2 * Math.PI);
@@ -77,7 +77,8 @@ namespace DrasaVan.BusinessLayer.DiagramType
             imagedata = null;
             if (System.IO.File.Exists(filepath))
             {
-                bitmap = Image.FromFile(filepath) as Bitmap;
+                var img = Image.FromFile(filepath);
+                bitmap = img as Bitmap;
                 if (bitmap != null)
                 {
                     _width = bitmap.Width;
@@ -94,6 +95,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
                         imagedata[index + 2] = p.B;
                     }
                 }
+                img.Dispose();
             }
         }
     }
