@@ -2,6 +2,7 @@ using BridaNex;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 
@@ -150,7 +151,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
             // The timezone is multiplied by 15 to turn hours into a meridian in degrees. Only the
             // hour of each date goes into -time, and only month and day into -date. Despite the
             // name, calFilePath receives the redirected output and output holds the program path.
-            Helper.RunCommands(string.Format("\"{11}\" +s1 -a {0} -o {1} -m {2} -p -E -time {3} {4} -date {5} {6} {7} {8} \"{9}\" > \"{10}\""
+            Helper.RunCommands(string.Format(CultureInfo.InvariantCulture, "\"{11}\" +s1 -a {0} -o {1} -m {2} -p -E -time {3} {4} -date {5} {6} {7} {8} \"{9}\" > \"{10}\""
                 , weatherData.LocationInfo.Latitude, weatherData.LocationInfo.Longitude, weatherData.LocationInfo.Timezone * 15,
                 startDate.Hour, endDate.Hour, startDate.Month, startDate.Day, endDate.Month, endDate.Day, epwfilepath, calFilePath, output
                 )
@@ -243,9 +244,10 @@ namespace DrasaVan.BusinessLayer.DiagramType
                 writer.WriteLine("# .cal file generated for 144 Tregenza sky patches vectors");
                 writer.WriteLine("skybright=row0+row1+row2+row3+row4+row5+row6+row7;");
 
-                // GetLength(1) is the hour dimension, yet it bounds the patch loop. Rows after 144
+                // GetLength(0) is the patch dimension and bounds the patch loop. Rows after 144
                 // are never written, because the method returns at 144.
-                int nr = skyvectors.GetLength(1);
+                int nr = skyvectors.GetLength(0);
+                int rowStart = 0;
                 for (int ri = 0; ri < nr; ri++)
                 {
                     LightVector rad = skyvectors[ri, hourindex];
@@ -281,9 +283,10 @@ namespace DrasaVan.BusinessLayer.DiagramType
                     writer.WriteLine(rad.X.ToString() + ",");
                     if (ri == 29 || ri == 59 || ri == 83 || ri == 107 || ri == 125 || ri == 137 || ri == 143)
                     {
-                        // The last patch of a row is written again as the closing value of select.
+                        // The first patch of a row is written again as the closing value of select.
                         // With ri 29, for example, row0 ends with two lines.
-                        writer.WriteLine(rad.X.ToString() + "),0);");
+                        writer.WriteLine(skyvectors[rowStart, hourindex].X.ToString() + "),0);");
+                        rowStart = ri + 1;
                         writer.WriteLine();
                     }
                 }
