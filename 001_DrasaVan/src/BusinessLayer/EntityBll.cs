@@ -740,9 +740,9 @@ namespace DrasaVan.BusinessLayer
         {
             try
             {
-                // A missing layer makes this a silent no-op. The existence check uses the default
-                // connection, not conn.
-                if (!LayerExist(layerName))
+                // A missing layer makes this a silent no-op. The existence check uses the same
+                // connection, conn.
+                if (!LayerExist(layerName, conn))
                     return;
 
                 EntityDal.UpdateLayer(layerName, color, frozen, hidden, locked, off, conn);
