@@ -128,6 +128,10 @@ namespace DrasaVan.Tests
             Assert.Equal(500, data.Records[0].DirectNormalRadiation);
             Assert.Equal(18000, data.Records[0].DiffuseHorizontalIlluminance);
             Assert.Empty(new EpwImporter().GetSiteInfo(path).Records);
+            // A comma-decimal culture still reads the file's dot decimals.
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try { Assert.Equal(51.15, new EpwImporter().Import(path).LocationInfo.Latitude); }
+            finally { System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture; }
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using BridaNex;
@@ -77,9 +78,9 @@ namespace DrasaVan.BusinessLayer
                         if (lineCount == 0)
                         {
                             data.LocationInfo.Location = tokens[1];
-                            data.LocationInfo.Latitude = Double.Parse(tokens[6]);
-                            data.LocationInfo.Longitude = Double.Parse(tokens[7]);
-                            data.LocationInfo.Timezone = Double.Parse(tokens[8]);
+                            data.LocationInfo.Latitude = Double.Parse(tokens[6], CultureInfo.InvariantCulture);
+                            data.LocationInfo.Longitude = Double.Parse(tokens[7], CultureInfo.InvariantCulture);
+                            data.LocationInfo.Timezone = Double.Parse(tokens[8], CultureInfo.InvariantCulture);
                         }
                         else if (importHourlyData)
                         {
@@ -101,16 +102,16 @@ namespace DrasaVan.BusinessLayer
                                                         minute == 60 ? 0 : minute,
                                                         0);
 
-                                record.ExtraterrestrialHorizontalRadiation = Double.Parse(tokens[10]);   //Wh/m2
-                                record.ExtraterrestrialDirectNormalRadiation = Double.Parse(tokens[11]); //Wh/m2
-                                record.HorizontalInfraredRadiationIntensity = Double.Parse(tokens[12]);  //Wh/m2
-                                record.GlobalHorizontalRadiation = Double.Parse(tokens[13]);             //Wh/m2
-                                record.DirectNormalRadiation = Double.Parse(tokens[14]);                 //Wh/m2
-                                record.DiffuseHorizontalRadiation = Double.Parse(tokens[15]);            //Wh/m2
-                                record.GlobalHorizontalIlluminance = Double.Parse(tokens[16]);           //lux
-                                record.DirectNormalIlluminance = Double.Parse(tokens[17]);               //lux
-                                record.DiffuseHorizontalIlluminance = Double.Parse(tokens[18]);          //lux
-                                record.ZenithRadiance = Double.Parse(tokens[19]);                        //Cd/m2
+                                record.ExtraterrestrialHorizontalRadiation = Double.Parse(tokens[10], CultureInfo.InvariantCulture);   //Wh/m2
+                                record.ExtraterrestrialDirectNormalRadiation = Double.Parse(tokens[11], CultureInfo.InvariantCulture); //Wh/m2
+                                record.HorizontalInfraredRadiationIntensity = Double.Parse(tokens[12], CultureInfo.InvariantCulture);  //Wh/m2
+                                record.GlobalHorizontalRadiation = Double.Parse(tokens[13], CultureInfo.InvariantCulture);             //Wh/m2
+                                record.DirectNormalRadiation = Double.Parse(tokens[14], CultureInfo.InvariantCulture);                 //Wh/m2
+                                record.DiffuseHorizontalRadiation = Double.Parse(tokens[15], CultureInfo.InvariantCulture);            //Wh/m2
+                                record.GlobalHorizontalIlluminance = Double.Parse(tokens[16], CultureInfo.InvariantCulture);           //lux
+                                record.DirectNormalIlluminance = Double.Parse(tokens[17], CultureInfo.InvariantCulture);               //lux
+                                record.DiffuseHorizontalIlluminance = Double.Parse(tokens[18], CultureInfo.InvariantCulture);          //lux
+                                record.ZenithRadiance = Double.Parse(tokens[19], CultureInfo.InvariantCulture);                        //Cd/m2
                                 data.Records.Add(record);
                             }
                         }
