@@ -182,9 +182,9 @@ namespace DrasaVan.BusinessLayer
                         bool cond = value >= legendColors[i].RatioValue - Entity.Tolerance;
                         if (cond)
                         {
-                            // RatioColor is nullable; .Value throws when it is unset, and the
-                            // catch then returns black without adding the area.
-                            color = Color.FromArgb(legendColors[i].RatioColor.Value);
+                            // RatioColor is nullable; when it is unset the colour is black and
+                            // the area is still added.
+                            color = legendColors[i].RatioColor.HasValue ? Color.FromArgb(legendColors[i].RatioColor.Value) : Color.Black;
                             break;
                         }
                     }
