@@ -153,8 +153,8 @@ namespace DrasaVan.BusinessLayer
                     int posMerged = row * bmdMerged.Stride + col * bppMerged;
 
                     // The bytes are read in memory order B, G, R, A.
-                    Color cMain = Color.FromArgb(bytesM[posMain + 3], bytesM[posMain + 2], bytesM[posMain + 1], bytesM[posMain]);
-                    Color cSecond = Color.FromArgb(bytesS[posSecond + 3], bytesS[posSecond + 2], bytesS[posSecond + 1], bytesS[posSecond]);
+                    Color cMain = Color.FromArgb(bppMain == 4 ? bytesM[posMain + 3] : 255, bytesM[posMain + 2], bytesM[posMain + 1], bytesM[posMain]);
+                    Color cSecond = Color.FromArgb(bppSecond == 4 ? bytesS[posSecond + 3] : 255, bytesS[posSecond + 2], bytesS[posSecond + 1], bytesS[posSecond]);
 
                     // The product is done in int before the divide, so it cannot overflow: at most
                     // 255*255 = 65025. For example 200*128/255 = 100.
@@ -313,7 +313,10 @@ namespace DrasaVan.BusinessLayer
                 // A vertical flip puts the sky rows bottom row first, to match the buffers that
                 // CreateImage flips back.
                 bmpSkyOrg.RotateFlip(RotateFlipType.Rotate180FlipX);
-                return Helper.BmpToInt(bmpSkyOrg, PixelFormat.Format32bppArgb);
+                using (bmpSkyOrg)
+                {
+                    return Helper.BmpToInt(bmpSkyOrg, PixelFormat.Format32bppArgb);
+                }
             }
 
             return null;
@@ -503,6 +506,8 @@ namespace DrasaVan.BusinessLayer
             // info1 goes on the lower line at y 30 and info2 on the upper line at y 15.
             g.DrawString(info1, font, SystemBrushes.WindowText, new Point((int)(10 * rXVal), (int)(30 * rYVal)));
             g.DrawString(info2, font, SystemBrushes.WindowText, new Point((int)(10 * rXVal), (int)(15 * rYVal)));
+            g.Dispose();
+            font.Dispose();
 
             // The vertical flip leaves the header in the same bottom-row-first orientation as the
             // other pieces, for a later flip such as the one in Combine.
@@ -525,7 +530,8 @@ namespace DrasaVan.BusinessLayer
             Color backColor = textFormat.ColorCode == 0 ? Color.Black : Color.FromArgb(textFormat.ColorCode);
             InitializeTextFormats(backColor, textFormat.FontName, textFormat.FontSize);
 
-            Graphics background = Graphics.FromImage(new Bitmap(4, 4));
+            Bitmap measureSurface = new Bitmap(4, 4);
+            Graphics background = Graphics.FromImage(measureSurface);
             background.Clear(backColor);
 
             SolidBrush textbrush = new SolidBrush(Color.White);
@@ -557,6 +563,7 @@ namespace DrasaVan.BusinessLayer
             Func<string, bool> hasWhiteBrush = text => textsThatNeedWhiteBrush.Any(t => text.StartsWith(t));
 
             background.Dispose();
+            measureSurface.Dispose();
             background = Graphics.FromImage(bmp);
 
             for (int j = 0; j < texts.Count; j++)
@@ -565,12 +572,14 @@ namespace DrasaVan.BusinessLayer
                 // the text.
                 Pen pen = new Pen(colors[j], w);
                 background.DrawRectangle(pen, (float)p.X, (float)p.Y, h, w);
+                pen.Dispose();
                 background.DrawString(texts[j], this.font, hasWhiteBrush(texts[j]) ? textbrush : this.brush, new Point((int)p.X, (int)p.Y));
 
                 // Rows are two text heights apart, which leaves a gap the size of one row.
                 p.Y += (2 * w);
             }
 
+            background.Dispose();
             return bmp;
         }
 
@@ -1120,7 +1129,7 @@ namespace DrasaVan.BusinessLayer
                     new LightVector(
                     Math.Sin(phi) * Math.Cos(the),
                     Math.Sin(phi) * Math.Sin(the),
-                    Math.Cos(phi)) :
+                    0) :
                     new LightVector(
                     va_frac_fov * Math.Cos(the),
                     va_frac_fov * Math.Sin(the),
