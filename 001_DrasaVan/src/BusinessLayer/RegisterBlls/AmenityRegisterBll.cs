@@ -91,7 +91,7 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
             if (!IsRegistered(a.Face.Id, conn) && !isAdded)
             {
                 string layerName = a.LayerId + "_AmenityArea";
-                CreateLayer(layerName, RegLayerColor, false, false, false, null, false);
+                CreateLayer(layerName, RegLayerColor, false, false, false, conn, false);
                 a.Face.LayerName = layerName;
                 Register(a, shiftCoord, true, conn);
                 if (addLabel)
