@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
+using System.Text.RegularExpressions;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer;
 
@@ -295,16 +296,16 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
 
                 foreach (string lyrName in layerNames)
                 {
-                    // Only layers that contain "PreReg" and the name of one of the given buildings
-                    // are processed. Every such layer is deleted, whether or not it held any
+                    // Only pre-registration layers that start with the name of one of the given
+                    // buildings are processed. Every such layer is deleted, whether or not it held any
                     // entities.
-                    if (lyrName.Contains("PreReg") && buildingNames.Any(lyrName.Contains))
+                    if (lyrName.Contains("PreReg") && buildingNames.Any(b => Regex.IsMatch(lyrName, "^" + Regex.Escape(b) + "_\\d+_PreReg")))
                     {
                         ID[] attributeIds = GetEntitiesByLayer(lyrName, conn);
                         if (attributeIds.HasElement())
                         {
                             string unRegPolyLayer = string.Empty;
-                            if (lyrName.Contains("PreReg_Room"))
+                            if (lyrName.Contains("PreReg_" + roomPolyLayer))
                             {
                                 unRegPolyLayer = roomPolyLayer;
                                 // A room layer named "..._<roomPolyLayer>_<suffix>" sends its
@@ -325,7 +326,7 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
                                 // layer before the layer is deleted.
                                 notRegisteredRooms += attributeIds.Length;
                             }
-                            else if (lyrName.Contains("PreReg_Window"))
+                            else if (lyrName.Contains("PreReg_" + windowPolyLayer))
                             {
                                 unRegPolyLayer = windowPolyLayer;
                                 notRegisteredWindows += attributeIds.Length;
@@ -1029,8 +1030,11 @@ namespace DrasaVan.BusinessLayer.RegisterBlls
                     // Room layers are matched by substring, so typed sub-layers
                     // "..._PreReg_<roomPolyLayer>_<id>" are found together with the plain floor
                     // layer.
+                    string preRegRoomLayer = string.Format("{0}_{1}_PreReg_{2}", buildingName, floorIndex, roomPolyLayer);
                     ID[] floorRoomTypeRooms =
-                            GetEntitiesContainingLayerName(string.Format("{0}_{1}_PreReg_{2}", buildingName, floorIndex, roomPolyLayer), conn);
+                            GetEntitiesContainingLayerName(preRegRoomLayer, conn);
+                    if (floorRoomTypeRooms != null)
+                        floorRoomTypeRooms = floorRoomTypeRooms.Where(id => { Face f = GetFaceBy(id, conn); return f != null && f.LayerName.StartsWith(preRegRoomLayer, StringComparison.OrdinalIgnoreCase); }).ToArray();
 
                     if (floorRoomTypeRooms.HasNoElement())
                     {
