@@ -678,6 +678,9 @@ namespace DrasaVan.Tests
             // An amenity never run reads -1 for both lit areas: its P/E ratio (the reports' ratio cell) is N/A (-1), not 1.
             amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[] { -1, -1, 100 });
             Assert.Equal(-1, CalculationResults.GetInstance(CalculationType.AMENITY, Regulations.SELLARIO).GetResultDetails(amenity, false).Ratio);
+            // Not rated before (a negative existing lit area), it takes no colour.
+            amenity.LitAreas[CalculationType.AMENITY] = new DoubleArrayWrapper(new double[] { -1, 55, 100 });
+            Assert.Equal("Transparent", SolidResultsFactory.GetInstance(CalculationType.AMENITY, Regulations.NOREG).GetSolidColor(GROUPS.BOTH, amenity, null, LegendMode.PassFail).DisplayName);
         }
 
         [Fact]

@@ -254,9 +254,9 @@ namespace DrasaVan.BusinessLayer.Results
 			var warningMargin = this.passTarget - criterion.PassTolerance;
 			var ratioWarningMargin = this.ratioTarget - criterion.PassTolerance;
 
-			// A space with no lit area before or after gets no colour. This includes not rated
-			// spaces, whose values are negative.
-			if (results.Existing <= 0 && results.Proposed <= 0)
+			// A space with no lit area before or after gets no colour, nor does a not rated space
+			// (a negative value) in the compared group.
+			if ((results.Existing <= 0 && results.Proposed <= 0) || (group == GROUPS.BOTH && results.PassOrFail == -1))
 			{
 				return DrasaVan.BusinessLayer.Settings.SolidColour.Transparent;
 			}
