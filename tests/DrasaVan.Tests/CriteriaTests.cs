@@ -699,6 +699,9 @@ namespace DrasaVan.Tests
                 apsh.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(apsh, value);
             var win = new Window { Face = new Face { Normal = new Vector(0, -1, 0) }, SunlightSummerExisting = 25, SunlightWinterExisting = 5, SunlightSummerProposed = 25, SunlightWinterProposed = 5 };
             Assert.Equal("Pass", ((ISolidResults)apsh).GetSolidColor(GROUPS.BOTH, win, null, LegendMode.PassFail).DisplayName);
+            // Annual 20 to 15.5: a loss of 4.5 misses the target 4 within its tolerance of 1.
+            (win.SunlightSummerExisting, win.SunlightSummerProposed, ((CalculationResults)apsh).RoundingPrecision) = (15, 10.5f, 2);
+            Assert.Equal("NearPass", ((ISolidResults)apsh).GetSolidColor(GROUPS.BOTH, win, null, LegendMode.PassFail).DisplayName);
             var room = NewRoom();
             room.LitAreas[CalculationType.DD] = new DoubleArrayWrapper(new double[] { 16, 16 });
             Assert.Equal("Pass", SolidResultsFactory.GetInstance(CalculationType.DD, Regulations.BRE).GetSolidColor(GROUPS.BOTH, room, null, LegendMode.PassFail).DisplayName);

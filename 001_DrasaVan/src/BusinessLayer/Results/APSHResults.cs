@@ -46,7 +46,7 @@ namespace DrasaVan.BusinessLayer.Results
             // The tolerance is in percentage points, but the ratio is a fraction, so it is divided
             // by 100 before use. For example, a 0.8 target with a tolerance of 2 gives 0.78.
             double ratioPassValue = ratioTarget - criterion.PassTolerance / 100;
-            double lossPassValue = annualLossTarget - criterion.PassTolerance;
+            double lossPassValue = annualLossTarget + criterion.PassTolerance;
             if (group == GROUPS.BOTH)
             {
                 ResultDetails result = GetResults(win);
@@ -334,7 +334,7 @@ namespace DrasaVan.BusinessLayer.Results
         {
             // Both targets are scaled by 0.01 because the legend values here are fractions, while
             // the criterion gives the loss target and tolerance in percent. For example, a loss
-            // target of 4 with a tolerance of 1 gives 0.04 for a full pass and 0.03 for the middle
+            // target of 4 with a tolerance of 1 gives 0.04 for a full pass and 0.05 for the middle
             // band.
             double lossTargetVal = annualLossTarget * 0.01, tolPerc = criterion.PassTolerance * 0.01;
             // Index -1 means no legend band. It is returned when the legend is missing or has
@@ -372,7 +372,7 @@ namespace DrasaVan.BusinessLayer.Results
                            ? 2
                            : (proposedValue >= passFailLegendInfo.Values[1].ExPrValue
                               || groupResultValue >= passFailLegendInfo.Values[1].RatioValue
-                              || lossValue <= (lossTargetVal - tolPerc))
+                              || lossValue <= (lossTargetVal + tolPerc))
                              ? 1
                              : 0;
                 }
