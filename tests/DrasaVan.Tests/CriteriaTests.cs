@@ -660,6 +660,8 @@ namespace DrasaVan.Tests
             room.SunlightSummer = new float[] { 27, 27 };
             room.SunlightWinter = new float[] { 3, 3 };
             Assert.Equal("30.00 / 3.00|", apsh.GetResultLabel(room, new LabelDetails { proposed = true, hidePrefixes = true }));
+            room.SunlightSummer = new float[] { 22.3f, 22.3f }; // 25.3 a year, held as the float 25.2999992
+            Assert.Equal("25.30 / 3.00|", apsh.GetResultLabel(room, new LabelDetails { proposed = true, hidePrefixes = true }));
         }
 
         [Fact]

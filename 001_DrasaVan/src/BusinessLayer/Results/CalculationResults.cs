@@ -319,10 +319,11 @@ namespace DrasaVan.BusinessLayer.Results
             }
 
             // "T2" truncates to two decimals instead of rounding. For example, 0.129 prints as
-            // 0.12, not 0.13.
+            // 0.12, not 0.13. The rounding first drops a stored float's error, so 25.3 (held as
+            // 25.2999992) prints as 25.30.
             if (format == "T2")
             {
-                return (Math.Truncate(100 * value) / 100).ToString("F2");
+                return (Math.Truncate(Math.Round(100 * value, 3)) / 100).ToString("F2");
             }
 
             return value.ToString(format);
