@@ -93,7 +93,7 @@ namespace DrasaVan.BusinessLayer.Results
             {
                 Units = units,
                 ModeBand = 0,
-                ModeGradient = 2,
+                ModeGradient = 1,
                 MinMaxRanges = legendh
             };
 
