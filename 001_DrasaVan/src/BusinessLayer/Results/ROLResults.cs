@@ -84,8 +84,10 @@ namespace DrasaVan.BusinessLayer.Results
             var r = ent as Room;
             // This forces square feet before GetResults runs, so the areas in the label match the
             // "sq ft" suffix.
+            var previousUnit = unit;
             unit = "feet";
             ROLResultDetails ROLRD = GetResults(r);
+            unit = previousUnit;
             double passTolerance = criterion.PassTolerance;
             string exSt = CreateLabel(ROLRD.litAreaExPercent, 0.0, "P0", "N/R");
             string prSt = CreateLabel(ROLRD.litAreaPrPercent, 0.0, "P0", "N/R");
