@@ -111,9 +111,6 @@ namespace DrasaVan.BusinessLayer.Results
                 if (formatTextRed)
                     str = TextDal.ColourText(str, 1);
 
-                if (formatTextRed)
-                    str = TextDal.ColourText(str, 1);
-
                 if (formatTextRed2)
                     str2 = TextDal.ColourText(str2, 1);
 
@@ -130,7 +127,7 @@ namespace DrasaVan.BusinessLayer.Results
         public override ResultDetails GetResults(ComputableEntity ent)
         {
             Room room = ent as Room;
-            SDABREEAMResultDetails data = new SDABREEAMResultDetails();
+            SDABREEAMResultDetails data = new SDABREEAMResultDetails { PassOrFail = -1 };
             try
             {
                 // Target slots: 0 target lux, 1 minimum lux, 2 hours per year, 3 level, 4
