@@ -71,10 +71,6 @@ namespace DrasaVan.BusinessLayer.Results
 				{
 					result = TextDal.ColourText(result, 1);
 				}
-				if (areaPr)
-				{
-					result = TextDal.ColourText(result, 1);
-				}
 				if (medianPr)
 				{
 					result2 = TextDal.ColourText(result2, 1);
