@@ -189,6 +189,7 @@ namespace DrasaVan.BusinessLayer.Results
         private ViewResultDetails GetSelftestResults(Room r)
         {
             ViewResultDetails rd = new ViewResultDetails();
+            bool decided = false;
             try
             {
                 rd.RoomArea = r.Face.Area;
@@ -250,6 +251,8 @@ namespace DrasaVan.BusinessLayer.Results
                     }
                 }
 
+                decided = true;
+
                 // Runs after the pass/fail decision, so if the depth calculation throws, the
                 // result already set is kept.
                 GetRoomDepth(r, rd);
@@ -258,6 +261,11 @@ namespace DrasaVan.BusinessLayer.Results
             catch(Exception ex)
             {
                 Helper.Logger.Log(ex.Message);
+                if (!decided)
+                {
+                    rd.MeetsCriteria = "N/R";
+                    rd.PassOrFail = -1;
+                }
             }            
             return rd;
         }
