@@ -167,8 +167,8 @@ namespace DrasaVan.BusinessLayer.Results {
             var pr = results[0];
             var ex = results[1];
 
-            //in heating load calculations  heat loss is ex - pr, while in solar hour calc in wpsh ours is pr - ex.
-            var difference = pr - ex;
+            //annual loss is ex - pr, matching the annual loss used for window and room results.
+            var difference = ex - pr;
 
             return Tuple.Create(ratio, difference);
         }
@@ -219,7 +219,7 @@ namespace DrasaVan.BusinessLayer.Results {
                         return LegendInfo.DEFAULT_PASS_INDEX;
                     else if (extraResultValue1 >= passFailLegendInfo.Values[1].ExPrValue ||
                         groupResultValue >= passFailLegendInfo.Values[1].RatioValue ||
-                        extraResultValue2 <= (annualTarget - passTolerance))
+                        extraResultValue2 <= (annualTarget + passTolerance))
                         return LegendInfo.DEFAULT_TOLERANCE_INDEX;
                     else
                         return LegendInfo.DEFAULT_FAIL_INDEX;
@@ -402,7 +402,6 @@ namespace DrasaVan.BusinessLayer.Results {
 
             r.Ratio = Ratio(r.Proposed, r.Existing, RoundingPrecision);
             // Annual loss is existing minus proposed, so it is positive when sunlight is lost.
-            // This is the opposite sign to GetFacadeExtraResult.
             r.AnnualLoss = annualEx - annualPr;
             r.SetPassOrFailAndPassCriteria("Winter", passTarget, ratioTarget, annualLossTarget);
 
@@ -668,7 +667,7 @@ namespace DrasaVan.BusinessLayer.Results {
             // tolerance of 1 gives 0.79.
             var tolerancePassResult = passTarget - criterion.PassTolerance;
             var toleranceRatio = (ratioTarget - (criterion.PassTolerance / 100));
-            var toleranceAnnualTarget = annualLossTarget - criterion.PassTolerance;
+            var toleranceAnnualTarget = annualLossTarget + criterion.PassTolerance;
 
             if (group == GROUPS.Group3)
             {
