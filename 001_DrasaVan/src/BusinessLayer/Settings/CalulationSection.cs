@@ -82,7 +82,7 @@ namespace DrasaVan.BusinessLayer.Settings
         [ProtoMember(26)] public double SkyDegreeStep = 5;
         [ProtoMember(27, IsRequired = true)] public bool ShadingForRaycasting = true;
 
-        [ProtoMember(36)] public int RoundingPrecision = 2;
+        [ProtoMember(36, IsRequired = true)] public int RoundingPrecision = 2;
 
         [ProtoMember(39)] public string FeatureListFormsAdded = string.Empty;
         [ProtoMember(40)] public string LicenseServerAddress = "";
@@ -99,7 +99,7 @@ namespace DrasaVan.BusinessLayer.Settings
 
         [ProtoMember(46)] public double SurfaceInclinationTol = 0.000001;
 
-        [ProtoMember(49)] public bool IgnoreSecondaryGlazing = true;
+        [ProtoMember(49, IsRequired = true)] public bool IgnoreSecondaryGlazing = true;
 
         /// <summary>
         /// Per the existing note, this value excludes soft landscaping and water.
@@ -119,12 +119,14 @@ namespace DrasaVan.BusinessLayer.Settings
 
         }
         /// <summary>
-        /// True when the class name starts with the current product name, ignoring case. Example:
-        /// "AcadCalculationSection" matches Acad.
+        /// True when the class name starts with the current product name, ignoring case, or when a
+        /// subclass's ProductName equals the current product. Example: "AcadCalculationSection"
+        /// matches Acad.
         /// </summary>
         public bool CheckType()
         {
-            return GetType().Name.ToLower().StartsWith(Helper.GetProductName().ToString().ToLower());
+            return GetType().Name.ToLower().StartsWith(Helper.GetProductName().ToString().ToLower())
+                || (GetType() != typeof(CalculationSection) && ProductName == Helper.GetProductName());
         }
         /// <summary>
         /// Replaces the stored section with the correct subclass and copies the shared fields
