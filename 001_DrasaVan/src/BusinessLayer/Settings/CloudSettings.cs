@@ -71,9 +71,9 @@ namespace DrasaVan.BusinessLayer.Settings
             catch (Exception)
             {
                 // Any failure (missing file, bad XML, bad path) gives defaults, and Update then
-                // writes those defaults to disk.
+                // writes those defaults to disk only when no file exists there yet.
                 instance = new CloudSettings();
-                Update();
+                if (!File.Exists(FilePath)) Update();
             }
             finally
             {
@@ -109,7 +109,7 @@ namespace DrasaVan.BusinessLayer.Settings
             }
             catch (Exception ex)
             {
-                Helper.Logger.Log("Cloud Settings Update Error: {0}, /nSource: {1}", ex.Message, ex.Source);
+                Helper.Logger.Log("Cloud Settings Update Error: {0}, \nSource: {1}", ex.Message, ex.Source);
             }
         }
     }
