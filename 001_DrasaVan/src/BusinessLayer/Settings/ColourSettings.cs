@@ -75,11 +75,12 @@ namespace DrasaVan.BusinessLayer.Settings
                 }
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                BridaNex.Helper.Logger.Log("Colour Settings Load Error: {0}, \nSource: {1}", e.Message, e.Source);
                 instance = new ColourSettings();
                 instance.LoadDefaults();
-                isDefaultLoading = true;
+                isDefaultLoading = !File.Exists(FilePath);
             }
 
             if (isDefaultLoading)
@@ -111,7 +112,7 @@ namespace DrasaVan.BusinessLayer.Settings
             {
                 // Failures are logged and not rethrown, and callers get no signal that the save
                 // failed.
-                BridaNex.Helper.Logger.Log("Colour Settings Update Error: {0}, /nSource: {1}", e.Message, e.Source);
+                BridaNex.Helper.Logger.Log("Colour Settings Update Error: {0}, \nSource: {1}", e.Message, e.Source);
             }
         }
     }
@@ -150,23 +151,32 @@ namespace DrasaVan.BusinessLayer.Settings
         }
 
         /// <summary>
-        /// Copies only the references, so a clone shares its SolidColour objects with the source,
-        /// and UseLegendBandForLoss is not copied.
+        /// Copies every field, giving the clone its own SolidColour objects.
         /// </summary>
         public SolidColoursSection Clone()
         {
             SolidColoursSection clonedData = new SolidColoursSection()
             {
-                PassColour = this.PassColour,
-                GainColour = this.GainColour,
-                NearPassColour = this.NearPassColour,
-                FailBand1Colour = this.FailBand1Colour,
-                FailBand2Colour = this.FailBand2Colour,
-                FailBand3Colour = this.FailBand3Colour,
+                PassColour = CopyColour(this.PassColour),
+                GainColour = CopyColour(this.GainColour),
+                NearPassColour = CopyColour(this.NearPassColour),
+                FailBand1Colour = CopyColour(this.FailBand1Colour),
+                FailBand2Colour = CopyColour(this.FailBand2Colour),
+                FailBand3Colour = CopyColour(this.FailBand3Colour),
                 ShowFailBand = this.ShowFailBand,
-                FailColour = this.FailColour
+                UseLegendBandForLoss = this.UseLegendBandForLoss,
+                FailColour = CopyColour(this.FailColour)
             };
             return clonedData;
+        }
+
+        private static SolidColour CopyColour(SolidColour source)
+        {
+            if (source == null)
+            {
+                return null;
+            }
+            return new SolidColour { DisplayName = source.DisplayName, InUse = source.InUse, ArgbColour = source.ArgbColour };
         }
 
         /// <summary>
