@@ -792,9 +792,9 @@ namespace DrasaVan.BusinessLayer.Settings
         {
             try
             {
-                // This new dictionary uses the default comparer, so keys here are case sensitive,
-                // unlike the initializer on the property.
-                this.FileLocations = new Dictionary<string, string>();
+                // This new dictionary uses the same case-insensitive comparer as the initializer on
+                // the property.
+                this.FileLocations = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 
                 if (this.FileLocationsSerialisable.HasNoElement())
                 {
