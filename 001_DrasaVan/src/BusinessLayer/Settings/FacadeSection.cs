@@ -103,7 +103,7 @@ namespace DrasaVan.BusinessLayer.Settings
 		public int LegendCalcsSelectedIndex;
 		[ProtoMember(35)]
 		public int LegendCalcsNGSelectedIndex;
-		[ProtoMember(36)]
+		[ProtoMember(36, IsRequired = true)]
 		public double ViewDistanceMinValue = 6;
 		[ProtoMember(37, IsRequired = true)]
 		public double ViewDistanceMaxValue = 50;
