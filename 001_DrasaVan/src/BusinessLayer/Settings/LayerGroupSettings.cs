@@ -65,10 +65,10 @@ namespace DrasaVan.BusinessLayer.Settings
                 }
 
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Helper.Logger.Log(e.Message);
                 InitializeDefault();
-                isDefaultLoading = true;
             }
 
             if (isDefaultLoading)
@@ -81,7 +81,8 @@ namespace DrasaVan.BusinessLayer.Settings
             {
                 s_instance.FileVersion = Helper.GetFileVersion();
                 // Creates the folder before the file is written so the first save does not fail.
-                Directory.CreateDirectory(FileDir);
+                if (!string.IsNullOrEmpty(FileDir))
+                    Directory.CreateDirectory(FileDir);
                 XmlSerializer ser = new XmlSerializer(typeof(LayerGroupSettings));
 
                 using (Stream s = File.Create(FilePath))
