@@ -443,9 +443,9 @@ namespace DrasaVan.BusinessLayer.Settings
                 }
 
 
-                // The priority list is static and built once from the first library loaded; Reset
-                // and later loads keep it, so a material can be listed twice if both its name and
-                // group hold the word.
+                // The priority list is static and rebuilt from each library loaded, so a material
+                // can be listed twice if both its name and group hold the word.
+                PriorityMaterialDetails = null;
                 if (PriorityMaterialDetails == null)
                 {
                     string priorityWord = "(Recommended)";
@@ -579,7 +579,7 @@ namespace DrasaVan.BusinessLayer.Settings
             }
             catch (Exception ex)
             {
-                Helper.Logger.Log("MaterialLibrary Settings Update Error: {0}, /nSource: {1}", ex.Message, ex.Source);
+                Helper.Logger.Log("MaterialLibrary Settings Update Error: {0}, \nSource: {1}", ex.Message, ex.Source);
             }
         }
 
@@ -611,7 +611,11 @@ namespace DrasaVan.BusinessLayer.Settings
                 {
                     File.Copy(filePath, updatedFilePath, true);
                 }
-                catch { }
+                catch (Exception ex)
+                {
+                    Helper.Logger.Log(ex, string.Format("Failed to load Material Library file version {0}. Default values will be loaded.", loadedFileVersion));
+                    return;
+                }
 
 
                 string message = string.Format("Failed to load Material Library file version {0}. Default values will be loaded.\n\nA copy of this file is saved in the Job Folder as {1}", loadedFileVersion, bakupMatLibFileName);
