@@ -149,7 +149,10 @@ namespace DrasaVan.BusinessLayer.Settings
 
                 // ToDictionary clones the details, so editing MaterialString here does not change
                 // the library's own entries.
-                var materialDetailByLayerName = this.ToDictionary();
+                var materialDetailByLayerName = this.ToDictionary().ToDictionary(
+                    p => p.Key,
+                    p => new Tuple<LayerMaterial, MaterialDetails>(Helper.CloneObject<LayerMaterial>(p.Value.Item1), p.Value.Item2),
+                    StringComparer.OrdinalIgnoreCase);
 
                 foreach (var materialName in materialDetailByLayerName)
                 {                    
@@ -231,7 +234,7 @@ namespace DrasaVan.BusinessLayer.Settings
 
             // The deletions must be recorded before the map is rebuilt. Otherwise Add could not
             // restore old IDs or compute LastID over the removed layers.
-            this.map = new List<LayerMaterial>();
+            this.map = newLayerMaterials.Where(nm => nm.LayerID >= 0).ToList();
             foreach (var nm in newLayerMaterials)
             {
                 // Entries with a negative ID get an ID assigned through Add. Entries with a
@@ -240,11 +243,8 @@ namespace DrasaVan.BusinessLayer.Settings
                 {
                     this.Add(nm);
                 }
-                else
-                {
-                    this.map.Add(nm);
-                }
             }
+            this.map = new List<LayerMaterial>(newLayerMaterials);
         }
         /// <summary>
         /// Adds materials from the given dictionary to the map, this also adds them to the material library. If MaterialDetails
