@@ -467,9 +467,9 @@ namespace DrasaVan.BusinessLayer.Settings
     {
         #region Instance Fields / Properties
 
-        public Regulations Regulation;
+        [ProtoMember(1)] public Regulations Regulation;
 
-        public double Offset;
+        [ProtoMember(2)] public double Offset;
 
         #endregion
 
@@ -739,9 +739,10 @@ namespace DrasaVan.BusinessLayer.Settings
             try
             {
                 var imgHelper = new ImageHelper(800, 640, legendColor.LegendKeyTextColour);
-                var bitmap = imgHelper.DrawLegendImage(legendColor, 3f, true);
-                bitmap.Save(legendColor.LegendFilePath, System.Drawing.Imaging.ImageFormat.Png);
-                bitmap.Dispose();
+                using (var bitmap = imgHelper.DrawLegendImage(legendColor, 3f, true))
+                {
+                    bitmap.Save(legendColor.LegendFilePath, System.Drawing.Imaging.ImageFormat.Png);
+                }
             }
             catch (Exception ex)
             {
