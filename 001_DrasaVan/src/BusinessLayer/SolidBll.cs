@@ -328,7 +328,7 @@ namespace DrasaVan.BusinessLayer
 
                     if ((feature != null) && window.SolidId.ContainsKey(featureKey))
                     {
-                        var color = feature.GetSolidColor(group, window, legendInfo, legendMode);
+                        var color = feature.GetSolidColor(group, window, calcTypeLegendInfo, legendMode);
                         UpdateCalcTypeSolid(window, featureKey, color, conn);
                     }
                 }
@@ -617,7 +617,7 @@ namespace DrasaVan.BusinessLayer
 
 				if (createWindowSolid)
                 {
-                    CreateLayer(windowLayerKey, layerColor, false);
+                    CreateLayer(windowLayerKey, layerColor, false, conn: conn);
 		            SaveLegendImage(calcType, group, legendInfo, legendMode);
 	            }
 
@@ -626,7 +626,7 @@ namespace DrasaVan.BusinessLayer
                 // else branch also deletes the room solid.
                 if (createRoomSolid)
                 {
-                    CreateLayer(roomLayerKey, layerColor, false);
+                    CreateLayer(roomLayerKey, layerColor, false, conn: conn);
                 }
 
                 foreach (var room in rooms)
@@ -641,6 +641,10 @@ namespace DrasaVan.BusinessLayer
                             if (createRoomSolid)
                             {
                                 CreateOrUpdateSolid(room, calcTypeFeatureKey, roomLayerKey, color, roomSolidHeight, conn);
+                            }
+                            else
+                            {
+                                DeleteCalcTypeSolid(room, calcTypeFeatureKey, conn);
                             }
 
                             if (room.Windows.HasElement())
