@@ -115,6 +115,7 @@ namespace DrasaVan.BusinessLayer
                 }
             }
             entity.Texts.Clear();
+            entity.TextsId.Clear();
             this.textDal.UpdateEntityTexts(entity, conn);
         }
 
@@ -308,6 +309,7 @@ namespace DrasaVan.BusinessLayer
             foreach (Window win in wins)
             {
                 reloadLd.SelectedCalcTypes.Clear();
+                reloadLd.CalcTypesToLoad.Clear();
 
                 // Only windows that already carry a label for calcType are refreshed.
                 if (!this.EntityContainsCalcTypeLabel(win, calcType))
@@ -696,7 +698,14 @@ namespace DrasaVan.BusinessLayer
                     {
                         if (item.Key == "Ref")
                         {
-                            this.textDal.Update(refText, conn);
+                            if (refText.CreateMode == OperationMode.Add)
+                            {
+                                this.textDal.Insert(refText, conn);
+                            }
+                            else
+                            {
+                                this.textDal.Update(refText, conn);
+                            }
                         }
                         else
                         {
