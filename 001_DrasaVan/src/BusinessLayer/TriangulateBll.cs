@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using Entity = DrasaVan.DataAccessLayer.Framework.Entity;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework.Materials;
@@ -110,7 +111,7 @@ namespace DrasaVan.BusinessLayer
                     // initialised.
                     if (layerMat.GroupNames != null && layerMat.GroupNames.ToUpper().Contains(groupname.ToUpper()))
                     {
-                        layerMat.GroupNames = layerMat.GroupNames.Replace(groupname.ToUpper(), "");
+                        layerMat.GroupNames = Regex.Replace(layerMat.GroupNames, Regex.Escape(groupname), "", RegexOptions.IgnoreCase);
                     }
                 }
                 // Initialize must run before Triangulate so the shift, material maps and detection
