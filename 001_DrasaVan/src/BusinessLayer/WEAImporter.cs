@@ -85,12 +85,12 @@ namespace DrasaVan.BusinessLayer
         /// <summary>
         /// Builds a name suffix that differs for each filter setting, so filtered files for
         /// different settings do not overwrite each other. For example, 8:0 to 17:30 with a
-        /// 15-minute step gives "--80to1730step15".
+        /// 15-minute step gives "--800to1730step15".
         /// </summary>
         public static string GetFilenameSuffix(ClimateHour filterHours)
         {
             int customhours = 4380;
-            var suffix = filterHours.FilterHours ? $"--{filterHours.HrMin}{filterHours.MinuteMin}to{filterHours.HrMax}{filterHours.MinuteMax}" + (filterHours.MinutesStep == 60 ? string.Empty : "step" + filterHours.MinutesStep) : "-0";
+            var suffix = filterHours.FilterHours ? $"--{filterHours.HrMin}{filterHours.MinuteMin:00}to{filterHours.HrMax}{filterHours.MinuteMax:00}" + (filterHours.MinutesStep == 60 ? string.Empty : "step" + filterHours.MinutesStep) : "-0";
             if (filterHours.ExcludeWeekends)
             {
                 suffix = $"{suffix}-noweekend";
@@ -347,6 +347,8 @@ namespace DrasaVan.BusinessLayer
 
             bool writeToFile = !string.IsNullOrWhiteSpace(filteredweafilepath);
             var sw = writeToFile ? new StreamWriter(filteredweafilepath) : null;
+            try
+            {
             bool firstTimeMidnight = true;
             int lineCount = 0;
             string[] lines = File.ReadAllLines(weafilepath);
@@ -549,12 +551,15 @@ namespace DrasaVan.BusinessLayer
                 Console.WriteLine($"Ignored {totIgnoredHrs} Hours out of possible {totIgnoredHrs + totFilteredHrs} Hours.");
             }
 
-            // The writer is closed only at the end, so an exception while parsing leaves the
-            // output file open and partly written.
-            if (sw != null)
+            }
+            finally
             {
-                sw.Flush();
-                sw.Close();
+                // The writer is closed at the end, also when parsing throws.
+                if (sw != null)
+                {
+                    sw.Flush();
+                    sw.Close();
+                }
             }
         }
     }
