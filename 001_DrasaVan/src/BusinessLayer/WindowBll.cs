@@ -277,9 +277,8 @@ namespace DrasaVan.BusinessLayer
             }
             if (ws.Count > 0)
             {
-                // The batch call receives the whole input list, not just the windows collected in
-                // ws.
-                roomBll.GetByWindowID(wins, conn);
+                // The batch call receives only the windows collected in ws.
+                roomBll.GetByWindowID(ws, conn);
             }
             if (showProgress == true)
             {
