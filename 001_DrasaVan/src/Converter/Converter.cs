@@ -54,9 +54,10 @@ namespace DrasaVan.Converter
         {
             // Does nothing when no creators are registered or they were already cleared.
             // Cancellation only sets a flag; each creator has to check Abort itself.
-            if (this.currentAcceleratorCreators.HasElement<IAcceleraterCreater>())
+            var creators = this.currentAcceleratorCreators;
+            if (creators.HasElement<IAcceleraterCreater>())
             {
-                foreach (var acceleratorCreator in this.currentAcceleratorCreators)
+                foreach (var acceleratorCreator in creators)
                 {
                     acceleratorCreator.Abort = true;
                 }
@@ -88,9 +89,8 @@ namespace DrasaVan.Converter
                     // Entities held in memory take priority; the asset file (text triangles, as
                     // for the PHN and OSR groups below) is read only when the list is empty.
                     surroundingEntities = surroundingModelDetails.Entities.HasElement() ? surroundingModelDetails.Entities : new GridAcceleraterCreater().ParseTriangles(surroundingModelDetails);
-                    // Only the first entity's mesh is used as the source of the material table. An
-                    // empty list that is not null would fail on index 0 here.
-                    if (surroundingEntities != null && surroundingEntities[0].Mesh != null)
+                    // Only the first entity's mesh is used as the source of the material table.
+                    if (surroundingEntities.HasElement() && surroundingEntities[0].Mesh != null)
                     {
                         // A serialize and deserialize round trip makes a deep copy, so later
                         // merges do not change the first mesh's own table.
@@ -113,7 +113,7 @@ namespace DrasaVan.Converter
 
                     if (pFrontAndBackFaceTriangles.HasElement())
                     {
-                        foImplicitMaterials =
+                        foImplicitMaterials = pFrontAndBackFaceTriangles[0].Mesh == null ? null :
                             ProtoBufHelper.DeSerialize<Dictionary<int, Material>>(
                                 ProtoBufHelper.Serialize(pFrontAndBackFaceTriangles[0].Mesh.Materials));
 
@@ -201,12 +201,15 @@ namespace DrasaVan.Converter
                             tris.AddRange(surroundingEntities);
                             // The merge adds to the group's table in place, keeping existing keys.
                             // The surrounding mesh then shares that same dictionary object.
-                            foreach (var srMaterial in surroundingMaterials)
+                            if (surroundingMaterials != null)
                             {
-                                if (!phnMaterials.ContainsKey(srMaterial.Key))
-                                    phnMaterials.Add(srMaterial.Key, srMaterial.Value);
+                                foreach (var srMaterial in surroundingMaterials)
+                                {
+                                    if (!phnMaterials.ContainsKey(srMaterial.Key))
+                                        phnMaterials.Add(srMaterial.Key, srMaterial.Value);
+                                }
+                                surroundingEntities[0].Mesh.Materials = phnMaterials;
                             }
-                            surroundingEntities[0].Mesh.Materials = phnMaterials;
                         }
                         else 
                         {
