@@ -25,7 +25,7 @@ namespace DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure
         /// </summary>
         [ProtoMember(3)]
         [DefaultValue(-2)]
-        public int EntityType;
+        public int EntityType = -2;
         [ProtoMember(4, AsReference = true)]
         public LEntity[] Shapes { get; set; }
         /// <summary>
