@@ -139,9 +139,9 @@ namespace DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure
             {
                 Console.WriteLine(string.Format("{0}****\n{1}****\n{2}", e.Message, e.StackTrace, e.Source));
                 Console.WriteLine("#cells:{0}****#whole assigned tris{1}",nonemptycells.Count, assigned);
-                // Fails with its own KeyNotFoundException if the exception happened before idx was
+                // Prints 0 if the exception happened before idx was
                 // ever added.
-                Console.WriteLine("this cell tris count:{0}", this.nonemptycells[idx].Count());
+                Console.WriteLine("this cell tris count:{0}", this.nonemptycells.ContainsKey(idx) ? this.nonemptycells[idx].Count() : 0);
                 throw e;
             }
         }
@@ -195,7 +195,7 @@ namespace DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure
                 string s = string.Format("{0}****\n{1}****\n{2}", e.Message, e.StackTrace, e.Source);
                 Helper.Logger.Log(s);
                 Helper.Logger.Log(string.Format("#cells:{0}****#whole assigned tris{1}", nonemptycells.Count, assigned));
-                Helper.Logger.Log(string.Format("this cell tris count:{0}", this.nonemptycells[idx].Count()));
+                Helper.Logger.Log(string.Format("this cell tris count:{0}", this.nonemptycells.ContainsKey(idx) ? this.nonemptycells[idx].Count() : 0));
                 throw e;
             }
         }
