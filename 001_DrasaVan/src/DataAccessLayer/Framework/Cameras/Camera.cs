@@ -651,8 +651,8 @@ namespace DrasaVan.DataAccessLayer.Framework.Cameras
             // Focal distance in pixels, e.g. Width 800 and fov 90 give 400.
             mFocalDistance = this.Width / (2.0 * tanFovDiv2);
             double filmWidth = 2.0 * mFocalDistance * tanFovDiv2; //the same as Sensor Width
-            // Film width equals Width by construction; the height multiplies by the aspect ratio.
-            double filmHeight = filmWidth * mAspectRatio;
+            // Film width equals Width by construction; the height divides by the aspect ratio.
+            double filmHeight = filmWidth / mAspectRatio;
             mFilmArea = filmWidth * filmHeight;
 
            
