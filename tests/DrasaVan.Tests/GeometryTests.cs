@@ -23,6 +23,10 @@ namespace DrasaVan.Tests
             Assert.False(f.IsWithin(new Point3D(15, 5, 0)));
             // Grid from 1 with spacing 2: x and y = 1, 3, 5, 7, 9.
             Assert.Equal(25, f.CreateGridPoints(2, 1));
+            // An L of three unit squares has its centre of mass at (2.5/3, 2.5/3).
+            var c = new Face(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(2, 0, 0), new Point3D(2, 1, 0), new Point3D(1, 1, 0), new Point3D(1, 2, 0), new Point3D(0, 2, 0) }).CalculateCentriod();
+            Assert.Equal(2.5 / 3, c.X, 6);
+            Assert.Equal(2.5 / 3, c.Y, 6);
         }
 
         [Fact]

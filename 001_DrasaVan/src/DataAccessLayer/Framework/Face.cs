@@ -419,6 +419,12 @@ namespace DrasaVan.DataAccessLayer.Framework
             int limit = count == 4 ? 2 : count;
             double sum = 0.0;
 
+            LightVector refNormal = LightVector.Zero;
+            for ( int i = 0; i < count; ++i )
+            {
+                refNormal += vertecies[ i ].ToLightVector().Cross( vertecies[ ( i + 1 ) % count ].ToLightVector() );
+            }
+
             for ( int step = 0; step < limit; ++step )
             {
                 int second = step + 1;
@@ -437,6 +443,11 @@ namespace DrasaVan.DataAccessLayer.Framework
                     // that triangle's centroid. For a right triangle with legs 2 and 3 the weight
                     // is 3.
                     double subArea = Math.Sqrt( cross.Dot( cross ) ) * 0.5;
+                    // Triangles wound against the outline subtract their weight.
+                    if ( cross.Dot( refNormal ) < 0 )
+                    {
+                        subArea = -subArea;
+                    }
                     sum += subArea;
                     pntSum += ( p1 + p2 + p3 ) * subArea;
                 }
@@ -994,9 +1005,23 @@ namespace DrasaVan.DataAccessLayer.Framework
         {
             for ( int i = 0; i < vertecies.Count; ++i )
             {
-                // Only vertices and grid points are mapped; edges, curves and the centre keep
-                // their old coordinates.
+                // Vertices, edges, grid points and the centre are mapped; curves keep their old
+                // coordinates.
                 vertecies[ i ] = vertecies[ i ].ToWorld( cs );
+            }
+
+            if ( edges != null )
+            {
+                foreach ( Line l in edges )
+                {
+                    l.StartPoint = l.StartPoint.ToWorld( cs );
+                    l.EndPoint = l.EndPoint.ToWorld( cs );
+                }
+            }
+
+            if ( center != null )
+            {
+                center = center.ToWorld( cs );
             }
 
             var X = cs.XAxis.ToLightVector();
@@ -1059,6 +1084,20 @@ namespace DrasaVan.DataAccessLayer.Framework
             for ( int i = 0; i < vertecies.Count; ++i )
             {
                 vertecies[ i ] = vertecies[ i ].ToLocal( cs );
+            }
+
+            if ( edges != null )
+            {
+                foreach ( Line l in edges )
+                {
+                    l.StartPoint = l.StartPoint.ToLocal( cs );
+                    l.EndPoint = l.EndPoint.ToLocal( cs );
+                }
+            }
+
+            if ( center != null )
+            {
+                center = center.ToLocal( cs );
             }
             var X = cs.XAxis.ToLightVector();
             var Y = cs.YAxis.ToLightVector();
