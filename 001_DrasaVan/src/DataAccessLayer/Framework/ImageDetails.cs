@@ -54,8 +54,8 @@ namespace DrasaVan.DataAccessLayer.Framework
                 // The prefix is added on read, not stored, so the Name getter and the stored name
                 // differ for FALSECOLOR and CONTOUR; a name already starting with "sc" or "illum"
                 // is returned as is.
-                if (Imagemode == Helper.ImageMode.FALSECOLOR) return name.StartsWith("sc") ? name : "sc-" + name;
-                if (Imagemode == Helper.ImageMode.CONTOUR) return name.StartsWith("illum") ? name : "illum-" + name;
+                if (Imagemode == Helper.ImageMode.FALSECOLOR) return name == null || name.StartsWith("sc") ? name : "sc-" + name;
+                if (Imagemode == Helper.ImageMode.CONTOUR) return name == null || name.StartsWith("illum") ? name : "illum-" + name;
                 return name;
             }
             // Sets the raw name; the getter applies the mode prefix, so setting the value read
