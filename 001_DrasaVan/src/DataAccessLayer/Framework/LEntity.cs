@@ -33,7 +33,8 @@ namespace DrasaVan.DataAccessLayer.Framework
         public Material Material { get { return this.Mesh.Materials[MaterialIndex]; } }
 
         /// <summary>
-        /// -2 is omitted when serializing and restored on read by the default.
+        /// -2 is omitted when serializing; on read it is restored only by a constructor that sets
+        /// it, as LightTriangle's do.
         /// </summary>
         [ProtoMember(14)]
         [DefaultValue(-2)]
