@@ -2,6 +2,7 @@ using BridaNex;
 using ProtoBuf;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
 
@@ -70,8 +71,9 @@ namespace DrasaVan.DataAccessLayer.Framework
                 if (txtHeight != 0)
                     return txtHeight;
                 
-                // Falls back to 0.15, the field's default, when the text does not parse.
-                if (!double.TryParse(textHeight, out txtHeight))
+                // A dot is read as the decimal point first, then the current culture is tried; falls
+                // back to 0.15, the field's default, when the text does not parse.
+                if (!double.TryParse(textHeight, NumberStyles.Float, CultureInfo.InvariantCulture, out txtHeight) && !double.TryParse(textHeight, out txtHeight))
                      txtHeight = 0.15;
                 
                 return txtHeight;
