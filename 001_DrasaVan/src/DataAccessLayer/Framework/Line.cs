@@ -62,7 +62,8 @@ namespace  DrasaVan.DataAccessLayer.Framework
 
         public override object Clone()
         {
-            return new Line(this.startPoint,this.endPoint);
+            return new Line(this.startPoint == null ? null : new Point3D(this.startPoint.X, this.startPoint.Y, this.startPoint.Z),
+                this.endPoint == null ? null : new Point3D(this.endPoint.X, this.endPoint.Y, this.endPoint.Z));
         }
 
         public Point3D MidPoint
