@@ -96,7 +96,7 @@ namespace DrasaVan.DataAccessLayer.Framework.Materials
 
         public override string ToRadString(string id)
         {
-            return this.DefaultMaterial.ToRadString(id);
+            return (this.DefaultMaterial ?? (DefaultMaterialSeason == "Winter" ? WinterMaterial : SummerMaterial)).ToRadString(id);
         }
 
         public override MaterialParameters ParseParams(string[] ar, ref int currentToken)
