@@ -143,7 +143,7 @@ namespace DrasaVan.DataAccessLayer.Framework.Materials
 
         public override string ToString()
         {
-            return string.Format("FresnelSpecular {0} {1:F6}", Reflectivity.ToString(), rIndex);
+            return string.Format("FresnelSpecular {0} {1:F6} {2}", Reflectivity.ToString(), rIndex, Transmittence);
         }
 
         public override Material Parse(string[] lineTokens, ref int currentToken)
