@@ -81,7 +81,7 @@ namespace DrasaVan.DataAccessLayer.Framework.Materials
 
         public override MaterialParameters ParseParams(string[] ar, ref int currentToken)
         {
-            if (ar.Length < currentToken + 5)
+            if (ar.Length < currentToken + 6)
             {
                 throw new IndexOutOfRangeException("Cannot parse material: Metal.");
             }
