@@ -202,8 +202,8 @@ namespace DrasaVan.DataAccessLayer.Framework.Materials
             // Photopic weighting of the colour gives the average reflectance that the transmitted
             // fractions are compared against.
             PhotophicAverage = ColorRed * 0.265 + ColorGreen * 0.670 + ColorBlue * 0.065;
-            // When both transmittances are zero, this divides zero by zero and gives NaN.
-            A7 = TransmittedSpecularity / (DiffuseTransmittance + TransmittedSpecularity);
+            // When both transmittances are zero, no light is transmitted and the specular share is zero.
+            A7 = (DiffuseTransmittance + TransmittedSpecularity) == 0 ? 0.0 : TransmittedSpecularity / (DiffuseTransmittance + TransmittedSpecularity);
             A6 = (DiffuseTransmittance + TransmittedSpecularity) / (PhotophicAverage + DiffuseTransmittance + TransmittedSpecularity);
             A5 = SurfaceRoughness;
             A4 = ReflectedSpecularity;
