@@ -231,7 +231,7 @@ namespace DrasaVan.DataAccessLayer.Framework
             {
                 this.assetDir = value;
                 if (value.EndsWith("\\"))
-                    value.Remove(value.Length - 1, 1);
+                    this.assetDir = value.Remove(value.Length - 1, 1);
             }
         }
         /// <summary>
@@ -419,8 +419,8 @@ namespace DrasaVan.DataAccessLayer.Framework
         }
 
         /// <summary>
-        /// TaskFolder is only set by the public constructor. After ISerializable deserialization it
-        /// is null when this is read.
+        /// TaskFolder is set by the public constructor. After ISerializable deserialization it is
+        /// rebuilt from BriroliaDir.
         /// </summary>
         public string TaskFolderRelative
         {
@@ -629,6 +629,8 @@ namespace DrasaVan.DataAccessLayer.Framework
                     this.BriroliaDir = ("");
                 }
             }
+
+            this.TaskFolder = Path.Combine(this.BriroliaDir ?? "", "Tasks");
 
             if (Helper.CompareVer(currentVer, "1.5.0.0") >= 0)
             {
