@@ -162,7 +162,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         {
             int iCount = 0;
             LightVector intersect = new LightVector(0, 0, 0);
-            LightRay l0 = new LightRay(tri.P0, tri.TangentAt(intersect), 0);
+            LightRay l0 = new LightRay(tri.P0, tri.P1 - tri.P0, 0);
             if (Intersect(l0, ref intersect) == 1)
             {
                 intersectsP[iCount++] = intersect;
