@@ -674,7 +674,7 @@ namespace DrasaVan.DataAccessLayer.Framework
                 }
             }
 
-            if (this.Face.InnerFaces.HasElement())
+            if (this.Face != null && this.Face.InnerFaces.HasElement())
             {
                 foreach (var face in this.Face.InnerFaces)
                 {
