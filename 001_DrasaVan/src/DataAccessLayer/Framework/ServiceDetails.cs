@@ -82,7 +82,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         /// <summary>
         /// New instances start with back-face removal on. Every other flag starts false.
         /// </summary>
-        [ProtoMember(32)]
+        [ProtoMember(32, IsRequired = true)]
         private bool backfaceRemoval = true;
 
         [ProtoMember(35)]
