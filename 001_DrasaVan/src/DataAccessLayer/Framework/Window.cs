@@ -827,15 +827,15 @@ namespace DrasaVan.DataAccessLayer.Framework
 
         /// <summary>
         /// Gives the 2D distance from p to segment v-w and sets intersectP to the nearest point. If
-        /// v and w coincide in plan, it returns the squared distance with no square root.
+        /// v and w coincide in plan, it returns the distance from p to w.
         /// </summary>
         private double ShortestDistance(LightVector p, LightVector v, LightVector w, out LightVector intersectP)
         {
-            // intersectP starts as w itself. For t inside [0,1] the X/Y/Z writes below therefore
-            // change the caller's w object, and for t > 1 w is returned as is.
+            // intersectP starts as w itself. For t inside [0,1] a new point receives the X/Y/Z
+            // writes below, and for t > 1 w is returned as is.
             intersectP = w;
             double l2 = (v.X - w.X) * (v.X - w.X) + (v.Y - w.Y) * (v.Y - w.Y);
-            if(l2 == 0.0) return (p.X - w.X) * (p.X - w.X) + (p.Y - w.Y) * (p.Y - w.Y);
+            if(l2 == 0.0) return Math.Sqrt((p.X - w.X) * (p.X - w.X) + (p.Y - w.Y) * (p.Y - w.Y));
 
             double t = ((p.X - v.X) * (w.X - v.X) + (p.Y - v.Y) * (w.Y - v.Y)) / l2;
             if(t < 0.0)
@@ -852,6 +852,7 @@ namespace DrasaVan.DataAccessLayer.Framework
             double y1 = w.Y - v.Y;
             double x2 = x1 * x1 + y1 * y1;
             double p1 = ((p.X - v.X) * x1 + (p.Y - v.Y) * y1) / x2;
+            intersectP = new LightVector();
             intersectP.X = v.X + p1 * x1;
             intersectP.Y = v.Y + p1 * y1;
             // Z is interpolated along the segment from Y. If the segment is level in Y, w.Z is
@@ -1143,6 +1144,8 @@ namespace DrasaVan.DataAccessLayer.Framework
             {
                 if(BridaNex.Helper.CompareVer(this.FileVersion, "1.5.0.8") > 0)
                     this.SEOffset = (double)info.GetValue("seOffset", typeof(double));
+                else
+                    this.SEOffset = 0.3; //default value
             }
             catch
             {
