@@ -41,7 +41,7 @@ namespace CLI
 
                 result = new double[] { -1, -1, -1, -1 };
                 for (var i = 0; i < result.Length; ++i)
-                    result[i] = resultPr[i] + resultEx[i];
+                    result[i] = resultPr[i] == -1 ? resultEx[i] : resultEx[i] == -1 ? resultPr[i] : resultPr[i] + resultEx[i];
 
                 w.Face.Normal = origin;
             }
@@ -122,6 +122,8 @@ namespace CLI
 
             if ( helper.hasEx && imageEx == null || helper.hasPr && imagePr == null)
             {
+                imageEx?.Dispose();
+                imagePr?.Dispose();
                 if (preDiagram.Length > 240)
                     Logger.Log(String.Format("Failed to save brirolia diagram for {0}. File path too long.", diagramName));
                 else
