@@ -662,6 +662,8 @@ namespace ZENVELOR.Client
             int mapCount = 0;
             string mapDrive = "";
 
+            try
+            {
             foreach (var md in mds)
             {
                 // Only EXISTING and PROPOSED get plan views. Each one is written as
@@ -763,9 +765,13 @@ namespace ZENVELOR.Client
                     }
                 }
             }
+            }
+            finally
+            {
             if (radianceImage && !string.IsNullOrWhiteSpace(mapDrive))
             {
                 BridaNex.Helper.UnMapDrive(mapDrive);
+            }
             }
 
             NotifyStatusUpdate("");
