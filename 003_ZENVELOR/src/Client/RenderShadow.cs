@@ -139,8 +139,10 @@ namespace ZENVELOR.Client
                 // bound it here.
                 if (imageDtls.Imagemode.HasFlag(BridaNex.Helper.ImageMode.ShadowCombinedImage))
                 {
-                    imageDtls.Shadowdate = string.Format("Combined Shadow: {0:dd-MMM HH:mm} to {1:dd-MMM HH:mm}", imageDtls.ShadowTestStartTime, imageDtls.ShadowTestEndTime);
-                    imageDtls.Name = string.Format("{0}-Combined{1}", imageDtls.RenderingGroup, suffix);
+                    imageDtls.Shadowdate = string.Format("Combined Shadow: {0:dd-MMM HH:mm} to {1:dd-MMM HH:mm}", startTime, endTime);
+                    imageDtls.Name = imageDtls.RunAllDates == true
+                        ? string.Format("{0}-Combined {1:dd-MMM}{2}", imageDtls.RenderingGroup, startTime, suffix)
+                        : string.Format("{0}-Combined{1}", imageDtls.RenderingGroup, suffix);
                     Events.OnNotify(null, "Rendering " + imageDtls.Shadowdate);
                     var combinedImage = RenderShadowTest(imageDtls, ref date, num_SunStep, latitude, longitude, timezone, updateImgCount, rnd);
                     Events.OnReportProgress(this, new ReportArgs()
@@ -229,13 +231,16 @@ namespace ZENVELOR.Client
                 Console.Write("iteration: ");
             for (int i = 1; i <= imageDtls.Iterations; i++)
             {
-                // On cancel, the partial image is saved with Iterations set to the count reached,
+                // On cancel, any partial image is saved with Iterations set to the count reached,
                 // so the average uses the right sample count; the same imageDtls object keeps that
                 // reduced count afterwards.
                 if (Render.CancellationToken.IsCancellationRequested)
                 {
-                    imageDtls.Iterations = i;
-                    SaveImage(integrator.ImageFilm, imageDtls);
+                    if (i > 1)
+                    {
+                        imageDtls.Iterations = i - 1;
+                        SaveImage(integrator.ImageFilm, imageDtls);
+                    }
                     Render.CancellationToken.ThrowIfCancellationRequested();
                 }
 
