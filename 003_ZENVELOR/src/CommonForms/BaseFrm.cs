@@ -98,8 +98,11 @@ namespace ZENVELOR.CommonForms
       }
       catch (PathTooLongException ex)
       {
+        Logger.Log(ex);
         string msg = $"{ex.Message} \n\nPlease shorten the document file path";
         MessageBox.Show(this, msg, "Document file path too long", MessageBoxButtons.OK, MessageBoxIcon.Error);
+        this.initError = true;
+        this.Close();
       }
       catch (Exception ex)
       {
