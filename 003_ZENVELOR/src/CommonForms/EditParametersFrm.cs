@@ -180,7 +180,7 @@ namespace ZENVELOR.CommonForms
                     }
                 }
             }
-            isParameterMapModified = false;
+            isParameterMapModified = invalidCellsCount > 0;
             if (invalidCellsCount > 0)
             {
                 MessageBox.Show(invalidCellsCount + " cells have invalid or duplicate values. Please correct them and save the changes again");
@@ -227,6 +227,7 @@ namespace ZENVELOR.CommonForms
             int counter = 0;
             // The map is cleared before the branch, so any map name without a branch here ends up
             // empty.
+            var existingOrder = parametersMap.Keys.ToList<string>();
             parametersMap.Clear();
             if(parameterName == ParameterMapName.BuildingNames)
             {
@@ -243,7 +244,7 @@ namespace ZENVELOR.CommonForms
                 var floorNames = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
                 entities.ForEach(ent => floorNames.Add(ent.FloorName));
                 //check existing order first
-                var finalList = parametersMap.Keys.ToList<string>();
+                var finalList = existingOrder;
                 // if not found, pull default order from DB - useful especially if user messed up order
                 foreach (var floorName in floorNames)
                 {
@@ -427,7 +428,10 @@ namespace ZENVELOR.CommonForms
             List<int> selectedIdxs = new List<int>();
             foreach (DataGridViewRow row in dgv_EditParameters.SelectedRows)
             {
-                selectedIdxs.Add(row.Index);
+                if (!row.IsNewRow)
+                {
+                    selectedIdxs.Add(row.Index);
+                }
             }
             // Rows are removed from the highest index down, so each removal leaves the indexes
             // still waiting unchanged. For selected rows 2 and 5, row 5 goes first and then row 2.
@@ -512,7 +516,7 @@ namespace ZENVELOR.CommonForms
             var openDlg = new OpenFileDialog();
             openDlg.CheckFileExists = true;
             openDlg.CheckPathExists = true;
-            openDlg.DefaultExt = fileNameId + "|*.txt";
+            openDlg.DefaultExt = "txt";
             openDlg.Filter = fileNameId + "|*.txt";
             openDlg.InitialDirectory = uiBase.EntityBll.DocumentFolderPath;
             openDlg.Multiselect = false;
