@@ -558,13 +558,13 @@ namespace ZENVELOR.CommonForms
                 try
                 {
                     // Each iteration, check whether cancellation is needed
-                    this._cancellation.Token.ThrowIfCancellationRequested();
+                    token.ThrowIfCancellationRequested();
                     // Render returns a pointer to one finished frame, or IntPtr.Zero when there is
                     // nothing to show. Cancellation is checked again after this call because a
                     // single frame can take long enough for Stop to be requested meanwhile.
                     IntPtr pixels = gpuApp.Render();
 
-                    this._cancellation.Token.ThrowIfCancellationRequested();
+                    token.ThrowIfCancellationRequested();
                     if (pixels != IntPtr.Zero)
                         this.Invoke((MethodInvoker)(() => { this.DrawImage(pixels); }));
 
@@ -574,7 +574,7 @@ namespace ZENVELOR.CommonForms
                     if (dialogueResized)
                         this.Invoke((MethodInvoker)(() => { this.ConfigureImage(); }));
 
-                    this._cancellation.Token.ThrowIfCancellationRequested();
+                    token.ThrowIfCancellationRequested();
                     // ApplyNewUpdates may replace the renderer instance. A non-negative result
                     // means the panel control's gpuApp must be adopted, so later frames come from
                     // the same instance.
@@ -648,7 +648,10 @@ namespace ZENVELOR.CommonForms
 
                     // The result replaces _bitmap, so the displayed image becomes the combined
                     // image as well.
+                    Bitmap previousBitmap = this._bitmap;
                     this._bitmap = ImageHelper.MultiplyImages(tempBitmap, this._bitmap);
+                    if (!ReferenceEquals(previousBitmap, this._bitmap))
+                        previousBitmap.Dispose();
                     Bitmap bitmap = this.mainButtonsCtrl.DrawHeader(this._bitmap);
                     this.SaveSnapshot(bitmap, this.mainButtonsCtrl.ImageDetails);
                     GPUMainPanelCtrl.CombineTempRender = false;
@@ -658,6 +661,8 @@ namespace ZENVELOR.CommonForms
                 this.mainButtonsCtrl.DrawLegend(this._bitmap);
                 this.gpuPictureboxCtrl1.Invalidate();
             }
+            if (tempBitmap != null && !ReferenceEquals(tempBitmap, this._bitmap))
+                tempBitmap.Dispose();
 
             // update status bar text based on the latest result from the GPU
             var statusString =  this.mainButtonsCtrl.ShowProgress(this.toolStripProgressBar, ref this.showProgress);
@@ -706,9 +711,14 @@ namespace ZENVELOR.CommonForms
                         var pi2 = Math.PI / 2;
                         var camera_roll = this.gpuApp.GetCameraPhi();
                         var northangle = pi2 - camera_roll;
-                        northSymbol = DrasaVan.BusinessLayer.ImageHelper.RotateImage(northSymbol, (float)(BridaNex.Helper.ToDegree(northangle)));
+                        Bitmap rotatedSymbol = DrasaVan.BusinessLayer.ImageHelper.RotateImage(northSymbol, (float)(BridaNex.Helper.ToDegree(northangle)));
+                        if (!ReferenceEquals(rotatedSymbol, northSymbol))
+                            northSymbol.Dispose();
+                        northSymbol = rotatedSymbol;
                         var helper = new DrasaVan.BusinessLayer.ImageHelper(newBitmap.Width, newBitmap.Height);
                         newBitmap = helper.MergeToCorner(newBitmap, northSymbol, 155f, 1);
+                        if (!ReferenceEquals(northSymbol, newBitmap))
+                            northSymbol.Dispose();
                         break;
                     }
 
@@ -785,10 +795,10 @@ namespace ZENVELOR.CommonForms
             {
                 if (this.gpuApp != null)
                 {
-                    this.Stop(false);
-                    // GPU resources are freed only when the render task is no longer running. A
-                    // loop that is still running might otherwise use freed memory.
-                    if ((this.task != null) && (this.task.Status != TaskStatus.Running))
+                    this.Stop(true);
+                    // GPU resources are freed only when the render loop has ended or acknowledged
+                    // the stop request. A loop that is still running might otherwise use freed memory.
+                    if ((this.task == null) || this.task.IsCompleted || this.renderingStoppedAfterRequest)
                     {
                         gpuApp.FreeResources();
                     }
@@ -796,7 +806,7 @@ namespace ZENVELOR.CommonForms
                 // Settings are saved only after a successful initialization, so a failed start
                 // does not overwrite the stored settings. The current resolution is saved along
                 // with them.
-                if (!this.uiBase.InitializationError)
+                if (!this.uiBase.InitializationError && this.mainButtonsCtrl != null)
                 {
                     foreach (var c in this.mainButtonsCtrl.GetAllChildControls())
                     {
