@@ -1186,7 +1186,7 @@ namespace ZENVELOR.CommonForms
 
             // Solids need at least one of Existing or Proposed. Existing counts only when
             // neighbour analysis is on, even if its box is ticked.
-            if (!checkBox_Existing.Checked && !checkBox_Proposed.Checked)
+            if (!(checkBox_Existing.Checked && ProjectDetails.Instance.NeighbourAnalysis) && !checkBox_Proposed.Checked)
             {
                 string message = "Please select any of Existing/Proposed Type.";
                 MessageBox.Show(this, message, "Solids", MessageBoxButtons.OK, MessageBoxIcon.Warning);
