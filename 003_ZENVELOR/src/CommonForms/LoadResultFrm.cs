@@ -60,6 +60,7 @@ namespace ZENVELOR.CommonForms
         {
             try
             {
+                button_Go.Enabled = false;
                 // Any exception from either path is shown to the user; the dated amenity path logs
                 // its own errors instead of throwing.
                 if (LoadAmenityResultsForDifferentDates)
@@ -70,6 +71,10 @@ namespace ZENVELOR.CommonForms
             catch (Exception ex)
             {
                 MessageBox.Show(this, ex.Message);
+            }
+            finally
+            {
+                button_Go.Enabled = true;
             }
         }
 
@@ -279,8 +284,8 @@ namespace ZENVELOR.CommonForms
                         {
                             UpdateStatusBarLabel("Clearing previous results...");
                             // DoEvents lets the status label repaint during this long call on the
-                            // UI thread. It also handles pending input, so the Load button can be
-                            // clicked again before this finishes.
+                            // UI thread. It also handles pending input, so the Load button is
+                            // disabled by its click handler until this finishes.
                             Application.DoEvents();
                             writer.ClearResults(service);
                         }
