@@ -417,7 +417,11 @@ namespace ZENVELOR.CommonForms
                             string dstFile = "CombinedResults_" + startDateTxt + "_" + endDateTxt + "_" + imageDtls.CurrentCamName + ".csv";
                             File.WriteAllLines(Path.Combine(imageDtls.Folder, dstFile), RadianceInterface.EvalglareCommand.DgpResults);
                         }
-                        catch { }
+                        catch (Exception ex)
+                        {
+                            Logger.Log(ex);
+                            UpdateRenderFormStatusBar("Could not save combined results: " + ex.Message);
+                        }
                     }
                     else
                     {
