@@ -348,7 +348,11 @@ namespace ZENVELOR.CommonForms
                 }
 
                 // The renderer instance is chosen by image mode, so events are subscribed again
-                // after every fetch. The old handlers on the previous instance stay attached.
+                // after every fetch. The previous instance is detached from this form first.
+                SubscribeRenderEvents(false);
+                if (renderer != null)
+                    renderer.renderForm = null;
+
                 renderer = Client.Render.GetInstance(imageMode, uiBase);
 
                 SubscribeRenderEvents(true);
