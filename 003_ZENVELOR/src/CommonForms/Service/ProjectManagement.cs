@@ -52,6 +52,11 @@ namespace ZENVELOR.CommonForms.Service
         public void SaveProject()
         {
             var destinationJobFolder = CopyModel();
+            if (destinationJobFolder == null)
+            {
+                return;
+            }
+
             CopyProjectSettings(_jobFolder, destinationJobFolder);
         }
 
@@ -61,6 +66,11 @@ namespace ZENVELOR.CommonForms.Service
         public void SaveMaterial()
         {
             var destinationJobFolder = CopyModel();
+            if (destinationJobFolder == null)
+            {
+                return;
+            }
+
             CopyMaterialSettings(_jobFolder, destinationJobFolder);
         }
 
@@ -72,20 +82,22 @@ namespace ZENVELOR.CommonForms.Service
             try
             {
                 var modelExtension = Path.GetExtension(_documentPath);
-                var dialog = new SaveFileDialog()
+                string destinationPath;
+                using (var dialog = new SaveFileDialog()
                 {
-                    DefaultExt = "|*" + modelExtension,
+                    DefaultExt = modelExtension,
                     Filter = "|*" + modelExtension,
                     Title = "Save project",
                     OverwritePrompt = false
-                };
-
-                if (dialog.ShowDialog() == DialogResult.Cancel)
+                })
                 {
-                    return null;
-                }
+                    if (dialog.ShowDialog() == DialogResult.Cancel)
+                    {
+                        return null;
+                    }
 
-                var destinationPath = dialog.FileName;
+                    destinationPath = dialog.FileName;
+                }
 
                 if (File.Exists(destinationPath))
                 {
