@@ -91,9 +91,9 @@ namespace ZENVELOR.CommonForms.View
       int secondsSince1970 = BitConverter.ToInt32(b, i + c_LinkerTimestampOffset);
       DateTime dt = new DateTime(1970, 1, 1, 0, 0, 0);
       dt = dt.AddSeconds(secondsSince1970);
-      // Only whole hours of the local UTC offset are added, so a zone with a 5:30 offset is
-      // shifted by 5 hours.
-      dt = dt.AddHours(TimeZone.CurrentTimeZone.GetUtcOffset(dt).Hours);
+      // The full local UTC offset is added, so a zone with a 5:30 offset is shifted by 5 hours
+      // and 30 minutes.
+      dt = dt.Add(TimeZone.CurrentTimeZone.GetUtcOffset(dt));
       return dt;
     }
   }
