@@ -224,6 +224,10 @@ namespace ZENVELOR.CommonForms.View
                 uiBase.AmenityBll.Sort(tmpAmenities);
                 BindEntitiesToDGV();
             }
+            else if (tmpAmenities != null)
+            {
+                BindEntitiesToDGV();
+            }
         }
 
         private void BindEntitiesToDGV(bool isFirstLoad = true)
@@ -465,17 +469,19 @@ namespace ZENVELOR.CommonForms.View
 		private void RefreshAmenityDataGrid(object sender, EventArgs args)
         {
             // The view model passes the affected amenities as the sender. They are removed from
-            // the cached list and the grid is rebound to it, so the query is not repeated against
-            // the database. Any other sender only refreshes the current rows.
+            // the cached and filtered lists and the grid is rebound to the filtered list, so the
+            // query is not repeated against the database. Any other sender only refreshes the
+            // current rows.
             if (sender is List<Amenity> amenities)
             {
                 // remove from list to prevent from requery to db
                 foreach (Amenity amenity in amenities)
                 {
                     tmpAmenities.Remove(amenity);
+                    filteredAmenities?.Remove(amenity);
                 }
 
-                amenityGrid.ItemsSource = tmpAmenities;
+                amenityGrid.ItemsSource = filteredAmenities;
             }
 
             amenityGrid.Items.Refresh();
@@ -607,6 +613,7 @@ namespace ZENVELOR.CommonForms.View
             f.InvokeFilter += new Filters.ApplyFilter(FilterData);
             // show form to user
             f.ShowDialog();
+            f.Dispose();
         }
 
         private void FilterData(List<FilterInfo> selectedFilters, string action)
