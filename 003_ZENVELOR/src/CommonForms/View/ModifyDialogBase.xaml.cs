@@ -136,9 +136,9 @@ namespace ZENVELOR.CommonForms.View
                 }));
 
                 ProjectSettingsBaseControl.ProjectSettingsChangedEvent += ProjectSettingsChange_Notified;
-                // The facade tab is not in this list, so it is never hidden or picked as the start
-                // tab even when its control is null.
-                List<TabItem> tabItems = new List<TabItem>() { this.tabControlWindow, this.tabControlRoom, this.tabControlAmenity };
+                // Every tab is in this list, so any tab whose control is null is hidden and never
+                // picked as the start tab.
+                List<TabItem> tabItems = new List<TabItem>() { this.tabControlWindow, this.tabControlRoom, this.tabControlAmenity, this.tabControlFacade };
                 foreach (TabItem tabItem in tabItems.Where(tabItem => tabItem.Content == null))
                 {
                     tabItem.Visibility = Visibility.Collapsed;
