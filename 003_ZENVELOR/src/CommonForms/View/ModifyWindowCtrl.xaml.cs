@@ -80,11 +80,13 @@ namespace ZENVELOR.CommonForms.View
 			this.modifyWindowVM.UpdateWindowsRequested += OnUpdateWindowsRequested;
 
 			InitializeComponent();
+			Loaded += (s, e) => AttachViewModelEvents();
+			Unloaded += (s, e) => DetachViewModelEvents();
 		}
 
 		/// <summary>
-		/// Event handlers are detached only when the finalizer runs, because the view model holds
-		/// references to this control.
+		/// Event handlers are detached when the control is unloaded and again here, because the
+		/// view model holds references to this control.
 		/// </summary>
 		~ModifyWindowCtrl()
 		{
@@ -95,6 +97,23 @@ namespace ZENVELOR.CommonForms.View
 				modifyWindowVM.IdentifyPaneRequested -= OnIdentifyPaneRequested;
 				modifyWindowVM.UpdateWindowsRequested -= OnUpdateWindowsRequested;
 			}
+		}
+
+		private void DetachViewModelEvents()
+		{
+			modifyWindowVM.WindowListChanged -= RefreshWindowDataGrid;
+			modifyWindowVM.WindowNamesChanged -= RefreshWindowNames;
+			modifyWindowVM.IdentifyPaneRequested -= OnIdentifyPaneRequested;
+			modifyWindowVM.UpdateWindowsRequested -= OnUpdateWindowsRequested;
+		}
+
+		private void AttachViewModelEvents()
+		{
+			DetachViewModelEvents();
+			modifyWindowVM.WindowListChanged += RefreshWindowDataGrid;
+			modifyWindowVM.WindowNamesChanged += RefreshWindowNames;
+			modifyWindowVM.IdentifyPaneRequested += OnIdentifyPaneRequested;
+			modifyWindowVM.UpdateWindowsRequested += OnUpdateWindowsRequested;
 		}
 
 		/// <summary>
@@ -373,6 +392,7 @@ namespace ZENVELOR.CommonForms.View
 			ModifyDialogBase.ToggleUIBaseEvent?.Invoke(sender, true);
 			try
 			{
+				windowGrid.ItemsSource = null;
 				List<string> res = GetSelectedIDs("Windows"); // get the filters
 				tmpWindows = uiBase.WindowBll.GetBy(res[0], res[1], res[2]);
 				ShowWindows();
@@ -478,9 +498,9 @@ namespace ZENVELOR.CommonForms.View
 				MessageBox.Show("The offsets have been updated on the text boxes.\nPlease Press Update to save the new offsets.", "Set Offset");
 			}
 			#region Catch
-			catch (System.Exception)
+			catch (System.Exception ex)
 			{
-				//Nothing for now
+				MessageBox.Show(ex.Message, "Set Offset", MessageBoxButton.OK, MessageBoxImage.Error);
 			}
 			#endregion
 		}
@@ -929,8 +949,9 @@ namespace ZENVELOR.CommonForms.View
 				foreach (Window win in selected)
 				{
 					tmpWindows.Remove(win);
+					filteredWindows.Remove(win);
 				}
-				windowGrid.ItemsSource = tmpWindows;
+				windowGrid.ItemsSource = filteredWindows;
 			}
 			else
 			{
@@ -1094,6 +1115,7 @@ namespace ZENVELOR.CommonForms.View
 
 			forms.InvokeFilter += new Filters.ApplyFilter(FilterData);
 			forms.ShowDialog();
+			forms.Dispose();
 		}
 
 		/// <summary>
