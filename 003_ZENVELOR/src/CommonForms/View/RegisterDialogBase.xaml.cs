@@ -123,9 +123,9 @@ namespace ZENVELOR.CommonForms.View
 
                 ProjectSettingsBaseControl.ProjectSettingsChangedEvent += ProjectSettingsChange_Notified;
                
-                // The facade tab is not in this list, so it is never hidden when empty and never
-                // chosen as the first selected tab.
-                var tabList = new List<TabItem> { tabControlModel, tabControlWindow, tabControlRoom, tabControlAmenity};
+                // Every register tab is in this list, so any empty one is hidden and only a
+                // filled one can be chosen as the first selected tab.
+                var tabList = new List<TabItem> { tabControlModel, tabControlWindow, tabControlRoom, tabControlAmenity, tabControlFacade };
                 // Hide tabs without content
                 foreach (var tab in tabList)
                 {
@@ -139,7 +139,7 @@ namespace ZENVELOR.CommonForms.View
                 }
 
                 // Tab order in the list decides the default selection: Model, then Window, Room,
-                // Amenity. If every one is hidden, the XAML default selection stays.
+                // Amenity, Facade. If every one is hidden, the XAML default selection stays.
                 var firstAvailableTab = tabList.Where(t => t.Visibility == Visibility.Visible).FirstOrDefault();
                 if (firstAvailableTab != null)
                 {
