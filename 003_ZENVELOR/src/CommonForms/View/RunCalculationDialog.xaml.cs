@@ -116,8 +116,9 @@ namespace ZENVELOR.CommonForms.View
 			{
 					// This unsubscribes before the InitializationError early return, so a failed
 					// initialisation never leaves the static event holding this window. The
-					// settings-changed handler is not removed here. It stays guarded by IsLoaded.
+					// settings-changed handler is removed here as well.
 					ProjectSettingsBaseControl.ProjectSettingsChangedEvent -= ProjectSettingsChange_Notified;
+					UserSettingsBaseControl.SettingsChangedEvent -= SettingsChange_Notified;
 					if (uiBase.InitializationError)
 					{
 						return;
@@ -249,11 +250,18 @@ namespace ZENVELOR.CommonForms.View
 				System.Threading.Thread.Sleep(2000);
 				if (File.Exists(updaterNotificationFilePath))
 				{
-					var message = File.ReadAllText(updaterNotificationFilePath);
-					// Newlines are flattened because the text goes into the single-line status
-					// bar.
-					message = message.Replace("\n", " ");
-					((RunCalculationVM)DataContext).Progress.StatusMessage = message;
+					try
+					{
+						var message = File.ReadAllText(updaterNotificationFilePath);
+						// Newlines are flattened because the text goes into the single-line status
+						// bar.
+						message = message.Replace("\n", " ");
+						((RunCalculationVM)DataContext).Progress.StatusMessage = message;
+					}
+					catch (IOException exception)
+					{
+						Helper.Logger.Log(exception.Message);
+					}
 				}
 			}), DispatcherPriority.ContextIdle);
 		}
