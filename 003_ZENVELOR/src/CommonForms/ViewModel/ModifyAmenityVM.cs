@@ -45,8 +45,8 @@ namespace ZENVELOR.CommonForms.ViewModel
 
         /// <summary>
         /// Keeps one connection for the lifetime of the view model, and each update or unregister
-        /// disposes it in finally. A second call on the same instance therefore uses a disposed
-        /// connection.
+        /// disposes it in finally. That ends only its transaction, so the next call on the same
+        /// instance starts a new one on it.
         /// </summary>
         public ModifyAmenityVM(ZENVELORBase uiBase)
         {
@@ -111,7 +111,8 @@ namespace ZENVELOR.CommonForms.ViewModel
             }
             catch (Exception exception)
             {
-
+                errors = amenityInfos?.Count ?? errors;
+                Logger.Log(string.Format("Cannot update amenities: {0}", exception.Message));
             }
             finally
             {
@@ -190,7 +191,9 @@ namespace ZENVELOR.CommonForms.ViewModel
             }
             catch (Exception exception)
             {
-
+                errors = amenitys.Count;
+                deletedAmenities.Clear();
+                Logger.Log(string.Format("Cannot unregister amenities: {0}", exception.Message));
             }
             finally
             {
