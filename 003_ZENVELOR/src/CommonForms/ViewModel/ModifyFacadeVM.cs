@@ -113,6 +113,7 @@ namespace ZENVELOR.CommonForms.ViewModel
                 if (selectedObjectMeshes.HasElement())
                 {
                     ChangeFacadeHighlightColor(selectedObjectMeshes);
+                    selectedObjectMeshes.Clear();
                 }
 
                 // Without this Clear, highlight entries from earlier calls would be painted again
@@ -473,8 +474,7 @@ namespace ZENVELOR.CommonForms.ViewModel
                     var newFullPath = Path.Combine(_facadeDir, RenameFacade + ".MSH");
                     if (File.Exists(newFullPath))
                     {
-                        // Answering Yes leads to File.Move. That call throws when the target
-                        // exists, so the exception is logged and the form stays open.
+                        // Answering Yes replaces the existing target file below.
                         if (MessageBox.Show(RenameFacade + " already exist in your destination folder. Do you want to overwrite it?", "", MessageBoxButton.YesNo, MessageBoxImage.Warning) == MessageBoxResult.No)
                         {
                             return;
@@ -484,6 +484,10 @@ namespace ZENVELOR.CommonForms.ViewModel
                     // The old drawing results are cleared before the file moves. If the move
                     // fails, those layers are already gone.
                     ClearResult(new List<string>() { SelectedFacade });
+                    if (File.Exists(newFullPath) && !string.Equals(newFullPath, oldFullPath, StringComparison.OrdinalIgnoreCase))
+                    {
+                        File.Delete(newFullPath);
+                    }
                     File.Move(oldFullPath, newFullPath);
                 }
                 // This line and UpdateFacadeNames also run when the source file does not exist, so
