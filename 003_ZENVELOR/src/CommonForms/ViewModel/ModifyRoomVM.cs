@@ -111,8 +111,10 @@ namespace ZENVELOR.CommonForms.ViewModel
 
                 CheckModelReConversion(windowIdChanged);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                failedCount = roomsToBeUpdated.Count;
+                Logger.Log("Cannot update rooms." + Environment.NewLine + " Error:" + ex.Message);
 
             }
             finally
@@ -230,8 +232,11 @@ namespace ZENVELOR.CommonForms.ViewModel
                 uiBase.EntityBll.UnHighLight(roomIDs.ToArray());
                 conn.CommitTransaction();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                failedCount = roomsToBeUnregistered.Count;
+                actualUnregisteredRooms.Clear();
+                Logger.Log("Cannot unregister rooms." + Environment.NewLine + " Error:" + ex.Message);
 
             }
             finally
@@ -474,9 +479,10 @@ namespace ZENVELOR.CommonForms.ViewModel
                 conn.CommitTransaction();
 
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                
+                Logger.Log("Cannot update room attributes." + Environment.NewLine + " Error:" + ex.Message);
+                SELLARIOMessageBox.ShowError("Update Rooms", ex.Message);
             }
             finally
             {
