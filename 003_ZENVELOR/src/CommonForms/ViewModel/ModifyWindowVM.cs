@@ -98,9 +98,12 @@ namespace ZENVELOR.CommonForms.ViewModel
 				uiBase.EntityBll.RefreshScreen();
 				conn.CommitTransaction();
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
 				isSuccessful = false;
+				string message = $"Cannot update windows.{Environment.NewLine} Error:{ex.Message}";
+				Logger.Log(message);
+				SELLARIOMessageBox.ShowWarning("Update Windows", message);
 			}
 			finally
 			{
@@ -174,11 +177,13 @@ namespace ZENVELOR.CommonForms.ViewModel
 					bool isSuccessful = false;
 					try
 					{
-						// The room reference is removed even when Delete returns false. The window
-						// then counts as a failure and is logged, but its room link is already
-						// gone.
+						// The room reference is removed only when Delete succeeds. Otherwise the
+						// window counts as a failure and is logged, and its room link is kept.
 						isSuccessful = winRgstBll.Delete(window, true, conn);
-						RemoveWindowRefFromRoom(window);
+						if (isSuccessful)
+						{
+							RemoveWindowRefFromRoom(window);
+						}
 					}
 					catch
 					{
@@ -199,8 +204,12 @@ namespace ZENVELOR.CommonForms.ViewModel
 
 				conn.CommitTransaction();
 			}
-			catch (Exception)
+			catch (Exception ex)
 			{
+				string errorMessage = $"Cannot unregister windows.{Environment.NewLine} Error:{ex.Message}";
+				Logger.Log(errorMessage);
+				SELLARIOMessageBox.ShowWarning("Unregister Windows", errorMessage);
+				return;
 			}
 			finally
 			{
@@ -208,7 +217,7 @@ namespace ZENVELOR.CommonForms.ViewModel
 			}
 
 			// Subscribers receive the list of windows actually unregistered as the sender, not
-			// this view model. The event fires even if the transaction threw.
+			// this view model. The event is skipped if the transaction threw.
 			WindowListChanged?.Invoke(unregisteredWindows, EventArgs.Empty);
 
 			int total = windowsToBeUnregistered.Count;
@@ -433,8 +442,11 @@ namespace ZENVELOR.CommonForms.ViewModel
 				textBll.CreateTexts(paneTexts, null);
 				conn.CommitTransaction();
 			}
-			catch
+			catch (Exception ex)
 			{
+				string message = $"Cannot create pane texts.{Environment.NewLine} Error:{ex.Message}";
+				Logger.Log(message);
+				SELLARIOMessageBox.ShowWarning("Pane Texts", message);
 			}
 			finally
 			{
@@ -540,7 +552,10 @@ namespace ZENVELOR.CommonForms.ViewModel
 					normalLayerName,
 					"VSC" + " Calculation Points",
 					"APSH" + " Calculation Points",
-					"SE" + " Calculation Points"
+					"SE" + " Calculation Points",
+					$"{CalculationType.VspLegacy} Calculation Points",
+					$"{CalculationType.SesLegacy} Calculation Points",
+					$"{CalculationType.SsesLegacy} Calculation Points"
 				};
 
 				// The existing layer names are copied into a set before the loop, so deleting
