@@ -44,7 +44,7 @@ namespace ZENVELOR.CommonForms.ViewModel
 		/// </summary>
 		private SELLARIOProgressBarViewModel _progressBarVM = new SELLARIOProgressBarViewModel(System.Windows.Visibility.Collapsed);
 		protected List<CalculationType> calcTypesToClear = new List<CalculationType>() { CalculationType.Sunlight, CalculationType.View, CalculationType.TreeCanopy, CalculationType.ViewObstruction, CalculationType.SkyView,
-			CalculationType.ReflectionAnalysis, CalculationType.ContourPlanes, CalculationType.ReflectionAnalysis, CalculationType.DaylightIndex,CalculationType.CctvCoverage, CalculationType.ContourFacades, CalculationType.Segmentation,
+			CalculationType.ReflectionAnalysis, CalculationType.ContourPlanes, CalculationType.DaylightIndex,CalculationType.CctvCoverage, CalculationType.ContourFacades, CalculationType.Segmentation,
 			CalculationType.ApparentBrightness, CalculationType.OverlookingAnalysis, CalculationType.BespokeCalculationSystem, CalculationType.BuildingsMassing};
 
 		public RunCalculationVM(ZENVELORBase uiBase)
@@ -572,9 +572,9 @@ namespace ZENVELOR.CommonForms.ViewModel
 							RegulationName = calcInfo.RegulationName,
 						};
 
-						// Only the first diagram type is kept. A non-null but empty list would
-						// throw here; that error is caught and shown for this file only.
-						if (sd.DiagramTypes != null) { td.Diagram_Type = sd.DiagramTypes[0]; }
+						// Only the first diagram type is kept. An empty list leaves the diagram
+						// type unset.
+						if (sd.DiagramTypes != null && sd.DiagramTypes.Any()) { td.Diagram_Type = sd.DiagramTypes[0]; }
 
 						// The order of these checks matters because View is in both the window and
 						// room sets. View counts windows unless CalcRoomSunlights is set, and only
@@ -644,6 +644,7 @@ namespace ZENVELOR.CommonForms.ViewModel
 			}
 			catch (Exception exp)
 			{
+				Helper.Logger.Log("Load Results: " + exp.Message);
 				Progress?.UpdateStatusBarLabel("Failed to load result.");
 			}
 		}
@@ -708,7 +709,7 @@ namespace ZENVELOR.CommonForms.ViewModel
 							Regulation = sd.Regulation,
 						};
 
-						if (sd.DiagramTypes != null) { td.Diagram_Type = sd.DiagramTypes[0]; }
+						if (sd.DiagramTypes != null && sd.DiagramTypes.Any()) { td.Diagram_Type = sd.DiagramTypes[0]; }
 
 						td.Count = sd.Amenities?.Count ?? 0;
 
