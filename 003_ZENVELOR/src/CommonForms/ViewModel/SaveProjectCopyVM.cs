@@ -194,6 +194,7 @@ namespace ZENVELOR.CommonForms.ViewModel
             catch (Exception ex)
             {
                 Helper.Logger.Log("Save Project Copy -> Copy " + fileName + " file: " + ex.Message);
+                throw;
             }
         }
         void CopyMaterialSettings(string sourcePath, string destinationPath)
@@ -216,12 +217,13 @@ namespace ZENVELOR.CommonForms.ViewModel
             catch (Exception ex)
             {
                 Helper.Logger.Log("Save Project Copy -> Copy " + fileName + " file: " + ex.Message);
+                throw;
             }
         }
         /// <summary>
         /// Recursively copies every file and subfolder. Returns quietly when either folder is
         /// missing, so callers must create the destination first. File.Copy does not overwrite, so
-        /// a file already at the destination throws and ends this level of the copy.
+        /// a file already at the destination throws and ends the copy.
         /// </summary>
         void CopyFiles(string sourcePath, string destinationPath)
         {
@@ -247,6 +249,7 @@ namespace ZENVELOR.CommonForms.ViewModel
             catch (Exception ex)
             {
                 Helper.Logger.Log("Save Project Copy:  " + ex.Message);
+                throw;
             }
         }
     }
