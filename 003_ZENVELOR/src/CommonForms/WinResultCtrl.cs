@@ -145,7 +145,7 @@ namespace ZENVELOR.CommonForms
                 }
                 if (!string.IsNullOrWhiteSpace(imgSort))
                 {
-                    slctdimg.OrderBy(kpv => kpv.Key == imgSort);
+                    slctdimg = slctdimg.OrderBy(kpv => kpv.Key != imgSort).ToDictionary(kpv => kpv.Key, kpv => kpv.Value);
                 }
 
                 bsImg.DataSource = slctdimg;
@@ -261,7 +261,7 @@ namespace ZENVELOR.CommonForms
                     }
                     if (!string.IsNullOrWhiteSpace(imgSort))
                     {
-                        slctdimg.OrderBy(kpv => kpv.Key == imgSort);
+                        slctdimg = slctdimg.OrderBy(kpv => kpv.Key != imgSort).ToDictionary(kpv => kpv.Key, kpv => kpv.Value);
                     }
 
                     bsImg.DataSource = slctdimg;
@@ -321,9 +321,17 @@ namespace ZENVELOR.CommonForms
                 string imgLoc = ((KeyValuePair<string, string>)(cmbImgs.SelectedItem)).Value;
                 if (File.Exists(imgLoc))
                 {
+                    Image newImg;
                     using (FileStream stream = new FileStream(imgLoc, FileMode.Open, FileAccess.Read))
+                    using (Image img = Image.FromStream(stream))
                     {
-                        pictureBox1.Image = Image.FromStream(stream);
+                        newImg = new Bitmap(img);
+                    }
+                    Image oldImg = pictureBox1.Image;
+                    pictureBox1.Image = newImg;
+                    if (oldImg != null)
+                    {
+                        oldImg.Dispose();
                     }
                     // ImageLocation is what the full preview button passes to the viewer.
                     pictureBox1.ImageLocation = imgLoc;
