@@ -683,12 +683,12 @@ namespace ZENVELOR.Controls
                     reportColumnVisibility = taldetecList.Item2;
                     break;
                 case Regulations.EN17037:
-                    var bs_en17037 = GetBS_EN17037Data(this._previousCalculation, columsObj);
+                    var bs_en17037 = Get_EN17037Data(this._previousCalculation, columsObj);
                     headerColumns = bs_en17037.Item1;
                     reportColumnVisibility = bs_en17037.Item2;
                     break;
                 case Regulations.BS_EN17037:
-                    var en17037 = Get_EN17037Data(this._previousCalculation, columsObj);
+                    var en17037 = GetBS_EN17037Data(this._previousCalculation, columsObj);
                     headerColumns = en17037.Item1;
                     reportColumnVisibility = en17037.Item2;
                     break;
