@@ -54,6 +54,7 @@ namespace ZENVELOR.Controls
             // The DI criteria list is replaced by the result of FixSelectedElements before
             // anything is shown.
             diBreeam.Criteria = ClimateCriterion.FixSelectedElements(diBreeam.Criteria);
+            dataGridView_ClimateCriteria.CurrentCellDirtyStateChanged -= DataGridView_ClimateCriteria_CurrentCellDirtyStateChanged;
             dataGridView_ClimateCriteria.CurrentCellDirtyStateChanged += DataGridView_ClimateCriteria_CurrentCellDirtyStateChanged;
             // Reloading targets from the model is offered for BS_EN17037 only.
             btn_ReloadFromModel.Visible = activeReg == Helper.Regulations.BS_EN17037;
@@ -602,7 +603,7 @@ namespace ZENVELOR.Controls
                 {
                     SDAEFACriterion sdaEFA = (SDAEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.EFA));
                     sdaEFA.Criteria.Remove(criterion as SDAEFACriterion);
-                    sdaEFA.Criteria = ((List<ClimateCriterion>)sdaEFA.Criteria).OrderBy(c => c.SpaceType).ToList();
+                    sdaEFA.Criteria = ((List<ClimateCriterion>)sdaEFA.Criteria).OrderBy(c => c.PropertyType).ToList();
                     this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sdaEFA.Criteria).Cast<SDAEFACriterion>().ToList();
                 }
             }
@@ -1055,12 +1056,16 @@ namespace ZENVELOR.Controls
         {
             // The separator line is drawn where the compared column changes between two adjacent
             // rows. For BREEAM, column 1 is Property Type, which matches the property-then-space
-            // sort. Otherwise the last column is used. For EN1 tables that is Rating, so each
-            // Level group gets its own line.
+            // sort. For LEED, column 0 is Property Type. Otherwise the last column is used. For
+            // EN1 tables that is Rating, so each Level group gets its own line.
             int comparisionColumnIdx = this.dataGridView_ClimateCriteria.ColumnCount - 1;
-            if (activeReg == Helper.Regulations.BREEAM || activeReg == Helper.Regulations.LEED)
+            if (activeReg == Helper.Regulations.BREEAM)
             {
                 comparisionColumnIdx = 1;
+            }
+            else if (activeReg == Helper.Regulations.LEED)
+            {
+                comparisionColumnIdx = 0;
             }
 
 
