@@ -162,7 +162,7 @@ namespace ZENVELOR.Controls.GPUControls
 
             radialSlider_Direction.SliderEvents.Notify += SliderEvents_Notify;
             colorSlider1.Value = selCamera != null ? (decimal)selCamera.HorizontalFoV : (decimal)settings.FOV;
-            label2.Text = settings.FOV.ToString();
+            label2.Text = selCamera != null ? selCamera.HorizontalFoV.ToString() : settings.FOV.ToString();
 
             int cameraTypeIndex = cmb_CameraType.FindString(settings.Cameratype.ToString());
             cmb_CameraType.SelectedIndex = cameraTypeIndex >= 0 ? cameraTypeIndex : 0;
@@ -586,7 +586,7 @@ namespace ZENVELOR.Controls.GPUControls
             }
             catch (Exception ex)
             { 
-            
+                SELLARIOMessageBox.Show("Manage named camera views", ex.Message);
             }
         }
 
