@@ -88,9 +88,12 @@ namespace ZENVELOR.Controls.GPUControls
             {
                 // The single-layer update runs before the bulk one, so when both are pending the
                 // bulk visibility is applied last.
-                if (changed && selectedLayer != null)
+                if (changed && pendingLayers.Count > 0)
                 {
-                    gpuApp.UpdateLayerVisibility(selectedLayer.Item1, selectedLayer.Item2);
+                    foreach (KeyValuePair<int, bool> pending in pendingLayers)
+                    {
+                        gpuApp.UpdateLayerVisibility(pending.Key, pending.Value);
+                    }
                     res = 0;
                 }
 
@@ -102,9 +105,9 @@ namespace ZENVELOR.Controls.GPUControls
                         Item<string, Tuple<LayerMaterial, MaterialDetails>> item = checkedList_layers.Items[i] as Item<string, Tuple<LayerMaterial, MaterialDetails>>;
                         layerIDs.Add(item.Field.Value.Item1.LayerID);
                     }
-                    // A successful bulk update alone leaves res at -1. Only the single-layer path
-                    // sets 0.
+                    // A successful bulk update sets res to 0, as the single-layer path does.
                     gpuApp.UpdateLayerVisibility(layerIDs, this.allVis);
+                    res = 0;
                 }
             }
             catch (Exception)
@@ -113,10 +116,14 @@ namespace ZENVELOR.Controls.GPUControls
             }
             finally
             {
-                // Both flags are cleared even after a failure, so a failed update is dropped and
-                // not retried.
-                changed = false;
-                changeAll = false;
+                // Pending changes are cleared only after success, so a failed update is retried
+                // on the next call.
+                if (res == 0)
+                {
+                    changed = false;
+                    changeAll = false;
+                    pendingLayers.Clear();
+                }
             }
             return res;
         }
@@ -146,8 +153,8 @@ namespace ZENVELOR.Controls.GPUControls
    
         private void checkedList_layers_ItemCheck(object sender, ItemCheckEventArgs e)
         {
-            // Only the most recent single toggle is kept. Earlier toggles that ApplyNewUpdates has
-            // not yet pushed are lost.
+            // Every toggle not yet pushed by ApplyNewUpdates is kept in pendingLayers, keyed by
+            // layer, with the latest state for each layer.
             selectedLayer = null;
             // ItemCheck fires before the check state changes. The layer is taken from SelectedItem
             // rather than e.Index, so a check with no selection records nothing.
@@ -157,6 +164,7 @@ namespace ZENVELOR.Controls.GPUControls
                 if (item != null)
                 {
                     selectedLayer = new Tuple<int, bool>(item.Field.Value.Item1.LayerID, e.NewValue == CheckState.Checked);
+                    pendingLayers[selectedLayer.Item1] = selectedLayer.Item2;
                     changed = true;
                 }
             }
@@ -165,6 +173,7 @@ namespace ZENVELOR.Controls.GPUControls
         // Global SELLARIO check box to hide or show data
 
         private bool allVis;
+        private Dictionary<int, bool> pendingLayers = new Dictionary<int, bool>();
         private bool changeAll;       
        
         private void chk_all_CheckedChanged(object sender, EventArgs e)
