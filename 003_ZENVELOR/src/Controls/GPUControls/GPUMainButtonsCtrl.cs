@@ -92,14 +92,14 @@ namespace ZENVELOR.Controls.GPUControls
 				imageDetails.OpenImage = false;
 				var folder = Path.Combine(uibase.EntityBll.DocumentImageFolder, "image");
 				Directory.CreateDirectory(folder);
-				// Resumes numbering after the highest existing "imageN" file, e.g. image3 and
-				// image12 present gives counter 12, so the next snapshot is 13.
+				// Resumes numbering after the highest existing "imageN" or "N-..." file, e.g. image3
+				// and 12-group--camera present gives counter 12, so the next snapshot is 13.
 				counter = 0;
 				foreach (var file in Directory.EnumerateFiles(folder))
 				{
 					int v;
-					// Names that are not "image" plus an integer are ignored.
-					if (int.TryParse(Path.GetFileNameWithoutExtension(file).Replace("image", ""), out v))
+					// Names whose leading part (before the first '-', "image" removed) is not an integer are ignored.
+					if (int.TryParse(Path.GetFileNameWithoutExtension(file).Replace("image", "").Split('-')[0], out v))
 					{
 						counter = Math.Max(counter, v);
 					}
