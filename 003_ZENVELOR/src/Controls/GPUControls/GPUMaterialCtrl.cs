@@ -281,7 +281,7 @@ namespace ZENVELOR.Controls.GPUControls
         {
             // This slider runs from 0 to 1000, scaled by 0.001. For example, 250 gives 0.25.
             double value = e.NewValue * 0.001;
-            string temp = value.ToString("F2");
+            string temp = value.ToString("F3");
             textBox_Roughness.Text = temp;
             // Roughness U and V are always kept equal.
             materialParams.RoughnessU = materialParams.RoughnessV = value;
@@ -350,7 +350,7 @@ namespace ZENVELOR.Controls.GPUControls
             if (value != -1)
             {
                 // The roughness scale is ×1000. For example, 0.25 moves the slider to 250.
-                colorSlider_roughness.Value = (decimal)value * 1000;
+                colorSlider_roughness.Value = Math.Min((decimal)value * 1000, colorSlider_roughness.Maximum);
                 materialParams.RoughnessU = materialParams.RoughnessV = value;
                 changed = true;
             }
@@ -362,7 +362,7 @@ namespace ZENVELOR.Controls.GPUControls
             if (value != -1)
             {
                 colorSlider_specular.Value = (decimal)value * 100;
-                materialParams.Specular = new LightVector(value);
+                materialParams.Specularity = value;
                 changed = true;
             }
         }
