@@ -469,8 +469,9 @@ namespace ZENVELOR.Controls.GPUControls
 
         private void txt_frames_TextChanged(object sender, EventArgs e)
         {
-            // Text that does not parse leaves frames at zero.
-            int.TryParse(textBox_ShadowFrames.Text, out frames);
+            // Text that does not parse, or a count below 1, falls back to 200, the designer default.
+            if (!int.TryParse(textBox_ShadowFrames.Text, out frames) || frames < 1)
+                frames = 200;
         }
 
         private void bigCheckBox_SaveToFile_CheckedChanged(object sender, EventArgs e)
@@ -519,9 +520,9 @@ namespace ZENVELOR.Controls.GPUControls
             // over to the next one further down.
             if (allEquinoxDates)
             {
-                if (start_datetime.Month != 3 && start_datetime.Day != 21)
+                if (start_datetime.Month != 3 || start_datetime.Day != 21)
                     start_datetime = new DateTime(dateTimePicker_start.Value.Year, 3, 21, 3, 0, 0);
-                if (end_datetime.Month != 12 && end_datetime.Day != 21)
+                if (end_datetime.Month != 12 || end_datetime.Day != 21)
                     end_datetime = new DateTime(dateTimePicker_start.Value.Year, 12, 21, 3, 0, 0);
             }
 
