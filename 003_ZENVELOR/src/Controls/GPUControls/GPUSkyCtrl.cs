@@ -76,7 +76,7 @@ namespace ZENVELOR.Controls.GPUControls
                 loc = ProjectDetails.Instance.WeatherInfo.LocationInfo;
                 sundetails = SunLocation.Create(loc);
                 datetime = DateTime.Now;
-                var list = new List<SkyType>() { SkyType.PhysicalFrostedSky, SkyType.PhysicalPolishedSky,SkyType.PhysicalFrostedPolishedSky };
+                var list = new List<SkyType>() { SkyType.PhysicalSunSky, SkyType.Enviroment, SkyType.White, SkyType.Black, SkyType.PhysicalFrostedSky, SkyType.PhysicalPolishedSky,SkyType.PhysicalFrostedPolishedSky };
                 UIHelper.AddBindingSourceToComboBoxForEnum(list, cmb_sky, "Value", "Key");
                 var index = cmb_sky.FindString(settings.Skytype.ToString());
                 cmb_sky.SelectedIndex = index < 0 ? 0 : index;
