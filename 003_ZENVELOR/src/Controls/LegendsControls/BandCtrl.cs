@@ -112,9 +112,13 @@ namespace ZENVELOR.Controls.LegendsControls
             }
 
             //for calculation types with options
+            foreach (Control oldCtrl in grp_calcOpt.Controls.Cast<Control>().ToList())
+            {
+                oldCtrl.Dispose();
+            }
             grp_calcOpt.Controls.Clear();
-            // Rebuilt on every populate, including after import. The old controls are cleared from
-            // the group box above.
+            // Rebuilt on every populate, including after import. The old controls are disposed and
+            // cleared from the group box above.
             nonGradientCtrlsByCalcType = new Dictionary<CalculationType, LegendMinMaxCtrl>();
             foreach (CalculationType calcType in calcTypesWithOptions)
             {
@@ -316,25 +320,20 @@ namespace ZENVELOR.Controls.LegendsControls
                 dgv.Rows[e.RowIndex].Cells["col_calc"].Value = ct.ToString();
 
                 int mode;
-                // Only these four types get a mode stamped here. Others keep whatever col_mode
-                // holds, which save reads as 0 when null.
+                // Only the mode types with a built options control get a mode stamped here. Others
+                // keep whatever col_mode holds, which save reads as 0 when null.
                 switch (ct)
                 {
                     case CalculationType.PenetrationRatio:
-                        mode = nonGradientCtrlsByCalcType[CalculationType.PenetrationRatio].LegendValues.ModeBand;
-                        dgv.Rows[e.RowIndex].Cells["col_mode"].Value = mode;
-                        break;
                     case CalculationType.FacadeResistance:
-                        mode = nonGradientCtrlsByCalcType[CalculationType.FacadeResistance].LegendValues.ModeBand;
-                        dgv.Rows[e.RowIndex].Cells["col_mode"].Value = mode;
-                        break;
                     case CalculationType.AdaptiveComfortFanger:
-                        mode = nonGradientCtrlsByCalcType[CalculationType.AdaptiveComfortFanger].LegendValues.ModeBand;
-                        dgv.Rows[e.RowIndex].Cells["col_mode"].Value = mode;
-                        break;
                     case CalculationType.AdaptiveComfortNick:
-                        mode = nonGradientCtrlsByCalcType[CalculationType.AdaptiveComfortNick].LegendValues.ModeBand;
-                        dgv.Rows[e.RowIndex].Cells["col_mode"].Value = mode;
+                    case CalculationType.CO2:
+                        if (nonGradientCtrlsByCalcType.ContainsKey(ct))
+                        {
+                            mode = nonGradientCtrlsByCalcType[ct].LegendValues.ModeBand;
+                            dgv.Rows[e.RowIndex].Cells["col_mode"].Value = mode;
+                        }
                         break;
                     default:
                         break;
@@ -458,7 +457,7 @@ namespace ZENVELOR.Controls.LegendsControls
                 case CalculationType.AdaptiveComfortFanger:
                 case CalculationType.AdaptiveComfortNick:
                 case CalculationType.CO2:
-                    mode = nonGradientCtrlsByCalcType[calcType].LegendValues.ModeBand;
+                    mode = nonGradientCtrlsByCalcType.ContainsKey(calcType) ? nonGradientCtrlsByCalcType[calcType].LegendValues.ModeBand : -1;
                     break;
                 default:
                     mode = -1;
@@ -528,15 +527,17 @@ namespace ZENVELOR.Controls.LegendsControls
                 SaveBandLegendValues(); // if values are modified and not saved, they will not be saved as is
 
                 LegendSettings.Update();
-                Form winForm = new Form();
-                NonGradientImportExport ctrl =
-                    new NonGradientImportExport("Export",
-                    LegendSettings.Instance.CalculationTypeLegends, winForm);
-                // Height grows 25 px per supported type plus 100. With 10 types that is the
-                // control height + 350.
-                winForm.Size = new Size(ctrl.Size.Width + 30, ctrl.Height + uiBase.EntityBll.SupportedLegendCalcTypes.Count * 25 + 100);
-                winForm.Controls.Add(ctrl);
-                winForm.ShowDialog(this);
+                using (Form winForm = new Form())
+                {
+                    NonGradientImportExport ctrl =
+                        new NonGradientImportExport("Export",
+                        LegendSettings.Instance.CalculationTypeLegends, winForm);
+                    // Height grows 25 px per supported type plus 100. With 10 types that is the
+                    // control height + 350.
+                    winForm.Size = new Size(ctrl.Size.Width + 30, ctrl.Height + uiBase.EntityBll.SupportedLegendCalcTypes.Count * 25 + 100);
+                    winForm.Controls.Add(ctrl);
+                    winForm.ShowDialog(this);
+                }
             }
             catch
             {
@@ -585,17 +586,19 @@ namespace ZENVELOR.Controls.LegendsControls
                     calcTypeLegends.Add(calcTypeLegend);
                 }
 
-                Form winForm = new Form();
-                NonGradientImportExport ctrl = new NonGradientImportExport("Import",
-                    calcTypeLegends, winForm);
-                winForm.Size = new Size(ctrl.Size.Width + 30, ctrl.Height + legendInfos.Count * 25 + 50);
-                winForm.Controls.Add(ctrl);
-                if (winForm.ShowDialog(this) == DialogResult.OK)
+                using (Form winForm = new Form())
                 {
-                    // The grid and options controls are rebuilt from LegendSettings only when the
-                    // dialog returns OK.
-                    PopulateLegendBandValues();
-                    winForm.Close();
+                    NonGradientImportExport ctrl = new NonGradientImportExport("Import",
+                        calcTypeLegends, winForm);
+                    winForm.Size = new Size(ctrl.Size.Width + 30, ctrl.Height + legendInfos.Count * 25 + 50);
+                    winForm.Controls.Add(ctrl);
+                    if (winForm.ShowDialog(this) == DialogResult.OK)
+                    {
+                        // The grid and options controls are rebuilt from LegendSettings only when the
+                        // dialog returns OK.
+                        PopulateLegendBandValues();
+                        winForm.Close();
+                    }
                 }
             }
             catch
