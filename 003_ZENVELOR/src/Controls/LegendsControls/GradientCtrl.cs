@@ -264,7 +264,7 @@ namespace ZENVELOR.Controls.LegendsControls
             // matching control. The stored value must be -1 or within the item count, or the
             // ListBox setter throws. The item count can shrink if a supported type gets no
             // control.
-            listBox1.SelectedIndex = LegendSettings.Instance.GradientCalcTypeSelectedIndex;
+            listBox1.SelectedIndex = Math.Min(LegendSettings.Instance.GradientCalcTypeSelectedIndex, listBox1.Items.Count - 1);
             #endregion
         }
         #endregion
