@@ -33,10 +33,16 @@ namespace ZENVELOR.Controls.MaterialControls
         MaterialDetails _copiedMaterial = null;
 
         /// <summary>
-        /// Set by the library dialog's add and update events. On handle destruction, a true value
+        /// Set by the library dialog's add and update events and by Paste. On handle destruction, a true value
         /// triggers the save-or-discard prompt. Save resets it to false.
         /// </summary>
         private bool materialLibraryUpdated = false;
+
+        /// <summary>
+        /// Layers of the stored material section that have no grid row: skipped by
+        /// AddMaterialToList or removed by the detect handlers. Save keeps their stored entries.
+        /// </summary>
+        private HashSet<string> layersHiddenFromGrid = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         protected ZENVELORBase uiBase;
 
@@ -142,9 +148,11 @@ namespace ZENVELOR.Controls.MaterialControls
                     return;
                 }
 
-                // FindBy may return null, for example if the material was removed. The loop below
-                // reads md.ID without checking.
+                // FindBy may return null, for example if the material was removed. Then no row
+                // is changed.
                 var md = MaterialLibrary.Instance.FindBy(matID);
+                if (md == null)
+                    return;
                 //Update the material name shown in the dataGridView_Materials
                 foreach (DataGridViewRow row in dataGridView_Materials.Rows)
                 {
@@ -176,7 +184,7 @@ namespace ZENVELOR.Controls.MaterialControls
             else if(args.Type == "materialAdded")
             {
                 //Updating active group or 'ALL' group need to be refresh the material.
-                if((string)comboBox_MatFilter.SelectedItem == args.Id)
+                if((string)comboBox_MatFilter.SelectedItem == args.Id || comboBox_MatFilter.Text == "All")
                 {
                     // Re-running the filter handler rebuilds the list box so that it includes the
                     // new material. A material added to another group needs no refresh.
@@ -282,8 +290,12 @@ namespace ZENVELOR.Controls.MaterialControls
                     if (lm != null) pairs.Add(lm.LayerMaterial);
                 }
 
-                // The grid rows become the whole material section. Rows hidden from the grid, such
-                // as "---" layers and removed interior rows, are not in this list.
+                // The grid rows replace their layers in the material section. Layers hidden from
+                // the grid, such as "---" layers and removed interior rows, keep their stored entry.
+                var shownLayers = new HashSet<string>(pairs.Select(p => p.Layername));
+                var storedSection = MaterialLibrary.Instance.GetMaterialSection(0);
+                if (storedSection != null)
+                    pairs.AddRange(storedSection.Map.Where(p => layersHiddenFromGrid.Contains(p.Layername) && !shownLayers.Contains(p.Layername)).ToList());
                 MaterialLibrary.Instance.MaterialSection.Replace(pairs);
 
                 //Save the model materials
@@ -316,6 +328,7 @@ namespace ZENVELOR.Controls.MaterialControls
             // A new typed list lets AutoGenerateColumns build the columns from LayerMaterialInfo
             // properties before any row is added.
             dgvBindingSource.DataSource = new List<DrasaVan.DataAccessLayer.Framework.Materials.LayerMaterialInfo>();
+            layersHiddenFromGrid.Clear();
 
             dataGridView_Materials.AutoGenerateColumns = true;
             dataGridView_Materials.DataSource = dgvBindingSource;
@@ -482,7 +495,8 @@ namespace ZENVELOR.Controls.MaterialControls
                     //Loading the Map with userdefined layers listed last
                     foreach (var layerMaterial in map.AsReadOnly().OrderBy(lm => lm.IsUserdefined).ToList().AsReadOnly())
                     {
-                        this.AddMaterialToList(layerMaterial);
+                        if (!this.AddMaterialToList(layerMaterial))
+                            layersHiddenFromGrid.Add(layerMaterial.Layername);
                     }
                 }
             }
@@ -783,9 +797,9 @@ namespace ZENVELOR.Controls.MaterialControls
                     {
                         // Removal happens after the loop, because removing rows while enumerating
                         // Rows would change the collection mid-iteration. For a bound grid,
-                        // removing a row also removes its item from dgvBindingSource, so Save does
-                        // not include it.
-                        rowsToRemove.ForEach(r => dataGridView_Materials.Rows.Remove(r));
+                        // removing a row also removes its item from dgvBindingSource; Save keeps
+                        // the layer's stored entry instead.
+                        rowsToRemove.ForEach(r => { layersHiddenFromGrid.Add(((LayerMaterialInfo)r.DataBoundItem).LayerName); dataGridView_Materials.Rows.Remove(r); });
                     }
                 }
             }
@@ -817,7 +831,7 @@ namespace ZENVELOR.Controls.MaterialControls
 
                     if (rowsToRemove.HasElement())
                     {
-                        rowsToRemove.ForEach(r => dataGridView_Materials.Rows.Remove(r));
+                        rowsToRemove.ForEach(r => { layersHiddenFromGrid.Add(((LayerMaterialInfo)r.DataBoundItem).LayerName); dataGridView_Materials.Rows.Remove(r); });
                     }
                 }
             }
@@ -957,7 +971,8 @@ namespace ZENVELOR.Controls.MaterialControls
                     myMenu.Items.Add(pasteMessage).Click += pasteMaterial_click;
                 }
 
-                // A new menu is built on every right-click and is never disposed.
+                // A new menu is built on every right-click and is disposed after it closes.
+                myMenu.Closed += (s, args) => BeginInvoke(new Action(myMenu.Dispose));
                 myMenu.Show(Cursor.Position);
             }
         }
@@ -1006,6 +1021,7 @@ namespace ZENVELOR.Controls.MaterialControls
                     lm.MaterialString = _copiedMaterial.MaterialString;
                 }
 
+                materialLibraryUpdated = true;
                 dataGridView_Materials.Refresh();
             }
         }
