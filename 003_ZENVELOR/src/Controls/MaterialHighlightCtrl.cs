@@ -79,6 +79,8 @@ namespace ZENVELOR.Controls
                 }
             }
             catch { }
+
+            base.OnHandleDestroyed(e);
         }
 
         private void LoadGrid()
@@ -120,7 +122,7 @@ namespace ZENVELOR.Controls
                     int s = (int)(90 + (random.NextDouble() * 10));
                     int l = (int)(50 + (random.NextDouble() * 10));
 
-                    int rgb = ColorHLSToRGB(hue, s, l);
+                    int rgb = ColorHLSToRGB(hue, l, s);
                     // Alpha is forced to 255 because the returned RGB value has a zero high byte,
                     // which would otherwise read as fully transparent.
                     Color color = Color.FromArgb(255, Color.FromArgb(rgb));
