@@ -146,7 +146,7 @@ namespace ZENVELOR.Controls
                 defaultIdx = (defaultLndnIdx > 0) ? defaultLndnIdx : 0;
                 string newLocFile = (comboBox_ClimateFiles.Items.Count > defaultIdx) ? ((KeyValuePair<string, string>)comboBox_ClimateFiles.Items[defaultIdx]).Key : "";
 
-                MessageBox.Show("The " + defaultFile + ".epw file doesn't exist in the Climate Files folder.\n\n" +
+                MessageBox.Show("The " + defaultFile + " file doesn't exist in the Climate Files folder.\n\n" +
                     "Location will be changed to " + newLocFile + " for now.\n" + "Fix the issue to set the correct location.");
             }
 
