@@ -4,12 +4,13 @@ namespace ZENVELOR.Controls
     {
         private System.ComponentModel.IContainer components;
 
-        protected new void Dispose(bool disposing)
+        protected override void Dispose(bool disposing)
         {
             if (disposing && (components != null))
             {
                 components.Dispose();
             }
+            base.Dispose(disposing);
         }
 
         #region Component Designer generated code
