@@ -77,6 +77,7 @@ namespace ZENVELOR.Controls
         #region Event Handlers
         protected override void OnLoad(EventArgs e)
         {
+            base.OnLoad(e);
             this.Populate();
         }
 
@@ -98,7 +99,7 @@ namespace ZENVELOR.Controls
                 {
                     if (!File.Exists(Path.Combine(uiBase.EntityBll.DocumentJobFolder, "ProjectDetails.xml")))
                     {
-                        MessageBox.Show("Settings not found.", "Project Setup", MessageBoxButtons.YesNoCancel, MessageBoxIcon.Warning);
+                        MessageBox.Show("Settings not found.", "Project Setup", MessageBoxButtons.OK, MessageBoxIcon.Warning);
                     }
                     ProjectDetails.Load(); //Reload last saved data.
                     MaterialLibrary.Load();
@@ -303,8 +304,8 @@ namespace ZENVELOR.Controls
                     jobFolder = uiBase.EntityBll.DocumentJobFolder;
                     drive = Helper.MapDrive(jobFolder, out isServerMapped);
 
-                    // A failure while writing the sky or deleting aggregates is only logged. The
-                    // save still carries on and stores the new sky type below.
+                    // A failure while writing the sky or deleting aggregates is logged and the
+                    // stored sky type is kept, so a later save tries the change again.
                     try
                     {
                         ModelDetails modelDetails = new ModelDetails(drive, GROUPS.WHOLE, AggregateMethod.Average);
@@ -332,6 +333,7 @@ namespace ZENVELOR.Controls
                     catch (Exception ex)
                     {
                         Helper.Logger.Log("Error occurred when changing sky type", ex);
+                        selSkyType = ProjectDetails.Instance.DaylightFactorSkyType;
                     }
                     finally
                     {
@@ -370,7 +372,9 @@ namespace ZENVELOR.Controls
                 // start of 2024-03-01 and an end picked as 2025-06-21 save as 2024-06-21.
                 ProjectDetails.Instance.SunpathDateEnd = new DateTime(dateTimePicker_SunpathStart.Value.Year,
                                                                       dateTimePicker_SunpathEnd.Value.Month,
-                                                                      dateTimePicker_SunpathEnd.Value.Day);
+                                                                      Math.Min(dateTimePicker_SunpathEnd.Value.Day,
+                                                                               DateTime.DaysInMonth(dateTimePicker_SunpathStart.Value.Year,
+                                                                                                    dateTimePicker_SunpathEnd.Value.Month)));
                 ProjectDetails.Instance.SunpathMinutesInterval = (int)numericUpDown_SunpathMinuteInterval.Value;
                 ProjectDetails.Instance.DefaultSunpathDates = checkBox_SunpathDefaultDates.Checked;
 
