@@ -55,6 +55,10 @@ namespace ZENVELOR.Controls
                 // call that shows them again finds them where they were.
                 this.label_Loss.Visible = this.label_Gain.Visible = this.button_RolGain.Visible = this.button_RolLoss.Visible = false;
             }
+            else
+            {
+                this.label_Loss.Visible = this.label_Gain.Visible = this.button_RolGain.Visible = this.button_RolLoss.Visible = true;
+            }
         }
 
         private void ROLGradientCtrl_Load(object sender, EventArgs e)
