@@ -113,6 +113,11 @@ namespace ZENVELOR.Controls
             {
                 components.Dispose();
             }
+            if (disposing)
+            {
+                font.Dispose();
+                pen.Dispose();
+            }
             base.Dispose(disposing);
         }
 
