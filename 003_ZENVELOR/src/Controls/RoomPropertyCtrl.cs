@@ -618,14 +618,14 @@ namespace ZENVELOR.Controls
                     txt_GrdSpace.Text = ComboClear;
 
                 // These index the dictionary without a key check, so every selected room must have
-                // ROL, DD and View heights.
+                // ROL and DD heights; a missing View height is taken as 1.2.
                 if (Math.Abs(r.WorkingPlaneHeights[CalculationType.ROL] - selectedRoom.WorkingPlaneHeights[CalculationType.ROL]) > Entity.Tolerance)
                     txt_ROLWrkPH.Text = ComboClear;
 
                 if (Math.Abs(r.WorkingPlaneHeights[CalculationType.DD] - selectedRoom.WorkingPlaneHeights[CalculationType.DD]) > Entity.Tolerance)
                     txt_DDWrkPH.Text = ComboClear;
 
-                if (Math.Abs(r.WorkingPlaneHeights[CalculationType.View] - selectedRoom.WorkingPlaneHeights[CalculationType.View]) > Entity.Tolerance)
+                if (Math.Abs((r.WorkingPlaneHeights.ContainsKey(CalculationType.View) ? r.WorkingPlaneHeights[CalculationType.View] : 1.2) - (selectedRoom.WorkingPlaneHeights.ContainsKey(CalculationType.View) ? selectedRoom.WorkingPlaneHeights[CalculationType.View] : 1.2)) > Entity.Tolerance)
                     txt_ViewWrkPH.Text = ComboClear;
 
                 if (r.OverideSurfArea != selectedRoom.OverideSurfArea)
