@@ -15,8 +15,8 @@ namespace ZENVELOR.WPFControls
         {
             if (value == null)
             {
-                // A null value returns false, not a Visibility.
-                return false;
+                // A null value returns Hidden.
+                return Visibility.Hidden;
             }
             // The parameter must parse as "true" or "false", otherwise bool.Parse throws.
             var reverseLogic = parameter != null && bool.Parse(parameter.ToString());
