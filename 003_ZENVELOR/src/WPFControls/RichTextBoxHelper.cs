@@ -50,8 +50,9 @@ namespace ZENVELOR.WPFControls
                                                 // Otherwise add an empty paragraph
                                                 else
                                                     { paragraph = new Paragraph(); }
-                                                // Each change appends one paragraph and keeps the
-                                                // existing blocks, so repeated changes accumulate.
+                                                // Each change replaces the existing blocks with
+                                                // one paragraph.
+                                                richTextBox.Blocks.Clear();
                                                 richTextBox.Blocks.Add(paragraph);
                                             }
                                             // Invalid XAML is ignored.
@@ -68,7 +69,7 @@ namespace ZENVELOR.WPFControls
 
         public static void SetDocumentXaml(DependencyObject obj, string value)
         {
-            var element = (FrameworkElement)obj;
+            var element = (FrameworkContentElement)obj;
             // The Tag must be null or a Guid; any other Tag fails the cast. A null or Guid.Empty
             // Tag gets a fresh Guid so each element has its own key.
             if (element.Tag == null || (Guid)element.Tag == Guid.Empty)
