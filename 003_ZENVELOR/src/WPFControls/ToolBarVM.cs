@@ -724,9 +724,9 @@ namespace ZENVELOR.WPFControls
                     return;
                 }
                 var registerFolderPath = Path.Combine(Helper.GetTempFolder(), "UserInput", "Register");
-                // GetFiles throws if the folder does not exist, so before any register input has
-                // been saved this path ends in the error message.
-                var allFiles = Directory.GetFiles(registerFolderPath);
+                // Before any register input has been saved the folder does not exist, so there are
+                // no files to delete.
+                var allFiles = Directory.Exists(registerFolderPath) ? Directory.GetFiles(registerFolderPath) : new string[0];
 
                 foreach (var file in allFiles)
                 {
