@@ -61,26 +61,32 @@ namespace ZENVELOR.WPFControls.View
                 }
 
                 var frm = new EditParametersFrm(ParameterMapName.StairRoomTypeMapping, stairRoomTypeMappingParameter, "Stair Room Type", "", uiBase, false);
-                WF.DialogResult result = WF.DialogResult.Retry;
-                // The dialog is shown again while it returns Retry; any other result ends the
-                // loop.
-                while (result == WF.DialogResult.Retry)
+                try
                 {
-                    result = frm.ShowDialog();
+                    WF.DialogResult result = WF.DialogResult.Retry;
+                    // The dialog is shown again while it returns Retry; any other result ends the
+                    // loop.
+                    while (result == WF.DialogResult.Retry)
+                    {
+                        result = frm.ShowDialog();
+                    }
+                    // Only OK yields a map; every other result returns early without saving.
+                    var stairRoomTypeMapping = result == WF.DialogResult.OK ? frm.GetParametersMap() : null;
+
+                    if (stairRoomTypeMapping == null)
+                    { return; }
+
+                    // Only the keys are saved and the mapped numbers are dropped, so the next edit
+                    // renumbers them from 0.
+                    string stairRooms = string.Join(",", stairRoomTypeMapping.Keys);
+
+                    RegisterSettings.Instance.StairRoomTypes = stairRooms;
+                    RegisterSettings.Update();
                 }
-                // Only OK yields a map; every other result returns early without saving.
-                var stairRoomTypeMapping = result == WF.DialogResult.OK ? frm.GetParametersMap() : null;
-
-                if (stairRoomTypeMapping == null)
-                { return; }
-
-                // Only the keys are saved and the mapped numbers are dropped, so the next edit
-                // renumbers them from 0.
-                string stairRooms = string.Join(",", stairRoomTypeMapping.Keys);
-
-                RegisterSettings.Instance.StairRoomTypes = stairRooms;
-                RegisterSettings.Update();
-                frm.Dispose();
+                finally
+                {
+                    frm.Dispose();
+                }
             }
             catch (Exception ex)
             {
