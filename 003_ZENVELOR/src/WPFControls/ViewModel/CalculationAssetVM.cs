@@ -310,6 +310,7 @@ namespace ZENVELOR.WPFControls.ViewModel
         public async Task ConvertClick()
         {
             _trace = new WPFTraceListener();
+            bool planViewStarted = false;
             try
             {
                 IsBusy = true;
@@ -326,6 +327,7 @@ namespace ZENVELOR.WPFControls.ViewModel
                 WeakEventManager<INotifyPropertyChanged, PropertyChangedEventArgs>.AddHandler(_trace, "PropertyChanged", TraceOnPropertyChanged);
                 Helper.Logger.AddListener(_trace);
                 _converterClient.StatusChangeEvent.Notify += StatusChange_Notified;
+                _converterClient.AssetStatusChangeEvent.Notify -= AssetStatusChange_Notified;
                 _converterClient.AssetStatusChangeEvent.Notify += AssetStatusChange_Notified;
 
                 bool surroundingAdded = false;
@@ -388,6 +390,7 @@ namespace ZENVELOR.WPFControls.ViewModel
                 // the task succeeds or fails.
                 if (IsModelPlanview)
                 {
+                    planViewStarted = true;
                     Task.Run(() =>
                     {
                         _converterClient.PlanViewImage(mds, IsConvertRadiance);
@@ -448,7 +451,7 @@ namespace ZENVELOR.WPFControls.ViewModel
                 ShowHideClearSurroundingButton();
                 // When a plan-view task was started, its continuation detaches the status handler
                 // instead, so it must not be removed here while that task may still report.
-                if (!IsModelPlanview)
+                if (!planViewStarted)
                 {
                     _converterClient.StatusChangeEvent.Notify -= StatusChange_Notified;
                 }
@@ -471,9 +474,9 @@ namespace ZENVELOR.WPFControls.ViewModel
 
         public void ClearSurroundingCache()
         {
-            // The cache path uses the fixed name and the .tri extension, not the configured
-            // triangle format that ConvertClick checks.
-            string save_filename = Path.Combine(((ZENVELORBase)uiBase).EntityBll.DocumentAssetsFolder, $"SURROUNDING.tri");
+            // The cache path is the surrounding group's asset file in the configured triangle
+            // format, the same file that ConvertClick checks.
+            string save_filename = Path.Combine(((ZENVELORBase)uiBase).EntityBll.DocumentAssetsFolder, $"{Helper.GROUPS.NEIGHBOURS_1M}.{Settings.Instance.ConfigSection.Calculation.AssetsTrianglesFormat}");
             if (File.Exists(save_filename))
             {
                 File.Delete(save_filename);
@@ -483,7 +486,7 @@ namespace ZENVELOR.WPFControls.ViewModel
 
         private void ShowHideClearSurroundingButton()
         {
-            string save_filename = Path.Combine(((ZENVELORBase)uiBase).EntityBll.DocumentAssetsFolder, $"SURROUNDING.tri");
+            string save_filename = Path.Combine(((ZENVELORBase)uiBase).EntityBll.DocumentAssetsFolder, $"{Helper.GROUPS.NEIGHBOURS_1M}.{Settings.Instance.ConfigSection.Calculation.AssetsTrianglesFormat}");
             ClearSurroundingCacheVisibility = File.Exists(save_filename) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
         }
 
