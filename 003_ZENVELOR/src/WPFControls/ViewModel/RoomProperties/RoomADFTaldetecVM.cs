@@ -46,6 +46,10 @@ namespace ZENVELOR.WPFControls.ViewModel.RoomProperties
             {
                 roomADFTaldetec.FloorReflectance = value;
                 Changed("FloorReflectance");
+                if (UseFloorReflectance)
+                {
+                    BelowWPFactor = value;
+                }
             }
         }
         public string WallReflectance
