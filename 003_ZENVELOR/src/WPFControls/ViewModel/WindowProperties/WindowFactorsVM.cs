@@ -58,8 +58,8 @@ namespace ZENVELOR.WPFControls.ViewModel.WindowProperties
                 _currentInclinationIndex = value;
                 Changed("CurrentInclinationIndex");
                 // -1 means the inclinations differ across the selection, so no single maintenance
-                // factor can be derived.
-                if (_currentInclinationIndex >= 0)
+                // factor can be derived; the same holds while the exposure shows "*VARIES*".
+                if (_currentInclinationIndex >= 0 && _currentExposureIndex < exposureTypes.Count)
                 {
                     UpdateMaintenanceFactor();
                 }
@@ -74,7 +74,7 @@ namespace ZENVELOR.WPFControls.ViewModel.WindowProperties
                 windowFactor.DayLightLoss = value;
                 // Recomputes only when both combos hold a real value. The maintenance factor
                 // follows from daylight loss as well as from exposure and inclination.
-                if (_currentInclinationIndex >= 0 && _currentExposureIndex >= 0)
+                if (_currentInclinationIndex >= 0 && _currentExposureIndex >= 0 && _currentExposureIndex < exposureTypes.Count)
                 {
                     UpdateMaintenanceFactor();
                 }
