@@ -27,6 +27,29 @@ namespace ZENVELOR.WriteResults
         protected TextBll txtBll;
         protected FacadeBll facadeBll;
         protected SolidBll solidBll;
+        private readonly EntityUpdatedForwarder entityUpdatedForwarder;
+
+        /// <summary>
+        /// Forwards entity updates to the writer through a weak reference, so the shared UI base
+        /// does not keep the writer reachable.
+        /// </summary>
+        private sealed class EntityUpdatedForwarder
+        {
+            private readonly WeakReference<WriteResultsEntityBase> owner;
+
+            public EntityUpdatedForwarder(WriteResultsEntityBase owner)
+            {
+                this.owner = new WeakReference<WriteResultsEntityBase>(owner);
+            }
+
+            public void Forward(object sender, EntityArgs args)
+            {
+                if (owner.TryGetTarget(out var target))
+                {
+                    target.Events_EntityUpdated(sender, args);
+                }
+            }
+        }
 
 
         /// <summary>
@@ -39,8 +62,9 @@ namespace ZENVELOR.WriteResults
             uiBase = ZENVELORBase.GetInstance();
             uiBase.Initialize(null);
             uiBase.ToggleReportEvents(Events, true);
-            uiBase.WindowBll.Events.EntityUpdated += this.Events_EntityUpdated;
-            uiBase.RoomBll.Events.EntityUpdated += this.Events_EntityUpdated;
+            entityUpdatedForwarder = new EntityUpdatedForwarder(this);
+            uiBase.WindowBll.Events.EntityUpdated += entityUpdatedForwarder.Forward;
+            uiBase.RoomBll.Events.EntityUpdated += entityUpdatedForwarder.Forward;
 
             roomBll = uiBase.RoomBll;
             txtBll = new TextBll();
@@ -52,16 +76,16 @@ namespace ZENVELOR.WriteResults
         }
 
         /// <summary>
-        /// Unsubscribes in the finalizer; until then the shared UI base keeps this writer reachable
-        /// through its handlers.
+        /// Unsubscribes in the finalizer; the shared UI base holds only weak forwarders, so this
+        /// writer can be collected.
         /// </summary>
         ~WriteResultsEntityBase()
         {
             if (uiBase != null)
             {
                 uiBase.ToggleReportEvents(Events, false);
-                uiBase.WindowBll.Events.EntityUpdated -= this.Events_EntityUpdated;
-                uiBase.RoomBll.Events.EntityUpdated -= this.Events_EntityUpdated;
+                uiBase.WindowBll.Events.EntityUpdated -= entityUpdatedForwarder.Forward;
+                uiBase.RoomBll.Events.EntityUpdated -= entityUpdatedForwarder.Forward;
             }
         }
 
