@@ -165,10 +165,10 @@ namespace ZENVELOR.WriteResults
                 ReportArgs reportArgs = new ReportArgs
                 {
                     Message = string.Format("Creating Mesh"),
-                    TotalJobs = serviceDetails.Meshes.Count
+                    TotalJobs = serviceDetails.Meshes?.Count ?? 0
                 };
-                // TotalJobs is read from Meshes before the null check below, so a null mesh list
-                // throws here and the catch block reports it.
+                // TotalJobs is zero when the mesh list is null; mesh handling below is then
+                // skipped.
                 Events.OnReportStarted(this, reportArgs);
 
                 var results = serviceDetails.Meshes;
@@ -240,7 +240,11 @@ namespace ZENVELOR.WriteResults
             CalculationResults calcTypeDefaultResults = CalculationResults.GetInstance(this.calculationType, this.regulation, "meter");
 
             if (this.ShowRatioWithSteps)
+            {
                 applyRatioLock = new object();
+                foreach (var legendResult in this.calcTypeLegendInfo.LegendResults)
+                    legendResult.ResultPercent = 0;
+            }
 
               // Meshes are processed in parallel. Face colours need no lock because each quad
               // belongs to one mesh, but the shared legend totals do.
@@ -267,8 +271,8 @@ namespace ZENVELOR.WriteResults
                         if (this.ShowRatioWithSteps && legendIndex >= 0 && applyRatioLock != null)
                         {
                             // ResultPercent is summed here as raw area and converted to a
-                            // percentage only after the loop. It is never reset in this method, so
-                            // a second run adds to the earlier values.
+                            // percentage only after the loop. It is reset to zero before the
+                            // loop, so each run starts from empty totals.
                             lock (applyRatioLock)
                                 this.calcTypeLegendInfo.LegendResults[legendIndex].ResultPercent += q.Face.Area;
                         }
