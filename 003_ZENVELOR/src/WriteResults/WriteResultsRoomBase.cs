@@ -342,6 +342,7 @@ namespace ZENVELOR.WriteResults
             catch (Exception ex)
             {
                 Logger.Log(ex);
+                throw;
             }
 
         }
@@ -592,13 +593,14 @@ namespace ZENVELOR.WriteResults
 
                 double min = legendResults.First().Target, max = legendResults.Last().Target;
 
-                Bitmap bitmap = filmBase.GetColourBandingNew(InterpolateColor, legendResults, this.legendMode, 1, false, ref min, ref max);
-                // The bitmap is flipped so that its rows match the texture orientation in the
-                // drawing.
-                bitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
-                bitmapName = roomBll.GetResultTextureImageFilename(room.UniqueId, calcType, group, group == GROUPS.BOTH, ResultsState.State.LayerNameSuffix);
-                bitmap.Save(bitmapName);
-                bitmap.Dispose();
+                using (Bitmap bitmap = filmBase.GetColourBandingNew(InterpolateColor, legendResults, this.legendMode, 1, false, ref min, ref max))
+                {
+                    // The bitmap is flipped so that its rows match the texture orientation in the
+                    // drawing.
+                    bitmap.RotateFlip(RotateFlipType.Rotate180FlipX);
+                    bitmapName = roomBll.GetResultTextureImageFilename(room.UniqueId, calcType, group, group == GROUPS.BOTH, ResultsState.State.LayerNameSuffix);
+                    bitmap.Save(bitmapName);
+                }
             }
             catch (PathTooLongException)
             {
