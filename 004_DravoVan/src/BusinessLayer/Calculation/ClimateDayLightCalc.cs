@@ -32,6 +32,11 @@ namespace DravoVan.BusinessLayer.Calculation
         private Dictionary<Room, List<IterationInfo>> iterationResultsByRooms;
 
         /// <summary>
+        /// Holds the cached summer results of the proposed group, kept apart from the existing group.
+        /// </summary>
+        private Dictionary<Room, List<IterationInfo>> proposedIterationResultsByRooms;
+
+        /// <summary>
         /// Set to true if sda region is defined and special treatment for material map is required.
         /// </summary>
         private bool runningWithSDATrees;
@@ -73,9 +78,11 @@ namespace DravoVan.BusinessLayer.Calculation
             }
 
             // The drive is unmapped at the end only when this call made the mapping. A mapping
-            // that existed before is left in place. An early return or an exception skips the
-            // unmap.
+            // that existed before is left in place. An early return or an exception still
+            // unmaps it.
             string unmappedModelFolder = Helper.MapDrive(this.JobFolder, out var alreadyMapped);
+            try
+            {
             this.Integrator.ModelInfo = new ModelDetails(unmappedModelFolder, GROUPS.PROPOSED);
 
             Logger.Log("Regulation: " + this.CalcRegulation.Regulation.ToString());
@@ -98,6 +105,7 @@ namespace DravoVan.BusinessLayer.Calculation
                 // Each run with trees starts with a fresh dictionary, so results from an earlier
                 // call are never merged into this one.
                 this.iterationResultsByRooms = new Dictionary<Room, List<IterationInfo>>();
+                this.proposedIterationResultsByRooms = new Dictionary<Room, List<IterationInfo>>();
 
                 var modelInfo = new ModelDetails(this.JobFolder, GROUPS.PROPOSED);
                 IAcceleraterCreater acceleraterCreater = new RadOctreeAcceleraterCreater();
@@ -135,8 +143,7 @@ namespace DravoVan.BusinessLayer.Calculation
                 // In this pass CalcRoom only stores each room's per-point results. Nothing is
                 // posted to the regulation until the winter pass merges them.
                 result = this.CalcRoomsSingleIteration(rooms, hasEx, hasPr);
-                // A result of 0 means the run was aborted. Returning here skips the winter pass
-                // and also skips the drive unmap.
+                // A result of 0 means the run was aborted. Returning here skips the winter pass.
                 if (result == 0)
                 {
                     return result;
@@ -167,12 +174,15 @@ namespace DravoVan.BusinessLayer.Calculation
             // the seasonal path.
             this.CalcRegulation.CreateSkyDistributions(climateHour, ProjectDetails.Instance.WeatherFilePath, ProjectDetails.Instance.ClimateDaylighting.TregenzaSkySubDivision, dataFilter, false, true, false);
             result = this.CalcRoomsSingleIteration(rooms, hasEx, hasPr);
-
-            if (!alreadyMapped)
-            {
-                Helper.UnMapDrive(unmappedModelFolder);
-            }
             return result;
+            }
+            finally
+            {
+                if (!alreadyMapped)
+                {
+                    Helper.UnMapDrive(unmappedModelFolder);
+                }
+            }
         }
 
         /// <summary>
@@ -258,9 +268,10 @@ namespace DravoVan.BusinessLayer.Calculation
             // pass over the same Room instances, which serve as the dictionary keys.
             if (this.runningWithSDATrees)
             {
-                if (this.iterationResultsByRooms.ContainsKey(room))
+                var resultsByRooms = gr == GROUPS.PROPOSED ? this.proposedIterationResultsByRooms : this.iterationResultsByRooms;
+                if (resultsByRooms.ContainsKey(room))
                 {
-                    var existingResults = this.iterationResultsByRooms[room];
+                    var existingResults = resultsByRooms[room];
                     // Points are matched by index, so both passes must return results for the same
                     // grid points in the same order.
                     for (int index = 0; index < existingResults.Count; index++)
@@ -298,7 +309,7 @@ namespace DravoVan.BusinessLayer.Calculation
                 }
                 else
                 {
-                    this.iterationResultsByRooms[room] = computeAnnualIlluminance;
+                    resultsByRooms[room] = computeAnnualIlluminance;
                     return;
                 }
             }
