@@ -105,6 +105,11 @@ namespace DravoVan.BusinessLayer.Calculation
                     {
                         if (this.Abort)
                         {
+                            if (!alreadyMapped)
+                            {
+                                Helper.UnMapDrive(unmappedModelFolder);
+                            }
+
                             return 0;
                         }
 
@@ -115,6 +120,11 @@ namespace DravoVan.BusinessLayer.Calculation
                     {
                         if (this.Abort)
                         {
+                            if (!alreadyMapped)
+                            {
+                                Helper.UnMapDrive(unmappedModelFolder);
+                            }
+
                             return 0;
                         }
 
@@ -129,8 +139,8 @@ namespace DravoVan.BusinessLayer.Calculation
                 }
             }
 
-            // The drive is unmapped only when this method mapped it. An abort return skips the
-            // unmap.
+            // The drive is unmapped only when this method mapped it. An abort return also
+            // unmaps it.
             if (!alreadyMapped)
             {
                 Helper.UnMapDrive(unmappedModelFolder);
