@@ -38,9 +38,11 @@ namespace DravoVan.BusinessLayer.Calculation
         {
             if (rooms.HasNoElement()) return -1;
 
-            // A drive mapped here is unmapped after the loop only if wasMapped was false. An abort
-            // returns early and skips the unmap.
+            // A drive mapped here is unmapped on leaving the method only if wasMapped was false. An
+            // abort or a failing setup still unmaps it.
             string mapped = BridaNex.Helper.MapDrive(JobFolder, out bool wasMapped);
+            try
+            {
             Integrator.ModelInfo = new ModelDetails(mapped, GROUPS.PROPOSED, AggregateMethod.INCREMENTAL);
             Integrator.ModelInfo.Skytype = SkyDistribution;
             Console.WriteLine(locationInfo.ToString().Replace('#', ' '));
@@ -78,7 +80,11 @@ namespace DravoVan.BusinessLayer.Calculation
                 }
             }
 
-            if (!wasMapped) BridaNex.Helper.UnMapDrive(mapped);
+            }
+            finally
+            {
+                if (!wasMapped) BridaNex.Helper.UnMapDrive(mapped);
+            }
             return -1;
         }
 
