@@ -89,6 +89,7 @@ namespace DravoVan.BusinessLayer.Calculation {
 			}
 			finally {
 				AccelarateIntersect.EntityTypeToBeIgnored = oldEntityTypeValue;
+				calcRoom = false;
 			}
 			return -1;
 		}
