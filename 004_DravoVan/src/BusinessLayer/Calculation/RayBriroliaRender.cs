@@ -276,6 +276,7 @@ namespace DravoVan.BusinessLayer.Calculation
                                                             }
                                                             else
                                                             {
+                                                                Data[x + y * Width] = intColor;
                                                                 if (y + 1 == heightMax) // Already reach boundary
                                                                 {
                                                                     break;
