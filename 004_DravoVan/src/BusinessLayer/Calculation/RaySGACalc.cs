@@ -122,13 +122,21 @@ namespace DravoVan.BusinessLayer.Calculation
                         // Abort is checked before each group so a stop request takes effect
                         // between renders rather than in the middle of one.
                         if (Abort)
+                        {
+                            if (!wasMapped)
+                                Helper.UnMapDrive(proposedsceneroot);
                             return 0;
+                        }
                         CalcRoom(r, Helper.GROUPS.EXISTING);
                     }
                     if (renderProposed)
                     {
                         if (Abort)
+                        {
+                            if (!wasMapped)
+                                Helper.UnMapDrive(proposedsceneroot);
                             return 0;
+                        }
                         CalcRoom(r, Helper.GROUPS.PROPOSED);
                     }
 
