@@ -143,6 +143,7 @@ namespace DravoVan.BusinessLayer.Calculation
 					bmpSkyIncluded = bmpEx;
 
 				//draw drooplines in raster image
+				Bitmap bmpOverlay = bmpSkyIncluded;
 				bmpSkyIncluded = calcHelper.DrawDrooplinesAndMergeBackground(bmpSkyIncluded, base.Raytracer.SkyIllum.DiagramType);
 
 				#region SunpathHeaderOrLegend
@@ -173,6 +174,11 @@ namespace DravoVan.BusinessLayer.Calculation
 					string bmpFileName = Path.Combine(calcHelper.diagramDir, string.Format("{0}.{1}", id, calcHelper.imgFormat));
 					bmp.Save(bmpFileName, calcHelper.imgFormat);
 				}
+				if (bmpEx != null) bmpEx.Dispose();
+				if (bmpPr != null) bmpPr.Dispose();
+				if (bmpOverlay != null) bmpOverlay.Dispose();
+				if (bmpSkyIncluded != null) bmpSkyIncluded.Dispose();
+				if (bmpSunpathHeader != null) bmpSunpathHeader.Dispose();
 				#endregion
 			}
 		}
@@ -281,15 +287,16 @@ namespace DravoVan.BusinessLayer.Calculation
 
 						// A slot left at float.MaxValue or float.MinValue fails this range test,
 						// so hours with no dot get no label.
-						if (hrStartCoor.Y >= 0 && hrStartCoor.Y < base.Width)
+						if (hrStartCoor.Y >= 0 && hrStartCoor.Y < bmp.Height)
 							gra.DrawString(string.Format("{0}:00", i / 2), font, Brushes.Black, hrStartCoor.X - 15.5f, hrStartCoor.Y - 25.5f);
 
-						if (hrSEndCoor.Y >= 0 && hrSEndCoor.Y < base.Width)
+						if (hrSEndCoor.Y >= 0 && hrSEndCoor.Y < bmp.Height)
 							gra.DrawString(string.Format("{0}:00", i / 2), font, Brushes.Black, hrSEndCoor.X - 15.5f, hrSEndCoor.Y - 25.5f);
 					}
 				}
 
 				pen.Dispose();
+				font.Dispose();
 			}
 		}
 	}
