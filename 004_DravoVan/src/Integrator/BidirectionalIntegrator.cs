@@ -655,7 +655,7 @@ namespace DravoVan.Integrator
                 
                 pdfDir /= Math.Abs(cosine);
                 
-                bool isDelta = ((sect.Material.BSDFType & BSDFTypes.BSDF_SPECULAR) > 0);
+                bool isDelta = ((sampledType & BSDFTypes.BSDF_SPECULAR) > 0);
 
                 if (isDelta)
                 {
@@ -759,7 +759,6 @@ namespace DravoVan.Integrator
         {
             // The existing group writes to result slot 0. Every other group writes to slot 1.
             int resIndx = gr == GROUPS.EXISTING ? 0 : 1;
-            LightMesh mesh = new LightMesh();
 
             int NofSensors = sensors.Count;
             // Seeds are drawn one after another before the parallel loop, so each sensor gets its
@@ -780,7 +779,7 @@ namespace DravoVan.Integrator
                 LightTriangle sectTriangle = new LightTriangle();
                 sectTriangle.Tangent = tangent;
                 sectTriangle.Normal = gridPoint.Normal;
-                sectTriangle.Mesh = mesh;
+                sectTriangle.Mesh = new LightMesh();
                 sectTriangle.Mesh.Materials.Add(0, new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(LightVector.One));
 
                 PathVertex[] lightPath = new PathVertex[this.MaxPathLength + 1];
