@@ -315,9 +315,9 @@ namespace DravoVan.Integrator
                 (int i, ParallelLoopState loopState, CoefficientIntegrator coeffIntegrator) =>
             {
                 GridPoint gp = sensors[i];
-                // This calls ComputeDaylightCoeffMatrix on the shared instance, not on
-                // coeffIntegrator, so the thread-local arrays are not used here.
-                gp.Results = ComputeDaylightCoeffMatrix(gp, subPixelSamples, null, seeds[i], calcRegulation);
+                // This calls ComputeDaylightCoeffMatrix on coeffIntegrator, so each thread uses
+                // its own coefficient array.
+                gp.Results = coeffIntegrator.ComputeDaylightCoeffMatrix(gp, subPixelSamples, null, seeds[i], calcRegulation);
 
                 return coeffIntegrator;
             }, (CoefficientIntegrator coeff) => { return; });
