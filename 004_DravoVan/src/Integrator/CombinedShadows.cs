@@ -43,14 +43,16 @@ namespace DravoVan.Integrator
             {
                 // Solar rays: Solar directional rays considered to respective sun location
                 DrasaVan.DataAccessLayer.Framework.Light currentLight = this.CreateSun(date);
+                if (currentLight == null)
+                    continue;
 
                 // In right-to-light mode a pixel on entity type -3 or -8 is never counted as
                 // shadowed, so its result stays zero for every time.
                 if (this.ImageMode.HasFlag((BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.RightToLight) && (sect.Thing.EntityType == -3 || sect.Thing.EntityType == -8))
                     continue;
 
-                // CreateSun returns null below the horizon. The null is passed on here without a
-                // check.
+                // CreateSun returns null below the horizon. Such times are skipped above and add
+                // no minutes.
                 if (this.DirectRadianceShperical(currentLight, sect, randu, 1).IsZero()) shadowCount += this.minutesStep;
             }
 
@@ -104,11 +106,11 @@ namespace DravoVan.Integrator
             // Get an intersection point between sun ray and object
             DrasaVan.DataAccessLayer.Framework.LightRay shadowRay = new DrasaVan.DataAccessLayer.Framework.LightRay(sect.Position, lightDir, DrasaVan.DataAccessLayer.Framework.LightRay.Epsilon);
 
-            // A surface that faces away from the sun counts as lit, not shadowed. It adds no
-            // minutes in ComputeRadiance.
+            // A surface that faces away from the sun counts as shadowed. It adds minutesStep
+            // in ComputeRadiance.
             double lightCos = normalFacingRay.Dot(shadowRay.Dir);
             if (lightCos <= 0)
-                return DrasaVan.DataAccessLayer.Framework.LightVector.One;
+                return DrasaVan.DataAccessLayer.Framework.LightVector.Zero;
 
             // Check to see whether light ray hit the object
             DrasaVan.DataAccessLayer.Framework.ISect sectAttenu = DrasaVan.DataAccessLayer.Framework.ISect.Null;
@@ -135,14 +137,14 @@ namespace DravoVan.Integrator
                         tempsect = this.Scene.TraceFirst(shadowRay);
                     }
 
-                    // If anything other than such a pane is hit beyond the glazing, the point
-                    // counts as lit. If the ray escapes with no hit, the result stays zero.
-                    if (!DrasaVan.DataAccessLayer.Framework.ISect.IsNull(tempsect))
+                    // If anything other than such a pane is hit beyond the glazing, the result
+                    // stays zero. If the ray escapes with no hit, the point counts as lit.
+                    if (DrasaVan.DataAccessLayer.Framework.ISect.IsNull(tempsect))
                         currentLuminance = DrasaVan.DataAccessLayer.Framework.LightVector.One;
                 }
                 else
                 {
-                    currentLuminance = DrasaVan.DataAccessLayer.Framework.LightVector.One;
+                    currentLuminance = DrasaVan.DataAccessLayer.Framework.LightVector.Zero;
                 }
             }
 
