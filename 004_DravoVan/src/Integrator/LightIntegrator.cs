@@ -31,7 +31,8 @@ namespace DravoVan.Integrator
             {
                 // System.Random is not thread safe, so each iteration seeds its own generator from
                 // the shared one.
-                var localRand = new Random(rand.Next());
+                Random localRand;
+                lock (rand) { localRand = new Random(rand.Next()); }
                 // One extra slot beyond MaxPathLength leaves room for the emission vertex in
                 // addition to the bounce vertices.
                 PathVertex[] LightPath = new PathVertex[MaxPathLength + 1];
@@ -105,7 +106,7 @@ namespace DravoVan.Integrator
                     // the path.
                     LightVector wo = pathVertices[i - 1].Position - vertexPos;
                     wo.Normalize();
-                    LightVector localBrdf = pathVertex.Shape.Material.Brdf(wo, connectDir, pathVertex.Shape.NormalAt(pathVertex.Position));
+                    LightVector localBrdf = pathVertex.Shape.Material.Brdf(wo, -connectDir, pathVertex.Shape.NormalAt(pathVertex.Position));
                     double geometricTerm = GeometryKernel(connectDir, sensorVertex.Normal, pathVertex.Normal, gtDenomSquare, false);
                     result = pathVertex.Throughput * localBrdf * geometricTerm;
                 }
