@@ -77,7 +77,7 @@ namespace DravoVan.Integrator
 
                 if (ShadingMode == Helper.ShadingMode.SolarOnly && sect.Material.BSDFType == BSDFTypes.BSDF_Sun)
                 {
-                    L += GetSimpleShading(sect);
+                    L += pathThroughput * GetSimpleShading(sect);
                     return L;
                 }
 
@@ -188,8 +188,8 @@ namespace DravoVan.Integrator
                 var visible = Scene.IsVisibile(ray, light.Shape, visibilityMask, RenderBackface, out sect1);
                 LightVector bounceThroughput = LightVector.One;
                 LightVector brdf = sect.Material.Brdf(sect, direction);
-                // A zero BRDF toward one sample ends the whole light, not just the sample.
-                if (brdf.IsZero()) { return LightVector.Zero; }
+                // A zero BRDF toward one sample skips that sample only.
+                if (brdf.IsZero()) { continue; }
                 // Shadow rays blocked by transmissive material continue through it, scaling
                 // throughput by each transmission sample.
                 while (!visible && sect1.Material.BSDFType.HasFlag(BSDFTypes.BSDF_TRANSMISSIVE))
