@@ -21,7 +21,7 @@ namespace DravoVan.Integrator.RadianceInterface
             this.Threshold = threshold;
             // -t is added only when the threshold differs from 7.
             if (threshold != 7)
-                this.Parameters["-t"] = threshold.ToString();
+                this.Parameters["-t"] = threshold.ToString(System.Globalization.CultureInfo.InvariantCulture);
             this.Output = outputPath;
             if (!string.IsNullOrWhiteSpace(outputPath))
                 this.Parameters[">"] = Helper.WrapPathInQuotation(outputPath);
