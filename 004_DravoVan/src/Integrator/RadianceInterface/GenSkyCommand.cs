@@ -33,7 +33,7 @@ namespace DravoVan.Integrator.RadianceInterface
                     // defaults to 45° altitude and 0° azimuth.
                     this.SunAltitude = altitude == 500 ? 45 : Helper.ToDegree(altitude);
                     this.SunAzimuth = (azimuth == 500) ? 0 : Helper.ToDegree(azimuth);
-                    this.Parameters["-ang"] = $"{this.SunAltitude} {this.SunAzimuth}";
+                    this.Parameters["-ang"] = FormattableString.Invariant($"{this.SunAltitude} {this.SunAzimuth}");
                     if (sky == Helper.SkyType.Equatorial)
                         this.Parameters["-u"] = string.Empty;
                     else
@@ -41,12 +41,12 @@ namespace DravoVan.Integrator.RadianceInterface
                     // Zenith radiance (-b) takes precedence over horizontal irradiance (-B).
                     if (zenithRadiance > -1)
                     {
-                        this.Parameters["-b"] = zenithRadiance.ToString();
+                        this.Parameters["-b"] = zenithRadiance.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         this.ZenithRadiance = zenithRadiance;
                     }
                     else
                     {
-                        this.Parameters["-B"] = maxHrIrrad.ToString();
+                        this.Parameters["-B"] = maxHrIrrad.ToString(System.Globalization.CultureInfo.InvariantCulture);
                         this.DiffuseHrIrradiance = maxHrIrrad;
                     }
                     break;
@@ -64,7 +64,7 @@ namespace DravoVan.Integrator.RadianceInterface
 
                         this.SunAltitude = Helper.ToDegree(altitude);
                         this.SunAzimuth = Helper.ToDegree(azimuth);
-                        this.Parameters["-ang"] = $"{this.SunAltitude} {this.SunAzimuth}";
+                        this.Parameters["-ang"] = FormattableString.Invariant($"{this.SunAltitude} {this.SunAzimuth}");
                     }
                     else
                     {
@@ -73,8 +73,8 @@ namespace DravoVan.Integrator.RadianceInterface
                     // ignore to use standard meridian
                     this.Parameters["+s"] = string.Empty;
                     this.IsSunny = true;
-                    this.Parameters["-a"] = latitude.ToString();
-                    this.Parameters["-o"] = longitude.ToString();
+                    this.Parameters["-a"] = latitude.ToString(System.Globalization.CultureInfo.InvariantCulture);
+                    this.Parameters["-o"] = longitude.ToString(System.Globalization.CultureInfo.InvariantCulture);
                     break;
                 default:
                     break;
