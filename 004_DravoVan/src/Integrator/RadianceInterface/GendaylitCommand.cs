@@ -1,5 +1,6 @@
 using BridaNex;
 using System;
+using System.Globalization;
 
 namespace DravoVan.Integrator.RadianceInterface
 {
@@ -18,16 +19,16 @@ namespace DravoVan.Integrator.RadianceInterface
             // Minutes become decimal hours truncated to two digits; e.g. 10:30 gives "10.50" and
             // 10:20 gives "10.33".
             this.Parameters["nokey#date"] = $"{datetime.Month} {datetime.Day} {datetime.Hour}.{Math.Truncate(100 * (datetime.Minute / 60.0)):00}";
-            this.Parameters["-a"] = latitude.ToString();
+            this.Parameters["-a"] = latitude.ToString(CultureInfo.InvariantCulture);
             this.Latitude = latitude;
-            this.Parameters["-o"] = longitude.ToString();
+            this.Parameters["-o"] = longitude.ToString(CultureInfo.InvariantCulture);
             this.Longitude = longitude;
             // The timezone is converted to a meridian at 15° per hour; e.g. +2 gives 30.
-            this.Parameters["-m"] = (timezone * 15).ToString(); // solar meridian for standard timezone is 15 degree per hour
+            this.Parameters["-m"] = (timezone * 15).ToString(CultureInfo.InvariantCulture); // solar meridian for standard timezone is 15 degree per hour
             this.Timezone = timezone;
             // The direct normal and diffuse horizontal irradiance are passed together after -W,
             // each with six decimals.
-            this.Parameters["-W"] = $"{directNormalIrradiance:F6} {diffuseHrIrradiance:F6}";
+            this.Parameters["-W"] = string.Format(CultureInfo.InvariantCulture, "{0:F6} {1:F6}", directNormalIrradiance, diffuseHrIrradiance);
             this.Output = output;
             if (!string.IsNullOrWhiteSpace(output))
                 this.Parameters[">"] = Helper.WrapPathInQuotation(output);
