@@ -241,15 +241,20 @@ namespace DravoVan.Integrator.RadianceInterface
                 // itself is unmapped again afterwards.
                 string mappath = Helper.MapDrive(md.BriroliaDir, out success);
 
-                Directory.CreateDirectory(md.AggregateFolder);
+                try
+                {
+                    Directory.CreateDirectory(md.AggregateFolder);
 
-                if (isMacOS)
-                    ConvertRadToOctMacOS(md, mappath);
-                else
-                    ConvertRadToOct(md, mappath);
-
-                if (!success) // unmap if not using existing mapped network path
-                    Helper.UnMapDrive(mappath);
+                    if (isMacOS)
+                        ConvertRadToOctMacOS(md, mappath);
+                    else
+                        ConvertRadToOct(md, mappath);
+                }
+                finally
+                {
+                    if (!success) // unmap if not using existing mapped network path
+                        Helper.UnMapDrive(mappath);
+                }
 
 
                 FileInfo fi = new FileInfo(md.AggregateFilePath);
