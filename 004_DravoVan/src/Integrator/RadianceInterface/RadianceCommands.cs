@@ -162,23 +162,27 @@ namespace DravoVan.Integrator.RadianceInterface
         {
             GaussianRadius = gaussianRadius;
             // This switch is always written, including for the default radius of 0.6.
-            Parameters["-r"] = gaussianRadius.ToString();
+            Parameters["-r"] = gaussianRadius.ToString(System.Globalization.CultureInfo.InvariantCulture);
 
             DivideOutput = divideOutput;
             OutputWidth = xRes;
             OutputHeight = yRes;
             double tmxRes = xRes;
             double tmyRes = yRes;
-            // The cap replaces both dimensions with one number. For 3000x2000 and a cap of 1000
-            // the larger side 3000 becomes 3000/1000 = 3, giving "-x /3 -y /3" when divideOutput
-            // is set. When the larger side is within the cap it is left unchanged and copied to
-            // both.
+            // The cap keeps the larger side within maxResolution. For 3000x2000 and a cap of 1000
+            // the factor is 3000/1000 = 3, giving "-x /3 -y /3" when divideOutput is set and
+            // 1000x667 otherwise. When the larger side is within the cap the factor is 1.
             if (maxResolution > 0)
             {
                 double max = Math.Max(tmxRes, tmyRes);
-                if (max > maxResolution)
-                    max /= maxResolution;
-                tmxRes = tmyRes = max;
+                double factor = max > maxResolution ? max / maxResolution : 1;
+                if (divideOutput)
+                    tmxRes = tmyRes = factor;
+                else
+                {
+                    tmxRes = Math.Round(tmxRes / factor);
+                    tmyRes = Math.Round(tmyRes / factor);
+                }
             }
             // With divideOutput the value is written as "/n", so n is a reduction factor rather
             // than a size in pixels.
@@ -234,11 +238,11 @@ namespace DravoVan.Integrator.RadianceInterface
         }
 
         /// <summary>
-        /// This version always builds the Windows path with ".exe", whatever the platform.
+        /// This version checks the path for this command's name on the current platform.
         /// </summary>
         public bool CommandFileExists()
         {
-            return System.IO.File.Exists(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ProgramFiles), "Radiance", "bin", CommandName + ".exe"));
+            return CommandFileExists(CommandName);
         }
         public override string ToString()
         {
