@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using DrasaVan.DataAccessLayer.Framework;
 using DrasaVan.DataAccessLayer.Framework.Materials;
@@ -42,7 +43,7 @@ namespace DravoVan.Integrator.RadianceInterface
                 // later, so a brightdata entry must come before the lights it affects.
                 Light_DataFilename = lines[++token].Trim().Split(' ')[2];
                 ++token;
-                lightMultiplier = double.Parse(lines[++token].Trim().Split(' ')[1]);
+                lightMultiplier = double.Parse(lines[++token].Trim().Split(' ')[1], CultureInfo.InvariantCulture);
             }else if (words[1] =="light"){ //light
                 token += 2;
                 var material_name=words[2];
