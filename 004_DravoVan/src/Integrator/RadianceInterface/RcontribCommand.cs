@@ -66,7 +66,7 @@ namespace DravoVan.Integrator.RadianceInterface
             _ad = iterations;
 
             //-lw  minimum lower weight limit
-            Parameters["-lw"] = weightLimit.ToString();
+            Parameters["-lw"] = weightLimit.ToString(System.Globalization.CultureInfo.InvariantCulture);
             _lw = weightLimit;
 
             
