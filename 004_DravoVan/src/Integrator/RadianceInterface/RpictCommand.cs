@@ -87,11 +87,11 @@ namespace DravoVan.Integrator.RadianceInterface
             }
 
             // -av is written only above 1E-4, so 0 leaves the tool default. The single value is
-            // repeated three times with two decimals, e.g. 0.5 gives 0.50,0.50,0.50.
+            // repeated three times with two decimals, e.g. 0.5 gives 0.50 0.50 0.50.
             if (av > 1E-4)
             {
                 _av = av;
-                Parameters["-av"] = string.Format("{0:F2},{0:F2},{0:F2}", av);
+                Parameters["-av"] = string.Format("{0:F2} {0:F2} {0:F2}", av);
             }
 
             Parameters["-x"] = width.ToString();
