@@ -1,3 +1,4 @@
+using System.Globalization;
 using BridaNex;
 using DrasaVan.DataAccessLayer.Framework.Cameras;
 
@@ -31,7 +32,7 @@ namespace DravoVan.Integrator.RadianceInterface
                 // A perspective camera maps to -vtv. Every other camera type maps to -vta.
                 var projStr = camera.CameraType == Helper.CameraType.Perspective ? "v" : "a";
                 Parameters["nokey#cam"] =
-                                    string.Format("-vt{0} -vp {1} -vd {2} -vu 0 0 1 -vh {3:F4} -vv {4:F4} -vs 0 -vl 0",
+                                    string.Format(CultureInfo.InvariantCulture, "-vt{0} -vp {1} -vd {2} -vu 0 0 1 -vh {3:F4} -vv {4:F4} -vs 0 -vl 0",
                                     projStr,
                                     camera.Position.ToString(),
                                     camera.Forward.ToString(),
@@ -39,11 +40,11 @@ namespace DravoVan.Integrator.RadianceInterface
                                     camera.VerticalFoV);
             }
 
-            Parameters["-ps"] = ps.ToString();
+            Parameters["-ps"] = ps.ToString(CultureInfo.InvariantCulture);
             this._ps = ps;
-            Parameters["-pt"] = pt.ToString();
+            Parameters["-pt"] = pt.ToString(CultureInfo.InvariantCulture);
             this._pt = pt;
-            Parameters["-pj"] = pj.ToString();
+            Parameters["-pj"] = pj.ToString(CultureInfo.InvariantCulture);
             this._pj = pj;
 
             this.Output = output;
