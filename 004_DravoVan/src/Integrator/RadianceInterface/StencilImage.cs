@@ -116,7 +116,8 @@ namespace DravoVan.Integrator.RadianceInterface
                         }
                     }
                     adf *= dfMultiplier;
-                    adf /= count;
+                    if (count > 0)
+                        adf /= count;
                 }
                 File.Delete(dfPath);
             }
@@ -148,7 +149,10 @@ namespace DravoVan.Integrator.RadianceInterface
                 var oconv = (OconvCommand)CommandsOptions["oconv"];
                 // The ambient file sits beside the asset and shares its name, with the extension
                 // swapped.
-                File.Delete(ModelInfo.AssetFilePath.Replace(ModelInfo.AssetExtentsion, "amb"));
+                var assetPath = ModelInfo.AssetFilePath;
+                var extIndex = assetPath.LastIndexOf(ModelInfo.AssetExtentsion, StringComparison.Ordinal);
+                if (extIndex >= 0)
+                    File.Delete(assetPath.Remove(extIndex, ModelInfo.AssetExtentsion.Length).Insert(extIndex, "amb"));
                 File.Delete(Path.Combine(ModelInfo.BriroliaDir, oconv.Output));
                 File.Delete(Path.Combine(ModelInfo.BriroliaDir, oconv.Objectsfilename));
             }
