@@ -165,7 +165,7 @@ namespace DravoVan.Integrator
                 // bounces.
                 if (this.ShadingMode == (BridaNex.Helper.ShadingMode)BridaNex.Helper.ShadingMode.Simple && sect.Material.BSDFType == (BridaNex.Helper.BSDFTypes.Reflection | BridaNex.Helper.BSDFTypes.Diffuse))
                 {
-                    currentLuminance += GetSimpleShading(sect);
+                    currentLuminance += GetSimpleShading(sect) * currentFactor;
                     return currentLuminance;
                 }
 
@@ -209,12 +209,12 @@ namespace DravoVan.Integrator
                 /// New Rho equation part of an incoming ray
                 currentFactor *= radiance * (cosine / pdf);
 
-                // Glossy bounces are treated like specular ones: they do not add to bounces and
-                // they let emission be added on the next hit.
+                // Glossy bounces are treated like specular ones in that they let emission be
+                // added on the next hit, but they still add to bounces.
                 lastSpecular = ((int)flags & (int)BridaNex.Helper.BSDFTypes.Specular) != 0 || ((int)flags & (int)BridaNex.Helper.BSDFTypes.Glossy) != 0;
 
                 // Only non-specular bounces count towards the path length
-                if (!lastSpecular)
+                if (((int)flags & (int)BridaNex.Helper.BSDFTypes.Specular) == 0)
                     bounces++;
 
                 // The ray only goes past the path length on specular surfaces.
@@ -338,10 +338,9 @@ namespace DravoVan.Integrator
 
                 // accumulation of luminance through transparent objects
                 DrasaVan.DataAccessLayer.Framework.LightVector lightAccum = sect.Material.Brdf(sect, lightDir);
-                // If the surface BRDF toward the light is zero, Zero is returned at once and any
-                // samples already summed are dropped.
+                // A zero surface BRDF toward the light skips that sample only.
                 if (lightAccum.IsZero())
-                    return DrasaVan.DataAccessLayer.Framework.LightVector.Zero;
+                    continue;
 
                 // Whether the light passes through windows or transparent object, shadow darkness, criteria
                 while (!visible && (tempsect.Material.BSDFType.HasFlag(BridaNex.Helper.BSDFTypes.Transparent) ||
@@ -491,10 +490,9 @@ namespace DravoVan.Integrator
 
                     // accumulation of luminance through transparent objects
                     DrasaVan.DataAccessLayer.Framework.LightVector lightAccum = sect.Material.Brdf(sect, lightDir);
-                    // A zero BRDF toward any one sun drops the whole result, including the suns
-                    // already summed.
+                    // A zero BRDF toward one sun skips that sample only.
                     if (lightAccum.IsZero())
-                        return DrasaVan.DataAccessLayer.Framework.LightVector.Zero;
+                        continue;
 
                     // Whether the light passes through windows or transparent object, shadow darkness, criteria
                     while (!visible && (tempsect.Material.BSDFType.HasFlag(BridaNex.Helper.BSDFTypes.Transparent) ||
