@@ -179,7 +179,8 @@ namespace DravoVan.Integrator
         {
             Parallel.For(0, ImageFilm.Height, y =>
             {
-                var r = new Random(rand.Next());
+                Random r;
+                lock (rand) r = new Random(rand.Next());
                 for (int x = 0; x < ImageFilm.Width; x++)
                 {
                     Render(x, y, r);
