@@ -140,6 +140,8 @@ namespace DravoVan
 
 			var azi_  = Helper.ToDegree(azi);
 			var height= 90.0 / (Subdivision * 7.0 + 0.5);
+			if (-alt > 0.0)
+				return -1;
 			var rows  = Math.Floor(alt / height); // which row does this vector belong to alti data / height diff
 			// Example: 30 patches in a row give a width of 12 degrees.
 			var terms = 360 / rnaz(rows);//terms is 360 divided by how many patches per current row

@@ -19,6 +19,8 @@ namespace DravoVan.Tests
             for (int p = 1; p <= last; p++)
                 Assert.Equal(p, sky.GetPatchNo(sky.GetDirection(p, 0.5, 0.5)));
             Assert.Equal(last, sky.GetPatchNo(new LightVector(0, 0, 1)));
+            // A direction below the horizon has no sky patch.
+            Assert.Equal(-1, sky.GetPatchNo(new LightVector(0, 1, -0.5)));
             Assert.Equal(145, sky.GetTregSkyPatchNo(new LightVector(0, 0, 1)));
             Assert.Equal(1, sky.GetTregSkyPatchNo(new LightVector(0, 1, 0.01)));
         }
