@@ -56,8 +56,11 @@ namespace MibeRen
 
 					foreach(string folder in folders)
 					{
+						// the plugin folder under Program Files keeps its default permissions
+						if (folder == folders[1])
+							continue;
             // chaning permission for Everyone:
-						ChangePermissionRecursive(folder, @"EVERYONE" , logger);
+						ChangePermissionRecursive(folder, new SecurityIdentifier(WellKnownSidType.WorldSid, null).Translate(typeof(NTAccount)).Value, logger);
 					}
 
 					logger.WriteLine(DateTime.Now.ToString() + ": commit has finished..");

@@ -24,7 +24,8 @@ public class PostInstallerTests
         Assert.Contains("about to commit..", log);
         Assert.Contains("commited..", log);
         Assert.Contains("changing permission for: " + folder, log);
-        Assert.Contains("changing permission for: " + Path.Combine("Autodesk", "ApplicationPlugins", "Brirolia.bundle"), log);
+        // The plugin folder under Program Files keeps its default permissions.
+        Assert.DoesNotContain("changing permission for: " + Path.Combine("Autodesk", "ApplicationPlugins", "Brirolia.bundle"), log);
         Assert.Contains("commit has finished..", log);
     }
 }
