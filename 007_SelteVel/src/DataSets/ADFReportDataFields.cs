@@ -470,6 +470,8 @@ namespace SelteVel.DataSets
             room = r;
             adfRD = rd;
             RowIndex = rowIndex;
+            if (null != rd)
+                adfMethod = rd.AdfCalculationMethod;
         }
 
         /// <summary>
