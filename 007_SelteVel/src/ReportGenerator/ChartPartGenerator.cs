@@ -167,15 +167,15 @@ namespace SelteVel.ReportGenerator
             // Every slice shows its legend key, value and percentage, with each item on its own
             // line.
             var dataLabels1 = new DataLabels(
+                new DataLabelPosition() { Val = DataLabelPositionValues.InsideEnd },
                 new ShowLegendKey() { Val = true },
                 new ShowValue() { Val = true },
-                new ShowPercent() { Val = true },
                 new ShowCategoryName() { Val = false },
                 new ShowSeriesName() { Val = false },
+                new ShowPercent() { Val = true },
                 new ShowBubbleSize() { Val = false },
-                new ShowLeaderLines() { Val = false },
-                new DataLabelPosition() { Val = DataLabelPositionValues.InsideEnd },
-                new Separator(Environment.NewLine));
+                new Separator(Environment.NewLine),
+                new ShowLeaderLines() { Val = false });
             // An angle of 0 starts the first slice at the top of the pie.
             var firstSliceAngle1 = new FirstSliceAngle() { Val = (UInt16Value)(ushort)0 };
 
