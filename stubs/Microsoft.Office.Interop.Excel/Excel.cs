@@ -79,6 +79,7 @@ namespace Microsoft.Office.Interop.Excel
         object PageBreak { get; set; }
         Borders Borders { get; }
         Style Style { get; set; }
+        Font Font { get; }
         object Copy(object Destination = null);
         object PasteSpecial(XlPasteType Paste = XlPasteType.xlPasteAll, XlPasteSpecialOperation Operation = XlPasteSpecialOperation.xlPasteSpecialOperationNone,
             object SkipBlanks = null, object Transpose = null);

@@ -44,6 +44,7 @@ namespace SelteVel.ReportGenerator
                     CloseExcel();
                 }
                 catch { }
+                throw;
             }
         }
         public override void OpenReport(string TemplatePath, string ReportPath)
@@ -742,18 +743,13 @@ namespace SelteVel.ReportGenerator
                 if (getValueArrayF[1, 1] != null)
                     baseItem = getValueArrayF[1, 1].ToString();
 
-                for (int row = 1; row < getValueArrayF.GetLength(0); row++)
+                for (int row = 1; row <= getValueArrayF.GetLength(0); row++)
                 {
-                    for (int col = 1; col < getValueArrayF.GetLength(1); col++)
+                    if (getValueArrayF[row, 1] != null && getValueArrayF[row, 1].ToString() != baseItem)
                     {
-                        if (getValueArrayF[row, col] != null && getValueArrayF[row, col].ToString() != baseItem)
-                        {
-                            isAllReadyMergedF = false;
-                            break;
-                        }
-                    }
-                    if (!isAllReadyMergedF)
+                        isAllReadyMergedF = false;
                         break;
+                    }
                 }
             }
 
@@ -886,10 +882,10 @@ namespace SelteVel.ReportGenerator
         public override void SetCellsFont(string startCell, string endCell, string font, int size, bool bold, bool italic, string hexFontColor, string hexForeColor)
         {
             _excel::Range objFont = objSheet.Range[startCell, endCell];
-            objFont.Style.Font.Name = font;
-            objFont.Style.Font.Size = size;
-            objFont.Style.Font.Bold = bold;
-            objFont.Style.Font.Italic = italic;
+            objFont.Font.Name = font;
+            objFont.Font.Size = size;
+            objFont.Font.Bold = bold;
+            objFont.Font.Italic = italic;
         }
 
         public override void CopyRangeFromTo(string fromStartCell, string fromEndCell, string toStartCell)
