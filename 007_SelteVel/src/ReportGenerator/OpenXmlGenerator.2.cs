@@ -47,7 +47,7 @@ namespace SelteVel.ReportGenerator
             columns = new List<string>();
             foreach (object[,] ca in allCellsValues)
             {
-                columns.Add(ca[0, 0].ToString());
+                columns.Add(ca[0, 0]?.ToString() ?? "");
             }
 
             string lastCell = cellVals[0, 0].ToString();
@@ -150,7 +150,7 @@ namespace SelteVel.ReportGenerator
             columns = new List<string>();
             foreach (object[,] ca in allCellsValues)
             {
-                columns.Add(ca[0, 0].ToString());
+                columns.Add(ca[0, 0]?.ToString() ?? "");
             }
 
 
@@ -252,7 +252,7 @@ namespace SelteVel.ReportGenerator
                     // mrgCounts is the number of rows after the run start that repeat its value.
                     // For example, values A,A,A starting at row 3 give mrgCounts 2, so rows 3 to 5
                     // are merged.
-                    endRowIndx = mrgCounts > 0 ? startRowIndx + mrgCounts : startRowIndx + 1;
+                    endRowIndx = mrgCounts > 0 ? startRowIndx + mrgCounts : startRowIndx;
                     if (mrgCounts > 0)
                     {
                         endRowIndx = startRowIndx + mrgCounts;
@@ -272,7 +272,7 @@ namespace SelteVel.ReportGenerator
             // changes.
             if (mrgCounts > 0)
             {
-                Merge(startColName + startRowIndx.ToString(), startColName + (endRowIndx + mrgCounts + 1).ToString());
+                Merge(startColName + startRowIndx.ToString(), startColName + (startRowIndx + mrgCounts).ToString());
             }
         }
 
