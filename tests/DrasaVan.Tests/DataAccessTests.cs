@@ -71,6 +71,15 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void RoughGlass_KeepsItsIndexThroughTheGridFile()
+        {
+            // A grid file holds the mesh materials; a rough glass loaded from it weighs its layers by its own index.
+            var back = ProtoBufHelper.DeSerialize<Material>(ProtoBufHelper.Serialize(new Dielectric(new LightVector(0.9), LightVector.One, 1.5, 0.2)));
+            Assert.Equal(1.5, ((MicrofacetReflection)back.Materials[0]).rindex2);
+            Assert.Equal(1.5, ((MicrofacetTransmission)back.Materials[1]).rindex2);
+        }
+
+        [Fact]
         public void DataLayerFactory_FindsTheHostDataAccessClasses()
         {
             // A stand-in BrameRoDataAccess assembly declaring the names the AutoCAD DAL declares,

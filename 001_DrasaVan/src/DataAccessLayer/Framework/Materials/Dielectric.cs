@@ -37,6 +37,19 @@ namespace DrasaVan.DataAccessLayer.Framework.Materials
                 Materials = new Material[] { new FresnelSpecular(reflectance, transmittance, eta) };
         }
 
+        /// <summary>
+        /// The microfacet layers do not store their index, so it is set again from Eta on load.
+        /// </summary>
+        [ProtoAfterDeserialization]
+        void RestoreLayerEta()
+        {
+            foreach (var m in Materials ?? new Material[0])
+            {
+                if (m is MicrofacetReflection r) r.rindex2 = Eta;
+                if (m is MicrofacetTransmission t) t.rindex2 = Eta;
+            }
+        }
+
         public override bool IsDelta()
         {
             return Roughness <= 0;
