@@ -60,9 +60,9 @@ namespace DrasaVan.BusinessLayer.Calculation
 				catch (Exception e)
 				{
                     Console.WriteLine("Error on loading calculation date time: " + e.Message);
-					// A missing or unset period is logged and Init returns with no sun dots
-					// instead of failing the run.
-					return;
+					// A missing or unset period is logged and fails the run, as it would
+					// otherwise go on with no sun dots.
+					throw;
 				}
 
 				var useApsh = ProjectDetails.Instance.ApshWeatherData;
