@@ -121,6 +121,7 @@ namespace DrasaVan.BusinessLayer
             OnReportStarted(ReportArgs);
             if (this.roomDal == null)
             {
+                OnReportCreated(null);
                 return new List<Room>();
             }
             List<Room> rooms = this.roomDal.SelectAll();
