@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Windows.Forms;
 using Autodesk.AutoCAD.ApplicationServices;
@@ -84,9 +85,9 @@ namespace Converter
                 // Expects exactly "X,Y,Z" on the first line, the same format written below. Fewer
                 // than three parts throws and reaches the caller's catch.
                 var txt = coordstring[0].Split(',');
-                offset.X = Convert.ToDouble(txt[0]);
-                offset.Y = Convert.ToDouble(txt[1]);
-                offset.Z = Convert.ToDouble(txt[2]);
+                offset.X = Convert.ToDouble(txt[0], CultureInfo.InvariantCulture);
+                offset.Y = Convert.ToDouble(txt[1], CultureInfo.InvariantCulture);
+                offset.Z = Convert.ToDouble(txt[2], CultureInfo.InvariantCulture);
             }
             else
             {
@@ -101,7 +102,7 @@ namespace Converter
                 offset.Z = max.Z;
 
                 var correctedOffSetFile = File.CreateText(coordfile);
-                correctedOffSetFile.Write(string.Format("{0},{1},{2}", offset.X, offset.Y, offset.Z));
+                correctedOffSetFile.Write(string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", offset.X, offset.Y, offset.Z));
                 correctedOffSetFile.Close();
 
             }
