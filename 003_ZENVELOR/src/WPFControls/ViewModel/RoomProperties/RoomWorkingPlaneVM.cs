@@ -89,7 +89,7 @@ namespace ZENVELOR.WPFControls.ViewModel.RoomProperties
             }
 
             // The indexer throws KeyNotFoundException if either room lacks the key. This path
-            // assumes all three heights are present.
+            // assumes the ROL and DD heights are present; a missing View height is taken as 1.2.
             if (!currentRoom.WorkingPlaneHeights[CalculationType.ROL].IsEqual(referenceRoom.WorkingPlaneHeights[CalculationType.ROL]))
             {
                 ROLWPH = "*VARIES*";
@@ -98,7 +98,7 @@ namespace ZENVELOR.WPFControls.ViewModel.RoomProperties
             {
                 DDWPH = "*VARIES*";
             }
-            if (!currentRoom.WorkingPlaneHeights[CalculationType.View].IsEqual(referenceRoom.WorkingPlaneHeights[CalculationType.View]))
+            if (!(currentRoom.WorkingPlaneHeights.ContainsKey(CalculationType.View) ? currentRoom.WorkingPlaneHeights[CalculationType.View] : 1.2).IsEqual(referenceRoom.WorkingPlaneHeights.ContainsKey(CalculationType.View) ? referenceRoom.WorkingPlaneHeights[CalculationType.View] : 1.2))
             {
                 ViewWPH = "*VARIES*";
             }
