@@ -139,7 +139,7 @@ namespace DrasaVan.BusinessLayer.Settings
             }
             catch (Exception ex)
             {
-                Helper.Logger.Log("Legend Settings Update Error: {0}, /nSource: {1}", ex.Message, ex.Source);
+                Helper.Logger.Log("Legend Settings Update Error: {0}, \nSource: {1}", ex.Message, ex.Source);
             }
         }
 

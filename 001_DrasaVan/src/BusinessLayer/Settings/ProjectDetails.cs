@@ -824,7 +824,7 @@ namespace DrasaVan.BusinessLayer.Settings
             }
             catch(Exception ex)
             {
-                Helper.Logger.Log("Project Settings Load Error: {0}, /nSource: {1}", ex.Message, ex.Source);
+                Helper.Logger.Log("Project Settings Load Error: {0}, \nSource: {1}", ex.Message, ex.Source);
                 instance = GetInstance();
             }
         }        
@@ -894,7 +894,7 @@ namespace DrasaVan.BusinessLayer.Settings
             }
             catch (Exception ex)
             {
-                Helper.Logger.Log("Project Settings Update Error: {0}, /nSource: {1}", ex.Message, ex.Source);
+                Helper.Logger.Log("Project Settings Update Error: {0}, \nSource: {1}", ex.Message, ex.Source);
             }
         }
 

@@ -257,7 +257,7 @@ namespace DrasaVan.BusinessLayer.Settings
             catch (Exception ex)
             {
                 // Errors are logged and not rethrown.
-                Helper.Logger.Log("Settings Update Error: {0}, /nSource: {1}", ex.Message, ex.Source);
+                Helper.Logger.Log("Settings Update Error: {0}, \nSource: {1}", ex.Message, ex.Source);
             }
         }
 
