@@ -576,9 +576,12 @@ namespace ZENVELOR.CommonForms.View
                 // The sender is the list of rooms the view model removed, such as unregistered
                 // rooms; any other sender leaves tmpRooms as it is.
                 foreach (Room room in rooms)
+                {
                     tmpRooms.Remove(room);
+                    filteredRooms.Remove(room);
+                }
 
-                roomGrid.ItemsSource = tmpRooms;
+                roomGrid.ItemsSource = filteredRooms;
             }
             if (tmpWindows != null)
             {
@@ -739,6 +742,7 @@ namespace ZENVELOR.CommonForms.View
             }
             _filtersView.InvokeFilter += FilterData;
             _filtersView.ShowDialog();
+            _filtersView.Dispose();
         }
 
         private void SetTempFilter(List<FilterInfo> selectedFilters)
