@@ -161,8 +161,11 @@ namespace ZENVELOR.Client
             {
                 if (CancellationToken.IsCancellationRequested)
                 {
-                    imageDetails.Iterations = i - 1;
-                    SaveImage(integrator.ImageFilm, imageDetails);
+                    if (i > 1)
+                    {
+                        imageDetails.Iterations = i - 1;
+                        SaveImage(integrator.ImageFilm, imageDetails);
+                    }
                     CancellationToken.ThrowIfCancellationRequested();
                 }
                 if (logIterations)
