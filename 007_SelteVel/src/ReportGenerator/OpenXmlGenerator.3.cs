@@ -353,8 +353,12 @@ namespace SelteVel.ReportGenerator
                                     bold = true;
                                 }
                             }
-                            if(font.Italic != null && font.Italic.Val != null) {
-                                italic = font.Italic.Val.Value;
+                            if(font.Italic != null) {
+                                if(font.Italic.Val != null) {
+                                    italic = font.Italic.Val.Value;
+                                } else {
+                                    italic = true;
+                                }
                             }
 
                             // An existing matching font is reused. A new one is added only when
