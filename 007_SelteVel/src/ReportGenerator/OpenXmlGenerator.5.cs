@@ -41,10 +41,15 @@ namespace SelteVel.ReportGenerator
                 // another package makes a copy of it and its child parts. The second AddPart then
                 // copies that copy back into this workbook as a new, separate part, so the source
                 // sheet stays unchanged.
-                WorkbookPart tempWorkbookPart = SpreadsheetDocument.Create(new MemoryStream(), SpreadsheetDocumentType.Workbook).AddWorkbookPart();
-                WorksheetPart tempWorksheetPart = tempWorkbookPart.AddPart(sourceSheetPart);
+                WorksheetPart clonedSheetPart;
+                using (MemoryStream tempStream = new MemoryStream())
+                using (SpreadsheetDocument tempDocument = SpreadsheetDocument.Create(tempStream, SpreadsheetDocumentType.Workbook))
+                {
+                    WorkbookPart tempWorkbookPart = tempDocument.AddWorkbookPart();
+                    WorksheetPart tempWorksheetPart = tempWorkbookPart.AddPart(sourceSheetPart);
 
-                WorksheetPart clonedSheetPart = wbPart.AddPart(tempWorksheetPart);
+                    clonedSheetPart = wbPart.AddPart(tempWorksheetPart);
+                }
 
                 // The new sheet's Id is the relationship id of the cloned part. Without it the
                 // workbook cannot find the sheet's content.
@@ -239,6 +244,7 @@ namespace SelteVel.ReportGenerator
             // position.
             var cellFormat = (CellFormat)wbsPart.Stylesheet.CellFormats.ChildElements[(int)styleIdx];
             var patternFill = ((Fill)wbsPart.Stylesheet.Fills.ChildElements[(int)cellFormat.FillId.Value]).PatternFill;
+            if (patternFill == null || patternFill.ForegroundColor == null) return ret;
             var foregroundColor = patternFill.ForegroundColor;
             if (foregroundColor.Theme != null)
             {
@@ -555,7 +561,7 @@ namespace SelteVel.ReportGenerator
                             // Outline rows are turned into positions in the row buffer. Rows past
                             // the buffered data are skipped. For example, with startRowIndex 5,
                             // sheet row 7 is buffer entry 2.
-                            if (rowIndex - startRowIndex < allDataRows.Count)
+                            if (rowIndex >= startRowIndex && rowIndex - startRowIndex < allDataRows.Count)
                             {
                                 var cellsToOutline = allDataRows[rowIndex - startRowIndex].Cells.Where(c => c.Index >= firstColToOutline && c.Index <= lastColToOutline).ToList();
                                 if (cellsToOutline.HasNoElement()) continue;
