@@ -52,14 +52,29 @@ namespace SelteVel.ReportGenerator
                 {
 
                     Column col = new Column { Min = (uint)indx, Max = (uint)indx, Width = 0, Hidden = true, CustomWidth = true };
-                    cols.Append(col);
+                    Column cover = cols.Elements<Column>().FirstOrDefault(c => c.Min.Value < indx && indx <= c.Max.Value);
+                    if (cover != null)
+                    {
+                        if (indx < cover.Max.Value)
+                        {
+                            Column rest = (Column)cover.CloneNode(true);
+                            rest.Min = (uint)(indx + 1);
+                            cols.InsertAfter(rest, cover);
+                        }
+                        cover.Max = (uint)(indx - 1);
+                        cols.InsertAfter(col, cover);
+                    }
+                    else
+                    {
+                        cols.Append(col);
+                    }
                 }
 
                 if (createCols)
                 {
-                    // The schema requires cols to follow sheetFormatPr. The new Columns element is
+                    // The schema requires cols to come directly before sheetData. The new Columns element is
                     // attached only here, after it has children.
-                    currentWkSheet.InsertAfter(cols, currentWkSheet.SheetFormatProperties);
+                    currentWkSheet.InsertBefore(cols, currentWkSheet.GetFirstChild<SheetData>());
                 }
             }
 
@@ -88,12 +103,15 @@ namespace SelteVel.ReportGenerator
 
                         foreach (int colIndx in newColumnsToHide)
                         {
-                            if (0 <= colIndx && colIndx <= colCount)
+                            if (0 < colIndx)
                             {
-                                // colIndx is 1-based. Cells are found by their position among the
-                                // row's cell elements, not by cell reference. For example, column
-                                // 3 is the third cell element.
-                                cells.ElementAt(colIndx - 1).Remove();
+                                // colIndx is 1-based. Cells are found by the column of their cell
+                                // reference. For example, column 3 is the cell in column C.
+                                Cell cell = cells.FirstOrDefault(c => c.CellReference != null && CellPosition(c.CellReference.Value)[0] == colIndx);
+                                if (cell != null)
+                                {
+                                    cell.Remove();
+                                }
                             }
                         }
                     }
@@ -169,7 +187,8 @@ namespace SelteVel.ReportGenerator
             cond.Append(rule);
 
             // Schema order puts conditionalFormatting before printOptions, pageMargins and
-            // pageSetup, so the block is inserted before the first of these that exists.
+            // pageSetup, so the block is inserted before the first of these that exists, or else
+            // after the last element that precedes it in schema order.
             PrintOptions printOpts = currentWkSheet.GetFirstChild<PrintOptions>();
             if (printOpts != null)
             {
@@ -189,6 +208,11 @@ namespace SelteVel.ReportGenerator
                     {
                         currentWkSheet.InsertBefore(cond, pageSetup);
                     }
+                    else
+                    {
+                        OpenXmlElement anchor = currentWkSheet.ChildElements.LastOrDefault(e => e is SheetData || e is SheetCalculationProperties || e is SheetProtection || e is ProtectedRanges || e is Scenarios || e is AutoFilter || e is SortState || e is DataConsolidate || e is CustomSheetViews || e is MergeCells || e is PhoneticProperties || e is ConditionalFormatting);
+                        currentWkSheet.InsertAfter(cond, anchor);
+                    }
                 }
             }
 
@@ -197,9 +221,9 @@ namespace SelteVel.ReportGenerator
 
         public override void SetPagePrintTitles(int startRowIndex, int endRowIndex)
         {
-            // LocalSheetId is zero-based and is derived from SheetId. For example, SheetId 3 gives
-            // 2.
-            uint localSheetId = currentSheet.SheetId - 1;
+            // LocalSheetId is the zero-based position of the sheet in the workbook's sheet list.
+            // For example, the third sheet gives 2.
+            uint localSheetId = (uint)wbPart.Workbook.Sheets.Elements<Sheet>().TakeWhile(s => s.Id.Value != currentSheet.Id.Value).Count();
             DefinedName definedName = new DefinedName
             {
                 Name = "_xlnm.Print_Titles",
@@ -385,16 +409,32 @@ namespace SelteVel.ReportGenerator
                 return false;
             }
 
+            int[] pos = CellPosition(cellRef);
             foreach (OpenXmlElement ele in mergeCells.ChildElements.ToList())
             {
-                // The match is by text: the cell reference only has to appear within the merge
-                // range's reference string.
-                if (((MergeCell)ele).Reference.ToString().Contains(cellRef))
+                // The cell counts as merged when its column and row lie within the merge range.
+                string[] ends = ((MergeCell)ele).Reference.Value.Split(':');
+                int[] first = CellPosition(ends[0]);
+                int[] last = CellPosition(ends[ends.Length - 1]);
+                if (first[0] <= pos[0] && pos[0] <= last[0] && first[1] <= pos[1] && pos[1] <= last[1])
                 {
                     return true;
                 }
             }
             return false;
+        }
+
+        private static int[] CellPosition(string cellRef)
+        {
+            // Returns the 1-based column and row of a reference such as "C12" as { 3, 12 }.
+            int col = 0;
+            int row = 0;
+            foreach (char ch in cellRef.ToUpperInvariant())
+            {
+                if (ch >= 'A' && ch <= 'Z') { col = col * 26 + (ch - 'A' + 1); }
+                else if (ch >= '0' && ch <= '9') { row = row * 10 + (ch - '0'); }
+            }
+            return new[] { col, row };
         }
 
         private object GetCellValue(string cellRef)
