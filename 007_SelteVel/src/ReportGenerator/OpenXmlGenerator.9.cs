@@ -29,9 +29,9 @@ namespace SelteVel.ReportGenerator
         {
             FolderLocationPath = folderLocationPath;
             FileNameWithoutExtension = fileNameWithoutExtension;
-            // The saved name is built from FileNumber and never from fileNameWithoutExtension,
-            // e.g. FileNumber 3 gives "Report3.xlsx".
-            FileNameWithExtension = "Report" + FileNumber.ToString() + ".xlsx";
+            // The saved name is built from fileNameWithoutExtension,
+            // e.g. "Sales" gives "Sales.xlsx".
+            FileNameWithExtension = fileNameWithoutExtension + ".xlsx";
             WorkbookRelId = workbookRelId;
 
             // Registered before any other font so it comes first in the font list; passing false
