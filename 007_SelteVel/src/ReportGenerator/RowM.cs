@@ -14,7 +14,8 @@ namespace SelteVel.ReportGenerator
 
         /// <summary>
         /// Maps a column's ColumnName to its position in Cells. It is built only by the constructor
-        /// that takes a list of cells; otherwise GetCell always returns null.
+        /// that takes a list of cells, and carried over by the copy constructor; otherwise GetCell
+        /// always returns null.
         /// </summary>
         private Dictionary<int, int> columnIndex_CellIndex;
 
@@ -59,14 +60,21 @@ namespace SelteVel.ReportGenerator
         // deep copy constructor
         public RowM(RowM row)
         {
-            // For a null or empty source, Cells stays null rather than becoming an empty list, and
-            // IsSubtotal is not copied.
+            // For a null or empty source, Cells stays null rather than becoming an empty list.
             if (row != null && row.Cells.HasElement())
             {
                 Cells = new List<CellM>();
                 foreach (var c in row.Cells)
                 {
                     Cells.Add(new CellM(c));
+                }
+            }
+            if (row != null)
+            {
+                IsSubtotal = row.IsSubtotal;
+                if (row.columnIndex_CellIndex != null)
+                {
+                    columnIndex_CellIndex = new Dictionary<int, int>(row.columnIndex_CellIndex);
                 }
             }
         }
