@@ -159,7 +159,7 @@ namespace SelteVel.Reports
             // the rounded value in column 124 of the current row is at least 0.1. Otherwise it
             // gives "YES". For example, 0.095 rounds to 0.1 and counts as reaching the tolerance.
             return
-                $"=IF(AND({headerRow[101].Letter}{excelGenerator.CurrentRowIndex + 4}<{passValue},ROUND({headerRow[124].Letter}{excelGenerator.CurrentRowIndex}, 2) >= {tol}),\"NO\",\"YES\")";
+                FormattableString.Invariant($"=IF(AND({headerRow[101].Letter}{excelGenerator.CurrentRowIndex + 4}<{passValue},ROUND({headerRow[124].Letter}{excelGenerator.CurrentRowIndex}, 2) >= {tol}),\"NO\",\"YES\")");
         }
         protected override int GetTotalEfzRowInBuilding(int buildingFirstRow, int buildingRoomCount)
         {
