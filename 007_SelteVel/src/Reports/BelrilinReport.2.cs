@@ -70,17 +70,18 @@ namespace SelteVel.Reports
                 // A building row is emitted on a building change or on the last window. On a
                 // change, the current window belongs to the new building, so it is not counted
                 // here.
-                if (!building.Equals(win.BuildingName) || i == wins.Count - 1)
+                bool newBuilding = !building.Equals(win.BuildingName);
+                if (newBuilding || i == wins.Count - 1)
                 {
                     // On a change, the counted windows fill fromRow to fromRow + counttest - 1;
                     // for example, fromRow 2 with 5 windows gives rows 2 to 6. On the last window,
                     // counttest has not yet been incremented for it, so fromRow + counttest
                     // already covers it; for example, fromRow 2 with 4 earlier windows gives row 6
                     // for the fifth.
-                    int toRow = i == wins.Count - 1 ? fromRow + counttest : fromRow + counttest - 1; //minus one means pick up before this building change.
+                    int toRow = i == wins.Count - 1 && !newBuilding ? fromRow + counttest : fromRow + counttest - 1; //minus one means pick up before this building change.
                     // The last window must be added to its own building before the counts are
                     // taken. The general add after this block would come too late to be counted.
-                    if (i == wins.Count - 1)
+                    if (i == wins.Count - 1 && !newBuilding)
                     {
                         resultwin.Add(win);
                         ++counttest;
@@ -183,6 +184,13 @@ namespace SelteVel.Reports
                     display++;
                     resultroom.Clear();
                     resultwin.Clear();
+                    // A last window that starts a new building is taken again so that it gets
+                    // its own row.
+                    if (newBuilding && i == wins.Count - 1)
+                    {
+                        i--;
+                        continue;
+                    }
                 }
                 // Every window is counted toward the current building. After the final window,
                 // these additions are not read again.
@@ -576,7 +584,7 @@ namespace SelteVel.Reports
                 // The ADF sheet has one row per window, with data from row 2, so the window index
                 // plus 2 is its row.
                 summaryWindows[count, 15] = $"='ADF Existing Calculations'!X{i + 2}";
-                summaryWindows[count, 16] = $"=IF(OR(O{decendrow}=0,O{decendrow}=\"N/A\",N{decendrow}=\"N/A\"),\"N/A\",-(1-(O{decendrow}/N{decendrow})))";
+                summaryWindows[count, 16] = $"=IF(OR(N{decendrow}=0,O{decendrow}=\"N/A\",N{decendrow}=\"N/A\"),\"N/A\",-(1-(O{decendrow}/N{decendrow})))";
 
                 double apshExist = win.SunlightAnnualExisting;
                 double apshprop = win.SunlightAnnualProposed;
