@@ -281,8 +281,8 @@ namespace SelteVel.Reports
                         row[i, 4] = string.Format("=SUM('ADF Existing Calculations'!W{0}:'ADF Existing Calculations'!W{1})", headerIndex, index + i);
                         row[i, 5] = string.Format("=SUM('ADF Proposed Calculations'!W{0}:'ADF Proposed Calculations'!W{1})", headerIndex, index + i);
                         // G is the relative change in ADF. With E = 2 and F = 1.5, G = -0.25. It
-                        // shows "N/A" when the proposed value is 0 or either side is "N/A".
-                        row[i, 6] = string.Format("=IF(OR(F{0}=0,F{0}=\"N/A\",E{0}=\"N/A\"),\"N/A\",-(1-(F{0}/E{0})))", (index + i));
+                        // shows "N/A" when the existing value is 0 or either side is "N/A".
+                        row[i, 6] = string.Format("=IF(OR(E{0}=0,F{0}=\"N/A\",E{0}=\"N/A\"),\"N/A\",-(1-(F{0}/E{0})))", (index + i));
                         // A room passes if its proposed ADF reaches the required value in column X
                         // of the proposed sheet on the same row, or if the drop is no more than 20
                         // percent. With G = -0.25, it fails unless the requirement is met.
@@ -499,6 +499,8 @@ namespace SelteVel.Reports
                             headerCells.Add("N");
 
                             excelGenerator.MergeAndGroupCellsBasedOn(headerCells, string.Format("P{0}", index), string.Format("P{0}", rowIndex2 - (range - k) - 1), "S");
+
+                            headerCells.Clear();
 
                             headerCells.Add("L");
                             headerCells.Add("M");
