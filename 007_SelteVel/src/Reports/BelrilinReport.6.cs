@@ -3,6 +3,7 @@ using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer;
 using DrasaVan.DataAccessLayer.Framework;
+using System;
 using System.Collections.Generic;
 
 namespace SelteVel.Reports
@@ -276,7 +277,7 @@ namespace SelteVel.Reports
                 outputObjectArray[rowSequence, 7] = tableCounter % 2 == 0 ? $"=-(1-(G{currentTableStartsRow + rowSequence}/F{currentTableStartsRow + rowSequence}))" : $"=-(1-(Q{currentTableStartsRow + rowSequence}/P{currentTableStartsRow + rowSequence}))";
 
                 //Result
-                outputObjectArray[rowSequence, 8] = tableCounter % 2 == 0 ? $"=IF(OR(G{currentTableStartsRow + rowSequence}>={calc.Criterion.PassTarget},G{currentTableStartsRow + rowSequence}>=F{currentTableStartsRow + rowSequence}*{calc.Criterion.RatioTarget}),\"Pass\",\"Fail\")" : $"=IF(OR(Q{currentTableStartsRow + rowSequence}>={calc.Criterion.PassTarget},Q{currentTableStartsRow + rowSequence}>=P{currentTableStartsRow + rowSequence}*{calc.Criterion.RatioTarget}),\"Pass\",\"Fail\")";
+                outputObjectArray[rowSequence, 8] = tableCounter % 2 == 0 ? FormattableString.Invariant($"=IF(OR(G{currentTableStartsRow + rowSequence}>={calc.Criterion.PassTarget},G{currentTableStartsRow + rowSequence}>=F{currentTableStartsRow + rowSequence}*{calc.Criterion.RatioTarget}),\"Pass\",\"Fail\")") : FormattableString.Invariant($"=IF(OR(Q{currentTableStartsRow + rowSequence}>={calc.Criterion.PassTarget},Q{currentTableStartsRow + rowSequence}>=P{currentTableStartsRow + rowSequence}*{calc.Criterion.RatioTarget}),\"Pass\",\"Fail\")");
 
                 //Add Falls Breaks Style
 
