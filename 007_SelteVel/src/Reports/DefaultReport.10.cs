@@ -302,7 +302,7 @@ namespace SelteVel.Reports
                 this.excelGenerator.CreateRows(outRows, string.Format("{0}{1}", GetLetterFor(startingColumnIndex), startingRowNumber));
                 // The print area ends at the last building row, since this summary has no Total
                 // row.
-                this.excelGenerator.SetPagePrintArea("$A$1", string.Format("${0}${1}", "J", currentRowNumber - 1));
+                this.excelGenerator.SetPagePrintArea("$A$1", string.Format("${0}${1}", "K", currentRowNumber - 1));
             }
         }
     }
