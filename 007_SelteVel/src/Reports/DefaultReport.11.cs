@@ -100,7 +100,7 @@ namespace SelteVel.Reports
                 if (IsHeaderFontChanged)
                 {
                     var startValue = ReportHelper.GetLetterFor(startColumnIndex);
-                    var endValue = ReportHelper.GetLetterFor(startColumnIndex + totalColumns);
+                    var endValue = ReportHelper.GetLetterFor(startColumnIndex + totalColumns - 1);
                     // The header block runs from row 2 down to the row just above the first data
                     // row.
                     excelGenerator.ChangeHeaderFontStyles(startValue + "2", $"{endValue}{startRowIndex - 1}", HeaderFontName, HeaderFontColor, HeaderFillColor);
