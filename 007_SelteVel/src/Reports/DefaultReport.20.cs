@@ -249,7 +249,7 @@ namespace SelteVel.Reports
                 // shared header wording specific to rooms.
                 excelGenerator.SetCellValue("Number of Rooms Tested", "B2");
                 excelGenerator.SetCellValue("Rooms that meet TALDETEC Guidelines", "C2");
-                excelGenerator.SetCellValue("Windows that experience gains beyond the consented baseline", "E2");
+                excelGenerator.SetCellValue("Rooms that experience gains beyond the consented baseline", "E2");
                 excelGenerator.SetCellValue("VSC Rooms", "G2");
                 excelGenerator.SetCellValue("No. of Rooms Experiencing Adverse Impacts", "G3");
 
