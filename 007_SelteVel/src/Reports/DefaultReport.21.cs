@@ -119,7 +119,7 @@ internal partial class DefaultReport : ExcelBase
             if (this.IsHeaderFontChanged)
             {
                 var headerStartCol = ReportHelper.GetLetterFor(colIndex);
-                var headerEndCol = ReportHelper.GetLetterFor(colIndex + numberOfColumns);
+                var headerEndCol = ReportHelper.GetLetterFor(colIndex + numberOfColumns - 1);
                 excelGenerator.ChangeHeaderFontStyles($"{headerStartCol}2", $"{headerEndCol}{startRowIndex - 1}",  this.HeaderFontName, this.HeaderFontColor, this.HeaderFillColor);
             }
 
@@ -253,7 +253,7 @@ internal partial class DefaultReport : ExcelBase
                     excelGenerator.AddDataToColumn(2109, Helper.Round(avgSunAltitude, 2));
                     excelGenerator.AddDataToColumn(2116, glareMinsArr,
                         horizontalAlign: HorizontalStyles.Left);
-                    excelGenerator.AddDataToColumn(2117, glareList.Count, 
+                    excelGenerator.AddDataToColumn(2117, combinedGlareList.Count, 
                         numberFormatId: 1);
                     excelGenerator.AppendCurrentDataRow();
                 }
