@@ -70,8 +70,8 @@ namespace SelteVel.Reports
             {
                 var startColumnLetter = ReportHelper.GetLetterFor(startColumn);
                 // With startColumn 0 and five columns, the header range runs from the letter for 0
-                // to the letter for 5, starting at row 2.
-                var endColumnLetter = ReportHelper.GetLetterFor(startColumn + columnNumber);
+                // to the letter for 4, starting at row 2.
+                var endColumnLetter = ReportHelper.GetLetterFor(startColumn + columnNumber - 1);
                 excelGenerator.ChangeHeaderFontStyles(startColumnLetter + 2, string.Format("{0}{1}", endColumnLetter, rowNumber - 1), HeaderFontName, HeaderFontColor, HeaderFillColor);
             }
 
