@@ -434,7 +434,7 @@ namespace SelteVel.Reports
             // Refers to the row four below the current row. It yields "NO" only when the result is
             // below passValue and proposed minus result exceeds tolValue; any other case,
             // including equality, gives "YES".
-            return $"=IF(AND({headerRow[(int)PdfHeaders47p1.Result].Letter}{excelGenerator.CurrentRowIndex + 4}<{passValue},({headerRow[(int)PdfHeaders47p1.Proposed].Letter}{excelGenerator.CurrentRowIndex + 4}-{headerRow[(int)PdfHeaders47p1.Result].Letter}{excelGenerator.CurrentRowIndex + 4})>{tolValue}),\"NO\",\"YES\")";
+            return FormattableString.Invariant($"=IF(AND({headerRow[(int)PdfHeaders47p1.Result].Letter}{excelGenerator.CurrentRowIndex + 4}<{passValue},({headerRow[(int)PdfHeaders47p1.Proposed].Letter}{excelGenerator.CurrentRowIndex + 4}-{headerRow[(int)PdfHeaders47p1.Result].Letter}{excelGenerator.CurrentRowIndex + 4})>{tolValue}),\"NO\",\"YES\")");
         }
 
         protected virtual void SetFontsForInternalEFZ(Dictionary<int, BridaNex.ColumnInfo> headerRow)
