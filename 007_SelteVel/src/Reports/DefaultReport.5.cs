@@ -7,6 +7,7 @@ using DrasaVan.DataAccessLayer.Framework;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 namespace SelteVel.Reports
 {
@@ -167,19 +168,19 @@ namespace SelteVel.Reports
                         if (useSqFeet)
                         {
                             excelGenerator.AddDataToColumn(124, vertTEFZ, null, CellBorder.None, 2, "", VerticalStyles.None, HorizontalStyles.None);
-                            string metHorzTEFZ = string.Format("={0}{2}* {1}", h[124].Letter, factor, excelGenerator.CurrentRowIndex);
+                            string metHorzTEFZ = string.Format(CultureInfo.InvariantCulture, "={0}{2}* {1}", h[124].Letter, factor, excelGenerator.CurrentRowIndex);
                             excelGenerator.AddDataToColumn(123, metHorzTEFZ, null, CellBorder.None, 2, "", VerticalStyles.None, HorizontalStyles.None);
                             excelGenerator.AddDataToColumn(126, horTEFZ, null, CellBorder.None, 2, "", VerticalStyles.None, HorizontalStyles.None);
-                            string metVertTEFZ = string.Format("={0}{2}* {1}", h[126].Letter, factor, excelGenerator.CurrentRowIndex);
+                            string metVertTEFZ = string.Format(CultureInfo.InvariantCulture, "={0}{2}* {1}", h[126].Letter, factor, excelGenerator.CurrentRowIndex);
                             excelGenerator.AddDataToColumn(125, metVertTEFZ, null, CellBorder.None, 2, "", VerticalStyles.None, HorizontalStyles.None);
                         }
                         else
                         {
                             excelGenerator.AddDataToColumn(123, vertTEFZ, null, CellBorder.None, 2, "", VerticalStyles.None, HorizontalStyles.None);
-                            string metVertTEFZ = string.Format("={0}{2}* {1}", h[123].Letter, factor, excelGenerator.CurrentRowIndex);
+                            string metVertTEFZ = string.Format(CultureInfo.InvariantCulture, "={0}{2}* {1}", h[123].Letter, factor, excelGenerator.CurrentRowIndex);
                             excelGenerator.AddDataToColumn(124, metVertTEFZ, null, CellBorder.None, 2, "", VerticalStyles.None, HorizontalStyles.None);
                             excelGenerator.AddDataToColumn(125, horTEFZ, null, CellBorder.None, 2, "", VerticalStyles.None, HorizontalStyles.None);
-                            string metHorzTEFZ = string.Format("={0}{2}* {1}", h[125].Letter, factor, excelGenerator.CurrentRowIndex);
+                            string metHorzTEFZ = string.Format(CultureInfo.InvariantCulture, "={0}{2}* {1}", h[125].Letter, factor, excelGenerator.CurrentRowIndex);
                             excelGenerator.AddDataToColumn(126, metHorzTEFZ, null, CellBorder.None, 2, "", VerticalStyles.None, HorizontalStyles.None);
                         }
                         string meetsCriteria;
@@ -206,7 +207,7 @@ namespace SelteVel.Reports
                             // the tolerance. For example, with pass value 0.5 and tolerance 0.05,
                             // existing 0.6 and proposed 0.4 give "NO", while existing 0.42 and
                             // proposed 0.4 give "YES".
-                            meetsCriteria = string.Format("=IF(AND({1}{4}<{2},({0}{4}-{1}{4})>{3}),\"NO\",\"YES\")",
+                            meetsCriteria = string.Format(CultureInfo.InvariantCulture, "=IF(AND({1}{4}<{2},({0}{4}-{1}{4})>{3}),\"NO\",\"YES\")",
                                 h[121].Letter, h[122].Letter, passValue, passTolerance, excelGenerator.CurrentRowIndex);
                         }
                         // A room without an existing or a proposed lit area has no verdict (N/A), as the CSV gives it.
