@@ -449,8 +449,8 @@ namespace SelteVel.Reports
         }
 
         /// <summary>
-        /// Same as the EN17037 layout but without the minimum-target columns. Id 1132 reuses the
-        /// caption of 1134 here.
+        /// Same as the EN17037 layout but without the minimum-target columns. Id 1132 keeps the
+        /// required-percentage caption used there.
         /// </summary>
         private void DefineDF_BS_EN17037ColumnHeaders()
         {
@@ -468,7 +468,7 @@ namespace SelteVel.Reports
             headers.Add(new ColumnInfo(++col, 1101, "Area Meeting Req DF"));
             headers.Add(new ColumnInfo(++col, 1134, "% of Area Meeting Req DF"));
             headers.Add(new ColumnInfo(++col, 1120, "ADF Req."));
-            headers.Add(new ColumnInfo(++col, 1132, "% of Area Meeting Req DF"));
+            headers.Add(new ColumnInfo(++col, 1132, "Req % of Effective Area"));
             headers.Add(new ColumnInfo(++col, 1122, "Median Diffuse Horizontal Illuminance "));
             headers.Add(new ColumnInfo(++col, 1104, "Meets Criteria"));
             headers.Add(new ColumnInfo(++col, 1106, "Calculation Date"));
