@@ -245,8 +245,11 @@ namespace SelteVel.Reports
                             excelGenerator.AddDataToColumn(1603, "", null, CellBorder.Left, -1, "", VerticalStyles.None, HorizontalStyles.None);
                             excelGenerator.AppendCurrentDataRow();
 
-                            unitWithinRoomCount++;
-                            unitWithinBuildingCount++;
+                            if (room.Windows.Count > 0)
+                            {
+                                unitWithinRoomCount++;
+                                unitWithinBuildingCount++;
+                            }
                         }
 
                         // Groups with a blank key are written to the sheet but left out of the
