@@ -282,7 +282,7 @@ namespace SelteVel.Reports
                 // above must match the order of allRows exactly.
                 excelGenerator.CreateRows(allRows, $"{GetLetterFor(sectionColumnIndex)}{topRow}");
 
-                excelGenerator.SetPagePrintArea("$A$1", $"${GetLetterFor(numberOfcolumns)}${lastRow}");
+                excelGenerator.SetPagePrintArea("$A$1", $"${GetLetterFor(numberOfcolumns - 1)}${lastRow}");
             }
         }
 
