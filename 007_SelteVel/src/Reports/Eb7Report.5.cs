@@ -368,7 +368,7 @@ namespace SelteVel.Reports
                 excelGenerator.SetConditionalFormatting(CFStylesCharCZ, format, CFDF_Green, CFVlCharCZ);
 
                 excelGenerator.SetProjectInformationTags(TagsToReplaceByValue);
-                excelGenerator.SetPagePrintArea("$A$1", string.Format("$Y${0}", rowIndex - 2));
+                excelGenerator.SetPagePrintArea("$A$1", string.Format("$Z${0}", rowIndex - 2));
             }
         }
     }
