@@ -44,7 +44,7 @@ namespace SelteVel.Reports
             bool CalcRoomSunlights = ReportSettings.Instance.CalcRoomSunlights;
             bool showADFInExSancCalcs = calcTypes[4];
             string format = Settings.Instance.ConfigSection.Calculation.ImageFormat;
-            CalculationResults DDCalc = CalculationResults.GetInstance(CalculationType.DD, Regulations.BR_209_BS_EN, Units.feet.ToString());
+            CalculationResults DDCalc = CalculationResults.GetInstance(CalculationType.DD, Regulations.BR_209_BS_EN, Units.meter.ToString());
             CalculationResults ADFCalc = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BR_209_BS_EN, Units.meter.ToString());
             CalculationResults SunlightCalc = CalculationResults.GetInstance(CalculationType.ASPECT, Regulations.BR_209_BS_EN, Units.meter.ToString());
             CalculationResults DirectSunLightCalc = CalculationResults.GetInstance(CalculationType.DIRECT_SUNLIGHT, Regulations.BR_209_BS_EN, Units.meter.ToString());
