@@ -90,7 +90,7 @@ namespace SelteVel.Reports
                     ReportRow row1 = new ReportRow(numberOfColumns);
 
                     List<ReportCell> cells1 = row1.Cells;
-                    cells1[0].Content = string.Format("=IF('Internal Daylight & Sunlight'!A{0}=\"\", \"\",'Internal Daylight & Sunlight'!A{0})", (adfStartRow + 1));
+                    cells1[0].Content = string.Format("=IF('Internal Daylight & Sunlight'!A{0}=\"\", \"\",'Internal Daylight & Sunlight'!A{0})", adfStartRow);
                     cells1[0].Format.SetFonts("Calibri", 11d, true, false, "FF000000");
                     cells1[0].Format.HorizontalAlign = HorizontalStyles.Left;
 
