@@ -43,12 +43,12 @@ namespace SelteVel.Reports
       var imageFormat = Settings.Instance.ConfigSection.Calculation.ImageFormat;
       var adfCalcMethod = Settings.Instance.ConfigSection.Calculation.ADFCalcMethod;
 
-      // Results are fetched once per calculation type before the loop. Direct-sky results are
-      // requested in feet, and the other types are requested in meters.
+      // Results are fetched once per calculation type before the loop. All types are requested
+      // in meters.
       CalculationResults daylightResults = CalculationResults.GetInstance(CalculationType.Daylight, Regulations.Part2010, "meter");
       CalculationResults sunlightResults = CalculationResults.GetInstance(CalculationType.Sunlight, Regulations.Part2010, "meter");
       CalculationResults sunlightResults2023 = CalculationResults.GetInstance(CalculationType.Sunlight2023, Regulations.Part2010, "meter");
-      CalculationResults dirSkyResults = CalculationResults.GetInstance(CalculationType.DirectSky, Regulations.Part2010, "feet");
+      CalculationResults dirSkyResults = CalculationResults.GetInstance(CalculationType.DirectSky, Regulations.Part2010, "meter");
       CalculationResults adfResults = CalculationResults.GetInstance(CalculationType.ADF, Regulations.Part2010, "meter");
 
       for (int r = 0; r < rooms.Count; r++)
