@@ -495,13 +495,13 @@ namespace SelteVel.Reports
                                              ToArray());
 
                 // When either value is not reported, cells 9 to 18 are filled with "N/A" up to
-                // column S, except cell 15, which gets the window names.
+                // column S, except cell 16, which gets the window names.
                 if (result.Existing < 0 || result.Proposed < 0)
                 {
                     do
                     {
                         var cell = cells[++rooms_cell];
-                        cell.Content = rooms_cell == 15 ? strWindows : "N/A";
+                        cell.Content = rooms_cell == 16 ? strWindows : "N/A";
                     } while (rooms_cell < 18);
                 }
                 else
@@ -613,8 +613,8 @@ namespace SelteVel.Reports
             excelGenerator.SetConditionalFormatting(range, ConditionalFormatValues.Expression, styleCenterGreen, styleCenterGreenStr);
 
             excelGenerator.SetProjectInformationTags(TagsToReplaceByValue);
-            // The print area runs from A1 to column Q of the last written row.
-            excelGenerator.SetPagePrintArea("$A$1", $"${TOTAL_WINDOW_AREA_COLUMN}${rows - 1}");
+            // The print area runs from A1 to column S of the last written row.
+            excelGenerator.SetPagePrintArea("$A$1", $"${GRADING_COLUMN}${rows - 1}");
         }
     }
 }
