@@ -172,7 +172,7 @@ namespace SelteVel.Reports.JSON
 
             if (gridPoints == null)
             {
-                return null;
+                return Tuple.Create(gridPointsList, gridHourResults, gridLuxResults);
             }
 
             for (int i = 0; i < gridPoints.Count; i++)
