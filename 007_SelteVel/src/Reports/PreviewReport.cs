@@ -580,7 +580,7 @@ namespace SelteVel.Reports
                             // a different room. && binds tighter than ||, so the first two tests
                             // form one clause. This relies on windows of one room sitting next to
                             // each other within the floor group.
-                            if (i == winList.Count - 1 && inRoom != null || (inRoom != null && winList[i + 1].Room != null && inRoom.IsUniqueIdNotSameAs(winList[i + 1].Room.UniqueId)))
+                            if (i == winList.Count - 1 && inRoom != null || (inRoom != null && i < winList.Count - 1 && (winList[i + 1].Room == null || inRoom.IsUniqueIdNotSameAs(winList[i + 1].Room.UniqueId))))
                             {
                                 StartCurrentDataRow();
 
@@ -651,15 +651,14 @@ namespace SelteVel.Reports
 
                                 AddDataToColumn((int)column.WindowRefWinterLoss, roomNorthOnly ? "" : roomPSHWResults.PassingCriteria);
 
-                                AddDataToColumn((int)column.WindowsRefLoss, isNorthFacing ? "" : roomPSHResults.PassOrFail == 1 && roomPSHWResults.PassOrFail == 1 ? "YES" : "NO");
+                                AddDataToColumn((int)column.WindowsRefLoss, roomNorthOnly ? "" : roomPSHResults.PassOrFail == 1 && roomPSHWResults.PassOrFail == 1 ? "YES" : "NO");
 
                                 AppendCurrentDataRow();
                             }
-
-
-                            bN++;
-                            fN++;
                         }
+
+                        bN++;
+                        fN++;
                     }
                 }
 
