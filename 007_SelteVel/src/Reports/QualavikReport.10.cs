@@ -261,7 +261,7 @@ namespace SelteVel.Reports
 
                 double rolValue;
                 // When the property type has no entry in the pass values, 0.5 is used.
-                if (!ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out rolValue))
+                if (room.PropertyType == null || !ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out rolValue))
                 {
                     rolValue = 0.5;
                 }
@@ -444,7 +444,7 @@ namespace SelteVel.Reports
                     var ratioTolerance = assessmentCriteria.PassTolerance;
 
                     double rolValue;
-                    if (!ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out rolValue))
+                    if (room.PropertyType == null || !ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out rolValue))
                     {
                         rolValue = 0.5;
                     }
