@@ -2,6 +2,7 @@
 
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using BridaNex;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer;
@@ -391,7 +392,7 @@ namespace SelteVel.Reports
 				// The amenity passes when Proposed reaches PassTarget times the area, or
 				// RatioTarget times Existing. Example: area 10 and PassTarget 0.5 need F of at
 				// least 5.
-				cells[7].Content = string.Format("=IF(OR(F{0}>=D{0}*{1},F{0}>={2}*E{0}),\"YES\",\"NO\")",
+				cells[7].Content = string.Format(CultureInfo.InvariantCulture, "=IF(OR(F{0}>=D{0}*{1},F{0}>={2}*E{0}),\"YES\",\"NO\")",
 											firstCalRw, resultsHandler.Criterion.PassTarget, resultsHandler.Criterion.RatioTarget);
 				rows.Add(info);
 				info = new RowM(colSpan);
