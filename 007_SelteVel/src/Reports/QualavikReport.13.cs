@@ -83,13 +83,13 @@ namespace SelteVel.Reports
 
                                 excelGenerator.StartCurrentDataRow(dataRowCF);
 
-                                // Floor name and Rommm info are only filled for the first window
-                                if (roomWinIdx == 0)
+                                // Floor name and Rommm info are only filled for the first window row
+                                if (excelGenerator.CurrentRowIndex == roomStartRowNumber)
                                 {
-                                    // Floor name appears once per room type group, on the first
-                                    // window of the first room. Room details appear once per room,
-                                    // on its first window.
-                                    if (roomIdx == 0)
+                                    // Floor name appears once per room type group, on the group's
+                                    // first window row. Room details appear once per room, on its
+                                    // first window row.
+                                    if (excelGenerator.CurrentRowIndex == groupStartRowIndex)
                                     {
                                         excelGenerator.AddDataToColumn(
                                                2, // col number
@@ -197,9 +197,10 @@ namespace SelteVel.Reports
 
                             // The room summary row sums the area and gain cells from the room's
                             // first window row up to the row just before this one. This covers
-                            // only the window rows appended for this room.
-                            excelGenerator.AddDataToColumn(62, String.Format("=SUM({0}{1}:{2}{3})", totalAreaLtr, roomStartRowNumber, totalAreaLtr, excelGenerator.PreviousRowIndex), boldYellowBGCF); // W
-                            excelGenerator.AddDataToColumn(63, String.Format("=SUM({0}{1}:{2}{3})", totalSEGLtr, roomStartRowNumber, totalSEGLtr, excelGenerator.PreviousRowIndex), boldYellowBGCF); // X
+                            // only the window rows appended for this room; with none, the cells stay empty.
+                            bool hasWindowRows = excelGenerator.CurrentRowIndex > roomStartRowNumber;
+                            excelGenerator.AddDataToColumn(62, hasWindowRows ? String.Format("=SUM({0}{1}:{2}{3})", totalAreaLtr, roomStartRowNumber, totalAreaLtr, excelGenerator.PreviousRowIndex) : "", boldYellowBGCF); // W
+                            excelGenerator.AddDataToColumn(63, hasWindowRows ? String.Format("=SUM({0}{1}:{2}{3})", totalSEGLtr, roomStartRowNumber, totalSEGLtr, excelGenerator.PreviousRowIndex) : "", boldYellowBGCF); // X
 
                             excelGenerator.AddDataToColumn(1606, res.CalcDateTime, SELLARIODataCF);
                             excelGenerator.AddDataToColumn(1607, res.Version, SELLARIODataCF);
