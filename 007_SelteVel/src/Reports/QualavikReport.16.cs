@@ -219,10 +219,10 @@ namespace SelteVel.Reports
                         for (int k = 54; k <= 59; k++)
                             excelGenerator.AddDataToColumn(k, "", yellowBGCF);
 
-                        // If the room has no windows, firstWindowDataRowIndex is this subtotal
-                        // row. The range then ends on the row before it and runs backwards.
-                        excelGenerator.AddDataToColumn(60, $"=SUM({areaPerWColumn}{firstWindowDataRowIndex}:{areaPerWColumn}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
-                        excelGenerator.AddDataToColumn(61, $"=SUM({areaColumn}{firstWindowDataRowIndex}:{areaColumn}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
+                        // If the room has no windows, there are no window rows to sum, so the
+                        // subtotal is written as zero.
+                        excelGenerator.AddDataToColumn(60, room.Windows.Count == 0 ? "=0" : $"=SUM({areaPerWColumn}{firstWindowDataRowIndex}:{areaPerWColumn}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
+                        excelGenerator.AddDataToColumn(61, room.Windows.Count == 0 ? "=0" : $"=SUM({areaColumn}{firstWindowDataRowIndex}:{areaColumn}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
 
                         excelGenerator.AddDataToColumn(63, "", yellowBGCF);
                         excelGenerator.AddDataToColumn(64, "", yellowBGCF);
