@@ -550,9 +550,9 @@ namespace SelteVel.Reports
                         rows[rows.Count - 1][6].Content = string.Format(string.Format("=ROUND(SUM(F{{0}}:F{{1}}), {0})", RoundingPrecision), currentRow - j, currentRow - 1);
                         j = 0;
 
-                        // On the last window of the last room, border index 3 is set on every
-                        // cell, closing the table.
-                        if (i == rooms.Count - 1)
+                        // On the last window of the last room that has windows, border index 3 is
+                        // set on every cell, closing the table.
+                        if (rooms.Skip(i + 1).All(rm => rm.Windows.HasNoElement()))
                             rows[rows.Count - 1].Cells.ForEach((c) => { c.Format.Borders[3] = true; });
                     }
                 }
