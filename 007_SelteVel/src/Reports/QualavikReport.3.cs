@@ -71,12 +71,12 @@ namespace SelteVel.Reports
             excelGenerator.SetConditionalFormatting(string.Format("G{0}:G{1}", startRow + 3, this.MaxRowsCount)
                                                         , DocumentFormat.OpenXml.Spreadsheet.ConditionalFormatValues.Expression
                                                         , ADFColDifFormat1
-                                                        , String.Format("AND(G{0}<>\"\",G{0}>=J{0}*0.8,H{0}<J{0}*1)", startRow + 3));
+                                                        , String.Format("AND(G{0}<>\"\",G{0}>=J{0}*0.8,G{0}<J{0}*1)", startRow + 3));
             uint ADFColDifFormat2 = excelGenerator.CreateDifferentialFormats("", orange, false, false, 0, "0.00");
             excelGenerator.SetConditionalFormatting(string.Format("G{0}:G{1}", startRow + 3, this.MaxRowsCount)
                                                         , DocumentFormat.OpenXml.Spreadsheet.ConditionalFormatValues.Expression
                                                         , ADFColDifFormat2
-                                                        , String.Format("AND(G{0}<>\"\",G{0}>=J{0}*0.6,H{0}<J{0}*0.8)", startRow + 3));
+                                                        , String.Format("AND(G{0}<>\"\",G{0}>=J{0}*0.6,G{0}<J{0}*0.8)", startRow + 3));
             uint ADFColDifFormat3 = excelGenerator.CreateDifferentialFormats("", red, false, false, 0, "0.00");
             excelGenerator.SetConditionalFormatting(string.Format("G{0}:G{1}", startRow + 3, this.MaxRowsCount)
                                                         , DocumentFormat.OpenXml.Spreadsheet.ConditionalFormatValues.Expression
