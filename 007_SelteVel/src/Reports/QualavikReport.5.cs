@@ -153,7 +153,7 @@ namespace SelteVel.Reports
                 // window belongs to a different room or this is the final window. When i is the
                 // last index, the first operand short-circuits, so wins[i + 1] is only read when a
                 // next element exists. Windows without a room never get room values.
-                if (i == wins.Count - 1 && window.Room != null || window.Room != null && wins[i + 1].Room != null && window.Room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId))
+                if (window.Room != null && (i == wins.Count - 1 || wins[i + 1].Room == null || window.Room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId)))
                 {
                     Room room = window.Room;
                     cells[8].Content = ((!(room.SunlightAnnualPr < 0f)) ? ((object)(int)room.SunlightAnnualPr) : ((object)(cells[8].Content = "N/R")));
