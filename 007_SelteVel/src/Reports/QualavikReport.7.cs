@@ -381,7 +381,7 @@ namespace SelteVel.Reports
             }
 
 
-            if (rowIndex > 0)
+            if (rows.Count > 0)
             {
                 RowM rowEnd = new RowM(colLength);
                 rowEnd.Cells.ForEach(c => { c.Format.NumberFormatId = 1; c.Format.Bold = true; c.Format.Borders = new bool[] { true, true, true, true }; c.Format.Font = "Arial"; c.Format.FontSize = 10; });
