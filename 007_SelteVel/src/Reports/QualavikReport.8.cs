@@ -573,11 +573,11 @@ namespace SelteVel.Reports
 
             // This restores startRow to the first data row, so the merge of column A covers only
             // the building rows. It runs from the first data row down to the last building row,
-            // which is row - 2 because of the total row and the blank row after it.
+            // which is row - 3 because of the total row and the blank row after it.
             startRow = !existing ? startRow + 5 : startRow;
 
             //Merge
-            excelGenerator.Merge($"A{startRow}", $"A{row - 2}"); //Existing Proposed
+            excelGenerator.Merge($"A{startRow}", $"A{Math.Max(startRow, row - 3)}"); //Existing Proposed
             
             if (!existing)
             {
