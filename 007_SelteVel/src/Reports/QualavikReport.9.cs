@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using BridaNex;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.DataAccessLayer.Framework;
@@ -127,9 +128,9 @@ namespace SelteVel.Reports
                 row[3].Format.HorizontalAlign = HorizontalStyles.Left;
                 // E to G divide the J to L values by the same fixed factor. They stay blank when
                 // the source cell is not a number.
-                row[4].Content = string.Format("=IF(ISNUMBER(J{0}),J{0}/{1},\"\")", initialRow, 10.76391);
-                row[5].Content = string.Format("=IF(ISNUMBER(K{0}),K{0}/{1},\"\")", initialRow, 10.76391);
-                row[6].Content = string.Format("=IF(ISNUMBER(L{0}),L{0}/{1},\"\")", initialRow, 10.76391);
+                row[4].Content = string.Format(CultureInfo.InvariantCulture, "=IF(ISNUMBER(J{0}),J{0}/{1},\"\")", initialRow, 10.76391);
+                row[5].Content = string.Format(CultureInfo.InvariantCulture, "=IF(ISNUMBER(K{0}),K{0}/{1},\"\")", initialRow, 10.76391);
+                row[6].Content = string.Format(CultureInfo.InvariantCulture, "=IF(ISNUMBER(L{0}),L{0}/{1},\"\")", initialRow, 10.76391);
                 // The outer Format inserts RoundingPrecision, and the doubled braces survive as
                 // {0} for the inner Format. With precision 2 and row 20 this gives
                 // =IF(ISNUMBER(L20),IF(K20=0,1,(ROUND(L20/K20,2))),""). A zero existing area
