@@ -179,12 +179,12 @@ namespace SelteVel.Reports
 
                     for (int j = 0; j < colsCount; j++)
                     {
-                        // Each window row copies its cell formats from the third row in the list
-                        // and then turns bold off. For the first window that row is always the
-                        // floor-name row, because the first window always writes a building
-                        // header, a floor row and a floor-name row first. Window rows therefore
-                        // share the floor rows' borders and yellow fill in columns J to M.
-                        rowWin[j].Format = new CellFormatM(rows[2][j].Format);
+                        // Each window row copies its cell formats from the last row in the list
+                        // and then turns bold off. That row is either the floor-name row or the
+                        // previous window row, which was itself copied from a floor-name row.
+                        // Window rows therefore share the floor rows' borders and yellow fill in
+                        // columns J to M.
+                        rowWin[j].Format = new CellFormatM(rows[rows.Count - 1][j].Format);
                         rowWin[j].Format.Bold = false;
                     }
                     // Windows without a room still get a row, with the placeholder text in all
@@ -200,8 +200,8 @@ namespace SelteVel.Reports
 
                     string link = this.winBll.GetImageFilePath(window, CalculationType.VSC, this.BriroliaImageFolder, winImageFormat)[0];
                     // This writes an Excel HYPERLINK formula to the window's image. A double quote
-                    // inside the path or window name would end the string literal early.
-                    rowWin[4].Content = $"=HYPERLINK(\"{link}\", \"{window.Name}\")";
+                    // inside the path or window name is doubled so that it stays inside the string literal.
+                    rowWin[4].Content = $"=HYPERLINK(\"{link?.Replace("\"", "\"\"")}\", \"{window.Name?.Replace("\"", "\"\"")}\")";
                     rowWin[4].Format.HorizontalAlign = HorizontalStyles.Left;
 
                     rowWin[5].Content = CreateCellValue(details.Existing);
