@@ -79,7 +79,9 @@ namespace SelteVel.Reports
             }
             set
             {
-                ReportPath = value;
+                ReportFolder = Path.GetDirectoryName(value);
+                ReportName = Path.GetFileNameWithoutExtension(value);
+                FileType = Path.GetExtension(value).TrimStart('.');
             }
         }
 
