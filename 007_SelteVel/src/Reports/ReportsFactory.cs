@@ -4,8 +4,6 @@ namespace SelteVel.Reports
 {
     public class ReportsFactory
     {
-        private static System.Object _report;
-
         public static ReportBase CreateInstance(string provider, bool csv)
         {
             provider = provider.ToLower();
@@ -130,10 +128,11 @@ namespace SelteVel.Reports
             {
                 classtype = Type.GetType("SelteVel.Reports.DefaultReport");
             }
+            System.Object report = null;
             if (null != classtype)
-                _report = Activator.CreateInstance(classtype);
+                report = Activator.CreateInstance(classtype);
 
-            ReportBase reportBase = _report as ReportBase;
+            ReportBase reportBase = report as ReportBase;
             if (reportBase != null) {
                 reportBase.SetReportFolder();
                 System.IO.Directory.CreateDirectory(reportBase.ReportFolder);
