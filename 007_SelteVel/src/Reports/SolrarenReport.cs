@@ -949,7 +949,7 @@ namespace SelteVel.Reports
                     excelGenerator.SetCellValue("No. of Rooms Experiencing Adverse Impacts", $"H3");
                 }
 
-                var col = "H";
+                var col = "K";
                 excelGenerator.SetPagePrintArea("$A$1", $"${col}${startRowIndex}");
             }
         }
