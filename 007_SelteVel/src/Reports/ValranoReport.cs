@@ -232,13 +232,13 @@ namespace SelteVel.Reports
                             excelGenerator.Merge($"J{start_}", $"J{end_}");
                             excelGenerator.Merge($"K{start_}", $"K{end_}");   
                         }
-                        // The floor cell in column A is merged only once the last room of the
-                        // floor is written. It is skipped when the floor produced a single row or
-                        // none, for example when every room on it had no windows.
-                        if (i == (floorRooms.Count - 1) && start < excelGenerator.PreviousRowIndex)
-                        {
-                            excelGenerator.Merge($"A{start}", $"A{excelGenerator.PreviousRowIndex}");
-                        }
+                    }
+                    // The floor cell in column A is merged only once the last room of the
+                    // floor is written. It is skipped when the floor produced a single row or
+                    // none, for example when every room on it had no windows.
+                    if (start < excelGenerator.PreviousRowIndex)
+                    {
+                        excelGenerator.Merge($"A{start}", $"A{excelGenerator.PreviousRowIndex}");
                     }
                 }
             }
