@@ -647,7 +647,8 @@ namespace BraneNo.Autocad
 				{
 					CheckFileExists = true,
 					CheckPathExists = true,
-					DefaultExt = "Autocad drawing|*.dwg",
+					DefaultExt = "dwg",
+					Filter = "Autocad drawing|*.dwg",
 					InitialDirectory = uiBase.EntityBll.DocumentFolderPath,
 					Multiselect = false,
 					Title = "Open calculation output files"
