@@ -597,8 +597,9 @@ namespace BraneNo.Autocad
                     return true;
                 }
             }
-            catch
+            catch (System.Exception ex)
             {
+                acCurEd.WriteMessage(ex.Message);
             }
             // The out parameter must be set on every failure path; zero means no shift.
             shiftcoordL = Point3D.Zero.ToLightVector();
