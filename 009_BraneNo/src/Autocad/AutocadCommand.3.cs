@@ -92,6 +92,8 @@ namespace BraneNo.Autocad
 				this.conn.StartTransaction();
 				bool doSpin = option.StartsWith("sp");
 				bool display = option.StartsWith("d");
+				if (!doSpin && !display)
+					return;
 				// Old normal lines are deleted before new ones are drawn, so each run leaves only
 				// the normals of the current selection.
 				if (uiBase.EntityBll.LayerExist(layerName, this.conn))
@@ -422,11 +424,11 @@ namespace BraneNo.Autocad
 						catch (ArithmeticException)
 						{
 							// An ArithmeticException is handled by deleting the proposed solid.
-							// Later cutbacks in the inner loop then still run against an ID whose
-							// entity has been removed.
+							// The remaining cutbacks are then skipped for this solid.
 							uiBase.EntityBll.DisplayMessage("Failed to deleted subtracted proposed solid with id " +
 															propId + "So manually deleted the solid");
 							uiBase.EntityBll.DeleteEntity(id1);
+							break;
 						}
 						catch (System.Exception)
 						{
