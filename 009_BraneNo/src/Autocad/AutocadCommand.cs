@@ -189,10 +189,9 @@ namespace BraneNo.Autocad
             {
                 if (sender != null)
                 {
-                    // CurrentDocument here is whichever document the collection reports as current
-                    // while the event runs; linked windows close only when that name equals the
-                    // linked document path.
-                    var docName = ((Autodesk.AutoCAD.ApplicationServices.DocumentCollection)sender).CurrentDocument.Name;
+                    // The event arguments carry the file name of the destroyed document; linked
+                    // windows close only when that name equals the linked document path.
+                    var docName = e.FileName;
                     if (ZENVELORBase.LinkedDocumentFullPath == docName)
                     {
                         //close the linked wpf windows

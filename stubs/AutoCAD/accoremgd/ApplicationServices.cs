@@ -54,7 +54,8 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class DocumentDestroyedEventArgs : EventArgs
     {
-        public DocumentDestroyedEventArgs() { }
+        public DocumentDestroyedEventArgs(string fileName) { FileName = fileName; }
+        public string FileName { get; }
     }
 
     public delegate void DocumentCollectionEventHandler(object sender, DocumentCollectionEventArgs e);
@@ -102,7 +103,7 @@ namespace Autodesk.AutoCAD.ApplicationServices
         {
             docs.Remove(d);
             if (active == d) MdiActiveDocument = docs.LastOrDefault();
-            DocumentDestroyed?.Invoke(this, new DocumentDestroyedEventArgs());
+            DocumentDestroyed?.Invoke(this, new DocumentDestroyedEventArgs(d.Name));
         }
 
         public void CloseAll() { foreach (var d in docs.ToList()) Close(d); }
