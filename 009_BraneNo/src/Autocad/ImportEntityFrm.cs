@@ -165,10 +165,10 @@ namespace BraneNo.Autocad
             {
                 if (conn != null)
                     conn.Dispose(false);
-                // Errors are rooms.Count minus the number imported, but they are shown as 0 when
-                // nothing was imported at all.
-                string roomMsg = string.Format("{0} rooms imported. {1} errors", roomImport, roomImport == 0 ? 0 : rooms.Count - roomImport);
-                string winMsg = string.Format("{0} windows imported. {1} errors", winImport, winImport == 0 ? 0 : wins.Count - winImport);
+                // Errors are rooms.Count minus the number imported, and are shown as 0 when the
+                // list is null or empty.
+                string roomMsg = string.Format("{0} rooms imported. {1} errors", roomImport, rooms.HasElement() ? rooms.Count - roomImport : 0);
+                string winMsg = string.Format("{0} windows imported. {1} errors", winImport, wins.HasElement() ? wins.Count - winImport : 0);
                 lbl_roomsCount.Text = roomMsg + Environment.NewLine + Environment.NewLine + winMsg;
             }
         }
