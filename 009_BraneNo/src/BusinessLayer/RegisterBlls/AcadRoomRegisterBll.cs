@@ -175,17 +175,21 @@ namespace BraneNo.BusinessLayer.RegisterBlls
             if (r.Windows.Count == 0)
                 return;
 
+            bool shifted = false;
+            CoordinateSystem currentUcs = null;
+
             try
             {
                 if (r.Face.Curves.HasElement())
                     throw new Exception("Curves are not allowed for Room. " + handleId);
 
                 // The room is shifted by the negative offset for the grid and intersection work
-                // and shifted back afterwards; an exception in between leaves it shifted.
+                // and shifted back afterwards, also when an exception is raised in between.
                 r.Transfer(-shiftCoord.X, -shiftCoord.Y, -shiftCoord.Z);
+                shifted = true;
                 r.SetDualAspect();
 
-                CoordinateSystem currentUcs = GetUCS();
+                currentUcs = GetUCS();
 
                 r.AdjustGridSpacing();
 
@@ -201,8 +205,10 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                 CreateGridPoints(r);
 
                 r.Transfer(shiftCoord.X, shiftCoord.Y, shiftCoord.Z);
+                shifted = false;
 
                 SetUCS(currentUcs);
+                currentUcs = null;
 
                 // Only new rooms are inserted here; existing rooms are written by the caller
                 // through Update.
@@ -215,6 +221,14 @@ namespace BraneNo.BusinessLayer.RegisterBlls
             catch (Exception ex)
             {
                 throw ex;
+            }
+            finally
+            {
+                if (shifted)
+                    r.Transfer(shiftCoord.X, shiftCoord.Y, shiftCoord.Z);
+
+                if (currentUcs != null)
+                    SetUCS(currentUcs);
             }
 
         }
@@ -639,7 +653,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
                     foreach (Window win1 in r.Windows)
                     {
-                        if (!win.SolidId.HasNoElement())
+                        if (!win1.SolidId.HasNoElement())
                         {
                             //del win1 solids
                             foreach (var calc in solidBll.SupportedRoomSolidCalcTypes)
