@@ -121,9 +121,9 @@ namespace BraneNo.Controls
         private void SkyComponentFrm_Load(object sender, EventArgs e)
         {
             // The defaults describe the whole sky. Elevation low stays empty, so it parses as 0.
-            this.txt_ElevH.Text = "90.0";
-            this.txt_PlanL.Text = "90.0";
-            this.txt_PlanR.Text = "-90.0";
+            this.txt_ElevH.Text = (90.0).ToString("F1");
+            this.txt_PlanL.Text = (90.0).ToString("F1");
+            this.txt_PlanR.Text = (-90.0).ToString("F1");
             this.comboBox_SkyIllum.SelectedIndex = 0;
             this.comboBox_PlanOrientation.SelectedIndex = 0;
         }
