@@ -41,8 +41,8 @@ namespace BraneNo.View
             amenityRgstBll = new AcadAmenityRegisterBll();
         }
         /// <summary>
-        /// Also called by Reset, which reloads the saved state and adds a second set of selector
-        /// controls to the rows without removing the old ones.
+        /// Also called by Reset, which reloads the saved state and replaces the selector
+        /// controls in the rows after removing the old ones.
         /// </summary>
         private void UserControl_Initialized(object sender, EventArgs e)
         {
@@ -107,6 +107,9 @@ namespace BraneNo.View
 
         public void Reset()
         {
+            grid_EntityInfoBuildingNameRow.Children.Remove(buildingNamesControl);
+            grid_EntityInfoFloorNameRow.Children.Remove(floorNamesControl);
+            grid_EntityInfoAmenityNameRow.Children.Remove(entityNamesControl);
             // Passing nulls is fine because the handler ignores both of its arguments.
             UserControl_Initialized(null, null);
         }
