@@ -40,6 +40,7 @@ namespace BraneNo.View
 
 		private string stateFilePath = null;
 		private Room roomState = null;
+		private bool currentItemHandlersAttached = false;
 
 		public RegisterRoomAcad(ZENVELORBase _uiBase)
 		{
@@ -106,8 +107,12 @@ namespace BraneNo.View
 
 		private void UserControl_Loaded(object sender, RoutedEventArgs e)
 		{
-			roomTypesControl?.SubscribeToCurrentItemChanged(RoomTypeChanged);
-			propertyTypesControl?.SubscribeToCurrentItemChanged(PropertyTypeChanged);
+			if (!currentItemHandlersAttached)
+			{
+				roomTypesControl?.SubscribeToCurrentItemChanged(RoomTypeChanged);
+				propertyTypesControl?.SubscribeToCurrentItemChanged(PropertyTypeChanged);
+				currentItemHandlersAttached = roomTypesControl != null;
+			}
 			buildingNamesControl?.SubscribeToDropDownClosed(BuildingNameChanged);
 			floorNamesControl?.SubscribeToDropDownClosed(FloorNameChanged);
 		}
@@ -173,9 +178,22 @@ namespace BraneNo.View
 
 		public void Reset()
 		{
-			// This rebuilds every child control from the saved state and adds them again to the
-			// rows.
+			// This rebuilds every child control from the saved state and puts them in the rows in
+			// place of the old ones.
+			grid_EntityInfoBuildingNameRow.Children.Remove(buildingNamesControl);
+			grid_EntityInfoFloorNameRow.Children.Remove(floorNamesControl);
+			grid_EntityInfoRoomNameRow.Children.Remove(entityNamesControl);
+			grid_EntityInfoPropertyTypeRow.Children.Remove(propertyTypesControl);
+			grid_EntityInfoRoomTypeRow.Children.Remove(roomTypesControl);
+			grid_EntityInfoAttributeNameRow.Children.Remove(attributeNamesControl);
+			grid_WPS.Children.Remove(roomWorkingPlaneControl);
+			grid_ADF.Children.Remove(roomADFTaldetecControl);
+			currentItemHandlersAttached = false;
 			UserControl_Initialized(null, null);
+			if (IsLoaded)
+			{
+				UserControl_Loaded(null, null);
+			}
 		}
 
 
