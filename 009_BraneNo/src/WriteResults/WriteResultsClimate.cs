@@ -259,9 +259,9 @@ namespace BraneNo.WriteResults
 
             if (highmap)
             {
-                // High-map labels go one per vertex, which assumes gps has at least as many points
-                // as the mesh has vertices.
-                for (int i = 0; i < m.Vertices.Count; i++)
+                // High-map labels go one per vertex, limited to the number of grid points
+                // available.
+                for (int i = 0; i < Math.Min(m.Vertices.Count, gps.Count); i++)
                 {
                     string txt = ResultsState.ResultToText(gps[i].Results, ResultsState.State.ResultIndex);
 
