@@ -64,12 +64,14 @@ namespace ElteDor
 			{
 				// The 64-bit view is forced so a 32-bit process reads and writes the same key the
 				// driver uses instead of the redirected one.
-				Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
-				Microsoft.Win32.RegistryKey subkey = hklm.OpenSubKey(key, false);
-				if (subkey == null) return -1;
-				object val = subkey.GetValue(regKeyname);
-				if (val == null) return -1;
-				return (int)val;
+				using (Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64))
+				using (Microsoft.Win32.RegistryKey subkey = hklm.OpenSubKey(key, false))
+				{
+					if (subkey == null) return -1;
+					object val = subkey.GetValue(regKeyname);
+					if (val == null) return -1;
+					return (int)val;
+				}
 			}
 			catch (Exception ex)
 			{
@@ -87,6 +89,7 @@ namespace ElteDor
 		public static int Set(int sec)
 		{
 			int result = -1;
+			Microsoft.Win32.RegistryKey hklm = null, subkey = null;
 			try
 			{
 				// Values below 2 are raised to 2 rather than rejected, so a request of 0 or -5
@@ -97,9 +100,9 @@ namespace ElteDor
 					sec = 2;
 				}
 				
-				Microsoft.Win32.RegistryKey hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
+				hklm = Microsoft.Win32.RegistryKey.OpenBaseKey(Microsoft.Win32.RegistryHive.LocalMachine, Microsoft.Win32.RegistryView.Registry64);
 
-				Microsoft.Win32.RegistryKey subkey = hklm.OpenSubKey(key, false);
+				subkey = hklm.OpenSubKey(key, false);
 
 				if (subkey == null)
 				{
@@ -111,6 +114,7 @@ namespace ElteDor
 					// Creating the key returns a writable handle, so the later SetValue calls
 					// succeed on this path; the read-only handle from line 98 would throw on
 					// write.
+					if (subkey != null) subkey.Dispose();
 					subkey = hklm.CreateSubKey(key);
 
 					Console.WriteLine(key + " is created");
@@ -124,6 +128,7 @@ namespace ElteDor
 					Console.WriteLine(regKeyname + " doesn't exists");
 					Console.WriteLine("Trying to write the key for the first time. Admin permission is required.");
 
+					subkey.Dispose();
 					subkey = hklm.OpenSubKey(key, true);
 					subkey.SetValue(regKeyname, sec);
 				}
@@ -134,6 +139,7 @@ namespace ElteDor
 					// then reports failure without writing.
 					if ((int)val != sec)
 					{
+						subkey.Dispose();
 						subkey = hklm.OpenSubKey(key, true);
 						subkey.SetValue(regKeyname, sec);
 						Console.WriteLine(regKeyname + " = " + sec.ToString());
@@ -158,6 +164,11 @@ namespace ElteDor
 				result = -1;
 				Console.WriteLine(ex.Message);
 				Console.WriteLine("Failed to set TdrDelay. Please make sure to run the process as administrator.");
+			}
+			finally
+			{
+				if (subkey != null) subkey.Dispose();
+				if (hklm != null) hklm.Dispose();
 			}
 
 			return result;
