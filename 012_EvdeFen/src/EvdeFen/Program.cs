@@ -18,7 +18,7 @@ namespace EvdeFen
         }
 
 
-        public static bool Abort = false;
+        public static volatile bool Abort = false;
         private static string mutex_id = "SELLARIO SUNPOS SERVICE";
 
         private void HostSunposService()
