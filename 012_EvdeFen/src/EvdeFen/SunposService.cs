@@ -59,7 +59,7 @@ namespace EvdeFen
                                   ref double sunrise,
                                   ref double sunset)
         {
-            calculate_spa(spa_year,
+            short result = calculate_spa(spa_year,
                          spa_month,
                           spa_day,
                           spa_hour,
@@ -83,6 +83,8 @@ namespace EvdeFen
                           ref suntransit,
                           ref sunrise,
                           ref sunset);
+            if (result != 0)
+                throw new FaultException("calculate_spa returned error code " + result);
         }
 
         public void AbortConnection()
