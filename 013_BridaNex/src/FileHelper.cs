@@ -269,7 +269,7 @@ namespace BridaNex
 
 
                         string line;
-                        StreamReader sr = new StreamReader(allFiles);
+                        using (StreamReader sr = new StreamReader(allFiles))
                         while ((line = sr.ReadLine()) != null)
                         {
                             if (!String.IsNullOrWhiteSpace(line))
