@@ -106,6 +106,11 @@ namespace BridaNex
                         // Removal by name deletes the first listener with that name, and the loop
                         // stops at once because the collection has just changed.
                         Trace.Listeners.Remove(item.Name);
+                        if (!ReferenceEquals(item, listener))
+                        {
+                            item.Dispose();
+                        }
+
                         break;
                     }
                 }
