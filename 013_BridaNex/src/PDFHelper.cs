@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -55,7 +56,7 @@ namespace BridaNex
                 int imageIndex = i + 1;
 
                 sb.AppendLine("q");
-                sb.AppendLine(String.Format("{0:F2} 0 0 {1:F2} {2:F2} {3:F2} cm", wrScale, hrScale, x, y));
+                sb.AppendLine(String.Format(CultureInfo.InvariantCulture, "{0:F2} 0 0 {1:F2} {2:F2} {3:F2} cm", wrScale, hrScale, x, y));
                 sb.AppendLine(String.Format("/Im{0} Do", imageIndex));
                 sb.AppendLine("Q");
 
@@ -95,7 +96,7 @@ namespace BridaNex
 
                 // --- 5. Write Font Object ---
                 beginObj();
-                write("<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica >>\n");
+                write("<< /Type /Font /Subtype /Type1 /BaseFont /Helvetica /Encoding /WinAnsiEncoding >>\n");
                 write("endobj\n");
 
                 // --- 6. Write Image Objects (one per image) ---
@@ -236,9 +237,27 @@ namespace BridaNex
         {
             stringBuilder.AppendLine("BT");
             stringBuilder.AppendLine(String.Format("{0} {1} Tf", fontCode, fontSize));
-            stringBuilder.AppendLine(String.Format("{0} {1} Td", x, y));
-            stringBuilder.AppendLine("(" + text + ") Tj");
+            stringBuilder.AppendLine(String.Format(CultureInfo.InvariantCulture, "{0} {1} Td", x, y));
+            stringBuilder.AppendLine("(" + EscapePdfString(text) + ") Tj");
             stringBuilder.AppendLine("ET");
+        }
+
+        // Escapes a string for use inside a PDF literal string.
+        private static string EscapePdfString(string text)
+        {
+            var sb = new StringBuilder();
+            foreach (char c in text)
+            {
+                if (c == '(' || c == ')' || c == '\\')
+                    sb.Append('\\').Append(c);
+                else if (c > 126 && c <= 255)
+                    sb.Append('\\').Append(Convert.ToString((int)c, 8));
+                else if (c > 255)
+                    sb.Append('?');
+                else
+                    sb.Append(c);
+            }
+            return sb.ToString();
         }
     }
 }
