@@ -20,8 +20,9 @@ namespace SerializationHelper
                 bytearray = ms.ToArray();
                 return bytearray;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Helper.Logger.Log("Error occurred when serialising an object", e);
                 return null;
             }
             finally
@@ -36,7 +37,9 @@ namespace SerializationHelper
             FileStream fs = null;
             try
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(filepath));
+                string directory = Path.GetDirectoryName(filepath);
+                if (!string.IsNullOrEmpty(directory))
+                    Directory.CreateDirectory(directory);
 
                 BinaryFormatter formatter = new BinaryFormatter();
                 fs = new FileStream(filepath, System.IO.FileMode.Create);
@@ -107,8 +110,9 @@ namespace SerializationHelper
                 }
                 return retObj;
             }
-            catch (Exception)
+            catch (Exception e)
             {
+                Helper.Logger.Log($"Error occurred when deserialising the file {filepath}", e);
                 return null;
             }
             finally
