@@ -39,7 +39,7 @@ namespace BrameRo.DataAccessLayer
 
                         Line newLine = new Line(realline.StartPoint, realline.EndPoint);
                         // If this extrusion throws, the exception is swallowed and the empty
-                        // ExtrudedSurface is still added to the list below.
+                        // ExtrudedSurface is disposed, so nothing is added to the list below.
                         surf = new ExtrudedSurface();
                         try
                         {
@@ -47,8 +47,8 @@ namespace BrameRo.DataAccessLayer
                         }
                         catch (Exception)
                         {
-
-
+                            surf.Dispose();
+                            surf = null;
                         }
 
                         newLine.Dispose();
@@ -85,7 +85,16 @@ namespace BrameRo.DataAccessLayer
                             // Unlike the line branch, an exception thrown here propagates to the
                             // outer catch and leaves this method.
                             surf = new ExtrudedSurface();
-                            ((ExtrudedSurface)surf).CreateExtrudedSurface(closedpolyline, ent_matrix.CoordinateSystem3d.Zaxis * realpolyline.Thickness, swOp);
+                            try
+                            {
+                                ((ExtrudedSurface)surf).CreateExtrudedSurface(closedpolyline, ent_matrix.CoordinateSystem3d.Zaxis * realpolyline.Thickness, swOp);
+                            }
+                            catch (Exception)
+                            {
+                                surf.Dispose();
+                                closedpolyline.Dispose();
+                                throw;
+                            }
 
                         }
 
