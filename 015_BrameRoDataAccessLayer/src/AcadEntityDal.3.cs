@@ -136,8 +136,10 @@ namespace BrameRo.DataAccessLayer
 					{
 						// This only checks whether any "BRIROLIA" xdata exists; its content is
 						// ignored.
-						ResultBuffer rb = dbObj.GetXDataForApplication("BRIROLIA");
-						if (rb != null) bol = true;
+						using (ResultBuffer rb = dbObj.GetXDataForApplication("BRIROLIA"))
+						{
+							if (rb != null) bol = true;
+						}
 					}
 				}
 				return bol;
@@ -204,16 +206,18 @@ namespace BrameRo.DataAccessLayer
 
 					// A non-entity object casts to null here and throws on the next call; that
 					// exception reaches the caller.
-					ResultBuffer rb = _ent.GetXDataForApplication(appName);
-					if (rb != null)
+					using (ResultBuffer rb = _ent.GetXDataForApplication(appName))
 					{
-						var enumer = rb.GetEnumerator();
-						while (enumer.MoveNext())
+						if (rb != null)
 						{
-							var result = enumer.Current;
-							// Every value gets a leading comma, so values A and 5 give ",A,5".
-							// With no xdata for the application, the result is an empty string.
-							xdata = xdata + "," + result.Value?.ToString();
+							var enumer = rb.GetEnumerator();
+							while (enumer.MoveNext())
+							{
+								var result = enumer.Current;
+								// Every value gets a leading comma, so values A and 5 give ",A,5".
+								// With no xdata for the application, the result is an empty string.
+								xdata = xdata + "," + result.Value?.ToString();
+							}
 						}
 					}
 				}
@@ -384,7 +388,7 @@ namespace BrameRo.DataAccessLayer
 						objHatch.PatternDouble = true;
 						objHatch.PatternAngle = angle;
 						objHatch.Associative = false;
-						objHatch.Normal = boundary.Normal;
+						if (boundary != null) objHatch.Normal = boundary.Normal;
 						foreach (DrasaVan.DataAccessLayer.Framework.ID id in ids)
 						{
 							if (id.SessionId != null)
