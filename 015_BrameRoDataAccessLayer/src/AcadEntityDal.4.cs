@@ -199,6 +199,7 @@ namespace BrameRo.DataAccessLayer
             catch (Exception ex)
             {
                 OnErrorOccured(ex);
+                ids.Clear();
             }
 
             return ids;
@@ -331,6 +332,8 @@ namespace BrameRo.DataAccessLayer
                             using (var r = (Autodesk.AutoCAD.DatabaseServices.Region)reg[0])
                             using (var solid = new Autodesk.AutoCAD.DatabaseServices.Solid3d())
                             {
+                                foreach (DBObject curve in objCol) curve.Dispose();
+                                for (var i = 1; i < reg.Count; i++) reg[i].Dispose();
                                 solid.RecordHistory = true;
                                 // A negative height extrudes against the normal; a height of zero
                                 // is passed straight to AutoCAD.
@@ -415,15 +418,23 @@ namespace BrameRo.DataAccessLayer
                 {
                     // The offset curves are new objects that are not added to the database.
                     var cc = p1.GetOffsetCurves(offset);
-                    // Only a single offset curve is accepted; offsets that split into several
-                    // pieces or vanish give null.
-                    if (cc.Count == 1)
+                    try
                     {
-                        using (var o = cc[0] as Autodesk.AutoCAD.DatabaseServices.Polyline)
+                        // Only a single offset curve is accepted; offsets that split into several
+                        // pieces or vanish give null.
+                        if (cc.Count == 1)
                         {
-                            if (o != null)
-                                return Wrapper.WrapFace(o);
+                            using (var o = cc[0] as Autodesk.AutoCAD.DatabaseServices.Polyline)
+                            {
+                                if (o != null)
+                                    return Wrapper.WrapFace(o);
+                            }
                         }
+                    }
+                    finally
+                    {
+                        foreach (DBObject c in cc)
+                            if (!c.IsDisposed) c.Dispose();
                     }
                 }
             }
@@ -497,6 +508,9 @@ namespace BrameRo.DataAccessLayer
                         }
                         catch (Exception ex)
                         {
+                            if (solid1Clone != null && !solid1Clone.ObjectId.IsNull)
+                                solid1Clone.Erase();
+                            OnErrorOccured(ex);
                         }
                         finally
                         {
