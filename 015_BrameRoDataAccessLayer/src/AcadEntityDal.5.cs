@@ -153,9 +153,9 @@ namespace BrameRo.DataAccessLayer
                             // Each world point is projected into the plane whose normal is given.
                             // The X and Y of the result become the 2D vertex and Z becomes the
                             // elevation, so every input point should lie in one plane or the shape
-                            // is flattened. The normal is dereferenced here whenever vertices are
-                            // given, even though the null check on it comes later.
-                            var trans2 = Matrix3d.WorldToPlane(new Vector3d(normal.X, normal.Y, normal.Z));
+                            // is flattened. When no normal is given, the polyline's current normal
+                            // is used.
+                            var trans2 = Matrix3d.WorldToPlane(normal != null ? new Vector3d(normal.X, normal.Y, normal.Z) : poly.Normal);
                             var vertex = point3d.TransformBy(trans2);
                             poly.AddVertexAt(i, new Point2d(vertex.X, vertex.Y), 0, 0, 0);
                             // Elevation is a single value for the whole polyline, so the Z of the
@@ -705,7 +705,9 @@ namespace BrameRo.DataAccessLayer
                 }
             }
             catch (Exception e)
-            { }
+            {
+                OnErrorOccured(e);
+            }
             finally
             {
                 if (mustCloseNewConnection)
