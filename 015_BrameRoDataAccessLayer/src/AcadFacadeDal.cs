@@ -231,8 +231,8 @@ namespace BrameRo.DataAccessLayer
                                 normal.X, normal.Y, normal.Z).MultiplyBy(offset)));
                         }
                         SubDMesh sd = new SubDMesh();
-                        sd.Layer = layer;
                         sd.SetDatabaseDefaults();
+                        sd.Layer = layer;
                         // The face list built above has the same count-then-indices layout, e.g. a
                         // quad adds 4,a,b,c,d. Subentity face i is then taken to be quad i when
                         // colours are applied below.
@@ -289,6 +289,7 @@ namespace BrameRo.DataAccessLayer
                         result.Add(m);
                         dict.Clear();
                         m = new Mesh();
+                        i = vCount;
                     }
 
                     int[] v = new int[vCount];
@@ -322,6 +323,10 @@ namespace BrameRo.DataAccessLayer
                     q.Results = new double[] {-1, -1, -1, -1};
                     m.Quads.Add(q);
                 }
+                if (m.Quads.HasElement())
+                {
+                    result.Add(m);
+                }
                 sd.Dispose();
 
             }
@@ -331,8 +336,8 @@ namespace BrameRo.DataAccessLayer
                 throw e;
             }
 
-            // The mesh being filled when the loop ends is never added to the result, so only
-            // meshes closed by reaching maxcount are returned.
+            // The mesh being filled when the loop ends is added to the result as well when it
+            // holds any faces.
             return result;
         }
 
