@@ -148,7 +148,9 @@ namespace BrameRo.DataAccessLayer
     {
         string prodKey = HostApplicationServices.Current.UserRegistryProductRootKey;
         string appName = commandName;
-        RegistryKey rk = Registry.CurrentUser.OpenSubKey(prodKey).OpenSubKey("Applications", true);
+        RegistryKey prodRk = Registry.CurrentUser.OpenSubKey(prodKey);
+        RegistryKey rk = prodRk.OpenSubKey("Applications", true);
+        prodRk.Close();
             string[] existingKeys = rk.GetSubKeyNames();
             foreach (string key in existingKeys)
             {
@@ -164,6 +166,7 @@ namespace BrameRo.DataAccessLayer
         key2.SetValue("LOADCTRLS", 12 + 2, RegistryValueKind.DWord);
         key2.SetValue("LOADER", assemblyPath, RegistryValueKind.String);
         key2.SetValue("MANAGED", 1, RegistryValueKind.DWord);
+        key2.Close();
         rk.Close();
     }
 
@@ -178,8 +181,15 @@ namespace BrameRo.DataAccessLayer
         RegistryKey NkAdsk, rk;
         NkAdsk = Registry.CurrentUser.OpenSubKey(prodKey);
         rk = NkAdsk.OpenSubKey("Applications", true);
-        rk.DeleteSubKeyTree(appName);
-        rk.Close();
+        NkAdsk.Close();
+        try
+        {
+            rk.DeleteSubKeyTree(appName);
+        }
+        finally
+        {
+            rk.Close();
+        }
     }
 
         //Method Used to Load the CUI File
