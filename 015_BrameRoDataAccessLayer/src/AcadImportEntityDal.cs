@@ -76,7 +76,7 @@ namespace BrameRo.DataAccessLayer
 
             foreach (var id in btr)
             {
-                Entity ent = id.GetObject(OpenMode.ForWrite) as Entity;
+                Entity ent = id.GetObject(OpenMode.ForWrite, false, true) as Entity;
                 double opacity = (ent.Transparency.IsInvalid || !ent.Transparency.IsByAlpha) ? 0 : 1 - ent.Transparency.Alpha / 255.0;
                 if (ent != null && opacity > 0)
                 {
