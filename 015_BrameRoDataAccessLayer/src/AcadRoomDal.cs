@@ -143,7 +143,7 @@ namespace BrameRo.DataAccessLayer
 
 						if (extDict != null)
 						{
-							foreach (DBDictionaryEntry item in extDict)
+							foreach (DBDictionaryEntry item in extDict.Cast<DBDictionaryEntry>().ToList())
 							{
 								// Only keys listed in AllRoomKeys are removed, so dictionary
 								// entries written by other code are kept.
@@ -392,8 +392,9 @@ namespace BrameRo.DataAccessLayer
 
 					value.Clear();
 				}
-				catch (System.Exception)
+				catch (System.Exception ex)
 				{
+					OnErrorOccured(ex);
 				}
 			}
 
@@ -996,8 +997,12 @@ namespace BrameRo.DataAccessLayer
 			if (polyID.IsNull)
 			{
 				EntityArgs.Id = room.UniqueId;
-				// The error event is raised with the current ErrorArgs, and only EntityArgs.Id is
-				// set to the room, so the error details come from whatever ErrorArgs held before.
+				// The error event is raised with ErrorArgs filled in for this room.
+				ErrorArgs.Details = string.Empty;
+				ErrorArgs.Source = string.Empty;
+				ErrorArgs.ErrorMessage = string.Format("Update - room {0} polyline is not valid", room.UniqueId);
+				ErrorArgs.Entity = room;
+				ErrorArgs.OperationMode = OperationMode.Write;
 				OnErrorOccured(this, ErrorArgs);
 				return;
 			}
@@ -1593,9 +1598,9 @@ namespace BrameRo.DataAccessLayer
 							mesh = GetMeshForObject(polyClone, length, vector, loadheavydata, excludedOrientations: null, acTrans: tran, matrix: new MatrixRef(reAlignMat));
 						}
 
-						// This line reads mesh.Boundary before the null check below, so a null
-						// mesh throws here and the outer catch returns null.
-						mesh.Boundary = Wrapper.WrapFace(polyline);
+						// The boundary is set only when a mesh was created.
+						if (mesh != null)
+							mesh.Boundary = Wrapper.WrapFace(polyline);
 
 						return mesh != null ? new List<Mesh>() { mesh } : new List<Mesh>();
 					}
