@@ -128,13 +128,15 @@ namespace BrameRo.DataAccessLayer
                                     if(!isRoom || count >= roomReregisterFieldindex - 2)
                                     {
                                         // Example: a room record with 19 values is padded to 22
-                                        // slots. Slot 20 gets a false placeholder and slot 21 the
-                                        // flag. Rooms with fewer than 19 values are left
-                                        // untouched.
+                                        // slots. Slot 19 gets an empty description, slot 20 a
+                                        // false placeholder and slot 21 the flag. Rooms with
+                                        // fewer than 19 values are left untouched.
                                         if (count < index + 1)
                                             Array.Resize(ref XD, index + 1);
 
                                         //Room only, for backwards compatibility
+                                        if (isRoom && count < roomReregisterFieldindex - 1)
+                                            XD[roomReregisterFieldindex - 2] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, string.Empty);
                                         if (isRoom && count < roomReregisterFieldindex)
                                             XD[roomReregisterFieldindex - 1] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, false);
 
