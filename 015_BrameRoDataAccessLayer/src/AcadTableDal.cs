@@ -189,8 +189,9 @@ namespace BrameRo.DataAccessLayer
                         // column, in the order CellRange.Create takes them (top row, left column,
                         // bottom row, right column).
                         startCol = i;
-                        // With a null in column 0, j-1 becomes -1, which gives an invalid range.
-                        startRow = j - 1;
+                        // With a null in column 0 there is no cell to the left, so the run starts at
+                        // column 0 itself.
+                        startRow = j > 0 ? j - 1 : 0;
                     }
 
 
@@ -200,7 +201,7 @@ namespace BrameRo.DataAccessLayer
                     if ((data[i, j] != null && startCol != -1 && startRow != -1) ||
                         (data[i, j] == null && j == (cols - 1)))
                     {
-                        if (j == (cols - 1))
+                        if (data[i, j] == null && j == (cols - 1))
                             endCol = j;
                         else
                             endCol = j - 1;
