@@ -255,8 +255,8 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             // An empty label set leaves the old stored value as is.
             if (exData.ContainsKey(AcadEntityDataKeys.TextsHandle) && ws.Texts.Count > 0)
             {
-                // Sized for every entry; entries without an Id leave null slots at the end of the
-                // array.
+                // Sized for every entry; the array is trimmed to the filled slots before it is
+                // stored.
                 var ids = new TypedValue[ws.Texts.Count * 2];
                 var enumerator = ws.Texts.GetEnumerator();
                 int idsIterator = -1;
@@ -268,6 +268,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                         ids[++idsIterator] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, enumerator.Current.Value.Id.HandleId);
                     }
                 }
+                Array.Resize(ref ids, idsIterator + 1);
                 exData[AcadEntityDataKeys.TextsHandle] = ids;
             }
 
@@ -285,6 +286,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                         ids[++idsIterator] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, enumerator.Current.Value.HandleId);
                     }
                 }
+                Array.Resize(ref ids, idsIterator + 1);
                 exData[AcadEntityDataKeys.SolidHandle] = ids;
             }
 
