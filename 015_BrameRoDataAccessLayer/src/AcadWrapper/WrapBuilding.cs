@@ -23,9 +23,10 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             if (exData.ContainsKey(AcadEntityDataKeys.XData))
             {
                 var xData = (TypedValue[])exData[AcadEntityDataKeys.XData];
-                // The unique id sits at slot 2 of the extended data, so the record must hold at
-                // least three values.
-                bu.UniqueId = (xData[2].Value).ToString();
+                // The unique id sits at slot 2 of the extended data; a shorter record keeps the
+                // default UniqueId.
+                if (xData.Length > 2)
+                    bu.UniqueId = (xData[2].Value).ToString();
             }
 
             return bu;
