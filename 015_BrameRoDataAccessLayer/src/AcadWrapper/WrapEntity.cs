@@ -388,9 +388,9 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 var add = f.Vertecies.Count - poly.NumberOfVertices;
                 for (var i = 0; i != add; i++)
                 {
-                    var vert = f.Vertecies[poly.NumberOfVertices + i];
+                    var vert = f.Vertecies[poly.NumberOfVertices];
                     var point = new Point2d(vert.X, vert.Y);
-                    poly.AddVertexAt(poly.NumberOfVertices + i, point, 0, 0, 0);
+                    poly.AddVertexAt(poly.NumberOfVertices, point, 0, 0, 0);
                 }
             }
         }
