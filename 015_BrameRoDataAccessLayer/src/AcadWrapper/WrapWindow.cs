@@ -397,6 +397,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                             value[++i] = new TypedValue(1000, enumer.Current.Value.Id.HandleId);
                         }
                     }
+                    Array.Resize(ref value, i + 1);
                     exData[AcadEntityDataKeys.TextsHandle] = value;
                 }
             }
@@ -414,6 +415,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                         value[++i] = new TypedValue(1000, enumer.Current.Value.HandleId);
                     }
                 }
+                Array.Resize(ref value, i + 1);
                 exData[AcadEntityDataKeys.SolidHandle] = value;
             }
 
