@@ -16,6 +16,7 @@ namespace BrameRo.DataAccessLayer
             RoomDictionaryKeys.PolyGridValues,
             RoomDictionaryKeys.PolyValues,
             RoomDictionaryKeys.TrigValues,
+            RoomDictionaryKeys.UCSVectors,
             RoomDictionaryKeys.ROLContourEx,
             RoomDictionaryKeys.ROLContourPr,
             RoomDictionaryKeys.ROLHatch,
