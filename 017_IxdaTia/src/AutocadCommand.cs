@@ -74,6 +74,7 @@ namespace IxdaTia
 
         private Database CreateBlock(string blockName)
         {
+            Database sourceDb = null;
             try
             {
                 // Get $(DrasaVanProgramDir) path
@@ -114,17 +115,19 @@ namespace IxdaTia
                     }
                 }
 
-                Database sourceDb = new(false, true);
+                sourceDb = new(false, true);
 
                 // The empty string is the password argument. The file is opened with
                 // read-and-share access, so other sessions can still open it.
                 sourceDb.ReadDwgFile(blockPath, FileOpenMode.OpenForReadAndAllShare, true, "");
                 return sourceDb;
             }
-            catch (System.Exception)
+            catch (System.Exception ex)
             {
-                // Any failure, including a read error, is reported as null, which the caller
-                // treats the same as a cancelled dialog.
+                // Any failure, including a read error, is shown to the user and then reported as
+                // null, which the caller treats the same as a cancelled dialog.
+                sourceDb?.Dispose();
+                System.Windows.Forms.MessageBox.Show("Could not read block drawing for " + blockName + ": " + ex.Message);
                 return null;
             }
 
@@ -150,6 +153,8 @@ namespace IxdaTia
             pkOps.Keywords.Add("MEters");
             pkOps.Keywords.Add("MIllimeters");
             PromptResult pkRes = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Editor.GetKeywords(pkOps);
+            if (pkRes.Status != PromptStatus.OK && pkRes.Status != PromptStatus.None)
+                return;
 
             TypedValue[] filterlist = new TypedValue[1];
             filterlist[0] = new TypedValue((int)DxfCode.Start, "POINT");
@@ -196,7 +201,7 @@ namespace IxdaTia
                         BlockTable blockTable = blockTableId.GetObject(OpenMode.ForRead) as BlockTable;
                         if (!blockTable.Has(secht_blk))
                         {
-                            Database sourceDB = CreateBlock(secht_blk);
+                            using Database sourceDB = CreateBlock(secht_blk);
                             if (sourceDB != null)
                             {
                                 // Copies the source drawing into this database as a block

@@ -263,6 +263,34 @@ namespace IxdaTia.Tests
         [Fact]
         public void H2L_LabelsThePickedPointsHeightInMillimetres()
         {
+            var doc = RunH2L("MIllimeters");
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var paper = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(doc.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.PaperSpace], OpenMode.ForRead);
+                var label = paper.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>().Single();
+                var att = (AttributeReference)tr.GetObject(Assert.Single(label.AttributeCollection.Cast<ObjectId>()), OpenMode.ForRead);
+                Assert.Equal(("1001", 0.5, Math.Round(label.Position.X + 1, 9)), (att.TextString, Math.Round(att.Height, 9), Math.Round(att.Position.X, 9)));
+                Assert.Equal((150.5, 108.0), (Math.Round(label.Position.X, 9), Math.Round(label.Position.Y, 9)));
+            }
+        }
+
+        // H2L cancelled at its unit prompt (Esc, then a pick) labels nothing; it went on to the pick and labelled the
+        // point in metres.
+        [Fact]
+        public void H2L_CancelledUnitPromptLabelsNothing()
+        {
+            var doc = RunH2L("*Cancel*");
+            using (var tr = doc.Database.TransactionManager.StartTransaction())
+            {
+                var paper = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(doc.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.PaperSpace], OpenMode.ForRead);
+                Assert.Empty(paper.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>());
+            }
+        }
+
+        // Opens a drawing of one surveyed point with the secht label block and runs H2L in a layout viewport,
+        // answering its unit prompt with unitAnswer and picking the point.
+        static Document RunH2L(string unitAnswer)
+        {
             var file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
             File.WriteAllLines(file, new[] { "Point Survey 2,3,1.001" });
             var secht = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".dwg");
@@ -279,19 +307,12 @@ namespace IxdaTia.Tests
             Application.SetSystemVariable("TILEMODE", (short)0);
             try
             {
-                Console.SetIn(new StringReader($"MIllimeters\n{point}\n"));
+                Console.SetIn(new StringReader($"{unitAnswer}\n{point}\n"));
                 new AutocadCommand().HeightToLayout_Method();
             }
             finally { Console.SetIn(oldIn); Application.SetSystemVariable("TILEMODE", (short)1); }
 
-            using (var tr = doc.Database.TransactionManager.StartTransaction())
-            {
-                var paper = (BlockTableRecord)tr.GetObject(((BlockTable)tr.GetObject(doc.Database.BlockTableId, OpenMode.ForRead))[BlockTableRecord.PaperSpace], OpenMode.ForRead);
-                var label = paper.Cast<ObjectId>().Select(id => tr.GetObject(id, OpenMode.ForRead)).OfType<BlockReference>().Single();
-                var att = (AttributeReference)tr.GetObject(Assert.Single(label.AttributeCollection.Cast<ObjectId>()), OpenMode.ForRead);
-                Assert.Equal(("1001", 0.5, Math.Round(label.Position.X + 1, 9)), (att.TextString, Math.Round(att.Height, 9), Math.Round(att.Position.X, 9)));
-                Assert.Equal((150.5, 108.0), (Math.Round(label.Position.X, 9), Math.Round(label.Position.Y, 9)));
-            }
+            return doc;
         }
 
         // Solids tab: with CalcAway picked, unticking Window freezes the window solids layer again.
