@@ -724,7 +724,7 @@ namespace ZallaRia.DataAccessLayer
                 // Runs one past the last triangle so the final partial batch gets flushed. A new
                 // DirectShape is built every 10000 triangles; with 25000 triangles the flushes
                 // happen at i = 10000, 20000 and 25000, giving three elements. An empty array goes
-                // straight to i == 0 == Length, which only opens a builder and then reads tris[0].
+                // straight to i == 0 == Length, which only opens a builder and then stops.
                 for (int i = 0; i <= tris.Length; i++)
                 {
                     // The batch size is fixed at 10000 faces per TessellatedShapeBuilder. Changing
@@ -752,6 +752,8 @@ namespace ZallaRia.DataAccessLayer
                         shapeBuilder = new TessellatedShapeBuilder();
                         shapeBuilder.OpenConnectedFaceSet(true);
                     }
+                    if (i == tris.Length)
+                        break;
                     var tr = tris[i];
                     TessellatedFace tessFace = new TessellatedFace(new List<XYZ>(3) { (tr.P0 + shift).ToLocalPoint(), (tr.P1 + shift).ToLocalPoint(), (tr.P2 + shift).ToLocalPoint() }, matId);
                     shapeBuilder.AddFace(tessFace);
@@ -1028,7 +1030,7 @@ namespace ZallaRia.DataAccessLayer
 
             var isNotGraphicsStyle = new Func<Element, bool>(e => !(e is GraphicsStyle));
             // Elements with blank names are skipped, so they can never be matched.
-            var kvps = collector.ToElements().Select(e => new KeyValuePair<string, ElementId>(e.Name, e.Id)).Where(kvp => !string.IsNullOrWhiteSpace(kvp.Key)).ToList();
+            var kvps = collector.ToElements().Where(e => isNotGraphicsStyle(e)).Select(e => new KeyValuePair<string, ElementId>(e.Name, e.Id)).Where(kvp => !string.IsNullOrWhiteSpace(kvp.Key)).ToList();
             if (kvps.HasNoElement())
             {
                 return null;
@@ -1474,6 +1476,13 @@ namespace ZallaRia.DataAccessLayer
             SketchPlane sp = null;
 
             double radius = 0.1;
+            if (!string.IsNullOrWhiteSpace(layer))
+            {
+                if (layer.StartsWith("APSH"))
+                    radius = 0.1 * 1.2;
+                else if (layer.StartsWith("SE"))
+                    radius = 0.1 * 1.4;
+            }
             Arc arc = CreateCircle(p, BridaNex.Helper.MeterToFoot(radius), out sp);
             if (mc == null)
             {
@@ -1481,7 +1490,7 @@ namespace ZallaRia.DataAccessLayer
                 mc = document.Create.NewModelCurve(arc, sp);
             }
             // An existing curve is reused and moved, so its id stays stable for callers that hold
-            // it. The radius here is always 0.1 m, whatever the layer.
+            // it. The radius follows the layer prefix, as in InsertPoint.
             mc.SetSketchPlaneAndCurve(sp, arc);
 
             var window = p.Tag as Window;
@@ -2166,8 +2175,8 @@ namespace ZallaRia.DataAccessLayer
                 { }
             }
 
-            // If loading the map threw, the cache is still null and this lookup throws.
-            if (cachedRoomTypeSortRef.ContainsKey(roomType))
+            // If loading the map threw, the cache is still null and -1 is returned.
+            if (cachedRoomTypeSortRef != null && cachedRoomTypeSortRef.ContainsKey(roomType))
                 return cachedRoomTypeSortRef[roomType];
 
             return -1;
