@@ -57,7 +57,17 @@ namespace ZallaRia.DataAccessLayer
                     // The prefix is rebuilt from the wrapped id, so the key must have been written
                     // with the plain id, e.g. "LinkedEntity_#123_#456" with id 123 gives
                     // NativeObject 456.
-                    if (!long.TryParse(kvp.Key.Replace($"LinkedEntity_#{id.SerializableId}_#", ""), out nativeObject))
+                    var linkedKey = kvp.Key.Replace($"LinkedEntity_#{id.SerializableId}_#", "");
+                    // Groups named "FG_" wrap the handle key instead, e.g.
+                    // "LinkedEntity_#FG_#<handle>_#456".
+                    if (kvp.Key.StartsWith("LinkedEntity_#FG_#"))
+                    {
+                        int prefixLength = "LinkedEntity_#FG_#".Length;
+                        int separator = kvp.Key.LastIndexOf("_#");
+                        id.HandleId = kvp.Key.Substring(prefixLength, separator - prefixLength);
+                        linkedKey = kvp.Key.Substring(separator + 2);
+                    }
+                    if (!long.TryParse(linkedKey, out nativeObject))
                     {
                         nativeObject = -1;
                     }
