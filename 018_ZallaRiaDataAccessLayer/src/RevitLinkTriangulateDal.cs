@@ -148,6 +148,7 @@ namespace ZallaRia.DataAccessLayer
             // The state changes from here on are undone after the loop; any early return before
             // then leaves them changed.
             hostDocument = doc;
+            var savedLinkedModelElementId = linkedModelElementId;
             linkedModelElementId = linkElementId;
             nestedLevelIndex++;
             ICollection<ElementId> savedIds = idsToTriangulateLinkedModel;
@@ -250,7 +251,7 @@ namespace ZallaRia.DataAccessLayer
             // Restores the parent context so the caller continues in its own document and
             // coordinates.
             hostDocument = hostDoc;
-            linkedModelElementId = -1;
+            linkedModelElementId = savedLinkedModelElementId;
             nestedLevelIndex--;
             idsToTriangulateLinkedModel = savedIds;
             geometryTransform = savedXform;
