@@ -296,9 +296,8 @@ namespace ZallaRia.DataAccessLayer
                     // handle last level
                     if (i == levels.Count - 1)
                     {
-                        // Strictly greater here, so an elevation exactly on the top level returns
-                        // an empty string.
-                        if (elevationInFeet > currlevel.ProjectElevation)
+                        // The top level is open-ended: an elevation at or above it returns its id.
+                        if (elevationInFeet >= currlevel.ProjectElevation)
                         {
                             planViewName = currlevel.Id.ToString();
                         }
