@@ -196,9 +196,9 @@ namespace ZallaRia.DataAccessLayer
                 else
                 {
                     //Generate room number
+                    bool success = false;
                     try
                     {
-                        bool success = false;
                         HashSet<string> allRoomNames = SelectNamesBy("-1", "-1", "-1");
                         string prefix = RevitRoomHelper.GetUnMarkedRoomNamePrefix(revitRoom);
                         // The room has no number, so candidates are drawn from the name counter,
@@ -221,7 +221,7 @@ namespace ZallaRia.DataAccessLayer
                         // later reads of revitRoom.Number return it.
                         revitRoom.Number = r.Name;
                     }
-                    catch { }
+                    catch { if (!success) throw; }
                 }
                 r.RoomType = RevitParamHelper.GetBuiltInParameterValue(revitRoom, BuiltInParameter.ROOM_DEPARTMENT, "Undefined");
                 r.RequiredADF = GetRequiredADFValue(r.RoomType);
@@ -1413,12 +1413,12 @@ namespace ZallaRia.DataAccessLayer
 
                             if (outsideFace)
                                 continue;
-                            faceAtWPH.InnerFaces.Add(f);
+                            faceAtWPH.InnerFaces.Add(Helper.CloneObject<Face>(f));
                         }
 
-                        // The inner faces added above are the mask face's own objects, not clones.
-                        // Transferring them moves the mask face's holes up by the working-plane
-                        // height as well.
+                        // The inner faces added above are clones of the mask face's holes.
+                        // Transferring them moves only the copies up by the working-plane
+                        // height.
                         faceAtWPH.InnerFaces.ForEach(f => f.Transfer(0, 0, wph));
                     }
                     Autodesk.Revit.DB.Material material = RevitBaseDal.document.GetElement((ElementId)maskFace.MaterialID.SessionId) as Autodesk.Revit.DB.Material;
@@ -1438,7 +1438,7 @@ namespace ZallaRia.DataAccessLayer
                 try
                 {
                     ID id = maskFace.Id;
-                    Autodesk.Revit.DB.Material material = maskFace.MaterialID.NativeObject as Autodesk.Revit.DB.Material;
+                    Autodesk.Revit.DB.Material material = (maskFace.MaterialID.NativeObject as Autodesk.Revit.DB.Material) ?? RevitBaseDal.document.GetElement((ElementId)maskFace.MaterialID.SessionId) as Autodesk.Revit.DB.Material;
                     DirectShape direct = RevitBaseDal.document.GetElement((ElementId)id.SessionId) as DirectShape;
                     // The Revit material is read into a local first, and only then are Tag and the
                     // NativeObject reference cleared before the face is cloned. Once this branch
