@@ -60,12 +60,12 @@ namespace ZallaRia.DataAccessLayer
 
         public void Dispose(bool resetReferenceCounter = false)
         {
-            if (transaction != null)
+            if (transaction != null && (resetReferenceCounter || openTransactions <= 1))
                 transaction.Dispose();
             // Passing true clears the whole nesting depth; otherwise one level is released.
             if (resetReferenceCounter)
                 openTransactions = 0;
-            else
+            else if (openTransactions > 0)
                 openTransactions--;
         }
 

@@ -151,6 +151,21 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Empty(doc.GetElement(new ElementId(40)).GetEntitySchemaGuids());
         }
 
+        // A command's transaction committed and released, then a level nested in the next one (write-results inside a
+        // command) released before the outer commit: the outer work stays (the inner level rolled the shared one back).
+        [Fact]
+        public void ANestedLevelReleasedBeforeTheOuterCommitKeepsTheOuterWork()
+        {
+            var winDal = Dal<IWindowDal>("Window");
+            conn.StartTransaction(); conn.CommitTransaction(); conn.Dispose();
+            conn.StartTransaction();
+            Assert.True(winDal.Insert(new Window { Id = new ID(new ElementId(40)) }, conn));
+            conn.StartTransaction(); conn.CommitTransaction(); conn.Dispose();
+            conn.CommitTransaction(); conn.Dispose();
+
+            Assert.Single(winDal.SelectAll());
+        }
+
         // SELLARIOLabel's amenity solids (SolidBll.AddAmenitySolid, as the label dialog calls it on the registered
         // amenities): the solid's id is kept on the amenity, so adding the solids again recolours it.
         [Fact]
