@@ -72,10 +72,10 @@ namespace ZallaRia.DataAccessLayer
                         else
                         {
                             List<ElementDetails> elementDetails = null;
-                            // If the model has no level list, this returns from the whole method,
-                            // so this model and any later models are never stored in either table.
+                            // If the model has no level list, this window is skipped; the model
+                            // and any later models are still stored in both tables.
                             if (!allLevelsByModelId.ContainsKey(modelId))
-                                return;
+                                continue;
 
                             // Level names are lowered before the compare but floorName is not, so
                             // a match needs floorName already in lower case; no match leaves the
@@ -681,7 +681,8 @@ namespace ZallaRia.DataAccessLayer
                 foreach (var glazingTuple in facesByTransform)
                 {
                     // A face with one edge loop uses its own area; faces with several loops have
-                    // each loop rebuilt as a polygon and summed.
+                    // each loop rebuilt as a polygon, the largest counted and the others, as
+                    // holes, subtracted.
                     if (glazingTuple.Item1.EdgeLoops.Size == 1)
                     {
                         totalGlazingArea += glazingTuple.Item1.Area * feetToMeterFactor;
@@ -689,6 +690,7 @@ namespace ZallaRia.DataAccessLayer
                     else
                     {
                         var curveLoops = glazingTuple.Item1.GetEdgesAsCurveLoops();
+                        var loopAreas = new List<double>();
                         foreach (var curveLoop in curveLoops)
                         {
                             var vertices = new List<XYZ>();
@@ -730,9 +732,12 @@ namespace ZallaRia.DataAccessLayer
                                 glazingFace.CalculateArea(false);
                                 glazingFace.CalculateCenter();
 
-                                totalGlazingArea += glazingFace.Area;
+                                loopAreas.Add(glazingFace.Area);
                             }
                         }
+
+                        if (loopAreas.Count > 0)
+                            totalGlazingArea += 2 * loopAreas.Max() - loopAreas.Sum();
                     }
                 }
             }
