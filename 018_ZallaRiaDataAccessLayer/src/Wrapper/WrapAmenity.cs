@@ -57,6 +57,8 @@ namespace ZallaRia.DataAccessLayer.Wrapper
             
             // face
             amenity.Face = WrapFace(element, linkTransform);
+            if (amenity.Face == null)
+                throw new DrasaVan.Notification.RegisteredEntityException(EntityType.Amenity, amenity.UniqueId, $"Could not determine face for amenity {amenity.UniqueId}.");
             var area = 0.0;
             // Inner faces take the amenity's serializable and session ids so each face traces back
             // to this amenity; the outer face area is the sum of inner face areas, e.g. faces of
@@ -128,8 +130,8 @@ namespace ZallaRia.DataAccessLayer.Wrapper
                 }
             }
 
-            // With no usable face the amenity gets a null face, and the area loop in Wrap would
-            // then fail on it.
+            // With no usable face the amenity gets a null face, which Wrap reports as an entity
+            // exception.
             if (faces.HasNoElement()) return null;
             // The first face is cloned as a container whose InnerFaces hold all kept faces.
             var extFaceExt = faces.First().CloneObject();
