@@ -146,7 +146,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 					sellarioEntity.TextsId.Add(textPair.Key, id);
 					if (id.NativeObject is List<ID>)
 					{
-						sellarioEntity.TextsId.Add(textPair.Key, id);
+						sellarioEntity.TextsId[textPair.Key] = id;
 					}
 				}
 			}
@@ -305,7 +305,9 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 
 			var valwork = sellarioEntity.CalculationsInfo[calcType][0];
 			var valwaterheat = sellarioEntity.CalculationsInfo[calcType][1];
-			var methodstring = sellarioEntity.CalculationsInfo[calcType][2];
+			var methodstring = sellarioEntity.CalculationsInfo[calcType].Length > 2
+				? sellarioEntity.CalculationsInfo[calcType][2]
+				: Helper.RenderingMethod.DIN16814ISO13790.ToString();
 
 			// Stored as one string joined with '#', for example "12#3#DIN16814ISO13790";
 			// WrapCalculationInfo splits it on the same character.
