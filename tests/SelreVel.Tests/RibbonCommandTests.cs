@@ -1564,6 +1564,24 @@ namespace SelreVel.Tests
             Assert.Equal(2, Ui.GroupBll.GetEntitiesCount("WG_South"));
         }
 
+        // Groups: a row clicked while a group type is chosen (the name box holding its prefix) stays the chosen group;
+        // resetting the type cleared the grid's selection, so Add, Remove and Purge found no group.
+        [Fact]
+        public void GroupForm_RowClickedWithAGroupTypeChosenStaysSelected()
+        {
+            var form = (System.Windows.Forms.Form)Activator.CreateInstance(typeof(EventHandlerObject).Assembly.GetType("SelreVel.Controls.RevitGroupFrm"), Ui, App.ActiveUIDocument.Document);
+            form.Show();
+            try
+            {
+                ((System.Windows.Forms.ComboBox)Controls(form).Single(c => c.Name == "groupNameComboBox")).SelectedItem = "New Window Group";
+                var grid = (System.Windows.Forms.DataGridView)Controls(form).Single(c => c.Name == "dataGridView_RevitGroups");
+                grid.Rows.Cast<System.Windows.Forms.DataGridViewRow>().Single(r => (string)r.Cells[0].Value == "RG_ALL").Selected = true;
+                Assert.Equal("RG_ALL", Assert.Single(grid.SelectedRows.Cast<System.Windows.Forms.DataGridViewRow>()).Cells[0].Value);
+                Assert.Equal("RG_ALL", Controls(form).Single(c => c.Name == "textBox_GroupName").Text);
+            }
+            finally { form.Close(); }
+        }
+
         // Groups: Purge takes the objects deleted from the model out of the chosen group and keeps the model
         // objects it holds (a wall and a mass, which are never registered).
         [Fact]

@@ -522,6 +522,7 @@ namespace SelreVel.Controls
             // so the text box keeps its contents.
             if (dataGridView_RevitGroups.SelectedRows.Count != 1) return;
 
+            DataGridViewRow selectedRow = dataGridView_RevitGroups.SelectedRows[0];
             string groupName = dataGridView_RevitGroups.SelectedRows[0].Cells[0].Value as string;
             if (groupName != null)
             {
@@ -534,6 +535,7 @@ namespace SelreVel.Controls
                     // with the prefix. "Select Group Type" contains neither word, so the name
                     // stays as it is.
                     groupNameComboBox.SelectedIndex = 0;
+                    selectedRow.Selected = true;
                 }
 
                 textBox_GroupName.Text = groupName;
