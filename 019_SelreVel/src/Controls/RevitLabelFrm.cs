@@ -170,6 +170,7 @@ namespace SelreVel.Controls
                         {
                             this.uiBase.EntityBll.DeleteEntity(kv.Value, null);
                         }
+                        win.CalcPointId.Clear();
                         // The window record is updated only after all of its point entities are
                         // deleted, so it stays unchanged if a delete throws.
                         winRgstBll.Update(win, null);
