@@ -110,6 +110,7 @@ namespace SelreVel.Events
 
         public void Raise(T args, OperationDelegate delegateMethod, bool startTransaction = false)
         {
+            bool raiseEvent;
             lock (lockObj)
             {
                 operationsQueue.Enqueue(new RevitEventDetails<T>()
@@ -118,11 +119,12 @@ namespace SelreVel.Events
                     StartTransaction = startTransaction,
                     _Operation = delegateMethod
                 });
+                raiseEvent = operationsQueue.Count == 1;
             }
 
             // Only the first item raises the event; later items are picked up by the drain loop in
             // the same Execute.
-            if (operationsQueue.Count == 1)
+            if (raiseEvent)
             {
                 revitEvent.Raise();
             }
@@ -130,6 +132,7 @@ namespace SelreVel.Events
 
         public void Raise(NoParamOperationDelegate noParamDelegateMethod, bool startTransaction = false)
         {
+            bool raiseEvent;
             lock (lockObj)
             {
                 operationsQueue.Enqueue(new RevitEventDetails<T>()
@@ -138,9 +141,10 @@ namespace SelreVel.Events
                     StartTransaction = startTransaction,
                     _Operation = noParamDelegateMethod
                 });
+                raiseEvent = operationsQueue.Count == 1;
             }
 
-            if (operationsQueue.Count == 1)
+            if (raiseEvent)
             {
                 revitEvent.Raise();
             }
