@@ -797,8 +797,15 @@ namespace SelreVel.Revit
                 {
                     appendToSplashEvents.OnNotify(null, "Updating " + $"{tagNameYear} ..." + "");
                     var doc = hostDocument.Application.OpenDocumentFile(originalPath);
-                    doc.SaveAs(newPath);
-                    doc.Dispose();
+                    try
+                    {
+                        doc.SaveAs(newPath);
+                    }
+                    finally
+                    {
+                        doc.Close(false);
+                        doc.Dispose();
+                    }
                 }
             }
             catch
