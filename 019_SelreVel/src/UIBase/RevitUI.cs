@@ -227,9 +227,12 @@ namespace SelreVel.UIBase
                     AmenityBll.AmenityAttributes = updatedNames;
                     break;
 
+                case ParameterMapName.AMENITIES:
+                    AmenityBll.AmenityIdsSortRef = updatedNames;
+                    break;
+
                 // These types are either stored as maps or not held as a list here, so neither
                 // memory nor model is changed.
-                case ParameterMapName.AMENITIES:
                 case ParameterMapName.ROOM_TYPES:
                 case ParameterMapName.PASSVALUES:
                 case ParameterMapName.SURFACE_OFFSET:
