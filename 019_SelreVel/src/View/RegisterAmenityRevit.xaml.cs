@@ -421,6 +421,7 @@ namespace SelreVel.View
 			// the Revit API context.
 			if (this.detectedAmenityViewModel.SelectedComputableEntities.HasNoElement()) { MessageBox.Show("Please select the Amenity(s) to be registered."); return; }
 
+			errors.Clear();
 			refreshDGV = false;
 			IConnectionDal tr = DataLayerFactory.CreateDalInstance("Transaction") as IConnectionDal;
 
@@ -497,6 +498,7 @@ namespace SelreVel.View
 						// Registered rows leave the grid. This is why refreshDGV was set to false
 						// before the loop.
 						this.detectedAmenityViewModel.ComputableEntities.Remove(poly);
+						unfilteredComputableEntities?.Remove(poly);
 					}
 				}
 
@@ -515,6 +517,10 @@ namespace SelreVel.View
 				// The commit is only reached when nothing was thrown. Rows already removed from
 				// the grid before a failure are not restored.
 				tr.CommitTransaction();
+				if (errors.Count > 0)
+				{
+					MessageBox.Show(string.Join("\n", errors), "Registration Errors");
+				}
 			}
 			catch (Exception ex)
 			{
