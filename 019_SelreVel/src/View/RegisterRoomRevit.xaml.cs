@@ -154,6 +154,7 @@ namespace SelreVel.View
 
             this.propertyTypesControl.UnSubscribeToCurrentItemChanged(PropertyTypeChanged);
             this.detectedRoomGrid.SelectionChanged -= detectedRoomGrid_SelectionChanged;
+            roomRgstBll.Events.BLLError -= new DrasaVan.Notification.Events.BLLErrorHandler(OnEvents_BLLError);
         }
 
         public void SaveState()
@@ -183,7 +184,15 @@ namespace SelreVel.View
         {
             // Reset re-runs initialisation. This rebuilds the child controls and adds them to the
             // row grids again, and it reloads the saved state.
+            this.propertyTypesControl?.UnSubscribeToCurrentItemChanged(PropertyTypeChanged);
+            this.grid_EntityInfoBuildingNameRow.Children.Remove(this.buildingNamesControl);
+            this.grid_EntityInfoPropertyTypeRow.Children.Remove(this.propertyTypesControl);
+            this.grid_EntityInfoAttributeNameRow.Children.Remove(this.attributeNamesControl);
+            this.grid_WPS.Children.Remove(this.roomWorkingPlaneControl);
+            this.grid_ADF.Children.Remove(this.roomADFTaldetecControl);
             this.UserControl_Initialized(null, null);
+            if (this.IsLoaded)
+                this.propertyTypesControl.SubscribeToCurrentItemChanged(PropertyTypeChanged);
         }
 
         public void RefreshParameterList(ParameterMapName parameterMapName)
@@ -357,6 +366,7 @@ namespace SelreVel.View
 
                         roomNamesRegistered.Add(newRoom.UniqueId);
                         detectedRoomViewModel.ComputableEntities.Remove(r);
+                        this.unfilteredComputableEntities?.Remove(r);
                     }
                 }
 
