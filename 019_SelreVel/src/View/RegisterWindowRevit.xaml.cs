@@ -185,8 +185,17 @@ namespace SelreVel.View
         public void Reset()
         {
             // Re-running initialization reloads the saved state and builds new property controls
-            // and a new view model.
+            // and a new view model. The previous controls and their handler are taken out first.
+            var oldVm = windowFactorsControl?.DataContext as WindowFactorsVM;
+            if (oldVm != null) oldVm.MaintenanceFactorChangeEvent -= windowGlazingControl.UpdatedMaintenanceFactor;
+            grid_EntityInfoBuildingNameRow.Children.Remove(buildingNamesControl);
+            grid_EntityInfoAttributeNameRow.Children.Remove(attributeNamesControl);
+            grid_Offsets.Children.Remove(windowOffsetsControl);
+            grid_Factors.Children.Remove(windowFactorsControl);
+            grid_Glazing.Children.Remove(windowGlazingControl);
             UserControl_Initialized(null, null);
+            var newVm = windowFactorsControl.DataContext as WindowFactorsVM;
+            if (newVm != null && IsLoaded) newVm.MaintenanceFactorChangeEvent += windowGlazingControl.UpdatedMaintenanceFactor;
         }
 
         public void RefreshParameterList(ParameterMapName parameterMapName)
@@ -280,6 +289,7 @@ namespace SelreVel.View
                         // same UniqueId is reported as a duplicate.
                         allWindowNames.Add(win.UniqueId);
                         detectedWindowViewModel.ComputableEntities.Remove(item);
+                        unfilteredComputableEntities?.Remove(item);
                     }
                 }
                 // All collected errors are shown in one message and logged, rather than one
