@@ -189,7 +189,7 @@ namespace SelreVel.ViewModel
             set
             {
                 _model.GridViewData = value;
-                Changed("GridData");
+                Changed("GridViewData");
             }
         }
 
@@ -324,7 +324,11 @@ namespace SelreVel.ViewModel
                     }
                     if (toUse)
                     {
-                        boundries.Add((doc.Item1.get_BoundingBox(_uiDocument.ActiveView)));
+                        var linkBox = doc.Item1.get_BoundingBox(_uiDocument.ActiveView);
+                        if (linkBox != null)
+                        {
+                            boundries.Add(linkBox);
+                        }
 
                         suitableDocuments.Add(Tuple.Create(doc.Item1, doc.Item2));
                         selectedLinkInstanceIds.Add(doc.Item1.Id);
@@ -347,6 +351,7 @@ namespace SelreVel.ViewModel
                             selectedLinkInstanceIds.Remove(instanceId);
                             suitableDocuments.RemoveAll(tuple => instanceId == tuple.Item1.Id);
                         }
+                        boundries = suitableDocuments.Select(x => x.Item1.get_BoundingBox(_uiDocument.ActiveView)).Where(x => x != null).ToList();
                     }
                 }
 
@@ -559,6 +564,10 @@ namespace SelreVel.ViewModel
                     var instanceLevel = refOrder.Key;
                     foreach (var item in instanceLevels[instanceLevel])
                     {
+                        if (!dicLevelIdByLevelName.ContainsKey(item))
+                        {
+                            continue;
+                        }
                         gridViewData.Add(new GridData()
                         {
                             LevelName = dicLevelIdByLevelName[item],
@@ -622,7 +631,7 @@ namespace SelreVel.ViewModel
                         }
                         else
                         {
-                            instanceRef += " " + instance.GetBuiltInParameterValue<string>(BuiltInParameter.ALL_MODEL_MARK);
+                            instanceRef = nameByInstance[caughtInsntance] + " " + instance.GetBuiltInParameterValue<string>(BuiltInParameter.ALL_MODEL_MARK);
                         }
                         // This throws if the same instance appears twice in instanceLevels,
                         // because Add does not allow duplicate keys.
