@@ -83,6 +83,9 @@ namespace SelreVel.ViewModel
                     else
                     {
                         CurrentlySelectedBuildings.Clear();
+                        buildingLevels.Clear();
+                        buildingLowestLevel.Clear();
+                        buildingBouding.Clear();
                         GridViewData.Clear();
                     }
                 }
@@ -208,11 +211,11 @@ namespace SelreVel.ViewModel
             if (buildingsWithInTolerance.Count == 1)
             {
                 var buildingName = buildingsWithInTolerance.First();
-                // Prefix is used as a regex pattern and only its first match in each key is
+                // Prefix is matched as plain text and only its first match in each key is
                 // replaced. mergedLevels and LevelBuildingsMap must be rekeyed together, because
                 // later lookups take grid level names as keys of LevelBuildingsMap.
-                mergedLevels = mergedLevels.Select(kvp=> new KeyValuePair<string,double>(new Regex(Prefix).Replace(kvp.Key, buildingName, 1), kvp.Value)).ToDictionary(kvp=>kvp.Key, kvp=>kvp.Value);
-                LevelBuildingsMap =LevelBuildingsMap.Select(kvp=> new KeyValuePair<string, HashSet<string>>(new Regex(Prefix).Replace(kvp.Key, buildingName, 1), kvp.Value)).ToDictionary(kvp=>kvp.Key, kvp=>kvp.Value);
+                mergedLevels = mergedLevels.Select(kvp=> new KeyValuePair<string,double>(new Regex(Regex.Escape(Prefix)).Replace(kvp.Key, buildingName, 1), kvp.Value)).ToDictionary(kvp=>kvp.Key, kvp=>kvp.Value);
+                LevelBuildingsMap =LevelBuildingsMap.Select(kvp=> new KeyValuePair<string, HashSet<string>>(new Regex(Regex.Escape(Prefix)).Replace(kvp.Key, buildingName, 1), kvp.Value)).ToDictionary(kvp=>kvp.Key, kvp=>kvp.Value);
                 Prefix = buildingName;
             }
 
@@ -469,7 +472,7 @@ namespace SelreVel.ViewModel
                                         buildingName = item.BuildingName;
                                     }
                                     else
-                                        buildingName = buildingName + " " + item.BuildingName;
+                                        buildingName = buildingManageElementPlanView[buildingNameReference] + " " + item.BuildingName;
                                     instanceLevels[item.BuildingName] = level;
                                     buildingManageElementPlanView[buildingNameReference] = buildingName;
                                 }
@@ -507,7 +510,7 @@ namespace SelreVel.ViewModel
                     // its place (the single-building case). In that case the building list in
                     // ViewName is used as the regex to replace.
                     var newLevelName = oldGD.LevelName.StartsWith(usedPrefix)
-                        ? new Regex(usedPrefix).Replace(oldGD.LevelName, Prefix, 1)
+                        ? new Regex(Regex.Escape(usedPrefix)).Replace(oldGD.LevelName, Prefix, 1)
                         : new Regex(oldGD.ViewName.Trim()).Replace(oldGD.LevelName, Prefix, 1);
                         var newGD = new GridData()
                     {
