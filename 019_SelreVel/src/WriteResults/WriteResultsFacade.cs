@@ -326,6 +326,7 @@ namespace SelreVel.WriteResults
             // texture lines up with the face when mapped as a material.
             image.RotateFlip(RotateFlipType.Rotate180FlipX);  
             image.Save(imagePath);
+            image.Dispose();
             return imagePath;
         }
 
