@@ -183,6 +183,8 @@ namespace TelbeVia
         {
             try
             {
+                if (dllDetails == null) return;
+
                 buttonUpdate.Enabled = false;
                 button_OpenLogFile.Visible = false;
 
@@ -266,19 +268,21 @@ namespace TelbeVia
                                 string updaterPath = Path.Combine(updaterFolder, "TelbeVia.exe");
                                 string arguments = $"\"updater\" \"{appName}\" \"{productVersion}\" \"{companyCode}\"";
 
+                                // emulate shell execute to run as admin
+                                Process adminProcess = Process.Start(new ProcessStartInfo()
+                                {
+                                    WorkingDirectory = updaterFolder,
+                                    FileName = updaterPath,
+                                    Arguments = arguments,
+                                    Verb = "runas",
+                                    UseShellExecute = true,
+                                    CreateNoWindow = false
+                                });
+
                                 // must be task/thread so that the exit will get executed later
                                 Task.Run(() =>
                                 {
-                                    // emulate shell execute to run as admin
-                                    Process.Start(new ProcessStartInfo()
-                                    {
-                                        WorkingDirectory = updaterFolder,
-                                        FileName = updaterPath,
-                                        Arguments = arguments,
-                                        Verb = "runas",
-                                        UseShellExecute = true,
-                                        CreateNoWindow = false
-                                    }).WaitForExit();
+                                    adminProcess?.WaitForExit();
                                 });
 
                                 // wait for test/thread to run before exiting
