@@ -139,13 +139,8 @@ namespace RevitVersionHandler
             // The value must be a boxed double; a boxed int or float throws InvalidCastException
             // here.
             var tmpDoubleValue = (double)value;
-            // Validity is checked on the raw metre value before conversion, so a value that fails
-            // here is dropped silently and the property keeps its old value.
-            if (!tmpDoubleAsset.IsValidValue(tmpDoubleValue))
-            {
-                return;
-            }
-
+            // Validity is checked on the converted value, so a value that fails there is dropped
+            // silently and the property keeps its old value.
             var finalValue = tmpDoubleValue;
             switch (tmpDoubleAsset.DisplayUnitType)
             {
@@ -177,6 +172,10 @@ namespace RevitVersionHandler
                         finalValue = tmpDoubleValue * 1000;
                         break;
                     }
+            }
+            if (!tmpDoubleAsset.IsValidValue(finalValue))
+            {
+                return;
             }
             tmpDoubleAsset.Value = finalValue;
         }
