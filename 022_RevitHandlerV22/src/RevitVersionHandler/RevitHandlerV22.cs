@@ -103,9 +103,6 @@ namespace RevitVersionHandler
             // throws.
             AssetPropertyDistance distanceProperty = connectedAsset.FindByName(key) as AssetPropertyDistance;
             double designScriptFeetValue = (double)value;
-            // The check runs on the incoming number before unit scaling, so the converted value
-            // itself is never validated.
-            if (!distanceProperty.IsValidValue(designScriptFeetValue)) { return; }
             double revitFeetValue = designScriptFeetValue;
 
             ForgeTypeId unitTypeId = distanceProperty.GetUnitTypeId();
@@ -120,6 +117,8 @@ namespace RevitVersionHandler
             else if (unitTypeId.NameEquals(UnitTypeId.Millimeters)) { revitFeetValue = designScriptFeetValue * 1000.0; }
             else if (unitTypeId.NameEquals(UnitTypeId.UsSurveyFeet)) { revitFeetValue = designScriptFeetValue * 3.2808333333; }
             #endregion
+            // The check runs on the converted value, after unit scaling.
+            if (!distanceProperty.IsValidValue(revitFeetValue)) { return; }
             distanceProperty.Value = revitFeetValue;
         }
 
