@@ -148,9 +148,9 @@ namespace SelteVel.Reports
 							// in this floor group. Either this is the last window, or the next
 							// window has a room with a different UniqueId. Windows of one room
 							// must sit next to each other, or the room gets more than one summary
-							// row. A next window with no room never triggers the summary.
+							// row. A next window with no room ends the room too.
 							if ((w == windows.Count - 1 && r != null) || // handles last window index
-								(r != null && windows[w + 1].Room != null && r.IsUniqueIdNotSameAs(windows[w + 1].Room!.UniqueId)))
+								(r != null && (windows[w + 1].Room == null || r.IsUniqueIdNotSameAs(windows[w + 1].Room!.UniqueId))))
 							{
 								StartCurrentDataRow();
 
