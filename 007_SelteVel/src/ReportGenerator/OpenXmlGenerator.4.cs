@@ -408,9 +408,9 @@ namespace SelteVel.ReportGenerator
         {
             try
             {
-                // LocalSheetId is a 0-based position, here taken from SheetId minus one. For
-                // example, SheetId 3 gives 2.
-                var sheetIndexVal = currentSheet.SheetId.Value - 1;
+                // LocalSheetId is the zero-based position of the sheet in the workbook's sheet
+                // list. For example, the third sheet gives 2.
+                var sheetIndexVal = (uint)wbPart.Workbook.Sheets.Elements<Sheet>().TakeWhile(s => s.Id.Value != currentSheet.Id.Value).Count();
                 var definedName = new DefinedName { Name = "_xlnm.Print_Area", LocalSheetId = sheetIndexVal, Text = string.Format("'{0}'!{1}:{2}", currentSheet.Name.Value.Replace("'", "''"), startCell, endCell) };
 
                 var definedNames = wbPart.Workbook.Descendants<DefinedNames>().FirstOrDefault();
