@@ -285,9 +285,9 @@ namespace SelteVel.ReportGenerator
 
                 if (newColumns)
                 {
-                    // A new cols element is placed right after sheetFormatPr because the worksheet
+                    // A new cols element is placed right before sheetData because the worksheet
                     // schema fixes the order of child elements.
-                    currentWkSheet.InsertAfter(columns, currentWkSheet.SheetFormatProperties);
+                    currentWkSheet.InsertBefore(columns, currentWkSheet.GetFirstChild<SheetData>());
                 }
             }
         }
