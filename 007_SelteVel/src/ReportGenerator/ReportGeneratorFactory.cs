@@ -9,10 +9,6 @@ namespace SelteVel.ReportGenerator
 {
     public class ReportGeneratorFactory
     {
-        /// <summary>
-        /// Shared static state: each call overwrites the instance that the previous call returned.
-        /// </summary>
-        static private object _reportGenerator;
         private static AppDomain ad;
 
         /// <summary>
@@ -22,9 +18,10 @@ namespace SelteVel.ReportGenerator
         /// </summary>
         public static ExcelGenerator CreateReportGeneratorInstance(string provider)
         {
+            object reportGenerator = null;
             if (provider.Equals("InteropGenerator"))
             {
-                _reportGenerator = Activator.CreateInstance(Type.GetType("SelteVel.ReportGenerator.InteropGenerator"));
+                reportGenerator = Activator.CreateInstance(Type.GetType("SelteVel.ReportGenerator.InteropGenerator"));
             }
             else if (provider.Equals("OpenXmlGenerator"))
             {
@@ -32,7 +29,7 @@ namespace SelteVel.ReportGenerator
                 // create the generator in this domain.
                 if (Helper.PlatFormID != PlatformID.Win32NT)
                 {
-                    _reportGenerator = Activator.CreateInstance(Type.GetType("SelteVel.ReportGenerator.OpenXmlGenerator"));
+                    reportGenerator = Activator.CreateInstance(Type.GetType("SelteVel.ReportGenerator.OpenXmlGenerator"));
                 }
                 else
                 {
@@ -71,7 +68,7 @@ namespace SelteVel.ReportGenerator
                         AppDomain.CurrentDomain.AssemblyResolve += new ResolveEventHandler(CurrentDomain_AssemblyResolve);
                         // The instance lives in the "Excel" domain, and the caller holds a
                         // remoting proxy to it.
-                        _reportGenerator = (OpenXmlGenerator)ad.CreateInstanceAndUnwrap(typeof(OpenXmlGenerator).Assembly.FullName,
+                        reportGenerator = (OpenXmlGenerator)ad.CreateInstanceAndUnwrap(typeof(OpenXmlGenerator).Assembly.FullName,
                                                      typeof(OpenXmlGenerator).FullName);
                     }
                     catch (Exception e)
@@ -85,7 +82,7 @@ namespace SelteVel.ReportGenerator
                     }
                 }
             }
-            return _reportGenerator as ExcelGenerator;
+            return reportGenerator as ExcelGenerator;
         }
 
 
