@@ -204,7 +204,7 @@ namespace SelteVel.Reports
                 if (this.IsHeaderFontChanged)
                 {
                     var from = ReportHelper.GetLetterFor(startingColumnIndex);
-                    var to = ReportHelper.GetLetterFor(startingColumnIndex + NumberOfColumns);
+                    var to = ReportHelper.GetLetterFor(startingColumnIndex + NumberOfColumns - 1);
                     // Restyles the header rows, from row 2 down to the row above the first data
                     // row.
                     this.excelGenerator.ChangeHeaderFontStyles(from + "2", to + (startingRowNumber - 1), HeaderFontName, HeaderFontColor, HeaderFillColor);
@@ -295,7 +295,7 @@ namespace SelteVel.Reports
                 if (this.IsHeaderFontChanged)
                 {
                     var from = ReportHelper.GetLetterFor(startingColumnIndex);
-                    var to = ReportHelper.GetLetterFor(startingColumnIndex + NumberOfColumns);
+                    var to = ReportHelper.GetLetterFor(startingColumnIndex + NumberOfColumns - 1);
                     this.excelGenerator.ChangeHeaderFontStyles(from + "2", to + (startingRowNumber - 1), HeaderFontName, HeaderFontColor, HeaderFillColor);
                 }
 

@@ -160,7 +160,7 @@ namespace SelteVel.Reports
                 if (IsHeaderFontChanged)
                 {
                     var start = ReportHelper.GetLetterFor(iFirstCellIndex);
-                    var end = ReportHelper.GetLetterFor(iFirstCellIndex + columnsCount);
+                    var end = ReportHelper.GetLetterFor(iFirstCellIndex + columnsCount - 1);
                     // Header styling covers from row 2 down to the row just above the first data
                     // row.
                     excelGenerator.ChangeHeaderFontStyles(start + "2", string.Format("{0}{1}", end, startRowIndex - 1), HeaderFontName, HeaderFontColor, HeaderFillColor);

@@ -201,7 +201,7 @@ namespace SelteVel.Reports
 					string rangeFrom = ReportHelper.GetLetterFor(startColIndex) + 2;
 					// The header restyle runs from row 2 down to the row just above the first data
 					// row.
-					string rangeTo = ReportHelper.GetLetterFor(startColIndex + noOfColumn) + (C2-1);
+					string rangeTo = ReportHelper.GetLetterFor(startColIndex + noOfColumn - 1) + (C2-1);
 
 					excelGenerator.ChangeHeaderFontStyles(rangeFrom, rangeTo, HeaderFontName, HeaderFontColor, HeaderFillColor);
 				}

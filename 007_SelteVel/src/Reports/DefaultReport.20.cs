@@ -137,7 +137,7 @@ namespace SelteVel.Reports
                 if (IsHeaderFontChanged)
                 {
                     string startColumnLetter = ReportHelper.GetLetterFor(sheetIndex);
-                    string finishFinalColumnLetter = ReportHelper.GetLetterFor(sheetIndex + headerColCount);
+                    string finishFinalColumnLetter = ReportHelper.GetLetterFor(sheetIndex + headerColCount - 1);
                     // The header band runs from row 2 down to the row just above the first data
                     // row.
                     excelGenerator.ChangeHeaderFontStyles($"{startColumnLetter}2", $"{finishFinalColumnLetter}{rowNumberStartFrom - 1}", HeaderFontName, HeaderFontColor, HeaderFillColor);
@@ -258,7 +258,7 @@ namespace SelteVel.Reports
                 if (IsHeaderFontChanged)
                 {
                     string startColumnLetter = ReportHelper.GetLetterFor(sheetIndex);
-                    string finishFinalColumnLetter = ReportHelper.GetLetterFor(sheetIndex + headerColCount);
+                    string finishFinalColumnLetter = ReportHelper.GetLetterFor(sheetIndex + headerColCount - 1);
                     excelGenerator.ChangeHeaderFontStyles($"{startColumnLetter}2", $"{finishFinalColumnLetter}{rowNumberStartFrom - 1}", HeaderFontName, HeaderFontColor, HeaderFillColor);
                 }
 
@@ -434,7 +434,7 @@ namespace SelteVel.Reports
                 if (IsHeaderFontChanged)
                 {
                     string startColumnLetter = ReportHelper.GetLetterFor(sheetIndex);
-                    string finishFinalColumnLetter = ReportHelper.GetLetterFor(sheetIndex + headerColCount);
+                    string finishFinalColumnLetter = ReportHelper.GetLetterFor(sheetIndex + headerColCount - 1);
                     excelGenerator.ChangeHeaderFontStyles($"{startColumnLetter}2", $"{finishFinalColumnLetter}{rowNumberStartFrom - 1}", HeaderFontName, HeaderFontColor, HeaderFillColor);
                 }
 
@@ -600,7 +600,7 @@ namespace SelteVel.Reports
                 if (IsHeaderFontChanged)
                 {
                     string startColumnLetter = ReportHelper.GetLetterFor(sheetIndex);
-                    string finishFinalColumnLetter = ReportHelper.GetLetterFor(sheetIndex + headerColCount);
+                    string finishFinalColumnLetter = ReportHelper.GetLetterFor(sheetIndex + headerColCount - 1);
                     excelGenerator.ChangeHeaderFontStyles($"{startColumnLetter}2", $"{finishFinalColumnLetter}{rowNumberStartFrom - 1}", HeaderFontName, HeaderFontColor, HeaderFillColor);
                 }
 

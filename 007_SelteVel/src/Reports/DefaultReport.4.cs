@@ -418,7 +418,7 @@ namespace SelteVel.Reports
                 if (IsHeaderFontChanged)
                 {
                     string headerStartColumn = GetLetterFor(rolCellOrder);
-                    string headerEndColumn = GetLetterFor(rolCellOrder + rowDataSize);
+                    string headerEndColumn = GetLetterFor(rolCellOrder + rowDataSize - 1);
 
                     excelGenerator.ChangeHeaderFontStyles($"{headerStartColumn}2", $"{headerEndColumn}{startingRowNumber - 1}", HeaderFontName, HeaderFontColor, HeaderFillColor);
                 }
