@@ -108,8 +108,8 @@ namespace SelteVel.Reports
 
                 excelGenerator.CreateRows(rows, $"{GetLetterFor(startColumnIndex)}{startRowIndex}");
                 // currentRowIndex has already moved one past the last row written, so 1 is taken
-                // off. The print area stops at column J, which leaves out K.
-                excelGenerator.SetPagePrintArea("$A$1", $"${"J"}${currentRowIndex - 1}");
+                // off.
+                excelGenerator.SetPagePrintArea("$A$1", $"${"K"}${currentRowIndex - 1}");
             }
         }
 
