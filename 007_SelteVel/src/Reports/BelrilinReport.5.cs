@@ -3,6 +3,7 @@ using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -263,7 +264,7 @@ namespace SelteVel.Reports
 					// Passes when the change is no worse than -(1 - RatioTarget). Example: a
 					// target of 0.8 gives a limit of -0.2, so a change of -0.2 passes and -0.25
 					// fails.
-					valuesToAdd[runningRows, 8] = colsAdded % 2 == 0 ? $"=IF(H{startOfGoogleData + runningRows}>=-{(1.0 - calculationResults.Criterion.RatioTarget)},\"Pass\",\"Fail\")" : $"=IF(R{startOfGoogleData + runningRows}>=-{(1.0 - calculationResults.Criterion.RatioTarget)},\"Pass\",\"Fail\")";
+					valuesToAdd[runningRows, 8] = colsAdded % 2 == 0 ? FormattableString.Invariant($"=IF(H{startOfGoogleData + runningRows}>=-{(1.0 - calculationResults.Criterion.RatioTarget)},\"Pass\",\"Fail\")") : FormattableString.Invariant($"=IF(R{startOfGoogleData + runningRows}>=-{(1.0 - calculationResults.Criterion.RatioTarget)},\"Pass\",\"Fail\")");
 				}
 
 				// Add border lines

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer;
 using DrasaVan.BusinessLayer.Results;
@@ -269,10 +270,10 @@ namespace SelteVel.Reports
                 // target, it keeps at least the ratio target of the existing value, or the loss is
                 // no more than the difference target.
                 values[rCounter, 8] = rowCounter % 2 == 0
-                    ? string.Format("=IF(OR(G{0}>={1},G{0}>=F{0}*{2},F{0}-G{0}<={3}),\"Pass\",\"Fail\")",
+                    ? string.Format(CultureInfo.InvariantCulture, "=IF(OR(G{0}>={1},G{0}>=F{0}*{2},F{0}-G{0}<={3}),\"Pass\",\"Fail\")",
                         rowCntr + rCounter, calcResApshExisting.Criterion.PassTarget,
                         calcResApshExisting.Criterion.RatioTarget, pc.DifferenceTarget)
-                    : string.Format("=IF(OR(U{0}>={1},U{0}>=T{0}*{2},T{0}-U{0}<={3}),\"Pass\",\"Fail\")",
+                    : string.Format(CultureInfo.InvariantCulture, "=IF(OR(U{0}>={1},U{0}>=T{0}*{2},T{0}-U{0}<={3}),\"Pass\",\"Fail\")",
                         rowCntr + rCounter, calcResApshExisting.Criterion.PassTarget,
                         calcResApshExisting.Criterion.RatioTarget, pc.DifferenceTarget);
 

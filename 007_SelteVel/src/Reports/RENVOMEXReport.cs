@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using DocumentFormat.OpenXml.Spreadsheet;
 using BridaNex;
@@ -42,7 +43,7 @@ namespace SelteVel.Reports
             // current row, is under the pass value, and its after-improvement EFZ, rounded to 2
             // places, is at least minRoomArea. Any other result gives "YES". The tolValue argument
             // is not used in this formula.
-            string cellFormula = string.Format("=IF(AND({1}{5}<{2},ROUND({0}{4}, 2) >= {3}),\"NO\",\"YES\")",
+            string cellFormula = string.Format(CultureInfo.InvariantCulture, "=IF(AND({1}{5}<{2},ROUND({0}{4}, 2) >= {3}),\"NO\",\"YES\")",
                 headerRow[124].Letter, headerRow[101].Letter, passValue, minRoomArea, excelGenerator.CurrentRowIndex, excelGenerator.CurrentRowIndex + 4);
                        
             return cellFormula;
