@@ -302,10 +302,10 @@ namespace SelteVel.Reports
                 }
 
                 values[rCounter, 12] = rowCounter % 2 == 0
-                    ? string.Format("=IF(OR(K{0}>={1},K{0}>=J{0}*{2},F{0}-G{0}<={3}),\"Pass\",\"Fail\")",
+                    ? string.Format(CultureInfo.InvariantCulture, "=IF(OR(K{0}>={1},K{0}>=J{0}*{2},F{0}-G{0}<={3}),\"Pass\",\"Fail\")",
                         rowCntr + rCounter, calcResApshProposed.Criterion.PassTarget,
                         calcResApshExisting.Criterion.RatioTarget, pc.DifferenceTarget)
-                    : string.Format("=IF(OR(Y{0}>={1},Y{0}>=X{0}*{2},T{0}-U{0}<={3}),\"Pass\",\"Fail\")",
+                    : string.Format(CultureInfo.InvariantCulture, "=IF(OR(Y{0}>={1},Y{0}>=X{0}*{2},T{0}-U{0}<={3}),\"Pass\",\"Fail\")",
                         rowCntr + rCounter, calcResApshProposed.Criterion.PassTarget,
                         calcResApshExisting.Criterion.RatioTarget, pc.DifferenceTarget);
 
