@@ -68,7 +68,7 @@ namespace SelteVel.Reports
                 rows.Add(row);
 
                 excelGenerator.CreateRows(rows, string.Format("{0}{1}", GetLetterFor(colIndex), startingrow));
-                excelGenerator.SetPagePrintArea("$A$1", string.Format("${0}${1}", GetLetterFor(NUM_OF_COLS), rowIndex));
+                excelGenerator.SetPagePrintArea("$A$1", string.Format("${0}${1}", GetLetterFor(NUM_OF_COLS - 1), rowIndex));
             }
         }
         #endregion
