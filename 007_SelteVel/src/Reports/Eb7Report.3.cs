@@ -164,7 +164,7 @@ namespace SelteVel.Reports
                                     {
                                         excelGenerator.AddDataToColumn(4, room.Description, null, CellBorder.None, -1, "", VerticalStyles.None, HorizontalStyles.Left);
                                     }
-                                    if (i == 0)
+                                    if (unitWithinRoomCount == 0)
                                     {
                                         excelGenerator.AddDataToColumn(2, room.FloorName, null, CellBorder.None, -1, "", VerticalStyles.None, HorizontalStyles.None);
                                     }
