@@ -369,7 +369,7 @@ namespace SelteVel.Reports
                     var numberDXF = excelGenerator.CreateDifferentialFormats("FFFF0000", "", false, false, 165u, "0.0");
                     var fillDXF = excelGenerator.CreateDifferentialFormats("FFFF0000", "FFFFFF99", false, false, 165u, "0.0");
 
-                    string passRule = $"AND(B{rowNumber + 3}=\"{item.Key}\", I{rowNumber + 3}<{item.Value}, I{rowNumber + 3}< (H{rowNumber + 3} - {passTolerance/100.0}))";
+                    string passRule = FormattableString.Invariant($"AND(B{rowNumber + 3}=\"{item.Key}\", I{rowNumber + 3}<{item.Value}, I{rowNumber + 3}< (H{rowNumber + 3} - {passTolerance/100.0}))");
 
                     // The ranges run to MaxRowsCount, so they also cover totals, floor and spacer
                     // rows. Those rows have no property type in B, so the key match keeps them

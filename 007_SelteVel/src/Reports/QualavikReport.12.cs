@@ -172,7 +172,7 @@ namespace SelteVel.Reports
 
 
                                 yesOrNoValueFormula =
-                                    $"=IF(OR(F{excelGenerator.CurrentRowIndex}>=D{excelGenerator.CurrentRowIndex}*{results.Criterion.PassTarget},F{excelGenerator.CurrentRowIndex}>={results.Criterion.RatioTarget}*E{excelGenerator.CurrentRowIndex}),\"YES\",\"NO\")";
+                                    FormattableString.Invariant($"=IF(OR(F{excelGenerator.CurrentRowIndex}>=D{excelGenerator.CurrentRowIndex}*{results.Criterion.PassTarget},F{excelGenerator.CurrentRowIndex}>={results.Criterion.RatioTarget}*E{excelGenerator.CurrentRowIndex}),\"YES\",\"NO\")");
                                 // The absolute column $H pins the rule to the first row of the
                                 // merged pair, so both rows are filled when the result is NO.
                                 fillColorsTestConditionExpr = $"$H{startMergeRowIndex}=\"NO\"";
@@ -183,7 +183,7 @@ namespace SelteVel.Reports
                                 // Without the neighbour test, the verdict lands in column F and
                                 // only compares proposed (E) against area times PassTarget.
                                 yesOrNoValueFormula =
-                                    $"=IF(E{excelGenerator.CurrentRowIndex}>=D{excelGenerator.CurrentRowIndex}*{results.Criterion.PassTarget},\"YES\",\"NO\")";
+                                    FormattableString.Invariant($"=IF(E{excelGenerator.CurrentRowIndex}>=D{excelGenerator.CurrentRowIndex}*{results.Criterion.PassTarget},\"YES\",\"NO\")");
                                 fillColorsTestConditionExpr = $"$F{startMergeRowIndex}=\"NO\"";
                                 fillColorsRange = $"F{startMergeRowIndex}:F{startMergeRowIndex + 1}";
                             }

@@ -150,6 +150,7 @@ namespace SelteVel.Reports
                 // empty or "-".
                 row[14].Content = string.Format
                     (
+                        CultureInfo.InvariantCulture,
                         "=IF(OR(H{0}=\"\", H{0}=\"-\" ),\"\",IF(H{0}<{1},\"NO\",\"YES\"))",
                         initialRow,
                         results.Criterion.RatioTarget

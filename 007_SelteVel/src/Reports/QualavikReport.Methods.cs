@@ -227,7 +227,7 @@ namespace SelteVel.Reports
                     // The result is NO only when the proposed value is below the pass target and
                     // the ratio in column L is also below the ratio target; otherwise it is YES.
                     // Rows with an empty window name in column E stay blank.
-                    rowWin[12].Content = details.PassOrFail < 0 ? "N/A" : string.Format("=IF(E{0}<>\"\",IF(AND(G{0}<{1}, L{0} < {2}),\"NO\",\"YES\"),\"\")", windowRowNumber, criteria.PassTarget, criteria.RatioTarget);
+                    rowWin[12].Content = details.PassOrFail < 0 ? "N/A" : string.Format(System.Globalization.CultureInfo.InvariantCulture, "=IF(E{0}<>\"\",IF(AND(G{0}<{1}, L{0} < {2}),\"NO\",\"YES\"),\"\")", windowRowNumber, criteria.PassTarget, criteria.RatioTarget);
 
                     rows.Add(rowWin);
 
