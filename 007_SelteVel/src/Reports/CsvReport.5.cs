@@ -113,7 +113,7 @@ namespace SelteVel.Reports
 
                         // A property type with no entry in the project's pass values falls back to
                         // 0.5 as the proposed lit-area threshold.
-                        if ( !ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out passValue) )
+                        if ( room.PropertyType == null || !ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out passValue) )
                         {
                             passValue = 0.5; 
                         }

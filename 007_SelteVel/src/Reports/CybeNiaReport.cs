@@ -1227,7 +1227,7 @@ namespace SelteVel.Reports
                     {
                         Room room = floorRooms[j];
                         // Property types with no configured value fall back to a 0.5 criterion.
-                        if (!ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out rolCriterion)) { rolCriterion = 0.5; }
+                        if (room.PropertyType == null || !ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out rolCriterion)) { rolCriterion = 0.5; }
                         ROLResultDetails rolRD = rolResults.GetResults(room) as ROLResultDetails;
 
                         int roomStartRow = excelGenerator.CurrentRowIndex;

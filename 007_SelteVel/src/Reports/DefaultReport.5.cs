@@ -44,7 +44,7 @@ namespace SelteVel.Reports
                     {
                         Room computableEntity = floorRooms[i];
                         // Property types with no configured pass value fall back to 0.5.
-                        if (!ProjectDetails.Instance.ROLPassValues.TryGetValue(computableEntity.PropertyType, out passValue))
+                        if (computableEntity.PropertyType == null || !ProjectDetails.Instance.ROLPassValues.TryGetValue(computableEntity.PropertyType, out passValue))
                             passValue = 0.5;
                         ROLResultDetails oResults = sessionResults.GetResults(computableEntity) as ROLResultDetails;
 

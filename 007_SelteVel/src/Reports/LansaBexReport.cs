@@ -542,7 +542,7 @@ namespace SelteVel.Reports
 
                         // A room whose property type has no configured pass value falls back to
                         // 0.5, the same default used above.
-                        if (!ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out passValue))
+                        if (room.PropertyType == null || !ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out passValue))
                             passValue = 0.5;
 
                         // A loss counts as material only when the lit area stays below the pass

@@ -1150,7 +1150,7 @@ namespace SelteVel.Reports
                     {
                         var room = floorRooms[i];
                         // A property type with no configured pass value falls back to 0.5.
-                        if (!ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out var passValue))
+                        if (room.PropertyType == null || !ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out var passValue))
                             passValue = 0.5;
                         var roomResult = calcResults.GetResults(room) as ROLResultDetails;
                         var currRowIndex = excelGenerator.CurrentRowIndex;

@@ -89,7 +89,7 @@ namespace SelteVel.Reports.JSON
 
                     // Property types missing from the pass-value table fall back to 0.5, which is
                     // exported as a 50 pass target.
-                    if (!ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out double themePassValue))
+                    if (room.PropertyType == null || !ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out double themePassValue))
                     {
                         themePassValue = 0.5;
                     }
