@@ -93,7 +93,7 @@ namespace DrasaVan.BusinessLayer.Results
             string prSt = CreateLabel(ROLRD.litAreaPrPercent, 0.0, "P0", "N/R");
             // The default of 0.5 applies to property types with no configured pass value. The same
             // rule is used in GetSolidColor.
-            if(!ProjectDetails.Instance.ROLPassValues.TryGetValue(r.PropertyType, out var minimumPercentage))
+            if(r.PropertyType == null || !ProjectDetails.Instance.ROLPassValues.TryGetValue(r.PropertyType, out var minimumPercentage))
             {
                 minimumPercentage = 0.5;
             }
@@ -262,7 +262,7 @@ namespace DrasaVan.BusinessLayer.Results
             if (result.litAreaExPercent < 0 && result.litAreaPrPercent < 0)
                 return SolidColour.Transparent;
 
-            if (!ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out var minimumPercentage))
+            if (room.PropertyType == null || !ProjectDetails.Instance.ROLPassValues.TryGetValue(room.PropertyType, out var minimumPercentage))
             {
                 minimumPercentage = 0.5;
             }
