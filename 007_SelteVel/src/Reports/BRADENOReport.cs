@@ -1253,7 +1253,7 @@ namespace SelteVel.Reports
                     // The room totals go on the last window before the room id changes, or on the
                     // final window. This looks one window ahead in wins, so wins must be grouped
                     // by room. The checks room != null come before the reads of room.
-                    if ((win.Tag == null || win.Tag.ToString() != "ignore") && (i == wins.Count - 1 && room != null || (room != null && wins[i + 1].Room != null && room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId))))
+                    if ((win.Tag == null || win.Tag.ToString() != "ignore") && (room != null && (i == wins.Count - 1 || wins[i + 1].Room == null || room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId))))
                     {
                         cellsM[14].Content = room.SunlightSummerEx < 0 || room.SunlightWinterEx < 0 ? "" : (object)(int)room.SunlightWinterEx;
                         cellsM[14].Format.NumberFormatId = 1;
@@ -1373,7 +1373,7 @@ namespace SelteVel.Reports
                 rowsM.Add(rowM); count++;
                 if (rowsM.Count > 0)
                 {
-                    if ((win.Tag == null || win.Tag.ToString() != "ignore") && (i == wins.Count - 1 && room != null || (room != null && wins[i + 1].Room != null && room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId))))
+                    if ((win.Tag == null || win.Tag.ToString() != "ignore") && (room != null && (i == wins.Count - 1 || wins[i + 1].Room == null || room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId))))
                     {
                         cellsM[14].Content = $"-";
                         cellsM[15].Content = $"-"; 
