@@ -222,9 +222,10 @@ namespace SelteVel.Reports
                         excelGenerator.AddDataToColumn(58, "", yellowBGCF);
                         excelGenerator.AddDataToColumn(59, "", yellowBGCF);
                         // The sum runs from the room's first window row to the row just before
-                        // this one. With no windows, the range would end above where it starts.
-                        excelGenerator.AddDataToColumn(60, $"=SUM({barea}{startIndexForFirstWindow}:{barea}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
-                        excelGenerator.AddDataToColumn(61, $"=SUM({weighted}{startIndexForFirstWindow}:{weighted}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
+                        // this one. With no windows, there are no window rows to sum, so the
+                        // subtotal is written as zero.
+                        excelGenerator.AddDataToColumn(60, room.Windows.Count == 0 ? "=0" : $"=SUM({barea}{startIndexForFirstWindow}:{barea}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
+                        excelGenerator.AddDataToColumn(61, room.Windows.Count == 0 ? "=0" : $"=SUM({weighted}{startIndexForFirstWindow}:{weighted}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
 
                         #endregion
 
