@@ -274,7 +274,7 @@ namespace Converter
             layername = "solRooms";
 
             var lt = tr.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
-            var LayerRecord = new LayerTableRecord();
+            LayerTableRecord LayerRecord = null;
             if (lt.Has(layername))
             {
                 newPoly.Layer = layername;
@@ -306,7 +306,7 @@ namespace Converter
             layername = "solWindows";
 
             var lt = tr.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
-            var LayerRecord = new LayerTableRecord();
+            LayerTableRecord LayerRecord = null;
             if (lt.Has(layername))
             {
                 newPoly.Layer = layername;
@@ -337,7 +337,7 @@ namespace Converter
             layername = "solLabels";
 
             var lt = tr.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
-            var LayerRecord = new LayerTableRecord();
+            LayerTableRecord LayerRecord = null;
             if (lt.Has(layername))
             {
                 newLabel.Layer = layername;
@@ -368,7 +368,7 @@ namespace Converter
             layername = "solCalcPoint";
 
             var lt = tr.GetObject(db.LayerTableId, OpenMode.ForRead) as LayerTable;
-            var LayerRecord = new LayerTableRecord();
+            LayerTableRecord LayerRecord = null;
             if (lt.Has(layername))
             {
                 newPoint.Layer = layername;
