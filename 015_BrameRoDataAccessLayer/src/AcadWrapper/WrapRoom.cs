@@ -1163,8 +1163,8 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
             #region Texts
             if (extDict.ContainsKey(AcadEntityDataKeys.TextsHandle) && room.Texts.Count > 0)
             {
-                // Sized for two slots per text. Texts whose Id is null are skipped, which leaves
-                // default TypedValue entries at the end of the array.
+                // Sized for two slots per text. Texts whose Id is null are skipped, and the array
+                // is trimmed to the filled slots before it is stored.
                 TypedValue[] xDataTexts = new TypedValue[room.Texts.Count * 2];
                 var iEnum = room.Texts.GetEnumerator();
                 int i = -1;
@@ -1176,6 +1176,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                         xDataTexts[++i] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, iEnum.Current.Value.Id.HandleId);
                     }
                 }
+                Array.Resize(ref xDataTexts, i + 1);
 
                 extDict[AcadEntityDataKeys.TextsHandle] = xDataTexts;
             }
@@ -1196,6 +1197,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                         xDataSolid[++i] = new TypedValue((int)DxfCode.ExtendedDataAsciiString, iEnum.Current.Value.HandleId);
                     }
                 }
+                Array.Resize(ref xDataSolid, i + 1);
                 extDict[AcadEntityDataKeys.SolidHandle] = xDataSolid;
             }
             #endregion
