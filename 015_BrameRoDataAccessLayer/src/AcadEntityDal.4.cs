@@ -95,8 +95,7 @@ namespace BrameRo.DataAccessLayer
                     using (var trans = acCurDb.TransactionManager.StartTransaction())
                     {
                         // All points share one transaction and one commit, so an exception on any
-                        // point discards every point, while the ids gathered so far are still
-                        // returned.
+                        // point discards every point, and no ids are returned.
                         foreach (var p in pnts)
                         {
                             //************************************open the Block table for read
@@ -129,6 +128,7 @@ namespace BrameRo.DataAccessLayer
             catch (Exception ex)
             {
                 OnErrorOccured(ex);
+                ids.Clear();
             }
 
             return ids;
