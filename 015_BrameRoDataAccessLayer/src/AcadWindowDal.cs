@@ -583,8 +583,7 @@ namespace BrameRo.DataAccessLayer
                         DBDictionary extDict = acTrans.GetObject(extDictObjId, OpenMode.ForWrite) as DBDictionary;
                         if (extDict != null)
                         {
-                            // Entries are removed while the dictionary is being enumerated.
-                            foreach (DBDictionaryEntry entry in extDict)
+                            foreach (DBDictionaryEntry entry in extDict.Cast<DBDictionaryEntry>().ToList())
                             {
                                 if (WindowDictionaryKeys.AllWindowKeys.Contains(entry.Key.ToString()))
                                 {
