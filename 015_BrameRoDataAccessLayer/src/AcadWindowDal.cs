@@ -336,8 +336,9 @@ namespace BrameRo.DataAccessLayer
 
                     extDict.Clear();
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
+                    OnErrorOccured(ex);
                     continue;
                 }
 
