@@ -147,6 +147,8 @@ namespace BraneNo.View
         {
             // A reset runs the same initialization handler that the XAML wires up.
             this.UserControl_Initialized(null, null);
+            if (this.IsLoaded)
+                this.UserControl_Loaded(null, null);
         }
 
         public void RefreshParameterList(Helper.ParameterMapName parameterMapName)
