@@ -720,9 +720,9 @@ namespace ZallaRia.DataAccessLayer
                     w.Name = winMark;
                 else
                 {
+                    var wasRenamed = false;
                     try
                     {
-                        var wasRenamed = false;
                         // Names come back as building_floor_window with case ignored. Filters of
                         // "-1" mean every registered window.
                         var namesList = SelectNamesBy("-1", "-1", "-1");
@@ -748,9 +748,7 @@ namespace ZallaRia.DataAccessLayer
                         if (!w.IsFromLinkedModel)
                             RevitParamHelper.SetBuiltInParameterForElement(element, BuiltInParameter.ALL_MODEL_MARK, w.Name);
                     }
-                    catch
-                    {
-                    }
+                    catch { if (!wasRenamed) throw; }
                 }
 
                 w.FloorName = RevitWindowHelper.GetWindowLevelName(element);
