@@ -171,7 +171,7 @@ namespace DrasaVan.BusinessLayer
         }
         public override Point3D GetModelSampleCoordinate()
         {
-            Amenity lucky = (Amenity) this.GetLucky();
+            Amenity lucky = this.GetLucky();
             
             if (lucky != null && lucky.Face != null && lucky.Face.Vertecies.HasElement())
             {

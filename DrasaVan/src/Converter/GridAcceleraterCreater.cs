@@ -179,7 +179,7 @@ namespace DrasaVan.Converter
                             // check below depends on that ratio.
                             var childgrid = CreateGrid(subShapes, cellDimensionMin / 4, true, new LBBox(grid.Cell2World(minCell), grid.Cell2World(maxCell)), string.Empty, string.Empty, depth);
 
-                            childgrid.EntityType = (int)EntityTypes.OBBOX;
+                            childgrid.EntityType = EntityTypes.OBBOX;
 
                             // /!\ assert nested Grid Resolution
                             if (childgrid.ResolutionX != 4 || childgrid.ResolutionY != 4 || childgrid.ResolutionZ != 4)
@@ -238,7 +238,7 @@ namespace DrasaVan.Converter
                         Nonemptycells = grid.NonEmptyCells,
                         BoundingBox = grid.BoundingBox,
                         Cellsize = cellDimensionMin,
-                        EntityType = (int)EntityTypes.OBBOX,
+                        EntityType = EntityTypes.OBBOX,
                         Mesh = grid.Mesh,
                         NexTriSetId = nTi
                     };
@@ -376,12 +376,12 @@ namespace DrasaVan.Converter
                 return null;
             }
 
-            newEntity.EntityType = (int)EntityTypes.TRIANGLE;
+            newEntity.EntityType = EntityTypes.TRIANGLE;
 
             // Ceiling and floor groups are marked ambient, but a light, window or frame keyword on
             // the line still overrides this.
             if (gr == GROUPS.CEILING || gr == GROUPS.FLOOR)
-                newEntity.EntityType = (int)EntityTypes.AMBIENTTRIANGLE; //ambient triangles
+                newEntity.EntityType = EntityTypes.AMBIENTTRIANGLE; //ambient triangles
 
             if (currentToken < lineTokens.Length)// the end of the line
             {
@@ -390,17 +390,17 @@ namespace DrasaVan.Converter
                 //light
                 if (entityType == "light")
                 {
-                    newEntity.EntityType = (int)EntityTypes.LIGHTTRIANGLE; //light triangles
+                    newEntity.EntityType = EntityTypes.LIGHTTRIANGLE; //light triangles
                     currentToken++;
                 }
                 else if (entityType == "window")
                 {
-                    newEntity.EntityType = (int)EntityTypes.WINDOW; //window triangles
+                    newEntity.EntityType = EntityTypes.WINDOW; //window triangles
                     currentToken++;
                 }
                 else if (entityType == "frame")
                 {
-                    newEntity.EntityType = (int)EntityTypes.FRAME; //frame triangles
+                    newEntity.EntityType = EntityTypes.FRAME; //frame triangles
                     currentToken++;
                 }
 

@@ -151,7 +151,7 @@ namespace DrasaVan.BusinessLayer.Calculation
                 var fullname = Path.Combine(md.AggregateFolder, string.Format("{0}.grd", md.AggregateName));
 
                 // reading data.
-                DummyGrid dgrid = (DummyGrid)SerializationHelper.ProtoBufHelper.DeSerialize<DummyGrid>(fullname);
+                DummyGrid dgrid = SerializationHelper.ProtoBufHelper.DeSerialize<DummyGrid>(fullname);
                 if (dgrid != null)
                 {
                     scene = new Grid(dgrid.BoundingBox, dgrid.Cellsize)

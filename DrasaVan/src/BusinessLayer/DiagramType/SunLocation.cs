@@ -351,7 +351,7 @@ namespace DrasaVan.BusinessLayer.DiagramType
             double hour_angle = TSV.ToRadian();
 
             //Calculate solar declination
-            double dn1 = (int)(360 * (284 + n) / 365);
+            double dn1 = 360 * (284 + n) / 365;
             double dn = dn1.ToRadian();
             double Decl = 23.45 * Math.Sin(dn);
             double delta = Decl.ToRadian();

@@ -180,7 +180,7 @@ namespace DrasaVan.BusinessLayer.Results
             calcType = Helper.CalculationType.DF;
             group = Helper.GROUPS.GroupB;
 
-            DFResultDetails results = (DFResultDetails)GetResults(room);
+            DFResultDetails results = GetResults(room);
 
             // Rooms with no proposed lit area are left uncoloured.
             if (results == null || results.LitAreaPr <= 0.0) return SolidColour.Transparent;

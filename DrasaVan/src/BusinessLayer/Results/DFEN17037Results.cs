@@ -204,7 +204,7 @@ namespace DrasaVan.BusinessLayer.Results
             calcType = Helper.CalculationType.DF;
             group = Helper.GROUPS.GroupB;
 
-            DFResultDetails results = (DFResultDetails)GetResults(room);
+            DFResultDetails results = GetResults(room);
 
             // No null check here. GetResults(Room) never returns null, since it always returns an
             // object.

@@ -258,7 +258,7 @@ namespace DrasaVan.BusinessLayer.Results
             if (room == null)
                 return SolidColour.Transparent;
             calcType = CalculationType.ROLBRE;
-            var result = (ROLResultDetails) GetResults(room);
+            var result = GetResults(room);
             if (result.litAreaExPercent < 0 && result.litAreaPrPercent < 0)
                 return SolidColour.Transparent;
 

@@ -38,7 +38,7 @@ namespace DrasaVan.BusinessLayer.Settings
         //Fonts
         public string HeaderFontName = "Tahoma";
         public string DataFontName = "Calibri";
-        public int HeaderFillColorArgb = (int)(Color.FromArgb(83, 141, 213).ToArgb());
+        public int HeaderFillColorArgb = Color.FromArgb(83, 141, 213).ToArgb();
         public int HeaderFontColorArgb = Color.White.ToArgb();
 
         //Report Providers
