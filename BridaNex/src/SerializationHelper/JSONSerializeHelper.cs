@@ -28,14 +28,12 @@ namespace SerializationHelper
             {
                 if (!System.IO.File.Exists(filePath))
                 {
-                    T t = default;
-                    return t;
+                    return default;
                 }
                 using (StreamReader sr = File.OpenText(filePath))
                 {
                     JsonSerializer serializer = new JsonSerializer();
-                    var retVal = (T)serializer.Deserialize(sr, typeof(T));
-                    return retVal;
+                    return (T)serializer.Deserialize(sr, typeof(T));
                 }
             }
             catch (Exception)

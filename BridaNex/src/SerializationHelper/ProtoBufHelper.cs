@@ -98,13 +98,11 @@ namespace SerializationHelper
                 if (System.IO.File.Exists(filepath))
                 {
                     fs = new FileStream(filepath, System.IO.FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
-                    T retval = Serializer.Deserialize<T>(fs);
-                    return retval;
+                    return Serializer.Deserialize<T>(fs);
                 }
                 else
                 {
-                    T t = default;
-                    return t;
+                    return default;
                 }
             }
             catch (Exception e)
@@ -134,8 +132,7 @@ namespace SerializationHelper
             {
                 if (bytes == null)
                 {
-                    T t = default;
-                    return t;
+                    return default;
                 }
 
                 AppDomain.CurrentDomain.AssemblyResolve += Helper.Resolve;

@@ -20,15 +20,13 @@ namespace SerializationHelper
             {
                 if (!System.IO.File.Exists(filePath))
                 {
-                    T t = default;
-                    return t;
+                    return default;
                 }
                 XmlSerializer serializer = new XmlSerializer(typeof(T));
 
                 using (var sr = new StreamReader(filePath))
                 {
-                    var retVal = (T)serializer.Deserialize(sr);
-                    return retVal;
+                    return (T)serializer.Deserialize(sr);
                 }
             }
             catch (Exception e)
@@ -70,14 +68,12 @@ namespace SerializationHelper
             {
                 if (!System.IO.File.Exists(filePath))
                 {
-                    T t = default;
-                    return t;
+                    return default;
                 }
                 DataContractSerializer dcs = new DataContractSerializer(typeof(T));
                 using (XmlReader reader = XmlReader.Create(filePath))
                 {
-                    var retVal = (T)dcs.ReadObject(reader);
-                    return retVal;
+                    return (T)dcs.ReadObject(reader);
                 }
             }
             catch (Exception e)
