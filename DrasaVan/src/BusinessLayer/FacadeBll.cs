@@ -179,8 +179,7 @@ namespace DrasaVan.BusinessLayer
                     index = i;
                     if (isValueARatio)
                     {
-                        bool cond = value >= legendColors[i].RatioValue - Entity.Tolerance;
-                        if (cond)
+                        if (value >= legendColors[i].RatioValue - Entity.Tolerance)
                         {
                             // RatioColor is nullable; when it is unset the colour is black and
                             // the area is still added.
@@ -190,8 +189,7 @@ namespace DrasaVan.BusinessLayer
                     }
                     else
                     {
-                        bool cond = value >= legendColors[i].ExPrValue - Entity.Tolerance;
-                        if (cond)
+                        if (value >= legendColors[i].ExPrValue - Entity.Tolerance)
                         {
                             color = Color.FromArgb(legendColors[i].ExPrColor);
                             break;

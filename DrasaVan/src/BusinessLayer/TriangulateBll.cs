@@ -188,8 +188,7 @@ namespace DrasaVan.BusinessLayer
                 triDal.Initialize(shiftCoord, MaterialMaps, useUserMaterialsMap, detectInteriorSurfaces, detectWindowFrames, lastLayerId);
 
 
-                var result = triDal.Triangulate<T>(ents, triangulatePoly, loadMaterialEntitiesMap, Helper.GROUPS.R);
-                return result;
+                return triDal.Triangulate<T>(ents, triangulatePoly, loadMaterialEntitiesMap, Helper.GROUPS.R);
             }
             catch (Exception)
             {

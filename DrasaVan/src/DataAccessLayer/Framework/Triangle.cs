@@ -283,8 +283,7 @@ namespace DrasaVan.DataAccessLayer.Framework
 
             LightVector Tmp = Mesh.Vertices[p2index] - Mesh.Vertices[p0index];
 
-            LightVector p3 = Tangent * b0 + Tmp * b1 + Mesh.Vertices[p0index];
-            return p3;
+            return Tangent * b0 + Tmp * b1 + Mesh.Vertices[p0index];
         }
 
         /// <summary>

@@ -214,8 +214,7 @@ namespace DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure
                 if (c2.x >= this.ResolutionX) c2.x = this.ResolutionX - 1;
                 if (c2.y >= this.ResolutionY) c2.y = this.ResolutionY - 1;
                 if (c2.z >= this.ResolutionZ) c2.z = this.ResolutionZ - 1;
-                var result = new Cell[] { c1, c2 };
-                return result;
+                return new Cell[] { c1, c2 };
             }
             catch (Exception e)
             {

@@ -435,8 +435,7 @@ namespace DrasaVan.DataAccessLayer.Framework.Cameras
             lvCS.Z = Math.Cos(sin_px);
             lvCS = this.myWorldToCamera.TransformVec3(lvCS);
 
-            var r=new  LightRay(this.Position, lvCS);
-            return r;
+            return new  LightRay(this.Position, lvCS);
         }
 
         public override LightRay GenerateRay(double i, double j, double u1, double u2,bool fullFishEye)
@@ -567,8 +566,7 @@ namespace DrasaVan.DataAccessLayer.Framework.Cameras
 
         public override LightVector RasterToWorld(double pxlX, double pxlY)
         {
-            var res = mRasterToWorld.TransformVec3(new LightVector(pxlX, pxlY, 0));
-            return res;
+            return mRasterToWorld.TransformVec3(new LightVector(pxlX, pxlY, 0));
         }
 
         public override LightRay GenerateRay(double x, double y, double u1, double u2)

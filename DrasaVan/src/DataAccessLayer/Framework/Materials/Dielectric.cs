@@ -87,8 +87,7 @@ namespace DrasaVan.DataAccessLayer.Framework.Materials
             var ar = lineTokens[currentToken].Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
             var trans = int.Parse(ar[0]) >= 3 ? new LightVector(double.Parse(ar[1]), double.Parse(ar[2]), double.Parse(ar[3])) : LightVector.One;
             double eta = int.Parse(ar[0]) >= 4 ? double.Parse(ar[4]) : 1.52;
-            var d = new Dielectric(trans, LightVector.One, eta, 0);
-            return d;
+            return new Dielectric(trans, LightVector.One, eta, 0);
         }
 
         public override string ToRadString(string id)
