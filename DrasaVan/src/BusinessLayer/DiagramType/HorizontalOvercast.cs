@@ -85,20 +85,19 @@ namespace DrasaVan.BusinessLayer.DiagramType
 		public override double CalcSkyComponent(double planAngLeft, double planAngRight, double elevAngHigh, double elevAngLow)
 		{
 			elevAngle = elevAngLow;
-			double num = MathNet.Numerics.Integrate.OnClosedInterval(TargetFunctionA, planAngRight, planAngLeft, 0.0001);
+			double belowLowIntegral = MathNet.Numerics.Integrate.OnClosedInterval(TargetFunctionA, planAngRight, planAngLeft, 0.0001);
 			elevAngle = elevAngHigh;
-			double num2 = MathNet.Numerics.Integrate.OnClosedInterval(TargetFunctionA, planAngRight, planAngLeft, 0.0001) - num;
+			double bandIntegral = MathNet.Numerics.Integrate.OnClosedInterval(TargetFunctionA, planAngRight, planAngLeft, 0.0001) - belowLowIntegral;
 			elevAngle = 1.5707963267948966;
-			double num3 = MathNet.Numerics.Integrate.OnClosedInterval(TargetFunctionA, -1.5707963267948966, 1.5707963267948966, 0.0001);
-			return num2 / num3 * MaxFactor;
+			double fullSkyIntegral = MathNet.Numerics.Integrate.OnClosedInterval(TargetFunctionA, -1.5707963267948966, 1.5707963267948966, 0.0001);
+			return bandIntegral / fullSkyIntegral * MaxFactor;
 		}
 
 		private double TargetFunctionA(double x)
 		{
-			double elevAngle = this.elevAngle;
 			double x2 = Math.Tan(elevAngle) / (Math.Sqrt(Math.Pow(1 / Math.Tan(Math.PI / 2 - x), 2) + 1));
-			double num = Math.Atan(x2);
-			return 3 * Math.Sin(num) * Math.Sin(num) + 4 * Math.Pow(Math.Sin(num), 3);
+			double projectedElevation = Math.Atan(x2);
+			return 3 * Math.Sin(projectedElevation) * Math.Sin(projectedElevation) + 4 * Math.Pow(Math.Sin(projectedElevation), 3);
 		}
 
 		public HorizontalOvercast(SerializationInfo info, StreamingContext context) : base(info, context)
