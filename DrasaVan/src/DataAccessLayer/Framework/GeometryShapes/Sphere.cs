@@ -41,9 +41,9 @@ namespace DrasaVan.DataAccessLayer.Framework.GeometryShapes
             
             if (leftOne > rightOne)
             {
-                double obj2 = leftOne;
+                double swap = leftOne;
                 leftOne = rightOne;
-                rightOne = obj2;
+                rightOne = swap;
             }
 
             //If the nearer hit lies behind the ray start, use the farther one
