@@ -517,13 +517,13 @@ namespace DrasaVan.BusinessLayer
                                 {
                                     temporaryFrontAndBackFaceTriangles = new List<Tuple<List<LEntity>, List<LEntity>>>();
 
-                                    List<LEntity> list0 = new List<LEntity>();
-                                    List<LEntity> list1 = new List<LEntity>();
+                                    List<LEntity> frontFaceTriangles = new List<LEntity>();
+                                    List<LEntity> backFaceTriangles = new List<LEntity>();
 
-                                    list0.AddRange(lightTrianglesByMaterial[0]);
-                                    list1.AddRange(lightTrianglesByMaterial[1]);
+                                    frontFaceTriangles.AddRange(lightTrianglesByMaterial[0]);
+                                    backFaceTriangles.AddRange(lightTrianglesByMaterial[1]);
 
-                                    temporaryFrontAndBackFaceTriangles.Add(Tuple.Create(list0, list1));
+                                    temporaryFrontAndBackFaceTriangles.Add(Tuple.Create(frontFaceTriangles, backFaceTriangles));
                                 }
                                 else
                                 {
