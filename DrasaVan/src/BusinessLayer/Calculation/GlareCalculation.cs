@@ -460,14 +460,14 @@ namespace DrasaVan.BusinessLayer.Calculation
 
                         var generalRay = new LightRay(scene.Camera.Position, sampleDir, 0);
 
-                        var test = scene.Trace(generalRay, false, true, true, true, "-1");
-                        if (!ISect.IsNull(test))
+                        var sampleIntersect = scene.Trace(generalRay, false, true, true, true, "-1");
+                        if (!ISect.IsNull(sampleIntersect))
                         {
-                            if (test.Material.CanCauseGlare())
+                            if (sampleIntersect.Material.CanCauseGlare())
                             {
                                 // Only samples that land on a surface with the same normal as the
                                 // first hit are counted as part of that surface.
-                                if (test.Normal == firstIntersect.Normal)
+                                if (sampleIntersect.Normal == firstIntersect.Normal)
                                 {
                                     inGenericCount++;
                                 }
