@@ -85,10 +85,10 @@ namespace DrasaVan.BusinessLayer.Settings
                 try
                 {
                     var globalConfigFile = Path.Combine(Helper.GetConfigGlobalFolder(), "UserConfig.xml");
-                    var xx = new XmlSerializer(typeof(Settings));
+                    var globalSerializer = new XmlSerializer(typeof(Settings));
                     using (var sr = new StreamReader(globalConfigFile))
                     {
-                        instance = (Settings)xx.Deserialize(sr);
+                        instance = (Settings)globalSerializer.Deserialize(sr);
                     }
                 }
                 catch (Exception)
