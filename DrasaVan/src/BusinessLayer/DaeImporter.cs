@@ -617,9 +617,7 @@ namespace DrasaVan.BusinessLayer
 
                                 //Finally group the back and front triangles;
 
-                                var temp = new MeshDetails(mesh, frontAndBackFaceTriangles, materials.ToArray(), temporaryFrontAndBackFaceTriangles);
-
-                                geometriesDict.Add(geometryID, temp);
+                                geometriesDict.Add(geometryID, new MeshDetails(mesh, frontAndBackFaceTriangles, materials.ToArray(), temporaryFrontAndBackFaceTriangles));
                             }
                         }
                     }
