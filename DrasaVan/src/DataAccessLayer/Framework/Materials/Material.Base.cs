@@ -50,7 +50,7 @@ namespace DrasaVan.DataAccessLayer.Framework.Materials
                 // For a layered material the stored type is rebuilt on every read as the OR of all
                 // layer types, so a value set through the setter is overwritten while layers
                 // exist.
-                bsdfType = (Helper.BSDFTypes)0;
+                bsdfType = Helper.BSDFTypes.BSDF_NONE;
                 for (int i = 0; i < Materials.Length; i++)
                 {
                     bsdfType |= Materials[i].BSDFType;
