@@ -620,9 +620,9 @@ namespace DrasaVan.BusinessLayer.Settings
 
                 if (legendMode == LegendMode.PassFail && Values.Count == 3)
                 {
-                    legendColor.Entries[0].Key = "Fail";
-                    legendColor.Entries[1].Key = "Nearly Pass";
-                    legendColor.Entries[2].Key = "Pass";
+                    legendColor.Entries[DEFAULT_FAIL_INDEX].Key = "Fail";
+                    legendColor.Entries[DEFAULT_TOLERANCE_INDEX].Key = "Nearly Pass";
+                    legendColor.Entries[DEFAULT_PASS_INDEX].Key = "Pass";
                 }
             }
 
@@ -670,9 +670,9 @@ namespace DrasaVan.BusinessLayer.Settings
 
                 if (legendMode == LegendMode.PassFail && Values.Count == 3)
                 {
-                    legendColor.Entries[0].Key = "Fail";
-                    legendColor.Entries[1].Key = "Nearly Pass";
-                    legendColor.Entries[2].Key = "Pass";
+                    legendColor.Entries[DEFAULT_FAIL_INDEX].Key = "Fail";
+                    legendColor.Entries[DEFAULT_TOLERANCE_INDEX].Key = "Nearly Pass";
+                    legendColor.Entries[DEFAULT_PASS_INDEX].Key = "Pass";
                 }
 
                 SaveLegendImage(legendColor);
@@ -723,9 +723,9 @@ namespace DrasaVan.BusinessLayer.Settings
 
                 if (legendMode == LegendMode.PassFail && LegendResults.Count == 3)
                 {
-                    LegendResults[0].Key = "Fail";
-                    LegendResults[1].Key = "Nearly Pass";
-                    LegendResults[2].Key = "Pass";
+                    LegendResults[DEFAULT_FAIL_INDEX].Key = "Fail";
+                    LegendResults[DEFAULT_TOLERANCE_INDEX].Key = "Nearly Pass";
+                    LegendResults[DEFAULT_PASS_INDEX].Key = "Pass";
                 }
             }
         }
