@@ -136,9 +136,9 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
 
   private void LoadUniqueMaterials()
   {
-    foreach (KeyValuePair<string, System.Tuple<LayerMaterial, MaterialDetails>> keyValuePair in this.materialsMap)
+    foreach (KeyValuePair<string, System.Tuple<LayerMaterial, MaterialDetails>> layerEntry in this.materialsMap)
     {
-      MaterialDetails materialDetails = keyValuePair.Value.Item2;
+      MaterialDetails materialDetails = layerEntry.Value.Item2;
       if (materialDetails.Material == null)
       {
         int index = 0;
@@ -146,7 +146,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
         materialDetails.Material = MaterialHelper.Parse(materialDetails.MaterialString.Split(' '), ref index);
       }
       if (!this.uniqueMats.ContainsKey(materialDetails.Material))
-        this.uniqueMats.Add(materialDetails.Material, keyValuePair.Value.Item1.LayerID);
+        this.uniqueMats.Add(materialDetails.Material, layerEntry.Value.Item1.LayerID);
     }
   }
 
@@ -370,8 +370,8 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
         {
           if (xdataForApplication != (ResultBuffer) null)
           {
-            TypedValue[] array = xdataForApplication.AsArray();
-            if (array[1].Value.ToString() == "WINDOW")
+            TypedValue[] xdata = xdataForApplication.AsArray();
+            if (xdata[1].Value.ToString() == "WINDOW")
             {
               this.isWindow = true;
               this.entityType = 1;
@@ -379,23 +379,23 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
               {
                 // Item 25 is optional. If it is present and true, the window is typed -5 instead
                 // of 1. A value that does not convert to a boolean leaves the type at 1.
-                if (array.Length > 25 && Convert.ToBoolean(array[25].Value))
+                if (xdata.Length > 25 && Convert.ToBoolean(xdata[25].Value))
                   this.entityType = -5;
               }
               catch
               {
               }
-              double val1 = double.Parse(array[9].Value.ToString());
+              double glazingTransmittance = double.Parse(xdata[9].Value.ToString());
               // Glazing transmittance is xdata item 9 divided by 0.91, times item 10. For example,
               // 0.7 / 0.91 ≈ 0.769, and × 0.8 ≈ 0.615.
-              double num1 = val1 / 0.91;
-              double num2 = double.Parse(array[10].Value.ToString());
-              double val2 = num1 * num2;
+              double scaledTransmittance = glazingTransmittance / 0.91;
+              double glazeMultiplier = double.Parse(xdata[10].Value.ToString());
+              double transmittance = scaledTransmittance * glazeMultiplier;
               // The exposure multiplier is applied only when the xdata has more than 24 items,
               // because it reads items 22 to 24.
-              if (array.GetLength(0) > 24)
-                val2 *= Window.CalcExposureMultiplier(new DrasaVan.DataAccessLayer.Framework.Vector(polyline.Normal.X, polyline.Normal.Y, polyline.Normal.Z), Convert.ToInt32(array[23].Value), Convert.ToDouble(array[24].Value), Convert.ToDouble(array[22].Value));
-              this.materialParams.Transmittance = new LightVector(val2);
+              if (xdata.GetLength(0) > 24)
+                transmittance *= Window.CalcExposureMultiplier(new DrasaVan.DataAccessLayer.Framework.Vector(polyline.Normal.X, polyline.Normal.Y, polyline.Normal.Z), Convert.ToInt32(xdata[23].Value), Convert.ToDouble(xdata[24].Value), Convert.ToDouble(xdata[22].Value));
+              this.materialParams.Transmittance = new LightVector(transmittance);
               return true;
             }
           }
@@ -428,13 +428,13 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
           {
             if (xdataForApplication != (ResultBuffer) null)
             {
-              TypedValue[] array = xdataForApplication.AsArray();
-              if (array[1].Value.ToString() == "MBSSOLID")
+              TypedValue[] xdata = xdataForApplication.AsArray();
+              if (xdata[1].Value.ToString() == "MBSSOLID")
               {
                 // A solid's name comes from xdata item 3 when it is present. Otherwise it comes
                 // from its RGB colour, such as "-255-0-0".
-                if (array.Length > 3)
-                  mbsSolidName = string.Format("-{0}", array[3].Value);
+                if (xdata.Length > 3)
+                  mbsSolidName = string.Format("-{0}", xdata[3].Value);
                 else
                   mbsSolidName = string.Format("-{0}-{1}-{2}", (object) ent.Color.Red, (object) ent.Color.Green, (object) ent.Color.Blue);
               }
@@ -460,13 +460,13 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
         {
           if (xdataForApplication != (ResultBuffer) null)
           {
-            TypedValue[] array = xdataForApplication.AsArray();
-            if (array.Length > 4)
+            TypedValue[] xdata = xdataForApplication.AsArray();
+            if (xdata.Length > 4)
             {
               // A window tag joins xdata items 2, 3 and 4 with underscores.
-              this.tag = array[2].Value.ToString() + "_";
-              this.tag = this.tag + array[3].Value.ToString() + "_";
-              this.tag += array[4].Value.ToString();
+              this.tag = xdata[2].Value.ToString() + "_";
+              this.tag = this.tag + xdata[3].Value.ToString() + "_";
+              this.tag += xdata[4].Value.ToString();
             }
           }
           this.Triangulate((Entity) reg);
@@ -508,15 +508,15 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
           {
             BlockReference blockReference = (BlockReference) entity;
             BlockTableRecord blockTableRecord = acTrans.GetObject(blockReference.BlockTableRecord, OpenMode.ForRead) as BlockTableRecord;
-            bool flag = blockTableRecord.IsFromExternalReference;
-            if (flag && blockTableRecord.XrefStatus != XrefStatus.Resolved)
+            bool isXref = blockTableRecord.IsFromExternalReference;
+            if (isXref && blockTableRecord.XrefStatus != XrefStatus.Resolved)
               throw new Exception("Xref block is not resolved.");
-            Database xrefDatabase = flag ? blockTableRecord.GetXrefDatabase(true) : xref_db;
-            Transaction transaction = flag ? xrefDatabase.TransactionManager.StartTransaction() : acTrans;
+            Database xrefDatabase = isXref ? blockTableRecord.GetXrefDatabase(true) : xref_db;
+            Transaction transaction = isXref ? xrefDatabase.TransactionManager.StartTransaction() : acTrans;
             // Transforms of nested blocks are combined from the outside in, so that leaf geometry
             // lands in world coordinates.
             this.TriangulateBlock(blockReference.BlockTransform.PreMultiplyBy(mat), blockTableRecord, transaction, xrefDatabase, groupname);
-            if (flag)
+            if (isXref)
               transaction.Dispose();
           }
           else
@@ -525,26 +525,26 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
             // duration of one leaf entity and cleared afterwards.
             this.matrix = mat;
             this.performTransform = true;
-            System.Drawing.Color color1 = entity.Color.ColorValue;
+            System.Drawing.Color color = entity.Color.ColorValue;
             if (entity.ColorIndex == 256 /*0x0100*/)
             {
               LayerTableRecord layer = this.GetLayer(entity.Layer, acTrans);
               if ((DisposableWrapper) layer != (DisposableWrapper) null)
-                color1 = layer.Color.ColorValue;
+                color = layer.Color.ColorValue;
             }
-            this.materialParams.Reflectance.X = Math.Pow((double) color1.R / (int) byte.MaxValue, ImageFilm.GAMMA_DECODE);
-            this.materialParams.Reflectance.Y = Math.Pow((double) color1.G / (int) byte.MaxValue, ImageFilm.GAMMA_DECODE);
-            this.materialParams.Reflectance.Z = Math.Pow((double) color1.B / (int) byte.MaxValue, (double) ImageFilm.GAMMA_DECODE);
-            int num1 = 0;
+            this.materialParams.Reflectance.X = Math.Pow((double) color.R / (int) byte.MaxValue, ImageFilm.GAMMA_DECODE);
+            this.materialParams.Reflectance.Y = Math.Pow((double) color.G / (int) byte.MaxValue, ImageFilm.GAMMA_DECODE);
+            this.materialParams.Reflectance.Z = Math.Pow((double) color.B / (int) byte.MaxValue, (double) ImageFilm.GAMMA_DECODE);
+            int savingMode = 0;
             // Inside an external reference each entity takes its own layer material. Otherwise the
             // block keeps the material chosen for the outer reference.
             if ((DisposableWrapper) xref_db != (DisposableWrapper) null)
-              num1 = this.SetMaterial(entity.Layer);
+              savingMode = this.SetMaterial(entity.Layer);
             this.performTransform = true;
             int count = this.tris.Count + this.linesWritten;
             this.Triangulate(entity);
             if (this.tris.Count + this.linesWritten > count)
-              this.UpdateMaterialDict(num1, groupname);
+              this.UpdateMaterialDict(savingMode, groupname);
             this.performTransform = false;
           }
         }
@@ -598,21 +598,17 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     if ((DisposableWrapper) rasterImageDef == (DisposableWrapper) null || string.IsNullOrWhiteSpace(rasterImageDef.ActiveFileName))
       return;
     Point3dCollection vertices = acRaster.GetVertices();
-    MaterialDetails materialDetails1 = new MaterialDetails()
+    MaterialDetails materialDetails = new MaterialDetails()
     {
       Material = (Material) new DrasaVan.DataAccessLayer.Framework.Materials.DiffuseTexture(new LightVector(0.5), rasterImageDef.ActiveFileName),
       Type = Material_Types.Diffuse,
       Name = Material_Types.Diffuse.ToString()
     };
-    MaterialDetails materialDetails2 = materialDetails1;
-    MaterialDetails materialDetails3 = materialDetails2;
-    Material material = materialDetails2.Material;
-    string str = ((object) material).ToString();
-    materialDetails3.MaterialString = str;
+    materialDetails.MaterialString = materialDetails.Material.ToString();
     this.lyr_material = new System.Tuple<LayerMaterial, MaterialDetails>(new LayerMaterial(entLayerName, 0, false)
     {
       LayerID = ++this.lastLayerID
-    }, materialDetails1);
+    }, materialDetails);
     this.tag = string.Empty;
     if (this.writer != null)
     {
@@ -654,31 +650,30 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
   {
     if (this.shift == null)
       this.shift = Point3D.Zero;
-    int index1 = 0;
-    int num1 = 0;
-    while (index1 < faces.Count)
+    int faceStart = 0;
+    while (faceStart < faces.Count)
     {
-      int num2 = faces[index1];
+      int vertexCount = faces[faceStart];
       // Faces is a flat list in which each face is its vertex count followed by that many point
       // indices. Faces with fewer than three vertices stop the whole entity.
-      if (num2 < 3)
-        throw new Exception("less than three vertex: {0}" + num2.ToString());
+      if (vertexCount < 3)
+        throw new Exception("less than three vertex: {0}" + vertexCount.ToString());
       // Only every third position starts a triangle. For a four-vertex face the triangles are
       // (1st, 2nd, 3rd), then (3rd, 4th, 1st), because (3 + 1) % 4 wraps back to the first index.
       // For a triangle only the first pass runs.
-      for (int index2 = 0; index2 < num2; index2 += 3)
+      for (int corner = 0; corner < vertexCount; corner += 3)
       {
-        if (index2 == 0)
+        if (corner == 0)
         {
-          this.v0 = points[faces[index1 + 1]];
-          this.v1 = points[faces[index1 + 2]];
-          this.v2 = points[faces[index1 + 3]];
+          this.v0 = points[faces[faceStart + 1]];
+          this.v1 = points[faces[faceStart + 2]];
+          this.v2 = points[faces[faceStart + 3]];
         }
-        else if (index2 % 3 == 0)
+        else if (corner % 3 == 0)
         {
-          this.v0 = points[faces[index1 + index2 - 1 + 1]];
-          this.v1 = points[faces[index1 + index2 + 1]];
-          this.v2 = points[faces[index1 + (index2 + 1) % num2 + 1]];
+          this.v0 = points[faces[faceStart + corner - 1 + 1]];
+          this.v1 = points[faces[faceStart + corner + 1]];
+          this.v2 = points[faces[faceStart + (corner + 1) % vertexCount + 1]];
         }
         if (this.performTransform)
         {
@@ -700,7 +695,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       }
       // Moves past the count entry and its indices to the next face. For a quad that is 4 + 1 = 5
       // entries.
-      index1 += num2 + 1;
+      faceStart += vertexCount + 1;
     }
   }
 
@@ -791,38 +786,32 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
 
   private System.Tuple<LayerMaterial, MaterialDetails> GetMaterialFromEntity(string layername)
   {
-    MaterialDetails materialDetails1 = new MaterialDetails();
+    MaterialDetails materialDetails = new MaterialDetails();
     if (this.isWindow)
     {
       // Windows are thin glass built from the X component of the transmittance, with a refractive
       // index of 1.52.
-      materialDetails1.Material = (Material) new DrasaVan.DataAccessLayer.Framework.Materials.ThinGlass(this.materialParams.Transmittance.X, 1.52);
-      materialDetails1.Type = Material_Types.Window;
-      materialDetails1.IsWindow = true;
-      materialDetails1.MaterialString = ((object) materialDetails1.Material).ToString();
-      materialDetails1.MaterialString = string.Format("{0} window", (object) materialDetails1.MaterialString);
-      MaterialDetails materialDetails2 = materialDetails1;
-      Material_Types type = materialDetails1.Type;
-      string str = type.ToString();
-      materialDetails2.Name = str;
+      materialDetails.Material = (Material) new DrasaVan.DataAccessLayer.Framework.Materials.ThinGlass(this.materialParams.Transmittance.X, 1.52);
+      materialDetails.Type = Material_Types.Window;
+      materialDetails.IsWindow = true;
+      materialDetails.MaterialString = ((object) materialDetails.Material).ToString();
+      materialDetails.MaterialString = string.Format("{0} window", (object) materialDetails.MaterialString);
+      materialDetails.Name = materialDetails.Type.ToString();
       // The window layer name uses the counter value before the increment, and LayerID uses the
       // value after it. For example, "Window300000" gets LayerID 300001.
-      return new System.Tuple<LayerMaterial, MaterialDetails>(new LayerMaterial(materialDetails1.Name + this.winId.ToString(), 0, false)
+      return new System.Tuple<LayerMaterial, MaterialDetails>(new LayerMaterial(materialDetails.Name + this.winId.ToString(), 0, false)
       {
         LayerID = ++this.winId
-      }, materialDetails1);
+      }, materialDetails);
     }
-    materialDetails1.Material = (Material) new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(this.materialParams.Reflectance);
-    materialDetails1.Type = Material_Types.Diffuse;
-    materialDetails1.MaterialString = ((object) materialDetails1.Material).ToString();
-    MaterialDetails materialDetails3 = materialDetails1;
-    Material_Types type1 = materialDetails1.Type;
-    string str1 = type1.ToString();
-    materialDetails3.Name = str1;
+    materialDetails.Material = (Material) new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(this.materialParams.Reflectance);
+    materialDetails.Type = Material_Types.Diffuse;
+    materialDetails.MaterialString = ((object) materialDetails.Material).ToString();
+    materialDetails.Name = materialDetails.Type.ToString();
     return new System.Tuple<LayerMaterial, MaterialDetails>(new LayerMaterial(layername, 0, false)
     {
       LayerID = ++this.lastLayerID
-    }, materialDetails1);
+    }, materialDetails);
   }
 
   private void UpdateMaterialDict(int savingMode, string groupName)
@@ -852,8 +841,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     {
       if (this.lyr_material.Item1.GroupNames.ToUpper().Contains(groupName))
         return;
-      LayerMaterial layerMaterial = this.lyr_material.Item1;
-      layerMaterial.GroupNames = layerMaterial.GroupNames + " " + groupName;
+      this.lyr_material.Item1.GroupNames += " " + groupName;
     }
   }
 
@@ -866,7 +854,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
   {
     if (string.IsNullOrWhiteSpace(layername))
       return 0;
-    int num = 0;
+    int savingMode = 0;
     layername = layername.ToLower();
     if (!this.useMaterialMap || this.isWindow)
     {
@@ -876,7 +864,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       if (!this.uniqueMats.TryGetValue(materialDetails.Material, out index))
       {
         index = this.lyr_material.Item1.LayerID;
-        num = 2;
+        savingMode = 2;
       }
       // Equal materials collapse to the first layer ID seen for them. The layer name becomes that
       // ID as text, so identical windows or colours share one materialsMap key.
@@ -886,9 +874,9 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     else if (!this.materialsMap.TryGetValue(layername, out this.lyr_material))
     {
       this.lyr_material = this.GetMaterialFromEntity(layername);
-      num = 1;
+      savingMode = 1;
     }
-    return num;
+    return savingMode;
   }
 
   private void AddTriangle(
@@ -909,14 +897,14 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       new LightVector(Math.Round(v1.X - tx, 6, MidpointRounding.AwayFromZero), Math.Round(v1.Y - ty, 6, MidpointRounding.AwayFromZero), Math.Round(v1.Z - tz, 6, MidpointRounding.AwayFromZero)),
       new LightVector(Math.Round(v2.X - tx, 6, MidpointRounding.AwayFromZero), Math.Round(v2.Y - ty, 6, MidpointRounding.AwayFromZero), Math.Round(v2.Z - tz, 6, MidpointRounding.AwayFromZero))
     };
-    int[] numArray = this.AddTriangleVertices(rawVertices, this.mesh.Vertices, this.uniqueVertices);
+    int[] vertexIndices = this.AddTriangleVertices(rawVertices, this.mesh.Vertices, this.uniqueVertices);
     if (uvVertices != null)
     {
-      int[] triangleVertices = this.AddTriangleVertices(uvVertices, this.mesh.TextureVertices, this.uniqueUVvertices);
-      triangle = new LightTriangleUV(numArray[0], numArray[1], numArray[2], triangleVertices[0], triangleVertices[1], triangleVertices[2], this.mesh, 0);
+      int[] uvIndices = this.AddTriangleVertices(uvVertices, this.mesh.TextureVertices, this.uniqueUVvertices);
+      triangle = new LightTriangleUV(vertexIndices[0], vertexIndices[1], vertexIndices[2], uvIndices[0], uvIndices[1], uvIndices[2], this.mesh, 0);
     }
     else
-      triangle = new LightTriangle(numArray[0], numArray[1], numArray[2], this.mesh, 0);
+      triangle = new LightTriangle(vertexIndices[0], vertexIndices[1], vertexIndices[2], this.mesh, 0);
     // Triangles with an area under 0.0001 get no material or tag and are not added to the result.
     if (((LEntity) triangle).Area() < 0.0001)
       return;
