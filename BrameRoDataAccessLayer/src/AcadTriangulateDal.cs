@@ -35,7 +35,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
   private int winId;
   private int entCount;
   private int linesWritten;
-  private StreamWriter writer = (StreamWriter) null;
+  private StreamWriter writer = null;
   private AcadWorldDraw wDraw;
   private AcadViewportDraw vportDraw;
   private Point3D shift;
@@ -96,9 +96,9 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     this.performTransform = false;
     this.entCount = 0;
     this.winId = 0;
-    this.writer = (StreamWriter) null;
-    this.wDraw = (AcadWorldDraw) null;
-    this.vportDraw = (AcadViewportDraw) null;
+    this.writer = null;
+    this.wDraw = null;
+    this.vportDraw = null;
     // A null shift means no offset is applied.
     this.shift = shiftCoordinate ?? Point3D.Zero;
     this.cachedColors = new Dictionary<string, LayerTableRecord>();
@@ -107,7 +107,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     this.v2 = new Point3d();
     this.matrix = Matrix3d.Identity;
     this.materialParams = new MaterialParameters();
-    this.lyr_material = new System.Tuple<LayerMaterial, MaterialDetails>((LayerMaterial) null, (MaterialDetails) null);
+    this.lyr_material = new System.Tuple<LayerMaterial, MaterialDetails>(null, null);
     this.materialsMap = materialsMap ?? new Dictionary<string, System.Tuple<LayerMaterial, MaterialDetails>>();
     this.useMaterialMap = useMaterialMap;
     this.lastLayerID = lastMaterialLayerID;
@@ -115,7 +115,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     this.uniqueVertices = new Dictionary<LightVector, int>();
     this.uniqueUVvertices = new Dictionary<LightVector, int>();
     // Materials are compared with the material comparer, so equal values map to one entry.
-    this.uniqueMats = new Dictionary<Material, int>((IEqualityComparer<Material>) new MaterialEqualityComparer());
+    this.uniqueMats = new Dictionary<Material, int>(new MaterialEqualityComparer());
     this.FailedIdsByErrorMessages = new Dictionary<string, string>();
     this.FailedIdsByErrorTypes = new Dictionary<TriangulationErrorType, List<ID>>()
     {
@@ -182,13 +182,13 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     try
     {
       Group group = this.SelectGroupByName(groupName);
-      if ((DisposableWrapper) group == (DisposableWrapper) null)
+      if (group == null)
         throw new Exception("The " + groupName + " group does not exist.");
       ObjectId[] allEntityIds = group.GetAllEntityIds();
       if (allEntityIds.HasNoElement<ObjectId>())
         throw new Exception("No objects to triangulate for " + groupName + " group.");
-      this.wDraw = new AcadWorldDraw((AcadTriangulateDal) this);
-      this.vportDraw = new AcadViewportDraw((AcadTriangulateDal) this);
+      this.wDraw = new AcadWorldDraw(this);
+      this.vportDraw = new AcadViewportDraw(this);
       using (Transaction transaction = this.acCurDb.TransactionManager.StartTransaction())
       {
         for (int index = 0; index < allEntityIds.Length; ++index)
@@ -221,7 +221,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       }
     }
     if (groupName == GROUPS.SURROUNDING.ToString())
-      this.uniqueWindowIdsInSurroundingGroup = new Dictionary<string, string>((IDictionary<string, string>) this.uniqueWindowIdsInGroup);
+      this.uniqueWindowIdsInSurroundingGroup = new Dictionary<string, string>(this.uniqueWindowIdsInGroup);
     return this.tris;
   }
 
@@ -232,8 +232,8 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     GROUPS group = GROUPS.Unspecified)
   {
     if (entIds.HasNoElement<T>())
-      return (List<LEntity>) null;
-    this.writer = (StreamWriter) null;
+      return null;
+    this.writer = null;
     this.entCount = 0;
     this.winId = ((int) group + 1) * 100000;
     this.performTransform = false;
@@ -263,14 +263,14 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     bool triangulatePoly = false,
     string groupName = "")
   {
-    Entity ent = (Entity) null;
+    Entity ent = null;
     try
     {
       // Null, invalid or erased IDs are skipped and counted as success, not as failures.
       if (id.IsNull || !id.IsValid || id.IsErased)
         return true;
       ent = acTrans.GetObject(id, OpenMode.ForRead) as Entity;
-      if ((DisposableWrapper) ent == (DisposableWrapper) null)
+      if (ent == null)
         return true;
       // Hidden entities are not drawn. They are reported under the hidden error type.
       if (!ent.Visible)
@@ -284,11 +284,11 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       if (!string.IsNullOrWhiteSpace(mbsSolidName))
         layerName += mbsSolidName;
       else if (ent is RasterImage)
-        layerName += string.Format("-RasterImage-{0}", (object) (this.lastLayerID + 1));
-      else if (this.useMaterialMap || ent.ColorIndex == 256 /*0x0100*/)
+        layerName += string.Format("-RasterImage-{0}", this.lastLayerID + 1);
+      else if (this.useMaterialMap || ent.ColorIndex == 256)
       {
         LayerTableRecord layer = this.GetLayer(layerName, acTrans);
-        if ((DisposableWrapper) layer != (DisposableWrapper) null)
+        if (layer != null)
           color = layer.Color.ColorValue;
       }
       // Colour channels are gamma-decoded into linear reflectance. A channel of 255 gives 1.0, and
@@ -312,7 +312,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
           this.AddFailedId(TriangulationErrorType.invalid, ent.ObjectId);
           return false;
         }
-        Database xrefDatabase = isXref ? blockTableRecord.GetXrefDatabase(true) : (Database) null;
+        Database xrefDatabase = isXref ? blockTableRecord.GetXrefDatabase(true) : null;
         // Objects from an external reference must be opened through a transaction on that
         // reference's own database. That transaction is disposed here, and the caller's
         // transaction is left alone.
@@ -334,12 +334,12 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     {
       // Failures are grouped by exception message. Each message collects a list of hexadecimal
       // handles separated by ", ", which is logged after the group finishes.
-      if ((DisposableWrapper) ent != (DisposableWrapper) null && !ent.IsDisposed)
+      if (ent != null && !ent.IsDisposed)
       {
         this.AddFailedId(TriangulationErrorType.error, ent.ObjectId);
         if (!this.FailedIdsByErrorMessages.ContainsKey(ex.Message))
           this.FailedIdsByErrorMessages[ex.Message] = "";
-        this.FailedIdsByErrorMessages[ex.Message] += string.Format("{0:X}, ", (object) ent.ObjectId.Handle.Value);
+        this.FailedIdsByErrorMessages[ex.Message] += string.Format("{0:X}, ", ent.ObjectId.Handle.Value);
       }
       return false;
     }
@@ -348,7 +348,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       // Disposal errors are swallowed, so that cleanup cannot hide the result of the entity.
       try
       {
-        if ((DisposableWrapper) ent != (DisposableWrapper) null && !ent.IsDisposed)
+        if (ent != null && !ent.IsDisposed)
           ent.Dispose();
       }
       catch
@@ -364,11 +364,11 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     if (ent is Polyline)
     {
       Polyline polyline = ent as Polyline;
-      if (((DBObject) polyline).XData != (ResultBuffer) null)
+      if (polyline.XData != null)
       {
-        using (ResultBuffer xdataForApplication = ((DBObject) polyline).GetXDataForApplication("BRIROLIA"))
+        using (ResultBuffer xdataForApplication = polyline.GetXDataForApplication("BRIROLIA"))
         {
-          if (xdataForApplication != (ResultBuffer) null)
+          if (xdataForApplication != null)
           {
             TypedValue[] xdata = xdataForApplication.AsArray();
             if (xdata[1].Value.ToString() == "WINDOW")
@@ -402,13 +402,13 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
         }
       }
     }
-    else if (((DBObject) ent).XData != (ResultBuffer) null)
+    else if (ent.XData != null)
     {
-      using (ResultBuffer xdataForApplication = ((DBObject) ent).GetXDataForApplication("BRIROLIA"))
+      using (ResultBuffer xdataForApplication = ent.GetXDataForApplication("BRIROLIA"))
       {
         // Windows of this other kind are only typed -4. They are triangulated like any other solid
         // and are not given glass.
-        if (xdataForApplication != (ResultBuffer) null && xdataForApplication.AsArray()[1].Value.ToString() == "Revit-WINDOW")
+        if (xdataForApplication != null && xdataForApplication.AsArray()[1].Value.ToString() == "Revit-WINDOW")
           this.entityType = -4;
       }
     }
@@ -422,11 +422,11 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     {
       case Solid3d _:
         Solid3d solid3d = ent as Solid3d;
-        if (((DBObject) solid3d).XData != (ResultBuffer) null)
+        if (solid3d.XData != null)
         {
-          using (ResultBuffer xdataForApplication = ((DBObject) solid3d).GetXDataForApplication("BRIROLIA"))
+          using (ResultBuffer xdataForApplication = solid3d.GetXDataForApplication("BRIROLIA"))
           {
-            if (xdataForApplication != (ResultBuffer) null)
+            if (xdataForApplication != null)
             {
               TypedValue[] xdata = xdataForApplication.AsArray();
               if (xdata[1].Value.ToString() == "MBSSOLID")
@@ -436,7 +436,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
                 if (xdata.Length > 3)
                   mbsSolidName = string.Format("-{0}", xdata[3].Value);
                 else
-                  mbsSolidName = string.Format("-{0}-{1}-{2}", (object) ent.Color.Red, (object) ent.Color.Green, (object) ent.Color.Blue);
+                  mbsSolidName = string.Format("-{0}-{1}-{2}", ent.Color.Red, ent.Color.Green, ent.Color.Blue);
               }
             }
             break;
@@ -450,15 +450,15 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
   private void TriangulatePolyline(Entity ent, string groupName = "")
   {
     Polyline polyline = ent as Polyline;
-    if (!((Curve) polyline).IsPlanar)
+    if (!polyline.IsPlanar)
       return;
-    using (ResultBuffer xdataForApplication = ((DBObject) polyline).GetXDataForApplication("BRIROLIA"))
+    using (ResultBuffer xdataForApplication = polyline.GetXDataForApplication("BRIROLIA"))
     {
       using (Region reg = this.CreateRegion(polyline))
       {
-        if ((DisposableWrapper) reg != (DisposableWrapper) null)
+        if (reg != null)
         {
-          if (xdataForApplication != (ResultBuffer) null)
+          if (xdataForApplication != null)
           {
             TypedValue[] xdata = xdataForApplication.AsArray();
             if (xdata.Length > 4)
@@ -469,10 +469,10 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
               this.tag += xdata[4].Value.ToString();
             }
           }
-          this.Triangulate((Entity) reg);
+          this.Triangulate(reg);
           if (this.isWindow)
           {
-            string newValue = ((Drawable) polyline).Id.Handle.Value.ToString("X");
+            string newValue = polyline.Id.Handle.Value.ToString("X");
             // A window tag may map to only one polyline handle in a group. Seeing the same handle
             // again is allowed.
             if (this.uniqueWindowIdsInGroup.ContainsKey(this.tag) && this.uniqueWindowIdsInGroup[this.tag] != newValue)
@@ -526,19 +526,19 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
             this.matrix = mat;
             this.performTransform = true;
             System.Drawing.Color color = entity.Color.ColorValue;
-            if (entity.ColorIndex == 256 /*0x0100*/)
+            if (entity.ColorIndex == 256)
             {
               LayerTableRecord layer = this.GetLayer(entity.Layer, acTrans);
-              if ((DisposableWrapper) layer != (DisposableWrapper) null)
+              if (layer != null)
                 color = layer.Color.ColorValue;
             }
-            this.materialParams.Reflectance.X = Math.Pow((double) color.R / (int) byte.MaxValue, ImageFilm.GAMMA_DECODE);
-            this.materialParams.Reflectance.Y = Math.Pow((double) color.G / (int) byte.MaxValue, ImageFilm.GAMMA_DECODE);
-            this.materialParams.Reflectance.Z = Math.Pow((double) color.B / (int) byte.MaxValue, (double) ImageFilm.GAMMA_DECODE);
+            this.materialParams.Reflectance.X = Math.Pow((double) color.R / byte.MaxValue, ImageFilm.GAMMA_DECODE);
+            this.materialParams.Reflectance.Y = Math.Pow((double) color.G / byte.MaxValue, ImageFilm.GAMMA_DECODE);
+            this.materialParams.Reflectance.Z = Math.Pow((double) color.B / byte.MaxValue, ImageFilm.GAMMA_DECODE);
             int savingMode = 0;
             // Inside an external reference each entity takes its own layer material. Otherwise the
             // block keeps the material chosen for the outer reference.
-            if ((DisposableWrapper) xref_db != (DisposableWrapper) null)
+            if (xref_db != null)
               savingMode = this.SetMaterial(entity.Layer);
             this.performTransform = true;
             int count = this.tris.Count + this.linesWritten;
@@ -554,8 +554,8 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
         }
         finally
         {
-          if ((DisposableWrapper) entity != (DisposableWrapper) null && !((DisposableWrapper) entity).IsDisposed)
-            ((DisposableWrapper) entity).Dispose();
+          if (entity != null && !entity.IsDisposed)
+            entity.Dispose();
         }
       }
     }
@@ -574,16 +574,16 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       foreach (Surface acSurf in surfaces)
       {
         // Geometry that WorldDraw cannot finish is drawn per viewport instead.
-        if (!((Drawable) acSurf).WorldDraw((WorldDraw) this.wDraw))
-          ((Drawable) acSurf).ViewportDraw((ViewportDraw) this.vportDraw);
-        ((DisposableWrapper) acSurf).Dispose();
+        if (!acSurf.WorldDraw(this.wDraw))
+          acSurf.ViewportDraw(this.vportDraw);
+        acSurf.Dispose();
       }
     }
     else
     {
-      if (((Drawable) ent).WorldDraw((WorldDraw) this.wDraw))
+      if (ent.WorldDraw(this.wDraw))
         return;
-      ((Drawable) ent).ViewportDraw((ViewportDraw) this.vportDraw);
+      ent.ViewportDraw(this.vportDraw);
     }
   }
 
@@ -595,12 +595,12 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     if (acRaster.ImageDefId.IsNull || !acRaster.ImageDefId.IsValid)
       return;
     RasterImageDef rasterImageDef = trans.GetObject(acRaster.ImageDefId, OpenMode.ForRead) as RasterImageDef;
-    if ((DisposableWrapper) rasterImageDef == (DisposableWrapper) null || string.IsNullOrWhiteSpace(rasterImageDef.ActiveFileName))
+    if (rasterImageDef == null || string.IsNullOrWhiteSpace(rasterImageDef.ActiveFileName))
       return;
     Point3dCollection vertices = acRaster.GetVertices();
     MaterialDetails materialDetails = new MaterialDetails()
     {
-      Material = (Material) new DrasaVan.DataAccessLayer.Framework.Materials.DiffuseTexture(new LightVector(0.5), rasterImageDef.ActiveFileName),
+      Material = new DrasaVan.DataAccessLayer.Framework.Materials.DiffuseTexture(new LightVector(0.5), rasterImageDef.ActiveFileName),
       Type = Material_Types.Diffuse,
       Name = Material_Types.Diffuse.ToString()
     };
@@ -619,11 +619,11 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       this.v2 = vertices[1];
       // Every line has nine shifted coordinates, the entity counter, UV pairs, the layer ID and
       // the material string.
-      this.writer.WriteLine(string.Format("{0:F6} {1:F6} {2:F6} {3:F6} {4:F6} {5:F6} {6:F6} {7:F6} {8:F6} {9} UV 0 0 0 1 1 0 0 1 0 {10} {11}", (object) (this.v0.X - this.shift.X), (object) (this.v0.Y - this.shift.Y), (object) (this.v0.Z - this.shift.Z), (object) (this.v1.X - this.shift.X), (object) (this.v1.Y - this.shift.Y), (object) (this.v1.Z - this.shift.Z), (object) (this.v2.X - this.shift.X), (object) (this.v2.Y - this.shift.Y), (object) (this.v2.Z - this.shift.Z), (object) this.entCount, (object) this.lyr_material.Item1.LayerID, (object) this.lyr_material.Item2.MaterialString));
+      this.writer.WriteLine(string.Format("{0:F6} {1:F6} {2:F6} {3:F6} {4:F6} {5:F6} {6:F6} {7:F6} {8:F6} {9} UV 0 0 0 1 1 0 0 1 0 {10} {11}", this.v0.X - this.shift.X, this.v0.Y - this.shift.Y, this.v0.Z - this.shift.Z, this.v1.X - this.shift.X, this.v1.Y - this.shift.Y, this.v1.Z - this.shift.Z, this.v2.X - this.shift.X, this.v2.Y - this.shift.Y, this.v2.Z - this.shift.Z, this.entCount, this.lyr_material.Item1.LayerID, this.lyr_material.Item2.MaterialString));
       this.v0 = vertices[0];
       this.v1 = vertices[3];
       this.v2 = vertices[2];
-      this.writer.WriteLine(string.Format("{0:F6} {1:F6} {2:F6} {3:F6} {4:F6} {5:F6} {6:F6} {7:F6} {8:F6} {9} UV 0 0 0 1 0 0 1 1 0 {10} {11}", (object) (this.v0.X - this.shift.X), (object) (this.v0.Y - this.shift.Y), (object) (this.v0.Z - this.shift.Z), (object) (this.v1.X - this.shift.X), (object) (this.v1.Y - this.shift.Y), (object) (this.v1.Z - this.shift.Z), (object) (this.v2.X - this.shift.X), (object) (this.v2.Y - this.shift.Y), (object) (this.v2.Z - this.shift.Z), (object) this.entCount, (object) this.lyr_material.Item1.LayerID, (object) this.lyr_material.Item2.MaterialString));
+      this.writer.WriteLine(string.Format("{0:F6} {1:F6} {2:F6} {3:F6} {4:F6} {5:F6} {6:F6} {7:F6} {8:F6} {9} UV 0 0 0 1 0 0 1 1 0 {10} {11}", this.v0.X - this.shift.X, this.v0.Y - this.shift.Y, this.v0.Z - this.shift.Z, this.v1.X - this.shift.X, this.v1.Y - this.shift.Y, this.v1.Z - this.shift.Z, this.v2.X - this.shift.X, this.v2.Y - this.shift.Y, this.v2.Z - this.shift.Z, this.entCount, this.lyr_material.Item1.LayerID, this.lyr_material.Item2.MaterialString));
       this.linesWritten += 2;
     }
     else
@@ -687,7 +687,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
         }
         if (this.writer != null)
         {
-          this.writer.WriteLine(string.Format("{0:F6} {1:F6} {2:F6} {3:F6} {4:F6} {5:F6} {6:F6} {7:F6} {8:F6} {9} {10} {11} {12}", (object) (this.v0.X - this.shift.X), (object) (this.v0.Y - this.shift.Y), (object) (this.v0.Z - this.shift.Z), (object) (this.v1.X - this.shift.X), (object) (this.v1.Y - this.shift.Y), (object) (this.v1.Z - this.shift.Z), (object) (this.v2.X - this.shift.X), (object) (this.v2.Y - this.shift.Y), (object) (this.v2.Z - this.shift.Z), (object) this.entCount, (object) this.lyr_material.Item1.LayerID, (object) this.lyr_material.Item2.MaterialString, (object) this.tag));
+          this.writer.WriteLine(string.Format("{0:F6} {1:F6} {2:F6} {3:F6} {4:F6} {5:F6} {6:F6} {7:F6} {8:F6} {9} {10} {11} {12}", this.v0.X - this.shift.X, this.v0.Y - this.shift.Y, this.v0.Z - this.shift.Z, this.v1.X - this.shift.X, this.v1.Y - this.shift.Y, this.v1.Z - this.shift.Z, this.v2.X - this.shift.X, this.v2.Y - this.shift.Y, this.v2.Z - this.shift.Z, this.entCount, this.lyr_material.Item1.LayerID, this.lyr_material.Item2.MaterialString, this.tag));
           ++this.linesWritten;
         }
         else
@@ -709,8 +709,8 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     {
       ObjectId objectId = (ObjectId) entId.SessionId;
       if (objectId.IsNull || !objectId.IsValid || objectId.IsErased)
-        return (List<LEntity>) null;
-      this.writer = (StreamWriter) null;
+        return null;
+      this.writer = null;
       this.entCount = 0;
       this.tag = string.Empty;
       this.performTransform = false;
@@ -719,15 +719,15 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
       this.mesh = new LightMesh();
       this.uniqueVertices = new Dictionary<LightVector, int>();
       this.uniqueUVvertices = new Dictionary<LightVector, int>();
-      this.uniqueMats = new Dictionary<Material, int>((IEqualityComparer<Material>) new MaterialEqualityComparer());
-      this.wDraw = new AcadWorldDraw((AcadTriangulateDal) this);
-      this.vportDraw = new AcadViewportDraw((AcadTriangulateDal) this);
+      this.uniqueMats = new Dictionary<Material, int>(new MaterialEqualityComparer());
+      this.wDraw = new AcadWorldDraw(this);
+      this.vportDraw = new AcadViewportDraw(this);
       using (Transaction transaction = this.acCurDb.TransactionManager.StartTransaction())
       {
         if (!(transaction.GetObject(objectId, OpenMode.ForRead) is Polyline polyline))
-          return (List<LEntity>) null;
+          return null;
         this.isWindow = _isWindow;
-        this.TriangulatePolyline((Entity) polyline);
+        this.TriangulatePolyline(polyline);
         // A non-window polyline whose normal points down has every triangle's winding reversed, so
         // its faces point consistently.
         if (!this.isWindow && polyline.Normal.Z < 0.0 && this.tris.Count > 0)
@@ -735,8 +735,8 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
           for (int index = 0; index < this.tris.Count; ++index)
           {
             int[] vertexIndices = ((LightTriangle) this.tris[index]).GetVertexIndices();
-            LightTriangle flipped = new LightTriangle(vertexIndices[2], vertexIndices[1], vertexIndices[0], ((LEntity) this.tris[index]).Mesh, ((LEntity) this.tris[index]).MaterialIndex);
-            this.tris[index] = (LEntity) flipped;
+            LightTriangle flipped = new LightTriangle(vertexIndices[2], vertexIndices[1], vertexIndices[0], this.tris[index].Mesh, this.tris[index].MaterialIndex);
+            this.tris[index] = flipped;
           }
         }
         transaction.Commit();
@@ -750,7 +750,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
 
   private LayerTableRecord GetLayer(string layerName, Transaction acTrans)
   {
-    LayerTableRecord layer = (LayerTableRecord) null;
+    LayerTableRecord layer = null;
     // Misses are cached as well, so a layer that cannot be found is looked up only once.
     if (this.cachedColors.TryGetValue(layerName, out layer))
       return layer;
@@ -761,7 +761,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
 
   public void RemoveScaling(Matrix3d mx, Scale3d scaleFactor)
   {
-    this.matrix = new Matrix3d(new double[16 /*0x10*/]
+    this.matrix = new Matrix3d(new double[16]
     {
       scaleFactor.X,
       0.0,
@@ -791,11 +791,11 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     {
       // Windows are thin glass built from the X component of the transmittance, with a refractive
       // index of 1.52.
-      materialDetails.Material = (Material) new DrasaVan.DataAccessLayer.Framework.Materials.ThinGlass(this.materialParams.Transmittance.X, 1.52);
+      materialDetails.Material = new DrasaVan.DataAccessLayer.Framework.Materials.ThinGlass(this.materialParams.Transmittance.X, 1.52);
       materialDetails.Type = Material_Types.Window;
       materialDetails.IsWindow = true;
-      materialDetails.MaterialString = ((object) materialDetails.Material).ToString();
-      materialDetails.MaterialString = string.Format("{0} window", (object) materialDetails.MaterialString);
+      materialDetails.MaterialString = materialDetails.Material.ToString();
+      materialDetails.MaterialString = string.Format("{0} window", materialDetails.MaterialString);
       materialDetails.Name = materialDetails.Type.ToString();
       // The window layer name uses the counter value before the increment, and LayerID uses the
       // value after it. For example, "Window300000" gets LayerID 300001.
@@ -804,9 +804,9 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
         LayerID = ++this.winId
       }, materialDetails);
     }
-    materialDetails.Material = (Material) new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(this.materialParams.Reflectance);
+    materialDetails.Material = new DrasaVan.DataAccessLayer.Framework.Materials.Diffuse(this.materialParams.Reflectance);
     materialDetails.Type = Material_Types.Diffuse;
-    materialDetails.MaterialString = ((object) materialDetails.Material).ToString();
+    materialDetails.MaterialString = materialDetails.Material.ToString();
     materialDetails.Name = materialDetails.Type.ToString();
     return new System.Tuple<LayerMaterial, MaterialDetails>(new LayerMaterial(layername, 0, false)
     {
@@ -888,7 +888,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     double tz,
     LightVector[] uvVertices = null)
   {
-    LightTriangle triangle = (LightTriangle) null;
+    LightTriangle triangle = null;
     // Coordinates are shifted and rounded to 6 decimals before the dictionary lookup, so points
     // that agree to 1e-6 share one mesh vertex. This matches the F6 precision of the file output.
     LightVector[] rawVertices = new LightVector[3]
@@ -906,7 +906,7 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
     else
       triangle = new LightTriangle(vertexIndices[0], vertexIndices[1], vertexIndices[2], this.mesh, 0);
     // Triangles with an area under 0.0001 get no material or tag and are not added to the result.
-    if (((LEntity) triangle).Area() < 0.0001)
+    if (triangle.Area() < 0.0001)
       return;
     if (this.lyr_material != null)
     {
@@ -924,17 +924,17 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
           // is rebuilt so that it carries that normal.
           if (materialDetails.Type == Material_Types.BSDFRadiance)
           {
-            ((BSDFRadiance) material).Normal = ((LEntity) triangle).NormalAt(triangle.P0);
-            materialDetails.MaterialString = ((object) material).ToString();
+            ((BSDFRadiance) material).Normal = triangle.NormalAt(triangle.P0);
+            materialDetails.MaterialString = material.ToString();
           }
         }
         this.mesh.Materials.Add(layerId, material);
       }
-      ((LEntity) triangle).MaterialIndex = layerId;
+      triangle.MaterialIndex = layerId;
     }
-    ((LEntity) triangle).Tag = this.tag;
-    ((LEntity) triangle).EntityType = this.entityType;
-    this.tris.Add((LEntity) triangle);
+    triangle.Tag = this.tag;
+    triangle.EntityType = this.entityType;
+    this.tris.Add(triangle);
   }
 
   private int[] AddTriangleVertices(
