@@ -215,7 +215,7 @@ namespace BrameRo.DataAccessLayer
 
                         // The solid is a ruled loft from a single apex point to the face outline,
                         // giving a pyramid or cone shape.
-                        var loftProfile1 = new LoftProfile(ac3dpoint);
+                        var apexProfile = new LoftProfile(ac3dpoint);
 
                         poly = CreatePolyline(face) as Polyline;
 
@@ -227,8 +227,8 @@ namespace BrameRo.DataAccessLayer
                             return null;
                         }
 
-                        var loftProfile2 = new LoftProfile(poly);
-                        var loftProfile3 = new[] {loftProfile1, loftProfile2};
+                        var baseProfile = new LoftProfile(poly);
+                        var crossSections = new[] {apexProfile, baseProfile};
 
                         var opts = new LoftOptionsBuilder();
                         opts.Ruled = true;
@@ -236,9 +236,9 @@ namespace BrameRo.DataAccessLayer
 
                         // An empty guide list and an empty path profile mean the loft uses only
                         // the two cross sections.
-                        var loftProfile0 = new LoftProfile();
-                        var loftProfile4 = new LoftProfile[0];
-                        s.CreateLoftedSolid(loftProfile3, loftProfile4, loftProfile0, opts.ToLoftOptions());
+                        var pathProfile = new LoftProfile();
+                        var guideCurves = new LoftProfile[0];
+                        s.CreateLoftedSolid(crossSections, guideCurves, pathProfile, opts.ToLoftOptions());
                         id = Wrapper.WrapId(btr.AppendEntity(s));
                         trans.AddNewlyCreatedDBObject(s, true);
                         point.Erase();
