@@ -1085,7 +1085,7 @@ namespace BrameRo.DataAccessLayer
                 using (Transaction acTrans = acCurDoc.Database.TransactionManager.StartTransaction())
                 {
                     Polyline pol = null;
-                    Polyline pol2 = null;
+                    Polyline polClone = null;
 
                     try
                     {
@@ -1094,13 +1094,13 @@ namespace BrameRo.DataAccessLayer
                         pol = acTrans.GetObject(id, OpenMode.ForRead) as Polyline;
                         // Work on a clone so the transforms and the forced closing below never
                         // touch the drawing entity. The clone is disposed in the finally block.
-                        pol2 = (Polyline)pol.Clone();
+                        polClone = (Polyline)pol.Clone();
 
                         //transforming the polyline into building reference system
                         Matrix3d buildingCo = Matrix3d.Displacement(new Vector3d(-shift.X, -shift.Y, -shift.Z));
-                        pol2.TransformBy(buildingCo);
+                        polClone.TransformBy(buildingCo);
 
-                        Plane faceWinPlane = pol2.GetPlane();
+                        Plane faceWinPlane = polClone.GetPlane();
 
                         if (faceWinPlane.IsCoplanarTo(projectedPlane))
                             return -1;
@@ -1109,8 +1109,8 @@ namespace BrameRo.DataAccessLayer
                             return -1;
 
                         // we verify if the window is cut by the building projected level
-                        Curve difCrv = pol2.GetProjectedCurve(projectedPlane, projectedPlane.Normal);
-                        difCrv.IntersectWith(pol2, Intersect.ExtendArgument, intersections, IntPtr.Zero, IntPtr.Zero);
+                        Curve difCrv = polClone.GetProjectedCurve(projectedPlane, projectedPlane.Normal);
+                        difCrv.IntersectWith(polClone, Intersect.ExtendArgument, intersections, IntPtr.Zero, IntPtr.Zero);
                         difCrv.Dispose();
                         if (intersections.Count < 2) // if no intersection points we are done
                         {
@@ -1119,13 +1119,13 @@ namespace BrameRo.DataAccessLayer
 
                         Point3D faceCenter = (Point3D)w.Face.Centre.Clone();
                         // The face centre must be moved into the building frame the same way as
-                        // pol2, or the local plane would be offset from the shifted outline.
+                        // polClone, or the local plane would be offset from the shifted outline.
                         faceCenter.TransferFrom(shift);
                         Plane localPlane = new Plane(new Point3d(faceCenter.X, faceCenter.Y, faceCenter.Z),
-                                                    new Vector3d(pol2.Normal.X, pol2.Normal.Y, pol2.Normal.Z));
+                                                    new Vector3d(polClone.Normal.X, polClone.Normal.Y, polClone.Normal.Z));
 
                         Matrix3d worldToLocal = Matrix3d.WorldToPlane(localPlane);
-                        pol2.TransformBy(worldToLocal);
+                        polClone.TransformBy(worldToLocal);
 
                         // now that our intersections are on XY plane we can compare X and Y values
                         Point3dCollection transIntersections = new Point3dCollection();
@@ -1146,7 +1146,7 @@ namespace BrameRo.DataAccessLayer
 
                         // the polyline is now transform in local plane coordinate, we can extract min and max points
                         // of the transformed polyline, this point are in the local active plane (face of the window)
-                        Extents3d polExtents = pol2.GeometricExtents;
+                        Extents3d polExtents = polClone.GeometricExtents;
                         Point3d maxPoint = polExtents.MaxPoint;
                         Point3d minPoint = polExtents.MinPoint;
 
@@ -1170,30 +1170,30 @@ namespace BrameRo.DataAccessLayer
                         curves.Add(lc);
                         curves.Add(ld);
 
-                        Region region1 = Region.CreateFromCurves(curves)[0] as Region;
+                        Region zoneRegion = Region.CreateFromCurves(curves)[0] as Region;
                         // Closing the clone lets a region be built from it. An open outline would
                         // fail in CreateRegion.
-                        if (!pol2.Closed)
-                            pol2.Closed = true;
+                        if (!polClone.Closed)
+                            polClone.Closed = true;
 
-                        Region region2 = this.CreateRegion(pol2);
-                        double polArea = pol2.Area;
-                        double regArea = region1.Area;
+                        Region windowRegion = this.CreateRegion(polClone);
+                        double polArea = polClone.Area;
+                        double regArea = zoneRegion.Area;
                         double diff = 0;
 
                         // The larger region loses the smaller one. The area removed in the
                         // subtraction is the overlap of the lower zone with the window. Example:
                         // window 4, zone 1.5, window minus zone leaves 2.5, so diff = 4 - 2.5 =
                         // 1.5.
-                        if (region2.Area > region1.Area)
+                        if (windowRegion.Area > zoneRegion.Area)
                         {
-                            region2.BooleanOperation(BooleanOperationType.BoolSubtract, region1);
-                            diff = polArea - region2.Area;
+                            windowRegion.BooleanOperation(BooleanOperationType.BoolSubtract, zoneRegion);
+                            diff = polArea - windowRegion.Area;
                         }
                         else
                         {
-                            region1.BooleanOperation(BooleanOperationType.BoolSubtract, region2);
-                            diff = regArea - region1.Area;
+                            zoneRegion.BooleanOperation(BooleanOperationType.BoolSubtract, windowRegion);
+                            diff = regArea - zoneRegion.Area;
                         }
 
                         // The index never advances because RemoveAt shifts the next line into slot
@@ -1205,8 +1205,8 @@ namespace BrameRo.DataAccessLayer
                             line.Dispose();
                         }
                         curves.Dispose();
-                        region1.Dispose();
-                        region2.Dispose();
+                        zoneRegion.Dispose();
+                        windowRegion.Dispose();
 
                         localPlane.Dispose();
                         faceWinPlane.Dispose();
@@ -1222,7 +1222,7 @@ namespace BrameRo.DataAccessLayer
                     finally
                     {
                         pol?.Dispose();
-                        pol2?.Dispose();
+                        polClone?.Dispose();
                     }
                 }
             }
@@ -1376,7 +1376,7 @@ namespace BrameRo.DataAccessLayer
                     foreach (Window w in wins)
                     {
                         Polyline pol = null;
-                        Polyline pol2 = null;
+                        Polyline polClone = null;
 
                         try
                         {
@@ -1384,7 +1384,7 @@ namespace BrameRo.DataAccessLayer
                             bool found = false;
 
                             pol = acTrans.GetObject(AcadHelper.LoadId(acCurDb, w.Face.Id), OpenMode.ForRead) as Polyline;
-                            pol2 = (Polyline)pol.Clone();
+                            polClone = (Polyline)pol.Clone();
 
                             CoordinateSystem3d ucs = new CoordinateSystem3d(Point3d.Origin, Vector3d.XAxis, Vector3d.YAxis);
 
@@ -1398,12 +1398,12 @@ namespace BrameRo.DataAccessLayer
                                 double pLength = 0;
                                 LineSegment3d maxLine = null;
 
-                                for (int i = 0; i < pol2.NumberOfVertices; i++)
+                                for (int i = 0; i < polClone.NumberOfVertices; i++)
                                 {
-                                    if (pol2.GetSegmentType(i) != SegmentType.Line)
+                                    if (polClone.GetSegmentType(i) != SegmentType.Line)
                                         continue;
 
-                                    var line = pol2.GetLineSegmentAt(i);
+                                    var line = polClone.GetLineSegmentAt(i);
                                     if (line.Length > pLength)
                                     {
                                         pLength = line.Length;
@@ -1424,7 +1424,7 @@ namespace BrameRo.DataAccessLayer
                             }
 
                             //align the x axis along facing normal projected onto the XY plane.
-                            Extents3d ext = pol2.GeometricExtents;
+                            Extents3d ext = polClone.GeometricExtents;
                             Point3d max = ext.MaxPoint;
                             Point3d min = ext.MinPoint;
                             Point3d center = new Point3d((min.X + max.X) / 2.0,
@@ -1434,7 +1434,7 @@ namespace BrameRo.DataAccessLayer
                             // so the facing direction lines up with a fixed horizontal axis before
                             // the tilt step. The same angle is undone, negated, at the end, so the
                             // two rotations must keep the same axis.
-                            pol2.TransformBy(Matrix3d.Rotation(acuteAngle, ucs.Zaxis, center));
+                            polClone.TransformBy(Matrix3d.Rotation(acuteAngle, ucs.Zaxis, center));
 
                             //align the normal with the x axis
                             double angle = 0;
@@ -1444,20 +1444,20 @@ namespace BrameRo.DataAccessLayer
                             // its extents in X and Y span the face itself. Example: a vertical
                             // face whose normal after the first turn is (0,-1,0) gives Atan2(0,-1)
                             // = PI, so the angle is -PI/2 - PI = -3PI/2.
-                            angle = Math.Atan2(pol2.Normal.Z, pol2.Normal.Y);
+                            angle = Math.Atan2(polClone.Normal.Z, polClone.Normal.Y);
                             angle = -Math.PI / 2.0 - angle;
 
-                            Extents3d ext1 = pol2.GeometricExtents;
+                            Extents3d ext1 = polClone.GeometricExtents;
                             Point3d max1 = ext1.MaxPoint;
                             Point3d min1 = ext1.MinPoint;
                             Point3d center1 = new Point3d((min1.X + max1.X) / 2.0,
                                                     (min1.Y + max1.Y) / 2.0,
                                                            (min1.Z + max1.Z) / 2.0);
-                            pol2.TransformBy(Matrix3d.Rotation(angle, ucs.Xaxis, center1));
+                            polClone.TransformBy(Matrix3d.Rotation(angle, ucs.Xaxis, center1));
 
 
                             //align the face along xy plane to get the xy min max
-                            Extents3d ext2 = pol2.GeometricExtents;
+                            Extents3d ext2 = polClone.GeometricExtents;
                             Point3d max2 = ext2.MaxPoint;
                             Point3d min2 = ext2.MinPoint;
                             Point3d center2 = new Point3d((min2.X + max2.X) / 2.0,
@@ -1480,11 +1480,11 @@ namespace BrameRo.DataAccessLayer
                             p3.TransformBy(Matrix3d.Rotation(-angle, ucs.Xaxis, center2));
 
 
-                            pol2.TransformBy(Matrix3d.Rotation(-angle, ucs.Xaxis, center2));
+                            polClone.TransformBy(Matrix3d.Rotation(-angle, ucs.Xaxis, center2));
 
 
 
-                            Extents3d ext3 = pol2.GeometricExtents;
+                            Extents3d ext3 = polClone.GeometricExtents;
                             Point3d max3 = ext3.MaxPoint;
                             Point3d min3 = ext3.MinPoint;
                             Point3d center3 = new Point3d((min3.X + max3.X) / 2.0,
@@ -1496,7 +1496,7 @@ namespace BrameRo.DataAccessLayer
                             p2.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center));
                             p3.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center));
 
-                            pol2.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center));
+                            polClone.TransformBy(Matrix3d.Rotation(-acuteAngle, ucs.Zaxis, center));
 
                             var planar_pt = new List<Point3D>();
                             var p0_coord = p0.Position;
@@ -1526,7 +1526,7 @@ namespace BrameRo.DataAccessLayer
                         finally
                         {
                             pol?.Dispose();
-                            pol2?.Dispose();
+                            polClone?.Dispose();
                         }
 
                     }
