@@ -566,8 +566,7 @@ namespace BrameRo.DataAccessLayer
                 {
                     if (acLyrTbl.Has(layerName))
                     {
-                        ACE.LayerTableRecord acLyrTblRec = acTrans.GetObject(acLyrTbl[layerName], ACE.OpenMode.ForRead) as ACE.LayerTableRecord;
-                        return acLyrTblRec;
+                        return acTrans.GetObject(acLyrTbl[layerName], ACE.OpenMode.ForRead) as ACE.LayerTableRecord;
                     }
                 }
             }

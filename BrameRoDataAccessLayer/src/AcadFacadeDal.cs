@@ -97,8 +97,7 @@ namespace BrameRo.DataAccessLayer
             {
                 using (acCurDoc.LockDocument())
                 {
-                    Mesh m = CreateMeshInternal(id, quadLength, highlightColor, excludedOrientations, acTrans);
-                    return m;
+                    return CreateMeshInternal(id, quadLength, highlightColor, excludedOrientations, acTrans);
                 }
             }
             catch (Exception)

@@ -376,8 +376,7 @@ namespace ZallaRia.DataAccessLayer
 
                     // The specific filter values are never compared here, so a specific building,
                     // floor or id never produces a match.
-                    bool match = (buildingId == "-1" && floorId == "-1" && amenityId == "-1");
-                    if (match)
+                    if (buildingId == "-1" && floorId == "-1" && amenityId == "-1")
                         return SelectBy(element, linkedModelElementIdLong, schemaEntity);
                 }
             }

@@ -1706,8 +1706,7 @@ namespace ZallaRia.DataAccessLayer
             double startParameter = 0; // default
             // 0 to 2π makes the arc a closed circle.
             double endParameter = Math.PI * 2; // default
-            var arc = Arc.Create(circlePlane, radius, startParameter, endParameter);
-            return arc;
+            return Arc.Create(circlePlane, radius, startParameter, endParameter);
         }
 
         /// <summary>
@@ -2478,8 +2477,7 @@ namespace ZallaRia.DataAccessLayer
 
         public List<string> GetDefaultParameterList(Helper.ParameterMapName parameterName)
         {
-            var list = FileHelper.GetParameterListFromFile(PrepareParameterTextFilePath(parameterName, true), InvalidLayerChars);
-            return list;
+            return FileHelper.GetParameterListFromFile(PrepareParameterTextFilePath(parameterName, true), InvalidLayerChars);
         }
 
         public bool UpdateParameterList(Helper.ParameterMapName parameterName, List<string> parameterList)

@@ -72,8 +72,7 @@ namespace ZallaRia.DataAccessLayer
         /// </summary>
         public bool CombineAnnotativeLabels(EntityType entityType)
         {
-            bool result = true;
-            return result;
+            return true;
         }
 
         /// <summary>

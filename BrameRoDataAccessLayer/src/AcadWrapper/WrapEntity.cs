@@ -413,8 +413,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                 return (T)(object)value;
             if (defaultValue is int outInt32)
             {
-                var v = int.TryParse(value, out outInt32);
-                if (v)
+                if (int.TryParse(value, out outInt32))
                 {
                     return (T)(object)outInt32;
                 }
@@ -423,8 +422,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
             if (defaultValue is double outDbl)
             {
-                var v = double.TryParse(value, out outDbl);
-                if (v)
+                if (double.TryParse(value, out outDbl))
                 {
                     return (T)(object)outDbl;
                 }
@@ -433,8 +431,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
             if (defaultValue is float outFlt)
             {
-                var v = float.TryParse(value, out outFlt);
-                if (v)
+                if (float.TryParse(value, out outFlt))
                 {
                     return (T)(object)outFlt;
                 }
@@ -443,8 +440,7 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
 
             if (defaultValue is bool outBool)
             {
-                var v = bool.TryParse(value, out outBool);
-                if (v)
+                if (bool.TryParse(value, out outBool))
                 {
                     return (T)(object)outBool;
                 }
