@@ -252,14 +252,14 @@ namespace BrameRo.DataAccessLayer.AcadWrapper
                     var l = vals.GetLength(0);
                     // Each string holds three parts, e.g. "a#b#c" gives {"a","b","c"}; more than
                     // three parts would overrun the array.
-                    var a = 3; // Number of data per calkulation
+                    var partsPerCalculation = 3; // Number of data per calkulation
                     for (var i = 0; i < l; i++)
                     {
                         var v = vals[i];
                         // Empty slots leave CalculationsInfo unchanged for that type.
                         if (v.Value != null && !string.IsNullOrWhiteSpace(v.Value.ToString()))
                         {
-                            ent.CalculationsInfo[CalcTypes[i]] = new string[a];
+                            ent.CalculationsInfo[CalcTypes[i]] = new string[partsPerCalculation];
                             var param = v.Value.ToString().Split('#');
                             for (var j = 0; j < param.Length; j++)
                             {
