@@ -269,25 +269,25 @@ namespace ZallaRia.DataAccessLayer
     /// </summary>
     public static void GetFaceLoops(Autodesk.Revit.DB.Face F, out List<CurveLoop> outerLoops, out List<CurveLoop> innerLoops, out List<double> outerAreas, out List<double> innerAreas)
     {
-      List<Tuple<PlanarFace, CurveLoop, int>> q = new List<Tuple<PlanarFace, CurveLoop, int>>();
+      List<Tuple<PlanarFace, CurveLoop, int>> caps = new List<Tuple<PlanarFace, CurveLoop, int>>();
       XYZ ax = F.ComputeNormal(new UV(0, 0));
       outerAreas = new List<double>();
       innerAreas = new List<double>();
       List<double> areas = new List<double>();
       int cnt = 0;
 
-      foreach (CurveLoop i in F.GetEdgesAsCurveLoops())
+      foreach (CurveLoop loop in F.GetEdgesAsCurveLoops())
       {
         var l = new List<CurveLoop>();
-        l.Add(i);
+        l.Add(loop);
         var solid = GeometryCreationUtilities.CreateExtrusionGeometry(l, ax, 1);
         foreach (Autodesk.Revit.DB.Face f in solid.Faces)
         {
           if (f is PlanarFace face && face.FaceNormal.IsAlmostEqualTo(ax))
           {
             cnt++;
-            Tuple<PlanarFace, CurveLoop, int> e = new Tuple<PlanarFace, CurveLoop, int>(face, i, cnt);
-            q.Add(e);
+            Tuple<PlanarFace, CurveLoop, int> cap = new Tuple<PlanarFace, CurveLoop, int>(face, loop, cnt);
+            caps.Add(cap);
             areas.Add(face.Area);
           }
         }
@@ -296,19 +296,19 @@ namespace ZallaRia.DataAccessLayer
       innerLoops = new List<CurveLoop>();
       cnt = 0;
 
-      foreach (Tuple<PlanarFace, CurveLoop, int> i in q)
+      foreach (Tuple<PlanarFace, CurveLoop, int> entry in caps)
       {
         // The Item3 counter stops a loop from matching its own cap. The areas list is filled in
-        // the same order as q, so the running index keeps each area paired with its loop.
-        if (q.ToList().FindAll(z => FirstPointIsInsideFace(i.Item2, z.Item1) && (z.Item3 != i.Item3)).Count == 0)
+        // the same order as caps, so the running index keeps each area paired with its loop.
+        if (caps.ToList().FindAll(z => FirstPointIsInsideFace(entry.Item2, z.Item1) && (z.Item3 != entry.Item3)).Count == 0)
         {
-          outerLoops.Add(i.Item2);
+          outerLoops.Add(entry.Item2);
           outerAreas.Add(areas[cnt++]);
 
         }
         else
         {
-          innerLoops.Add(i.Item2);
+          innerLoops.Add(entry.Item2);
           innerAreas.Add(areas[cnt++]);
         }
       }
@@ -318,7 +318,7 @@ namespace ZallaRia.DataAccessLayer
 
     private static bool FirstPointIsInsideFace(CurveLoop CL, PlanarFace PFace)
     {
-      var t = PFace.ComputeDerivatives(new UV(0, 0));
+      var derivatives = PFace.ComputeDerivatives(new UV(0, 0));
 
       if (CL.Count() == 0)
         return false;
@@ -326,11 +326,11 @@ namespace ZallaRia.DataAccessLayer
 
       // Maps the loop's first point into the cap's parameter space through the inverse of its
       // derivative frame at UV (0,0). The resulting X and Y are used as the UV for IsInside.
-      var q = t.Inverse.OfPoint(CL.ToList()[0].GetEndPoint(0));
+      var uv = derivatives.Inverse.OfPoint(CL.ToList()[0].GetEndPoint(0));
 
       IntersectionResult p = null;
 
-      return PFace.IsInside(new UV(q.X, q.Y), out p);
+      return PFace.IsInside(new UV(uv.X, uv.Y), out p);
 
     }
     #endregion
