@@ -391,14 +391,14 @@ namespace BrameRo.DataAccessLayer
         {
             try
             {
-                using (var p1 = (Autodesk.AutoCAD.DatabaseServices.Polyline)CreatePolyline(f))
+                using (var poly = (Autodesk.AutoCAD.DatabaseServices.Polyline)CreatePolyline(f))
                 {
-                    if (p1 == null) return null;
+                    if (poly == null) return null;
                     // Scaling is about the face centre, taken at the height of the first vertex,
                     // so a planar outline stays in its plane.
-                    p1.TransformBy(Autodesk.AutoCAD.Geometry.Matrix3d.Scaling(scale, new Point3d(f.Centre.X, f.Centre.Y, f.Vertecies[0].Z)));
+                    poly.TransformBy(Autodesk.AutoCAD.Geometry.Matrix3d.Scaling(scale, new Point3d(f.Centre.X, f.Centre.Y, f.Vertecies[0].Z)));
 
-                    return Wrapper.WrapFace(p1);
+                    return Wrapper.WrapFace(poly);
                 }
             }
             catch (Exception e)
@@ -414,26 +414,26 @@ namespace BrameRo.DataAccessLayer
         {
             try
             {
-                using (var p1 = (Autodesk.AutoCAD.DatabaseServices.Polyline)CreatePolyline(f))
+                using (var poly = (Autodesk.AutoCAD.DatabaseServices.Polyline)CreatePolyline(f))
                 {
                     // The offset curves are new objects that are not added to the database.
-                    var cc = p1.GetOffsetCurves(offset);
+                    var offsetCurves = poly.GetOffsetCurves(offset);
                     try
                     {
                         // Only a single offset curve is accepted; offsets that split into several
                         // pieces or vanish give null.
-                        if (cc.Count == 1)
+                        if (offsetCurves.Count == 1)
                         {
-                            using (var o = cc[0] as Autodesk.AutoCAD.DatabaseServices.Polyline)
+                            using (var offsetPoly = offsetCurves[0] as Autodesk.AutoCAD.DatabaseServices.Polyline)
                             {
-                                if (o != null)
-                                    return Wrapper.WrapFace(o);
+                                if (offsetPoly != null)
+                                    return Wrapper.WrapFace(offsetPoly);
                             }
                         }
                     }
                     finally
                     {
-                        foreach (DBObject c in cc)
+                        foreach (DBObject c in offsetCurves)
                             if (!c.IsDisposed) c.Dispose();
                     }
                 }
