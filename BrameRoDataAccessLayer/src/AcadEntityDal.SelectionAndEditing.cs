@@ -248,7 +248,7 @@ namespace BrameRo.DataAccessLayer
 			{
 				using (acCurDoc.LockDocument())
 				{
-					using (Transaction trans = (Transaction)acCurDb.TransactionManager.StartTransaction())
+					using (Transaction trans = acCurDb.TransactionManager.StartTransaction())
 					{
 						BlockTable oBlt = (BlockTable)trans.GetObject(acCurDb.BlockTableId, OpenMode.ForRead);
 						BlockTableRecord oBlr = (BlockTableRecord)trans.GetObject(oBlt[space], OpenMode.ForWrite);
@@ -329,9 +329,9 @@ namespace BrameRo.DataAccessLayer
 							var refIds = blockTR.GetBlockReferenceIds(true, true);
 							if (refIds != null && refIds.Count > 0)
 							{
-								foreach (ObjectId yy in refIds)
+								foreach (ObjectId refId in refIds)
 								{
-									var blockRef = (BlockReference)_trans.GetObject(yy, OpenMode.ForWrite);
+									var blockRef = (BlockReference)_trans.GetObject(refId, OpenMode.ForWrite);
 									blockRef.Erase();
 								}
 							}
