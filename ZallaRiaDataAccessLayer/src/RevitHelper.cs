@@ -1186,10 +1186,10 @@ namespace ZallaRia.DataAccessLayer
 
       resultPnts.Add(points[0]);
 
-      var ab = a.DistanceTo(c);
-      var ac = a.DistanceTo(d);
+      var distToC = a.DistanceTo(c);
+      var distToD = a.DistanceTo(d);
 
-      if (ab < ac)
+      if (distToC < distToD)
       {
         b = d;
         resultPnts.Add(c);
@@ -1200,10 +1200,10 @@ namespace ZallaRia.DataAccessLayer
         resultPnts.Add(d);
       }
 
-      var ae = a.DistanceTo(e);
-      var ac1 = a.DistanceTo(b);
+      var distToE = a.DistanceTo(e);
+      var distToB = a.DistanceTo(b);
 
-      if (ae > ac1)
+      if (distToE > distToB)
       {
         resultPnts.Add(e);
         resultPnts.Add(b);
