@@ -938,21 +938,21 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
   }
 
   private int[] AddTriangleVertices(
-    LightVector[] vrtices,
+    LightVector[] vertices,
     List<LightVector> meshVertices,
-    Dictionary<LightVector, int> uniqeVrtxs)
+    Dictionary<LightVector, int> knownVertices)
   {
     int[] triangleVertices = new int[3];
     for (int index = 0; index < 3; ++index)
     {
-      LightVector key = vrtices[index];
-      if (!uniqeVrtxs.ContainsKey(key))
+      LightVector key = vertices[index];
+      if (!knownVertices.ContainsKey(key))
       {
         meshVertices.Add(key);
-        uniqeVrtxs.Add(key, triangleVertices[index] = meshVertices.Count - 1);
+        knownVertices.Add(key, triangleVertices[index] = meshVertices.Count - 1);
       }
       else
-        triangleVertices[index] = uniqeVrtxs[key];
+        triangleVertices[index] = knownVertices[key];
     }
     return triangleVertices;
   }
