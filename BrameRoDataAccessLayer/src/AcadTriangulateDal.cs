@@ -472,16 +472,16 @@ internal class AcadTriangulateDal : AcadEntityDal, ITriangulateDal, IDALBase
           this.Triangulate(reg);
           if (this.isWindow)
           {
-            string newValue = polyline.Id.Handle.Value.ToString("X");
+            string polylineHandle = polyline.Id.Handle.Value.ToString("X");
             // A window tag may map to only one polyline handle in a group. Seeing the same handle
             // again is allowed.
-            if (this.uniqueWindowIdsInGroup.ContainsKey(this.tag) && this.uniqueWindowIdsInGroup[this.tag] != newValue)
+            if (this.uniqueWindowIdsInGroup.ContainsKey(this.tag) && this.uniqueWindowIdsInGroup[this.tag] != polylineHandle)
               throw new Exception("Duplicate windows with same Unique Id " + this.tag + " found.\nOnly one Window can exist with this Unique Id.\nPlease fix the issue and Convert again.");
             // A tag already used in the Surrounding group may not appear again in the Proposed
             // group. This only works if Surrounding was triangulated first.
             if (groupName == GROUPS.PROPOSED.ToString() && this.uniqueWindowIdsInSurroundingGroup.HasElement<string, string>() && this.uniqueWindowIdsInSurroundingGroup.ContainsKey(this.tag))
               throw new Exception("The window was found in both Surrounding and Proposed group.\nThe window should be added to either Surrounding or Proposed group only and not to both.\nPlease fix the issue and Convert again.");
-            this.uniqueWindowIdsInGroup.Add(this.tag, newValue);
+            this.uniqueWindowIdsInGroup.Add(this.tag, polylineHandle);
           }
         }
       }
