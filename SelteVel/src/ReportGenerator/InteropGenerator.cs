@@ -172,15 +172,15 @@ namespace SelteVel.ReportGenerator
                 return fileName;
             }
             string fileNameWithoutExtension = Path.GetFileNameWithoutExtension(fileName);
-            int num = 1;
-            while (num >= 0)
+            int suffix = 1;
+            while (suffix >= 0)
             {
-                fileName = Path.Combine(fileInfo.DirectoryName, fileNameWithoutExtension + "_" + num + fileInfo.Extension);
+                fileName = Path.Combine(fileInfo.DirectoryName, fileNameWithoutExtension + "_" + suffix + fileInfo.Extension);
                 if (!File.Exists(fileName))
                 {
                     break;
                 }
-                num++;
+                suffix++;
             }
             return fileName;
         }
