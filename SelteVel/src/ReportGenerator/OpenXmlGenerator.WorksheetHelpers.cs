@@ -31,25 +31,25 @@ namespace SelteVel.ReportGenerator
                     .FirstOrDefault();
                 if (sheet != null)
                 {
-                    string Sheetid = "";
+                    string sheetId = "";
                     var pvtTables = wbPart.PivotTableCacheDefinitionParts;
-                    Dictionary<PivotTableCacheDefinitionPart, string> dict = new Dictionary<PivotTableCacheDefinitionPart, string>();
+                    Dictionary<PivotTableCacheDefinitionPart, string> cachePartsToDelete = new Dictionary<PivotTableCacheDefinitionPart, string>();
                     foreach (PivotTableCacheDefinitionPart pvtTable in pvtTables)
                     {
                         // Pivot caches whose source is the deleted sheet are collected first and
                         // removed afterwards, because deleting parts while enumerating them would
                         // change the collection.
                         if (pvtTable.PivotCacheDefinition.Descendants<CacheSource>().Where(s => s.WorksheetSource.Sheet == sheetToDelete).Count() > 0)
-                            dict.Add(pvtTable, pvtTable.ToString());
+                            cachePartsToDelete.Add(pvtTable, pvtTable.ToString());
                     }
 
                     //PIVOTTABLE DEL
-                    foreach (var d in dict)
+                    foreach (var d in cachePartsToDelete)
                         wbPart.DeletePart(d.Key);
 
                     // SheetId is read before Remove, since the calculation chain entries below are
                     // matched by this id.
-                    Sheetid = sheet.SheetId;
+                    sheetId = sheet.SheetId;
                     WorksheetPart wsPart = (WorksheetPart)wbPart.GetPartById(sheet.Id);
                     sheet.Remove();
 
@@ -77,16 +77,16 @@ namespace SelteVel.ReportGenerator
                     {
                         // Calculation cells referring to a deleted sheet would leave a chain that
                         // points at a missing sheet.
-                        var cit = calcPart.CalculationChain
+                        var calcCells = calcPart.CalculationChain
                             .Descendants<CalculationCell>()
-                            .Where(c => c.SheetId == Sheetid);
+                            .Where(c => c.SheetId == sheetId);
 
-                        List<CalculationCell> tDelcit = new List<CalculationCell>();
-                        foreach (var c in cit)
+                        List<CalculationCell> calcCellsToDelete = new List<CalculationCell>();
+                        foreach (var c in calcCells)
                         {
-                            tDelcit.Add(c);
+                            calcCellsToDelete.Add(c);
                         }
-                        foreach (var ccell in tDelcit)
+                        foreach (var ccell in calcCellsToDelete)
                         {
                             ccell.Remove();
                         }
@@ -102,16 +102,16 @@ namespace SelteVel.ReportGenerator
             // LocalSheetId is a 0-based position in the sheet list, so names must be renumbered
             // after removal: with sheets A,B,C and B deleted, C goes from 2 to 1.
             uint newLocalSheetId = 0;
-            foreach (Sheet concret_sht in wbPart.Workbook.Sheets)
+            foreach (Sheet remainingSheet in wbPart.Workbook.Sheets)
             {
-                if (concret_sht!=null)
+                if (remainingSheet!=null)
                 {
                     var defineNames = wbPart.Workbook.Descendants<DefinedNames>().FirstOrDefault();
                     if (defineNames != null)
                     {
                         foreach (DefinedName definedName in defineNames)
                         {
-                            if (definedName.Text.Split('!').First().Replace("'", "") == concret_sht.Name.ToString().Replace("'", ""))
+                            if (definedName.Text.Split('!').First().Replace("'", "") == remainingSheet.Name.ToString().Replace("'", ""))
                                 definedName.LocalSheetId = newLocalSheetId;
                         }
                     }
