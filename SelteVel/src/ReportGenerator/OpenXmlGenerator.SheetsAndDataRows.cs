@@ -232,7 +232,7 @@ namespace SelteVel.ReportGenerator
         public override string GetCellPatternFill(string cellRef)
         {
             // The method returns "" when the fill has neither a theme colour nor an RGB colour.
-            string ret = "";
+            string patternFillHex = "";
             // Retrieve a reference to the workbook part.
             WorkbookStylesPart wbsPart = wbPart.WorkbookStylesPart;
 
@@ -244,20 +244,20 @@ namespace SelteVel.ReportGenerator
             // position.
             var cellFormat = (CellFormat)wbsPart.Stylesheet.CellFormats.ChildElements[(int)styleIdx];
             var patternFill = ((Fill)wbsPart.Stylesheet.Fills.ChildElements[(int)cellFormat.FillId.Value]).PatternFill;
-            if (patternFill == null || patternFill.ForegroundColor == null) return ret;
+            if (patternFill == null || patternFill.ForegroundColor == null) return patternFillHex;
             var foregroundColor = patternFill.ForegroundColor;
             if (foregroundColor.Theme != null)
             {
                 // The theme value is used as a position among the colour scheme's children.
-                ret = ((DocumentFormat.OpenXml.Drawing.Color2Type)wbPart.ThemePart.Theme.ThemeElements.ColorScheme.ChildElements[(int)foregroundColor.Theme.Value]).RgbColorModelHex.Val;
+                patternFillHex = ((DocumentFormat.OpenXml.Drawing.Color2Type)wbPart.ThemePart.Theme.ThemeElements.ColorScheme.ChildElements[(int)foregroundColor.Theme.Value]).RgbColorModelHex.Val;
             }
 
             // An explicit RGB is checked after the theme colour, so it wins when both are present.
             if (foregroundColor.Rgb != null)
             {
-                ret = foregroundColor.Rgb.Value;
+                patternFillHex = foregroundColor.Rgb.Value;
             }
-            return ret;
+            return patternFillHex;
         }
 
         /// <summary>
