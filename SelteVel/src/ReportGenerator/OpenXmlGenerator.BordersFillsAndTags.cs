@@ -16,7 +16,7 @@ namespace SelteVel.ReportGenerator
             // Reuses an existing border only if every side agrees: a requested side needs the same
             // style and RGB color, and an unrequested side must carry no style. This stops a
             // left-only border from matching a full box.
-            var good = borders.Elements<Border>().Where(
+            var matchingBorder = borders.Elements<Border>().Where(
                                 b =>
                                 {
                                     if (left)
@@ -72,8 +72,8 @@ namespace SelteVel.ReportGenerator
 
                                 }).FirstOrDefault();
 
-            if (good != null)
-                return System.Convert.ToUInt32(borders.Elements<Border>().TakeWhile(b => b != good).Count());
+            if (matchingBorder != null)
+                return System.Convert.ToUInt32(borders.Elements<Border>().TakeWhile(b => b != matchingBorder).Count());
 
             var border = new Border();
             LeftBorder leftBorder = new LeftBorder();
@@ -140,7 +140,7 @@ namespace SelteVel.ReportGenerator
             // stored index is reused with no second CellFormat added.
             if (cellFormat.Id > -1) return (UInt32)cellFormat.Id;
 
-            var fndM = false;
+            var foundEqualFormat = false;
             int i = 0;
             for (; cellFormatMs != null && i < cellFormatMs.Count; i++)
             {
@@ -148,12 +148,12 @@ namespace SelteVel.ReportGenerator
                 // equal formats share one stylesheet entry.
                 if (cellFormat.CompareTo(cellFormatMs[i]) == 0)
                 {
-                    fndM = true;
+                    foundEqualFormat = true;
                     break;
                 }
             }
 
-            if (fndM) return (UInt32)cellFormatMs[i].Id;
+            if (foundEqualFormat) return (UInt32)cellFormatMs[i].Id;
 
             var theCellFormat = new CellFormat();
 
@@ -165,14 +165,14 @@ namespace SelteVel.ReportGenerator
 
             // Ids found in numberFormatMap are translated to their mapped value; any other id is
             // written as is.
-            theCellFormat.NumberFormatId = (UInt32)(numberFormatMap.ContainsKey(cellFormat.NumberFormatId) ? Convert.ToUInt32(numberFormatMap[cellFormat.NumberFormatId]) : Convert.ToUInt32(cellFormat.NumberFormatId));
+            theCellFormat.NumberFormatId = numberFormatMap.ContainsKey(cellFormat.NumberFormatId) ? Convert.ToUInt32(numberFormatMap[cellFormat.NumberFormatId]) : Convert.ToUInt32(cellFormat.NumberFormatId);
 
-            var indx = -1;
+            var fontIndex = -1;
 
-            var fnd = false;
+            var fontFound = false;
             foreach (Font font in fonts)
             {
-                indx++;
+                fontIndex++;
                 // A font is reused only when name, size, bold, italic and RGB color all match and
                 // each attribute is present. Without a match FontId stays unset.
                 if (font.FontName.Val != null && (string)font.FontName.Val == cellFormat.Font &&
@@ -181,14 +181,14 @@ namespace SelteVel.ReportGenerator
                     font.Italic != null && font.Italic.Val != null && (bool)font.Italic.Val == cellFormat.Italic &&
                     font.Color != null && font.Color.Rgb != null && font.Color.Rgb.Value != null && font.Color.Rgb.Value == cellFormat.TextColor)
                 {
-                    fnd = true;
+                    fontFound = true;
                     break;
                 }
             }
 
-            // indx counts every font visited, so after a break it is the zero-based position of
+            // fontIndex counts every font visited, so after a break it is the zero-based position of
             // the matching font.
-            if (fnd) theCellFormat.FontId = new UInt32Value((uint)indx);
+            if (fontFound) theCellFormat.FontId = new UInt32Value((uint)fontIndex);
 
             // White or absent foreground colors add no fill, so FillId stays unset for those
             // cells.
@@ -214,14 +214,14 @@ namespace SelteVel.ReportGenerator
             }
 
 
-            var retVal = InsertCellFormat(theCellFormat);
+            var cellFormatIndex = InsertCellFormat(theCellFormat);
 
             // The new index is stored on the model and the model is cached, so later calls with
             // the same or an equal format return it at once.
-            cellFormat.Id = System.Convert.ToInt32(retVal);
+            cellFormat.Id = System.Convert.ToInt32(cellFormatIndex);
             cellFormatMs.Add(cellFormat);
 
-            return retVal;
+            return cellFormatIndex;
 
         }
 
