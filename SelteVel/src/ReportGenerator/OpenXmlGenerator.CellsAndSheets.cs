@@ -167,31 +167,31 @@ namespace SelteVel.ReportGenerator
 
                 for (var colIndex = fromstartColIndex; colIndex <= fromEndColIndex; colIndex++)
                 {
-                    var accolLetter = ReportHelper.GetLetterFor(colIndex);
+                    var colLetter = ReportHelper.GetLetterFor(colIndex);
 
-                    var currentCellRef = string.Format("{0}{1}", accolLetter, rowIndex);
+                    var currentCellRef = string.Format("{0}{1}", colLetter, rowIndex);
 
                     var cellToCopy = rowToCopy.Elements<Cell>().Where(c => currentCellRef.Equals(c.CellReference, StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
 
                     //copy only if the cell is present; otherwise its a blank.
                     if (cellToCopy != null)
                     {
-                        var cell = InsertCellInWorksheet(copiedCellRow, accolLetter);
+                        var cell = InsertCellInWorksheet(copiedCellRow, colLetter);
                         cell.CellFormula = cellToCopy.CellFormula;
                         cell.StyleIndex = cellToCopy.StyleIndex;
                         InsertCellValue(cell, GetCellValue(cellToCopy));
                     }
                 }
 
-                var accurentRow = sheetData.Where(r => r.RowIndex.Value == copiedCellRow).FirstOrDefault();
+                var targetRow = sheetData.Where(r => r.RowIndex.Value == copiedCellRow).FirstOrDefault();
 
                 // The source row's style and height are applied only when a target row already
                 // exists; no new row is created for them.
-                if (accurentRow != null)
+                if (targetRow != null)
                 {
-                    accurentRow.StyleIndex = rowToCopy.StyleIndex;
-                    accurentRow.Height = rowToCopy.Height;
-                    accurentRow.CustomHeight = true;
+                    targetRow.StyleIndex = rowToCopy.StyleIndex;
+                    targetRow.Height = rowToCopy.Height;
+                    targetRow.CustomHeight = true;
                 }
                 copiedCellRow++;
             }
@@ -596,11 +596,11 @@ namespace SelteVel.ReportGenerator
                 for (int entryIndex = 0; entryIndex < indexesOfSheets.Length; entryIndex++)
                 {
                     var entry = indexesOfSheets[entryIndex];
-                    var entryx = newOrderDictionary[entry];
+                    var sheetPosition = newOrderDictionary[entry];
 
                     // All sheets are collected before the Sheets element is cleared, because the
                     // lookup reads the live workbook tree.
-                    Sheet entrySheet = wbPart.Workbook.Descendants<Sheet>().ElementAt(entryx);
+                    Sheet entrySheet = wbPart.Workbook.Descendants<Sheet>().ElementAt(sheetPosition);
                     newOrderSheets.Add(entrySheet);
                 }
 
