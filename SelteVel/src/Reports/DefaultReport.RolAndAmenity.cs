@@ -119,7 +119,7 @@ namespace SelteVel.Reports
             var details = rooms.First().Tag as Tuple<List<GlareDetail>, double[,], ImageDetails>;
 
             var glareDetails = details.Item1;
-            var corrdinates = details.Item2;
+            var hourlySunlightWeights = details.Item2;
             var simulationSetting = details.Item3;
             // Sun glare is reported as included only when both settings flags are set.
             var isGlareFromSun = simulationSetting.GlareDirSun && simulationSetting.IncludeDirectGlareFromSun;
@@ -144,16 +144,16 @@ namespace SelteVel.Reports
             DefinePotentialGlareColumnHeaders();
             // The per-detail summaries from the potential glare sheet are reused by the summary
             // sheet, so that sheet must be built first.
-            var summaries = CreatePotentialGlare(glareDetails, corrdinates, isGlareFromSun);
+            var summaries = CreatePotentialGlare(glareDetails, hourlySunlightWeights, isGlareFromSun);
 
             //Veiling Luminance
             excelGenerator.SetupNewSheet(veilingLuminanceSheetIndex);
             DefineVeilingLuminanceColumnHeaders();
-            CreateVeilingLuminance(glareDetails, corrdinates, simulationSetting, isGlareFromSun);
+            CreateVeilingLuminance(glareDetails, hourlySunlightWeights, simulationSetting, isGlareFromSun);
 
             //Glare Summary
             excelGenerator.SetupNewSheet(potentialGlareSummarySheetIndex);
-            CreatePotentialGlareSummary(glareDetails, corrdinates, simulationSetting, summaries);
+            CreatePotentialGlareSummary(glareDetails, hourlySunlightWeights, simulationSetting, summaries);
 
             // Only the three glare sheets survive; every other template sheet is removed.
             excelGenerator.DeleteUnusedSheets(new[] { potentialGlareSheetIndex, veilingLuminanceSheetIndex, potentialGlareSummarySheetIndex });
@@ -230,9 +230,9 @@ namespace SelteVel.Reports
                     {
                         var selectedRoom = floorRooms[rIndex];
 
-                        var np = results.GetResultDetails(selectedRoom, SelfTest) as AMENITYResultDetails;
+                        var amenityResult = results.GetResultDetails(selectedRoom, SelfTest) as AMENITYResultDetails;
 
-                        if (np != null)
+                        if (amenityResult != null)
                         {
                             var startRowIndex = excelGenerator.CurrentRowIndex;
 
@@ -246,21 +246,21 @@ namespace SelteVel.Reports
 
                             excelGenerator.AddDataToColumn(51, "Area m2");
 
-                            excelGenerator.AddDataToColumn(10, np.amenityArea);
+                            excelGenerator.AddDataToColumn(10, amenityResult.amenityArea);
 
-                            excelGenerator.AddDataToColumn(300, CreateCellValue(np.Existing, 0d, "N/R"));
+                            excelGenerator.AddDataToColumn(300, CreateCellValue(amenityResult.Existing, 0d, "N/R"));
 
-                            excelGenerator.AddDataToColumn(301, CreateCellValue(np.Proposed, 0d, "N/R"));
+                            excelGenerator.AddDataToColumn(301, CreateCellValue(amenityResult.Proposed, 0d, "N/R"));
 
-                            excelGenerator.AddDataToColumn(302, CreateCellValue(np.Ratio, 0d, "N/A"));
+                            excelGenerator.AddDataToColumn(302, CreateCellValue(amenityResult.Ratio, 0d, "N/A"));
 
-                            excelGenerator.AddDataToColumn(304, np.YesOrNoText);
+                            excelGenerator.AddDataToColumn(304, amenityResult.YesOrNoText);
 
-                            excelGenerator.AddDataToColumn(306, np.CalcDateTime);
+                            excelGenerator.AddDataToColumn(306, amenityResult.CalcDateTime);
 
-                            excelGenerator.AddDataToColumn(307, np.Version);
+                            excelGenerator.AddDataToColumn(307, amenityResult.Version);
 
-                            excelGenerator.AddDataToColumn(308, np.CalcMethod);
+                            excelGenerator.AddDataToColumn(308, amenityResult.CalcMethod);
 
                             excelGenerator.AppendCurrentDataRow();
 
@@ -269,12 +269,12 @@ namespace SelteVel.Reports
                             excelGenerator.AddDataToColumn(51, "Percentage");
                             excelGenerator.AddDataToColumn(
                                 300,
-                                CreateCellValue(np.litAreaExPercent, 0d, "N/A"),
+                                CreateCellValue(amenityResult.litAreaExPercent, 0d, "N/A"),
                                 null, CellBorder.None, 9, _existingColor);
 
                             excelGenerator.AddDataToColumn(
                                 301,
-                                CreateCellValue(np.litAreaPrPercent, 0d, "N/A"),
+                                CreateCellValue(amenityResult.litAreaPrPercent, 0d, "N/A"),
                                 null, CellBorder.None, 9, _proposedColor);
 
                             excelGenerator.AppendCurrentDataRow();
