@@ -338,7 +338,7 @@ namespace SelteVel.Reports
 
                 // The Total EFZ block starts here and is merged down after the empty rows are
                 // added.
-                var euNum = excelGenerator.CurrentRowIndex;     //used later for outlining
+                var totalEfzStartRow = excelGenerator.CurrentRowIndex;     //used later for outlining
 
                 //Adding the total EFZ calcs after all building calcs are complete
                 excelGenerator.StartCurrentDataRow(rolTotalEfzCF);
@@ -359,11 +359,11 @@ namespace SelteVel.Reports
                 // them.
                 excelGenerator.InsertEmptyDataRow(2);
                 #region outlining
-                excelGenerator.MergeCells(119, euNum, 119, excelGenerator.PreviousRowIndex, outlineTotalEfzCells, BorderStyles.Thin);
-                excelGenerator.MergeCells(123, euNum, 123, excelGenerator.PreviousRowIndex, outlineTotalEfzCells, BorderStyles.Thin);
-                excelGenerator.MergeCells(124, euNum, 124, excelGenerator.PreviousRowIndex, outlineTotalEfzCells, BorderStyles.Thin);
-                excelGenerator.MergeCells(125, euNum, 125, excelGenerator.PreviousRowIndex, outlineTotalEfzCells, BorderStyles.Thin);
-                excelGenerator.MergeCells(126, euNum, 126, excelGenerator.PreviousRowIndex, outlineTotalEfzCells, BorderStyles.Thin);
+                excelGenerator.MergeCells(119, totalEfzStartRow, 119, excelGenerator.PreviousRowIndex, outlineTotalEfzCells, BorderStyles.Thin);
+                excelGenerator.MergeCells(123, totalEfzStartRow, 123, excelGenerator.PreviousRowIndex, outlineTotalEfzCells, BorderStyles.Thin);
+                excelGenerator.MergeCells(124, totalEfzStartRow, 124, excelGenerator.PreviousRowIndex, outlineTotalEfzCells, BorderStyles.Thin);
+                excelGenerator.MergeCells(125, totalEfzStartRow, 125, excelGenerator.PreviousRowIndex, outlineTotalEfzCells, BorderStyles.Thin);
+                excelGenerator.MergeCells(126, totalEfzStartRow, 126, excelGenerator.PreviousRowIndex, outlineTotalEfzCells, BorderStyles.Thin);
                 #endregion
 
                 // This adds a spacer between buildings when the report option asks for it.
