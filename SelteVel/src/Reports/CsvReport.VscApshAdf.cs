@@ -206,20 +206,20 @@ namespace SelteVel.Reports
       ADFResultDetails resultDetails;
       var calcResults = CalculationResults.GetInstance(type, regType, "meter");
       var adfMethodGlobal = Settings.Instance.ConfigSection.Calculation.ADFCalcMethod;
-      foreach (var room in rooms.GroupBy(groupRoomsByBuildingName))
+      foreach (var buildingRooms in rooms.GroupBy(groupRoomsByBuildingName))
       {
         var b = 0;
         // Grouping Rooms
-        foreach (var r in room.ToList().GroupBy(groupRoomsByFloorName))
+        foreach (var floorRooms in buildingRooms.ToList().GroupBy(groupRoomsByFloorName))
         {
           var f = 0;
-          var roomsList = r.ToList();
+          var roomsList = floorRooms.ToList();
           for (var idx = 0; idx < roomsList.Count; idx++)
           {
-            var room2 = roomsList[idx];
-            for (var i = 0; i < room2.Windows.Count; i++)
+            var room = roomsList[idx];
+            for (var i = 0; i < room.Windows.Count; i++)
             {
-              var window = room2.Windows[i];
+              var window = room.Windows[i];
               resultDetails = (calcResults.GetResults(window) as ADFResultDetails)!;
               var adfMethod = window.ADFCalcMethod(adfMethodGlobal);
               var fullCalculationRequired = adfMethod == ADFCalculationMethod.TALDETEC_1987;
@@ -229,13 +229,13 @@ namespace SelteVel.Reports
               // row is written, under the plain window name.
               if (window.BelowArea > 0)
               {
-                AddEntityID(13, room2.Id);
-                AddDataToColumn(1, GetName(b, room2.BuildingName));
-                AddDataToColumn(2, GetName(f, room2.FloorName));
-                AddDataToColumn(3, room2.Name);
-                AddDataToColumn(4, room2.Description);
-                AddDataToColumn(5, room2.PropertyType);
-                AddDataToColumn(6, room2.RoomType);
+                AddEntityID(13, room.Id);
+                AddDataToColumn(1, GetName(b, room.BuildingName));
+                AddDataToColumn(2, GetName(f, room.FloorName));
+                AddDataToColumn(3, room.Name);
+                AddDataToColumn(4, room.Description);
+                AddDataToColumn(5, room.PropertyType);
+                AddDataToColumn(6, room.RoomType);
                 AddDataToColumn(7, window.Name + "-L");
                 AddDataToColumn(429, window.GlazingTransmitance.ToString(format));
                 AddDataToColumn(431, resultDetails.GlazedAreaBelow.ToString(format));
@@ -255,12 +255,12 @@ namespace SelteVel.Reports
                 AddDataToColumn(411, window.SkyComponents[4].ToString(format));
                 AddDataToColumn(412, window.SkyComponents[5].ToString(format));
                 AddDataToColumn(413, adfMethod.ToString());
-                AddDataToColumn(414, room2.FloorReflectance.ToString(format));
-                AddDataToColumn(415, room2.CeilingReflectance.ToString(format));
-                AddDataToColumn(416, room2.WallReflectance.ToString(format));
+                AddDataToColumn(414, room.FloorReflectance.ToString(format));
+                AddDataToColumn(415, room.CeilingReflectance.ToString(format));
+                AddDataToColumn(416, room.WallReflectance.ToString(format));
                 // With the full method the room's own setting is shown. Otherwise the value is
                 // always true.
-                AddDataToColumn(417, $"{(fullCalculationRequired ? room2.AreaWeightedAvgReflectance : true)}");
+                AddDataToColumn(417, $"{(fullCalculationRequired ? room.AreaWeightedAvgReflectance : true)}");
                 AddDataToColumn(421, $"{(fullCalculationRequired && ReportSettings.Instance.TaldetecExcludeWindowArea)}");
                 AddDataToColumn(430, window.MaintenanceFactor.ToString());
                 AppendCurrentDataRow();
@@ -269,13 +269,13 @@ namespace SelteVel.Reports
                 StartCurrentDataRow();
               }
 
-              AddEntityID(13, room2.Id);
-              AddDataToColumn(1, GetName(b, room2.BuildingName));
-              AddDataToColumn(2, GetName(f, room2.FloorName));
-              AddDataToColumn(3, room2.Name);
-              AddDataToColumn(4, room2.Description);
-              AddDataToColumn(5, room2.PropertyType);
-              AddDataToColumn(6, room2.RoomType);
+              AddEntityID(13, room.Id);
+              AddDataToColumn(1, GetName(b, room.BuildingName));
+              AddDataToColumn(2, GetName(f, room.FloorName));
+              AddDataToColumn(3, room.Name);
+              AddDataToColumn(4, room.Description);
+              AddDataToColumn(5, room.PropertyType);
+              AddDataToColumn(6, room.RoomType);
               AddDataToColumn(7, window.BelowArea > 0 ? window.Name + "-U" : window.Name);
               AddDataToColumn(429, window.GlazingTransmitance.ToString(format));
               AddDataToColumn(431, resultDetails.GlazedArea.ToString(format));
@@ -296,13 +296,13 @@ namespace SelteVel.Reports
               AddDataToColumn(411, window.SkyComponents[6].ToString(format));
               AddDataToColumn(412, window.SkyComponents[7].ToString(format));
               AddDataToColumn(413, adfMethod.ToString());
-              AddDataToColumn(414, room2.FloorReflectance.ToString(format));
-              AddDataToColumn(415, room2.CeilingReflectance.ToString(format));
-              AddDataToColumn(416, room2.WallReflectance.ToString(format));
-              AddDataToColumn(417, $"{(fullCalculationRequired ? room2.AreaWeightedAvgReflectance : true)}");
+              AddDataToColumn(414, room.FloorReflectance.ToString(format));
+              AddDataToColumn(415, room.CeilingReflectance.ToString(format));
+              AddDataToColumn(416, room.WallReflectance.ToString(format));
+              AddDataToColumn(417, $"{(fullCalculationRequired ? room.AreaWeightedAvgReflectance : true)}");
               AddDataToColumn(421, $"{(fullCalculationRequired && ReportSettings.Instance.TaldetecExcludeWindowArea)}");
               AddDataToColumn(430, window.MaintenanceFactor.ToString());
-              AddDataToColumn(418, room2.CeilingHeight.ToString(format));
+              AddDataToColumn(418, room.CeilingHeight.ToString(format));
               AddDataToColumn(406, string.Format(" {0}", resultDetails.CalcDateTime)); // to prevent displaying the date in general format
               AddDataToColumn(407, resultDetails.Version);
               AddDataToColumn(408, resultDetails.CalcMethod);
@@ -314,9 +314,9 @@ namespace SelteVel.Reports
 
             StartCurrentDataRow();
 
-            requiredADF = room2.RequiredADF;
+            requiredADF = room.RequiredADF;
 
-            AddEntityID(13, room2.Id);
+            AddEntityID(13, room.Id);
 
             // The totals are rounded before they are written and before the ratio is taken, so the
             // ratio matches the figures shown. For example, 1.234 and 0.987 rounded to 2 places
@@ -331,7 +331,7 @@ namespace SelteVel.Reports
             AddDataToColumn(402, percentIncrease.ToString());
             // A required value of -1 always gives "NO", whatever the proposed total is. A room none of whose windows was
             // calculated (the room's ADF N/R) is judged N/A, as the default sheet judges it.
-            AddDataToColumn(404, ((ADFResultDetails)calcResults.GetResults(room2)).RoomADFProposed < 0 ? "N/A" : requiredADF != -1 && proposedSum >= requiredADF ? "YES" : "NO");
+            AddDataToColumn(404, ((ADFResultDetails)calcResults.GetResults(room)).RoomADFProposed < 0 ? "N/A" : requiredADF != -1 && proposedSum >= requiredADF ? "YES" : "NO");
 
             AppendCurrentDataRow();
 
