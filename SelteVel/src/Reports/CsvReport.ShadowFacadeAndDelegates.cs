@@ -75,7 +75,7 @@ namespace SelteVel.Reports
 
             // Band columns take keys from 56 upward, first for existing (when shown) and then for
             // proposed.
-            var cn = 55;
+            var columnKey = 55;
             if (NeighbourTest)
             {
                 for (var i = 0; i < layout.Values.Count; i++)
@@ -88,11 +88,11 @@ namespace SelteVel.Reports
                     var name = i < layout.Values.Count - 1
                         ? $"{v.ExPrValue} to {layout.Values[i + 1].ExPrValue}"
                         : $">= {v.ExPrValue}";
-                    csvGenerator.HeaderRow.Add(++cn, new ColumnInfo(++startCol, cn, name));
+                    csvGenerator.HeaderRow.Add(++columnKey, new ColumnInfo(++startCol, columnKey, name));
                 }
 
                 // An empty spacer column separates the existing bands from the proposed bands.
-                csvGenerator.HeaderRow.Add(++cn, new ColumnInfo(++startCol, cn, ""));
+                csvGenerator.HeaderRow.Add(++columnKey, new ColumnInfo(++startCol, columnKey, ""));
             }
 
             for (var i = 0; i < layout.Values.Count; i++)
@@ -102,7 +102,7 @@ namespace SelteVel.Reports
                 var name = i < layout.Values.Count - 1
                     ? $"{v.ExPrValue} to {layout.Values[i + 1].ExPrValue}"
                     : $">= {v.ExPrValue}";
-                csvGenerator.HeaderRow.Add(++cn, new ColumnInfo(++startCol, cn, name));
+                csvGenerator.HeaderRow.Add(++columnKey, new ColumnInfo(++startCol, columnKey, name));
             }
 
             // A single lock object is shared by every quad percentage calculation in this report.
@@ -142,9 +142,9 @@ namespace SelteVel.Reports
                 AddDataToColumn(54, CreateString(results[1], 0.0, "N/R", format));
                 AddDataToColumn(55, "");
 
-                // Resetting cn to 55 lines each row's band cells up with the header keys starting
+                // Resetting columnKey to 55 lines each row's band cells up with the header keys starting
                 // at 56.
-                cn = 55;
+                columnKey = 55;
 
                 if (NeighbourTest)
                 {
@@ -162,10 +162,10 @@ namespace SelteVel.Reports
 
                     for (var i = 0; i < layout.Values.Count; i++)
                     {
-                        AddDataToColumn(++cn, CreateString(layout.Values[i].ResultPercent, 0.0, "N/R", pFormat));
+                        AddDataToColumn(++columnKey, CreateString(layout.Values[i].ResultPercent, 0.0, "N/R", pFormat));
                     }
 
-                    AddDataToColumn(++cn, "");
+                    AddDataToColumn(++columnKey, "");
                     // SetResult returns a value that must be stored back into the list. The bands
                     // are cleared here so the proposed pass does not carry over the existing
                     // percentages.
@@ -187,7 +187,7 @@ namespace SelteVel.Reports
 
                 for (var i = 0; i < layout.Values.Count; i++)
                 {
-                    AddDataToColumn(++cn, CreateString(layout.Values[i].ResultPercent, 0.0, "N/R", pFormat));
+                    AddDataToColumn(++columnKey, CreateString(layout.Values[i].ResultPercent, 0.0, "N/R", pFormat));
                 }
 
                 AppendCurrentDataRow();
@@ -209,10 +209,10 @@ namespace SelteVel.Reports
         {
             var area = new ResultDetails();
 
-            // Stored as a double so that tmpArea is a floating point division. For example, 100 m²
+            // Stored as a double so that areaPerPoint is a floating point division. For example, 100 m²
             // over 400 vertices gives 0.25 m² each.
             double totalCount = vertexCalculation ? meshes.Sum(m => m.Vertices.Count) : meshes.Sum(m => m.Quads.Count);
-            var tmpArea = totalArea / totalCount;
+            var areaPerPoint = totalArea / totalCount;
             var results = new List<List<double>>();
 
             foreach (var mesh in meshes)
@@ -222,7 +222,7 @@ namespace SelteVel.Reports
                     // Each result list gets its area weight appended as the last item, which is
                     // read back through list.Last().
                     results.AddRange(from v in mesh.Vertices
-                                     let rs = new List<double>(v.Results) { tmpArea }
+                                     let rs = new List<double>(v.Results) { areaPerPoint }
                                      select rs);
                 }
                 else
