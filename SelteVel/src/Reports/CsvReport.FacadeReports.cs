@@ -144,12 +144,12 @@ namespace SelteVel.Reports {
             }
             // Produces Count - 1 commas so the group title row spans one cell per legend band;
             // with 4 bands this adds ",,,".
-            string tmpLine = string.Join( "", Enumerable.Repeat( ",", legend.Values.Count - 1 ).ToArray() );
+            string bandSpacerCommas = string.Join( "", Enumerable.Repeat( ",", legend.Values.Count - 1 ).ToArray() );
             if( NeighbourTest ) {
                 csvGenerator.AppendRowToHeader( ",,, Mean Solar Value(KWh/m2), , , % of Existing Area with Solar values (KWh/m2), "
-                                                + tmpLine + " , % of Proposed Area with Solar values (KWh/m2), " + tmpLine );
+                                                + bandSpacerCommas + " , % of Proposed Area with Solar values (KWh/m2), " + bandSpacerCommas );
             } else {
-                csvGenerator.AppendRowToHeader( ",,, Mean Solar Value(KWh/m2) , , % of Proposed Area with Solar values (KWh/m2), " + tmpLine );
+                csvGenerator.AppendRowToHeader( ",,, Mean Solar Value(KWh/m2) , , % of Proposed Area with Solar values (KWh/m2), " + bandSpacerCommas );
             }
             csvGenerator.HeaderRow.Add( 51, new ColumnInfo( ++counter, 51, "Facade Name" ) );
             csvGenerator.HeaderRow.Add( 52, new ColumnInfo( ++counter, 52, "Facade Area" ) );
@@ -169,19 +169,19 @@ namespace SelteVel.Reports {
                     // Each band runs from its own value to the next; the last band is open-ended.
                     // With values 100, 200, 300 the headers are "100 to 200", "200 to 300" and ">=
                     // 300".
-                    string tmpString = i < legend.Values.Count - 1
+                    string bandHeader = i < legend.Values.Count - 1
                                                ? $"{lc.ExPrValue} to {legend.Values[i + 1].ExPrValue}"
                                                : $">= {lc.ExPrValue}";
-                    csvGenerator.HeaderRow.Add( ++counterHeader, new ColumnInfo( ++counter, counterHeader, tmpString ?? "" ) );
+                    csvGenerator.HeaderRow.Add( ++counterHeader, new ColumnInfo( ++counter, counterHeader, bandHeader ?? "" ) );
                 }
                 csvGenerator.HeaderRow.Add( ++counterHeader, new ColumnInfo( ++counter, counterHeader, "" ) );
             }
             for( int i = 0; i < legend.Values.Count; i++ ) {
                 LegendColors lc = legend.Values[i];
-                string tmpString = i < legend.Values.Count - 1
+                string bandHeader = i < legend.Values.Count - 1
                                            ? $"{lc.ExPrValue} to {legend.Values[i + 1].ExPrValue}"
                                            : $">= {lc.ExPrValue}";
-                csvGenerator.HeaderRow.Add( ++counterHeader, new ColumnInfo( ++counter, counterHeader, tmpString ?? "" ) );
+                csvGenerator.HeaderRow.Add( ++counterHeader, new ColumnInfo( ++counter, counterHeader, bandHeader ?? "" ) );
             }
             object enumSync = new object();
             ServiceDetailMeshesForReport = ServiceDetailMeshesForReport.OrderBy( sd => sd.ModelGroup.PadNumbers() ).ToList();
