@@ -61,14 +61,14 @@ namespace SelteVel.ReportGenerator
 
             // The key of the first row seeds the comparison, so the first row never counts as a
             // change. Empty base values are left out of the key.
-            string diff = "";
+            string groupKey = "";
 
             for (int z = 0; z < allCellsValues.Count; z++)
             {
                 if (allCellsValues[z][0, 0] != null && allCellsValues[z][0, 0].ToString() != "")
-                    diff = diff + allCellsValues[z][0, 0].ToString() + ",";
+                    groupKey = groupKey + allCellsValues[z][0, 0].ToString() + ",";
             }
-            diff = diff + cellVals[0, 0].ToString();
+            groupKey = groupKey + cellVals[0, 0].ToString();
 
             for (y = 0; y < cellVals.GetLength(0); y++)
             {
@@ -76,21 +76,21 @@ namespace SelteVel.ReportGenerator
                 // The key joins the non-empty base values with commas and then the start column
                 // value, for example "North,East,Alpha". Both sides are built the same way so that
                 // string equality means the same group.
-                string combo = "";
+                string rowKey = "";
                 for (int z = 0; z < allCellsValues.Count; z++)
                 {
                     if (allCellsValues[z][y, x] != null && allCellsValues[z][y, x].ToString() != "")
-                        combo = combo + allCellsValues[z][y, x].ToString() + ",";
+                        rowKey = rowKey + allCellsValues[z][y, x].ToString() + ",";
                 }
 
                 // Rows whose start column value is empty are never compared, so they stay inside
                 // the current run and are merged with it.
                 if (cellVals[y, x] != null && cellVals[y, x].ToString() != "")
                 {
-                    combo = combo + cellVals[y, x].ToString();
-                    if (combo != diff)
+                    rowKey = rowKey + cellVals[y, x].ToString();
+                    if (rowKey != groupKey)
                     {
-                        diff = combo;
+                        groupKey = rowKey;
                         // A change at offset y closes the previous run one row earlier. With rowA
                         // 5 and y 3, the run ends at row 7 in the end column, so B5:E7 is merged.
                         curE = string.Format("{0}{1}", eCell, rowA + y - 1);
@@ -163,33 +163,33 @@ namespace SelteVel.ReportGenerator
             //cur | ending cell | for function
             string curE = startCell;
 
-            string diff = "";
+            string groupKey = "";
 
             for (int z = 0; z < allCellsValues.Count; z++)
             {
                 if (allCellsValues[z][0, 0] != null && allCellsValues[z][0, 0].ToString() != "")
-                    diff = diff + allCellsValues[z][0, 0].ToString() + ",";
+                    groupKey = groupKey + allCellsValues[z][0, 0].ToString() + ",";
             }
-            diff = diff + cellVals[0, 0].ToString();
+            groupKey = groupKey + cellVals[0, 0].ToString();
 
             for (y = 0; y < cellVals.GetLength(0); y++)
             {
                 x = 0;
-                string combo = "";
+                string rowKey = "";
                 for (int z = 0; z < allCellsValues.Count; z++)
                 {
                     if (allCellsValues[z][y, x] != null && allCellsValues[z][y, x].ToString() != "")
-                        combo = combo + allCellsValues[z][y, x].ToString() + ",";
+                        rowKey = rowKey + allCellsValues[z][y, x].ToString() + ",";
                 }
 
                 if (cellVals[y, x] != null && cellVals[y, x].ToString() != "")
                 {
-                    combo = combo + cellVals[y, x].ToString();
+                    rowKey = rowKey + cellVals[y, x].ToString();
                     // The run closes only when the key differs from the key of the previous
                     // non-empty row.
-                    if (combo != diff)
+                    if (rowKey != groupKey)
                     {
-                        diff = combo;
+                        groupKey = rowKey;
                         curE = string.Format("{0}{1}", eCell, rowA + y - 1);
                         if (int.Parse(curS.Substring(1, curS.Length - 1)) < int.Parse(curE.Substring(1, curE.Length - 1)))
                         {
