@@ -115,8 +115,8 @@ namespace SelteVel.Reports.JSON
 
                     List<LightTriangle> existingContourTriangles = new List<LightTriangle>();
                     List<LightTriangle> proposedContourTriangles = new List<LightTriangle>();
-                    List<int> existttingContourTriLimits = new List<int>();
-                    List<int> propttingContourTriLimits = new List<int>();
+                    List<int> existingContourTriLimits = new List<int>();
+                    List<int> proposedContourTriLimits = new List<int>();
 
                     // The existing contour is read only when the RESIDENTIAL group is present, and
                     // the proposed contour only when SLEEPING_ROOM is present.
@@ -145,7 +145,7 @@ namespace SelteVel.Reports.JSON
                                             // of one contour polyline in the flattened
                                             // ExistingContour list, e.g. 4 triangles then 2 give
                                             // 11 and 17.
-                                            existttingContourTriLimits.Add(existingContourTriangles.Count * 3 - 1);
+                                            existingContourTriLimits.Add(existingContourTriangles.Count * 3 - 1);
                                         }
                                     }
                                 }
@@ -170,7 +170,7 @@ namespace SelteVel.Reports.JSON
                                             proposedContourTriangles.AddRange(prTttriangles);
                                             // Same flattening rule as the existing contour,
                                             // applied to ProposedContour.
-                                            propttingContourTriLimits.Add(proposedContourTriangles.Count * 3 - 1);
+                                            proposedContourTriLimits.Add(proposedContourTriangles.Count * 3 - 1);
                                         }
                                     }
                                 }
@@ -192,9 +192,9 @@ namespace SelteVel.Reports.JSON
                         PropertyType = room.PropertyType,
                         RoomUse = room.RoomType,
                         ExistingContour = existingContour,
-                        ExistingContourIndexLimit = existttingContourTriLimits,
+                        ExistingContourIndexLimit = existingContourTriLimits,
                         ProposedContour = proposedContour,
-                        ProposedContourIndexLimit = propttingContourTriLimits,
+                        ProposedContourIndexLimit = proposedContourTriLimits,
                         RoomPolyline = roomContour,
                         WindowNames = windowNames,
                         WindowNormals = windowNormals,
