@@ -95,7 +95,7 @@ namespace SelteVel.Reports
                             // cell is merged down the unit's rows afterwards.
                             if (roomCount == 0 && windowCount == 0 && paneCount == 0)
                             {
-                                excelGenerator.AddDataToColumn(1,
+                                excelGenerator.AddDataToColumn(COLUMN_UNIT,
                                     isSectionEDataEntered
                                         ? spaces.First().BuildingName
                                         : spaces.First().Description);
@@ -105,20 +105,20 @@ namespace SelteVel.Reports
                             // later pane rows leave them blank.
                             if (windowCount == 0 && paneCount == 0)
                             {
-                                excelGenerator.AddDataToColumn(3, roomItem.UniqueId);
-                                excelGenerator.AddDataToColumn(6, roomItem.RoomType);
-                                excelGenerator.AddDataToColumn(10, roomItem.Face.Area);
-                                excelGenerator.AddDataToColumn(2007, totalGlazingArea);
+                                excelGenerator.AddDataToColumn(COLUMN_ROOM_ID, roomItem.UniqueId);
+                                excelGenerator.AddDataToColumn(COLUMN_ROOM_USE, roomItem.RoomType);
+                                excelGenerator.AddDataToColumn(COLUMN_ROOM_AREA, roomItem.Face.Area);
+                                excelGenerator.AddDataToColumn(COLUMN_STATIC_ROOM_GLAZED_AREA, totalGlazingArea);
                             }
 
                             DrasaVan.DataAccessLayer.Framework.Face innerface = window.Face.InnerFaces[paneCount];
                             string windowName = string.Format("{0} / Pane {1}", window.Name, paneCount + 1);
-                            excelGenerator.AddDataToColumn(7, windowName);
+                            excelGenerator.AddDataToColumn(COLUMN_WINDOW_ID, windowName);
                             string orientationText = window.CardinalDirection;
                             string orientationDegreeText = window.GetOrientationInfo(true, false, false);
                             // Only the first character of the cardinal direction is shown; an
                             // empty direction string would throw here.
-                            excelGenerator.AddDataToColumn(9, string.Format("{0} {1}", orientationDegreeText, orientationText[0]));
+                            excelGenerator.AddDataToColumn(COLUMN_WINDOW_ORIENTATION, string.Format("{0} {1}", orientationDegreeText, orientationText[0]));
 
                             bool isOpenable = false;
                             string paneType = productName == Helper.Product.SmartOMat
@@ -179,11 +179,11 @@ namespace SelteVel.Reports
                             }
 
 
-                            excelGenerator.AddDataToColumn(2020, paneType);
-                            excelGenerator.AddDataToColumn(2021, isOpenable ? "Yes" : "");
+                            excelGenerator.AddDataToColumn(COLUMN_STATIC_OPENING_TYPE, paneType);
+                            excelGenerator.AddDataToColumn(COLUMN_STATIC_OPEN_PANE_AREA, isOpenable ? "Yes" : "");
                             double multiplier1 = productName == Helper.Product.SmartOMat ? window.GlazeMulitplier : 1;
                             double glazedArea = area * multiplier1;
-                            excelGenerator.AddDataToColumn(2022, Helper.Round(glazedArea, 3));
+                            excelGenerator.AddDataToColumn(COLUMN_STATIC_GLAZED_AREA, Helper.Round(glazedArea, 3));
                             // Dimensions are converted to millimetres with the offset added; for
                             // example a height of 1.2 with an offset of 10 gives 1210.
                             excelGenerator.AddDataToColumn(2026, Helper.Round(height * 1000 + verticalOffset, 1), null, CellBorder.None, 1);
