@@ -20,19 +20,19 @@ namespace SelteVel.Reports
 
 			foreach (var window in wins.GroupBy(groupWindowsByBuildingName))
       {
-        // b and f count the rows written in each group and are passed to GetName. That lets the
+        // buildingIndex and floorIndex count the rows written in each group and are passed to GetName. That lets the
         // first row of a building or floor be told apart from the rows after it.
-        var b = 0;
+        var buildingIndex = 0;
         foreach (var win in window.ToList().GroupBy(groupWindowsByFloorName))
         {
-          var f = 0;
+          var floorIndex = 0;
           var windows = win.ToList();
           for (var w = 0; w < windows.Count; w++)
           {
             var c = windows[w];
             var r = c.Room;
 
-            // Windows with no result are skipped and write no row. They also leave f and b where
+            // Windows with no result are skipped and write no row. They also leave floorIndex and buildingIndex where
             // they are, so the next written window is treated as if it came first.
             resultDetails = calcResults.GetResultDetails(c, SelfTest);
             if (resultDetails == null)
@@ -41,8 +41,8 @@ namespace SelteVel.Reports
             StartCurrentDataRow();
 
             AddEntityID(13, c.Id);
-            AddDataToColumn(1, GetName(b, r == null ? c.BuildingName : r.BuildingName));
-            AddDataToColumn(2, GetName(f, r == null ? c.FloorName : r.FloorName));
+            AddDataToColumn(1, GetName(buildingIndex, r == null ? c.BuildingName : r.BuildingName));
+            AddDataToColumn(2, GetName(floorIndex, r == null ? c.FloorName : r.FloorName));
             AddDataToColumn(3, r == null ? "No Room" : r.Name);
             AddDataToColumn(4, r == null ? "No Room" : r.Description);
             AddDataToColumn(5, r == null ? "No Room" : r.PropertyType);
@@ -60,8 +60,8 @@ namespace SelteVel.Reports
             AddCalculationInfo(resultDetails, 606, 607, 608);
 
             AppendCurrentDataRow();
-            f++;
-            b++;
+            floorIndex++;
+            buildingIndex++;
           }
         }
       }
@@ -80,10 +80,10 @@ namespace SelteVel.Reports
 			var northFace = false;
 			foreach (var window in wins.GroupBy(groupWindowsByBuildingName))
 			{
-				var b = 0;
+				var buildingIndex = 0;
 				foreach (var win in window.ToList().GroupBy(groupWindowsByFloorName))
 				{
-					var f = 0;
+					var floorIndex = 0;
 					var windows = win.ToList();
 					for (var w = 0; w < windows.Count; w++)
 					{
@@ -97,8 +97,8 @@ namespace SelteVel.Reports
 						StartCurrentDataRow();
 
 						AddEntityID(13, c.Id);
-						AddDataToColumn(1, GetName(b, r == null ? c.BuildingName : r.BuildingName));
-						AddDataToColumn(2, GetName(f, r == null ? c.FloorName : r.FloorName));
+						AddDataToColumn(1, GetName(buildingIndex, r == null ? c.BuildingName : r.BuildingName));
+						AddDataToColumn(2, GetName(floorIndex, r == null ? c.FloorName : r.FloorName));
 						AddDataToColumn(3, r == null ? "No Room" : r.Name);
 						AddDataToColumn(4, r == null ? "No Room" : r.Description);
 						AddDataToColumn(5, r == null ? "No Room" : r.PropertyType);
@@ -189,8 +189,8 @@ namespace SelteVel.Reports
 
 							}
 						}
-						f++;
-						b++;
+						floorIndex++;
+						buildingIndex++;
 					}
 				}
 			}
@@ -208,11 +208,11 @@ namespace SelteVel.Reports
       var adfMethodGlobal = Settings.Instance.ConfigSection.Calculation.ADFCalcMethod;
       foreach (var buildingRooms in rooms.GroupBy(groupRoomsByBuildingName))
       {
-        var b = 0;
+        var buildingIndex = 0;
         // Grouping Rooms
         foreach (var floorRooms in buildingRooms.ToList().GroupBy(groupRoomsByFloorName))
         {
-          var f = 0;
+          var floorIndex = 0;
           var roomsList = floorRooms.ToList();
           for (var idx = 0; idx < roomsList.Count; idx++)
           {
@@ -230,8 +230,8 @@ namespace SelteVel.Reports
               if (window.BelowArea > 0)
               {
                 AddEntityID(13, room.Id);
-                AddDataToColumn(1, GetName(b, room.BuildingName));
-                AddDataToColumn(2, GetName(f, room.FloorName));
+                AddDataToColumn(1, GetName(buildingIndex, room.BuildingName));
+                AddDataToColumn(2, GetName(floorIndex, room.FloorName));
                 AddDataToColumn(3, room.Name);
                 AddDataToColumn(4, room.Description);
                 AddDataToColumn(5, room.PropertyType);
@@ -270,8 +270,8 @@ namespace SelteVel.Reports
               }
 
               AddEntityID(13, room.Id);
-              AddDataToColumn(1, GetName(b, room.BuildingName));
-              AddDataToColumn(2, GetName(f, room.FloorName));
+              AddDataToColumn(1, GetName(buildingIndex, room.BuildingName));
+              AddDataToColumn(2, GetName(floorIndex, room.FloorName));
               AddDataToColumn(3, room.Name);
               AddDataToColumn(4, room.Description);
               AddDataToColumn(5, room.PropertyType);
@@ -308,8 +308,8 @@ namespace SelteVel.Reports
               AddDataToColumn(408, resultDetails.CalcMethod);
 
               AppendCurrentDataRow();
-              b++;
-              f++;
+              buildingIndex++;
+              floorIndex++;
             }
 
             StartCurrentDataRow();
