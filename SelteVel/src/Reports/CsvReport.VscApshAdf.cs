@@ -18,44 +18,44 @@ namespace SelteVel.Reports
 	    const Regulations regType = Regulations.TALDETEC;
 	    var calcResults = CalculationResults.GetInstance(calcType, regType, "meter");
 
-			foreach (var window in wins.GroupBy(groupWindowsByBuildingName))
+			foreach (var buildingWindows in wins.GroupBy(groupWindowsByBuildingName))
       {
         // buildingIndex and floorIndex count the rows written in each group and are passed to GetName. That lets the
         // first row of a building or floor be told apart from the rows after it.
         var buildingIndex = 0;
-        foreach (var win in window.ToList().GroupBy(groupWindowsByFloorName))
+        foreach (var floorWindows in buildingWindows.ToList().GroupBy(groupWindowsByFloorName))
         {
           var floorIndex = 0;
-          var windows = win.ToList();
-          for (var w = 0; w < windows.Count; w++)
+          var windows = floorWindows.ToList();
+          for (var windowIndex = 0; windowIndex < windows.Count; windowIndex++)
           {
-            var c = windows[w];
-            var r = c.Room;
+            var window = windows[windowIndex];
+            var room = window.Room;
 
             // Windows with no result are skipped and write no row. They also leave floorIndex and buildingIndex where
             // they are, so the next written window is treated as if it came first.
-            resultDetails = calcResults.GetResultDetails(c, SelfTest);
+            resultDetails = calcResults.GetResultDetails(window, SelfTest);
             if (resultDetails == null)
               continue;
 
             StartCurrentDataRow();
 
-            AddEntityID(13, c.Id);
-            AddDataToColumn(1, GetName(buildingIndex, r == null ? c.BuildingName : r.BuildingName));
-            AddDataToColumn(2, GetName(floorIndex, r == null ? c.FloorName : r.FloorName));
-            AddDataToColumn(3, r == null ? "No Room" : r.Name);
-            AddDataToColumn(4, r == null ? "No Room" : r.Description);
-            AddDataToColumn(5, r == null ? "No Room" : r.PropertyType);
-            AddDataToColumn(6, r == null ? "No Room" : r.RoomType);
-            AddDataToColumn(7, c.Name);
-            AddDataToColumn(8, c.Description);
+            AddEntityID(13, window.Id);
+            AddDataToColumn(1, GetName(buildingIndex, room == null ? window.BuildingName : room.BuildingName));
+            AddDataToColumn(2, GetName(floorIndex, room == null ? window.FloorName : room.FloorName));
+            AddDataToColumn(3, room == null ? "No Room" : room.Name);
+            AddDataToColumn(4, room == null ? "No Room" : room.Description);
+            AddDataToColumn(5, room == null ? "No Room" : room.PropertyType);
+            AddDataToColumn(6, room == null ? "No Room" : room.RoomType);
+            AddDataToColumn(7, window.Name);
+            AddDataToColumn(8, window.Description);
 
             AddDataToColumn(600, CreateString(resultDetails.Existing, 0, "N/R", format));
             AddDataToColumn(601, CreateString(resultDetails.Proposed, 0, "N/R", format));
             AddDataToColumn(602, CreateString(resultDetails.Ratio, 0, "N/A", ""));
             AddDataToColumn(604, resultDetails.YesOrNoText);
 
-            AddDataToColumn(9, c.GetOrientationInfo(true,true,true));
+            AddDataToColumn(9, window.GetOrientationInfo(true,true,true));
 
             AddCalculationInfo(resultDetails, 606, 607, 608);
 
@@ -78,45 +78,45 @@ namespace SelteVel.Reports
 			var calcResultsAPSH = CalculationResults.GetInstance(CalculationType.APSH, regType, "meter");
 			var calcResultsAPSW = CalculationResults.GetInstance(CalculationType.WPSH, regType, "meter");
 			var northFace = false;
-			foreach (var window in wins.GroupBy(groupWindowsByBuildingName))
+			foreach (var buildingWindows in wins.GroupBy(groupWindowsByBuildingName))
 			{
 				var buildingIndex = 0;
-				foreach (var win in window.ToList().GroupBy(groupWindowsByFloorName))
+				foreach (var floorWindows in buildingWindows.ToList().GroupBy(groupWindowsByFloorName))
 				{
 					var floorIndex = 0;
-					var windows = win.ToList();
-					for (var w = 0; w < windows.Count; w++)
+					var windows = floorWindows.ToList();
+					for (var windowIndex = 0; windowIndex < windows.Count; windowIndex++)
 					{
-						var c = windows[w];
-						var r = c.Room;
+						var window = windows[windowIndex];
+						var room = window.Room;
 						// The exemption needs both the project setting and a north-facing window.
 						// When it holds, the ratio, loss, criteria and outcome columns are blanked
 						// or marked "North". Existing and proposed hours are still written.
-						northFace = ignNorthFace && c.IsNorthFacing;
+						northFace = ignNorthFace && window.IsNorthFacing;
 
 						StartCurrentDataRow();
 
-						AddEntityID(13, c.Id);
-						AddDataToColumn(1, GetName(buildingIndex, r == null ? c.BuildingName : r.BuildingName));
-						AddDataToColumn(2, GetName(floorIndex, r == null ? c.FloorName : r.FloorName));
-						AddDataToColumn(3, r == null ? "No Room" : r.Name);
-						AddDataToColumn(4, r == null ? "No Room" : r.Description);
-						AddDataToColumn(5, r == null ? "No Room" : r.PropertyType);
-						AddDataToColumn(6, r == null ? "No Room" : r.RoomType);
-						AddDataToColumn(7, c.Name);
-						AddDataToColumn(8, c.Description);
-						AddDataToColumn(9, c.GetOrientationInfo(true, true, true));
+						AddEntityID(13, window.Id);
+						AddDataToColumn(1, GetName(buildingIndex, room == null ? window.BuildingName : room.BuildingName));
+						AddDataToColumn(2, GetName(floorIndex, room == null ? window.FloorName : room.FloorName));
+						AddDataToColumn(3, room == null ? "No Room" : room.Name);
+						AddDataToColumn(4, room == null ? "No Room" : room.Description);
+						AddDataToColumn(5, room == null ? "No Room" : room.PropertyType);
+						AddDataToColumn(6, room == null ? "No Room" : room.RoomType);
+						AddDataToColumn(7, window.Name);
+						AddDataToColumn(8, window.Description);
+						AddDataToColumn(9, window.GetOrientationInfo(true, true, true));
 
 						// The "as" cast and the "!" expect a PSHResultDetails for every window.
 						// Unlike the VSC report, there is no skip here, so a null result throws
 						// instead of dropping the row.
-						resultAPSH = calcResultsAPSH.GetResultDetails(c, SelfTest) as PSHResultDetails;
+						resultAPSH = calcResultsAPSH.GetResultDetails(window, SelfTest) as PSHResultDetails;
 						AddDataToColumn(700, CreateString(resultAPSH!.Existing, 0, "N/R", format));
 						AddDataToColumn(701, CreateString(resultAPSH!.Proposed, 0, "N/R", format));
 						AddDataToColumn(702, CreateAPSHString(northFace, resultAPSH!.Ratio, 0, "N/A", ""));
 						AddDataToColumn(704, northFace ? "North" : resultAPSH!.YesOrNoText);
 
-						resultAPSW = calcResultsAPSW.GetResultDetails(c, SelfTest) as PSHResultDetails;
+						resultAPSW = calcResultsAPSW.GetResultDetails(window, SelfTest) as PSHResultDetails;
 						AddDataToColumn(1000, CreateString(resultAPSW!.Existing, 0, "N/R", format));
 						AddDataToColumn(1001, CreateString(resultAPSW!.Proposed, 0, "N/R", format));
 						AddDataToColumn(1002, CreateAPSHString(northFace, resultAPSW!.Ratio, 0, "N/A", ""));
@@ -149,26 +149,26 @@ namespace SelteVel.Reports
 							// window has a room with a different UniqueId. Windows of one room
 							// must sit next to each other, or the room gets more than one summary
 							// row. A next window with no room ends the room too.
-							if ((w == windows.Count - 1 && r != null) || // handles last window index
-								(r != null && (windows[w + 1].Room == null || r.IsUniqueIdNotSameAs(windows[w + 1].Room!.UniqueId))))
+							if ((windowIndex == windows.Count - 1 && room != null) || // handles last window index
+								(room != null && (windows[windowIndex + 1].Room == null || room.IsUniqueIdNotSameAs(windows[windowIndex + 1].Room!.UniqueId))))
 							{
 								StartCurrentDataRow();
 
 								// The room is exempt only when every one of its windows faces
 								// north. One north-facing window among others leaves the room
 								// values shown.
-								var northRoomFace = ignNorthFace && AreAllWindowsInRoomNorthFacing(r);
-								var sunlightAnnualEx = r.SunlightAnnualEx;
-								var sunlightAnnualPr = r.SunlightAnnualPr;
-								var resultRoomAPSH = calcResultsAPSH.GetResultDetails(r, SelfTest) as PSHResultDetails;
+								var northRoomFace = ignNorthFace && AreAllWindowsInRoomNorthFacing(room);
+								var sunlightAnnualEx = room.SunlightAnnualEx;
+								var sunlightAnnualPr = room.SunlightAnnualPr;
+								var resultRoomAPSH = calcResultsAPSH.GetResultDetails(room, SelfTest) as PSHResultDetails;
 
-								AddEntityID(13, r.Id);
+								AddEntityID(13, room.Id);
 								AddDataToColumn(5000, CreateAPSHString(northRoomFace, sunlightAnnualEx, 0, "N/R", format));
 								AddDataToColumn(5001, CreateAPSHString(northRoomFace, sunlightAnnualPr, 0, "N/R", format));
 
-								var sunlightWinterEx = r.SunlightWinterEx;
-								var sunlightWinterPr = r.SunlightWinterPr;
-								var resultRoomAPSW = calcResultsAPSW.GetResultDetails(r, SelfTest) as PSHResultDetails;
+								var sunlightWinterEx = room.SunlightWinterEx;
+								var sunlightWinterPr = room.SunlightWinterPr;
+								var resultRoomAPSW = calcResultsAPSW.GetResultDetails(room, SelfTest) as PSHResultDetails;
 
 								AddDataToColumn(5100, CreateAPSHString(northRoomFace, sunlightWinterEx, 0, "N/R", format));
 								AddDataToColumn(5101, CreateAPSHString(northRoomFace, sunlightWinterPr, 0, "N/R", format));
