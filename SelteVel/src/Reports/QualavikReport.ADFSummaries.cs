@@ -216,7 +216,7 @@ namespace SelteVel.Reports
             List<CellM> toolCells = toolRow.Cells;
             // rooms must be non-empty. Rooms are grouped only by consecutive runs of BuildingName,
             // so the same building appearing twice in the list gives two separate blocks.
-            string currentBuilding = ((ComputableEntity)rooms[0]).BuildingName;
+            string currentBuilding = rooms[0].BuildingName;
             List<ComputableEntity> buildingRooms = new List<ComputableEntity>();
             int worksheetRow = 0;
 
@@ -232,7 +232,7 @@ namespace SelteVel.Reports
 
                 // At that extra step r is null. The i == rooms.Count test comes first and
                 // short-circuits, so BuildingName is never read from it.
-                if (i == rooms.Count || !currentBuilding.Equals(((ComputableEntity)r).BuildingName))
+                if (i == rooms.Count || !currentBuilding.Equals(r.BuildingName))
                 {
                     // temp holds one building's rooms. They are sorted by type so each type forms
                     // one run, and a subtotal row is written each time the type changes.
@@ -254,7 +254,7 @@ namespace SelteVel.Reports
                                 toolCells[h].Format = new CellFormatM(new bool[] { true, true, true, true }, BorderStyles.Thin, "Arial", 10, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0, 1);
                             }
                             Room firstRoom = ((Room)(object)buildingRooms[0]);
-                            toolCells[0].Content = ((ComputableEntity)firstRoom).BuildingName;
+                            toolCells[0].Content = firstRoom.BuildingName;
                             toolCells[1].Content = firstRoom.RoomType.ToUpper();
                             toolCells[2].Content = firstRoom.RequiredADF;
                             toolCells[2].Format.NumberFormatId = 2;
@@ -293,7 +293,7 @@ namespace SelteVel.Reports
                             toolCells[j].Format = new CellFormatM(new bool[] { true, true, true, true }, BorderStyles.Thin, "Arial", 10, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0, 1);
                         }
                         Room firstRoom = ((Room)(object)buildingRooms[0]);
-                        toolCells[0].Content = ((ComputableEntity)firstRoom).BuildingName;
+                        toolCells[0].Content = firstRoom.BuildingName;
                         toolCells[1].Content = firstRoom.RoomType.ToUpper();
                         toolCells[2].Content = firstRoom.RequiredADF;
                         toolCells[2].Format.NumberFormatId = 2;
@@ -352,7 +352,7 @@ namespace SelteVel.Reports
                     // there is no next building.
                     if(i<rooms.Count)
                         {
-                        currentBuilding = ((ComputableEntity)r).BuildingName;
+                        currentBuilding = r.BuildingName;
                     }
                 }
                 temp.Add(r);

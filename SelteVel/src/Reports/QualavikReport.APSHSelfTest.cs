@@ -130,10 +130,10 @@ namespace SelteVel.Reports
                 // Negative hours mean no result. The cell then shows the text N/R, and the
                 // matching YES/NO cell shows N/A instead of a formula. Non-negative values are
                 // truncated to whole hours, so 12.9 becomes 12.
-                cells[6].Content = ((!(window.SunlightAnnualProposed < 0f)) ? ((object)(int)window.SunlightAnnualProposed) : ((object)(cells[6].Content = "N/R")));
+                cells[6].Content = ((!(window.SunlightAnnualProposed < 0f)) ? ((object)(int)window.SunlightAnnualProposed) : (cells[6].Content = "N/R"));
                 cells[6].Format = new CellFormatM(new bool[] { true, false, true, false }, BorderStyles.Thin, "Arial", 10, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0.0, 2);
                 cells[6].Format.NumberFormatId = 1;
-                cells[7].Content = ((!(window.SunlightWinterProposed < 0f)) ? ((object)(int)window.SunlightWinterProposed) : ((object)(cells[7].Content = "N/R")));
+                cells[7].Content = ((!(window.SunlightWinterProposed < 0f)) ? ((object)(int)window.SunlightWinterProposed) : (cells[7].Content = "N/R"));
                 cells[7].Format = new CellFormatM(new bool[] { true, false, true, false }, BorderStyles.Thin, "Arial", 10, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0.0, 2);
                 cells[7].Format.NumberFormatId = 1;
                 cells[8].Format = new CellFormatM(new bool[] { true, false, true, false }, BorderStyles.Thin, "Arial", 10, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0.0, 2);
@@ -156,10 +156,10 @@ namespace SelteVel.Reports
                 if (window.Room != null && (i == wins.Count - 1 || wins[i + 1].Room == null || window.Room.IsUniqueIdNotSameAs(wins[i + 1].Room.UniqueId)))
                 {
                     Room room = window.Room;
-                    cells[8].Content = ((!(room.SunlightAnnualPr < 0f)) ? ((object)(int)room.SunlightAnnualPr) : ((object)(cells[8].Content = "N/R")));
+                    cells[8].Content = ((!(room.SunlightAnnualPr < 0f)) ? ((object)(int)room.SunlightAnnualPr) : (cells[8].Content = "N/R"));
                     cells[8].Format = new CellFormatM(new bool[] { true, false, true, false }, BorderStyles.Thin, "Arial", 10, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0.0, 2);
                     cells[8].Format.NumberFormatId = 1;
-                    cells[9].Content = ((!(room.SunlightWinterPr < 0f)) ? ((object)(int)room.SunlightWinterPr) : ((object)(cells[9].Content = "N/R")));
+                    cells[9].Content = ((!(room.SunlightWinterPr < 0f)) ? ((object)(int)room.SunlightWinterPr) : (cells[9].Content = "N/R"));
                     cells[9].Format = new CellFormatM(new bool[] { true, false, true, false }, BorderStyles.Thin, "Arial", 10, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0.0, 2);
                     cells[9].Format.NumberFormatId = 1;
                     // currentRow has already been advanced past this window row, so currentRow - 1

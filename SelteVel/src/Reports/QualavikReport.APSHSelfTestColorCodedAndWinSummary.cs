@@ -157,7 +157,7 @@ namespace SelteVel.Reports
                     // A building with no unique windows shows a rate of 0 instead of dividing by
                     // zero. For example, 8 tested out of 10 gives 0.8, and number format 9 shows
                     // it as 80%.
-                    cells[3].Content = buildingSize != 0 ? (double)APSHSelfTestCount / (double)buildingSize : 0;
+                    cells[3].Content = buildingSize != 0 ? (double)APSHSelfTestCount / buildingSize : 0;
                     cells[3].Format = new CellFormatM(new bool[4] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
                     cells[3].Format.NumberFormatId = 9;
                     
@@ -177,7 +177,7 @@ namespace SelteVel.Reports
                     cells[7].Format = new CellFormatM(new bool[4] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
                     cells[7].Format.NumberFormatId = 1;
 
-                    cells[8].Content = buildingSize != 0 ? (double)WPSHSelfTestCount / (double)buildingSize : 0;
+                    cells[8].Content = buildingSize != 0 ? (double)WPSHSelfTestCount / buildingSize : 0;
                     cells[8].Format = new CellFormatM(new bool[4] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0, 2);
                     cells[8].Format.NumberFormatId = 9;
 

@@ -114,9 +114,9 @@ namespace SelteVel.Reports
                                     excelGenerator.AddDataToColumn(1600, CreateCellValue(winRes.ExistingHours, 0, "N/R"), null, CellBorder.None, 165, "", VerticalStyles.None, HorizontalStyles.None);                              // AE5: Existing Hours
                                     excelGenerator.AddDataToColumn(1601, CreateCellValue(winRes.ProposedHours, 0, "N/R"), null, CellBorder.None, 165, "", VerticalStyles.None, HorizontalStyles.None);                              // AF5: Proposed Hours
 
-                                    excelGenerator.AddDataToColumn(56, (object)win.GlazeMulitplier, yellowBGCF);                                      // Q5: Glaze multiplier
-                                    excelGenerator.AddDataToColumn(57, (object)win.MaintenanceFactor, yellowBGCF);                                       // R5: Maintenance factor
-                                    excelGenerator.AddDataToColumn(58, (object)win.GlazingTransmitance, yellowBGCF);                                 // S5: Glazing transmittance
+                                    excelGenerator.AddDataToColumn(56, win.GlazeMulitplier, yellowBGCF);                                      // Q5: Glaze multiplier
+                                    excelGenerator.AddDataToColumn(57, win.MaintenanceFactor, yellowBGCF);                                       // R5: Maintenance factor
+                                    excelGenerator.AddDataToColumn(58, win.GlazingTransmitance, yellowBGCF);                                 // S5: Glazing transmittance
                                     // Cill height is the absolute gap between the window's lowest
                                     // corner and the room floor elevation, turned from metres into
                                     // millimetres. The absolute value keeps it positive whichever

@@ -133,10 +133,10 @@ namespace SelteVel.Reports
                     excelGenerator.AddDataToColumn( 7001, floorResult.Value.Count( rd => rd.NorthFacing == false ), null, CellBorder.None, 1 );
                     // The cast to ResultDetails is needed to read NorthFacing, and it throws
                     // InvalidCastException for any other type.
-                    excelGenerator.AddDataToColumn( 7010, className.Count( rd => rd.ProposedRating == "High" && ((ResultDetails)rd).NorthFacing == false ) );
-                    excelGenerator.AddDataToColumn( 7011, className.Count( rd => rd.ProposedRating == "Medium" && ((ResultDetails)rd).NorthFacing == false ) );
-                    excelGenerator.AddDataToColumn( 7012, className.Count( rd => rd.ProposedRating == "Minimum" && ((ResultDetails)rd).NorthFacing == false ) );
-                    excelGenerator.AddDataToColumn( 7013, className.Count( rd => rd.ProposedRating == "Failed" && ((ResultDetails)rd).NorthFacing == false ) );
+                    excelGenerator.AddDataToColumn( 7010, className.Count( rd => rd.ProposedRating == "High" && rd.NorthFacing == false ) );
+                    excelGenerator.AddDataToColumn( 7011, className.Count( rd => rd.ProposedRating == "Medium" && rd.NorthFacing == false ) );
+                    excelGenerator.AddDataToColumn( 7012, className.Count( rd => rd.ProposedRating == "Minimum" && rd.NorthFacing == false ) );
+                    excelGenerator.AddDataToColumn( 7013, className.Count( rd => rd.ProposedRating == "Failed" && rd.NorthFacing == false ) );
                     excelGenerator.AddDataToColumn( 7002, $"=SUM(D{excelGenerator.CurrentRowIndex}:F{excelGenerator.CurrentRowIndex})", null, CellBorder.None, 1 );
 
                     excelGenerator.AppendCurrentDataRow();

@@ -300,7 +300,7 @@ namespace SelteVel.Reports
 			//All Amenities
 			for (int i = 0; i < amnts.Count; i++)
 			{
-				Amenity amn = (Amenity)amnts[i];
+				Amenity amn = amnts[i];
 
 				//Show the Building header
 				if (!lastBuilding.Equals(amn.BuildingName))
