@@ -228,7 +228,7 @@ namespace SelteVel.Reports
 
         protected virtual void FinaliseReport()
         {
-            ReportArgs.Message = (string)"Report(s) Finished";
+            ReportArgs.Message = "Report(s) Finished";
             OnReportCreated(ReportArgs);
         }
 
