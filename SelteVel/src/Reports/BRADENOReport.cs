@@ -1419,7 +1419,7 @@ namespace SelteVel.Reports
             var buildingTag = string.Empty;
 
             var ignoreNorth = ProjectDetails.Instance.IgnoreNorthFace;
-            var flag = false;
+            var buildingEnds = false;
             var selectedWins = new List<Window>();
             var results = CalculationResults.GetInstance(CalculationType.APSH, Regulations.BRADENO_575);
             for (var i = 0; i <= wins.Count; i++)
@@ -1428,18 +1428,18 @@ namespace SelteVel.Reports
                 {
                     var win = wins[i];
                     buildingTag = win.BuildingName;
-                    // Flag is raised on the last window of a building by looking at the next
+                    // buildingEnds is set on the last window of a building by looking at the next
                     // window. This assumes that wins is grouped by building name.
                     if (i<wins.Count-1 && !buildingTag.Equals(wins[i + 1].BuildingName))
-                        flag = true;
+                        buildingEnds = true;
                     selectedWins.Add(win);
                 }
                 else
-                    flag = true;
+                    buildingEnds = true;
 
-                if (flag)
+                if (buildingEnds)
                 {
-                    flag = false;
+                    buildingEnds = false;
                     var rooms = new List<Room>();
 
                     // With IgnoreNorthFace the rooms come from the tagging call. Otherwise they
@@ -1808,7 +1808,7 @@ namespace SelteVel.Reports
             var rowsM = new List<RowM>();
             RowM rowM = new RowM(lastCol);
             var cellsM = rowM.Cells;
-            bool flag = false;
+            bool buildingEnds = false;
             var buildingName = string.Empty;
 
             var wins = new List<Window>();
@@ -1821,7 +1821,7 @@ namespace SelteVel.Reports
                     // This relies on rooms being grouped by building. A window shared by rooms is
                     // counted once, by UniqueId.
                     if (i < rooms.Count - 1 && !buildingName.Equals(rooms[i+1].BuildingName))
-                        flag = true;
+                        buildingEnds = true;
                     foreach (var win in room.Windows)
                     {
                         if (!wins.Any(w => w.UniqueId == win.UniqueId))
@@ -1829,11 +1829,11 @@ namespace SelteVel.Reports
                     }  
                 }
                 else
-                    flag = true;
+                    buildingEnds = true;
 
-                if (flag)
+                if (buildingEnds)
                 {
-                    flag = false;
+                    buildingEnds = false;
                     int total = wins.Count;
 
                     int loss20To30 = 0, loss30To40 = 0, loss40Plus = 0, below10 = 0;
