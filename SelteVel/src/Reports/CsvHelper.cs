@@ -304,64 +304,64 @@ namespace SelteVel.Reports
             {
                 var daysCount = 0;
                 var minutes = 0;
-                var ill = 0.0;
+                var probableHours = 0.0;
                 var probableDuration = 0.0;
                 sw.WriteLine(
                     "Date, Hour, Glare duration(minutes),  Probable Glare duration(minutes), Weight Month,  Average veiling luminance(cd/m2), Min veiling luminance(cd/m2), Max veiling luminance(cd/m2), Average glare angle, Min glare angle, Max glare angle, Min reflection angle, Max reflection angle, Average Sun altitude, All minutes, Pixels");
-                foreach (var il in groupList)
+                foreach (var hourGroup in groupList)
                 {
-                    var l = il.ToList();
-                    var f = l.First();
+                    var samples = hourGroup.ToList();
+                    var firstSample = samples.First();
                     // Groups with no AltDate belong to the second half of the year. A single blank
                     // line is written before the first such group, so the split appears only once.
                     // This relies on the groups keeping the order of glareList.
-                    if (yearSecondHalf == false && f.AltDate == DateTime.MinValue)
+                    if (yearSecondHalf == false && firstSample.AltDate == DateTime.MinValue)
                     {
                         yearSecondHalf = true;
                         sw.WriteLine();
                     }
 
-                    var glDt = f.Date;
+                    var glDt = firstSample.Date;
                     // The weight map is indexed by month and hour. Row 0 is January, so Month is
                     // reduced by one.
-                    var ilm = illMap[glDt.Month - 1, glDt.Hour];
+                    var weight = illMap[glDt.Month - 1, glDt.Hour];
                     // A positive threshold drops samples below it. A group left with nothing is
                     // skipped completely and adds nothing to any total.
                     if (imageDetails.GlareVeilingThreshold > 0)
                     {
-                        l = l.Where(g => g.L_veil >= imageDetails.GlareVeilingThreshold).ToList();
-                        if (l.Count == 0)
+                        samples = samples.Where(g => g.L_veil >= imageDetails.GlareVeilingThreshold).ToList();
+                        if (samples.Count == 0)
                         {
                             continue;
                         }
                     }
 
-                    var a1 = l.Average(g => g.L_veil);
-                    var m1 = l.Min(g => g.L_veil);
-                    var m2 = l.Max(g => g.L_veil);
-                    var a2 = l.Average(g => g.Theta);
-                    var mn = l.Min(g => g.Theta);
-                    var mx = l.Max(g => g.Theta);
-                    var mnr = l.Min(g => g.ReflectionAngle);
-                    var mxr = l.Max(g => g.ReflectionAngle);
+                    var avgVeil = samples.Average(g => g.L_veil);
+                    var minVeil = samples.Min(g => g.L_veil);
+                    var maxVeil = samples.Max(g => g.L_veil);
+                    var avgTheta = samples.Average(g => g.Theta);
+                    var minTheta = samples.Min(g => g.Theta);
+                    var maxTheta = samples.Max(g => g.Theta);
+                    var minReflection = samples.Min(g => g.ReflectionAngle);
+                    var maxReflection = samples.Max(g => g.ReflectionAngle);
                     // Min and Max over doubles give NaN if any reflection angle is NaN. The NaN is
                     // written as 0 so the column stays numeric.
-                    if (double.IsNaN(mnr))
+                    if (double.IsNaN(minReflection))
                     {
-                        mnr = 0;
+                        minReflection = 0;
                     }
 
-                    if (double.IsNaN(mxr))
+                    if (double.IsNaN(maxReflection))
                     {
-                        mxr = 0;
+                        maxReflection = 0;
                     }
 
-                    var a3 = l.Average(g => g.SunAltitude);
+                    var avgSunAltitude = samples.Average(g => g.SunAltitude);
                     // Glare duration counts the distinct minutes with glare in this hour, so it
                     // can be at most 60. Several samples in the same minute count once.
-                    IEnumerable<int> min = l.Select(g => g.Date.Minute).Distinct();
-                    var glareDuration = min.Count();
-                    var mm = string.Join("; ", min.ToArray());
+                    IEnumerable<int> glareMinutes = samples.Select(g => g.Date.Minute).Distinct();
+                    var glareDuration = glareMinutes.Count();
+                    var minuteList = string.Join("; ", glareMinutes.ToArray());
                     if (glareDuration > 0)
                     {
                         minutes += glareDuration;
@@ -370,16 +370,16 @@ namespace SelteVel.Reports
                         daysCount++;
                         // The probable duration is the clear-sky minutes scaled by the climate
                         // weight. For example, 12 minutes at a weight of 0.4 gives 4.8 minutes.
-                        var pb = glareDuration * ilm;
-                        probableDuration += pb;
+                        var probableMinutes = glareDuration * weight;
+                        probableDuration += probableMinutes;
                         // Summing the weights of glaring hours gives the probable number of hours
                         // under a climate-based sky.
-                        ill += ilm;
-                        var line = string.Join(",", glDt.ToString("dd-MMM"), glDt.ToString("h tt"), glareDuration, pb,
-                            ilm, a1.ToString("F0"), m1.ToString("F0"), m2.ToString("F0"), a2.ToString("F3"),
-                            mn.ToString("F3"),
-                            mx.ToString("F3"), mnr.ToString("F1"), mxr.ToString("F1"), a3.ToString("F2"), mm,
-                            l.Count);
+                        probableHours += weight;
+                        var line = string.Join(",", glDt.ToString("dd-MMM"), glDt.ToString("h tt"), glareDuration, probableMinutes,
+                            weight, avgVeil.ToString("F0"), minVeil.ToString("F0"), maxVeil.ToString("F0"), avgTheta.ToString("F3"),
+                            minTheta.ToString("F3"),
+                            maxTheta.ToString("F3"), minReflection.ToString("F1"), maxReflection.ToString("F1"), avgSunAltitude.ToString("F2"), minuteList,
+                            samples.Count);
                         sw.WriteLine(line);
                     }
                 }
@@ -391,14 +391,14 @@ namespace SelteVel.Reports
                 sw.WriteLine();
                 sw.WriteLine("Climate Based Sky");
                 sw.WriteLine($@"Total probable glare duration, {probableDuration:F1}, Minutes");
-                sw.WriteLine($@"Total probable no of different hours glare occurs, {ill:F2}, Hours");
+                sw.WriteLine($@"Total probable no of different hours glare occurs, {probableHours:F2}, Hours");
             }
         }
 
         public override void CreateRoomDepthReport(List<Room> rooms)
         {
-            DFResultDetails dta = null;
-            var obj = CalculationResults.GetInstance(Helper.CalculationType.Combined);
+            DFResultDetails details = null;
+            var combinedResults = CalculationResults.GetInstance(Helper.CalculationType.Combined);
             ReportName = "Room-Depth-Criteria-" + ModelName;
             csvGenerator.AppendRowToHeader(
                 "Building Name, Floor Name, Room Id, Room Depth(d), Room Width(w), Window Sill Height (hw), " +
@@ -409,45 +409,45 @@ namespace SelteVel.Reports
             for (var i = 0; i < rooms.Count; i++)
             {
                 var rm = rooms[i];
-                dta = obj.GetResultDetails(rm, SelfTest) as DFResultDetails;
-                if (dta != null)
+                details = combinedResults.GetResultDetails(rm, SelfTest) as DFResultDetails;
+                if (details != null)
                 {
-                    var str = new string[count];
-                    var t = 0;
-                    str[t++] = rm.BuildingName;
-                    str[t++] = rm.FloorName;
-                    str[t++] = rm.Name;
-                    if (dta.RoomDepthIsNotAvailable)
+                    var fields = new string[count];
+                    var column = 0;
+                    fields[column++] = rm.BuildingName;
+                    fields[column++] = rm.FloorName;
+                    fields[column++] = rm.Name;
+                    if (details.RoomDepthIsNotAvailable)
                     {
                         // Six blanks stand in for the measured and derived values so the later
                         // columns stay aligned.
                         for (var j = 0; j < 6; j++)
                         {
-                            str[t++] = "";
+                            fields[column++] = "";
                         }
                     }
                     else
                     {
-                        str[t++] = dta.RoomDepth.ToString("F2");
-                        str[t++] = dta.RoomWidth.ToString("F2");
-                        str[t++] = dta.WindowHeadHeight.ToString("F2");
-                        str[t++] = dta.avgSurfaceReflection.ToString("F2");
+                        fields[column++] = details.RoomDepth.ToString("F2");
+                        fields[column++] = details.RoomWidth.ToString("F2");
+                        fields[column++] = details.WindowHeadHeight.ToString("F2");
+                        fields[column++] = details.avgSurfaceReflection.ToString("F2");
 
                         // d/w + d/hw. For example, d=6, w=4 and hw=2 give 1.5 + 3 = 4.5.
-                        var a1 = dta.RoomDepth / dta.RoomWidth + dta.RoomDepth / dta.WindowHeadHeight;
+                        var leftSide = details.RoomDepth / details.RoomWidth + details.RoomDepth / details.WindowHeadHeight;
                         // 2/(1-rb). For example, rb=0.5 gives 4, so the example above fails the
                         // criterion.
-                        var a2 = 2.0 / (1.0 - dta.avgSurfaceReflection);
-                        str[t++] = a1.ToString("F2");
-                        str[t++] = a2.ToString("F2");
+                        var rightSide = 2.0 / (1.0 - details.avgSurfaceReflection);
+                        fields[column++] = leftSide.ToString("F2");
+                        fields[column++] = rightSide.ToString("F2");
                     }
 
-                    // The Yes/No comes from the stored result, not from comparing a1 and a2 here.
-                    str[t++] = dta.MeetsRoomDepth ? "Yes" : "No";
-                    str[t++] = dta.RoomDepthIsNotAvailable ? "" : dta.MaxRoomDepth.ToString();
-                    str[t] = dta.MaxRoomDepthComment;
+                    // The Yes/No comes from the stored result, not from comparing leftSide and rightSide here.
+                    fields[column++] = details.MeetsRoomDepth ? "Yes" : "No";
+                    fields[column++] = details.RoomDepthIsNotAvailable ? "" : details.MaxRoomDepth.ToString();
+                    fields[column] = details.MaxRoomDepthComment;
 
-                    csvGenerator.AppendRowToBody(string.Join(",", str));
+                    csvGenerator.AppendRowToBody(string.Join(",", fields));
                 }
             }
 
