@@ -31,8 +31,8 @@ namespace SelteVel.Reports
 
             // A rounding precision of -1 is set on the calculator whose results feed the CIBSE
             // branch.
-            CalculationResults adfResult1 = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BS8206_PART2_2008_UK, "meter");
-            adfResult1.RoundingPrecision = -1;
+            CalculationResults adfResults = CalculationResults.GetInstance(CalculationType.ADF, Regulations.BS8206_PART2_2008_UK, "meter");
+            adfResults.RoundingPrecision = -1;
 
             ADFCalculationMethod adfCalcMethod = Settings.Instance.ConfigSection.Calculation.ADFCalcMethod;
 
@@ -40,7 +40,7 @@ namespace SelteVel.Reports
             {
                 Window win = wins[i];
 
-                var result1 = adfResult1.GetResults(win) as ADFResultDetails;
+                var adfDetails = adfResults.GetResults(win) as ADFResultDetails;
 
                 rows[i, 0] = win.BuildingName;
                 rows[i, 1] = win.FloorName;
@@ -165,8 +165,8 @@ namespace SelteVel.Reports
                 {
                     rows[i, 17] = string.Format("N/A", (index + i));
                     rows[i, 18] = string.Format("N/A", (index + i));
-                    rows[i, 20] = proposed == true ? result1.Proposed * 0.01 : result1.Existing * 0.01;
-                    rows[i, 21] = proposed == true ? result1.ADFProposedBelow * 0.01 : result1.ADFExistingBelow * 0.01;
+                    rows[i, 20] = proposed == true ? adfDetails.Proposed * 0.01 : adfDetails.Existing * 0.01;
+                    rows[i, 21] = proposed == true ? adfDetails.ADFProposedBelow * 0.01 : adfDetails.ADFExistingBelow * 0.01;
                     rows[i, 24] = ADFCalculationMethod.CIBSE.ToString();
                 }
                 else

@@ -567,8 +567,8 @@ namespace SelteVel.Reports
                     tableBll.InsertTable(tableValue);
                     break;
                 case CalculationType.AMENITY:
-                    List<Amenity> amenities_1 = rooms.OfType<Amenity>().ToList();
-                    tableValue = CreateAmenityDataTable(amenities_1);
+                    List<Amenity> amenities = rooms.OfType<Amenity>().ToList();
+                    tableValue = CreateAmenityDataTable(amenities);
                     // Amenity tables are inserted with InsertTable1 rather than InsertTable.
                     tableBll.InsertTable1(tableValue);
                     break;
@@ -610,22 +610,22 @@ namespace SelteVel.Reports
             entBll.DeleteEntity(entBll.GetEntitiesContainingLayerName("LossGainLitArea"));
             entBll.DeleteEntity(entBll.GetEntitiesContainingLayerName("LossGainNoSkyArea"));
 
-            double angle_1 = 0.0;
+            double windowAngle = 0.0;
             foreach (Room r in rooms)
             {
                 // A room without windows is hatched at base angle 0.
                 if (r.Windows.HasNoElement())
-                    angle_1 = 0;
+                    windowAngle = 0;
                 else
-                    angle_1 = Helper.ToRadian(r.Windows[0].British2DAngle);
+                    windowAngle = Helper.ToRadian(r.Windows[0].British2DAngle);
                 // Each room is handled in its own try block, so a failure is reported and the
                 // remaining rooms are still processed.
                 try
                 {
-                    RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.EXISTING, angle_1);
-                    RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.PROPOSED, angle_1);
-                    RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.EXISTING, angle_1);
-                    RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.PROPOSED, angle_1);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.EXISTING, windowAngle);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.ROL, GROUPS.PROPOSED, windowAngle);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.EXISTING, windowAngle);
+                    RemoveHatch(entBll, roomBll, r, CalculationType.DD, GROUPS.PROPOSED, windowAngle);
                 }
                 catch (Exception)
                 {
@@ -643,18 +643,18 @@ namespace SelteVel.Reports
             // Index 1 of the layer data selects the room's contour slot; index 4 is the hatch
             // angle flag.
             var layerData = Room.GetContourArrayIndex(calcType, gr);
-            int l_Ptr = layerData[1];
+            int contourSlot = layerData[1];
             int hatchAngle = layerData[4];
 
-            double angle1 = Helper.ToRadian(135.0);
+            double hatchAngleOffset = Helper.ToRadian(135.0);
             if (hatchAngle == 0)
-                angle1 = Helper.ToRadian(45.0);
+                hatchAngleOffset = Helper.ToRadian(45.0);
 
-            List<ID> lst = new List<ID>();
+            List<ID> hatchIds = new List<ID>();
             // A first handle equal to (-1).ToString("X"), which is "FFFFFFFF", marks a contour
             // with no stored handles. In that case the entities are found through the room's
             // contour layer instead.
-            if (r.ContourIds[l_Ptr].Ids[0].HandleId == ((-1).ToString("X")))
+            if (r.ContourIds[contourSlot].Ids[0].HandleId == ((-1).ToString("X")))
             {
                 string layerName = roomBll.GetContourLayerName(r.UniqueId, calcType, gr, false);
 
@@ -665,24 +665,24 @@ namespace SelteVel.Reports
                 ID[] contourID = entBll.GetEntitiesByLayer(layerName);
 
                 if (contourID != null)
-                    lst.AddRange(contourID);
+                    hatchIds.AddRange(contourID);
             }
             else
             {
-                for (int i = 0; i < r.ContourIds[l_Ptr].Ids.Count; i++)
+                for (int i = 0; i < r.ContourIds[contourSlot].Ids.Count; i++)
                 {
-                    ID id = r.ContourIds[l_Ptr].Ids[i];
+                    ID id = r.ContourIds[contourSlot].Ids[i];
                     // Null ids are skipped so that only existing entities are passed to
                     // HatchEntity.
                     if (id != null)
-                        lst.Add(id);
+                        hatchIds.Add(id);
                 }
             }
 
             // Nothing is hatched when no entities were found.
-            if (lst.Count > 0)
+            if (hatchIds.Count > 0)
             {
-                entBll.HatchEntity(lst.ToArray(), "", "LINE", 256, 0.1, angle + angle1, -1);
+                entBll.HatchEntity(hatchIds.ToArray(), "", "LINE", 256, 0.1, angle + hatchAngleOffset, -1);
             }
         }
     }
