@@ -319,19 +319,19 @@ namespace SelteVel.Reports
 
                     #region excel_summary_format
 
-                    int xx = 0, yy;
+                    int filledRows = 0, cellIndex;
                     bool exitloop = false;
-                    // Finds xx, the first buffer row with two consecutive empty cells, which is
+                    // Finds filledRows, the first buffer row with two consecutive empty cells, which is
                     // taken as the number of filled rows. Merge and border ranges end at that row.
-                    for (xx = 0; xx < summaryWindows.GetLength(0); xx++)
+                    for (filledRows = 0; filledRows < summaryWindows.GetLength(0); filledRows++)
                     {
-                        for (yy = 0; yy < summaryWindows.GetLength(1); yy++)
+                        for (cellIndex = 0; cellIndex < summaryWindows.GetLength(1); cellIndex++)
                         {
-                            if (summaryWindows[xx, yy] == null)
+                            if (summaryWindows[filledRows, cellIndex] == null)
                             {
-                                if (xx == summaryWindows.GetLength(0) - 1 && yy == summaryWindows.GetLength(1) - 1)
+                                if (filledRows == summaryWindows.GetLength(0) - 1 && cellIndex == summaryWindows.GetLength(1) - 1)
                                 {
-                                    if (summaryWindows[xx, yy] != null)
+                                    if (summaryWindows[filledRows, cellIndex] != null)
                                     {
                                         continue;
                                     }
@@ -340,7 +340,7 @@ namespace SelteVel.Reports
                                     break;
                                 }
 
-                                if (summaryWindows[xx, yy + 1] == null)
+                                if (summaryWindows[filledRows, cellIndex + 1] == null)
                                 {
                                     exitloop = true;
                                     break;
@@ -359,132 +359,132 @@ namespace SelteVel.Reports
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
                     highlightColumns.Add("C");
-                    // The last filled sheet row is startrow - (extendthis - xx) - 1. For example,
-                    // with accrows 3 (so startrow 55) and xx 52, this is row 54. Columns H to Q
+                    // The last filled sheet row is startrow - (extendthis - filledRows) - 1. For example,
+                    // with accrows 3 (so startrow 55) and filledRows 52, this is row 54. Columns H to Q
                     // hold room-level values, so they are merged across rows that share columns A
                     // to C.
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"H{accrows}", $"H{startrow - (extendthis - xx) - 1}", "W", false);
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"H{accrows}", $"H{startrow - (extendthis - filledRows) - 1}", "W", false);
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
                     highlightColumns.Add("C");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"I{accrows}", $"I{startrow - (extendthis - xx) - 1}", "W", false);
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"I{accrows}", $"I{startrow - (extendthis - filledRows) - 1}", "W", false);
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
                     highlightColumns.Add("C");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"J{accrows}", $"J{startrow - (extendthis - xx) - 1}", "W", false);
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"J{accrows}", $"J{startrow - (extendthis - filledRows) - 1}", "W", false);
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
                     highlightColumns.Add("C");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"K{accrows}", $"K{startrow - (extendthis - xx) - 1}", "W", false);
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"K{accrows}", $"K{startrow - (extendthis - filledRows) - 1}", "W", false);
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
                     highlightColumns.Add("C");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"L{accrows}", $"L{startrow - (extendthis - xx) - 1}", "W", false);
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"L{accrows}", $"L{startrow - (extendthis - filledRows) - 1}", "W", false);
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
                     highlightColumns.Add("C");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"M{accrows}", $"M{startrow - (extendthis - xx) - 1}", "W", false);
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"M{accrows}", $"M{startrow - (extendthis - filledRows) - 1}", "W", false);
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
                     highlightColumns.Add("C");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"N{accrows}", $"N{startrow - (extendthis - xx) - 1}", "W", false);
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"N{accrows}", $"N{startrow - (extendthis - filledRows) - 1}", "W", false);
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
                     highlightColumns.Add("C");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"O{accrows}", $"O{startrow - (extendthis - xx) - 1}", "W", false);
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"O{accrows}", $"O{startrow - (extendthis - filledRows) - 1}", "W", false);
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
                     highlightColumns.Add("C");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"P{accrows}", $"P{startrow - (extendthis - xx) - 1}", "W", false);
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"P{accrows}", $"P{startrow - (extendthis - filledRows) - 1}", "W", false);
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
                     highlightColumns.Add("C");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"Q{accrows}", $"Q{startrow - (extendthis - xx) - 1}", "W", false);
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"Q{accrows}", $"Q{startrow - (extendthis - filledRows) - 1}", "W", false);
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
                     highlightColumns.Add("B");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"C{accrows}", $"C{startrow - (extendthis - xx) - 1}", "W");
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"C{accrows}", $"C{startrow - (extendthis - filledRows) - 1}", "W");
                     highlightColumns.Clear();
                     highlightColumns.Add("A");
-                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"B{accrows}", $"B{startrow - (extendthis - xx) - 1}", "W");
-                    excelGenerator.MergeAndGroupCells($"A{accrows}", $"A{startrow - (extendthis - xx) - 1}", "W");
+                    excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"B{accrows}", $"B{startrow - (extendthis - filledRows) - 1}", "W");
+                    excelGenerator.MergeAndGroupCells($"A{accrows}", $"A{startrow - (extendthis - filledRows) - 1}", "W");
                     // When the page is not full, its unused rows are merged into one blank block
                     // through column W.
-                    if (extendthis - xx > 0)
+                    if (extendthis - filledRows > 0)
                     {
-                        excelGenerator.Merge($"A{startrow - (extendthis - xx)}", $"W{startrow - 1}");
+                        excelGenerator.Merge($"A{startrow - (extendthis - filledRows)}", $"W{startrow - 1}");
                     }
 
                     excelGenerator.DrawBorderLine(
                         $"E{accrows}",
-                        $"E{startrow - (extendthis - xx) - 1}",
+                        $"E{startrow - (extendthis - filledRows) - 1}",
                         BorderStyles.Hairline,
                         false,
                         false,
                         true, false);
                     excelGenerator.DrawBorderLine(
                         $"F{accrows}",
-                        $"F{startrow - (extendthis - xx) - 1}", BorderStyles.Hairline, false, false, true, false);
+                        $"F{startrow - (extendthis - filledRows) - 1}", BorderStyles.Hairline, false, false, true, false);
 
                     excelGenerator.DrawBorderLine(
                         $"D{accrows}",
-                        $"D{startrow - (extendthis - xx) - 1}", BorderStyles.Thin, false, false, true, false);
+                        $"D{startrow - (extendthis - filledRows) - 1}", BorderStyles.Thin, false, false, true, false);
                     excelGenerator.DrawBorderLine(
                         $"J{accrows}",
-                        $"J{startrow - (extendthis - xx) - 1}",
+                        $"J{startrow - (extendthis - filledRows) - 1}",
                         BorderStyles.Thin,
                         false,
                         false,
                         true, false);
                     excelGenerator.DrawBorderLine(
                         $"M{accrows}",
-                        $"M{startrow - (extendthis - xx) - 1}", BorderStyles.Thin, false, false, true, false);
+                        $"M{startrow - (extendthis - filledRows) - 1}", BorderStyles.Thin, false, false, true, false);
                     excelGenerator.DrawBorderLine(
                         $"P{accrows}",
-                        $"P{startrow - (extendthis - xx) - 1}",
+                        $"P{startrow - (extendthis - filledRows) - 1}",
                         BorderStyles.Hairline,
                         false,
                         false,
                         true, false);
                     excelGenerator.DrawBorderLine(
                         $"Q{accrows}",
-                        $"Q{startrow - (extendthis - xx) - 1}", BorderStyles.Medium, false, false, true, false);
+                        $"Q{startrow - (extendthis - filledRows) - 1}", BorderStyles.Medium, false, false, true, false);
                     excelGenerator.DrawBorderLine(
                         $"R{accrows}",
-                        $"R{startrow - (extendthis - xx) - 1}",
+                        $"R{startrow - (extendthis - filledRows) - 1}",
                         BorderStyles.Hairline,
                         false,
                         false,
                         true, false);
                     excelGenerator.DrawBorderLine(
                         $"S{accrows}",
-                        $"S{startrow - (extendthis - xx) - 1}",
+                        $"S{startrow - (extendthis - filledRows) - 1}",
                         BorderStyles.Hairline,
                         false,
                         false,
                         true, false);
                     excelGenerator.DrawBorderLine(
                         $"T{accrows}",
-                        $"T{startrow - (extendthis - xx) - 1}",
+                        $"T{startrow - (extendthis - filledRows) - 1}",
                         BorderStyles.Hairline,
                         false,
                         false,
                         true, false);
                     excelGenerator.DrawBorderLine(
                         $"U{accrows}",
-                        $"U{startrow - (extendthis - xx) - 1}", BorderStyles.Hairline, false, false, true, false);
+                        $"U{startrow - (extendthis - filledRows) - 1}", BorderStyles.Hairline, false, false, true, false);
                     excelGenerator.DrawBorderLine(
                         $"V{accrows}",
-                        $"V{startrow - (extendthis - xx) - 1}",
+                        $"V{startrow - (extendthis - filledRows) - 1}",
                         BorderStyles.Hairline,
                         false,
                         false,
@@ -660,34 +660,34 @@ namespace SelteVel.Reports
             // Writes the last, possibly partial, page using the same row-count search, merges and
             // borders as the full pages.
             excelGenerator.CreateRows(summaryWindows, $"{GetLetterFor(tabel)}{accrows}");
-            bool exitloop2 = false;
-            int iii = 0;
-            for (; iii < summaryWindows.GetLength(0); iii++)
+            bool lastPageEndFound = false;
+            int lastPageFilledRows = 0;
+            for (; lastPageFilledRows < summaryWindows.GetLength(0); lastPageFilledRows++)
             {
-                for (int jj = 0; jj < summaryWindows.GetLength(1); jj++)
+                for (int cellIndex = 0; cellIndex < summaryWindows.GetLength(1); cellIndex++)
                 {
-                    if (summaryWindows[iii, jj] == null)
+                    if (summaryWindows[lastPageFilledRows, cellIndex] == null)
                     {
-                        if (iii == summaryWindows.GetLength(0) - 1 && jj == summaryWindows.GetLength(1) - 1)
+                        if (lastPageFilledRows == summaryWindows.GetLength(0) - 1 && cellIndex == summaryWindows.GetLength(1) - 1)
                         {
-                            if (summaryWindows[iii, jj] != null)
+                            if (summaryWindows[lastPageFilledRows, cellIndex] != null)
                             {
                                 continue;
                             }
 
-                            exitloop2 = true;
+                            lastPageEndFound = true;
                             break;
                         }
 
-                        if (summaryWindows[iii, jj + 1] == null)
+                        if (summaryWindows[lastPageFilledRows, cellIndex + 1] == null)
                         {
-                            exitloop2 = true;
+                            lastPageEndFound = true;
                             break;
                         }
                     }
                 }
 
-                if (exitloop2)
+                if (lastPageEndFound)
                 {
                     break;
                 }
@@ -698,123 +698,123 @@ namespace SelteVel.Reports
             highlightColumns.Add("A");
             highlightColumns.Add("B");
             highlightColumns.Add("C");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"H{accrows}", $"H{startrow - (extendthis - iii) - 1}", "W", false);
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"H{accrows}", $"H{startrow - (extendthis - lastPageFilledRows) - 1}", "W", false);
             highlightColumns.Clear();
             highlightColumns.Add("A");
             highlightColumns.Add("B");
             highlightColumns.Add("C");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"I{accrows}", $"I{startrow - (extendthis - iii) - 1}", "W", false);
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"I{accrows}", $"I{startrow - (extendthis - lastPageFilledRows) - 1}", "W", false);
             highlightColumns.Clear();
             highlightColumns.Add("A");
             highlightColumns.Add("B");
             highlightColumns.Add("C");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"J{accrows}", $"J{startrow - (extendthis - iii) - 1}", "W", false);
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"J{accrows}", $"J{startrow - (extendthis - lastPageFilledRows) - 1}", "W", false);
             highlightColumns.Clear();
             highlightColumns.Add("A");
             highlightColumns.Add("B");
             highlightColumns.Add("C");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"K{accrows}", $"K{startrow - (extendthis - iii) - 1}", "W", false);
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"K{accrows}", $"K{startrow - (extendthis - lastPageFilledRows) - 1}", "W", false);
             highlightColumns.Clear();
             highlightColumns.Add("A");
             highlightColumns.Add("B");
             highlightColumns.Add("C");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"L{accrows}", $"L{startrow - (extendthis - iii) - 1}", "W", false);
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"L{accrows}", $"L{startrow - (extendthis - lastPageFilledRows) - 1}", "W", false);
             highlightColumns.Clear();
             highlightColumns.Add("A");
             highlightColumns.Add("B");
             highlightColumns.Add("C");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"M{accrows}", $"M{startrow - (extendthis - iii) - 1}", "W", false);
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"M{accrows}", $"M{startrow - (extendthis - lastPageFilledRows) - 1}", "W", false);
             highlightColumns.Clear();
             highlightColumns.Add("A");
             highlightColumns.Add("B");
             highlightColumns.Add("C");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"N{accrows}", $"N{startrow - (extendthis - iii) - 1}", "W", false);
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"N{accrows}", $"N{startrow - (extendthis - lastPageFilledRows) - 1}", "W", false);
             highlightColumns.Clear();
             highlightColumns.Add("A");
             highlightColumns.Add("B");
             highlightColumns.Add("C");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"O{accrows}", $"O{startrow - (extendthis - iii) - 1}", "W", false);
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"O{accrows}", $"O{startrow - (extendthis - lastPageFilledRows) - 1}", "W", false);
             highlightColumns.Clear();
             highlightColumns.Add("A");
             highlightColumns.Add("B");
             highlightColumns.Add("C");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"P{accrows}", $"P{startrow - (extendthis - iii) - 1}", "W", false);
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"P{accrows}", $"P{startrow - (extendthis - lastPageFilledRows) - 1}", "W", false);
             highlightColumns.Clear();
             highlightColumns.Add("A");
             highlightColumns.Add("B");
             highlightColumns.Add("C");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"Q{accrows}", $"Q{startrow - (extendthis - iii) - 1}", "W", false);
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"Q{accrows}", $"Q{startrow - (extendthis - lastPageFilledRows) - 1}", "W", false);
             highlightColumns.Clear();
             highlightColumns.Add("A");
             highlightColumns.Add("B");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"C{accrows}", $"C{startrow - (extendthis - iii) - 1}", "W");
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"C{accrows}", $"C{startrow - (extendthis - lastPageFilledRows) - 1}", "W");
             highlightColumns.Clear();
             highlightColumns.Add("A");
-            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"B{accrows}", $"B{startrow - (extendthis - iii) - 1}", "W");
-            excelGenerator.MergeAndGroupCells($"A{accrows}", $"A{startrow - (extendthis - iii) - 1}", "W");
+            excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"B{accrows}", $"B{startrow - (extendthis - lastPageFilledRows) - 1}", "W");
+            excelGenerator.MergeAndGroupCells($"A{accrows}", $"A{startrow - (extendthis - lastPageFilledRows) - 1}", "W");
             excelGenerator.DrawBorderLine(
                 $"E{accrows}",
-                $"E{startrow - (extendthis - iii) - 1}",
+                $"E{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Hairline,
                 false,
                 false, true, false);
             excelGenerator.DrawBorderLine(
                 $"F{accrows}",
-                $"F{startrow - (extendthis - iii) - 1}",
+                $"F{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Hairline,
                 false,
                 false, true, false);
             excelGenerator.DrawBorderLine(
                 $"D{accrows}",
-                $"D{startrow - (extendthis - iii) - 1}",
+                $"D{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Thin,
                 false,
                 false, true, false);
             excelGenerator.DrawBorderLine(
                 $"J{accrows}",
-                $"J{startrow - (extendthis - iii) - 1}",
+                $"J{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Thin,
                 false,
                 false, true, false);
             excelGenerator.DrawBorderLine(
                 $"M{accrows}",
-                $"M{startrow - (extendthis - iii) - 1}",
+                $"M{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Thin,
                 false,
                 false, true, false);
             excelGenerator.DrawBorderLine(
                 $"Q{accrows}",
-                $"Q{startrow - (extendthis - iii) - 1}",
+                $"Q{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Medium,
                 false,
                 false, true, false);
             excelGenerator.DrawBorderLine(
                 $"R{accrows}",
-                $"R{startrow - (extendthis - iii) - 1}",
+                $"R{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Hairline,
                 false,
                 false, true, false);
             excelGenerator.DrawBorderLine(
                 $"S{accrows}",
-                $"S{startrow - (extendthis - iii) - 1}",
+                $"S{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Hairline,
                 false,
                 false, true, false);
             excelGenerator.DrawBorderLine(
                 $"T{accrows}",
-                $"T{startrow - (extendthis - iii) - 1}",
+                $"T{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Hairline,
                 false,
                 false, true, false);
             excelGenerator.DrawBorderLine(
                 $"U{accrows}",
-                $"U{startrow - (extendthis - iii) - 1}",
+                $"U{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Hairline,
                 false,
                 false, true, false);
             excelGenerator.DrawBorderLine(
                 $"V{accrows}",
-                $"V{startrow - (extendthis - iii) - 1}",
+                $"V{startrow - (extendthis - lastPageFilledRows) - 1}",
                 BorderStyles.Hairline,
                 false,
                 false, true, false);
