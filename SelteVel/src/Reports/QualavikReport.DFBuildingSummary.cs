@@ -43,13 +43,10 @@ namespace SelteVel.Reports
                 excelGenerator.AddDataToColumn(7012, dfResult.Count(rd => rd.PercentOfAreaPr >= 0.7 && rd.PercentOfAreaPr < 0.8), null, CellBorder.None, 1);
                 excelGenerator.AddDataToColumn(7013, dfResult.Count(rd => rd.PercentOfAreaPr >= 0.6 && rd.PercentOfAreaPr < 0.7), null, CellBorder.None, 1);
                 excelGenerator.AddDataToColumn(7014, dfResult.Count(rd => rd.PercentOfAreaPr >= 0.5 && rd.PercentOfAreaPr < 0.6), null, CellBorder.None, 1);
-                // This band and the next few share their edges with the InternalFloor and
-                // ExternalWall members. The bands stay contiguous only while those values lie
-                // between the neighbouring fixed edges.
-                excelGenerator.AddDataToColumn(7015, dfResult.Count(rd => rd.PercentOfAreaPr >= InternalFloor && rd.PercentOfAreaPr < 0.5), null, CellBorder.None, 1);
-                excelGenerator.AddDataToColumn(7016, dfResult.Count(rd => rd.PercentOfAreaPr >= 0.3 && rd.PercentOfAreaPr < InternalFloor), null, CellBorder.None, 1);
-                excelGenerator.AddDataToColumn(7017, dfResult.Count(rd => rd.PercentOfAreaPr >= ExternalWall && rd.PercentOfAreaPr < 0.3), null, CellBorder.None, 1);
-                excelGenerator.AddDataToColumn(7018, dfResult.Count(rd => rd.PercentOfAreaPr >= 0.1 && rd.PercentOfAreaPr < ExternalWall), null, CellBorder.None, 1);
+                excelGenerator.AddDataToColumn(7015, dfResult.Count(rd => rd.PercentOfAreaPr >= 0.4 && rd.PercentOfAreaPr < 0.5), null, CellBorder.None, 1);
+                excelGenerator.AddDataToColumn(7016, dfResult.Count(rd => rd.PercentOfAreaPr >= 0.3 && rd.PercentOfAreaPr < 0.4), null, CellBorder.None, 1);
+                excelGenerator.AddDataToColumn(7017, dfResult.Count(rd => rd.PercentOfAreaPr >= 0.2 && rd.PercentOfAreaPr < 0.3), null, CellBorder.None, 1);
+                excelGenerator.AddDataToColumn(7018, dfResult.Count(rd => rd.PercentOfAreaPr >= 0.1 && rd.PercentOfAreaPr < 0.2), null, CellBorder.None, 1);
                 excelGenerator.AddDataToColumn(7019, dfResult.Count(rd => rd.PercentOfAreaPr >= 0 && rd.PercentOfAreaPr < 0.1), null, CellBorder.None, 1);
 
                 excelGenerator.AppendCurrentDataRow();

@@ -69,12 +69,10 @@ namespace SelteVel.Reports
                     excelGenerator.AddDataToColumn(7012, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.7 && rd.PercentOfAreaPr < 0.8), numberFormatId: 1);
                     excelGenerator.AddDataToColumn(7013, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.6 && rd.PercentOfAreaPr < 0.7), numberFormatId: 1);
                     excelGenerator.AddDataToColumn(7014, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.5 && rd.PercentOfAreaPr < 0.6), numberFormatId: 1);
-                    // InternalFloor and ExternalWall act as band boundaries here. Each must stay
-                    // between its neighbouring thresholds, or the bands overlap or leave gaps.
-                    excelGenerator.AddDataToColumn(7015, dfResults.Count(rd => rd.PercentOfAreaPr >= QualavikReport.InternalFloor && rd.PercentOfAreaPr < 0.5), numberFormatId: 1);
-                    excelGenerator.AddDataToColumn(7016, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.3 && rd.PercentOfAreaPr < QualavikReport.InternalFloor), numberFormatId: 1);
-                    excelGenerator.AddDataToColumn(7017, dfResults.Count(rd => rd.PercentOfAreaPr >= QualavikReport.ExternalWall && rd.PercentOfAreaPr < 0.3), numberFormatId: 1);
-                    excelGenerator.AddDataToColumn(7018, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.1 && rd.PercentOfAreaPr < QualavikReport.ExternalWall), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7015, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.4 && rd.PercentOfAreaPr < 0.5), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7016, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.3 && rd.PercentOfAreaPr < 0.4), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7017, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.2 && rd.PercentOfAreaPr < 0.3), numberFormatId: 1);
+                    excelGenerator.AddDataToColumn(7018, dfResults.Count(rd => rd.PercentOfAreaPr >= 0.1 && rd.PercentOfAreaPr < 0.2), numberFormatId: 1);
                     excelGenerator.AddDataToColumn(7019, dfResults.Count(rd => rd.PercentOfAreaPr >= 0 && rd.PercentOfAreaPr < 0.1), numberFormatId: 1);
                     excelGenerator.AppendCurrentDataRow();
                     count++;

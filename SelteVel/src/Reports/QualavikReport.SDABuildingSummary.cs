@@ -48,13 +48,10 @@ namespace SelteVel.Reports
                 excelGenerator.AddDataToColumn(7012, rds.Count(x => x.PercentOfAreaPr >= 0.7 && x.PercentOfAreaPr < 0.8));
                 excelGenerator.AddDataToColumn(7013, rds.Count(x => x.PercentOfAreaPr >= 0.6 && x.PercentOfAreaPr < 0.7));
                 excelGenerator.AddDataToColumn(7014, rds.Count(x => x.PercentOfAreaPr >= 0.5 && x.PercentOfAreaPr < 0.6));
-                // Band edges here come from InternalFloor and ExternalWall rather than literals,
-                // so those two values must stay between the neighbouring bounds or bands overlap
-                // or leave gaps.
-                excelGenerator.AddDataToColumn(7015, rds.Count(x => x.PercentOfAreaPr >= InternalFloor && x.PercentOfAreaPr < 0.5));
-                excelGenerator.AddDataToColumn(7016, rds.Count(x => x.PercentOfAreaPr >= 0.3 && x.PercentOfAreaPr < InternalFloor));
-                excelGenerator.AddDataToColumn(7017, rds.Count(x => x.PercentOfAreaPr >= ExternalWall && x.PercentOfAreaPr < 0.3));
-                excelGenerator.AddDataToColumn(7018, rds.Count(x => x.PercentOfAreaPr >= 0.1 && x.PercentOfAreaPr < ExternalWall));
+                excelGenerator.AddDataToColumn(7015, rds.Count(x => x.PercentOfAreaPr >= 0.4 && x.PercentOfAreaPr < 0.5));
+                excelGenerator.AddDataToColumn(7016, rds.Count(x => x.PercentOfAreaPr >= 0.3 && x.PercentOfAreaPr < 0.4));
+                excelGenerator.AddDataToColumn(7017, rds.Count(x => x.PercentOfAreaPr >= 0.2 && x.PercentOfAreaPr < 0.3));
+                excelGenerator.AddDataToColumn(7018, rds.Count(x => x.PercentOfAreaPr >= 0.1 && x.PercentOfAreaPr < 0.2));
                 // A value below 0 or above 1.0 falls into no band, so band counts may sum to less
                 // than the room count.
                 excelGenerator.AddDataToColumn(7019, rds.Count(x => x.PercentOfAreaPr >= 0 && x.PercentOfAreaPr < 0.1));

@@ -83,13 +83,10 @@ namespace SelteVel.Reports
                     excelGenerator.AddDataToColumn(7012, sdaResults.Count(rd => rd.PercentOfAreaPr >= 0.7 && rd.PercentOfAreaPr < 0.8), null, CellBorder.None, 1);// 70 - 
                     excelGenerator.AddDataToColumn(7013, sdaResults.Count(rd => rd.PercentOfAreaPr >= 0.6 && rd.PercentOfAreaPr < 0.7), null, CellBorder.None, 1);// 60 - 
                     excelGenerator.AddDataToColumn(7014, sdaResults.Count(rd => rd.PercentOfAreaPr >= 0.5 && rd.PercentOfAreaPr < 0.6), null, CellBorder.None, 1);// 50 - 
-                    // InternalFloor and ExternalWall are used as the band limits in place of
-                    // literal numbers. The bands next to them only stay contiguous and free of
-                    // overlap if those constants hold the boundary values the band labels imply.
-                    excelGenerator.AddDataToColumn(7015, sdaResults.Count(rd => rd.PercentOfAreaPr >= InternalFloor && rd.PercentOfAreaPr < 0.5), null, CellBorder.None, 1);// 40 - 
-                    excelGenerator.AddDataToColumn(7016, sdaResults.Count(rd => rd.PercentOfAreaPr >= 0.3 && rd.PercentOfAreaPr < InternalFloor), null, CellBorder.None, 1);// 30 - 
-                    excelGenerator.AddDataToColumn(7017, sdaResults.Count(rd => rd.PercentOfAreaPr >= ExternalWall && rd.PercentOfAreaPr < 0.3), null, CellBorder.None, 1);// 20 - 
-                    excelGenerator.AddDataToColumn(7018, sdaResults.Count(rd => rd.PercentOfAreaPr >= 0.1 && rd.PercentOfAreaPr < ExternalWall), null, CellBorder.None, 1);// 10 - 
+                    excelGenerator.AddDataToColumn(7015, sdaResults.Count(rd => rd.PercentOfAreaPr >= 0.4 && rd.PercentOfAreaPr < 0.5), null, CellBorder.None, 1);// 40 - 
+                    excelGenerator.AddDataToColumn(7016, sdaResults.Count(rd => rd.PercentOfAreaPr >= 0.3 && rd.PercentOfAreaPr < 0.4), null, CellBorder.None, 1);// 30 - 
+                    excelGenerator.AddDataToColumn(7017, sdaResults.Count(rd => rd.PercentOfAreaPr >= 0.2 && rd.PercentOfAreaPr < 0.3), null, CellBorder.None, 1);// 20 - 
+                    excelGenerator.AddDataToColumn(7018, sdaResults.Count(rd => rd.PercentOfAreaPr >= 0.1 && rd.PercentOfAreaPr < 0.2), null, CellBorder.None, 1);// 10 - 
                     excelGenerator.AddDataToColumn(7019, sdaResults.Count(rd => rd.PercentOfAreaPr >= 0 && rd.PercentOfAreaPr < 0.1), null, CellBorder.None, 1);// less than 10 - 
 
                     excelGenerator.AppendCurrentDataRow();
