@@ -210,14 +210,14 @@ namespace SelteVel.Reports
             int startRow = excelGenerator.GetStartingRowNumber("A");
             int summaryColCount = 9;
             int currentRow = startRow;
-            List<Room> temp = new List<Room>();
+            List<Room> buildingRooms = new List<Room>();
             List<RowM> rows = new List<RowM>();
             RowM toolRow = new RowM(summaryColCount);
             List<CellM> toolCells = toolRow.Cells;
             // rooms must be non-empty. Rooms are grouped only by consecutive runs of BuildingName,
             // so the same building appearing twice in the list gives two separate blocks.
             string currentBuilding = rooms[0].BuildingName;
-            List<ComputableEntity> buildingRooms = new List<ComputableEntity>();
+            List<ComputableEntity> typeRooms = new List<ComputableEntity>();
             int worksheetRow = 0;
 
             excelGenerator.InsertFont("Arial", 10, true, false, "FF000000");
@@ -234,15 +234,15 @@ namespace SelteVel.Reports
                 // short-circuits, so BuildingName is never read from it.
                 if (i == rooms.Count || !currentBuilding.Equals(r.BuildingName))
                 {
-                    // temp holds one building's rooms. They are sorted by type so each type forms
+                    // buildingRooms holds one building's rooms. They are sorted by type so each type forms
                     // one run, and a subtotal row is written each time the type changes.
-                    temp = temp.OrderBy(r1 => r1.RoomType).ToList();
-                    string type = temp[0].RoomType;
+                    buildingRooms = buildingRooms.OrderBy(r1 => r1.RoomType).ToList();
+                    string type = buildingRooms[0].RoomType;
 
-                    for (int j = 0; j < temp.Count; j++)
+                    for (int j = 0; j < buildingRooms.Count; j++)
                     {
-                        Room room = temp[j];
-                        // A change of type closes the run held in buildingRooms. That row is
+                        Room room = buildingRooms[j];
+                        // A change of type closes the run held in typeRooms. That row is
                         // written from the previous type's rooms before the current room starts
                         // the new run.
                         if (!room.RoomType.Equals(type, StringComparison.OrdinalIgnoreCase))
@@ -253,22 +253,22 @@ namespace SelteVel.Reports
                             {
                                 toolCells[h].Format = new CellFormatM(new bool[] { true, true, true, true }, BorderStyles.Thin, "Arial", 10, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0, 1);
                             }
-                            Room firstRoom = ((Room)(object)buildingRooms[0]);
+                            Room firstRoom = ((Room)typeRooms[0]);
                             toolCells[0].Content = firstRoom.BuildingName;
                             toolCells[1].Content = firstRoom.RoomType.ToUpper();
                             toolCells[2].Content = firstRoom.RequiredADF;
                             toolCells[2].Format.NumberFormatId = 2;
-                            toolCells[3].Content = buildingRooms.Count;
-                            int count = summaryCalc.GetCount(buildingRooms, 0);
+                            toolCells[3].Content = typeRooms.Count;
+                            int count = summaryCalc.GetCount(typeRooms, 0);
                             toolCells[4].Content = count;
                             // The IF keeps a type with zero results from showing a division error.
                             toolCells[5].Content = $"=IF(D{currentRow}=0,0,E{currentRow}/D{currentRow})";
                             toolCells[5].Format.NumberFormatId = 9;
                             // The band bounds 0.8–1, 0.6–0.8 and 0–0.6 match the colour bands on
                             // the room table.
-                            toolCells[6].Content = summaryCalc.GetFailuresCount(buildingRooms, 0.8, 1);// MARGINAL
-                            toolCells[7].Content = summaryCalc.GetFailuresCount(buildingRooms, 0.6, 0.8);// BORDER
-                            toolCells[8].Content = summaryCalc.GetFailuresCount(buildingRooms, 0, 0.6);
+                            toolCells[6].Content = summaryCalc.GetFailuresCount(typeRooms, 0.8, 1);// MARGINAL
+                            toolCells[7].Content = summaryCalc.GetFailuresCount(typeRooms, 0.6, 0.8);// BORDER
+                            toolCells[8].Content = summaryCalc.GetFailuresCount(typeRooms, 0, 0.6);
 
                             //add it to the subtotal row list
                             rows.Add(toolRow);
@@ -277,14 +277,14 @@ namespace SelteVel.Reports
                             // worksheetRow counts subtotal rows written for the current building.
                             // It is used to find where the building's block starts.
                             worksheetRow++;
-                            buildingRooms.Clear();
+                            typeRooms.Clear();
                         }
-                        buildingRooms.Add(room);
+                        typeRooms.Add(room);
                     }
                     
                     // The last type run of a building is still pending after the inner loop, so it
                     // is written here.
-                    if (buildingRooms.Count > 0)
+                    if (typeRooms.Count > 0)
                     {
                         toolRow = new RowM(summaryColCount);
                         toolCells = toolRow.Cells;
@@ -292,19 +292,19 @@ namespace SelteVel.Reports
                         {
                             toolCells[j].Format = new CellFormatM(new bool[] { true, true, true, true }, BorderStyles.Thin, "Arial", 10, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0, 1);
                         }
-                        Room firstRoom = ((Room)(object)buildingRooms[0]);
+                        Room firstRoom = ((Room)typeRooms[0]);
                         toolCells[0].Content = firstRoom.BuildingName;
                         toolCells[1].Content = firstRoom.RoomType.ToUpper();
                         toolCells[2].Content = firstRoom.RequiredADF;
                         toolCells[2].Format.NumberFormatId = 2;
-                        toolCells[3].Content = buildingRooms.Count;
-                        int count = summaryCalc.GetCount(buildingRooms, 0);
+                        toolCells[3].Content = typeRooms.Count;
+                        int count = summaryCalc.GetCount(typeRooms, 0);
                         toolCells[4].Content = count;
                         toolCells[5].Content = $"=IF(D{currentRow}=0,0,E{currentRow}/D{currentRow})";
                         toolCells[5].Format.NumberFormatId = 9;
-                        toolCells[6].Content = summaryCalc.GetFailuresCount(buildingRooms, 0.8, 1);// MARGINAL
-                        toolCells[7].Content = summaryCalc.GetFailuresCount(buildingRooms, 0.6, 0.8);// BORDER
-                        toolCells[8].Content = summaryCalc.GetFailuresCount(buildingRooms, 0, 0.6);
+                        toolCells[6].Content = summaryCalc.GetFailuresCount(typeRooms, 0.8, 1);// MARGINAL
+                        toolCells[7].Content = summaryCalc.GetFailuresCount(typeRooms, 0.6, 0.8);// BORDER
+                        toolCells[8].Content = summaryCalc.GetFailuresCount(typeRooms, 0, 0.6);
 
                         //add it to the subtotal row list
                         rows.Add(toolRow);
@@ -346,8 +346,8 @@ namespace SelteVel.Reports
                     }
                     // Both lists are emptied before the next building. Otherwise its rooms would
                     // be counted with the previous one.
-                    temp.Clear();
                     buildingRooms.Clear();
+                    typeRooms.Clear();
                     // The building name is updated only for a real room. At the extra final step
                     // there is no next building.
                     if(i<rooms.Count)
@@ -355,7 +355,7 @@ namespace SelteVel.Reports
                         currentBuilding = r.BuildingName;
                     }
                 }
-                temp.Add(r);
+                buildingRooms.Add(r);
             }
             if (rows.Count > 0)
             {

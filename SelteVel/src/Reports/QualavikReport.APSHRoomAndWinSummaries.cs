@@ -36,12 +36,12 @@ namespace SelteVel.Reports
             List<Window> roomWindows = new List<Window>();
             for (int i = 0; i < wins.Count; i++)
             {
-                Window dia = wins[i];
-                roomWindows.Add(dia);
+                Window window = wins[i];
+                roomWindows.Add(window);
                 // A building's group closes when the next window belongs to another building or
                 // the list ends. wins must therefore keep each building's windows together; if a
                 // building is split, it produces several rows.
-                if (i == wins.Count - 1 || !dia.BuildingName.Equals(wins[i + 1].BuildingName))
+                if (i == wins.Count - 1 || !window.BuildingName.Equals(wins[i + 1].BuildingName))
                 {
                     // Only the windows gathered for the current building are passed in, so the
                     // counts never mix buildings.
@@ -60,7 +60,7 @@ namespace SelteVel.Reports
 
                     row = new RowM(colLength);
                     cells = row.Cells;
-                    cells[0].Content = dia.BuildingName;
+                    cells[0].Content = window.BuildingName;
                     cells[0].Format = new CellFormatM(new bool[] { true, false, true, false }, BorderStyles.Thin);
                     cells[0].Format.HorizontalAlign = HorizontalStyles.Left;
                     cells[0].Format.SetFonts("Calibri", 11, true, false, "FF000000");
@@ -170,9 +170,9 @@ namespace SelteVel.Reports
             List<Window> roomWindows = new List<Window>();
             for (int i = 0; i < wins.Count; i++)
             {
-                Window dia = wins[i];
-                roomWindows.Add(dia);
-                if (i == wins.Count - 1 || !dia.BuildingName.Equals(wins[i + 1].BuildingName))
+                Window window = wins[i];
+                roomWindows.Add(window);
+                if (i == wins.Count - 1 || !window.BuildingName.Equals(wins[i + 1].BuildingName))
                 {
                     List<ComputableEntity> roomsList = GetAllRooms(roomWindows).ToComputableEntity();
 
@@ -203,7 +203,7 @@ namespace SelteVel.Reports
 
                         row = new RowM(colLength);
                         cells = row.Cells;
-                        cells[0].Content = dia.BuildingName;
+                        cells[0].Content = window.BuildingName;
                         cells[0].Format = new CellFormatM(new bool[] { false, false, true, false }, BorderStyles.Thin);
                         cells[0].Format.HorizontalAlign = HorizontalStyles.Left;
                         cells[0].Format.SetFonts("Calibri", 11, true, false, "FF000000");
