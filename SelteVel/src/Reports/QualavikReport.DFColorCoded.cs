@@ -26,12 +26,12 @@ namespace SelteVel.Reports
         {
             // Column letters are looked up from the header row by column id, so the formulas below
             // follow the sheet layout and not fixed letters.
-            var ci = excelGenerator.HeaderRow;
-            var str = ci[54].Letter;
-            var lha = ci[58].Letter;
-            var ha = ci[59].Letter;
-            var barea = ci[60].Letter;
-            var weighted = ci[61].Letter;
+            var headerColumns = excelGenerator.HeaderRow;
+            var glazingBarColumn = headerColumns[54].Letter;
+            var sillToHeadColumn = headerColumns[58].Letter;
+            var widthColumn = headerColumns[59].Letter;
+            var windowAreaColumn = headerColumns[60].Letter;
+            var glazedAreaColumn = headerColumns[61].Letter;
 
             var buildingsResults = new List<BuildingResult>();
 
@@ -183,10 +183,10 @@ namespace SelteVel.Reports
                             var currentRowIndex = excelGenerator.CurrentRowIndex;
                             // Columns 58 and 59 hold millimetres, so each is divided by 1000 to
                             // give an area in square metres. For example, 1200 by 900 gives 1.08.
-                            excelGenerator.AddDataToColumn(60, $"=({lha}{currentRowIndex}/1000)*({ha}{currentRowIndex}/1000)", yellowBGCF);
+                            excelGenerator.AddDataToColumn(60, $"=({sillToHeadColumn}{currentRowIndex}/1000)*({widthColumn}{currentRowIndex}/1000)", yellowBGCF);
                             // The same area multiplied by the column 54 value. With 1.08 and 0.8,
                             // this gives 0.864.
-                            excelGenerator.AddDataToColumn(61, $"=({lha}{currentRowIndex}/1000)*({ha}{currentRowIndex}/1000)*{str}{currentRowIndex}",  yellowBGCF);
+                            excelGenerator.AddDataToColumn(61, $"=({sillToHeadColumn}{currentRowIndex}/1000)*({widthColumn}{currentRowIndex}/1000)*{glazingBarColumn}{currentRowIndex}",  yellowBGCF);
 
                             excelGenerator.AddDataToColumn(51, "", borderLandR);
                             excelGenerator.AddDataToColumn(52, "", borderLandR);
@@ -224,8 +224,8 @@ namespace SelteVel.Reports
                         // The sum runs from the room's first window row to the row just before
                         // this one. With no windows, there are no window rows to sum, so the
                         // subtotal is written as zero.
-                        excelGenerator.AddDataToColumn(60, room.Windows.Count == 0 ? "=0" : $"=SUM({barea}{startIndexForFirstWindow}:{barea}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
-                        excelGenerator.AddDataToColumn(61, room.Windows.Count == 0 ? "=0" : $"=SUM({weighted}{startIndexForFirstWindow}:{weighted}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
+                        excelGenerator.AddDataToColumn(60, room.Windows.Count == 0 ? "=0" : $"=SUM({windowAreaColumn}{startIndexForFirstWindow}:{windowAreaColumn}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
+                        excelGenerator.AddDataToColumn(61, room.Windows.Count == 0 ? "=0" : $"=SUM({glazedAreaColumn}{startIndexForFirstWindow}:{glazedAreaColumn}{excelGenerator.PreviousRowIndex})", boldYellowBGCF);
 
                         #endregion
 
