@@ -4,9 +4,6 @@ using System.Linq;
 using SelteVel.ReportGenerator;
 using DrasaVan.DataAccessLayer.Framework;
 using BridaNex;
-using ReportRow = SelteVel.ReportGenerator.RowM;
-using ReportCell = SelteVel.ReportGenerator.CellM;
-using ReportCellStyle = SelteVel.ReportGenerator.CellFormatM;
 
 namespace SelteVel.Reports
 {
@@ -27,7 +24,7 @@ namespace SelteVel.Reports
             bool newLetter = false;
             int windowsCount = 0;
             int numberOfColumns = 15;
-            List<ReportRow> reportRows = new List<ReportRow>();
+            List<RowM> reportRows = new List<RowM>();
 
             // This reads the first room, so an empty list throws here.
             string lastBuildingName = rooms[0].BuildingName;
@@ -87,9 +84,9 @@ namespace SelteVel.Reports
                     // starts at 19.
                     adfEndRowIndex = (adfStartRow + countIAPR + windowsCount + 1);
 
-                    ReportRow row1 = new ReportRow(numberOfColumns);
+                    RowM row1 = new RowM(numberOfColumns);
 
-                    List<ReportCell> cells1 = row1.Cells;
+                    List<CellM> cells1 = row1.Cells;
                     cells1[0].Content = string.Format("=IF('Internal Daylight & Sunlight'!A{0}=\"\", \"\",'Internal Daylight & Sunlight'!A{0})", adfStartRow);
                     cells1[0].Format.SetFonts("Calibri", 11d, true, false, "FF000000");
                     cells1[0].Format.HorizontalAlign = HorizontalStyles.Left;
@@ -104,19 +101,19 @@ namespace SelteVel.Reports
                     // taken from compliantRowIndex, so it must match the row this cell is written
                     // to.
                     cells1[3].Content = $"=C{compliantRowIndex}/B{compliantRowIndex}";
-                    cells1[3].Format = new ReportCellStyle(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
+                    cells1[3].Format = new CellFormatM(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
                     cells1[3].Format.NumberFormatId = 9;
 
                     cells1[4].Content = $"=COUNTIF('Internal Daylight & Sunlight'!X{adfStartRow}:'Internal Daylight & Sunlight'!X{adfEndRowIndex},\"Yes\")";
                     cells1[4].Format.NumberFormatId = 1;
 
                     cells1[5].Content = $"=E{compliantRowIndex}/B{compliantRowIndex}";
-                    cells1[5].Format = new ReportCellStyle(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
+                    cells1[5].Format = new CellFormatM(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
                     cells1[5].Format.NumberFormatId = 9;
 
                     cells1[8].Content = $"=IF('Internal Daylight & Sunlight'!A{adfStartRow}=\"\", \"\",'Internal Daylight & Sunlight'!A{adfStartRow})";
                     cells1[8].Format.SetFonts("Calibri", 11d, true, false, "FF000000");
-                    cells1[8].Format = new ReportCellStyle(new bool[] { true, false, false, false }, BorderStyles.Thin, "Calibri", 11, true, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Left, false, 0d, 2);
+                    cells1[8].Format = new CellFormatM(new bool[] { true, false, false, false }, BorderStyles.Thin, "Calibri", 11, true, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Left, false, 0d, 2);
 
                     cells1[9].Content = countRooms;
                     cells1[9].Format.NumberFormatId = 1;
@@ -127,14 +124,14 @@ namespace SelteVel.Reports
                     cells1[10].Format.NumberFormatId = 1;
 
                     cells1[11].Content = $"=K{compliantRowIndex}/J{compliantRowIndex}";
-                    cells1[11].Format = new ReportCellStyle(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
+                    cells1[11].Format = new CellFormatM(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
                     cells1[11].Format.NumberFormatId = 9;
 
                     cells1[12].Content = $"=COUNTIFS('Internal Daylight & Sunlight'!D{adfStartRow}:'Internal Daylight & Sunlight'!D{adfEndRowIndex},\"<>COMMERCIAL\",'Internal Daylight & Sunlight'!X{adfStartRow}:'Internal Daylight & Sunlight'!X{adfEndRowIndex},\"Yes\")";
                     cells1[12].Format.NumberFormatId = 1;
 
                     cells1[13].Content = $"=M{compliantRowIndex}/J{compliantRowIndex}";
-                    cells1[13].Format = new ReportCellStyle(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
+                    cells1[13].Format = new CellFormatM(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
                     cells1[13].Format.NumberFormatId = 9;
 
                     reportRows.Add(row1);
@@ -144,14 +141,14 @@ namespace SelteVel.Reports
                     {
                         // The spacer row holds only borders, so the vertical borders of the
                         // percentage and label columns run on unbroken between buildings.
-                        row1 = new ReportRow(numberOfColumns);
+                        row1 = new RowM(numberOfColumns);
 
                         cells1 = row1.Cells;
-                        cells1[3].Format = new ReportCellStyle(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
-                        cells1[5].Format = new ReportCellStyle(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
-                        cells1[8].Format = new ReportCellStyle(new bool[] { true, false, false, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
-                        cells1[11].Format = new ReportCellStyle(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
-                        cells1[13].Format = new ReportCellStyle(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
+                        cells1[3].Format = new CellFormatM(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
+                        cells1[5].Format = new CellFormatM(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
+                        cells1[8].Format = new CellFormatM(new bool[] { true, false, false, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
+                        cells1[11].Format = new CellFormatM(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
+                        cells1[13].Format = new CellFormatM(new bool[] { false, false, true, false }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0d, 2);
 
                         reportRows.Add(row1);
                     }
