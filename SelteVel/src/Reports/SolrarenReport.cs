@@ -3,13 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using BridaNex;
 using static BridaNex.Helper;
-using BD = System.Collections.Generic.List<DrasaVan.BusinessLayer.Results.BuildingResult>;
 using SelteVel.ReportGenerator;
 using DrasaVan.BusinessLayer.Results;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
 using OpenXmlSS = DocumentFormat.OpenXml.Spreadsheet;
-using RD = System.Collections.Generic.Dictionary<int, BridaNex.ColumnInfo>;
 
 namespace SelteVel.Reports
 {
@@ -366,7 +364,7 @@ namespace SelteVel.Reports
 
             var beginRowIndex = excelGenerator.CurrentRowIndex;
             var sheetName = excelGenerator.GetCurrentSheetName();
-            var headerRow = new RD(excelGenerator.HeaderRow);
+            var headerRow = new Dictionary<int, ColumnInfo>(excelGenerator.HeaderRow);
             CreateROL(allRooms, false);
 
             excelGenerator.GetSheet(5); // ROLSummary
@@ -408,7 +406,7 @@ namespace SelteVel.Reports
         /// row. Room-level cells are merged across all of a room's rows. Returns one BuildingResult
         /// per building, in sheet order.
         /// </summary>
-        BD CreateVSCAPSH(List<Window> windows)
+        List<BuildingResult> CreateVSCAPSH(List<Window> windows)
         {
             var vscResults = CalculationResults.GetInstance(CalculationType.VSC, Regulations.TALDETEC, "meter");
             var apshResults = CalculationResults.GetInstance(CalculationType.APSH, Regulations.TALDETEC, "meter");
@@ -416,7 +414,7 @@ namespace SelteVel.Reports
             var headerRow = excelGenerator.HeaderRow;
 
             var group_byBuilding = windows.GroupBy(groupWindowsByBuildingName);
-            var building_results = new BD();
+            var building_results = new List<BuildingResult>();
             // When IgnoreNorthFace is set, north-facing windows, and rooms whose windows all face
             // north, show "*North" instead of APSH values. They are also left out of the APSH
             // counts.
@@ -861,7 +859,7 @@ namespace SelteVel.Reports
         /// pass or fail, together with the paired winter results. Buildings with no results are
         /// skipped, so the row numbers only advance for buildings that get a row.
         /// </summary>
-        void CreateAPSHSummary(List<ComputableEntity> ents, BD buildingResults, bool isRoomApsh)
+        void CreateAPSHSummary(List<ComputableEntity> ents, List<BuildingResult> buildingResults, bool isRoomApsh)
         {
             // An empty entity list leaves the sheet untouched.
             if (ents.HasNoElement())
@@ -958,7 +956,7 @@ namespace SelteVel.Reports
         /// NeighbourTest, failing windows are also banded by loss (1 − ratio) into [0.2,0.3),
         /// [0.3,0.4) and [0.4,1.001).
         /// </summary>
-        void CreateVSCSummary(BD buildingResults)
+        void CreateVSCSummary(List<BuildingResult> buildingResults)
         {
             var beginColumnIndex = 0;
             var beginRowIndex = excelGenerator.GetStartingRowNumber("A");
@@ -1040,7 +1038,7 @@ namespace SelteVel.Reports
         /// are reflected. The fixed letters AH, Q and P must stay in step with the column order in
         /// DefineVSCAPSHColumnHeaders.
         /// </summary>
-        void CreateVSCRoomSummary(BD buildingResults)
+        void CreateVSCRoomSummary(List<BuildingResult> buildingResults)
         {
             var beginColumnIndex = 0;
             var beginRowIndex = excelGenerator.GetStartingRowNumber("A");
@@ -1366,7 +1364,7 @@ namespace SelteVel.Reports
         /// rows, 3 rows per room, a total row, then 2 empty rows. An empty room list throws at
         /// rooms[0].
         /// </summary>
-        void CreateROLEFZSummary(List<Room> rooms, string rolSheetName, int rolStartRow, RD rolSheetHeaderRow)
+        void CreateROLEFZSummary(List<Room> rooms, string rolSheetName, int rolStartRow, Dictionary<int, ColumnInfo> rolSheetHeaderRow)
         {
             var currColumnIndex = 0;
             var columns = 8;
