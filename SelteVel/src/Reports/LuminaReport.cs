@@ -533,12 +533,12 @@ namespace SelteVel.Reports
 
             for (var i = 0; i < rooms.Count; i++)
             {
-                var roo = rooms[i];
+                var room = rooms[i];
                 // A room without windows adds no rows at all, not even building or floor headers.
-                if (roo.Windows.HasNoElement()) continue;
+                if (room.Windows.HasNoElement()) continue;
                 // A new building adds three rows here: a separator, the bold header and a blank
                 // row. The floor header follows as a single row.
-                if (!lastBuilding.Equals(roo.BuildingName))
+                if (!lastBuilding.Equals(room.BuildingName))
                 { // change building, we need to add (some) headers
                     // add empty row as separator
                     header = new RowM(columns);
@@ -554,7 +554,7 @@ namespace SelteVel.Reports
                     {
                         header[j].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
                     }
-                    header[0].Content = roo.BuildingName;
+                    header[0].Content = room.BuildingName;
                     header[0].Format.HorizontalAlign = HorizontalStyles.Left;
                     header[0].Format.Bold = true;
                     rows.Add(header);
@@ -567,27 +567,27 @@ namespace SelteVel.Reports
                     rows.Add(header);
                     currentRow += 3;
                 }
-                if (!lastBuilding.Equals(roo.BuildingName) || !lastFloor.Equals(roo.FloorName))
+                if (!lastBuilding.Equals(room.BuildingName) || !lastFloor.Equals(room.FloorName))
                 {
                     var floor = new RowM(header);
                     for (var j = 0; j < columns; j++)
                     {
                         floor[j].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
                     }
-                    floor[0].Content = roo.FloorName;
+                    floor[0].Content = room.FloorName;
                     floor[0].Format.HorizontalAlign = HorizontalStyles.Left;
                     floor[0].Format.Bold = true;
                     rows.Add(floor);
                     currentRow++;
-                    lastFloor = roo.FloorName;
+                    lastFloor = room.FloorName;
                 }
-                if (!lastBuilding.Equals(roo.BuildingName))
+                if (!lastBuilding.Equals(room.BuildingName))
                 {
-                    lastBuilding = roo.BuildingName;
+                    lastBuilding = room.BuildingName;
                 }
                 var insertedWindows = 0;
                 // ReSharper disable once LoopCanBePartlyConvertedToQuery
-                foreach (var win in roo.Windows)
+                foreach (var win in room.Windows)
                 {
                     var winResult = calcResults.GetResults(win) as ADFResultDetails;
                     var row = new RowM(header);
@@ -655,7 +655,7 @@ namespace SelteVel.Reports
                     
                     // The room's last window is found by its position in the list. That row
                     // receives the room totals.
-                    if (roo.Windows.IndexOf(win) == roo.Windows.Count - 1)
+                    if (room.Windows.IndexOf(win) == room.Windows.Count - 1)
                     {
                         // The sum covers exactly this room's window rows. For example, with three
                         // windows on rows 10 to 12, currentRow is 13 and the range is D10:D12. The
@@ -721,9 +721,9 @@ namespace SelteVel.Reports
 
             for (var i = 0; i < rooms.Count; i++)
             {
-                var roo = rooms[i];
-                if (roo.Windows.HasNoElement()) continue;
-                if (!lastBuilding.Equals(roo.BuildingName))
+                var room = rooms[i];
+                if (room.Windows.HasNoElement()) continue;
+                if (!lastBuilding.Equals(room.BuildingName))
                 { // change building, we need to add (some) headers
                     // add empty row as separator
                     header = new RowM(columns);
@@ -739,7 +739,7 @@ namespace SelteVel.Reports
                     {
                         header[j].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
                     }
-                    header[0].Content = roo.BuildingName;
+                    header[0].Content = room.BuildingName;
                     header[0].Format.HorizontalAlign = HorizontalStyles.Left;
                     header[0].Format.Bold = true;
                     rows.Add(header);
@@ -752,27 +752,27 @@ namespace SelteVel.Reports
                     rows.Add(header);
                     currentRow += 3;
                 }
-                if (!lastBuilding.Equals(roo.BuildingName) || !lastFloor.Equals(roo.FloorName))
+                if (!lastBuilding.Equals(room.BuildingName) || !lastFloor.Equals(room.FloorName))
                 {
                     var floor = new RowM(header);
                     for (var j = 0; j < columns; j++)
                     {
                         floor[j].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
                     }
-                    floor[0].Content = roo.FloorName;
+                    floor[0].Content = room.FloorName;
                     floor[0].Format.HorizontalAlign = HorizontalStyles.Left;
                     floor[0].Format.Bold = true;
                     rows.Add(floor);
                     currentRow++;
-                    lastFloor = roo.FloorName;
+                    lastFloor = room.FloorName;
                 }
-                if (!lastBuilding.Equals(roo.BuildingName))
+                if (!lastBuilding.Equals(room.BuildingName))
                 {
-                    lastBuilding = roo.BuildingName;
+                    lastBuilding = room.BuildingName;
                 }
                 var insertedWindows = 0;
                 // ReSharper disable once LoopCanBePartlyConvertedToQuery
-                foreach (var win in roo.Windows)
+                foreach (var win in room.Windows)
                 {
                     var winResult = calcResults.GetResults(win) as ADFResultDetails;
                     var row = new RowM(header);
@@ -817,7 +817,7 @@ namespace SelteVel.Reports
                     insertedWindows++;
                     currentRow++;
 
-                    if (roo.Windows.IndexOf(win) == roo.Windows.Count - 1)
+                    if (room.Windows.IndexOf(win) == room.Windows.Count - 1)
                     {
                         // The same room range as in the neighbour test, but over column E, the
                         // proposed ADF.
@@ -866,8 +866,8 @@ namespace SelteVel.Reports
 
             for (var i = 0; i < rooms.Count; i++)
             {
-                var roo = rooms[i];
-                if (!lastBuilding.Equals(roo.BuildingName))
+                var room = rooms[i];
+                if (!lastBuilding.Equals(room.BuildingName))
                 { // change building, we need to add (some) headers
                     header = new RowM(columns);
                     for (var j = 0; j < columns; j++)
@@ -882,15 +882,15 @@ namespace SelteVel.Reports
                     {
                         header[j].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
                     }
-                    header[0].Content = roo.BuildingName;
+                    header[0].Content = room.BuildingName;
                     header[0].Format.HorizontalAlign = HorizontalStyles.Left;
                     header[0].Format.Bold = true;
                     rows.Add(header);
                     currentRow += 2;
                 }
                 // The result is cast to DDResultDetails; anything else becomes null here.
-                var results = calcResults.GetResults(roo) as DDResultDetails;
-                if (!lastBuilding.Equals(roo.BuildingName) || !lastFloor.Equals(roo.FloorName))
+                var results = calcResults.GetResults(room) as DDResultDetails;
+                if (!lastBuilding.Equals(room.BuildingName) || !lastFloor.Equals(room.FloorName))
                 {
                     // change Floor, add floor header
                     var border = new RowM(header);
@@ -904,23 +904,23 @@ namespace SelteVel.Reports
                     var floor = new RowM(header);
                     floor[0].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, true,
                         false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Left);
-                    floor[0].Content = roo.FloorName;
+                    floor[0].Content = room.FloorName;
                     rows.Add(floor);
                     currentRow += 2;
-                    lastFloor = roo.FloorName;
+                    lastFloor = room.FloorName;
                 }
-                if (!lastBuilding.Equals(roo.BuildingName))
+                if (!lastBuilding.Equals(room.BuildingName))
                 {
-                    lastBuilding = roo.BuildingName;
+                    lastBuilding = room.BuildingName;
                 }
 
                 var row = new RowM(header);
                 row[0].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, true,
                     false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Left);
-                row[0].Content = roo.Name;
+                row[0].Content = room.Name;
                 row[1].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false,                     
                     "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
-                row[1].Content = roo.RoomType;
+                row[1].Content = room.RoomType;
                 row[2].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false,                     
                     "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
                 row[2].Content = results.RoomArea;
@@ -977,8 +977,8 @@ namespace SelteVel.Reports
 
             for (var i = 0; i < rooms.Count; i++)
             {
-                var roo = rooms[i];
-                if (!lastBuilding.Equals(roo.BuildingName))
+                var room = rooms[i];
+                if (!lastBuilding.Equals(room.BuildingName))
                 { // change building, we need to add (some) headers
 
                     #region Close existing header
@@ -1039,7 +1039,7 @@ namespace SelteVel.Reports
                     {
                         header[j].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
                     }
-                    header[0].Content = roo.BuildingName;
+                    header[0].Content = room.BuildingName;
                     header[0].Format.Bold = true;
                     header[0].Format.HorizontalAlign = HorizontalStyles.Left;
                     rows.Add(header);
@@ -1053,7 +1053,7 @@ namespace SelteVel.Reports
                 }
                 // A building change always forces the floor header too, which the four-row offset
                 // above relies on.
-                if (!lastFloor.Equals(roo.FloorName) || !lastBuilding.Equals(roo.BuildingName))
+                if (!lastFloor.Equals(room.FloorName) || !lastBuilding.Equals(room.BuildingName))
                 {
                     // change Floor, add floor header
                     var border = new RowM(header);
@@ -1068,24 +1068,24 @@ namespace SelteVel.Reports
                     {
                         floor[j].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
                     }
-                    floor[0].Content = roo.FloorName;
+                    floor[0].Content = room.FloorName;
                     floor[0].Format.HorizontalAlign = HorizontalStyles.Left;
                     floor[0].Format.Bold = true;
                     rows.Add(floor);
                     currentRow += 2;
-                    lastFloor = roo.FloorName;
+                    lastFloor = room.FloorName;
                 }
-                if (!lastBuilding.Equals(roo.BuildingName))
+                if (!lastBuilding.Equals(room.BuildingName))
                 {
-                    lastBuilding = roo.BuildingName;
+                    lastBuilding = room.BuildingName;
                 }
-                var results = calcResults.GetResults(roo) as ROLResultDetails;
+                var results = calcResults.GetResults(room) as ROLResultDetails;
 
                 var row = new RowM(header);
                 row[0].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, true, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Left);
-                row[0].Content = roo.Name;
+                row[0].Content = room.Name;
                 row[1].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Left);
-                row[1].Content = roo.RoomType;
+                row[1].Content = room.RoomType;
                 row[2].Format = new CellFormatM(new[] { true, true, true, true }, BorderStyles.Thin, "", 11, false, false, "FF000000", "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center);
                 row[2].Content = results.roomArea;
                 if (results.Existing >= 0)
