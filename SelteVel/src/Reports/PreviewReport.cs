@@ -420,11 +420,11 @@ namespace SelteVel.Reports
             {
                 // The counters start again for each building and floor, so the names appear on the
                 // first row of each group unless RepeatNames is set.
-                int bN = 0;
+                int buildingRowCount = 0;
 
                 foreach (var floorGroup in buildingGroup.ToList().GroupBy(groupRoomsByFloorName))
                 {
-                    int fN = 0;
+                    int floorRowCount = 0;
 
                     var roomList = floorGroup.ToList();
 
@@ -438,8 +438,8 @@ namespace SelteVel.Reports
 
                         csvGenerator.StartCurrentDataRow();
                         AddEntityID((int)column.EntityID, entity.Id);
-                        AddDataToColumn((int)column.Building, bN == 0 || RepeatNames ? entity.BuildingName : string.Empty);
-                        AddDataToColumn((int)column.Floor, fN == 0 || RepeatNames ? entity.FloorName : string.Empty);
+                        AddDataToColumn((int)column.Building, buildingRowCount == 0 || RepeatNames ? entity.BuildingName : string.Empty);
+                        AddDataToColumn((int)column.Floor, floorRowCount == 0 || RepeatNames ? entity.FloorName : string.Empty);
                         AddDataToColumn((int)column.Name, entity.Name);
 
                         AddDataToColumn((int)column.PropertyType, entity.PropertyType);
@@ -453,8 +453,8 @@ namespace SelteVel.Reports
 
                         csvGenerator.AppendCurrentDataRow(true);
 
-                        bN++;
-                        fN++;
+                        buildingRowCount++;
+                        floorRowCount++;
                     }
 
                 }
@@ -480,11 +480,11 @@ namespace SelteVel.Reports
 
             foreach (var buildingGroup in wins.GroupBy(groupWindowsByBuildingName))
             {
-                int bN = 0;
+                int buildingRowCount = 0;
 
                 foreach (var floorGroup in buildingGroup.ToList().GroupBy(groupWindowsByFloorName))
                 {
-                    int fN = 0;
+                    int floorRowCount = 0;
 
                     var winList = floorGroup.ToList();
 
@@ -505,8 +505,8 @@ namespace SelteVel.Reports
                         // The building name shows only on the first row of a building group, and
                         // the floor name only on the first row of a floor group. This method
                         // ignores RepeatNames.
-                        AddDataToColumn((int)column.Building, bN == 0 ? inRoom == null ? win.BuildingName : inRoom.BuildingName : string.Empty);
-                        AddDataToColumn((int)column.Floor, fN == 0 ? inRoom == null ? win.FloorName : inRoom.FloorName : string.Empty);
+                        AddDataToColumn((int)column.Building, buildingRowCount == 0 ? inRoom == null ? win.BuildingName : inRoom.BuildingName : string.Empty);
+                        AddDataToColumn((int)column.Floor, floorRowCount == 0 ? inRoom == null ? win.FloorName : inRoom.FloorName : string.Empty);
 
                         AddDataToColumn((int)column.RoomName, inRoom == null ? "No Room" : inRoom.Name);
                         AddDataToColumn((int)column.RoomDescription, inRoom == null ? "No Room" : inRoom.Description);
@@ -657,8 +657,8 @@ namespace SelteVel.Reports
                             }
                         }
 
-                        bN++;
-                        fN++;
+                        buildingRowCount++;
+                        floorRowCount++;
                     }
                 }
 
