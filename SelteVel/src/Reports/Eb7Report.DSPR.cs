@@ -401,24 +401,24 @@ namespace SelteVel.Reports
 				var hilightC = excelGenerator.CreateDifferentialFormats("FF000000",
 					styleFormat);
 				var overId = DocumentFormat.OpenXml.Spreadsheet.ConditionalFormatValues.Expression;
-				var tempCol = new List<string>();
-				tempCol.Add("J");
-				tempCol.Add("K");
-				tempCol.Add("T");
-				tempCol.Add("AA");
-				tempCol.Add("AB");
-				tempCol.Add("AJ");
-				tempCol.Add("AS");
+				var verdictColumns = new List<string>();
+				verdictColumns.Add("J");
+				verdictColumns.Add("K");
+				verdictColumns.Add("T");
+				verdictColumns.Add("AA");
+				verdictColumns.Add("AB");
+				verdictColumns.Add("AJ");
+				verdictColumns.Add("AS");
 				// These are the verdict columns. Each rule covers the rows from startRow + 1 to
 				// MaxRowsCount. The column is absolute and the row is relative, so each row tests
 				// its own cell. "No" gives white text on grey, and "Yes" gives black text on the
 				// highlight fill.
-				foreach (var c in tempCol) {
+				foreach (var c in verdictColumns) {
 					var refString = $"{c}{startRow + 1}:{c}{MaxRowsCount}";
-					var formulae = $"${c}{startRow + 1}=\"No\"";
-					var formulae2 = $"${c}{startRow + 1}=\"Yes\"";
-					excelGenerator.SetConditionalFormatting(refString, overId, whiteColorF, formulae);
-					excelGenerator.SetConditionalFormatting(refString, overId, hilightC, formulae2);
+					var noFormula = $"${c}{startRow + 1}=\"No\"";
+					var yesFormula = $"${c}{startRow + 1}=\"Yes\"";
+					excelGenerator.SetConditionalFormatting(refString, overId, whiteColorF, noFormula);
+					excelGenerator.SetConditionalFormatting(refString, overId, hilightC, yesFormula);
 				}
 
 				excelGenerator.SetProjectInformationTags(TagsToReplaceByValue);
