@@ -113,74 +113,74 @@ namespace SelteVel.Reports
                 var details = calculationResults.GetResults(room) as ROLResultDetails;
 
                 var row = new RowM(numberOfCellsInHeader);
-                var cells2 = row.Cells;
+                var roomCells = row.Cells;
                 var windowsName = "";
 
-                cells2[0].Content = room.FloorName;
-                cells2[0].Format.HorizontalAlign = HorizontalStyles.Left;
-                cells2[1].Content = room.Name;
-                cells2[2].Content = room.RoomType;
-                cells2[3].Content = details.roomArea;
-                cells2[3].Format.NumberFormatId = 164;
+                roomCells[0].Content = room.FloorName;
+                roomCells[0].Format.HorizontalAlign = HorizontalStyles.Left;
+                roomCells[1].Content = room.Name;
+                roomCells[2].Content = room.RoomType;
+                roomCells[3].Content = details.roomArea;
+                roomCells[3].Format.NumberFormatId = 164;
 
                 // A negative value marks the area as not recorded. It is written as "N/R", and the
                 // percentage formula in F turns that into "N/A".
                 if (details.Existing < 0)
                 {
-                    cells2[4].Content = "N/R";
+                    roomCells[4].Content = "N/R";
                 }
                 else
                 {
-                    cells2[4].Content = details.Existing;
+                    roomCells[4].Content = details.Existing;
                 }
 
-                cells2[4].Format.NumberFormatId = 164;
+                roomCells[4].Format.NumberFormatId = 164;
 
                 // This is existing area as a percentage of room area. For example, E=30 and D=120
                 // give 25.
-                cells2[5].Content = $"=IF(E{limitRow}=\"N/R\",\"N/A\",E{limitRow}/D{limitRow}*100)";
-                cells2[5].Format.NumberFormatId = 164;
+                roomCells[5].Content = $"=IF(E{limitRow}=\"N/R\",\"N/A\",E{limitRow}/D{limitRow}*100)";
+                roomCells[5].Format.NumberFormatId = 164;
 
                 if (details.Proposed < 0)
                 {
-                    cells2[6].Content = "N/R";
+                    roomCells[6].Content = "N/R";
                 }
                 else
                 {
-                    cells2[6].Content = details.Proposed;
+                    roomCells[6].Content = details.Proposed;
                 }
 
-                cells2[6].Format.NumberFormatId = 164;
+                roomCells[6].Format.NumberFormatId = 164;
 
-                cells2[7].Content = $"=IF(G{limitRow}=\"N/R\",\"N/A\",G{limitRow}/D{limitRow}*100)";
-                cells2[7].Format.NumberFormatId = 164;
+                roomCells[7].Content = $"=IF(G{limitRow}=\"N/R\",\"N/A\",G{limitRow}/D{limitRow}*100)";
+                roomCells[7].Format.NumberFormatId = 164;
 
                 if (details.Existing < 0 || details.Proposed < 0)
                 {
-                    cells2[8].Content = cells2[9].Content = cells2[10].Content = cells2[11].Content = cells2[12].Content = cells2[13].Content = cells2[14].Content = cells2[15].Content = "N/A";
+                    roomCells[8].Content = roomCells[9].Content = roomCells[10].Content = roomCells[11].Content = roomCells[12].Content = roomCells[13].Content = roomCells[14].Content = roomCells[15].Content = "N/A";
                 }
                 else
                 {
-                    cells2[8].Content = $"=IF(H{limitRow}=\"\",\"\",E{limitRow}-G{limitRow})";
-                    cells2[9].Content = $"=IF(I{limitRow}=\"\",\"\",I{limitRow}/D{limitRow}*100)";
+                    roomCells[8].Content = $"=IF(H{limitRow}=\"\",\"\",E{limitRow}-G{limitRow})";
+                    roomCells[9].Content = $"=IF(I{limitRow}=\"\",\"\",I{limitRow}/D{limitRow}*100)";
                     // This formula uses 25 percent of the room area (D/4) as the threshold. It
                     // yields 0 once the proposed percentage in H exceeds 25 or is not below the
                     // existing percentage in F.
-                    cells2[10].Content = $"=IF(J{limitRow}=\"\",\"\",IF(H{limitRow}>25,0,IF(H{limitRow}-F{limitRow}>0,0,IF(F{limitRow}<25,E{limitRow}-G{limitRow},(D{limitRow}/4)-G{limitRow}))))";
+                    roomCells[10].Content = $"=IF(J{limitRow}=\"\",\"\",IF(H{limitRow}>25,0,IF(H{limitRow}-F{limitRow}>0,0,IF(F{limitRow}<25,E{limitRow}-G{limitRow},(D{limitRow}/4)-G{limitRow}))))";
                     // Column L uses the 50 percent band (D/2). It subtracts the loss already
                     // counted in K so that the same area is not counted twice.
-                    cells2[11].Content = $"=IF(K{limitRow}=\"\",\"\",IF(H{limitRow}>=50,0,IF(F{limitRow}<=25,0,IF(F{limitRow}-H{limitRow}<0,0,IF(AND(F{limitRow}>50,H{limitRow}<=50),(E{limitRow}-(E{limitRow}-(D{limitRow}/2))-(G{limitRow}+K{limitRow})),IF(F{limitRow}<=50,E{limitRow}-(G{limitRow}+K{limitRow}),D{limitRow}*0.25))))))";
-                    cells2[12].Content = $"=IF(L{limitRow}=\"\",\"\",IF(K{limitRow}+L{limitRow}<=0,0,IF(F{limitRow}<=50,0,IF(F{limitRow}-H{limitRow}<0,0,IF(AND(F{limitRow}>50,H{limitRow}<=50),I{limitRow}-(K{limitRow}+L{limitRow}),I{limitRow})))))";
-                    cells2[13].Content = $"=IF(M{limitRow}=\"\",\"\",IF(K{limitRow}+L{limitRow}>0,0,I{limitRow}))";
+                    roomCells[11].Content = $"=IF(K{limitRow}=\"\",\"\",IF(H{limitRow}>=50,0,IF(F{limitRow}<=25,0,IF(F{limitRow}-H{limitRow}<0,0,IF(AND(F{limitRow}>50,H{limitRow}<=50),(E{limitRow}-(E{limitRow}-(D{limitRow}/2))-(G{limitRow}+K{limitRow})),IF(F{limitRow}<=50,E{limitRow}-(G{limitRow}+K{limitRow}),D{limitRow}*0.25))))))";
+                    roomCells[12].Content = $"=IF(L{limitRow}=\"\",\"\",IF(K{limitRow}+L{limitRow}<=0,0,IF(F{limitRow}<=50,0,IF(F{limitRow}-H{limitRow}<0,0,IF(AND(F{limitRow}>50,H{limitRow}<=50),I{limitRow}-(K{limitRow}+L{limitRow}),I{limitRow})))))";
+                    roomCells[13].Content = $"=IF(M{limitRow}=\"\",\"\",IF(K{limitRow}+L{limitRow}>0,0,I{limitRow}))";
                     // This is the weighted total: K counts 1.5 times, L once, M half and N a
                     // quarter. For example, K=10, L=4 and M=N=0 give 19.
-                    cells2[14].Content = $"=IF(N{limitRow}=\"\",\"\",(K{limitRow}*1.5)+(L{limitRow})+(M{limitRow}*0.5)+(N{limitRow}*0.25))";
+                    roomCells[14].Content = $"=IF(N{limitRow}=\"\",\"\",(K{limitRow}*1.5)+(L{limitRow})+(M{limitRow}*0.5)+(N{limitRow}*0.25))";
                     // Column P holds K+L as a percentage of room area. The conditional formatting
                     // below tests this column.
-                    cells2[15].Content = $"=IF(O{limitRow}=\"\",\"\",((K{limitRow}+L{limitRow})/D{limitRow}*100))";
+                    roomCells[15].Content = $"=IF(O{limitRow}=\"\",\"\",((K{limitRow}+L{limitRow})/D{limitRow}*100))";
                 }
 
-                cells2[8].Format.NumberFormatId = cells2[9].Format.NumberFormatId = cells2[10].Format.NumberFormatId = cells2[11].Format.NumberFormatId = cells2[12].Format.NumberFormatId = cells2[13].Format.NumberFormatId = cells2[14].Format.NumberFormatId = cells2[15].Format.NumberFormatId = 164;
+                roomCells[8].Format.NumberFormatId = roomCells[9].Format.NumberFormatId = roomCells[10].Format.NumberFormatId = roomCells[11].Format.NumberFormatId = roomCells[12].Format.NumberFormatId = roomCells[13].Format.NumberFormatId = roomCells[14].Format.NumberFormatId = roomCells[15].Format.NumberFormatId = 164;
 
                 // The guard keeps Remove from running on an empty string. The trailing "/" left by
                 // the join is stripped, so "W1/W2/" becomes "W1/W2".
@@ -188,8 +188,8 @@ namespace SelteVel.Reports
                 {
                     room.Windows.ForEach(w => windowsName += $"{w.Name}/");
                     windowsName = windowsName.Remove(windowsName.Length - 1);
-                    cells2[16].Content = windowsName;
-                    cells2[16].Format.HorizontalAlign = HorizontalStyles.Left;
+                    roomCells[16].Content = windowsName;
+                    roomCells[16].Format.HorizontalAlign = HorizontalStyles.Left;
                 }
 
                 rows.Add(row);
