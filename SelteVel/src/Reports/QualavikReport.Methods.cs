@@ -159,16 +159,16 @@ namespace SelteVel.Reports
                         rows.Add(row);
 
                         // create a copy of the floor row in order to add to it the floor name
-                        RowM row2 = new RowM(colsCount);
+                        RowM floorNameRow = new RowM(colsCount);
                         for (int j = 0; j < colsCount; j++)
                         {
-                            row2[j].Format = new CellFormatM(row[j].Format);
+                            floorNameRow[j].Format = new CellFormatM(row[j].Format);
                         }
-                        row2[0].Content = window.FloorName;
-                        row2[0].Format.HorizontalAlign = HorizontalStyles.Left;
-                        row2[0].Format.Bold = true;
+                        floorNameRow[0].Content = window.FloorName;
+                        floorNameRow[0].Format.HorizontalAlign = HorizontalStyles.Left;
+                        floorNameRow[0].Format.Bold = true;
 
-                        rows.Add(row2);
+                        rows.Add(floorNameRow);
                         windowRowNumber += 2;
 
                         lastCreatedFloor = window.FloorName;
