@@ -73,25 +73,25 @@ namespace SelteVel.Reports
 				rowNumber++;
 				startRow++;
 
-				RowM rr = new RowM(colSpan);
-				List<CellM> cc = rr.Cells;
+				RowM bandRow = new RowM(colSpan);
+				List<CellM> bandCells = bandRow.Cells;
 				for (int i = 0; i < colSpan; i++)
 				{
-					cc[i].Format = new CellFormatM(HeaderBorders);
-					cc[i].Format.WrapText = true;
+					bandCells[i].Format = new CellFormatM(HeaderBorders);
+					bandCells[i].Format.WrapText = true;
 				}
-				cc[3].Content = ">= VSC target %";
-				cc[3].Format.NumberFormatId = 1;
-				cc[3].Format.ForeColor = "9BBB59";
-				cc[4].Content = "0.99 - 0.8 x VSC target %";
-				cc[4].Format.Borders = new bool[] { false, false, false, false };
-				cc[4].Format.ForeColor = "FFFFFF00";
-				cc[5].Content = "0.79 - 0.6 x VSC target %";
-				cc[5].Format.Borders = new bool[] { false, false, false, false };
-				cc[5].Format.ForeColor = "F79646";
-				cc[6].Content = "<0.6 x VSC target %";
-				cc[6].Format.ForeColor = "FFFF0000";
-				rows.Add(rr);
+				bandCells[3].Content = ">= VSC target %";
+				bandCells[3].Format.NumberFormatId = 1;
+				bandCells[3].Format.ForeColor = "9BBB59";
+				bandCells[4].Content = "0.99 - 0.8 x VSC target %";
+				bandCells[4].Format.Borders = new bool[] { false, false, false, false };
+				bandCells[4].Format.ForeColor = "FFFFFF00";
+				bandCells[5].Content = "0.79 - 0.6 x VSC target %";
+				bandCells[5].Format.Borders = new bool[] { false, false, false, false };
+				bandCells[5].Format.ForeColor = "F79646";
+				bandCells[6].Content = "<0.6 x VSC target %";
+				bandCells[6].Format.ForeColor = "FFFF0000";
+				rows.Add(bandRow);
 				rowNumber++;
 				startRow++;
 			}
@@ -160,23 +160,23 @@ namespace SelteVel.Reports
 			CellFormatM sumBorders = new CellFormatM(new bool[] { true, true, true, true }, BorderStyles.Thin, "Arial", 10, true, false, "FF000000",
 				 "FFFFFFFF", VerticalStyles.Center, HorizontalStyles.Center, false, 0.0, 2);
 			sumBorders.NumberFormatId = 0;
-			RowM sum = new RowM(colSpan);
+			RowM totalRow = new RowM(colSpan);
 			for (int c = 0; c < colSpan; c++)
 			{
-				sum.Cells[c].Format = new CellFormatM(sumBorders);
+				totalRow.Cells[c].Format = new CellFormatM(sumBorders);
 			}
-			sum.Cells[1].Content = string.Format("TOTAL", rowNumber);
-			sum.Cells[1].Format.HorizontalAlign = HorizontalStyles.Left;
+			totalRow.Cells[1].Content = string.Format("TOTAL", rowNumber);
+			totalRow.Cells[1].Format.HorizontalAlign = HorizontalStyles.Left;
 			// The sums run from the first property row down to the last one written, and they
 			// exclude the TOTAL row itself.
-			sum.Cells[3].Content = string.Format("=SUM(D{0}:D{1})", startRow, rowNumber - 1);
-			sum.Cells[4].Format.Borders = new bool[] { false, true, false, true };
-			sum.Cells[4].Content = string.Format("=SUM(E{0}:E{1})", startRow, rowNumber - 1);
-			sum.Cells[5].Format.Borders = new bool[] { false, true, false, true };
-			sum.Cells[5].Content = string.Format("=SUM(F{0}:F{1})", startRow, rowNumber - 1);
-			sum.Cells[6].Format.Borders = new bool[] { false, true, true, true };
-			sum.Cells[6].Content = string.Format("=SUM(G{0}:G{1})", startRow, rowNumber - 1);
-			rows.Add(sum);
+			totalRow.Cells[3].Content = string.Format("=SUM(D{0}:D{1})", startRow, rowNumber - 1);
+			totalRow.Cells[4].Format.Borders = new bool[] { false, true, false, true };
+			totalRow.Cells[4].Content = string.Format("=SUM(E{0}:E{1})", startRow, rowNumber - 1);
+			totalRow.Cells[5].Format.Borders = new bool[] { false, true, false, true };
+			totalRow.Cells[5].Content = string.Format("=SUM(F{0}:F{1})", startRow, rowNumber - 1);
+			totalRow.Cells[6].Format.Borders = new bool[] { false, true, true, true };
+			totalRow.Cells[6].Content = string.Format("=SUM(G{0}:G{1})", startRow, rowNumber - 1);
+			rows.Add(totalRow);
 			rowNumber++;
 			excelGenerator.VerticalAlign = VerticalStyles.Center;
 			excelGenerator.HorizontalAlign = HorizontalStyles.Center;
