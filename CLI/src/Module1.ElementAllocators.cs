@@ -1352,18 +1352,16 @@ internal partial class Module1
     /// produce an instance. Photorealistic and any unlisted value both return null, so callers must
     /// handle a null operator.
     /// </summary>
-    internal static DrasaVan.DataAccessLayer.Framework.TonemapOperators hxc(BridaNex.Helper.TonemapperOperator type)
+    internal static DrasaVan.DataAccessLayer.Framework.TonemapOperators CreateTonemapOperator(BridaNex.Helper.TonemapperOperator type)
     {
         DrasaVan.DataAccessLayer.Framework.TonemapOperators ret;
         if (type == BridaNex.Helper.TonemapperOperator.Ward)
         {
-            DrasaVan.DataAccessLayer.Framework.TonemapWard ward = new DrasaVan.DataAccessLayer.Framework.TonemapWard();
-            ret = ward;
+            ret = new DrasaVan.DataAccessLayer.Framework.TonemapWard();
         }
         else if (type == BridaNex.Helper.TonemapperOperator.Reinhard)
         {
-            DrasaVan.DataAccessLayer.Framework.TonemapReinhard reinhard = new DrasaVan.DataAccessLayer.Framework.TonemapReinhard();
-            ret = reinhard;
+            ret = new DrasaVan.DataAccessLayer.Framework.TonemapReinhard();
         }
         else if (type == BridaNex.Helper.TonemapperOperator.Photorealistic)
         {

@@ -27,7 +27,7 @@ internal partial class Module1
     /// Written by SetApplicationShown.
     /// </summary>
     [FixedAddressValueType]
-    internal static global::System.Boolean fei;
+    internal static global::System.Boolean ApplicationShown;
 
     // Native functions (std:: container internals) that the decompiled Module1 methods call; the
     // files lack their declarations. Like the other native entry points they live in the native

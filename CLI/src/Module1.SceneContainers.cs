@@ -33,7 +33,7 @@ internal partial class Module1
         return _Where;
     }
 
-    internal static unsafe void @delete(void* A_0, void* A_1)
+    internal static unsafe void @delete(void* block, void* place)
     {
     }
 
@@ -60,8 +60,7 @@ internal partial class Module1
 
     internal static unsafe void CopyByte(sbyte* _Left, sbyte* _Right)
     {
-        sbyte num = *_Right;
-        *_Left = num;
+        *_Left = *_Right;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -82,11 +81,11 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void MoveContainerBase(_Container_base0* a, _Container_base0* A_0)
+    internal static unsafe void MoveContainerBase(_Container_base0* a, _Container_base0* source)
     {
     }
 
-    internal static unsafe void ResetIteratorBase(_Iterator_base0* a, void* A_0)
+    internal static unsafe void ResetIteratorBase(_Iterator_base0* a, void* parent)
     {
     }
 
@@ -100,7 +99,7 @@ internal partial class Module1
     /// container, not a copy.
     /// </summary>
     [SpecialName]
-    internal static unsafe _Container_base12* AssignEmptyContainer(_Container_base12* a, _Container_base12* A_0)
+    internal static unsafe _Container_base12* AssignEmptyContainer(_Container_base12* a, _Container_base12* source)
     {
         *(long*)a = 0L;
         return a;
@@ -119,7 +118,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe EmptyAllocator* AssignDl(EmptyAllocator* a, EmptyAllocator* A_0)
+    internal static unsafe EmptyAllocator* AssignDl(EmptyAllocator* a, EmptyAllocator* source)
     {
         return a;
     }
@@ -151,7 +150,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe EmptyDeleter* AssignDw(EmptyDeleter* a, EmptyDeleter* A_0)
+    internal static unsafe EmptyDeleter* AssignDw(EmptyDeleter* a, EmptyDeleter* source)
     {
         return a;
     }
@@ -166,17 +165,16 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int max1i(int* a, int* b)
     {
-        int num = *a;
-        int num2 = *b;
+        int left = *a;
+        int right = *b;
         int result;
-        if (num >= num2)
+        if (left >= right)
         {
-            num2 = num;
-            result = num2;
+            result = left;
         }
         else
         {
-            result = num2;
+            result = right;
         }
 
         return result;
@@ -187,17 +185,16 @@ internal partial class Module1
     /// </summary>
     internal static unsafe int min1i(int* a, int* b)
     {
-        int num = *a;
-        int num2 = *b;
+        int left = *a;
+        int right = *b;
         int result;
-        if (num <= num2)
+        if (left <= right)
         {
-            num2 = num;
-            result = num2;
+            result = left;
         }
         else
         {
-            result = num2;
+            result = right;
         }
 
         return result;
@@ -219,17 +216,17 @@ internal partial class Module1
         return 0;
     }
 
-    internal static unsafe BVHNode* GetLeafBvhNode(LeafNode* a, int A_0)
+    internal static unsafe BVHNode* GetLeafBvhNode(LeafNode* a, int index)
     {
         return null;
     }
 
     /// <summary>
-    /// Writes the static field fei, so the setting is shared across instances, and a is not read.
+    /// Writes the static field ApplicationShown, so the setting is shared across instances, and a is not read.
     /// </summary>
     internal static unsafe void SetApplicationShown(Application* a, [MarshalAs(UnmanagedType.U1)] bool show)
     {
-        fei = show;
+        ApplicationShown = show;
     }
 
     /// <summary>
@@ -253,14 +250,14 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Always disposes the loader, but frees its storage only when bit 0 of A_0 is set, passing 408
+    /// Always disposes the loader, but frees its storage only when bit 0 of flags is set, passing 408
     /// as the block size. The pointer is returned either way, so once bit 0 was set the caller must
     /// not dereference it.
     /// </summary>
-    internal static unsafe void* DeleteSceneLoader(SceneLoader* a, uint A_0)
+    internal static unsafe void* DeleteSceneLoader(SceneLoader* a, uint flags)
     {
         DisposeSceneLoader(a);
-        if ((A_0 & 1u) != 0)
+        if ((flags & 1u) != 0)
         {
             @delete((void*)a, 408uL);
         }
@@ -417,10 +414,10 @@ internal partial class Module1
         return a;
     }
 
-    internal static unsafe void* DeleteModelDetails(ModelDetails* a, uint A_0)
+    internal static unsafe void* DeleteModelDetails(ModelDetails* a, uint flags)
     {
         fjh(a);
-        if ((A_0 & 1u) != 0)
+        if ((flags & 1u) != 0)
         {
             @delete((void*)a, 512uL);
         }
@@ -480,11 +477,11 @@ internal partial class Module1
         return (SunDotAllocator*)a;
     }
 
-    internal static unsafe void AssignSunDotRange(SunDotVector* a, SunDot* A_0, SunDot* A_1)
+    internal static unsafe void AssignSunDotRange(SunDotVector* a, SunDot* first, SunDot* last)
     {
     }
 
-    internal static unsafe void InitVertexPointRange(VertexPointVector* a, VertexPoint* A_0, VertexPoint* A_1)
+    internal static unsafe void InitVertexPointRange(VertexPointVector* a, VertexPoint* first, VertexPoint* last)
     {
     }
 
@@ -493,11 +490,11 @@ internal partial class Module1
         fod(a);
     }
 
-    internal static unsafe void AssignWindowRange(WindowAllocatorBp* a, Window* A_0, Window* A_1)
+    internal static unsafe void AssignWindowRange(WindowAllocatorBp* a, Window* first, Window* last)
     {
     }
 
-    internal static unsafe TreeComparer* CopyHfWithNil(TreeComparer* a, TreeComparer* b, NilTag A_0)
+    internal static unsafe TreeComparer* CopyHfWithNil(TreeComparer* a, TreeComparer* b, NilTag nil)
     {
         return b;
     }
@@ -526,7 +523,7 @@ internal partial class Module1
         return b;
     }
 
-    internal static unsafe Float3Allocator* ForwardHiReference(Float3Allocator* a, Float3Allocator* b, NilTag A_0)
+    internal static unsafe Float3Allocator* ForwardHiReference(Float3Allocator* a, Float3Allocator* b, NilTag nil)
     {
         return b;
     }
@@ -552,7 +549,7 @@ internal partial class Module1
         return b;
     }
 
-    internal static unsafe DmAllocator* ForwardHtReference(DmAllocator* a, DmAllocator* b, NilTag A_0)
+    internal static unsafe DmAllocator* ForwardHtReference(DmAllocator* a, DmAllocator* b, NilTag nil)
     {
         return b;
     }
@@ -577,7 +574,7 @@ internal partial class Module1
         return (DmAllocator*)a;
     }
 
-    internal static unsafe void AssignDmRangeInBl(DmPtrAllocator* a, DmPtr* A_0, DmPtr* A_1)
+    internal static unsafe void AssignDmRangeInBl(DmPtrAllocator* a, DmPtr* first, DmPtr* last)
     {
     }
 
@@ -678,7 +675,7 @@ internal partial class Module1
         return *(sbyte**)a;
     }
 
-    internal static unsafe ByteAllocatorII* ForwardIiReference(ByteAllocatorII* a, ByteAllocatorII* b, NilTag A_0)
+    internal static unsafe ByteAllocatorII* ForwardIiReference(ByteAllocatorII* a, ByteAllocatorII* b, NilTag nil)
     {
         return b;
     }
@@ -1067,7 +1064,7 @@ internal partial class Module1
         return (ByteAllocatorII*)a;
     }
 
-    internal static unsafe void AssignBb(DiffBb* a, DiffBb* A_0)
+    internal static unsafe void AssignBb(DiffBb* a, DiffBb* source)
     {
     }
 
@@ -1109,7 +1106,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe ByteAllocatorFx* AssignFxFromSource(ByteAllocatorFx* a, ByteAllocatorFx* A_0)
+    internal static unsafe ByteAllocatorFx* AssignFxFromSource(ByteAllocatorFx* a, ByteAllocatorFx* source)
     {
         return a;
     }
@@ -1132,7 +1129,7 @@ internal partial class Module1
     /// <summary>
     /// Must stay equal to GetVertexPointMaxSize, since both limit the same 40-byte elements.
     /// </summary>
-    internal static unsafe ulong GetGvMaxSize(VertexAllocator* a, NilTag A_0)
+    internal static unsafe ulong GetGvMaxSize(VertexAllocator* a, NilTag nil)
     {
         return 461168601842738790uL;
     }
@@ -1172,7 +1169,7 @@ internal partial class Module1
     /// <summary>
     /// Must stay equal to GetWindowMaxSize for the 112-byte Window.
     /// </summary>
-    internal static unsafe ulong GetGyMaxSize(WindowListAllocator* a, NilTag A_0)
+    internal static unsafe ulong GetGyMaxSize(WindowListAllocator* a, NilTag nil)
     {
         return 164703072086692425uL;
     }
@@ -1205,7 +1202,7 @@ internal partial class Module1
     /// <summary>
     /// Must stay equal to GetBiMaxSize for the 16-byte SunDot.
     /// </summary>
-    internal static unsafe ulong GetHbMaxSize(SunDotAllocator* a, NilTag A_0)
+    internal static unsafe ulong GetHbMaxSize(SunDotAllocator* a, NilTag nil)
     {
         return 1152921504606846975uL;
     }
@@ -1256,7 +1253,7 @@ internal partial class Module1
     /// <summary>
     /// Same 12-byte limit as GetEtMaxSize.
     /// </summary>
-    internal static unsafe ulong GetHfMaxSize(TreeComparer* a, NilTag A_0)
+    internal static unsafe ulong GetHfMaxSize(TreeComparer* a, NilTag nil)
     {
         return 1537228672809129301uL;
     }
@@ -1272,7 +1269,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe Allocator12* AssignJbFromSource(Allocator12* a, Allocator12* A_0)
+    internal static unsafe Allocator12* AssignJbFromSource(Allocator12* a, Allocator12* source)
     {
         return a;
     }
@@ -1290,7 +1287,7 @@ internal partial class Module1
     /// <summary>
     /// Same 12-byte limit as GetEuMaxSize.
     /// </summary>
-    internal static unsafe ulong GetHiMaxSize(Float3Allocator* a, NilTag A_0)
+    internal static unsafe ulong GetHiMaxSize(Float3Allocator* a, NilTag nil)
     {
         return 1537228672809129301uL;
     }
@@ -1306,7 +1303,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe NodeAllocator12* AssignJfFromSource(NodeAllocator12* a, NodeAllocator12* A_0)
+    internal static unsafe NodeAllocator12* AssignJfFromSource(NodeAllocator12* a, NodeAllocator12* source)
     {
         return a;
     }
@@ -1324,7 +1321,7 @@ internal partial class Module1
     /// <summary>
     /// Same 32-byte limit as GetBlMaxSize.
     /// </summary>
-    internal static unsafe ulong GetHtMaxSize(DmAllocator* a, NilTag A_0)
+    internal static unsafe ulong GetHtMaxSize(DmAllocator* a, NilTag nil)
     {
         return 576460752303423487uL;
     }
@@ -1340,7 +1337,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe Allocator32* AssignJrFromSource(Allocator32* a, Allocator32* A_0)
+    internal static unsafe Allocator32* AssignJrFromSource(Allocator32* a, Allocator32* source)
     {
         return a;
     }
@@ -1394,7 +1391,7 @@ internal partial class Module1
         return (MaterialValue*)a;
     }
 
-    internal static unsafe ulong GetIeMaxSize(MaterialAllocator* a, NilTag A_0)
+    internal static unsafe ulong GetIeMaxSize(MaterialAllocator* a, NilTag nil)
     {
         // Same 64-byte limit as GetFiMaxSize.
         return 288230376151711743uL;
@@ -1416,7 +1413,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe PlainAllocator* AssignKj(PlainAllocator* a, PlainAllocator* A_0)
+    internal static unsafe PlainAllocator* AssignKj(PlainAllocator* a, PlainAllocator* source)
     {
         return a;
     }
