@@ -328,7 +328,7 @@ internal partial class Module1
             // failed construction leaves no half-built object behind.
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -358,7 +358,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -400,7 +400,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -633,7 +633,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -658,7 +658,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -689,7 +689,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -1032,7 +1032,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -1057,7 +1057,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -1172,7 +1172,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -1202,7 +1202,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -1267,7 +1267,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -1292,7 +1292,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)checkForDelete, (void*)_Ptr);
+                delete(checkForDelete, _Ptr);
             }
         }
         return;
@@ -1500,7 +1500,7 @@ internal partial class Module1
     {
         // Frees with the same 16-byte element size and count used to allocate. A mismatched count
         // or size here corrupts the release.
-        ffi((void*)_Ptr, _Count, 16UL);
+        ffi(_Ptr, _Count, 16UL);
         return;
     }
 
@@ -1557,7 +1557,7 @@ internal partial class Module1
     internal static unsafe void hyy(LightIteratorBase* self, LightDefinition* _Ptr, ulong _Count)
     {
         // Release must pass the same count and 80-byte stride that hyz used to allocate.
-        ffi((void*)_Ptr, _Count, 80UL);
+        ffi(_Ptr, _Count, 80UL);
         return;
     }
 
@@ -1666,7 +1666,7 @@ internal partial class Module1
     internal static unsafe void hzv(ByteAllocator2* self, Vec4f* _Ptr, ulong _Count)
     {
         // Pairs with hzu. Count and size must match the allocation.
-        ffi((void*)_Ptr, _Count, 16UL);
+        ffi(_Ptr, _Count, 16UL);
         return;
     }
 
@@ -1685,7 +1685,7 @@ internal partial class Module1
     internal static unsafe void hzz(ElementAllocator* self, LightDefinition* _Ptr, ulong _Count)
     {
         // Pairs with hzy. Count and size must match the allocation.
-        ffi((void*)_Ptr, _Count, 80UL);
+        ffi(_Ptr, _Count, 80UL);
         return;
     }
 

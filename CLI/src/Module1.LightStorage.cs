@@ -710,7 +710,7 @@ internal unsafe partial class Module1
     {
         // The _Count given here must be the count the block was allocated with, not the number of
         // slots currently in use.
-        DeallocateBytes((void*)_Ptr, _Count, 24ul);
+        DeallocateBytes(_Ptr, _Count, 24ul);
     }
 
     internal static std.LightNodePtr** Vec4fBucketHeadAlt(std.Vec4fBucketStorage* self)
@@ -741,7 +741,7 @@ internal unsafe partial class Module1
 
     internal static void FreeLightBuckets(std.LightBucketList* self, std.ArgRef* _Ptr, ulong _Count)
     {
-        DeallocateBytes((void*)_Ptr, _Count, 64ul);
+        DeallocateBytes(_Ptr, _Count, 64ul);
     }
 
     internal static std.ArgRef** LightBucketHeadAlt(std.LightBucketStorage* self)
@@ -782,7 +782,7 @@ internal unsafe partial class Module1
 
     internal static void FreeNodeBuckets(std.NodeBucketAllocator* self, std.NodeIteratorStorage* _Ptr, ulong _Count)
     {
-        DeallocateBytes((void*)_Ptr, _Count, 8ul);
+        DeallocateBytes(_Ptr, _Count, 8ul);
     }
 
     internal static std.NodeIteratorStorage** NodeBucketHead(std.NodeBucketStorage* self)
@@ -831,7 +831,7 @@ internal unsafe partial class Module1
 
     internal static void FreeTreeNodeHandle(std.TreeNodeStorage* self, std.TreeNode* _Pnode)
     {
-        DeallocateBytes((void*)_Pnode, 1ul, 32ul);
+        DeallocateBytes(_Pnode, 1ul, 32ul);
     }
 
     internal static float* HashTableFloatPtr(std.HashTable* self)
@@ -878,7 +878,7 @@ internal unsafe partial class Module1
 
     internal static void FreeLightNodeBuckets(std.LightNodeAllocator* self, std.LightNodePtr* _Ptr, ulong _Count)
     {
-        DeallocateBytes((void*)_Ptr, _Count, 24ul);
+        DeallocateBytes(_Ptr, _Count, 24ul);
     }
 
     internal static std.LightBucketIterator* LightBucketAllocatorHandle(std.LightBucketAllocator* self)
@@ -910,7 +910,7 @@ internal unsafe partial class Module1
 
     internal static void FreeLightBucketNodes(std.LightBucketAllocatorRef* self, std.ArgRef* _Ptr, ulong _Count)
     {
-        DeallocateBytes((void*)_Ptr, _Count, 64ul);
+        DeallocateBytes(_Ptr, _Count, 64ul);
     }
 
     internal static bool FloatKeysEqual(std.FloatKeyComparer* self, float3* _Left, float3* _Right)
@@ -958,7 +958,7 @@ internal unsafe partial class Module1
 
     internal static void FreeNodeAllocation(std.NodeAllocatorRef* self, std.NodeIteratorStorage* _Ptr, ulong _Count)
     {
-        DeallocateBytes((void*)_Ptr, _Count, 8ul);
+        DeallocateBytes(_Ptr, _Count, 8ul);
     }
 
     internal static std.TreeNodeList* Vec4fBucketAllocatorCastAlt(std.Vec4fBucketAllocator* self)
@@ -974,7 +974,7 @@ internal unsafe partial class Module1
 
     internal static void FreeTreeNodeBuckets(std.NodeBucketListRef* self, std.TreeNode* _Ptr, ulong _Count)
     {
-        DeallocateBytes((void*)_Ptr, _Count, 32ul);
+        DeallocateBytes(_Ptr, _Count, 32ul);
     }
 
     internal static std.NodeBucketListRef* TreeNodeBucketListCast(std.TreeNodeStorage* self)
@@ -984,7 +984,7 @@ internal unsafe partial class Module1
 
     internal static void FreeTreeAllocation(std.TreeAllocator* self, std.TreeNode* _Pnode)
     {
-        DeallocateBytes((void*)_Pnode, 1ul, 32ul);
+        DeallocateBytes(_Pnode, 1ul, 32ul);
     }
 
     internal static std.NodeIteratorStorage* CopyNodeIteratorLink(std.NodeLink* self, std.NodeIteratorStorage* result)
@@ -1092,7 +1092,7 @@ internal unsafe partial class Module1
 
     internal static void FreeBucketNodes(std.BucketStorage* self, std.NodeIteratorStorage* _Ptr, ulong _Count)
     {
-        DeallocateBytes((void*)_Ptr, _Count, 8ul);
+        DeallocateBytes(_Ptr, _Count, 8ul);
     }
 
     internal static std.NodeBucketListRef* Vec4fBucketAllocatorCastTwo(std.Vec4fBucketAllocator* self)
@@ -1108,7 +1108,7 @@ internal unsafe partial class Module1
 
     internal static void FreeBucketTreeNodes(std.BucketAllocatorRef* self, std.TreeNode* _Ptr, ulong _Count)
     {
-        DeallocateBytes((void*)_Ptr, _Count, 32ul);
+        DeallocateBytes(_Ptr, _Count, 32ul);
     }
 
     internal static std.HashKeyPolicy* HashBucketKeyPolicy(std.HashBucket* self)

@@ -11,7 +11,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe void DestroyExceptionPtr(exception_ptr* a)
     {
-        __ExceptionPtrDestroy((void*)a);
+        __ExceptionPtrDestroy(a);
     }
 
     /// <summary>
@@ -20,7 +20,7 @@ internal partial class Module1
     [SpecialName]
     internal static unsafe exception_ptr* AssignExceptionPtr(exception_ptr* a, exception_ptr* _Rhs)
     {
-        __ExceptionPtrCopy((void*)a, (void*)_Rhs);
+        __ExceptionPtrCopy(a, _Rhs);
         return a;
     }
 
@@ -52,7 +52,7 @@ internal partial class Module1
         }
         else
         {
-            result = (sbyte*)memmove((void*)_First1, (void*)_First2, _Count);
+            result = (sbyte*)memmove(_First1, _First2, _Count);
         }
 
         return result;
@@ -259,10 +259,10 @@ internal partial class Module1
         DisposeSceneLoader(a);
         if ((flags & 1u) != 0)
         {
-            @delete((void*)a, 408uL);
+            @delete(a, 408uL);
         }
 
-        return (void*)a;
+        return a;
     }
 
     /// <summary>
@@ -330,7 +330,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Scene.Triangle* GetTriangleAt(TriangleBuffer* a, int idx)
     {
-        return (Scene.Triangle*)(*(byte**)a + (long)idx * 12L);
+        return (Scene.Triangle*)(*(byte**)a + idx * 12L);
     }
 
     /// <summary>
@@ -339,7 +339,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Vec3f* GetVec3fAt(Vec3fBuffer* a, int idx)
     {
-        return (Vec3f*)(*(byte**)a + (long)idx * 12L);
+        return (Vec3f*)(*(byte**)a + idx * 12L);
     }
 
     internal static unsafe void FreeMemoryBlock(MemoryBlock* a)
@@ -419,10 +419,10 @@ internal partial class Module1
         fjh(a);
         if ((flags & 1u) != 0)
         {
-            @delete((void*)a, 512uL);
+            @delete(a, 512uL);
         }
 
-        return (void*)a;
+        return a;
     }
 
     internal static unsafe void ResetGj(StringPair* a)
@@ -929,7 +929,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Scene.Triangle* GetTriangleAtAlt(TriangleBuffer* a, int idx)
     {
-        return (Scene.Triangle*)(*(byte**)a + (long)idx * 12L);
+        return (Scene.Triangle*)(*(byte**)a + idx * 12L);
     }
 
     /// <summary>
@@ -937,7 +937,7 @@ internal partial class Module1
     /// </summary>
     internal static unsafe Vec3f* GetVec3fAtAlt(Vec3fBuffer* a, int idx)
     {
-        return (Vec3f*)(*(byte**)a + (long)idx * 12L);
+        return (Vec3f*)(*(byte**)a + idx * 12L);
     }
 
     internal static unsafe DmAllocator* ConvertJpToHt(DmAllocProxy* a)
