@@ -51,7 +51,7 @@ namespace DravoVan
 			// Moves the ray origin to the ground in planet-centred coordinates; this changes
 			// r.Start, which the caller shares if LightRay is a reference type.
 			r.Start.Z += earthRadius;
-			var atmosphereIst = ((LEntity)earth).Intersect(r);
+			var atmosphereIst = earth.Intersect(r);
 			if (ISect.IsNull(atmosphereIst))
 			{
 				return LightVector.Zero;
@@ -84,7 +84,7 @@ namespace DravoVan
 				sumOpticalM += opticalM;
 
 				var lightRay = new LightRay(samplePosition, sunDirection);
-				var atmosphereInfo = ((LEntity)earth).Intersect(lightRay);
+				var atmosphereInfo = earth.Intersect(lightRay);
 				var sLength = atmosphereInfo.Dist / numSamplesLight;
 				var tCurrentSun = 0.0;
 				var totalRL = 0.0;

@@ -83,11 +83,11 @@ namespace DravoVan
 				? 6 : (144.5 - patchNo > 0.0)
 				? 7 : 8;
 
-			int[] prickPrRIng = { 8, 30, 30, 24, 24, 18, 12, 6, 1 };
-			int prickPrRing = prickPrRIng[(int)rows];
+			int[] pricksPerRing = { 8, 30, 30, 24, 24, 18, 12, 6, 1 };
+			int prickPrRing = pricksPerRing[rows];
 			int[] ring        = { 8, 0, 30, 60, 84, 108, 126, 138, 144 };
 			// The ring entry at index 0 is not a row offset; rows always starts at 1.
-			int fPatchNo    = (int)(patchNo - ring[(int)rows]);
+			int fPatchNo    = patchNo - ring[rows];
 			var stepInAzi   = (2.0 * Math.PI) / prickPrRing;
 			var stepInAlti  = 12.0 * Helper.ToRadian(1.0);
 			var i           = (fPatchNo - 0.5 - u2) * stepInAzi;

@@ -48,7 +48,7 @@ namespace DravoVan.Integrator
 
                 // In right-to-light mode a pixel on entity type -3 or -8 is never counted as
                 // shadowed, so its result stays zero for every time.
-                if (this.ImageMode.HasFlag((BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.RightToLight) && (sect.Thing.EntityType == -3 || sect.Thing.EntityType == -8))
+                if (this.ImageMode.HasFlag(BridaNex.Helper.ImageMode.RightToLight) && (sect.Thing.EntityType == -3 || sect.Thing.EntityType == -8))
                     continue;
 
                 // CreateSun returns null below the horizon. Such times are skipped above and add
@@ -86,7 +86,7 @@ namespace DravoVan.Integrator
             if (sect.Ray.Dir.Dot(normalFacingRay) > 0)
                 normalFacingRay *= -1;
 
-            bool HasRight = this.ImageMode.HasFlag((BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.RightToLight);
+            bool HasRight = this.ImageMode.HasFlag(BridaNex.Helper.ImageMode.RightToLight);
 
             double lightPdf;
             // Only the first sample is used here, so nSamples affects only the final division.

@@ -85,7 +85,7 @@ namespace DravoVan.Integrator
                 // Glare from the direct sun is recorded only for camera rays that miss all
                 // geometry. This needs exact Glare mode, not just a flag, and a glareCalculation
                 // that is not null.
-                if (this.ImageMode == (BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.Glare && this.glareCalculation.RenderGlareFromDirectSun && !ray.Dir.IsZero())
+                if (this.ImageMode == BridaNex.Helper.ImageMode.Glare && this.glareCalculation.RenderGlareFromDirectSun && !ray.Dir.IsZero())
                     this.glareCalculation.GetGlareDetail(this.Scene, ray.Dir, new DrasaVan.DataAccessLayer.Framework.ISect(null, ray, double.PositiveInfinity), this.Scene.Camera.Forward, pxlX, pxlY, DrasaVan.DataAccessLayer.Framework.LightVector.One);
 
                 // Sky Luminance
@@ -133,7 +133,7 @@ namespace DravoVan.Integrator
             // Starts false, so a hit seen directly from the camera does not add its emission
             // twice; Render already adds it.
             bool lastSpecular = false;
-            BridaNex.Helper.BSDFTypes flags = (BridaNex.Helper.BSDFTypes)BridaNex.Helper.BSDFTypes.Diffuse;
+            BridaNex.Helper.BSDFTypes flags = BridaNex.Helper.BSDFTypes.Diffuse;
 
             /// sect == intersection
             /// Making a copy of an intersection
@@ -153,7 +153,7 @@ namespace DravoVan.Integrator
                 {
                     // CombineShadow sums every sun in the time range. Otherwise a sun is used only
                     // when the scene has one.
-                    if (this.ImageMode.HasFlag((BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.CombineShadow))
+                    if (this.ImageMode.HasFlag(BridaNex.Helper.ImageMode.CombineShadow))
                         // Set of serial solar cycle
                         currentLuminance += this.DirectRadianceAllSuns(sect, randu, 1) * currentFactor;
                     else if (this.Scene.Sun != null)
@@ -163,7 +163,7 @@ namespace DravoVan.Integrator
 
                 // Simple shading on a diffuse reflector ends the path at once, with no sampled
                 // bounces.
-                if (this.ShadingMode == (BridaNex.Helper.ShadingMode)BridaNex.Helper.ShadingMode.Simple && sect.Material.BSDFType == (BridaNex.Helper.BSDFTypes.Reflection | BridaNex.Helper.BSDFTypes.Diffuse))
+                if (this.ShadingMode == BridaNex.Helper.ShadingMode.Simple && sect.Material.BSDFType == (BridaNex.Helper.BSDFTypes.Reflection | BridaNex.Helper.BSDFTypes.Diffuse))
                 {
                     currentLuminance += GetSimpleShading(sect) * currentFactor;
                     return currentLuminance;
@@ -175,7 +175,7 @@ namespace DravoVan.Integrator
 
                 // Glare mode follows the mirror direction on specular glazing, so the reflected
                 // sky or sun lands on the camera pixel.
-                if (this.ImageMode == (BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.Glare && sect.Material.CanCauseGlare())
+                if (this.ImageMode == BridaNex.Helper.ImageMode.Glare && sect.Material.CanCauseGlare())
                 {
                     // For making sure to have a light color of glazing as reflected color.
                     if ((sect.Material.BSDFType & BridaNex.Helper.BSDFTypes.Specular) != 0)
@@ -203,7 +203,7 @@ namespace DravoVan.Integrator
                     break;
 
                 // Illumination simulation: diffuse surfaces keep the full factor
-                if (this.ShadingMode == (BridaNex.Helper.ShadingMode)BridaNex.Helper.ShadingMode.IllumSim && sect.Material.BSDFType == (BridaNex.Helper.BSDFTypes.Reflection | BridaNex.Helper.BSDFTypes.Diffuse))
+                if (this.ShadingMode == BridaNex.Helper.ShadingMode.IllumSim && sect.Material.BSDFType == (BridaNex.Helper.BSDFTypes.Reflection | BridaNex.Helper.BSDFTypes.Diffuse))
                     radiance = DrasaVan.DataAccessLayer.Framework.LightVector.One;
 
                 /// New Rho equation part of an incoming ray
@@ -237,14 +237,14 @@ namespace DravoVan.Integrator
                 DrasaVan.DataAccessLayer.Framework.LightRay newRay = new DrasaVan.DataAccessLayer.Framework.LightRay(sect.Position, direction, DrasaVan.DataAccessLayer.Framework.LightRay.Epsilon);
                 // The second Trace argument is true only after a specular bounce outside Glare
                 // mode, so Glare mode keeps that option off on every bounce.
-                sect = this.Scene.Trace(newRay, lastSpecular && !(this.ImageMode == (BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.Glare), true, true, this.RenderBackface, "-1");
+                sect = this.Scene.Trace(newRay, lastSpecular && !(this.ImageMode == BridaNex.Helper.ImageMode.Glare), true, true, this.RenderBackface, "-1");
 
                 /// An empty bounded background ray
                 if (DrasaVan.DataAccessLayer.Framework.ISect.IsNull(sect))
                 {
                     // Glare is recorded only for an upward mirror reflection off the first
                     // surface, and only when no diffuse bounce has happened yet.
-                    if (this.ImageMode == (BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.Glare && bounces == 0 && lastSpecular && newRay.Dir.Z > 0)
+                    if (this.ImageMode == BridaNex.Helper.ImageMode.Glare && bounces == 0 && lastSpecular && newRay.Dir.Z > 0)
                         this.glareCalculation.GetGlareDetail(this.Scene, newRay.Dir, intersect, this.Scene.Camera.Forward, pxlX, pxlY, currentFactor);
 
                     // The sky is looked up along the sampled direction, which is the direction of
@@ -297,8 +297,8 @@ namespace DravoVan.Integrator
             DrasaVan.DataAccessLayer.Framework.LightVector lightDir;
             // Right-to-light lets shadow rays pass through entity types -3 and -8 whatever their
             // material is.
-            bool HasRight = this.ImageMode.HasFlag((BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.RightToLight);
-            bool hasHeat = this.ImageMode.HasFlag((BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.Heatmap);
+            bool HasRight = this.ImageMode.HasFlag(BridaNex.Helper.ImageMode.RightToLight);
+            bool hasHeat = this.ImageMode.HasFlag(BridaNex.Helper.ImageMode.Heatmap);
 
             // Radiance Interface
             for (int i = 0; i < nSamples; i++)
@@ -425,8 +425,8 @@ namespace DravoVan.Integrator
                 normalFacingRay *= -1;
 
             DrasaVan.DataAccessLayer.Framework.LightVector lightDir;
-            bool HasRight = this.ImageMode.HasFlag((BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.RightToLight);
-            bool hasHeat = this.ImageMode.HasFlag((BridaNex.Helper.ImageMode)BridaNex.Helper.ImageMode.Heatmap);
+            bool HasRight = this.ImageMode.HasFlag(BridaNex.Helper.ImageMode.RightToLight);
+            bool hasHeat = this.ImageMode.HasFlag(BridaNex.Helper.ImageMode.Heatmap);
 
             // W counts the samples that reached the point with no blocker in the way. X/Y/Z add up
             // the running luminance.

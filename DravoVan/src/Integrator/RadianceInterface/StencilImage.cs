@@ -60,7 +60,7 @@ namespace DravoVan.Integrator.RadianceInterface
 
                 var rtraceCommand_df = new RtraceCommand(rcalcCommand.Output, pathWithNothingExt + ".hdr",
                ModelInfo.AggregateFilePathRelative, rpictOpt._af, rpictOpt._ad, rpictOpt._ab, rpictOpt._ab,
-               rpictOpt._aa == 0 ? 1d / (double)rpictOpt._ad : -1,
+               rpictOpt._aa == 0 ? 1d / rpictOpt._ad : -1,
                string.Format("dc {0}", pathViewContent), "",
                rpictOpt._as, rpictOpt._aa, rpictOpt._ar,
                ModelInfo.Skytype == Helper.SkyType.Direct ? 0 : -1, ModelInfo.Skytype == Helper.SkyType.Direct ? 0 : -1, -1, -1, -1, -1, -1, -1, -1, true, false);
