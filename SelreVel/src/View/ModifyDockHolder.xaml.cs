@@ -19,7 +19,7 @@ namespace SelreVel.View
         /// </summary>
         public void SetupDockablePane(DockablePaneProviderData data)
         {
-            data.FrameworkElement = this as FrameworkElement;
+            data.FrameworkElement = this;
             data.InitialState = new DockablePaneState
             {
                 DockPosition = DockPosition.Left,

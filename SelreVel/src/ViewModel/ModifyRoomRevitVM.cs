@@ -60,7 +60,7 @@ namespace SelreVel.ViewModel
             {
                 // The status text depends on the source: rooms from linked models need a named
                 // plan view to exist first.
-                if (((ComputableEntity)m).IsFromLinkedModel)
+                if (m.IsFromLinkedModel)
                 {
                     ZENVELOR.CommonForms.View.ModifyDialogBase.StatusMessageChangedEvent?.Invoke(null, "Create a named plan view first");
                 }

@@ -120,7 +120,7 @@ namespace SelreVel.ViewModel
             }
             else
             {
-                if(((ComputableEntity)m).IsFromLinkedModel)
+                if(m.IsFromLinkedModel)
                 {
                     ZENVELOR.CommonForms.View.ModifyDialogBase.StatusMessageChangedEvent?.Invoke(null, "Create a named plan view first");
                 }
