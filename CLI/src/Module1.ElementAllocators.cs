@@ -4,7 +4,7 @@ using std;
 
 internal partial class Module1
 {
-    internal static unsafe PointerAllocatorHz* hln(PointerAllocatorHz* _Arg)
+    internal static unsafe PointerAllocatorHz* ReturnPointerAllocatorHzArg(PointerAllocatorHz* _Arg)
     {
         return _Arg;
     }
@@ -14,37 +14,37 @@ internal partial class Module1
         return _Val;
     }
 
-    internal static unsafe void hlq(byte* _First, byte* _Last, std.jh* _Al)
+    internal static unsafe void DestroyByteRange(byte* _First, byte* _Last, std.jh* _Al)
     {
         return;
     }
 
-    internal static unsafe void hlu(int* _First, int* _Last, NodeAllocator2* _Al)
+    internal static unsafe void DestroyIntRange(int* _First, int* _Last, NodeAllocator2* _Al)
     {
         return;
     }
 
-    internal static unsafe VertexAttributes* hlw(std.bm* self, VertexAttributes* _First, VertexAttributes* _Last, VertexAttributes* _Ptr)
+    internal static unsafe VertexAttributes* UninitVertexAttributesRange(std.bm* self, VertexAttributes* _First, VertexAttributes* _Last, VertexAttributes* _Ptr)
     {
         return hot(_First, _Last, _Ptr, (std.hr*)self);
     }
 
-    internal static unsafe void hlx(VertexAttributes* _First, VertexAttributes* _Last, std.hr* _Al)
+    internal static unsafe void DestroyVertexAttributesRange(VertexAttributes* _First, VertexAttributes* _Last, std.hr* _Al)
     {
         return;
     }
 
-    internal static unsafe PointerAllocator* hly(PointerAllocator* _Arg)
+    internal static unsafe PointerAllocator* ReturnPointerAllocatorArg(PointerAllocator* _Arg)
     {
         return _Arg;
     }
 
-    internal static unsafe PointerAllocatorHz* hma(PointerAllocatorHz* _Arg)
+    internal static unsafe PointerAllocatorHz* ReturnPointerAllocatorHzArgAlt(PointerAllocatorHz* _Arg)
     {
         return _Arg;
     }
 
-    internal static unsafe ListAllocator* hmb(ListAllocator* _Arg)
+    internal static unsafe ListAllocator* ReturnListAllocatorArg(ListAllocator* _Arg)
     {
         return _Arg;
     }
@@ -54,7 +54,7 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal static unsafe MaterialParameter* hme(MaterialAllocatorFi* self, MaterialParameter* _First, MaterialParameter* _Last, MaterialParameter* _Ptr)
+    internal static unsafe MaterialParameter* UninitMaterialParameterRange(MaterialAllocatorFi* self, MaterialParameter* _First, MaterialParameter* _Last, MaterialParameter* _Ptr)
     {
         return hoz(_First, _Last, _Ptr, (MaterialAllocator*)self);
     }
@@ -75,7 +75,7 @@ internal partial class Module1
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool hkd(DmPtr* _Left, DmPtr* _Right)
+    internal static unsafe bool AreDmPtrsEqual(DmPtr* _Left, DmPtr* _Right)
     {
         // Equality holds exactly when hbq reports zero.
         return (hbq(_Left, _Right) == 0) ? true : false;
@@ -105,7 +105,7 @@ internal partial class Module1
     /// Upper bound on element count for this allocator. 2305843009213693951 is 2^61 - 1, the
     /// largest count whose byte size in 8-byte elements still fits a 64-bit size.
     /// </summary>
-    internal static unsafe ulong hmo(int unused, AssignableJj* _Al)
+    internal static unsafe ulong AssignableJjMaxSize(int unused, AssignableJj* _Al)
     {
         return 2305843009213693951;
     }
@@ -126,15 +126,15 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same 2^61 - 1 count limit as hmo, reached through the NilTag overload. The two must stay
+    /// Same 2^61 - 1 count limit as AssignableJjMaxSize, reached through the NilTag overload. The two must stay
     /// equal.
     /// </summary>
-    internal static unsafe ulong hmt(AssignableJj* self, NilTag nil)
+    internal static unsafe ulong AssignableJjMaxSizeAlt(AssignableJj* self, NilTag nil)
     {
         return 2305843009213693951;
     }
 
-    internal static unsafe NodeAllocator2* hmw(NodeAllocator2* self)
+    internal static unsafe NodeAllocator2* NodeAllocator2Copy(NodeAllocator2* self)
     {
         return self;
     }
@@ -166,7 +166,7 @@ internal partial class Module1
     /// <summary>
     /// Same 2^61 - 1 limit, so a count above it would overflow the byte size once multiplied by 8.
     /// </summary>
-    internal static unsafe ulong hnb(MiRef* _Al)
+    internal static unsafe ulong MiRefMaxSize(MiRef* _Al)
     {
         return 2305843009213693951;
     }
@@ -175,13 +175,13 @@ internal partial class Module1
     /// Advances the stored address by _Off ints, so the byte step is _Off * 4. A negative _Off
     /// moves backwards.
     /// </summary>
-    internal static unsafe IntStorage* hnc(IntStorage* self, long _Off)
+    internal static unsafe IntStorage* AdvanceIntStorageBy(IntStorage* self, long _Off)
     {
         (*(long*)self) += _Off * 4L;
         return self;
     }
 
-    internal static unsafe NodeIterator2* hnd(NodeIterator2* self)
+    internal static unsafe NodeIterator2* NodeIterator2Copy(NodeIterator2* self)
     {
         return self;
     }
@@ -206,23 +206,23 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Instance form of hnb. It must return the same limit.
+    /// Instance form of MiRefMaxSize. It must return the same limit.
     /// </summary>
-    internal static unsafe ulong hng(MiRef* self)
+    internal static unsafe ulong MiRefMaxSizeAlt(MiRef* self)
     {
         return 2305843009213693951;
     }
 
     /// <summary>
-    /// Same 4-byte stride advance as hnc. The stored address is treated as a raw 64-bit value.
+    /// Same 4-byte stride advance as AdvanceIntStorageBy. The stored address is treated as a raw 64-bit value.
     /// </summary>
-    internal static unsafe IntIterator* hnh(IntIterator* self, long _Off)
+    internal static unsafe IntIterator* AdvanceIntIteratorBy(IntIterator* self, long _Off)
     {
         (*(long*)self) += _Off * 4L;
         return self;
     }
 
-    internal static unsafe int* hni(int* _Arg)
+    internal static unsafe int* ReturnIntArg(int* _Arg)
     {
         return _Arg;
     }
@@ -230,7 +230,7 @@ internal partial class Module1
     /// <summary>
     /// Stores one byte at _Ptr. A null destination is skipped silently instead of faulting.
     /// </summary>
-    internal static unsafe void hnl(std.ku* _Al, byte* _Ptr, byte* value)
+    internal static unsafe void ConstructByteAt(std.ku* _Al, byte* _Ptr, byte* value)
     {
         if (_Ptr != null)
         {
@@ -239,7 +239,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe int* hnn(int* _Arg)
+    internal static unsafe int* ReturnIntArgAlt(int* _Arg)
     {
         return _Arg;
     }
@@ -247,7 +247,7 @@ internal partial class Module1
     /// <summary>
     /// Null-guarded int store. Construction at a null slot is a no-op.
     /// </summary>
-    internal static unsafe void hno(NodeIterator2* _Al, int* _Ptr, int* value)
+    internal static unsafe void ConstructIntAt(NodeIterator2* _Al, int* _Ptr, int* value)
     {
         if (_Ptr != null)
         {
@@ -256,12 +256,12 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe int* hnp(int* _Arg)
+    internal static unsafe int* ReturnIntArgTwo(int* _Arg)
     {
         return _Arg;
     }
 
-    internal static unsafe void hnq(NodeIterator2* _Al, int* _Ptr, int* value)
+    internal static unsafe void ConstructIntAtAlt(NodeIterator2* _Al, int* _Ptr, int* value)
     {
         if (_Ptr != null)
         {
@@ -270,7 +270,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe uint* hnr(uint* _Arg)
+    internal static unsafe uint* ReturnUIntArg(uint* _Arg)
     {
         return _Arg;
     }
@@ -278,7 +278,7 @@ internal partial class Module1
     /// <summary>
     /// Copies the 32 bits through int casts, which preserves every uint value bit for bit.
     /// </summary>
-    internal static unsafe void hns(std.nn* _Al, uint* _Ptr, uint* value)
+    internal static unsafe void ConstructUIntAt(std.nn* _Al, uint* _Ptr, uint* value)
     {
         if (_Ptr != null)
         {
@@ -287,12 +287,12 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe uint* hnt(uint* _Arg)
+    internal static unsafe uint* ReturnUIntArgAlt(uint* _Arg)
     {
         return _Arg;
     }
 
-    internal static unsafe void hnu(std.nn* _Al, uint* _Ptr, uint* value)
+    internal static unsafe void ConstructUIntAtAlt(std.nn* _Al, uint* _Ptr, uint* value)
     {
         if (_Ptr != null)
         {
@@ -301,7 +301,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe VertexAttributes* hnv(VertexAttributes* _Arg)
+    internal static unsafe VertexAttributes* ReturnVertexAttributesArg(VertexAttributes* _Arg)
     {
         return _Arg;
     }
@@ -310,7 +310,7 @@ internal partial class Module1
     /// Copy-constructs a VertexAttributes at _Ptr from value. When _Ptr is null nothing is built,
     /// but the call still counts as done.
     /// </summary>
-    internal static unsafe void hnw(std.lw* _Al, VertexAttributes* _Ptr, VertexAttributes* value)
+    internal static unsafe void ConstructVertexAttributesAt(std.lw* _Al, VertexAttributes* _Ptr, VertexAttributes* value)
     {
         VertexAttributes* checkForDelete = _Ptr;
         bool constructed = false;
@@ -334,15 +334,15 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe VertexAttributes* hnx(VertexAttributes* _Arg)
+    internal static unsafe VertexAttributes* ReturnVertexAttributesArgAlt(VertexAttributes* _Arg)
     {
         return _Arg;
     }
 
     /// <summary>
-    /// Same guarded construct-or-release pattern as hnw.
+    /// Same guarded construct-or-release pattern as ConstructVertexAttributesAt.
     /// </summary>
-    internal static unsafe void hny(std.lw* _Al, VertexAttributes* _Ptr, VertexAttributes* value)
+    internal static unsafe void ConstructVertexAttributesAtAlt(std.lw* _Al, VertexAttributes* _Ptr, VertexAttributes* value)
     {
         VertexAttributes* checkForDelete = _Ptr;
         bool constructed = false;
@@ -364,7 +364,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe DmPtr* hnz(DmPtr* _Arg)
+    internal static unsafe DmPtr* ReturnDmPtrArg(DmPtr* _Arg)
     {
         return _Arg;
     }
@@ -375,7 +375,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe MaterialParameter* hoc(MaterialParameter* _Arg)
+    internal static unsafe MaterialParameter* ReturnMaterialParameterArg(MaterialParameter* _Arg)
     {
         return _Arg;
     }
@@ -384,7 +384,7 @@ internal partial class Module1
     /// Same guarded construction for MaterialParameter, copying through gmh. A throw from gmh
     /// releases the slot.
     /// </summary>
-    internal static unsafe void hod(ByteAllocator* _Al, MaterialParameter* _Ptr, MaterialParameter* value)
+    internal static unsafe void ConstructMaterialParameterAt(ByteAllocator* _Al, MaterialParameter* _Ptr, MaterialParameter* value)
     {
         MaterialParameter* checkForDelete = _Ptr;
         bool constructed = false;
@@ -406,7 +406,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe MaterialAllocator* hoe(MaterialAllocator* _Arg)
+    internal static unsafe MaterialAllocator* ReturnMaterialAllocatorArg(MaterialAllocator* _Arg)
     {
         return _Arg;
     }
@@ -440,32 +440,32 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe void hom(byte* first, byte* last, std.jh* allocator, AllocatorTag tag)
+    internal static unsafe void DestroyByteRangeTagged(byte* first, byte* last, std.jh* allocator, AllocatorTag tag)
     {
         return;
     }
 
-    internal static unsafe AssignableJj* hon(AssignableJj* _Arg)
+    internal static unsafe AssignableJj* ReturnAssignableJjArg(AssignableJj* _Arg)
     {
         return _Arg;
     }
 
-    internal static unsafe void hor(int* first, int* last, NodeAllocator2* allocator, AllocatorTag tag)
+    internal static unsafe void DestroyIntRangeTagged(int* first, int* last, NodeAllocator2* allocator, AllocatorTag tag)
     {
         return;
     }
 
-    internal static unsafe void hou(VertexAttributes* first, VertexAttributes* last, std.hr* allocator, AllocatorTag tag)
+    internal static unsafe void DestroyVertexAttributesRangeTagged(VertexAttributes* first, VertexAttributes* last, std.hr* allocator, AllocatorTag tag)
     {
         return;
     }
 
-    internal static unsafe PointerAllocator* hov(PointerAllocator* _Arg)
+    internal static unsafe PointerAllocator* ReturnPointerAllocatorArgAlt(PointerAllocator* _Arg)
     {
         return _Arg;
     }
 
-    internal static unsafe ListAllocator* hox(ListAllocator* _Arg)
+    internal static unsafe ListAllocator* ReturnListAllocatorArgAlt(ListAllocator* _Arg)
     {
         return _Arg;
     }
@@ -505,7 +505,7 @@ internal partial class Module1
         return hpn(self, 0, 0);
     }
 
-    internal static unsafe PointerAllocator* hpl(PointerAllocator* self, PointerAllocator* _Right)
+    internal static unsafe PointerAllocator* PointerAllocatorCopy(PointerAllocator* self, PointerAllocator* _Right)
     {
         return self;
     }
@@ -555,7 +555,7 @@ internal partial class Module1
         return _Ptr;
     }
 
-    internal static unsafe void hpz(std.ku* self, byte* _Ptr, byte* value)
+    internal static unsafe void ConstructByteAtAlt(std.ku* self, byte* _Ptr, byte* value)
     {
         if (_Ptr != null)
         {
@@ -578,7 +578,7 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe void hqe(NodeIterator2* self, int* _Ptr, int* value)
+    internal static unsafe void ConstructIntAtTwo(NodeIterator2* self, int* _Ptr, int* value)
     {
         if (_Ptr != null)
         {
@@ -587,7 +587,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe void hqf(NodeIterator2* self, int* _Ptr, int* value)
+    internal static unsafe void ConstructIntAtThree(NodeIterator2* self, int* _Ptr, int* value)
     {
         if (_Ptr != null)
         {
@@ -596,7 +596,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe void hqg(std.nn* self, uint* _Ptr, uint* value)
+    internal static unsafe void ConstructUIntAtTwo(std.nn* self, uint* _Ptr, uint* value)
     {
         if (_Ptr != null)
         {
@@ -605,7 +605,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe void hqh(std.nn* self, uint* _Ptr, uint* value)
+    internal static unsafe void ConstructUIntAtThree(std.nn* self, uint* _Ptr, uint* value)
     {
         if (_Ptr != null)
         {
@@ -615,9 +615,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same guarded VertexAttributes construction as hnw, called through the allocator instance.
+    /// Same guarded VertexAttributes construction as ConstructVertexAttributesAt, called through the allocator instance.
     /// </summary>
-    internal static unsafe void hqi(std.lw* self, VertexAttributes* _Ptr, VertexAttributes* value)
+    internal static unsafe void ConstructVertexAttributesAtTwo(std.lw* self, VertexAttributes* _Ptr, VertexAttributes* value)
     {
         VertexAttributes* checkForDelete = _Ptr;
         bool constructed = false;
@@ -640,9 +640,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Identical to hqi. Both must stay in step with hnw.
+    /// Identical to ConstructVertexAttributesAtTwo. Both must stay in step with ConstructVertexAttributesAt.
     /// </summary>
-    internal static unsafe void hqj(std.lw* self, VertexAttributes* _Ptr, VertexAttributes* value)
+    internal static unsafe void ConstructVertexAttributesAtThree(std.lw* self, VertexAttributes* _Ptr, VertexAttributes* value)
     {
         VertexAttributes* checkForDelete = _Ptr;
         bool constructed = false;
@@ -671,9 +671,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Instance form of hod.
+    /// Instance form of ConstructMaterialParameterAt.
     /// </summary>
-    internal static unsafe void hqo(ByteAllocator* self, MaterialParameter* _Ptr, MaterialParameter* value)
+    internal static unsafe void ConstructMaterialParameterAtAlt(ByteAllocator* self, MaterialParameter* _Ptr, MaterialParameter* value)
     {
         MaterialParameter* checkForDelete = _Ptr;
         bool constructed = false;
@@ -695,7 +695,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe byte* hqp(byte* _Src)
+    internal static unsafe byte* ReturnByteSource(byte* _Src)
     {
         return _Src;
     }
@@ -714,7 +714,7 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe int* hqu(int* _Src)
+    internal static unsafe int* ReturnIntSource(int* _Src)
     {
         return _Src;
     }
@@ -725,7 +725,7 @@ internal partial class Module1
         return _Dest;
     }
 
-    internal static unsafe VertexAttributes* hqy(VertexAttributes* _Src)
+    internal static unsafe VertexAttributes* ReturnVertexAttributesSource(VertexAttributes* _Src)
     {
         return _Src;
     }
@@ -761,7 +761,7 @@ internal partial class Module1
         return _Dest;
     }
 
-    internal static unsafe AllocatorKb* hrl(AllocatorKb* self, PointerAllocator* _Right)
+    internal static unsafe AllocatorKb* AssignAllocatorKbFromPointerAllocator(AllocatorKb* self, PointerAllocator* _Right)
     {
         return self;
     }
@@ -778,13 +778,13 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe ListAllocator* hrs(ListAllocator* self, ListAllocator* _Right)
+    internal static unsafe ListAllocator* ListAllocatorCopy(ListAllocator* self, ListAllocator* _Right)
     {
         return self;
     }
 
     [SpecialName]
-    internal static unsafe NodeAllocatorMr* hrv(NodeAllocatorMr* self, NodeAllocatorMr* other)
+    internal static unsafe NodeAllocatorMr* NodeAllocatorMrCopy(NodeAllocatorMr* self, NodeAllocatorMr* other)
     {
         return self;
     }
@@ -826,7 +826,7 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal static unsafe NodeIteratorCn* hsm(NodeIteratorCn* _Arg)
+    internal static unsafe NodeIteratorCn* ReturnNodeIteratorCnArg(NodeIteratorCn* _Arg)
     {
         return _Arg;
     }
@@ -895,7 +895,7 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe long htl(IntStorage* self, IntIterator* _Right)
+    internal static unsafe long IntStorageDistance(IntStorage* self, IntIterator* _Right)
     {
         // Converts a byte distance between two int iterators into an element count by dividing by
         // 4, the int size. For example, addresses 0x1010 and 0x1000 give 16 >> 2 = 4 elements.
@@ -930,9 +930,9 @@ internal partial class Module1
         return *((float*)self);
     }
 
-    internal static unsafe long htv(IntIterator* self, IntIterator* _Right)
+    internal static unsafe long IntIteratorDistance(IntIterator* self, IntIterator* _Right)
     {
-        // Same element-count difference as htl, for two IntIterator values. The shift assumes
+        // Same element-count difference as IntStorageDistance, for two IntIterator values. The shift assumes
         // 4-byte ints and both pointers inside one buffer.
         return ((*(long*)self) - (*(long*)_Right)) >> 2;
     }
@@ -971,12 +971,12 @@ internal partial class Module1
         return (float*)self;
     }
 
-    internal static unsafe VertexAttributes* hud(VertexAttributes* _Arg)
+    internal static unsafe VertexAttributes* ReturnVertexAttributesArgTwo(VertexAttributes* _Arg)
     {
         return _Arg;
     }
 
-    internal static unsafe MaterialParameter* hue(MaterialParameter* _Arg)
+    internal static unsafe MaterialParameter* ReturnMaterialParameterArgAlt(MaterialParameter* _Arg)
     {
         return _Arg;
     }
@@ -1016,7 +1016,7 @@ internal partial class Module1
     /// <summary>
     /// Constructs through kls instead of ghr. The cleanup rule on failure is the same.
     /// </summary>
-    internal static unsafe void huy(std.hr* self, VertexAttributes* _Ptr, VertexAttributes* value)
+    internal static unsafe void ConstructVertexAttributesAtFour(std.hr* self, VertexAttributes* _Ptr, VertexAttributes* value)
     {
         VertexAttributes* checkForDelete = _Ptr;
         bool constructed = false;
@@ -1041,7 +1041,7 @@ internal partial class Module1
     /// <summary>
     /// MaterialParameter construction through klt. A throw releases the slot.
     /// </summary>
-    internal static unsafe void huz(MaterialAllocator* self, MaterialParameter* _Ptr, MaterialParameter* value)
+    internal static unsafe void ConstructMaterialParameterAtTwo(MaterialAllocator* self, MaterialParameter* _Ptr, MaterialParameter* value)
     {
         MaterialParameter* checkForDelete = _Ptr;
         bool constructed = false;
@@ -1148,7 +1148,7 @@ internal partial class Module1
         return _Arg;
     }
 
-    internal static unsafe VertexAttributes* hvu(VertexAttributes* _Arg)
+    internal static unsafe VertexAttributes* ReturnVertexAttributesArgThree(VertexAttributes* _Arg)
     {
         return _Arg;
     }
@@ -1156,7 +1156,7 @@ internal partial class Module1
     /// <summary>
     /// kls variant, called through std.lw.
     /// </summary>
-    internal static unsafe void hvv(std.lw* _Al, VertexAttributes* _Ptr, VertexAttributes* value)
+    internal static unsafe void ConstructVertexAttributesAtFive(std.lw* _Al, VertexAttributes* _Ptr, VertexAttributes* value)
     {
         VertexAttributes* checkForDelete = _Ptr;
         bool constructed = false;
@@ -1178,7 +1178,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe MaterialParameter* hvw(MaterialParameter* _Arg)
+    internal static unsafe MaterialParameter* ReturnMaterialParameterArgTwo(MaterialParameter* _Arg)
     {
         return _Arg;
     }
@@ -1186,7 +1186,7 @@ internal partial class Module1
     /// <summary>
     /// klt variant, called through ByteAllocator.
     /// </summary>
-    internal static unsafe void hvx(ByteAllocator* _Al, MaterialParameter* _Ptr, MaterialParameter* value)
+    internal static unsafe void ConstructMaterialParameterAtThree(ByteAllocator* _Al, MaterialParameter* _Ptr, MaterialParameter* value)
     {
         MaterialParameter* checkForDelete = _Ptr;
         bool constructed = false;
@@ -1217,7 +1217,7 @@ internal partial class Module1
     /// Swaps two ints through a temporary. Passing the same address twice leaves the value
     /// unchanged.
     /// </summary>
-    internal static unsafe void hwa(int* _Left, int* _Right)
+    internal static unsafe void SwapInts(int* _Left, int* _Right)
     {
         int temp;
         temp = *_Left;
@@ -1227,9 +1227,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Byte swap, same rule as hwa.
+    /// Byte swap, same rule as SwapInts.
     /// </summary>
-    internal static unsafe void hwb(byte* _Left, byte* _Right)
+    internal static unsafe void SwapBytes(byte* _Left, byte* _Right)
     {
         byte temp;
         temp = *_Left;
@@ -1249,9 +1249,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same as hvv.
+    /// Same as ConstructVertexAttributesAtFive.
     /// </summary>
-    internal static unsafe void hwe(std.lw* self, VertexAttributes* _Ptr, VertexAttributes* value)
+    internal static unsafe void ConstructVertexAttributesAtSix(std.lw* self, VertexAttributes* _Ptr, VertexAttributes* value)
     {
         VertexAttributes* checkForDelete = _Ptr;
         bool constructed = false;
@@ -1274,9 +1274,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same as hvx.
+    /// Same as ConstructMaterialParameterAtThree.
     /// </summary>
-    internal static unsafe void hwf(ByteAllocator* self, MaterialParameter* _Ptr, MaterialParameter* value)
+    internal static unsafe void ConstructMaterialParameterAtFour(ByteAllocator* self, MaterialParameter* _Ptr, MaterialParameter* value)
     {
         MaterialParameter* checkForDelete = _Ptr;
         bool constructed = false;
@@ -1299,9 +1299,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same as hwb.
+    /// Same as SwapBytes.
     /// </summary>
-    internal static unsafe void hwh(byte* _Left, byte* _Right)
+    internal static unsafe void SwapBytesAlt(byte* _Left, byte* _Right)
     {
         byte temp;
         temp = *_Left;
@@ -1316,7 +1316,7 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe byte* hwk(byte* _Arg)
+    internal static unsafe byte* ReturnByteArg(byte* _Arg)
     {
         return _Arg;
     }
@@ -1485,18 +1485,18 @@ internal partial class Module1
     /// Only the element address is stored. _Pvector is ignored, so the iterator carries no
     /// container link.
     /// </summary>
-    internal static unsafe Vec4fIterator* hyp(Vec4fIterator* self, Vec4f* _Parg, std._Container_base0* _Pvector)
+    internal static unsafe Vec4fIterator* InitVec4fIterator(Vec4fIterator* self, Vec4f* _Parg, std._Container_base0* _Pvector)
     {
         *((long*)self) = ((long)_Parg);
         return self;
     }
 
-    internal static unsafe ByteAllocator2* hyq(ByteAllocator2* self, ByteAllocator2* _Al)
+    internal static unsafe ByteAllocator2* ByteAllocator2Copy(ByteAllocator2* self, ByteAllocator2* _Al)
     {
         return self;
     }
 
-    internal static unsafe void hyr(IteratorBase* self, Vec4f* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateVec4fs(IteratorBase* self, Vec4f* _Ptr, ulong _Count)
     {
         // Frees with the same 16-byte element size and count used to allocate. A mismatched count
         // or size here corrupts the release.
@@ -1504,9 +1504,9 @@ internal partial class Module1
         return;
     }
 
-    internal static unsafe Vec4f* hys(IteratorBase* self, ulong _Count)
+    internal static unsafe Vec4f* AllocateVec4fs(IteratorBase* self, ulong _Count)
     {
-        // Allocates _Count Vec4f values at 16 bytes each. The count must not exceed the hzq limit.
+        // Allocates _Count Vec4f values at 16 bytes each. The count must not exceed the IteratorBaseMaxSize limit.
         return (Vec4f*)ffh(_Count, 16UL, true);
     }
 
@@ -1541,27 +1541,27 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same as hyp. The container argument is unused.
+    /// Same as InitVec4fIterator. The container argument is unused.
     /// </summary>
-    internal static unsafe LightIterator* hyw(LightIterator* self, LightDefinition* _Parg, std._Container_base0* _Pvector)
+    internal static unsafe LightIterator* InitLightIterator(LightIterator* self, LightDefinition* _Parg, std._Container_base0* _Pvector)
     {
         *((long*)self) = ((long)_Parg);
         return self;
     }
 
-    internal static unsafe ElementAllocator* hyx(ElementAllocator* self, ElementAllocator* _Al)
+    internal static unsafe ElementAllocator* ElementAllocatorCopyAlt(ElementAllocator* self, ElementAllocator* _Al)
     {
         return self;
     }
 
-    internal static unsafe void hyy(LightIteratorBase* self, LightDefinition* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateLightDefinitions(LightIteratorBase* self, LightDefinition* _Ptr, ulong _Count)
     {
-        // Release must pass the same count and 80-byte stride that hyz used to allocate.
+        // Release must pass the same count and 80-byte stride that AllocateLightDefinitions used to allocate.
         ffi(_Ptr, _Count, 80UL);
         return;
     }
 
-    internal static unsafe LightDefinition* hyz(LightIteratorBase* self, ulong _Count)
+    internal static unsafe LightDefinition* AllocateLightDefinitions(LightIteratorBase* self, ulong _Count)
     {
         // Allocates _Count LightDefinition records of 80 bytes each.
         return (LightDefinition*)ffh(_Count, 80UL, true);
@@ -1596,7 +1596,7 @@ internal partial class Module1
     /// Count limit for 16-byte Vec4f elements. 1152921504606846975 is 2^60 - 1, so count * 16 stays
     /// below 2^64.
     /// </summary>
-    internal static unsafe ulong hzg(VectorAllocator* self)
+    internal static unsafe ulong VectorAllocatorMaxSize(VectorAllocator* self)
     {
         return 1152921504606846975UL;
     }
@@ -1610,12 +1610,12 @@ internal partial class Module1
     /// Count limit for 80-byte LightDefinition elements. 230584300921369395 is (2^64 - 1) / 80,
     /// rounded down.
     /// </summary>
-    internal static unsafe ulong hzm(LightVectorAllocator* self)
+    internal static unsafe ulong LightVectorAllocatorMaxSize(LightVectorAllocator* self)
     {
         return 230584300921369395UL;
     }
 
-    internal static unsafe NodeIterator2* hzo(NodeIterator2* self, NodeIterator2* _Al)
+    internal static unsafe NodeIterator2* NodeIterator2CopyAlt(NodeIterator2* self, NodeIterator2* _Al)
     {
         return self;
     }
@@ -1631,9 +1631,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Must equal hzg. Both bound the Vec4f buffer allocated with a 16-byte stride in hys and hzu.
+    /// Must equal VectorAllocatorMaxSize. Both bound the Vec4f buffer allocated with a 16-byte stride in AllocateVec4fs and AllocateVec4fsAlt.
     /// </summary>
-    internal static unsafe ulong hzq(IteratorBase* self, NilTag nil)
+    internal static unsafe ulong IteratorBaseMaxSize(IteratorBase* self, NilTag nil)
     {
         return 1152921504606846975UL;
     }
@@ -1649,23 +1649,23 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Must equal hzm. Both bound the 80-byte stride used by hyz, hzy, hyy and hzz.
+    /// Must equal LightVectorAllocatorMaxSize. Both bound the 80-byte stride used by AllocateLightDefinitions, AllocateLightDefinitionsAlt, DeallocateLightDefinitions and DeallocateLightDefinitionsAlt.
     /// </summary>
-    internal static unsafe ulong hzs(LightIteratorBase* self, NilTag nil)
+    internal static unsafe ulong LightIteratorBaseMaxSize(LightIteratorBase* self, NilTag nil)
     {
         return 230584300921369395UL;
     }
 
-    internal static unsafe Vec4f* hzu(ByteAllocator2* self, ulong _Count)
+    internal static unsafe Vec4f* AllocateVec4fsAlt(ByteAllocator2* self, ulong _Count)
     {
-        // Same 16-byte Vec4f allocation as hys, through ByteAllocator2. Memory from here must be
-        // freed through hzv or hyr with the same count.
+        // Same 16-byte Vec4f allocation as AllocateVec4fs, through ByteAllocator2. Memory from here must be
+        // freed through DeallocateVec4fsAlt or DeallocateVec4fs with the same count.
         return (Vec4f*)ffh(_Count, 16UL, true);
     }
 
-    internal static unsafe void hzv(ByteAllocator2* self, Vec4f* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateVec4fsAlt(ByteAllocator2* self, Vec4f* _Ptr, ulong _Count)
     {
-        // Pairs with hzu. Count and size must match the allocation.
+        // Pairs with AllocateVec4fsAlt. Count and size must match the allocation.
         ffi(_Ptr, _Count, 16UL);
         return;
     }
@@ -1676,15 +1676,15 @@ internal partial class Module1
         return self;
     }
 
-    internal static unsafe LightDefinition* hzy(ElementAllocator* self, ulong _Count)
+    internal static unsafe LightDefinition* AllocateLightDefinitionsAlt(ElementAllocator* self, ulong _Count)
     {
-        // Same 80-byte allocation as hyz, through ElementAllocator.
+        // Same 80-byte allocation as AllocateLightDefinitions, through ElementAllocator.
         return (LightDefinition*)ffh(_Count, 80UL, true);
     }
 
-    internal static unsafe void hzz(ElementAllocator* self, LightDefinition* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateLightDefinitionsAlt(ElementAllocator* self, LightDefinition* _Ptr, ulong _Count)
     {
-        // Pairs with hzy. Count and size must match the allocation.
+        // Pairs with AllocateLightDefinitionsAlt. Count and size must match the allocation.
         ffi(_Ptr, _Count, 80UL);
         return;
     }
@@ -1696,7 +1696,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe NodeIterator2* hnd(NodeIterator2* self, NodeIterator2* other)
+    internal static unsafe NodeIterator2* NodeIterator2Copy(NodeIterator2* self, NodeIterator2* other)
     {
         return self;
     }
