@@ -78,7 +78,7 @@ internal partial class Module1
     internal static unsafe bool AreDmPtrsEqual(DmPtr* _Left, DmPtr* _Right)
     {
         // Equality holds exactly when hbq reports zero.
-        return (hbq(_Left, _Right) == 0) ? true : false;
+        return hbq(_Left, _Right) == 0;
     }
 
     internal static unsafe std.kx* hmi(std.hm* self, std.kx* _First, std.kx* _Last, std.kx* _Ptr)
