@@ -56,14 +56,14 @@ namespace DravoVan.Integrator
 
         public override LightVector ComputeRadiance(ISect sect, Random randu, int bounces, int PxlX = 0, int pxlY = 0)
         {
-            bool flag = false;
+            bool lastSpecular = false;
             LightVector L = LightVector.Zero;
             LightVector pathThroughput = LightVector.One;
 
             var flags = BSDFTypes.BSDF_NONE;
             do
             {
-                if (flag)
+                if (lastSpecular)
                 {
                     L += sect.Material.Emission * pathThroughput;
                 }
@@ -94,7 +94,7 @@ namespace DravoVan.Integrator
 
                 // Emission at the next hit is added only after specular or glossy bounces, because
                 // diffuse hits already receive light through DirectRadiance.
-                flag = flags.HasFlag(BSDFTypes.BSDF_SPECULAR) || flags.HasFlag(BSDFTypes.BSDF_GLOSSY);
+                lastSpecular = flags.HasFlag(BSDFTypes.BSDF_SPECULAR) || flags.HasFlag(BSDFTypes.BSDF_GLOSSY);
 
                 // Transmission through transparent material does not count toward path length, so
                 // light can pass through glazing without being cut off.
@@ -120,7 +120,7 @@ namespace DravoVan.Integrator
 
 
                 sect.Ray.SetRay(sect.Position, nextDir, LightRay.Epsilon);
-                sect = Scene.Trace(sect.Ray, flag, true, true, true, "-1");
+                sect = Scene.Trace(sect.Ray, lastSpecular, true, true, true, "-1");
                 if (ISect.IsNull(sect))
                 {
                     L += pathThroughput * SkyIlluminance.SkyDistribution.CalcLuminance(nextDir);

@@ -449,10 +449,10 @@ namespace DravoVan.Integrator
             }
 
             // Radiance Interface
-            for (int num = 0; num < suns.Count; num++)
+            for (int sunIndex = 0; sunIndex < suns.Count; sunIndex++)
             {
                 // Each sun starts with its own luminance and excluded-glazing state.
-                DrasaVan.DataAccessLayer.Framework.Light ilight = suns[num];
+                DrasaVan.DataAccessLayer.Framework.Light ilight = suns[sunIndex];
 
                 DrasaVan.DataAccessLayer.Framework.LightVector currentLuminance = DrasaVan.DataAccessLayer.Framework.LightVector.Zero;
                 DrasaVan.DataAccessLayer.Framework.LEntity transparent = null;
