@@ -292,7 +292,7 @@ namespace CLI
                 try
                 {
                     if (appMemory != null)
-                        app = Module1.RunVSCCalculation(appMemory, width, height, (SELLARIOCuda.CalcType) 7, tdr_delay, typeToIgnore);
+                        app = Module1.RunVSCCalculation(appMemory, width, height, (SELLARIOCuda.CalcType)CalculationType.APSH, tdr_delay, typeToIgnore);
                     appConstructed = true;
                 }
                 finally

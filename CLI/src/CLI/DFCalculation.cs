@@ -32,7 +32,7 @@ namespace CLI
                 try
                 {
                     if (appMemory != null)
-                        app = Module1.RunDaylightCalculation(appMemory, width, height, (SELLARIOCuda.CalcType) 11, tdr_delay);
+                        app = Module1.RunDaylightCalculation(appMemory, width, height, (SELLARIOCuda.CalcType)CalculationType.DF, tdr_delay);
                     appConstructed = true;
                 }
                 finally
