@@ -118,7 +118,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe EmptyAllocator* AssignDl(EmptyAllocator* a, EmptyAllocator* source)
+    internal static unsafe EmptyAllocator* AssignEmptyAllocator(EmptyAllocator* a, EmptyAllocator* source)
     {
         return a;
     }
@@ -150,12 +150,12 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe EmptyDeleter* AssignDw(EmptyDeleter* a, EmptyDeleter* source)
+    internal static unsafe EmptyDeleter* AssignEmptyDeleter(EmptyDeleter* a, EmptyDeleter* source)
     {
         return a;
     }
 
-    internal static unsafe void ReleaseEgBase(ArgRef* a)
+    internal static unsafe void ReleaseArgRefBase(ArgRef* a)
     {
         fis((FhRef*)a);
     }
@@ -347,7 +347,7 @@ internal partial class Module1
         FreeMemory(*(void**)a);
     }
 
-    internal static unsafe void ClearBl(DmPtrAllocator* a)
+    internal static unsafe void ClearDmPtrAllocator(DmPtrAllocator* a)
     {
         flo(a);
     }
@@ -356,7 +356,7 @@ internal partial class Module1
     /// The self-assignment check skips fqj when both point at the same object, so an object is
     /// never assigned onto itself.
     /// </summary>
-    internal static unsafe ArgRef* AssignEg(ArgRef* a, ArgRef* _Right)
+    internal static unsafe ArgRef* AssignArgRef(ArgRef* a, ArgRef* _Right)
     {
         if (a != _Right)
         {
@@ -366,25 +366,25 @@ internal partial class Module1
         return a;
     }
 
-    internal static unsafe void ReleaseFi(MaterialAllocatorFi* a)
+    internal static unsafe void ReleaseMaterialAllocatorFi(MaterialAllocatorFi* a)
     {
         fml(a);
     }
 
     /// <summary>
-    /// No self-check here, unlike AssignDmChecked. The full range 0 to ulong.MaxValue is passed on
+    /// No self-check here, unlike AssignDmPtrChecked. The full range 0 to ulong.MaxValue is passed on
     /// to fiz.
     /// </summary>
-    internal static unsafe DmPtr* CopyAssignDm(DmPtr* a, DmPtr* _Right)
+    internal static unsafe DmPtr* CopyAssignDmPtr(DmPtr* a, DmPtr* _Right)
     {
         return fiz(a, _Right, 0uL, ulong.MaxValue);
     }
 
     /// <summary>
-    /// Same self-check as AssignDmReplacing. The range 0 to ulong.MaxValue asks fnl for the whole
+    /// Same self-check as AssignDmPtrReplacing. The range 0 to ulong.MaxValue asks fnl for the whole
     /// source.
     /// </summary>
-    internal static unsafe DmPtr* AssignDmChecked(DmPtr* a, DmPtr* _Right)
+    internal static unsafe DmPtr* AssignDmPtrChecked(DmPtr* a, DmPtr* _Right)
     {
         if (a != _Right)
         {
@@ -398,7 +398,7 @@ internal partial class Module1
     /// When a and _Right are the same object, both steps are skipped. Otherwise fng runs on the
     /// target first and fnn runs second; keep this order.
     /// </summary>
-    internal static unsafe DmPtr* AssignDmReplacing(DmPtr* a, DmPtr* _Right)
+    internal static unsafe DmPtr* AssignDmPtrReplacing(DmPtr* a, DmPtr* _Right)
     {
         if (a != _Right)
         {
@@ -409,7 +409,7 @@ internal partial class Module1
         return a;
     }
 
-    internal static unsafe ByteAllocatorFx* GetFxReference(ByteAllocatorFx* a)
+    internal static unsafe ByteAllocatorFx* GetByteAllocatorFxReference(ByteAllocatorFx* a)
     {
         return a;
     }
@@ -425,15 +425,15 @@ internal partial class Module1
         return a;
     }
 
-    internal static unsafe void ResetGj(StringPair* a)
+    internal static unsafe void ResetStringPair(StringPair* a)
     {
     }
 
-    internal static unsafe void ResetGn(StringStorage* a)
+    internal static unsafe void ResetStringStorage(StringStorage* a)
     {
     }
 
-    internal static unsafe void ResetGt(ListNodeBxty* a)
+    internal static unsafe void ResetListNodeBxty(ListNodeBxty* a)
     {
     }
 
@@ -447,7 +447,7 @@ internal partial class Module1
         return (VertexPoint**)a;
     }
 
-    internal static unsafe VertexAllocator* ConvertGuToGv(VertexPointPair* a)
+    internal static unsafe VertexAllocator* ConvertVertexPointPairToVertexAllocator(VertexPointPair* a)
     {
         return (VertexAllocator*)a;
     }
@@ -462,7 +462,7 @@ internal partial class Module1
         return (Window**)a;
     }
 
-    internal static unsafe WindowListAllocator* ConvertGxToGy(WindowPair* a)
+    internal static unsafe WindowListAllocator* ConvertWindowPairToWindowListAllocator(WindowPair* a)
     {
         return (WindowListAllocator*)a;
     }
@@ -472,7 +472,7 @@ internal partial class Module1
         return (SunDot**)a;
     }
 
-    internal static unsafe SunDotAllocator* ConvertHaToHb(SunDotPair* a)
+    internal static unsafe SunDotAllocator* ConvertSunDotPairToSunDotAllocator(SunDotPair* a)
     {
         return (SunDotAllocator*)a;
     }
@@ -494,7 +494,7 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe TreeComparer* CopyHfWithNil(TreeComparer* a, TreeComparer* b, NilTag nil)
+    internal static unsafe TreeComparer* CopyTreeComparerWithNil(TreeComparer* a, TreeComparer* b, NilTag nil)
     {
         return b;
     }
@@ -504,12 +504,12 @@ internal partial class Module1
         return (Triangle**)a;
     }
 
-    internal static unsafe TreeComparer* ConvertHhToHf(TreeAllocatorBase* a)
+    internal static unsafe TreeComparer* ConvertTreeAllocatorBaseToTreeComparer(TreeAllocatorBase* a)
     {
         return (TreeComparer*)a;
     }
 
-    internal static unsafe TreeComparer* ConvertHhToHfAlt(TreeAllocatorBase* a)
+    internal static unsafe TreeComparer* ConvertTreeAllocatorBaseToTreeComparerAlt(TreeAllocatorBase* a)
     {
         return (TreeComparer*)a;
     }
@@ -517,13 +517,13 @@ internal partial class Module1
     /// <summary>
     /// Copies only the first eight bytes, the data pointer, into the reference.
     /// </summary>
-    internal static unsafe TriangleRef* CopyEtToBs(TriangleAllocator* a, TriangleRef* b)
+    internal static unsafe TriangleRef* CopyTriangleAllocatorToTriangleRef(TriangleAllocator* a, TriangleRef* b)
     {
         *(long*)b = *(long*)a;
         return b;
     }
 
-    internal static unsafe Float3Allocator* ForwardHiReference(Float3Allocator* a, Float3Allocator* b, NilTag nil)
+    internal static unsafe Float3Allocator* ForwardFloat3AllocatorReference(Float3Allocator* a, Float3Allocator* b, NilTag nil)
     {
         return b;
     }
@@ -533,63 +533,63 @@ internal partial class Module1
         return (float3**)a;
     }
 
-    internal static unsafe Float3Allocator* ConvertHkToHi(TreeStorage* a)
+    internal static unsafe Float3Allocator* ConvertTreeStorageToFloat3Allocator(TreeStorage* a)
     {
         return (Float3Allocator*)a;
     }
 
-    internal static unsafe Float3Allocator* ConvertHkToHiAlt(TreeStorage* a)
+    internal static unsafe Float3Allocator* ConvertTreeStorageToFloat3AllocatorAlt(TreeStorage* a)
     {
         return (Float3Allocator*)a;
     }
 
-    internal static unsafe Float3Ref* CopyEuToBt(LightNodePtr* a, Float3Ref* b)
+    internal static unsafe Float3Ref* CopyLightNodePtrToFloat3Ref(LightNodePtr* a, Float3Ref* b)
     {
         *(long*)b = *(long*)a;
         return b;
     }
 
-    internal static unsafe DmAllocator* ForwardHtReference(DmAllocator* a, DmAllocator* b, NilTag nil)
+    internal static unsafe DmAllocator* ForwardDmAllocatorReference(DmAllocator* a, DmAllocator* b, NilTag nil)
     {
         return b;
     }
 
-    internal static unsafe DmPtr** GetDmPointer(DmPair* a)
+    internal static unsafe DmPtr** GetDmPtrPointer(DmPair* a)
     {
         return (DmPtr**)a;
     }
 
-    internal static unsafe DmPtr** GetDmPointerAlt(DmPair* a)
+    internal static unsafe DmPtr** GetDmPtrPointerAlt(DmPair* a)
     {
         return (DmPtr**)a;
     }
 
-    internal static unsafe DmAllocator* ConvertHvToHt(DmPair* a)
+    internal static unsafe DmAllocator* ConvertDmPairToDmAllocator(DmPair* a)
     {
         return (DmAllocator*)a;
     }
 
-    internal static unsafe DmAllocator* ConvertHvToHtAlt(DmPair* a)
+    internal static unsafe DmAllocator* ConvertDmPairToDmAllocatorAlt(DmPair* a)
     {
         return (DmAllocator*)a;
     }
 
-    internal static unsafe void AssignDmRangeInBl(DmPtrAllocator* a, DmPtr* first, DmPtr* last)
+    internal static unsafe void AssignDmPtrRangeInDmPtrAllocator(DmPtrAllocator* a, DmPtr* first, DmPtr* last)
     {
     }
 
-    internal static unsafe DmIterator* CopyBlToBx(DmPtrAllocator* a, DmIterator* b)
+    internal static unsafe DmIterator* CopyDmPtrAllocatorToDmIterator(DmPtrAllocator* a, DmIterator* b)
     {
         *(long*)b = *(long*)a;
         return b;
     }
 
-    internal static unsafe void ReleaseHzBuffer(PointerAllocatorHz* a)
+    internal static unsafe void ReleasePointerAllocatorHzBuffer(PointerAllocatorHz* a)
     {
         fqc(a);
     }
 
-    internal static unsafe FhRef* AssignFh(FhRef* a, FhRef* _Right)
+    internal static unsafe FhRef* AssignFhRef(FhRef* a, FhRef* _Right)
     {
         if (a != _Right)
         {
@@ -602,13 +602,13 @@ internal partial class Module1
     /// <summary>
     /// Only the first float is set to zero. Both hash arguments are ignored.
     /// </summary>
-    internal static unsafe KeyComparer* ResetIbFloat(KeyComparer* a, FloatArg _Hasharg, FloatValue _Keyeqarg)
+    internal static unsafe KeyComparer* ResetKeyComparerFloat(KeyComparer* a, FloatArg _Hasharg, FloatValue _Keyeqarg)
     {
         *(float*)a = 0f;
         return a;
     }
 
-    internal static unsafe IcRef* GetIcSelf(IcRef* a)
+    internal static unsafe IcRef* GetIcRefSelf(IcRef* a)
     {
         return a;
     }
@@ -628,21 +628,21 @@ internal partial class Module1
         return (MaterialParameter**)a;
     }
 
-    internal static unsafe MaterialAllocator* ConvertIhToIe(ListBase* a)
+    internal static unsafe MaterialAllocator* ConvertListBaseToMaterialAllocator(ListBase* a)
     {
         return (MaterialAllocator*)a;
     }
 
-    internal static unsafe MaterialAllocator* ConvertIhToIeAlt(ListBase* a)
+    internal static unsafe MaterialAllocator* ConvertListBaseToMaterialAllocatorAlt(ListBase* a)
     {
         return (MaterialAllocator*)a;
     }
 
-    internal static unsafe void ResetIh(ListBase* a)
+    internal static unsafe void ResetListBase(ListBase* a)
     {
     }
 
-    internal static unsafe void ResetIhWithAlloc(ListBase* a, MaterialAllocator* _Al)
+    internal static unsafe void ResetListBaseWithAlloc(ListBase* a, MaterialAllocator* _Al)
     {
     }
 
@@ -650,7 +650,7 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe void ResetGtBxty(ListNodeBxty._Bxty* a)
+    internal static unsafe void ResetBxty(ListNodeBxty._Bxty* a)
     {
     }
 
@@ -659,100 +659,100 @@ internal partial class Module1
     /// different buffers compare unequal.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal static unsafe bool AreBbEqual(DiffBb* a, DiffBb* _Right)
+    internal static unsafe bool AreDiffBbEqual(DiffBb* a, DiffBb* _Right)
     {
         return (*(long*)a == *(long*)_Right);
     }
 
-    internal static unsafe DiffBb* InitBbFromString(DiffBb* a, sbyte* _Parg, _Container_base0* _Pstring)
+    internal static unsafe DiffBb* InitDiffBbFromString(DiffBb* a, sbyte* _Parg, _Container_base0* _Pstring)
     {
         *(sbyte**)a = _Parg;
         return a;
     }
 
-    internal static unsafe sbyte* GetCbString(DiffCb* a)
+    internal static unsafe sbyte* GetDiffCbString(DiffCb* a)
     {
         return *(sbyte**)a;
     }
 
-    internal static unsafe ByteAllocatorII* ForwardIiReference(ByteAllocatorII* a, ByteAllocatorII* b, NilTag nil)
+    internal static unsafe ByteAllocatorII* ForwardByteAllocatorIIReference(ByteAllocatorII* a, ByteAllocatorII* b, NilTag nil)
     {
         return b;
     }
 
-    internal static unsafe ListNodeBxty* ConvertGjToGt(StringPair* a)
+    internal static unsafe ListNodeBxty* ConvertStringPairToListNodeBxty(StringPair* a)
     {
         return (ListNodeBxty*)a;
     }
 
-    internal static unsafe ByteAllocatorII* ConvertGjToIi(StringPair* a)
+    internal static unsafe ByteAllocatorII* ConvertStringPairToByteAllocatorII(StringPair* a)
     {
         return (ByteAllocatorII*)a;
     }
 
-    internal static unsafe ByteAllocatorII* ConvertGjToIiAlt(StringPair* a)
+    internal static unsafe ByteAllocatorII* ConvertStringPairToByteAllocatorIIAlt(StringPair* a)
     {
         return (ByteAllocatorII*)a;
     }
 
-    internal static unsafe void ResetGjAlloc(StringPair* a, ByteAllocatorII* _Al)
+    internal static unsafe void ResetStringPairAlloc(StringPair* a, ByteAllocatorII* _Al)
     {
     }
 
-    internal static unsafe void ReleaseGjAlloc(StringPair* a, ByteAllocatorII* _Al)
+    internal static unsafe void ReleaseStringPairAlloc(StringPair* a, ByteAllocatorII* _Al)
     {
     }
 
     /// <summary>
     /// The whole range from zero to ulong.MaxValue is forwarded, with no self-check.
     /// </summary>
-    internal static unsafe DmPtr* AssignDmFullRange(DmPtr* a, DmPtr* _Right)
+    internal static unsafe DmPtr* AssignDmPtrFullRange(DmPtr* a, DmPtr* _Right)
     {
         return fnl(a, _Right, 0uL, ulong.MaxValue);
     }
 
-    internal static unsafe DmPtr* AssignDmFullRangeAlt(DmPtr* a, DmPtr* _Right)
+    internal static unsafe DmPtr* AssignDmPtrFullRangeAlt(DmPtr* a, DmPtr* _Right)
     {
         return fiz(a, _Right, 0uL, ulong.MaxValue);
     }
 
-    internal static unsafe void FreeIoBuffer(NodeBuffer* a)
+    internal static unsafe void FreeNodeBuffer(NodeBuffer* a)
     {
-        // Frees exactly one 24-byte node, the same size DeallocateLeNode uses.
+        // Frees exactly one 24-byte node, the same size DeallocateNodePtr uses.
         ffi(*(void**)a, 1uL, 24uL);
     }
 
-    internal static unsafe VertexAllocator* ConvertIqToGv(VertexPointAllocProxy* a)
+    internal static unsafe VertexAllocator* ConvertVertexPointAllocProxyToVertexAllocator(VertexPointAllocProxy* a)
     {
         return (VertexAllocator*)a;
     }
 
-    internal static unsafe VertexPointValue* ConvertGuToIr(VertexPointPair* a)
+    internal static unsafe VertexPointValue* ConvertVertexPointPairToVertexPointValue(VertexPointPair* a)
     {
         return (VertexPointValue*)a;
     }
 
-    internal static unsafe VertexPointValue* ConvertGuToIrAlt(VertexPointPair* a)
+    internal static unsafe VertexPointValue* ConvertVertexPointPairToVertexPointValueAlt(VertexPointPair* a)
     {
         return (VertexPointValue*)a;
     }
 
-    internal static unsafe WindowListAllocator* ConvertItToGy(WindowAllocProxy* a)
+    internal static unsafe WindowListAllocator* ConvertWindowAllocProxyToWindowListAllocator(WindowAllocProxy* a)
     {
         return (WindowListAllocator*)a;
     }
 
-    internal static unsafe WindowValue* ConvertGxToIu(WindowPair* a)
+    internal static unsafe WindowValue* ConvertWindowPairToWindowValue(WindowPair* a)
     {
         return (WindowValue*)a;
     }
 
-    internal static unsafe WindowValue* ConvertGxToIuAlt(WindowPair* a)
+    internal static unsafe WindowValue* ConvertWindowPairToWindowValueAlt(WindowPair* a)
     {
         return (WindowValue*)a;
     }
 
-    internal static unsafe SunDotAllocator* ConvertIvToHb(SunDotAllocProxy* a)
+    internal static unsafe SunDotAllocator* ConvertSunDotAllocProxyToSunDotAllocator(SunDotAllocProxy* a)
     {
         return (SunDotAllocator*)a;
     }
@@ -762,12 +762,12 @@ internal partial class Module1
         return (SunDot**)a;
     }
 
-    internal static unsafe SunDotValue* ConvertHaToIw(SunDotPair* a)
+    internal static unsafe SunDotValue* ConvertSunDotPairToSunDotValue(SunDotPair* a)
     {
         return (SunDotValue*)a;
     }
 
-    internal static unsafe ulong GetBiMaxSize(SunDotVector* a)
+    internal static unsafe ulong GetSunDotVectorMaxSize(SunDotVector* a)
     {
         // Equals ulong.MaxValue divided by the 16-byte SunDot size, 18446744073709551615 / 16 =
         // 1152921504606846975. Counts up to this cannot overflow the byte size passed to ffh.
@@ -793,23 +793,23 @@ internal partial class Module1
         fsd(a);
     }
 
-    internal static unsafe TreeComparer* ConvertIzToHf(TriangleAllocProxy* a)
+    internal static unsafe TreeComparer* ConvertTriangleAllocProxyToTreeComparer(TriangleAllocProxy* a)
     {
         return (TreeComparer*)a;
     }
 
-    internal static unsafe TreeComparer* ConvertIzToHfAlt(TriangleAllocProxy* a)
+    internal static unsafe TreeComparer* ConvertTriangleAllocProxyToTreeComparerAlt(TriangleAllocProxy* a)
     {
         return (TreeComparer*)a;
     }
 
-    internal static unsafe TriangleRef* InitBsFromTriangle(TriangleRef* a, Triangle* _Parg, _Container_base0* _Pvector)
+    internal static unsafe TriangleRef* InitTriangleRefFromTriangle(TriangleRef* a, Triangle* _Parg, _Container_base0* _Pvector)
     {
         *(Triangle**)a = _Parg;
         return a;
     }
 
-    internal static unsafe Allocator12* AssignJb(Allocator12* a, Allocator12* _Al)
+    internal static unsafe Allocator12* AssignAllocator12(Allocator12* a, Allocator12* _Al)
     {
         return a;
     }
@@ -825,7 +825,7 @@ internal partial class Module1
 
     /// <summary>
     /// ffh receives the count and the 12-byte element size separately. Callers should keep _Count
-    /// within GetHfMaxSize so the product cannot overflow.
+    /// within GetTreeComparerMaxSize so the product cannot overflow.
     /// </summary>
     internal static unsafe Triangle* AllocateTriangles(TreeComparer* a, ulong _Count)
     {
@@ -837,17 +837,17 @@ internal partial class Module1
         return (Triangle**)a;
     }
 
-    internal static unsafe TriangleValue* ConvertHhToJc(TreeAllocatorBase* a)
+    internal static unsafe TriangleValue* ConvertTreeAllocatorBaseToTriangleValue(TreeAllocatorBase* a)
     {
         return (TriangleValue*)a;
     }
 
-    internal static unsafe TriangleValue* ConvertHhToJcAlt(TreeAllocatorBase* a)
+    internal static unsafe TriangleValue* ConvertTreeAllocatorBaseToTriangleValueAlt(TreeAllocatorBase* a)
     {
         return (TriangleValue*)a;
     }
 
-    internal static unsafe void ResetHh(TreeAllocatorBase* a)
+    internal static unsafe void ResetTreeAllocatorBase(TreeAllocatorBase* a)
     {
     }
 
@@ -855,30 +855,30 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe ulong GetEtMaxSize(TriangleAllocator* a)
+    internal static unsafe ulong GetTriangleAllocatorMaxSize(TriangleAllocator* a)
     {
         // ulong.MaxValue / 12, the Triangle size, is 1537228672809129301. This must change
         // together with the 12 passed to ffh and ffi.
         return 1537228672809129301uL;
     }
 
-    internal static unsafe Float3Allocator* ConvertJdToHi(Float3AllocProxy* a)
+    internal static unsafe Float3Allocator* ConvertFloat3AllocProxyToFloat3Allocator(Float3AllocProxy* a)
     {
         return (Float3Allocator*)a;
     }
 
-    internal static unsafe Float3Allocator* ConvertJdToHiAlt(Float3AllocProxy* a)
+    internal static unsafe Float3Allocator* ConvertFloat3AllocProxyToFloat3AllocatorAlt(Float3AllocProxy* a)
     {
         return (Float3Allocator*)a;
     }
 
-    internal static unsafe Float3Ref* InitBtFromFloat3(Float3Ref* a, float3* _Parg, _Container_base0* _Pvector)
+    internal static unsafe Float3Ref* InitFloat3RefFromFloat3(Float3Ref* a, float3* _Parg, _Container_base0* _Pvector)
     {
         *(float3**)a = _Parg;
         return a;
     }
 
-    internal static unsafe NodeAllocator12* AssignJf(NodeAllocator12* a, NodeAllocator12* _Al)
+    internal static unsafe NodeAllocator12* AssignNodeAllocator12(NodeAllocator12* a, NodeAllocator12* _Al)
     {
         return a;
     }
@@ -898,17 +898,17 @@ internal partial class Module1
         return (float3**)a;
     }
 
-    internal static unsafe Float3Value* ConvertHkToJg(TreeStorage* a)
+    internal static unsafe Float3Value* ConvertTreeStorageToFloat3Value(TreeStorage* a)
     {
         return (Float3Value*)a;
     }
 
-    internal static unsafe Float3Value* ConvertHkToJgAlt(TreeStorage* a)
+    internal static unsafe Float3Value* ConvertTreeStorageToFloat3ValueAlt(TreeStorage* a)
     {
         return (Float3Value*)a;
     }
 
-    internal static unsafe void ResetHk(TreeStorage* a)
+    internal static unsafe void ResetTreeStorage(TreeStorage* a)
     {
     }
 
@@ -917,9 +917,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Same 12-byte element limit as GetEtMaxSize, here for float3.
+    /// Same 12-byte element limit as GetTriangleAllocatorMaxSize, here for float3.
     /// </summary>
-    internal static unsafe ulong GetEuMaxSize(LightNodePtr* a)
+    internal static unsafe ulong GetLightNodePtrMaxSize(LightNodePtr* a)
     {
         return 1537228672809129301uL;
     }
@@ -940,23 +940,23 @@ internal partial class Module1
         return (Vec3f*)(*(byte**)a + idx * 12L);
     }
 
-    internal static unsafe DmAllocator* ConvertJpToHt(DmAllocProxy* a)
+    internal static unsafe DmAllocator* ConvertDmAllocProxyToDmAllocator(DmAllocProxy* a)
     {
         return (DmAllocator*)a;
     }
 
-    internal static unsafe DmAllocator* ConvertJpToHtAlt(DmAllocProxy* a)
+    internal static unsafe DmAllocator* ConvertDmAllocProxyToDmAllocatorAlt(DmAllocProxy* a)
     {
         return (DmAllocator*)a;
     }
 
-    internal static unsafe DmIterator* InitBxFromDm(DmIterator* a, DmPtr* _Parg, _Container_base0* _Pvector)
+    internal static unsafe DmIterator* InitDmIteratorFromDmPtr(DmIterator* a, DmPtr* _Parg, _Container_base0* _Pvector)
     {
         *(DmPtr**)a = _Parg;
         return a;
     }
 
-    internal static unsafe Allocator32* AssignJr(Allocator32* a, Allocator32* _Al)
+    internal static unsafe Allocator32* AssignAllocator32(Allocator32* a, Allocator32* _Al)
     {
         return a;
     }
@@ -968,118 +968,118 @@ internal partial class Module1
 
     internal static unsafe DmPtr* AllocateDms(DmAllocator* a, ulong _Count)
     {
-        // Keep _Count within GetHtMaxSize; the element size is 32 bytes.
+        // Keep _Count within GetDmAllocatorMaxSize; the element size is 32 bytes.
         return (DmPtr*)ffh(_Count, 32uL, true);
     }
 
-    internal static unsafe DmValue* ConvertHvToJs(DmPair* a)
+    internal static unsafe DmValue* ConvertDmPairToDmValue(DmPair* a)
     {
         return (DmValue*)a;
     }
 
-    internal static unsafe DmValue* ConvertHvToJsAlt(DmPair* a)
+    internal static unsafe DmValue* ConvertDmPairToDmValueAlt(DmPair* a)
     {
         return (DmValue*)a;
     }
 
-    internal static unsafe void ResetHv(DmPair* a)
+    internal static unsafe void ResetDmPair(DmPair* a)
     {
     }
 
-    internal static unsafe ulong GetBlMaxSize(DmPtrAllocator* a)
+    internal static unsafe ulong GetDmPtrAllocatorMaxSize(DmPtrAllocator* a)
     {
         // ulong.MaxValue / 32, the DmPtr size used by AllocateDms, is 576460752303423487.
         return 576460752303423487uL;
     }
 
-    internal static unsafe void FreeKdBuffer(NodeListBase* a)
+    internal static unsafe void FreeNodeListBaseBuffer(NodeListBase* a)
     {
-        // Same single 24-byte node free as FreeIoBuffer.
+        // Same single 24-byte node free as FreeNodeBuffer.
         ffi(*(void**)a, 1uL, 24uL);
     }
 
-    internal static unsafe void ReleaseIa(PointerList* a)
+    internal static unsafe void ReleasePointerList(PointerList* a)
     {
         ftk(a);
     }
 
-    internal static unsafe float* GetFhFloatPointer(FhRef* a)
+    internal static unsafe float* GetFhRefFloatPointer(FhRef* a)
     {
         return (float*)a;
     }
 
-    internal static unsafe MaterialAllocator* ConvertKfToIe(MaterialAllocProxy* a)
+    internal static unsafe MaterialAllocator* ConvertMaterialAllocProxyToMaterialAllocator(MaterialAllocProxy* a)
     {
         return (MaterialAllocator*)a;
     }
 
-    internal static unsafe MaterialAllocator* ConvertKfToIeAlt(MaterialAllocProxy* a)
+    internal static unsafe MaterialAllocator* ConvertMaterialAllocProxyToMaterialAllocatorAlt(MaterialAllocProxy* a)
     {
         return (MaterialAllocator*)a;
     }
 
     internal static unsafe MaterialParameter* AllocateMaterialParams(MaterialAllocator* a, ulong _Count)
     {
-        // Keep _Count within GetIeMaxSize; the element size is 64 bytes.
+        // Keep _Count within GetMaterialAllocatorMaxSize; the element size is 64 bytes.
         return (MaterialParameter*)ffh(_Count, 64uL, true);
     }
 
-    internal static unsafe MaterialValue* ConvertIhToKg(ListBase* a)
+    internal static unsafe MaterialValue* ConvertListBaseToMaterialValue(ListBase* a)
     {
         return (MaterialValue*)a;
     }
 
-    internal static unsafe MaterialValue* ConvertIhToKgAlt(ListBase* a)
+    internal static unsafe MaterialValue* ConvertListBaseToMaterialValueAlt(ListBase* a)
     {
         return (MaterialValue*)a;
     }
 
-    internal static unsafe void ResetIhAllocator(ListBase* a, MaterialAllocator* _Al)
+    internal static unsafe void ResetListBaseAllocator(ListBase* a, MaterialAllocator* _Al)
     {
     }
 
-    internal static unsafe ulong GetFiMaxSize(MaterialAllocatorFi* a)
+    internal static unsafe ulong GetMaterialAllocatorFiMaxSize(MaterialAllocatorFi* a)
     {
         // ulong.MaxValue / 64, the MaterialParameter size, is 288230376151711743.
         return 288230376151711743uL;
     }
 
-    internal static unsafe void DeallocateMaterialParamsKh(ByteAllocator* a, MaterialParameter* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateMaterialParamsWithByteAllocator(ByteAllocator* a, MaterialParameter* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 64uL);
     }
 
-    internal static unsafe ListNodeBxty* ConvertGnToGt(StringStorage* a)
+    internal static unsafe ListNodeBxty* ConvertStringStorageToListNodeBxty(StringStorage* a)
     {
         return (ListNodeBxty*)a;
     }
 
-    internal static unsafe ByteAllocatorII* ConvertGnToIi(StringStorage* a)
+    internal static unsafe ByteAllocatorII* ConvertStringStorageToByteAllocatorII(StringStorage* a)
     {
         return (ByteAllocatorII*)a;
     }
 
-    internal static unsafe ByteAllocatorII* ConvertGnToIiAlt(StringStorage* a)
+    internal static unsafe ByteAllocatorII* ConvertStringStorageToByteAllocatorIIAlt(StringStorage* a)
     {
         return (ByteAllocatorII*)a;
     }
 
-    internal static unsafe void AssignBb(DiffBb* a, DiffBb* source)
+    internal static unsafe void AssignDiffBb(DiffBb* a, DiffBb* source)
     {
     }
 
-    internal static unsafe sbyte* GetBbString(DiffBb* a)
+    internal static unsafe sbyte* GetDiffBbString(DiffBb* a)
     {
         return *(sbyte**)a;
     }
 
-    internal static unsafe DiffCb* InitCbFromString(DiffCb* a, sbyte* _Parg, _Container_base0* _Pstring)
+    internal static unsafe DiffCb* InitDiffCbFromString(DiffCb* a, sbyte* _Parg, _Container_base0* _Pstring)
     {
         *(sbyte**)a = _Parg;
         return a;
     }
 
-    internal static unsafe ByteAllocatorFx* AssignFx(ByteAllocatorFx* a, ByteAllocatorFx* _Al)
+    internal static unsafe ByteAllocatorFx* AssignByteAllocatorFx(ByteAllocatorFx* a, ByteAllocatorFx* _Al)
     {
         return a;
     }
@@ -1095,18 +1095,18 @@ internal partial class Module1
         return _Val;
     }
 
-    internal static unsafe ListNodeBxty._Bxty* ConvertGjToGtBxty(StringPair* a)
+    internal static unsafe ListNodeBxty._Bxty* ConvertStringPairToBxty(StringPair* a)
     {
         return (ListNodeBxty._Bxty*)a;
     }
 
-    internal static unsafe ListNodeBxty* ConvertGjToGtAlt(StringPair* a)
+    internal static unsafe ListNodeBxty* ConvertStringPairToListNodeBxtyAlt(StringPair* a)
     {
         return (ListNodeBxty*)a;
     }
 
     [SpecialName]
-    internal static unsafe ByteAllocatorFx* AssignFxFromSource(ByteAllocatorFx* a, ByteAllocatorFx* source)
+    internal static unsafe ByteAllocatorFx* AssignByteAllocatorFxFromSource(ByteAllocatorFx* a, ByteAllocatorFx* source)
     {
         return a;
     }
@@ -1116,12 +1116,12 @@ internal partial class Module1
         return _Val;
     }
 
-    internal static unsafe VertexPointValue* ConvertIqToIr(VertexPointAllocProxy* a)
+    internal static unsafe VertexPointValue* ConvertVertexPointAllocProxyToVertexPointValue(VertexPointAllocProxy* a)
     {
         return (VertexPointValue*)a;
     }
 
-    internal static unsafe VertexPointValue* ConvertIqToIrAlt(VertexPointAllocProxy* a)
+    internal static unsafe VertexPointValue* ConvertVertexPointAllocProxyToVertexPointValueAlt(VertexPointAllocProxy* a)
     {
         return (VertexPointValue*)a;
     }
@@ -1129,7 +1129,7 @@ internal partial class Module1
     /// <summary>
     /// Must stay equal to GetVertexPointMaxSize, since both limit the same 40-byte elements.
     /// </summary>
-    internal static unsafe ulong GetGvMaxSize(VertexAllocator* a, NilTag nil)
+    internal static unsafe ulong GetVertexAllocatorMaxSize(VertexAllocator* a, NilTag nil)
     {
         return 461168601842738790uL;
     }
@@ -1143,25 +1143,25 @@ internal partial class Module1
 
     internal static unsafe VertexPoint* AllocateVertexPoints(VertexAllocator* a, ulong _Count)
     {
-        // Keep _Count within GetGvMaxSize; 40 times that limit still fits in a ulong.
+        // Keep _Count within GetVertexAllocatorMaxSize; 40 times that limit still fits in a ulong.
         return (VertexPoint*)ffh(_Count, 40uL, true);
     }
 
-    internal static unsafe VertexAllocator* ConvertGuToGvAlt(VertexPointPair* a)
+    internal static unsafe VertexAllocator* ConvertVertexPointPairToVertexAllocatorAlt(VertexPointPair* a)
     {
         return (VertexAllocator*)a;
     }
 
-    internal static unsafe void ResetGu(VertexPointPair* a)
+    internal static unsafe void ResetVertexPointPair(VertexPointPair* a)
     {
     }
 
-    internal static unsafe WindowValue* ConvertItToIu(WindowAllocProxy* a)
+    internal static unsafe WindowValue* ConvertWindowAllocProxyToWindowValue(WindowAllocProxy* a)
     {
         return (WindowValue*)a;
     }
 
-    internal static unsafe WindowValue* ConvertItToIuAlt(WindowAllocProxy* a)
+    internal static unsafe WindowValue* ConvertWindowAllocProxyToWindowValueAlt(WindowAllocProxy* a)
     {
         return (WindowValue*)a;
     }
@@ -1169,7 +1169,7 @@ internal partial class Module1
     /// <summary>
     /// Must stay equal to GetWindowMaxSize for the 112-byte Window.
     /// </summary>
-    internal static unsafe ulong GetGyMaxSize(WindowListAllocator* a, NilTag nil)
+    internal static unsafe ulong GetWindowListAllocatorMaxSize(WindowListAllocator* a, NilTag nil)
     {
         return 164703072086692425uL;
     }
@@ -1181,28 +1181,28 @@ internal partial class Module1
 
     internal static unsafe Window* AllocateWindows(WindowListAllocator* a, ulong _Count)
     {
-        // Keep _Count within GetGyMaxSize; the element size is 112 bytes.
+        // Keep _Count within GetWindowListAllocatorMaxSize; the element size is 112 bytes.
         return (Window*)ffh(_Count, 112uL, true);
     }
 
-    internal static unsafe WindowListAllocator* ConvertGxToGyAlt(WindowPair* a)
+    internal static unsafe WindowListAllocator* ConvertWindowPairToWindowListAllocatorAlt(WindowPair* a)
     {
         return (WindowListAllocator*)a;
     }
 
-    internal static unsafe void ResetGx(WindowPair* a)
+    internal static unsafe void ResetWindowPair(WindowPair* a)
     {
     }
 
-    internal static unsafe SunDotValue* ConvertIvToIw(SunDotAllocProxy* a)
+    internal static unsafe SunDotValue* ConvertSunDotAllocProxyToSunDotValue(SunDotAllocProxy* a)
     {
         return (SunDotValue*)a;
     }
 
     /// <summary>
-    /// Must stay equal to GetBiMaxSize for the 16-byte SunDot.
+    /// Must stay equal to GetSunDotVectorMaxSize for the 16-byte SunDot.
     /// </summary>
-    internal static unsafe ulong GetHbMaxSize(SunDotAllocator* a, NilTag nil)
+    internal static unsafe ulong GetSunDotAllocatorMaxSize(SunDotAllocator* a, NilTag nil)
     {
         return 1152921504606846975uL;
     }
@@ -1214,25 +1214,25 @@ internal partial class Module1
 
     internal static unsafe SunDot* AllocateSunDots(SunDotAllocator* a, ulong _Count)
     {
-        // Keep _Count within GetHbMaxSize; the element size is 16 bytes.
+        // Keep _Count within GetSunDotAllocatorMaxSize; the element size is 16 bytes.
         return (SunDot*)ffh(_Count, 16uL, true);
     }
 
-    internal static unsafe SunDotValue* ConvertHaToIwAlt(SunDotPair* a)
+    internal static unsafe SunDotValue* ConvertSunDotPairToSunDotValueAlt(SunDotPair* a)
     {
         return (SunDotValue*)a;
     }
 
-    internal static unsafe SunDotAllocator* ConvertHaToHbAlt(SunDotPair* a)
+    internal static unsafe SunDotAllocator* ConvertSunDotPairToSunDotAllocatorAlt(SunDotPair* a)
     {
         return (SunDotAllocator*)a;
     }
 
-    internal static unsafe void ResetHa(SunDotPair* a)
+    internal static unsafe void ResetSunDotPair(SunDotPair* a)
     {
     }
 
-    internal static unsafe void AssignSunDotRangeBi(SunDotVector* a, SunDot* _First, SunDot* _Last)
+    internal static unsafe void AssignSunDotRangeInSunDotVector(SunDotVector* a, SunDot* _First, SunDot* _Last)
     {
     }
 
@@ -1240,190 +1240,190 @@ internal partial class Module1
     {
     }
 
-    internal static unsafe TriangleValue* ConvertIzToJc(TriangleAllocProxy* a)
+    internal static unsafe TriangleValue* ConvertTriangleAllocProxyToTriangleValue(TriangleAllocProxy* a)
     {
         return (TriangleValue*)a;
     }
 
-    internal static unsafe TriangleValue* ConvertIzToJcAlt(TriangleAllocProxy* a)
+    internal static unsafe TriangleValue* ConvertTriangleAllocProxyToTriangleValueAlt(TriangleAllocProxy* a)
     {
         return (TriangleValue*)a;
     }
 
     /// <summary>
-    /// Same 12-byte limit as GetEtMaxSize.
+    /// Same 12-byte limit as GetTriangleAllocatorMaxSize.
     /// </summary>
-    internal static unsafe ulong GetHfMaxSize(TreeComparer* a, NilTag nil)
+    internal static unsafe ulong GetTreeComparerMaxSize(TreeComparer* a, NilTag nil)
     {
         return 1537228672809129301uL;
     }
 
-    internal static unsafe Triangle* AllocateTrianglesJb(Allocator12* a, ulong _Count)
+    internal static unsafe Triangle* AllocateTrianglesWithAllocator12(Allocator12* a, ulong _Count)
     {
         return (Triangle*)ffh(_Count, 12uL, true);
     }
 
-    internal static unsafe void DeallocateTrianglesJb(Allocator12* a, Triangle* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateTrianglesWithAllocator12(Allocator12* a, Triangle* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 12uL);
     }
 
     [SpecialName]
-    internal static unsafe Allocator12* AssignJbFromSource(Allocator12* a, Allocator12* source)
+    internal static unsafe Allocator12* AssignAllocator12FromSource(Allocator12* a, Allocator12* source)
     {
         return a;
     }
 
-    internal static unsafe Float3Value* ConvertJdToJg(Float3AllocProxy* a)
+    internal static unsafe Float3Value* ConvertFloat3AllocProxyToFloat3Value(Float3AllocProxy* a)
     {
         return (Float3Value*)a;
     }
 
-    internal static unsafe Float3Value* ConvertJdToJgAlt(Float3AllocProxy* a)
+    internal static unsafe Float3Value* ConvertFloat3AllocProxyToFloat3ValueAlt(Float3AllocProxy* a)
     {
         return (Float3Value*)a;
     }
 
     /// <summary>
-    /// Same 12-byte limit as GetEuMaxSize.
+    /// Same 12-byte limit as GetLightNodePtrMaxSize.
     /// </summary>
-    internal static unsafe ulong GetHiMaxSize(Float3Allocator* a, NilTag nil)
+    internal static unsafe ulong GetFloat3AllocatorMaxSize(Float3Allocator* a, NilTag nil)
     {
         return 1537228672809129301uL;
     }
 
-    internal static unsafe float3* AllocateFloat3sJf(NodeAllocator12* a, ulong _Count)
+    internal static unsafe float3* AllocateFloat3sWithNodeAllocator12(NodeAllocator12* a, ulong _Count)
     {
         return (float3*)ffh(_Count, 12uL, true);
     }
 
-    internal static unsafe void DeallocateFloat3sJf(NodeAllocator12* a, float3* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateFloat3sWithNodeAllocator12(NodeAllocator12* a, float3* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 12uL);
     }
 
     [SpecialName]
-    internal static unsafe NodeAllocator12* AssignJfFromSource(NodeAllocator12* a, NodeAllocator12* source)
+    internal static unsafe NodeAllocator12* AssignNodeAllocator12FromSource(NodeAllocator12* a, NodeAllocator12* source)
     {
         return a;
     }
 
-    internal static unsafe DmValue* ConvertJpToJs(DmAllocProxy* a)
+    internal static unsafe DmValue* ConvertDmAllocProxyToDmValue(DmAllocProxy* a)
     {
         return (DmValue*)a;
     }
 
-    internal static unsafe DmValue* ConvertJpToJsAlt(DmAllocProxy* a)
+    internal static unsafe DmValue* ConvertDmAllocProxyToDmValueAlt(DmAllocProxy* a)
     {
         return (DmValue*)a;
     }
 
     /// <summary>
-    /// Same 32-byte limit as GetBlMaxSize.
+    /// Same 32-byte limit as GetDmPtrAllocatorMaxSize.
     /// </summary>
-    internal static unsafe ulong GetHtMaxSize(DmAllocator* a, NilTag nil)
+    internal static unsafe ulong GetDmAllocatorMaxSize(DmAllocator* a, NilTag nil)
     {
         return 576460752303423487uL;
     }
 
-    internal static unsafe DmPtr* AllocateDmsJr(Allocator32* a, ulong _Count)
+    internal static unsafe DmPtr* AllocateDmsWithAllocator32(Allocator32* a, ulong _Count)
     {
         return (DmPtr*)ffh(_Count, 32uL, true);
     }
 
-    internal static unsafe void DeallocateDmsJr(Allocator32* a, DmPtr* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateDmsWithAllocator32(Allocator32* a, DmPtr* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 32uL);
     }
 
     [SpecialName]
-    internal static unsafe Allocator32* AssignJrFromSource(Allocator32* a, Allocator32* source)
+    internal static unsafe Allocator32* AssignAllocator32FromSource(Allocator32* a, Allocator32* source)
     {
         return a;
     }
 
-    internal static unsafe void DeallocateClPointers(PointerAllocator* a, PointerPtr* _Ptr, ulong _Count)
+    internal static unsafe void DeallocatePointerPtrs(PointerAllocator* a, PointerPtr* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 8uL);
     }
 
-    internal static unsafe PointerPtr** GetClPointerPointer(NodeAllocator* a)
+    internal static unsafe PointerPtr** GetPointerPtrPointer(NodeAllocator* a)
     {
         return (PointerPtr**)a;
     }
 
-    internal static unsafe PointerAllocator* ConvertLdToLb(NodeAllocator* a)
+    internal static unsafe PointerAllocator* ConvertNodeAllocatorToPointerAllocator(NodeAllocator* a)
     {
         return (PointerAllocator*)a;
     }
 
-    internal static unsafe void ResetLd(NodeAllocator* a)
+    internal static unsafe void ResetNodeAllocator(NodeAllocator* a)
     {
     }
 
-    internal static unsafe void AssignClRange(PointerAllocatorHz* a, PointerPtr* _First, PointerPtr* _Last)
+    internal static unsafe void AssignPointerPtrRange(PointerAllocatorHz* a, PointerPtr* _First, PointerPtr* _Last)
     {
     }
 
-    internal static unsafe NodePtr** GetLePointerPointer(NodeListBase* a)
+    internal static unsafe NodePtr** GetNodePtrPointer(NodeListBase* a)
     {
         return (NodePtr**)a;
     }
 
-    internal static unsafe void DeallocateLeNode(NodeListBase* a, NodePtr* _Pnode)
+    internal static unsafe void DeallocateNodePtr(NodeListBase* a, NodePtr* _Pnode)
     {
         // Frees one node of 24 bytes. _Pnode must come from an allocation of that size.
         ffi(_Pnode, 1uL, 24uL);
     }
 
-    internal static unsafe float* GetIbFloatPointer(KeyComparer* a)
+    internal static unsafe float* GetKeyComparerFloatPointer(KeyComparer* a)
     {
         return (float*)a;
     }
 
-    internal static unsafe MaterialValue* ConvertKfToKg(MaterialAllocProxy* a)
+    internal static unsafe MaterialValue* ConvertMaterialAllocProxyToMaterialValue(MaterialAllocProxy* a)
     {
         return (MaterialValue*)a;
     }
 
-    internal static unsafe MaterialValue* ConvertKfToKgAlt(MaterialAllocProxy* a)
+    internal static unsafe MaterialValue* ConvertMaterialAllocProxyToMaterialValueAlt(MaterialAllocProxy* a)
     {
         return (MaterialValue*)a;
     }
 
-    internal static unsafe ulong GetIeMaxSize(MaterialAllocator* a, NilTag nil)
+    internal static unsafe ulong GetMaterialAllocatorMaxSize(MaterialAllocator* a, NilTag nil)
     {
-        // Same 64-byte limit as GetFiMaxSize.
+        // Same 64-byte limit as GetMaterialAllocatorFiMaxSize.
         return 288230376151711743uL;
     }
 
-    internal static unsafe MaterialParameter* AllocateMaterialParamsKh(ByteAllocator* a, ulong _Count)
+    internal static unsafe MaterialParameter* AllocateMaterialParamsWithByteAllocator(ByteAllocator* a, ulong _Count)
     {
         return (MaterialParameter*)ffh(_Count, 64uL, true);
     }
 
-    internal static unsafe ListNodeBxty* ConvertGnToGtAlt(StringStorage* a)
+    internal static unsafe ListNodeBxty* ConvertStringStorageToListNodeBxtyAlt(StringStorage* a)
     {
         return (ListNodeBxty*)a;
     }
 
-    internal static unsafe ulong GetDmMaxSize(DmPtr* a)
+    internal static unsafe ulong GetDmPtrMaxSize(DmPtr* a)
     {
         return 18446744073709551614uL;
     }
 
     [SpecialName]
-    internal static unsafe PlainAllocator* AssignKj(PlainAllocator* a, PlainAllocator* source)
+    internal static unsafe PlainAllocator* AssignPlainAllocator(PlainAllocator* a, PlainAllocator* source)
     {
         return a;
     }
 
-    internal static unsafe void DeallocateCharsFx(ByteAllocatorFx* a, sbyte* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateCharsWithByteAllocatorFx(ByteAllocatorFx* a, sbyte* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 1uL);
     }
 
-    internal static unsafe VertexAllocator* ConvertIqToGvAlt(VertexPointAllocProxy* a)
+    internal static unsafe VertexAllocator* ConvertVertexPointAllocProxyToVertexAllocatorAlt(VertexPointAllocProxy* a)
     {
         return (VertexAllocator*)a;
     }
@@ -1431,12 +1431,12 @@ internal partial class Module1
     /// <summary>
     /// Same 40-byte limit as GetVertexPointMaxSize.
     /// </summary>
-    internal static unsafe ulong GetLiMaxSize(AllocatorTwentyFour* _Al)
+    internal static unsafe ulong GetAllocatorTwentyFourMaxSize(AllocatorTwentyFour* _Al)
     {
         return 461168601842738790uL;
     }
 
-    internal static unsafe WindowListAllocator* ConvertItToGyAlt(WindowAllocProxy* a)
+    internal static unsafe WindowListAllocator* ConvertWindowAllocProxyToWindowListAllocatorAlt(WindowAllocProxy* a)
     {
         return (WindowListAllocator*)a;
     }
@@ -1444,94 +1444,94 @@ internal partial class Module1
     /// <summary>
     /// Same 112-byte limit as GetWindowMaxSize.
     /// </summary>
-    internal static unsafe ulong GetLkMaxSize(WindowAllocator* _Al)
+    internal static unsafe ulong GetWindowAllocatorMaxSize(WindowAllocator* _Al)
     {
         return 164703072086692425uL;
     }
 
-    internal static unsafe SunDotValue* ConvertIvToIwAlt(SunDotAllocProxy* a)
+    internal static unsafe SunDotValue* ConvertSunDotAllocProxyToSunDotValueAlt(SunDotAllocProxy* a)
     {
         return (SunDotValue*)a;
     }
 
-    internal static unsafe SunDotAllocator* ConvertIvToHbAlt(SunDotAllocProxy* a)
+    internal static unsafe SunDotAllocator* ConvertSunDotAllocProxyToSunDotAllocatorAlt(SunDotAllocProxy* a)
     {
         return (SunDotAllocator*)a;
     }
 
     /// <summary>
-    /// Same 16-byte limit as GetBiMaxSize.
+    /// Same 16-byte limit as GetSunDotVectorMaxSize.
     /// </summary>
-    internal static unsafe ulong GetLmMaxSize(AllocatorEight* _Al)
+    internal static unsafe ulong GetAllocatorEightMaxSize(AllocatorEight* _Al)
     {
         return 1152921504606846975uL;
     }
 
-    internal static unsafe SunDot* AllocateSunDotsLm(AllocatorEight* a, ulong _Count)
+    internal static unsafe SunDot* AllocateSunDotsWithAllocatorEight(AllocatorEight* a, ulong _Count)
     {
         return (SunDot*)ffh(_Count, 16uL, true);
     }
 
-    internal static unsafe void DeallocateSunDotsLm(AllocatorEight* a, SunDot* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateSunDotsWithAllocatorEight(AllocatorEight* a, SunDot* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 16uL);
     }
 
-    internal static unsafe VertexPoint* AllocateVertexPointsLi(AllocatorTwentyFour* a, ulong _Count)
+    internal static unsafe VertexPoint* AllocateVertexPointsWithAllocatorTwentyFour(AllocatorTwentyFour* a, ulong _Count)
     {
         return (VertexPoint*)ffh(_Count, 40uL, true);
     }
 
-    internal static unsafe void DeallocateVertexPointsLi(AllocatorTwentyFour* a, VertexPoint* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateVertexPointsWithAllocatorTwentyFour(AllocatorTwentyFour* a, VertexPoint* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 40uL);
     }
 
-    internal static unsafe Window* AllocateWindowsLk(WindowAllocator* a, ulong _Count)
+    internal static unsafe Window* AllocateWindowsWithWindowAllocator(WindowAllocator* a, ulong _Count)
     {
         return (Window*)ffh(_Count, 112uL, true);
     }
 
-    internal static unsafe void DeallocateWindowsLk(WindowAllocator* a, Window* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateWindowsWithWindowAllocator(WindowAllocator* a, Window* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 112uL);
     }
 
     /// <summary>
-    /// Same 12-byte limit as GetEtMaxSize.
+    /// Same 12-byte limit as GetTriangleAllocatorMaxSize.
     /// </summary>
-    internal static unsafe ulong GetJbMaxSize(Allocator12* _Al)
+    internal static unsafe ulong GetAllocator12MaxSize(Allocator12* _Al)
     {
         return 1537228672809129301uL;
     }
 
     /// <summary>
-    /// Same 12-byte limit as GetEtMaxSize.
+    /// Same 12-byte limit as GetTriangleAllocatorMaxSize.
     /// </summary>
-    internal static unsafe ulong GetJfMaxSize(NodeAllocator12* _Al)
+    internal static unsafe ulong GetNodeAllocator12MaxSize(NodeAllocator12* _Al)
     {
         return 1537228672809129301uL;
     }
 
     /// <summary>
-    /// Same 32-byte limit as GetBlMaxSize.
+    /// Same 32-byte limit as GetDmPtrAllocatorMaxSize.
     /// </summary>
-    internal static unsafe ulong GetJrMaxSize(Allocator32* _Al)
+    internal static unsafe ulong GetAllocator32MaxSize(Allocator32* _Al)
     {
         return 576460752303423487uL;
     }
 
-    internal static unsafe PointerAllocator* ConvertLyToLb(LinkedNodeRef* a)
+    internal static unsafe PointerAllocator* ConvertLinkedNodeRefToPointerAllocator(LinkedNodeRef* a)
     {
         return (PointerAllocator*)a;
     }
 
-    internal static unsafe PointerPtr** GetClPointerPointerAlt(NodeAllocator* a)
+    internal static unsafe PointerPtr** GetPointerPtrPointerAlt(NodeAllocator* a)
     {
         return (PointerPtr**)a;
     }
 
-    internal static unsafe LinkedNode* ConvertLdToLz(NodeAllocator* a)
+    internal static unsafe LinkedNode* ConvertNodeAllocatorToLinkedNode(NodeAllocator* a)
     {
         return (LinkedNode*)a;
     }
@@ -1539,7 +1539,7 @@ internal partial class Module1
     /// <summary>
     /// The result iterator is written through b by fvz, and b itself is returned.
     /// </summary>
-    internal static unsafe PointerIterator* EmplaceClAt(PointerAllocatorHz* a, PointerIterator* b, PointerIteratorCj _Where, ulong _Count, PointerPtr* _Val)
+    internal static unsafe PointerIterator* EmplacePointerPtrAt(PointerAllocatorHz* a, PointerIterator* b, PointerIteratorCj _Where, ulong _Count, PointerPtr* _Val)
     {
         fvz(a, b, _Where, _Count, _Val);
         return b;
@@ -1548,54 +1548,54 @@ internal partial class Module1
     /// <summary>
     /// ulong.MaxValue / 8, the PointerPtr size, is 2305843009213693951.
     /// </summary>
-    internal static unsafe ulong GetHzMaxSize(PointerAllocatorHz* a)
+    internal static unsafe ulong GetPointerAllocatorHzMaxSize(PointerAllocatorHz* a)
     {
         return 2305843009213693951uL;
     }
 
-    internal static unsafe PointerIterator* AssignMa(PointerAllocatorHz* a, PointerIterator* b)
+    internal static unsafe PointerIterator* AssignPointerIterator(PointerAllocatorHz* a, PointerIterator* b)
     {
         *(long*)b = *(long*)a;
         return b;
     }
 
-    internal static unsafe void DeallocateClPointersKb(AllocatorKb* a, PointerPtr* _Ptr, ulong _Count)
+    internal static unsafe void DeallocatePointerPtrsWithAllocatorKb(AllocatorKb* a, PointerPtr* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 8uL);
     }
 
-    internal static unsafe void DeallocateLeNodes(ListAllocator* a, NodePtr* _Ptr, ulong _Count)
+    internal static unsafe void DeallocateNodePtrs(ListAllocator* a, NodePtr* _Ptr, ulong _Count)
     {
         ffi(_Ptr, _Count, 24uL);
     }
 
-    internal static unsafe NodeListHead* ConvertKdToMe(NodeListBase* a)
+    internal static unsafe NodeListHead* ConvertNodeListBaseToNodeListHead(NodeListBase* a)
     {
         return (NodeListHead*)a;
     }
 
-    internal static unsafe ListAllocator* ConvertKdToMb(NodeListBase* a)
+    internal static unsafe ListAllocator* ConvertNodeListBaseToListAllocator(NodeListBase* a)
     {
         return (ListAllocator*)a;
     }
 
-    internal static unsafe NodePtr** GetLeNodePointer(NodePtr* _Pnode)
+    internal static unsafe NodePtr** NodePtrHandle(NodePtr* _Pnode)
     {
         return (NodePtr**)_Pnode;
     }
 
-    internal static unsafe void DeallocateLeNodeIo(NodeBuffer* a, NodePtr* _Pnode)
+    internal static unsafe void DeallocateNodePtrInNodeBuffer(NodeBuffer* a, NodePtr* _Pnode)
     {
         ffi(_Pnode, 1uL, 24uL);
     }
 
-    internal static unsafe PointerPtr* AssignClFromIa(PointerList* a, PointerPtr* b)
+    internal static unsafe PointerPtr* AssignPointerPtrFromPointerList(PointerList* a, PointerPtr* b)
     {
         *(long*)b = *(long*)a;
         return b;
     }
 
-    internal static unsafe NodeIterator* AssignChFromIa(PointerList* a, NodeIterator* b)
+    internal static unsafe NodeIterator* AssignNodeIteratorFromPointerList(PointerList* a, NodeIterator* b)
     {
         *(long*)b = *(long*)a;
         return b;
