@@ -516,7 +516,7 @@ internal partial class Module1
         return result;
     }
 
-    internal static unsafe MaterialAllocator* IdentityIe(MaterialAllocator* self, MaterialAllocator* _Right)
+    internal static unsafe MaterialAllocator* IdentityMaterialAllocator(MaterialAllocator* self, MaterialAllocator* _Right)
     {
         return self;
     }
@@ -532,7 +532,7 @@ internal partial class Module1
     }
 
     [SpecialName]
-    internal static unsafe ByteAllocator* IdentityKh(ByteAllocator* self, ByteAllocator* other)
+    internal static unsafe ByteAllocator* IdentityByteAllocator(ByteAllocator* self, ByteAllocator* other)
     {
         return self;
     }
