@@ -311,12 +311,12 @@ namespace ZENVELOR.CommonForms
 
             if (cameras.HasElement())
             {
-                foreach (var item1 in cameras)
+                foreach (var camera in cameras)
                 {
                     // Every camera is preselected except "Current View", and that one is
                     // preselected only when it is the sole camera.
-                    if ((item1.Name == "Current View" && cameras.Count > 1) == false)
-                        item1.IsSelected = true;
+                    if ((camera.Name == "Current View" && cameras.Count > 1) == false)
+                        camera.IsSelected = true;
                 }
                 selectedCameras = cameras;
                 this.toolTip1.SetToolTip(this.checkBox_RenderMultipleCameras, $"{selectedCameras.Count(c => c.IsSelected)} Cameras Selected");
