@@ -838,17 +838,17 @@ namespace ZENVELOR.CommonForms.Service
       // A null sender carries the run-button enabled state as a bool in args.Data.
       if(sender==null)
       {
-        RunButtonEnabledChangedEvent?.Invoke(sender, (bool)(object)args.Data);
+        RunButtonEnabledChangedEvent?.Invoke(sender, (bool)args.Data);
         return;
       }
       var notifyOperation=(string)sender;
       // Grid-cell notifications are unpacked but not applied.
       if(notifyOperation=="gridcell")
       {
-        object[] objArray=(object[])(object)args.Data;
-        int rowNo=(int)objArray[0];
-        string cell_name=(string)objArray[1];
-        string msg=(string)objArray[2];
+        object[] cellData=(object[])args.Data;
+        int rowNo=(int)cellData[0];
+        string cell_name=(string)cellData[1];
+        string msg=(string)cellData[2];
         return;
       }
     }
