@@ -141,9 +141,7 @@ namespace ZENVELOR.CommonForms
 
                         foreach (var window in room.Windows)
                         {
-                            // The cast to object makes this a reference null check, bypassing any
-                            // overloaded ==.
-                            if ((object)window == null)
+                            if (window == null)
                                 continue;
                             isNorthfacing &= window.IsNorthFacing;
                             if (!isNorthfacing)
