@@ -270,11 +270,11 @@ namespace ZENVELOR.Controls.GPUControls
 
             // The last digit picks the suffix, but 11, 12 and 13 are forced to "th". That gives
             // 1st, 2nd, 3rd, 11th, 12th, 21st and 22nd.
-            var num = datetime.Day % 10;
+            var lastDigit = datetime.Day % 10;
             if (datetime.Day == 11 || datetime.Day == 12 || datetime.Day == 13)
-                num = 0;
-            var txt = num == 1 ? "st" : num == 2 ? "nd" : num == 3 ? "rd" : "th";
-            label_day.Text = string.Format("{0}{1}", datetime.Day, txt);
+                lastDigit = 0;
+            var suffix = lastDigit == 1 ? "st" : lastDigit == 2 ? "nd" : lastDigit == 3 ? "rd" : "th";
+            label_day.Text = string.Format("{0}{1}", datetime.Day, suffix);
             sunsky_changed = true;
         }
 
