@@ -514,33 +514,33 @@ namespace ZENVELOR.Controls
         /// </summary>
         private void CheckMissedPropertyAndRoomTypes()
         {
-            var flag = 0;
+            var newRoomTypeCount = 0;
 
-            var count = 0;
+            var newPropertyTypeCount = 0;
 
-            var c31 = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DI, Regulations.BREEAM);
+            var breeamDiCriterion = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.DI, Regulations.BREEAM);
 
-            var c2 = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.LEED);
-            var c3 = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.BS_EN17037);
+            var leedSdaCriterion = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.LEED);
+            var en17037SdaCriterion = (ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(CalculationType.SDA, Regulations.BS_EN17037);
 
-            count += this.AddMissedPropertyTypes(c31.Criteria.Select(c => c.PropertyType).ToList(),
+            newPropertyTypeCount += this.AddMissedPropertyTypes(breeamDiCriterion.Criteria.Select(c => c.PropertyType).ToList(),
                                             ProjectDetails.Instance.ROLPassValues, 0.5);
 
-            count += this.AddMissedPropertyTypes(c2.Criteria.Select(c => c.PropertyType).ToList(),
+            newPropertyTypeCount += this.AddMissedPropertyTypes(leedSdaCriterion.Criteria.Select(c => c.PropertyType).ToList(),
                                 ProjectDetails.Instance.ROLPassValues, 0.5);
 
 
-            flag += this.AddMissedPropertyTypes(c31.Criteria.Select(c => c.SpaceType).ToList(),
+            newRoomTypeCount += this.AddMissedPropertyTypes(breeamDiCriterion.Criteria.Select(c => c.SpaceType).ToList(),
                     uiBase.RoomBll.RoomTypeIdsSortRef, -1);
 
-            flag += this.AddMissedPropertyTypes(c2.Criteria.Select(c => c.SpaceType).ToList(),
+            newRoomTypeCount += this.AddMissedPropertyTypes(leedSdaCriterion.Criteria.Select(c => c.SpaceType).ToList(),
                     uiBase.RoomBll.RoomTypeIdsSortRef, -1);
 
-            flag += this.AddMissedPropertyTypes(c3.Criteria.Select(c => c.SpaceType).ToList(),
+            newRoomTypeCount += this.AddMissedPropertyTypes(en17037SdaCriterion.Criteria.Select(c => c.SpaceType).ToList(),
                     uiBase.RoomBll.RoomTypeIdsSortRef, -1);
 
             
-            if (count > 0)
+            if (newPropertyTypeCount > 0)
             {
                 // This assignment overwrites any earlier message. Room types append to it, so both
                 // flags can appear in one message.
@@ -548,7 +548,7 @@ namespace ZENVELOR.Controls
                 ProjectDetails.Update();
                 assesCriteriaCtrl.BindRolPassValues();
             }
-            if (flag > 0)
+            if (newRoomTypeCount > 0)
             {
                 notifyMessage += "newRoomTypes";
             }
