@@ -119,15 +119,15 @@ namespace ZENVELOR
                 string retval = string.Empty;
                 try
                 {
-                    var obj = (RasterizeServiceClient)result.AsyncState;
-                    var serviceDetails = obj.EndEntityCalc(result);
+                    var client = (RasterizeServiceClient)result.AsyncState;
+                    var serviceDetails = client.EndEntityCalc(result);
 
                     // A null result raises neither a job-done event nor an error report.
                     if (serviceDetails != null)
                     {
                         #region =============Return View Result Code==========
                         var args = new JobArgs { Data = serviceDetails };
-                        Events.OnJobDone(obj, args);
+                        Events.OnJobDone(client, args);
                         #endregion
                     }
                 }
