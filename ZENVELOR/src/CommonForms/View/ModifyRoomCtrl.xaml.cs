@@ -1169,14 +1169,14 @@ namespace ZENVELOR.CommonForms.View
                         string msg = "Please select Rooms to Assign to " + name + ". Press Esc to finish.";
                         _pBar.UpdateStatusBarLabel(msg);
                         Helper.SetFocus(uiBase.EntityBll.MainWindowHandlePtr);
-                        var array = uiBase.RoomBll.GetFromCommand($"\n{msg} ");
-                        if (array.HasNoElement()) break;
+                        var pickedRooms = uiBase.RoomBll.GetFromCommand($"\n{msg} ");
+                        if (pickedRooms.HasNoElement()) break;
 
-                        foreach (var room in array)
+                        foreach (var room in pickedRooms)
                         {
                             room.Description = name;
                         }
-                        modifyRoomVM.UpdateRoomAttribute(array);
+                        modifyRoomVM.UpdateRoomAttribute(pickedRooms);
 
                         attributeNamesControl.SetNextEntry();
                         uiBase.EntityBll.UnHighLight();
