@@ -246,7 +246,7 @@ namespace ZENVELOR.CommonForms
             }
 
             string errorMessage = "";
-            int i2 = 0;
+            int rowIndex = 0;
             int loaded = 0;
             var reports = new Dictionary<CalculationType, List<ServiceDetails>>();
             LegendSettings.Load();
@@ -255,7 +255,7 @@ namespace ZENVELOR.CommonForms
                 // The row index is looked up in the full binding source, not in the filtered list,
                 // so the status cell updated below is the one for this task even when only some
                 // rows were selected.
-                i2 = taskDetailsBindingSource.IndexOf(td);
+                rowIndex = taskDetailsBindingSource.IndexOf(td);
                 try
                 {
                     if (!td.IsComplete || td.ServiceDetails == null)
@@ -266,7 +266,7 @@ namespace ZENVELOR.CommonForms
                         writer.ResultsState.CreateResultText = checkBox_ShowPointResultText.Checked;
 
                     if (updateDataGrid)
-                        ((DataGridViewImageCell)(dataGridView1.Rows[i2].Cells["imgStatus"])).Value = pictureBox1.Image;
+                        ((DataGridViewImageCell)(dataGridView1.Rows[rowIndex].Cells["imgStatus"])).Value = pictureBox1.Image;
 
                     // Clear and reload work on a clone, but the writer gets td.ServiceDetails. The
                     // loops below copy the reloaded TextsId and SolidId back onto the original
@@ -408,7 +408,7 @@ namespace ZENVELOR.CommonForms
                     if (currentTaskDetails.EntityErrorList.Count > 0)
                     {
                         if (updateDataGrid)
-                            ((DataGridViewImageCell)(dataGridView1.Rows[i2].Cells["imgStatus"])).Value = Resources.PROCESS_WRONG;
+                            ((DataGridViewImageCell)(dataGridView1.Rows[rowIndex].Cells["imgStatus"])).Value = Resources.PROCESS_WRONG;
                         // Each Status already ends with a newline from the handler, so the
                         // messages stack one per line before the closing note.
                         errorMessage += $"{currentTaskDetails.CalculationType}: {currentTaskDetails.Status}";
@@ -416,15 +416,15 @@ namespace ZENVELOR.CommonForms
                     else
                     {
                         if (updateDataGrid)
-                            ((DataGridViewImageCell)(dataGridView1.Rows[i2].Cells["imgStatus"])).Value = Resources.PROCESS_RIGHT;
+                            ((DataGridViewImageCell)(dataGridView1.Rows[rowIndex].Cells["imgStatus"])).Value = Resources.PROCESS_RIGHT;
                     }
                 }
                 catch (Exception ex)
                 {
                     if (updateDataGrid)
                     {
-                        ((DataGridViewImageCell)(dataGridView1.Rows[i2].Cells["imgStatus"])).Value = Resources.PROCESS_WRONG;
-                        ((DataGridViewImageCell)(dataGridView1.Rows[i2].Cells["imgStatus"])).ToolTipText = ex.Message;
+                        ((DataGridViewImageCell)(dataGridView1.Rows[rowIndex].Cells["imgStatus"])).Value = Resources.PROCESS_WRONG;
+                        ((DataGridViewImageCell)(dataGridView1.Rows[rowIndex].Cells["imgStatus"])).ToolTipText = ex.Message;
                     }
 
                     continue;
