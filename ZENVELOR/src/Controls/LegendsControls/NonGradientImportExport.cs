@@ -230,11 +230,10 @@ namespace ZENVELOR.Controls.LegendsControls
                             // A band with Mode -1 is in the older format and is read as mode 0, so
                             // for SolarPotential_Global such bands are dropped by the skip below
                             // along with true mode 0 bands.
-                            foreach (var legend1 in legend.BandLegendColors.Values)
+                            foreach (var legendValue in legend.BandLegendColors.Values)
                             {
-                                var legendValue = legend1;
                                 int mode = legendValue.Mode == -1 ? 0 : legendValue.Mode;
-                                double x2 = conversionFactor;
+                                double exPrFactor = conversionFactor;
 
                                 // For SolarPotential_Global, mode 0 bands are left out, mode 2
                                 // becomes mode 0, and mode 1 keeps its value unscaled; any other
@@ -247,7 +246,7 @@ namespace ZENVELOR.Controls.LegendsControls
                                     }
                                     else if (mode == 1)
                                     {
-                                        x2 = 1;
+                                        exPrFactor = 1;
                                     }
                                     else
                                     {
@@ -280,7 +279,7 @@ namespace ZENVELOR.Controls.LegendsControls
                                 // Example: an ExPrValue of 0.25 for Global_MRT_C becomes 25. A
                                 // RatioValue of 0.4 becomes 40 for every type, because the ratio
                                 // factor is always 100.
-                                var exPrValue = legendValue.ExPrValue * x2;
+                                var exPrValue = legendValue.ExPrValue * exPrFactor;
                                 double? ratioValue = legendValue.RatioValue.HasValue ? (legendValue.RatioValue * conversionFactorRatio) : legendValue.RatioValue;
 
 
