@@ -92,9 +92,7 @@ namespace ZENVELOR.Client
 
             // The returned object is created empty here and does not take data from the converter
             // in this code.
-            AccelarateIntersect bvh =  new BVH();
-
-            return bvh;
+            return new BVH();
         }
 
         /// <summary>
@@ -153,9 +151,7 @@ namespace ZENVELOR.Client
                 return null;
             }
 
-            AccelarateIntersect bvh = new BVH();
-
-            return bvh;
+            return new BVH();
         }
 
         public void SaveModelMaterials(ModelDetails modeldetails, MaterialSection modelMaterials, bool useUserMaterialsMap)

@@ -554,8 +554,7 @@ namespace ZENVELOR.WriteResults
 
         protected virtual Color InterpolateColor(List<LegendResult> legendResults, LegendMode legendMode, double value)
         {
-            var col = LegendSettings.InterpolateColor(legendResults, this.legendMode, value);
-            return col;
+            return LegendSettings.InterpolateColor(legendResults, this.legendMode, value);
         }
 
         #endregion

@@ -283,8 +283,7 @@ namespace ZENVELOR.CommonForms.View
                 building.AddFilterItem(entity.BuildingName);
                 floor.AddFilterItem(entity.FloorName);
             }
-            List<FilterInfo> buildingfloorfilter = new List<FilterInfo>() { building, floor };
-            return buildingfloorfilter;
+            return new List<FilterInfo>() { building, floor };
         }
 
         private void Button_Query_Click(object sender, RoutedEventArgs e)

@@ -108,9 +108,7 @@ namespace ZENVELOR.Controls.LegendsControls
         {
             var calcTypeLegend = LegendSettings.Instance.GetCalcTypeLegend(calcType);
 
-            var minMaxValuesClone = calcTypeLegend.LegendValues.Clone();
-
-            return minMaxValuesClone;
+            return calcTypeLegend.LegendValues.Clone();
         }
         #endregion
 
