@@ -1962,7 +1962,7 @@ namespace ZENVELOR.CommonForms
 
                     // Room file version is checked for each task's prepared rooms before the task
                     // is queued.
-                    CheckRoomFileVersion(serviceDetails.Rooms, "1.2.3.0"); //#729 - Warning message and prop window transmittance value for room calculations created with R2.2.3 and earlier
+                    CheckRoomFileVersion(serviceDetails.Rooms, "1.2.3.0"); // Warning message and prop window transmittance value for room calculations created with R2.2.3 and earlier
                     CheckWindowForOffsets(serviceDetails.Windows, tskRow.CalculationType);
                     tskRow.StatusImage = white_Symbol;
 
