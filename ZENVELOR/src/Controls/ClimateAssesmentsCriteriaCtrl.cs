@@ -164,8 +164,8 @@ namespace ZENVELOR.Controls
                             criterion.IsSelected = true;
                             // The sort replaces Criteria with a new list, so the grid is rebound
                             // to a fresh copy below.
-                            diBreeam.Criteria = ((List<ClimateCriterion>)diBreeam.Criteria).OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
-                            this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)diBreeam.Criteria)
+                            diBreeam.Criteria = diBreeam.Criteria.OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
+                            this.dataGridView_ClimateCriteria.DataSource = diBreeam.Criteria
                                .Cast<DFBREEAMCriterion>().ToList();
                         }
                         else if (rdbtn_DI.Checked)
@@ -175,8 +175,8 @@ namespace ZENVELOR.Controls
                             if (selectedCriterion != null)
                                 selectedCriterion.ForEach(p => p.IsSelected = false);
                             criterion.IsSelected = true;
-                            diBreeam.Criteria = ((List<ClimateCriterion>)diBreeam.Criteria).OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
-                            this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)diBreeam.Criteria)
+                            diBreeam.Criteria = diBreeam.Criteria.OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
+                            this.dataGridView_ClimateCriteria.DataSource = diBreeam.Criteria
                                .Cast<DIBREEAMCriterion>().ToList();
                         }
                     }
@@ -227,7 +227,7 @@ namespace ZENVELOR.Controls
                     else
                     {
                         SDALEEDCriterion sda = (SDALEEDCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.LEED));
-                        this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sda.Criteria)
+                        this.dataGridView_ClimateCriteria.DataSource = sda.Criteria
                            .Cast<SDALEEDCriterion>().ToList();
                     }
                 }
@@ -305,11 +305,11 @@ namespace ZENVELOR.Controls
                     }
 
                     diBreeam.Criteria.Add(diBreemCr);
-                    diBreeam.Criteria = ((List<ClimateCriterion>)diBreeam.Criteria).OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
+                    diBreeam.Criteria = diBreeam.Criteria.OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
                     // List<T> raises no change notifications, so the grid only shows the added row
                     // after it is rebound. A fresh list is used because the sort replaced
                     // Criteria.
-                    this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)diBreeam.Criteria).Cast<DIBREEAMCriterion>().ToList();
+                    this.dataGridView_ClimateCriteria.DataSource = diBreeam.Criteria.Cast<DIBREEAMCriterion>().ToList();
 
                 }
                 else if (this.rdbtn_DF.Checked)
@@ -341,8 +341,8 @@ namespace ZENVELOR.Controls
                     }
 
                     diBreeam.Criteria.Add(dfBreemCr);
-                    diBreeam.Criteria = ((List<ClimateCriterion>)diBreeam.Criteria).OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
-                    this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)diBreeam.Criteria).Cast<DFBREEAMCriterion>().ToList();
+                    diBreeam.Criteria = diBreeam.Criteria.OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
+                    this.dataGridView_ClimateCriteria.DataSource = diBreeam.Criteria.Cast<DFBREEAMCriterion>().ToList();
 
                 }
             }
@@ -387,8 +387,8 @@ namespace ZENVELOR.Controls
                 sdaLEED.IsSelected = true;
 
                 sda.Criteria.Add(sdaLEED);
-                sda.Criteria = ((List<ClimateCriterion>)sda.Criteria).OrderBy(c => c.PropertyType).ToList();
-                this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sda.Criteria).Cast<SDALEEDCriterion>().ToList();
+                sda.Criteria = sda.Criteria.OrderBy(c => c.PropertyType).ToList();
+                this.dataGridView_ClimateCriteria.DataSource = sda.Criteria.Cast<SDALEEDCriterion>().ToList();
 
             }
             else if (activeReg == Helper.Regulations.EFA)
@@ -440,8 +440,8 @@ namespace ZENVELOR.Controls
                     udi.Criteria.Add(udiEFA);
                     // Sorted by property type only, so rooms within one property keep their
                     // insertion order.
-                    udi.Criteria = ((List<ClimateCriterion>)udi.Criteria).OrderBy(c => c.PropertyType).ToList();
-                    this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)udi.Criteria).Cast<UDIEFACriterion>().ToList();
+                    udi.Criteria = udi.Criteria.OrderBy(c => c.PropertyType).ToList();
+                    this.dataGridView_ClimateCriteria.DataSource = udi.Criteria.Cast<UDIEFACriterion>().ToList();
                 }
                 else if (this.rdbtn_SDA.Checked)
                 {
@@ -473,8 +473,8 @@ namespace ZENVELOR.Controls
                     sdaEFA.CreditForAreaToComply = ZENVELORHelper.UIHelper.Parse<int>(this.txt_CreditForAreaToComply.Text, 1);
                     sdaEFA.IsSelected = true;
                     sda.Criteria.Add(sdaEFA);
-                    sda.Criteria = ((List<ClimateCriterion>)sda.Criteria).OrderBy(c => c.PropertyType).ToList();
-                    this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sda.Criteria).Cast<SDAEFACriterion>().ToList();
+                    sda.Criteria = sda.Criteria.OrderBy(c => c.PropertyType).ToList();
+                    this.dataGridView_ClimateCriteria.DataSource = sda.Criteria.Cast<SDAEFACriterion>().ToList();
                 }
             }
             else if (activeReg == Helper.Regulations.BS_EN17037)
@@ -512,11 +512,11 @@ namespace ZENVELOR.Controls
                     sda.Criteria.Add(sdaBS_EN17037);
                     // After sorting, this same criteria list is also assigned to the DF_BREEAM
                     // entry stored under BS_EN17037, so both entries are given the sorted list.
-                    sda.Criteria = ((List<ClimateCriterion>)sda.Criteria).OrderBy(c => c.SpaceType).ToList();
+                    sda.Criteria = sda.Criteria.OrderBy(c => c.SpaceType).ToList();
                     ((ClimateCriterion)ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF, BridaNex.Helper.Regulations.BS_EN17037))
                         .Criteria = sda.Criteria;
 
-                    this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sda.Criteria).Cast<SDABS_EN17037Criterion>().ToList();
+                    this.dataGridView_ClimateCriteria.DataSource = sda.Criteria.Cast<SDABS_EN17037Criterion>().ToList();
                 }
             }
             // Refresh repaints at once so the CellPainting separators are redrawn for the new
@@ -567,16 +567,16 @@ namespace ZENVELOR.Controls
                     // The selection is fixed up after removal, because the deleted row may have
                     // been the selected one of its group.
                     diBreeam.Criteria = ClimateCriterion.FixSelectedElements(diBreeam.Criteria);
-                    diBreeam.Criteria = ((List<ClimateCriterion>)diBreeam.Criteria).OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
-                    this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)diBreeam.Criteria).Cast<DIBREEAMCriterion>().ToList();
+                    diBreeam.Criteria = diBreeam.Criteria.OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
+                    this.dataGridView_ClimateCriteria.DataSource = diBreeam.Criteria.Cast<DIBREEAMCriterion>().ToList();
                 }
                 else if (this.rdbtn_DF.Checked)
                 {
                     DFBREEAMCriterion dfBreeam = (DFBREEAMCriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.DF, BridaNex.Helper.Regulations.BREEAM));
                     dfBreeam.Criteria.Remove(criterion as DFBREEAMCriterion);
                     dfBreeam.Criteria = ClimateCriterion.FixSelectedElements(dfBreeam.Criteria);
-                    dfBreeam.Criteria = ((List<ClimateCriterion>)dfBreeam.Criteria).OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
-                    this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)dfBreeam.Criteria).Cast<DFBREEAMCriterion>().ToList();
+                    dfBreeam.Criteria = dfBreeam.Criteria.OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
+                    this.dataGridView_ClimateCriteria.DataSource = dfBreeam.Criteria.Cast<DFBREEAMCriterion>().ToList();
 
                 }
             }
@@ -586,8 +586,8 @@ namespace ZENVELOR.Controls
                 // The row is removed from the stored criteria, and the grid is rebound since its
                 // list is a separate copy.
                 sdaLEED.Criteria.Remove(criterion as SDALEEDCriterion);
-                sdaLEED.Criteria = ((List<ClimateCriterion>)sdaLEED.Criteria).OrderBy(c => c.PropertyType).ToList();
-                this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sdaLEED.Criteria).Cast<SDALEEDCriterion>().ToList();
+                sdaLEED.Criteria = sdaLEED.Criteria.OrderBy(c => c.PropertyType).ToList();
+                this.dataGridView_ClimateCriteria.DataSource = sdaLEED.Criteria.Cast<SDALEEDCriterion>().ToList();
             }
             else if (activeReg == Helper.Regulations.EFA)
             {
@@ -595,16 +595,16 @@ namespace ZENVELOR.Controls
                 {
                     UDIEFACriterion udiEFA = (UDIEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.UDI, BridaNex.Helper.Regulations.EFA));
                     udiEFA.Criteria.Remove(criterion as UDIEFACriterion);
-                    udiEFA.Criteria = ((List<ClimateCriterion>)udiEFA.Criteria).OrderBy(c => c.PropertyType).ToList();
-                    this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)udiEFA.Criteria).Cast<UDIEFACriterion>().ToList();
+                    udiEFA.Criteria = udiEFA.Criteria.OrderBy(c => c.PropertyType).ToList();
+                    this.dataGridView_ClimateCriteria.DataSource = udiEFA.Criteria.Cast<UDIEFACriterion>().ToList();
 
                 }
                 else if (rdbtn_SDA.Checked)
                 {
                     SDAEFACriterion sdaEFA = (SDAEFACriterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.EFA));
                     sdaEFA.Criteria.Remove(criterion as SDAEFACriterion);
-                    sdaEFA.Criteria = ((List<ClimateCriterion>)sdaEFA.Criteria).OrderBy(c => c.PropertyType).ToList();
-                    this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sdaEFA.Criteria).Cast<SDAEFACriterion>().ToList();
+                    sdaEFA.Criteria = sdaEFA.Criteria.OrderBy(c => c.PropertyType).ToList();
+                    this.dataGridView_ClimateCriteria.DataSource = sdaEFA.Criteria.Cast<SDAEFACriterion>().ToList();
                 }
             }
             else if (activeReg == Helper.Regulations.BS_EN17037)
@@ -613,8 +613,8 @@ namespace ZENVELOR.Controls
                 {
                     SDABS_EN17037Criterion sdaBS = (SDABS_EN17037Criterion)(DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.GetAssessmentCriteria(BridaNex.Helper.CalculationType.SDA, BridaNex.Helper.Regulations.BS_EN17037));
                     sdaBS.Criteria.Remove(criterion as SDABS_EN17037Criterion);
-                    sdaBS.Criteria = ((List<ClimateCriterion>)sdaBS.Criteria).OrderBy(c => c.SpaceType).ToList();
-                    this.dataGridView_ClimateCriteria.DataSource = ((List<ClimateCriterion>)sdaBS.Criteria).Cast<SDABS_EN17037Criterion>().ToList();
+                    sdaBS.Criteria = sdaBS.Criteria.OrderBy(c => c.SpaceType).ToList();
+                    this.dataGridView_ClimateCriteria.DataSource = sdaBS.Criteria.Cast<SDABS_EN17037Criterion>().ToList();
                 }
             }
         }
@@ -709,8 +709,8 @@ namespace ZENVELOR.Controls
             dgv.Columns.Add(this.CreateDGVColumn("Area To Comply", "AreaToComply", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Credit For Area", "CreditForAreaToComply", false, false));
             // Sorted by property then space type, the same order used after add and delete.
-            diBreeam.Criteria = ((List<ClimateCriterion>)diBreeam.Criteria).OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
-            dgv.DataSource = ((List<ClimateCriterion>)diBreeam.Criteria).Cast<DIBREEAMCriterion>().ToList();
+            diBreeam.Criteria = diBreeam.Criteria.OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
+            dgv.DataSource = diBreeam.Criteria.Cast<DIBREEAMCriterion>().ToList();
         }
 
         private void LoadBREEAMDfCriteria(DFBREEAMCriterion dfBreeam, DataGridView dgv)
@@ -732,8 +732,8 @@ namespace ZENVELOR.Controls
             dgv.Columns.Add(this.CreateDGVColumn("Target Adf", "TargetAdf", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Area To Comply", "AreaToComply", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Credit For Area", "CreditForAreaToComply", false, false));
-            dfBreeam.Criteria = ((List<ClimateCriterion>)dfBreeam.Criteria).OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
-            dgv.DataSource = ((List<ClimateCriterion>)dfBreeam.Criteria).Cast<DFBREEAMCriterion>().ToList();
+            dfBreeam.Criteria = dfBreeam.Criteria.OrderBy(c => c.PropertyType).ThenBy(c => c.SpaceType).ToList();
+            dgv.DataSource = dfBreeam.Criteria.Cast<DFBREEAMCriterion>().ToList();
         }
 
         private void LoadENSdaCriteria(SDAEN17037Criterion sda, DataGridView dgv)
@@ -749,14 +749,14 @@ namespace ZENVELOR.Controls
             dgv.Columns.Add(this.CreateDGVColumn("Area To Comply", "AreaToComply", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Area To Comply 2", "AreaToComply2", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Rating", "Level", true, false));
-            dgv.DataSource = ((List<ClimateCriterion>)sda.Criteria).Cast<SDAEN17037Criterion>().ToList();
+            dgv.DataSource = sda.Criteria.Cast<SDAEN17037Criterion>().ToList();
         }
 
 
         private void LoadBS_ENSdaCriteria(SDABS_EN17037Criterion sda, DataGridView dgv)
         {
             // One list is built and used both for the combo values and as the grid source.
-            List<SDABS_EN17037Criterion> list = ((List<ClimateCriterion>)sda.Criteria).Cast<SDABS_EN17037Criterion>().ToList();
+            List<SDABS_EN17037Criterion> list = sda.Criteria.Cast<SDABS_EN17037Criterion>().ToList();
             HashSet<string> spaceTypes = new HashSet<string>(this.uiBase.RoomBll.RoomTypeIdsSortRef.Keys,
               StringComparer.OrdinalIgnoreCase);
             HashSet<string> criteriaSpaceTypes = new HashSet<string>(list.Select(c => c.SpaceType),
@@ -778,7 +778,7 @@ namespace ZENVELOR.Controls
             dgv.Columns.Add(this.CreateDGVColumn("Target Hours", "TargetHours", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Area To Comply", "AreaToComply", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Rating", "Level", true, false));
-            dgv.DataSource = ((List<ClimateCriterion>)sga.Criteria).Cast<SGAEN17037Criterion>().ToList();
+            dgv.DataSource = sga.Criteria.Cast<SGAEN17037Criterion>().ToList();
         }
 
         private void LoadBSENSgaCriteria(SGABS_EN17037Criterion sga, DataGridView dgv)
@@ -789,7 +789,7 @@ namespace ZENVELOR.Controls
             dgv.Columns.Add(this.CreateDGVColumn("Target Hours", "TargetHours", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Area To Comply", "AreaToComply", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Rating", "Level", true, false));
-            dgv.DataSource = ((List<ClimateCriterion>)sga.Criteria).Cast<SGABS_EN17037Criterion>().ToList();
+            dgv.DataSource = sga.Criteria.Cast<SGABS_EN17037Criterion>().ToList();
         }
 
 
@@ -807,8 +807,8 @@ namespace ZENVELOR.Controls
             dgv.Columns.Add(this.CreateDGVColumn("Credit For Area", "CreditForAreaToComply", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Area To Comply 2", "AreaToComply2", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Credit For Area 2", "CreditForAreaToComply2", false, false));
-            sda.Criteria = ((List<ClimateCriterion>)sda.Criteria).OrderBy(c => c.PropertyType).ToList();
-            dgv.DataSource = ((List<ClimateCriterion>)sda.Criteria).Cast<SDALEEDCriterion>().ToList();
+            sda.Criteria = sda.Criteria.OrderBy(c => c.PropertyType).ToList();
+            dgv.DataSource = sda.Criteria.Cast<SDALEEDCriterion>().ToList();
         }
 
         private void LoadEFASdaCriteria(SDAEFACriterion sda, DataGridView dgv)
@@ -822,8 +822,8 @@ namespace ZENVELOR.Controls
             dgv.Columns.Add(this.CreateDGVColumn("Target Lux", "TargetLux", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Target Hours", "TargetHours", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Area To Comply", "AreaToComply", false, false));
-            sda.Criteria = ((List<ClimateCriterion>)sda.Criteria).OrderBy(c => c.PropertyType).ToList();
-            dgv.DataSource = ((List<ClimateCriterion>)sda.Criteria).Cast<SDAEFACriterion>().ToList();
+            sda.Criteria = sda.Criteria.OrderBy(c => c.PropertyType).ToList();
+            dgv.DataSource = sda.Criteria.Cast<SDAEFACriterion>().ToList();
         }
 
         private void LoadLEEDAseCriteria(DataGridView dgv)
@@ -855,8 +855,8 @@ namespace ZENVELOR.Controls
             dgv.Columns.Add(this.CreateDGVColumn("Target Hours", "TargetHours", false, false));
             dgv.Columns.Add(this.CreateDGVColumn("Average UDI", "PassTarget", false, false));
             // UDI is sorted by property type only, as on add.
-            udi.Criteria = ((List<ClimateCriterion>)udi.Criteria).OrderBy(c => c.PropertyType).ToList();
-            dgv.DataSource = ((List<ClimateCriterion>)udi.Criteria).Cast<UDIEFACriterion>().ToList();
+            udi.Criteria = udi.Criteria.OrderBy(c => c.PropertyType).ToList();
+            dgv.DataSource = udi.Criteria.Cast<UDIEFACriterion>().ToList();
         }
 
 
