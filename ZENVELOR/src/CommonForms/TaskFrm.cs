@@ -411,7 +411,7 @@ namespace ZENVELOR.CommonForms
 
                 try
                 {
-                    var results = (List<TaskDetails>)ProtoBufHelper.DeSerialize<List<TaskDetails>>(filepath);
+                    var results = ProtoBufHelper.DeSerialize<List<TaskDetails>>(filepath);
 
                     if (results == null)
                         continue;
@@ -811,7 +811,7 @@ namespace ZENVELOR.CommonForms
 
                 try
                 {
-                    ServiceDetails service = (ServiceDetails)ProtoBufHelper.DeSerialize<ServiceDetails>(filepath);
+                    ServiceDetails service = ProtoBufHelper.DeSerialize<ServiceDetails>(filepath);
 
                     if (service == null)
                     {
@@ -946,7 +946,7 @@ namespace ZENVELOR.CommonForms
                 return;
             }
 
-            var groupIdInfo = (Dictionary<MHelper.GROUPS, DrasaVan.DataAccessLayer.Framework.ID[]>)ProtoBufHelper.DeSerialize<Dictionary<MHelper.GROUPS, DrasaVan.DataAccessLayer.Framework.ID[]>>(groupInfoFileDlg.FileName.Trim());
+            var groupIdInfo = ProtoBufHelper.DeSerialize<Dictionary<MHelper.GROUPS, DrasaVan.DataAccessLayer.Framework.ID[]>>(groupInfoFileDlg.FileName.Trim());
 
             // Fixed widths of 25 and 20 characters keep the text table aligned in a monospaced
             // view.
@@ -1059,7 +1059,7 @@ namespace ZENVELOR.CommonForms
 
                 try
                 {
-                    ServiceDetails sd = (ServiceDetails)ProtoBufHelper.DeSerialize<ServiceDetails>(filepath);
+                    ServiceDetails sd = ProtoBufHelper.DeSerialize<ServiceDetails>(filepath);
 
                     if (sd == null)
                     {
@@ -2909,7 +2909,7 @@ namespace ZENVELOR.CommonForms
             // null.
             if (sender == null && File.Exists(calcFile))
             {
-                var tskdetails = (TaskDetails)ProtoBufHelper.DeSerialize<TaskDetails>(calcFile);
+                var tskdetails = ProtoBufHelper.DeSerialize<TaskDetails>(calcFile);
 
                 if (tskdetails != null)
                 {
