@@ -97,12 +97,12 @@ namespace ZENVELOR.Client
                     {
                         if (connected == true)
                         {
-                            Events.OnReportProgress("process", new ReportArgs() { CurrentJob = (int)serviceDetails.Id, Message = "BeginOnTaskRunning: " + serviceDetails.Id });
+                            Events.OnReportProgress("process", new ReportArgs() { CurrentJob = serviceDetails.Id, Message = "BeginOnTaskRunning: " + serviceDetails.Id });
                             uiClient.Proxy.BeginEntityCalc(serviceDetails, asyncCallBack, uiClient.Proxy);//asynchronous call
                         }
                         else
                         {
-                            Events.OnReportProgress("wrong", new ReportArgs() { CurrentJob = (int)serviceDetails.Id, Message = "Service node is not running or is busy" });
+                            Events.OnReportProgress("wrong", new ReportArgs() { CurrentJob = serviceDetails.Id, Message = "Service node is not running or is busy" });
                         }
                     }
                 }
@@ -118,16 +118,16 @@ namespace ZENVELOR.Client
 
         public override bool UpdateTaskFormDataGrid(int rowsCount, ServiceDetails srvcData)
         {
-            Events.OnReportProgress("right", new ReportArgs() { CurrentJob = (int)srvcData.Id, Message = "" });
+            Events.OnReportProgress("right", new ReportArgs() { CurrentJob = srvcData.Id, Message = "" });
 
             // Task ids are used directly as indices into tasksDetailsList, so each id must be a
             // valid index.
-            tasksDetailsList[(int)srvcData.Id].CalcElapsedtime = srvcData.CalcElapsedtime;
-            tasksDetailsList[(int)srvcData.Id].IsFinished = true;
+            tasksDetailsList[srvcData.Id].CalcElapsedtime = srvcData.CalcElapsedtime;
+            tasksDetailsList[srvcData.Id].IsFinished = true;
 
             var renderingMethodName = BridaNex.Helper.GetRenderingMethodName(srvcData.RenderingMethod);
             BridaNex.Helper.Logger.Log(string.Format(@"Model: {0}. Added on: {1}. Calc Type: {2}. Rendering: {3}. Entity Count {4} . Calc Time: {5}",                                              
-                                             srvcData.AcadModelName, srvcData.AddedDate, srvcData.Calc_Type, renderingMethodName, tasksDetailsList[(int)srvcData.Id].Count, srvcData.CalcElapsedtime));
+                                             srvcData.AcadModelName, srvcData.AddedDate, srvcData.Calc_Type, renderingMethodName, tasksDetailsList[srvcData.Id].Count, srvcData.CalcElapsedtime));
             return true;
         }
 
