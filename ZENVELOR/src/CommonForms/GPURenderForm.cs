@@ -84,7 +84,7 @@ namespace ZENVELOR.CommonForms
                 if (!this.Initialize()) { return; }
                 var tsmNewFalseColourImageFolderLocation = UIHelper.CreateToolStripMenuItem(this.OpenImageFolder_Handler, "&Image Folder", "");
                 tsmItem_FoldersMain.DropDownItems.Add(tsmNewFalseColourImageFolderLocation);
-                this.jobfolder = ((DrasaVan.BusinessLayer.BllBase)this.uiBase.EntityBll).DocumentJobFolder;
+                this.jobfolder = this.uiBase.EntityBll.DocumentJobFolder;
                 CLI.Helper.OpenLogfile(Path.Combine(this.jobfolder, "SELLARIOCudaLog.txt"));
                 if (this.hideToolsMenu)
                 {
@@ -102,7 +102,7 @@ namespace ZENVELOR.CommonForms
 
         private void OpenImageFolder_Handler(Object sender, EventArgs args)
         {
-            FileHelper.StartProcess(((DrasaVan.BusinessLayer.BllBase)this.uiBase.WindowBll).DocumentImageFolder);
+            FileHelper.StartProcess(this.uiBase.WindowBll.DocumentImageFolder);
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace ZENVELOR.CommonForms
                 {
                     RenderingGroup = GROUPS.ROOM,
                     ShadingMode = BridaNex.Helper.ShadingMode.All,
-                    Cameratype = (CameraType)BridaNex.Helper.CameraType.Hemispherical_Fisheye,
+                    Cameratype = BridaNex.Helper.CameraType.Hemispherical_Fisheye,
                     Bounces = 5,
                     FOV = 40,
                     FalsecolourMode = 0,
@@ -193,7 +193,7 @@ namespace ZENVELOR.CommonForms
                     ShadowMultiplier = 1,
                     ShadowTestStartTime = drefdate,
                     ShadowTestEndTime = drefdate,
-                    Imagemode = (ImageMode)BridaNex.Helper.ImageMode.Rendering,
+                    Imagemode = BridaNex.Helper.ImageMode.Rendering,
                     SunDir = sunloc.SolarPosition
 
                 };
@@ -223,7 +223,7 @@ namespace ZENVELOR.CommonForms
 
         private void Events_Notify(object sender, JobArgs args)
         {
-            object[] d = ((SELLARIOEventArgs)args).Data as object[];
+            object[] d = args.Data as object[];
             if (d == null || d.Length < 2) return;
             try
             {
@@ -346,9 +346,9 @@ namespace ZENVELOR.CommonForms
 
                                     // Optional payload: d[1] holds the rendering group to switch
                                     // to.
-                                    if (((SELLARIOEventArgs)args).Data is object[])
+                                    if (args.Data is object[])
                                     {
-                                        object[] d = (object[])((SELLARIOEventArgs)args).Data;
+                                        object[] d = (object[])args.Data;
                                         if (d.Length >= 2)
                                         {
                                             this.imagedtls.RenderingGroup =  (GROUPS)d[1];
