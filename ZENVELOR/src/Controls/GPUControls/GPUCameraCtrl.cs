@@ -98,7 +98,7 @@ namespace ZENVELOR.Controls.GPUControls
             }
 
             //storing cameras from cad file
-            string temp = Path.Combine((uiBase.EntityBll as BllBase).DocumentSettingsFolder, "GPU_CurrentViewCamera.UIN");
+            string temp = Path.Combine(uiBase.EntityBll.DocumentSettingsFolder, "GPU_CurrentViewCamera.UIN");
             // Either the base file or the same name with an X appended counts as present.
             // DeSerializeX is always given the base path.
             if (File.Exists(temp) || File.Exists(temp + "X"))
@@ -117,7 +117,7 @@ namespace ZENVELOR.Controls.GPUControls
             cadCameraCount = cams.Count;
 
             //storing extra cameras like saved cameras
-            string path_NamedCameras = Path.Combine((uiBase.EntityBll as BllBase).DocumentSettingsFolder, "GPU_NamedCameras.UIN");
+            string path_NamedCameras = Path.Combine(uiBase.EntityBll.DocumentSettingsFolder, "GPU_NamedCameras.UIN");
             if (File.Exists(path_NamedCameras) || File.Exists(path_NamedCameras + "X"))
             {
                 NamedCameras myNamedCameras = ProtoBufHelper.DeSerializeX<NamedCameras>(path_NamedCameras);
@@ -184,7 +184,7 @@ namespace ZENVELOR.Controls.GPUControls
             settings.CurrentCamName = selCamera == null ? "" :  selCamera.Name;
             // The slider value is cut to a whole number before it is stored. For example, 47.8 is
             // stored as 47.
-            settings.FOV = (double)(int)colorSlider1.Value;
+            settings.FOV = (int)colorSlider1.Value;
             settings.ShowNorthSymbol = checkBox_ShowNorthSymbol.Checked;
         }
 
@@ -368,7 +368,7 @@ namespace ZENVELOR.Controls.GPUControls
                 cam.HorizontalFoV = (double)colorSlider1.Value;
             }
             //storing cameras from cad file
-            string temp = Path.Combine((uiBase.EntityBll as BllBase).DocumentSettingsFolder, "GPU_CurrentViewCamera.UIN");
+            string temp = Path.Combine(uiBase.EntityBll.DocumentSettingsFolder, "GPU_CurrentViewCamera.UIN");
             if (File.Exists(temp) || File.Exists(temp + "X"))
             {
                 var currentCAMCam = ProtoBufHelper.DeSerializeX<Camera>(temp);
@@ -382,7 +382,7 @@ namespace ZENVELOR.Controls.GPUControls
             cadCameraCount = cams.Count;
 
             //storing extra cameras like saved cameras
-            string path_NamedCameras = Path.Combine((uiBase.EntityBll as BllBase).DocumentSettingsFolder, "GPU_NamedCameras.UIN");
+            string path_NamedCameras = Path.Combine(uiBase.EntityBll.DocumentSettingsFolder, "GPU_NamedCameras.UIN");
             if (File.Exists(path_NamedCameras) || File.Exists(path_NamedCameras + "X"))
             {
                 NamedCameras myNamedCameras = ProtoBufHelper.DeSerializeX<NamedCameras>(path_NamedCameras);
@@ -454,7 +454,7 @@ namespace ZENVELOR.Controls.GPUControls
             cameraToSave.tetha = theta;
             //Store camera view to file
             NamedCameras myNameCameras = new NamedCameras();
-            string path_NamedCameras = Path.Combine((uiBase.EntityBll as BllBase).DocumentSettingsFolder, "GPU_NamedCameras.UIN");
+            string path_NamedCameras = Path.Combine(uiBase.EntityBll.DocumentSettingsFolder, "GPU_NamedCameras.UIN");
             if (File.Exists(path_NamedCameras) || File.Exists(path_NamedCameras + "X"))
             {
                 NamedCameras template = ProtoBufHelper.DeSerializeX<NamedCameras>(path_NamedCameras);
@@ -520,7 +520,7 @@ namespace ZENVELOR.Controls.GPUControls
             Dictionary<string, double> map = new Dictionary<string, double>();
             try
             {
-                string path_NamedCameras = Path.Combine((uiBase.EntityBll as BllBase).DocumentSettingsFolder, "GPU_NamedCameras.UIN");
+                string path_NamedCameras = Path.Combine(uiBase.EntityBll.DocumentSettingsFolder, "GPU_NamedCameras.UIN");
                 if (File.Exists(path_NamedCameras) || File.Exists(path_NamedCameras + "X"))
                 {
                     myNamedCameras = ProtoBufHelper.DeSerializeX<NamedCameras>(path_NamedCameras);
