@@ -346,7 +346,7 @@ namespace ZENVELOR.WPFControls.ViewModel
                             // true together.
                             surroundingCD.Convert = surroundingCD.SaveToFile = surroundingAdded = true;
                             string format = Settings.Instance.ConfigSection.Calculation.AssetsTrianglesFormat.ToString();
-                            string save_filename = Path.Combine(((ZENVELORBase)uiBase).EntityBll.DocumentAssetsFolder, $"{surroundingCD.Filename}.{format}");
+                            string save_filename = Path.Combine(uiBase.EntityBll.DocumentAssetsFolder, $"{surroundingCD.Filename}.{format}");
                             // If the saved surrounding file already exists, the converter is
                             // expected to reuse it, so its conversion date is left unchanged
                             // further down.
@@ -362,7 +362,7 @@ namespace ZENVELOR.WPFControls.ViewModel
                 _converterClient.SetCancelConversionToken();
                 CancelConversionVisibility = System.Windows.Visibility.Visible;
 
-                Point3D ptTranslation = ((ZENVELORBase)uiBase).EntityBll.DocumentUserData.LastTranslationPoint;
+                Point3D ptTranslation = uiBase.EntityBll.DocumentUserData.LastTranslationPoint;
                 List<ModelDetails> mds = await _converterClient.ConvertModelAsync(IsConvertRadiance, IsConvertToGPU, ptTranslation, false);
                 // The surrounding group was added only for this run, so its Convert flag is
                 // restored to false to keep the user's saved selection as it was.
@@ -476,7 +476,7 @@ namespace ZENVELOR.WPFControls.ViewModel
         {
             // The cache path is the surrounding group's asset file in the configured triangle
             // format, the same file that ConvertClick checks.
-            string save_filename = Path.Combine(((ZENVELORBase)uiBase).EntityBll.DocumentAssetsFolder, $"{Helper.GROUPS.NEIGHBOURS_1M}.{Settings.Instance.ConfigSection.Calculation.AssetsTrianglesFormat}");
+            string save_filename = Path.Combine(uiBase.EntityBll.DocumentAssetsFolder, $"{Helper.GROUPS.NEIGHBOURS_1M}.{Settings.Instance.ConfigSection.Calculation.AssetsTrianglesFormat}");
             if (File.Exists(save_filename))
             {
                 File.Delete(save_filename);
@@ -486,7 +486,7 @@ namespace ZENVELOR.WPFControls.ViewModel
 
         private void ShowHideClearSurroundingButton()
         {
-            string save_filename = Path.Combine(((ZENVELORBase)uiBase).EntityBll.DocumentAssetsFolder, $"{Helper.GROUPS.NEIGHBOURS_1M}.{Settings.Instance.ConfigSection.Calculation.AssetsTrianglesFormat}");
+            string save_filename = Path.Combine(uiBase.EntityBll.DocumentAssetsFolder, $"{Helper.GROUPS.NEIGHBOURS_1M}.{Settings.Instance.ConfigSection.Calculation.AssetsTrianglesFormat}");
             ClearSurroundingCacheVisibility = File.Exists(save_filename) ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
         }
 
@@ -538,7 +538,7 @@ namespace ZENVELOR.WPFControls.ViewModel
                         {
                             MaterialCtrl matControl = ((Form)fm).Controls.Find("MaterialCtrl", true).FirstOrDefault() as MaterialCtrl;
                             if (matControl != null)
-                                ((MaterialCtrl)matControl).Populate();
+                                matControl.Populate();
                         }
                     }                    
                 }
