@@ -790,7 +790,7 @@ namespace ZENVELOR.CommonForms
                 _reportData = this.previewReport.previewGenerator.ReportData;
                 // The header is only read from a CsvGenerator, so the preview generator must be
                 // one.
-                _header = ((CsvGenerator)this.previewReport.previewGenerator).HeaderRow;
+                _header = this.previewReport.previewGenerator.HeaderRow;
                 _reportTitle = this.previewReport.previewGenerator.ReportTitle;
 
                 BuildFlowDoc(_reportData, _header, _reportTitle, calculationType, regulation);

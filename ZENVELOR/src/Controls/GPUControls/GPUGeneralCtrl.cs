@@ -212,7 +212,7 @@ namespace ZENVELOR.Controls.GPUControls
                     Data = new object[]
                 {
                     GPUDlgFuncs.General, GPUMainPanelCtrl.selectedGroup,
-                } as object,
+                },
                     Status = Helper.JobStatus.GROUP_CHANGED,
                 };
 

@@ -420,7 +420,7 @@ namespace ZENVELOR.Controls.LegendsControls
                 case CalculationType.CO2:
                     // The filter uses the combo's type, not the sender. The event data must carry
                     // LegendMinMaxValues for the mode to change from -1.
-                    var minMaxValues = ((SELLARIOEventArgs)args).Data as LegendMinMaxValues;
+                    var minMaxValues = args.Data as LegendMinMaxValues;
                     if (minMaxValues != null)
                     {
                         mode = minMaxValues.ModeBand;

@@ -96,7 +96,7 @@ namespace ZENVELOR.Controls.LegendsControls
             radioButton_PassFail.Checked = passFailCtrl.Visible = ls.LegendMode == Helper.LegendMode.PassFail;
 
             // The stored transparency is an alpha value, 0 to 255, the designer's range.
-            numericUpDownTransparency.Value = (decimal)ls.ResultImageTransparency;
+            numericUpDownTransparency.Value = ls.ResultImageTransparency;
             checkBox_ApplyTransparency.Checked = ls.ApplyResultImageTransparency;
             checkBox_ApplyRatioVals.Checked = ls.ShowRatioWithSteps;
 

@@ -45,7 +45,7 @@ namespace ZENVELOR.Controls.LegendsControls
                 {
                     if (control is CheckBox cb)
                     {
-                        checkBoxes.Add(cb as CheckBox);
+                        checkBoxes.Add(cb);
                     }
                 }
             }
