@@ -954,11 +954,11 @@ namespace ZENVELOR.CommonForms
 
             foreach (var item in currentGrpIdInfo)
             {
-                var group1 = string.Format("{0} Objects", item.Value.Length);
+                var currentStatus = string.Format("{0} Objects", item.Value.Length);
 
                 // A group missing from the imported file is reported as "No Group" and
                 // "Different".
-                string group2 = groupIdInfo.ContainsKey(item.Key) ? string.Format("{0} Objects", groupIdInfo[item.Key].Length) : "No Group";
+                string importedStatus = groupIdInfo.ContainsKey(item.Key) ? string.Format("{0} Objects", groupIdInfo[item.Key].Length) : "No Group";
 
                 string message = "";
                 var currentIds = item.Value;
@@ -996,7 +996,7 @@ namespace ZENVELOR.CommonForms
                     }
                 }
 
-                result += string.Format("| {0,-25} | {1,-20} | {2,-20} | {3,-20} |\n", item.Key.ToString(), group1, group2, message);
+                result += string.Format("| {0,-25} | {1,-20} | {2,-20} | {3,-20} |\n", item.Key.ToString(), currentStatus, importedStatus, message);
             }
 
             MessageFrm.Show(result, "Group Comparison", MessageBoxButtons.OK, MessageSection.Functions.General_ShowAlways);
