@@ -156,17 +156,17 @@ namespace ZENVELOR.CommonForms.ViewModel
             try
             {
                 string modelSourcePath = entityBll.DocumentFilePath;
-                string path1 = Path.Combine(FilePath, FileName);
+                string copyPath = Path.Combine(FilePath, FileName);
                 // File.Copy without overwrite would throw on an existing file anyway; checking
                 // first gives a clearer message and returns before anything is created.
-                if (File.Exists(path1))
+                if (File.Exists(copyPath))
                 {
-                    MessageBox.Show(Path.GetFileName(path1) + " already exist in destination directory. \n\nPlease make sure you have entered unique file name.", _messageBoxCaption, MessageBoxButton.OK, MessageBoxImage.Error);
+                    MessageBox.Show(Path.GetFileName(copyPath) + " already exist in destination directory. \n\nPlease make sure you have entered unique file name.", _messageBoxCaption, MessageBoxButton.OK, MessageBoxImage.Error);
                     return null;
                 }
-                File.Copy(modelSourcePath, path1);
-                string path = Path.GetDirectoryName(path1);
-                string fileName = Path.GetFileNameWithoutExtension(path1);
+                File.Copy(modelSourcePath, copyPath);
+                string path = Path.GetDirectoryName(copyPath);
+                string fileName = Path.GetFileNameWithoutExtension(copyPath);
                 // For "Site_copy.ext" saved to D:\Jobs the folder is D:\Jobs\Site_copy_Brirolia,
                 // derived from the typed file name rather than the original model name.
                 string newFolderLocation = Path.Combine(path, fileName + "_Brirolia");
