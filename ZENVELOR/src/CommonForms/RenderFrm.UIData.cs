@@ -105,10 +105,10 @@ namespace ZENVELOR.CommonForms
                 var lcDt = dateTimePicker1.Value;
                 uiInputs.LocalDatetime = new DateTime(lcDt.Year, lcDt.Month, lcDt.Day, (int)num_Hr.Value, (int)num_Min.Value, 0);
 
-                var dgplcDt = dateTimePicker_DGP_StartDate.Value;
-                var dgplcDt2 = dateTimePicker_DGP_EndDate.Value;
-                uiInputs.DgpStartLocalDatetime = new DateTime(dgplcDt.Year, dgplcDt.Month, dgplcDt.Day, (int)numericUpDown_DGP_StartHour.Value, (int)numericUpDown_DGP_StartMinute.Value, 0);
-                uiInputs.DgpEndLocalDatetime = new DateTime(dgplcDt2.Year, dgplcDt2.Month, dgplcDt2.Day, (int)numericUpDown_DGP_EndHour.Value, (int)numericUpDown_DGP_EndMinute.Value, 0);
+                var dgpStartDate = dateTimePicker_DGP_StartDate.Value;
+                var dgpEndDate = dateTimePicker_DGP_EndDate.Value;
+                uiInputs.DgpStartLocalDatetime = new DateTime(dgpStartDate.Year, dgpStartDate.Month, dgpStartDate.Day, (int)numericUpDown_DGP_StartHour.Value, (int)numericUpDown_DGP_StartMinute.Value, 0);
+                uiInputs.DgpEndLocalDatetime = new DateTime(dgpEndDate.Year, dgpEndDate.Month, dgpEndDate.Day, (int)numericUpDown_DGP_EndHour.Value, (int)numericUpDown_DGP_EndMinute.Value, 0);
                 uiInputs.DgpMinuteStep = (int)numericUpDown_DGP_MinuteStep.Value;
                 uiInputs.DgpRenderMultiple = checkBox_MultipleRenderDGP.Checked;
                 uiInputs.Bounces = (int)num_bounces.Value;
