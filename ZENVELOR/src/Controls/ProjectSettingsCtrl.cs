@@ -243,7 +243,7 @@ namespace ZENVELOR.Controls
 
                 ProjectDetails.Instance.CurrentDate = checkBox_CurrentDate.Checked;
 
-                List<string> tagSet1 = new List<string>();
+                List<string> tagNames = new List<string>();
                 foreach (DataGridViewRow dataRow in this.dataGridView_ProjectDetails.Rows)
                 {
                     var tagName = dataRow.Cells["tagName"].Value != null ? dataRow.Cells["tagName"].Value.ToString() : string.Empty;
@@ -251,12 +251,12 @@ namespace ZENVELOR.Controls
                     {
                         continue;
                     }
-                    tagSet1.Add(tagName);
+                    tagNames.Add(tagName);
                 }
                 // Empty names are skipped before the check, so blank rows never count as
                 // duplicates. Names are compared case-sensitively, so "Date" and "date" both pass.
                 // A duplicate stops the save before anything has been written to ProjectDetails.
-                if (tagSet1.Count > 0 && tagSet1.Count != tagSet1.Distinct().Count())
+                if (tagNames.Count > 0 && tagNames.Count != tagNames.Distinct().Count())
                 {
                     string messageBoxText = "The Tag Names must be unique. Changes will not be saved. Remove the duplicate and Try again";
                     MessageBox.Show(this, messageBoxText, "Project Settings", MessageBoxButtons.OK, MessageBoxIcon.Error);
@@ -484,15 +484,15 @@ namespace ZENVELOR.Controls
         }
 
         /// <summary>
-        /// This adds every distinct, non-blank key from set1 that is missing in dic, with the given
-        /// value, and returns how many were added. For example, set1 = {"A","A","B"} with dic
+        /// This adds every distinct, non-blank key from types that is missing in dic, with the given
+        /// value, and returns how many were added. For example, types = {"A","A","B"} with dic
         /// holding "B" adds only "A" and returns 1. Keys already present keep their values.
         /// </summary>
-        private int AddMissedPropertyTypes(List<string> set1, Dictionary<string, double> dic, double value)
+        private int AddMissedPropertyTypes(List<string> types, Dictionary<string, double> dic, double value)
         {
             var count = 0;
-            var set2 = dic.Keys.ToList();
-            var diff = set1.Distinct().Except(set2);
+            var existingKeys = dic.Keys.ToList();
+            var diff = types.Distinct().Except(existingKeys);
             if (!(diff == null || diff.Count() <= 0))
             {
                 foreach (var type in diff.ToList())
