@@ -25,7 +25,7 @@ namespace ZENVELOR.Controls.GPUControls
         {
             InitializeComponent();
 
-            MaterialSection layers = MaterialLibrary.Instance.GetMaterialSection(0);
+            MaterialSection layers = MaterialLibrary.Instance.GetMaterialSection(MaterialIdSection.Section0);
 
             if (layers != null)
             {

@@ -46,7 +46,7 @@ namespace ZENVELOR.Controls.GPUControls
 
 			try
 			{
-				var matConfig = MaterialLibrary.Instance.GetMaterialSection(0);
+				var matConfig = MaterialLibrary.Instance.GetMaterialSection(MaterialIdSection.Section0);
 				var hasMap = MaterialLibrary.Instance.UseUserMaterialsMap && matConfig != null && matConfig.Map != null && matConfig.Map.Count > 0;
 				label_info.Visible = !hasMap;
 

@@ -39,7 +39,7 @@ namespace ZENVELOR.Controls.GPUControls
         private void GPUMaterialCtrl_Load(object sender, EventArgs e)
         {
             //Get the ds.
-            MaterialSection section = MaterialLibrary.Instance.GetMaterialSection(0);
+            MaterialSection section = MaterialLibrary.Instance.GetMaterialSection(MaterialIdSection.Section0);
             if (section != null)
             {
                 Dictionary<string, Tuple<LayerMaterial, MaterialDetails>> temp = new Dictionary<string, Tuple<LayerMaterial, MaterialDetails>>();

@@ -293,7 +293,7 @@ namespace ZENVELOR.Controls.MaterialControls
                 // The grid rows replace their layers in the material section. Layers hidden from
                 // the grid, such as "---" layers and removed interior rows, keep their stored entry.
                 var shownLayers = new HashSet<string>(pairs.Select(p => p.Layername));
-                var storedSection = MaterialLibrary.Instance.GetMaterialSection(0);
+                var storedSection = MaterialLibrary.Instance.GetMaterialSection(MaterialIdSection.Section0);
                 if (storedSection != null)
                     pairs.AddRange(storedSection.Map.Where(p => layersHiddenFromGrid.Contains(p.Layername) && !shownLayers.Contains(p.Layername)).ToList());
                 MaterialLibrary.Instance.MaterialSection.Replace(pairs);
@@ -487,7 +487,7 @@ namespace ZENVELOR.Controls.MaterialControls
             
             if (MaterialLibrary.Instance.UseUserMaterialsMap)
             {
-                var matSection = MaterialLibrary.Instance.GetMaterialSection(0);
+                var matSection = MaterialLibrary.Instance.GetMaterialSection(MaterialIdSection.Section0);
                 if (matSection != null)
                 {
                     //Clone Map so an update to a material will not update the Values of Map in Radiance Octree creator
