@@ -327,23 +327,23 @@ namespace BraneNo.Autocad
 
                 Autodesk.AutoCAD.Colors.Color coloro = Autodesk.AutoCAD.Colors.Color.FromColor(System.Drawing.Color.White);
                 double eps = ToRadian(rteps);
-                double num = ToRadian(rteps);
-                double num5 = 6.283185307188586;
-                double num2 = 1.5707963268038965;
+                double altitudeStep = ToRadian(rteps);
+                double fullRotation = 6.283185307188586;
+                double quarterRotation = 1.5707963268038965;
                 Transaction tr = conn.CurrentTransaction as Transaction;
                 // Outer loop walks azimuth over a full turn in steps of eps and the inner loop
                 // walks altitude up to a quarter turn, so each cell is one sky patch. With a 3
                 // degree step that gives 120 by 30 cells. Loop counters are doubles, so the last
                 // cell depends on how the step sums round against the bounds.
-                for (double num3 = eps; num3 < num5; num3 += eps)
+                for (double azimuth = eps; azimuth < fullRotation; azimuth += eps)
                 {
-                    for (double num4 = num; num4 < num2; num4 += num)
+                    for (double altitude = altitudeStep; altitude < quarterRotation; altitude += altitudeStep)
                     {
                         // Rays are cast through the middle of each cell: the counters mark a
                         // cell's upper edges, so half a step is taken off each. For a 3 degree
                         // step the first ray is at 1.5 degrees azimuth and 1.5 degrees altitude.
-                        double theta = num3 - eps / 2;
-                        double phi = num4 - num / 2;
+                        double theta = azimuth - eps / 2;
+                        double phi = altitude - altitudeStep / 2;
 
                         LightRay ray = LightRay.CreateRay(pt - offset, theta, phi);
 
@@ -354,13 +354,13 @@ namespace BraneNo.Autocad
                             continue;
 
                         // Cell edges shrink with the cosine of altitude, so each patch is treated
-                        // as a trapezoid. The lower edge is eps times cos(num4 - num) and the
-                        // upper edge is eps times cos(num4). The height is the slanted side, and
+                        // as a trapezoid. The lower edge is eps times cos(altitude - altitudeStep) and the
+                        // upper edge is eps times cos(altitude). The height is the slanted side, and
                         // the area is half the sum of the edges times the height. This area is the
                         // value used for "Solid angle" banding.
-                        double topWidth = eps * Math.Cos(num4 - num);
-                        double bottomWidth = eps * Math.Cos(num4);
-                        double stripHeight = Math.Sqrt(num * num - Math.Pow((topWidth - bottomWidth) / 2, 2));
+                        double topWidth = eps * Math.Cos(altitude - altitudeStep);
+                        double bottomWidth = eps * Math.Cos(altitude);
+                        double stripHeight = Math.Sqrt(altitudeStep * altitudeStep - Math.Pow((topWidth - bottomWidth) / 2, 2));
                         double illuminceexp = 0.5 * (topWidth + bottomWidth) * stripHeight;
 
                         si = calc.Raytracer.Scene.Trace(ray, false, false, false, true, "-1");
@@ -372,7 +372,7 @@ namespace BraneNo.Autocad
                         {
                             illumination = skyModel.CalcLuminance(ray.Dir).Y;
 
-                            skyresult = SkyIlluminance.CalcIlluminance(illumination, ray.Dir, normal, num4, eps, num);
+                            skyresult = SkyIlluminance.CalcIlluminance(illumination, ray.Dir, normal, altitude, eps, altitudeStep);
 
                             // Negative patch values are reported and skipped, so they never lower
                             // the total. Their face is also never drawn.
@@ -398,7 +398,7 @@ namespace BraneNo.Autocad
 
                         // Each patch is drawn as a quad on a unit sphere around the window point,
                         // spanning the cell's lower altitude and azimuth edges by one step each.
-                        vertices = CalcSolidAngleSubtendedAreaVertex(1, num4 - num, num3 - eps, num, eps, v3d);
+                        vertices = CalcSolidAngleSubtendedAreaVertex(1, altitude - altitudeStep, azimuth - eps, altitudeStep, eps, v3d);
 
                         Autodesk.AutoCAD.DatabaseServices.BlockTable bt = (Autodesk.AutoCAD.DatabaseServices.BlockTable)tr.GetObject(this.acCurDb.BlockTableId, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite, true, true);
                         Autodesk.AutoCAD.DatabaseServices.BlockTableRecord btr = (Autodesk.AutoCAD.DatabaseServices.BlockTableRecord)tr.GetObject(bt[Autodesk.AutoCAD.DatabaseServices.BlockTableRecord.ModelSpace], Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite, true, true);
