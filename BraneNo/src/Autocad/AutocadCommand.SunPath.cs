@@ -419,7 +419,7 @@ namespace BraneNo.Autocad
                     // dome.
                     var rowSize = Helper.ToRadian(degreeStep);
                     var fullRotation = 6.283185307188586;
-                    var halfRotation = 1.5707963268038965;
+                    var quarterRotation = 1.5707963268038965;
 
 
                     var pt3DCollection = new Point3dCollection();
@@ -437,7 +437,7 @@ namespace BraneNo.Autocad
                     {
                         for (var i = stepSize; i < fullRotation; i = i + stepSize)
                         {
-                            for (var j = rowSize; j < halfRotation; j = j + rowSize)
+                            for (var j = rowSize; j < quarterRotation; j = j + rowSize)
                             {
                                 // The test ray goes through the middle of the cell, half a step
                                 // back from the loop value, while the face itself spans the whole
@@ -566,13 +566,13 @@ namespace BraneNo.Autocad
                     if (!firstRun)
                     {
                         int count = 0;
-                        foreach (var item1 in sunpathColors)
+                        foreach (var legendColor in sunpathColors)
                         {
                             // Legend lines are stacked 0.07 apart before scaling, which becomes
                             // 0.07 × radius once AddLegendText scales them about the view point.
                             // \P is the MText paragraph break.
                             Point3d directionInfoLocation = new Point3d(lightPoint.X, lightPoint.Y + (0.07 * count), lightPoint.Z);
-                            AddLegendText(item1.Key + "\\P", item1.Value, directionInfoLocation, modelLightForCalc);
+                            AddLegendText(legendColor.Key + "\\P", legendColor.Value, directionInfoLocation, modelLightForCalc);
                             count++;
                         }
 
