@@ -4,9 +4,9 @@ namespace BraneNo.Autocad
 {
     public partial class AutocadCommand
     {
-        private sealed partial class bh
+        private sealed partial class NoResultsCheck
         {
-            internal (BridaNex.Helper.CalculationType calctype, System.Collections.Generic.List<ComputableEntity> errorEntities) gl;
+            internal (BridaNex.Helper.CalculationType calctype, System.Collections.Generic.List<ComputableEntity> errorEntities) context;
             internal int resindex;
 
             /// <summary>
@@ -16,11 +16,11 @@ namespace BraneNo.Autocad
             /// </summary>
             internal void CheckAmenityLitArea(Amenity amenity)
             {
-                if (!amenity.LitAreas.ContainsKey(gl.calctype)
-                    || amenity.LitAreas[gl.calctype].Result == null
-                    || amenity.LitAreas[gl.calctype].Result[resindex] <= 0d)
+                if (!amenity.LitAreas.ContainsKey(context.calctype)
+                    || amenity.LitAreas[context.calctype].Result == null
+                    || amenity.LitAreas[context.calctype].Result[resindex] <= 0d)
                 {
-                    gl.errorEntities.Add(amenity);
+                    context.errorEntities.Add(amenity);
                 }
             }
 
@@ -32,7 +32,7 @@ namespace BraneNo.Autocad
             {
                 if (window.SkyComponents[6 + resindex] <= 0d)
                 {
-                    gl.errorEntities.Add(window);
+                    context.errorEntities.Add(window);
                 }
             }
 
@@ -40,7 +40,7 @@ namespace BraneNo.Autocad
             {
                 if (window.SkyComponents[resindex] <= 0d)
                 {
-                    gl.errorEntities.Add(window);
+                    context.errorEntities.Add(window);
                 }
             }
 
@@ -52,12 +52,12 @@ namespace BraneNo.Autocad
             {
                 if (resindex == 0 && (window.SunlightSummerExisting <= 0f || window.SunlightWinterExisting <= 0f))
                 {
-                    gl.errorEntities.Add(window);
+                    context.errorEntities.Add(window);
                     return;
                 }
                 if (resindex == 1 && (window.SunlightSummerProposed <= 0f || window.SunlightWinterProposed <= 0f))
                 {
-                    gl.errorEntities.Add(window);
+                    context.errorEntities.Add(window);
                 }
             }
         }
