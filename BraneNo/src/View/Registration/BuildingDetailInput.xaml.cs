@@ -14,7 +14,7 @@ namespace BraneNo.View.Registration
         }
 
         public void AddFloorName(string floorName) {
-            this.comboBoxFloorName.Items.Add((object)floorName); 
+            this.comboBoxFloorName.Items.Add(floorName); 
         }
 
         public void button_DialogOk_Click(object sender, RoutedEventArgs e) {
