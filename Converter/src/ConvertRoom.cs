@@ -351,7 +351,7 @@ namespace Converter
         private bool isRoomValid(Polyline poly)
         {
             bool valid = false;
-            for (int j = 0; j < (int)poly.NumberOfVertices; ++j)
+            for (int j = 0; j < poly.NumberOfVertices; ++j)
             {
                 if (poly.GetSegmentType(j) == SegmentType.Arc)
                 {
