@@ -346,20 +346,20 @@ namespace Converter
 
         /// <summary>
         /// This returns true when any segment is an arc. The caller treats true as a room that
-        /// cannot convert, so "valid" here means "has curves".
+        /// cannot convert.
         /// </summary>
-        private bool isRoomValid(Polyline poly)
+        private bool hasArcSegment(Polyline poly)
         {
-            bool valid = false;
+            bool hasArc = false;
             for (int j = 0; j < poly.NumberOfVertices; ++j)
             {
                 if (poly.GetSegmentType(j) == SegmentType.Arc)
                 {
-                    valid = true;
+                    hasArc = true;
                     break;
                 }
             }
-            return valid;
+            return hasArc;
         }
 
         void RegisterRoom(string bID, string rmFlIdLb, string rmIdLb, string propertType, string roomType, double solH, double fSolH, double workingPlaneHeight,
@@ -511,8 +511,7 @@ namespace Converter
                                 eLayerName = "RoomErrors";
                                 color = 1;
                                 helper.AddLayer(db, tr, eLayerName, color);
-                                bool isValid = isRoomValid(poly);
-                                if (isValid)
+                                if (hasArcSegment(poly))
                                 {
                                     poly.Layer = eLayerName;
                                     helper.ThawLayer(poly.Layer, db, tr);
