@@ -219,8 +219,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                     var roomInFloor = roomsInFloor[i];
                     if (roomInFloor.Windows.HasNoElement())
                     {
-                        var del = registerBl.Delete(roomInFloor, false, true, conn);
-                        if (del)
+                        if (registerBl.Delete(roomInFloor, false, true, conn))
                         {
                             roomsInFloor.RemoveAt(i);
                         }
