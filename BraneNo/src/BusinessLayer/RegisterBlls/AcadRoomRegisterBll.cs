@@ -72,8 +72,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                 var gps = poly.Length % r.GridSpacing;
                 // The remainder can come out just below the spacing because of floating point
                 // rounding, so a value equal to the spacing also counts as an exact multiple.
-                bool isInv = Entity.isZero(gps) || Entity.IsEqual(gps, r.GridSpacing);
-                if (isInv)
+                if (Entity.isZero(gps) || Entity.IsEqual(gps, r.GridSpacing))
                 {
                     r.GridSpacing = r.GridSpacing + 0.0001;
                     break;
