@@ -51,8 +51,8 @@ namespace BraneNo.Autocad
 				string option = uiBase.EntityBll.GetUserOptions("\nChoose Option", new[] { "Display Normal", "Spin", "Remove Normal" });
 				if (option.StartsWith("r"))
 				{
-					ID[] ids1 = uiBase.EntityBll.GetEntitiesByLayer(layerName);
-					uiBase.EntityBll.DeleteEntity(ids1);
+					ID[] normalIds = uiBase.EntityBll.GetEntitiesByLayer(layerName);
+					uiBase.EntityBll.DeleteEntity(normalIds);
 					return;
 				}
 
@@ -98,8 +98,8 @@ namespace BraneNo.Autocad
 				// the normals of the current selection.
 				if (uiBase.EntityBll.LayerExist(layerName, this.conn))
 				{
-					ID[] ids1 = uiBase.EntityBll.GetEntitiesByLayer(layerName, this.conn);
-					uiBase.EntityBll.DeleteEntity(ids1, this.conn);
+					ID[] normalIds = uiBase.EntityBll.GetEntitiesByLayer(layerName, this.conn);
+					uiBase.EntityBll.DeleteEntity(normalIds, this.conn);
 				}
 				uiBase.EntityBll.CreateLayer(layerName, Color.Cyan, false, false, false, this.conn, false, 0);
 
