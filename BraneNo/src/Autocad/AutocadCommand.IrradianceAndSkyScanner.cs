@@ -82,7 +82,7 @@ namespace BraneNo.Autocad
 
                 LightVector normalb = normal.ToLightVector();
 
-                List<GridPoint> result1 = new List<GridPoint>();
+                List<GridPoint> gridPoints = new List<GridPoint>();
 
                 Random rand = new Random();
 
@@ -92,13 +92,13 @@ namespace BraneNo.Autocad
                 {
                     var sensor = sensors[i];
                     double adf = calcbll.CalcPoint(sensor, normalb, gr, rand);
-                    result1.Add(new GridPoint(sensor.ToLightVector(), normalb, new[] { adf }));
+                    gridPoints.Add(new GridPoint(sensor.ToLightVector(), normalb, new[] { adf }));
                 }
 
                 stopwatch.Stop();
 
                 uiBase.EntityBll.DisplayMessage("X Y Z DF");
-                result1.ForEach(delegate(GridPoint gp)
+                gridPoints.ForEach(delegate(GridPoint gp)
                 {
                     uiBase.EntityBll.DisplayMessage($"\n{gp.Point.Transfer(offset.X, offset.Y, offset.Z).ToString(2, ' ')} {string.Format("{0:F4}", gp.Results[0])}");
                     uiBase.EntityBll.RefreshScreen();
@@ -129,8 +129,8 @@ namespace BraneNo.Autocad
             BSDFTypes t;
             sect.Material.SampleBrdf(sect, rand, out darr, out c, out b, out t);
             LightRay lightRay = new LightRay(sect.Position, darr, LightRay.Epsilon);
-            ISect sect2 = scene.Trace(lightRay, false, true, true, true, "-1");
-            if (ISect.IsNull(sect2))
+            ISect nextHit = scene.Trace(lightRay, false, true, true, true, "-1");
+            if (ISect.IsNull(nextHit))
             {
                 // Rays that escape are drawn as a segment 10 units long.
                 LightVector lightVector = lightRay.Start + lightRay.Dir * 10;
@@ -143,16 +143,16 @@ namespace BraneNo.Autocad
             // reflectivity of the surface hit, so dark surfaces end paths sooner.
             if (++depth > mindepth)
             {
-                if (rand.NextDouble() > sect2.Material.Reflectivity.Dot(LightVector.One) / 3)
+                if (rand.NextDouble() > nextHit.Material.Reflectivity.Dot(LightVector.One) / 3)
                 {
-                    LightVector lightVector = lightRay.Start + lightRay.Dir * sect2.Dist;
+                    LightVector lightVector = lightRay.Start + lightRay.Dir * nextHit.Dist;
                     rays.Add(new LightRay(lightRay.Start, lightVector, LightRay.Epsilon));
                     DrawLines(rays, shiftcoord);
                     return;
                 }
             }
 
-            GetReflRay(lightRay, sect2, rand, scene, shiftcoord, depth, mindepth);
+            GetReflRay(lightRay, nextHit, rand, scene, shiftcoord, depth, mindepth);
         }
 
         private void DrawLines(List<LightRay> rays, LightVector shiftcoord)
@@ -474,14 +474,14 @@ namespace BraneNo.Autocad
                 {
                     foreach (var item in values)
                     {
-                        Autodesk.AutoCAD.DatabaseServices.Face res1 = tr.GetObject(item.Key, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Face;
-                        res1.Color = Autodesk.AutoCAD.Colors.Color.FromColor(Settings.Instance.ConfigSection.Color.GetColorGradient(item.Value, 0, max));
-                        res1.Layer = layer;
+                        Autodesk.AutoCAD.DatabaseServices.Face patchFace = tr.GetObject(item.Key, Autodesk.AutoCAD.DatabaseServices.OpenMode.ForWrite) as Autodesk.AutoCAD.DatabaseServices.Face;
+                        patchFace.Color = Autodesk.AutoCAD.Colors.Color.FromColor(Settings.Instance.ConfigSection.Color.GetColorGradient(item.Value, 0, max));
+                        patchFace.Layer = layer;
                     }
                 }
 
-                double result5 = 100 * ((skytotal + result2direct) / resultdirect);
-                acCurEd.WriteMessage($"Irradiance = {skytotal + result2direct:F5} W/m2, Sky Component = {result5:F5}");
+                double skyComponent = 100 * ((skytotal + result2direct) / resultdirect);
+                acCurEd.WriteMessage($"Irradiance = {skytotal + result2direct:F5} W/m2, Sky Component = {skyComponent:F5}");
 
                 conn.CommitTransaction();
             }
