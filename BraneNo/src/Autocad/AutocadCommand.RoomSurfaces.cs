@@ -443,11 +443,11 @@ namespace BraneNo.Autocad
                                     if (!validVoxel)
                                     {
                                         var poly = obj as LightTriangle;
-                                        List<DrasaVan.DataAccessLayer.Framework.Point3D> pnts1 = new List<DrasaVan.DataAccessLayer.Framework.Point3D>();
-                                        pnts1.Add(new DrasaVan.DataAccessLayer.Framework.Point3D(poly.P0.X, poly.P0.Y, poly.P0.Z));
-                                        pnts1.Add(new DrasaVan.DataAccessLayer.Framework.Point3D(poly.P1.X, poly.P1.Y, poly.P1.Z));
-                                        pnts1.Add(new DrasaVan.DataAccessLayer.Framework.Point3D(poly.P2.X, poly.P2.Y, poly.P2.Z));
-                                        var quads = facadeBll.TrianglesBarycentre(pnts1, bari);
+                                        List<DrasaVan.DataAccessLayer.Framework.Point3D> trianglePoints = new List<DrasaVan.DataAccessLayer.Framework.Point3D>();
+                                        trianglePoints.Add(new DrasaVan.DataAccessLayer.Framework.Point3D(poly.P0.X, poly.P0.Y, poly.P0.Z));
+                                        trianglePoints.Add(new DrasaVan.DataAccessLayer.Framework.Point3D(poly.P1.X, poly.P1.Y, poly.P1.Z));
+                                        trianglePoints.Add(new DrasaVan.DataAccessLayer.Framework.Point3D(poly.P2.X, poly.P2.Y, poly.P2.Z));
+                                        var quads = facadeBll.TrianglesBarycentre(trianglePoints, bari);
                                         if (quads.HasElement())
                                         {
                                             validVoxel = false;
