@@ -442,10 +442,10 @@ namespace BraneNo.Autocad
                                 // The test ray goes through the middle of the cell, half a step
                                 // back from the loop value, while the face itself spans the whole
                                 // cell.
-                                var value1 = i - stepSize / 2;
-                                var value2 = j - rowSize / 2;
+                                var cellAzimuth = i - stepSize / 2;
+                                var cellAltitude = j - rowSize / 2;
 
-                                var rayTosetShadingColor = LightRay.CreateRay(lightPoint - shiftcoordL, value1, value2);
+                                var rayTosetShadingColor = LightRay.CreateRay(lightPoint - shiftcoordL, cellAzimuth, cellAltitude);
                                 // Cells on the back side of the facing direction are not drawn at
                                 // all.
                                 if (rayTosetShadingColor.Dir.Dot(surfaceNormal) < 0) continue;
