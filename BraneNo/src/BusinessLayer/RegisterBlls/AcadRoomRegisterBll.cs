@@ -650,17 +650,17 @@ namespace BraneNo.BusinessLayer.RegisterBlls
                         winRgstBll.UpdateWindowAndFace(win, null, null, win.Face.Elevation, "Registered_Windows", Color.LightGreen, win.Face.Closed, conn);
                     }
 
-                    foreach (Window win1 in r.Windows)
+                    foreach (Window roomWindow in r.Windows)
                     {
-                        if (!win1.SolidId.HasNoElement())
+                        if (!roomWindow.SolidId.HasNoElement())
                         {
-                            //del win1 solids
+                            //del roomWindow solids
                             foreach (var calc in solidBll.SupportedRoomSolidCalcTypes)
                             {
-                                solidBll.DeleteCalcTypeSolid(win1, calc.ToString(), conn);
+                                solidBll.DeleteCalcTypeSolid(roomWindow, calc.ToString(), conn);
                             }
 
-                            solidBll.UpdateSolid(win1, conn);
+                            solidBll.UpdateSolid(roomWindow, conn);
                         }
                     }
                 }
