@@ -489,15 +489,15 @@ namespace BraneNo.ViewModel
                             try
                             {
                                 textbll.ClearEntityTexts(win, conn);
-                                var ids2 = new List<ID>();
+                                var labelIds = new List<ID>();
                                 var winlabeltextids = entityBll.GetEntitiesByLayer(string.Format("{0}_{1}_Window_Label", win.BuildingName, win.FloorName), conn);
                                 var vscIds = entityBll.GetEntitiesByLayer(string.Format("{0}_{1}_VSC_Label", win.BuildingName, win.FloorName), conn);
                                 var apshIds = entityBll.GetEntitiesByLayer(string.Format("{0}_{1}_APSH_Label", win.BuildingName, win.FloorName), conn);
-                                if (winlabeltextids.HasElement()) ids2.AddRange(winlabeltextids);
-                                if (vscIds.HasElement()) ids2.AddRange(vscIds);
-                                if (apshIds.HasElement()) ids2.AddRange(apshIds);
+                                if (winlabeltextids.HasElement()) labelIds.AddRange(winlabeltextids);
+                                if (vscIds.HasElement()) labelIds.AddRange(vscIds);
+                                if (apshIds.HasElement()) labelIds.AddRange(apshIds);
 
-                                foreach (var id in ids2)
+                                foreach (var id in labelIds)
                                 {
                                     var text = textbll.GetBy(id, conn);
                                     if (text == null) continue;
@@ -529,14 +529,14 @@ namespace BraneNo.ViewModel
                         try
                         {
                             textbll.ClearEntityTexts(pastedRoom, conn);
-                            var ids2 = entityBll.GetEntitiesByLayer(string.Format("{0}_{1}_Room_Label", pastedRoom.BuildingName, pastedRoom.FloorName), conn);
-                            if (ids2.HasElement())
+                            var roomLabelIds = entityBll.GetEntitiesByLayer(string.Format("{0}_{1}_Room_Label", pastedRoom.BuildingName, pastedRoom.FloorName), conn);
+                            if (roomLabelIds.HasElement())
                             {
                                 // The face is closed and made clockwise before the IsWithin tests
                                 // that pick which room labels to delete.
                                 pastedRoom.Face.JoinEnds();
                                 pastedRoom.Face.MakeClockWise();
-                                foreach (var id in ids2)
+                                foreach (var id in roomLabelIds)
                                 {
                                     var text = textbll.GetBy(id, conn);
                                     if (text == null) continue;
@@ -585,11 +585,11 @@ namespace BraneNo.ViewModel
             }
             // The error count is per room: a room with several bad windows lowers the updated
             // count by one. For example, 10 rooms with 2 bad give "8 out of 10".
-            var message2 = success ? string.Format("{0} rooms links updated. No error.\nIf the rooms are not copied to original coordinates, Update the rooms now to change the calculation points", rooms.Count) :
+            var resultMessage = success ? string.Format("{0} rooms links updated. No error.\nIf the rooms are not copied to original coordinates, Update the rooms now to change the calculation points", rooms.Count) :
                 string.Format("{0} out of {1} rooms links updated. Please refer to the log file for more info.",
                               rooms.Count - badroms, rooms.Count);
-            Helper.Logger.Log(message2);
-            MessageBox.Show(message2, "Copy-Paste Window Link");
+            Helper.Logger.Log(resultMessage);
+            MessageBox.Show(resultMessage, "Copy-Paste Window Link");
         }
 
         /// <summary>
@@ -667,15 +667,15 @@ namespace BraneNo.ViewModel
                                         textbll.ClearEntityTexts(window, conn);
                                         window.SolidId.Clear();
                                         window.CalcPointId.Clear();
-                                        var ids1 = new List<ID>();
+                                        var labelIds = new List<ID>();
                                         var winlabeltextids = uiBase.EntityBll.GetEntitiesByLayer(string.Format("{0}_{1}_Window_Label", window.BuildingName, window.FloorName), conn);
                                         var vscIds = uiBase.EntityBll.GetEntitiesByLayer(string.Format("{0}_{1}_VSC_Label", window.BuildingName, window.FloorName), conn);
                                         var apshIds = uiBase.EntityBll.GetEntitiesByLayer(string.Format("{0}_{1}_APSH_Label", window.BuildingName, window.FloorName), conn);
-                                        if (winlabeltextids.HasElement()) ids1.AddRange(winlabeltextids);
-                                        if (vscIds.HasElement()) ids1.AddRange(vscIds);
-                                        if (apshIds.HasElement()) ids1.AddRange(apshIds);
+                                        if (winlabeltextids.HasElement()) labelIds.AddRange(winlabeltextids);
+                                        if (vscIds.HasElement()) labelIds.AddRange(vscIds);
+                                        if (apshIds.HasElement()) labelIds.AddRange(apshIds);
 
-                                        foreach (var id in ids1)
+                                        foreach (var id in labelIds)
                                         {
                                             var text = textbll.GetBy(id, conn);
                                             if (text == null) continue;
