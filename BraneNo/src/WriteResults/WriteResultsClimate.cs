@@ -98,11 +98,11 @@ namespace BraneNo.WriteResults
             catch (Exception ex)
             {
                 Helper.Logger.Log(ex);
-                ReportArgs args2 = new ReportArgs($"Write Results {serviceDetails.Calc_Type}\n\n{ex.Message}")
+                ReportArgs errorArgs = new ReportArgs($"Write Results {serviceDetails.Calc_Type}\n\n{ex.Message}")
                 {
                     DisplayPopupMessage = true
                 };
-                Events.OnReportError(this, args2);
+                Events.OnReportError(this, errorArgs);
             }
             finally
             {
