@@ -465,14 +465,14 @@ namespace BraneNo.BusinessLayer.RegisterBlls
             CreateLayer(layerName, layerColor, false, false, false, conn);
             r.Face.LayerName = layerName;
 
-            bool b = UpdateFace(r.Face.Id, vertecies, normal, elevation, layerName, Color.Empty, closed, conn);
+            bool success = UpdateFace(r.Face.Id, vertecies, normal, elevation, layerName, Color.Empty, closed, conn);
 
-            if (b)
+            if (success)
             {
                 roomDal.Update(r, conn);
             }
 
-            return b;
+            return success;
         }
         /// <summary>
         ///     Updates the room and its windows
