@@ -72,8 +72,7 @@ namespace BraneNo.WriteResults
                     if (ResultsState.CreateResultText)
                     {
                         string text = ResultsState.ResultToText(new[] { factor }, 0);
-                        Text temp = CreateText(text, face.Vertecies[1], up, contourHeight, textLayerName, ResultsState.State.FontSize, Color.White);
-                        texts.Add(temp);
+                        texts.Add(CreateText(text, face.Vertecies[1], up, contourHeight, textLayerName, ResultsState.State.FontSize, Color.White));
                     }
                 }
             }
