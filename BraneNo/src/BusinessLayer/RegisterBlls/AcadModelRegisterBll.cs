@@ -109,8 +109,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
 			foreach (var id in ids)
 			{
-				var face = entityBll.GetFaceBy(id, conn);
-				if (face != null) continue;
+				if (entityBll.GetFaceBy(id, conn) != null) continue;
 				var block = entityBll.GetBlockById(id);
 				if (block == null) continue;
 				if (block.AttributeCollection == null || !block.AttributeCollection.ContainsKey("buildingname")) continue;
