@@ -546,9 +546,7 @@ namespace BraneNo.UIBase
                 }
             }
 
-            var colorName = GetColorName(acadColorIndex, buttonColor);
-
-            return Tuple.Create(buttonColor, colorName);
+            return Tuple.Create(buttonColor, GetColorName(acadColorIndex, buttonColor));
         }
 
         /// <summary>
