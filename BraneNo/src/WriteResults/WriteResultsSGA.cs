@@ -23,7 +23,7 @@ namespace BraneNo.WriteResults
 
 
             double contourHeight = room.CalculationHeight;
-            string laneerName = roomBll.CreateContourLayer(room.LayerId, this.calculationType, group, conn, false, string.Empty);
+            string layerName = roomBll.CreateContourLayer(room.LayerId, this.calculationType, group, conn, false, string.Empty);
 
             //Glare Calculation Parameters
             int divAngle = serviceDetails.GlareViewDivs;
@@ -37,7 +37,7 @@ namespace BraneNo.WriteResults
 
             List<Face> faces = new List<Face>();
             List<Text> texts = new List<Text>();
-            string textLayerName = string.Format("{0}Text", laneerName);
+            string textLayerName = string.Format("{0}Text", layerName);
 
             this.calcTypeLegendInfo.InitializeLegendResults(legendMode, group);
             foreach (GridPoint gp in room.AreaGridPoints)
@@ -66,7 +66,7 @@ namespace BraneNo.WriteResults
                     face.Color = InterpolateColor(calcTypeLegendInfo.LegendResults, this.legendMode, factor);
 
                     face.Closed = true;
-                    face.LayerName = laneerName;
+                    face.LayerName = layerName;
                     faces.Add(face);
 
                     if (ResultsState.CreateResultText)
@@ -78,7 +78,7 @@ namespace BraneNo.WriteResults
             }
 
             Block block = new Block(string.Format("{0}_{1}_{2}", room.UniqueId, calculationType, group), Point3D.Zero);
-            block.LayerName = laneerName;
+            block.LayerName = layerName;
 
             uiBase.EntityBll.InsertFace(faces.ToArray(), conn, true, block);
             // The block is inserted before its ids are stored, so Id and DefinitionId are read
