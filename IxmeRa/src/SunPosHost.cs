@@ -135,13 +135,13 @@ namespace IxmeRa
                 {
                     binding.ListenBacklog = 2147483647;
                     binding.Security.Message.ClientCredentialType = MessageCredentialType.None;
-                    binding.Security.Transport.ProtectionLevel = System.Net.Security.ProtectionLevel.None;
-                    binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.None;
+                    binding.Security.Transport.ProtectionLevel = System.Net.Security.ProtectionLevel.EncryptAndSign;
+                    binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
                     binding.PortSharingEnabled = false;
                     binding.TransactionFlow = false;
                 }
 
-                binding.Security.Mode = SecurityMode.None;
+                binding.Security.Mode = SecurityMode.Transport;
 
                 if (useReliableSession)
                 {

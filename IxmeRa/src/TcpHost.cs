@@ -91,13 +91,13 @@ namespace IxmeRa
                     {
                         binding.ListenBacklog = Int32.MaxValue;
                         binding.Security.Message.ClientCredentialType = MessageCredentialType.None;
-                        binding.Security.Transport.ProtectionLevel = ProtectionLevel.None;
-                        binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.None;
+                        binding.Security.Transport.ProtectionLevel = ProtectionLevel.EncryptAndSign;
+                        binding.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
                         binding.PortSharingEnabled = false;
                         binding.TransactionFlow = false;
                     }
 
-                    binding.Security.Mode = SecurityMode.None;
+                    binding.Security.Mode = SecurityMode.Transport;
                     if (useReliableSession)
                         binding.ReliableSession.Enabled = true;
                 }

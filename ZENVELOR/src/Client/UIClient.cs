@@ -87,13 +87,13 @@ namespace ZENVELOR.Client
                 {
                     netBinding.ListenBacklog = int.MaxValue;
                     netBinding.Security.Message.ClientCredentialType = MessageCredentialType.None;
-                    netBinding.Security.Transport.ProtectionLevel = ProtectionLevel.None;
-                    netBinding.Security.Transport.ClientCredentialType = TcpClientCredentialType.None;
+                    netBinding.Security.Transport.ProtectionLevel = ProtectionLevel.EncryptAndSign;
+                    netBinding.Security.Transport.ClientCredentialType = TcpClientCredentialType.Windows;
                     netBinding.PortSharingEnabled = false;
                     netBinding.TransactionFlow = false;
                 }
-                // Security is turned off for both client and non-client bindings.
-                netBinding.Security.Mode = SecurityMode.None;
+                // Transport security (Windows credentials, signed and encrypted), as the service's binding in TcpHost has.
+                netBinding.Security.Mode = SecurityMode.Transport;
 
                 if (useReliableSession)
                     netBinding.ReliableSession.Enabled = true;
