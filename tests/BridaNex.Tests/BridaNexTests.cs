@@ -182,4 +182,24 @@ public class BridaNexTests
         DrasaVan.BusinessLayer.Settings.ProjectDetails.Load();
         Assert.Equal(Helper.RenderingMethod.Standard, DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.RenderingMethod);
     }
+
+    [Fact]
+    public void BinaryFileOfProjectObjectsReadsBackAndAFileOfOtherTypesDoesNot()
+    {
+        // The files of older releases that DeSerializeX reads through BinaryFormatterHelper hold the project's own
+        // objects (a room's state with its windows, a group's model details); a file holding another type is not read.
+        Directory.CreateDirectory(Root);
+        var room = new DrasaVan.DataAccessLayer.Framework.Room { Name = "R1", Windows = new List<DrasaVan.DataAccessLayer.Framework.Window> { new DrasaVan.DataAccessLayer.Framework.Window { Name = "W1" } },
+            WorkingPlaneHeights = new Dictionary<Helper.CalculationType, double> { { Helper.CalculationType.DF, 0.85 } } };
+        var model = new DrasaVan.DataAccessLayer.Framework.ModelDetails(Root, Helper.GROUPS.EXISTING) { Color = System.Drawing.Color.Red };
+        string roomFile = Path.Combine(Root, "R1.STATE"), modelFile = Path.Combine(Root, "EXISTING.MDS"), listFile = Path.Combine(Root, "list.bin");
+        SerializationHelper.BinaryFormatterHelper.Serialize(room, roomFile);
+        SerializationHelper.BinaryFormatterHelper.Serialize(model, modelFile);
+        SerializationHelper.BinaryFormatterHelper.Serialize(new System.Collections.ArrayList { "R1" }, listFile);
+
+        var roomBack = (DrasaVan.DataAccessLayer.Framework.Room)SerializationHelper.BinaryFormatterHelper.DeSerialize(roomFile);
+        Assert.Equal(("W1", 0.85), (roomBack.Windows[0].Name, roomBack.WorkingPlaneHeights[Helper.CalculationType.DF]));
+        Assert.Equal(System.Drawing.Color.Red.ToArgb(), ((DrasaVan.DataAccessLayer.Framework.ModelDetails)SerializationHelper.BinaryFormatterHelper.DeSerialize(modelFile)).Color.ToArgb());
+        Assert.Null(SerializationHelper.BinaryFormatterHelper.DeSerialize(listFile));
+    }
 }

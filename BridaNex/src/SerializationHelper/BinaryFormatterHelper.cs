@@ -1,6 +1,7 @@
 using BridaNex;
 using System;
 using System.IO;
+using System.Linq;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 
@@ -123,11 +124,32 @@ namespace SerializationHelper
         }
     }
 
+    /// <summary>
+    /// Binds only the types the project's files hold: those of the project's own assemblies (BridaNex and the
+    /// assemblies that reference it) and, of the framework, primitives, enums, strings, dates, colours, nullables,
+    /// the System.Collections.Generic collections and comparers, and arrays of these. Any other type stops the
+    /// deserialization, which DeSerialize reports as a file it could not read.
+    /// </summary>
     sealed class VersionTolerantDeserializationBinder : SerializationBinder
     {
         public override Type BindToType(string assemblyName, string typeName)
         {
-            return Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
+            Type type = Type.GetType(String.Format("{0}, {1}", typeName, assemblyName));
+            if (type == null || !IsProjectFileType(type))
+                throw new SerializationException(String.Format("{0}, {1} is not a type of the project's files", typeName, assemblyName));
+            return type;
+        }
+
+        private static bool IsProjectFileType(Type type)
+        {
+            if (type.IsArray)
+                return IsProjectFileType(type.GetElementType());
+            if (type.Assembly == typeof(Helper).Assembly || type.Assembly.GetReferencedAssemblies().Any(a => a.Name == typeof(Helper).Assembly.GetName().Name))
+                return true;
+            if (type.IsGenericType)
+                return (type.Namespace == "System.Collections.Generic" || type.GetGenericTypeDefinition() == typeof(Nullable<>))
+                    && type.GetGenericArguments().All(IsProjectFileType);
+            return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(DateTime) || type == typeof(System.Drawing.Color);
         }
     }
 }
