@@ -304,7 +304,7 @@ namespace SelteVel.ReportGenerator
                     InsertCellValue(theCell, "N/A");
                     return;
                 }
-                theCell.CellValue = new CellValue(val.ToString());
+                theCell.CellValue = new CellValue(((double)val).ToString(System.Globalization.CultureInfo.InvariantCulture));
                 theCell.DataType = new EnumValue<CellValues>(CellValues.Number);
             }
             else
