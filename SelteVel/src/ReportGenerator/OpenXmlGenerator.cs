@@ -549,9 +549,9 @@ namespace SelteVel.ReportGenerator
                         /// CT_SheetProtection 
                         /// CT_SheetCalcPr
                         /// CT_SheetData
-                        if (this.currentWkSheet.Elements<CustomSheetView>().Count() > 0)
+                        if (this.currentWkSheet.Elements<CustomSheetViews>().Count() > 0)
                         {
-                            this.currentWkSheet.InsertAfter(mergeCells, this.currentWkSheet.Elements<CustomSheetView>().First());
+                            this.currentWkSheet.InsertAfter(mergeCells, this.currentWkSheet.Elements<CustomSheetViews>().First());
                         }
                         else if (this.currentWkSheet.Elements<DataConsolidate>().Count() > 0)
                         {
