@@ -45,7 +45,18 @@ namespace SelteVel.ReportGenerator
 
                     //PIVOTTABLE DEL
                     foreach (var d in cachePartsToDelete)
+                    {
+                        // The workbook's entry for the cache and the pivot tables built on it go with
+                        // the cache, so that none of them points at the removed part.
+                        string cacheRelId = wbPart.GetIdOfPart(d.Key);
+                        wbPart.Workbook.PivotCaches?.Elements<PivotCache>().Where(c => c.Id == cacheRelId).ToList().ForEach(c => c.Remove());
+                        foreach (var ws in wbPart.WorksheetParts)
+                            foreach (var pt in ws.PivotTableParts.Where(p => p.PivotTableCacheDefinitionPart == d.Key).ToList())
+                                ws.DeletePart(pt);
                         wbPart.DeletePart(d.Key);
+                    }
+                    if (wbPart.Workbook.PivotCaches != null && !wbPart.Workbook.PivotCaches.HasChildren)
+                        wbPart.Workbook.PivotCaches.Remove();
 
                     // SheetId is read before Remove, since the calculation chain entries below are
                     // matched by this id.
