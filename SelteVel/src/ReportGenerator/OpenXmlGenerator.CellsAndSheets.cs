@@ -42,6 +42,7 @@ namespace SelteVel.ReportGenerator
                 // A value already in the shared string cache is written as its table position, so
                 // the cell shows that shared string without adding a new entry.
                 ccelement.CellValue = new CellValue(this.sharedStringcodes[cellValue].ToString());
+                ccelement.DataType = new EnumValue<CellValues>(CellValues.SharedString);
                 return;
             }
 
