@@ -69,7 +69,7 @@ namespace SelteVel.ReportGenerator
                     // call scans past them.
                     if (cellValue.Equals(shareStringItem.InnerText, StringComparison.OrdinalIgnoreCase))
                     {
-                        ccelement.CellValue = new CellValue(cellValue);
+                        ccelement.InlineString = new InlineString(new Text(cellValue));
                         ccelement.DataType = new EnumValue<CellValues>(CellValues.InlineString);
                         valueSet = true;
                         break;
