@@ -13,6 +13,7 @@ using DrasaVan.BusinessLayer.AssessmentsCriterion;
 using DrasaVan.BusinessLayer.Calculation;
 using DrasaVan.BusinessLayer.Settings;
 using DrasaVan.DataAccessLayer.Framework;
+using DrasaVan.DataAccessLayer.Framework.Materials;
 using Xunit;
 using ZENVELOR.CommonForms;
 using ZENVELOR.CommonForms.Service;
@@ -959,6 +960,48 @@ namespace ZENVELOR.Tests
             }
             using (var frm = LoadRenderForm(ui))
                 Assert.Equal(new[] { picked, picked }, new[] { Find<DateTimePicker>(frm, "datetime_SolarSt").Value.Date, Find<DateTimePicker>(frm, "datetime_SolarEnd").Value.Date });
+        }
+
+        // The material library offers the types it makes and shows: a stored diffuse material picked in the tree shows as
+        // Diffuse, and added again under a new name it is a diffuse material (the list held only Radiance, which Add refused
+        // as a wrong material type, and Dielectric: the picked diffuse material showed as Radiance).
+        [Fact]
+        public void Material_library_shows_and_adds_a_diffuse_material()
+        {
+            var ui = Ui();
+            Directory.CreateDirectory(Helper.GetResourceFolder()); // the preview's checker image goes there (the installer makes it)
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            var (lib, diffuse) = (MaterialLibrary.Instance, new Diffuse(new LightVector(0.2)).ToString());
+            var groups = lib.MaterialGroups;
+            lib.MaterialGroups = new List<string> { "Walls" };
+            var wall = new MaterialDetails("Wall 0.2", Material_Types.Diffuse, diffuse, "Walls");
+            lib.AddToLibrary(wall);
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (s, e) => { foreach (Form f in System.Windows.Forms.Application.OpenForms) if (f.Modal) { f.Close(); break; } };
+            timer.Start();
+            try
+            {
+                using (var ctrl = new MaterialLibraryCtrl(ui) { ActiveMaterialID = wall.ID })
+                {
+                    T Find<T>(string name) where T : Control => (T)ctrl.Controls.Find(name, true).Single();
+                    ctrl.Populate();
+                    typeof(MaterialLibraryCtrl).GetField("RenderPreview", flags).SetValue(ctrl, false); // no preview render
+                    typeof(UserControl).GetMethod("OnLoad", flags).Invoke(ctrl, new object[] { EventArgs.Empty });
+                    Find<TreeView>("treeView1").SelectedNode = Find<TreeView>("treeView1").Nodes.Find(wall.Name, true).Single();
+                    Assert.Equal("Diffuse", Find<ComboBox>("comboBox_MaterialTypes").Text);
+                    Find<TextBox>("textBox_Name").Text = "Wall copy";
+                    Find<Button>("button_AddMaterial").PerformClick();
+                    var copy = lib.FindBy("wall copy");
+                    Assert.Equal((Material_Types.Diffuse, diffuse), (copy?.Type, copy?.MaterialString));
+                }
+            }
+            finally
+            {
+                timer.Dispose();
+                lib.Remove(wall.ID);
+                if (lib.FindBy("wall copy") is MaterialDetails copy) lib.Remove(copy.ID);
+                lib.MaterialGroups = groups;
+            }
         }
 
         // Settings (SELLARIOSettings): a climate file picked on the project tab and then cancelled

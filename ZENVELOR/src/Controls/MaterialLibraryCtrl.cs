@@ -57,7 +57,7 @@ namespace ZENVELOR.Controls
         #region events
         private void MaterialLibraryCtrl_Load(object sender, EventArgs e)
         {
-            UIHelper.AddBindingSourceToComboBoxForEnum(new List<Material_Types>() { Material_Types.Radiance, Material_Types.Dielectric }, comboBox_MaterialTypes, "Value", "Key");
+            UIHelper.AddBindingSourceToComboBoxForEnum(new List<Material_Types>() { Material_Types.Diffuse, Material_Types.Mirror, Material_Types.TRANSLUCENT, Material_Types.ThinMaterial, Material_Types.TransTree, Material_Types.AnnualTree, Material_Types.Dielectric, Material_Types.Metal, Material_Types.Plastic, Material_Types.BSDFRadiance }, comboBox_MaterialTypes, "Value", "Key");
             UIHelper.AddBindingSourceToListControl(comboBox_group, new BindingSource(MaterialLibrary.Instance.MaterialGroups, null), "", "");
             // Needs at least one group, since setting index 0 on an empty list throws.
             comboBox_group.SelectedIndex = 0;
