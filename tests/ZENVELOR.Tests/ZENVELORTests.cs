@@ -962,6 +962,24 @@ namespace ZENVELOR.Tests
                 Assert.Equal(new[] { picked, picked }, new[] { Find<DateTimePicker>(frm, "datetime_SolarSt").Value.Date, Find<DateTimePicker>(frm, "datetime_SolarEnd").Value.Date });
         }
 
+        // The render form reopened keeps the DGP factor picked with its default box unticked (3): the box's handler, run
+        // again once the factor is restored, put the default 7 over it, which the next close saved.
+        [Fact]
+        public void Render_form_reopened_keeps_the_DGP_factor()
+        {
+            var ui = Ui();
+            T Find<T>(Form f, string name) where T : Control => (T)f.Controls.Find(name, true).Single();
+            using (var frm = LoadRenderForm(ui))
+            {
+                Find<ComboBox>(frm, "comboBox_RaytracingMethod").SelectedIndex = Find<ComboBox>(frm, "cmb_CameraType").SelectedIndex = 0;
+                Find<CheckBox>(frm, "chk_DGPDefault").Checked = false;
+                Find<TextBox>(frm, "txt_DGPFact").Text = "3";
+                frm.GetType().GetMethod("OnFormClosing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frm, new object[] { new FormClosingEventArgs(CloseReason.UserClosing, false) });
+            }
+            using (var frm = LoadRenderForm(ui))
+                Assert.Equal(("3", false), (Find<TextBox>(frm, "txt_DGPFact").Text, Find<CheckBox>(frm, "chk_DGPDefault").Checked));
+        }
+
         // The material library offers the types it makes and shows: a stored diffuse material picked in the tree shows as
         // Diffuse, and added again under a new name it is a diffuse material (the list held only Radiance, which Add refused
         // as a wrong material type, and Dielectric: the picked diffuse material showed as Radiance).

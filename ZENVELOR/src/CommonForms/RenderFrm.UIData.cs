@@ -579,7 +579,8 @@ namespace ZENVELOR.CommonForms
         #endregion WALKTHROUGH
         private void chk_DGPDefault_CheckedChanged(object sender, EventArgs e)
         {
-            txt_DGPFact.Text = "7";
+            if (chk_DGPDefault.Checked)
+                txt_DGPFact.Text = "7";
             txt_DGPFact.Enabled = !chk_DGPDefault.Checked;
         }
         private void SetGlareUseRecommendedSettings(object sender, EventArgs eventArgs)
