@@ -1022,6 +1022,21 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // A task's job done with no service details leaves the task's row as it was (the details were read for a message,
+        // and the null reference marked the row failed: "BeginOnTaskCompleted ex: Object reference ...").
+        [Fact]
+        public void Task_form_job_done_without_service_details_leaves_the_task_row()
+        {
+            Ui();
+            using (var frm = new TaskFrm())
+            {
+                frm.BindingContext = new BindingContext();
+                ((BindingSource)typeof(TaskFrm).GetField("taskDetailsBindingSource", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(frm)).DataSource = new List<TaskDetails> { new TaskDetails() };
+                frm.OnAsyncTaskCompleted(null, null);
+                Assert.Equal("", ((DataGridView)frm.Controls.Find("dgvTasks", true).Single()).Rows[0].Cells["imgStatus"].ToolTipText);
+            }
+        }
+
         // Settings (SELLARIOSettings): a climate file picked on the project tab and then cancelled
         // leaves the project on the climate file it had (the one the climate calculations read).
         [Fact]

@@ -2241,7 +2241,7 @@ namespace ZENVELOR.CommonForms
                     return;
                 }
 
-                var message = input.AcadModelName;// no service, but used for message data
+                var message = input?.AcadModelName;// no service, but used for message data
                 if (!string.IsNullOrWhiteSpace(message))
                 {
                     ShowMessage(message, "Task Error");
