@@ -603,6 +603,16 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void PartO_CrossVentilatedWestTakesTheTighterLimitsAtHighRisk()
+        {
+            var partO = Crit<PartOCriterion>(CalculationType.PartO, Regulations.PartO);
+            var west = partO.Criteria.Where(c => c.FacadeOrientation == "West" && c.WithCrossVentilation)
+                .ToDictionary(c => c.RiskLocation, c => (c.TargetPercentMaxAreaOfGlazing, c.TargetPercentMaxAreaOfGlazingInMostGazedRoom));
+            Assert.Equal((11d, 22d), west["High"]);
+            Assert.Equal((18d, 37d), west["Moderate"]);
+        }
+
+        [Fact]
         public void RolDfLegend_IsBuiltByItsResultsClass()
         {
             // WriteResultsROL asks the legend of a ROLDF room; the "{calcType}Results" lookup found no class.

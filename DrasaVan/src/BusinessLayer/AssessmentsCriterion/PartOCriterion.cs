@@ -112,12 +112,12 @@ namespace DrasaVan.BusinessLayer.AssessmentsCriterion
                     new PartOCriterion("North", "High", true, 15, 37),
                     new PartOCriterion("East", "High", true, 18, 37),
                     new PartOCriterion("South", "High", true, 15, 22),
-                    new PartOCriterion("West", "High", true, 18, 37),
+                    new PartOCriterion("West", "High", true, 11, 22),
 
                     new PartOCriterion("North", "Moderate", true, 18, 37),
                     new PartOCriterion("East", "Moderate", true, 18, 37),
                     new PartOCriterion("South", "Moderate", true, 15, 30),
-                    new PartOCriterion("West", "Moderate", true, 11, 22),
+                    new PartOCriterion("West", "Moderate", true, 18, 37),
 
                     new PartOCriterion("North", "High", false, 15, 26),
                     new PartOCriterion("East", "High", false, 11, 18),
