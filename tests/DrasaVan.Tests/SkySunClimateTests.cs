@@ -282,6 +282,33 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void CbdmPostProcess_AseLeed_CountsAQuarterHourStepAsAQuarterOfAnHour()
+        {
+            var (name, epw) = OneDayWeatherFile("drasavan_ase_", h => $"2021,6,21,{h},60,?,15,10,80,100000,0,0,300,400,300,150,0,0,0,0,1,2");
+            var project = ProjectDetails.Instance;
+            var saved = project.WeatherInfo;
+            project.WeatherInfo = new EpwImporter().Import(epw);
+            try
+            {
+                // Occupied 8:00 to 10:00 in quarter hours, each at the 1000 lux limit: 2 hours, as RayASECalc sets it up.
+                var post = CBDMPostProcess.GetInstance(CalculationType.ASE, Regulations.LEED);
+                post.CreateSkyDistributions(new ClimateHour { SunriseToSunset = false, FilterHours = true, HrMin = 8, HrMax = 10, MinutesStep = 15 }, epw, 1, ClimateFileDateFilter.None, false, true);
+                var room = new Room { DaylightAutonomyResults = new double[8] };
+                room.ClimateCalcFactors[Regulations.LEED] = new Dictionary<CalculationType, DoubleArrayWrapper> { { CalculationType.ASE, new DoubleArrayWrapper(new double[] { 1000, 250, 0 }) } };
+                post.SetTragetsBy(room, post.skyVectorsDirect6.GetLength(1));
+                double[] achieved = null;
+                for (int i = 0; i < post.skyVectorsDirect6.GetLength(1); i++) post.UpdateAchievedTargets(1000, ref achieved);
+                Assert.Equal(2, room.DaylightAutonomyResults[7], 6);
+                Assert.Equal(2, achieved[0], 6);
+            }
+            finally
+            {
+                project.WeatherInfo = saved;
+                foreach (var f in Directory.GetFiles(WEAImporter.GetRadianceFolder(), name + "*").Append(epw)) File.Delete(f);
+            }
+        }
+
+        [Fact]
         public void RoomContour_HalfLitRoomGivesHalfTheArea()
         {
             var face = new Face(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(4, 0, 0), new Point3D(4, 4, 0), new Point3D(0, 4, 0) }) { Normal = new Vector(0, 0, 1) };

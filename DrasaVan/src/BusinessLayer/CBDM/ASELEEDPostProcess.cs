@@ -28,11 +28,11 @@ namespace DrasaVan.BusinessLayer.CBDM
 
         /// <summary>
         /// Ignores the requested subdivision, direct flag and DDS flag; always builds direct-only
-        /// vectors at subdivision 6 with 0.533. HourFraction is not reset here, so it keeps its
-        /// current value.
+        /// vectors at subdivision 6 with 0.533. HourFraction is set from the step, as the base does.
         /// </summary>
         public override WeatherData CreateSkyDistributions(ClimateHour climatehours, string weatherFilepath, int tregenzaSkySubDivision, ClimateFileDateFilter dateFilter, bool directOnly, bool ddsVersion, bool reLoad = false)
         {
+            HourFraction = climatehours.MinutesStep / 60.0;
             return SkyIlluminance.CreateSkyDistributionsFromWeatherFile
                 (ref skyVectorsDirect6, weatherFilepath, 6, true, climatehours, dateFilter, 0.533, reLoad);
         }
