@@ -352,8 +352,8 @@ namespace DrasaVan.BusinessLayer.Settings
                 ProjectDetailTags = tags;
             }
 
-            // A job file found directly clears any Date tag and sets Project Name from the model
-            // name. This is then saved, so it happens on every load of a job file.
+            // A file taken from a config folder (a new job) clears any Date tag and sets Project
+            // Name from the model name. This is then saved to the job folder, so a job file keeps its tags.
             if (resetTagDate && ProjectDetailTags.HasElement())
             {
                 var dateTag = ProjectDetailTags.Where(t => t.Key.Equals("date", StringComparison.OrdinalIgnoreCase)).FirstOrDefault();
@@ -718,7 +718,7 @@ namespace DrasaVan.BusinessLayer.Settings
         /// <summary>
         /// Resolves the settings file in this order: job folder, then the user config folder, then
         /// the global config folder. A file taken from a config folder marks the instance for
-        /// saving back to the job folder and skips the tag date reset. A read failure falls back to
+        /// saving back to the job folder and has its tag date reset. A read failure falls back to
         /// product defaults and keeps a versioned copy of the job file.
         /// </summary>
         public static void Load()
