@@ -770,7 +770,7 @@ namespace DrasaVan.BusinessLayer
         public void CreateMeshVertices(Window w, IConnectionDal conn)
         {
             FacadeBll fdalBll = new FacadeBll();
-            List<Mesh> mv = null;
+            List<Mesh> mv = fdalBll.CreateMeshes(new ID[] { w.Face.Id }, Settings.Settings.Instance.ConfigSection.Facade.QuadLength, Color.Empty, null, conn);
 
             w.Face.AreaGridPoints = new List<GridPoint>();
 
