@@ -870,6 +870,7 @@ namespace DrasaVan.BusinessLayer
                             else
                             {
                                 parameters.Transmittance = parameters.Reflectance;
+                                parameters.Name = Helper.Material_Types.Diffuse.ToString();
                             }
 
                             // Pure white is lowered to 0.999 so that no surface reflects all
