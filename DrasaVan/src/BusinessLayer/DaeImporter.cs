@@ -1077,15 +1077,13 @@ namespace DrasaVan.BusinessLayer
 
             // The Item2 (back) triangles are converted first, and their layer becomes the paired
             // material id. Each Item1 triangle then carries that id in Tag and registers a
-            // "frontLayer_backLayer" pair. The list of back triangles is created once per geometry
-            // and re-added after every pair, so earlier triangles are repeated in
-            // groupLightTriangles.
+            // "frontLayer_backLayer" pair. The list of back triangles is created for each pair and
+            // added after it, so each triangle comes once in groupLightTriangles.
             if (meshDetails.FrontAndBackFaceTriangles.HasElement())
             {
-                frontAndBackFaceTriangles = new List<LEntity>();
-
                 foreach (var item in meshDetails.FrontAndBackFaceTriangles)
                 {
+                    frontAndBackFaceTriangles = new List<LEntity>();
                     int lightVectorId = -1;
 
                     var backLayerTriangles = item.Item1;
