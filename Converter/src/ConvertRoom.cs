@@ -396,7 +396,7 @@ namespace Converter
                 smallRoom.WorkingPlaneHeights[Helper.CalculationType.View] = 1.2;
 
                 // Registration is tried first with argument 1 and then with 3. regRooms goes up by
-                // one only if either call succeeds.
+                // one only if either call succeeds; when both fail it throws, so the caller reports the room.
                 if (roomRgstBll.Add(smallRoom, shiftcoord, 1,false))
                 {
                     regRooms++;
@@ -404,6 +404,10 @@ namespace Converter
                 else if (roomRgstBll.Add(smallRoom, shiftcoord, 3,false))
                 {
                     regRooms++;
+                }
+                else
+                {
+                    throw new Exception("Room not registered: " + rmIdLb);
                 }
             }
             catch (Exception e)
