@@ -165,12 +165,12 @@ namespace BraneNo.Autocad
                         }
                     }
                 }
-                // A wrong count is only reported and the command goes on. The weights always come
-                // from the five reference vertices, so more than five picked vertices would index
-                // past them. That throws, and the handler below prints the message.
+                // A wrong count is reported and ends the command. The weights always come from
+                // the five reference vertices, so each picked vertex must match one of them.
                 if (pentaVrtxs.Count != 5)
                 {
                     acCurEd.WriteMessage("wrong number of vertices:" + pentaVrtxs.Count.ToString());
+                    return;
                 }
                 List<Point3D> interpolatedPts = new List<Point3D>();
                 // alpha and beta take the values 0, 0.2, 0.4, 0.6 and 0.8. Only the right half is
