@@ -418,9 +418,9 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 
 				bool floorsNotEnded = true;
 				int iteration = 0;
-				// Walks the floor indices upward. Up to three indices without pre-reg windows are
-				// skipped before the loop stops, and it also stops once floorIndex reaches the end
-				// of FloorIdsSortRef.
+				// Walks the floor indices upward. The third index in a row without pre-reg windows
+				// stops the loop, and it also stops once floorIndex reaches the end of
+				// FloorIdsSortRef.
 				do
 				{
 					//Check if it has the pre-reg window
@@ -435,6 +435,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 						floorIndex++;
 						continue;
 					}
+					iteration = 0;
 					// Initializations ------
 					// Finds the last window name and id
 					var windowId = 1;
@@ -586,8 +587,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 			{
 				bool floorsNotEnded = true;
 				int iteration = 0;
-				// Same floor walk as for windows: up to three empty indices are skipped before the
-				// loop stops.
+				// Same floor walk as for windows: the third empty index in a row stops the loop.
 				do
 				{
 					//CHECKS FOR ALLREADY REGISTERED ROOMS
@@ -604,6 +604,7 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 						floorIndex++;
 						continue; //CONTINUES TO THE NEXT LOOP
 					}
+					iteration = 0;
 
 					// INITIALIZE ROOM FACES AND ID
 					var windowId = 1;
