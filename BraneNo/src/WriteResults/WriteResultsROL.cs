@@ -586,8 +586,9 @@ namespace BraneNo.WriteResults
                 }
             }
 
-            // The source bitmaps are not disposed here, so their files may stay locked.
             ImageHelper imgHelper = new ImageHelper(g1Bmp.Width, g1Bmp.Height);
+            g1Bmp.Dispose();
+            g2Bmp.Dispose();
             Bitmap newbm = imgHelper.CreateImage(colorResult, false, PixelFormat.Undefined);
             string diffFile = roomBll.GetResultTextureImageFilename(roomId, calcType, Helper.GROUPS.EXISTING, true, this.ResultsState.State.LayerNameSuffix);
             newbm.Save(diffFile);
