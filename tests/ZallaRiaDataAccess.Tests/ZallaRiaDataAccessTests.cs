@@ -139,6 +139,24 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal((4.0, 8.0, 0.0), (read[CalculationType.DF].Result[4], read[CalculationType.DF].Result[8], read[CalculationType.ASE].Result[0]));
         }
 
+        // A room's glare results written back and read again: all 12 slots the reader takes come back (slots 8 to 11 were
+        // not written and came back -1).
+        [Fact]
+        public void RoomGlareResultsWrittenBackAreReadInAllTheirSlots()
+        {
+            var roomDal = Dal<IRoomDal>("Room");
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(roomDal.Insert(room, conn));
+            room = roomDal.SelectAll().Single();
+            for (int i = 0; i < 12; i++) room.LitAreas[CalculationType.SGA].Result[i] = i;
+            roomDal.WriteResults(new List<Room> { room }, CalculationType.SGA, Regulations.EN17037);
+            conn.CommitTransaction();
+
+            Assert.Equal(Enumerable.Range(0, 12).Select(i => (double)i), roomDal.SelectAll().Single().LitAreas[CalculationType.SGA].Result);
+        }
+
         [Fact]
         public void ATransactionLeftUncommittedTakesItsRegistrationsBack()
         {

@@ -246,7 +246,7 @@ namespace ZallaRia.DataAccessLayer.Wrapper
 
 				if (calcType == CalculationType.SGA || calcType == CalculationType.None)
 				{
-					for (var i = 0; i < 8; ++i)
+					for (var i = 0; i < 12; ++i)
 						map[RoomResultKey.SGALitArea * 100 + i] = room.LitAreas[CalculationType.SGA].Result[i];
 
 					// Glare results keep climate factors for both EN and BSEN, and both are
