@@ -605,7 +605,7 @@ namespace ZallaRia.DataAccessLayer
             {
                 // A House request is only kept for views whose name equals the active view. Once
                 // downgraded to Other it stays Other for the remaining views in the loop.
-                if (isViewHouseRich && activeView.Name != view.Name)
+                if (isViewHouseRich && activeView.Name != view?.Name)
                 {
                     viewType = BridaNex.Helper.View.Other;
                 }

@@ -810,6 +810,32 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(notes[0], notes[1]);
         }
 
+        // The label view of a linked amenity asked for in the active view (House), the {3D} view active, in a host without a
+        // floor plan for the amenity's level: with no plan view of its own the amenity is not kept in the active view, so
+        // the label does not take the active view's key (reading the missing view's name threw).
+        [Fact]
+        public void ALinkedAmenityWithoutAHostPlanViewTakesNoActiveViewKeyInThe3DView()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            var house = File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"));
+            File.WriteAllLines(Path.Combine(dir, "lblblock.txt"), house.Select(l => l.Replace("house.rvt", "lblblock.rvt")));
+            File.WriteAllLines(Path.Combine(dir, "lblhost.txt"), house.Where(l => !l.StartsWith("Window") && !l.StartsWith("Room") && !l.StartsWith("Floor") && !l.StartsWith("View 6"))
+                .Select(l => l.Replace("house.rvt", "lblhost.rvt")).Concat(new[] { "Link 60 file=lblblock.txt" }));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "lblhost.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.IncludeEntitiesFromLinks = DrasaVan.BusinessLayer.Settings.ProjectDetails.Instance.SelectEntitiesFromLinks = true;
+            new DrasaVan.BusinessLayer.EntityBll().SetLinkedModelOptions();
+            conn.StartTransaction();
+            Assert.True(Dal<IAmenityDal>("Amenity").Insert(new Amenity { Id = new ID(new ElementId(20)) { NativeObject = 60L }, IsFromLinkedModel = true, LinkedModelId = 60, Name = "A1", FloorName = "Level 1", BuildingName = "Current", GridSpacing = 1 }, conn));
+            conn.CommitTransaction();
+            Directory.Delete(dir, true);
+
+            var key = "Ref";
+            Dal<ITextDal>("Text").GetViewForLabel(Dal<IAmenityDal>("Amenity").SelectAll().Single(), BridaNex.Helper.View.House, ref key);
+            Assert.Equal("Ref", key);
+        }
+
         // A registered room, window and amenity of a linked model kept in groups, read by their group (the reports' and the
         // calculation's GetBy) after the plug-in emptied its entity caches, as it does when a view of another document is
         // activated: each is looked up in its link, not in the host (the room was lost; the window and the amenity were read
