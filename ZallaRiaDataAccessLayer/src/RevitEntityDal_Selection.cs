@@ -103,7 +103,7 @@ namespace ZallaRia.DataAccessLayer
 
         public FilterType FilterMode => FilterType.Window;
 
-        public int ObjectMode => (int)ObjectType.Element;
+        public int ObjectMode => (int)ObjectType.LinkedElement;
 
         public bool AllowElement(Element element)
         {
