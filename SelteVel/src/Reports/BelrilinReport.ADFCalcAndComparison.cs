@@ -666,6 +666,11 @@ namespace SelteVel.Reports
 
                 excelGenerator.MergeAndGroupCells(string.Format("B{0}", index), string.Format("B{0}", rowIndex2 - (range - rowCount) - 1), "I");
 
+                if ((range - rowCount) > 0)
+                {
+                    excelGenerator.Merge(string.Format("A{0}", (rowIndex2 - (range - rowCount))), string.Format("I{0}", (rowIndex2 - 1)));
+                }
+
                 excelGenerator.DrawBorderLine(string.Format("A{0}", index), string.Format("I{0}", index), ReportGenerator.BorderStyles.Medium, false, false, false, true);
                 excelGenerator.DrawBorderLine(string.Format("B{0}", rowIndex2 - (range - rowCount) - 1), string.Format("I{0}", rowIndex2 - (range - rowCount) - 1), ReportGenerator.BorderStyles.Hairline, false, true, false, false);
 
@@ -718,6 +723,11 @@ namespace SelteVel.Reports
                 excelGenerator.MergeAndGroupCellsBasedOn(headerCells, string.Format("M{0}", index), string.Format("M{0}", rowIndex2 - (range - rowCount) - 1), "S");
 
                 excelGenerator.MergeAndGroupCells(string.Format("L{0}", index), string.Format("L{0}", rowIndex2 - (range - rowCount) - 1), "S");
+
+                if ((range - rowCount) > 0)
+                {
+                    excelGenerator.Merge(string.Format("K{0}", (rowIndex2 - (range - rowCount))), string.Format("S{0}", (rowIndex2 - 1)));
+                }
 
                 excelGenerator.DrawBorderLine(string.Format("L{0}", index), string.Format("S{0}", index), ReportGenerator.BorderStyles.Medium, false, false, false, true);
                 excelGenerator.DrawBorderLine(string.Format("M{0}", rowIndex2 - (range - rowCount) - 1), string.Format("S{0}", rowIndex2 - (range - rowCount) - 1), ReportGenerator.BorderStyles.Hairline, false, true, false, false);

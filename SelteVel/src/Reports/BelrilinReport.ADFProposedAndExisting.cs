@@ -449,8 +449,8 @@ namespace SelteVel.Reports
                 }
             }
 
-            // The final page gets the same merges as a flushed page, but the trailing empty rows
-            // are not merged. Instead, a hairline closes the table at the last data row.
+            // The final page gets the same merges as a flushed page, its trailing empty rows
+            // included, and a hairline closes the table at the last data row.
             groupingColumns.Clear();
             if (pageCounter % 2 == 0)
             {
@@ -502,6 +502,14 @@ namespace SelteVel.Reports
                     "B" + rowStart,
                     "B" + (rowEnd - (pageSize - lastI) - 1),
                     "H");
+
+                if (pageSize - lastI > 0)
+                {
+                    excelGenerator.Merge(
+                        "A" + (rowEnd - (pageSize - lastI)),
+                        "H" + (rowEnd - 1)
+                    );
+                }
 
                 excelGenerator.DrawBorderLine("A" + rowStart, "H" + rowStart,
                 BorderStyles.Medium,
@@ -567,6 +575,14 @@ namespace SelteVel.Reports
                     "K" + rowStart,
                     "K" + (rowEnd - (pageSize - lastI) - 1),
                     "Q");
+
+                if (pageSize - lastI > 0)
+                {
+                    excelGenerator.Merge(
+                        "J" + (rowEnd - (pageSize - lastI)),
+                        "Q" + (rowEnd - 1)
+                    );
+                }
 
                 excelGenerator.DrawBorderLine("J" + rowStart, "Q" + rowStart,
                 BorderStyles.Medium,
@@ -1067,6 +1083,14 @@ namespace SelteVel.Reports
                     "B" + (rowEnd - (pageSize - lastI) - 1),
                     "H");
 
+                if (pageSize - lastI > 0)
+                {
+                    excelGenerator.Merge(
+                        "A" + (rowEnd - (pageSize - lastI)),
+                        "H" + (rowEnd - 1)
+                    );
+                }
+
                 excelGenerator.DrawBorderLine("A" + rowStart, "H" + rowStart,
                 BorderStyles.Medium,
                 left: false, top: false, right: false, bottom: true);
@@ -1131,6 +1155,14 @@ namespace SelteVel.Reports
                     "K" + rowStart,
                     "K" + (rowEnd - (pageSize - lastI) - 1),
                     "Q");
+
+                if (pageSize - lastI > 0)
+                {
+                    excelGenerator.Merge(
+                        "J" + (rowEnd - (pageSize - lastI)),
+                        "Q" + (rowEnd - 1)
+                    );
+                }
 
                 excelGenerator.DrawBorderLine("J" + rowStart, "Q" + rowStart,
                 BorderStyles.Medium,

@@ -365,6 +365,9 @@ namespace SelteVel.Reports
                 excelGenerator.MergeAndGroupCellsBasedOn(groupHeader, string.Format("C{0}", rowCntr), string.Format("C{0}", totlPreRow - (totalrow - r_length) - 1), "M");
                 excelGenerator.MergeAndGroupCells(string.Format("B{0}", rowCntr), string.Format("B{0}", totlPreRow - (totalrow - r_length) - 1), "M");
 
+                if ((totalrow - r_length) > 0)
+                    excelGenerator.Merge(string.Format("A{0}", (totlPreRow - (totalrow - r_length))), string.Format("M{0}", (totlPreRow - 1)));
+
                 excelGenerator.DrawBorderLine(string.Format("E{0}", rowCntr),
                     string.Format("E{0}", totlPreRow - (totalrow - r_length) - 1),
                     BorderStyles.Hairline, false, false, true, false);
@@ -403,6 +406,9 @@ namespace SelteVel.Reports
                 groupHeader.Add("P");
                 excelGenerator.MergeAndGroupCellsBasedOn(groupHeader, string.Format("Q{0}", rowCntr), string.Format("Q{0}", totlPreRow - (totalrow - r_length) - 1), "AA");
                 excelGenerator.MergeAndGroupCells(string.Format("P{0}", rowCntr), string.Format("P{0}", totlPreRow - (totalrow - r_length) - 1), "AA");
+
+                if ((totalrow - r_length) > 0)
+                    excelGenerator.Merge(string.Format("O{0}", (totlPreRow - (totalrow - r_length))), string.Format("AA{0}", (totlPreRow - 1)));
 
                 excelGenerator.DrawBorderLine(string.Format("S{0}", rowCntr),
                     string.Format("S{0}", totlPreRow - (totalrow - r_length) - 1),

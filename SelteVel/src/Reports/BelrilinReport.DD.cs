@@ -355,6 +355,12 @@ namespace SelteVel.Reports
 
 				this.excelGenerator.MergeAndGroupCells($"B{startOfGoogleData}", $"B{endOfGoogleData - (rowsToAdd - extraRowIndex) - 1}", "I");
 
+				// The unused rows of the last block are merged into one cell, as in the loop.
+				if (rowsToAdd - extraRowIndex > 0)
+				{
+					this.excelGenerator.Merge($"A{endOfGoogleData - (rowsToAdd - extraRowIndex)}", $"I{endOfGoogleData - 1}");
+				}
+
 				this.excelGenerator.DrawBorderLine($"A{startOfGoogleData}", $"I{startOfGoogleData}", ReportGenerator.BorderStyles.Medium, false, false, false, true);
 				this.excelGenerator.DrawBorderLine($"E{startOfGoogleData}", $"E{endOfGoogleData - (rowsToAdd - extraRowIndex) - 1}", ReportGenerator.BorderStyles.Hairline, false, false, true);
 				this.excelGenerator.DrawBorderLine($"F{startOfGoogleData}", $"F{endOfGoogleData - (rowsToAdd - extraRowIndex) - 1}", ReportGenerator.BorderStyles.Hairline, false, false, true);
@@ -400,6 +406,10 @@ namespace SelteVel.Reports
 				this.excelGenerator.MergeAndGroupCellsBasedOn(subset, $"M{startOfGoogleData}", $"M{endOfGoogleData - (rowsToAdd - extraRowIndex) - 1}", "S");
 
 				this.excelGenerator.MergeAndGroupCells($"L{startOfGoogleData}", $"L{endOfGoogleData - (rowsToAdd - extraRowIndex) - 1}", "S");
+				if (rowsToAdd - extraRowIndex > 0)
+				{
+					this.excelGenerator.Merge($"K{endOfGoogleData - (rowsToAdd - extraRowIndex)}", $"S{endOfGoogleData - 1}");
+				}
 
 				this.excelGenerator.DrawBorderLine($"K{startOfGoogleData}", $"S{startOfGoogleData}", ReportGenerator.BorderStyles.Medium, false, false, false, true);
 				this.excelGenerator.DrawBorderLine($"O{startOfGoogleData}", $"O{endOfGoogleData - (rowsToAdd - extraRowIndex) - 1}", ReportGenerator.BorderStyles.Hairline, false, false, true);

@@ -752,6 +752,10 @@ namespace SelteVel.Reports
             highlightColumns.Add("A");
             excelGenerator.MergeAndGroupCellsBasedOn(highlightColumns, $"B{accrows}", $"B{startrow - (extendthis - lastPageFilledRows) - 1}", "W");
             excelGenerator.MergeAndGroupCells($"A{accrows}", $"A{startrow - (extendthis - lastPageFilledRows) - 1}", "W");
+            if (extendthis - lastPageFilledRows > 0)
+            {
+                excelGenerator.Merge($"A{startrow - (extendthis - lastPageFilledRows)}", $"W{startrow - 1}");
+            }
             excelGenerator.DrawBorderLine(
                 $"E{accrows}",
                 $"E{startrow - (extendthis - lastPageFilledRows) - 1}",

@@ -356,6 +356,11 @@ namespace SelteVel.Reports
                     "I");
                 //Merge Project/Reference columns
                 excelGenerator.MergeAndGroupCells($"B{currentTableStartsRow}", $"B{currentPointer - (RECORDS_PER_TABLE - lFirstBreakRow) - 1}", "I");
+                //Merge the unused rows till end of table
+                if (RECORDS_PER_TABLE - lFirstBreakRow > 0)
+                {
+                    excelGenerator.Merge($"A{currentPointer - (RECORDS_PER_TABLE - lFirstBreakRow)}", $"I{currentPointer - 1}");
+                }
                 //Add lines till end of table
                 excelGenerator.DrawBorderLine(
                     $"A{currentTableStartsRow}",
@@ -415,6 +420,11 @@ namespace SelteVel.Reports
                     "S");
                 //Merge Project/Reference columns
                 excelGenerator.MergeAndGroupCells($"L{currentTableStartsRow}", $"L{currentPointer - (RECORDS_PER_TABLE - lFirstBreakRow) - 1}", "S");
+                //Merge the unused rows till end of table
+                if (RECORDS_PER_TABLE - lFirstBreakRow > 0)
+                {
+                    excelGenerator.Merge($"K{currentPointer - (RECORDS_PER_TABLE - lFirstBreakRow)}", $"S{currentPointer - 1}");
+                }
                 //Add lines till end of table
                 excelGenerator.DrawBorderLine(
                     $"K{currentTableStartsRow}",
