@@ -74,6 +74,7 @@ namespace SelteVel.Reports
             // Building numbers start at 1 and follow the order of buildingResults.
             int totalBuildings = 0;
             int totalNortFacingHabitableRooms = 0;
+            int totalSampleDwellingResults = 0;
             foreach (var building in buildingResults)
             {
                 var dataKitchenResults = building.GetAllResultDetails(Helper.CalculationType.DD);
@@ -160,6 +161,7 @@ namespace SelteVel.Reports
 
                 // No of rooms meeting 0.5% criteria
                 int NoLKDs_05_Passing = jusiSampleDwellingResults.Count(rd => rd.PassOrFail == 1);
+                totalSampleDwellingResults += jusiSampleDwellingResults.Count;
                 excelGenerator.AddDataToColumn(7502, NoLKDs_05_Passing);
                 excelGenerator.AddDataToColumn(7504, Helper.GetExcelSafeRatio100(NoLKDs_05_Passing, jusiSampleDwellingResults.Count));
 
@@ -273,21 +275,22 @@ namespace SelteVel.Reports
             // Bedroom percentages in the total row divide by the summed 7101 column.
             excelGenerator.AddDataToColumn(7304, GetReductionFormula100(string.Format("{0}{1}", headerRow[7302].Letter, excelGenerator.CurrentRowIndex), string.Format("{0}{1}", headerRow[7101].Letter, excelGenerator.CurrentRowIndex)));
             excelGenerator.AddDataToColumn(7352, getBuildingColSum(7352));
-            // Percentages for all rooms in the total row use summed dwellings (7001) as the
-            // denominator, whereas each building row divides by its own result count.
+            // Percentages for all rooms in the total row divide by the counts the building rows
+            // divide by: summed dwellings (7001) here, the sample dwellings' results for 7504 and
+            // 7654 (the APSH and WPSH room results are kept for the same rooms).
             excelGenerator.AddDataToColumn(7354, GetReductionFormula100(string.Format("{0}{1}", headerRow[7352].Letter, excelGenerator.CurrentRowIndex), string.Format("{0}{1}", headerRow[7001].Letter, excelGenerator.CurrentRowIndex)));
             excelGenerator.AddDataToColumn(7402, getBuildingColSum(7402)); 
             excelGenerator.AddDataToColumn(7404, GetReductionFormula100(string.Format("{0}{1}", headerRow[7402].Letter, excelGenerator.CurrentRowIndex), string.Format("{0}{1}", headerRow[7051].Letter, excelGenerator.CurrentRowIndex)));
             excelGenerator.AddDataToColumn(7452, getBuildingColSum(7452));
             excelGenerator.AddDataToColumn(7454, GetReductionFormula100(string.Format("{0}{1}", headerRow[7452].Letter, excelGenerator.CurrentRowIndex), string.Format("{0}{1}", headerRow[7101].Letter, excelGenerator.CurrentRowIndex)));
             excelGenerator.AddDataToColumn(7502, getBuildingColSum(7502));
-            excelGenerator.AddDataToColumn(7504, GetReductionFormula100(string.Format("{0}{1}", headerRow[7502].Letter, excelGenerator.CurrentRowIndex), string.Format("{0}{1}", headerRow[7001].Letter, excelGenerator.CurrentRowIndex)));
+            excelGenerator.AddDataToColumn(7504, GetReductionFormula100(string.Format("{0}{1}", headerRow[7502].Letter, excelGenerator.CurrentRowIndex), totalSampleDwellingResults.ToString()));
             excelGenerator.AddDataToColumn(7552, getBuildingColSum(7552));
             excelGenerator.AddDataToColumn(7554, GetReductionFormula100(string.Format("{0}{1}", headerRow[7552].Letter, excelGenerator.CurrentRowIndex), string.Format("{0}{1}", headerRow[7051].Letter, excelGenerator.CurrentRowIndex)));
             excelGenerator.AddDataToColumn(7602, getBuildingColSum(7602));
             excelGenerator.AddDataToColumn(7604, GetReductionFormula100(string.Format("{0}{1}", headerRow[7602].Letter, excelGenerator.CurrentRowIndex), string.Format("{0}{1}", headerRow[7101].Letter, excelGenerator.CurrentRowIndex)));
             excelGenerator.AddDataToColumn(7652, getBuildingColSum(7652)); 
-            excelGenerator.AddDataToColumn(7654, GetReductionFormula100(string.Format("{0}{1}", headerRow[7652].Letter, excelGenerator.CurrentRowIndex), string.Format("{0}{1}", headerRow[7001].Letter, excelGenerator.CurrentRowIndex)));
+            excelGenerator.AddDataToColumn(7654, GetReductionFormula100(string.Format("{0}{1}", headerRow[7652].Letter, excelGenerator.CurrentRowIndex), totalSampleDwellingResults.ToString()));
             excelGenerator.AddDataToColumn(7702, getBuildingColSum(7702));
             excelGenerator.AddDataToColumn(7704, GetReductionFormula100(string.Format("{0}{1}", headerRow[7702].Letter, excelGenerator.CurrentRowIndex), string.Format("{0}{1}", headerRow[7051].Letter, excelGenerator.CurrentRowIndex)));
             excelGenerator.AddDataToColumn(7752, getBuildingColSum(7752));
