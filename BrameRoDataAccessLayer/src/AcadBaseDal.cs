@@ -689,9 +689,9 @@ namespace BrameRo.DataAccessLayer
             }
 
             int actualNumberOfVertices = vertexArray[2].IsEqualTo(vertexArray[3]) ? 3 : 4;
-            if (actualNumberOfVertices == 4)
+            if (actualNumberOfVertices == 3)
             {
-                vertexArray.Add(vertexArray[3]);
+                vertexArray.RemoveAt(3);
             }
 
             return GetMeshForPoint3dVertices(vertexArray, length, shiftVector, excludedOrientations, acTrans);
