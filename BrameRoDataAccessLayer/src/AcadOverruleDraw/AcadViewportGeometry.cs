@@ -5,7 +5,7 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
 {
     /// <summary>
     /// Viewport geometry that hands shells to the triangulation service; every other primitive
-    /// returns true and draws nothing, so the entity carries on drawing.
+    /// draws nothing and returns true.
     /// </summary>
     internal class AcadViewportGeometry : ViewportGeometry
     {
@@ -235,12 +235,12 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
 
         /// <summary>
         /// Only shell faces reach the service, with the face list and face data; edge and vertex
-        /// data and the normal flag are dropped. Returning true tells the entity to keep drawing.
+        /// data and the normal flag are dropped. Returning false tells the entity to keep drawing.
         /// </summary>
         public override bool Shell(Autodesk.AutoCAD.Geometry.Point3dCollection points, Autodesk.AutoCAD.Geometry.IntegerCollection faces, EdgeData edgeData, FaceData faceData, VertexData vertexData, bool bAutoGenerateNormals)
         {
             triDal.TriangulateShell(points, faces, faceData);
-            return true;
+            return false;
         }
 
         public override bool Text(Autodesk.AutoCAD.Geometry.Point3d position, Autodesk.AutoCAD.Geometry.Vector3d normal, Autodesk.AutoCAD.Geometry.Vector3d direction, double height, double width, double oblique, string message)

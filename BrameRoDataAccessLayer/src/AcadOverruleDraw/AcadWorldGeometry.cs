@@ -216,7 +216,7 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
             // and face data reach the helper. With no helper set, this throws a
             // NullReferenceException.
             triDal.TriangulateShell(points, faces, faceData);
-            return true;
+            return false;
         }
 
         public override bool Text(Point3d position, Vector3d normal, Vector3d direction, double height, double width,
