@@ -749,16 +749,18 @@ namespace BrameRo.DataAccessLayer
         public void GetModelExtent(string filename, Point3D min, Point3D max)
         {
             // A side database with no document. The file is read shared so it can also be open
-            // elsewhere, and no password is given. The database is never disposed here.
-            Database db = new Database(false, true);
-            db.ReadDwgFile(filename, FileShare.ReadWrite, true, String.Empty);
-            db.UpdateExt(true);
-            min.X = db.Extmin.X;
-            min.Y = db.Extmin.Y;
-            min.Z = db.Extmin.Z;
-            max.X = db.Extmax.X;
-            max.Y = db.Extmax.Y;
-            max.Z = db.Extmax.Z;
+            // elsewhere, and no password is given. The database is disposed on leaving, read or not.
+            using (Database db = new Database(false, true))
+            {
+                db.ReadDwgFile(filename, FileShare.ReadWrite, true, String.Empty);
+                db.UpdateExt(true);
+                min.X = db.Extmin.X;
+                min.Y = db.Extmin.Y;
+                min.Z = db.Extmin.Z;
+                max.X = db.Extmax.X;
+                max.Y = db.Extmax.Y;
+                max.Z = db.Extmax.Z;
+            }
         }
 
         public Color GetColorByDialogue(out string colorMethod, out int colorIndex)
