@@ -116,7 +116,7 @@ namespace ZallaRiaDataAccess.Tests
 
         // A room's DF and sDA results to EN 17037 written back (kept on the room element) and read again: each lit area
         // comes back in its own slot (DF minimum-target existing/proposed 6/7, sDA target/minimum-target 1/2); so do DF to
-        // BS EN 17037's existing lit area (4), BREEAM's calculation area (8) and ASE's existing (0).
+        // BS EN 17037's existing lit area (4), BREEAM's calculation area (8) and ASE's existing (0), and all 12 glare slots.
         [Fact]
         public void RoomLitAreaResultsWrittenBackAreReadInTheirOwnSlots()
         {
@@ -127,7 +127,7 @@ namespace ZallaRiaDataAccess.Tests
             Assert.True(roomDal.Insert(room, conn));
             room = roomDal.SelectAll().Single();
             foreach (var (type, regulation) in new[] { (CalculationType.DF, Regulations.EN17037), (CalculationType.SDA, Regulations.EN17037),
-                (CalculationType.DF, Regulations.BS_EN17037), (CalculationType.DF, Regulations.BREEAM), (CalculationType.ASE, Regulations.LEED) })
+                (CalculationType.DF, Regulations.BS_EN17037), (CalculationType.DF, Regulations.BREEAM), (CalculationType.ASE, Regulations.LEED), (CalculationType.SGA, Regulations.EN17037) })
             {
                 for (int i = 0; i < room.LitAreas[type].Result.Length; i++) room.LitAreas[type].Result[i] = i;
                 roomDal.WriteResults(new List<Room> { room }, type, regulation);
@@ -137,24 +137,7 @@ namespace ZallaRiaDataAccess.Tests
             var read = roomDal.SelectAll().Single().LitAreas;
             Assert.Equal((6.0, 7.0, 1.0, 2.0), (read[CalculationType.DF].Result[6], read[CalculationType.DF].Result[7], read[CalculationType.SDA].Result[1], read[CalculationType.SDA].Result[2]));
             Assert.Equal((4.0, 8.0, 0.0), (read[CalculationType.DF].Result[4], read[CalculationType.DF].Result[8], read[CalculationType.ASE].Result[0]));
-        }
-
-        // A room's glare results written back and read again: all 12 slots the reader takes come back (slots 8 to 11 were
-        // not written and came back -1).
-        [Fact]
-        public void RoomGlareResultsWrittenBackAreReadInAllTheirSlots()
-        {
-            var roomDal = Dal<IRoomDal>("Room");
-            var room = new Room { Id = new ID(new ElementId(30)) };
-            room.LoadDefaultValues();
-            conn.StartTransaction();
-            Assert.True(roomDal.Insert(room, conn));
-            room = roomDal.SelectAll().Single();
-            for (int i = 0; i < 12; i++) room.LitAreas[CalculationType.SGA].Result[i] = i;
-            roomDal.WriteResults(new List<Room> { room }, CalculationType.SGA, Regulations.EN17037);
-            conn.CommitTransaction();
-
-            Assert.Equal(Enumerable.Range(0, 12).Select(i => (double)i), roomDal.SelectAll().Single().LitAreas[CalculationType.SGA].Result);
+            Assert.Equal(Enumerable.Range(0, 12).Select(i => (double)i), read[CalculationType.SGA].Result);
         }
 
         [Fact]
