@@ -5,7 +5,7 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
 {
     /// <summary>
     /// Viewport geometry that hands shells to the triangulation service; every other primitive
-    /// draws nothing and returns true.
+    /// draws nothing and returns false, so the entity goes on drawing.
     /// </summary>
     internal class AcadViewportGeometry : ViewportGeometry
     {
@@ -17,12 +17,12 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
 
         public override bool DeviceContextPolygon(Autodesk.AutoCAD.Geometry.Point3dCollection points)
         {
-            return true;
+            return false;
         }
 
         public override bool DeviceContextPolyline(Autodesk.AutoCAD.Geometry.Point3dCollection points)
         {
-            return true;
+            return false;
         }
 
         public override bool DeviceContextRasterImage(
@@ -43,27 +43,27 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
             int unRotatedImageWidth,
             int unRotatedImageHeight)
         {
-            return true;
+            return false;
         }
 
         public override bool PolygonEye(Autodesk.AutoCAD.Geometry.Point3dCollection points)
         {
-            return true;
+            return false;
         }
 
         public override bool PolylineEye(Autodesk.AutoCAD.Geometry.Point3dCollection points)
         {
-            return true;
+            return false;
         }
 
         public override bool Circle(Autodesk.AutoCAD.Geometry.Point3d center, double radius, Autodesk.AutoCAD.Geometry.Vector3d normal)
         {
-            return true;
+            return false;
         }
 
         public override bool Circle(Autodesk.AutoCAD.Geometry.Point3d firstPoint, Autodesk.AutoCAD.Geometry.Point3d secondPoint, Autodesk.AutoCAD.Geometry.Point3d thirdPoint)
         {
-            return true;
+            return false;
         }
 
         public override bool CircularArc(
@@ -74,17 +74,17 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
             double sweepAngle,
             ArcType arcType)
         {
-            return true;
+            return false;
         }
 
         public override bool CircularArc(Autodesk.AutoCAD.Geometry.Point3d start, Autodesk.AutoCAD.Geometry.Point3d point, Autodesk.AutoCAD.Geometry.Point3d endingPoint, ArcType arcType)
         {
-            return true;
+            return false;
         }
 
         public override bool Draw(Drawable value)
         {
-            return true;
+            return false;
         }
 
         public override bool EllipticalArc(
@@ -97,21 +97,21 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
             double tiltDegreeInRads,
             ArcType arcType)
         {
-            return true;
+            return false;
         }
         public override bool Image(ImageBGRA32 imageSource, Autodesk.AutoCAD.Geometry.Point3d position, Autodesk.AutoCAD.Geometry.Vector3d u, Autodesk.AutoCAD.Geometry.Vector3d v)
         {
-            return true;
+            return false;
         }
 
         public override bool Image(ImageBGRA32 imageSource, Autodesk.AutoCAD.Geometry.Point3d position, Autodesk.AutoCAD.Geometry.Vector3d u, Autodesk.AutoCAD.Geometry.Vector3d v, TransparencyMode transparencyMode)
         {
-            return true;
+            return false;
         }
 
         public override bool Mesh(int rows, int columns, Autodesk.AutoCAD.Geometry.Point3dCollection points, EdgeData edgeData, FaceData faceData, VertexData vertexData, bool bAutoGenerateNormals)
         {
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
 
         public override bool OwnerDraw(GdiDrawObject gdiDrawObject, Autodesk.AutoCAD.Geometry.Point3d position, Autodesk.AutoCAD.Geometry.Vector3d u, Autodesk.AutoCAD.Geometry.Vector3d v)
         {
-            return true;
+            return false;
         }
 
         public override bool PolyPolygon(
@@ -135,36 +135,36 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
             Autodesk.AutoCAD.Colors.EntityColorCollection fillColors,
             Autodesk.AutoCAD.Colors.TransparencyCollection fillOpacities)
         {
-            return true;
+            return false;
         }
 
         public override bool PolyPolyline(PolylineCollection polylineCollection)
         {
-            return true;
+            return false;
         }
 
         public override bool Polygon(Autodesk.AutoCAD.Geometry.Point3dCollection points)
         {
-            return true;
+            return false;
         }
 
         public override bool Polyline(Autodesk.AutoCAD.Geometry.Point3dCollection points, Autodesk.AutoCAD.Geometry.Vector3d normal, System.IntPtr subEntityMarker)
         {
-            return true;
+            return false;
         }
         public override bool Polyline(Polyline polylineObj)
         {
-            return true;
+            return false;
         }
 
         public override bool Polyline(Autodesk.AutoCAD.DatabaseServices.Polyline value, int fromIndex, int segments)
         {
-            return true;
+            return false;
         }
 
         public override bool Polypoint(Autodesk.AutoCAD.Geometry.Point3dCollection points, Autodesk.AutoCAD.Geometry.Vector3dCollection normals, Autodesk.AutoCAD.Geometry.IntPtrCollection subentityMarkers)
         {
-            return true;
+            return false;
         }
 
         public override void PopClipBoundary()
@@ -225,12 +225,12 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
 
         public override bool Ray(Autodesk.AutoCAD.Geometry.Point3d point1, Autodesk.AutoCAD.Geometry.Point3d point2)
         {
-            return true;
+            return false;
         }
 
         public override bool RowOfDots(int count, Autodesk.AutoCAD.Geometry.Point3d start, Autodesk.AutoCAD.Geometry.Vector3d step)
         {
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -245,24 +245,24 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
 
         public override bool Text(Autodesk.AutoCAD.Geometry.Point3d position, Autodesk.AutoCAD.Geometry.Vector3d normal, Autodesk.AutoCAD.Geometry.Vector3d direction, double height, double width, double oblique, string message)
         {
-            return true;
+            return false;
         }
 
         public override bool Text(Autodesk.AutoCAD.Geometry.Point3d position, Autodesk.AutoCAD.Geometry.Vector3d normal, Autodesk.AutoCAD.Geometry.Vector3d direction, string message, bool raw, TextStyle textStyle)
         {
-            return true;
+            return false;
         }
 
         public override bool WorldLine(Autodesk.AutoCAD.Geometry.Point3d startPoint, Autodesk.AutoCAD.Geometry.Point3d endPoint)
         {
-            return true;
+            return false;
         }
 
         public override Autodesk.AutoCAD.Geometry.Matrix3d WorldToModelTransform => Autodesk.AutoCAD.Geometry.Matrix3d.Identity;
 
         public override bool Xline(Autodesk.AutoCAD.Geometry.Point3d point1, Autodesk.AutoCAD.Geometry.Point3d point2)
         {
-            return true;
+            return false;
         }
 
         public override bool Edge(Autodesk.AutoCAD.Geometry.Curve2dCollection e)

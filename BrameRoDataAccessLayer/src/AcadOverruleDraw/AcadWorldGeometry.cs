@@ -36,23 +36,23 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
 
         public override bool Circle(Point3d center, double radius, Vector3d normal)
         {
-            return true;
+            return false;
         }
 
         public override bool Circle(Point3d firstPoint, Point3d secondPoint, Point3d thirdPoint)
         {
-            return true;
+            return false;
         }
 
         public override bool CircularArc(Point3d center, double radius, Vector3d normal, Vector3d startVector, double sweepAngle,
             ArcType arcType)
         {
-            return true;
+            return false;
         }
 
         public override bool CircularArc(Point3d start, Point3d point, Point3d endingPoint, ArcType arcType)
         {
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -60,24 +60,24 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
         /// </summary>
         public override bool Draw(Drawable value)
         {
-            return true;
+            return false;
         }
 
         public override bool EllipticalArc(Point3d center, Vector3d normal, double majorAxisLength, double minorAxisLength,
             double startDegreeInRads, double endDegreeInRads, double tiltDegreeInRads, ArcType arcType)
         {
-            return true;
+            return false;
         }
 
         public override bool Image(ImageBGRA32 imageSource, Point3d position, Vector3d u, Vector3d v)
         {
-            return true;
+            return false;
         }
 
         public override bool Image(ImageBGRA32 imageSource, Point3d position, Vector3d u, Vector3d v,
             TransparencyMode transparencyMode)
         {
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
         public override bool Mesh(int rows, int columns, Point3dCollection points, EdgeData edgeData, FaceData faceData,
             VertexData vertexData, bool bAutoGenerateNormals)
         {
-            return true;
+            return false;
         }
 
         /// <summary>
@@ -97,45 +97,45 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
 
         public override bool OwnerDraw(GdiDrawObject gdiDrawObject, Point3d position, Vector3d u, Vector3d v)
         {
-            return true;
+            return false;
         }
 
         public override bool PolyPolygon(UInt32Collection numPolygonPositions, Point3dCollection polygonPositions,
             UInt32Collection numPolygonPoints, Point3dCollection polygonPoints, EntityColorCollection outlineColors,
             LinetypeCollection outlineTypes, EntityColorCollection fillColors, TransparencyCollection fillOpacities)
         {
-            return true;
+            return false;
         }
 
         public override bool PolyPolyline(PolylineCollection polylineCollection)
         {
-            return true;
+            return false;
         }
 
         public override bool Polygon(Point3dCollection points)
         {
-            return true;
+            return false;
         }
 
         public override bool Polyline(Point3dCollection points, Vector3d normal, IntPtr subEntityMarker)
         {
-            return true;
+            return false;
         }
 
         public override bool Polyline(Autodesk.AutoCAD.GraphicsInterface.Polyline polylineObj)
         {
-            return true;
+            return false;
         }
 
         public override bool Polyline(Autodesk.AutoCAD.DatabaseServices.Polyline value, int fromIndex, int segments)
         {
-            return true;
+            return false;
         }
 
         public override bool Polypoint(Point3dCollection points, Vector3dCollection normals,
             IntPtrCollection subentityMarkers)
         {
-            return true;
+            return false;
         }
 
         public override void PopClipBoundary()
@@ -201,12 +201,12 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
 
         public override bool Ray(Point3d point1, Point3d point2)
         {
-            return true;
+            return false;
         }
 
         public override bool RowOfDots(int count, Point3d start, Vector3d step)
         {
-            return true;
+            return false;
         }
 
         public override bool Shell(Point3dCollection points, IntegerCollection faces, EdgeData edgeData, FaceData faceData,
@@ -222,30 +222,30 @@ namespace BrameRo.DataAccessLayer.AcadOverruleDraw
         public override bool Text(Point3d position, Vector3d normal, Vector3d direction, double height, double width,
             double oblique, string message)
         {
-            return true;
+            return false;
         }
 
         public override bool Text(Point3d position, Vector3d normal, Vector3d direction, string message, bool raw,
             TextStyle textStyle)
         {
-            return true;
+            return false;
         }
 
         public override bool WorldLine(Point3d startPoint, Point3d endPoint)
         {
-            return true;
+            return false;
         }
 
         public override Matrix3d WorldToModelTransform => Matrix3d.Identity;
 
         public override bool Xline(Point3d point1, Point3d point2)
         {
-            return true;
+            return false;
         }
 
         public override bool Edge(Curve2dCollection e)
         {
-            return true;
+            return false;
         }
     }
 }
