@@ -432,13 +432,14 @@ namespace Converter
                                         btr.AppendEntity(polyClone);
                                         tr.AddNewlyCreatedDBObject(polyClone, true);
                                         blkIds.Add(polyClone.ObjectId);
-                                        // The reference is erased on the first 3D polyline found,
-                                        // but the loop continues, so every Polyline3d in the
-                                        // definition is still cloned. Erase on an object that is
-                                        // already erased may throw, and the outer catch would then
-                                        // end the whole method before the Commit call.
-                                        br.Erase();
-                                        br.Dispose();
+                                        // The reference is erased once, on the first 3D polyline
+                                        // found, but the loop continues, so every Polyline3d in the
+                                        // definition is still cloned.
+                                        if (!br.IsErased)
+                                        {
+                                            br.Erase();
+                                            br.Dispose();
+                                        }
                                         copyBLK = true;
 
                                         polyClone.Dispose();
