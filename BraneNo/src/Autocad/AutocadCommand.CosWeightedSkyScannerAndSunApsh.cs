@@ -216,9 +216,10 @@ namespace BraneNo.Autocad
                             double e_phi = twopi * ((double)(p + 1) / (double)diff_Phi);
 
                             // This inverts the t1 mapping to get the zenith angles of the cell's
-                            // edges. The drawn patch then matches the band the ray sampled.
+                            // edges. The drawn patch then matches the band the ray sampled. The
+                            // last row samples the horizon itself, so its far edge stays there.
                             double s_theta = Math.Asin(Math.Sqrt((double)(t) / (diff_Theta - 1)));
-                            double e_theta = Math.Asin(Math.Sqrt((double) (t + 1) / (diff_Theta - 1)));
+                            double e_theta = Math.Asin(Math.Sqrt(Math.Min(1, (double) (t + 1) / (diff_Theta - 1))));
 
                             // The patch routine takes elevation above the horizon, so the zenith
                             // angle is turned into elevation. The cell's upper edge in the sky
