@@ -484,13 +484,14 @@ namespace BraneNo.BusinessLayer.RegisterBlls
 					// Finds the current window face
 					var curBuildingFace = currentBuildingFaces[0];
 					// Several outlines are taken to be ordered by height; the outline used is the
-					// last one whose centre lies below the first window of this floor.
+					// last one whose centre lies below the first window face of this floor (the
+					// layer may hold entities that are not polylines).
 					if (currentBuildingFaces.Count > 1)
 					{
-						var firstFace = entityBll.GetFaceBy(entityIds[0], conn);
+						var firstFace = entityIds.Select(id => entityBll.GetFaceBy(id, conn)).FirstOrDefault(f => f != null);
 						foreach (Face bface in currentBuildingFaces)
 						{
-							if (bface.Centre.Z >= firstFace.Centre.Z) break;
+							if (firstFace == null || bface.Centre.Z >= firstFace.Centre.Z) break;
 							curBuildingFace = bface;
 						}
 					}
