@@ -856,6 +856,25 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // The render form's resize with a resolution that is not a number keeps the resolution it had (800 x 600): the
+        // failed parse set it to 0 x 600, the size the next render and the saved inputs took.
+        [Fact]
+        public void Render_form_resize_with_bad_resolution_text_keeps_the_resolution()
+        {
+            using (var frm = LoadRenderForm(Ui()))
+            {
+                var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+                void Resize(string text)
+                {
+                    ((TextBox)frm.Controls.Find("txt_Res", true).Single()).Text = text;
+                    frm.GetType().GetMethod("button_Resize_Click", flags).Invoke(frm, new object[] { frm, EventArgs.Empty });
+                }
+                Resize("800, 600");
+                Resize("wide, 600");
+                Assert.Equal((800, 600), ((int)frm.GetType().GetField("_width", flags).GetValue(frm), (int)frm.GetType().GetField("_height", flags).GetValue(frm)));
+            }
+        }
+
         // The render form opens where it was closed (BaseFrm: FormHelper's dialogue locations), also against the
         // screen's left edge, where a window's X is negative (-7: Windows keeps the border of a window snapped there
         // outside the screen; a monitor left of the main one is all negative); only a location never stored (-1 in

@@ -552,12 +552,13 @@ namespace ZENVELOR.CommonForms
             if (Res.Length != 2)
                 return;
 
-            // TryParse writes _width even when it fails, so bad text leaves the resolution at 0
-            // from this point on.
-            if (!int.TryParse(Res[0], out _width))
+            // Both are parsed before either is kept, so bad text leaves the resolution as it was.
+            if (!int.TryParse(Res[0], out int width))
                 return;
-            if (!int.TryParse(Res[1], out _height))
+            if (!int.TryParse(Res[1], out int height))
                 return;
+            _width = width;
+            _height = height;
             // The form is the picture size plus the fixed chrome (frmToPicbox) plus the 30 px
             // margin used in RenderFrm_Resize. For example, 800x600 with chrome (40,120) gives a
             // form of 870x750.
