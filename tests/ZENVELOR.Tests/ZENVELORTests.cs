@@ -963,7 +963,8 @@ namespace ZENVELOR.Tests
 
         // The render form reopened keeps the shadow study dates picked under the "21 March" option (10 April): the
         // option restored with them no longer puts its 21 March over them, which the shadow render then took (a method
-        // and camera type picked, as closing saves the inputs only with both).
+        // and camera type picked, as closing saves the inputs only with both). Its shadow image type, saved with the
+        // combined shadows box ticked, is ticked again (the combined mode's flags picked the plain image).
         [Fact]
         public void Render_form_reopened_keeps_the_picked_shadow_dates()
         {
@@ -972,13 +973,17 @@ namespace ZENVELOR.Tests
             var picked = new DateTime(2026, 4, 10);
             using (var frm = LoadRenderForm(ui))
             {
+                Find<RadioButton>(frm, "radioButton_FullShadow").Checked = Find<CheckBox>(frm, "chk_combinedShadows").Checked = true;
                 Find<ComboBox>(frm, "comboBox_RaytracingMethod").SelectedIndex = Find<ComboBox>(frm, "cmb_CameraType").SelectedIndex = 0;
                 Find<ComboBox>(frm, "comboBox_ShadowDates").SelectedIndex = 0;
                 Find<DateTimePicker>(frm, "datetime_SolarSt").Value = Find<DateTimePicker>(frm, "datetime_SolarEnd").Value = picked;
                 frm.GetType().GetMethod("OnFormClosing", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(frm, new object[] { new FormClosingEventArgs(CloseReason.UserClosing, false) });
             }
             using (var frm = LoadRenderForm(ui))
+            {
                 Assert.Equal(new[] { picked, picked }, new[] { Find<DateTimePicker>(frm, "datetime_SolarSt").Value.Date, Find<DateTimePicker>(frm, "datetime_SolarEnd").Value.Date });
+                Assert.True(Find<RadioButton>(frm, "radioButton_FullShadow").Checked);
+            }
         }
 
         // The render form reopened keeps the DGP factor picked with its default box unticked (3): the box's handler, run

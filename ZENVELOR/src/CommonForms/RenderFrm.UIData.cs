@@ -525,7 +525,7 @@ namespace ZENVELOR.CommonForms
                 {
                     this.radioButton_Irradiance.Checked = true;
                 }
-                else if (value == Helper.ImageMode.FullShadow || value == Helper.ImageMode.NewShadowOnly)
+                else if (value.HasFlag(Helper.ImageMode.FullShadow) || value.HasFlag(Helper.ImageMode.NewShadowOnly))
                 {
                     this.radioButton_FullShadow.Checked = true;
                 }
