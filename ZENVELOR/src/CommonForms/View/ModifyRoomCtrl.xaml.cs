@@ -863,8 +863,8 @@ namespace ZENVELOR.CommonForms.View
                     (hasWindowsFilterInfo.FilteredItemNames.Contains("No") && !x.Windows.HasElement()))
                 &&
                 (southFacingFilterInfo.FilterNotApplied ||
-                    (southFacingFilterInfo.FilteredItemNames.Contains("Yes") && x.Windows.Any(w => !w.IsNorthFacing)) ||
-                    (southFacingFilterInfo.FilteredItemNames.Contains("No") && x.Windows.All(w => w.IsNorthFacing)))
+                    (southFacingFilterInfo.FilteredItemNames.Contains("Yes") && x.Windows.HasElement() && x.Windows.Any(w => !w.IsNorthFacing)) ||
+                    (southFacingFilterInfo.FilteredItemNames.Contains("No") && (!x.Windows.HasElement() || x.Windows.All(w => w.IsNorthFacing))))
                 &&
                 (changedRoomFilterInfo == null || changedRoomFilterInfo.FilterNotApplied ||
                     (changedRoomFilterInfo.FilteredItemNames.Contains("Yes") && x.Face.HasChanged()) ||
