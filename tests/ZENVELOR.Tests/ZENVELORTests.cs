@@ -163,6 +163,33 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // Project setup saved after an import (another project's details loaded, ground reflectance 0.7) with its
+        // "Import project settings" box cleared keeps the project's own details in its file.
+        [Fact]
+        public void Project_setup_import_without_project_settings_keeps_the_projects_details()
+        {
+            var ui = Ui();
+            var file = Path.Combine(ui.EntityBll.DocumentJobFolder, "ProjectDetails.xml");
+            var (saved, reflectance) = (File.ReadAllText(file), ProjectDetails.Instance.GroundReflectivity);
+            var setup = new ProjectSetupVM(ui);
+            var flags = System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance;
+            typeof(ProjectSetupVM).GetField("IsValidProject", flags).SetValue(setup, true);
+            var imported = SerializationHelper.XMLSerializeHelper.Deserialize<ProjectDetails>(file);
+            imported.GroundReflectivity = 0.7;
+            typeof(ProjectSetupVM).GetField("_projectDetails", flags).SetValue(setup, imported);
+            try
+            {
+                setup.SaveCommand.Execute(null);
+                ProjectDetails.Load();
+                Assert.Equal(reflectance, ProjectDetails.Instance.GroundReflectivity);
+            }
+            finally
+            {
+                File.WriteAllText(file, saved);
+                ProjectDetails.Load();
+            }
+        }
+
         [Fact]
         public void The_register_and_modify_views_find_their_XAML_under_the_URIs_they_load()
         {

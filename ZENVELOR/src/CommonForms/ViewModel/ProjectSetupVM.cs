@@ -192,8 +192,9 @@ namespace ZENVELOR.CommonForms.ViewModel
         {
             string msg = "Settings saved successfully.";
             // Import mode writes the imported details straight to the job folder's
-            // ProjectDetails.xml. Otherwise the loaded singleton is changed in place and saved
-            // through ProjectDetails.Update.
+            // ProjectDetails.xml, or the project's own details when project settings are not to be
+            // imported. Otherwise the loaded singleton is changed in place and saved through
+            // ProjectDetails.Update.
             if (IsValidProject)
             {
                 string filename = Path.Combine(uiBase.EntityBll.DocumentJobFolder, "ProjectDetails.xml");
@@ -202,6 +203,8 @@ namespace ZENVELOR.CommonForms.ViewModel
                 Directory.CreateDirectory(materialDir); //Creates if director not exists
                 string materialFile = Path.Combine(materialDir, "MaterialLibrary.xml");
 
+                if (!ImportProjectXml)
+                    _projectDetails = ProjectDetails.Instance;
                 if (_projectDetails != null)
                 {
                     _projectDetails.NeighbourAnalysis = (SelectedAnalysisType == AnalysisType.Neighbour);
