@@ -902,6 +902,19 @@ namespace ZENVELOR.Tests
             }
         }
 
+        // The view legend's options stacked in a control placed away from its parent's origin (10,40) start at 3,3
+        // inside it, as the designer puts them (they started at 13,43, moved by the control's own place).
+        [Fact]
+        public void View_legend_options_stack_inside_the_control_wherever_it_is_placed()
+        {
+            using (var ctrl = (UserControl)Activator.CreateInstance(typeof(ZENVELORBase).Assembly.GetType("ZENVELOR.Controls.ViewGradientCtrl")))
+            {
+                ctrl.Location = new System.Drawing.Point(10, 40);
+                ctrl.GetType().GetMethod("ArrangeControlsVertically").Invoke(ctrl, null);
+                Assert.Equal(new System.Drawing.Point(3, 3), ctrl.Controls.Find("radioButton_Dist", true).Single().Location);
+            }
+        }
+
         // The render form opens where it was closed (BaseFrm: FormHelper's dialogue locations), also against the
         // screen's left edge, where a window's X is negative (-7: Windows keeps the border of a window snapped there
         // outside the screen; a monitor left of the main one is all negative); only a location never stored (-1 in

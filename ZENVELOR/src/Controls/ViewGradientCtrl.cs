@@ -55,12 +55,11 @@ namespace ZENVELOR.Controls
 
         /// <summary>
         /// Stacks the radios in the order distance, angle, layers seen, all, with a 6 pixel gap.
-        /// The start is this control's own Location plus 3, so a control placed at 10,10 puts its
-        /// first radio at 13,13 inside itself.
+        /// The first radio is at 3,3 inside this control, wherever the control itself is placed.
         /// </summary>
         public override void ArrangeControlsVertically()
         {
-            System.Drawing.Point pt = new System.Drawing.Point(this.Location.X + 3, this.Location.Y + 3);
+            System.Drawing.Point pt = new System.Drawing.Point(3, 3);
             int iHeight = this.radioButton_Dist.Height;
 
             Control[] controls = { this.radioButton_Dist, this.radioButton_HrAng, this.radioButton_LayersSeen, this.radioButton_AllThree };
