@@ -276,11 +276,12 @@ namespace SelteVel.ReportGenerator
                 theType == "System.String")
             {
                 var theStr = val.ToString();
-                // Strings and dates that begin with "=" are written as formulas. Anything else
-                // goes into the shared string table and the cell stores its index.
+                // Strings and dates that begin with "=" are written as formulas, stored without
+                // the "=" as the file format wants. Anything else goes into the shared string
+                // table and the cell stores its index.
                 if (val.ToString().StartsWith("="))
                 {
-                    theCell.CellFormula = new CellFormula(theStr);
+                    theCell.CellFormula = new CellFormula(theStr.Substring(1));
                 }
                 else
                 {
@@ -312,7 +313,7 @@ namespace SelteVel.ReportGenerator
                 var theStr = val.ToString();
                 if (val.ToString().StartsWith("="))
                 {
-                    theCell.CellFormula = new CellFormula(val.ToString());
+                    theCell.CellFormula = new CellFormula(val.ToString().Substring(1));
                 }
                 else
                 {
