@@ -138,6 +138,7 @@ namespace SelteVel.ReportGenerator
             // Cell format models are cleared per report, because style indexes refer to the
             // stylesheet of the report that is currently open.
             cellFormatMs.Clear();
+            numberFormatMap.Clear();
             if (this.wbPart != null)
             {
                 // if the style sheet doesn't exist create one else reuse
@@ -187,6 +188,8 @@ namespace SelteVel.ReportGenerator
                     // The search starts at 164, so any new id is at least 165 even when the
                     // template's formats all use lower ids.
                     int maxId = 164;
+                    // A copy, so the generator's own list stays whole for its next report.
+                    var formatsToAdd = new Dictionary<string, int>(numberFormats);
                     foreach (NumberingFormat numFormat in styleSheet.NumberingFormats.ChildElements.Cast<NumberingFormat>().ToList())
                     {
                         int val = System.Convert.ToInt32(numFormat.NumberFormatId.Value);
@@ -195,21 +198,19 @@ namespace SelteVel.ReportGenerator
                             maxId = val;
                         }
 
-                        if (numberFormats.ContainsKey(numFormat.FormatCode))
+                        if (formatsToAdd.ContainsKey(numFormat.FormatCode))
                         {
-                            // Add throws if the same preferred id is mapped twice. That would
-                            // happen on a second report from this instance, because
-                            // numberFormatMap is never cleared and the matched codes have already
-                            // been removed from numberFormats.
-                            numberFormatMap.Add(numberFormats[numFormat.FormatCode], val);
-                            numberFormats.Remove(numFormat.FormatCode);
+                            // The template's first format with this code is used, and the code is
+                            // not added again.
+                            numberFormatMap.Add(formatsToAdd[numFormat.FormatCode], val);
+                            formatsToAdd.Remove(numFormat.FormatCode);
                         }
                        
                     }
 
-                    // Only codes not found in the template remain in numberFormats at this point,
+                    // Only codes not found in the template remain in formatsToAdd at this point,
                     // because matched codes were removed in the loop above.
-                    foreach (KeyValuePair<string, int> kv in numberFormats)
+                    foreach (KeyValuePair<string, int> kv in formatsToAdd)
                     {
                         int numID = ++maxId;
                         NumberingFormat numFormat = new NumberingFormat()
