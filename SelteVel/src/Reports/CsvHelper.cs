@@ -520,9 +520,10 @@ namespace SelteVel.Reports
 
                 csvGenerator.SaveReport(ReportPath);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // ignored
+                // Failures are passed on as the message only, and no partial report is saved.
+                OnReportError(new ReportArgs(ex.Message));
             }
         }
     }
