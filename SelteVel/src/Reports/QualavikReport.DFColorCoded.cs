@@ -19,8 +19,9 @@ namespace SelteVel.Reports
 
         /// <summary>
         /// Writes one block per building, then one block per floor, then one row per window for
-        /// each room, followed by a room total row and a blank spacer row. Returns one
-        /// BuildingResult per building, holding each room's rule-of-thumb result in row order.
+        /// each room (one row for a room without windows), followed by a room total row and a
+        /// blank spacer row. Returns one BuildingResult per building, holding each room's
+        /// rule-of-thumb result in row order.
         /// </summary>
         private List<BuildingResult> CreateDF_ColorCoded(List<Room> rooms)
         {
@@ -111,9 +112,9 @@ namespace SelteVel.Reports
 
                         var startIndexForFirstWindow = excelGenerator.CurrentRowIndex;
 
-                        for (int w_i = 0; w_i < room.Windows.Count; w_i++)
+                        for (int w_i = 0; w_i < Math.Max(room.Windows.Count, 1); w_i++)
                         {
-                            var w = room.Windows[w_i];
+                            var w = room.Windows.ElementAtOrDefault(w_i);
 
                             excelGenerator.StartCurrentDataRow(RightAlignedCF);
 
@@ -164,6 +165,12 @@ namespace SelteVel.Reports
                                 SetEmptyPartialRow(mapCF);
                             }
                             #endregion
+
+                            if (w == null)
+                            {
+                                excelGenerator.AppendCurrentDataRow();
+                                continue;
+                            }
 
                             #region Wall Data
 

@@ -18,8 +18,8 @@ namespace SelteVel.Reports
     {
         /// <summary>
         /// Writes one building section per building group and returns one BuildingResult per
-        /// building, holding SDA_EN17037 results in room order. Rooms that have no windows still
-        /// add a result but write no window rows.
+        /// building, holding SDA_EN17037 results in room order. A room that has no windows gets
+        /// one row of its own values, with no window columns.
         /// </summary>
         private List<BuildingResult> CreateSDA_ColorCoded(List<Room> rooms)
         {
@@ -107,10 +107,10 @@ namespace SelteVel.Reports
                         // The first window row of this room; the subtotal SUM ranges start here.
                         int firstWindowDataRowIndex = excelGenerator.CurrentRowIndex;
 
-                        // loop through each window
-                        for (int j = 0; j < room.Windows.Count; j++)
+                        // loop through each window; a room without windows still gets its first row
+                        for (int j = 0; j < Math.Max(room.Windows.Count, 1); j++)
                         {
-                            Window window = room.Windows[j];
+                            Window window = room.Windows.ElementAtOrDefault(j);
 
                             excelGenerator.StartCurrentDataRow(ge);
                             // Room-level values go only on the first window row. Later window rows
@@ -165,6 +165,12 @@ namespace SelteVel.Reports
                                 };
 
                                 SetEmptyPartialRow(partialColumns);
+                            }
+
+                            if (window == null)
+                            {
+                                excelGenerator.AppendCurrentDataRow();
+                                continue;
                             }
 
                             excelGenerator.AddDataToColumn(53, window.Name);
