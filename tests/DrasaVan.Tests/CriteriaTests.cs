@@ -635,6 +635,16 @@ namespace DrasaVan.Tests
             Assert.Equal(new[] { "Fail", "Nearly Pass", "Pass" }, info.LegendResults.Select(r => r.Key));
         }
 
+        [Fact]
+        public void GradientLegend_OfATypeTheSettingsDoNotHold_HasItsColours()
+        {
+            // A type the settings hold no legend for gets a fresh default legend, with gradient colours as the stored ones have.
+            var s = new LegendSettings();
+            s.GradientSourceColorsByColorMode[GradientColorMode.SELLARIOColors] = new GradientColorsSource(GradientColorMode.SELLARIOColors, 1, LegendSettings.defaultMbsColors.ToList());
+            var mode = LegendMode.Gradient;
+            Assert.NotEmpty(s.GetCalcTypeActiveLegendInfo(CalculationType.VSC, ref mode).Values);
+        }
+
         class Text : System.Runtime.Remoting.Proxies.RealProxy
         {
             public Text() : base(typeof(DrasaVan.DataAccessLayer.ITextDal)) { }

@@ -383,6 +383,7 @@ namespace DrasaVan.BusinessLayer.Settings
             legend = GetCalcTypeDefaultLegend(calcType);
             if (legend == null)
                 return null;
+            legend.CreateGradientLegendColors(GradientSourceColorsByColorMode[GradientColorMode]);
 
             activeLegend = legend.GetActiveLegendColors(legendMode);
             if (legendMode == LegendMode.PassFail && activeLegend != null && activeLegend.Values.HasNoElement())
