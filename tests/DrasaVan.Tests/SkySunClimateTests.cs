@@ -386,6 +386,13 @@ namespace DrasaVan.Tests
             var points = new List<GridPoint> { new GridPoint { Point = new LightVector(2 * c, 2 * c, 0), Results = new double[] { 1 } } };
             var film = new RoomBll(false).CreateImageFromContour(face, 0.25, points, 0, 401, FilterMode.Triangle);
             Assert.Equal(4.0, (double)(film.Width - 1) / (film.Height - 1), 1);
+            // Banded twice (each call normalises the weights first), the film keeps its values.
+            double min = -1, max = -1;
+            film.GetColourBanding((v, a, b) => System.Drawing.Color.Black, 1, false, ref min, ref max).Dispose();
+            double max1 = max;
+            min = max = -1;
+            film.GetColourBanding((v, a, b) => System.Drawing.Color.Black, 1, false, ref min, ref max).Dispose();
+            Assert.Equal(max1, max, 6);
         }
     }
 }

@@ -132,7 +132,7 @@ namespace DrasaVan.DataAccessLayer.Framework
         /// <summary>
         /// Passing -1 for min or max makes the range be computed from the data and written back
         /// through ref; other values are used as a fixed range. This normalizes the film's weights
-        /// in place, so a second call divides again.
+        /// in place.
         /// </summary>
         public Bitmap GetColourBanding(Func<double, double, double, Color> interpolateFunc, int iteration,
             bool isLux, ref double min, ref double max)
@@ -283,9 +283,10 @@ namespace DrasaVan.DataAccessLayer.Framework
                     var px = GetPixel(x, y);
                     if (px.filterWeightSum != 0)
                     {
-                        // The weight sum is left unchanged, so each further call divides the
-                        // radiance again. Pixels that no sample reached keep their raw radiance.
+                        // The weight sum becomes 1, so a further call leaves the radiance as it
+                        // is. Pixels that no sample reached keep their raw radiance.
                         px.radiance = px.radiance / px.filterWeightSum;
+                        px.filterWeightSum = 1d;
                         SetPixel(x, y, px);
                     }
                 }
