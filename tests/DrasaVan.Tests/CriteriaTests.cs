@@ -645,6 +645,15 @@ namespace DrasaVan.Tests
             Assert.NotEmpty(s.GetCalcTypeActiveLegendInfo(CalculationType.VSC, ref mode).Values);
         }
 
+        [Fact]
+        public void FailingValueWithALossUnder20Percent_TakesTheFailColour()
+        {
+            ColourSettings.Instance = new ColourSettings();
+            ColourSettings.Instance.LoadDefaults();
+            // 20 misses the target 27 but keeps 0.9 of its former value: no loss band, not "Loss (>=40%)".
+            Assert.Equal("Fail", ColourSettings.Instance.SolidColours.GetPassGainFailBandColour(20, 0.9, 27).DisplayName);
+        }
+
         class Text : System.Runtime.Remoting.Proxies.RealProxy
         {
             public Text() : base(typeof(DrasaVan.DataAccessLayer.ITextDal)) { }

@@ -200,8 +200,8 @@ namespace DrasaVan.BusinessLayer.Settings
 
         /// <summary>
         /// Colours are always read from the global instance, never from this section. On a pass, a
-        /// ratio above 1 shows as gain. On a fail, a ratio in (0.7, 0.8] uses band 1 and (0.6, 0.7]
-        /// uses band 2; any other ratio, including values above 0.8, uses band 3.
+        /// ratio above 1 shows as gain. On a fail, a ratio in (0.7, 0.8] uses band 1, (0.6, 0.7]
+        /// uses band 2 and 0.6 or less band 3; a loss under 20% (ratio above 0.8) takes the fail colour.
         /// </summary>
         public SolidColour GetPassGainFailBandColour(double proposedValue, double ratioValue, double passTarget)
         {
@@ -226,9 +226,13 @@ namespace DrasaVan.BusinessLayer.Settings
                 {
                     return ColourSettings.Instance.SolidColours.FailBand2Colour;
                 }
-                else
+                else if (ratioValue <= 0.6)
                 {
                     return ColourSettings.Instance.SolidColours.FailBand3Colour;
+                }
+                else
+                {
+                    return ColourSettings.Instance.SolidColours.FailColour;
                 }
             }
 
