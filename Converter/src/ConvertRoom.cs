@@ -161,10 +161,10 @@ namespace Converter
                                 break;
                         }
                     }
-                    if (!keyFound) { helper.RemoveXdata(rb, poly, n); }   //else remove Xdata obtained//
-                    // The key is removed whether or not it matched, so a matched key is removed
-                    // too. The first removal only runs for keys that are not recognised.
-                    helper.RemoveXdata(rb, poly, n);
+                    if (!keyFound) { helper.RemoveXdata(rb, poly, n); }   //else keep Xdata obtained//
+                    // A recognised key keeps its xdata. This removal too only runs for a key that is
+                    // not recognised, whose xdata the line above has already removed.
+                    if (!keyFound) { helper.RemoveXdata(rb, poly, n); }
                 }
 
                 rb.Dispose();
