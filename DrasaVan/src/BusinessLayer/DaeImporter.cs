@@ -1532,10 +1532,9 @@ namespace DrasaVan.BusinessLayer
 
                     LightMesh mesh3d;
 
-                    // Vertices are added to a fresh mesh only when there is no target list, yet
-                    // triangles.Add below then throws. When a group list exists but is empty,
-                    // triangles[0] throws instead.
-                    if (triangles == null)
+                    // A group with no triangles yet has no shared mesh, so its first window
+                    // starts a fresh one; the group's later windows are appended to that mesh.
+                    if (triangles == null || triangles.Count == 0)
                     {
                         mesh3d = new LightMesh();
                     }
