@@ -394,5 +394,16 @@ namespace DrasaVan.Tests
             film.GetColourBanding((v, a, b) => System.Drawing.Color.Black, 1, false, ref min, ref max).Dispose();
             Assert.Equal(max1, max, 6);
         }
+
+        [Fact]
+        public void ResultImage_CopiesWithItsValues()
+        {
+            // A copy (Clone) of the single-channel film CreateImageFromContour makes of one grid point.
+            var face = new Face(new List<Point3D> { new Point3D(0, 0, 0), new Point3D(1, 0, 0), new Point3D(1, 1, 0), new Point3D(0, 1, 0) }) { Normal = new Vector(0, 0, 1) };
+            var film = new RoomBll(false).CreateImageFromContour(face, 0.5, new List<GridPoint> { new GridPoint { Point = new LightVector(0.5, 0.5, 0), Results = new double[] { 1 } } }, 0, 3, FilterMode.Triangle);
+            var copy = film.Clone();
+            Assert.NotEqual(0, film.GetPixel(1, 1).radiance);
+            Assert.Equal(film.GetPixel(1, 1).radiance, copy.GetPixel(1, 1).radiance);
+        }
     }
 }

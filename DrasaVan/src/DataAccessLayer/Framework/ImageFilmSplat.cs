@@ -236,8 +236,10 @@ namespace DrasaVan.DataAccessLayer.Framework
     /// <summary>
     /// Single-channel film with no image output; GetImage throws.
     /// </summary>
+    [ProtoContract]
     internal class ImageFilmDouble : ImageFilmBase<double>
     {
+        public ImageFilmDouble() { }
         public ImageFilmDouble(int width, int height)
         {
             Width = width;
