@@ -265,19 +265,24 @@ namespace ZallaRia.DataAccessLayer
             {
                 foreach (var obj in objectList)
                 {
-                    // Items that are not Views become null entries and are passed on to the tag
-                    // helpers as they are.
-                    views.Add(obj as View);
+                    // Items that are not Views are left out, as in the text path.
+                    if (obj is View view)
+                    {
+                        views.Add(view);
+                    }
                 }
             }
             else
             {
                 View view = txt.NativeViewObject as View;
-                views.Add(view);
+                if (view != null)
+                {
+                    views.Add(view);
+                }
             }
 
             ComputableEntity entity = txt.Tag as ComputableEntity;
-            if (views == null || entity == null)
+            if (views.HasNoElement() || entity == null)
             {
                 return false;
             }
@@ -367,7 +372,7 @@ namespace ZallaRia.DataAccessLayer
                 }
             }
 
-            // Unlike the tag path, non-View items are filtered out and an empty view list stops
+            // As in the tag path, non-View items are filtered out and an empty view list stops
             // here.
             if (views.HasNoElement())
             {

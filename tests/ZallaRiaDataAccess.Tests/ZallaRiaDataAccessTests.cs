@@ -793,6 +793,31 @@ namespace ZallaRiaDataAccess.Tests
             Assert.Equal(notes[0], notes[1]);
         }
 
+        // SELLARIOLabel on a host room in a model without a floor plan of its level (TextBll.CreateRoomLabel, no view type
+        // set): no view is found, so no tag is placed and the room keeps no reference label (it kept one with no tag).
+        [Fact]
+        public void AHostRoomsLabelWithNoViewIsNotKept()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
+            Directory.CreateDirectory(dir);
+            File.WriteAllLines(Path.Combine(dir, "noplan.txt"), File.ReadAllLines(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "house.txt"))
+                .Where(l => !l.StartsWith("View 6")).Select(l => l.Replace("house.rvt", "noplan.rvt")));
+            uiApp.OpenAndActivateDocument(Path.Combine(dir, "noplan.txt"));
+            Dal<IDALBase>("Entity").SetApplicationObject(new ExternalCommandData(uiApp));
+            var room = new Room { Id = new ID(new ElementId(30)) };
+            room.LoadDefaultValues();
+            conn.StartTransaction();
+            Assert.True(Dal<IRoomDal>("Room").Insert(room, conn));
+            room = Dal<IRoomDal>("Room").SelectAll().Single();
+            var ld = new LabelDetails { idRef = true, proposed = true };
+            var txtBll = new DrasaVan.BusinessLayer.TextBll();
+            txtBll.CreateRoomLabel(room, Regulations.BR209, ld, txtBll.GetRefRowsHeight(ld), conn);
+            conn.CommitTransaction();
+            Directory.Delete(dir, true);
+
+            Assert.Empty(room.Texts);
+        }
+
         // The label view of a linked amenity asked for in the active view (House), the {3D} view active, in a host without a
         // floor plan for the amenity's level: with no plan view of its own the amenity is not kept in the active view, so
         // the label does not take the active view's key (reading the missing view's name threw).
