@@ -174,7 +174,7 @@ namespace ZallaRia.DataAccessLayer
         /// </summary>
         public FilterType FilterMode => FilterType.Room;
 
-        public int ObjectMode => (int)ObjectType.Element;
+        public int ObjectMode => (int)ObjectType.LinkedElement;
 
         public bool AllowElement(Element element)
         {
@@ -217,7 +217,7 @@ namespace ZallaRia.DataAccessLayer
 
         public FilterType FilterMode => FilterType.Amenity;
 
-        public int ObjectMode => (int)ObjectType.Element;
+        public int ObjectMode => (int)ObjectType.LinkedElement;
 
         public bool AllowElement(Element element)
         {
