@@ -73,6 +73,23 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void ConvertModel_AFlatModelsAutomaticGridSpreadsItsCellsOverItsPlane()
+        {
+            // A flat site (a 100 m ground of two triangles) converted with automatic cell size, then loaded for a
+            // calculation: 70 cells per triangle over the plane, enlarged fourfold, give 3 x 3 cells one cell thick.
+            string dir = Path.Combine(Path.GetTempPath(), "DrasaVanTests-" + System.Guid.NewGuid());
+            var proposed = new ModelDetails(dir, GROUPS.PROPOSED) { DetectCubeSize = true };
+            Directory.CreateDirectory(proposed.AssetDir);
+            File.WriteAllLines(proposed.AssetFilePath, new[] { "0 0 0 100 0 0 100 100 0 0 1 Diffuse 0.5 0.5 0.5", "0 0 0 100 100 0 0 100 0 0 1 Diffuse 0.5 0.5 0.5" });
+            var groups = new System.Collections.Generic.Dictionary<GROUPS, ModelDetails> { { GROUPS.PROPOSED, proposed } };
+
+            Assert.True(new DrasaVan.Converter.Converter().ConvertModel(new System.Collections.Generic.List<IAcceleraterCreater> { new GridAcceleraterCreater() }, groups));
+            var grid = (DrasaVan.DataAccessLayer.Framework.AccelerateDataStructure.Grid)new DrasaVan.BusinessLayer.Calculation.AccelerateBll().LoadScene(proposed, false);
+            Directory.Delete(dir, true);
+            Assert.Equal((3, 3, 1), (grid.ResolutionX, grid.ResolutionY, grid.ResolutionZ));
+        }
+
+        [Fact]
         public void ConvertModel_ACancelledGridConversionReachesTheCallerAsACancellation()
         {
             // The calculation dialog's Cancel Conversion (CalculationAssetVM.CancelConversion) sets Abort on the

@@ -86,12 +86,14 @@ namespace DrasaVan.Converter
                     //$ This cosntant is multiplied by number of Triangles to get the total number of Grids	
                     //$ Constant varies between 8 to 120 for Static scenes, 4 to 40 for Dynamic Scenes
                     var volume = modelExtent.X * modelExtent.Y * modelExtent.Z;
+                    var area = Math.Max(modelExtent.X * modelExtent.Y, Math.Max(modelExtent.Y * modelExtent.Z, modelExtent.Z * modelExtent.X));
                     // Cell count is taken as divider times the triangle count, so resolution is
                     // cells per unit length: cube root of (cells / volume). Example: 1000
                     // triangles, divider 70, a 10x10x10 extent gives (70000/1000)^(1/3) ≈ 4.12
-                    // cells per unit, a side of about 0.24. A flat model with a zero extent on one
-                    // axis gives a zero volume and an infinite resolution.
-                    var resolution = Math.Pow(divider * shapes.Count / volume, 1d / 3d);
+                    // cells per unit, a side of about 0.24. A flat model (thinner than that side,
+                    // down to a zero volume) is one cell thick, so its cells spread over its
+                    // largest face: square root of (cells / area), the smaller resolution.
+                    var resolution = Math.Min(Math.Pow(divider * shapes.Count / volume, 1d / 3d), Math.Sqrt(divider * shapes.Count / area));
 
                     //! Optimization: only engance physical cells
                     //! This will remove Unnecessary Grids (have very few triangle, with no context) that do not increase efficiency but definately slows down the calculations!
