@@ -739,6 +739,26 @@ namespace DrasaVan.Tests
         }
 
         [Fact]
+        public void DdRoomSolid_WithBothGroupsShown_TakesItsNearPassFromTheRatioTarget()
+        {
+            // SolidBll's DD room solid for BOTH under a P/E ratio target of 0.9 (the pass target stays 0.8): a room
+            // keeping 0.85 of its lit area is not within the 0.01 tolerance of its ratio target, so it fails.
+            var legends = new LegendSettings();
+            legends.PassFailSourceColors.LoadDefault();
+            LegendSettings.Instance = legends;
+            var crit = Crit<DDBRECriterion>(CalculationType.DD, Regulations.BRE);
+            var ratioTarget = crit.RatioTarget;
+            crit.RatioTarget = 0.9;
+            try
+            {
+                var room = NewRoom();
+                room.LitAreas[CalculationType.DD] = new DoubleArrayWrapper(new double[] { 16, 13.6 });
+                Assert.Equal("Fail", SolidResultsFactory.GetInstance(CalculationType.DD, Regulations.BRE).GetSolidColor(GROUPS.BOTH, room, null, LegendMode.PassFail).DisplayName);
+            }
+            finally { crit.RatioTarget = ratioTarget; }
+        }
+
+        [Fact]
         public void SdaLeedRoomSolid_InBandMode_TakesTheBandOfAFailingRoom()
         {
             // SolidBll colours an sDA room under the project's LEED regulation in the legends dialog's band mode (lux bands):

@@ -358,14 +358,14 @@ namespace DrasaVan.BusinessLayer.Results
 
             var meetsPassCommdition = false;
             var meetsNearPassCondition = false;
-            // The near-pass threshold comes from passTarget for all groups, including the ratio
-            // group.
+            // The near-pass threshold of the lit shares comes from passTarget; the ratio group
+            // takes its own from ratioTarget.
             var nearPassTarget = this.passTarget - criterion.PassTolerance;
 
             if (group == GROUPS.BOTH) // ratio
             {
                 meetsPassCommdition = results.PassOrFail == 1;
-                meetsNearPassCondition = results.Ratio >= nearPassTarget;
+                meetsNearPassCondition = results.Ratio >= this.ratioTarget - criterion.PassTolerance;
             }
             else if (group == GROUPS.EXISTING) // experienced
             {
